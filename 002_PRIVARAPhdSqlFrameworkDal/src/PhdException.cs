@@ -1,0 +1,35 @@
+using System;
+
+namespace PRIVARA.PhdSql.Framework.Dal
+{
+    using PRIVARA.Constants;
+
+    /// <summary>
+    /// Carries the subsystem, state, line and procedure details of a database error alongside the
+    /// message.
+    /// </summary>
+    public class PhdException : System.Exception
+    {
+        public LogSubsysEnum SystemId { get; set; }
+        public int State { get; set; }
+        public string ResourceId { get; set; }
+        public int LineNumber { get; set; }
+        public string ProcedureName { get; set; }
+
+        private void toTrace()
+        {
+        }
+
+        /// <summary>
+        /// Fills every diagnostic property in one call so none is left at its default.
+        /// </summary>
+        private void setProperties(LogSubsysEnum systemId, int state, int lineNumber, string procName, string resourceId)
+        {
+            SystemId = systemId;
+            State = state;
+            LineNumber = lineNumber;
+            ProcedureName = procName;
+            ResourceId = resourceId;
+        }
+    }
+}

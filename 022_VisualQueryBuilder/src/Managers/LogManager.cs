@@ -1,0 +1,16 @@
+using System;
+using System.Diagnostics;
+
+namespace VisualQueryBuilder.Managers
+{
+    public static class LogManager
+    {
+        public static void Write(string message, TraceEventType severity, Int32 eventId)
+        {
+        }
+
+        public static void Write(Exception e, TraceEventType severity, Int32 eventId)
+        {
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using System.Collections.ObjectModel;
+using System.Windows;
+
+namespace VisualQueryBuilder.Managers
+{
+    public class WindowsManager
+    {
+        private static ObservableCollection<Window> _windows = new ObservableCollection<Window>();
+
+        private static Window _currentWindow;
+
+        public static ObservableCollection<Window> Windows
+        {
+            get { return WindowsManager._windows; }
+            set { WindowsManager._windows = value; }
+        }
+
+        public static Window CurrentWindow
+        {
+            get { return WindowsManager.Windows[0]; }
+            set { WindowsManager._currentWindow = value; }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Package
+{
+    public interface ISqlExecutorProvider
+    {
+        /// <summary>
+        /// Opens a connection from a connection string as a disposable executor.
+        /// </summary>
+        ISqlExecutor OpenConnection(string connectionString);
+    }
+}

@@ -1,0 +1,69 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using PRIVARA.Common;
+
+namespace PRIVARA.Controls {
+  /// <summary>
+  /// Base for the general-info panels: adds a ShowLabel switch and a ComboBox style that derived
+  /// panels can bind to or override.
+  /// </summary>
+  public class FormBuilderClass : UserControl, IFormBuilderComponent, IDisposableComponent, IPhdComponent {
+    #region Constructor
+    public FormBuilderClass() {
+      
+    }
+
+    #endregion
+
+    public static readonly DependencyProperty ShowLabelProperty = DependencyProperty.Register("ShowLabel", typeof(Boolean), typeof(FormBuilderClass), new UIPropertyMetadata(true));
+
+  
+    public Boolean ShowLabel {
+      get {
+        return (Boolean)GetValue(ShowLabelProperty);
+      }
+      set {
+        SetValue(ShowLabelProperty, value);
+      }
+    }
+    /// <summary>
+    /// Resolved once when the type is first used, so the resource must already be in application
+    /// resources; if it is missing this stays null.
+    /// </summary>
+    public static Style DefaultComboBoxStyle = Application.Current.FindResource("MainComboBoxStyle") as Style;
+    public static readonly DependencyProperty ComboBoxStyleProperty = DependencyProperty.Register("ComboBoxStyle", typeof(Style), typeof(FormBuilderClass), new UIPropertyMetadata(DefaultComboBoxStyle));
+    public Style ComboBoxStyle {
+      get {
+        return (Style)GetValue(ComboBoxStyleProperty);
+      }
+      set {
+        SetValue(ComboBoxStyleProperty, value);
+      }
+    }
+
+    
+    #region IFormBuilderComponent Members
+
+    /// <summary>
+    /// Explicit implementation so form builders can swap the template through the interface.
+    /// </summary>
+    ControlTemplate IFormBuilderComponent.Template {
+      get {
+        return Template;
+      }
+      set {
+        Template = value;
+      }
+    }
+
+    /// <summary>
+    /// No-op hooks; derived panels override only what they need to release.
+    /// </summary>
+    public virtual void OnFormDeactivated() { }
+
+    public virtual void Dispose() { }
+
+    #endregion
+  }
+}

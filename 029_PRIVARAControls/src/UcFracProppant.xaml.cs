@@ -1,0 +1,18 @@
+using System.Windows;
+using System.Windows.Controls;
+using PRIVARA.PhdSql.Tables.Classes;
+
+namespace PRIVARA.Controls
+{
+    public partial class UcFracProppant
+    {
+        /// <summary>
+        /// Field control for frac proppant; layout comes from the XAML and the FormBuilderClass
+        /// base.
+        /// </summary>
+        public UcFracProppant()
+        {
+            InitializeComponent();
+        }
+    }
+}

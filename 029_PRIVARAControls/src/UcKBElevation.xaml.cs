@@ -1,0 +1,25 @@
+using System.Windows;
+using System.Windows.Controls;
+using PRIVARA.GlobalEditor;
+using PRIVARA.Utilities;
+using PRIVARA.ViewModels;
+using PRIVARA.Constants;
+using Infragistics.Windows.Editors.Events;
+using PRIVARA.PhdSql.Tables;
+using PRIVARA.PhdSql.Tables.Classes;
+using PRIVARA.UiCore;
+
+namespace PRIVARA.Controls
+{
+    public partial class UcKBElevation
+    {
+        /// <summary>
+        /// Field control for KB elevation; all content is supplied by the XAML and its
+        /// FormBuilderClass base.
+        /// </summary>
+        public UcKBElevation()
+        {
+            InitializeComponent();
+        }
+    }
+}

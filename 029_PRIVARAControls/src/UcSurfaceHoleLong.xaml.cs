@@ -1,0 +1,24 @@
+using System.Windows;
+using System.Windows.Controls;
+using PRIVARA.GlobalEditor;
+using PRIVARA.Utilities;
+using PRIVARA.ViewModels;
+using PRIVARA.Constants;
+using Infragistics.Windows.Editors.Events;
+using PRIVARA.PhdSql.Tables;
+using PRIVARA.PhdSql.Tables.Classes;
+
+namespace PRIVARA.Controls
+{
+    public partial class UcSurfaceHoleLong
+    {
+        /// <summary>
+        /// Field control for surface hole longitude; all content is supplied by the XAML and its
+        /// FormBuilderClass base.
+        /// </summary>
+        public UcSurfaceHoleLong()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,32 @@
+namespace PRIVARA.PhdSql.ManageDatabase
+{
+    public class upgradeVerNumber : System.IComparable<upgradeVerNumber>
+    {
+        public int majVer;
+        public int minVer;
+        public int bldNumber;
+        public int preReleaseNumber;
+        public string filePath;
+
+        public int CompareTo(upgradeVerNumber struc)
+        {
+            int majVal = majVer.CompareTo(struc.majVer);
+            if (majVal == 0)
+            {
+                int minVal = minVer.CompareTo(struc.minVer);
+                if (minVal == 0)
+                {
+                    int bldVal = bldNumber.CompareTo(struc.bldNumber);
+                    if (bldVal == 0)
+                    {
+                        int preRelease = preReleaseNumber.CompareTo(struc.preReleaseNumber);
+                        return preRelease;
+                    }
+                    return bldVal;
+                }
+                return minVal;
+            }
+            return majVal;
+        }
+    }
+}

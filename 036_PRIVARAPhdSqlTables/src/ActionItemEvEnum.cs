@@ -1,0 +1,14 @@
+namespace PRIVARA.PhdSql.Tables {
+    /// <summary>
+    /// This class uses the event manager routines to add events that can be used to update lists or cause other actions.
+    /// </summary>
+    public enum ActionItemEvEnum
+    {
+        /// <summary>
+        /// Identifiers raised through the event manager when the action item list changes.
+        /// </summary>
+        ActionItemListAdded,
+        ActionItemListChanged,
+        ActionItemListDeleted
+    }
+}

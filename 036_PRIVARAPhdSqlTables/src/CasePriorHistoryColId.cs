@@ -1,0 +1,12 @@
+namespace PRIVARA.PhdSql.Tables
+{
+    enum CasePriorHistoryColId
+    {
+        /// <summary>
+        /// Column positions for prior history rows, in query order.
+        /// </summary>
+        casePriorHistoryId,
+        caseProductId,
+        priorValue
+    }
+}

@@ -1,0 +1,12 @@
+namespace PRIVARA.PhdSql.Tables
+{
+    public enum CaseZonesEvEnum
+    {
+        /// <summary>
+        /// Event identifiers for case zone list changes.
+        /// </summary>
+        CaseZonesListAdded,
+        CaseZonesListChanged,
+        CaseZonesListDeleted
+    }
+}

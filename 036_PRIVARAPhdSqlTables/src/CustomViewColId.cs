@@ -1,0 +1,14 @@
+namespace PRIVARA.PhdSql.Tables
+{
+    enum CustomViewColId
+    {
+        /// <summary>
+        /// Column positions for custom view rows, in query order.
+        /// </summary>
+        customViewId,
+        layoutId,
+        label,
+        queryStr,
+        editorXml
+    }
+}

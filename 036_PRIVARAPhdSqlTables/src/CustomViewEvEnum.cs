@@ -1,0 +1,15 @@
+namespace PRIVARA.PhdSql.Tables
+{
+    /// <summary>
+    /// This class uses the event manager routines to add events that can be used to update lists or cause other actions.
+    /// </summary>
+    public enum CustomViewEvEnum
+    {
+        /// <summary>
+        /// Identifiers raised through the event manager when the custom view list changes.
+        /// </summary>
+        CustomViewListAdded,
+        CustomViewListChanged,
+        CustomViewListDeleted
+    }
+}

@@ -1,0 +1,82 @@
+using System.Collections.Generic;
+using System.Data;
+using PRIVARA.PhdSql.Framework.Dal;
+using PRIVARA.PhdSql.CreateDal;
+
+namespace PRIVARA.PhdSql.Tables.Base
+{
+    /// <summary>
+    /// Caches daily production per product; each instance owns its own data access object, released
+    /// from the shared list by the finalizer.
+    /// </summary>
+    public class DailyHistoryRead
+    {
+        private IPhdAdo ado;
+
+        public DailyHistoryRead()
+        {
+            ado = phdSqlDalCl.CreatePhdSqlDal(true, "DailyHistoryRead");
+        }
+
+        ~DailyHistoryRead()
+        {
+            TableIdCl.removeFromList(ado);
+        }
+
+        /// <summary>
+        /// Returns the cached series for the product, or loads and caches it on first request. The
+        /// dictionary is passed by ref, and the caller's list grows by one entry on a miss.
+        /// </summary>
+        public phdBaseListCl<CaseDailyProductionStruc> GetDailyProductionGraph(ref SortedList<CaseKeyProductionStruc, phdBaseListCl<CaseDailyProductionStruc>> dailyHistory, int productId, int caseId)
+        {
+            CaseKeyProductionStruc key = new CaseKeyProductionStruc();
+            phdBaseListCl<CaseDailyProductionStruc> dailyData = new phdBaseListCl<CaseDailyProductionStruc>();
+            // The key's case id is always 1, so the cache is keyed by product alone. A second call
+            // with a different caseId but the same productId returns the first case's data.
+            key.CaseCaseId = 1;
+            key.CorpProductId = productId;
+            int index = dailyHistory.IndexOfKey(key);
+
+            if (index >= 0)
+            {
+                dailyData = dailyHistory.Values[index];
+            }
+            else
+            {
+                dailyData = getDailyData(productId, caseId);
+                dailyHistory.Add(key, dailyData);
+            }
+
+            return dailyData;
+        }
+
+        private phdBaseListCl<CaseDailyProductionStruc> getDailyData(int productId, int caseId)
+        {
+            phdBaseListCl<CaseDailyProductionStruc> dailyData = new phdBaseListCl<CaseDailyProductionStruc>();
+            // One struct is reused for every row, so each row only stays distinct if AddFromRead
+            // copies the value.
+            CaseDailyProductionStruc struc = new CaseDailyProductionStruc();
+
+            ado.clearParameters();
+            ado.AddInputParameter<int>("inCaseId", caseId);
+            ado.AddInputParameter<int>("inProductId", productId);
+            ado.CmdType = CommandType.StoredProcedure;
+            ado.CmdText = "Cases.LoadDailyHistoryGraphDays";
+            ado.openConnection();
+            ado.ExecuteReader();
+
+            while (ado.Read())
+            {
+                struc.CorpScenarioId = ado.GetInt32(0);
+                struc.ProductionDay = ado.GetDateTime(1);
+                struc.ProductionAmount = ado.GetDouble(2);
+                dailyData.AddFromRead(struc);
+            }
+
+            // Not in a finally block, so a reader failure leaves the connection open.
+            ado.closeConnection();
+
+            return dailyData;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace PRIVARA.PhdSql.Tables.Base
+{
+    /// <summary>
+    /// Explicit values start at 1, so a default of 0 matches neither member.
+    /// </summary>
+    public enum Phd_WinEnum
+    {
+        phd = 1,
+        phdwin = 2,
+    };
+}

@@ -1,0 +1,30 @@
+using PRIVARA.Common;
+using PRIVARA.EventManager;
+using PRIVARA.PhdSql.Framework.Dal;
+using PRIVARA.PhdSql.Tables.Base;
+using PRIVARA.PhdSql.TableSearchClasses;
+
+
+namespace PRIVARA.PhdSql.Tables.Corp
+{
+    /// <summary>
+    /// Column ids of the company convention table.
+    /// </summary>
+    internal enum CorpConventionColId
+    {
+        corpConventionId,
+        label,
+        doNotDelete,
+        corpDefault
+    }
+
+    /// <summary>
+    /// Change event kinds for the convention list.
+    /// </summary>
+    public enum CorpConventionEvEnum
+    {
+        CorpConventionListAdded,
+        CorpConventionListChanged,
+        CorpConventionListDeleted
+    }
+}

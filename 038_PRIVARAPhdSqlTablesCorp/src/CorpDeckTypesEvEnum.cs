@@ -1,0 +1,17 @@
+using PRIVARA.EventManager;
+using PRIVARA.PhdSql.Framework.Dal;
+using PRIVARA.PhdSql.Tables.Base;
+using PRIVARA.PhdSql.TableSearchClasses;
+
+namespace PRIVARA.PhdSql.Tables.Corp
+{
+    /// <summary>
+    /// Change event kinds for the deck types list.
+    /// </summary>
+    public enum CorpDeckTypesEvEnum
+    {
+        CorpDeckTypesListAdded,
+        CorpDeckTypesListChanged,
+        CorpDeckTypesListDeleted
+    }
+}

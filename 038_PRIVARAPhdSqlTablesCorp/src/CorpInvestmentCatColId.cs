@@ -1,0 +1,18 @@
+namespace PRIVARA.PhdSql.Tables.Corp
+{
+    using PRIVARA.EventManager;
+    using PRIVARA.PhdSql.Framework.Dal;
+    using PRIVARA.PhdSql.Tables.Base;
+    using PRIVARA.PhdSql.TableSearchClasses;
+
+    /// <summary>
+    /// Column ids of the investment category table.
+    /// </summary>
+    internal enum CorpInvestmentCatColId
+    {
+        investmentCatId, 
+        label, 
+        doNotDelete, 
+        runAfterEcl
+    }
+}

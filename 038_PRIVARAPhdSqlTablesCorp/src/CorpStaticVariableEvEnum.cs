@@ -1,0 +1,18 @@
+namespace PRIVARA.PhdSql.Tables.Corp
+{
+    using PRIVARA.Common;
+    using PRIVARA.EventManager;
+    using PRIVARA.PhdSql.Framework.Dal;
+    using PRIVARA.PhdSql.Tables.Base;
+    using PRIVARA.PhdSql.TableSearchClasses;
+
+    /// <summary>
+    /// Change event kinds for the static variable list.
+    /// </summary>
+    public enum CorpStaticVariableEvEnum
+    {
+        CorpStaticVariableListAdded,
+        CorpStaticVariableListChanged,
+        CorpStaticVariableListDeleted
+    }
+}

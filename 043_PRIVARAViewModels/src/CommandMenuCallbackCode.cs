@@ -1,0 +1,12 @@
+namespace PRIVARA.ViewModels
+{
+    /// <summary>
+    /// The UI event that triggered a command menu callback.
+    /// </summary>
+    public enum CommandMenuCallbackCode
+	{
+		DropDownOpening,
+		KeyDown,
+		KeyUp,
+	}
+}

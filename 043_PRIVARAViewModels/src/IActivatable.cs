@@ -1,0 +1,11 @@
+namespace PRIVARA.ViewModels
+{
+	/// <summary>
+	/// Items that have an active state.
+	/// </summary>
+	public interface IActivatable
+	{
+		bool IsActive { get; set; }
+
+	}
+}

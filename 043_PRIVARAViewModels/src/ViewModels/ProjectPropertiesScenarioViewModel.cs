@@ -1,0 +1,89 @@
+#region
+
+using System;
+using System.Data;
+using System.Linq;
+using PRIVARA.Constants;
+
+#endregion
+
+namespace PRIVARA.ViewModels.ViewModels
+{
+    public class ProjectPropertiesScenarioViewModel : PhdBaseViewModel<ProjectScenarioCl>
+    {
+        public ProjectPropertiesScenarioViewModel()
+        {
+            WorkStruct = new ProjectScenarioCl();
+            ViewModelName = "ProjectPropertiesScenarioViewModel";
+        }
+
+        public override void Load()
+        {
+            WorkStruct.LoadList(_workList);
+        }
+
+        public override ProjectScenarioCl this[ProjectScenarioCl index]
+        {
+            get
+            {
+                // When no scenario has a matching id, a new empty scenario is returned instead of
+                // null.
+                var rValue = new ProjectScenarioCl();
+                foreach (var workItem in _workList.Where(t => t.ProjectScenarioId == index.ProjectScenarioId))
+                {
+                    rValue = workItem;
+                    break;
+                }
+
+                return rValue;
+            }
+            set
+            {
+                if (value == null)
+                {
+                    throw new ArgumentNullException("value");
+                }
+
+                // This assigns back through the same indexer and so recurses without end.
+                this[index] = value;
+            }
+        }
+
+        public void Load(int pId, bool pLoad)
+        {
+            // if pLoad true then Load() will turn on Loading.
+            if (pLoad)
+            {
+                IncLoading();
+            }
+
+            Load(pId);
+
+            if (pLoad)
+            {
+                DecLoading();
+            }
+        }
+
+        public void Load(int pId)
+        {
+            // Does nothing while any load is in progress. So with pLoad true, the counter raised
+            // in Load(int, bool) makes this return before reloading.
+            if (Loading != 0)
+            {
+                return;
+            }
+
+            _workList.Clear();
+            WorkStruct.LoadList(_workList, pId);
+
+            if (!WorkList.Any())
+            {
+                return;
+            }
+
+            // Moves the current item to the first scenario only when the list has items.
+            WorkList.MoveCurrentToFirst();
+        }
+    }
+}

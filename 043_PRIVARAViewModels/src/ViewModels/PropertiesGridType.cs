@@ -1,0 +1,11 @@
+namespace PRIVARA.ViewModels.ViewModels
+{
+    /// <summary>
+    /// Explicit values keep the stored grid types stable.
+    /// </summary>
+    public enum PropertiesGridType
+    {
+        Project = 0,
+        Scenario = 1
+    }
+}
