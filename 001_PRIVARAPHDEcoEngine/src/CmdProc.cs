@@ -153,7 +153,7 @@ namespace PRIVARA.PHD.EcoEngine
         EventWaitHandle loaded = new EventWaitHandle(false, EventResetMode.ManualReset, tmp1);
         if (loaded.WaitOne(0))
         {
-          LogCl.Instance.LogMsg(LogSubsysEnum.EcoIface, LogLevelEnum.Info, 0, 0, "CmdProc.Open", 295, "EcoEngine already running");
+          LogCl.Instance.LogMsg(LogSubsysEnum.EcoInterface, LogLevelEnum.Info, 0, 0, "CmdProc.Open", 295, "EcoEngine already running");
           return true;
         }
 
@@ -180,14 +180,14 @@ namespace PRIVARA.PHD.EcoEngine
         // loading.
         if (!loaded.WaitOne(waitTime))
         {
-          LogCl.Instance.LogMsg(LogSubsysEnum.EcoIface, LogLevelEnum.Warning, 0, 0, "CmdProc.Open", 319, "Timed out waiting for EcoEngine");
+          LogCl.Instance.LogMsg(LogSubsysEnum.EcoInterface, LogLevelEnum.Info, 0, 0, "CmdProc.Open", 319, "Timed out waiting for EcoEngine");
           Error = "Timed out waiting for EcoEngine";
           return false;
         }
       }
       catch (Exception ex)
       {
-        LogCl.Instance.LogMsg(LogSubsysEnum.EcoIface, LogLevelEnum.Info, 0, 0, "CmdProc.Open", 323, ex.Message);
+        LogCl.Instance.LogMsg(LogSubsysEnum.EcoInterface, LogLevelEnum.Info, 0, 0, "CmdProc.Open", 323, ex.Message);
         Error = "Unable to start EcoEngine.";
         return false;
       }
@@ -225,14 +225,14 @@ namespace PRIVARA.PHD.EcoEngine
           if (!m_ecoSock.Connected)
           {
             Error = "Unable to connect to EcoEngine.";
-            LogCl.Instance.LogMsg(LogSubsysEnum.EcoIface, LogLevelEnum.Info, 0, 0, "CmdProc.Connect", 353, Error + " Socket.Connect failed");
+            LogCl.Instance.LogMsg(LogSubsysEnum.EcoInterface, LogLevelEnum.Info, 0, 0, "CmdProc.Connect", 353, Error + " Socket.Connect failed");
             return false;
           }
         }
         catch (Exception ex)
         {
           Error = "Unable to connect to EcoEngine. Inner: " + ex.Message;
-          LogCl.Instance.LogMsg(LogSubsysEnum.EcoIface, LogLevelEnum.Info, 0, 0, "CmdProc.Connect", 360, Error);
+          LogCl.Instance.LogMsg(LogSubsysEnum.EcoInterface, LogLevelEnum.Info, 0, 0, "CmdProc.Connect", 360, Error);
           return false;
         }
       }
@@ -241,7 +241,7 @@ namespace PRIVARA.PHD.EcoEngine
       if (tx.Cmd != (int)EcoXChangeCmds.Cmd_Ok)
       {
         Error = "Unable to connect to EcoEngine";
-        LogCl.Instance.LogMsg(LogSubsysEnum.EcoIface, LogLevelEnum.Info, 0, 0, "CmdProc.Connect", 370, Error + " Bad response from EcoEngine");
+        LogCl.Instance.LogMsg(LogSubsysEnum.EcoInterface, LogLevelEnum.Info, 0, 0, "CmdProc.Connect", 370, Error + " Bad response from EcoEngine");
         return false;
       }
       // The engine's reply starts with its protocol version, followed by its instance number.
@@ -250,7 +250,7 @@ namespace PRIVARA.PHD.EcoEngine
       {
         // Looks like we need to restart Eco Engine
         Error = "Incorrect version of EcoEngine running";
-        LogCl.Instance.LogMsg(LogSubsysEnum.EcoIface, LogLevelEnum.Info, 0, 0, "CmdProc.Connect", 377, Error);
+        LogCl.Instance.LogMsg(LogSubsysEnum.EcoInterface, LogLevelEnum.Info, 0, 0, "CmdProc.Connect", 377, Error);
         return false;
       }
       InstanceNum = tx.GetInt();
@@ -288,7 +288,7 @@ namespace PRIVARA.PHD.EcoEngine
             if (tx.Cmd != (int)EcoXChangeCmds.Cmd_Ok)
             {
               Error = tx.GetString();
-              LogCl.Instance.LogMsg(LogSubsysEnum.EcoIface, LogLevelEnum.Info, 0, 0, "CmdProc.Connect", 406, Error);
+              LogCl.Instance.LogMsg(LogSubsysEnum.EcoInterface, LogLevelEnum.Info, 0, 0, "CmdProc.Connect", 406, Error);
               return false;
             }
           }
@@ -297,7 +297,7 @@ namespace PRIVARA.PHD.EcoEngine
         catch (Exception ex)
         {
           Error = "Failed to initialize eco event thread: " + ex.Message;
-          LogCl.Instance.LogMsg(LogSubsysEnum.EcoIface, LogLevelEnum.Info, 0, 0, "CmdProc.Connect", 416, Error);
+          LogCl.Instance.LogMsg(LogSubsysEnum.EcoInterface, LogLevelEnum.Info, 0, 0, "CmdProc.Connect", 416, Error);
           return false;
         }
       }
@@ -1873,7 +1873,7 @@ namespace PRIVARA.PHD.EcoEngine
         }
         catch (Exception ex)
         {
-          LogCl.Instance.LogMsg(LogSubsysEnum.EcoIface, LogLevelEnum.Warning, 0, 0, "CmdProc.GetAllProdDates", 1298, ex);
+          LogCl.Instance.LogMsg(LogSubsysEnum.EcoInterface, LogLevelEnum.Info, 0, 0, "CmdProc.GetAllProdDates", 1298, ex);
           return false;
         }
       }
@@ -3225,13 +3225,13 @@ namespace PRIVARA.PHD.EcoEngine
         // code and shifts every field after it.
         switch (mp.Status)
         {
-          case RecordStatus.New:
+          case RecordStatus.Insert:
             tx.AddInt(2);
             break;
-          case RecordStatus.Modified:
+          case RecordStatus.Change:
             tx.AddInt(1);
             break;
-          case RecordStatus.Deleted:
+          case RecordStatus.Delete:
             tx.AddInt(0);
             break;
         }
@@ -3281,13 +3281,13 @@ namespace PRIVARA.PHD.EcoEngine
       {
         switch (mp.Status)
         {
-          case RecordStatus.New:
+          case RecordStatus.Insert:
             tx.AddInt(2);
             break;
-          case RecordStatus.Modified:
+          case RecordStatus.Change:
             tx.AddInt(1);
             break;
-          case RecordStatus.Deleted:
+          case RecordStatus.Delete:
             tx.AddInt(0);
             break;
         }
@@ -3736,13 +3736,13 @@ namespace PRIVARA.PHD.EcoEngine
         // other status aborts the request.
         switch (deck.Status)
         {
-          case RecordStatus.Modified:
+          case RecordStatus.Change:
             tx.AddInt(1);
             break;
-          case RecordStatus.New:
+          case RecordStatus.Insert:
             tx.AddInt(2);
             break;
-          case RecordStatus.Deleted:
+          case RecordStatus.Delete:
             tx.AddInt(0);
             break;
           default:

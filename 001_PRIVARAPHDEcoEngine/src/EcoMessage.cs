@@ -147,7 +147,7 @@ namespace PRIVARA.PHD.EcoEngine
                     bytes = m_sock.Send(m_data, m_index, SocketFlags.None);
                     if (bytes != m_index)
                     {
-                        LogCl.Instance.LogMsg(LogSubsysEnum.EVENT, LogLevelEnum.ERROR, 0, 0, "EcoMessage.Send", 55,
+                        LogCl.Instance.LogMsg(LogSubsysEnum.EcoInterface, LogLevelEnum.Error, 0, 0, "EcoMessage.Send", 55,
                             "Attempted " + m_index.ToString() + " bytes, but only sent " + bytes.ToString() + " bytes.");
                         return false;
                     }
@@ -157,7 +157,7 @@ namespace PRIVARA.PHD.EcoEngine
                     // errors other than the server going away are logged
                     if ((se.ErrorCode != 10053) &&
                         (se.ErrorCode != 10054))
-                        LogCl.Instance.LogMsg(LogSubsysEnum.EVENT, LogLevelEnum.ERROR, 0, 0, "EcoMessage.Send", 62, se);
+                        LogCl.Instance.LogMsg(LogSubsysEnum.EcoInterface, LogLevelEnum.Error, 0, 0, "EcoMessage.Send", 62, se);
                     return false;
                 }
 

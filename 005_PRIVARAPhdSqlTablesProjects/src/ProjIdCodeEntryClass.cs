@@ -358,7 +358,7 @@ namespace PRIVARA.PhdSql.Tables.Projects {
 
 			// Unchanged rows return at once, without opening a connection or starting a
 			// transaction.
-			if (struc.Status == RecordStatus.NotModified) {
+			if (struc.Status == RecordStatus.Clean) {
 				return struc;
 			}
 			// The connection is closed in finally only when this method opened it. A connection
@@ -371,15 +371,15 @@ namespace PRIVARA.PhdSql.Tables.Projects {
 				switch (struc.Status) {
 					// Inserts run without a transaction started here. Updates and deletes start
 					// one that finally ends.
-					case RecordStatus.New:
+					case RecordStatus.Insert:
 						retStruc = insertRow(struc);
 						break;
-					case RecordStatus.Changed:
+					case RecordStatus.Change:
 						PhdAdoClass.BeginTransaction();
 						setADOTran = true;
 						retStruc = updateRow(struc);
 						break;
-					case RecordStatus.Deleted:
+					case RecordStatus.Delete:
 						PhdAdoClass.BeginTransaction();
 						setADOTran = true;
 						deleteRow(struc);
@@ -551,7 +551,7 @@ dbo.ProjIdCodeEntry.ProjIdCodeEntryId = inTbl.ProjIdCodeEntryId";
 			PhdAdoClass.ClearRows();
 
 			// The 0 is passed as the auto-number column index for each inserted row.
-			addListToTable(RecordStatus.New, 0);
+			addListToTable(RecordStatus.Insert, 0);
 
 			PhdAdoClass.UpdateRows(TableTypeName, InsertRowsSql);
 
@@ -560,7 +560,7 @@ dbo.ProjIdCodeEntry.ProjIdCodeEntryId = inTbl.ProjIdCodeEntryId";
 		private void updateAllFromList() {
 			PhdAdoClass.ClearRows();
 
-			addListToTable(RecordStatus.Changed);
+			addListToTable(RecordStatus.Change);
 
 			PhdAdoClass.UpdateRows(TableTypeName, UpdateRowsSql);
 
@@ -699,7 +699,7 @@ dbo.ProjIdCodeEntry.ProjIdCodeEntryId = inTbl.ProjIdCodeEntryId";
 					// The returned row carries the database key and is marked NotModified, so a
 					// later setById on it does nothing.
 					retStruc.NextInsertedId = 0;
-					retStruc.Status = RecordStatus.NotModified;
+					retStruc.Status = RecordStatus.Clean;
 					retStruc.ProjIdCodeEntryId = autoIncColNum;
 					// LastAutoInc keeps the most recent key inserted through this object.
 					LastAutoInc = autoIncColNum;
@@ -747,7 +747,7 @@ idCodeValue = @InIdCodeValue
 					throw new PhdDbException("No rows updated");
 				}
 				retStruc = struc;
-				retStruc.Status = RecordStatus.NotModified;
+				retStruc.Status = RecordStatus.Clean;
 				// The list entry is replaced with the NotModified copy, so setAll will not update
 				// it again.
 				this.workList[struc] = retStruc;
@@ -821,7 +821,7 @@ idCodeValue = @InIdCodeValue
 			evMgr.Fire<ProjIdCodeEntryEvEnum, PhdDbEventArgs<ProjIdCodeEntryStruc>>(ProjIdCodeEntryEvEnum.ProjIdCodeEntryListChanged, this, eventParms);
 			// Rows marked Deleted are saved to the deleted list. That is the list the delete pass
 			// in setAll sends to the database.
-			if (data.Status == RecordStatus.Deleted) {
+			if (data.Status == RecordStatus.Delete) {
 				WorkList.saveToDeleted(data);
 			}
 			workList.ListDirty = true;

@@ -59,7 +59,7 @@ namespace PRIVARA.PhdSql.Tables.Projects {
       CorpIdCodeId = 0;
       IdCodeValue = String.Empty;
       NextInsertedId = 0;
-      Status = RecordStatus.NotSet;
+      Status = RecordStatus.Clean;
     }
 
     public override Boolean Equals(Object struc) {

@@ -86,7 +86,7 @@ namespace PRIVARA.PhdSql.Tables.Projects {
       Pwj = 0.5;
       ProjectNote = String.Empty;
       ReportNote = String.Empty;
-      Status = RecordStatus.NotSet;
+      Status = RecordStatus.Clean;
       //</CSCodeGenerator> ---------- End Cut Here for Struct fields ---------- Do NOT change this line!
     }
 

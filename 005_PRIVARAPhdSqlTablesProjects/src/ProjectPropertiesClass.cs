@@ -224,7 +224,7 @@ namespace PRIVARA.PhdSql.Tables.Projects
                 // are saved on every setAll.
                 UpdateReportDates( struc );
                 continue;
-              case RecordStatus.New:
+              case RecordStatus.Insert:
                 // A new record takes the key returned by the upsert. Writing it back into
                 // workList[i] makes the list hold the new id and the Clean status that UpsertTable
                 // set.
@@ -232,7 +232,7 @@ namespace PRIVARA.PhdSql.Tables.Projects
                 workList[i] = struc;
                 UpdateReportDates( struc );
                 continue;
-              case RecordStatus.Updated:
+              case RecordStatus.Change:
                 // An updated record keeps its existing key, so the returned id is ignored. The
                 // record is still written back to carry the Clean status.
                 UpsertTable( ref struc, PhdAdoClass );
@@ -329,11 +329,11 @@ namespace PRIVARA.PhdSql.Tables.Projects
             case RecordStatus.Clean:
               UpdateReportDates( struc );
               break;
-            case RecordStatus.New:
+            case RecordStatus.Insert:
               struc.ProjProjectId = UpsertTable( ref struc, PhdAdoClass );
               UpdateReportDates( struc );
               break;
-            case RecordStatus.Updated:
+            case RecordStatus.Change:
               UpsertTable( ref struc, PhdAdoClass );
               UpdateReportDates( struc );
               break;

@@ -190,14 +190,14 @@ namespace PRIVARA.PhdSql.Tables.Projects
             workStruct = this.workList[i];
             switch (workStruct.Status)
             {
-              case RecordStatus.New:
+              case RecordStatus.Insert:
                 // A New row takes the key returned by the upsert, and the list slot is overwritten
                 // so it keeps that key and the Current status.
                 workStruct.ProjectScenarioId =
                     this.UpsertTable(ref workStruct, this.PhdAdoClass);
                 this.workList[i] = workStruct;
                 break;
-              case RecordStatus.Dirty:
+              case RecordStatus.Change:
                  this.UpsertTable(ref workStruct, this.PhdAdoClass);
                  this.workList[i] = workStruct;
                  break;
@@ -237,7 +237,7 @@ namespace PRIVARA.PhdSql.Tables.Projects
       // the row that follows each removed one.
       for(int i=workList.Count-1; i>=0; i--)
       {
-        if (this.workList[i].Status == RecordStatus.Deleted)
+        if (this.workList[i].Status == RecordStatus.Delete)
         {
           if (sb.Length > 0) sb.Append(", ");
           sb.Append(this.workList[i].ProjectScenarioId.ToString());
@@ -277,7 +277,7 @@ namespace PRIVARA.PhdSql.Tables.Projects
           // struc is returned without any database change.
           switch (struc.Status)
           {
-            case RecordStatus.New:
+            case RecordStatus.Insert:
               int kludgeoutparam = 0;
               this.SetupUpdate(struc, this.PhdAdoClass);
               kludgeoutparam = 0;
@@ -291,10 +291,10 @@ namespace PRIVARA.PhdSql.Tables.Projects
               struc.ProjectScenarioId =
                     PhdAdoClass.ExecuteNonQuery(kludgeCmd);
               break;
-            case RecordStatus.Dirty:
+            case RecordStatus.Change:
               this.UpsertTable(ref struc, this.PhdAdoClass);
               break;
-            case RecordStatus.Deleted:
+            case RecordStatus.Delete:
               deleteByPk(struc);
               break;
           }
@@ -416,7 +416,7 @@ namespace PRIVARA.PhdSql.Tables.Projects
                                               this.PhdAdoClass.Command.Parameters.Count - 1);
       // Marking the row Current stops the next setAll from writing it again; callers must copy the
       // struc back into the list for this to hold.
-      struc.Status = RecordStatus.Current;
+      struc.Status = RecordStatus.Clean;
       return Result;
     }
 
@@ -541,7 +541,7 @@ namespace PRIVARA.PhdSql.Tables.Projects
         ProjectScenarioEvEnum.ProjectScenarioListChanged, this, eventObject);
       // A row set to Deleted is copied to the deleted list here, so DeleteByPk can still find its
       // key after the row leaves workList.
-      if (data.Status == RecordStatus.Deleted)
+      if (data.Status == RecordStatus.Delete)
       {
         this.WorkList.saveToDeleted(data);
       }

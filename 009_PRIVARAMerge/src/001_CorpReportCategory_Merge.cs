@@ -208,7 +208,7 @@ namespace PRIVARA.Merge
         void ICompareStrucString<ReportCategoryStruc>.UpdateStruc(ref ReportCategoryStruc x, string newStr)
         {
             x.Label = newStr;
-            if (x.Status != RecordStatus.Insert) { x.Status = RecordStatus.Overwrite; }
+            if (x.Status != RecordStatus.Insert) { x.Status = RecordStatus.Change; }
         }
     }
 

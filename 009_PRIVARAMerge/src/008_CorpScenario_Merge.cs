@@ -154,7 +154,7 @@ namespace PRIVARA.Merge
                 {
                     // Saved status for an existing match causes the target row to be overwritten
                     // rather than inserted.
-                    targetStruc.Status = RecordStatus.Saved; // cause this to be an overwrite
+                    targetStruc.Status = RecordStatus.Clean; // cause this to be an overwrite
                 }
                 return true;
             }
@@ -239,7 +239,7 @@ namespace PRIVARA.Merge
         void ICompareStrucString<CorpScenarioStruc>.UpdateStruc(ref CorpScenarioStruc x, string newStr)
         {
             x.Label = newStr;
-            if (x.Status != RecordStatus.Insert) { x.Status = RecordStatus.Overwrite; }
+            if (x.Status != RecordStatus.Insert) { x.Status = RecordStatus.Change; }
         }
     }
 

@@ -24,7 +24,7 @@ namespace PRIVARA.Merge
             x.Label = newStr;
             // A record already queued for insert keeps Insert status; any other renamed record
             // must be flagged Overwrite so the new label gets written back.
-            if (x.Status != RecordStatus.Insert) { x.Status = RecordStatus.Overwrite; }
+            if (x.Status != RecordStatus.Insert) { x.Status = RecordStatus.Change; }
         }
     }
 

@@ -111,7 +111,7 @@ namespace PRIVARA.Merge
             // -1 marks the record as not yet holding a target key; the target assigns the real one
             // on insert.
             sourceStruc.ClassificationId = -1;
-            sourceStruc.Status = RecordStatus.New;
+            sourceStruc.Status = RecordStatus.Insert;
         }
 
         public bool IsDatabaseUniqueConflict(ClassificationStruc struc, out string tableFieldName, out string uniqueConflict)
@@ -209,9 +209,9 @@ namespace PRIVARA.Merge
             x.Label = newStr;
             // A record still waiting for insert keeps its New status so it is inserted and not
             // updated.
-            if(x.Status != RecordStatus.New)
+            if(x.Status != RecordStatus.Insert)
             {
-                x.Status = RecordStatus.Modified;
+                x.Status = RecordStatus.Change;
             }
         }
     }

@@ -104,7 +104,7 @@ namespace PRIVARA.Merge
         public void SetInsertFields(ref CorpProductStruc struc, out SkipInsertOptions skipInsert)
         {
             skipInsert = SkipInsertOptions.insertRecord;
-            struc.Status = RecordStatus.Add;
+            struc.Status = RecordStatus.Insert;
             struc.CorpProductId = -1;
         }
 
@@ -154,8 +154,8 @@ namespace PRIVARA.Merge
         void ICompareStrucString<CorpProductStruc>.UpdateStruc(ref CorpProductStruc x, string newStr)
         {
             x.Label = newStr;
-            if (x.Status != RecordStatus.Add)
-                x.Status = RecordStatus.Edited;
+            if (x.Status != RecordStatus.Insert)
+                x.Status = RecordStatus.Change;
         }
     }
 

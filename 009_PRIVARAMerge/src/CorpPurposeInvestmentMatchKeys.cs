@@ -133,7 +133,7 @@ namespace PRIVARA.Merge
             // -1 marks the key as not yet assigned, so the target can supply its own identity on
             // insert.
             sourceStruc.PurposeInvestmentId = (int)-1;
-            sourceStruc.Status = RecordStatus.rsInserted;
+            sourceStruc.Status = RecordStatus.Insert;
         }
 
         public bool IsDatabaseUniqueConflict(CorpPurposeInvestmentStruc struc, out String tableFieldName, out String uniqueConflict)
@@ -250,21 +250,21 @@ namespace PRIVARA.Merge
 
                         // Starts as active so that only a real difference in either depreciation
                         // id leads to a write.
-                        struc.Status = RecordStatus.rsActive;
+                        struc.Status = RecordStatus.Clean;
 
                         if (struc.TangModelDepreciationId != sourcePurposeTangiblesStruc.TangModelDepreciationId)
                         {
                             struc.TangModelDepreciationId = sourcePurposeTangiblesStruc.TangModelDepreciationId;
-                            struc.Status = RecordStatus.rsModified;
+                            struc.Status = RecordStatus.Change;
                         }
 
                         if (struc.InTangModelDepreciationId != sourcePurposeTangiblesStruc.InTangModelDepreciationId)
                         {
                             struc.InTangModelDepreciationId = sourcePurposeTangiblesStruc.InTangModelDepreciationId;
-                            struc.Status = RecordStatus.rsModified;
+                            struc.Status = RecordStatus.Change;
                         }
 
-                        if (struc.Status == RecordStatus.rsModified)
+                        if (struc.Status == RecordStatus.Change)
                         {
                             // The write goes through the shared target ADO object, so its work
                             // table is put back afterwards for other callers.

@@ -107,7 +107,7 @@ namespace PRIVARA.Merge
             skipInsert = SkipInsertOptions.insertRecord;
             // -1 marks the key as not yet assigned before the insert.
             sourceStruc.PurposeModelId = (int)-1;
-            sourceStruc.Status = RecordStatus.rsInserted;
+            sourceStruc.Status = RecordStatus.Insert;
         }
 
         public bool IsDatabaseUniqueConflict(CorpPurposeModelStruc struc, out String tableFieldName, out String uniqueConflict)

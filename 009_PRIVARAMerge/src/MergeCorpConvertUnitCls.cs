@@ -128,7 +128,7 @@ namespace PRIVARA.Merge
         public void SetInsertFields(ref CorpConvertUnitStruc struc, out SkipInsertOptions skipInsert)
         {
             skipInsert = SkipInsertOptions.insertRecord;
-            struc.Status = RecordStatus.New;
+            struc.Status = RecordStatus.Insert;
             // -1 means no target key yet; the insert assigns it.
             struc.ConvertUnitId = -1;
         }

@@ -129,7 +129,7 @@ namespace PRIVARA.Merge
         public void SetInsertFields(ref CorpConvertUnitProductStruc struc, out SkipInsertOptions skipInsert)
         {
             skipInsert = SkipInsertOptions.insertRecord;
-            struc.Status = RecordStatus.New;
+            struc.Status = RecordStatus.Insert;
             // -1 means the record has no target key until it is inserted.
             struc.CorpConvertUnitProductId = -1;
         }

@@ -91,7 +91,7 @@ namespace PRIVARA.Merge
                 // set fieldId to -1.  This will auto-create an Id when inserted.
                 // ------------------------------------------------------------
                 sourceStruc.CorpCurrencyId = -1;
-                sourceStruc.Status = RecordStatus.New;
+                sourceStruc.Status = RecordStatus.Insert;
                 // ------------------------------------------------------------
                 // Force new Corp Currecy to not become the default currency in the target.
                 // this can be overridden later on, but the default is to leave as not default.
@@ -171,8 +171,8 @@ namespace PRIVARA.Merge
             void ICompareStrucString<CorpCurrencyStruc>.UpdateStruc(ref CorpCurrencyStruc x, string newStr)
             {
                 x.Label = newStr;
-                if (x.Status != RecordStatus.New)
-                    x.Status = RecordStatus.Changed;
+                if (x.Status != RecordStatus.Insert)
+                    x.Status = RecordStatus.Change;
             }
         }
         public class CorpCurrencyCompareStrucCurrencyCodeString : ICompareStrucString<CorpCurrencyStruc>
@@ -184,8 +184,8 @@ namespace PRIVARA.Merge
             void ICompareStrucString<CorpCurrencyStruc>.UpdateStruc(ref CorpCurrencyStruc x, string newStr)
             {
                 x.CurrencyCode = newStr;
-                if (x.Status != RecordStatus.New)
-                    x.Status = RecordStatus.Changed;
+                if (x.Status != RecordStatus.Insert)
+                    x.Status = RecordStatus.Change;
             }
         }
 

@@ -399,7 +399,7 @@ namespace PRIVARA.Merge
             // set fieldId to -1.  This will auto-create an Id when inserted.
             // ------------------------------------------------------------
             sourceStruc.FieldId = -1;
-            sourceStruc.Status = RecordStatus.New;
+            sourceStruc.Status = RecordStatus.Insert;
         }
 
         /// <summary>
@@ -463,8 +463,8 @@ namespace PRIVARA.Merge
         void ICompareStrucString<FieldsStruc>.UpdateStruc(ref FieldsStruc x, string newStr)
         {
             x.Label = newStr;
-            if (x.Status != RecordStatus.New)
-                x.Status = RecordStatus.Changed;
+            if (x.Status != RecordStatus.Insert)
+                x.Status = RecordStatus.Change;
         }
     }
 

@@ -425,7 +425,7 @@ namespace PRIVARA.Merge
             {
                 x.Label = newStr;
                 if (x.Status != RecordStatus.Insert)
-                    x.Status = RecordStatus.Modified;
+                    x.Status = RecordStatus.Change;
             }
         }
         #endregion

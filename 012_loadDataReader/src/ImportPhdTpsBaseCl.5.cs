@@ -899,7 +899,7 @@ public partial class ImportPhdTpsBaseCl
 
         else
         {
-          item.Status = RecordStatus.Added;
+          item.Status = RecordStatus.Insert;
           item.IsCashFormula = RTLSupport.CastNumToBool((double)CashForm);
           item.Label = RTLProcs.CLIP((string)lblstr);
           item.TypeOf = (StaticVarTypeEnum)NumType;
@@ -938,7 +938,7 @@ public partial class ImportPhdTpsBaseCl
     CorpStaticVarClass corpStatService = CorpStaticVarClass.CorpStaticVarClassInstance;
     CorpStaticVariableStruc d = new CorpStaticVariableStruc();
 
-    d.Status = RecordStatus.Deleted;
+    d.Status = RecordStatus.Delete;
     d.Label = (string)locallabel;
 
     corpStatService.setById(d);

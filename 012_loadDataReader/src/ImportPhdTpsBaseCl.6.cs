@@ -83,7 +83,7 @@ namespace loadDataReader
                     label.Value = RTLProcs.SUB(Prodname.Value, 0, 5) + RTLProcs.RANDOM(0, 9999);
                 }
                 cStream.StreamId = -1;
-                cStream.Status = RecordStatus.Active;
+                cStream.Status = RecordStatus.Clean;
                 cStream.Label = RTLProcs.CLIP(Prodname.Value);
                 cStream.Abbr = RTLProcs.CLIP(label.Value);
                 cStream.StreamCategoryId = 3;

@@ -100,7 +100,7 @@ namespace loadDataReader
                 _ModelDepreciation.ModelDepreciationMethodsId = 4;
                 _ModelDepreciation.RecoveryPeriod = (int)(new Clarion.ClaDecimal(-1, -1, hstampp * hstanop) / new Clarion.ClaDecimal(-1, -1, 12));
                 _ModelDepreciation.ModelsDepreciationId = -1;
-                _ModelDepreciation.Status = RecordStatus.Add;
+                _ModelDepreciation.Status = RecordStatus.Insert;
                 _ModelDepreciation = _ModelDepreciationClass.setById(_ModelDepreciation);
                 deprid = _ModelDepreciation.ModelsDepreciationId;
             }
@@ -127,7 +127,7 @@ namespace loadDataReader
                 _ModelDepreciationPool.Label = (string)tempstr;
                 _ModelDepreciationPool.ModelDepreciationPoolId = -1;
                 _ModelDepreciationPool.ModelCashTemplateId = cashtemplateid;
-                _ModelDepreciationPool.Status = RecordStatus.Add;
+                _ModelDepreciationPool.Status = RecordStatus.Insert;
                 _ModelDepreciationPool = _ModelDepreciationPoolClass.setById(_ModelDepreciationPool);
                 poolcount = _ModelDepreciationPool.ModelDepreciationPoolId;
                 GlobalFileDefine.__CLA_CVar_poolq.__CLA_RECORD.lseid = lseid;
@@ -210,7 +210,7 @@ namespace loadDataReader
                     trancheSegment.ModelTrancheId = -1;
                     trancheSegment.ModelTrancheSegmentId = -1;
                     trancheSegment.Sequence = idx + 1;
-                    trancheSegment.Status = RecordStatus.Add;
+                    trancheSegment.Status = RecordStatus.Insert;
                     trancheSegment.Threshold = (double)GlobalFileDefine.__CLA_CVar_tfvars[idx].level;
                     trancheSegment.Value = (double)GlobalFileDefine.__CLA_CVar_tfvars[idx].rate;
                     tranchestruc.TrancheSegments.Add(trancheSegment);
@@ -218,7 +218,7 @@ namespace loadDataReader
                 tranchestruc.Label = "pr_" + ProjectID + "_cf_" + (string)tfname + "_tm_" + Clarion.RTLProcs.CLOCK();
                 tranchestruc.ModelTrancheId = -1;
                 tranchestruc.ModelCashTemplateId = cashtempId;
-                tranchestruc.Status = RecordStatus.Add;
+                tranchestruc.Status = RecordStatus.Insert;
                 tranchestruc = trancheclass.setById(tranchestruc);
                 trancheId = tranchestruc.ModelTrancheId;
             }

@@ -324,7 +324,7 @@ namespace PRIVARA.PhdSql.CaseList
                     DeleteFilters();
 
                 for (int i = 0; i < workList.Count; i++)
-                    if (workList[i].Status != RecordStatus.None)
+                    if (workList[i].Status != RecordStatus.Clean)
                         setFilter(workList[i]);
 
                 return;
@@ -403,7 +403,7 @@ namespace PRIVARA.PhdSql.CaseList
             autoId = ado.ExecuteNonQueryOut("caseList.Ins_C_ListFilter", CommandType.StoredProcedure, ado.Command.Parameters.Count - 1);
 
             struc.C_ListFilterId = autoId;
-            struc.status = RecordStatus.None;
+            struc.status = RecordStatus.Clean;
 
             // Every filter gets a root group row. The groups from index 1 on are saved as its
             // children.
@@ -636,7 +636,7 @@ namespace PRIVARA.PhdSql.CaseList
             autoId = ado.ExecuteNonQueryOut("caseList.Upsert_C_ListFilter", CommandType.StoredProcedure, 9);
 
             workList[index].C_ListFilterId = autoId;
-            workList[index].forceStatus(RecordStatus.None);
+            workList[index].forceStatus(RecordStatus.Clean);
 
             return autoId;
             }
@@ -748,7 +748,7 @@ namespace PRIVARA.PhdSql.CaseList
                 throw new Exception("Attempt to add a filter that is already present in the list.");
 
             setNewFilterDefaults(ref newFilter);
-            newFilter.Status = RecordStatus.Added;
+            newFilter.Status = RecordStatus.Insert;
             newFilter.C_ListFilterId = sg.NextValue;
             workList.Add(newFilter);
             workList.Sort();
@@ -763,7 +763,7 @@ namespace PRIVARA.PhdSql.CaseList
             if (ndx < 0 || ndx > (workList.Count - 1))
                 throw new Exception("Attempt to edit a sort order with an invalid index parameter.");
 
-            if (workList[ndx].Status != RecordStatus.Added)
+            if (workList[ndx].Status != RecordStatus.Insert)
                 deletedList.Add(workList[ndx]);
 
             workList.RemoveAt(ndx);
@@ -1044,7 +1044,7 @@ namespace PRIVARA.PhdSql.CaseList
 
                 filterGroups = new phdBaseListCl<FilterGroupStruc>(),
                 FilterType = (FilterTypeEnum)ado.GetByte(8),
-                Status = RecordStatus.None
+                Status = RecordStatus.Clean
                 };
             }
 
@@ -1145,7 +1145,7 @@ namespace PRIVARA.PhdSql.CaseList
                 LinkLevel = ado.GetInt16(5),
                 filterFields = new phdBaseListCl<FilterFieldsStruc>(),
                 subGroups = new phdBaseListCl<FilterGroupStruc>(),
-                Status = RecordStatus.None
+                Status = RecordStatus.Clean
                 };
             }
 
@@ -1160,7 +1160,7 @@ namespace PRIVARA.PhdSql.CaseList
                 LinkLevel = ado.GetInt16(5),
                 filterFields = new phdBaseListCl<FilterFieldsStruc>(),
                 subGroups = new phdBaseListCl<FilterGroupStruc>(),
-                Status = RecordStatus.None
+                Status = RecordStatus.Clean
                 };
             }
 
@@ -1355,7 +1355,7 @@ namespace PRIVARA.PhdSql.CaseList
             // This replaces the value read from column 7 with the one from column 12.
             tempStruc.C_ListTablesId = marsReaderFields.GetInt32(12);
 
-            tempStruc.status = RecordStatus.None;
+            tempStruc.status = RecordStatus.Clean;
             return tempStruc;
             }
 
@@ -1474,14 +1474,14 @@ namespace PRIVARA.PhdSql.CaseList
             newFilter.DoNotDelete = false;
             newFilter.FunctionLabel = string.Empty;
             newFilter.AllowFilterChange = true;
-            newFilter.Status = RecordStatus.Added;
+            newFilter.Status = RecordStatus.Insert;
         }
 
         private void fillFilterDataTable(FilterStruc so)
             {
             filterDt.Rows.Clear();
 
-            if (so.Status != RecordStatus.None)
+            if (so.Status != RecordStatus.Clean)
                 AddFilterRow(so);
             }
 
@@ -1494,7 +1494,7 @@ namespace PRIVARA.PhdSql.CaseList
 
             // Added rows get negative ids based on the row count, so they never clash with stored
             // ids.
-            if (struc.Status == RecordStatus.Added)
+            if (struc.Status == RecordStatus.Insert)
                 tempDr.SetField<int>(0, (rowCount + 1) * -1);
             else
                 tempDr.SetField<int>(0, struc.C_ListFilterId);

@@ -377,7 +377,7 @@ namespace PRIVARA.PhdSql.CaseList
                 DeleteSortOrders();
                 for (int i = 0; i < workList.Count; i++ )
                 {
-                    if (workList[i].Status == RecordStatus.NewRow || workList[i].Status == RecordStatus.ModifiedRow)
+                    if (workList[i].Status == RecordStatus.Insert || workList[i].Status == RecordStatus.Change)
                     {
                         UpdateSortOrder(workList[i]);
                     }
@@ -435,7 +435,7 @@ namespace PRIVARA.PhdSql.CaseList
                 try
                 {
 
-                    if (so.Status == RecordStatus.DeletedRow)
+                    if (so.Status == RecordStatus.Delete)
                     {
                         deleteSortOrder(so.C_ListSortOrderId.ToString());
                     }
@@ -446,11 +446,11 @@ namespace PRIVARA.PhdSql.CaseList
                         // from ModifyAndRename) forces an insert.
                         if (so.C_ListSortOrderId <= 0)
                         {
-                            so.Status = RecordStatus.NewRow;
+                            so.Status = RecordStatus.Insert;
                         }
                         else
                         {
-                            so.Status = RecordStatus.ModifiedRow;
+                            so.Status = RecordStatus.Change;
                         }
 
                         Upsert_ClistSortOrder(ref so);
@@ -559,7 +559,7 @@ namespace PRIVARA.PhdSql.CaseList
 
             ado.AddOutputParameter<int>("AutoId");
 
-            if ( struc.Status == RecordStatus.NewRow)
+            if ( struc.Status == RecordStatus.Insert)
             {
                 // The output parameter is the last one added, so its index is Count - 1.
                 struc.C_ListSortOrderId = ado.ExecuteNonQueryOut(
@@ -567,13 +567,13 @@ namespace PRIVARA.PhdSql.CaseList
                         CommandType.StoredProcedure,
                         ado.Command.Parameters.Count - 1);
             }
-            else if (struc.Status == RecordStatus.ModifiedRow)
+            else if (struc.Status == RecordStatus.Change)
             {
                 ado.CmdType = CommandType.StoredProcedure;
                 ado.CmdText = "caseList.Upsert_C_ListSortOrder";
                 ado.ExecuteNonQuery();
             }
-            struc.Status = RecordStatus.NoChanges;
+            struc.Status = RecordStatus.Clean;
             return struc.C_ListSortOrderId;
         }
 
@@ -605,7 +605,7 @@ namespace PRIVARA.PhdSql.CaseList
             int lReturn = ado.ExecuteNonQueryOut("caseList.Upsert_C_ListSortFields",
                             CommandType.StoredProcedure, 11);
 
-            struc.Status = RecordStatus.NoChanges;
+            struc.Status = RecordStatus.Clean;
             return lReturn;
         }
 
@@ -627,7 +627,7 @@ namespace PRIVARA.PhdSql.CaseList
             Int32 lReturn = ado.ExecuteNonQueryOut("caseList.Upsert_C_ListSubTotal",
                             CommandType.StoredProcedure, 4);
 
-            struc.Status = RecordStatus.NoChanges;
+            struc.Status = RecordStatus.Clean;
             return lReturn;
 
         }
@@ -652,7 +652,7 @@ namespace PRIVARA.PhdSql.CaseList
 
             for (int i = 0; i < workList.Count; i++)
             {
-                if ( workList[i].Status == RecordStatus.DeletedRow )
+                if ( workList[i].Status == RecordStatus.Delete )
                 {
                     if (sBuild.Length > 0)
                     {
@@ -887,7 +887,7 @@ namespace PRIVARA.PhdSql.CaseList
                 IdCodeId = reader.GetInt32(12)  ,
                 SpecialCase = (CaseListSpecial) reader.GetByte(13),               
 
-                Status = RecordStatus.NoChanges
+                Status = RecordStatus.Clean
             };
             return stStruc;
         }
@@ -903,7 +903,7 @@ namespace PRIVARA.PhdSql.CaseList
            {
                newOrder.sortFields = new phdBaseListCl<SortFieldsStruc>();
            }
-            newOrder.Status = RecordStatus.NewRow;
+            newOrder.Status = RecordStatus.Insert;
         }
 
         private SortOrderStruc fillSortStruc() {
@@ -928,7 +928,7 @@ namespace PRIVARA.PhdSql.CaseList
 
 
 
-                Status = RecordStatus.NoChanges
+                Status = RecordStatus.Clean
             };
             return sortStruc;
         }
@@ -958,7 +958,7 @@ namespace PRIVARA.PhdSql.CaseList
 
             pStruc.SpecialCaseQuery = ado.GetString(22);
 
-            pStruc.Status = RecordStatus.NoChanges;
+            pStruc.Status = RecordStatus.Clean;
             pStruc.ActualColumnType = ado.GetString(13).Trim();
             pStruc.ActualSelectColumn = ado.GetString(14).Trim();
             pStruc.ActualSortColumn = ado.GetString(15).Trim();
@@ -1000,7 +1000,7 @@ namespace PRIVARA.PhdSql.CaseList
             // SubTotalColumn.
             pStruc.SubTotalColumn = marsReader.GetBoolean(24);
 
-            pStruc.Status = RecordStatus.NoChanges;
+            pStruc.Status = RecordStatus.Clean;
             pStruc.ActualColumnType = marsReader.GetString(13).Trim();
             pStruc.ActualSelectColumn = marsReader.GetString(14).Trim();
             pStruc.ActualSortColumn = marsReader.GetString(15).Trim();

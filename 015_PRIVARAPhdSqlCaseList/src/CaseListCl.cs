@@ -1501,7 +1501,7 @@ namespace PRIVARA.PhdSql.CaseList
             rcs.UserId = currentUser.CurrentUserId;
             rcs.ReportName = rptName;
             rcs.CorpScenarioId = scenarioId;
-            rcs.Status = RecordStatus.Active;
+            rcs.Status = RecordStatus.Clean;
             rcs.SingleCase = singleCase;
             rcs.OriginalDatabase = connStr.DataBaseLabel;
             rcs.CurrencyId = CurrencyId;

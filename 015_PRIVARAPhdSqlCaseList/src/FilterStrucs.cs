@@ -62,7 +62,7 @@ namespace PRIVARA.PhdSql.CaseList
             {
                 // Once a record is marked isNew this setter ignores every later value, so a new
                 // record keeps isNew until the internal status field is written directly.
-                if (status != value && status != RecordStatus.isNew)
+                if (status != value && status != RecordStatus.Insert)
                     status = value;
             }
         }
@@ -81,7 +81,7 @@ namespace PRIVARA.PhdSql.CaseList
             this.ColumnAlias = String.Empty;
             this.ColumnSchema = String.Empty;
             // Writes the field directly, because the Status setter would refuse to leave isNew.
-            this.status = RecordStatus.OK;
+            this.status = RecordStatus.Clean;
         }
 
         /// <summary>
@@ -143,7 +143,7 @@ namespace PRIVARA.PhdSql.CaseList
             {
                 // Same rule as the field record: isNew is sticky and blocks any later status
                 // change through this property.
-                if (status != value && status != RecordStatus.isNew)
+                if (status != value && status != RecordStatus.Insert)
                     status = value;
             }
         }
@@ -179,7 +179,7 @@ namespace PRIVARA.PhdSql.CaseList
             this.FilterType = FilterTypeEnum.All;
             this.Indent = 0;
             // Goes through the setter, so a group already marked isNew stays isNew after Clear.
-            this.Status = RecordStatus.OK;
+            this.Status = RecordStatus.Clean;
 
             // Reuses the existing list when present so outside references to it stay valid;
             // subGroups is not cleared here.
@@ -227,7 +227,7 @@ namespace PRIVARA.PhdSql.CaseList
             set
             {
                 if (filterType != value)
-                    this.status = RecordStatus.Modified;
+                    this.status = RecordStatus.Change;
                 this.filterType = value;
             }
         }
@@ -240,7 +240,7 @@ namespace PRIVARA.PhdSql.CaseList
             set
             {
                 if (this.Label != value)
-                    this.status = RecordStatus.Modified;
+                    this.status = RecordStatus.Change;
 
                 this.label = value;
             }
@@ -252,7 +252,7 @@ namespace PRIVARA.PhdSql.CaseList
             set
             {
                 if (value != this.description)
-                    this.status = RecordStatus.Modified;
+                    this.status = RecordStatus.Change;
 
                 this.description = value;
             }
@@ -267,10 +267,10 @@ namespace PRIVARA.PhdSql.CaseList
                 // to -1 on every later change attempt.
                 if (this.status != value)
                 {
-                    if (this.status != RecordStatus.isNew)
+                    if (this.status != RecordStatus.Insert)
                         this.status = value;
 
-                    if (this.status == RecordStatus.isNew)
+                    if (this.status == RecordStatus.Insert)
                         this.FilterId = -1;
                 }
             }
@@ -307,7 +307,7 @@ namespace PRIVARA.PhdSql.CaseList
             AllowFilterChange = true;
             // Goes through the setter, so a filter already marked isNew keeps that status and has
             // its FilterId reset to -1.
-            this.Status = RecordStatus.OK;
+            this.Status = RecordStatus.Clean;
             this.label = String.Empty;
             this.description = String.Empty;
             this.GroupLabel = String.Empty;

@@ -19,7 +19,7 @@ namespace PRIVARA.PhdSql.CaseList {
     public void Clear() {
       CorpGroupingsId = -1;
       Label = string.Empty;
-      Status = RecordStatus.Added;
+      Status = RecordStatus.Insert;
     }//end clear.
 
     public override bool Equals(object struc) {

@@ -97,7 +97,7 @@ namespace PRIVARA.PhdSql.CaseList
                 // leaves a clean record clean.
                 if (this.sortDir != value)
                 {
-                    this.Status = RecordStatus.Dirty;
+                    this.Status = RecordStatus.Change;
                 }
                 this.sortDir = value;
             }
@@ -113,7 +113,7 @@ namespace PRIVARA.PhdSql.CaseList
             {
                 if (this.level != value)
                 {
-                    this.Status = RecordStatus.Dirty;
+                    this.Status = RecordStatus.Change;
                 }
                 this.level = value;
             }
@@ -129,7 +129,7 @@ namespace PRIVARA.PhdSql.CaseList
             {
                 if (this.totals != value)
                 {
-                    this.Status = RecordStatus.Dirty;
+                    this.Status = RecordStatus.Change;
                 }
                 this.totals = value;
             }
@@ -145,7 +145,7 @@ namespace PRIVARA.PhdSql.CaseList
             {
                 if (this.place != value)
                 {
-                    this.Status = RecordStatus.Dirty;
+                    this.Status = RecordStatus.Change;
                 }
                 this.place = value;
             }
@@ -160,7 +160,7 @@ namespace PRIVARA.PhdSql.CaseList
             {
                 if (this.groupField != value)
                 {
-                    this.Status = RecordStatus.Dirty;
+                    this.Status = RecordStatus.Change;
                 }
                 this.groupField = value;
             }
@@ -176,7 +176,7 @@ namespace PRIVARA.PhdSql.CaseList
             {
                 if (this.sequence != value)
                 {
-                    this.Status = RecordStatus.Dirty;
+                    this.Status = RecordStatus.Change;
                 }
                 this.sequence = value;
             }
@@ -209,7 +209,7 @@ namespace PRIVARA.PhdSql.CaseList
                 // Once Status is New it is locked, so a later set such as Dirty or Empty is
                 // ignored and a new row is never turned into an update; only forceStatus can move
                 // it off New.
-                if (this.status != RecordStatus.New)
+                if (this.status != RecordStatus.Insert)
                 {
                     this.status = value;
                 }
@@ -239,7 +239,7 @@ namespace PRIVARA.PhdSql.CaseList
             this.DoNotDelete = false;
             // This must come after the property resets above, otherwise their Dirty marking would
             // overwrite Empty.
-            this.Status = RecordStatus.Empty;
+            this.Status = RecordStatus.Clean;
             // An existing subtotal list is emptied in place rather than replaced, so anything
             // already holding that list sees it empty; the list is only created when it is null.
             if (this.SubTotalFields != null)

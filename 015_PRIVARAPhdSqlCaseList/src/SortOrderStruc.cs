@@ -45,7 +45,7 @@ namespace PRIVARA.PhdSql.CaseList
                 {
                     // Any real change to Label marks the record changed, unless it is still
                     // created (see Status).
-                    this.Status = RecordStatus.changed;
+                    this.Status = RecordStatus.Change;
                 }
                 this.label = value;
             }
@@ -60,7 +60,7 @@ namespace PRIVARA.PhdSql.CaseList
             {
                 if (this.description != value)
                 {
-                    this.Status = RecordStatus.changed;
+                    this.Status = RecordStatus.Change;
                 }
                 this.description = value;
             }
@@ -92,7 +92,7 @@ namespace PRIVARA.PhdSql.CaseList
                 {
                     if (this.totalThreshold != value)
                     {
-                        this.Status = RecordStatus.changed;
+                        this.Status = RecordStatus.Change;
                     }
                     this.totalThreshold = value;
                 }
@@ -111,7 +111,7 @@ namespace PRIVARA.PhdSql.CaseList
                 {
                     if (this.subTotalThreshold != value)
                     {
-                        this.Status = RecordStatus.changed;
+                        this.Status = RecordStatus.Change;
                     }
                     this.subTotalThreshold = value;
                 }
@@ -132,7 +132,7 @@ namespace PRIVARA.PhdSql.CaseList
                 // Once a record is created it keeps that status until forceStatus overrides it, so
                 // later edits cannot turn a new record into an update.
                 if ((this.status != value) && 
-                    (this.status != RecordStatus.created))
+                    (this.status != RecordStatus.Insert))
                 {
                     this.status = value;
                 }
@@ -222,7 +222,7 @@ namespace PRIVARA.PhdSql.CaseList
 
             // Label and the thresholds were set above, which may have set changed; this line then
             // overrides it.
-            this.Status = RecordStatus.invalid;
+            this.Status = RecordStatus.Clean;
 
             if (this.sortFields != null)
             {

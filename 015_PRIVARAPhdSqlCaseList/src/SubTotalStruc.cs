@@ -34,7 +34,7 @@ namespace PRIVARA.PhdSql.CaseList
       set
       {
         if (sequence != value)
-          this.Status = RecordStatus.DataUpdated;
+          this.Status = RecordStatus.Change;
         sequence = value;
       }
     }
@@ -60,7 +60,7 @@ namespace PRIVARA.PhdSql.CaseList
     public RecordStatus Status
     {
       get { return status; }
-      set { if ((this.status != value) && (this.status != RecordStatus.New)) this.status = value; }
+      set { if ((this.status != value) && (this.status != RecordStatus.Insert)) this.status = value; }
     }
     #endregion status property and logic
 
@@ -77,7 +77,7 @@ namespace PRIVARA.PhdSql.CaseList
       this.sequence = 0;
       Label = String.Empty;
       // Goes through the Status setter, so a record whose status is New stays New after Clear.
-      this.Status = RecordStatus.Clear;
+      this.Status = RecordStatus.Clean;
     }
 
 

@@ -135,7 +135,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm {
                     struc.PurposeInvestmentId = UpsertTable(ref struc, PhdAdoClass);
                     break;
 
-                case RecordStatus.Replace:
+                case RecordStatus.Change:
                     UpsertTable(ref struc, PhdAdoClass);
                     break;
 
@@ -214,7 +214,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm {
             SetupUpdate(struc, phdAdo);
             result = phdAdo.ExecuteNonQueryOut("corp.Upsert_PurposeInvestment", CommandType.StoredProcedure,
                                                      PhdAdoClass.Command.Parameters.Count - 1);
-            struc.Status = RecordStatus.None;
+            struc.Status = RecordStatus.Clean;
 
             return (result);
       }

@@ -23,7 +23,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
       ModelCashTemplateId = 0;
       InvestmentCatId = 0;
 
-      Status = RecordStatus.None;
+      Status = RecordStatus.Clean;
     }
     //===============================================================
     public override bool Equals(object struc)

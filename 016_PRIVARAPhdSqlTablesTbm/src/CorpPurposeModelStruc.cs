@@ -22,7 +22,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
       PurposeModelId = -1;
       Label = string.Empty;
 
-      Status = RecordStatus.None;
+      Status = RecordStatus.Clean;
     }
     //===============================================================
     public override bool Equals(object struc)

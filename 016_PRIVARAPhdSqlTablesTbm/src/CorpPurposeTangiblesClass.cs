@@ -326,7 +326,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
 			// The output index comes from PhdAdoClass.Command, so phdAdo must be PhdAdoClass for
 			// the index to match.
 			int iNewId = phdAdo.ExecuteNonQueryOut("corp.Upsert_PurposeTangibles", CommandType.StoredProcedure, PhdAdoClass.Command.Parameters.Count - 1);
-			struc.Status = RecordStatus.Unchanged;
+			struc.Status = RecordStatus.Clean;
 
 			return iNewId;
 		}
@@ -499,7 +499,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
 			evMgr.Fire(PurposeTangiblesEvEnum.PurposeTangiblesListChanged, this, args);
 
 			// Save deleted items to the delete list
-			if (data.Status == RecordStatus.Deleted)
+			if (data.Status == RecordStatus.Delete)
 			{
 				WorkList.saveToDeleted(data);
 			}

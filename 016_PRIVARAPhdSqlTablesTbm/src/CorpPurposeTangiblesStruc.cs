@@ -26,7 +26,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
       TangModelDepreciationId = 0;
       InTangModelDepreciationId = 0;
 
-      Status = RecordStatus.None;
+      Status = RecordStatus.Clean;
     }
     //===============================================================
     public override bool Equals(object struc)

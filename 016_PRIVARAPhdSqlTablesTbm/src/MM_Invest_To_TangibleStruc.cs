@@ -18,7 +18,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
       PurposeModelId = -1;
       PurposeInvetmentId = -1;
 
-      Status = RecordStatus.None;
+      Status = RecordStatus.Clean;
     }
     //===============================================================
     public override bool Equals(object struc)

@@ -162,7 +162,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm {
 
                for (int i = 0; i < workList.Count; i++) {
                   ru = workList[i];
-                  if (ru.Status == RecordStatus.Replace)
+                  if (ru.Status == RecordStatus.Change)
                      UpsertTable(ref ru, PhdAdoClass);
                }
 
@@ -234,7 +234,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm {
                      struc.ModelBalancePoolId = UpsertTable(ref struc, PhdAdoClass);
                      break;
 
-                  case RecordStatus.Replace:
+                  case RecordStatus.Change:
                      UpsertTable(ref struc, PhdAdoClass);
                      break;
 
@@ -300,7 +300,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm {
                                               phdAdo.Command.Parameters.Count - 1);
 
          // Resetting the status keeps a later setAll from writing this record again.
-         struc.Status = RecordStatus.None;
+         struc.Status = RecordStatus.Clean;
 
          return (result);
       }

@@ -43,7 +43,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm {
          MonthsPerPeriod = 0;
          NumberOfPeriods = 0;
          ModelCashTemplateId = -5;
-         Status = RecordStatus.None;
+         Status = RecordStatus.Clean;
       }
 
 

@@ -168,13 +168,13 @@ namespace PRIVARA.PhdSql.Tables.Tbm {
         // The new model starts with method id 1.
         retVal.ModelDepreciationMethodsId = 1;
         retVal.ModelsDepreciationId = -1; // Forces Save method to update the records autoId field
-        retVal.Status = RecordStatus.New;
+        retVal.Status = RecordStatus.Insert;
         // setById writes the row and, because the status is New, copies the identity it gets back
         // into ModelsDepreciationId.
         retVal = setById (retVal);
         // The record now matches the database, so it is marked as read rather than changed before
         // it joins the list.
-        retVal.Status = RecordStatus.ReadFromDatabase;
+        retVal.Status = RecordStatus.Clean;
         workList.Add (retVal);
       }
       catch (Exception ex) {
@@ -230,7 +230,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm {
             // outAutoId is the third parameter added, which is why ExecuteNonQueryOut reads the
             // output at index 2.
             PhdAdoClass.AddInOutputParameter<int> ("outAutoId", modelsDepreciationId);
-            if (struc.Status == RecordStatus.New) {
+            if (struc.Status == RecordStatus.Insert) {
               modelsDepreciationId = PhdAdoClass.ExecuteNonQueryOut ("Model.upsert_depreciation", CommandType.StoredProcedure, 2);
               // The procedure returns -1 when no identity was produced, so only a positive value
               // replaces the id.
@@ -263,7 +263,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm {
         AddDepreciationRow (struc);
       }
       // Only get the rows that have changed...
-      if (struc.Status != RecordStatus.MarkedForDelete) {
+      if (struc.Status != RecordStatus.Delete) {
         // The procedure needs the parent model row even when only segments changed. When changed
         // segments exist and the model was Clean, the model row is added here.
         if ((fillSegementTable(struc)) && (deprTable.Rows.Count <= 0)) { AddDepreciationRow(struc); }
@@ -282,7 +282,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm {
           addRow = segmentsTable.NewRow();
           // New segments get distinct negative placeholder ids based on their position. Index 0
           // gets -1 and index 2 gets -3, so they never match a real positive id.
-          if (struc.segmentList[i].Status == RecordStatus.New) { addRow[0] = (i + 1) * -1; }
+          if (struc.segmentList[i].Status == RecordStatus.Insert) { addRow[0] = (i + 1) * -1; }
           else { addRow[0] = struc.segmentList[i].ModelDepreciationSegmentId; }
           addRow[1] = struc.ModelsDepreciationId;
           addRow[2] = struc.segmentList[i].Year;
@@ -368,7 +368,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm {
       // This loop walks backwards so that RemoveAt does not shift items that have not been visited
       // yet.
       for (int i = workList.Count - 1; i >= 0; i--) {
-        if (workList[i].Status == RecordStatus.MarkedForDelete) {
+        if (workList[i].Status == RecordStatus.Delete) {
           if (IdList.Length > 0) IdList.Append(", ");
           IdList.Append(workList[i].ModelsDepreciationId.ToString());
           workList.RemoveAt(i);
@@ -532,7 +532,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm {
       evMgr.Fire<ModelDepreciationEvEnum, PhdDbEventArgs<ModelDepreciationStruc>>(ModelDepreciationEvEnum.ModelDepreciationListChanged, this, ev);
       // Records marked for deletion are copied to the deleted list, where DeleteByPk later picks
       // up their ids.
-      if (data.Status == RecordStatus.MarkedForDelete) {
+      if (data.Status == RecordStatus.Delete) {
         WorkList.saveToDeleted (data);
       }
       workList.ListDirty = true;

@@ -189,13 +189,13 @@ namespace PRIVARA.PhdSql.Tables.Tbm {
     private void SetRow(ref ModelDepreciationGroupsStruc struc) {
 
       switch (struc.Status) {
-        case RecordStatus.INSERT:
+        case RecordStatus.Insert:
           struc.ModelDepreciationGroupsId = UpsertTable(ref struc, PhdAdoClass);
           break;
-        case RecordStatus.UPDATE:
+        case RecordStatus.Change:
           UpsertTable(ref struc, PhdAdoClass);
           break;
-        case RecordStatus.DELETE:
+        case RecordStatus.Delete:
           deleteByPk(struc);
           break;
         default:
@@ -239,7 +239,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm {
                     phdAdo.Command.Parameters.Count - 1);
 
       // Marks the row as saved so a second setAll does not write it again.
-      struc.Status = RecordStatus.NO_ACTION;
+      struc.Status = RecordStatus.Clean;
 
       return (newId);
     }
@@ -347,7 +347,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm {
       evMgr.Fire(ModelDepreciationGroupsEvEnum.ModelDepreciationGroupsListChanged, this, te);
 
       // Rows marked for delete are also kept in the deleted list.
-      if(data.Status == RecordStatus.DELETE) {
+      if(data.Status == RecordStatus.Delete) {
         WorkList.saveToDeleted(data);
       }
 

@@ -44,7 +44,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
       // After Clear the id is -1 and the label empty.
       ModelDepreciationGroupsId = -1;
       Label = String.Empty;
-      Status = RecordStatus.Unchanged;
+      Status = RecordStatus.Clean;
       }
 
     //-------------------------Equal Method----------------------------

@@ -143,14 +143,14 @@ namespace PRIVARA.PhdSql.Tables.Tbm {
           struc = workList[i];
           // struc is a copy, so the NO_ACTION status and new id set by SetRow do not reach
           // workList.
-          if(struc.Status == RecordStatus.UPDATE) {
+          if(struc.Status == RecordStatus.Change) {
             SetRow(ref struc);
           }
         }
         //Next Write out the new records
         for(int i = 0; i < workList.Count; i++) {
           struc = workList[i];
-          if(struc.Status == RecordStatus.INSERT) {
+          if(struc.Status == RecordStatus.Insert) {
             SetRow(ref struc);
           }
         }
@@ -188,13 +188,13 @@ namespace PRIVARA.PhdSql.Tables.Tbm {
     private void SetRow(ref ModelDepreciationMethodsStruc struc) {
 
       switch (struc.Status) {
-        case RecordStatus.INSERT:
+        case RecordStatus.Insert:
           struc.ModelDepreciationMethodsId = UpsertTable(ref struc, PhdAdoClass);
           break;
-        case RecordStatus.UPDATE:
+        case RecordStatus.Change:
           UpsertTable(ref struc, PhdAdoClass);
           break;
-        case RecordStatus.DELETE:
+        case RecordStatus.Delete:
           deleteByPk(struc);
           break;
         default:
@@ -218,7 +218,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm {
 
       // Walks backwards so RemoveAt does not shift rows that have not yet been checked.
       for(int i = workList.Count - 1; i >= 0; i--) {
-        if(workList[i].Status == RecordStatus.DELETE) {
+        if(workList[i].Status == RecordStatus.Delete) {
 
           if(deleteIds.Length > 0) {
             deleteIds.Append(", ");
@@ -284,7 +284,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm {
                     CommandType.Text,
                     phdAdo.Command.Parameters.Count - 1);
 
-      struc.Status = RecordStatus.NO_ACTION;
+      struc.Status = RecordStatus.Clean;
 
       return (newId);
     }
@@ -406,7 +406,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm {
 
       // A change to DELETE status also records the row in the deleted list, which DeleteByPk later
       // includes in its batch.
-      if(data.Status == RecordStatus.DELETE) {
+      if(data.Status == RecordStatus.Delete) {
         WorkList.saveToDeleted(data);
       }
 

@@ -37,7 +37,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
       // After Clear the id is -1 and the label empty.
       ModelDepreciationMethodsId = -1;
       Label = String.Empty;
-      Status = RecordStatus.Unchanged;
+      Status = RecordStatus.Clean;
       }
 
     //-------------------------Equal Method----------------------------

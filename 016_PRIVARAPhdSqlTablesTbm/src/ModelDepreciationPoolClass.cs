@@ -243,7 +243,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
             struc = workList[idx];
             // Modified rows are written first and new rows in a second pass, so the generated ids
             // only reach new rows.
-            if (struc.Status == RecordStatus.Modified)
+            if (struc.Status == RecordStatus.Change)
               {
               UpsertTable(ref struc, PhdAdoClass);
               workList[idx] = struc;
@@ -253,7 +253,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
           for (int idx = 0; idx < workList.Count; ++idx)
             {
             struc = workList[idx];
-            if (struc.Status == RecordStatus.New)
+            if (struc.Status == RecordStatus.Insert)
               {
               // The upsert's output parameter holds the generated id, which replaces the
               // provisional id on the new row.
@@ -291,7 +291,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
       // list.
       for (int idx = workList.Count - 1; idx >= 0; --idx)
         {
-        if (workList[idx].Status == RecordStatus.Deleted)
+        if (workList[idx].Status == RecordStatus.Delete)
           {
           if (ids.Length > 0) ids.Append(", ");
           ids.Append(workList[idx].ModelDepreciationPoolId.ToString());
@@ -330,15 +330,15 @@ namespace PRIVARA.PhdSql.Tables.Tbm
           // Rows whose status is Unchanged fall through the switch and are not written.
           switch (struc.Status)
             {
-            case RecordStatus.New:
+            case RecordStatus.Insert:
               // Only New rows take the returned id; for Modified rows the existing primary key is
               // kept.
               struc.ModelDepreciationPoolId = UpsertTable(ref struc, PhdAdoClass);
               break;
-            case RecordStatus.Modified:
+            case RecordStatus.Change:
               UpsertTable(ref struc, PhdAdoClass);
               break;
-            case RecordStatus.Deleted:
+            case RecordStatus.Delete:
               deleteByPk(struc);
               break;
             }
@@ -363,13 +363,13 @@ namespace PRIVARA.PhdSql.Tables.Tbm
       // must do both.
       switch (struc.Status)
         {
-        case RecordStatus.New:
+        case RecordStatus.Insert:
           struc.ModelDepreciationPoolId = UpsertTable(ref struc, PhdAdoClass);
           break;
-        case RecordStatus.Modified:
+        case RecordStatus.Change:
           UpsertTable(ref struc, PhdAdoClass);
           break;
-        case RecordStatus.Deleted:
+        case RecordStatus.Delete:
           deleteByPk(struc);
           break;
         }
@@ -422,7 +422,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
                       CommandType.Text, phdAdo.Command.Parameters.Count - 1);
       // The status is reset after a successful execute, so a failed write leaves the row marked
       // for the next save.
-      struc.Status = RecordStatus.Unchanged;
+      struc.Status = RecordStatus.Clean;
       return (autoId);
       }
     //#################################################################
@@ -554,7 +554,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
 
       // A row changed to Deleted is copied into the deleted list so setAll can remove it from the
       // database.
-      if (data.Status == RecordStatus.Deleted)
+      if (data.Status == RecordStatus.Delete)
         {
         WorkList.saveToDeleted(data);
         }

@@ -46,7 +46,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
       Label = String.Empty;
       AllowCarryForward = false;
       ModelCashTemplateId = -5;
-      Status = RecordStatus.Unchanged;
+      Status = RecordStatus.Clean;
       }
 
     //-------------------------Equal Method----------------------------

@@ -215,14 +215,14 @@ namespace PRIVARA.PhdSql.Tables.Tbm
       {
       switch (struc.Status)
         {
-        case RecordStatus.New:
+        case RecordStatus.Insert:
           // Only New rows take the returned id; Modified rows keep their primary key.
           struc.ModelDepreciationSegmentId = UpsertTable(ref struc, PhdAdoClass);
           break;
-        case RecordStatus.Modified:
+        case RecordStatus.Change:
           UpsertTable(ref struc, PhdAdoClass);
           break;
-        case RecordStatus.Deleted:
+        case RecordStatus.Delete:
           deleteByPk(struc);
           break;
         }
@@ -270,7 +270,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
       autoId =
         phdAdo.ExecuteNonQueryOut(PhdSqlCode.UpsertStatement,
           CommandType.Text, phdAdo.Command.Parameters.Count - 1);
-      struc.Status = RecordStatus.Unchanged;
+      struc.Status = RecordStatus.Clean;
       return (autoId);
       }
     //#################################################################
@@ -356,7 +356,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
 
       // A row changed to Deleted is copied into the deleted list so setAll removes it from the
       // database.
-      if (data.Status == RecordStatus.Deleted)
+      if (data.Status == RecordStatus.Delete)
         {
         WorkList.saveToDeleted(data);
         }

@@ -53,7 +53,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
          Value = 0.0;
 
          // NotSet means the row is neither inserted, changed nor deleted, so a save pass skips it.
-         Status = RecordStatus.NotSet;
+         Status = RecordStatus.Clean;
       }
 
       /// <summary>

@@ -92,7 +92,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
             this.segmentList.Clear();
          }
       
-         Status = RecordStatus.NotSet;
+         Status = RecordStatus.Clean;
       }
 
       /// <summary>

@@ -262,12 +262,12 @@ namespace PRIVARA.PhdSql.Tables.Tbm
                   // Changed rows are written before inserted rows; each loop resets status to
                   // NotSet, so a row is handled by only one of the two loops, while the third loop
                   // then sees it as NotSet.
-                  if (struc.Status == RecordStatus.Changed)
+                  if (struc.Status == RecordStatus.Change)
                   {
                      UpsertTable(ref struc, PhdAdoClass, mergeStatment);
                      // The lowercase status member is set here while the test reads Status; the
                      // third loop relies on it reading back as NotSet.
-                     struc.status = RecordStatus.NotSet;
+                     struc.status = RecordStatus.Clean;
                      workList[grp] = struc;
 
                      setAllSegments(struc, mergeSegmentStatement);
@@ -277,12 +277,12 @@ namespace PRIVARA.PhdSql.Tables.Tbm
                for (int index = 0; index < workList.Count; index++)
                {
                   struc = workList[index];
-                  if (struc.Status == RecordStatus.Inserted)
+                  if (struc.Status == RecordStatus.Insert)
                   {
                      // The inserted row takes its new identity from the output parameter, and that
                      // id must be on the struc before setAllSegments copies it into new segments.
                      struc.ModelTrancheId = UpsertTable(ref struc, PhdAdoClass, mergeStatment);
-                     struc.status = RecordStatus.NotSet;
+                     struc.status = RecordStatus.Clean;
                      workList[index] = struc;
 
                      setAllSegments(struc, mergeSegmentStatement);
@@ -297,7 +297,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
                   // Rows already saved above are NotSet by now, so their segments pass through
                   // setAllSegments a second time; only segments still Inserted, Changed or Deleted
                   // are touched again.
-                  if (struc.Status == RecordStatus.NotSet)
+                  if (struc.Status == RecordStatus.Clean)
                   {
                      setAllSegments(struc, mergeSegmentStatement);
                   }
@@ -344,7 +344,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
          // Walked backward so RemoveAt does not shift rows that are still to be visited.
          for (int idList = workList.Count - 1; idList >= 0; idList--)
          {
-            if (workList[idList].Status == RecordStatus.Deleted)
+            if (workList[idList].Status == RecordStatus.Delete)
             {
                if (Ids.Length > 0)
                {
@@ -394,15 +394,15 @@ namespace PRIVARA.PhdSql.Tables.Tbm
 
                switch (struc.Status)
                {
-                  case RecordStatus.Inserted:
+                  case RecordStatus.Insert:
                      struc.ModelTrancheId = UpsertTable(ref struc, PhdAdoClass, mergeStatment);
                      setAllSegments(struc, mergeSegmentStatement);
                      break;
-                  case RecordStatus.Changed:
+                  case RecordStatus.Change:
                      UpsertTable(ref struc, PhdAdoClass, mergeStatment);
                      setAllSegments(struc, mergeSegmentStatement);
                      break;
-                  case RecordStatus.Deleted:
+                  case RecordStatus.Delete:
                      deleteByPk(struc);
                      break;
                   default:
@@ -425,7 +425,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
 
          // Set after the lock is released and even for Deleted; the caller gets the struc back,
          // and for an insert it carries the new id.
-         struc.status = RecordStatus.NotSet;
+         struc.status = RecordStatus.Clean;
 
          return struc;
       }
@@ -477,7 +477,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
 
                   switch (segment.Status)
                   {
-                     case RecordStatus.Inserted:
+                     case RecordStatus.Insert:
                         segment.Sequence = index;
                         // New segments take the parent's id here, so the parent must already have
                         // its identity before this runs.
@@ -485,12 +485,12 @@ namespace PRIVARA.PhdSql.Tables.Tbm
                         segment.ModelTrancheSegmentId = UpsertSegmentTable(ref segment, PhdAdoClass, mergeStatement);
                         segmentList[index] = segment;
                         break;
-                     case RecordStatus.Changed:
+                     case RecordStatus.Change:
                         segment.Sequence = index;
                         UpsertSegmentTable(ref segment, PhdAdoClass, mergeStatement);
                         segmentList[index] = segment;
                         break;
-                     case RecordStatus.Deleted:
+                     case RecordStatus.Delete:
                         if (trancheSegmentIds.Length > 0)
                         {
                            trancheSegmentIds.Append(", ");
@@ -624,7 +624,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
          int value = phdAdo.ExecuteNonQueryOut(mergeStatement, CommandType.Text, phdAdo.Command.Parameters.Count-1);
          // The segment's status is cleared here on the ref copy, and the caller writes that copy
          // back into the list.
-         struc.Status = RecordStatus.NotSet;
+         struc.Status = RecordStatus.Clean;
 
          return value;
       }

@@ -107,7 +107,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
             switch (thisRow.Status)
             {
               // An Assigned row is new, so the id returned by the upsert is stored back on it.
-              case RecordStatus.Assigned:
+              case RecordStatus.Clean:
                 {
                   thisRow.ModelTrancheSegmentId =
                     UpsertTable(ref thisRow, base.PhdAdoClass);
@@ -116,7 +116,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
                   workList[i] = thisRow;
                   break;
                 }
-              case RecordStatus.Dirty:
+              case RecordStatus.Change:
                 {
                   UpsertTable(ref thisRow, base.PhdAdoClass);
                   workList[i] = thisRow;
@@ -154,7 +154,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
       // Walks backwards so RemoveAt does not shift rows that are still to be checked.
       for (int i = workList.Count - 1; i >= 0; i--)
       {
-        if (workList[i].Status == RecordStatus.Deleted)
+        if (workList[i].Status == RecordStatus.Delete)
         {
           if (ids.Length > 0)
             ids.Append(", ");
@@ -193,18 +193,18 @@ namespace PRIVARA.PhdSql.Tables.Tbm
           opened = OpenConn();
           switch (struc.Status)
           {
-            case RecordStatus.Assigned:
+            case RecordStatus.Clean:
               {
                 struc.ModelTrancheSegmentId =
                   UpsertTable(ref struc, base.PhdAdoClass);
                 break;
               }
-            case RecordStatus.Dirty:
+            case RecordStatus.Change:
               {
                 UpsertTable(ref struc, base.PhdAdoClass);
                 break;
               }
-            case RecordStatus.Deleted:
+            case RecordStatus.Delete:
               {
                 deleteByPk(struc);
                 break;
@@ -391,7 +391,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
         this, ev);
       // A row whose status changes to Deleted is copied to the deleted list so DeleteByPk can find
       // it after it leaves the list.
-      if (data.Status == RecordStatus.Deleted)
+      if (data.Status == RecordStatus.Delete)
         base.WorkList.saveToDeleted(data);
       workList.ListDirty = true;
     }

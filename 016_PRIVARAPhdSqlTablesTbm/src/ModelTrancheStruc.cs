@@ -38,7 +38,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
     public RecordStatus Status
     {
       get { return status; }
-      set { if (status != RecordStatus.Assigned) 
+      set { if (status != RecordStatus.Clean) 
               status = value; }
     }
 

@@ -182,7 +182,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
 					{
 						tmpStruc = workList[ii];
 
-						if (tmpStruc.Status == RecordStatus.Updated)
+						if (tmpStruc.Status == RecordStatus.Change)
 						{
 							SetRow(ref tmpStruc);
 							workList[ii] = tmpStruc;
@@ -193,7 +193,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
 					{
 						tmpStruc = workList[ii];
 
-						if (tmpStruc.Status == RecordStatus.New)
+						if (tmpStruc.Status == RecordStatus.Insert)
 						{
 							SetRow(ref tmpStruc);
 							workList[ii] = tmpStruc;
@@ -257,12 +257,12 @@ namespace PRIVARA.PhdSql.Tables.Tbm
 		{
 			switch (struc.Status)
 			{
-				case RecordStatus.New:
+				case RecordStatus.Insert:
 					// Only New rows take the id returned by the procedure. Updated rows keep their
 					// existing id.
 					struc.PurposeModelId = UpsertTable(ref struc, PhdAdoClass);
 					break;
-				case RecordStatus.Updated:
+				case RecordStatus.Change:
 					UpsertTable(ref struc, PhdAdoClass);
 					break;
 
@@ -290,7 +290,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
 			// visited yet.
 			for (int ii = workList.Count - 1; ii >= 0; ii--)
 			{
-				if (workList[ii].Status == RecordStatus.Deleted)
+				if (workList[ii].Status == RecordStatus.Delete)
 				{
 					if (tmpStr.Length > 0)
 						tmpStr.Append(", ");
@@ -330,7 +330,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
 			// The output index is read from PhdAdoClass.Command, not phdAdo, so the two must be
 			// the same object for the index to match.
 			int iNewId = phdAdo.ExecuteNonQueryOut("corp.Upsert_PurposeModel", CommandType.StoredProcedure, PhdAdoClass.Command.Parameters.Count - 1);
-			struc.Status = RecordStatus.Unchanged;
+			struc.Status = RecordStatus.Clean;
 
 			return iNewId;
 		}
@@ -462,7 +462,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
 			evMgr.Fire(PurposeModelEvEnum.PurposeModelListChanged, this, args);
 
 			// Save deleted items to the delete list
-			if (data.Status == RecordStatus.Deleted)
+			if (data.Status == RecordStatus.Delete)
 			{
 				WorkList.saveToDeleted(data);
 			}

@@ -212,7 +212,7 @@ namespace PRIVARA.PhaseConfig.Matching
                         InsertMissingProducts(sc, _bestMatchPhaseConfig);
                         // The record is marked Modified before saving so that setById treats it as
                         // an update of the existing target row.
-                        _bestMatchPhaseConfig.Status = RecordStatus.Modified;
+                        _bestMatchPhaseConfig.Status = RecordStatus.Change;
                         _bestMatchPhaseConfig = TargetSave(_bestMatchPhaseConfig as PhaseConfigModel);
                         PhaseConfigMathingDataCl.InsertMappingRow(_targetDal.PhdAdoClass, _tempTableName, _srcPhaseConfigIdCol, _trgPhaseConfigIdCol, sc.ModelPhaseConfigurationId, _bestMatchPhaseConfig.ModelPhaseConfigurationId);
 
@@ -280,7 +280,7 @@ namespace PRIVARA.PhaseConfig.Matching
                         // The id is taken before the save. In nonmerge mode the added products
                         // keep their source CorpProductId.
                         InsertMissingProducts(sc, _bestMatchPhaseConfig);
-                        _bestMatchPhaseConfig.Status = RecordStatus.Modified;
+                        _bestMatchPhaseConfig.Status = RecordStatus.Change;
                         _bestMatchPhaseConfig = TargetSave(_bestMatchPhaseConfig as PhaseConfigModel);
                         break;
 
@@ -550,7 +550,7 @@ namespace PRIVARA.PhaseConfig.Matching
                     _pcp.ModelPhaseConfigurationId = targetInstance.ModelPhaseConfigurationId;
                     _pcp.ProductType = pci.ProductType;
                     _pcp.ProjectionBasis = pci.ProjectionBasis;
-                    _pcp.Status = RecordStatus.Inserted;
+                    _pcp.Status = RecordStatus.Insert;
                     _pcp.XMLForm = _prodFormula;
                     _pcp.CanonicalFormula = pci.CanonicalFormula;
 
@@ -589,7 +589,7 @@ namespace PRIVARA.PhaseConfig.Matching
             _pcm.PhaseAttribute = sourceInstance.PhaseAttribute;
             _pcm.Sha256Hash = sourceInstance.Sha256Hash;
             _pcm.Label = uniqueLabel;
-            _pcm.Status = RecordStatus.Inserted;
+            _pcm.Status = RecordStatus.Insert;
             // A new configuration is never made the default, so it cannot compete with the
             // existing default for its product type.
             _pcm.IsDefault = false;

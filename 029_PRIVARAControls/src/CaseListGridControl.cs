@@ -807,7 +807,7 @@ namespace PRIVARA.Controls
             }
             catch (Exception exp)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.UI, LogLevelEnum.High, 0, 0, nameof(CaseListGridControl) + ".PrimaryGridLoaded", new StackFrame(0, true).GetFileLineNumber(), exp);
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, nameof(CaseListGridControl) + ".PrimaryGridLoaded", new StackFrame(0, true).GetFileLineNumber(), exp);
             }
             finally
             {
@@ -908,7 +908,7 @@ namespace PRIVARA.Controls
             }
             catch (Exception exp)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.UI, LogLevelEnum.High, 0, 0, nameof(CaseListGridControl) + ".CachePrimaryRecord", new StackFrame(0, true).GetFileLineNumber(), exp);
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, nameof(CaseListGridControl) + ".CachePrimaryRecord", new StackFrame(0, true).GetFileLineNumber(), exp);
             }
         }
 
@@ -2058,7 +2058,7 @@ namespace PRIVARA.Controls
                 }
                 catch (Exception exp)
                 {
-                    LogCl.Instance.LogMsg(LogSubsysEnum.UI, LogLevelEnum.High, 0, 0, nameof(CaseListGridControl) + ".GetRecordFromDictionary", new StackFrame(0, true).GetFileLineNumber(), exp);
+                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, nameof(CaseListGridControl) + ".GetRecordFromDictionary", new StackFrame(0, true).GetFileLineNumber(), exp);
                 }
             }
             return null;

@@ -210,7 +210,7 @@ namespace PRIVARA.Controls
             {
                 // An error while reporting is logged instead of escaping the exporter's event; the
                 // cursor is reset in every case.
-                LogCl.Instance.LogMsg(LogSubsysEnum.UI, LogLevelEnum.Exception, 0, 0, "DataGridExport.OnExporterExportEnded",
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "DataGridExport.OnExporterExportEnded",
                     new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(),
                     exc.ExceptionInfo(true));
             }

@@ -575,7 +575,7 @@ namespace PRIVARA.Controls
             }
             catch (Exception e)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.Project, LogLevelEnum.Error, 0, 0,
+                LogCl.Instance.LogMsg(LogSubsysEnum.Database, LogLevelEnum.Error, 0, 0,
                     "PRIVARA.Controls.DesignTime.CreateOverride", new StackFrame(0, true).GetFileLineNumber(),
                     e.ExceptionInfo(true));
             }
@@ -1771,7 +1771,7 @@ namespace PRIVARA.Controls
             {
                 // The log tag names CreateOverride for both override paths, so runtime and
                 // design-time failures share the same log entry name.
-                LogCl.Instance.LogMsg(LogSubsysEnum.Project, LogLevelEnum.Error, 0, 0,
+                LogCl.Instance.LogMsg(LogSubsysEnum.Database, LogLevelEnum.Error, 0, 0,
                     "PRIVARA.Controls.DesignTime.CreateOverride", new StackFrame(0, true).GetFileLineNumber(),
                     e.ExceptionInfo(true));
             }

@@ -228,7 +228,7 @@ namespace PRIVARA.Controls
             if (_currentAction == Action.InsertScenario)
             {
                 var vm = new CorpScenarioCl();
-                vm.Dirty = RecordStatus.New;
+                vm.Dirty = RecordStatus.Insert;
                 vm.Label = "<Update Scenario Label>";
                 CorpScenarioViewModel.Instance.WorkList.Add(vm);
                 CorpScenarioViewModel.Instance.Save();

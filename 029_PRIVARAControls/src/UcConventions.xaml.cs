@@ -93,7 +93,7 @@ namespace PRIVARA.Controls
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.Gui, LogLevelEnum.Error, 0, 0, "UcConventions.RemoveCustomPresenters", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), ex);
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "UcConventions.RemoveCustomPresenters", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), ex);
             }
         }
 
@@ -244,10 +244,10 @@ namespace PRIVARA.Controls
             var goSingle = true;
             // CheckForSave is given a callback; goSingle is read right after, so Cancel only
             // blocks single-user mode if the callback has run by then.
-            if (CurrentCaseCl.Instance.Dirty != RecordStatus.Unchanged)
+            if (CurrentCaseCl.Instance.Dirty != RecordStatus.Clean)
                 CaseUtilities.Instance.CheckForSave((result) =>
                 {
-                    if (CurrentCaseCl.Instance.Dirty != RecordStatus.Unchanged)
+                    if (CurrentCaseCl.Instance.Dirty != RecordStatus.Clean)
                     {
                         switch (result)
                         {

@@ -113,7 +113,7 @@ namespace PRIVARA.Controls
 			}
 			catch (Exception excp)
 			{
-				LogCl.Instance.LogMsg(LogSubsysEnum.Compiled, LogLevelEnum.error, 0, 0, "UcCorpIdCodes.Dispose", new StackFrame(0, true).GetFileLineNumber(), excp);
+				LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "UcCorpIdCodes.Dispose", new StackFrame(0, true).GetFileLineNumber(), excp);
 			}
 		}
 
@@ -274,14 +274,14 @@ namespace PRIVARA.Controls
 		private void ButtonBase_OnClick(object sender, RoutedEventArgs e)
 		{
 			var goSingle = true;
-			if (CurrentCaseCl.Instance.Dirty != RecordStatus.none)
+			if (CurrentCaseCl.Instance.Dirty != RecordStatus.Clean)
 			{
 				// The callback reads the dirty state again. Cancel returns from the callback only,
 				// so goSingle stays true. If the callback runs after the dialog returns, goSingle
 				// is read before it can change.
 				CaseUtilities.Instance.CheckForSave(result =>
 				{
-					if (CurrentCaseCl.Instance.Dirty != RecordStatus.none)
+					if (CurrentCaseCl.Instance.Dirty != RecordStatus.Clean)
 					{
 						switch (result)
 						{

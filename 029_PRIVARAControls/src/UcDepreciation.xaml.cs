@@ -46,14 +46,14 @@ namespace PRIVARA.Controls
             // other answer leaves it true.
             var goSingle = true;
 
-            if (CurrentCaseCl.Instance.Dirty != RecordStatus.Ok)
+            if (CurrentCaseCl.Instance.Dirty != RecordStatus.Clean)
             {
                 CaseUtilities.Instance.CheckForSave(
                     result =>
                     {
                         // Checks again inside the callback, because the case may no longer be
                         // dirty by the time the answer arrives.
-                        if (CurrentCaseCl.Instance.Dirty != RecordStatus.Ok)
+                        if (CurrentCaseCl.Instance.Dirty != RecordStatus.Clean)
                         {
                             switch (result)
                             {

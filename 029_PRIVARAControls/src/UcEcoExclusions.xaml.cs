@@ -180,7 +180,7 @@ namespace PRIVARA.Controls
             }
             catch (Exception ex)
             {
-               LogCl.Instance.LogMsg(LogSubsysEnum.ECOP, LogLevelEnum.ERROR, 0, 0,
+               LogCl.Instance.LogMsg(LogSubsysEnum.EcoEngine, LogLevelEnum.Error, 0, 0,
                   "UcEcoExclusions.RaisePropertyChanged", new StackFrame(0, true).GetFileLineNumber(), ex);
             }
          }

@@ -192,12 +192,12 @@ namespace PRIVARA.Controls
                         }
                         catch (Exception ex)
                         {
-                            LogCl.Instance.LogMsg(LogSubsysEnum.GenCtrl, LogLevelEnum.Highest, 0, 0, "UcIdCodes.PasteExecuted", new StackFrame(0, true).GetFileLineNumber(), ex);
+                            LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "UcIdCodes.PasteExecuted", new StackFrame(0, true).GetFileLineNumber(), ex);
                         }
                     }
                     catch (Exception ex)
                     {
-                        LogCl.Instance.LogMsg(LogSubsysEnum.GenCtrl, LogLevelEnum.Highest, 0, 0, "UcIdCodes.PasteExecuted", new StackFrame(0, true).GetFileLineNumber(), ex);
+                        LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "UcIdCodes.PasteExecuted", new StackFrame(0, true).GetFileLineNumber(), ex);
                     }
 
                     start++;
@@ -205,7 +205,7 @@ namespace PRIVARA.Controls
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.GenCtrl, LogLevelEnum.Highest, 0, 0, "UcIdCodes.PasteExecuted", new StackFrame(0, true).GetFileLineNumber(), ex);
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "UcIdCodes.PasteExecuted", new StackFrame(0, true).GetFileLineNumber(), ex);
             }
             finally
             {

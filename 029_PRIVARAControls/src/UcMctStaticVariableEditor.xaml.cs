@@ -100,7 +100,7 @@ namespace PRIVARA.Controls
 		{
 			// The segment is marked Removed before it leaves the collection, so the removal can
 			// still be tracked after it is gone from the list.
-			s.Dirty = RecordStatus.Removed;
+			s.Dirty = RecordStatus.Delete;
 			s.Deck.Segments.Remove(s);
 
 			// SegmentsChanged runs inside an Increment/DecrementLoading pair, so the deck can

@@ -820,7 +820,7 @@ namespace PRIVARA.Controls
             CorpProductViewModel.Instance.SelectedProduct = @productRow;
             ModelPhaseConfigurationViewModel.Instance.AddProductConfiguration(@productRow, modelPhaseConfig);
             // The configuration is saved right away, apart from the close-time save.
-            modelPhaseConfig.Dirty = RecordStatus.MODIFIED;
+            modelPhaseConfig.Dirty = RecordStatus.Change;
             modelPhaseConfig.Save();
 
             try
@@ -830,12 +830,12 @@ namespace PRIVARA.Controls
             }
             catch (ConstraintException e)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.GLOBALEDITOR, LogLevelEnum.Error, 0, 0, "UcProductConfiguration.AddProductRow", new StackFrame(0, true).GetFileLineNumber(),
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "UcProductConfiguration.AddProductRow", new StackFrame(0, true).GetFileLineNumber(),
                     string.Format("The product could not be added because of a constraint on the database.\n{0}", e.ExceptionInfo(true)));
             }
             catch (Exception e)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.GLOBALEDITOR, LogLevelEnum.Error, 0, 0, "UcProductConfiguration.AddProductRow", new StackFrame(0, true).GetFileLineNumber(),
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "UcProductConfiguration.AddProductRow", new StackFrame(0, true).GetFileLineNumber(),
                     string.Format("The product could not be added\n{0}", e.ExceptionInfo(true)));
             }
         }
@@ -860,7 +860,7 @@ namespace PRIVARA.Controls
                         // create our ModelProductFormula
                         var mpf = new ModelProductFormulaCl(ppc.ModelPhaseConfigProductsId)
                         {
-                            Dirty = RecordStatus.NEW,
+                            Dirty = RecordStatus.Insert,
                             Formula = string.Empty,
                             CorpProductId = ppc.CorpProductId,
                             Parent = ppc,
@@ -936,7 +936,7 @@ namespace PRIVARA.Controls
             var formula = FormulaEditor.DataContext as ModelProductFormulaCl;
             // Unchanged formulas (GOOD) are not saved again; an emptied formula is deleted rather
             // than stored blank.
-            if (formula == null || formula.Dirty == RecordStatus.GOOD)
+            if (formula == null || formula.Dirty == RecordStatus.Clean)
             {
                 return;
             }
@@ -950,7 +950,7 @@ namespace PRIVARA.Controls
             if (string.IsNullOrEmpty(formula.Formula))
             {
                 // Remove it from our collection.
-                formula.Dirty = RecordStatus.DELETED;
+                formula.Dirty = RecordStatus.Delete;
                 formula.Save();
                 return;
             }
@@ -1066,7 +1066,7 @@ namespace PRIVARA.Controls
                 CorpProductCl product in
                     CorpProductViewModel.Instance.WorkList.Where(
                                                                  p =>
-                                                                  p.Dirty != RecordStatus.GOOD ||
+                                                                  p.Dirty != RecordStatus.Clean ||
                                                                   p.DisplayAttributes.Any(d => d.Dirty != 0))
                                         .ToList())
             {
@@ -1603,11 +1603,11 @@ namespace PRIVARA.Controls
 
             // CheckForSave runs before this check; choosing No cancels the switch to single-user
             // mode, and any other answer goes ahead.
-            if (CurrentCaseCl.Instance.Dirty != RecordStatus.GOOD)
+            if (CurrentCaseCl.Instance.Dirty != RecordStatus.Clean)
             {
                 CaseUtilities.Instance.CheckForSave(result =>
                 {
-                    if (CurrentCaseCl.Instance.Dirty != RecordStatus.GOOD)
+                    if (CurrentCaseCl.Instance.Dirty != RecordStatus.Clean)
                     {
                         switch (result)
                         {

@@ -211,10 +211,10 @@ namespace PRIVARA.Controls
                 return;
             }
 
-            ProjectsViewModel.Instance.SelectedRowStatus = RecordStatus.Updated;
-            if (ProjectsViewModel.Instance.SelectedProject.Status == RecordStatus.None)
+            ProjectsViewModel.Instance.SelectedRowStatus = RecordStatus.Change;
+            if (ProjectsViewModel.Instance.SelectedProject.Status == RecordStatus.Clean)
             {
-                ProjectsViewModel.Instance.SelectedProject.Status = RecordStatus.Updated;
+                ProjectsViewModel.Instance.SelectedProject.Status = RecordStatus.Change;
             }
         }
 

@@ -240,7 +240,7 @@ namespace PRIVARA.Controls
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.Global, LogLevelEnum.Error, 0, 0,
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0,
                     "UcDeckEditorView.ApplyIncrementalDisabled", new StackFrame(0, true).GetFileLineNumber(), ex);
 
             }

@@ -385,13 +385,13 @@ namespace PRIVARA.Controls
 			var goSingle = true;
 
 			// To guard against not being able to go single user, save the current case if dirty.
-			if (CurrentCaseCl.Instance.Dirty != RecordStatus.IsClean)
+			if (CurrentCaseCl.Instance.Dirty != RecordStatus.Clean)
 			{
 				CaseUtilities.Instance.CheckForSave(result =>
 				{
 					// The dirty state is checked again inside the callback because the case may
 					// have become clean by the time it runs.
-					if (CurrentCaseCl.Instance.Dirty == RecordStatus.IsClean)
+					if (CurrentCaseCl.Instance.Dirty == RecordStatus.Clean)
 						return;
 
 					switch (result)

@@ -125,7 +125,7 @@ namespace PRIVARA.Converters
             {
                 // The log entry carries the UOM converter's method name, so failures from both
                 // converters look alike in the log.
-                LogCl.Instance.LogMsg(LogSubsysEnum.Apps, LogLevelEnum.Error, 0, 0, "ConventionProductToUOMLabelConverter.Convert",
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "ConventionProductToUOMLabelConverter.Convert",
                                   new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo(true));
             }
             //

@@ -197,7 +197,7 @@ namespace PRIVARA.PhdSql.GraphPrint
                 HistoryBasis = (History_BasisEnum)ado.GetInt32(GraphPrintConst.pp_HistoryBasisPos),
                 ProjectionBasis = (ProjectionBasisEnum)ado.GetInt32(GraphPrintConst.pp_ProjectionBasisPos),
                 Segments = new phdBaseListCl<GraphSegmentInfoStruc>(),
-                Status = RecordStatus.unknown
+                Status = RecordStatus.Clean
 
             };
         }

@@ -324,7 +324,7 @@ namespace PRIVARA.PhdSql.ScenarioManager {
                     // Clearing the shared work table first ensures only this one row is sent.
                     PhdAdoClass.WorkTable.Rows.Clear();
                     addRowToIUDTable(struc);
-                    if (struc.Status == RecordStatus.NEW) {
+                    if (struc.Status == RecordStatus.Insert) {
                         // New rows go through the id-returning call, and its result is kept in
                         // LastAutoInc so callers can read the generated key after the save.
                         LastAutoInc = PhdAdoClass.IUD_TableWithId("corp.IUD_CorpScenarioQualifierLink", sprocName);
@@ -336,7 +336,7 @@ namespace PRIVARA.PhdSql.ScenarioManager {
                     // The returned copy is marked CURRENT; the struct passed in by the caller is
                     // not changed.
                     workStruc = struc;
-                    workStruc.Status = RecordStatus.CURRENT;
+                    workStruc.Status = RecordStatus.Clean;
                 }
                 catch (Exception ex) {
                     throw new Exception(ex.Message);
@@ -361,14 +361,14 @@ namespace PRIVARA.PhdSql.ScenarioManager {
                     // method never opens or closes one.
                     PhdAdoClass.ClearRows();
                     addRowToIUDTable(struc);
-                    if (struc.Status == RecordStatus.NEW) {
+                    if (struc.Status == RecordStatus.Insert) {
                         LastAutoInc = ado.IUD_TableWithId("IUD_CorpScenarioQualifierLink", "InTable", PhdAdoClass.WorkTable);
                     }
                     else {
                         ado.IUD_Table("IUD_CorpScenarioQualifierLink", "InTable", PhdAdoClass.WorkTable, true);
                     }
                     workStruc = struc;
-                    workStruc.Status = RecordStatus.CURRENT;
+                    workStruc.Status = RecordStatus.Clean;
                 }
                 catch (Exception ex) {
                     throw new Exception(ex.Message);
@@ -395,10 +395,10 @@ namespace PRIVARA.PhdSql.ScenarioManager {
                     // Rows marked NOT_CURRENT are skipped, and CURRENT rows send nothing, so only
                     // new or changed rows from the live list reach the work table.
                     for (int i = 0; i < workList.Count; i++) {
-                        if (workList[i].Status == RecordStatus.NOT_CURRENT) {
+                        if (workList[i].Status == RecordStatus.Clean) {
                             continue;
                         }
-                        if (workList[i].Status != RecordStatus.CURRENT) {
+                        if (workList[i].Status != RecordStatus.Clean) {
                             addRowToIUDTable(workList[i]);
                         }
                     }
@@ -430,10 +430,10 @@ namespace PRIVARA.PhdSql.ScenarioManager {
                 try {
                     PhdAdoClass.ClearRows();
                     for (int i = 0; i < workList.Count; i++) {
-                        if (workList[i].Status == RecordStatus.NOT_CURRENT) {
+                        if (workList[i].Status == RecordStatus.Clean) {
                             continue;
                         }
-                        if (workList[i].Status != RecordStatus.CURRENT) {
+                        if (workList[i].Status != RecordStatus.Clean) {
                             addRowToIUDTable(workList[i]);
                         }
                     }
@@ -455,7 +455,7 @@ namespace PRIVARA.PhdSql.ScenarioManager {
         protected void addRowToIUDTable(CorpScenarioQualifierLinkStruc struc) {
             // CURRENT rows already match the server, so they add no row; this is why setById and
             // setAll send nothing for unchanged data.
-            if (struc.Status == RecordStatus.CURRENT) {
+            if (struc.Status == RecordStatus.Clean) {
                 return;
             }
 
@@ -468,7 +468,7 @@ namespace PRIVARA.PhdSql.ScenarioManager {
                      struc.QualifierSequence,
                      struc.Status,
                      0 };
-            if (struc.Status == RecordStatus.NEW) {
+            if (struc.Status == RecordStatus.Insert) {
                 // A new row passes 5 to addRowToTable, pointing at the last slot of p, which lines
                 // up with the SysId column; other rows are added with the whole array.
                 addRowToTable(p, 5);
@@ -605,7 +605,7 @@ namespace PRIVARA.PhdSql.ScenarioManager {
             evMgr.Fire<CorpScenarioQualifierLinkEvEnum, PhdDbEventArgs<CorpScenarioQualifierLinkStruc>>(CorpScenarioQualifierLinkEvEnum.CorpScenarioQualifierLinkListChanged, this, de);
             // A row whose status changes to DELETED is moved into the deleted list so setAll sends
             // it to the server.
-            if (data.Status == RecordStatus.DELETED) {
+            if (data.Status == RecordStatus.Delete) {
                 WorkList.saveToDeleted(data);
             }
             workList.ListDirty = true;

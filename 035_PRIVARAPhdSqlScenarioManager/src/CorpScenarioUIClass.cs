@@ -341,7 +341,7 @@ namespace PRIVARA.PhdSql.ScenarioManager
                 // The id assigned on save is copied into the settings, and the settings are marked
                 // Unchanged so that a later SetAll does not write them again.
                 received.settings.CorpScenarioId = received.CorpScenarioId;
-                received.settings.Status = RecordStatus.Unchanged;
+                received.settings.Status = RecordStatus.Clean;
 
                 return received;
             }
@@ -574,7 +574,7 @@ namespace PRIVARA.PhdSql.ScenarioManager
                 if (String.Compare(ls.Label, oldLabel, true) == 0)
                 {
                     ls.Label = newLabel;
-                    ls.Status = RecordStatus.Update;
+                    ls.Status = RecordStatus.Change;
                 }
                 for (int j = 0; j < ls.linkedScenarios.Count; j++)
                 {
@@ -582,12 +582,12 @@ namespace PRIVARA.PhdSql.ScenarioManager
                     if (String.Compare(ch.ScenarioLabel, oldLabel, true) == 0)
                     {
                         ch.ScenarioLabel = newLabel;
-                        ch.Status = RecordStatus.Update;
+                        ch.Status = RecordStatus.Change;
                     }
                     if (String.Compare(ch.LinkedScenarioLabel, oldLabel, true) == 0)
                     {
                         ch.LinkedScenarioLabel = newLabel;
-                        ch.Status = RecordStatus.Update;
+                        ch.Status = RecordStatus.Change;
                     }
                 }
             }

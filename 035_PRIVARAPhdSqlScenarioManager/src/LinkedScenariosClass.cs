@@ -143,14 +143,14 @@ namespace PRIVARA.PhdSql.ScenarioManager {
                             SetRow();
                             // Marking the child NotChanged makes AddDataRow skip it on the next
                             // save.
-                            tempStruc.Status = RecordStatus.NotChanged;
+                            tempStruc.Status = RecordStatus.Clean;
                         }
 
                         for (int chIdx = 0; chIdx < workList[idx].linkedScenarios.Count; chIdx++) {
                             tempStruc = workList[idx].linkedScenarios[chIdx];
                             AddDataRow(tempStruc);
                             SetRow();
-                            tempStruc.Status = RecordStatus.NotChanged;
+                            tempStruc.Status = RecordStatus.Clean;
                         }
                     }
 
@@ -180,7 +180,7 @@ namespace PRIVARA.PhdSql.ScenarioManager {
             // The loop runs backwards because RemoveAt shifts later entries down, and a forward
             // loop would skip the entry after each one removed.
             for (int idx = workList.Count - 1; idx >= 0; idx--) {
-                if (workList[idx].Status == RecordStatus.Deleted) {
+                if (workList[idx].Status == RecordStatus.Delete) {
                     PhdAdoClass.clearParameters();
                     PhdAdoClass.AddInputParameter<string>("inLabel", workList[idx].Label);
                     // One delete runs for each Deleted parent. It removes every row with that
@@ -446,7 +446,7 @@ namespace PRIVARA.PhdSql.ScenarioManager {
                     if (childStruc.LinkedScenarioLabel.Contains(" (Default)")) {
                         childStruc.LinkedScenarioLabel = childStruc.LinkedScenarioLabel.Replace(" (Default)", string.Empty);
                     }
-                    childStruc.Status = RecordStatus.Deleted;
+                    childStruc.Status = RecordStatus.Delete;
                     AddDataRow(childStruc);
                 }
             }
@@ -459,7 +459,7 @@ namespace PRIVARA.PhdSql.ScenarioManager {
 
         private void AddDataRow(ChildLinkedScenariosStruc childStruc) {
             // Rows that have not changed are never sent and never added to newLinkedScenarios.
-            if (childStruc.Status == RecordStatus.NotChanged) {
+            if (childStruc.Status == RecordStatus.Clean) {
                 return;
             }
             var workRow = childLinkedTable.NewRow();
@@ -487,7 +487,7 @@ namespace PRIVARA.PhdSql.ScenarioManager {
             childLinkedTable.Rows.Add(workRow);
             // Deleted rows are written but not added to newLinkedScenarios. Only New and Updated
             // links are passed on.
-            if (childStruc.Status == RecordStatus.New || childStruc.Status == RecordStatus.Updated) {
+            if (childStruc.Status == RecordStatus.Insert || childStruc.Status == RecordStatus.Change) {
                 newLinkedScenarios.addScenarios(childStruc.ScenarioLabel, childStruc.LinkedScenarioLabel);
             }
         }

@@ -213,7 +213,7 @@ namespace PRIVARA.PhdSql.ScenarioManager
                     for (int ndx = workList.Count - 1; ndx >= 0; ndx--)
                     {
                         struc = workList[ndx];
-                        if (struc.Status == RecordStatus.Deleted)
+                        if (struc.Status == RecordStatus.Delete)
                         {
                             workList.RemoveAt(ndx);
                             // struc still has status Deleted here, so SetRow calls deleteByPk for
@@ -227,7 +227,7 @@ namespace PRIVARA.PhdSql.ScenarioManager
                     for (int ndx = 0; ndx < workList.Count; ndx++)
                     {
                         struc = workList[ndx];
-                        if (struc.Status == RecordStatus.Modified)
+                        if (struc.Status == RecordStatus.Change)
                         {
                            SetRow(ref struc);
                         }
@@ -238,7 +238,7 @@ namespace PRIVARA.PhdSql.ScenarioManager
                     for (int ndx = 0; ndx < workList.Count; ndx++)
                     {
                         struc = workList[ndx];
-                        if (struc.Status == RecordStatus.NewOk)
+                        if (struc.Status == RecordStatus.Insert)
                         {
                             SetRow(ref struc);
                         }
@@ -322,15 +322,15 @@ namespace PRIVARA.PhdSql.ScenarioManager
             // DontTouch, None and any other status fall through and write nothing.
             switch (struc.Status)
             {
-                case RecordStatus.NewOk:
+                case RecordStatus.Insert:
                     // Only new rows take the id returned by the upsert. Modified rows keep their
                     // existing CorpScenarioId, and the returned value is discarded.
                     struc.CorpScenarioId = UpsertTable(ref struc, PhdAdoClass);
                     break;
-                case RecordStatus.Modified:
+                case RecordStatus.Change:
                     UpsertTable(ref struc, PhdAdoClass);
                     break;
-                case RecordStatus.Deleted:
+                case RecordStatus.Delete:
                     deleteByPk(struc);
                     break;
                 default:
@@ -508,7 +508,7 @@ namespace PRIVARA.PhdSql.ScenarioManager
                                        PhdAdoClass.Command.Parameters.Count - 1);
 
             // Reset after the write so a later setAll does not write the same row again.
-            struc.Status = RecordStatus.None;
+            struc.Status = RecordStatus.Clean;
             return outAutoId;
         }
 
@@ -709,7 +709,7 @@ namespace PRIVARA.PhdSql.ScenarioManager
 
             // A change to Deleted status parks the row in the deleted list, so setAll deletes it
             // from the database.
-            if (data.Status == RecordStatus.Deleted)
+            if (data.Status == RecordStatus.Delete)
             {
                 WorkList.saveToDeleted(data);
             }

@@ -140,7 +140,7 @@ namespace PRIVARA.PhdSql.ScenarioManager {
           opened = OpenConn(true);
           for (int i1 = 0; i1 < struc.QualifierTypes.Count; i1++) {
             var typeStruc = struc.QualifierTypes[i1];
-            if (typeStruc.Status != RecordStatus.None) {
+            if (typeStruc.Status != RecordStatus.Clean) {
               this.SetLinks(typeStruc, struc.CorpScenarioId);
             }
           }
@@ -172,23 +172,23 @@ namespace PRIVARA.PhdSql.ScenarioManager {
         qualStruc = struc.Qualifiers[i1];
         // An unchanged row is treated as ReadOnly so it is still written and its sequence follows
         // any reordering in the list.
-        if (qualStruc.Status == RecordStatus.None) { qualStruc.Status = RecordStatus.ReadOnly; }
+        if (qualStruc.Status == RecordStatus.Clean) { qualStruc.Status = RecordStatus.Clean; }
         switch (qualStruc.Status) {
-          case RecordStatus.IsNew:
+          case RecordStatus.Insert:
             // New rows come back with the identity the database assigned. Status is reset to None
             // so the next save does not insert them again.
             qualStruc.SysId = this.UpsertScenarioQualifierLink(scenId, qualStruc.CorpQualifierId,
-              struc.CorpQualifierTypeId, i1 + 1, qualStruc.SysId, RecordStatus.IsNew);
-            qualStruc.Status = RecordStatus.None;
+              struc.CorpQualifierTypeId, i1 + 1, qualStruc.SysId, RecordStatus.Insert);
+            qualStruc.Status = RecordStatus.Clean;
             break;
 
-          case RecordStatus.ReadOnly:
+          case RecordStatus.Clean:
             this.UpsertScenarioQualifierLink(scenId, qualStruc.CorpQualifierId, struc.CorpQualifierTypeId,
-              i1 + 1, qualStruc.SysId, RecordStatus.ReadOnly);
-            qualStruc.Status = RecordStatus.None;
+              i1 + 1, qualStruc.SysId, RecordStatus.Clean);
+            qualStruc.Status = RecordStatus.Clean;
             break;
 
-          case RecordStatus.Deleted:
+          case RecordStatus.Delete:
             this.DeleteLinkbyPk(qualStruc.SysId);
             break;
         }
@@ -211,11 +211,11 @@ namespace PRIVARA.PhdSql.ScenarioManager {
           typeStruc = workList[i1].QualifierTypes[i2];
           for (int i3 = 0; i3 < typeStruc.Qualifiers.Count; i3++) {
             qualStruc = typeStruc.Qualifiers[i3];
-            if (qualStruc.SysId > 0 || qualStruc.Status != RecordStatus.Deleted) {
+            if (qualStruc.SysId > 0 || qualStruc.Status != RecordStatus.Delete) {
               if (qualStruc.QualTypeId <= 0) {
                 qualStruc.QualTypeId = typeStruc.CorpQualifierTypeId;
               }
-              if (qualStruc.Status != RecordStatus.Deleted) {
+              if (qualStruc.Status != RecordStatus.Delete) {
                 this.AddTableRow(scenStruc.CorpScenarioId, scenStruc.Label, qualStruc, i3,
                   dt);
               }
@@ -242,11 +242,11 @@ namespace PRIVARA.PhdSql.ScenarioManager {
           typeStruc = workList[i1].QualifierTypes[i2];
           for (int i3 = 0; i3 < typeStruc.Qualifiers.Count; i3++) {
             qualStruc = typeStruc.Qualifiers[i3];
-            if (qualStruc.SysId > 0 || qualStruc.Status != RecordStatus.Deleted) {
+            if (qualStruc.SysId > 0 || qualStruc.Status != RecordStatus.Delete) {
               if (qualStruc.QualTypeId <= 0) {
                 qualStruc.QualTypeId = typeStruc.CorpQualifierTypeId;
               }
-              if (qualStruc.Status == RecordStatus.Deleted) {
+              if (qualStruc.Status == RecordStatus.Delete) {
                 this.AddTableRow(scenStruc.CorpScenarioId, scenStruc.Label, qualStruc, i3,
                   dt);
               }
@@ -290,8 +290,8 @@ namespace PRIVARA.PhdSql.ScenarioManager {
       dr[3] = qualStruc.CorpQualifierId;
       dr[4] = scenLabel;
       dr[5] = qualStruc.Label;
-      if (qualStruc.Status == RecordStatus.None) {
-        dr[6] = (int)RecordStatus.ReadOnly;
+      if (qualStruc.Status == RecordStatus.Clean) {
+        dr[6] = (int)RecordStatus.Clean;
       } else {
         dr[6] = (int)qualStruc.Status;
       }
@@ -328,10 +328,10 @@ namespace PRIVARA.PhdSql.ScenarioManager {
       insertStruc.CorpQualifierId = qualStruc.CorpQualifierId;
       insertStruc.QualTypeId = qualTypes.CorpQualifierTypeId;
       insertStruc.Sequence = pos;
-      insertStruc.Status = RecordStatus.IsNew;
+      insertStruc.Status = RecordStatus.Insert;
       insertStruc.SysId = -1;
       // Marking the type changes its status from None, so setById includes it in the next save.
-      qualTypes.Status = RecordStatus.IsNew;
+      qualTypes.Status = RecordStatus.Insert;
       if (qualTypes.Qualifiers.Count == 1) {
         pos = 0;
       } else if (pos >= qualTypes.Qualifiers.Count) {
@@ -346,7 +346,7 @@ namespace PRIVARA.PhdSql.ScenarioManager {
     public void RemoveLinkAt(int pos, CorpQualifierTypeStruc qualTypes) {
       if (qualTypes.Qualifiers.Count == 1) { return; }
       if (pos < 0 || pos >= qualTypes.Qualifiers.Count - 1) { return; }
-      qualTypes.Status = RecordStatus.ReadOnly;
+      qualTypes.Status = RecordStatus.Clean;
       qualTypes.Qualifiers.RemoveAt(pos);
     }
     /// <summary>
@@ -358,7 +358,7 @@ namespace PRIVARA.PhdSql.ScenarioManager {
       if (qualTypes.Qualifiers.Count == 1) { return; }
       if (fromPos < 0 || fromPos > qualTypes.Qualifiers.Count - 1) { return; }
       if (toPos < 0 || toPos > qualTypes.Qualifiers.Count - 1) { return; }
-      qualTypes.Status = RecordStatus.ReadOnly;
+      qualTypes.Status = RecordStatus.Clean;
       workStruc.Abbr = qualTypes.Qualifiers[fromPos].Abbr;
       workStruc.CorpQualifierId = qualTypes.Qualifiers[fromPos].CorpQualifierId;
       workStruc.DoNotDelete = false;
@@ -370,7 +370,7 @@ namespace PRIVARA.PhdSql.ScenarioManager {
       // inserting a new one.
       workStruc.Sequence = toPos;
       workStruc.SysId = qualTypes.Qualifiers[fromPos].SysId;
-      workStruc.Status = RecordStatus.ReadOnly;
+      workStruc.Status = RecordStatus.Clean;
 
       qualTypes.Qualifiers.RemoveAt(fromPos);
       // Removing from the list appears to record the item in DeletedList. Dropping that last entry
@@ -460,7 +460,7 @@ namespace PRIVARA.PhdSql.ScenarioManager {
       this.PhdAdoClass.AddInputParameter<int>("inQualifierSequence", seq);
       this.PhdAdoClass.AddInputParameter<int>("inSysId", SysId);
       this.PhdAdoClass.AddOutputParameter<int>("outAutoId");
-      if (stat == RecordStatus.IsNew) {
+      if (stat == RecordStatus.Insert) {
         // The index passed is that of the last parameter added, which is outAutoId.
         outValue = this.PhdAdoClass.ExecuteNonQueryOut(SQL, CommandType.Text, 
           this.PhdAdoClass.Command.Parameters.Count - 1);
@@ -577,7 +577,7 @@ namespace PRIVARA.PhdSql.ScenarioManager {
         ScenarioId = this.PhdAdoClass.GetInt32(CorpScenarioIdPos),
         Sequence = this.PhdAdoClass.GetInt32(QualifierSequencePos),
         SysId = this.PhdAdoClass.GetInt32(SysIdPos),
-        Status = RecordStatus.None };
+        Status = RecordStatus.Clean };
     }
     private void PrimeOrdinals() {
       CorpScenarioIdPos = this.PhdAdoClass.GetOrdinal(CorpScenarioIdLbl);
@@ -610,7 +610,7 @@ namespace PRIVARA.PhdSql.ScenarioManager {
       var args = new PhdDbEventArgs<ScenarioQualifierStruc>(data, "CorpScenarioList");
       this.evMgr.Fire<ScenarioQEvEnum, PhdDbEventArgs<ScenarioQualifierStruc>>(ScenarioQEvEnum.CorpScenarioListChanged, this, args);
       // Deleted entries are kept in the deleted list so a later save can remove them.
-      if (data.Status == RecordStatus.Deleted) { this.WorkList.saveToDeleted(data); }
+      if (data.Status == RecordStatus.Delete) { this.WorkList.saveToDeleted(data); }
       workList.ListDirty = true;
     }
     protected override void ListDeleteEventHandler(object sender, ScenarioQualifierStruc data) {

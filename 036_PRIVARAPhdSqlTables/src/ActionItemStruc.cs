@@ -27,7 +27,7 @@ namespace PRIVARA.PhdSql.Tables
             this.ActType = 0;
             this.CannedOnly = false;
 
-            this.Status = RecordStatus.Active;
+            this.Status = RecordStatus.Clean;
         }
 
         public override bool Equals(Object struc)

@@ -69,7 +69,7 @@ namespace PRIVARA.PhdSql.Tables
             DisplayLabel = string.Empty;
             DataType = string.Empty;
             EditStatus = 0;
-            Status = RecordStatus.Current;
+            Status = RecordStatus.Clean;
         }
 
         #endregion

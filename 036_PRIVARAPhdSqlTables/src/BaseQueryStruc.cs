@@ -90,7 +90,7 @@ namespace PRIVARA.PhdSql.Tables
         public void Clear()
         {
             BaseQueryId = -1;
-            Status = RecordStatus.Current;
+            Status = RecordStatus.Clean;
         }
 
         #endregion

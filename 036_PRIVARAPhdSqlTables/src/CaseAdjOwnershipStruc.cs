@@ -38,7 +38,7 @@ namespace PRIVARA.PhdSql.Tables
 			ProductLabel = string.Empty;
 			// BadType marks a product type not yet set.
 			ProductType = Product_TypesEnum.BadType;
-			Status = RecordStatus.OkUnChanged;
+			Status = RecordStatus.Clean;
 		}
 
 		// overrides

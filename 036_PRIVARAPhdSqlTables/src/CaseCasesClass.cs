@@ -255,7 +255,7 @@ namespace PRIVARA.PhdSql.Tables
 
             // A notInPhd record needs no database work, so it comes back as it was and no
             // connection is opened.
-            if (struc.Status == RecordStatus.notInPhd)
+            if (struc.Status == RecordStatus.Clean)
             {
                 return struc;
             }
@@ -270,17 +270,17 @@ namespace PRIVARA.PhdSql.Tables
 
                 switch (struc.Status)
                 {
-                    case RecordStatus.inserted:
+                    case RecordStatus.Insert:
                         returnStruc = insertRow(struc);
                         break;
 
-                    case RecordStatus.updated:
+                    case RecordStatus.Change:
                         // actualCaseId lets the update target a different stored case id than the
                         // one held in the struct.
                         returnStruc = updateRow(struc, actualCaseId);
                         break;
 
-                    case RecordStatus.deleted:
+                    case RecordStatus.Delete:
                         // A delete returns the empty struct created above, not the deleted one.
                         deleteRow(struc);
                         break;
@@ -635,7 +635,7 @@ Cases.Cases.CaseCaseId = inTbl.CaseCaseId";
             // Add the newly inserted rows to the data table
             PhdAdoClass.ClearRows();
             // Inserted rows go through the insert row layout with an auto column number of zero.
-            addListToTable(RecordStatus.inserted, 0);
+            addListToTable(RecordStatus.Insert, 0);
 
             // Special table types must be used that correspond to the
             // user defined db type.
@@ -648,7 +648,7 @@ Cases.Cases.CaseCaseId = inTbl.CaseCaseId";
             PhdAdoClass.ClearRows();
             // Only rows marked updated are copied, and the update joins on CaseCaseId from the
             // table.
-            addListToTable(RecordStatus.updated);
+            addListToTable(RecordStatus.Change);
 
             // Special table types must be used that correspond to the
             // user defined db type.
@@ -820,7 +820,7 @@ Cases.Cases.CaseCaseId = inTbl.CaseCaseId";
                 // counts as in step with the database.
                 retStruc = struc;
                 retStruc.NextInsertedId = 0;
-                retStruc.Status = RecordStatus.notInPhd;
+                retStruc.Status = RecordStatus.Clean;
                 retStruc.CaseCaseId = newId;
 
                 // LastAutoInc keeps the most recent identity returned by this table.
@@ -905,7 +905,7 @@ Cases.Cases.CaseCaseId = inTbl.CaseCaseId";
             ado.ExecuteNonQuery();
 
             retStruc = struc;
-            retStruc.Status = RecordStatus.notInPhd;
+            retStruc.Status = RecordStatus.Clean;
             // The work list entry for this struct is replaced with the updated copy, now marked
             // notInPhd.
             workList[struc] = retStruc;
@@ -956,7 +956,7 @@ Cases.Cases.CaseCaseId = inTbl.CaseCaseId";
 
             // A change to deleted status moves the record into DeletedList, which
             // deleteAllFromList sends to the database.
-            if (data.Status == RecordStatus.deleted)
+            if (data.Status == RecordStatus.Delete)
             {
                 WorkList.saveToDeleted(data);
             }

@@ -552,7 +552,7 @@ namespace PRIVARA.PhdSql.Tables
             this.OnShore = true;
             this.DeepWater = false;
 
-            this.Status = RecordStatus.none;
+            this.Status = RecordStatus.Clean;
         }
 
 

@@ -66,7 +66,7 @@ namespace PRIVARA.PhdSql.Tables {
             W_WellboreId = -1;
             W_Wellnumber = String.Empty;
 
-            Status = RecordStatus.None;
+            Status = RecordStatus.Clean;
         }
 
         public override bool Equals(Object struc) {

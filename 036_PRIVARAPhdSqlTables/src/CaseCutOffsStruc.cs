@@ -46,7 +46,7 @@ namespace PRIVARA.PhdSql.Tables
             ProductLabel = string.Empty;
             NunitLabel = string.Empty;
             DunitLabel = string.Empty;
-            this.Status = RecordStatus.none;
+            this.Status = RecordStatus.Clean;
         }
 
 

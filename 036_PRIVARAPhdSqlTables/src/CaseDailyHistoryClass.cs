@@ -351,19 +351,19 @@ namespace PRIVARA.PhdSql.Tables
 
                     // New rows go through the call that returns the generated identity. That value
                     // is kept in LastAutoInc and written back into the returned record's key.
-                    if (struc.Status == RecordStatus.New)
+                    if (struc.Status == RecordStatus.Insert)
                         LastAutoInc = PhdAdoClass.IUD_TableWithId("IUD_CaseDailyProduction", spStr);
                     else
                         PhdAdoClass.IUD_Table("IUD_CaseDailyProduction", spStr);
 
                     newStruc = struc;
 
-                    if (struc.Status == RecordStatus.New)
+                    if (struc.Status == RecordStatus.Insert)
                         newStruc.CaseDailyHistoryId = LastAutoInc;
 
                     // After a successful write the record counts as saved, so a later setAll will
                     // not send it again.
-                    newStruc.Status = RecordStatus.UnChanged;
+                    newStruc.Status = RecordStatus.Clean;
                 }
                 catch (PhdDbException exception)
                 {
@@ -393,16 +393,16 @@ namespace PRIVARA.PhdSql.Tables
                     PhdAdoClass.ClearRows();
                     addRowToIUDTable(struc);
 
-                    if (struc.Status == RecordStatus.New)
+                    if (struc.Status == RecordStatus.Insert)
                         LastAutoInc = ado.IUD_TableWithId("IUD_CaseDailyProduction", "InTable", PhdAdoClass.WorkTable);
                     else
                         ado.IUD_Table("IUD_CaseDailyProduction", "InTable", PhdAdoClass.WorkTable, true);
 
                     newStruc = struc;
-                    if (struc.Status == RecordStatus.New)
+                    if (struc.Status == RecordStatus.Insert)
                         newStruc.CaseDailyHistoryId = LastAutoInc;
 
-                    newStruc.Status = RecordStatus.UnChanged;
+                    newStruc.Status = RecordStatus.Clean;
                 }
                 catch (PhdDbException exception)
                 {
@@ -442,7 +442,7 @@ namespace PRIVARA.PhdSql.Tables
                     for (int i = 0; i < workList.Count; i++)
                     {
                         // Unchanged rows are skipped here, and addRowToIUDTable skips them again.
-                        if (workList[i].Status != RecordStatus.UnChanged)
+                        if (workList[i].Status != RecordStatus.Clean)
                             addRowToIUDTable(workList[i]);
                     }
 
@@ -480,13 +480,13 @@ namespace PRIVARA.PhdSql.Tables
         protected void addRowToIUDTable(CaseDailyHistoryStruc struc)
         {
             // Unchanged records are never sent, so calling this for every row is harmless.
-            if (struc.Status == RecordStatus.UnChanged)
+            if (struc.Status == RecordStatus.Clean)
                 return;
 
             // The value order here must match the column order in buildTableSchema: id, CaseId,
             // ProductId, CorpScenarioId, ProductionDay, ProductionValue. Status lands in the last
             // column, RowAction, which tells the procedure whether to insert, update or delete.
-            if (struc.Status == RecordStatus.New)
+            if (struc.Status == RecordStatus.Insert)
                 addRowToTable(new object[] { struc.CaseDailyHistoryId, struc.CaseId,
                                       struc.ProductId, struc.CorpScenarioId,
                                       struc.ProductionDay, struc.ProductionValue,
@@ -610,7 +610,7 @@ namespace PRIVARA.PhdSql.Tables
 
             // A record whose status changed to Deleted is kept in the deleted list. That is how
             // setAll still sends the delete after the row leaves the visible list.
-            if (data.Status == RecordStatus.Deleted)
+            if (data.Status == RecordStatus.Delete)
                 WorkList.saveToDeleted(data);
 
             workList.ListDirty = true;

@@ -110,7 +110,7 @@ namespace PRIVARA.PhdSql.Tables
             this.ProductionDay = CurrentUser.DefaultDate;
             this.ProductionValue = 0.0;
             this.NextInsertedId = 0;
-            this.Status = RecordStatus.none;
+            this.Status = RecordStatus.Clean;
         }
 
 

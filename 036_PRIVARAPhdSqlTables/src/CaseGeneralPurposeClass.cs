@@ -306,7 +306,7 @@ namespace PRIVARA.PhdSql.Tables
 
             // Check the status field of the structure
             // If UnChanted, go back with nothing to do
-            if (struc.Status == RecordStatus.UnChanged)
+            if (struc.Status == RecordStatus.Clean)
                 return (struc);
 
 
@@ -324,17 +324,17 @@ namespace PRIVARA.PhdSql.Tables
                 {
                     // An insert runs without its own transaction; only update and delete begin one
                     // here.
-                    case RecordStatus.Added:
+                    case RecordStatus.Insert:
                         retReferenceStruc = insertRow(struc);
                         break;
 
-                    case RecordStatus.Changed:
+                    case RecordStatus.Change:
                         PhdAdoClass.BeginTransaction();
                         transactionOpened = true;
                         retReferenceStruc = updateRow(struc);
                         break;
 
-                    case RecordStatus.Deleted:
+                    case RecordStatus.Delete:
                         PhdAdoClass.BeginTransaction();
                         transactionOpened = true;
                         deleteRow(struc);
@@ -535,14 +535,14 @@ namespace PRIVARA.PhdSql.Tables
             // The shared row table is cleared before each phase, so delete, update and insert rows
             // never mix.
             PhdAdoClass.ClearRows();
-            addListToTable(RecordStatus.Added);
+            addListToTable(RecordStatus.Insert);
             PhdAdoClass.UpdateRows(TableTypeName, InsertRowsSql);
         }
 
         private void updateAllFromList()
         {
             PhdAdoClass.ClearRows();
-            addListToTable(RecordStatus.Changed);
+            addListToTable(RecordStatus.Change);
             PhdAdoClass.UpdateRows(TableTypeName, UpdateRowsSql);
         }
 
@@ -732,7 +732,7 @@ namespace PRIVARA.PhdSql.Tables
                 returnStruc = struc;
                 // The cached copy in workList is replaced with an UnChanged one, so a later setAll
                 // does not write the same row again.
-                returnStruc.Status = RecordStatus.UnChanged;
+                returnStruc.Status = RecordStatus.Clean;
                 workList[struc] = returnStruc;
             }
             catch (PhdDbException pExp)
@@ -817,7 +817,7 @@ namespace PRIVARA.PhdSql.Tables
 
             // Rows marked Deleted are queued in DeletedList. This is the list deleteAllFromList
             // sends to the database.
-            if (data.Status == RecordStatus.Deleted)
+            if (data.Status == RecordStatus.Delete)
             {
                 base.WorkList.saveToDeleted(data);
             }

@@ -108,7 +108,7 @@ namespace PRIVARA.PhdSql.Tables {
             OilGather = string.Empty;
             Area = 0;
             NextInsertedId = 0;
-            Status = RecordStatus.Unchanged;
+            Status = RecordStatus.Clean;
         }
 
         public override bool Equals(object struc) {

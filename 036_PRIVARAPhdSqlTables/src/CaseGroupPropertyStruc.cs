@@ -205,7 +205,7 @@ namespace PRIVARA.PhdSql.Tables
          NormalizeOn = NormalizeOnEnum.EOCApportionedFinalCase;
          BeginNormalization = BeginNormalizationEnum.EOCApportionedFinalCase;
          // A cleared instance is marked New whatever its earlier status was.
-         Status = RecordStatus.New;
+         Status = RecordStatus.Insert;
       }
       #region Data members
 

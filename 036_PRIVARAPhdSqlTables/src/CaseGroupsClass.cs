@@ -299,19 +299,19 @@ namespace PRIVARA.PhdSql.Tables
             // |1=Add|2=Update|3=Delete|0=Saved|}
             switch (localStruc.Status)
             {
-              case RecordStatus.Added:
+              case RecordStatus.Insert:
                 {
                   UpsertTable(ref localStruc, PhdAdoClass);
                   workList[i] = localStruc;
                   break;
                 }
-              case RecordStatus.Modified:
+              case RecordStatus.Change:
                 {
                   UpsertTable(ref localStruc, PhdAdoClass);
                   workList[i] = localStruc;
                   break;
                 }
-              case RecordStatus.Deleted:
+              case RecordStatus.Delete:
                 {
                   deleteByPk(localStruc);
                   break;
@@ -498,7 +498,7 @@ namespace PRIVARA.PhdSql.Tables
                                             CommandType.StoredProcedure,
                                             index);
       // Marks the row Saved so a later setAll does not write it again.
-      struc.Status = RecordStatus.Saved;
+      struc.Status = RecordStatus.Clean;
 
       return outResult;
     }
@@ -514,7 +514,7 @@ namespace PRIVARA.PhdSql.Tables
       bool retVal = true;
       bool getDups = false;
 
-      if (struc.Status != RecordStatus.Modified)
+      if (struc.Status != RecordStatus.Change)
         return retVal;
 
       if (struc.origSumPlot == struc.SumPlot)
@@ -945,7 +945,7 @@ namespace PRIVARA.PhdSql.Tables
 
       // A row changed to Deleted is copied to the deleted list so that setAll removes it in its
       // first loop.
-      if (data.Status == RecordStatus.Deleted)
+      if (data.Status == RecordStatus.Delete)
         base.WorkList.saveToDeleted(data);
 
       workList.ListDirty = true;

@@ -200,14 +200,14 @@ namespace PRIVARA.PhdSql.Tables {
 				
 					// New rows go through IUD_TableWithId so the generated key comes back; other
 					// statuses need no key back.
-					if (struc.Status == RecordStatus.New) {																										
+					if (struc.Status == RecordStatus.Insert) {																										
 						LastAutoInc = PhdAdoClass.IUD_TableWithId("IUD_CaseIdCodeEntry", sqlFunction);																								
 					} else {
 						PhdAdoClass.IUD_Table("IUD_CaseIdCodeEntry", sqlFunction);						
 					}
 											
 					retStruc = struc;
-					if (struc.Status == RecordStatus.New) {						
+					if (struc.Status == RecordStatus.Insert) {						
 						// The returned struc is the same object passed in, so the caller's struc
 						// receives the new key and is marked Clean.
 						retStruc.CaseIdCodeEntryId = LastAutoInc;
@@ -234,7 +234,7 @@ namespace PRIVARA.PhdSql.Tables {
 					PhdAdoClass.ClearRows();					
 					addRowToIUDTable(struc);					
 					
-					if (struc.Status == RecordStatus.New) {																										
+					if (struc.Status == RecordStatus.Insert) {																										
 						// This goes through the supplied ado but builds the rows in this
 						// instance's own work table. The generated id is taken from that call.
 						LastAutoInc = ado.IUD_TableWithId("IUD_CaseIdCodeEntry", "inTable", PhdAdoClass.WorkTable);																								
@@ -243,7 +243,7 @@ namespace PRIVARA.PhdSql.Tables {
 					}
 						
 					retStruc = struc;
-					if (struc.Status == RecordStatus.New) {						
+					if (struc.Status == RecordStatus.Insert) {						
 						retStruc.CaseIdCodeEntryId = LastAutoInc;
                     }
 					retStruc.Status = RecordStatus.Clean;	
@@ -273,7 +273,7 @@ namespace PRIVARA.PhdSql.Tables {
 					// Deletions are sent from DeletedList instead, and everything goes to the
 					// database in a single IUD call.
 					for (int i = 0; i < workList.Count; i++) {						
-						if (workList[i].Status != RecordStatus.Deleted)	{							
+						if (workList[i].Status != RecordStatus.Delete)	{							
 							if (workList[i].Status != RecordStatus.Clean) {	
 								addRowToIUDTable(workList[i]);																	
 							}
@@ -311,7 +311,7 @@ namespace PRIVARA.PhdSql.Tables {
                 return;
             }
 			
-			if (struc.Status == RecordStatus.New) {
+			if (struc.Status == RecordStatus.Insert) {
                 switch (struc.CorpIdCodeType) {
                     // An entry whose CorpIdCodeType is not Text, Numeric or Date adds no row, so
                     // it is silently left out of the save.
@@ -468,7 +468,7 @@ namespace PRIVARA.PhdSql.Tables {
 		protected override void ListChangeEventHandler(object sender, CaseIdCodeEntryStruc data) {
 			PhdDbEventArgs <CaseIdCodeEntryStruc> args = new PhdDbEventArgs <CaseIdCodeEntryStruc>(data, "CaseIdCodeEntryList");
 			evMgr.Fire(CaseIdCodeEntryEvEnum.CaseIdCodeEntryListChanged, this, args);
-			if (data.Status == RecordStatus.Deleted) {
+			if (data.Status == RecordStatus.Delete) {
 				// Keeping deleted entries aside is what lets setAll send them after they leave the
 				// visible list.
 				WorkList.saveToDeleted(data);

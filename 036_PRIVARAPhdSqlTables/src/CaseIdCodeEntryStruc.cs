@@ -97,7 +97,7 @@ namespace PRIVARA.PhdSql.Tables {
             DoubleValue = 0;
             StringValue = string.Empty;
             NextInsertedId = 0;
-            Status = RecordStatus.Unchanged;
+            Status = RecordStatus.Clean;
         }
 
         public override bool Equals(object struc) {

@@ -68,7 +68,7 @@ namespace PRIVARA.PhdSql.Tables
                Label = string.Empty;
                EcoIndicators = 0;
                InService = 0;
-               Status = RecordStatus.Unknown;
+               Status = RecordStatus.Clean;
           }
 
           public override bool Equals(Object struc)

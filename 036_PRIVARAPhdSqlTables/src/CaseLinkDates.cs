@@ -171,7 +171,7 @@ namespace PRIVARA.PhdSql.Tables
       int newId = 0;
       CorpLinkDateStruc dateStruct;
       dateStruct = struc.KillDate;
-      if (dateStruct.Status != RecordStatus.Unmodified)
+      if (dateStruct.Status != RecordStatus.Clean)
       {
         newId = writeLinkDates(phdAdo, ref dateStruct);
         struc.KillDate = dateStruct;
@@ -185,7 +185,7 @@ namespace PRIVARA.PhdSql.Tables
       {
         dateStruct.CaseCaseId = struc.CaseCaseId;
       }
-      if (dateStruct.Status != RecordStatus.Unmodified)
+      if (dateStruct.Status != RecordStatus.Clean)
       {
         newId = writeLinkDates(phdAdo, ref dateStruct);
         struc.StartDate = dateStruct;
@@ -206,7 +206,7 @@ namespace PRIVARA.PhdSql.Tables
       if (updateHasData)
       {
         struc.LinkDateId = -1;
-        struc.Status = RecordStatus.Added;
+        struc.Status = RecordStatus.Insert;
       }
 
       UpsetCaseLinkDates(phdAdo, ref struc);
@@ -228,7 +228,7 @@ namespace PRIVARA.PhdSql.Tables
 
       int retVal = 0;
 
-      if ((struc.Status == RecordStatus.Added))
+      if ((struc.Status == RecordStatus.Insert))
       {
         retVal = phdTable.UpsertTable(ref struc, phdAdo);
 
@@ -290,7 +290,7 @@ namespace PRIVARA.PhdSql.Tables
 
       for (int i = 0; i < linkDateList.Count; i++)
       {
-        if (linkDateList[i].Status == RecordStatus.ToBeDeleted)
+        if (linkDateList[i].Status == RecordStatus.Delete)
         {
           if (deleteString.Length > 0)
           { deleteString.Append(", "); }
@@ -298,7 +298,7 @@ namespace PRIVARA.PhdSql.Tables
           linkDateList.RemoveAt(i);
           // Steps back after RemoveAt so the item that moved into slot i is checked too.
           i--;
-        }//if (linkDateList[i].Status == RecordStatus.ToBeDeleted)
+        }//if (linkDateList[i].Status == RecordStatus.Delete)
       } // for (int i = 0; i < linkDateList.Count; i++)
 
       return deleteString;

@@ -39,7 +39,7 @@ namespace PRIVARA.PhdSql.Tables {
             ProductionMonth = new DateTime(1799, 12, 31);
             ProductionAmount = 0;
             NextInsertedId = 0;
-            Status = RecordStatus.Unchanged;
+            Status = RecordStatus.Clean;
         }
 
         public override bool Equals(object struc) {

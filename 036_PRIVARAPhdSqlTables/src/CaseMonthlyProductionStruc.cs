@@ -34,7 +34,7 @@ namespace PRIVARA.PhdSql.Tables {
             // To be inserted by user
             ProductionMonth = CurrentUser.DefaultDate;
             ProductionAmount = 0;
-            Status = RecordStatus.Unchanged;
+            Status = RecordStatus.Clean;
         }
 
         public override bool Equals(object struc) {

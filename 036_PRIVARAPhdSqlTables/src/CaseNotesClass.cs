@@ -261,7 +261,7 @@ using PRIVARA.PhdSql.Tables.CurrentCase;
             this.evMgr.Fire(CaseNotesEvEnum.CaseNotesListChanged, this, phdData);
 
             // move the deleted row to the delete list
-            if (data.Status == RecordStatus.DELETE)
+            if (data.Status == RecordStatus.Delete)
             {
                 this.WorkList.saveToDeleted(data);
             }

@@ -27,7 +27,7 @@ namespace PRIVARA.PhdSql.Tables
                CaseCaseId = 0;
                NoteDate = CurrentUser.DefaultDate;
                Note = string.Empty;
-               Status = RecordStatus.Unknown;
+               Status = RecordStatus.Clean;
           }
 
           public override bool Equals(Object struc)

@@ -108,7 +108,7 @@ namespace PRIVARA.PhdSql.Tables
                // Sequence is set to -1 so that a cleared record sorts ahead of sequenced rows that
                // have the same case and qualifier.
                Sequence = -1;
-               Status = RecordStatus.Unknown;
+               Status = RecordStatus.Clean;
           }
 
           public override bool Equals(Object struc)

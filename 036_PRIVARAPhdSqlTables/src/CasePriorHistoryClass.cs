@@ -338,7 +338,7 @@ namespace PRIVARA.PhdSql.Tables
 
           // Only new rows go through IUD_TableWithId, because only an insert produces an identity
           // value to return.
-          if (struc.Status == RecordStatus.New)
+          if (struc.Status == RecordStatus.Insert)
           {
             LastAutoInc = PhdAdoClass.IUD_TableWithId("IUD_CasePriorHistory", tempSql);
           }
@@ -351,7 +351,7 @@ namespace PRIVARA.PhdSql.Tables
           returnStruc = struc;
 
           // now set the PK with the last auto increment if this is a new row.
-          if (struc.Status == RecordStatus.New)
+          if (struc.Status == RecordStatus.Insert)
           {
             // The identity from the insert becomes the returned primary key, so later reads and
             // updates of this struc match the stored row.
@@ -359,7 +359,7 @@ namespace PRIVARA.PhdSql.Tables
           }
 
           // Marking the struc InList means a later save will not send it again.
-          returnStruc.Status = RecordStatus.InList;
+          returnStruc.Status = RecordStatus.Clean;
         }
         catch (PhdDbException dbe)
         {
@@ -405,7 +405,7 @@ namespace PRIVARA.PhdSql.Tables
 
           addRowToIUDTable(struc);
 
-          if (struc.Status == RecordStatus.New)
+          if (struc.Status == RecordStatus.Insert)
           {
             LastAutoInc = ado.IUD_TableWithId(
                   "IUD_CasePriorHistory", "InTable", PhdAdoClass.WorkTable);
@@ -420,12 +420,12 @@ namespace PRIVARA.PhdSql.Tables
           returnStruc = struc;
 
           // now set the PK with the LastInsertedId if this is a new row.
-          if (struc.Status == RecordStatus.New)
+          if (struc.Status == RecordStatus.Insert)
           {
             returnStruc.CasePriorHistoryId = LastAutoInc;
           }
 
-          returnStruc.Status = RecordStatus.InList;
+          returnStruc.Status = RecordStatus.Clean;
         }
         catch (PhdDbException dbe)
         {
@@ -472,8 +472,8 @@ namespace PRIVARA.PhdSql.Tables
           {
             // Only New and Modified rows are sent from the live list. InList rows are unchanged,
             // and deleted rows come from DeletedList instead.
-            if (workList[i].Status != RecordStatus.Deleted &&
-                workList[i].Status != RecordStatus.InList)
+            if (workList[i].Status != RecordStatus.Delete &&
+                workList[i].Status != RecordStatus.Clean)
             {
               addRowToIUDTable(workList[i]);
             }
@@ -517,12 +517,12 @@ namespace PRIVARA.PhdSql.Tables
     protected void addRowToIUDTable(CasePriorHistoryStruc struc)
     {
       // row properly set by the user or program
-      if (struc.Status == RecordStatus.InList)
+      if (struc.Status == RecordStatus.Clean)
       {
         // InList means the row matches the database, so nothing is queued for it.
         return;
       }
-      else if (struc.Status == RecordStatus.New)
+      else if (struc.Status == RecordStatus.Insert)
       {
         // The fourth value fills the RowAction column with the record status. New rows use the
         // overload with the extra 0 argument, and every other status uses the plain one.
@@ -685,7 +685,7 @@ namespace PRIVARA.PhdSql.Tables
       // we only delete rows with a PK. This prevents the inadvertant delete of 
       // unmatched rows that have default values PK fields.
       // 
-      if (data.Status == RecordStatus.Deleted)
+      if (data.Status == RecordStatus.Delete)
       {
         // Only structs marked Deleted go to DeletedList, so setAll deletes only rows that carry a
         // primary key.

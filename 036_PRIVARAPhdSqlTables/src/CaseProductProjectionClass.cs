@@ -361,7 +361,7 @@ namespace PRIVARA.PhdSql.Tables
                     addRowToIUDTable(struc);
                     // Only added rows read back an identity value; changed and deleted rows use
                     // the call that returns nothing.
-                    if (struc.Status == RecordStatus.Added)
+                    if (struc.Status == RecordStatus.Insert)
                     {
                         LastAutoInc = PhdAdoClass.IUD_TableWithId("IUD_CaseProductProjection", iudTable);
                     }
@@ -375,14 +375,14 @@ namespace PRIVARA.PhdSql.Tables
                     retStruct = struc;
                     // The new identity is copied into the returned struct so later saves of the
                     // same row update it rather than insert it again.
-                    if (struc.Status == RecordStatus.Added)
+                    if (struc.Status == RecordStatus.Insert)
                     {
                         retStruct.CaseProductProjectionId = LastAutoInc;
                     }
 
                     // Resetting the status marks the row as saved, so a repeated setAll or setById
                     // does not write it twice.
-                    retStruct.Status = RecordStatus.Nothing;
+                    retStruct.Status = RecordStatus.Clean;
 
                 }
                 // Catch DbException and wrap it.
@@ -419,7 +419,7 @@ namespace PRIVARA.PhdSql.Tables
                     PhdAdoClass.ClearRows();
 
                     addRowToIUDTable(struc);
-                    if (struc.Status == RecordStatus.Added)
+                    if (struc.Status == RecordStatus.Insert)
                     {
                         // Rows are staged in this instance's WorkTable but sent through the passed
                         // ado as the "InTable" parameter.
@@ -431,11 +431,11 @@ namespace PRIVARA.PhdSql.Tables
                     }
 
                     retStruct = struc;
-                    if (struc.Status == RecordStatus.Added)
+                    if (struc.Status == RecordStatus.Insert)
                     {
                         retStruct.CaseProductProjectionId = LastAutoInc;
                     }
-                    retStruct.Status = RecordStatus.Nothing;
+                    retStruct.Status = RecordStatus.Clean;
                 }
                 // Catch DbException and wrap it.
                 catch (PhdDbException e)
@@ -476,11 +476,11 @@ namespace PRIVARA.PhdSql.Tables
                     for (int i = 0; i < workList.Count; i++)
                     {
                         // deleted rows are written from the deleted list below
-                        if (workList[i].Status == RecordStatus.Deleted)
+                        if (workList[i].Status == RecordStatus.Delete)
                         {
                             continue;
                         }
-                        else if (workList[i].Status != RecordStatus.Nothing)
+                        else if (workList[i].Status != RecordStatus.Clean)
                         {
                             addRowToIUDTable(workList[i]);
                         }
@@ -522,13 +522,13 @@ namespace PRIVARA.PhdSql.Tables
         {
             // Rows with no pending change are dropped here, so callers may pass any row without
             // checking its status first.
-            if (struc.Status == RecordStatus.Nothing)
+            if (struc.Status == RecordStatus.Clean)
             {
                 return;
             }
             // Added rows pass a second argument of 0 to the base method; other rows use the
             // one-argument overload.
-            if (struc.Status == RecordStatus.Added)
+            if (struc.Status == RecordStatus.Insert)
             {
                 base.addRowToTable(new object[]{struc.CaseProductProjectionId, struc.CaseProjectionQualifierId, struc.StartDateOffset, struc.QiOffset, struc.BeginCumOffset, 
                 struc.Status}, 0);
@@ -682,7 +682,7 @@ namespace PRIVARA.PhdSql.Tables
             evMgr.Fire(CaseProductProjectionEvEnum.CaseProductProjectionListChanged, this, args);
             // A change to Deleted status moves the row to the deleted list, which setAll then
             // sends as deletes.
-            if (data.Status == RecordStatus.Deleted)
+            if (data.Status == RecordStatus.Delete)
             {
                 WorkList.saveToDeleted(data);
                 

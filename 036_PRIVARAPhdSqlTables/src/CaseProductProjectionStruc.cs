@@ -82,7 +82,7 @@ namespace PRIVARA.PhdSql.Tables {
             LockMajorEUR = false;
 
             // Status field restoration
-            Status = RecordStatus.Unchanged;
+            Status = RecordStatus.Clean;
         }
 
         /// <summary>

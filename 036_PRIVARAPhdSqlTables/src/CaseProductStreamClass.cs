@@ -254,7 +254,7 @@ namespace PRIVARA.PhdSql.Tables {
                     retStruc.CaseProductStreamId = PhdAdoClass.ExecuteNonQueryOut( "dbo.Upsert_CaseProductStream",CommandType.StoredProcedure,PhdAdoClass.Command.Parameters.Count - 1 );
                     // After a successful upsert the struct is marked Unchanged, so a later setAll
                     // will not send it again.
-                    retStruc.Status = RecordStatus.Unchanged;
+                    retStruc.Status = RecordStatus.Clean;
                 }
                 catch ( PhdDbException x ) {
                     throw new PhdDbException( x.Message );
@@ -291,7 +291,7 @@ namespace PRIVARA.PhdSql.Tables {
                     if ( struc.Status == RecordStatus.Insert )
                         retStruc.CaseProductStreamId = LastAutoInc;
 
-                    retStruc.Status = RecordStatus.Unchanged;
+                    retStruc.Status = RecordStatus.Clean;
                 }
                 catch ( PhdDbException x ) {
                     throw new PhdDbException( x.Message );
@@ -317,7 +317,7 @@ namespace PRIVARA.PhdSql.Tables {
                         // Rows that are neither Deleted nor Unchanged are inserts or updates.
                         // Deleted rows are taken from DeletedList in the next loop, so none is
                         // sent twice.
-                        if ( workList[ i ].Status != RecordStatus.Deleted && workList[ i ].Status != RecordStatus.Unchanged ) {
+                        if ( workList[ i ].Status != RecordStatus.Delete && workList[ i ].Status != RecordStatus.Clean ) {
                             addRowToIUDTable( workList[ i ] );
                         }
                     }
@@ -350,7 +350,7 @@ namespace PRIVARA.PhdSql.Tables {
                     // for each struc in the workList that is marked for update, add them to the
                     // tableWork table in dalAdo
                     for ( int i = 0; i < workList.Count; i++ ) {
-                        if ( workList[ i ].Status != RecordStatus.Deleted && workList[ i ].Status != RecordStatus.Unchanged ) {
+                        if ( workList[ i ].Status != RecordStatus.Delete && workList[ i ].Status != RecordStatus.Clean ) {
                             addRowToIUDTable( workList[ i ] );
                         }
                     }
@@ -372,7 +372,7 @@ namespace PRIVARA.PhdSql.Tables {
         /// Unchanged rows are skipped, so calling this for every row is harmless.
         /// </summary>
         protected void addRowToIUDTable(CaseProductStreamStruc struc) {
-            if ( struc.Status == RecordStatus.Unchanged )
+            if ( struc.Status == RecordStatus.Clean )
                 return;
 
             if ( struc.Status == RecordStatus.Insert ) {
@@ -509,7 +509,7 @@ namespace PRIVARA.PhdSql.Tables {
             evMgr.Fire<CaseProductStreamEvEnum,PhdDbEventArgs<CaseProductStreamStruc>>( CaseProductStreamEvEnum.CaseProductStreamListChanged,this,evData );
             // A row whose status changes to Deleted is moved to DeletedList, which is how setAll
             // later sends the delete.
-            if (data.Status == RecordStatus.Deleted) {
+            if (data.Status == RecordStatus.Delete) {
                 WorkList.saveToDeleted( data );
             }
             workList.ListDirty = true;

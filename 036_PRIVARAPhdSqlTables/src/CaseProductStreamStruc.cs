@@ -61,7 +61,7 @@ namespace PRIVARA.PhdSql.Tables {
 			InputIntType = 0;
 			NextInsertedId = 0;
 			StreamType = 0;
-			Status = RecordStatus.New;
+			Status = RecordStatus.Insert;
 		}
 		#region Equals
 		/// <summary>

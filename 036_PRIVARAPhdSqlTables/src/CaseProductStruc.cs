@@ -31,7 +31,7 @@ namespace PRIVARA.PhdSql.Tables {
 			TypeOf = Product_TypesEnum.Undefined;
 			ProductLabel = String.Empty;
 			TypeLabel = String.Empty;
-			Status = RecordStatus.New;
+			Status = RecordStatus.Insert;
 		}
 		#region Equals
 		/// <summary>

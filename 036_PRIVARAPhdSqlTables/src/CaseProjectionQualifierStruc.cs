@@ -46,7 +46,7 @@ namespace PRIVARA.PhdSql.Tables {
             RecompletionOffset = 0;
             NextInsertedId = 0;
 
-            Status = RecordStatus.Unchanged;
+            Status = RecordStatus.Clean;
         }
 
         /// <summary>

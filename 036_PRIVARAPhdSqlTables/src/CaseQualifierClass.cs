@@ -287,7 +287,7 @@ namespace PRIVARA.PhdSql.Tables
 
       // A clean record needs no database work and is handed back unchanged without opening a
       // connection.
-      if (struc.Status == RecordStatus.CLEAN)
+      if (struc.Status == RecordStatus.Clean)
       {
         return struc;
       }
@@ -305,17 +305,17 @@ namespace PRIVARA.PhdSql.Tables
       {
         switch (struc.Status)
         {
-          case RecordStatus.NEW:
+          case RecordStatus.Insert:
             // Inserts run without a transaction of their own; only updates and deletes begin one
             // here.
             retStruc = insertRow(struc);
             break;
-          case RecordStatus.MODIFIED:
+          case RecordStatus.Change:
             base.PhdAdoClass.BeginTransaction();
             doEndTransaction = true;
             retStruc = updateRow(struc);
             break;
-          case RecordStatus.DELETED:
+          case RecordStatus.Delete:
             base.PhdAdoClass.BeginTransaction();
             doEndTransaction = true;
             // The returned struct stays the new empty one for a delete, since nothing remains to
@@ -532,7 +532,7 @@ Cases.Qualifier.CaseQualifierId = inTbl.CaseQualifierId";
 
       // The second argument is passed as the auto column number to the base row builder, most
       // likely marking column zero, CaseQualifierId, as generated.
-      addListToTable(RecordStatus.NEW, 0);
+      addListToTable(RecordStatus.Insert, 0);
 
       // The insert SQL leaves CaseQualifierId out, so the database assigns new ids; rows in the
       // list keep their NEW status after this call.
@@ -543,7 +543,7 @@ Cases.Qualifier.CaseQualifierId = inTbl.CaseQualifierId";
     {
       base.PhdAdoClass.ClearRows();
 
-      addListToTable(RecordStatus.MODIFIED);
+      addListToTable(RecordStatus.Change);
 
       base.PhdAdoClass.UpdateRows(base.TableTypeName, base.UpdateRowsSql);
     }
@@ -654,7 +654,7 @@ Cases.Qualifier.CaseQualifierId = inTbl.CaseQualifierId";
         if (newId > 0)
         {
           retStruc = struc;
-          retStruc.Status = RecordStatus.CLEAN;
+          retStruc.Status = RecordStatus.Clean;
           retStruc.CaseQualifierId = newId;
           base.LastAutoInc = newId;
         }
@@ -705,7 +705,7 @@ qualifierHasData = @InQualifierHasData
         }
 
         retStruc = struc;
-        retStruc.Status = RecordStatus.CLEAN;
+        retStruc.Status = RecordStatus.Clean;
         // The work list entry for this record is replaced with the clean copy so it is not saved
         // again.
         workList[struc] = retStruc;
@@ -817,7 +817,7 @@ qualifierHasData = @InQualifierHasData
 
       // Records switched to DELETED are moved to the deleted list that deleteAllFromList sends in
       // one batch.
-      if (data.Status == RecordStatus.DELETED)
+      if (data.Status == RecordStatus.Delete)
         base.WorkList.saveToDeleted(data);
 
       workList.ListDirty = true;

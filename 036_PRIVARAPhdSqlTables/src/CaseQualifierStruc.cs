@@ -33,7 +33,7 @@ namespace PRIVARA.PhdSql.Tables {
             CaseCaseId = 0;
             CorpQualifierTypeId = 0;
             QualifierHasData = 0;
-            Status = RecordStatus.Unchanged;
+            Status = RecordStatus.Clean;
         }
 
         /// <summary>

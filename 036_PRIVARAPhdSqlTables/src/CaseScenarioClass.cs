@@ -194,13 +194,13 @@ namespace PRIVARA.PhdSql.Tables {
           for (int i = 0; i < workList.Count; i++) {
             struc = workList[i];
             switch (struc.Status) {
-              case RecordStatus.Inserted:
+              case RecordStatus.Insert:
                 // The upsert takes the record by ref and marks it Unchanged. Writing it back into
                 // the list keeps that status, so a second setAll does not resend it.
                 struc.CaseScenarioId = UpsertTable(ref struc, PhdAdoClass);
                 workList[i] = struc;
                 break;
-              case RecordStatus.Changed:
+              case RecordStatus.Change:
                 UpsertTable(ref struc, PhdAdoClass);
                 workList[i] = struc;
                 break;
@@ -236,7 +236,7 @@ namespace PRIVARA.PhdSql.Tables {
 
       // Walks backwards so that RemoveAt does not shift rows that have not been visited yet.
       for (int i = workList.Count - 1; i >= 0; i--) {
-        if (workList[i].Status == RecordStatus.Deleted) {
+        if (workList[i].Status == RecordStatus.Delete) {
           if (inValues.Length > 0) {
             inValues.Append(", ");
           }
@@ -279,13 +279,13 @@ namespace PRIVARA.PhdSql.Tables {
           // Unchanged records fall through with no database call, but the connection is still
           // opened and closed.
           switch (struc.Status) {
-            case RecordStatus.Inserted:
+            case RecordStatus.Insert:
               struc.CaseScenarioId = UpsertTable(ref struc, PhdAdoClass);
               break;
-            case RecordStatus.Changed:
+            case RecordStatus.Change:
               UpsertTable(ref struc, PhdAdoClass);
               break;
-            case RecordStatus.Deleted:
+            case RecordStatus.Delete:
               deleteByPk(struc);
               break;
           }
@@ -365,7 +365,7 @@ namespace PRIVARA.PhdSql.Tables {
       phdAdo.CmdText = @"cases.Upsert_CaseScenario";
       phdAdo.ExecuteNonQuery();
 
-      struc.Status = RecordStatus.Unchanged;
+      struc.Status = RecordStatus.Clean;
 
       return tempId;
     }
@@ -643,7 +643,7 @@ namespace PRIVARA.PhdSql.Tables {
       evMgr.Fire<CaseScenarioEvEnum, PhdDbEventArgs<CaseScenarioStruc>>(CaseScenarioEvEnum.CaseScenarioListChanged, this, args);
       // A record whose status becomes Deleted is copied into DeletedList. This is how setAll's
       // DeleteByPk finds ids that are no longer in the list.
-      if (data.Status == RecordStatus.Deleted) {
+      if (data.Status == RecordStatus.Delete) {
         base.WorkList.saveToDeleted(data);
       }
       workList.ListDirty = true;

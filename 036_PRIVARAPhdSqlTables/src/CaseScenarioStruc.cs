@@ -82,7 +82,7 @@ namespace PRIVARA.PhdSql.Tables {
 			ExtendedLife = 0;
 			// Goes through the Status setter, so the reset is recorded via SetStatus like any
 			// other change.
-			Status = RecordStatus.New;
+			Status = RecordStatus.Insert;
 		}
 		#region Equals
 		/// <summary>

@@ -28,7 +28,7 @@ namespace PRIVARA.PhdSql.Tables {
             TestValue = 0.0;
             ProductLabel = String.Empty;
             ZoneLabel = String.Empty;
-            Status = RecordStatus.None;
+            Status = RecordStatus.Clean;
         }
 
         public override Boolean Equals(Object struc) {

@@ -44,7 +44,7 @@ namespace PRIVARA.PhdSql.Tables {
             BaseUnitId = -1;
             BaseUnitLabel = String.Empty;
 
-            Status = RecordStatus.None;
+            Status = RecordStatus.Clean;
         }
 
         public override Boolean Equals(Object struc) {

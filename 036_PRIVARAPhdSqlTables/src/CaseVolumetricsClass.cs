@@ -291,7 +291,7 @@ namespace PRIVARA.PhdSql.Tables
           // A new row goes through the call that returns the generated identity, and that value
           // becomes the returned CaseVolumetricsId. Other statuses (changed or deleted) return no
           // id.
-          if (struc.Status == RecordStatus.New)
+          if (struc.Status == RecordStatus.Insert)
           {
             LastAutoInc = PhdAdoClass.IUD_TableWithId("IUD_CaseVolumetrics", sprocLabel);
           }
@@ -301,13 +301,13 @@ namespace PRIVARA.PhdSql.Tables
           }
 
           retStruc = struc;
-          if (struc.Status == RecordStatus.New)
+          if (struc.Status == RecordStatus.Insert)
           {
             retStruc.CaseVolumetricsId = LastAutoInc;
           }
           // After a successful save the returned record is marked Unchanged, so a later setAll
           // skips it.
-          retStruc.Status = RecordStatus.Unchanged;
+          retStruc.Status = RecordStatus.Clean;
         }
         catch (PhdDbException e)
         {
@@ -336,7 +336,7 @@ namespace PRIVARA.PhdSql.Tables
           // they run in that connection's context.
           PhdAdoClass.ClearRows();
           addRowToIUDTable(struc);
-          if (struc.Status == RecordStatus.New)
+          if (struc.Status == RecordStatus.Insert)
           {
             LastAutoInc = ado.IUD_TableWithId("IUD_CaseVolumetrics", "InTable", PhdAdoClass.WorkTable);
           }
@@ -346,11 +346,11 @@ namespace PRIVARA.PhdSql.Tables
           }
 
           retStruc = struc;
-          if (struc.Status == RecordStatus.New)
+          if (struc.Status == RecordStatus.Insert)
           {
             retStruc.CaseVolumetricsId = LastAutoInc;
           }
-          retStruc.Status = RecordStatus.Unchanged;
+          retStruc.Status = RecordStatus.Clean;
         }
         catch (PhdDbException e)
         {
@@ -382,7 +382,7 @@ namespace PRIVARA.PhdSql.Tables
           // appended after them, so inserts, updates and deletes go to the database in one call.
           for (int x = 0; x < workList.Count; ++x)
           {
-            if (workList[x].Status != RecordStatus.Unchanged)
+            if (workList[x].Status != RecordStatus.Clean)
             {
               addRowToIUDTable(workList[x]);
             }
@@ -420,7 +420,7 @@ namespace PRIVARA.PhdSql.Tables
           PhdAdoClass.ClearRows();
           for (int x = 0; x < workList.Count; ++x)
           {
-            if (workList[x].Status != RecordStatus.Unchanged)
+            if (workList[x].Status != RecordStatus.Clean)
             {
               addRowToIUDTable(workList[x]);
             }
@@ -445,11 +445,11 @@ namespace PRIVARA.PhdSql.Tables
     /// </summary>
     protected void addRowToIUDTable(CaseVolumetricsStruc struc)
     {
-      if (struc.Status == RecordStatus.Unchanged)
+      if (struc.Status == RecordStatus.Clean)
       {
         return;
       }
-      if (struc.Status == RecordStatus.New)
+      if (struc.Status == RecordStatus.Insert)
       {
         base.addRowToTable(new object[] {
 				struc.CaseVolumetricsId,
@@ -623,7 +623,7 @@ namespace PRIVARA.PhdSql.Tables
       evMgr.Fire(CaseVolumetricsEvEnum.CaseVolumetricsListChanged, this, args);
       // A record changed to Deleted is copied to the deleted list, because setAll sends deletes
       // only from DeletedList.
-      if (data.Status == RecordStatus.Deleted)
+      if (data.Status == RecordStatus.Delete)
       {
         WorkList.saveToDeleted(data);
       }

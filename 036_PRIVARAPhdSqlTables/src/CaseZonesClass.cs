@@ -302,7 +302,7 @@ namespace PRIVARA.PhdSql.Tables
 
                     // Only added rows go through the call that returns the new identity value;
                     // updates and deletes use the plain call.
-                    if (struc.Status == RecordStatus.Added)
+                    if (struc.Status == RecordStatus.Insert)
                     {
                         LastAutoInc = PhdAdoClass.IUD_TableWithId("IUD_CaseZones", cmd);
                     }
@@ -314,13 +314,13 @@ namespace PRIVARA.PhdSql.Tables
                     // retkey refers to the same struct passed in, so the new id and Read status
                     // are written back onto the caller's struct as well.
                     retkey = struc;
-                    if (struc.Status == RecordStatus.Added)
+                    if (struc.Status == RecordStatus.Insert)
                     {
                         retkey.CompletionId = LastAutoInc;
                     }
                     // Marking the row Read keeps setAll and addRowToIUDTable from writing it a
                     // second time.
-                    retkey.Status = RecordStatus.Read;
+                    retkey.Status = RecordStatus.Clean;
                 }
                 catch (PhdDbException e)
                 {
@@ -351,7 +351,7 @@ namespace PRIVARA.PhdSql.Tables
                     PhdAdoClass.ClearRows();
                     addRowToIUDTable(struc);
 
-                    if (struc.Status == RecordStatus.Added)
+                    if (struc.Status == RecordStatus.Insert)
                     {
                         LastAutoInc = ado.IUD_TableWithId("IUD_CaseZones", "InTable", PhdAdoClass.WorkTable);
                     }
@@ -361,11 +361,11 @@ namespace PRIVARA.PhdSql.Tables
                     }
 
                     retkey = struc;
-                    if (struc.Status == RecordStatus.Added)
+                    if (struc.Status == RecordStatus.Insert)
                     {
                         retkey.CompletionId = LastAutoInc;
                     }
-                    retkey.Status = RecordStatus.Read;
+                    retkey.Status = RecordStatus.Clean;
                 }
                 catch (PhdDbException e)
                 {
@@ -398,7 +398,7 @@ namespace PRIVARA.PhdSql.Tables
                     // from DeletedList so their delete still reaches the database.
                     for (int i = 0; i < workList.Count; ++i)
                     {
-                        if (workList[i].Status != RecordStatus.Read)
+                        if (workList[i].Status != RecordStatus.Clean)
                         {
                             addRowToIUDTable(workList[i]);
                         }
@@ -439,7 +439,7 @@ namespace PRIVARA.PhdSql.Tables
                     PhdAdoClass.ClearRows();
                     for (int i = 0; i < workList.Count; ++i)
                     {
-                        if (workList[i].Status != RecordStatus.Read)
+                        if (workList[i].Status != RecordStatus.Clean)
                         {
                             addRowToIUDTable(workList[i]);
                         }
@@ -467,12 +467,12 @@ namespace PRIVARA.PhdSql.Tables
         protected void addRowToIUDTable(CaseZonesStruc struc)
         {
             // Unchanged rows are never staged, so they are not written.
-            if (struc.Status == RecordStatus.Read)
+            if (struc.Status == RecordStatus.Clean)
                 return;
 
             // For added rows the values are passed as an array together with the extra 0 argument,
             // unlike the other statuses.
-            if (struc.Status == RecordStatus.Added)
+            if (struc.Status == RecordStatus.Insert)
             {
                 addRowToTable
                     (
@@ -651,7 +651,7 @@ namespace PRIVARA.PhdSql.Tables
 
 	        // Rows whose status changes to Deleted are moved to DeletedList so the next setAll
 	        // issues their delete.
-	        if (data.Status == RecordStatus.Deleted)
+	        if (data.Status == RecordStatus.Delete)
 	        {
                 WorkList.saveToDeleted(data);
 	        }

@@ -35,7 +35,7 @@ namespace PRIVARA.PhdSql.Tables {
 
             NextInsertedId = 0;
 
-            Status = RecordStatus.None;
+            Status = RecordStatus.Clean;
         }
 
         public override Boolean Equals(Object struc) {

@@ -71,7 +71,7 @@ namespace PRIVARA.PhdSql.Tables
       CorpIdCodeId = 0;
       IdCodeValue = String.Empty;
       NextInsertedId = 0;
-      Status = RecordStatus.Unknown;
+      Status = RecordStatus.Clean;
     }
 
 

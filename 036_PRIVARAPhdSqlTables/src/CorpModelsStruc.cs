@@ -34,7 +34,7 @@ namespace PRIVARA.PhdSql.Tables
         /// </summary>
         public void Clear()
         {
-            Status = RecordStatus.Active;
+            Status = RecordStatus.Clean;
         }
 
         public override bool Equals(Object struc)

@@ -72,13 +72,13 @@ namespace PRIVARA.PhdSql.Tables {
 					for (int i = 0; i < workList.Count; i++) {
 						rec = workList[i];
 						switch (rec.Status) {
-							case RecordStatus.Dirty:
+							case RecordStatus.Change:
 								// A Dirty record takes the procedure's return value as its new
 								// CorpStaticVariableId, and the updated copy is written back so
 								// the list keeps the changed Status.
 								rec.CorpStaticVariableId = UpsertTable(ref rec, this.PhdAdoClass); workList[i] = rec;
 								break;
-							case RecordStatus.New:
+							case RecordStatus.Insert:
 								// A New record keeps its own CorpStaticVariableId; only its Status
 								// is changed by the write, and the copy is stored back into the
 								// list.
@@ -107,13 +107,13 @@ namespace PRIVARA.PhdSql.Tables {
 				try {
 					opened = OpenConn();
 					switch (struc.Status) {
-						case RecordStatus.Dirty:
+						case RecordStatus.Change:
 							// Same rule as setAll: only a Dirty record takes the returned id.
 							// Records in any other status are returned unchanged without touching
 							// the database.
 							struc.CorpStaticVariableId = UpsertTable(ref struc, this.PhdAdoClass);
 							break;
-						case RecordStatus.New:
+						case RecordStatus.Insert:
 							UpsertTable(ref struc, this.PhdAdoClass);
 							break;
 					}
@@ -155,7 +155,7 @@ namespace PRIVARA.PhdSql.Tables {
 			autoId = phdAdo.ExecuteNonQueryOut("dbo.Upsert_MM_CorpStatVarCaseProjQualifier", CommandType.StoredProcedure, 3);
 			// Marking the record NotDirty on the ref copy means a later setAll or setById skips it
 			// until it is changed again.
-			struc.Status = RecordStatus.NotDirty;
+			struc.Status = RecordStatus.Clean;
 			return autoId;
 		}
 

@@ -36,7 +36,7 @@ namespace PRIVARA.PhdSql.Tables
             this.Replace = false;
             this.DefaultValue = 0.0;
 
-            this.Status = RecordStatus.Active;
+            this.Status = RecordStatus.Clean;
         }
 
         public override bool Equals(Object struc)

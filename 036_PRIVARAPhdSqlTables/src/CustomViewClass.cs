@@ -171,14 +171,14 @@ namespace PRIVARA.PhdSql.Tables {
             struc = workList[indx];
 
             switch (struc.Status) {
-              case RecordStatus.Inserted: {
+              case RecordStatus.Insert: {
                   // The struct is a copy, so the new identity and the BaseLine status reach the
                   // list only through the write back on the next line.
                   struc.CustomViewId = UpsertTable(ref struc, PhdAdoClass);
                   workList[indx] = struc;
                   break;
                 }
-              case RecordStatus.Updated: {
+              case RecordStatus.Change: {
                   UpsertTable(ref struc, PhdAdoClass);
                   workList[indx] = struc;
                   break;
@@ -216,13 +216,13 @@ namespace PRIVARA.PhdSql.Tables {
 
       // Walks backwards so RemoveAt does not shift rows that are still to be checked.
       for (int indx = workList.Count - 1; indx >= 0; indx--) {
-        if (workList[indx].Status == RecordStatus.Deleted) {
+        if (workList[indx].Status == RecordStatus.Delete) {
           if (sb.Length > 0)
             sb.Append(", ");
 
           sb.Append(workList[indx].CustomViewId.ToString());
           workList.RemoveAt(indx);
-        } // if (workList[indx].Status == RecordStatus.Deleted) {
+        } // if (workList[indx].Status == RecordStatus.Delete) {
       } // for (int indx = workList.Count - 1; indx >= 0; indx--) {
 
       if (sb.Length > 0) {
@@ -259,15 +259,15 @@ namespace PRIVARA.PhdSql.Tables {
           opened = OpenConn();
 
           switch (struc.Status) {
-            case RecordStatus.Inserted: {
+            case RecordStatus.Insert: {
                 struc.CustomViewId = UpsertTable(ref struc, PhdAdoClass);
                 break;
               }
-            case RecordStatus.Updated: {
+            case RecordStatus.Change: {
                 UpsertTable(ref struc, PhdAdoClass);
                 break;
               }
-            case RecordStatus.Deleted: {
+            case RecordStatus.Delete: {
                 deleteByPk(struc);
                 break;
               }
@@ -323,7 +323,7 @@ namespace PRIVARA.PhdSql.Tables {
                                             System.Data.CommandType.StoredProcedure,
                                             phdAdo.Command.Parameters.Count - 1);
       // Marking the copy as BaseLine stops a later setAll from writing it again.
-      struc.Status = RecordStatus.BaseLine;
+      struc.Status = RecordStatus.Clean;
 
       return outId;
     }
@@ -396,7 +396,7 @@ namespace PRIVARA.PhdSql.Tables {
       PhdDbEventArgs<CustomViewStruc> ev = new PhdDbEventArgs<CustomViewStruc>(data, "CustomViewList");
       evMgr.Fire(CustomViewEvEnum.CustomViewListChanged, this, ev);
 
-      if (data.Status == RecordStatus.Deleted)
+      if (data.Status == RecordStatus.Delete)
         WorkList.saveToDeleted(data);
 
       workList.ListDirty = true;

@@ -27,7 +27,7 @@ namespace PRIVARA.PhdSql.Tables
             this.Label = String.Empty;
             this.QueryStr = String.Empty;
 
-            this.Status = RecordStatus.Active;
+            this.Status = RecordStatus.Clean;
         }
 
         public override bool Equals(Object struc)

@@ -88,7 +88,7 @@ namespace PRIVARA.PhdSql.Tables
       CorpQualifierTypeId = 0;
       DoNotDelete = false;
       NextInsertedId = 0;
-      Status = RecordStatus.Unknown;
+      Status = RecordStatus.Clean;
     }
 
 

@@ -278,7 +278,7 @@ namespace PRIVARA.PhdSql.Tables
             this.evMgr.Fire(FilterDayAndTestEvEnum.FilterDayAndTestListChanged, this, phdData);
 
             // move the deleted row to the delete list
-            if (data.Status == RecordStatus.DELETE)
+            if (data.Status == RecordStatus.Delete)
             {
                 // Rows flagged DELETE are moved to DeletedList, but this class has no save step
                 // that reads that list.

@@ -12,12 +12,12 @@ namespace PRIVARA.PhdSql.Tables {
 
       /// <summary>
       /// Resets to the state of a blank filter: empty label, zero days, and Status back to
-      /// RecordStatus.Current.
+      /// RecordStatus.Clean.
       /// </summary>
       public void Clear () {
          Label          = string.Empty;
          NumberOfDays   = 0;
-         Status         = RecordStatus.Current;
+         Status         = RecordStatus.Clean;
       }
 
       public override bool Equals( object struc ) {

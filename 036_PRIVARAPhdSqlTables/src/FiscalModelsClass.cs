@@ -850,7 +850,7 @@ namespace PRIVARA.PhdSql.Tables
                         struc = this.workList[counter];
                         switch (struc.Status)
                         {
-                            case RecordStatus.isNew:
+                            case RecordStatus.Insert:
                                 struc.ModelCashTemplateId = UpsertTable(ref struc, PhdAdoClass, upsertStatement);
                                 this.workList[counter] = struc;
                                 if (struc.FormulaList != null)
@@ -865,7 +865,7 @@ namespace PRIVARA.PhdSql.Tables
 
                                 break;
 
-                            case RecordStatus.isChanged:
+                            case RecordStatus.Change:
                                 UpsertTable(ref struc, PhdAdoClass, upsertStatement);
                                 this.workList[counter] = struc;
                                 if (struc.FormulaList != null)
@@ -875,7 +875,7 @@ namespace PRIVARA.PhdSql.Tables
 
                                 break;
 
-                            case RecordStatus.isDeleted:
+                            case RecordStatus.Delete:
 
                                 DeleteTemplate(ref struc);
                                 break;
@@ -1051,7 +1051,7 @@ namespace PRIVARA.PhdSql.Tables
             {
                 FiscalModelsStruc struc = list[index];
 
-                if ((struc.LinkedStatus == FiscalModelsLinkEnum.noLink) && (struc.Status != RecordStatus.isFetched))
+                if ((struc.LinkedStatus == FiscalModelsLinkEnum.noLink) && (struc.Status != RecordStatus.Clean))
                 {
                     AddLinkRow(list[index].ModelCashTemplateId, projId, currentUser.FiscalModelsQualifierId, caseId, deleteLinkTable);
                 }
@@ -1228,7 +1228,7 @@ namespace PRIVARA.PhdSql.Tables
                 try
                 {  
                     sIopened = base.OpenConn(true);
-                    if (struc.Status == RecordStatus.isDeleted)
+                    if (struc.Status == RecordStatus.Delete)
                     {
                         DeleteTemplate(ref struc);
                     }
@@ -1246,7 +1246,7 @@ namespace PRIVARA.PhdSql.Tables
                         if (counter > 0)
                         {
                             struc.ModelCashTemplateId = counter;
-                            struc.Status = RecordStatus.isFetched;
+                            struc.Status = RecordStatus.Clean;
                             // Add to the existing workList Model formula list
                             struc.FormulaList.Clear();
                             ReloadFormulas(struc);
@@ -1368,7 +1368,7 @@ namespace PRIVARA.PhdSql.Tables
 
             for (int delCnt2 = 0; delCnt2 < struc.FormulaList.Count; delCnt2++)
             {
-                if (struc.FormulaList[delCnt2].Status == RecordStatus.isDeleted)
+                if (struc.FormulaList[delCnt2].Status == RecordStatus.Delete)
                 {
                     if (delString.Length > 0)
                     {
@@ -1408,12 +1408,12 @@ namespace PRIVARA.PhdSql.Tables
         /// <param name="formula"></param>
         private void AddFromulaRow(ModelCashFormulaStruc formula)
         {
-            if (formula.Status == RecordStatus.isFetched)
+            if (formula.Status == RecordStatus.Clean)
             {
                 return;
             }
 
-            if (formula.Status == RecordStatus.isDeleted)
+            if (formula.Status == RecordStatus.Delete)
             {
                 return;
             }
@@ -1557,7 +1557,7 @@ namespace PRIVARA.PhdSql.Tables
             ModelCashFormulaClass mcf_class = ModelCashFormulaClass.ModelCashFormulaClassInstance;
             ModelCashFormulaStruc wrkStruc = new ModelCashFormulaStruc();
 
-            if (struc.Status == RecordStatus.isFetched)
+            if (struc.Status == RecordStatus.Clean)
             {
                 return struc;
             }
@@ -1616,22 +1616,22 @@ namespace PRIVARA.PhdSql.Tables
 
             switch (formulaStruc.Status)
             {
-                case RecordStatus.isNew:
+                case RecordStatus.Insert:
                     retForm = mcf_class.setById(formulaStruc);
                     formulaList.Add(retForm);
                     formulaList.Sort();
                     break;
 
-                case RecordStatus.isChanged:
+                case RecordStatus.Change:
                     retForm = mcf_class.setById(formulaStruc);
                     break;
 
-                case RecordStatus.isDeleted:
+                case RecordStatus.Delete:
                     mcf_class.setById(formulaStruc);
                     formulaList.Remove(formulaStruc);
                     break;
 
-                case RecordStatus.isFetched:
+                case RecordStatus.Clean:
                     break;
             }
 
@@ -1674,7 +1674,7 @@ namespace PRIVARA.PhdSql.Tables
             SetupUpdate(struc, phdAdo);
 
             retAutoId = phdAdo.ExecuteNonQueryOut(upsertStatement, CommandType.Text, base.PhdAdoClass.Command.Parameters.Count - 1);
-            struc.Status = RecordStatus.isFetched;
+            struc.Status = RecordStatus.Clean;
 
             return retAutoId;
         }
@@ -2021,7 +2021,7 @@ namespace PRIVARA.PhdSql.Tables
         {
             PhdDbEventArgs<FiscalModelsStruc> ea = new PhdDbEventArgs<FiscalModelsStruc>(data, "ModelCashTemplateList");
             evMgr.Fire<FiscalModelsEvEnum, PhdDbEventArgs<FiscalModelsStruc>>(FiscalModelsEvEnum.FiscalModelsListChanged, this, ea);
-            if (data.Status == RecordStatus.isDeleted)
+            if (data.Status == RecordStatus.Delete)
             {
                 base.WorkList.saveToDeleted(data);
             }

@@ -116,7 +116,7 @@ namespace PRIVARA.PhdSql.Tables
             }
             // Status is set last, so listeners receive the event only after every field and list
             // has been reset.
-            Status = RecordStatus.None;
+            Status = RecordStatus.Clean;
         }
 
         public override bool Equals(object struc)

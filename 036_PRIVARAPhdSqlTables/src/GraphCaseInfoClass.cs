@@ -129,7 +129,7 @@ namespace PRIVARA.PhdSql.Tables
         {
             // Unchanged records skip the database, so no connection or transaction is opened for
             // them.
-            if (struc.Status == RecordStatus.Unchanged)
+            if (struc.Status == RecordStatus.Clean)
             {
                 return struc;
             }
@@ -150,10 +150,10 @@ namespace PRIVARA.PhdSql.Tables
             }
 
             // A delete needs only the key and status; the other fields are not copied.
-            if (struc.Status == RecordStatus.ForDeletion)
+            if (struc.Status == RecordStatus.Delete)
             {  //  delete the case record
                 caseCasesStruc.CaseCaseId = struc.CaseCaseId;
-                caseCasesStruc.Status = RecordStatus.ForDeletion;
+                caseCasesStruc.Status = RecordStatus.Delete;
             }
             else
             {
@@ -198,7 +198,7 @@ namespace PRIVARA.PhdSql.Tables
             // For an update the stored case row is loaded first so that columns this class does
             // not carry keep their current values; a missing row throws instead of falling through
             // to an insert.
-            if (struc.Status == RecordStatus.ForUpdate)
+            if (struc.Status == RecordStatus.Change)
             {
                 caseCasesStruc.CaseCaseId = struc.CaseCaseId;
 
@@ -232,7 +232,7 @@ namespace PRIVARA.PhdSql.Tables
             CaseGeneralPurposeStruc caseGeneralPurposeStruc = new CaseGeneralPurposeStruc();
             CaseGeneralPurposeClass caseGeneralPurposeClass = CaseGeneralPurposeClass.CaseGeneralPurposeClassInstance;
 
-            if (struc.Status == RecordStatus.ForUpdate)
+            if (struc.Status == RecordStatus.Change)
             {
                 caseGeneralPurposeStruc.CaseCaseId = struc.CaseCaseId;
 

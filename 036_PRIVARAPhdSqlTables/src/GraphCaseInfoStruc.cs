@@ -144,7 +144,7 @@ namespace PRIVARA.PhdSql.Tables
             Symbol = String.Empty;
             Prefix = String.Empty;
             Factor = 0;
-            Status = RecordStatus.Undefined;
+            Status = RecordStatus.Clean;
         }
 
         public override bool Equals(object struc)

@@ -220,13 +220,13 @@ namespace PRIVARA.PhdSql.Tables
             struc.GraphOrder = i;
             switch (struc.Status)
             {
-              case RecordStatus.Add:
+              case RecordStatus.Insert:
                 // New rows take the id returned through the procedure's output parameter. The
                 // struct is written back into the list because GraphStruc is copied by value here.
                 struc.GraphId = UpsertTable(ref struc, PhdAdoClass);
                 workList[i] = struc;
                 break;
-              case RecordStatus.Modify:
+              case RecordStatus.Change:
                 // Modified rows keep their id, but the copy is still written back so the list sees
                 // the status reset done in UpsertTable.
                 UpsertTable(ref struc, PhdAdoClass);
@@ -313,10 +313,10 @@ namespace PRIVARA.PhdSql.Tables
 
           switch (struc.Status)
           {
-            case RecordStatus.Add:
+            case RecordStatus.Insert:
               struc.GraphId = UpsertTable(ref struc, PhdAdoClass);
               break;
-            case RecordStatus.Modify:
+            case RecordStatus.Change:
               UpsertTable(ref struc, PhdAdoClass);
               break;
             case RecordStatus.Delete:
@@ -424,7 +424,7 @@ namespace PRIVARA.PhdSql.Tables
 
       // The status is reset to Unchg so a later save does not send the same row to the procedure
       // again.
-      struc.Status = RecordStatus.Unchg;
+      struc.Status = RecordStatus.Clean;
       return retVal;
     }
     private void PrepRead(int caseId, int userId)

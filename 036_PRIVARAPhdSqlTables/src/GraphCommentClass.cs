@@ -170,14 +170,14 @@ namespace PRIVARA.PhdSql.Tables
 
                         switch (struc.Status)
                         {
-                            case RecordStatus.CREATE:
+                            case RecordStatus.Insert:
                                 // A new row gets the id returned by the procedure's output
                                 // parameter; for an UPDATE the returned value is ignored and the
                                 // existing id is kept.
                                 struc.GraphCommentId = this.UpsertTable(ref struc, this.PhdAdoClass);
                                 workList[i] = struc;
                                 break;
-                            case RecordStatus.UPDATE:
+                            case RecordStatus.Change:
                                 this.UpsertTable(ref struc, this.PhdAdoClass);
                                 workList[i] = struc;
                                 break;
@@ -219,7 +219,7 @@ namespace PRIVARA.PhdSql.Tables
             // remaining CREATE and UPDATE rows.
             for (int i = this.workList.Count - 1; i >= 0; i--)
             {
-                if (this.workList[i].Status == RecordStatus.DELETE)
+                if (this.workList[i].Status == RecordStatus.Delete)
                 {
                     if (sb.Length > 0) { sb.Append(", "); }
                     sb.Append(workList[i].GraphCommentId.ToString());
@@ -263,13 +263,13 @@ namespace PRIVARA.PhdSql.Tables
 
                     switch (struc.Status)
                     {
-                        case RecordStatus.CREATE:
+                        case RecordStatus.Insert:
                             struc.GraphCommentId = this.UpsertTable(ref struc, this.PhdAdoClass);
                             break;
-                        case RecordStatus.UPDATE:
+                        case RecordStatus.Change:
                             this.UpsertTable(ref struc, this.PhdAdoClass);
                             break;
-                        case RecordStatus.DELETE:
+                        case RecordStatus.Delete:
                             deleteByPk(struc);
                             break;
                     }
@@ -351,7 +351,7 @@ namespace PRIVARA.PhdSql.Tables
 
             // Reset through ref so the caller's copy is no longer marked dirty and a later save
             // does not write it again.
-            struc.Status = RecordStatus.UNCHANGED;
+            struc.Status = RecordStatus.Clean;
             return lastId;
         }
 
@@ -499,7 +499,7 @@ namespace PRIVARA.PhdSql.Tables
 
             // A row set to DELETE is copied into the deleted list so DeleteByPk still finds its id
             // after the row is removed from workList.
-            if (data.Status == RecordStatus.DELETE)
+            if (data.Status == RecordStatus.Delete)
             {
                 this.WorkList.saveToDeleted(data);
             }

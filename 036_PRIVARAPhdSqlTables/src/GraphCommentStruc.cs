@@ -238,7 +238,7 @@ namespace PRIVARA.PhdSql.Tables
       NextInsertedId = 0;
       CorpStreamId = 0;
       SomeInterest = Stream_InterestEnum.InterestType_Unknown;
-      Status = RecordStatus.Unknown;
+      Status = RecordStatus.Clean;
     }
 
 

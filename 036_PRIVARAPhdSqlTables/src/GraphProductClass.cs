@@ -273,18 +273,18 @@ namespace PRIVARA.PhdSql.Tables {
                     this.addRowToIUDTable(struc);
                     // Inserts go through the call that returns the new auto id. That id is then
                     // written into GraphProductId of the returned record.
-                    if(struc.Status == RecordStatus.ADD) {
+                    if(struc.Status == RecordStatus.Insert) {
                         this.LastAutoInc = this.PhdAdoClass.IUD_TableWithId("IUD_GraphProduct", cmdText);
                     } else {
                         this.PhdAdoClass.IUD_Table("IUD_GraphProduct", cmdText);
                     }
                     tmpStruc = struc;
-                    if(struc.Status == RecordStatus.ADD) {
+                    if(struc.Status == RecordStatus.Insert) {
                         tmpStruc.GraphProductId = this.LastAutoInc;
                     }
                     // After a successful write the record is marked OK. addRowToIUDTable skips OK
                     // records, so a later batch does not send it again.
-                    tmpStruc.Status = RecordStatus.OK;
+                    tmpStruc.Status = RecordStatus.Clean;
                 } catch(PhdDbException phdEx) {
                     throw new PhdDbException(phdEx.Message);
                 } finally {
@@ -303,13 +303,13 @@ namespace PRIVARA.PhdSql.Tables {
         public void setGraphProducts(ref GraphProductData prodStruc) {
             // Records marked OK, or with any other status, are left untouched.
             switch(prodStruc.Status) {
-                case RecordStatus.ADD:
+                case RecordStatus.Insert:
                     prodStruc.GraphProductId = this.UpsertGraphProduct(ref prodStruc, this.PhdAdoClass);
                     break;
-                case RecordStatus.MOD:
+                case RecordStatus.Change:
                     this.UpsertGraphProduct(ref prodStruc, this.PhdAdoClass);
                     break;
-                case RecordStatus.DEL:
+                case RecordStatus.Delete:
                     this.DeleteGraphProduct(ref prodStruc, this.PhdAdoClass);
                     break;
             }
@@ -355,7 +355,7 @@ namespace PRIVARA.PhdSql.Tables {
             // new GraphProductId only for ADD records.
             int retval = phdAdo.ExecuteNonQueryOut("phdGrp.Upsert_GraphProduct", System.Data.CommandType.StoredProcedure, 19);
 
-            struc.Status = RecordStatus.OK;
+            struc.Status = RecordStatus.Clean;
 
             if(localAdo) {
                 phdAdo.closeConnection();
@@ -394,16 +394,16 @@ namespace PRIVARA.PhdSql.Tables {
                 try {
                     this.PhdAdoClass.ClearRows();
                     this.addRowToIUDTable(struc);
-                    if(struc.Status == RecordStatus.ADD) {
+                    if(struc.Status == RecordStatus.Insert) {
                         this.LastAutoInc = ado.IUD_TableWithId("IUD_GraphProduct", "InTable", this.PhdAdoClass.WorkTable);
                     } else {
                         ado.IUD_Table("IUD_GraphProduct", "InTable", this.PhdAdoClass.WorkTable, true);
                     }
                     tmpStruc = struc;
-                    if(struc.Status == RecordStatus.ADD) {
+                    if(struc.Status == RecordStatus.Insert) {
                         tmpStruc.GraphProductId = this.LastAutoInc;
                     }
-                    tmpStruc.Status = RecordStatus.OK;
+                    tmpStruc.Status = RecordStatus.Clean;
                 } catch(PhdDbException phdEx) {
                     throw new PhdDbException(phdEx.Message);
                 }
@@ -432,8 +432,8 @@ namespace PRIVARA.PhdSql.Tables {
                     // Records marked OK are unchanged and are not sent. Records marked DEL are
                     // skipped in this loop because they are added from DeletedList below.
                     for(int i = 0; i < workList.Count; i++) {
-                        if(this.workList[i].Status != RecordStatus.DEL &&
-                            this.workList[i].Status != RecordStatus.OK) {
+                        if(this.workList[i].Status != RecordStatus.Delete &&
+                            this.workList[i].Status != RecordStatus.Clean) {
                             this.addRowToIUDTable(this.workList[i]);
                         }
                     }
@@ -466,8 +466,8 @@ namespace PRIVARA.PhdSql.Tables {
                 try {
                     this.PhdAdoClass.ClearRows();
                     for(int i = 0; i < workList.Count; i++) {
-                        if(this.workList[i].Status != RecordStatus.DEL &&
-                            this.workList[i].Status != RecordStatus.OK) {
+                        if(this.workList[i].Status != RecordStatus.Delete &&
+                            this.workList[i].Status != RecordStatus.Clean) {
                             this.addRowToIUDTable(this.workList[i]);
                         }
                     }
@@ -492,10 +492,10 @@ namespace PRIVARA.PhdSql.Tables {
         protected void addRowToIUDTable(GraphProductData struc) {
             // Unchanged records never reach the work table. ADD rows pass the extra argument 1 to
             // the base method, and all other statuses pass none.
-            if(struc.Status == RecordStatus.OK) {
+            if(struc.Status == RecordStatus.Clean) {
                 return;
             }
-            if(struc.Status == RecordStatus.ADD) {
+            if(struc.Status == RecordStatus.Insert) {
                 base.addRowToTable(new object[] {struc.GraphId, struc.GraphProductId, struc.ProductOrder, struc.GraphHistory, struc.GraphForcast, struc.GraphEndLabel, struc.CorpProductId, struc.CompletionId, struc.YAttrib, struc.MinY, struc.MaxY, struc.PlotDaily, struc.PlotCum, struc.Status}, 1);
             } else {
                 base.addRowToTable(new object[] {struc.GraphId, struc.GraphProductId, struc.ProductOrder, struc.GraphHistory, struc.GraphForcast, struc.GraphEndLabel, struc.CorpProductId, struc.CompletionId, struc.YAttrib, struc.MinY, struc.MaxY, struc.PlotDaily, struc.PlotCum, struc.Status});
@@ -640,7 +640,7 @@ namespace PRIVARA.PhdSql.Tables {
         protected override void ListChangeEventHandler(object sender, GraphProductData data) {
             PhdDbEventArgs<GraphProductData> eventData = new PhdDbEventArgs<GraphProductData>(data, "GraphProductList");
             this.evMgr.Fire(GraphProductEvEnum.GraphProductListChanged, this, eventData);
-            if(data.Status == RecordStatus.DEL) {
+            if(data.Status == RecordStatus.Delete) {
                 this.WorkList.saveToDeleted(data);
             }
             workList.ListDirty = true;

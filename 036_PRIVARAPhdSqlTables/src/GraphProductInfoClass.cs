@@ -159,7 +159,7 @@ namespace PRIVARA.PhdSql.Tables
       GraphProductInfoStruc retVal = new GraphProductInfoStruc();
 
       // If there is no work to be done, return
-      if (struc.Status == RecordStatus.Unmodified)
+      if (struc.Status == RecordStatus.Clean)
       { return struc; }
 
       CorpProductDisplayClass baseTable = CorpProductDisplayClass.CorpProductDisplayClassInstance;
@@ -265,7 +265,7 @@ namespace PRIVARA.PhdSql.Tables
       workStruct.ModelsProjectionId = PhdAdoClass.GetInt32(32);
       // Rows come back Unmodified so setById skips them until the caller changes their status.
       workStruct.NeedsUpdate = true;
-      workStruct.Status = RecordStatus.Unmodified;
+      workStruct.Status = RecordStatus.Clean;
     }
     #endregion
   }

@@ -171,7 +171,7 @@ namespace PRIVARA.PhdSql.Tables
 			SaveQualifierId = -1;
 			IsMouseMove = false;
 			// A cleared value starts as UNCHANGED, so resetting alone does not mark it for saving.
-			Status = RecordStatus.UNCHANGED;
+			Status = RecordStatus.Clean;
 		}
 
 		public override bool Equals(object struc)

@@ -250,7 +250,7 @@ namespace PRIVARA.PhdSql.Tables
       CorpStreamId = 0;
       StreamInterest = Stream_InterestEnum.InterestType_Unknown;
       NextInsertedId = 0;
-      Status = RecordStatus.Unknown;
+      Status = RecordStatus.Clean;
     }
 
 

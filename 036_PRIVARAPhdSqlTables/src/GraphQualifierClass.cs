@@ -362,7 +362,7 @@ namespace PRIVARA.PhdSql.Tables
 			GraphQualifierStruc saveStruc = new GraphQualifierStruc();
 
 			// Unchanged rows return at once without touching the connection.
-			if (struc.Status == RecordStatus.NotModified)
+			if (struc.Status == RecordStatus.Clean)
 			{
 				return (struc);
 			}
@@ -379,19 +379,19 @@ namespace PRIVARA.PhdSql.Tables
 		    {
 		        switch (struc.Status)
 		        {
-		            case RecordStatus.New:
+		            case RecordStatus.Insert:
 		                // Inserts run without a transaction here, while updates and deletes each
 		                // get their own transaction that is ended in the finally block.
 		                saveStruc = insertRow(struc);
 		                break;
 
-		            case RecordStatus.Modified:
+		            case RecordStatus.Change:
 		                PhdAdoClass.BeginTransaction();
 		                isBegin = true;
 		                saveStruc = updateRow(struc);
 		                break;
 
-		            case RecordStatus.Deleted:
+		            case RecordStatus.Delete:
 		                PhdAdoClass.BeginTransaction();
 		                isBegin = true;
 		                deleteRow(struc);
@@ -637,7 +637,7 @@ namespace PRIVARA.PhdSql.Tables
 			PhdAdoClass.ClearRows();
 			// The 0 given as the auto column number goes with the GraphQualifierId value at
 			// position 0 of each row, the identity column.
-			addListToTable(RecordStatus.New, 0);
+			addListToTable(RecordStatus.Insert, 0);
 			PhdAdoClass.UpdateRows(TableTypeName, InsertRowsSql);
 		}
 
@@ -647,7 +647,7 @@ namespace PRIVARA.PhdSql.Tables
 		private void updateAllFromList()
 		{
 			PhdAdoClass.ClearRows();
-			addListToTable(RecordStatus.Modified);
+			addListToTable(RecordStatus.Change);
 			PhdAdoClass.UpdateRows(TableTypeName, UpdateRowsSql);
 		}
 
@@ -805,7 +805,7 @@ namespace PRIVARA.PhdSql.Tables
 				    // applied to that same struc.
 				    savedStruc = struc;
 				    savedStruc.NextInsertedId = 0;
-				    savedStruc.Status = RecordStatus.NotModified;
+				    savedStruc.Status = RecordStatus.Clean;
 				    savedStruc.GraphQualifierId = newGraphQualifierId;
 					// LastAutoInc keeps the most recent identity returned by this instance.
 					LastAutoInc = newGraphQualifierId;
@@ -858,7 +858,7 @@ namespace PRIVARA.PhdSql.Tables
                 if (rows > 0)
 				{
 					savedStruc = struc;
-					savedStruc.Status = RecordStatus.NotModified;
+					savedStruc.Status = RecordStatus.Clean;
 					// The work list entry for this struc is replaced so the list no longer shows
 					// it as modified.
 					workList[struc] = savedStruc;
@@ -943,7 +943,7 @@ namespace PRIVARA.PhdSql.Tables
 			evMgr.Fire(GraphQualifierEvEnum.GraphQualifierListChanged, this, args);
 			// A struc changed to Deleted is also copied to the deleted list, which is where
 			// deleteAllFromList finds the keys it removes in setAll.
-			if (data.Status == RecordStatus.Deleted)
+			if (data.Status == RecordStatus.Delete)
 			{
 				WorkList.saveToDeleted(data);
 			}

@@ -40,7 +40,7 @@ namespace PRIVARA.PhdSql.Tables
             this.ProductValue = 0.0;
             this.Segment = 0;
             this.ProjectionId = 0;
-            this.Status = RecordStatus.Empty;
+            this.Status = RecordStatus.Clean;
         }
 
         public override bool Equals(object struc)

@@ -33,7 +33,7 @@ namespace PRIVARA.PhdSql.Tables
             MonthOffset = 0;
             DeckValue = 0f;
             ProjectionId = 0;
-            Status = RecordStatus.None;
+            Status = RecordStatus.Clean;
         }
     
         public override bool Equals(object struc)

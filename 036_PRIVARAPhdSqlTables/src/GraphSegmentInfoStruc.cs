@@ -181,7 +181,7 @@ namespace PRIVARA.PhdSql.Tables
             }
 
             // Status is set last, after all fields and lists have been reset.
-            this.Status = RecordStatus.Empty;
+            this.Status = RecordStatus.Clean;
         }
 
         public override bool Equals(object struc)

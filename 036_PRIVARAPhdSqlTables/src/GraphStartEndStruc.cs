@@ -29,7 +29,7 @@ namespace PRIVARA.PhdSql.Tables
             this.GraphStartEndRule = GraphStartEndRuleEnum.Unknown;
             this.GraphRuleOffset = 0.0;
 
-            this.Status = RecordStatus.Active;
+            this.Status = RecordStatus.Clean;
         }
 
         public override bool Equals(Object struc)

@@ -362,8 +362,8 @@ namespace PRIVARA.PhdSql.Tables
                 _biggieNumLogCycles = 0;
                 _xLogCycles = 0;
                 _biggieXLogCycles = 0;
-                _status = RecordStatus.UnModified;
-                _biggieStatus = RecordStatus.UnModified;
+                _status = RecordStatus.Clean;
+                _biggieStatus = RecordStatus.Clean;
 
             // Set to -1 rather than 0, so under Compare a cleared graph sorts before any graph
             // with a non-negative id.
@@ -420,7 +420,7 @@ namespace PRIVARA.PhdSql.Tables
 
             // BiggieOn is already off here, so this writes _status again, the same as the direct
             // reset above.
-            Status = RecordStatus.UnModified;
+            Status = RecordStatus.Clean;
 
             // Without clearComments the four lists are left as they are, including null if they
             // were never created.

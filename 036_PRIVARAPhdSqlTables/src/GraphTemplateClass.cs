@@ -236,7 +236,7 @@ namespace PRIVARA.PhdSql.Tables
                     {
                         // An unchanged template can still have new, changed or deleted children,
                         // so all child lists are written.
-                        case RecordStatus.NotDirty:
+                        case RecordStatus.Clean:
                             {
 
                                 updateStartEnd(ref struc, PhdAdoClass);
@@ -245,7 +245,7 @@ namespace PRIVARA.PhdSql.Tables
                             }
                             break;
 
-                        case RecordStatus.IsNew:
+                        case RecordStatus.Insert:
                             {
                                 {
                                     // The parent row is upserted first so the id it returns is in
@@ -259,7 +259,7 @@ namespace PRIVARA.PhdSql.Tables
                             }
                             break;
 
-                        case RecordStatus.IsChanged:
+                        case RecordStatus.Change:
                             {
                                 updateTemplateProduct(ref struc);
                                 updateStartEnd(ref struc, PhdAdoClass);
@@ -277,7 +277,7 @@ namespace PRIVARA.PhdSql.Tables
                             }
                             break;
 
-                        case RecordStatus.IsDeleted:
+                        case RecordStatus.Delete:
                             // Only the template row is deleted here. Any cleanup of child rows is
                             // left to the stored procedure.
                             DeleteTemplateByPk(ref struc);
@@ -355,24 +355,24 @@ namespace PRIVARA.PhdSql.Tables
                 seStruc = struc.GraphStartEndList[i];
                 switch (seStruc.Status)
                 {
-                    case RecordStatus.IsNew:
+                    case RecordStatus.Insert:
                         // A new rule takes the parent id here, which is why setById upserts a new
                         // template before calling this.
                         seStruc.ParentId = struc.GraphTemplateId;
                         seStruc.GraphStartEndId = upsert_StartEnd(ref seStruc, ado);
-                        seStruc.Status = RecordStatus.NotDirty;
+                        seStruc.Status = RecordStatus.Clean;
                         // Stores the updated entry back into the list at the same index, so the
                         // new id and the NotDirty status are kept in the cache.
                         struc.GraphStartEndList[i] = seStruc;
                         break;
 
-                    case RecordStatus.IsChanged:
+                    case RecordStatus.Change:
                         upsert_StartEnd(ref seStruc, ado);
-                        seStruc.Status = RecordStatus.NotDirty;
+                        seStruc.Status = RecordStatus.Clean;
                         struc.GraphStartEndList[i] = seStruc;
                         break;
 
-                    case RecordStatus.IsDeleted:
+                    case RecordStatus.Delete:
                         DeleteStartEndByPk(ref seStruc, ado);
                         struc.GraphStartEndList.RemoveAt(i);
                         break;
@@ -400,28 +400,28 @@ namespace PRIVARA.PhdSql.Tables
                 switch (titleStruc.Status)
                 {
                     // An unchanged title can still hold changed lines.
-                    case RecordStatus.NotDirty:
+                    case RecordStatus.Clean:
                         updateTemplateTitleLine(ref titleStruc, ado);
                         break;
 
-                    case RecordStatus.IsNew:
+                    case RecordStatus.Insert:
                         // The new title takes the template id. The upsert then returns the title's
                         // own id, which its lines need before they are written.
                         titleStruc.GraphTemplateId = struc.GraphTemplateId;
                         titleStruc.GraphTemplateTitleId = upsert_TemplateTitle(ref titleStruc, ado);
                         updateTemplateTitleLine(ref titleStruc, ado);
-                        titleStruc.Status = RecordStatus.NotDirty;
+                        titleStruc.Status = RecordStatus.Clean;
                         struc.GraphTitleList[i] = titleStruc;
                         break;
 
-                    case RecordStatus.IsChanged:
+                    case RecordStatus.Change:
                         upsert_TemplateTitle(ref titleStruc, ado);
                         updateTemplateTitleLine(ref titleStruc, ado);
-                        titleStruc.Status = RecordStatus.NotDirty;
+                        titleStruc.Status = RecordStatus.Clean;
                         struc.GraphTitleList[i] = titleStruc;
                         break;
 
-                    case RecordStatus.IsDeleted:
+                    case RecordStatus.Delete:
                         // The deleted title stays in the list and keeps its IsDeleted status.
                         deleteTemplateTitleByPk(ref titleStruc, ado);
                         break;
@@ -444,20 +444,20 @@ namespace PRIVARA.PhdSql.Tables
                 titleLineStruc = titleLinesList[i];
                 switch (titleLineStruc.Status)
                 {
-                    case RecordStatus.IsNew:
+                    case RecordStatus.Insert:
                         titleLineStruc.GraphTemplateTitleId = struc.GraphTemplateTitleId;
                         titleLineStruc.GraphTemplateTitleLinesId = upsert_Titleline(ref titleLineStruc, ado);
-                        titleLineStruc.Status = RecordStatus.NotDirty;
+                        titleLineStruc.Status = RecordStatus.Clean;
                         titleLinesList[i] = titleLineStruc;
                         break;
 
-                    case RecordStatus.IsChanged:
+                    case RecordStatus.Change:
                         upsert_Titleline(ref titleLineStruc, ado);
-                        titleLineStruc.Status = RecordStatus.NotDirty;
+                        titleLineStruc.Status = RecordStatus.Clean;
                         titleLinesList[i] = titleLineStruc;
                         break;
 
-                    case RecordStatus.IsDeleted:
+                    case RecordStatus.Delete:
                         deleteTitleLine(ref titleLineStruc, ado);
                         break;
                 }
@@ -551,7 +551,7 @@ namespace PRIVARA.PhdSql.Tables
 
             autoId = ado.ExecuteNonQueryOut("phdGrp.updateTemplateTitle ", CommandType.StoredProcedure, ado.Command.Parameters.Count - 1);
 
-            struc.Status = RecordStatus.NotDirty;
+            struc.Status = RecordStatus.Clean;
             return autoId;
         }
 
@@ -579,7 +579,7 @@ namespace PRIVARA.PhdSql.Tables
                 prodStruc = struc.GraphProductList[i];
                 switch (prodStruc.Status)
                 {
-                    case RecordStatus.IsNew:
+                    case RecordStatus.Insert:
                         prodStruc.GraphTemplateId = struc.GraphTemplateId;
                         prodStruc.GraphTemplateProductId = UpsertGraphTemplateProduct(ref prodStruc);
                         struc.GraphProductList[i] = prodStruc;
@@ -587,13 +587,13 @@ namespace PRIVARA.PhdSql.Tables
 
                     // A changed product is deleted and then upserted again under the same
                     // GraphTemplateProductId.
-                    case RecordStatus.IsChanged:
+                    case RecordStatus.Change:
                         DeleteGraphProductByPk(ref prodStruc);
                         UpsertGraphTemplateProduct(ref prodStruc);
                         struc.GraphProductList[i] = prodStruc;
                         break;
 
-                    case RecordStatus.IsDeleted:
+                    case RecordStatus.Delete:
                         DeleteGraphProductByPk(ref prodStruc);
                         break;
                 }
@@ -664,7 +664,7 @@ namespace PRIVARA.PhdSql.Tables
             // The index of the output parameter is the count minus one because outAutoId is added
             // last.
             outVal = PhdAdoClass.ExecuteNonQueryOut("phdGrp.upsert_graphTemplateProduct", CommandType.StoredProcedure, PhdAdoClass.Command.Parameters.Count - 1);
-            struc.Status = RecordStatus.NotDirty;
+            struc.Status = RecordStatus.Clean;
             return outVal;
         }
 
@@ -771,7 +771,7 @@ namespace PRIVARA.PhdSql.Tables
         {
             SetupUpdate(ref struc, phdAdo);
             int tempInt = phdAdo.ExecuteNonQueryOut("phdGrp.Upsert_GraphTemplate", CommandType.StoredProcedure, phdAdo.Command.Parameters.Count - 1);
-            struc.Status = RecordStatus.NotDirty;
+            struc.Status = RecordStatus.Clean;
             return tempInt;
 
         }
@@ -990,7 +990,7 @@ namespace PRIVARA.PhdSql.Tables
                 TitleLabelFlag = reader.GetBoolean(GraphConst.TitleLabelFlagPos),
                 TitleLocation = reader.GetByte(GraphConst.TitleLocationPos),
                 TitleOrder = reader.GetByte(GraphConst.TitleOrderPos),
-                Status = RecordStatus.NotDirty
+                Status = RecordStatus.Clean
             };
         }
 
@@ -1265,7 +1265,7 @@ namespace PRIVARA.PhdSql.Tables
             evMgr.Fire<GraphTemplateEvEnum, PhdDbEventArgs<GraphTemplateStruc>>(GraphTemplateEvEnum.GraphTemplateListChanged, this, eventArgs);
             // A change to IsDeleted moves the record to the deleted list, so setAll will write the
             // delete.
-            if (data.Status == RecordStatus.IsDeleted)
+            if (data.Status == RecordStatus.Delete)
                 this.WorkList.saveToDeleted(data);
             workList.ListDirty = true;
         }

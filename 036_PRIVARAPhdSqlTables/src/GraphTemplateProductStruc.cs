@@ -80,7 +80,7 @@ namespace PRIVARA.PhdSql.Tables
             CorpStreamId = 0;
             ShowLabel = false;
             TitlePosition = TitlePositionEnum.Default;
-            Status = RecordStatus.Active;
+            Status = RecordStatus.Clean;
             ProductLabel = string.Empty;
             StreamLabel = string.Empty;
         }

@@ -136,7 +136,7 @@ namespace PRIVARA.PhdSql.Tables
                 GraphTitleList.Clear();
             }
 
-			Status = RecordStatus.Undefined;
+			Status = RecordStatus.Clean;
 		}
 		
 		public override bool Equals(object struc)

@@ -38,7 +38,7 @@ namespace PRIVARA.PhdSql.Tables
             this.TitleId = 0;
             this.TitleCategory = 0;
 
-            this.Status = RecordStatus.Active;
+            this.Status = RecordStatus.Clean;
         }
 
         public override bool Equals(Object struc)

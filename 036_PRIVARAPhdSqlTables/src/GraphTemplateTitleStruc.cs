@@ -44,7 +44,7 @@ namespace PRIVARA.PhdSql.Tables
             // Transparent as the reset colour, so a cleared title draws no visible text colour.
             this.FontColor = Colors.Transparent;
 
-            this.Status = RecordStatus.Active;
+            this.Status = RecordStatus.Clean;
         }
 
         public override bool Equals(Object struc)

@@ -19,7 +19,7 @@ namespace PRIVARA.PhdSql.Tables
             this.Label = String.Empty;
             this.GraphStyle = GraphStyleEnum.Unknown;
 
-            this.Status = RecordStatus.Active;
+            this.Status = RecordStatus.Clean;
         }
 
         public override bool Equals(Object struc)

@@ -170,13 +170,13 @@ namespace PRIVARA.PhdSql.Tables
                   // wStruct is a local reference; SetRow sets Status to Unchanged on the list
                   // entry through it.
                   wStruct = workList[i];
-                  if (wStruct.Status == RecordStatus.DirtyOld) SetRow(ref wStruct);
+                  if (wStruct.Status == RecordStatus.Change) SetRow(ref wStruct);
                }
 
                for (int i = 0; i < base.workList.Count; i++)
                {
                   wStruct = workList[i];
-                  if (wStruct.Status == RecordStatus.DirtyNew) SetRow(ref wStruct);
+                  if (wStruct.Status == RecordStatus.Insert) SetRow(ref wStruct);
                }
             }
             catch (Exception ex)
@@ -237,7 +237,7 @@ namespace PRIVARA.PhdSql.Tables
          // Walks backward so RemoveAt does not shift rows that are still to be checked.
          for (int i = workList.Count - 1; i >= 0; i--)
          {
-            if (workList[i].Status != RecordStatus.Deleted) continue;
+            if (workList[i].Status != RecordStatus.Delete) continue;
             if (idStr.Length > 0) idStr.Append(", ");
             idStr.Append(workList[i].ActionItemId.ToString());
             workList.RemoveAt(i);
@@ -264,16 +264,16 @@ namespace PRIVARA.PhdSql.Tables
       {
          switch (struc.Status)
          {
-            case RecordStatus.DirtyNew:
+            case RecordStatus.Insert:
                // For a new row the return of UpsertTable is stored as the id.
                struc.ActionItemId = UpsertTable(ref struc, base.PhdAdoClass);
             break;
 
-            case RecordStatus.DirtyOld:
+            case RecordStatus.Change:
                UpsertTable(ref struc, base.PhdAdoClass);
             break;
 
-            case RecordStatus.Deleted:
+            case RecordStatus.Delete:
                deleteByPk(struc);
             break;
          }
@@ -317,7 +317,7 @@ namespace PRIVARA.PhdSql.Tables
          int rows = 0;
          this.SetupUpdate(struc, phdAdo);
          rows = phdAdo.ExecuteNonQueryOut("PhdRules.Imp.upsert_ActionItem", CommandType.StoredProcedure, phdAdo.Command.Parameters.Count-1);
-         struc.Status = RecordStatus.Unchanged;
+         struc.Status = RecordStatus.Clean;
          return rows;
       }
 
@@ -414,7 +414,7 @@ namespace PRIVARA.PhdSql.Tables
          evMgr.Fire<ActionItemEvEnum, PhdDbEventArgs<ActionItemStruc>>(ActionItemEvEnum.ActionItemListChanged, this, evArgs);
          // A row changed to Deleted is copied to DeletedList so the next setAll removes it in the
          // database.
-         if (data.Status == RecordStatus.Deleted) base.WorkList.saveToDeleted(data);
+         if (data.Status == RecordStatus.Delete) base.WorkList.saveToDeleted(data);
          workList.ListDirty = true;
       }
 

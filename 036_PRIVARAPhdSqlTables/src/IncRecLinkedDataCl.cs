@@ -50,9 +50,9 @@ namespace PRIVARA.PhdSql.Tables
             // Resetting Status to None keeps FillTables from sending a group until a caller marks
             // it changed.
             dataList[LinkedDataConst.IncrIndex].linkedDataList.Clear();
-            dataList[LinkedDataConst.IncrIndex].Status = RecordStatus.None;
+            dataList[LinkedDataConst.IncrIndex].Status = RecordStatus.Clean;
             dataList[LinkedDataConst.RecompIndex].linkedDataList.Clear();
-            dataList[LinkedDataConst.RecompIndex].Status = RecordStatus.None;
+            dataList[LinkedDataConst.RecompIndex].Status = RecordStatus.Clean;
         }   // clear
 
 
@@ -67,12 +67,12 @@ namespace PRIVARA.PhdSql.Tables
             dataList.Add(new LinkedDataStruc());
 
             dataList[LinkedDataConst.IncrIndex].Label = "Incrementals";
-            dataList[LinkedDataConst.IncrIndex].Status = RecordStatus.None;
+            dataList[LinkedDataConst.IncrIndex].Status = RecordStatus.Clean;
             dataList[LinkedDataConst.IncrIndex].linkedDataList = new phdBaseListCl<IncRecLinkedDataStruct>();
             dataList[LinkedDataConst.IncrIndex].TypeId = Incr_RecomEnum.Incremental;
 
             dataList[LinkedDataConst.RecompIndex].Label = "Recompletions";
-            dataList[LinkedDataConst.RecompIndex].Status = RecordStatus.None;
+            dataList[LinkedDataConst.RecompIndex].Status = RecordStatus.Clean;
             dataList[LinkedDataConst.RecompIndex].linkedDataList = new phdBaseListCl<IncRecLinkedDataStruct>();
             dataList[LinkedDataConst.RecompIndex].TypeId = Incr_RecomEnum.Recompletion;
         }
@@ -269,9 +269,9 @@ namespace PRIVARA.PhdSql.Tables
         {
             // Only groups whose Status was changed from None are saved, and a changed group sends
             // all of its rows.
-            if (dataList[LinkedDataConst.IncrIndex].Status != RecordStatus.None)
+            if (dataList[LinkedDataConst.IncrIndex].Status != RecordStatus.Clean)
                 FillIncrTable(dataList[LinkedDataConst.IncrIndex].linkedDataList);
-            if (dataList[LinkedDataConst.RecompIndex].Status != RecordStatus.None)
+            if (dataList[LinkedDataConst.RecompIndex].Status != RecordStatus.Clean)
                 FillRecompTable(dataList[LinkedDataConst.RecompIndex].linkedDataList);
         }   // FillTables
 

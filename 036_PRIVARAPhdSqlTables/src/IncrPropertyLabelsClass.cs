@@ -134,7 +134,7 @@ namespace PRIVARA.PhdSql.Tables
                         struc = (IncrPropertyLabelsStruc)(workList[i]);
                         switch (struc.Status)
                         {
-                            case RecordStatus.RowIsNew:
+                            case RecordStatus.Insert:
                                 // A new row takes the id returned by the upsert, and the struct is
                                 // written back into the list because the copy was changed through
                                 // ref.
@@ -143,7 +143,7 @@ namespace PRIVARA.PhdSql.Tables
                                 workList[i] = struc;
                                 break;
                                     
-                            case RecordStatus.RowIsDirty:
+                            case RecordStatus.Change:
                                 UpsertTable(ref struc, this.PhdAdoClass);
                                 workList[i] = struc;
                                 break;
@@ -185,7 +185,7 @@ namespace PRIVARA.PhdSql.Tables
             {
                 struc = (IncrPropertyLabelsStruc)(workList[i]);
 
-                if(struc.Status == RecordStatus.RowMarkedForDeletion)
+                if(struc.Status == RecordStatus.Delete)
                 {
                     if(strBld.Length > 0)
                         strBld.Append(", ");
@@ -225,16 +225,16 @@ namespace PRIVARA.PhdSql.Tables
                     OpenAndClosePhd = OpenConn(true);
                     switch (struc.Status)
                     {
-                        case RecordStatus.RowIsNew:
+                        case RecordStatus.Insert:
                             Int32 newId = UpsertTable(ref struc, this.PhdAdoClass);
                             struc.IncrPropertyLabelId = newId;
                             break;
                 
-                        case RecordStatus.RowIsDirty:
+                        case RecordStatus.Change:
                             UpsertTable(ref struc, this.PhdAdoClass);
                             break;
                                         
-                        case RecordStatus.RowMarkedForDeletion:
+                        case RecordStatus.Delete:
                             deleteByPk(struc);
                             break;                                   
                     }  
@@ -294,7 +294,7 @@ namespace PRIVARA.PhdSql.Tables
                                               CommandType.StoredProcedure,
                                               base.PhdAdoClass.Command.Parameters.Count - 1);
             // Marks the row unchanged so a later setAll does not write it again.
-            struc.Status = RecordStatus.Unchanged;
+            struc.Status = RecordStatus.Clean;
             return newId;
         }
 
@@ -498,7 +498,7 @@ namespace PRIVARA.PhdSql.Tables
                                this, args);
             // Rows marked for deletion are copied to the deleted list so setAll can remove them
             // from the database.
-            if (data.Status == RecordStatus.RowMarkedForDeletion)
+            if (data.Status == RecordStatus.Delete)
             {
                 this.WorkList.saveToDeleted(data);
             }

@@ -29,7 +29,7 @@ namespace PRIVARA.PhdSql.Tables
             this.Label = String.Empty;
             this.PropertyType = IncrementalPropertyEnum.Unknown;
 
-            this.Status = RecordStatus.Active;
+            this.Status = RecordStatus.Clean;
         }
 
         public override bool Equals(Object struc)

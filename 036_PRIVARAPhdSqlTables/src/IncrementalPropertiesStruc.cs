@@ -149,7 +149,7 @@ namespace PRIVARA.PhdSql.Tables
             {
                 StreamProperties.Clear();
             }
-            Status = RecordStatus.Load;
+            Status = RecordStatus.Clean;
         }
 
         /// <summary>

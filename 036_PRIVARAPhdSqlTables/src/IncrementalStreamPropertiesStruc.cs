@@ -25,7 +25,7 @@ namespace PRIVARA.PhdSql.Tables
 			CaseId = -1;
 			StreamCategoryId = -1;
 			UseParent = false;
-			Status = RecordStatus.OkUnChanged;
+			Status = RecordStatus.Clean;
 		}
 
 		// overrides

@@ -351,12 +351,12 @@ namespace PRIVARA.PhdSql.Tables
                         mWorkStruct = workList[i];
                         switch (mWorkStruct.Status)
                         {
-                            case RecordStatus.newItem:
+                            case RecordStatus.Insert:
                                 {
                                     workList[i] = mWorkStruct;
                                     break;
                                 }
-                            case RecordStatus.changed:
+                            case RecordStatus.Change:
                                 {
                                     UpsertTable(ref mWorkStruct, base.PhdAdoClass);
                                     workList[i] = mWorkStruct;
@@ -431,17 +431,17 @@ namespace PRIVARA.PhdSql.Tables
                     bConnOpen = base.OpenConn(true);
                     switch (struc.Status)
                     {
-                        case RecordStatus.newItem:
+                        case RecordStatus.Insert:
                             {
                                 UpsertTable(ref struc, base.PhdAdoClass);
                                 break;
                             }
-                        case RecordStatus.changed:
+                        case RecordStatus.Change:
                             {
                                 UpsertTable(ref struc, base.PhdAdoClass);
                                 break;
                             }
-                        case RecordStatus.deleted:
+                        case RecordStatus.Delete:
                             {
                                 deleteByPk(struc);
                                 break;
@@ -521,7 +521,7 @@ namespace PRIVARA.PhdSql.Tables
             base.PhdAdoClass.WorkTable.Rows.Clear();
             // An unchanged struct still triggers the procedure call, but with an empty table, and
             // then stays unchanged.
-            if (struc.Status != RecordStatus.unChanged)
+            if (struc.Status != RecordStatus.Clean)
             {
                 DataRow workRow = PrimeRow(ref struc);
                 base.PhdAdoClass.WorkTable.Rows.Add(workRow);
@@ -530,7 +530,7 @@ namespace PRIVARA.PhdSql.Tables
             phdAdo.IUD_Table("cases.Upsert_IncrementalProperties", "inTable", base.PhdAdoClass.WorkTable, false);
             // The status is reset only after the call returns, so a failed upsert leaves the item
             // marked for retry.
-            struc.Status = RecordStatus.unChanged;
+            struc.Status = RecordStatus.Clean;
             
         }
 
@@ -790,7 +790,7 @@ namespace PRIVARA.PhdSql.Tables
             PhdDbEventArgs<IncrementalPropertiesStruc> newArgs = new PhdDbEventArgs<IncrementalPropertiesStruc>(data, "IncrmentalPropertiesList");
             evMgr.Fire(IncrmentalPropertiesEvEnum.IncrmentalPropertiesListChanged, this, newArgs);
             // Items marked deleted are moved to the deleted store so a later save can remove them.
-            if (data.Status == RecordStatus.deleted)
+            if (data.Status == RecordStatus.Delete)
             {
                 base.WorkList.saveToDeleted(data);
             }

@@ -28,7 +28,7 @@ namespace PRIVARA.PhdSql.Tables
             this.Label = String.Empty;
             this.RuleSetId = 0;
 
-            this.Status = RecordStatus.Active;
+            this.Status = RecordStatus.Clean;
         }
 
         public override bool Equals(Object struc)

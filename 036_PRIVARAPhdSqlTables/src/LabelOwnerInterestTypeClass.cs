@@ -198,7 +198,7 @@ namespace PRIVARA.PhdSql.Tables
           // because the key already exists.
           for (int i = 0; i < workList.Count; i++)
           {
-            if (workList[i].Status == RecordStatus.Modified)
+            if (workList[i].Status == RecordStatus.Change)
             {
               localStruc = workList[i];
               UpsertTable(ref localStruc, PhdAdoClass);
@@ -209,7 +209,7 @@ namespace PRIVARA.PhdSql.Tables
 
           for (int i = 0; i < workList.Count; i++)
           {
-            if (workList[i].Status == RecordStatus.New)
+            if (workList[i].Status == RecordStatus.Insert)
             {
               localStruc = workList[i];
               // When scope_identity gives null or a negative value the statement returns -1, and
@@ -261,7 +261,7 @@ namespace PRIVARA.PhdSql.Tables
       // them into the string and delete from the List.
       for (int i = workList.Count - 1; i >= 0; i--)
       {
-        if (workList[i].Status == RecordStatus.Deleted)
+        if (workList[i].Status == RecordStatus.Delete)
         {
           if (sb.Length > 0)
           {
@@ -333,7 +333,7 @@ namespace PRIVARA.PhdSql.Tables
           phdAdo.Command.Parameters.Count - 1);
 
       // Marking the struc InList keeps it from being saved again on the next setAll.
-      struc.Status = RecordStatus.InList;
+      struc.Status = RecordStatus.Clean;
 
       return results;
     }
@@ -446,7 +446,7 @@ namespace PRIVARA.PhdSql.Tables
       // status of .Deleted is added to the DeletedList list to insure that
       // we only delete rows with a PK. This prevents the inadvertant delete of 
       // unmatched rows that have default values PK fields.
-      if (data.Status == RecordStatus.Deleted)
+      if (data.Status == RecordStatus.Delete)
       {
         WorkList.saveToDeleted(data);
       }

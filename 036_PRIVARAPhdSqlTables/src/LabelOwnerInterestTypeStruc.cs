@@ -24,7 +24,7 @@ namespace PRIVARA.PhdSql.Tables
 			Description = string.Empty;
 			TypeOf = 0;
 
-			Status = RecordStatus.OkUnChanged;
+			Status = RecordStatus.Clean;
 		}
 
 		// overrides

@@ -131,7 +131,7 @@ namespace PRIVARA.PhdSql.Tables {
             struc = workList[indx];
 
             switch (struc.Status) {
-              case RecordStatus.BaseLine: {
+              case RecordStatus.Clean: {
                   // struc is a local copy and is never written back, so changes to the layout copy
                   // are not kept in workList. The map list is a reference, though, so map changes
                   // do reach the cached layout.
@@ -139,7 +139,7 @@ namespace PRIVARA.PhdSql.Tables {
 
                   break;
                 }
-              case RecordStatus.Inserted: {
+              case RecordStatus.Insert: {
 
                   // The new layout id must be set before SetCustomMap, because inserted maps take
                   // their LayoutId from it.
@@ -149,7 +149,7 @@ namespace PRIVARA.PhdSql.Tables {
 
                   break;
                 }
-              case RecordStatus.Updated: {
+              case RecordStatus.Change: {
                   UpsertTable(ref struc, PhdAdoClass, "");
 
                   SetCustomMap(struc.CustomMaps, ref struc);
@@ -186,13 +186,13 @@ namespace PRIVARA.PhdSql.Tables {
       }
 
       for (int indx = workList.Count - 1; indx >= 0; indx--) {
-        if (workList[indx].Status == RecordStatus.Deleted) {
+        if (workList[indx].Status == RecordStatus.Delete) {
           if (sb.Length > 0)
             sb.Append(", ");
 
           sb.Append(workList[indx].LayoutId.ToString());
           workList.RemoveAt(indx);
-        } // if (workList[indx].Status == RecordStatus.Deleted) {
+        } // if (workList[indx].Status == RecordStatus.Delete) {
       } // for (int indx = workList.Count - 1; indx >= 0; indx--) {
 
       if (sb.Length > 0) {
@@ -223,12 +223,12 @@ namespace PRIVARA.PhdSql.Tables {
 
           switch (struc.Status) {
             // BaseLine also saves the maps, the same as in setAll.
-            case RecordStatus.BaseLine: {
+            case RecordStatus.Clean: {
                 SetCustomMap(struc.CustomMaps, ref struc);
 
                 break;
               }
-            case RecordStatus.Inserted: {
+            case RecordStatus.Insert: {
 
                 struc.LayoutId = UpsertTable(ref struc, PhdAdoClass, "");
 
@@ -236,14 +236,14 @@ namespace PRIVARA.PhdSql.Tables {
 
                 break;
               }
-            case RecordStatus.Updated: {
+            case RecordStatus.Change: {
                 UpsertTable(ref struc, PhdAdoClass, "");
 
                 SetCustomMap(struc.CustomMaps, ref struc);
 
                 break;
               }
-            case RecordStatus.Deleted: {
+            case RecordStatus.Delete: {
                 deleteByPk(struc);
                 break;
               }
@@ -294,18 +294,18 @@ namespace PRIVARA.PhdSql.Tables {
         CustomMapStruc item = mapList[indx];
 
         switch (item.Status) {
-          case RecordStatus.Inserted: {
+          case RecordStatus.Insert: {
               // Inserted maps may have been created before their layout had a database id, so the
               // id is copied over here.
               item.LayoutId = layout.LayoutId;
               item.CustomMapId = Upsert_CustomMap(item, "");
               break;
             }
-          case RecordStatus.Updated: {
+          case RecordStatus.Change: {
               Upsert_CustomMap(item, "");
               break;
             }
-          case RecordStatus.Deleted: {
+          case RecordStatus.Delete: {
               DeleteCustomMap(item);
               break;
             }
@@ -347,7 +347,7 @@ namespace PRIVARA.PhdSql.Tables {
       int outId = PhdAdoClass.ExecuteNonQueryOut("phdRules.Imp.upsert_CustomMap",
                                             System.Data.CommandType.StoredProcedure,
                                             PhdAdoClass.Command.Parameters.Count - 1);
-      struc.Status = RecordStatus.BaseLine;
+      struc.Status = RecordStatus.Clean;
 
       return outId;
     }
@@ -358,7 +358,7 @@ namespace PRIVARA.PhdSql.Tables {
                                             System.Data.CommandType.StoredProcedure,
                                             phdAdo.Command.Parameters.Count - 1);
 
-      struc.Status = RecordStatus.BaseLine;
+      struc.Status = RecordStatus.Clean;
 
       return outId;
     }
@@ -488,7 +488,7 @@ namespace PRIVARA.PhdSql.Tables {
       PhdDbEventArgs<LayoutStruc> ev = new PhdDbEventArgs<LayoutStruc>(data, "LayoutList");
       evMgr.Fire(LayoutEvEnum.LayoutListChanged, this, ev);
 
-      if (data.Status == RecordStatus.Deleted)
+      if (data.Status == RecordStatus.Delete)
         WorkList.saveToDeleted(data);
 
       workList.ListDirty = true;

@@ -36,7 +36,7 @@ namespace PRIVARA.PhdSql.Tables
                 this.CustomMaps = new phdBaseListCl<CustomMapStruc>();
             }
 
-            this.Status = RecordStatus.Active;
+            this.Status = RecordStatus.Clean;
         }
 
         public override bool Equals(Object struc)

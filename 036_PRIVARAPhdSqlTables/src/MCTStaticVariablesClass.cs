@@ -153,13 +153,13 @@ namespace PRIVARA.PhdSql.Tables
       svdStruc.CorpStaticVariable.IsCashFormula = staticVariable.IsCashFormula;
       svdStruc.CorpStaticVariable.Label = staticVariable.Label;
       svdStruc.CorpStaticVariable.TypeOf = staticVariable.TypeOf;
-      svdStruc.CorpStaticVariable.Status = RecordStatus.Updated;
+      svdStruc.CorpStaticVariable.Status = RecordStatus.Change;
 
       svdStruc.ModelDeck = new ModelDeckEditorStruc();
       svdStruc.ModelDeck.Clear();
-      svdStruc.ModelDeck.Status = RecordStatus.Updated;
+      svdStruc.ModelDeck.Status = RecordStatus.Change;
 
-      tempVar.Status = RecordStatus.Updated;
+      tempVar.Status = RecordStatus.Change;
 
       // An index of 0 or less appends to the end rather than inserting at the front, so Add(…)
       // puts the new row last.
@@ -191,7 +191,7 @@ namespace PRIVARA.PhdSql.Tables
 
       CopyDeckAndSegments(staticVariable.ModelDeck, svdStruc.ModelDeck);
 
-      tempVar.Status = RecordStatus.Updated;
+      tempVar.Status = RecordStatus.Change;
 
       if (ndx <= 0)
         svSetList.Add(svdStruc);
@@ -217,12 +217,12 @@ namespace PRIVARA.PhdSql.Tables
               IsCashFormula = staticVariableStruc.IsCashFormula, 
               Label = staticVariableStruc.Label,
               TypeOf = staticVariableStruc.TypeOf,
-              Status = RecordStatus.Updated
+              Status = RecordStatus.Change
             },
           ModelDeck = new ModelDeckEditorStruc()
         };
       svdStruc.ModelDeck.Clear();
-      svdStruc.ModelDeck.Status = RecordStatus.Updated;
+      svdStruc.ModelDeck.Status = RecordStatus.Change;
       return svdStruc;
     }
 
@@ -252,10 +252,10 @@ namespace PRIVARA.PhdSql.Tables
       newStruc.StartDate.Offset = origStruc.StartDate.Offset;
       newStruc.StartDate.ProductId = origStruc.StartDate.ProductId;
       newStruc.StartDate.ProductLabel = origStruc.StartDate.ProductLabel;
-      newStruc.StartDate.Status = RecordStatus.Updated;
+      newStruc.StartDate.Status = RecordStatus.Change;
       newStruc.StartDate.TypeLabel = origStruc.StartDate.TypeLabel;
 
-      newStruc.Status = RecordStatus.Updated;
+      newStruc.Status = RecordStatus.Change;
       // Segments are appended, so a target that already has segments keeps them ahead of the
       // copies.
       if (newStruc.Segments == null)
@@ -268,7 +268,7 @@ namespace PRIVARA.PhdSql.Tables
         segStruc.ModelDeckSegmentId = -1;
         segStruc.SegmentValue = origStruc.Segments[i].SegmentValue;
         segStruc.Sequence = origStruc.Segments[i].Sequence;
-        segStruc.Status = RecordStatus.Updated;
+        segStruc.Status = RecordStatus.Change;
         newStruc.Segments.Add(segStruc);
       }
     }
@@ -281,7 +281,7 @@ namespace PRIVARA.PhdSql.Tables
     {
       phdBaseListCl<StaticVarDeckStruc> svSetList2 = tempVar.StaticVariableList;
 
-      svSetList2[ndx].ModelDeck.Status = RecordStatus.Deleted;
+      svSetList2[ndx].ModelDeck.Status = RecordStatus.Delete;
     }
 
     public override void setAll()
@@ -338,25 +338,25 @@ namespace PRIVARA.PhdSql.Tables
           svdStruc.ModelDeck.DeckType = DeckTypesEnum.CashFormula;
           switch (svdStruc.ModelDeck.Status)
           {
-            case RecordStatus.Invalid:
+            case RecordStatus.Clean:
               ProcessModelDeck(svdStruc.ModelDeck);
               break;
-            case RecordStatus.Original:
+            case RecordStatus.Clean:
               ProcessModelDeck(svdStruc.ModelDeck);
               break;
-            case RecordStatus.Updated:
+            case RecordStatus.Change:
               ProcessModelDeck(svdStruc.ModelDeck);
               break;
             // Deleted decks go through the deck editor first and then have their rows in both link
             // tables removed by ModelDeckId.
-            case RecordStatus.Deleted:
+            case RecordStatus.Delete:
               ProcessModelDeck(svdStruc.ModelDeck);
               DeleteTemplateLinks(svdStruc);
               break;
           }
           // A deleted deck has already had its template links removed above; only live decks get
           // their link row upserted.
-          if (svdStruc.ModelDeck.Status != RecordStatus.Deleted)
+          if (svdStruc.ModelDeck.Status != RecordStatus.Delete)
             ProcessTemlpateLinks(struc.StaticVariableList[i], struc.ModelCashTemplate.ModelCashTemplateId);
         }
         retStruc = struc;
@@ -389,21 +389,21 @@ namespace PRIVARA.PhdSql.Tables
         svdStruc.ModelDeck.DeckType = DeckTypesEnum.CashFormula;
         switch (svdStruc.ModelDeck.Status)
         {
-          case RecordStatus.Invalid:
+          case RecordStatus.Clean:
             ProcessModelDeck(svdStruc.ModelDeck);
             break;
-          case RecordStatus.Original:
+          case RecordStatus.Clean:
             ProcessModelDeck(svdStruc.ModelDeck);
             break;
-          case RecordStatus.Updated:
+          case RecordStatus.Change:
             ProcessModelDeck(svdStruc.ModelDeck);
             break;
-          case RecordStatus.Deleted:
+          case RecordStatus.Delete:
             ProcessModelDeck(svdStruc.ModelDeck);
             DeleteTemplateLinks(svdStruc);
             break;
         }
-        if (svdStruc.ModelDeck.Status != RecordStatus.Deleted)
+        if (svdStruc.ModelDeck.Status != RecordStatus.Delete)
           ProcessTemlpateLinks(struc.StaticVariableList[i], struc.ModelCashTemplate.ModelCashTemplateId);
       }
       retStruc = struc;
@@ -433,7 +433,7 @@ namespace PRIVARA.PhdSql.Tables
       {
         // A case override is written only when the static variable is not Original; rows left
         // untouched are skipped.
-        if (svdStruc.CorpStaticVariable.Status != RecordStatus.Original)
+        if (svdStruc.CorpStaticVariable.Status != RecordStatus.Clean)
         {
           // Override links are scoped to the project, scenario and case of the current user, not
           // to the case that was read.
@@ -449,7 +449,7 @@ namespace PRIVARA.PhdSql.Tables
           PhdAdoClass.ExecuteNonQuery();
           // Marks the row as saved so that a second save writes nothing for it, unless its static
           // variable status is changed again.
-          svdStruc.Status = RecordStatus.Original;
+          svdStruc.Status = RecordStatus.Clean;
         }
       }
       // clean Over
@@ -457,7 +457,7 @@ namespace PRIVARA.PhdSql.Tables
       {
         // A plain template link is written when the static variable changed or when the row came
         // from an import, even if its status is Original.
-        if (svdStruc.CorpStaticVariable.Status != RecordStatus.Original || svdStruc.FromImport)
+        if (svdStruc.CorpStaticVariable.Status != RecordStatus.Clean || svdStruc.FromImport)
         {
           PhdAdoClass.AddInputParameter("inMctId", mctId);
           PhdAdoClass.AddInputParameter("inStaticVarId", svdStruc.CorpStaticVariable.CorpStaticVariableId);
@@ -468,7 +468,7 @@ namespace PRIVARA.PhdSql.Tables
           PhdAdoClass.CmdType = CommandType.StoredProcedure;
           PhdAdoClass.CmdText = "fiscalModels.upsert_TemplateStatVar";
           PhdAdoClass.ExecuteNonQuery();
-          svdStruc.Status = RecordStatus.Original;
+          svdStruc.Status = RecordStatus.Clean;
         }
       }
       Monitor.Exit(lockObj);
@@ -649,7 +649,7 @@ namespace PRIVARA.PhdSql.Tables
       evMgr.Fire<MCTStaticVariablesEvEnum, PhdDbEventArgs<MCTemplateStaticVarStruc>>(MCTStaticVariablesEvEnum.MCTStaticVariablesListChanged, this, args);
       // A row changed to Deleted is moved to the list's deleted set so that it is not lost before
       // a save.
-      if (data.Status == RecordStatus.Deleted)
+      if (data.Status == RecordStatus.Delete)
         WorkList.saveToDeleted(data);
       workList.ListDirty = true;
     }

@@ -231,7 +231,7 @@ namespace PRIVARA.PhdSql.Tables {
                retStruc = struc;
                // After a successful save the returned record is marked Unchanged, so a later
                // setAll will not send it again.
-               retStruc.Status = RecordStatus.Unchanged;
+               retStruc.Status = RecordStatus.Clean;
             } catch (PhdDbException ex) {
                throw new PhdDbException(ex.Message); ;
             } finally {
@@ -252,7 +252,7 @@ namespace PRIVARA.PhdSql.Tables {
                addRowToIUDTable(struc);
                ado.IUD_Table("IUD_MML_CaseProdModelLink", "InTable", PhdAdoClass.WorkTable, true);
                retStruc = struc;
-               retStruc.Status = RecordStatus.Unchanged;
+               retStruc.Status = RecordStatus.Clean;
             } catch (PhdDbException ex) {
                throw new PhdDbException(ex.Message);
             }
@@ -280,7 +280,7 @@ namespace PRIVARA.PhdSql.Tables {
                for (int index = 0; index < workList.Count; index++) {
                   // Deleted rows are skipped here because they are sent from the deleted list
                   // below. That way each deletion goes out once.
-                  if (workList[index].Status != RecordStatus.Deleted && workList[index].Status != RecordStatus.Unchanged) {
+                  if (workList[index].Status != RecordStatus.Delete && workList[index].Status != RecordStatus.Clean) {
                      addRowToIUDTable(workList[index]);
                   }
                }
@@ -310,7 +310,7 @@ namespace PRIVARA.PhdSql.Tables {
       /// </summary>
       protected void addRowToIUDTable(MML_CaseProdModelLinkStruc struc) {
 
-          if (struc.Status == RecordStatus.Unchanged) { return; }
+          if (struc.Status == RecordStatus.Clean) { return; }
 
          base.addRowToTable(new object[] { struc.CaseProductProjectionId, struc.ModelProjectionId, struc.Status });
       }
@@ -416,7 +416,7 @@ namespace PRIVARA.PhdSql.Tables {
          evMgr.Fire<MML_CaseProdModelLinkEvEnum, PhdDbEventArgs<MML_CaseProdModelLinkStruc>>(MML_CaseProdModelLinkEvEnum.MML_CaseProdModelLinkListChanged, this, dbArgs);
          // A record changed to Deleted is copied to the deleted list. setAll sends deletions only
          // from that list.
-         if (data.Status == RecordStatus.Deleted) {
+         if (data.Status == RecordStatus.Delete) {
             WorkList.saveToDeleted(data);
          }
          workList.ListDirty = true; ;

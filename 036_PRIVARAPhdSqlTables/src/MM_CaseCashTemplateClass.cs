@@ -231,7 +231,7 @@ namespace PRIVARA.PhdSql.Tables
             bool transactionActiveHere = false;
             MM_CaseCashTemplateStruc tmpStruc = new MM_CaseCashTemplateStruc();
             /// Do nothing with an unchanged status
-            if (struc.Status == RecordStatus.UNCHANGED)
+            if (struc.Status == RecordStatus.Clean)
                 return struc;
             /// Open a connection if invoked from a client.
             if (PhdAdoClass.State != System.Data.ConnectionState.Open)
@@ -245,17 +245,17 @@ namespace PRIVARA.PhdSql.Tables
                 {
                     // An insert runs without a transaction started here, while update and delete
                     // each get their own transaction that is ended in the finally block.
-                    case RecordStatus.INSERTED:
+                    case RecordStatus.Insert:
                         tmpStruc = insertRow(struc);
                         break;
-                    case RecordStatus.CHANGED:
+                    case RecordStatus.Change:
                         // The transaction is flagged only after BeginTransaction succeeds, so the
                         // finally block never ends a transaction that was not started.
                         PhdAdoClass.BeginTransaction();
                         transactionActiveHere = true;
                         tmpStruc = updateRow(struc);
                         break;
-                    case RecordStatus.DELETED:
+                    case RecordStatus.Delete:
                         PhdAdoClass.BeginTransaction();
                         transactionActiveHere = true;
                         deleteRow(struc);
@@ -407,13 +407,13 @@ namespace PRIVARA.PhdSql.Tables
             PhdAdoClass.ClearRows();
             // Zero is passed as the auto-number column index, so CaseCashTemplateId is left for
             // the database to assign; InsertRowsSql does not insert that column.
-            addListToTable(RecordStatus.INSERTED, 0);
+            addListToTable(RecordStatus.Insert, 0);
             PhdAdoClass.UpdateRows(TableTypeName, InsertRowsSql);
         }
         private void updateAllFromList()
         {
             PhdAdoClass.ClearRows();
-            addListToTable(RecordStatus.CHANGED);
+            addListToTable(RecordStatus.Change);
             PhdAdoClass.UpdateRows(TableTypeName, UpdateRowsSql);
         }
 
@@ -517,7 +517,7 @@ namespace PRIVARA.PhdSql.Tables
                     // carries the database-assigned id; the work list is not touched here, unlike
                     // updateRow and deleteRow.
                     tmpStruc = struc;
-                    tmpStruc.Status = RecordStatus.UNCHANGED;
+                    tmpStruc.Status = RecordStatus.Clean;
                     tmpStruc.CaseCashTemplateId = inId;
                     LastAutoInc = inId; // keep internal track of our table's insert autoinc id. (generally not used but available
                 } else
@@ -568,7 +568,7 @@ namespace PRIVARA.PhdSql.Tables
                     throw new PhdDbException("No rows updated");
                 }
                 tmpStruc = struc;
-                tmpStruc.Status = RecordStatus.UNCHANGED;
+                tmpStruc.Status = RecordStatus.Clean;
                 // The cached copy is replaced with the UNCHANGED struct so a later setAll does not
                 // send the same row again.
                 workList[struc] = tmpStruc;
@@ -633,7 +633,7 @@ namespace PRIVARA.PhdSql.Tables
             evMgr.Fire<MM_CaseCashTemplateEvEnum, PhdDbEventArgs<MM_CaseCashTemplateStruc>>(MM_CaseCashTemplateEvEnum.MM_CaseCashTemplateListChanged, this, eventPar);
             // A row whose status changes to DELETED is moved to DeletedList so that setAll can
             // delete it from the database.
-            if (data.Status == RecordStatus.DELETED)
+            if (data.Status == RecordStatus.Delete)
                 WorkList.saveToDeleted(data);
             workList.ListDirty = true;
         }

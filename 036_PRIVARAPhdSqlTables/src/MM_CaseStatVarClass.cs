@@ -70,13 +70,13 @@ namespace PRIVARA.PhdSql.Tables {
           for (int i = 0; i < ((List<MM_CaseStatVarStruc>)workList).Count; i++) {     // Current has no changes
             workStruc = workList[i];
             switch (workStruc.Status) {
-              case RecordStatus.Added:
+              case RecordStatus.Insert:
                 workStruc.CorpStaticVariableId = UpsertTable(ref workStruc, PhdAdoClass);
                 // The updated item is written back into the list, so the list holds the new status
                 // and id.
                 workList[i] = workStruc;
                 break;
-              case RecordStatus.Modified:
+              case RecordStatus.Change:
                 UpsertTable(ref workStruc, PhdAdoClass);
                 workList[i] = workStruc;      // ref not working
                 break;
@@ -103,10 +103,10 @@ namespace PRIVARA.PhdSql.Tables {
         try {
           isOpen = OpenConn();
           switch (struc.Status) {
-            case RecordStatus.Added:
+            case RecordStatus.Insert:
               struc.CorpStaticVariableId = UpsertTable(ref struc, this.PhdAdoClass);
               break;
-            case RecordStatus.Modified:
+            case RecordStatus.Change:
               UpsertTable(ref struc, this.PhdAdoClass);
               break;
           }
@@ -141,7 +141,7 @@ namespace PRIVARA.PhdSql.Tables {
       // The value 3 is the index of outAutoId, the fourth parameter added in SetupUpdate.
       retVal = phdAdo.ExecuteNonQueryOut("dbo.Upsert_MM_CaseCashStatVar",
           CommandType.StoredProcedure, 3);
-      struc.Status = RecordStatus.Current;
+      struc.Status = RecordStatus.Clean;
 
       return retVal;
     }

@@ -256,7 +256,7 @@ namespace PRIVARA.PhdSql.Tables
             bool holdTransOpen = false;
             MM_GlobalStatVarStruc returnStruc = new MM_GlobalStatVarStruc();
             // NotSet rows are returned as they are, with no connection opened.
-            if (struc.Status == RecordStatus.NotSet)
+            if (struc.Status == RecordStatus.Clean)
                 return struc;
             // Opens and later closes the connection only if this call opened it. A connection the
             // caller opened stays open for the caller's own transaction.
@@ -275,12 +275,12 @@ namespace PRIVARA.PhdSql.Tables
                     case RecordStatus.Insert:
                         returnStruc = insertRow(struc);
                         break;
-                    case RecordStatus.Update:
+                    case RecordStatus.Change:
                         PhdAdoClass.BeginTransaction();
                         holdTransOpen = true;
                         returnStruc = updateRow(struc);
                         break;
-                    case RecordStatus.Deleted:
+                    case RecordStatus.Delete:
                         PhdAdoClass.BeginTransaction();
                         holdTransOpen = true; 
                         deleteRow(struc);
@@ -361,7 +361,7 @@ namespace PRIVARA.PhdSql.Tables
         private void updateAllFromList()
 		{
 			PhdAdoClass.ClearRows();
-			addListToTable(RecordStatus.Update);
+			addListToTable(RecordStatus.Change);
 			PhdAdoClass.UpdateRows(TableTypeName, UpdateRowsSql);
 		}
 
@@ -576,7 +576,7 @@ namespace PRIVARA.PhdSql.Tables
                     throw new PhdDbException("No rows updated");
                 }
                     returnStruc = struc;
-                    returnStruc.Status = RecordStatus.NoAction;
+                    returnStruc.Status = RecordStatus.Clean;
                     // Writes the row back into the work list as NoAction so the next setAll does
                     // not save it again.
                     workList[struc] = returnStruc;
@@ -642,7 +642,7 @@ namespace PRIVARA.PhdSql.Tables
 
             // Rows marked Deleted are moved to the deleted list, which deleteAllFromList sends in
             // the next setAll.
-            if (data.Status == RecordStatus.Deleted)
+            if (data.Status == RecordStatus.Delete)
                 WorkList.saveToDeleted(data);
             workList.ListDirty = true;
         }

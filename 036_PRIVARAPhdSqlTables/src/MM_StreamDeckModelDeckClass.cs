@@ -123,7 +123,7 @@ namespace PRIVARA.PhdSql.Tables
                 this, args);
 
             // Deleted rows are queued in the deleted list, as in the other tables.
-            if (data.Status == RecordStatus.Deleted)
+            if (data.Status == RecordStatus.Delete)
                 WorkList.saveToDeleted(data);
             workList.ListDirty = true;
         }

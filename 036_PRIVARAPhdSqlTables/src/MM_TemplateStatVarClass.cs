@@ -383,7 +383,7 @@ namespace PRIVARA.PhdSql.Tables
 
             // A Current record has nothing to write, so it is returned as it is without opening a
             // connection.
-            if (struc.Status == RecordStatus.Current)
+            if (struc.Status == RecordStatus.Clean)
                 return struc;
 
             // This method opens a connection only when none is open and then closes it itself. If
@@ -400,15 +400,15 @@ namespace PRIVARA.PhdSql.Tables
                 {
                     // An insert begins no transaction of its own here. Updates and deletes wrap
                     // their single statement in one that is ended in the finally block.
-                    case RecordStatus.Added:
+                    case RecordStatus.Insert:
                         retStruc = insertRow(struc);
                         break;
-                    case RecordStatus.Modified:
+                    case RecordStatus.Change:
                         PhdAdoClass.BeginTransaction();
                         innerTransaction = true;
                         retStruc = updateRow(struc);
                         break;
-                    case RecordStatus.Deleted:
+                    case RecordStatus.Delete:
                         PhdAdoClass.BeginTransaction();
                         innerTransaction = true;
                         deleteRow(struc);
@@ -614,14 +614,14 @@ namespace PRIVARA.PhdSql.Tables
             // The rows table is cleared before each batch step, so rows from the delete or update
             // step are not sent again as inserts.
             PhdAdoClass.ClearRows();
-			addListToTable(RecordStatus.Added);
+			addListToTable(RecordStatus.Insert);
 			PhdAdoClass.UpdateRows(TableTypeName, InsertRowsSql);
 		}
 
 		private void updateAllFromList()
 		{
             PhdAdoClass.ClearRows();
-			addListToTable(RecordStatus.Modified);
+			addListToTable(RecordStatus.Change);
 			PhdAdoClass.UpdateRows(TableTypeName, UpdateRowsSql);
 		}
 
@@ -788,7 +788,7 @@ namespace PRIVARA.PhdSql.Tables
                 }
 
                 retStruc = struc;
-                retStruc.Status = RecordStatus.Current;
+                retStruc.Status = RecordStatus.Clean;
                 // The cached entry for this key is replaced with the copy whose status is Current,
                 // so a later setAll does not write it again.
                 workList[struc] = retStruc;
@@ -876,7 +876,7 @@ namespace PRIVARA.PhdSql.Tables
                 );
             // A change that marks a record as Deleted moves it to the deleted list. That list is
             // what deleteAllFromList later sends to the database.
-            if (data.Status == RecordStatus.Deleted)
+            if (data.Status == RecordStatus.Delete)
                 WorkList.saveToDeleted(data);
             // note we're setting Dirty instead of calling markDirty so as to bypass the "send a Globals Modified event"
             // behavior.

@@ -232,19 +232,19 @@ namespace PRIVARA.PhdSql.Tables
             struc = workList[x];
             switch (struc.Status)
             {
-              case RecordStatus.NEW:
+              case RecordStatus.Insert:
                 // Passing in the PhdAdoClass keeps the insert in the same transaction as the previous statement.
                 struc.ModelCashFormulaId = UpsertTable(ref struc, PhdAdoClass);
                 // The updated record is written back into the list so that the new id and CURRENT
                 // status are kept.
                 workList[x] = struc;
                 break;
-              case RecordStatus.CHANGED:
+              case RecordStatus.Change:
                 UpsertTable(ref struc, PhdAdoClass);
                 // The record is written back so its CURRENT status is kept in the list.
                 workList[x] = struc;
                 break;
-              case RecordStatus.DELETED:
+              case RecordStatus.Delete:
                 DeleteFormula(ref struc);
                 break;
             }
@@ -278,13 +278,13 @@ namespace PRIVARA.PhdSql.Tables
           weOpenedConn = OpenConn();
           switch (struc.Status)
           {
-            case RecordStatus.NEW:
+            case RecordStatus.Insert:
               struc.ModelCashFormulaId = UpsertTable(ref struc, PhdAdoClass);
               break;
-            case RecordStatus.CHANGED:
+            case RecordStatus.Change:
               UpsertTable(ref struc, PhdAdoClass);
               break;
-            case RecordStatus.DELETED:
+            case RecordStatus.Delete:
               DeleteFormula(ref struc);
               break;
           }
@@ -380,7 +380,7 @@ namespace PRIVARA.PhdSql.Tables
 
       // The record is marked CURRENT after either procedure runs, so a later save does not send it
       // again. The status is reset even when neither procedure case matched and the id stays -1.
-      struc.Status = RecordStatus.CURRENT;
+      struc.Status = RecordStatus.Clean;
       return newModelCashFormulaId;
     }
     private void PrepRead(Int32 id)
@@ -596,7 +596,7 @@ namespace PRIVARA.PhdSql.Tables
 
       // Marking a record DELETED moves it to the deleted list, which setAll then removes from the
       // database.
-      if (data.Status == RecordStatus.DELETED)
+      if (data.Status == RecordStatus.Delete)
       {
         WorkList.saveToDeleted(data);
       }

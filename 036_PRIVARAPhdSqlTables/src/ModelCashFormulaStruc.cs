@@ -88,14 +88,14 @@ namespace PRIVARA.PhdSql.Tables
 
                     // Added and every status other than Original both fire EvtUpdateCashFormula;
                     // only a change back to Original stays silent.
-                    if (status == RecordStatus.Added)
+                    if (status == RecordStatus.Insert)
                     {
                         evMgr.Fire("EvtUpdateCashFormula", this, ea);
 
                     }
                     else
                     {
-                        if (status != RecordStatus.Original)
+                        if (status != RecordStatus.Clean)
                             evMgr.Fire("EvtUpdateCashFormula", this, ea);
                     }
 
@@ -122,7 +122,7 @@ namespace PRIVARA.PhdSql.Tables
             Description = string.Empty;
             // Setting Original goes through the Status setter, so Clear never fires
             // EvtUpdateCashFormula, whatever EventsOff holds.
-            Status = RecordStatus.Original;
+            Status = RecordStatus.Clean;
         }
 
         public override Boolean Equals(object struc)

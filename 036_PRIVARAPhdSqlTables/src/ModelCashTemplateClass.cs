@@ -296,7 +296,7 @@ namespace PRIVARA.PhdSql.Tables
 
             switch (tempStruc.Status)
             {
-              case RecordStatus.Added:
+              case RecordStatus.Insert:
                 
                 // The new id returned by the upsert must be copied into each formula before the
                 // formulas are saved, or they would keep the old template id.
@@ -314,7 +314,7 @@ namespace PRIVARA.PhdSql.Tables
                 }
 
                 break;
-              case RecordStatus.Changed:
+              case RecordStatus.Change:
                 this.UpsertTable(ref tempStruc, PhdAdoClass, sqlStmnt);
                 workList[i] = tempStruc;
                 if (workList[i].FormulaList != null)
@@ -322,7 +322,7 @@ namespace PRIVARA.PhdSql.Tables
                   fclass.setAll(workList[i].FormulaList, PhdAdoClass);
                 }
                 break;
-              case RecordStatus.Deleted:
+              case RecordStatus.Delete:
                 DeleteTemplate( ref tempStruc);
                 break;
               // Unchanged templates still save their formulas, since a formula may have changed on
@@ -370,7 +370,7 @@ namespace PRIVARA.PhdSql.Tables
 
           switch (struc.Status)
           {
-            case RecordStatus.Added:
+            case RecordStatus.Insert:
               struc.ModelCashTemplateId = this.UpsertTable(ref struc, PhdAdoClass, sqlStmnt);
               if (struc.FormulaList != null)
               {
@@ -382,14 +382,14 @@ namespace PRIVARA.PhdSql.Tables
                 fclass.setAll(struc.FormulaList, PhdAdoClass);
               }
               break;
-            case RecordStatus.Changed:
+            case RecordStatus.Change:
               this.UpsertTable(ref struc, PhdAdoClass, sqlStmnt);
               if (struc.FormulaList != null)
               {
                 fclass.setAll(struc.FormulaList, PhdAdoClass);
               }
               break;
-            case RecordStatus.Deleted:
+            case RecordStatus.Delete:
               this.DeleteTemplate(ref struc);
               break;
             default:
@@ -443,15 +443,15 @@ namespace PRIVARA.PhdSql.Tables
       }
       switch (formulaStruc.Status)
       {
-        case RecordStatus.Added:
+        case RecordStatus.Insert:
           outFormula = formulaClass.setById(formulaStruc);
           formulaList.Add(outFormula);
           formulaList.Sort(); 
           break;
-        case RecordStatus.Changed:
+        case RecordStatus.Change:
           outFormula = formulaClass.setById(formulaStruc);
           break;
-        case RecordStatus.Deleted:
+        case RecordStatus.Delete:
           formulaClass.setById(formulaStruc);
           formulaList.Remove(formulaStruc);
           break;
@@ -489,7 +489,7 @@ namespace PRIVARA.PhdSql.Tables
       // The index is taken from PhdAdoClass.Command, so phdAdo and PhdAdoClass must be the same
       // object for it to match the output parameter.
       int outId = phdAdo.ExecuteNonQueryOut(upsertStatement, CommandType.Text, PhdAdoClass.Command.Parameters.Count - 1);
-      struc.Status = RecordStatus.Current;
+      struc.Status = RecordStatus.Clean;
       return outId;
     }
 
@@ -673,7 +673,7 @@ namespace PRIVARA.PhdSql.Tables
     {
       PhdDbEventArgs<ModelCashTemplateStruc> args = new PhdDbEventArgs<ModelCashTemplateStruc>(data, "ModelCashTemplateList");
       evMgr.Fire(ModelCashTemplateEvEnum.ModelCashTemplateListChanged, this, args);
-      if (data.Status == RecordStatus.Deleted)
+      if (data.Status == RecordStatus.Delete)
       {
         // A row whose status is changed to Deleted is copied into DeletedList so that setAll
         // removes it from the database.

@@ -95,7 +95,7 @@ namespace PRIVARA.PhdSql.Tables
                 {
                     PhdDbEventArgs<ModelCashTemplateStruc> ea = new PhdDbEventArgs<ModelCashTemplateStruc>(this, "ModelCashTemplateFormula");
 
-                    if (status == RecordStatus.Added)
+                    if (status == RecordStatus.Insert)
                     {
                         evMgr.Fire("EvtModelCashTemplate", this, ea);
 
@@ -128,7 +128,7 @@ namespace PRIVARA.PhdSql.Tables
             FormulaList = new PRIVARA.PhdSql.Tables.Base.phdBaseListCl<ModelCashFormulaStruc>();
             // Clear fires EvtModelCashTemplate unless EventsOff is set, because Original also
             // raises the event here.
-            Status = RecordStatus.Original;
+            Status = RecordStatus.Clean;
         }
 
         public override Boolean Equals(object struc)

@@ -191,13 +191,13 @@ namespace PRIVARA.PhdSql.Tables {
     /// </summary>
     private void SetRow(ref ModelDeckStruc struc) {
       switch (struc.Status) {
-        case RecordStatus.Added:
+        case RecordStatus.Insert:
           struc.ModelDeckId = UpsertTable(ref struc, PhdAdoClass);
           break;
-        case RecordStatus.Changed:
+        case RecordStatus.Change:
           UpsertTable(ref struc, PhdAdoClass);
           break;
-        case RecordStatus.Marked_For_Deletion:
+        case RecordStatus.Delete:
           deleteByPk(struc);
           break;
       }
@@ -240,7 +240,7 @@ namespace PRIVARA.PhdSql.Tables {
       int autoId = phdAdo.ExecuteNonQueryOut("dbo.Upsert_ModelDeck",
           CommandType.StoredProcedure, phdAdo.Command.Parameters.Count - 1);
       // Marks the struct clean once the procedure returns, so a second save of it does nothing.
-      struc.Status = RecordStatus.CleanView;
+      struc.Status = RecordStatus.Clean;
 
       return autoId;
     }
@@ -366,7 +366,7 @@ namespace PRIVARA.PhdSql.Tables {
       PhdDbEventArgs<ModelDeckStruc> evArgs = new PhdDbEventArgs<ModelDeckStruc>(data, "ModelDeckList");
       evMgr.Fire<ModelDeckEvEnum, PhdDbEventArgs<ModelDeckStruc>>(ModelDeckEvEnum.ModelDeckListChanged, this, evArgs);
       // Records moved to Marked_For_Deletion are also copied into the deleted list.
-      if (data.Status == RecordStatus.Marked_For_Deletion) {
+      if (data.Status == RecordStatus.Delete) {
         WorkList.saveToDeleted(data);
       }
       workList.ListDirty = true;

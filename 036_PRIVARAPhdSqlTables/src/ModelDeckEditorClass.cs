@@ -255,12 +255,12 @@ namespace PRIVARA.PhdSql.Tables
      for (int i = 0; i < workList.Count; i++) {
       struc = workList[i];
       switch (struc.Status) {
-       case RecordStatus.eNoAction:
+       case RecordStatus.Clean:
         // An unchanged deck still gets its segments written, because segment statuses are tracked
         // separately from the deck's.
         setAllSegments(struc);
         break;
-       case RecordStatus.eInsert:
+       case RecordStatus.Insert:
         // An inserted deck takes its new id from the upsert before its segments are written,
         // because setAllSegments copies that id onto new segments.
         struc.ModelDeckId = UpsertTable(ref struc, PhdAdoClass);
@@ -268,7 +268,7 @@ namespace PRIVARA.PhdSql.Tables
         workList[i] = struc;
         break;
 
-       case RecordStatus.eUpdate:
+       case RecordStatus.Change:
         UpsertTable(ref struc, PhdAdoClass);
         setAllSegments(struc);
         workList[i] = struc;
@@ -305,7 +305,7 @@ namespace PRIVARA.PhdSql.Tables
    }
    // Walks backwards so RemoveAt does not shift rows that have not been visited yet.
    for (int i = workList.Count - 1; i >= 0; i--) {
-    if (workList[i].Status == RecordStatus.eDelete) {
+    if (workList[i].Status == RecordStatus.Delete) {
      if (idStr1.Length > 0) {
       idStr1.Append(", ");
      }
@@ -341,7 +341,7 @@ namespace PRIVARA.PhdSql.Tables
      for (int j = 0; j < structList.Count; j++) {
       seStruc = structList[j];
       switch (seStruc.Status) {
-       case RecordStatus.eInsert:
+       case RecordStatus.Insert:
         seStruc.ModelDeckId = struc.ModelDeckId;
         // The last segment in the list is stored with Length -1, regardless of the length it
         // carried. Only inserted or updated segments are touched, so an unchanged last segment
@@ -352,7 +352,7 @@ namespace PRIVARA.PhdSql.Tables
         seStruc.ModelDeckSegmentId = UpsertModelDeckSegment(seStruc);
         structList[j] = seStruc;
         break;
-       case RecordStatus.eUpdate:
+       case RecordStatus.Change:
         // An updated segment that has no deck id yet inherits the parent's id.
         if (seStruc.ModelDeckId <= 0) {
          seStruc.ModelDeckId = struc.ModelDeckId;
@@ -363,7 +363,7 @@ namespace PRIVARA.PhdSql.Tables
         UpsertModelDeckSegment(seStruc);
         structList[j] = seStruc;
         break;
-       case RecordStatus.eDelete:
+       case RecordStatus.Delete:
         DeleteSegmentsbyPk(seStruc);
         break;
       }
@@ -388,19 +388,19 @@ namespace PRIVARA.PhdSql.Tables
     try {
      flag = OpenConn(true);
      switch (struc.Status) {
-      case RecordStatus.eNoAction:
+      case RecordStatus.Clean:
        CheckDates(struc);
        setAllSegments(struc);
        break;
-      case RecordStatus.eInsert:
+      case RecordStatus.Insert:
        struc.ModelDeckId = UpsertTable(ref struc, PhdAdoClass);
        setAllSegments(struc);
        break;
-      case RecordStatus.eUpdate:
+      case RecordStatus.Change:
        UpsertTable(ref struc, PhdAdoClass);
        setAllSegments(struc);
        break;
-      case RecordStatus.eDelete:
+      case RecordStatus.Delete:
        deleteByPk(struc);
        break;
      }
@@ -430,19 +430,19 @@ namespace PRIVARA.PhdSql.Tables
     try {
      flag = OpenConn(true);
      switch (struc.Status) {
-      case RecordStatus.eNoAction:
+      case RecordStatus.Clean:
        CheckDates(struc);
        setAllSegments(struc);
        break;
-      case RecordStatus.eInsert:
+      case RecordStatus.Insert:
        struc.ModelDeckId = UpsertTable(ref struc, PhdAdoClass, CorpStaticVarId);
        setAllSegments(struc);
        break;
-      case RecordStatus.eUpdate:
+      case RecordStatus.Change:
        UpsertTable(ref struc, PhdAdoClass);
        setAllSegments(struc);
        break;
-      case RecordStatus.eDelete:
+      case RecordStatus.Delete:
        deleteByPk(struc);
        break;
      }
@@ -464,8 +464,8 @@ namespace PRIVARA.PhdSql.Tables
   /// new link date reaches the database.
   /// </summary>
   void CheckDates(ModelDeckEditorStruc struc) {
-   if ((struc.StartDate != null) && (struc.StartDate.Status == RecordStatus.eUpdate)) {
-    struc.Status = RecordStatus.eUpdate;
+   if ((struc.StartDate != null) && (struc.StartDate.Status == RecordStatus.Change)) {
+    struc.Status = RecordStatus.Change;
     UpsertTable(ref struc, PhdAdoClass);
    }
   }
@@ -551,7 +551,7 @@ namespace PRIVARA.PhdSql.Tables
    // reset so the same segment is not written again.
    int autoId = PhdAdoClass.ExecuteNonQueryOut("dbo.Upsert_ModelDeckSegment", CommandType.StoredProcedure, PhdAdoClass.Command.Parameters.Count - 1);
 
-   struc.Status = RecordStatus.eNoAction;
+   struc.Status = RecordStatus.Clean;
    return autoId;
   }
 
@@ -568,7 +568,7 @@ namespace PRIVARA.PhdSql.Tables
    }
    int autoId = phdAdo.ExecuteNonQueryOut("dbo.Upsert_ModelDeckEditor", CommandType.StoredProcedure, PhdAdoClass.Command.Parameters.Count - 1);
 
-   struc.Status = RecordStatus.eNoAction;
+   struc.Status = RecordStatus.Clean;
    return autoId;
   }
 
@@ -832,7 +832,7 @@ namespace PRIVARA.PhdSql.Tables
     evMgr.Fire<ModelDeckEditorEvEnum, PhdDbEventArgs<ModelDeckEditorStruc>>(ModelDeckEditorEvEnum.ModelDeckEditorListChanged, this, e);
     // A row changed to eDelete is parked in the deleted list, so DeleteByPk removes it on the next
     // setAll.
-    if (data.Status == RecordStatus.eDelete) {
+    if (data.Status == RecordStatus.Delete) {
      WorkList.saveToDeleted(data);
     }
     workList.ListDirty = true;

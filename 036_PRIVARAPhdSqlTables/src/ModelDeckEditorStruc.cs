@@ -133,7 +133,7 @@ namespace PRIVARA.PhdSql.Tables
             DoNotApplyCap = false;
             CorpQualifierTypeId = 0;
             if (Segments == null) Segments = new phdBaseListCl<ModelDeckSegmentEditorStruc>(); else Segments.Clear();
-            Status = RecordStatus.Current;
+            Status = RecordStatus.Clean;
         }
 
         #endregion

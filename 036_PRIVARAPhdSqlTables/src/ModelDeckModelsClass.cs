@@ -358,26 +358,26 @@ namespace PRIVARA.PhdSql.Tables
         {
             switch (struc.Status)
             {
-                case RecordStatus.UNCHANGED:
+                case RecordStatus.Clean:
                     // An unchanged deck still passes through segment saving, since its segments
                     // may have been edited on their own.
                     setAllSegments(struc.SegmentList, struc.ModelDeckId);
                     break;
 
-                case RecordStatus.INSERTED:
+                case RecordStatus.Insert:
                     // insert the row, get the autoId
                     struc.ModelDeckId = UpsertTable(ref struc, PhdAdoClass);
                     setAllSegments(struc.SegmentList, struc.ModelDeckId);
                     break;
 
-                case RecordStatus.CHANGED:
+                case RecordStatus.Change:
                     // A changed deck keeps its current id; the value returned by the upsert is
                     // ignored here.
                     UpsertTable(ref struc, PhdAdoClass);
                     setAllSegments(struc.SegmentList, struc.ModelDeckId);
                     break;
 
-                case RecordStatus.DELETED:
+                case RecordStatus.Delete:
                     // Deleting a deck removes only the Model.Deck row through this class; its
                     // segments are not sent to setAllSegments.
                     deleteByPk(struc);
@@ -408,7 +408,7 @@ namespace PRIVARA.PhdSql.Tables
                         segmentStruc = segments[i];
                         switch (segmentStruc.Status)
                         {
-                            case RecordStatus.INSERTED:
+                            case RecordStatus.Insert:
                                 // New segments take the id of their parent deck here, which
                                 // matters when the deck was inserted in this same save.
                                 segmentStruc.ModelDeckId = mdId;
@@ -418,7 +418,7 @@ namespace PRIVARA.PhdSql.Tables
                                 segments[i] = segmentStruc;
                                 break;
 
-                            case RecordStatus.CHANGED:
+                            case RecordStatus.Change:
                                 UpsertSegmentsTable(ref segmentStruc, PhdAdoClass);
                                 segments[i] = segmentStruc;
                                 break;
@@ -466,7 +466,7 @@ namespace PRIVARA.PhdSql.Tables
 
             for (int i = 0; i < segList.Count; i++)
             {
-                if (segList[i].Status == RecordStatus.DELETED)
+                if (segList[i].Status == RecordStatus.Delete)
                 {
                     if (delSb.Length > 0)
                     {
@@ -524,7 +524,7 @@ namespace PRIVARA.PhdSql.Tables
             int rowsAffected = phdAdo.ExecuteNonQueryOut("dbo.Upsert_ModelDeckSegment", CommandType.StoredProcedure, phdAdo.Command.Parameters.Count - 1);
 
             // flag the row as unchanged
-            struc.Status = RecordStatus.UNCHANGED;
+            struc.Status = RecordStatus.Clean;
 
             // return the rows affected.
             return rowsAffected;
@@ -620,7 +620,7 @@ namespace PRIVARA.PhdSql.Tables
             int rowsAffected = phdAdo.ExecuteNonQueryOut("dbo.Upsert_ModelDeckModels", CommandType.StoredProcedure, phdAdo.Command.Parameters.Count - 1);
 
             // flag the row as unchanged
-            struc.Status = RecordStatus.UNCHANGED;
+            struc.Status = RecordStatus.Clean;
 
             // return the rows affected.
             return rowsAffected;
@@ -825,7 +825,7 @@ namespace PRIVARA.PhdSql.Tables
                 workStruct.IsUsed = true;
             }
 
-            workStruct.Status = RecordStatus.UNCHANGED;
+            workStruct.Status = RecordStatus.Clean;
 
             workStruct.SegmentList = new phdBaseListCl<ModelDeckSegmentStruc>();
         }
@@ -838,7 +838,7 @@ namespace PRIVARA.PhdSql.Tables
                 Sequence = PhdAdoClass.GetInt32(ModelModelsOrdinals.SequencePos),
                 Length = PhdAdoClass.GetInt32(ModelModelsOrdinals.LengthPos),
                 SegmentValue = PhdAdoClass.GetDouble(ModelModelsOrdinals.SegmentValuePos),
-                Status = RecordStatus.UNCHANGED
+                Status = RecordStatus.Clean
             };
 
             return ps;
@@ -900,7 +900,7 @@ namespace PRIVARA.PhdSql.Tables
             
             // A row changed to DELETED is copied into the deleted list so the next save can remove
             // it from the database.
-            if (data.Status == RecordStatus.DELETED)
+            if (data.Status == RecordStatus.Delete)
             {
                 this.WorkList.saveToDeleted(data);
             }

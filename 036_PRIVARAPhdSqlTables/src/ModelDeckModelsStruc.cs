@@ -68,7 +68,7 @@ namespace PRIVARA.PhdSql.Tables
             // An existing StartDate is reset in place, so other holders of that instance see the
             // cleared date.
             if (StartDate == null) { StartDate = new CorpLinkDateStruc(); } else { StartDate.Clear(); }
-            Status = RecordStatus.None;
+            Status = RecordStatus.Clean;
 
             if (SegmentList == null)
             {

@@ -100,13 +100,13 @@ namespace PRIVARA.PhdSql.Tables {
           opened = OpenConn();
 
           switch (struc.Status) {
-            case RecordStatus.Added:
+            case RecordStatus.Insert:
               struc.ModelDeckSegmentId = UpsertTable(ref struc, PhdAdoClass);
               break;
-            case RecordStatus.Changed:
+            case RecordStatus.Change:
               UpsertTable(ref struc, PhdAdoClass);
               break;
-            case RecordStatus.Marked_For_Deletion:
+            case RecordStatus.Delete:
               DeleteMdSegment(struc);
               break;
           }
@@ -136,13 +136,13 @@ namespace PRIVARA.PhdSql.Tables {
           for (int i = 0; i < workList.Count; i++) {
             source = workList[i];
             switch (source.Status) {
-              case RecordStatus.Added:
+              case RecordStatus.Insert:
                 source.ModelDeckSegmentId = UpsertTable(ref source, 
                     PhdAdoClass);
                 // The struct copy is written back so the list holds the new id and clean status.
                 workList[i] = source;
                 break;
-              case RecordStatus.Changed:
+              case RecordStatus.Change:
                 UpsertTable(ref source, PhdAdoClass);
                 workList[i] = source;
                 break;
@@ -170,7 +170,7 @@ namespace PRIVARA.PhdSql.Tables {
 
       // Walks backwards so RemoveAt does not shift entries not yet visited.
       for (int i = workList.Count - 1; i >= 0; i--) {
-        if (workList[i].Status == RecordStatus.Marked_For_Deletion) {
+        if (workList[i].Status == RecordStatus.Delete) {
           if (strB.Length > 0) { strB.Append(", "); }
           strB.Append(workList[i].ModelDeckSegmentId.ToString());
           workList.RemoveAt(i);
@@ -226,7 +226,7 @@ namespace PRIVARA.PhdSql.Tables {
       // index and must change the literal.
       int autoId = phdAdo.ExecuteNonQueryOut("dbo.Upsert_ModelDeckSegment", 
           CommandType.StoredProcedure, 6);
-      struc.Status = RecordStatus.CleanView;
+      struc.Status = RecordStatus.Clean;
 
       return autoId;
     }
@@ -296,7 +296,7 @@ namespace PRIVARA.PhdSql.Tables {
     protected override void ListChangeEventHandler(object sender, ModelDeckSegmentStruc data) {
       PhdDbEventArgs<ModelDeckSegmentStruc> evArgs = new PhdDbEventArgs<ModelDeckSegmentStruc>(data, "ModelDeckSegmentList");
       evMgr.Fire<ModelDeckSegmentEvEnum, PhdDbEventArgs<ModelDeckSegmentStruc>>(ModelDeckSegmentEvEnum.ModelDeckSegmentListChanged, this, evArgs);
-      if (data.Status == RecordStatus.Marked_For_Deletion) {
+      if (data.Status == RecordStatus.Delete) {
         WorkList.saveToDeleted(data);
       }
       workList.ListDirty = true;

@@ -55,7 +55,7 @@ namespace PRIVARA.PhdSql.Tables
 			Sequence = 0;
 			Length = 0;
 			SegmentValue = 0.0;
-            Status = RecordStatus.Current;
+            Status = RecordStatus.Clean;
         }
 
         #endregion

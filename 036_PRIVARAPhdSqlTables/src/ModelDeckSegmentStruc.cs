@@ -49,14 +49,14 @@ namespace PRIVARA.PhdSql.Tables
                 {
                     // An Added record stays Added on later changes until it is reset to Original;
                     // for example Added then Changed still reads Added, but the event still fires.
-                    if (value == RecordStatus.Original)
+                    if (value == RecordStatus.Clean)
                         status = value;
-                    else if (status != RecordStatus.Added)
+                    else if (status != RecordStatus.Insert)
                         status = value;
                     
                     // Only Changed raises ModelDeckSegmentListChanged; the check uses the incoming
                     // value, not the stored status.
-                    if (value == RecordStatus.Changed)
+                    if (value == RecordStatus.Change)
                     {
                         PhdDbEventArgs<ModelDeckSegmentStruc> ea = new PhdDbEventArgs<ModelDeckSegmentStruc>(this, "Changed Model Deck");
                         evMgr.Fire("ModelDeckSegmentListChanged", this, ea);
@@ -83,7 +83,7 @@ namespace PRIVARA.PhdSql.Tables
             SegmentValue = 0;
             NextInsertedId = 0;
             // With EventsOff already true, Clear leaves the previous status in place.
-            Status = RecordStatus.Original;
+            Status = RecordStatus.Clean;
         }
 
         public override Boolean Equals(object struc)

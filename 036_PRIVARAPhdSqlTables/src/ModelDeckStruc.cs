@@ -124,7 +124,7 @@ namespace PRIVARA.PhdSql.Tables
                 StartDate.Clear();
             // Status is a plain auto-property here, so no event fires from any status change on a
             // deck.
-            Status = RecordStatus.Original;
+            Status = RecordStatus.Clean;
         }
 
         /// <summary>Override of base <c>equality</c> test to 'unbox' variable and call typed method.</summary>

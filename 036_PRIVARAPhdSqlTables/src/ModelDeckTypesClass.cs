@@ -363,7 +363,7 @@ namespace PRIVARA.PhdSql.Tables
                 {
                     // Unchanged models still save their segments, because a segment may have been
                     // edited without marking its parent model.
-                    case RecordStatus.Unchanged:
+                    case RecordStatus.Clean:
                         setAllSegments(
                             tmpStruc.SegmentList, tmpStruc.ModelDeckId);
                         break;
@@ -379,7 +379,7 @@ namespace PRIVARA.PhdSql.Tables
                         setAllSegments(
                             tmpStruc.SegmentList, tmpStruc.ModelDeckId);
                         break;
-                    case RecordStatus.Update:
+                    case RecordStatus.Change:
                         primeUnits(ref struc, i);
                         UpsertTable(ref tmpStruc,
                           struc.ModelDeckTypesId,
@@ -480,7 +480,7 @@ namespace PRIVARA.PhdSql.Tables
                         tmpStruc = segments[i];
                         switch (tmpStruc.Status)
                         {
-                            case RecordStatus.Unchanged:
+                            case RecordStatus.Clean:
                                 break;
                             case RecordStatus.Insert:
                                 tmpStruc.ModelDeckId = mdId;
@@ -492,7 +492,7 @@ namespace PRIVARA.PhdSql.Tables
                                 // Unchanged status would not stick in the list.
                                 segments[i] = tmpStruc;
                                 break;
-                            case RecordStatus.Update:
+                            case RecordStatus.Change:
                                 UpsertSegmentsTable(ref tmpStruc, tmpStruc.Sequence,
                                   PhdAdoClass);
                                 segments[i] = tmpStruc;
@@ -604,7 +604,7 @@ namespace PRIVARA.PhdSql.Tables
                 CommandType.StoredProcedure,
                 phdAdo.Command.Parameters.Count - 1);
 
-            struc.Status = RecordStatus.Unchanged;
+            struc.Status = RecordStatus.Clean;
 
             return retVal;
         }
@@ -744,7 +744,7 @@ namespace PRIVARA.PhdSql.Tables
                 struc.LinkDateId = linkId;
             }
 
-            struc.Status = RecordStatus.Unchanged;
+            struc.Status = RecordStatus.Clean;
 
             return retVal;
         }
@@ -1057,7 +1057,7 @@ namespace PRIVARA.PhdSql.Tables
                 ModelsOrdinals.mds_SegmentValuePos);
             tmpStruc.Sequence = PhdAdoClass.GetInt32(
                 ModelsOrdinals.mds_SequencePos);
-            tmpStruc.Status = RecordStatus.Unchanged;
+            tmpStruc.Status = RecordStatus.Clean;
 
             return tmpStruc;
         }

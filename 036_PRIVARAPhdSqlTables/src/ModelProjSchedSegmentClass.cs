@@ -318,7 +318,7 @@ namespace PRIVARA.PhdSql.Tables
             ModelProjSchedSegmentStruc result = new ModelProjSchedSegmentStruc();
 
             // Unchanged rows are returned as passed, and the database is not touched.
-            if (struc.Status == RecordStatus.Unchanged)
+            if (struc.Status == RecordStatus.Clean)
             {
                 return struc;
             }
@@ -335,15 +335,15 @@ namespace PRIVARA.PhdSql.Tables
                 {
                     // Inserts run without a transaction of their own here. Updates and deletes get
                     // one.
-                    case RecordStatus.Inserted:
+                    case RecordStatus.Insert:
                         result = insertRow(struc);
                         break;
-                    case RecordStatus.Modified:
+                    case RecordStatus.Change:
                         PhdAdoClass.BeginTransaction();
                         transactionStarted = true;
                         result = updateRow(struc);
                         break;
-                    case RecordStatus.Deleted:
+                    case RecordStatus.Delete:
                         PhdAdoClass.BeginTransaction();
                         transactionStarted = true;
                         deleteRow(struc);
@@ -530,7 +530,7 @@ namespace PRIVARA.PhdSql.Tables
             PhdAdoClass.ClearRows();
             // Column 0, ModelProjSchedSegmentId, is passed as the auto-number column for inserted
             // rows.
-            addListToTable(RecordStatus.Inserted, 0);
+            addListToTable(RecordStatus.Insert, 0);
             PhdAdoClass.UpdateRows(TableTypeName, InsertRowsSql);
         }
 
@@ -540,7 +540,7 @@ namespace PRIVARA.PhdSql.Tables
         private void updateAllFromList()
         {
             PhdAdoClass.ClearRows();
-            addListToTable(RecordStatus.Modified);
+            addListToTable(RecordStatus.Change);
             PhdAdoClass.UpdateRows(TableTypeName, UpdateRowsSql);
         }
 
@@ -679,7 +679,7 @@ namespace PRIVARA.PhdSql.Tables
                     // The passed struc is marked Unchanged with its new id, so a later setAll will
                     // not insert it again.
                     result.NextInsertedId = 0;
-                    result.Status = RecordStatus.Unchanged;
+                    result.Status = RecordStatus.Clean;
                     result.ModelProjSchedSegmentId = newID;
                     // LastAutoInc always holds the id from the most recent successful single
                     // insert.
@@ -728,7 +728,7 @@ namespace PRIVARA.PhdSql.Tables
                     throw new PhdDbException("No rows updated");
                 }
                 result = struc;
-                result.Status = RecordStatus.Unchanged;
+                result.Status = RecordStatus.Clean;
                 // Puts the Unchanged copy back into the work list in place of the tracked entry.
                 workList[struc] = result;
             }
@@ -796,7 +796,7 @@ namespace PRIVARA.PhdSql.Tables
                 this, phdEventArgs);
             // Entries marked Deleted are copied to the deleted list, which deleteAllFromList sends
             // in the next setAll.
-            if (data.Status == RecordStatus.Deleted)
+            if (data.Status == RecordStatus.Delete)
             {
                 WorkList.saveToDeleted(data);
             }

@@ -88,7 +88,7 @@ namespace PRIVARA.PhdSql.Tables
          this.MonthOffset = 0;
          this.ProductValue = 0;
           this.NextInsertedId = 0;
-         this.Status = RecordStatus.Empty;
+         this.Status = RecordStatus.Clean;
       }
 
       public override bool Equals(Object struc)

@@ -140,7 +140,7 @@ namespace PRIVARA.PhdSql.Tables {
       DMin = 0.0;
       SolveFor = 0;
       NextInsertedId = 0;
-      Status = RecordStatus.Unknown;
+      Status = RecordStatus.Clean;
     }
 
     /// <summary>
@@ -245,7 +245,7 @@ namespace PRIVARA.PhdSql.Tables {
       MonthOffset = 0;
       ProductValueOffset = 0.0;
       NextInsertedId = 0;
-      Status = RecordStatus.Unknown;
+      Status = RecordStatus.Clean;
     }
 
     public override bool Equals(object struc) { return Equals((ProjectionSchedSegmentStruc)struc); }

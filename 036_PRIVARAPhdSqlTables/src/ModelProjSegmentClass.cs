@@ -229,7 +229,7 @@ namespace PRIVARA.PhdSql.Tables
 
             // A NOP record has nothing to save, so it is returned as given without touching the
             // connection.
-            if (struc.Status == RecordStatus.NOP) return struc;
+            if (struc.Status == RecordStatus.Clean) return struc;
 
             if (PhdAdoClass.State != ConnectionState.Open)
             {
@@ -454,7 +454,7 @@ Model.ProjSegment.ModelProjSegmentId = inTbl.ModelProjSegmentId";
         private void updateAllFromList()
         {
             PhdAdoClass.ClearRows();
-            this.addListToTable(RecordStatus.Update);
+            this.addListToTable(RecordStatus.Change);
             PhdAdoClass.UpdateRows(TableTypeName, UpdateRowsSql);
         }
 
@@ -590,7 +590,7 @@ Model.ProjSegment.ModelProjSegmentId = inTbl.ModelProjSegmentId";
                     // it does nothing.
                     retStruc = struc;
                     retStruc.NextInsertedId = 0;
-                    retStruc.Status = RecordStatus.NOP;
+                    retStruc.Status = RecordStatus.Clean;
                     retStruc.ModelProjSegmentId = autoId;
                     this.LastAutoInc = autoId;
                 }
@@ -648,7 +648,7 @@ solveFor = @InSolveFor
                 if (ado.ExecuteNonQuery(sqlCommand) > 0)
                 {
                     retStruc = struc;
-                    retStruc.Status = RecordStatus.NOP;
+                    retStruc.Status = RecordStatus.Clean;
                     // The list entry is replaced with the NOP copy so it is not saved again.
                     workList[struc] = retStruc;
                 }
@@ -712,7 +712,7 @@ solveFor = @InSolveFor
             this.evMgr.Fire<ModelProjSegmentEvEnum, PRIVARA.EventManager.PhdDbEventArgs<ModelProjSegmentStruc>>(ModelProjSegmentEvEnum.ModelProjSegmentListChanged, this, args);
 
             // A status change to DeleteRow queues the record for the next batch delete in setAll.
-            if (data.Status == RecordStatus.DeleteRow)
+            if (data.Status == RecordStatus.Delete)
             {
                 WorkList.saveToDeleted(data);
             }

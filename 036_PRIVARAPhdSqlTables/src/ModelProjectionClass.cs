@@ -312,7 +312,7 @@ namespace PRIVARA.PhdSql.Tables
             
             // Unchanged rows return the same struct without opening a connection or touching the
             // database.
-            if (struc.Status == RecordStatus.Unchanged)
+            if (struc.Status == RecordStatus.Clean)
                 return struc;
             
             // The connection is closed in finally only when this call opened it. A connection the
@@ -329,15 +329,15 @@ namespace PRIVARA.PhdSql.Tables
                 {
                     // No transaction is begun for a new row. Modified and deleted rows each run
                     // inside a transaction begun here.
-                    case RecordStatus.NewRow:
+                    case RecordStatus.Insert:
                         retStruc = insertRow(struc);
                         break;
-                    case RecordStatus.Modified:
+                    case RecordStatus.Change:
                         PhdAdoClass.BeginTransaction();
                         transFlag = true;
                         retStruc = updateRow(struc);
                         break;
-                    case RecordStatus.Deleted:
+                    case RecordStatus.Delete:
                         PhdAdoClass.BeginTransaction();
                         transFlag = true;
                         deleteRow(struc);
@@ -504,7 +504,7 @@ namespace PRIVARA.PhdSql.Tables
             PhdAdoClass.ClearRows();
             // The 0 is passed as the auto column number and matches ModelProjectionId, the first
             // column in the schema.
-            addListToTable(RecordStatus.NewRow, 0);
+            addListToTable(RecordStatus.Insert, 0);
 
             PhdAdoClass.UpdateRows(TableTypeName, InsertRowsSql);
         }
@@ -515,7 +515,7 @@ namespace PRIVARA.PhdSql.Tables
         void updateAllFromList()
         {
             PhdAdoClass.ClearRows();
-            addListToTable(RecordStatus.Modified);
+            addListToTable(RecordStatus.Change);
 
             PhdAdoClass.UpdateRows(TableTypeName, UpdateRowsSql);
         }
@@ -697,7 +697,7 @@ namespace PRIVARA.PhdSql.Tables
                     // A successfully inserted struct is marked Unchanged and stamped with the
                     // database id. LastAutoInc records that id for the table.
                     retStruc.NextInsertedId = 0;
-                    retStruc.Status = RecordStatus.Unchanged;
+                    retStruc.Status = RecordStatus.Clean;
                     retStruc.ModelProjectionId = autoInc;
                     LastAutoInc = autoInc;
                 }
@@ -742,7 +742,7 @@ namespace PRIVARA.PhdSql.Tables
                     throw new PhdDbException("No rows updated");
                 }
                 retStruc = struc;        
-                retStruc.Status = RecordStatus.Unchanged;
+                retStruc.Status = RecordStatus.Clean;
                 // The list entry matching struc is replaced so the in-memory copy shows the saved,
                 // Unchanged state.
                 workList[struc] = retStruc;
@@ -810,7 +810,7 @@ namespace PRIVARA.PhdSql.Tables
             evMgr.Fire(ModelProjectionEvEnum.ModelProjectionListChanged, this, eventArgs);
             // A row switched to Deleted is parked in DeletedList so that the next setAll sends it
             // through deleteAllFromList.
-            if (data.Status == RecordStatus.Deleted)
+            if (data.Status == RecordStatus.Delete)
                 WorkList.saveToDeleted(data);
             // Every list event marks the list dirty.
             workList.ListDirty = true;

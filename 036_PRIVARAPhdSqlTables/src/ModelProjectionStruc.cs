@@ -130,7 +130,7 @@ namespace PRIVARA.PhdSql.Tables
          this.StartDate.Clear();
          this.BeginCum = 0;
           this.NextInsertedId = 0;
-         this.Status = RecordStatus.Empty;
+         this.Status = RecordStatus.Clean;
       }
 
       public override bool Equals(Object struc)

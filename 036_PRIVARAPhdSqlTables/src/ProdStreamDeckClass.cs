@@ -267,7 +267,7 @@ namespace PRIVARA.PhdSql.Tables
 					struc.ProdStreamDeckId = PhdAdoClass.ExecuteNonQueryOut("dbo.Upsert_ProdStreamDeck", System.Data.CommandType.StoredProcedure, PhdAdoClass.Command.Parameters.Count - 1);
 
 					rtnStruc = struc;
-					rtnStruc.Status = RecordStatus.OkUnChanged;
+					rtnStruc.Status = RecordStatus.Clean;
 				}
 				catch (Exception ex)
 				{
@@ -298,7 +298,7 @@ namespace PRIVARA.PhdSql.Tables
 
 					// New rows go through the id-returning call so the generated key can be copied
 					// back; others are updated in place.
-					if (struc.Status == RecordStatus.New)
+					if (struc.Status == RecordStatus.Insert)
 					{
 						LastAutoInc = ado.IUD_TableWithId("IUD_ProdStreamDeck", "InTable", PhdAdoClass.WorkTable);
 					}
@@ -308,11 +308,11 @@ namespace PRIVARA.PhdSql.Tables
 					}
 
 					rtnStruc = struc;
-					if (struc.Status == RecordStatus.New)
+					if (struc.Status == RecordStatus.Insert)
 					{
 						rtnStruc.ProdStreamDeckId = LastAutoInc;
 					}
-					rtnStruc.Status = RecordStatus.OkUnChanged;
+					rtnStruc.Status = RecordStatus.Clean;
 				}
 				catch (PhdDbException ex)
 				{
@@ -342,8 +342,8 @@ namespace PRIVARA.PhdSql.Tables
 					{
 						// Deleted rows are skipped here and sent from DeletedList instead, so none
 						// is written twice; unchanged rows are not sent.
-						if (workList[index].Status != RecordStatus.Deleted &&
-							workList[index].Status != RecordStatus.OkUnChanged)
+						if (workList[index].Status != RecordStatus.Delete &&
+							workList[index].Status != RecordStatus.Clean)
 						{	
 							addRowToIUDTable(workList[index]);
 						}
@@ -376,11 +376,11 @@ namespace PRIVARA.PhdSql.Tables
 		protected void addRowToIUDTable(ProdStreamDeckStruc struc)
 		{
 			// Unchanged rows add nothing to the table-valued parameter.
-			if(struc.Status == RecordStatus.OkUnChanged)
+			if(struc.Status == RecordStatus.Clean)
 			{
 				return;
 			}
-			else if (struc.Status == RecordStatus.New)
+			else if (struc.Status == RecordStatus.Insert)
 			{
 				addRowToTable(new object[] {
 				   struc.ProdStreamDeckId, 
@@ -525,7 +525,7 @@ namespace PRIVARA.PhdSql.Tables
 		{
 			PhdDbEventArgs<ProdStreamDeckStruc> args = new PhdDbEventArgs<ProdStreamDeckStruc>(data, "ProdStreamDeckList");
 			evMgr.Fire(ProdStreamDeckEvEnum.ProdStreamDeckListChanged, this, args);
-			if (data.Status == RecordStatus.Deleted)
+			if (data.Status == RecordStatus.Delete)
 			{
 				// Rows marked deleted are copied to DeletedList so setAll can still send their
 				// delete.

@@ -63,7 +63,7 @@ namespace PRIVARA.PhdSql.Tables
             Sequence = 0;
             // After Clear the record reads as matching the database, so a caller adding a new row
             // sets Status itself.
-            Status = RecordStatus.LikeInDB;
+            Status = RecordStatus.Clean;
         }
         #endregion
 

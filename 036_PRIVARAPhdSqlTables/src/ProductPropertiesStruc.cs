@@ -107,7 +107,7 @@ namespace PRIVARA.PhdSql.Tables
                 // Once the status is InsertPending, later assignments are ignored, so that status
                 // stays until a new instance is made. The event still fires on every set, even
                 // when the value did not change.
-                if (status != RecordStatus.InsertPending)
+                if (status != RecordStatus.Insert)
                 {
                     status = value;
                 }
@@ -143,7 +143,7 @@ namespace PRIVARA.PhdSql.Tables
             CaseCaseId = 0;
             CorpQualifierId = 0;
             ProjectionHasPrecedence = false;
-            Status = RecordStatus.Current;
+            Status = RecordStatus.Clean;
         }
 
         #endregion Methods

@@ -29,7 +29,7 @@ namespace PRIVARA.PhdSql.Tables
 			bool fireEvent = false;
 
 			// Resetting to unchanged never fires an event, e.g. after a save.
-			if (stat == RecordStatus.OkUnChanged)
+			if (stat == RecordStatus.Clean)
 			{
 				status = stat;
 				return;
@@ -42,7 +42,7 @@ namespace PRIVARA.PhdSql.Tables
 
 			// A New record keeps New whatever status is set, so it is still inserted; the event
 			// still fires.
-			if (status != RecordStatus.New)
+			if (status != RecordStatus.Insert)
 			{
 				status = stat;
 			}

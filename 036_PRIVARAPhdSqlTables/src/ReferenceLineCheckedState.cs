@@ -28,7 +28,7 @@ namespace PRIVARA.PhdSql.Tables {
             QuarterSlopeShadeIsChecked = false;
             HalfSlopeShadeIsChecked = false;
             UnitSlopeShadeIsChecked = false;
-            Status = RecordStatus.NotSet;
+            Status = RecordStatus.Clean;
         }
     }
 }

@@ -140,7 +140,7 @@ namespace PRIVARA.PhdSql.Tables
 
           for (int i = 0; i < workList.Count; i++)
           {
-            if (workList[i].Status == RecordStatus.Update)
+            if (workList[i].Status == RecordStatus.Change)
             {
               struc = workList[i];
               SetRow(ref struc);
@@ -149,7 +149,7 @@ namespace PRIVARA.PhdSql.Tables
 
           for (int i = 0; i < workList.Count; i++)
           {
-            if (workList[i].Status == RecordStatus.New)
+            if (workList[i].Status == RecordStatus.Insert)
             {
               struc = workList[i];
               SetRow(ref struc);
@@ -205,11 +205,11 @@ namespace PRIVARA.PhdSql.Tables
     {
       switch (struc.Status)
       {
-        case RecordStatus.New:
+        case RecordStatus.Insert:
           struc.ReportCategoryId = UpsertTable(ref struc, PhdAdoClass);
           break;
 
-        case RecordStatus.Update:
+        case RecordStatus.Change:
           UpsertTable(ref struc, PhdAdoClass);
           break;
 
@@ -282,7 +282,7 @@ namespace PRIVARA.PhdSql.Tables
       // The output parameter is the last one added, so its index is Count-1.
       rc = phdAdo.ExecuteNonQueryOut(sCmd, CommandType.Text, PhdAdoClass.Command.Parameters.Count-1);
       // Marking the row Current keeps a second save from writing it again.
-      struc.Status = RecordStatus.Current;
+      struc.Status = RecordStatus.Clean;
       return (rc);
     }
 

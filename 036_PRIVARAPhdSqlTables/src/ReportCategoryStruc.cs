@@ -39,7 +39,7 @@ namespace PRIVARA.PhdSql.Tables
             // InUse is not reset because its setter is internal and it is not a stored field.
             ReportCategoryId = -1;
             Label = string.Empty;
-            Status = RecordStatus.Current;
+            Status = RecordStatus.Clean;
         }
         #endregion
 

@@ -42,7 +42,7 @@ namespace PRIVARA.PhdSql.Tables
         {
             ReportGroupId = -1;
             Label = string.Empty;
-            Status = RecordStatus.Current;
+            Status = RecordStatus.Clean;
         }
         #endregion
 

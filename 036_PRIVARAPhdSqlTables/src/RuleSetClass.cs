@@ -186,14 +186,14 @@ namespace PRIVARA.PhdSql.Tables {
           DeleteByPk();
           for (int i = 0; i < workList.Count; i++) {
             workStruc = workList[i];
-            if (workStruc.Status == RecordStatus.Modified) {
+            if (workStruc.Status == RecordStatus.Change) {
               UpsertTable(ref workStruc, PhdAdoClass);
               writeIndicators(workStruc);
             }
           }
           for (int i = 0; i < workList.Count; i++) {
             workStruc = workList[i];
-            if (workStruc.Status == RecordStatus.Added) {
+            if (workStruc.Status == RecordStatus.Insert) {
               // The new identity must be stored before writeIndicators runs. Added indicators copy
               // RuleSetId from their parent.
               workStruc.RuleSetId = UpsertTable(ref workStruc, PhdAdoClass);
@@ -202,7 +202,7 @@ namespace PRIVARA.PhdSql.Tables {
           }
           for (int i = 0; i < workList.Count; i++) {
             workStruc = workList[i];
-            if (workStruc.Status == RecordStatus.Current) {
+            if (workStruc.Status == RecordStatus.Clean) {
               writeIndicators(workStruc);
             }
           }
@@ -235,7 +235,7 @@ namespace PRIVARA.PhdSql.Tables {
       // The loop walks backwards, so RemoveAt does not shift entries that have not been checked
       // yet.
       for (int i = workList.Count - 1; i >= 0; i--) {
-        if (workList[i].Status == RecordStatus.Deleted) {
+        if (workList[i].Status == RecordStatus.Delete) {
           if (sb.Length > 0) {
             sb.Append(", ");
           }
@@ -279,20 +279,20 @@ namespace PRIVARA.PhdSql.Tables {
         try {
           isOpen = OpenConn();
           switch (struc.Status) {
-            case RecordStatus.Current:
+            case RecordStatus.Clean:
               // An unchanged header still walks its indicators, because child edits are saved
               // independently.
               writeIndicators(struc);
               break;
-            case RecordStatus.Added:
+            case RecordStatus.Insert:
               struc.RuleSetId = UpsertTable(ref struc, PhdAdoClass);
               writeIndicators(struc);
               break;
-            case RecordStatus.Modified:
+            case RecordStatus.Change:
               UpsertTable(ref struc, PhdAdoClass);
               writeIndicators(struc);
               break;
-            case RecordStatus.Deleted:
+            case RecordStatus.Delete:
               deleteByPk(struc);
               break;
           }
@@ -325,21 +325,21 @@ namespace PRIVARA.PhdSql.Tables {
       for (int i = 0; i < indList.Count; i++) {
         indStruc = indList[i];
         switch (indStruc.Status) {
-          case RecordStatus.Current:
+          case RecordStatus.Clean:
             writeRules(indStruc);
             break;
-          case RecordStatus.Added:
+          case RecordStatus.Insert:
             // Links the indicator to its parent's id. For an added parent, that id was just
             // assigned by UpsertTable.
             indStruc.RuleSetId = struc.RuleSetId;
             indStruc.IndicatorId = UpsertIndicator(indStruc);
             writeRules(indStruc);
             break;
-          case RecordStatus.Modified:
+          case RecordStatus.Change:
             UpsertIndicator(indStruc);
             writeRules(indStruc);
             break;
-          case RecordStatus.Deleted:
+          case RecordStatus.Delete:
             if (sb.Length > 0) {
               sb.Append(", ");
             }
@@ -371,7 +371,7 @@ namespace PRIVARA.PhdSql.Tables {
 
       var retVal = PhdAdoClass.ExecuteNonQueryOut("PhdRules.Imp.Upsert_Indicator", 
         CommandType.StoredProcedure, PhdAdoClass.Command.Parameters.Count - 1);
-      struc.Status = RecordStatus.Current;
+      struc.Status = RecordStatus.Clean;
 
       return retVal;
     }
@@ -399,16 +399,16 @@ namespace PRIVARA.PhdSql.Tables {
       for (int i = 0; i < indStruc.rules.Count; i++) {
         rStruc = indStruc.rules[i];
         switch (rStruc.Status) {
-          case RecordStatus.Added:
+          case RecordStatus.Insert:
             // The rule takes its indicator's id, which is already final because writeIndicators
             // upserts the indicator before calling here.
             rStruc.IndicatorId = indStruc.IndicatorId;
             rStruc.RulesId = UpsertRules(rStruc);
             break;
-          case RecordStatus.Modified:
+          case RecordStatus.Change:
             UpsertRules(rStruc);
             break;
-          case RecordStatus.Deleted:
+          case RecordStatus.Delete:
             DeleteRules(rStruc);
             indStruc.rules.Remove(rStruc);
             // Remove shrinks the list, so the index is stepped back to keep the next rule in view.
@@ -431,7 +431,7 @@ namespace PRIVARA.PhdSql.Tables {
 
       var retVal = PhdAdoClass.ExecuteNonQueryOut("PhdRules.Imp.upsert_Rules",
         CommandType.StoredProcedure, PhdAdoClass.Command.Parameters.Count - 1);
-      struc.Status = RecordStatus.Current;
+      struc.Status = RecordStatus.Clean;
 
       return retVal;
     }
@@ -483,7 +483,7 @@ namespace PRIVARA.PhdSql.Tables {
 
       var retVal = phdAdo.ExecuteNonQueryOut("PhdRules.Imp.upsert_RuleSet",
           CommandType.StoredProcedure, phdAdo.Command.Parameters.Count - 1);
-      struc.Status = RecordStatus.Current;
+      struc.Status = RecordStatus.Clean;
 
       return retVal;
     }
@@ -716,7 +716,7 @@ namespace PRIVARA.PhdSql.Tables {
       evMgr.Fire(RuleSetEvEnum.RuleSetListChanged, this, wrkData);
       // A row switched to Deleted is queued in DeletedList, which DeleteByPk consumes on the next
       // setAll.
-      if (data.Status == RecordStatus.Deleted) {
+      if (data.Status == RecordStatus.Delete) {
         WorkList.saveToDeleted(data);
       }
       workList.ListDirty = true;

@@ -50,7 +50,7 @@ namespace PRIVARA.PhdSql.Tables
                 this.Indicators = new phdBaseListCl<IndicatorStruc>();
             }
 
-            this.Status = RecordStatus.Active;
+            this.Status = RecordStatus.Clean;
         }
 
         public override bool Equals(Object struc)

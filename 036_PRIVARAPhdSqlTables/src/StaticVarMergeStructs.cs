@@ -64,7 +64,7 @@ namespace PRIVARA.PhdSql.Tables
             CorpStaticVariableId = -1;
             ModelDeckId = -1;
             NextInsertedId = 0;
-            Status = RecordStatus.Load;
+            Status = RecordStatus.Clean;
         }
         /// <summary>
         /// Compares the structure with another object
@@ -185,7 +185,7 @@ namespace PRIVARA.PhdSql.Tables
             ModelCashTemplateId = -5;
             ModelDeckId = -1;
             NextInsertedId = 0;
-            Status = RecordStatus.Load;
+            Status = RecordStatus.Clean;
         }
         /// <summary>
         /// Compares the structure with another object
@@ -339,7 +339,7 @@ namespace PRIVARA.PhdSql.Tables
             {
                 CaseOverrideSegments.Clear();
             }
-            Status = RecordStatus.Load;
+            Status = RecordStatus.Clean;
         }
 
         /// <summary>
@@ -443,7 +443,7 @@ namespace PRIVARA.PhdSql.Tables
             }
             // Runs in both branches, so a reused template is reset as well as a newly created one.
             ModelCashTemplate.Clear();
-            Status = RecordStatus.Load;
+            Status = RecordStatus.Clean;
         }
 
         /// <summary>

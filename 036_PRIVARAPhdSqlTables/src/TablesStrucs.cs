@@ -142,7 +142,7 @@ namespace PRIVARA.PhdSql.Tables
             corpIdCodeId = 0;
             nextInsertedId = 0;
             // New or cleared records are set to be created when they are next saved.
-            status = RecordStatus.CREATE_ON_SAVE;
+            status = RecordStatus.Insert;
         }
 
         public override bool Equals(object struc)
@@ -339,7 +339,7 @@ namespace PRIVARA.PhdSql.Tables
             fontColor = System.Windows.Media.Colors.Transparent;
             // The colour resets to Transparent, so a cleared title draws no visible text until a
             // colour is set.
-            status = RecordStatus.CREATE_ON_SAVE;
+            status = RecordStatus.Insert;
         }
 
         public override bool Equals(object struc)
@@ -474,7 +474,7 @@ namespace PRIVARA.PhdSql.Tables
             caseProductProjectionId = -1;
             modelProjectionId = -1;
             nextInsertedId = 0;
-            status = RecordStatus.CREATE_ON_SAVE;
+            status = RecordStatus.Insert;
         }
 
         public override bool Equals(object struc)
@@ -591,7 +591,7 @@ namespace PRIVARA.PhdSql.Tables
             ModelCashtemplateId = 0;
             TreePath = string.Empty;
             EndId = -1;
-            Status = RecordStatus.CREATE_ON_SAVE;
+            Status = RecordStatus.Insert;
         }
 
         public override bool Equals(object struc)
@@ -735,7 +735,7 @@ namespace PRIVARA.PhdSql.Tables
             prodStreamDeckId = 0;
             modelDeckId = 0;
             nextInsertedId = 0;
-            status = RecordStatus.CREATE_ON_SAVE;
+            status = RecordStatus.Insert;
         }
 
         public override bool Equals(object struc)

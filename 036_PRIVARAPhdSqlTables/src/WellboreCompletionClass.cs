@@ -121,7 +121,7 @@ namespace PRIVARA.PhdSql.Tables
         //Lets remove any rows that was added and marked to be deleted
         for (int i = workList.Count - 1; i >= 0; i--)
         {
-          if (workList[i].Status == RecordStatus.RECORD_TOBE_DELETED)
+          if (workList[i].Status == RecordStatus.Delete)
             workList.RemoveAt(i);
         }
 
@@ -136,7 +136,7 @@ namespace PRIVARA.PhdSql.Tables
 
         for (int i = 0; i < workList.Count; i++)
         {
-          if (workList[i].Status == RecordStatus.UNCHANGED)
+          if (workList[i].Status == RecordStatus.Clean)
             continue;
           
           FillDataTables(workList[i]);
@@ -154,17 +154,17 @@ namespace PRIVARA.PhdSql.Tables
           // outVals receives the new wellbore and completion ids in that order; they are read only
           // for new records.
           base.PhdAdoClass.ExecuteNonQueryOut(2, outVals); 
-          if (workList[i].Status == RecordStatus.NEW_RECORD)
+          if (workList[i].Status == RecordStatus.Insert)
           {
             // Status is reset only after the upsert succeeds. If any call throws, the later
             // records keep their pending status, while the earlier ones are already marked
             // unchanged.
-            workList[i].Status = RecordStatus.UNCHANGED;
+            workList[i].Status = RecordStatus.Clean;
             workList[i].WellboreId = (int) outVals[0];
             workList[i].CompletionId = (int) outVals[1]; 
           }
           else
-            workList[i].Status = RecordStatus.UNCHANGED;
+            workList[i].Status = RecordStatus.Clean;
         }
       }
       catch (Exception ex)
@@ -198,7 +198,7 @@ namespace PRIVARA.PhdSql.Tables
     /// </summary>
     private void FillDataTables(WellboreCompletionStruc struc)
     {
-      if (struc.Status == RecordStatus.UNCHANGED)
+      if (struc.Status == RecordStatus.Clean)
         return;
       wellboreTable.Rows.Clear();
       completionTable.Rows.Clear();
@@ -208,7 +208,7 @@ namespace PRIVARA.PhdSql.Tables
       // A new wellbore gets the next negative temporary key, for example -1 and then -2. The
       // completion row points at the same key so the procedure can pair the two rows before real
       // ids exist.
-      if (struc.Status == RecordStatus.NEW_RECORD)
+      if (struc.Status == RecordStatus.Insert)
       {
         tempKey = sg.NextValue;
         row[0] = tempKey;

@@ -90,13 +90,13 @@ namespace PRIVARA.PhdSql.Tables {
             savedData = workList[i];
 
             switch (savedData.Status) {
-            case RecordStatus.Inserted:
+            case RecordStatus.Insert:
               savedData.GraphTitleId = UpsertTable(ref savedData, PhdAdoClass);
               // The updated copy is written back so the list holds the UnChanged status set by
               // UpsertTable. Without this the row would be saved again on the next setAll.
               workList[i] = savedData;
               break;
-            case RecordStatus.Modified:
+            case RecordStatus.Change:
               UpsertTable(ref savedData, PhdAdoClass);
               workList[i] = savedData;
               break;
@@ -128,7 +128,7 @@ namespace PRIVARA.PhdSql.Tables {
 
       // Walks backwards so that RemoveAt does not shift rows that have not been visited yet.
       for (int i = workList.Count - 1; i >= 0; i--) {
-        if (workList[i].Status == RecordStatus.Deleted) {
+        if (workList[i].Status == RecordStatus.Delete) {
           if (sbDels.Length > 0) { sbDels.Append(", "); }
           sbDels.Append(workList[i].GraphTitleId.ToString());
           workList.RemoveAt(i);
@@ -163,15 +163,15 @@ namespace PRIVARA.PhdSql.Tables {
         try {
           opened = OpenConn();
           switch (struc.Status) {
-          case RecordStatus.Inserted:
+          case RecordStatus.Insert:
             struc.GraphTitleId = UpsertTable(ref struc, PhdAdoClass);
             returnData = struc;
             break;
-          case RecordStatus.Modified:
+          case RecordStatus.Change:
             UpsertTable(ref struc, PhdAdoClass);
             returnData = struc;
             break;
-          case RecordStatus.Deleted:
+          case RecordStatus.Delete:
             deleteByPk(struc);
             break;
           }
@@ -223,7 +223,7 @@ namespace PRIVARA.PhdSql.Tables {
                                                CommandType.StoredProcedure,
                                                11);
       // Resetting the status marks the record as saved, so later passes skip it.
-      struc.Status = RecordStatus.UnChanged;
+      struc.Status = RecordStatus.Clean;
 
       return rowsAffected;
     }
@@ -313,7 +313,7 @@ namespace PRIVARA.PhdSql.Tables {
               new PhdDbEventArgs<GraphTitleStruc>(data, "GraphTitleList");
       evMgr.Fire<GraphTitleEvEnum, PhdDbEventArgs<GraphTitleStruc>>(GraphTitleEvEnum.GraphTitleListChanged,
                                                              this, ev);
-      if (data.Status == RecordStatus.Deleted) {
+      if (data.Status == RecordStatus.Delete) {
         // A record whose status changes to Deleted is copied to the deleted list, which DeleteByPk
         // later drains.
         WorkList.saveToDeleted(data);

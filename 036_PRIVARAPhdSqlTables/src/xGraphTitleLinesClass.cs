@@ -127,14 +127,14 @@ namespace PRIVARA.PhdSql.Tables
                   wStruct = workList[i];
                   switch (wStruct.Status)
                   {
-                     case RecordStatus.DirtyNew:
+                     case RecordStatus.Insert:
                         wStruct.GraphTitleLinesId = UpsertTable(ref wStruct, base.PhdAdoClass);
                         // Writes the struc back into the list so the new id and Unchanged status
                         // are kept in the list.
                         workList[i] = wStruct;
                         break;
 
-                     case RecordStatus.DirtyOld:
+                     case RecordStatus.Change:
                         UpsertTable(ref wStruct, base.PhdAdoClass);
                         workList[i] = wStruct;
                         break;
@@ -172,7 +172,7 @@ namespace PRIVARA.PhdSql.Tables
          // Backward so RemoveAt leaves rows not yet checked in place.
          for (int i = workList.Count - 1; i >= 0; i--)
          {
-            if (workList[i].Status != RecordStatus.Deleted) continue;
+            if (workList[i].Status != RecordStatus.Delete) continue;
             if (idStr.Length > 0) idStr.Append(", ");
             idStr.Append(workList[i].GraphTitleLinesId.ToString());
             workList.RemoveAt(i);
@@ -207,13 +207,13 @@ namespace PRIVARA.PhdSql.Tables
 
                switch (struc.Status)
                {
-                  case RecordStatus.DirtyNew:
+                  case RecordStatus.Insert:
                      struc.GraphTitleLinesId = UpsertTable(ref struc, base.PhdAdoClass);
                      break;
-                  case RecordStatus.DirtyOld:
+                  case RecordStatus.Change:
                      UpsertTable(ref struc, base.PhdAdoClass);
                      break;
-                  case RecordStatus.Deleted:
+                  case RecordStatus.Delete:
                      this.deleteByPk(struc);
                      break;
                }
@@ -273,7 +273,7 @@ namespace PRIVARA.PhdSql.Tables
          int rows = 0;
          SetupUpdate(struc, phdAdo);
          rows = phdAdo.ExecuteNonQueryOut("phdGrp.Upsert_GraphTitleLines", CommandType.StoredProcedure, 8);
-         struc.Status = RecordStatus.Unchanged;
+         struc.Status = RecordStatus.Clean;
          return rows;
       }
 
@@ -372,7 +372,7 @@ namespace PRIVARA.PhdSql.Tables
          evMgr.Fire<GraphTitleLinesEvEnum, PhdDbEventArgs<GraphTitleLinesStruc>>(GraphTitleLinesEvEnum.GraphTitleLinesListChanged, this, evArgs);
          // A row changed to Deleted goes to DeletedList so the next setAll deletes it in the
          // database.
-         if (data.Status == RecordStatus.Deleted) base.WorkList.saveToDeleted(data);
+         if (data.Status == RecordStatus.Delete) base.WorkList.saveToDeleted(data);
          workList.ListDirty = true;
       }
 

@@ -49,7 +49,7 @@ namespace PRIVARA.PhdSql.Tables.Base
                 newStruc.ProductId = -1;
                 newStruc.MultiplierValue = 1;
                 newStruc.DefaultVolumeValue = 1;
-                newStruc.Status = RecordStatus.Original; // do not update this record
+                newStruc.Status = RecordStatus.Clean; // do not update this record
                 multiplierList.Add(newStruc);
             }
         }
@@ -86,7 +86,7 @@ namespace PRIVARA.PhdSql.Tables.Base
         {
             for (int i = 0; i < multiplierList.Count; i++)
             {
-                if (multiplierList[i].Status != RecordStatus.Original)
+                if (multiplierList[i].Status != RecordStatus.Clean)
                 {
                     DataRow row = dt.NewRow();
                     if (multiplierList[i].ScenarioId <= 0)

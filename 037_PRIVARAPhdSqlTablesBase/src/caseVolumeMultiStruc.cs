@@ -31,7 +31,7 @@ namespace PRIVARA.PhdSql.Tables.Base {
 			MultiplierValue = 1.0 ;
 			DefaultVolumeValue = 1.0 ;
 			ProductLabel = string.Empty ;
-			Status = RecordStatus.Valid ;
+			Status = RecordStatus.Clean ;
 		}
 
 		#endregion functions and procedures

@@ -87,7 +87,7 @@ namespace PRIVARA.PhdSql.Tables.Base
         {
             for (int i = 0; i < multiplierList.Count; i++)
             {
-                if (multiplierList[i].Status != RecordStatus.Original)
+                if (multiplierList[i].Status != RecordStatus.Clean)
                 {
                     DataRow row = dt.NewRow();
                     if (multiplierList[i].ScenarioId <= 0)

@@ -42,7 +42,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
           Label = String.Empty;
           CategoriesSortNumber = 0;
           DefaultCategory = false;
-		 Status = RecordStatus.Null;
+		 Status = RecordStatus.Clean;
       }
 
       public override bool Equals(Object struc) {

@@ -29,7 +29,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
 			SyncGroups              = false;
 			SyncScenarioSettings    = false;
 			ScenarioLabel     = string.Empty;
-			Status                  = RecordStatus.Unspecified;
+			Status                  = RecordStatus.Clean;
 		}
 
 		public override bool Equals(object struc)

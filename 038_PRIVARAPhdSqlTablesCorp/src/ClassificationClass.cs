@@ -340,7 +340,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             if (struc.Categories == null) struc.Categories = new phdBaseListCl<CorpRsvClassStruc>();
             struc.InUse = false;
             // Marked NEWKEY so AddTableRow sends it as a new row.
-            struc.Status = RecordStatus.NEWKEY;
+            struc.Status = RecordStatus.Insert;
             this.workList.Add(struc);
         }
 
@@ -426,13 +426,13 @@ namespace PRIVARA.PhdSql.Tables.Corp
         /// </summary>
         public void deleteCategory(int claNdx, int catNdx)
         {
-            this.workList[claNdx].Categories[catNdx].Status = RecordStatus.DELETED;
+            this.workList[claNdx].Categories[catNdx].Status = RecordStatus.Delete;
             CorpRsvClassStruc val = this.workList[claNdx].Categories[catNdx];
 
             int ndx = this.CategoryList.BinarySearch(val);
             if (ndx >= 0)
             {
-                this.CategoryList[ndx].Status = RecordStatus.DELETED;
+                this.CategoryList[ndx].Status = RecordStatus.Delete;
             }
         }
         /// <summary>
@@ -462,7 +462,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             newStruc.Label = subCatStruc.Label;
             newStruc.Abbr = subCatStruc.Abbr;
             newStruc.ShutIn = subCatStruc.ShutIn;
-            newStruc.Status = RecordStatus.NEWKEY;
+            newStruc.Status = RecordStatus.Insert;
             
             this.workList[classificationNdx].Categories[categoryNdx].SubCategories.Add(newStruc);
             this.workList[classificationNdx].Categories[categoryNdx].SubCategories.Sort();
@@ -491,7 +491,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             subCategoryNdx = SubCategoryList.BinarySearch(subCatStruc);
             if (subCategoryNdx >= 0)
             {
-                this.SubCategoryList[subCategoryNdx].Status = RecordStatus.DELETED;
+                this.SubCategoryList[subCategoryNdx].Status = RecordStatus.Delete;
             }
         }
         /// <summary>
@@ -499,7 +499,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
         /// </summary>
         public void deleteSubcategory(int claNdx, int catNdx, int subCatNdx)
         {
-            this.workList[claNdx].Categories[catNdx].SubCategories[subCatNdx].Status = RecordStatus.DELETED;
+            this.workList[claNdx].Categories[catNdx].SubCategories[subCatNdx].Status = RecordStatus.Delete;
         }
 
         /// <summary>
@@ -599,7 +599,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             for (int loop = 0; loop < this.workList.Count; loop++)
             {
                 this.workList[loop].ClassSortNumber = loop + 1;
-                if (this.workList[loop].Status != RecordStatus.NEWKEY) this.workList[loop].Status = RecordStatus.UPDATED;
+                if (this.workList[loop].Status != RecordStatus.Insert) this.workList[loop].Status = RecordStatus.Change;
             }
         }
 
@@ -612,7 +612,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
         {
             for (int loop = this.workList.Count - 1; loop >= 0; loop--)
             {
-                if (this.workList[loop].Status == RecordStatus.DELETED)
+                if (this.workList[loop].Status == RecordStatus.Delete)
                 {
                     if (this.workList[loop].ClassificationId > 0) this.deleteClassification(this.workList[loop].ClassificationId);
                     this.workList.RemoveAt(loop);
@@ -626,7 +626,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             {
                 for (int rsvLoop = this.workList[clsLoop].Categories.Count - 1; rsvLoop >= 0; rsvLoop--)
                 {
-                    if (this.workList[clsLoop].Categories[rsvLoop].Status == RecordStatus.DELETED)
+                    if (this.workList[clsLoop].Categories[rsvLoop].Status == RecordStatus.Delete)
                     {
                         if (this.workList[clsLoop].ClassificationId > 0 && this.workList[clsLoop].Categories[rsvLoop].RsvClassId > 0) deleteClassLink(this.workList[clsLoop].ClassificationId, this.workList[clsLoop].Categories[rsvLoop].RsvClassId);
                         this.workList[clsLoop].Categories.RemoveAt(rsvLoop);
@@ -641,7 +641,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                 {
                     for (int catLoop = this.workList[clsLoop].Categories[rsvLoop].SubCategories.Count - 1; catLoop >= 0; catLoop--)
                     {
-                        if (this.workList[clsLoop].Categories[rsvLoop].SubCategories[catLoop].Status == RecordStatus.DELETED)
+                        if (this.workList[clsLoop].Categories[rsvLoop].SubCategories[catLoop].Status == RecordStatus.Delete)
                         {
                             // Link rows are deleted only when all three ids are positive.
                             if (this.workList[clsLoop].ClassificationId > 0 && this.workList[clsLoop].Categories[rsvLoop].RsvClassId > 0 && this.workList[clsLoop].Categories[rsvLoop].SubCategories[catLoop].RsvCategoryId > 0)
@@ -699,7 +699,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                     if (String.Compare(this.workList[clsNdx].Categories[ctgNdx].Label, oldLabel, true) == 0)
                     {
                         this.workList[clsNdx].Categories[ctgNdx].Label = newLabel;
-                        this.workList[clsNdx].Categories[ctgNdx].Status = RecordStatus.UPDATED;
+                        this.workList[clsNdx].Categories[ctgNdx].Status = RecordStatus.Change;
                     }
                 }
             }
@@ -720,7 +720,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                         if (String.Compare(this.workList[clsNdx].Categories[ctgNdx].SubCategories[subNdx].Label, oldLabel, true) == 0)
                         {
                             this.workList[clsNdx].Categories[ctgNdx].SubCategories[subNdx].Label = newLabel;
-                            this.workList[clsNdx].Categories[ctgNdx].SubCategories[subNdx].Status = RecordStatus.UPDATED;
+                            this.workList[clsNdx].Categories[ctgNdx].SubCategories[subNdx].Status = RecordStatus.Change;
                         }
                     }
                 }
@@ -785,7 +785,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                 missing.RsvClassId = PhdAdoClass.GetInt32(0);
                 missing.Label = PhdAdoClass.GetString(1).Trim();
                 missing.Abbr = PhdAdoClass.GetString(2).Trim();
-                missing.Status = RecordStatus.UPDATED;
+                missing.Status = RecordStatus.Change;
                 missing.InUse = false;
             }
 
@@ -806,7 +806,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                 missing.RsvCategoryId = PhdAdoClass.GetInt32(0);
                 missing.Label = PhdAdoClass.GetString(1).Trim();
                 missing.Abbr = PhdAdoClass.GetString(2).Trim();
-                missing.Status = RecordStatus.UPDATED;
+                missing.Status = RecordStatus.Change;
                 missing.InUse = false;
             }
 
@@ -863,7 +863,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
         private void AddTableRow(ClassificationStruc struc, int ndx)
         {
             // A new record with no id gets one from seqGenerator before its row is written.
-            if (struc.Status == RecordStatus.NEWKEY && struc.ClassificationId <= 0)
+            if (struc.Status == RecordStatus.Insert && struc.ClassificationId <= 0)
             {
                 struc.ClassificationId = seqGenerator.NextValue;
             }
@@ -877,9 +877,9 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
             // RowAction is sent as NEWKEY or DELETED as it stands. Every other status is sent as
             // UPDATED.
-            if (struc.Status != RecordStatus.NEWKEY && struc.Status != RecordStatus.DELETED)
+            if (struc.Status != RecordStatus.Insert && struc.Status != RecordStatus.Delete)
             {
-                row.SetField<int>(4, (int)RecordStatus.UPDATED);
+                row.SetField<int>(4, (int)RecordStatus.Change);
             }
             else
             {
@@ -907,7 +907,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             // Walks backwards so RemoveAt does not skip entries.
             for (int loop = this.workList.Count - 1; loop >= 0; loop--)
             {
-                if (this.workList[loop].Status == RecordStatus.DELETED)
+                if (this.workList[loop].Status == RecordStatus.Delete)
                 {
                     if (sb.Length > 0) sb.Append(", ");
                     sb.Append(this.workList[loop].ClassificationId.ToString());
@@ -1445,7 +1445,7 @@ delete from Corp.Classification
             PhdDbEventArgs<ClassificationStruc> args = new PhdDbEventArgs<ClassificationStruc>(data, "ClassificationList");
             evMgr.Fire<ClassificationEvEnum, PhdDbEventArgs<ClassificationStruc>>(ClassificationEvEnum.ClassificationListChanged, this, args);
             // Deleted entries are copied to DeletedList so DeleteByPk can pick up their ids.
-            if (data.Status == RecordStatus.DELETED)
+            if (data.Status == RecordStatus.Delete)
             {
                 base.WorkList.saveToDeleted(data);
             }

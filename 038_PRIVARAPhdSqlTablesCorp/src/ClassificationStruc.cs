@@ -29,8 +29,8 @@ namespace PRIVARA.PhdSql.Tables.Corp
          set {
              // A row still ToBeAdded stays ToBeAdded when it is later edited, so it is inserted,
              // not updated.
-             if (this.status == RecordStatus.ToBeAdded  &&  value == RecordStatus.ToBeEdited) {
-                 this.status = RecordStatus.ToBeAdded;
+             if (this.status == RecordStatus.Insert  &&  value == RecordStatus.Change) {
+                 this.status = RecordStatus.Insert;
              }
              else {
                  this.status = value;
@@ -58,7 +58,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             this.Categories.Clear();
          }
 
-         Status = RecordStatus.Null;
+         Status = RecordStatus.Clean;
       }
 
       public override bool Equals(Object struc) {

@@ -110,7 +110,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
           for (Int32 ii = 0; ii < workList.Count; ii++) {
             workStruc = workList[ii];
             switch (workStruc.Status) {
-            case RecordStatus.New:
+            case RecordStatus.Insert:
               // New records first get a negative ID from the generator, then the ID returned by
               // the upsert replaces it.
               workStruc.BaseFluidId = seqGenerator.NextValue;
@@ -119,7 +119,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
               // Status to Loaded.
               workList[ii] = workStruc;
               break;
-            case RecordStatus.Changed:
+            case RecordStatus.Change:
               UpsertTable(ref workStruc, PhdAdoClass);
               workList[ii] = workStruc;
               break;
@@ -153,7 +153,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
       // Remove deleted records from the list so that they won't 
       // be deleted again.
       for (Int32 ii = workList.Count - 1; ii >= 0; --ii) {
-        if (workList[ii].Status == RecordStatus.Deleted) {
+        if (workList[ii].Status == RecordStatus.Delete) {
           if (deleteString.Length > 0) {
             deleteString.Append(", ");
           }
@@ -189,7 +189,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
       Int32 newId = phdAdo.ExecuteNonQueryOut(this.PhdSqlCode.UpsertStatement,
         System.Data.CommandType.Text, phdAdo.Command.Parameters.Count - 1);
       // Marks the record saved so the next setAll skips it.
-      struc.Status = RecordStatus.Loaded;
+      struc.Status = RecordStatus.Clean;
 
       return newId;
     }
@@ -234,11 +234,11 @@ namespace PRIVARA.PhdSql.Tables.Corp
     /// <summary>
     /// (Corp_BaseFluid.Label Only) Locate the name is the database list. There will not be
     /// an error thrown if the name is not found. The struc will be set 
-    /// with RecordSetStatus = RecordStatus.NotLoaded.
+    /// with RecordSetStatus = RecordStatus.Clean.
     /// </summary>
     /// <param name="idToFind">The name to be located .</param>
     /// <returns>Struct CorpBaseFluidStruc. If the name wasn't found, the struct
-    /// is returned set with RecordStatus.NotLoaded.</returns>
+    /// is returned set with RecordStatus.Clean.</returns>
     /// <remarks>Errors are thrown to the calling function.</remarks>
     public override CorpBaseFluidStruc findByLabel(CorpBaseFluidStruc idToFind) {
       // An empty list throws here instead of returning a not-found record, because an unloaded
@@ -284,7 +284,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
         = new PhdDbEventArgs<CorpBaseFluidStruc>(data, "BaseFluidList");
       evMgr.Fire(BaseFluidEvEnum.BaseFluidListChanged, this, phdE);
       // must be saved in case list view is reloaded before being saved to database
-      if (data.Status == RecordStatus.Deleted) {
+      if (data.Status == RecordStatus.Delete) {
         this.WorkList.saveToDeleted(data);
       }
       workList.ListDirty = true;

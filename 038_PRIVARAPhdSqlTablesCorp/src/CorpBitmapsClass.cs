@@ -455,7 +455,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             bool weOpened = false;
             CorpBitmapsStruc retStruc = new CorpBitmapsStruc();
 
-            if (struc.Status == RecordStatus.UNKNOWN)
+            if (struc.Status == RecordStatus.Clean)
                 return struc;
 
             if (base.PhdAdoClass.State != System.Data.ConnectionState.Open)
@@ -468,15 +468,15 @@ namespace PRIVARA.PhdSql.Tables.Corp
                 {
                 switch (struc.Status)
                     {
-                    case RecordStatus.NOT_IN_DB:
+                    case RecordStatus.Clean:
                         // The returned struct holds only the new id, with status UNKNOWN; the
                         // input's other fields are not copied.
                         retStruc = insertRow(struc);
                         break;
-                    case RecordStatus.USER_DIRT:
+                    case RecordStatus.Change:
                         retStruc = updateRow(struc);
                         break;
-                    case RecordStatus.USER_DELETE:
+                    case RecordStatus.Delete:
                         // After a delete, the returned struct is a fresh default one.
                         deleteRow(struc);
                         break;
@@ -520,12 +520,12 @@ namespace PRIVARA.PhdSql.Tables.Corp
                 {
                 for (int i = 0; i < workList.Count; i++)
                     {
-                    if (workList[i].Status == RecordStatus.USER_DIRT)
+                    if (workList[i].Status == RecordStatus.Change)
                         updateRow(workList[i]);
                     }
                 for (int i = 0; i < workList.Count; i++)
                     {
-                    if (workList[i].Status == RecordStatus.NOT_IN_DB)
+                    if (workList[i].Status == RecordStatus.Clean)
                         insertRow(workList[i]);
                     }
                 }
@@ -630,7 +630,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                 {
                 for (int i = 0; i < workList.Count; i++)
                     {
-                    if (workList[i].Status == RecordStatus.USER_DELETE)
+                    if (workList[i].Status == RecordStatus.Delete)
                         deleteRow(workList[i]);
                     }
                 return;
@@ -739,7 +739,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                     {
                     base.LastAutoInc = retNbr;
                     tmpStruc.CorpBitMapId = retNbr;
-                    tmpStruc.Status = RecordStatus.UNKNOWN;
+                    tmpStruc.Status = RecordStatus.Clean;
                     return tmpStruc;
                     }
                 // Marks the transaction as failed before throwing.
@@ -786,7 +786,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                     throw new Exception("No rows updated");
                     }
                 tmpStruc = struc;
-                tmpStruc.Status = RecordStatus.UNKNOWN;
+                tmpStruc.Status = RecordStatus.Clean;
                 }
             catch (Exception ex)
                 {
@@ -835,7 +835,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             {
             PhdDbEventArgs<CorpBitmapsStruc> rde = new PhdDbEventArgs<CorpBitmapsStruc>(data, "CorpBitmapsList");
             evMgr.Fire<CorpBitmapsEvEnum, PhdDbEventArgs<CorpBitmapsStruc>>(CorpBitmapsEvEnum.CorpBitmapsListChanged, this, rde);
-            if (data.Status == RecordStatus.USER_DELETE)
+            if (data.Status == RecordStatus.Delete)
                 { WorkList.saveToDeleted(data); }
             }
 

@@ -41,7 +41,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             Align = 0;
             TypeOf = 0;
             DefaultOutPath = string.Empty;
-            Status = RecordStatus.UNKNOWN;
+            Status = RecordStatus.Clean;
             }
 
         #region EQUAL FUNCTIONS

@@ -146,7 +146,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
           for (Int32 ii = 0; ii < workList.Count; ii++) {
             // Changed rows are written before new rows; see the comment above the next loop for
             // why new rows come after.
-            if (workList[ii].Status == RecordStatus.Changed) {
+            if (workList[ii].Status == RecordStatus.Change) {
               workStruc = workList[ii];
               SetRow(ref workStruc);
               workList[ii] = workStruc;
@@ -155,7 +155,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
           // Enter new records, if any. IDs need to be corrected after the write
           // so that the key constaints will be satisfied.
           for (Int32 ii = 0; ii < workList.Count; ii++) {
-            if (workList[ii].Status == RecordStatus.New) {
+            if (workList[ii].Status == RecordStatus.Insert) {
               workStruc = workList[ii];
               // For a New record, SetRow stores the ID returned by the upsert over the negative
               // placeholder.
@@ -210,7 +210,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
       // Remove deleted records from the list so that they won't 
       // be deleted again.
       for (Int32 ii = workList.Count - 1; ii >= 0; --ii) {
-        if (workList[ii].Status == RecordStatus.Deleted) {
+        if (workList[ii].Status == RecordStatus.Delete) {
           if (deleteString.Length > 0) {
             deleteString.Append(", ");
           }
@@ -232,15 +232,15 @@ namespace PRIVARA.PhdSql.Tables.Corp {
     }
     private void SetRow(ref CorpCaseTypeStruc struc) {
       switch (struc.Status) {
-      case RecordStatus.New:
+      case RecordStatus.Insert:
         struc.CorpCaseTypeId = UpsertTable(ref struc, PhdAdoClass);
         break;
-      case RecordStatus.Changed:
+      case RecordStatus.Change:
         UpsertTable(ref struc, PhdAdoClass);
         break;
       // A Deleted record reaching SetRow is removed by its own ID, separately from the batch
       // delete.
-      case RecordStatus.Deleted:
+      case RecordStatus.Delete:
         // Probably only called from list box delete which has probably been taken care of.
         // The DB delete was just in case the list was not refreshed.
         deleteByPk(struc);
@@ -275,7 +275,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
       SetupUpdate(struc, phdAdo);
       Int32 newId = phdAdo.ExecuteNonQueryOut(this.PhdSqlCode.UpsertStatement,
         System.Data.CommandType.Text, PhdAdoClass.Command.Parameters.Count - 1);
-      struc.Status = RecordStatus.Loaded;
+      struc.Status = RecordStatus.Clean;
 
       return newId;
     }
@@ -377,7 +377,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
         = new PhdDbEventArgs<CorpCaseTypeStruc>(data, "CorpCaseTypeList");
       evMgr.Fire(CorpCaseTypeEvEnum.CorpCaseTypeListChanged, this, phdE);
       // must be saved in case list view is reloaded before being saved to database
-      if (data.Status == RecordStatus.Deleted) {
+      if (data.Status == RecordStatus.Delete) {
         // Keeping the deleted record in DeletedList lets DeleteByPk still remove it from the
         // database after the list view is reloaded.
         this.WorkList.saveToDeleted(data);

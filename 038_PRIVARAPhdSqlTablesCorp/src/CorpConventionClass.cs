@@ -350,7 +350,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
       // Walking backwards keeps the indexes valid while RemoveAt shrinks the list.
       for (int i = this.workList.Count - 1; i >= 0; i--)
       {
-        if (this.workList[i].Status == RecordStatus.Deleted)
+        if (this.workList[i].Status == RecordStatus.Delete)
         {
           if (inIdStr.Length > 0)
           { inIdStr.Append(", "); }
@@ -376,7 +376,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
     /// </summary>
     private void deleteByPk(CorpConventionStruc struc)
     {
-      if (struc.Status != RecordStatus.Deleted)
+      if (struc.Status != RecordStatus.Delete)
       { return; }
 
       StringBuilder inIdStr = new StringBuilder();
@@ -402,7 +402,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
           openedHere = OpenConn(true);
           deleteByPk(struc);
 
-          if (struc.Status == RecordStatus.Deleted)
+          if (struc.Status == RecordStatus.Delete)
           { return struc; }
 
           FillConventionTable(ref struc);
@@ -462,8 +462,8 @@ namespace PRIVARA.PhdSql.Tables.Corp
       {
         localStruc = this.workList[i];
         FillConventionUnitsTable(localStruc.ConventionUnits, localStruc.CorpConventionId, localStruc.Label);
-        if (this.workList[i].Status == RecordStatus.Added
-            || this.workList[i].Status == RecordStatus.Modified
+        if (this.workList[i].Status == RecordStatus.Insert
+            || this.workList[i].Status == RecordStatus.Change
             || prevRowCount != unitTable.Rows.Count
             )
         { AddConventionRow(ref localStruc); prevRowCount = unitTable.Rows.Count; }
@@ -480,7 +480,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
       FillConventionUnitsTable(struc.ConventionUnits, struc.CorpConventionId, struc.Label);
 
       // Unlike the list version, any status other than Cached writes the convention row.
-      if (struc.Status != RecordStatus.Cached || prevRowCount != unitTable.Rows.Count)
+      if (struc.Status != RecordStatus.Clean || prevRowCount != unitTable.Rows.Count)
       { AddConventionRow(ref struc); }
     }
 
@@ -488,7 +488,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
     {
       System.Data.DataRow newRow = conventionTable.NewRow();
 
-      if (struc.Status == RecordStatus.Added)
+      if (struc.Status == RecordStatus.Insert)
       {
         // A new row takes the next generator value instead of its in-memory id.
         newRow[0] = seqGenerator.NextValue;
@@ -529,11 +529,11 @@ namespace PRIVARA.PhdSql.Tables.Corp
     {
       bool hasRows = false;
 
-      if (struc.Status != RecordStatus.Cached)
+      if (struc.Status != RecordStatus.Clean)
       {
         System.Data.DataRow newRow = unitTable.NewRow();
 
-        if (struc.Status == RecordStatus.Added)
+        if (struc.Status == RecordStatus.Insert)
         {
           newRow[0] = seqGenerator.NextValue;
         }
@@ -769,7 +769,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
       // Deleted items are kept in DeletedList so that DeleteByPk still sends their ids after they
       // leave the list.
-      if (data.Status == RecordStatus.Deleted)
+      if (data.Status == RecordStatus.Delete)
       { this.WorkList.saveToDeleted(data); }
 
       this.workList.ListDirty = true;

@@ -131,13 +131,13 @@ namespace PRIVARA.PhdSql.Tables.Corp {
           // only Updated and Inserted rows.
           DeleteByPk();
           for (int i = 0; i < workList.Count; i++) {
-            if (workList[i].Status == RecordStatus.Updated) {
+            if (workList[i].Status == RecordStatus.Change) {
               workData = workList[i];
               setById(workData);
             }
           }
           for (int i = 0; i < workList.Count; i++) {
-            if (workList[i].Status == RecordStatus.Inserted) {
+            if (workList[i].Status == RecordStatus.Insert) {
               workData = workList[i];
               setById(workData);
             }
@@ -161,13 +161,13 @@ namespace PRIVARA.PhdSql.Tables.Corp {
         try {
           connectionCreated = OpenConn(true);
           switch (struc.Status) {
-            case RecordStatus.Inserted:
+            case RecordStatus.Insert:
               struc.CorpConventionUnitId = UpsertTable(ref struc, PhdAdoClass);
               break;
-            case RecordStatus.Updated:
+            case RecordStatus.Change:
               UpsertTable(ref struc, PhdAdoClass);
               break;
-            case RecordStatus.Deleted:
+            case RecordStatus.Delete:
               deleteByPk(struc);
               break;
           }
@@ -196,7 +196,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
       }
       // Walks backwards so RemoveAt does not shift rows that have not been visited yet.
       for (int i = workList.Count - 1; i >= 0; i--) {
-        if (workList[i].Status == RecordStatus.Deleted) {
+        if (workList[i].Status == RecordStatus.Delete) {
           if (idList.Length > 0) {
             idList.Append(", ");
           }
@@ -253,7 +253,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
       returnId = phdAdo.ExecuteNonQueryOut(
         PhdSqlCode.UpsertStatement, CommandType.Text,
         (phdAdo.Command.Parameters.Count - 1));
-      struc.Status = RecordStatus.Unchanged;
+      struc.Status = RecordStatus.Clean;
       return returnId;
     }
     //--------------------------------------------------------------------------
@@ -310,7 +310,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
       PhdDbEventArgs<CorpConventionUnitStruc> PhdDbEventArgsData =
         new PhdDbEventArgs<CorpConventionUnitStruc>(data, "CorpConventionUnitList");
       evMgr.Fire(CorpConventionUnitEvEnum.CorpConventionUnitListChanged, this, PhdDbEventArgsData);
-      if (data.Status == RecordStatus.Deleted) {
+      if (data.Status == RecordStatus.Delete) {
         // Moves a row that was marked Deleted into the deleted list, where DeleteByPk picks it up
         // on the next setAll.
         WorkList.saveToDeleted(data);

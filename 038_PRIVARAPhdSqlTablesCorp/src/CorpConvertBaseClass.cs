@@ -195,7 +195,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
           for (int i = 0; i < workList.Count; i++)
             {
             tempStruc = workList[i];
-            if (tempStruc.Status == RecordStatus.Changed)
+            if (tempStruc.Status == RecordStatus.Change)
               {
               SetRow(ref tempStruc);
               }
@@ -204,7 +204,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
           for (int i = 0; i < workList.Count; i++)
             {
             tempStruc = workList[i];
-            if (tempStruc.Status == RecordStatus.Added)
+            if (tempStruc.Status == RecordStatus.Insert)
               {
               SetRow(ref tempStruc);
               }
@@ -258,11 +258,11 @@ namespace PRIVARA.PhdSql.Tables.Corp
       {
       switch (struc.Status)
         {
-        case RecordStatus.Added:
+        case RecordStatus.Insert:
           struc.CorpConvertBaseId = UpsertTable(ref struc, PhdAdoClass);
           break;
 
-        case RecordStatus.Changed:
+        case RecordStatus.Change:
           UpsertTable(ref struc, PhdAdoClass);
           break;
         }
@@ -289,7 +289,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
       for (int i = workList.Count - 1; i >= 0; i--)
         {
-        if (workList[i].Status == RecordStatus.Deleted)
+        if (workList[i].Status == RecordStatus.Delete)
           {
           if (buildIn.Length > 0)
             {
@@ -335,7 +335,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
       // The index is taken from base.PhdAdoClass, while the call runs on phdAdo. Both are the same
       // object only because every caller passes PhdAdoClass.
       outAutoId = phdAdo.ExecuteNonQueryOut(PhdSqlCode.UpsertStatement, System.Data.CommandType.Text, base.PhdAdoClass.Command.Parameters.Count - 1);
-      struc.Status = RecordStatus.Unchanged;
+      struc.Status = RecordStatus.Clean;
 
       return outAutoId;
       }
@@ -465,7 +465,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
       evMgr.Fire(CorpConvertBaseEvEnum.CorpConvertBaseListChanged, this, args);
       // A status change to Deleted moves the row into the deleted list, so DeleteByPk removes it
       // from the database on the next setAll.
-      if (data.Status == RecordStatus.Deleted)
+      if (data.Status == RecordStatus.Delete)
         {
         WorkList.saveToDeleted(data);
         }

@@ -101,7 +101,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             ProductId = 0;
             ConvertFactor = 0.0;
             NextInsertedId = 0;
-            Status = RecordStatus.Untouched;
+            Status = RecordStatus.Clean;
         }
 
         /// <summary>
@@ -315,7 +315,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             // null and an empty string count as different.
             ConvertExpression = String.Empty;
             NextInsertedId = 0;
-            Status = RecordStatus.Untouched;
+            Status = RecordStatus.Clean;
         }
 
         /// <summary>
@@ -530,7 +530,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             DisplayLabel = String.Empty;
             Label = String.Empty;
             DoNotDelete = 0;
-            Status = RecordStatus.Untouched;
+            Status = RecordStatus.Clean;
         }
 
         /// <summary>
@@ -713,7 +713,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             DisplayLabel = String.Empty;
             Label = String.Empty;
             DoNotDelete = 0;
-            Status = RecordStatus.Untouched;
+            Status = RecordStatus.Clean;
         }
 
         /// <summary>

@@ -162,10 +162,10 @@ namespace PRIVARA.PhdSql.Tables.Corp
             // replaces the local one, which is -1 after Clear.
             switch (struc.Status)
             {
-                case RecordStatus.Inserted:
+                case RecordStatus.Insert:
                     struc.CorpConvertUnitProductId = UpsertTable(ref struc, PhdAdoClass);
                     break;
-                case RecordStatus.Changed:
+                case RecordStatus.Change:
                     UpsertTable(ref struc, PhdAdoClass);
                     break;
             }
@@ -253,7 +253,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             // belongs to the parameters SetupUpdate just added. Setting Status to Untouched makes
             // a second save skip this row.
             ret = phdAdo.ExecuteNonQueryOut("dbo.Upsert_CorpConvertUnitProduct", CommandType.StoredProcedure, PhdAdoClass.Command.Parameters.Count - 1);
-            struc.Status = RecordStatus.Untouched;
+            struc.Status = RecordStatus.Clean;
             return ret;
         }
 

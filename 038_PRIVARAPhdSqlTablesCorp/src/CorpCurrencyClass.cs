@@ -160,14 +160,14 @@ namespace PRIVARA.PhdSql.Tables.Corp {
 
                     for (int rownum = workList.Count - 1; rownum >= 0; rownum--) {
                         struc = workList[rownum];
-                        if (struc.Status == RecordStatus.ToBeDeleted) {
+                        if (struc.Status == RecordStatus.Delete) {
                             DeleteByPk(ref struc);
                         }
                     }
 
                     for (int rownum = workList.Count - 1; rownum >= 0; rownum--) {
                         struc = workList[rownum];
-                        if (struc.Status == RecordStatus.Changed) {
+                        if (struc.Status == RecordStatus.Change) {
                             UpsertTable(ref struc, PhdAdoClass);
                             workList[rownum] = struc;
                             if (workList[rownum].ExchList != null) {
@@ -180,7 +180,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
 
                     for (int rownum = workList.Count - 1; rownum >= 0; rownum--) {
                         struc = workList[rownum];
-                        if (struc.Status == RecordStatus.Added) {
+                        if (struc.Status == RecordStatus.Insert) {
                             // UpsertTable returns outAutoId. That id is stored on the struct and
                             // passed below, so new exchange rows link to the new currency.
                             struc.CorpCurrencyId = UpsertTable(ref struc, PhdAdoClass);
@@ -193,7 +193,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
 
                     for (int rownum = workList.Count - 1; rownum >= 0; rownum--) {
                         struc = workList[rownum];
-                        if (struc.Status == RecordStatus.Loaded && struc.ExchList != null) {
+                        if (struc.Status == RecordStatus.Clean && struc.ExchList != null) {
                             exchClass.setAll(struc.ExchList, 0, PhdAdoClass);
                         }
                     }
@@ -224,25 +224,25 @@ namespace PRIVARA.PhdSql.Tables.Corp {
                 try {
                     opened = OpenConn(true);
                     switch (struc.Status) {
-                        case RecordStatus.Added:
+                        case RecordStatus.Insert:
                             struc.CorpCurrencyId = UpsertTable(ref struc, PhdAdoClass);
                             if (struc.ExchList != null) {
                                 exchClass.setAll(struc.ExchList, struc.CorpCurrencyId, PhdAdoClass);
                             }
                             break;
 
-                        case RecordStatus.Changed:
+                        case RecordStatus.Change:
                             UpsertTable(ref struc, PhdAdoClass);
                             if (struc.ExchList != null) {
                                 exchClass.setAll(struc.ExchList, 0, PhdAdoClass);
                             }
                             break;
 
-                        case RecordStatus.ToBeDeleted:
+                        case RecordStatus.Delete:
                             DeleteByPk(ref struc);
                             break;
 
-                        case RecordStatus.Loaded:
+                        case RecordStatus.Clean:
                             if (struc.ExchList != null) {
                                 exchClass.setAll(struc.ExchList, 0, PhdAdoClass);
                             }
@@ -301,7 +301,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
             tmpAutoId = phdAdo.ExecuteNonQueryOut("Corp.Upsert_Currency", CommandType.StoredProcedure, 7);
             // Setting Loaded here keeps the later status loops in setAll from upserting the same
             // row again.
-            struc.Status = RecordStatus.Loaded;
+            struc.Status = RecordStatus.Clean;
 
             return tmpAutoId;
         }
@@ -410,7 +410,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
                 CurrencyCode = PhdAdoClass.GetString(5).Trim(), 
                 Symbol = PhdAdoClass.GetString(6).Trim(),
                 ExchList = new phdBaseListCl<CorpCurrencyExchangeStruc>(), 
-                Status = RecordStatus.Loaded
+                Status = RecordStatus.Clean
             };
 
             return ccStruc;
@@ -465,7 +465,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
             evMgr.Fire<CorpCurrencyEvEnum, PhdDbEventArgs<CorpCurrencyStruc>>(CorpCurrencyEvEnum.CorpCurrencyListChanged, this, eventArgs);
             // Hands rows marked ToBeDeleted to saveToDeleted. setAll deletes DeletedList entries
             // before any other step.
-            if (data.Status == RecordStatus.ToBeDeleted) {
+            if (data.Status == RecordStatus.Delete) {
                 WorkList.saveToDeleted(data);
             }
 
@@ -525,7 +525,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
                     for (int rownum = workList.Count - 1; rownum >= 0; rownum--) {
                         struc = workList[rownum];
                         switch (struc.Status) {
-                            case RecordStatus.Added:
+                            case RecordStatus.Insert:
                                 struc.CorpCurrencyId = UpsertTable(ref struc, PhdAdoClass);
                                 workList[rownum] = struc;
                                 if (workList[rownum].ExchList != null) {
@@ -533,21 +533,21 @@ namespace PRIVARA.PhdSql.Tables.Corp {
                                 }
                                 break;
 
-                            case RecordStatus.Changed:
+                            case RecordStatus.Change:
                                 UpsertTable(ref struc, PhdAdoClass);
                                 workList[rownum] = struc;
                                 if (workList[rownum].ExchList != null) {
                                     exchClass.setAll(workList[rownum].ExchList, 0, PhdAdoClass);
                                 }
                                 break;
-                            case RecordStatus.ToBeDeleted:
+                            case RecordStatus.Delete:
                                 DeleteByPk(ref struc);
                                 // Removing while looping from the end keeps the indexes still to
                                 // be visited valid.
                                 workList.RemoveAt(rownum);
 
                                 break;
-                            case RecordStatus.Loaded:
+                            case RecordStatus.Clean:
                                 if (struc.ExchList != null) {
                                     // The ado is not passed here, unlike the Added and Changed
                                     // cases.

@@ -197,7 +197,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                workList[i].Sequence = i;
                if (workList[i].Status != RecordStatus.Insert)
                {
-                   workList[i].Status = RecordStatus.Update;
+                   workList[i].Status = RecordStatus.Change;
                }
           }
 
@@ -220,7 +220,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                 workList[i] = exchStruct;
                   break;
 
-              case RecordStatus.Update:
+              case RecordStatus.Change:
                 UpsertTable(ref exchStruct, base.PhdAdoClass);
                 workList[i] = exchStruct;
                 break;
@@ -266,7 +266,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
               struc.CorpCurrencyExchangeId = UpsertTable(ref struc, base.PhdAdoClass);
               break;
 
-            case RecordStatus.Update:
+            case RecordStatus.Change:
               UpsertTable(ref struc, base.PhdAdoClass);
               break;
 
@@ -345,7 +345,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
       // The 5 is the parameter count set in SetupUpdate. Status is reset only after the call
       // returns, so a failed write leaves the row marked for a retry.
       int retValue = phdAdo.ExecuteNonQueryOut("Corp.Upsert_CurrencyExchange", CommandType.StoredProcedure, 5);
-      struc.Status = RecordStatus.Unchanged;
+      struc.Status = RecordStatus.Clean;
       return retValue;
     }
 
@@ -564,7 +564,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                 workList[i] = exchStruct;
                 break;
 
-              case RecordStatus.Update:
+              case RecordStatus.Change:
                 UpsertTable(ref exchStruct, base.PhdAdoClass);
                 workList[i] = exchStruct;
                 break;
@@ -623,7 +623,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
               struc.CorpCurrencyExchangeId = UpsertTable(ref struc, base.PhdAdoClass);
               break;
 
-            case RecordStatus.Update:
+            case RecordStatus.Change:
               UpsertTable(ref struc, base.PhdAdoClass);
               break;
 

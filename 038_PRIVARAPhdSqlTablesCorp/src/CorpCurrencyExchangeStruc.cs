@@ -72,7 +72,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
        NumberOfMonths = 0;
        ExchangeRate = 0.0;
        NextInsertedId = 0;
-       Status = RecordStatus.Unchanged;
+       Status = RecordStatus.Clean;
      }
 
 

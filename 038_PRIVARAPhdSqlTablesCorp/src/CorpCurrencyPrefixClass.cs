@@ -124,7 +124,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                 workList[i] = prefixStruct;
                 break;
 
-              case RecordStatus.Update:
+              case RecordStatus.Change:
                 UpsertTable(ref prefixStruct, base.PhdAdoClass);
                 workList[i] = prefixStruct;
                 break;
@@ -169,7 +169,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
               UpsertTable(ref struc, base.PhdAdoClass);
               break;
 
-            case RecordStatus.Update:
+            case RecordStatus.Change:
               UpsertTable(ref struc, base.PhdAdoClass);
               break;
           }
@@ -219,7 +219,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
       SetupUpdate(struc, phdAdo);
 
       int retValue = phdAdo.ExecuteNonQueryOut("Corp.Upsert_CurrencyPrefix", CommandType.StoredProcedure, 4);
-      struc.Status = RecordStatus.Unchanged;
+      struc.Status = RecordStatus.Clean;
       return retValue;
     }
 

@@ -58,7 +58,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
        Factor = 0;
        DoNotDelete = 0;
        CurrentDefault = 0;
-       Status = RecordStatus.Unchanged;
+       Status = RecordStatus.Clean;
      }
 
 

@@ -164,7 +164,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
         // inserts them rather than updating the source currency's rows.
         locStruc.CorpCurrencyExchangeId = -1;
         locStruc.CorpCurrencyId = -1;
-        locStruc.Status = RecordStatus.New;
+        locStruc.Status = RecordStatus.Insert;
         // Sequence restarts at 0 in the clone and follows the source list order, so the clone
         // numbers its rows 0, 1, 2 even if the source numbers had gaps.
         locStruc.Sequence = sequence;

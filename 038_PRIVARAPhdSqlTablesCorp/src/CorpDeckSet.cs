@@ -188,7 +188,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             // Trimmed so a label stored with trailing spaces still matches the label passed to the
             // lookups.
             tmpStruc.Label = PhdAdoClass.GetString(DeckSetConst.LabelPos).Trim();
-            tmpStruc.Status = RecordStatus.Untouched;
+            tmpStruc.Status = RecordStatus.Clean;
             return tmpStruc;
         }
 

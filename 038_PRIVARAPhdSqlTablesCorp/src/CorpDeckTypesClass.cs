@@ -181,14 +181,14 @@ namespace PRIVARA.PhdSql.Tables.Corp {
                     // We're doing deletes a little differently on this table.
                     DeleteByPk();
                     for(int i = 0; i < workList.Count; i++) {
-                        if(workList[i].Status == RecordStatus.Modified) {
+                        if(workList[i].Status == RecordStatus.Change) {
                             _struc = workList[i];
                             SetRow(ref _struc);
                             workList[i] = _struc;
                         }
                     }
                     for(int i = 0; i < workList.Count; i++) {
-                        if(workList[i].Status == RecordStatus.New) {
+                        if(workList[i].Status == RecordStatus.Insert) {
                             _struc = workList[i];
                             SetRow(ref _struc);
                             workList[i] = _struc;
@@ -223,7 +223,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
 
             // Catch deletes that we may have missed
             for(int i = (workList.Count - 1); i >= 0; i--) {
-                if(workList[i].Status == RecordStatus.Deleted) {
+                if(workList[i].Status == RecordStatus.Delete) {
                     if(idList.Length > 0) {
                         idList.Append(", ");
                     }
@@ -266,14 +266,14 @@ namespace PRIVARA.PhdSql.Tables.Corp {
 
         private void SetRow(ref CorpDeckTypesStruc struc) {
             switch(struc.Status) {
-                case RecordStatus.New:
+                case RecordStatus.Insert:
                     // Only inserts take the returned id. Modified rows keep their existing key.
                     struc.CorpDeckTypesId = UpsertTable(ref struc, base.PhdAdoClass);
                     break;
-                case RecordStatus.Modified:
+                case RecordStatus.Change:
                     UpsertTable(ref struc, base.PhdAdoClass);
                     break;
-                case RecordStatus.Deleted:
+                case RecordStatus.Delete:
                     deleteByPk(struc);
                     break;
             }
@@ -313,7 +313,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
             int newId = phdAdo.ExecuteNonQueryOut(PhdSqlCode.UpsertStatement, CommandType.Text, PhdAdoClass.Command.Parameters.Count - 1);
 
             // Undefined marks the row as saved, so a later setAll skips it.
-            struc.Status = RecordStatus.Undefined;
+            struc.Status = RecordStatus.Clean;
             return newId;
         }
 
@@ -462,7 +462,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
             this.evMgr.Fire(CorpDeckTypesEvEnum.CorpDeckTypesListChanged, this, args);
             // A status change to Deleted copies the row into DeletedList so DeleteByPk can remove
             // it from the database on the next setAll.
-            if(data.Status == RecordStatus.Deleted) {
+            if(data.Status == RecordStatus.Delete) {
                 base.WorkList.saveToDeleted(data);
             }
             workList.ListDirty = true;

@@ -129,8 +129,8 @@ namespace PRIVARA.PhdSql.Tables.Corp {
                     for(int i = 0; i < workList.Count; i++) {
                         _struc = workList[i];
                         switch(_struc.Status) {
-                            case RecordStatus.New:
-                            case RecordStatus.Modified:
+                            case RecordStatus.Insert:
+                            case RecordStatus.Change:
                                 UpsertTable(ref _struc, PhdAdoClass);
                                 workList[i] = _struc;
                                 break;
@@ -161,7 +161,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
             for(int i = (workList.Count - 1); i >= 0; i--) {
                 w_struc = this.workList[i];
                 switch(w_struc.Status) {
-                    case RecordStatus.Deleted:
+                    case RecordStatus.Delete:
                         this.deleteGrouping(w_struc);
                         this.workList.RemoveAt(i);
                         break;
@@ -180,19 +180,19 @@ namespace PRIVARA.PhdSql.Tables.Corp {
                 try {
                     wasOpen = OpenConn();
                     switch(struc.Status) {
-                        case RecordStatus.New:
+                        case RecordStatus.Insert:
                             UpsertTable(ref struc, PhdAdoClass);
                             // After a successful save, the current labels become the originals, so
                             // the next rename uses them as the old key.
                             struc.origGroupLabel = struc.GroupLabel;
                             struc.origLabel = struc.Label;
                             break;
-                        case RecordStatus.Modified:
+                        case RecordStatus.Change:
                             UpsertTable(ref struc, PhdAdoClass);
                             struc.origGroupLabel = struc.GroupLabel;
                             struc.origLabel = struc.Label;
                             break;
-                        case RecordStatus.Deleted:
+                        case RecordStatus.Delete:
                             deleteGrouping(struc);
                             break;
                     }
@@ -226,7 +226,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
             // A New row with no original labels uses its current ones, so the procedure gets
             // matching old and new values. SetupUpdate takes the struct by value, so these changes
             // do not persist.
-            if(struc.Status == RecordStatus.New) {
+            if(struc.Status == RecordStatus.Insert) {
                 if(struc.origGroupLabel == null) {
                     struc.origGroupLabel = struc.GroupLabel;
                 }
@@ -248,7 +248,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
             PhdAdoClass.CmdType = CommandType.StoredProcedure;
             PhdAdoClass.CmdText = "corp.upsert_groups";
             phdAdo.ExecuteNonQuery();
-            struc.Status = RecordStatus.Undefined;
+            struc.Status = RecordStatus.Clean;
         }
 
         private void PrepRead() {

@@ -311,12 +311,12 @@ namespace PRIVARA.PhdSql.Tables.Corp
                 invStruct.InvestmentCatId = -1;
                 invStruct.ReportCategoryId = -1;
                 invStruct.RunAfterEcl = 0;
-                invStruct.Status = RecordStatus.Added;
+                invStruct.Status = RecordStatus.Insert;
 
                 // setById sets the status to NoAction; it is then marked Changed before being
                 // added so a later setAll updates it again.
                 invStruct = setById(invStruct);
-                invStruct.Status = RecordStatus.Changed;
+                invStruct.Status = RecordStatus.Change;
                 workList.Add(invStruct);
                 
             }
@@ -354,7 +354,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
             iStruc.Label = label;
             iStruc.RunAfterEcl = 0;
-            iStruc.Status = RecordStatus.Added;
+            iStruc.Status = RecordStatus.Insert;
             // A temporary negative id from seqGenerator; SetupUpdate asks for another for the
             // insert, and setById then replaces the id with the one the procedure returns.
             iStruc.InvestmentCatId = seqGenerator.NextValue;
@@ -397,7 +397,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                     // bulk update.
                     for (int i = 0; i < workList.Count; i++)
                     {
-                        if (workList[i].Status == RecordStatus.Deleted)
+                        if (workList[i].Status == RecordStatus.Delete)
                         {
                             struc = workList[i];
                             // setById resets the status to NoAction, so a row is never sent twice
@@ -409,7 +409,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                     // Update next.
                     for (int i = 0; i < workList.Count; i++)
                     {
-                        if (workList[i].Status == RecordStatus.Changed)
+                        if (workList[i].Status == RecordStatus.Change)
                         {
                             struc = workList[i];
                             setById(struc);
@@ -419,7 +419,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                     // New ones last.
                     for (int i = 0; i < workList.Count; i++)
                     {
-                        if (workList[i].Status == RecordStatus.Added)
+                        if (workList[i].Status == RecordStatus.Insert)
                         {
                             struc = workList[i];
                             setById(struc);
@@ -456,16 +456,16 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
                 switch (struc.Status)
                 {
-                    case RecordStatus.Added:
+                    case RecordStatus.Insert:
                         // Only inserts take the id returned by the procedure; changes and deletes
                         // keep their existing id.
                         struc.InvestmentCatId = UpsertTable(ref struc, PhdAdoClass);
                         
                         break;
-                    case RecordStatus.Changed:
+                    case RecordStatus.Change:
                         UpsertTable(ref struc, PhdAdoClass);
                         break;
-                    case RecordStatus.Deleted:
+                    case RecordStatus.Delete:
                         UpsertTable(ref struc, PhdAdoClass);
                         break;
                 }
@@ -492,7 +492,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
         {
             phdAdo.clearParameters();
 
-            if (struc.Status == RecordStatus.Added)
+            if (struc.Status == RecordStatus.Insert)
             {
                 // Added rows get a fresh negative id from seqGenerator, never the id on the struc.
                 phdAdo.AddInputParameter("inInvestmentCatId", seqGenerator.NextValue);
@@ -536,7 +536,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
             // Sets NoAction on the caller's struc by reference once the procedure returns without
             // error.
-            struc.Status = RecordStatus.NoAction;
+            struc.Status = RecordStatus.Clean;
             return retId;
         }
         #endregion UpsertTablePostNA
@@ -832,7 +832,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             evMgr.Fire(InvestmentCatEvEnum.InvestmentCatListChanged, this, PhdAddEvArgs);
 
             // We don't delete the struc because we need it for an IUD delete later.
-            if (data.Status == RecordStatus.Deleted)
+            if (data.Status == RecordStatus.Delete)
             {
                 WorkList.saveToDeleted(data);
             }

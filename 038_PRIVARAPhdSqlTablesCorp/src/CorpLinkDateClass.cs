@@ -240,17 +240,17 @@ namespace PRIVARA.PhdSql.Tables.Corp {
                     for (int i = 0; i < this.workList.Count; ++i) {
                         struc = this.workList[i];
                         switch (struc.Status) {
-                            case RecordStatus.Inserted:
+                            case RecordStatus.Insert:
                                 // Inserted rows receive the identity returned by the upsert,
                                 // replacing their temporary negative id.
                                 struc.LinkDateId = UpsertTable(ref struc, this.PhdAdoClass);
                                 this.workList[i] = struc;
                                 break;
-                            case RecordStatus.Changed:
+                            case RecordStatus.Change:
                                 UpsertTable(ref struc, this.PhdAdoClass);
                                 this.workList[i] = struc;
                                 break;
-                            case RecordStatus.Deleted:
+                            case RecordStatus.Delete:
                                 continue;
                         }
                     }
@@ -278,7 +278,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
 
             // The loop walks backward so that RemoveAt does not shift indexes it has yet to visit.
             for (int i = this.workList.Count - 1; i >= 0; i--) {
-                if (this.workList[i].Status == RecordStatus.Deleted) {
+                if (this.workList[i].Status == RecordStatus.Delete) {
                     if (sb.Length > 0)
                         sb.Append(", ");
                     sb.Append(workList[i].LinkDateId.ToString());
@@ -313,13 +313,13 @@ namespace PRIVARA.PhdSql.Tables.Corp {
                 try {
                     sharedCn = OpenConn(true);
                     switch (struc.Status) {
-                        case RecordStatus.Inserted:
+                        case RecordStatus.Insert:
                             struc.LinkDateId = UpsertTable(ref struc, this.PhdAdoClass);
                             break;
-                        case RecordStatus.Changed:
+                        case RecordStatus.Change:
                             UpsertTable(ref struc, this.PhdAdoClass);
                             break;
-                        case RecordStatus.Deleted:
+                        case RecordStatus.Delete:
                             // Deletes go straight to the database, and the struc keeps its Deleted
                             // status.
                             deleteByPk(struc);
@@ -386,7 +386,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
                 phdAdo.Command.Parameters.Count - 1);
             // The record is marked Unchanged even for inserts, so later saves skip it until it is
             // edited again.
-            struc.Status = RecordStatus.Unchanged;
+            struc.Status = RecordStatus.Clean;
 
             return newId;
         }
@@ -508,7 +508,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
         protected override void ListChangeEventHandler(object sender, CorpLinkDateStruc data) {
             PhdDbEventArgs<CorpLinkDateStruc> args = new PhdDbEventArgs<CorpLinkDateStruc>(data, "LinkDateList");
             evMgr.Fire<LinkDateEvEnum, PhdDbEventArgs<CorpLinkDateStruc>>(LinkDateEvEnum.LinkDateListChanged, this, args);
-            if (data.Status == RecordStatus.Deleted)
+            if (data.Status == RecordStatus.Delete)
                 this.WorkList.saveToDeleted(data);
             this.workList.ListDirty = true;
         }

@@ -57,7 +57,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
             this.CumVal = 0.0;
             this.NextInsertedId = 0;
             this.TypeOf = 0;
-            this.Status = RecordStatus.Unchanged;
+            this.Status = RecordStatus.Clean;
         }
 
         /// <summary>

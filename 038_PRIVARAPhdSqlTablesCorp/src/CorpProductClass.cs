@@ -240,7 +240,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             aStruc.Note = workList[ndx].Note;
             aStruc.TypeOf = workList[ndx].TypeOf;
             aStruc.TypeOfLabel = workList[ndx].TypeOfLabel;
-            aStruc.Status = RecordStatus.Unmodified;
+            aStruc.Status = RecordStatus.Clean;
 
             return (aStruc);
         }
@@ -307,9 +307,9 @@ namespace PRIVARA.PhdSql.Tables.Corp
                 try
                 {
                     throwaway = OpenConn();
-                    if (struc.Status != RecordStatus.Unmodified)
+                    if (struc.Status != RecordStatus.Clean)
                     {
-                        if (struc.Status == RecordStatus.markedForDeletion)
+                        if (struc.Status == RecordStatus.Delete)
                         {
                             PhdAdoClass.CmdText = DeleteRowsSql;
                             PhdAdoClass.CmdType = CommandType.Text;
@@ -340,13 +340,13 @@ namespace PRIVARA.PhdSql.Tables.Corp
                         }
                         returnStruc = struc;
 
-                        if (struc.Status == RecordStatus.Added)
+                        if (struc.Status == RecordStatus.Insert)
                         {
                             // Only Added rows get the id from the upsert and are inserted into the
                             // cache. Changed and deleted rows get their status reset, but the
                             // cache entry is left untouched.
                             returnStruc.CorpProductId = aNewId;
-                            returnStruc.Status = RecordStatus.Unmodified;
+                            returnStruc.Status = RecordStatus.Clean;
                             newBaseNdx = workList.BinarySearch(returnStruc);
                             // BinarySearch returns the bitwise complement of the insertion point
                             // when the id is absent, so ~newBaseNdx keeps workList in its default
@@ -357,7 +357,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                         // This returns the same struc that was passed in, now marked Unmodified.
                         // When setAll passes an element of workList, that cached element is the
                         // one reset.
-                        returnStruc.Status = RecordStatus.Unmodified;
+                        returnStruc.Status = RecordStatus.Clean;
                     }
                 }
                 catch (Exception err)
@@ -404,7 +404,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                     for (int i = 0; i < workList.Count; i++)
                     {
                         aStruc = workList[i];
-                        if (aStruc.Status != RecordStatus.Unmodified)
+                        if (aStruc.Status != RecordStatus.Clean)
                         {
                             setById(aStruc);
                         }
@@ -543,7 +543,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             // -1 plus Added sends setById down the upsert path as a new row. A stored id above 0
             // afterwards is taken as proof that the insert succeeded.
             struc.CorpProductId = -1;
-            struc.Status = RecordStatus.Added;
+            struc.Status = RecordStatus.Insert;
             struc.TypeOf = Product_TypesEnum.CashFormula;
             if (struc.Note == null)
             {
@@ -659,7 +659,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             PhdDbEventArgs<CorpProductStruc> evData = new PhdDbEventArgs<CorpProductStruc>(data, "CorpProductList");
 
             evMgr.Fire<CorpProductEvEnum, PhdDbEventArgs<CorpProductStruc>>(CorpProductEvEnum.CorpProductListChanged, this, evData);
-            if (data.Status == RecordStatus.markedForDeletion)
+            if (data.Status == RecordStatus.Delete)
             {
                 // Rows marked for deletion are kept through saveToDeleted, so a later save can
                 // still issue their deletes.

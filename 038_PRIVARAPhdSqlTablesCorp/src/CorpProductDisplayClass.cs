@@ -135,14 +135,14 @@ namespace PRIVARA.PhdSql.Tables.Corp {
           for (int ii = 0; ii < workList.Count; ii++) {
             corpProductDisplayStruc = workList[ii];
             switch (corpProductDisplayStruc.Status) {
-              case RecordStatus.NEW:
+              case RecordStatus.Insert:
                 // The struct is a value type, so UpsertTable changes only this copy. Writing it
                 // back into workList[ii] stores the new id and the reset status; without it the
                 // row stays NEW and is inserted again on the next save.
                 corpProductDisplayStruc.CorpProductDisplayId = UpsertTable(ref corpProductDisplayStruc, PhdAdoClass);
                 workList[ii] = corpProductDisplayStruc;
                 break;
-              case RecordStatus.CHANGED:
+              case RecordStatus.Change:
                 // CHANGED keeps its existing id; only the reset status has to be written back.
                 UpsertTable(ref corpProductDisplayStruc, PhdAdoClass);
                 workList[ii] = corpProductDisplayStruc;
@@ -180,7 +180,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
 
       // Walks backwards so RemoveAt does not shift rows that have not been checked yet.
       for (int ii = (workList.Count - 1); ii >= 0; ii--) {
-        if (workList[ii].Status == RecordStatus.DELETE) {
+        if (workList[ii].Status == RecordStatus.Delete) {
           if (sb.Length > 0) {
             sb.Append(", ");
           }
@@ -247,7 +247,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
       int nextId = phdAdo.ExecuteNonQueryOut("corp.Upsert_CorpProductDisplay", CommandType.StoredProcedure, (phdAdo.Command.Parameters.Count - 1));
       // Resetting the status marks the row as saved, so a later setAll skips it. It only reaches
       // the caller through the ref argument.
-      struc.Status = RecordStatus.UNKNOWN;
+      struc.Status = RecordStatus.Clean;
       return nextId;
     }
     #endregion ___ Upsert ___
@@ -263,13 +263,13 @@ namespace PRIVARA.PhdSql.Tables.Corp {
         try {
           transOpen = OpenConn(false);
           switch (struc.Status) {
-            case RecordStatus.NEW:
+            case RecordStatus.Insert:
                 struc.CorpProductDisplayId = UpsertTable(ref struc, PhdAdoClass);
               break;
-            case RecordStatus.CHANGED:
+            case RecordStatus.Change:
                 UpsertTable(ref struc, PhdAdoClass);
               break;
-            case RecordStatus.DELETE:
+            case RecordStatus.Delete:
               deleteByPk(struc);
               break;
             default:
@@ -373,7 +373,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
     protected override void ListChangeEventHandler(object sender, CorpProductDisplayStruc data) {
       PhdDbEventArgs<CorpProductDisplayStruc> phdDbEventArgs = new PhdDbEventArgs<CorpProductDisplayStruc>(data, "CorpProductDisplayList");
       evMgr.Fire(CorpProductDisplayEvEnum.CorpProductDisplayListChanged, this, phdDbEventArgs);
-      if (data.Status == RecordStatus.DELETE) {
+      if (data.Status == RecordStatus.Delete) {
         // A row changed to DELETE is also recorded in the deleted list, which DeleteByPk reads on
         // the next setAll.
         WorkList.saveToDeleted(data);

@@ -50,7 +50,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
       this.NextInsertedId = 0;
       this.CorpStreamId = 0;
       this.StreamInterest = 0;
-      this.Status = RecordStatus.UNKNOWN;
+      this.Status = RecordStatus.Clean;
     }
 
     #region --- Properties ---

@@ -116,7 +116,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             TypeOf = (Product_TypesEnum)(-1);
             DoNotDelete = 0;
             TypeOfLabel = string.Empty;
-            Status = RecordStatus.NoAction;
+            Status = RecordStatus.Clean;
             Note = string.Empty;
         }
 

@@ -314,7 +314,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
         {
             PhdDbEventArgs<CorpProductTypesStruc> args = new PhdDbEventArgs<CorpProductTypesStruc>(data, "CorpProductTypesList");
             evMgr.Fire<CorpProductTypesEvEnum, PhdDbEventArgs<CorpProductTypesStruc>>(CorpProductTypesEvEnum.CorpProductTypesListChanged, this, args);
-            if (data.Status == RecordStatus.DeleteRow)
+            if (data.Status == RecordStatus.Delete)
             {
                 // A row marked DeleteRow is saved to the deleted list before the list is flagged
                 // dirty, so a later save can send its delete.

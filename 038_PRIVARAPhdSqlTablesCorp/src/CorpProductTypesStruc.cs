@@ -32,7 +32,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             Label = string.Empty;
             dbLabel = string.Empty;
             Description = string.Empty;
-            Status = RecordStatus.NoAction;
+            Status = RecordStatus.Clean;
         }
 
         public override bool Equals(Object struc)

@@ -158,7 +158,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                     for( int i = 0; i < workList.Count; i++ )
                     {
                         struc = workList[i];
-                        if( struc.Status == RecordStatus.Update )
+                        if( struc.Status == RecordStatus.Change )
                         {
                             SetRow( ref struc );
                         }
@@ -209,7 +209,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                     for( int i = 0; i < workList.Count; i++ )
                     {
                         struc = workList[i];
-                        if( struc.Status == RecordStatus.Update )
+                        if( struc.Status == RecordStatus.Change )
                         {
                             SetRow( ref struc );
                         }
@@ -317,7 +317,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                     struc.CorpQualifierId = UpsertTable(ref struc, PhdAdoClass);
                     break;
 
-                case RecordStatus.Update:
+                case RecordStatus.Change:
                     UpsertTable(ref struc, PhdAdoClass);
                     break;
 
@@ -407,7 +407,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                                                        PhdAdoClass.Command.Parameters.Count-1);
 
             // Reset so the row is not written again by a later pass or save.
-            struc.Status = RecordStatus.None;
+            struc.Status = RecordStatus.Clean;
             return sequenceId;
 
         }

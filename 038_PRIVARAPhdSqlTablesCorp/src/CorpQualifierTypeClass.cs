@@ -173,7 +173,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                     for (int xx = 0; xx < workList.Count; xx++)
                     {
                         strk = workList[xx];
-                        if (strk.Status == RecordStatus.MarkedForDeletion)
+                        if (strk.Status == RecordStatus.Delete)
                         {
                             SetRow( ref strk );
                         }
@@ -185,7 +185,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                     for (int xx = 0; xx < workList.Count; xx++)
                     {
                         strk = workList[xx];
-                        if (strk.Status == RecordStatus.Dirty)
+                        if (strk.Status == RecordStatus.Change)
                         {
                             SetRow( ref strk );
                         }
@@ -197,7 +197,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                     for (int xx = 0; xx < workList.Count; xx++)
                     {
                         strk = workList[xx];
-                        if (strk.Status == RecordStatus.New)
+                        if (strk.Status == RecordStatus.Insert)
                         {
                             SetRow( ref strk );
                         }
@@ -260,17 +260,17 @@ namespace PRIVARA.PhdSql.Tables.Corp
         {
             switch (struc.Status)
             {
-                case RecordStatus.New:
+                case RecordStatus.Insert:
                     // Only a new row takes the returned id; a dirty row keeps the id it already
                     // had, and the upsert's output is discarded for it.
                     struc.CorpQualifierTypeId = UpsertTable( ref struc, this.PhdAdoClass );
                     break;
 
-                case RecordStatus.Dirty:
+                case RecordStatus.Change:
                     UpsertTable( ref struc, this.PhdAdoClass );
                     break;
 
-                case RecordStatus.MarkedForDeletion:
+                case RecordStatus.Delete:
                     deleteByPk( struc );
                     break;
 
@@ -481,7 +481,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             evMgr.Fire<CorpQualifierTypeEvEnum, PhdDbEventArgs<CorpQualifierTypeStruc>>( CorpQualifierTypeEvEnum.CorpQualifierTypeListChanged, this, evDbArgs );
 
             // Manage Deleted items ...
-            if (data.Status == RecordStatus.MarkedForDeletion)
+            if (data.Status == RecordStatus.Delete)
             {
                 // Items marked for deletion are kept in the list's deleted set as well as flagged,
                 // so the delete can still be written even if the item leaves the visible list.

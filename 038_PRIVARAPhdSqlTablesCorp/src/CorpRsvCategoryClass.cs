@@ -209,12 +209,12 @@ namespace PRIVARA.PhdSql.Tables.Corp
                case RecordStatus.Insert:
                   // On insert, the returned id replaces the negative placeholder id.
                   struc.RsvCategoryId = PhdAdoClass.IUD_TableWithId("corp.Upsert_SubCategories", "inTable", SubcategoryTable);
-                  struc.Status = RecordStatus.Unchanged;
+                  struc.Status = RecordStatus.Clean;
                   break;
 
-               case RecordStatus.Update:
+               case RecordStatus.Change:
                   PhdAdoClass.IUD_TableWithId("corp.Upsert_SubCategories", "inTable", SubcategoryTable);
-                  struc.Status = RecordStatus.Unchanged;
+                  struc.Status = RecordStatus.Clean;
                   break;
 
                case RecordStatus.Delete:
@@ -345,7 +345,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
       {
 
          phdAdo.clearParameters();
-         if (struc.Status == RecordStatus.Update)
+         if (struc.Status == RecordStatus.Change)
             phdAdo.AddInputParameter<Int32>("inRsvCategoryId", struc.RsvCategoryId);
          phdAdo.AddInputParameter<int>("inRsvCatSortNumber", struc.RsvCatSortNumber);
          phdAdo.AddInputParameter<string>("inAbbr", struc.Abbr);

@@ -30,7 +30,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
           Abbr = String.Empty;
           RsvCatSortNumber = 0;
           InUse = false;
-          Status = RecordStatus.Null;
+          Status = RecordStatus.Clean;
       }
 
       public override bool Equals(Object struc) {

@@ -241,19 +241,19 @@ namespace PRIVARA.PhdSql.Tables.Corp
         this.AddTableRow( struc, struc.RsvClassSortNumber );
         switch ( struc.Status )
         {
-          case RecordStatus.flaggedNew:
+          case RecordStatus.Insert:
             // 1:) use IUD_TableWithId() method with Upsert.
             // Using 'IUD_TableWithId()' to upsert the Categories table as return the auto-id into the
             // given struc. Status in the struc is set to zero - not changed.
             struc.RsvClassId = this.PhdAdoClass.IUD_TableWithId( "corp.Upsert_Categories", "inTable", CategoryTable );
-            struc.Status = RecordStatus.oldRecord;
+            struc.Status = RecordStatus.Clean;
             break;
-          case RecordStatus.flaggedDirty:
+          case RecordStatus.Change:
             // 2:) Upsert the table with the previously set row.
             this.PhdAdoClass.IUD_TableWithId( "corp.Upsert_Categories", "inTable", CategoryTable );
-            struc.Status = RecordStatus.oldRecord;
+            struc.Status = RecordStatus.Clean;
             break;
-          case RecordStatus.flaggedDeleted:
+          case RecordStatus.Delete:
 
             // The row is deleted by id before the struc is cleared, because Clear() would lose the
             // id.
@@ -289,7 +289,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
       struc.InUse = false;
       SetupUpdate( ref struc );
 
-      if ( struc.Status == RecordStatus.flaggedNew )
+      if ( struc.Status == RecordStatus.Insert )
       {
         // The output parameter is the last one added by SetupUpdate, so its index is Count - 1.
         struc.RsvClassId = PhdAdoClass.ExecuteNonQueryOut( PhdSqlCode.UpsertStatement, System.Data.CommandType.Text, PhdAdoClass.Command.Parameters.Count - 1 );
@@ -299,7 +299,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
         PhdAdoClass.ExecuteNonQueryOut( PhdSqlCode.UpsertStatement, System.Data.CommandType.Text, PhdAdoClass.Command.Parameters.Count - 1 );
       }
 
-      struc.Status = RecordStatus.oldRecord;
+      struc.Status = RecordStatus.Clean;
     }
 
     /// <summary>
@@ -411,7 +411,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
       // Walks backwards so RemoveAt does not shift rows that are still to be checked.
       for ( int i = workList.Count - 1; i >= 0; i-- )
       {
-        if ( workList[i].Status == RecordStatus.flaggedDeleted )
+        if ( workList[i].Status == RecordStatus.Delete )
         {
 
           if ( pks.Length > 0 )
@@ -479,7 +479,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
       //*---> Running .Net App Fast.
 
       //  Adding a row.
-      if ( struc.RsvClassId < 0 || struc.Status == RecordStatus.flaggedNew )
+      if ( struc.RsvClassId < 0 || struc.Status == RecordStatus.Insert )
       {
         dataRow.SetField<int>( 0, seqGenerator.NextValue );
       }
@@ -527,7 +527,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
       phdAdo.clearParameters();
 
       //Key
-      if ( struc.Status == RecordStatus.flaggedDirty )
+      if ( struc.Status == RecordStatus.Change )
       {
         phdAdo.AddInputParameter<int>( "inRsvClassId", struc.RsvClassId );
       }
@@ -536,7 +536,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
       phdAdo.AddInputParameter<string>( "inAbbr", struc.Abbr );
       phdAdo.AddInputParameter<string>( "inLabel", struc.Label );
 
-      if ( struc.Status == RecordStatus.flaggedNew )
+      if ( struc.Status == RecordStatus.Insert )
       {
         phdAdo.AddOutputParameter<int>( "outAutoId" );
       }
@@ -700,7 +700,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
       // A row flagged deleted is put on the deleted list, so the next setAll deletes it from the
       // database.
-      if ( data.Status == RecordStatus.flaggedDeleted )
+      if ( data.Status == RecordStatus.Delete )
       {
         this.WorkList.saveToDeleted( data );
       }
@@ -998,11 +998,11 @@ namespace PRIVARA.PhdSql.Tables.Corp
     {
       switch ( struc.Status )
       {
-        case RecordStatus.flaggedNew:
+        case RecordStatus.Insert:
           //upsert the table with the parameters set from the struc - no auto-id needed.
           this.UpsertTable( ref struc, this.PhdAdoClass );
           break;
-        case RecordStatus.flaggedDeleted:
+        case RecordStatus.Delete:
           //need to delete the row whose primary key matches.
           deleteByPk( struc );
           break;
@@ -1054,7 +1054,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
       //The SQL is getting the output parameter as refrenced into the following expression.
       retVal = phdAdo.ExecuteNonQueryOut( PhdSqlCode.UpsertStatement, CommandType.Text, PhdAdoClass.Command.Parameters.Count - 1 );
 
-      struc.Status = RecordStatus.oldRecord;
+      struc.Status = RecordStatus.Clean;
 
       return retVal;
     }
@@ -1176,7 +1176,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
       evMgr.Fire<MM_CategoryToSubCatEvEnum, PhdDbEventArgs<MM_CategoryToSubCatStruc>>( MM_CategoryToSubCatEvEnum.MM_CategoryToSubCatListChanged, this, evArgs );
 
-      if ( data.Status == RecordStatus.flaggedDeleted )
+      if ( data.Status == RecordStatus.Delete )
       {
         this.WorkList.saveToDeleted( data );
       }

@@ -43,7 +43,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
          else {
             this.SubCategories.Clear();
          }
-         Status = RecordStatus.Null;
+         Status = RecordStatus.Clean;
       }
 
       public override bool Equals(Object struc) {

@@ -322,7 +322,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                     for( int iCursor = 0; iCursor < workList.Count; iCursor++ )
                         {
                         struc = this.workList[iCursor];
-                        if( struc.Status == RecordStatus.Deletable )
+                        if( struc.Status == RecordStatus.Delete )
                             {
                             SetRow( ref struc ); ;
                             }
@@ -331,7 +331,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                     for( int iCursor = 0; iCursor < workList.Count; iCursor++ )
                         {
                         struc = this.workList[iCursor];
-                        if( struc.Status == RecordStatus.Changed )
+                        if( struc.Status == RecordStatus.Change )
                             {
                             SetRow( ref struc ); ;
                             }
@@ -339,7 +339,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                     for( int iCursor = 0; iCursor < workList.Count; iCursor++ )
                         {
                         struc = this.workList[iCursor];
-                        if( struc.Status == RecordStatus.Added )
+                        if( struc.Status == RecordStatus.Insert )
                             {
                             SetRow( ref struc );
                             }
@@ -400,17 +400,17 @@ namespace PRIVARA.PhdSql.Tables.Corp
             // Unchanged, or any status not listed, falls to default and writes nothing.
             switch( struc.Status )
                 {
-                case RecordStatus.Added:
+                case RecordStatus.Insert:
                     // The output id replaces the struct's id. Default links are added only when
                     // that id is positive.
                     struc.CorpScenarioId = UpsertTable( ref struc, this.PhdAdoClass );
                     if( struc.CorpScenarioId > 0 )
                         AddDefaultLinks( struc.CorpScenarioId );
                     break;
-                case RecordStatus.Changed:
+                case RecordStatus.Change:
                     UpsertTable( ref struc, this.PhdAdoClass );
                     break;
-                case RecordStatus.Deletable:
+                case RecordStatus.Delete:
                     deleteByPk( struc );
                     break;
                 default:
@@ -497,7 +497,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             SetupUpdate( struc, phdAdo );
             // With the five parameters from SetupUpdate, Count - 1 = 4 points at outAutoId.
             autoInt = phdAdo.ExecuteNonQueryOut( PhdSqlCode.UpsertStatement, CommandType.Text, PhdAdoClass.Command.Parameters.Count - 1 );
-            struc.Status = RecordStatus.Unchanged;   //So that this is inserted only once
+            struc.Status = RecordStatus.Clean;   //So that this is inserted only once
             return autoInt;
             }
 
@@ -661,7 +661,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             this.evMgr.Fire<CorpScenarioEvEnum, PhdDbEventArgs<CorpScenarioStruc>>( CorpScenarioEvEnum.CorpScenarioListChanged, this, args );
             // A row marked Deletable is also queued in DeletedList, which setAll deletes before
             // anything else.
-            if( data.Status == RecordStatus.Deletable )
+            if( data.Status == RecordStatus.Delete )
                 this.WorkList.saveToDeleted( data );
 
             workList.ListDirty = true;

@@ -230,7 +230,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                // would be sent again.
                PhdAdoClass.WorkTable.Rows.Clear();
                addRowToIUDTable(struc);
-               if (struc.Status == RecordStatus.New) {
+               if (struc.Status == RecordStatus.Insert) {
                   // For a new row, the identity returned by the procedure is kept in LastAutoInc.
                   // Updates and deletes do not change it.
                   LastAutoInc = PhdAdoClass.IUD_TableWithId("corp.IUD_CorpScenarioQualifierLink", spName);
@@ -239,7 +239,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                }
                retStruc = struc;
                // The struc passed in is marked Current and returned. Nothing is copied.
-               retStruc.Status = RecordStatus.Current;
+               retStruc.Status = RecordStatus.Clean;
             } catch (Exception e) {
                throw new Exception(e.Message);
             } finally {
@@ -261,13 +261,13 @@ namespace PRIVARA.PhdSql.Tables.Corp
             try {
                PhdAdoClass.ClearRows();
                addRowToIUDTable(struc);
-               if (struc.Status == RecordStatus.New) {
+               if (struc.Status == RecordStatus.Insert) {
                   LastAutoInc = ado.IUD_TableWithId("IUD_CorpScenarioQualifierLink", "InTable", PhdAdoClass.WorkTable);
                } else {
                   ado.IUD_Table("IUD_CorpScenarioQualifierLink", "InTable", PhdAdoClass.WorkTable, true);
                }
                retStruc = struc;
-               retStruc.Status = RecordStatus.Current;
+               retStruc.Status = RecordStatus.Clean;
             } catch (Exception e) {
                throw new Exception(e.Message);
             }
@@ -291,8 +291,8 @@ namespace PRIVARA.PhdSql.Tables.Corp
                }
                PhdAdoClass.ClearRows();
                for (int i = 0; i < workList.Count; i++) {
-                  if (workList[i].Status != RecordStatus.Deleted) {
-                     if (workList[i].Status != RecordStatus.Current) {
+                  if (workList[i].Status != RecordStatus.Delete) {
+                     if (workList[i].Status != RecordStatus.Clean) {
                         addRowToIUDTable(workList[i]);
                      }
                   }
@@ -325,8 +325,8 @@ namespace PRIVARA.PhdSql.Tables.Corp
             try {
                PhdAdoClass.ClearRows();
                for (int i = 0; i < workList.Count; i++) {
-                  if (workList[i].Status != RecordStatus.Deleted) {
-                     if (workList[i].Status != RecordStatus.Current) {
+                  if (workList[i].Status != RecordStatus.Delete) {
+                     if (workList[i].Status != RecordStatus.Clean) {
                         addRowToIUDTable(workList[i]);
                      }
                   }
@@ -349,9 +349,9 @@ namespace PRIVARA.PhdSql.Tables.Corp
       /// QualifierSequence, RowAction taken from Status, and a zero SysId.
       /// </summary>
       protected void addRowToIUDTable(CorpScenarioQualifierLinkStruc struc) {
-         if (struc.Status == RecordStatus.Current) { return; }
+         if (struc.Status == RecordStatus.Clean) { return; }
          object[] colHolder;
-         if (struc.Status == RecordStatus.New) {
+         if (struc.Status == RecordStatus.Insert) {
             colHolder = new object[] { struc.CorpScenarioId, struc.CorpQualifierId, struc.CorpQualifierTypeId, struc.QualifierSequence, struc.Status, 0 };
             // New rows take the overload with 5, every other status takes the plain overload. Both
             // pass the same six values.
@@ -484,7 +484,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             new PhdDbEventArgs<CorpScenarioQualifierLinkStruc>(data, "CorpScenarioQualifierLinkList");
          evMgr.Fire(CorpScenarioQualifierLinkEvEnum.CorpScenarioQualifierLinkListChanged, this, evArgs);
          // Deleted items are moved to DeletedList, which is where setAll picks up deletes.
-         if (data.Status == RecordStatus.Deleted) {
+         if (data.Status == RecordStatus.Delete) {
             WorkList.saveToDeleted(data);
          }
          workList.ListDirty = true;

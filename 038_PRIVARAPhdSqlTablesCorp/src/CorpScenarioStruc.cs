@@ -106,7 +106,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             this.Abbr = string.Empty;
             this.DoNotDelete = false;
             this.NextInsertedId = 0;
-            Status = RecordStatus.Unchanged;
+            Status = RecordStatus.Clean;
             }
 
         public override bool Equals( System.Object struc )

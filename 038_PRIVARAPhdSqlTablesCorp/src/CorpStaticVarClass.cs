@@ -305,12 +305,12 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
         switch (struc.Status)
           {
-          case RecordStatus.Add:
+          case RecordStatus.Insert:
             // Only adds take the new id from the upsert. A modified row keeps its existing id.
             struc.CorpStaticVariableId = UpsertTable(ref struc, PhdAdoClass);
             break;
 
-          case RecordStatus.Modified:
+          case RecordStatus.Change:
             UpsertTable(ref struc, PhdAdoClass);
             break;
 

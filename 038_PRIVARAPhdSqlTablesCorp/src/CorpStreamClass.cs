@@ -284,7 +284,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                     for (int i = 0; i < workList.Count; i++)
                     {
                         struc = workList[i];
-                        if (struc.Status == RecordStatus.Deleted)
+                        if (struc.Status == RecordStatus.Delete)
                         {
                             DeleteStream(struc);
                         }
@@ -293,7 +293,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                     for (int i = 0; i < workList.Count; i++)
                     {
                         struc = workList[i];
-                        if (struc.Status == RecordStatus.Changed)
+                        if (struc.Status == RecordStatus.Change)
                         {
                             UpsertStream(ref struc, PhdAdoClass);
                             workList[i] = struc;
@@ -303,7 +303,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                     for (int i = 0; i < workList.Count; i++)
                     {
                         struc = workList[i];
-                        if (struc.Status == RecordStatus.New)
+                        if (struc.Status == RecordStatus.Insert)
                         {
                             // For a new record, the value returned by the upsert is stored as
                             // StreamId, replacing the temporary id.
@@ -348,19 +348,19 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
                     switch (struc.Status)
                     {
-                        case RecordStatus.New:
+                        case RecordStatus.Insert:
                             {
                                 struc.StreamId = UpsertStream(ref struc, PhdAdoClass);
                                 break;
                             }
 
-                        case RecordStatus.Changed:
+                        case RecordStatus.Change:
                             {
                                 UpsertStream(ref struc, PhdAdoClass);
                                 break;
                             }
 
-                        case RecordStatus.Deleted:
+                        case RecordStatus.Delete:
                             {
                                 DeleteStream(struc);
                                 break;
@@ -401,7 +401,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             int retVal;
             // A new record must already have a non-zero StreamId, usually a negative temporary id
             // from seqGenerator. Zero is rejected before anything reaches the database.
-            if (struc.StreamId == 0 && struc.Status == RecordStatus.New)
+            if (struc.StreamId == 0 && struc.Status == RecordStatus.Insert)
             {
                 throw new Exception("Attempt to insert a record into the Corp Stream table with an ID of Zero.");
             }
@@ -413,7 +413,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             retVal = phdAdo.ExecuteNonQueryOut("corp.upsert_Streams", CommandType.StoredProcedure,
                          phdAdo.Command.Parameters.Count - 1);
 
-            struc.Status = RecordStatus.NoStatus;
+            struc.Status = RecordStatus.Clean;
             return retVal;
         }
         #endregion
@@ -542,7 +542,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
         {
             var e = new PhdDbEventArgs<CorpStreamStruc>(data, "StreamList");
             evMgr.Fire(CorpStreamEvEnum.CorpStreamListChanged, this, e);
-            if (data.Status == RecordStatus.Deleted)
+            if (data.Status == RecordStatus.Delete)
             {
                 WorkList.saveToDeleted(data);
             }

@@ -78,7 +78,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
             DisplayLabel = string.Empty;
             Label = string.Empty;
             DoNotDelete = false;
-            Status = RecordStatus.Loaded;
+            Status = RecordStatus.Clean;
 
             if (streams == null) {
                 streams = new phdBaseListCl<CorpStreamStruc>();
@@ -283,7 +283,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
             NetInterest = 0;
             InputStream = 0;
             InputInterest = 0;
-            Status = RecordStatus.Loaded;
+            Status = RecordStatus.Clean;
         }
 
 

@@ -315,7 +315,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                     // The staging table is emptied so that only this struc is sent.
                     PhdAdoClass.ClearRows();
                     addRowToIUDTable(struc);
-                    if (struc.Status == RecordStatus.NewRow)
+                    if (struc.Status == RecordStatus.Insert)
                     {
                         // Only new rows read back the generated id. For updates and deletes the
                         // returned value is used only as a scratch variable.
@@ -327,8 +327,8 @@ namespace PRIVARA.PhdSql.Tables.Corp
                     }
 
                     rstruct = struc;
-                    rstruct.Status = RecordStatus.NoAction;
-                    if (struc.Status == RecordStatus.NewRow)
+                    rstruct.Status = RecordStatus.Clean;
+                    if (struc.Status == RecordStatus.Insert)
                     {
                         rstruct.CorpUnitId = id;
                         id = workList.BinarySearch(rstruct);
@@ -378,7 +378,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                 {
                     PhdAdoClass.ClearRows();
                     addRowToIUDTable(struc);
-                    if (struc.Status == RecordStatus.NewRow)
+                    if (struc.Status == RecordStatus.Insert)
                     {
                         id = ado.IUD_TableWithId("corp.IUD_CorpUnit", tableImport, PhdAdoClass.WorkTable);
                     }
@@ -388,7 +388,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                     }
 
                     rstruct = struc;
-                    if (struc.Status == RecordStatus.NewRow)
+                    if (struc.Status == RecordStatus.Insert)
                     {
                         rstruct.CorpUnitId = id;
                         id = workList.BinarySearch(rstruct);
@@ -397,7 +397,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                             workList.Insert(~id, rstruct);
                         }
                     }
-                    rstruct.Status = RecordStatus.NoAction;
+                    rstruct.Status = RecordStatus.Clean;
                 }
                 catch (Exception e)
                 {
@@ -438,7 +438,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                     {
                         // Only changed rows are staged; addRowToIUDTable skips NoAction rows as
                         // well.
-                        if (workList[i].Status != RecordStatus.NoAction) // add the records to be updated
+                        if (workList[i].Status != RecordStatus.Clean) // add the records to be updated
                         {
                             addRowToIUDTable(workList[i]);
                         }
@@ -477,12 +477,12 @@ namespace PRIVARA.PhdSql.Tables.Corp
         protected void addRowToIUDTable(CorpUnitStruc struc)
         {
             // add the row to the internal iud table setup
-            if (struc.Status == RecordStatus.NoAction)  // dont add no action records.
+            if (struc.Status == RecordStatus.Clean)  // dont add no action records.
             {
                 // NoAction rows are skipped, so callers can pass every row.
                 return;
             }
-            if (struc.Status == RecordStatus.NewRow)
+            if (struc.Status == RecordStatus.Insert)
             {
                 // The value order must match the column order in buildTableSchema, with Status
                 // going into the RowAction column.
@@ -607,7 +607,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
         {
             PhdDbEventArgs<CorpUnitStruc> args = new PhdDbEventArgs<CorpUnitStruc>(data, "CorpUnitList");
             evMgr.Fire<CorpUnitEvEnum, PhdDbEventArgs<CorpUnitStruc>>(CorpUnitEvEnum.CorpUnitListChanged, this, args);
-            if (data.Status == RecordStatus.DeleteRow)
+            if (data.Status == RecordStatus.Delete)
             {
                 WorkList.saveToDeleted(data);
             }

@@ -37,7 +37,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             this.Scale = 0.0F;
             this.DoNotDelete = 0;
             this.CorpConvertId = 0;
-            this.Status = RecordStatus.None;
+            this.Status = RecordStatus.Clean;
 
         }
 

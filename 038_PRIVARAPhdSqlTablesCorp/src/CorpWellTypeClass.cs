@@ -212,7 +212,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
           for (int i = 0; i < workList.Count; i++) {
             // setById sets Status to None, which means a row is written only once during this
             // pass.
-            if (workList[i].Status == RecordStatus.Upsert) {
+            if (workList[i].Status == RecordStatus.Insert) {
               struc = workList[i];
               setById(struc);
             }
@@ -221,7 +221,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
           // And any others that may have left over ... shouldn't be any,
           //   but still ...
           for (int i = 0; i < workList.Count; i++) {
-            if (workList[i].Status == RecordStatus.New) {
+            if (workList[i].Status == RecordStatus.Insert) {
               struc = workList[i];
               setById(struc);
             }
@@ -267,12 +267,12 @@ namespace PRIVARA.PhdSql.Tables.Corp {
           opened = OpenConn(true);
 
           switch (struc.Status) {
-            case RecordStatus.New:
+            case RecordStatus.Insert:
               // Only a New row takes the id returned by UpsertTable; an Upsert keeps its current
               // id.
               struc.CorpWellTypeId = UpsertTable(ref struc, PhdAdoClass);
               break;
-            case RecordStatus.Upsert:
+            case RecordStatus.Insert:
               UpsertTable(ref struc, PhdAdoClass);
               break;
             case RecordStatus.Delete:
@@ -280,7 +280,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
               break;
             // None and unknown statuses are skipped, though the connection is still opened and
             // closed.
-            case RecordStatus.None:
+            case RecordStatus.Clean:
             default:
               break;
           }
@@ -403,7 +403,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
                   PhdAdoClass.Command.Parameters.Count - 1);
 
       // No longer new ... it's an upsert from here on ... and it's not dirty
-      struc.Status = RecordStatus.None;
+      struc.Status = RecordStatus.Clean;
 
       return retId;
     }

@@ -24,7 +24,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
       DeckSequence = -1;
       DeckTypeId = -1;
       Label = String.Empty;
-      Status = RecordStatus.Loaded;
+      Status = RecordStatus.Clean;
     }
     /// <summary>
     /// Very "True equals" comparison because clear list values can equal record values

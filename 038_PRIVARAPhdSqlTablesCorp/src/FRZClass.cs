@@ -319,18 +319,18 @@ namespace PRIVARA.PhdSql.Tables.Corp {
                     newConn = this.OpenConn(false);
                     switch (struc.Status)
                     {
-                        case RecordStatus.New:
+                        case RecordStatus.Insert:
                             this.UpsertTable(ref struc, this.PhdAdoClass);
                             // This is explicitly different from the getByPk.
                             this.getReservoirs(ref struc);
                             break;
-                        case RecordStatus.Changed:
+                        case RecordStatus.Change:
                             this.UpsertTable(ref struc, this.PhdAdoClass);
                             break;
                         // Note that I wonder if this combination is 
                         // useful.   You can't just delete all the records
                         // if they are in use by other tables!
-                        case RecordStatus.Deleted:
+                        case RecordStatus.Delete:
                             this.deleteByPk(struc);
                             break;
                         default:
@@ -364,9 +364,9 @@ namespace PRIVARA.PhdSql.Tables.Corp {
                         newConn = this.OpenConn(false);
                         switch (struc.Status)
                         {
-                            case RecordStatus.New:
+                            case RecordStatus.Insert:
                                 struc.ReservoirId = this.UpsertReservoir(this.PhdAdoClass, struc);
-                                struc.Status = RecordStatus.Unchanged;
+                                struc.Status = RecordStatus.Clean;
                                 this.getZones(fieldLabel, ref struc);
                                 // reset to 1.
                                 if (struc.Zones != null && struc.Zones.Count > 1)
@@ -379,11 +379,11 @@ namespace PRIVARA.PhdSql.Tables.Corp {
                                     }
                                 }
                                 break;
-                            case RecordStatus.Changed:
+                            case RecordStatus.Change:
                                 this.UpsertReservoir(this.PhdAdoClass, struc);
-                                struc.Status = RecordStatus.Unchanged;
+                                struc.Status = RecordStatus.Clean;
                                 break;
-                            case RecordStatus.Deleted:
+                            case RecordStatus.Delete:
                                 this.UpsertReservoir(this.PhdAdoClass, struc);
                                 break;
                             default:
@@ -418,7 +418,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
             phdAdo.clearParameters();
             phdAdo.AddTableParameterByType("@inTableReservoir", "Corp.ReservoirsType", this.ReservoirTable);
             phdAdo.CmdType = CommandType.Text;
-            if (struc.Status == RecordStatus.New)
+            if (struc.Status == RecordStatus.Insert)
             {
                 phdAdo.AddOutputParameter<int>("retv");
                 // pretty cool that we can make the call inside the query string we insert the scope_identity() function
@@ -444,7 +444,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
             for (int k = 0; k < reservoirs.Count; k++)
             {
                 ReservoirsStruc res = reservoirs[k];
-                if (res.Status != RecordStatus.Unchanged)
+                if (res.Status != RecordStatus.Clean)
                 {
                     this.AddReservoirRow(struc.Label, res);
                 }
@@ -499,16 +499,16 @@ namespace PRIVARA.PhdSql.Tables.Corp {
                         newConn = this.OpenConn(false);
                         switch (struc.Status)
                         {
-                            case RecordStatus.New:
+                            case RecordStatus.Insert:
                                 this.UpsertZone(this.PhdAdoClass, ref struc);
-                                struc.Status = RecordStatus.Unchanged;
+                                struc.Status = RecordStatus.Clean;
                                 break;
-                            case RecordStatus.Changed:
+                            case RecordStatus.Change:
                                 this.UpsertZone(this.PhdAdoClass, ref struc);
                                 // Arguably deleting this row is possible.
-                                struc.Status = RecordStatus.Unchanged;
+                                struc.Status = RecordStatus.Clean;
                                 break;
-                            case RecordStatus.Deleted:
+                            case RecordStatus.Delete:
                                 this.UpsertZone(this.PhdAdoClass, ref struc);
                                 break;
                             default:
@@ -538,7 +538,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
             phdAdo.clearParameters();
             phdAdo.AddTableParameterByType("@inTableZone", "Corp.ZonesType", this.ZonesTable);
             phdAdo.CmdType = CommandType.Text;
-            if (struc.Status == RecordStatus.New)
+            if (struc.Status == RecordStatus.Insert)
             {
                 phdAdo.AddOutputParameter<int>("retv");
                 struc.ZonesId = phdAdo.ExecuteNonQueryOut(zonesMerge + scopeIdentity, CommandType.Text, 1);
@@ -573,7 +573,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
             for (int j = 0; j < zones.Count; j++)
             {
                 ZonesStruc zon = zones[j];
-                if (zon.Status != RecordStatus.Unchanged)
+                if (zon.Status != RecordStatus.Clean)
                 {
                     this.AddZonesRow(struc.Label, zon);
                 }
@@ -592,7 +592,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
             // Corp.ZonesType on the server.
             row[0] = reservoirLabel;
             // Note that new records must be negative
-            if (struc.Status == RecordStatus.New)
+            if (struc.Status == RecordStatus.Insert)
             {
                 // New zones get a negative id so the merge never matches them to an existing row
                 // and takes the insert branch. With an empty table the first new row gets -1, the
@@ -627,7 +627,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
             // the ids of both the saved deleted list and the deleted work list entries as a comma
             // separated list.
             for (int j = this.workList.Count - 1; j >= 0; j--) {
-                if (workList[j].Status == RecordStatus.Deleted) {
+                if (workList[j].Status == RecordStatus.Delete) {
                     if (retv.Length > 0)
                         retv.Append(", ");
                     retv.Append(workList[j].FieldId.ToString());
@@ -669,7 +669,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
             for (int j = 0; j < this.workList.Count; j++)
             {
                 FieldsStruc fld = this.workList[j];
-                if (fld.Status != RecordStatus.Unchanged)
+                if (fld.Status != RecordStatus.Clean)
                 {
                     this.AddFieldRow(fld);
                 }
@@ -682,7 +682,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
         private void fillFieldTable(FieldsStruc struc)
         {
             this.FieldTable.Rows.Clear();
-            if (struc.Status != RecordStatus.Unchanged)
+            if (struc.Status != RecordStatus.Clean)
             {
                 this.AddFieldRow(struc);
             }
@@ -706,13 +706,13 @@ namespace PRIVARA.PhdSql.Tables.Corp {
 
         private void UpsertTable(ref FieldsStruc struc, IPhdAdo phdAdo) {
             // Unchanged records are skipped and sent nothing.
-            if (struc.Status == RecordStatus.Unchanged) {
+            if (struc.Status == RecordStatus.Clean) {
                 return;
             }
             this.fillFieldTable(struc);
             phdAdo.clearParameters();
             phdAdo.AddTableParameterByType("@inTable", "Corp.FieldsType", this.FieldTable);
-            if (struc.Status == RecordStatus.New)
+            if (struc.Status == RecordStatus.Insert)
             {
                 phdAdo.AddOutputParameter<int>("retv");
                 // Returns the new FieldId; the caller's struc is passed by ref so it gets the id.
@@ -724,7 +724,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
                 phdAdo.ExecuteNonQuery();
             }
             // Every handled status ends as Unchanged, so a second call sends nothing.
-            struc.Status = RecordStatus.Unchanged;
+            struc.Status = RecordStatus.Clean;
         }
 
         #region Private Helper Methods
@@ -1091,7 +1091,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
         {
             PhdDbEventArgs<FieldsStruc> evArgs = new PhdDbEventArgs<FieldsStruc>(data, "FieldsList");
             this.evMgr.Fire(FieldsEvEnum.FieldsListChanged, this, evArgs);
-            if (data.Status == RecordStatus.Deleted)
+            if (data.Status == RecordStatus.Delete)
             {
                 // Deleted records are kept in the deleted list, which DeleteByPk reads later.
                 this.WorkList.saveToDeleted(data);

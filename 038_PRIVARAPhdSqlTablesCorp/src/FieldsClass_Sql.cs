@@ -163,7 +163,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
           for(int ptr = 0; ptr < WorkList.Count; ptr++)
           {
             locStruc = WorkList[ptr];
-            if(locStruc.Status == RecordStatus.Modified)
+            if(locStruc.Status == RecordStatus.Change)
             {
               // Modified rows keep their existing FieldId; the id returned by the merge is ignored
               // for them.
@@ -175,7 +175,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
           for(int ptr = 0; ptr < WorkList.Count; ptr++)
           {
             locStruc = WorkList[ptr];
-            if(locStruc.Status == RecordStatus.New)
+            if(locStruc.Status == RecordStatus.Insert)
             {
               // New rows take the identity from the merge output, or -1 when none was produced.
               locStruc.FieldId = UpsertTable(ref locStruc, PhdAdoClass);
@@ -215,10 +215,10 @@ namespace PRIVARA.PhdSql.Tables.Corp
           isOpened = base.OpenConn(true);
           switch(struc.Status)
           {
-            case RecordStatus.New:
+            case RecordStatus.Insert:
               struc.FieldId = UpsertTable(ref struc, PhdAdoClass);
               break;
-            case RecordStatus.Modified:
+            case RecordStatus.Change:
               UpsertTable(ref struc, PhdAdoClass);
               break;
             case RecordStatus.Delete:

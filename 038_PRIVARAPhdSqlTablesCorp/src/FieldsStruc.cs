@@ -53,7 +53,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
         Reservoirs = new phdBaseListCl<ReservoirsStruc>();
       }
       else { Reservoirs.Clear(); }
-      Status = RecordStatus.Unchanged;
+      Status = RecordStatus.Clean;
     } // Clear
 
     public override bool Equals(object struc) {

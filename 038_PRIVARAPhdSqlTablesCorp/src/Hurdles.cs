@@ -205,7 +205,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             for (int j = 0; j < workList[ndx].Hurdles.Count; j++)
             {
                 // Only hurdles with a status set are sent; the status is passed as the row action.
-                if (workList[ndx].Hurdles[j].Status != RecordStatus.NOT_SET)
+                if (workList[ndx].Hurdles[j].Status != RecordStatus.Clean)
                 {
                     DataRow r = null;
                     // Doubles single quotes so the label can sit inside the quoted
@@ -301,7 +301,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
         {
             this.SubCategoryId = -1;
             this.SubcategoryLabel = String.Empty;
-            this.Status = RecordStatus.NOT_SET;
+            this.Status = RecordStatus.Clean;
         }
     }
 
@@ -344,7 +344,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
             for(int i = 0; i < Subcategories.Count; i++)
             {
-                if (Subcategories[i].Status != RecordStatus.DELETED)
+                if (Subcategories[i].Status != RecordStatus.Delete)
                 {
                     if (this.subCategoryLabels.Length > 0)
                     {
@@ -396,7 +396,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             // OptionLabel is not reset by Clear.
             HurdleType = HurdleTypeEnum.None;
             Value = 0.0;
-            Status = RecordStatus.NOT_SET;
+            Status = RecordStatus.Clean;
         }
 
         public int CompareTo(HurdlesStruc ls)

@@ -256,7 +256,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                     addRowToIUDTable(struc);
 
                     // Do insert, etc. with table.
-                    if (struc.Status == RecordStatus.Added)
+                    if (struc.Status == RecordStatus.Insert)
                     {
                         // Only inserts use the call that returns the new identity; the returned id
                         // replaces the temporary one on the returned struc.
@@ -269,13 +269,13 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
                     // Copy incoming structure to return structure.
                     retStruc = struc;
-                    if (struc.Status == RecordStatus.Added)
+                    if (struc.Status == RecordStatus.Insert)
                     {
                         // Tested after the status is still Added; setting NoAction before this
                         // check would lose the new id.
                         retStruc.CorpIdCodeId = LastAutoInc;
                     }
-                    retStruc.Status = RecordStatus.NoAction;
+                    retStruc.Status = RecordStatus.Clean;
 
 
                 }
@@ -325,7 +325,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                     // Add changed rows to the idCodesTable.
                     for (int i = 0; i < workList.Count; i++)
                     {
-                        if (workList[i].Status != RecordStatus.NoAction)
+                        if (workList[i].Status != RecordStatus.Clean)
                         {
                             addRowToIUDTable(workList[i]);
                         }
@@ -368,14 +368,14 @@ namespace PRIVARA.PhdSql.Tables.Corp
         /// <param name="struc"> The struct sent by the calling api.</param>
         protected void addRowToIUDTable(CorpIdCodesStruc struc)
         {
-            if (struc.Status == RecordStatus.NoAction)
+            if (struc.Status == RecordStatus.Clean)
             {
                 return;
             }
 
             // Both branches pass the same seven values; the added branch passes an extra argument
             // of 0 to the base addRowToTable.
-            if (struc.Status == RecordStatus.Added)
+            if (struc.Status == RecordStatus.Insert)
             {
                 // Value order must match the column order built in buildTableSchema, with Status
                 // filling the RowAction column.
@@ -530,7 +530,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             evMgr.Fire(CorpIdCodesEvEnum.CorpIdCodesListChanged, this, PhdAddEvArgs);
 
             // We don't delete the struc because we need it for an IUD delete later.
-            if (data.Status == RecordStatus.Deleted)
+            if (data.Status == RecordStatus.Delete)
             {
                 WorkList.saveToDeleted(data);
             }

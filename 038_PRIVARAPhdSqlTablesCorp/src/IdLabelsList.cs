@@ -13,14 +13,14 @@ namespace PRIVARA.PhdSql.Tables.Corp
         public override void Add(CorpIdCodesStruc item)
         {
             // user has toggled the status to Insert
-            item.Status = RecordStatus.Inserted;
+            item.Status = RecordStatus.Insert;
             // The struct argument is a copy, so the status change reaches the list only through
             // this call.
             base.Add(item);
         }
         public void Insert(int ndx, CorpIdCodesStruc item)
         {
-            item.Status = RecordStatus.Inserted;
+            item.Status = RecordStatus.Insert;
             base.Insert(ndx, item);
         }
         public new CorpIdCodesStruc this[int index]
@@ -33,7 +33,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             set
             {
                 // this is not a new row, that is handled by the Add() or Insert routines - that should be an Edit
-                if (value.Status != RecordStatus.Inserted){value.Status = RecordStatus.Updated;}
+                if (value.Status != RecordStatus.Insert){value.Status = RecordStatus.Change;}
                 base[index] = value;
             }
         }
@@ -69,9 +69,9 @@ namespace PRIVARA.PhdSql.Tables.Corp
             set
             {
                 bool found = false;
-                if (index.Status != RecordStatus.Inserted)
+                if (index.Status != RecordStatus.Insert)
                 {
-                    index.Status = RecordStatus.Updated;
+                    index.Status = RecordStatus.Change;
                 }
                 // Linear scan by id. The match is stored through the int indexer, which keeps an
                 // Inserted status, and no match throws.

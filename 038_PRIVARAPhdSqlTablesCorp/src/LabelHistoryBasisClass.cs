@@ -171,7 +171,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
           {
             curWorkStruct = workList[i];
 
-            if (curWorkStruct.Status == RecordStatus.Update)
+            if (curWorkStruct.Status == RecordStatus.Change)
             {
 
               SetRow(ref curWorkStruct);
@@ -187,7 +187,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
           {
             curWorkStruct = workList[i];
 
-            if (curWorkStruct.Status == RecordStatus.Add)
+            if (curWorkStruct.Status == RecordStatus.Insert)
             {
 
               SetRow(ref curWorkStruct);
@@ -240,13 +240,13 @@ namespace PRIVARA.PhdSql.Tables.Corp {
 
       switch (struc.Status) {
 
-        case RecordStatus.Add:
+        case RecordStatus.Insert:
           /// Read for primary key assignment
           struc.LabelHistoryBasisId = UpsertTable(ref struc, PhdAdoClass);
 
           break;
 
-        case RecordStatus.Update:
+        case RecordStatus.Change:
           UpsertTable(ref struc, PhdAdoClass);
           break;
 
@@ -331,7 +331,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
         PhdAdoClass.Command.Parameters.Count - 1);
       // After a successful write the row is marked Fill, so a later setAll will not write it
       // again.
-      struc.Status = RecordStatus.Fill;
+      struc.Status = RecordStatus.Clean;
       return id;
     }
 

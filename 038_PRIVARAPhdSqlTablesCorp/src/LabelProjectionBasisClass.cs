@@ -160,7 +160,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
           {
             curWorkStruct = workList[i];
 
-            if (curWorkStruct.Status == RecordStatus.Update)
+            if (curWorkStruct.Status == RecordStatus.Change)
             {
 
               SetRow(ref curWorkStruct);
@@ -176,7 +176,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
           {
             curWorkStruct = workList[i];
 
-            if (curWorkStruct.Status == RecordStatus.Add)
+            if (curWorkStruct.Status == RecordStatus.Insert)
             {
 
               SetRow(ref curWorkStruct);
@@ -223,13 +223,13 @@ namespace PRIVARA.PhdSql.Tables.Corp {
 
       switch (struc.Status) {
 
-        case RecordStatus.Add:
+        case RecordStatus.Insert:
           /// Read for primary key assignment
           struc.LabelProjectionBasisId = UpsertTable(ref struc, PhdAdoClass);
 
           break;
 
-        case RecordStatus.Update:
+        case RecordStatus.Change:
           UpsertTable(ref struc, PhdAdoClass);
           break;
 
@@ -314,7 +314,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
         CommandType.Text,
         PhdAdoClass.Command.Parameters.Count - 1);
       // The row is marked Fill once it has been written.
-      struc.Status = RecordStatus.Fill;
+      struc.Status = RecordStatus.Clean;
       return id;
     }
 

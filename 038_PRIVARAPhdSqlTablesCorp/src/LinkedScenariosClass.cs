@@ -220,7 +220,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             // Walks backwards so RemoveAt does not shift the indexes still to be visited.
             for (int i = workList.Count - 1; i >= 0; i--)
             {
-                if (workList[i].Status == RecordStatus.Deleted)
+                if (workList[i].Status == RecordStatus.Delete)
                 {
                     PhdAdoClass.clearParameters();
                     PhdAdoClass.AddInputParameter<string>("inLabel", workList[i].Label);
@@ -264,9 +264,9 @@ namespace PRIVARA.PhdSql.Tables.Corp
                 // values must equal the RecordStatus codes written into each row by AddDataRow;
                 // rows with any other action (such as a Deleted row with no matching id) fall
                 // through every branch and change nothing.
-                PhdAdoClass.AddInputParameter<int>("DeleteAction", (int)RecordStatus.Deleted);
-                PhdAdoClass.AddInputParameter<int>("ChangeAction", (int)RecordStatus.Changed);
-                PhdAdoClass.AddInputParameter<int>("InsertAction", (int)RecordStatus.New);
+                PhdAdoClass.AddInputParameter<int>("DeleteAction", (int)RecordStatus.Delete);
+                PhdAdoClass.AddInputParameter<int>("ChangeAction", (int)RecordStatus.Change);
+                PhdAdoClass.AddInputParameter<int>("InsertAction", (int)RecordStatus.Insert);
 
                 // The DataTable is sent as a table-valued parameter of type
                 // Corp.LinkedScenarioType, so its columns must keep the order and types built in
@@ -553,7 +553,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                 for (int j = 0; j < workList.DeletedList[i].linkedScenarios.Count; j++)
                 {
                     ChildLinkedScenariosStruc childStruc = (ChildLinkedScenariosStruc)workList.DeletedList[i].linkedScenarios[j];
-                    childStruc.Status = RecordStatus.Deleted;
+                    childStruc.Status = RecordStatus.Delete;
                     AddDataRow(childStruc);
                 }
             }
@@ -567,7 +567,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
         {
             // Unchanged children are never sent; only New, Changed and Deleted rows reach the
             // merge.
-            if (childStruc.Status == RecordStatus.UnChanged)
+            if (childStruc.Status == RecordStatus.Clean)
                 return;
 
             DataRow dRow = childLinkedTable.NewRow();
@@ -586,7 +586,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             childLinkedTable.Rows.Add(dRow);
 
             // Only inserted links are recorded for ProcessNewLinks, keyed by both labels.
-            if (childStruc.Status == RecordStatus.New)
+            if (childStruc.Status == RecordStatus.Insert)
                 newLinkedScenarios.addScenarios(childStruc.ScenarioLabel, childStruc.LinkedScenarioLabel);
         }
     }

@@ -142,18 +142,18 @@ namespace PRIVARA.PhdSql.Tables.Corp
          // Only adds and deletes reach the database. ToBeEdited and any other status are left as
          // they are.
          switch (struc.Status) {
-            case RecordStatus.ToBeAdded:
+            case RecordStatus.Insert:
                // The returned id is discarded. The link table's key is the two ids, not an
                // identity value.
                UpsertTable(ref struc, PhdAdoClass);
                break;
 
-            case RecordStatus.ToBeDeleted:
+            case RecordStatus.Delete:
                // Status is not reset after a delete, so the row stays ToBeDeleted.
                deleteByPk(struc);
                break;
 
-            case RecordStatus.ToBeEdited:
+            case RecordStatus.Change:
                break;
 
          }// switch (struc.Status
@@ -200,7 +200,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
          int newId = phdAdo.ExecuteNonQueryOut(PhdSqlCode.UpsertStatement, CommandType.Text, PhdAdoClass.Command.Parameters.Count-1);
 
          // The row is marked Unchanged so that a second save does not upsert it again.
-         struc.Status = RecordStatus.Unchanged;
+         struc.Status = RecordStatus.Clean;
          
          return newId;
       }
@@ -316,7 +316,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
          // Rows marked ToBeDeleted are kept in the list's deleted store as well as being
          // announced.
-         if (data.Status == RecordStatus.ToBeDeleted) {
+         if (data.Status == RecordStatus.Delete) {
             this.WorkList.saveToDeleted(data);
          }
 

@@ -20,7 +20,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
           ClassificationId = -1;
           RsvClassId = -1;
-          Status = RecordStatus.Null;
+          Status = RecordStatus.Clean;
       }
 
       public override bool Equals(Object struc) {

@@ -151,7 +151,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
 					{
 						struc = workList[i];
 
-						if (struc.Status == RecordStatus.Deleted)
+						if (struc.Status == RecordStatus.Delete)
 						{
 							SetRow(ref struc);
 						}
@@ -161,7 +161,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
 					{
 						struc = workList[i];
 
-						if (struc.Status == RecordStatus.Updated)
+						if (struc.Status == RecordStatus.Change)
 						{
 							SetRow(ref struc);
 						}
@@ -173,7 +173,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
 						// Clean rows are passed on too, so that their formulas are still saved
 						// even though the row itself is not written.
-						if ((struc.Status == RecordStatus.New) || (struc.Status == RecordStatus.Clean))
+						if ((struc.Status == RecordStatus.Insert) || (struc.Status == RecordStatus.Clean))
 						{
 							SetRow(ref struc);
 						}
@@ -230,7 +230,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
 			switch (struc.Status)
 			{
-				case RecordStatus.Deleted:
+				case RecordStatus.Delete:
 					deleteByPk(struc);
 
 					break;
@@ -241,7 +241,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
 					{																mpfFormula.setAll(PhdAdoClass, struc.Formulas);
 					}
 					break;
-				case RecordStatus.New:
+				case RecordStatus.Insert:
 					// A new row needs its generated key before its formulas can be written,
 					// because each formula is stamped with that key first.
 					struc.ModelPhaseConfigProductsId = UpsertTable(ref struc, PhdAdoClass);
@@ -258,7 +258,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
 					}
 				
 					break;
-				case RecordStatus.Updated:
+				case RecordStatus.Change:
 					// The key returned here is -1 and is ignored, so an updated row keeps its
 					// existing key.
 					UpsertTable(ref struc, PhdAdoClass);
@@ -326,7 +326,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
 			
 			SetupUpdate(struc, phdAdo);
 			
-			if (struc.Status == RecordStatus.New)
+			if (struc.Status == RecordStatus.Insert)
 			{															newKey = phdAdo.ExecuteNonQueryOut("cases.upsert_PhaseProducts",
 					CommandType.StoredProcedure, PhdAdoClass.Command.Parameters.Count - 1);
 			}
@@ -490,7 +490,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
 			
 			// A row marked deleted is kept in the list's deleted set so a later save can still
 			// send its delete.
-			if (data.Status == RecordStatus.Deleted)
+			if (data.Status == RecordStatus.Delete)
 			{												workList.saveToDeleted(data);
 			}
 

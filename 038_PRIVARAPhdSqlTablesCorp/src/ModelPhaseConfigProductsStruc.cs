@@ -72,7 +72,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             ModelPhaseConfigProductsId = -1;
             ModelPhaseConfigurationId = 0;
             CorpProductId = 0;
-            Status = RecordStatus.Unchanged;
+            Status = RecordStatus.Clean;
         }
 
 

@@ -241,7 +241,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
           for (int i = 0; i < workList.Count; i++)
           {
             struc = workList[i];
-            if (struc.Status == RecordStatus.Deleted)
+            if (struc.Status == RecordStatus.Delete)
             {
               SetRow(ref struc);    //Should be a delete
             }
@@ -251,7 +251,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
           for (int i = 0; i < workList.Count; i++)
           {
             struc = workList[i];
-            if (struc.Status == RecordStatus.Updated)
+            if (struc.Status == RecordStatus.Change)
             {
               SetRow(ref struc);
             }
@@ -260,7 +260,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
           for (int i = 0; i < workList.Count; i++)
           {
             struc = workList[i];
-            if (struc.Status == RecordStatus.New || struc.Status == RecordStatus.Cached)
+            if (struc.Status == RecordStatus.Insert || struc.Status == RecordStatus.Clean)
             {
               SetRow(ref struc);
             }
@@ -322,11 +322,11 @@ namespace PRIVARA.PhdSql.Tables.Corp
       switch (struc.Status)
       {
         // Deleted rows should not get here but it's a good test
-        case RecordStatus.Deleted:
+        case RecordStatus.Delete:
           deleteByPk(struc);
           break;
         // New work rows get added.
-        case RecordStatus.New:
+        case RecordStatus.Insert:
           struc.UpdateSha256Hash();
           // The hash must be computed before the upsert because it is sent as a parameter. The
           // returned identifier replaces the key so that the products below point to the new row.
@@ -339,7 +339,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
           }
           break;
         // Updated rows get written
-        case RecordStatus.Updated:
+        case RecordStatus.Change:
           struc.UpdateSha256Hash();
           UpsertTable(ref struc, PhdAdoClass);
           mpp.setAll(struc.Products, PhdAdoClass);
@@ -347,20 +347,20 @@ namespace PRIVARA.PhdSql.Tables.Corp
         // Cached rows don't update the Phase Configuration row but could update the products
         // as they have a different concurrency control model.
         // 
-        case RecordStatus.Cached:
+        case RecordStatus.Clean:
           // A cached configuration is rewritten only if a product, or a formula of one, has a
           // status other than Cached. Products are saved either way.
           hasData = false;
           if (struc.Products != null)
           {
-            hasData = struc.Products.Any(p => p.Status != RecordStatus.Cached ||
-                               (p.Formulas != null && p.Formulas.Any(f => f.Status != RecordStatus.Cached)));
+            hasData = struc.Products.Any(p => p.Status != RecordStatus.Clean ||
+                               (p.Formulas != null && p.Formulas.Any(f => f.Status != RecordStatus.Clean)));
           }
           if (hasData)
           {
             // The status is set to Updated before hashing and upserting. UpsertTable then sets it
             // back to Cached.
-            struc.Status = RecordStatus.Updated;
+            struc.Status = RecordStatus.Change;
             struc.UpdateSha256Hash();
             UpsertTable(ref struc, PhdAdoClass);
           }
@@ -423,7 +423,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
       Response = phdAdo.ExecuteNonQueryOut("corp.Upsert_PhaseConfiguration", CommandType.StoredProcedure,
                                            PhdAdoClass.Command.Parameters.Count - 1);
       // Any successful upsert leaves the row Cached, which is what SetRow and setAll rely on.
-      struc.Status = RecordStatus.Cached;
+      struc.Status = RecordStatus.Clean;
       return Response;
     }
 
@@ -708,7 +708,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
       var iArgs = new
       PRIVARA.EventManager.PhdDbEventArgs<ModelPhaseConfigurationStruc>(data, "ModelPhaseConfigurationList");
       evMgr.Fire(ModelPhaseConfigurationEvEnum.ModelPhaseConfigurationListChanged, this, iArgs);
-      if (data.Status == RecordStatus.Deleted)
+      if (data.Status == RecordStatus.Delete)
       {
          // A row marked Deleted is moved to the list's deleted set so that setAll can still issue
          // its delete.
@@ -850,7 +850,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
         temp.PhaseAttribute = workList[i].PhaseAttribute;
         // The product list is shared with the workList entry, not copied.
         temp.Products = workList[i].Products;
-        temp.Status = RecordStatus.Cached;
+        temp.Status = RecordStatus.Clean;
 
         Response.Add(temp);
       }

@@ -63,7 +63,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             DoNotDelete = false;
             PhaseAttribute = PhaseAttributesEnum.Recovery;
             ClearAdditional();
-            Status = RecordStatus.Unchanged;
+            Status = RecordStatus.Clean;
         }
 
 
@@ -171,7 +171,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             strBldr.Append(@"""Products"": [{");
             // Deleted products and formulas are skipped so pending deletions do not change the
             // fingerprint.
-            foreach (ModelPhaseConfigProductsStruc pcp in this.Products.Where(p => p.Status != RecordStatus.Deleted))
+            foreach (ModelPhaseConfigProductsStruc pcp in this.Products.Where(p => p.Status != RecordStatus.Delete))
             {
                 strBldr.Append(@"""Label"": ");
                 strBldr.Append(@"""" + pcp.ProductLabel + @""", ");
@@ -189,7 +189,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                 strBldr.Append(@"""Formula"": [{");
                 // Using CanonicalFormula rather than XMLForm lets formulas whose XML differs but
                 // whose canonical text matches give the same hash.
-                foreach (ModelProductFormulaStruc pf in pcp.Formulas.Where(f => f.Status != RecordStatus.Deleted))
+                foreach (ModelProductFormulaStruc pf in pcp.Formulas.Where(f => f.Status != RecordStatus.Delete))
                 {
                     strBldr.Append(@"""Canonical Formula"": ");
                     strBldr.Append(@"""" + pf.CanonicalFormula + @""" ");

@@ -159,9 +159,9 @@ namespace PRIVARA.PhdSql.Tables.Corp
                         {
                             // Deleted rows are already removed from workList by DeleteByPk, so
                             // none should reach here.
-                            case RecordStatus.Deleted:
+                            case RecordStatus.Delete:
                                 break;
-                            case RecordStatus.New:
+                            case RecordStatus.Insert:
                                 // The id returned by the stored procedure is kept only for new
                                 // rows; Changed rows keep the id they have.
                                 tmpStruc.ModelProductFormulaId = UpsertTable(ref tmpStruc, PhdAdoClass);
@@ -169,7 +169,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                                 // Unchanged status.
                                 workList[i] = tmpStruc;
                                 break;
-                            case RecordStatus.Changed:
+                            case RecordStatus.Change:
                                 UpsertTable(ref tmpStruc, PhdAdoClass);
                                 workList[i] = tmpStruc;
                                 break;
@@ -217,7 +217,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             // include any marked as deleted in current list
             for (int i = workList.Count - 1; i >= 0; --i)
             {
-                if (workList[i].Status == RecordStatus.Deleted)
+                if (workList[i].Status == RecordStatus.Delete)
                 {
                     if (sb.Length > 0)
                     {
@@ -256,9 +256,9 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
             // A record with neither XMLForm nor BinForm holds no formula, so it is marked
             // Unchanged and nothing is written.
-            if (struc.Status != RecordStatus.Deleted && struc.XMLForm == null && struc.BinForm == null)
+            if (struc.Status != RecordStatus.Delete && struc.XMLForm == null && struc.BinForm == null)
             {
-                struc.Status = RecordStatus.Unchanged;
+                struc.Status = RecordStatus.Clean;
                 return struc;
             }
 
@@ -270,13 +270,13 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
                     switch (struc.Status)
                     {
-                        case RecordStatus.New:
+                        case RecordStatus.Insert:
                             struc.ModelProductFormulaId = UpsertTable(ref struc, PhdAdoClass);
                             break;
-                        case RecordStatus.Changed:
+                        case RecordStatus.Change:
                             UpsertTable(ref struc, PhdAdoClass);
                             break;
-                        case RecordStatus.Deleted:
+                        case RecordStatus.Delete:
                             // Deletes by ModelProductFormulaId, so the record must already have
                             // been saved.
                             deleteByPk(struc);
@@ -354,7 +354,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                             CommandType.StoredProcedure, 4);
             // The status is reset only after the call returns, so a failed upsert leaves the
             // record New or Changed.
-            struc.Status = RecordStatus.Unchanged;
+            struc.Status = RecordStatus.Clean;
             return newID;
         }
 
@@ -421,7 +421,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
         {
             PhdDbEventArgs<ModelProductFormulaStruc> eventArgs = new PhdDbEventArgs<ModelProductFormulaStruc>(data, "ModelProductFormulaList");
             evMgr.Fire<ModelProductFormulaEvEnum, PhdDbEventArgs<ModelProductFormulaStruc>>(ModelProductFormulaEvEnum.ModelProductFormulaListChanged, this, eventArgs);
-            if (data.Status == RecordStatus.Deleted)
+            if (data.Status == RecordStatus.Delete)
             {
                 // Records marked Deleted are kept in DeletedList so DeleteByPk can still remove
                 // them after they leave the list.

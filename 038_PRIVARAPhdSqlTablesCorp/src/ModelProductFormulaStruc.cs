@@ -89,7 +89,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             ModelPhaseConfigProductsId = 0;
             XMLForm = String.Empty;
             BinForm = null;
-            Status = RecordStatus.Unchanged;
+            Status = RecordStatus.Clean;
         }
 
 

@@ -135,7 +135,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
 
         for (int i = 0; i < base.workList.Count; i++) {
           // Once the batch write succeeds, every row is reset to Fill.
-          workList[i].Status = RecordStatus.Fill; 
+          workList[i].Status = RecordStatus.Clean; 
         }
 
       }
@@ -181,7 +181,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
 
       for (int i = 0; i < workList.Count; i++) {
 
-        if (this.workList[i].Status != RecordStatus.Fill) {
+        if (this.workList[i].Status != RecordStatus.Clean) {
 
           dtRow = dt.NewRow();
 

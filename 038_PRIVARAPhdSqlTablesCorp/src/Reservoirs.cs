@@ -51,7 +51,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             {
                 Zones.Clear();
             }
-            Status = RecordStatus.NOT_SET;
+            Status = RecordStatus.Clean;
         }
 
         public override bool Equals(object struc)
@@ -189,7 +189,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             Description = String.Empty;
             // InUse is not reset here, so Clear on a reused record keeps its earlier value.
             DefaultZone = false;
-            Status = RecordStatus.NOT_SET;
+            Status = RecordStatus.Clean;
         }
 
         public override bool Equals(object struc)

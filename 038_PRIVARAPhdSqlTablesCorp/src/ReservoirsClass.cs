@@ -145,21 +145,21 @@ namespace PRIVARA.PhdSql.Tables.Corp {
 
           for (int x = 0; x < workList.Count; x++) {
             wS = workList[x];
-            if (wS.Status == RecordStatus.Deleted) {
+            if (wS.Status == RecordStatus.Delete) {
               SetRow(ref wS);
             }
           }
 
           for (int x = 0; x < workList.Count; x++) {
             wS = workList[x];
-            if (wS.Status == RecordStatus.Changed) {
+            if (wS.Status == RecordStatus.Change) {
               SetRow(ref wS);
             }
           }
 
           for (int x = 0; x < workList.Count; x++) {
             wS = workList[x];
-            if (wS.Status == RecordStatus.Added) {
+            if (wS.Status == RecordStatus.Insert) {
               SetRow(ref wS);
             }
           }
@@ -200,15 +200,15 @@ namespace PRIVARA.PhdSql.Tables.Corp {
     /// </summary>
     private void SetRow(ref ReservoirsStruc struc) {
       switch (struc.Status) {
-        case RecordStatus.Added:
+        case RecordStatus.Insert:
           // Only inserts take the returned id. An update keeps its own key, since scope_identity
           // gives null there and -1 comes back.
           struc.ReservoirId = UpsertTable(ref struc, PhdAdoClass);
           break;
-        case RecordStatus.Changed:
+        case RecordStatus.Change:
           UpsertTable(ref struc, PhdAdoClass);
           break;
-        case RecordStatus.Deleted:
+        case RecordStatus.Delete:
           deleteByPk(struc);
           break;
       }
@@ -226,7 +226,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
         sb.Append(workList.DeletedList[x].ReservoirId.ToString());
       }
       for (int x = workList.Count - 1; x >= 0; x--) {
-        if (workList[x].Status == RecordStatus.Deleted) {
+        if (workList[x].Status == RecordStatus.Delete) {
           if (sb.Length > 0) { sb.Append(", "); }
           sb.Append(workList[x].ReservoirId.ToString());
           workList.RemoveAt(x);
@@ -310,7 +310,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
       int outId = phdAdo.ExecuteNonQueryOut(wSql, CommandType.Text, PhdAdoClass.Command.Parameters.Count - 1);
       // The status is set to Unchanged on the struct passed by ref, so repeating setAll does not
       // write the row again.
-      struc.Status = RecordStatus.Unchanged;
+      struc.Status = RecordStatus.Clean;
       return outId;
     } // UpsertTable
 
@@ -425,9 +425,9 @@ namespace PRIVARA.PhdSql.Tables.Corp {
       evMgr.Fire(ReservoirsEvEnum.ReservoirsListChanged, this, evntArg);
 
       // A row that changes to Deleted is kept in the deleted list until the next save.
-      if (data.Status == RecordStatus.Deleted) {
+      if (data.Status == RecordStatus.Delete) {
         WorkList.saveToDeleted(data);
-      } // RecordStatus.Deleted
+      } // RecordStatus.Delete
       workList.ListDirty = true;
     } // ListChangeEventHandler
 

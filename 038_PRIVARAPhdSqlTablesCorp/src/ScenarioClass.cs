@@ -178,7 +178,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                     for (int i = 0; i < workList.Count; i++)
                     {
                         strct = workList[i];
-                        if (strct.Status == RecordStatus.Deleted)
+                        if (strct.Status == RecordStatus.Delete)
                         {
                             SetRow(ref strct);
                         }
@@ -187,7 +187,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                     for (int i = 0; i < workList.Count; i++)
                     {
                         strct = workList[i];
-                        if (strct.Status == RecordStatus.Modified)
+                        if (strct.Status == RecordStatus.Change)
                         {
                             SetRow(ref strct);
                         }
@@ -196,7 +196,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                     for (int i = 0; i < workList.Count; i++)
                     {
                         strct = workList[i];
-                        if (strct.Status == RecordStatus.New)
+                        if (strct.Status == RecordStatus.Insert)
                         {
                             SetRow(ref strct);
                         }
@@ -252,17 +252,17 @@ namespace PRIVARA.PhdSql.Tables.Corp
         {
             switch (struc.Status)
             {
-                case RecordStatus.New:
+                case RecordStatus.Insert:
                     // Only a New row takes the id handed back by the procedure; a Modified row
                     // keeps its existing CorpScenarioId.
                     struc.CorpScenarioId = UpsertTable(ref struc, PhdAdoClass);
                     break;
 
-                case RecordStatus.Modified:
+                case RecordStatus.Change:
                     UpsertTable(ref struc, PhdAdoClass);
                     break;
 
-                case RecordStatus.Deleted:
+                case RecordStatus.Delete:
                     deleteByPk(struc);
                     break;
 
@@ -330,7 +330,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             int retVal = phdAdo.ExecuteNonQueryOut("Corp.Upsert_Scenario", command_type: CommandType.StoredProcedure, 
                                                    paramPosition: phdAdo.Command.Parameters.Count - 1);
 
-            struc.Status = RecordStatus.Unchanged;
+            struc.Status = RecordStatus.Clean;
             return retVal;
         }
 
@@ -486,7 +486,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             evMgr.Fire<ScenarioEvEnum, PhdDbEventArgs<ScenarioStruc>>(ScenarioEvEnum.ScenarioListChanged, this, args);
             // A row whose status changes to Deleted is copied to the deleted list so setAll
             // removes it from the table.
-            if (data.Status == RecordStatus.Deleted)
+            if (data.Status == RecordStatus.Delete)
             {
                 WorkList.saveToDeleted(data);
             }

@@ -150,7 +150,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
           for(int i = 0; i < struc.QualifierTypes.Count; i++) {
             CorpQualifierTypeStruc typeStruc = struc.QualifierTypes[i];
 
-            if(typeStruc.Status != RecordStatus.NoChange) {
+            if(typeStruc.Status != RecordStatus.Clean) {
               SetLinks(typeStruc, struc.CorpScenarioId);
             }
           }
@@ -185,24 +185,24 @@ namespace PRIVARA.PhdSql.Tables.Corp {
 
         // Untouched links are promoted so their sequence is rewritten too. A removal or move ahead
         // of them shifts their position.
-        if(qualStruc.Status == RecordStatus.NoChange) {
-          qualStruc.Status = RecordStatus.UpdateOnly;
+        if(qualStruc.Status == RecordStatus.Clean) {
+          qualStruc.Status = RecordStatus.Change;
         }
 
         switch(qualStruc.Status) {
-          case RecordStatus.Added:
+          case RecordStatus.Insert:
             // Only an insert gets a SysId back. It replaces the -1 set by InsertLinkAt, or stays
             // -1 if no identity was produced.
-            qualStruc.SysId = UpsertScenarioQualifierLink(scenId, qualStruc.CorpQualifierId, struc.CorpQualifierTypeId, i + 1, qualStruc.SysId, RecordStatus.Added);
-            qualStruc.Status = RecordStatus.NoChange;
+            qualStruc.SysId = UpsertScenarioQualifierLink(scenId, qualStruc.CorpQualifierId, struc.CorpQualifierTypeId, i + 1, qualStruc.SysId, RecordStatus.Insert);
+            qualStruc.Status = RecordStatus.Clean;
 
             break;
-          case RecordStatus.UpdateOnly:
-            UpsertScenarioQualifierLink(scenId, qualStruc.CorpQualifierId, struc.CorpQualifierTypeId, i + 1, qualStruc.SysId, RecordStatus.UpdateOnly);
-            qualStruc.Status = RecordStatus.NoChange;
+          case RecordStatus.Change:
+            UpsertScenarioQualifierLink(scenId, qualStruc.CorpQualifierId, struc.CorpQualifierTypeId, i + 1, qualStruc.SysId, RecordStatus.Change);
+            qualStruc.Status = RecordStatus.Clean;
 
             break;
-          case RecordStatus.Deleted:
+          case RecordStatus.Delete:
             DeleteLinkbyPk(qualStruc.SysId);
 
             break;
@@ -230,7 +230,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
           for(int j = 0; j < typStruc.Qualifiers.Count; j++) {
             CorpQualifierStruc qualStruc = typStruc.Qualifiers[j];
 
-            if(qualStruc.SysId > 0 || qualStruc.Status != RecordStatus.Deleted) {
+            if(qualStruc.SysId > 0 || qualStruc.Status != RecordStatus.Delete) {
               // Links built without a type id take it from their owning type.
               if(qualStruc.QualTypeId <= 0) {
                 qualStruc.QualTypeId = typStruc.CorpQualifierTypeId;
@@ -276,8 +276,8 @@ namespace PRIVARA.PhdSql.Tables.Corp {
       dr[5] = qualStruc.label;
 
       // NoChange is sent as UpdateOnly, so the procedure rewrites unchanged rows as well.
-      if(qualStruc.Status == RecordStatus.NoChange) {
-        dr[6] = (int) RecordStatus.UpdateOnly;
+      if(qualStruc.Status == RecordStatus.Clean) {
+        dr[6] = (int) RecordStatus.Change;
       } else {
         dr[6] = (int) qualStruc.Status;
       }
@@ -321,12 +321,12 @@ namespace PRIVARA.PhdSql.Tables.Corp {
       linkStruc.CorpQualifierId = qualStruc.CorpQualifierId;
       linkStruc.QualTypeId = qualTypes.CorpQualifierTypeId;
       linkStruc.Sequence = pos;
-      linkStruc.Status = RecordStatus.Added;
+      linkStruc.Status = RecordStatus.Insert;
       // SysId -1 also makes the upsert script return the new identity, since it only does so for
       // SysId <= 0.
       linkStruc.SysId = -1;
 
-      qualTypes.Status = RecordStatus.Added;
+      qualTypes.Status = RecordStatus.Insert;
 
       if(qualTypes.Qualifiers.Count == 1) {
         pos = 0;
@@ -346,7 +346,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
       if(pos < 0 || pos > (qualTypes.Qualifiers.Count - 1)) { return; }
 
       // QualTypes struc is UpdateOnly so that it doesn't insert
-      qualTypes.Status = RecordStatus.UpdateOnly;
+      qualTypes.Status = RecordStatus.Change;
 
       // The next call to delete will mark the CorpQualifierStruc as deleted and the firing off the delete event which will set the DeleteLinks list
       //   and do the actual delete
@@ -366,7 +366,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
       if(toPos < 0 || toPos > qualTypes.Qualifiers.Count - 1) { return; }
 
       // QualTypes struc is UpdateOnly so that it doesn't insert
-      qualTypes.Status = RecordStatus.UpdateOnly;
+      qualTypes.Status = RecordStatus.Change;
 
       linkStruc.Abbr = qualTypes.Qualifiers[fromPos].Abbr;
       linkStruc.CorpQualifierId = qualTypes.Qualifiers[fromPos].CorpQualifierId;
@@ -379,7 +379,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
       // Keeping the SysId makes SetLinks update the existing row's sequence rather than insert a
       // new row.
       linkStruc.SysId = qualTypes.Qualifiers[fromPos].SysId;
-      linkStruc.Status = RecordStatus.UpdateOnly;
+      linkStruc.Status = RecordStatus.Change;
 
       qualTypes.Qualifiers.RemoveAt(fromPos);
 
@@ -482,7 +482,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
       PhdAdoClass.AddInputParameter("inSysId", SysId);
       PhdAdoClass.AddOutputParameter<int>("outAutoId");
 
-      if(stat == RecordStatus.Added) {
+      if(stat == RecordStatus.Insert) {
         // The output parameter was added last, hence index Count - 1.
         autoId = PhdAdoClass.ExecuteNonQueryOut(updateStr, CommandType.Text, PhdAdoClass.Command.Parameters.Count - 1);
       } else {
@@ -622,7 +622,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
       workStruct.ScenarioId = PhdAdoClass.GetInt32(CorpScenarioIdPos);
       workStruct.Sequence = PhdAdoClass.GetInt32(QualifierSequencePos);
       workStruct.SysId = PhdAdoClass.GetInt32(SysIdPos);
-      workStruct.Status = RecordStatus.NoChange;
+      workStruct.Status = RecordStatus.Clean;
 
       return workStruct;
     }
@@ -660,7 +660,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
       evMgr.Fire<ScenarioQEvEnum, PhdDbEventArgs<ScenarioQualifierStruc>>(ScenarioQEvEnum.CorpScenarioListChanged, this, args);
 
       // A row changed to Deleted is moved into the deleted list so it can be removed on save.
-      if(data.Status == RecordStatus.Deleted) {
+      if(data.Status == RecordStatus.Delete) {
         base.WorkList.saveToDeleted(data);
       }
 

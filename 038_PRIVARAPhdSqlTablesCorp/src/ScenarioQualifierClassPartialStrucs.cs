@@ -31,7 +31,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
       CorpQualifierTypeId = -1;
       QualifierSequence = 0;
       NextInsertedId = 0;
-      Status = RecordStatus.NoChange;
+      Status = RecordStatus.Clean;
     }
 
     public override bool Equals(object struc) {

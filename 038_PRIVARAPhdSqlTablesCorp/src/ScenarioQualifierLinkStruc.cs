@@ -38,7 +38,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
 			QualifierLabel      = string.Empty;
 			QualifierTypeLabel  = string.Empty;
 			QualifierAbbr       = string.Empty;
-			Status              = RecordStatus.Unspecified;
+			Status              = RecordStatus.Clean;
 		}
 
 		public override bool Equals(object struc)

@@ -28,7 +28,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
 			Label = string.Empty;
 			Abbr = string.Empty;
 			DoNotDelete = false;
-			Status = RecordStatus.Unspecified;
+			Status = RecordStatus.Clean;
 		}
 
 		public override bool Equals(object struc)

@@ -108,7 +108,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
 			CashAccrual = CashAccrualEnum.Accrual;
 			ScenarioNotes = string.Empty;
 			ReportNotes = string.Empty;
-			Status = RecordStatus.Unspecified;
+			Status = RecordStatus.Clean;
 		}
 
 		public override bool Equals(object struc)

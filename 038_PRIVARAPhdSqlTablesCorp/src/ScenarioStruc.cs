@@ -45,7 +45,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
 			OriginalLabel = string.Empty;
 			Abbr = string.Empty;
 			DoNotDelete = false;
-			Status = RecordStatus.Unspecified;
+			Status = RecordStatus.Clean;
 		}
 
 		public override bool Equals(object struc)

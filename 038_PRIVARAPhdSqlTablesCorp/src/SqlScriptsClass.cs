@@ -339,15 +339,15 @@ namespace PRIVARA.PhdSql.Tables.Corp
             // and any other status writes nothing.
             switch (struc.Status)
             {
-                case RecordStatus.CHANGED:
+                case RecordStatus.Change:
                     this.UpsertTable(ref struc, this.PhdAdoClass);
                     break;
 
-                case RecordStatus.NEW:
+                case RecordStatus.Insert:
                     this.UpsertTable(ref struc, this.PhdAdoClass);
                     break;
 
-                case RecordStatus.DELETEME:
+                case RecordStatus.Delete:
                     this.deleteByPk(struc);
                     break;
 
@@ -456,7 +456,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
                 phdAdo.ExecuteNonQuery();
                 // Reached only after ExecuteNonQuery returns without throwing.
-                struc.Status = RecordStatus.NOCHANGE;
+                struc.Status = RecordStatus.Clean;
             }
         }
 

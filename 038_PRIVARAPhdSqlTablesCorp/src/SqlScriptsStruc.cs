@@ -19,7 +19,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             this.CodeLabel = string.Empty;
             this.Description = string.Empty;
             this.SqlStatement = string.Empty;
-            this.Status = RecordStatus.NOCHANGE;
+            this.Status = RecordStatus.Clean;
         }
 
         public string CodeGroup { get; set; }

@@ -38,7 +38,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
          SubCatSortNumber = 0;
          DefaultSubCategory = false;
          ShutIn = false;
-         Status = RecordStatus.Null;
+         Status = RecordStatus.Clean;
       }
 
       public override bool Equals(Object struc) {

@@ -130,21 +130,21 @@ namespace PRIVARA.PhdSql.Tables.Corp {
 
           for (int x = 0; x < workList.Count; x++) {
             ZonesS = workList[x];
-            if (ZonesS.Status == RecordStatus.Deleted) {
+            if (ZonesS.Status == RecordStatus.Delete) {
               SetRow(ref ZonesS);
             }
           }
 
           for (int x = 0; x < workList.Count; x++) {
             ZonesS = workList[x];
-            if (ZonesS.Status == RecordStatus.Changed) {
+            if (ZonesS.Status == RecordStatus.Change) {
               SetRow(ref ZonesS);
             }
           }
 
           for (int x = 0; x < workList.Count; x++) {
             ZonesS = workList[x];
-            if (ZonesS.Status == RecordStatus.Added) {
+            if (ZonesS.Status == RecordStatus.Insert) {
               SetRow(ref ZonesS);
             }
           }
@@ -177,15 +177,15 @@ namespace PRIVARA.PhdSql.Tables.Corp {
 
     private void SetRow(ref ZonesStruc struc) {
       switch (struc.Status) {
-        case RecordStatus.Added:
+        case RecordStatus.Insert:
           // Only an insert assigns the returned identity. An update returns -1 and keeps its
           // existing ZonesId.
           struc.ZonesId = UpsertTable(ref struc, PhdAdoClass);
           break;
-        case RecordStatus.Changed:
+        case RecordStatus.Change:
           UpsertTable(ref struc, PhdAdoClass);
           break;
-        case RecordStatus.Deleted:
+        case RecordStatus.Delete:
           deleteByPk(struc);
           break;
       }
@@ -239,7 +239,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
 
       SetupUpdate(struc, phdAdo);
       int outId = phdAdo.ExecuteNonQueryOut(wSql, CommandType.Text, PhdAdoClass.Command.Parameters.Count - 1);
-      struc.Status = RecordStatus.Unchanged;
+      struc.Status = RecordStatus.Clean;
       return outId;
     } // UpsertTable
 
@@ -348,9 +348,9 @@ namespace PRIVARA.PhdSql.Tables.Corp {
 
       evMgr.Fire(ZonesEvEnum.ZonesListChanged, this, evntArg);
 
-      if (data.Status == RecordStatus.Deleted) {
+      if (data.Status == RecordStatus.Delete) {
         WorkList.saveToDeleted(data);
-      } // RecordStatus.Deleted
+      } // RecordStatus.Delete
       workList.ListDirty = true;
     } // ListChangeEventHandler
 

@@ -134,7 +134,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
                     this.DeleteByPk();
                     for (int pos = 0; pos < workList.Count; pos++) {
                         wrkStruc = workList[pos];
-                        if ((wrkStruc.Status == RecordStatus.UPDATED)) {
+                        if ((wrkStruc.Status == RecordStatus.Change)) {
                             this.SetRow(ref wrkStruc);
                         }
                     }
@@ -142,7 +142,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
                     // row is then marked CLEAN, so a second setAll writes nothing more.
                     for (int pos = 0; pos < workList.Count; pos++) {
                         wrkStruc = workList[pos];
-                        if ((wrkStruc.Status == RecordStatus.INSERTED)) {
+                        if ((wrkStruc.Status == RecordStatus.Insert)) {
                             this.SetRow(ref wrkStruc);
                         }
                     }
@@ -187,10 +187,10 @@ namespace PRIVARA.PhdSql.Tables.Corp {
         /// </summary>
         private void SetRow(ref CorpConvertStruc struc) {
             switch (struc.Status) {
-                case RecordStatus.INSERTED:
+                case RecordStatus.Insert:
                     struc.CorpConvertId = this.UpsertTable(ref struc, PhdAdoClass);
                     break;
-                case RecordStatus.UPDATED:
+                case RecordStatus.Change:
                     UpsertTable(ref struc, PhdAdoClass);
                     break;
             }
@@ -213,7 +213,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
             }
             // Walks backward so that RemoveAt does not shift indexes that are still to be visited.
             for (int idx = (workList.Count - 1); (idx >= 0); idx = (idx - 1)) {
-                if ((workList[idx].Status == RecordStatus.DELETED)) {
+                if ((workList[idx].Status == RecordStatus.Delete)) {
                     if (pKeys.Length > 0) {
                         pKeys.Append(", ");
                     }
@@ -264,7 +264,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
             int currentId = phdAdo.ExecuteNonQueryOut(PhdSqlCode.UpsertStatement, CommandType.Text, ((PhdAdoClass.Command.Parameters.Count - 1)));
             // The row is marked CLEAN only after the statement returns; if the statement throws,
             // the status stays as it was.
-            struc.Status = RecordStatus.CLEAN;
+            struc.Status = RecordStatus.Clean;
             return currentId;
         }
         #endregion
@@ -378,7 +378,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
             evMgr.Fire(CorpConvertEvEnum.CorpConvertListChanged, this, args);
             // A row that changes to DELETED is copied into DeletedList so that the next setAll
             // deletes it.
-            if ((data.Status == RecordStatus.DELETED)) {
+            if ((data.Status == RecordStatus.Delete)) {
                 WorkList.saveToDeleted(data);
             }
             workList.ListDirty = true;

@@ -199,10 +199,10 @@ namespace PRIVARA.PhdSql.Tables.Corp
         {
             switch (struc.Status)
             {
-                case RecordStatus.INSERTED:
+                case RecordStatus.Insert:
                     struc.ConvertUnitId = UpsertTable(ref struc, PhdAdoClass);
                     break;
-                case RecordStatus.UPDATED:
+                case RecordStatus.Change:
                     UpsertTable(ref struc, PhdAdoClass);
                     break;
             }
@@ -228,7 +228,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             // Iterates backward so that RemoveAt does not skip the following element.
             for (int idx = workList.Count - 1; idx >= 0; idx--)
             {
-                if (workList[idx].Status == RecordStatus.DELETED)
+                if (workList[idx].Status == RecordStatus.Delete)
                 {
                     if (pKeys.Length > 0)
                     {
@@ -283,7 +283,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             // The index points at outAutoId, the last parameter added by SetupUpdate. There are
             // six parameters, so the index is 5.
             int currentId = phdAdo.ExecuteNonQueryOut(PhdSqlCode.UpsertStatement, CommandType.Text, PhdAdoClass.Command.Parameters.Count - 1);
-            struc.Status = RecordStatus.CLEAN;
+            struc.Status = RecordStatus.Clean;
             return currentId;
         }
         #endregion
@@ -423,7 +423,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             PhdDbEventArgs<CorpConvertUnitStruc> args =
                         new PhdDbEventArgs<CorpConvertUnitStruc>(data, @"CorpConvertUnitList");
             evMgr.Fire(CorpConvertUnitEvEnum.CorpConvertUnitListChanged, this, args);
-            if (data.Status == RecordStatus.DELETED)
+            if (data.Status == RecordStatus.Delete)
             {
                 // Copying the row to DeletedList is what makes the next setAll delete it from the
                 // table.

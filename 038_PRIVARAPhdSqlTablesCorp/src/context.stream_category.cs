@@ -224,7 +224,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                                 phdAdo.Command.Parameters.Count - 1);
 
             // The record is marked unchanged whether or not the statement reported success.
-            struc.Status = RecordStatus.NoStatus;
+            struc.Status = RecordStatus.Clean;
 
             return retVal;
         }
@@ -443,7 +443,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             evMgr.Fire(StreamCategoryEvEnum.StreamCategoryListChanged, this, e);                
             // Deleted records are also kept on the deleted list so a later save can remove them
             // from the database.
-            if (data.Status == RecordStatus.Deleted )
+            if (data.Status == RecordStatus.Delete )
             {
                 WorkList.saveToDeleted(data);
             }

@@ -225,19 +225,19 @@ namespace PRIVARA.PhdSql.Tables.Corp {
             // Matching ignores case. Every match is marked Updated so the next save writes it.
             if (string.Compare(linkedScenario.Label, oldLabel, true) == 0) {
                linkedScenario.Label = newLabel;
-               linkedScenario.Status = RecordStatus.Updated;
+               linkedScenario.Status = RecordStatus.Change;
             }
 
             for (int j = 0; j < linkedScenario.linkedScenarios.Count; j++) {
                lScenario = linkedScenario.linkedScenarios[j];
                if (string.Compare(lScenario.ScenarioLabel, oldLabel, true) == 0) {
                   lScenario.ScenarioLabel = newLabel;
-                  lScenario.Status = RecordStatus.Updated;
+                  lScenario.Status = RecordStatus.Change;
                }
 
                if (string.Compare(lScenario.LinkedScenarioLabel, oldLabel, true) == 0) {
                   lScenario.LinkedScenarioLabel = newLabel;
-                  lScenario.Status = RecordStatus.Updated;
+                  lScenario.Status = RecordStatus.Change;
                }
             }
          }

@@ -140,7 +140,7 @@ namespace PRIVARA.PhdSql.Tables.Users
             base.PhdAdoClass.CmdType = System.Data.CommandType.StoredProcedure;
             base.PhdAdoClass.CmdText = @"phdUser.upsert_Controls";
             base.PhdAdoClass.ExecuteNonQuery();
-            struc.Status = RecordStatus.Unchanged;
+            struc.Status = RecordStatus.Clean;
         }
 
 
@@ -153,7 +153,7 @@ namespace PRIVARA.PhdSql.Tables.Users
             base.PhdAdoClass.CmdType = System.Data.CommandType.StoredProcedure;
             base.PhdAdoClass.CmdText = @"phdUser.upsert_Settings";
             base.PhdAdoClass.ExecuteNonQuery();
-            struc.Status = RecordStatus.Unchanged;
+            struc.Status = RecordStatus.Clean;
         }
 
 

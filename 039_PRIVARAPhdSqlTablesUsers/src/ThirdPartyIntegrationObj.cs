@@ -68,7 +68,7 @@ namespace PRIVARA.PhdSql.Tables.Users {
       public void Clear() {
          IntegrationId = 0; UserId = 0; Label = string.Empty;
          CmdArgs = string.Empty; RunTimeFolder = string.Empty;
-         Notes = string.Empty; Icon = string.Empty; Status = RecordStatus.Undefined;
+         Notes = string.Empty; Icon = string.Empty; Status = RecordStatus.Clean;
       }
 
       /// <summary>

@@ -150,17 +150,17 @@ namespace PRIVARA.PhdSql.Tables.Users
             UserThirdPartyIntegrationStruc returnStruc;
             switch (struc.Status)
             {
-                case RecordStatus.Added:
+                case RecordStatus.Insert:
                     // The upsert returns the key assigned by the database. For added rows it
                     // replaces any client-side IntegrationId.
                     struc.IntegrationId = UpsertTable(ref struc, PhdAdoClass);
                     returnStruc = struc;
                     break;
-                case RecordStatus.Changed:
+                case RecordStatus.Change:
                     UpsertTable(ref struc, PhdAdoClass);
                     returnStruc = struc;
                     break;
-                case RecordStatus.Deleted:
+                case RecordStatus.Delete:
                     deleteByPk(struc);
                     returnStruc = new UserThirdPartyIntegrationStruc();
                     break;
@@ -208,19 +208,19 @@ namespace PRIVARA.PhdSql.Tables.Users
                     savStruc = this.workList[x];
                     switch (savStruc.Status)
                     {
-                        case RecordStatus.Added:
+                        case RecordStatus.Insert:
                             savStruc.IntegrationId = UpsertTable(ref savStruc, base.PhdAdoClass);
                             this.workList[x] = savStruc;
                             break;
 
-                        case RecordStatus.Changed:
+                        case RecordStatus.Change:
                             UpsertTable(ref savStruc, base.PhdAdoClass);
                             this.workList[x] = savStruc;
                             break;
 
                         // Items marked Deleted are deleted but stay in workList with Deleted
                         // status.
-                        case RecordStatus.Deleted:
+                        case RecordStatus.Delete:
                             deleteByPk(savStruc);
                             break;
                     }
@@ -274,7 +274,7 @@ namespace PRIVARA.PhdSql.Tables.Users
             int id = phdAdo.ExecuterScalar<int>("phdUsers.PhdUser.update_ThirdPartyIntegration", CommandType.StoredProcedure);
             struc.IntegrationId = id;
             // Marking the record Unchanged keeps a later setAll from writing it again.
-            struc.Status = RecordStatus.Unchanged;
+            struc.Status = RecordStatus.Clean;
             return id;
         }
 

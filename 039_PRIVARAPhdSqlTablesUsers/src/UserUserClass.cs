@@ -165,7 +165,7 @@ namespace PRIVARA.PhdSql.Tables.Users
                     struc.UserId = UpsertTable(ref struc, PhdAdoClass);
                     retVal = struc;
                     break;
-                case RecordStatus.Update:
+                case RecordStatus.Change:
                     System.Diagnostics.Trace.WriteLine("Save user data Update, thread Id " + System.Threading.Thread.CurrentThread.ManagedThreadId.ToString());
                     UpsertTable(ref struc, PhdAdoClass);
                     retVal = struc;
@@ -231,7 +231,7 @@ namespace PRIVARA.PhdSql.Tables.Users
                                 struc.UserId = UpsertTable(ref struc, PhdAdoClass);
                                 workList[i] = struc;
                                 break;
-                            case RecordStatus.Update:
+                            case RecordStatus.Change:
                                 UpsertTable(ref struc, PhdAdoClass);
                                 workList[i] = struc;
                                 break;
@@ -335,7 +335,7 @@ namespace PRIVARA.PhdSql.Tables.Users
             // The last argument is the index of the last parameter, which SetupUpdate always adds
             // as outAutoId, so the returned value is that output; on update it is ignored.
             int retVal = phdAdo.ExecuteNonQueryOut("phdUsers.PhdUser.Upsert_User", CommandType.StoredProcedure, PhdAdoClass.Command.Parameters.Count - 1);
-            struc.Status = RecordStatus.Unchanged;
+            struc.Status = RecordStatus.Clean;
 
             return retVal;
         }

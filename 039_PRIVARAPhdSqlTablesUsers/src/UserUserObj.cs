@@ -91,7 +91,7 @@ namespace PRIVARA.PhdSql.Tables.Users {
          DatabaseLabel = string.Empty; CorpScenarioId = 0;
          ShowGraphTitle = false; UserProperty = string.Empty;
          SortId = -1; FilterId = -1; ShowGraphAnnotations = false;
-         Status = RecordStatus.Undefined;
+         Status = RecordStatus.Clean;
       }
 
       /// <summary>

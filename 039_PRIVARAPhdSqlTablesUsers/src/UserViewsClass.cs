@@ -216,23 +216,23 @@ namespace PRIVARA.PhdSql.Tables.Users {
           // Process changed and new 
           for (int ndx = workList.Count - 1; ndx >= 0; ndx--) {
             switch (workList[ndx].Status) {
-              case RecordStatus.IsCurrent:
+              case RecordStatus.Clean:
                 // only Content needs to be touched on current Views
                  SetContents(workList[ndx].ViewContent, workList[ndx].ViewsXamlId);
                 break;
-              case RecordStatus.IsNew:
+              case RecordStatus.Insert:
                 // A new view gets its id from the insert before its contents are saved, because
                 // SetContents attaches new contents to that id.
                 workList[ndx].ViewsXamlId = InsertLayout(ndx);
                 SetContents(workList[ndx].ViewContent, workList[ndx].ViewsXamlId);
-                workList[ndx].Status = RecordStatus.IsCurrent;
+                workList[ndx].Status = RecordStatus.Clean;
                 break;
-              case RecordStatus.IsChanged:
+              case RecordStatus.Change:
                 UpsertLayout(ndx);
                 SetContents(workList[ndx].ViewContent, workList[ndx].ViewsXamlId);
-                workList[ndx].Status = RecordStatus.IsCurrent;
+                workList[ndx].Status = RecordStatus.Clean;
                 break;
-              case RecordStatus.IsDeleted:
+              case RecordStatus.Delete:
                 struc = workList[ndx];
                 DeleteByPk(ref struc);
                 workList.RemoveAt(ndx);
@@ -274,16 +274,16 @@ namespace PRIVARA.PhdSql.Tables.Users {
       for (int ndx2 = contentList.Count - 1; ndx2 >= 0; ndx2--) {
         content = contentList[ndx2];
         switch (content.Status) {
-          case RecordStatus.IsNew:
+          case RecordStatus.Insert:
             // New contents are bound to the parent view id before the upsert, whose output becomes
             // their ViewContentId.
             content.ViewsXmalId = newId;
             content.ViewContentId = UpdateContent(ref content);
             break;
-          case RecordStatus.IsChanged:
+          case RecordStatus.Change:
             UpdateContent(ref content);
             break;
-          case RecordStatus.IsDeleted:
+          case RecordStatus.Delete:
             UpdateContent(ref content);
             contentList.RemoveAt(ndx2);
             break;
@@ -308,7 +308,7 @@ namespace PRIVARA.PhdSql.Tables.Users {
       PhdAdoClass.AddInputParameter<int>("inStatus", (int)struc.Status);
       PhdAdoClass.AddOutputParameter<int>("OutAutoId");
       int outValue = PhdAdoClass.ExecuteNonQueryOut("phdUser.Upsert_ViewContent", CommandType.StoredProcedure, PhdAdoClass.Command.Parameters.Count - 1);
-      struc.Status = RecordStatus.IsCurrent;
+      struc.Status = RecordStatus.Clean;
       return outValue;
     }
 
@@ -345,7 +345,7 @@ namespace PRIVARA.PhdSql.Tables.Users {
       UserViewsStruc struc = new UserViewsStruc();
       struc = workList[ndx];
       PhdAdoClass.clearParameters();
-      if (struc.Status == RecordStatus.IsChanged) {
+      if (struc.Status == RecordStatus.Change) {
         PhdAdoClass.AddInputParameter<int>("inViewXamlId", struc.ViewsXamlId);
         PhdAdoClass.AddInputParameter<int>("inCurrentUserId", currentUser.CurrentUserId);
       }
@@ -360,7 +360,7 @@ namespace PRIVARA.PhdSql.Tables.Users {
       PhdAdoClass.AddInputParameter<String>("inViewXaml", struc.ViewXaml);
       PhdAdoClass.AddInputParameter<int>("inSelectedForm", struc.SelectedForm);
       PhdAdoClass.AddInputParameter<int>("inActiveForm", struc.ActiveForm);
-      if (struc.Status == RecordStatus.IsNew) {
+      if (struc.Status == RecordStatus.Insert) {
         PhdAdoClass.AddOutputParameter<int>("ViewId");
       }
     }
@@ -401,7 +401,7 @@ namespace PRIVARA.PhdSql.Tables.Users {
     protected override void ListChangeEventHandler(Object sender, UserViewsStruc data) {
       var eventArgs = new PRIVARA.EventManager.PhdDbEventArgs<UserViewsStruc>(data, "UserViewsList");
       evMgr.Fire<UserViewsEvEnum, PRIVARA.EventManager.PhdDbEventArgs<UserViewsStruc>>(UserViewsEvEnum.UserViewsListChanged, this, eventArgs);
-      if (data.Status == RecordStatus.IsDeleted) {
+      if (data.Status == RecordStatus.Delete) {
         WorkList.saveToDeleted(data);
       }
       workList.ListDirty = true;

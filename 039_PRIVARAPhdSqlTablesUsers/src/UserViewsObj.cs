@@ -68,7 +68,7 @@ namespace PRIVARA.PhdSql.Tables.Users {
          } else {
             ViewContent.Clear();
          }
-         Status = RecordStatus.Undefined;
+         Status = RecordStatus.Clean;
       }
 
       /// <summary>

@@ -43,7 +43,7 @@ namespace PRIVARA.PhdSql.Tables.Users
          this.Key3 = string.Empty;
          this.Control = false;
          this.Shift = false;
-         this.Status = RecordStatus.PRISTINE;
+         this.Status = RecordStatus.Clean;
       }
 
       /// <summary>
@@ -76,7 +76,7 @@ namespace PRIVARA.PhdSql.Tables.Users
          this.userId = -1;
          this.ElementId = string.Empty;
          this.KeyTip = string.Empty;
-         this.Status = RecordStatus.PRISTINE;
+         this.Status = RecordStatus.Clean;
       }
 
       /// <summary>
@@ -125,7 +125,7 @@ namespace PRIVARA.PhdSql.Tables.Users
             PersistenceControlsList.Clear();
          }
 
-         Status = RecordStatus.PRISTINE;
+         Status = RecordStatus.Clean;
       }
 
       #endregion
@@ -252,7 +252,7 @@ namespace PRIVARA.PhdSql.Tables.Users
             PersistenceSettingsList.Clear();
          }
 
-         Status = RecordStatus.PRISTINE;
+         Status = RecordStatus.Clean;
       }
 
       #endregion
@@ -367,7 +367,7 @@ namespace PRIVARA.PhdSql.Tables.Users
          Id = Guid.NewGuid();
          PropertyInfo = string.Empty;
          Value = string.Empty;
-         Status = RecordStatus.PRISTINE;
+         Status = RecordStatus.Clean;
       }
 
       #endregion

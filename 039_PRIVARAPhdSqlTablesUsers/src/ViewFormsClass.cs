@@ -82,11 +82,11 @@ namespace PRIVARA.PhdSql.Tables.Users {
           for (int ndx = 0; ndx < workList.Count; ndx++) {
             struc = workList[ndx];
             switch (struc.Status) {
-              case RecordStatus.IsNew:
+              case RecordStatus.Insert:
                 struc.FormsXamlId = UpsertTable(ref struc, PhdAdoClass);
                 workList[ndx] = struc;
                 break;
-              case RecordStatus.IsChanged:
+              case RecordStatus.Change:
                 UpsertTable(ref struc, PhdAdoClass);
                 workList[ndx] = struc;
                 break;
@@ -126,17 +126,17 @@ namespace PRIVARA.PhdSql.Tables.Users {
             opened = true;
           }
           switch (struc.Status) {
-            case RecordStatus.IsNew:
+            case RecordStatus.Insert:
               struc.FormsXamlId = UpsertTable(ref struc, PhdAdoClass);
               ndx = workList.BinarySearch(struc);
               // A miss gives the complement of the insertion point, so ~ndx keeps the list sorted
               // for later binary searches.
               workList.Insert(~ndx, struc);
               break;
-            case RecordStatus.IsChanged:
+            case RecordStatus.Change:
               UpsertTable(ref struc, PhdAdoClass);
               break;
-            case RecordStatus.IsDeleted:
+            case RecordStatus.Delete:
               DeleteByPk(struc);
               break;
           }
@@ -177,7 +177,7 @@ namespace PRIVARA.PhdSql.Tables.Users {
         idList.Append(workList.DeletedList[ndx].FormsXamlId.ToString());
       }
       for (int ndx = workList.Count - 1; ndx >= 0; ndx--) {
-        if (workList[ndx].Status == RecordStatus.IsDeleted) {
+        if (workList[ndx].Status == RecordStatus.Delete) {
           if (idList.Length > 0) {
             idList.Append(", ");
           }
@@ -215,7 +215,7 @@ namespace PRIVARA.PhdSql.Tables.Users {
       SetupUpdate(struc, phdAdo);
       // Index 7 is the outAutoId output, the eighth parameter added in SetupUpdate.
       int outVal= phdAdo.ExecuteNonQueryOut("PhdUser.Upsert_ViewForms", System.Data.CommandType.StoredProcedure, 7);
-      struc.Status = RecordStatus.IsCurrent;
+      struc.Status = RecordStatus.Clean;
       return outVal;
     }
     private void PrepRead() {
@@ -303,7 +303,7 @@ namespace PRIVARA.PhdSql.Tables.Users {
     protected override void ListChangeEventHandler(Object sender, ViewFormsStruc data) {
       var eventArgs = new PhdDbEventArgs<ViewFormsStruc>(data, "ViewFormsList");
       evMgr.Fire<ViewFormsEvEnum, PhdDbEventArgs<ViewFormsStruc>>(ViewFormsEvEnum.ViewFormsListChanged, this, eventArgs);
-      if (data.Status == RecordStatus.IsDeleted) {
+      if (data.Status == RecordStatus.Delete) {
         WorkList.saveToDeleted(data);
       }
       workList.ListDirty = true;

@@ -58,7 +58,7 @@ namespace PRIVARA.PhdSql.Tables.Users {
          Description = string.Empty;
          DoNotDelete = false; 
          FormType = FormTypeEnum.Undefined;
-         Status = RecordStatus.Undefined;
+         Status = RecordStatus.Clean;
       }
       /// <summary>
       /// A null or differently typed argument throws here.

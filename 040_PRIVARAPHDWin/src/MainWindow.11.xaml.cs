@@ -225,7 +225,7 @@ namespace PRIVARA.PHDWin
         /// </summary>
         private bool PromptToSaveCase(string message = null)
         {
-            if (CurrentCaseCl.Instance.Dirty != RecordStatus.Unchanged)
+            if (CurrentCaseCl.Instance.Dirty != RecordStatus.Clean)
             {
                 var result = CurrentCaseCl.Instance.RequestSave(true, message);
                 if (result == SaveActions.Cancel) return false;

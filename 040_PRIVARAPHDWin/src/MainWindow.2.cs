@@ -742,7 +742,7 @@ public partial class MainWindow : IMainWindow, IReloadCase, IGraphLoader, IDockP
         }
         catch (Exception ex)
         {
-            LogCl.Instance.LogMsg(LogSubsysEnum.Gui, LogLevelEnum.Error, 0, 0, "MainWindow.LoadLayout", new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo(true));
+            LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "MainWindow.LoadLayout", new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo(true));
         }
         finally
         {

@@ -147,12 +147,12 @@ namespace PRIVARA.PHDWin
 			if (_commandsLoaded)
 				return;
 
-			LogCl.Instance.LogMsg(LogSubsysEnum.VIS, LogLevelEnum.EXTRA_DETAIL, 0, 0, "MainWindow.LoadCommands", new StackFrame(0, true).GetFileLineNumber(), "Start of LoadCommands");
+			LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "MainWindow.LoadCommands", new StackFrame(0, true).GetFileLineNumber(), "Start of LoadCommands");
 			_commandsLoaded = true;
 
 			CaseListViewModel.Instance.SearchCaseListCommand = new DelegateCommand(SearchCaseList);
 
-			LogCl.Instance.LogMsg(LogSubsysEnum.VIS, LogLevelEnum.EXTRA_DETAIL, 0, 0, "MainWindow.LoginSucceeded", new StackFrame(0, true).GetFileLineNumber(), "Before NextCaseButton");
+			LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "MainWindow.LoginSucceeded", new StackFrame(0, true).GetFileLineNumber(), "Before NextCaseButton");
 			NextCaseButton.Command = CurrentCaseCl.NextCase;
 			PreviousCaseButton.Command = CurrentCaseCl.PrevCase;
 			PreviousBookmarkButton.Command = CurrentCaseCl.PrevBookmark;
@@ -160,7 +160,7 @@ namespace PRIVARA.PHDWin
 			CaseSaveToolBarButton.Command = CurrentCaseCl.SaveCase;
 			CaseRestoreToolBarButton.Command = CurrentCaseCl.RestoreCase;
 
-			LogCl.Instance.LogMsg(LogSubsysEnum.VIS, LogLevelEnum.EXTRA_DETAIL, 0, 0, "MainWindow.LoginSucceeded", new StackFrame(0, true).GetFileLineNumber(), "Before SearchButton");
+			LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "MainWindow.LoginSucceeded", new StackFrame(0, true).GetFileLineNumber(), "Before SearchButton");
 			SearchButton.Command = CaseListViewModel.Instance.SearchCaseListCommand;
 
 
@@ -175,7 +175,7 @@ namespace PRIVARA.PHDWin
             CaseRestoreToolBarButton.Click += Button_Click;
             SearchButton.Click += Button_Click;
 
-			LogCl.Instance.LogMsg(LogSubsysEnum.VIS, LogLevelEnum.EXTRA_DETAIL, 0, 0, "MainWindow.LoginSucceeded", new StackFrame(0, true).GetFileLineNumber(), "Before ManageBookmarksButton");
+			LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "MainWindow.LoginSucceeded", new StackFrame(0, true).GetFileLineNumber(), "Before ManageBookmarksButton");
 			ManageBookmarksButton.Command = CaseListViewModel.Instance.OpenBookmarksCommand;
 			InvertSelectionButton.Command = CaseListViewModel.Instance.InvertSelectionCommand;
 			SelectActiveButton.Command = CaseListViewModel.Instance.SelectActiveCommand;
@@ -189,7 +189,7 @@ namespace PRIVARA.PHDWin
 			LclEvent.addEventItem("RefreshAfterImport", _onRefreshAfterImport);
 
 			CaseListViewModel.Instance.AnyUnitCaseCreated += AnyUnitCaseCreated;
-			LogCl.Instance.LogMsg(LogSubsysEnum.VIS, LogLevelEnum.EXTRA_DETAIL, 0, 0, "MainWindow.LoginSucceeded", new StackFrame(0, true).GetFileLineNumber(), "End of LoadCommands");
+			LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "MainWindow.LoginSucceeded", new StackFrame(0, true).GetFileLineNumber(), "End of LoadCommands");
 		}
 
 
@@ -228,7 +228,7 @@ namespace PRIVARA.PHDWin
 		{
 			try
 			{
-				LogCl.Instance.LogMsg(LogSubsysEnum.VIS, LogLevelEnum.EXTRA_DETAIL, 0, 0, "MainWindow.OnLoginSuccess", new StackFrame(0, true).GetFileLineNumber(), "Start of OnLoginSuccess");
+				LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "MainWindow.OnLoginSuccess", new StackFrame(0, true).GetFileLineNumber(), "Start of OnLoginSuccess");
 				if (CurrentUserClass.Instance.ProjectId > 0)
 					_ = Common.CurrentUser.OpenStartPage;
 
@@ -266,19 +266,19 @@ namespace PRIVARA.PHDWin
 				scenarioManagerData.Initialized = false;
 				scenarioManagerData.Initialize();
 
-				LogCl.Instance.LogMsg(LogSubsysEnum.VIS, LogLevelEnum.EXTRA_DETAIL, 0, 0, "MainWindow.OnLoginSuccess", new StackFrame(0, true).GetFileLineNumber(), "Loading CorpProductViewModel");
+				LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "MainWindow.OnLoginSuccess", new StackFrame(0, true).GetFileLineNumber(), "Loading CorpProductViewModel");
 				CorpProductViewModel.Instance.Load();
 
-				LogCl.Instance.LogMsg(LogSubsysEnum.VIS, LogLevelEnum.EXTRA_DETAIL, 0, 0, "MainWindow.OnLoginSuccess", new StackFrame(0, true).GetFileLineNumber(), "Before LoginSucceeded");
+				LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "MainWindow.OnLoginSuccess", new StackFrame(0, true).GetFileLineNumber(), "Before LoginSucceeded");
 				// LoginSucceeded relies on the caches cleared above, and on scenarios and products
 				// being reloaded before it builds lists and reports.
 				LoginSucceeded();
 				LoadIntegrations();
-				LogCl.Instance.LogMsg(LogSubsysEnum.VIS, LogLevelEnum.EXTRA_DETAIL, 0, 0, "MainWindow.OnLoginSuccess", new StackFrame(0, true).GetFileLineNumber(), "After LoginSucceeded");
+				LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "MainWindow.OnLoginSuccess", new StackFrame(0, true).GetFileLineNumber(), "After LoginSucceeded");
 			}
 			catch (Exception e)
 			{
-				LogCl.Instance.GuiLogError(e, true, LogSubsysEnum.VIS, LogLevelEnum.SEVERE_ERROR, 0, 0, "OnLoginSuccess");
+				LogCl.Instance.GuiLogError(e, true, LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "OnLoginSuccess");
 				Close();
 			}
 			// This method always returns false, whether setup succeeded or failed.
@@ -338,7 +338,7 @@ namespace PRIVARA.PHDWin
 		/// </summary>
 		private void OnLoginWindowClosed()
 		{
-			LogCl.Instance.LogMsg(LogSubsysEnum.VIS, LogLevelEnum.EXTRA_DETAIL, 0, 0, "MainWindow.OnLoginWindowClosed", new StackFrame(0, true).GetFileLineNumber(), "Start of OnLoginWindowClosed");
+			LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "MainWindow.OnLoginWindowClosed", new StackFrame(0, true).GetFileLineNumber(), "Start of OnLoginWindowClosed");
 			if (_loginScreen != null)
 			{
 				_loginScreen.Closed -= (o, t) => OnLoginWindowClosed();
@@ -376,7 +376,7 @@ namespace PRIVARA.PHDWin
 				{
 					Source = CaseListViewModel.Instance
 				});
-			LogCl.Instance.LogMsg(LogSubsysEnum.VIS, LogLevelEnum.EXTRA_DETAIL, 0, 0, "MainWindow.OnLoginWindowClosed", new StackFrame(0, true).GetFileLineNumber(), "End of OnLoginWindowClosed");
+			LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "MainWindow.OnLoginWindowClosed", new StackFrame(0, true).GetFileLineNumber(), "End of OnLoginWindowClosed");
 		}
 
 		public bool IsWindowTopMost()
@@ -483,7 +483,7 @@ namespace PRIVARA.PHDWin
 		}
 		private void LoginSucceeded()
 		{
-			LogCl.Instance.LogMsg(LogSubsysEnum.VIS, LogLevelEnum.EXTRA_DETAIL, 0, 0, "MainWindow.LoginSucceeded", new StackFrame(0, true).GetFileLineNumber(), "Start of LoginSucceeded");
+			LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "MainWindow.LoginSucceeded", new StackFrame(0, true).GetFileLineNumber(), "Start of LoginSucceeded");
 			// Only a re-login needs to tear down the panes, the single-user economic view and the
 			// reports left over from the previous session. On the first login these steps are
 			// skipped.
@@ -507,19 +507,19 @@ namespace PRIVARA.PHDWin
 			CaseListCl.Instance.SetReload = CaseListViewModel.Instance.RefreshCaseList;
 			_lvm = null;
 			IsEnabled = true;
-			LogCl.Instance.LogMsg(LogSubsysEnum.VIS, LogLevelEnum.EXTRA_DETAIL, 0, 0, "MainWindow.LoginSucceeded", new StackFrame(0, true).GetFileLineNumber(), "Before LoadCommands");
+			LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "MainWindow.LoginSucceeded", new StackFrame(0, true).GetFileLineNumber(), "Before LoadCommands");
 			LoadCommands();
-			LogCl.Instance.LogMsg(LogSubsysEnum.VIS, LogLevelEnum.EXTRA_DETAIL, 0, 0, "MainWindow.LoginSucceeded", new StackFrame(0, true).GetFileLineNumber(), "Before PrepareLists");
+			LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "MainWindow.LoginSucceeded", new StackFrame(0, true).GetFileLineNumber(), "Before PrepareLists");
 			PrepareLists();
-			LogCl.Instance.LogMsg(LogSubsysEnum.VIS, LogLevelEnum.EXTRA_DETAIL, 0, 0, "MainWindow.LoginSucceeded", new StackFrame(0, true).GetFileLineNumber(), "Before ReportViewModel LoadData");
+			LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "MainWindow.LoginSucceeded", new StackFrame(0, true).GetFileLineNumber(), "Before ReportViewModel LoadData");
 			ReportViewModel.Instance.LoadData();
-			LogCl.Instance.LogMsg(LogSubsysEnum.VIS, LogLevelEnum.EXTRA_DETAIL, 0, 0, "MainWindow.LoginSucceeded", new StackFrame(0, true).GetFileLineNumber(), "Before LoadReports");
+			LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "MainWindow.LoginSucceeded", new StackFrame(0, true).GetFileLineNumber(), "Before LoadReports");
 			LoadReports();
 
 			if (CurrentUser != null)
 				CurrentUser.Initialized = true;
 
-			LogCl.Instance.LogMsg(LogSubsysEnum.VIS, LogLevelEnum.EXTRA_DETAIL, 0, 0, "MainWindow.LoginSucceeded", new StackFrame(0, true).GetFileLineNumber(), "Before BuildPhaseErrorList");
+			LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "MainWindow.LoginSucceeded", new StackFrame(0, true).GetFileLineNumber(), "Before BuildPhaseErrorList");
 			// Errors are only collected here. They are shown later through ValidatePhase or
 			// DisplayPhaseErrorList.
 			BuildPhaseErrorList();
@@ -532,7 +532,7 @@ namespace PRIVARA.PHDWin
 			SetRibbonTabItem("CasesTab");
 			Common.CurrentUser.DisplayAPI = true;
 			InitializeKeyboardFocus();
-			LogCl.Instance.LogMsg(LogSubsysEnum.VIS, LogLevelEnum.EXTRA_DETAIL, 0, 0, "MainWindow.LoginSucceeded", new StackFrame(0, true).GetFileLineNumber(), "End of LoginSucceeded");
+			LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "MainWindow.LoginSucceeded", new StackFrame(0, true).GetFileLineNumber(), "End of LoginSucceeded");
 		}
 
 		private void InitializeLogging()
@@ -553,7 +553,7 @@ namespace PRIVARA.PHDWin
 					}
 					catch (Exception ex)
 					{
-						LogCl.Instance.GuiLogError(ex.ExceptionInfo(true), true, LogSubsysEnum.VIS, LogLevelEnum.SEVERE_ERROR, 0, 0, "InitializeLogging");
+						LogCl.Instance.GuiLogError(ex.ExceptionInfo(true), true, LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "InitializeLogging");
 					}
 				}
 			}

@@ -411,7 +411,7 @@ namespace PRIVARA.PHDWin {
 							"Error Closing Case in ecoengine. ",
 							Environment.NewLine,
 							CaseEco.Instance.LastError
-						}), true, LogSubsysEnum.Other, LogLevelEnum.High);
+						}), true, LogSubsysEnum.GUI, LogLevelEnum.Info);
 				}
 			}
 
@@ -423,7 +423,7 @@ namespace PRIVARA.PHDWin {
 						{
 							"Error Closing Scenario in ecoengine. ", Environment.NewLine,
 							CaseEco.Instance.LastError
-						}), true, LogSubsysEnum.Other, LogLevelEnum.High);
+						}), true, LogSubsysEnum.GUI, LogLevelEnum.Info);
 					base.Close();
 				}
 			}
@@ -448,7 +448,7 @@ namespace PRIVARA.PHDWin {
 						{
 							"Error Closing Scenario in ecoengine. ", Environment.NewLine,
 							CaseEco.Instance.LastError
-						}), true, LogSubsysEnum.Other, LogLevelEnum.High);
+						}), true, LogSubsysEnum.GUI, LogLevelEnum.Info);
 					base.Close();
 				}
 
@@ -464,7 +464,7 @@ namespace PRIVARA.PHDWin {
 							{
 								"Error opening Scenario in ecoengine. ", Environment.NewLine,
 								CaseEco.Instance.LastError
-							}), true, LogSubsysEnum.Other, LogLevelEnum.High);
+							}), true, LogSubsysEnum.GUI, LogLevelEnum.Info);
 						base.Close();
 					}
 					else {

@@ -389,7 +389,7 @@ namespace PRIVARA.PHDWin
                 ViewXaml = string.Empty,
                 ProtectionLevel = ProtectionLevels.UserAndGlobal
             };
-            vm.Dirty = RecordStatus.RecordNew;
+            vm.Dirty = RecordStatus.Insert;
 
             dMgr.Show(vm);
         }

@@ -344,7 +344,7 @@ namespace PRIVARA.PHDWin
 
 		public void OnLoadSelectedViewLayout(FormTypeEnum? selectedFormType, int? selectedFormId)
 		{
-			LogCl.Instance.LogMsg(LogSubsysEnum.Gui, LogLevelEnum.Normal, 0, 0, "MainWindow.LoadSelectedViewLayout",
+			LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "MainWindow.LoadSelectedViewLayout",
 				new StackFrame(0, true).GetFileLineNumber(), "Start of LayoutsEditorSelectionChanged");
 			_missingForms.Clear();
 
@@ -379,7 +379,7 @@ namespace PRIVARA.PHDWin
 				//mark the view as used
 				CurrentUserClass.Instance.CurrentViewId = _lvm.SelectedItem.ViewsXamlId;
 
-				LogCl.Instance.LogMsg(LogSubsysEnum.Gui, LogLevelEnum.Normal, 0, 0, "MainWindow.LoadSelectedViewLayout", new StackFrame(0, true).GetFileLineNumber(), $"Before LoadLayout");
+				LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "MainWindow.LoadSelectedViewLayout", new StackFrame(0, true).GetFileLineNumber(), $"Before LoadLayout");
 
 				ViewsLoader.ClearUnpinnedPanesLayouts();
 
@@ -389,12 +389,12 @@ namespace PRIVARA.PHDWin
 				{
 					LoadLayout(_lvm.SelectedItem);
 				}
-				LogCl.Instance.LogMsg(LogSubsysEnum.Gui, LogLevelEnum.Normal, 0, 0, "MainWindow.LoadSelectedViewLayout", new StackFrame(0, true).GetFileLineNumber(), $"After LoadLayout");
+				LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "MainWindow.LoadSelectedViewLayout", new StackFrame(0, true).GetFileLineNumber(), $"After LoadLayout");
 
 				//mark the search view
 				SearchableViewsViewModel.Instance.SelectedView = _lvm.SelectedItem;
 
-				LogCl.Instance.LogMsg(LogSubsysEnum.Gui, LogLevelEnum.Normal, 0, 0, "MainWindow.LoadSelectedViewLayout",
+				LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "MainWindow.LoadSelectedViewLayout",
 					new StackFrame(0, true).GetFileLineNumber(), "End of LayoutsEditorSelectionChanged");
 
 				UcEditForm.DelayLoadingContentOnOpeningView = true;

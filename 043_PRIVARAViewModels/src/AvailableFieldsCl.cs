@@ -571,7 +571,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception exc)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.Default, LogLevelEnum.Unclassified, 0L, 0L, "AvailableFieldsCl.fillGeneralInfo", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), exc.ExceptionInfo(true));
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0L, 0L, "AvailableFieldsCl.fillGeneralInfo", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), exc.ExceptionInfo(true));
             }
 
         }

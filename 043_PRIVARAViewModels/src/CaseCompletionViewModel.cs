@@ -154,10 +154,10 @@ namespace PRIVARA.ViewModels
             {
                 // Deleting an unsaved new record makes it clean so that nothing is written; any
                 // other change keeps it as NewRecord.
-                if (_workStruc.Status == RecordStatus.NewRecord)
+                if (_workStruc.Status == RecordStatus.Insert)
                 {
-                    if (value == RecordStatus.Deleted)
-                        base.Dirty = RecordStatus.CleanRecord;
+                    if (value == RecordStatus.Delete)
+                        base.Dirty = RecordStatus.Clean;
                 }
                 else
                 {
@@ -198,7 +198,7 @@ namespace PRIVARA.ViewModels
                         continue;
 
                     // Loaded rows start clean so that loading does not count as an edit.
-                    workClass.Dirty = RecordStatus.CleanRecord;
+                    workClass.Dirty = RecordStatus.Clean;
                     pList.Add(workClass);
 
                 }

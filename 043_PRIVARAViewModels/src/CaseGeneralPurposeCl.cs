@@ -30,7 +30,7 @@ namespace PRIVARA.ViewModels
                     RaisePropertyChanged("CaseCaseId");
                     // Every setter marks the row Modified only when the value actually changes, so
                     // assigning the same value leaves Dirty as it was.
-                    Dirty = RecordStatus.Modified;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -45,7 +45,7 @@ namespace PRIVARA.ViewModels
                 {
                     _latitude = value;
                     RaisePropertyChanged("Latitude");
-                    Dirty = RecordStatus.Modified;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -60,7 +60,7 @@ namespace PRIVARA.ViewModels
                 {
                     _longitude = value;
                     RaisePropertyChanged("Longitude");
-                    Dirty = RecordStatus.Modified;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -75,7 +75,7 @@ namespace PRIVARA.ViewModels
                 {
                     _location = value;
                     RaisePropertyChanged("Location");
-                    Dirty = RecordStatus.Modified;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -90,7 +90,7 @@ namespace PRIVARA.ViewModels
                 {
                     _gradient = value;
                     RaisePropertyChanged("Gradient");
-                    Dirty = RecordStatus.Modified;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -105,7 +105,7 @@ namespace PRIVARA.ViewModels
                 {
                     _tubingInnerDiameter = value;
                     RaisePropertyChanged("TubingInnerDiameter");
-                    Dirty = RecordStatus.Modified;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -120,7 +120,7 @@ namespace PRIVARA.ViewModels
                 {
                     _totalDepth = value;
                     RaisePropertyChanged("TotalDepth");
-                    Dirty = RecordStatus.Modified;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -135,7 +135,7 @@ namespace PRIVARA.ViewModels
                 {
                     _azimuth = value;
                     RaisePropertyChanged("Azimuth");
-                    Dirty = RecordStatus.Modified;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -150,7 +150,7 @@ namespace PRIVARA.ViewModels
                 {
                     _gasGather = value;
                     RaisePropertyChanged("GasGather");
-                    Dirty = RecordStatus.Modified;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -165,7 +165,7 @@ namespace PRIVARA.ViewModels
                 {
                     _oilGather = value;
                     RaisePropertyChanged("OilGather");
-                    Dirty = RecordStatus.Modified;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -180,7 +180,7 @@ namespace PRIVARA.ViewModels
                 {
                     _area = value;
                     RaisePropertyChanged("Area");
-                    Dirty = RecordStatus.Modified;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -332,7 +332,7 @@ namespace PRIVARA.ViewModels
                     var ciNew = (CaseGeneralPurposeCl)doWork;
                     // Reset after conversion because the initialiser in the cast marked the new
                     // row Modified.
-                    ciNew.Dirty = RecordStatus.Unmodified;
+                    ciNew.Dirty = RecordStatus.Clean;
 
                     pList.Add(ciNew); // add at end of current list
                 }
@@ -368,7 +368,7 @@ namespace PRIVARA.ViewModels
                 foreach (CaseGeneralPurposeStruc doWork in workCl.WorkList)
                 {
                     var ciNew = (CaseGeneralPurposeCl)doWork;
-                    ciNew.Dirty = RecordStatus.Unmodified;
+                    ciNew.Dirty = RecordStatus.Clean;
 
                     pList.Add(ciNew); // add at end of current list
                 }
@@ -396,7 +396,7 @@ namespace PRIVARA.ViewModels
                 CopyToLocal(pku, this);
                 // CopyToLocal went through the setters and marked the row Modified, so it is set
                 // back to Unmodified.
-                Dirty = RecordStatus.Unmodified;
+                Dirty = RecordStatus.Clean;
             }
             catch (Exception e)
             {
@@ -417,33 +417,33 @@ namespace PRIVARA.ViewModels
                 for (int i = (pList.Count - 1); i >= 0; i--)
                 {
                     var vw = pList[i];
-                    if (vw.Dirty != RecordStatus.Unmodified)
+                    if (vw.Dirty != RecordStatus.Clean)
                     {
                         CaseGeneralPurposeStruc pku = new CaseGeneralPurposeStruc();
                         PrimeUnique(ref pku, vw);
-                        if (vw.Dirty == RecordStatus.Modified)
+                        if (vw.Dirty == RecordStatus.Change)
                         {
                             // This lookup result is replaced on the next line; the row written
                             // back is the struct built from the view row.
                             pku = workCl.WorkList[pku];
                             pku = (CaseGeneralPurposeStruc)vw;
-                            pku.Status = RecordStatus.Modified;
+                            pku.Status = RecordStatus.Change;
                             workCl.WorkList[pku] = pku;
                         }
-                        else if (vw.Dirty == RecordStatus.Inserted)
+                        else if (vw.Dirty == RecordStatus.Insert)
                         {
                             pku = (CaseGeneralPurposeStruc)vw;
                             pku.NextInsertedId = workCl.NextInsertedId;
-                            pku.Status = RecordStatus.Inserted;
+                            pku.Status = RecordStatus.Insert;
                             workCl.WorkList.Add(pku);
                         }
                         // Deleted is tested separately from the Modified/Inserted chain, but Dirty
                         // holds only one status, so at most one branch runs.
-                        if (vw.Dirty == RecordStatus.Deleted)
+                        if (vw.Dirty == RecordStatus.Delete)
                         {
                             pku = (CaseGeneralPurposeStruc)vw;
                             pku = workCl.WorkList[pku];
-                            pku.Status = RecordStatus.Deleted;
+                            pku.Status = RecordStatus.Delete;
                         }
                     }
                 }
@@ -462,28 +462,28 @@ namespace PRIVARA.ViewModels
             {
                 CaseGeneralPurposeStruc pku = new CaseGeneralPurposeStruc();
                 PrimeUnique(ref pku, this);
-                if (Dirty == RecordStatus.Modified)
+                if (Dirty == RecordStatus.Change)
                 {
                     pku = workCl.WorkList[pku];
                     CopyToDB(this, ref pku);
-                    pku.Status = RecordStatus.Modified;
+                    pku.Status = RecordStatus.Change;
                     // setById writes the row to the store and its returned struct is what goes
                     // back into WorkList.
                     workCl.WorkList[pku] = workCl.setById(pku);
 
                 }
-                else if (Dirty == RecordStatus.Inserted)
+                else if (Dirty == RecordStatus.Insert)
                 {
                     CopyToDB(this, ref pku);
                     pku.NextInsertedId = workCl.NextInsertedId;
-                    pku.Status = RecordStatus.Inserted;
+                    pku.Status = RecordStatus.Insert;
                     workCl.WorkList.Add(pku);
                 }
-                if (Dirty == RecordStatus.Deleted)
+                if (Dirty == RecordStatus.Delete)
                 {
                     pku = (CaseGeneralPurposeStruc)this;
                     pku = workCl.WorkList[pku];
-                    pku.Status = RecordStatus.Deleted;
+                    pku.Status = RecordStatus.Delete;
                     workCl.WorkList.Remove(pku);
                 }
             }
@@ -506,29 +506,29 @@ namespace PRIVARA.ViewModels
                 for (int i = (pList.Count - 1); i >= 0; i--)
                 {
                     var vw = pList[i];
-                    if (vw.Dirty != RecordStatus.Unmodified)
+                    if (vw.Dirty != RecordStatus.Clean)
                     {
                         CaseGeneralPurposeStruc pku = new CaseGeneralPurposeStruc();
                         PrimeUnique(ref pku, vw);
-                        if (vw.Dirty == RecordStatus.Modified)
+                        if (vw.Dirty == RecordStatus.Change)
                         {
                             pku = workCl.WorkList[pku];
                             pku = (CaseGeneralPurposeStruc)vw;
-                            pku.Status = RecordStatus.Modified;
+                            pku.Status = RecordStatus.Change;
                             pku = workCl.setById(pku);
                             workCl.WorkList[pku] = pku;
                         }
-                        else if (vw.Dirty == RecordStatus.Inserted)
+                        else if (vw.Dirty == RecordStatus.Insert)
                         {
                             pku = (CaseGeneralPurposeStruc)vw;
                             pku.NextInsertedId = workCl.NextInsertedId;
-                            pku.Status = RecordStatus.Inserted;
+                            pku.Status = RecordStatus.Insert;
                             pku = workCl.setById(pku);
                         }
-                        if (vw.Dirty == RecordStatus.Deleted)
+                        if (vw.Dirty == RecordStatus.Delete)
                         {
                             pku = (CaseGeneralPurposeStruc)vw;
-                            pku.Status = RecordStatus.Deleted;
+                            pku.Status = RecordStatus.Delete;
                             pku = workCl.setById(pku);
                             workCl.WorkList.Remove(pku);
                             // The deleted-row tracking list is cleared because the delete was
@@ -550,7 +550,7 @@ namespace PRIVARA.ViewModels
         {
             try
             {
-                if (Dirty != RecordStatus.Unmodified)
+                if (Dirty != RecordStatus.Clean)
                 {
                     // Update runs first and already stages the row in WorkList before the branches
                     // below send it through setById.
@@ -558,28 +558,28 @@ namespace PRIVARA.ViewModels
                     // This struct is not primed with CaseCaseId, so the WorkList lookups below use
                     // a default key.
                     CaseGeneralPurposeStruc pku = new CaseGeneralPurposeStruc();
-                    if (Dirty == RecordStatus.Modified)
+                    if (Dirty == RecordStatus.Change)
                     {
                         pku = workCl.WorkList[pku];
 
                         pku = (CaseGeneralPurposeStruc)this;
-                        pku.Status = RecordStatus.Modified;
+                        pku.Status = RecordStatus.Change;
                         pku = workCl.setById(pku);
                         workCl.WorkList[pku] = pku;
                     }
-                    else if (Dirty == RecordStatus.Inserted)
+                    else if (Dirty == RecordStatus.Insert)
                     {
                         pku = (CaseGeneralPurposeStruc)this;
                         pku.NextInsertedId = workCl.NextInsertedId;
-                        pku.Status = RecordStatus.Inserted;
+                        pku.Status = RecordStatus.Insert;
                         pku = workCl.setById(pku);
                         workCl.WorkList.Add(pku);
                     }
-                    if (Dirty == RecordStatus.Deleted)
+                    if (Dirty == RecordStatus.Delete)
                     {
 
                         pku = workCl.WorkList[pku];
-                        pku.Status = RecordStatus.Deleted;
+                        pku.Status = RecordStatus.Delete;
                         pku = workCl.setById(pku);
                         workCl.WorkList.Remove(pku);
                         workCl.WorkList.DeletedList.Clear();

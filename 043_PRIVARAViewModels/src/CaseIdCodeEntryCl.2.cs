@@ -118,7 +118,7 @@ namespace PRIVARA.ViewModels
                             return;
                     }
 
-                    _workStruc.Status = RecordStatus.M;
+                    _workStruc.Status = RecordStatus.Change;
                     _workStruc.HasValue = false;
                     UpdateValues();
                     return;
@@ -179,7 +179,7 @@ namespace PRIVARA.ViewModels
                 // This path writes Status directly rather than through Dirty, with the same
                 // effect.
                 _workStruc.HasValue = true;
-                _workStruc.Status = RecordStatus.M;
+                _workStruc.Status = RecordStatus.Change;
                 UpdateValues();
             }
         }

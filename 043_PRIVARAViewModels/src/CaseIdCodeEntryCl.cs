@@ -52,7 +52,7 @@ namespace PRIVARA.ViewModels
                         _workStruc.StringValue = value;
                         _workStruc.HasValue = true;
                         UpdateValues();
-                        Dirty = RecordStatus.M;
+                        Dirty = RecordStatus.Change;
                     }
                 }
             }
@@ -100,7 +100,7 @@ namespace PRIVARA.ViewModels
                 }
 
                 UpdateValues();
-                Dirty = RecordStatus.M;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -122,7 +122,7 @@ namespace PRIVARA.ViewModels
                         _workStruc.DoubleValue = value;
                         _workStruc.HasValue = true;
                         UpdateValues();
-                        Dirty = RecordStatus.M;
+                        Dirty = RecordStatus.Change;
                     }
                 }
             }
@@ -156,7 +156,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.CaseIdCodeEntryId = value;
                     this.RaisePropertyChanged(nameof(CaseIdCodeEntryCl.CaseIdCodeEntryId));
-                    Dirty = RecordStatus.M;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -169,7 +169,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.CaseCaseId = value;
                     this.RaisePropertyChanged(nameof(CaseIdCodeEntryCl.CaseCaseId));
-                    Dirty = RecordStatus.M;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -182,7 +182,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.CorpIdCodeId = value;
                     this.RaisePropertyChanged(nameof(CaseIdCodeEntryCl.CorpIdCodeId));
-                    Dirty = RecordStatus.M;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -243,7 +243,7 @@ namespace PRIVARA.ViewModels
                 foreach (var item in CaseIdCodeEntryClass.CaseIdCodeEntryClassInstance.WorkList)
                 {
                     var cv = (CaseIdCodeEntryCl)item;
-                    cv.Dirty = RecordStatus.U;
+                    cv.Dirty = RecordStatus.Change;
                     if (cv.CorpIdCodeLabel == "Unique ID" && cv.CorpIdCodeId == 8)
                     {
                         cv.IsReadOnly = true;
@@ -271,19 +271,19 @@ namespace PRIVARA.ViewModels
                 for (int i = pList.Count - 1; i >= 0; i--)
                 {
                     var cv = pList[i];
-                    if (cv.Dirty != RecordStatus.U)
+                    if (cv.Dirty != RecordStatus.Change)
                     {
                         CaseIdCodeEntryStruc t;
                         switch (cv.Dirty)
                         {
-                            case RecordStatus.A:
+                            case RecordStatus.Insert:
                                 t = (CaseIdCodeEntryStruc)cv;
-                                t.Status = RecordStatus.A;
+                                t.Status = RecordStatus.Insert;
                                 CaseIdCodeEntryClass.CaseIdCodeEntryClassInstance.WorkList.Add(t);
                                 break;
-                            case RecordStatus.M:
+                            case RecordStatus.Change:
                                 t = (CaseIdCodeEntryStruc)cv;
-                                t.Status = RecordStatus.M;
+                                t.Status = RecordStatus.Change;
                                 // Modified rows are written back by using the row itself as the
                                 // WorkList key.
                                 CaseIdCodeEntryClass.CaseIdCodeEntryClassInstance.WorkList[t] = t;
@@ -295,10 +295,10 @@ namespace PRIVARA.ViewModels
 
                         // Checked outside the switch: a deleted row is marked D in WorkList and
                         // dropped from the displayed list.
-                        if (cv.Dirty == RecordStatus.D)
+                        if (cv.Dirty == RecordStatus.Delete)
                         {
                             t = (CaseIdCodeEntryStruc)cv;
-                            t.Status = RecordStatus.D;
+                            t.Status = RecordStatus.Delete;
                             CaseIdCodeEntryClass.CaseIdCodeEntryClassInstance.WorkList[t] = t;
                             pList.Remove(cv);
                         }
@@ -321,19 +321,19 @@ namespace PRIVARA.ViewModels
             {
                 // Unlike the list Save, each change is written through setById, and its result is
                 // what gets stored in WorkList.
-                if (Dirty != RecordStatus.U)
+                if (Dirty != RecordStatus.Change)
                 {
                     CaseIdCodeEntryStruc t = default;
                     switch (Dirty)
                     {
-                        case RecordStatus.M:
+                        case RecordStatus.Change:
                             t = (CaseIdCodeEntryStruc)this;
-                            t.Status = RecordStatus.M;
+                            t.Status = RecordStatus.Change;
                             CaseIdCodeEntryClass.CaseIdCodeEntryClassInstance.WorkList[t] = CaseIdCodeEntryClass.CaseIdCodeEntryClassInstance.setById(t);
                             break;
-                        case RecordStatus.A:
+                        case RecordStatus.Insert:
                             t = (CaseIdCodeEntryStruc)this;
-                            t.Status = RecordStatus.A;
+                            t.Status = RecordStatus.Insert;
                             CaseIdCodeEntryClass.CaseIdCodeEntryClassInstance.WorkList.Add(CaseIdCodeEntryClass.CaseIdCodeEntryClassInstance.setById(t));
                             break;
 
@@ -341,12 +341,12 @@ namespace PRIVARA.ViewModels
                             break;
                     }
 
-                    if (Dirty == RecordStatus.D)
+                    if (Dirty == RecordStatus.Delete)
                     {
                         // For a delete, t is still default at this point, so the lookup uses a
                         // default key.
                         t = CaseIdCodeEntryClass.CaseIdCodeEntryClassInstance.WorkList[t];
-                        t.Status = RecordStatus.D;
+                        t.Status = RecordStatus.Delete;
                         CaseIdCodeEntryClass.CaseIdCodeEntryClassInstance.WorkList.Remove(CaseIdCodeEntryClass.CaseIdCodeEntryClassInstance.setById(t));
                         CaseIdCodeEntryClass.CaseIdCodeEntryClassInstance.WorkList.DeletedList.Clear();
                     }

@@ -35,7 +35,7 @@ namespace PRIVARA.ViewModels
                     return;
                 _workStruc.CaseInvestmentId = value;
                 RaisePropertyChanged("CaseInvestmentId");
-	            Dirty = RecordStatus.MODIFIED; }
+	            Dirty = RecordStatus.Change; }
 	    }
 
         public int CaseCaseId
@@ -45,7 +45,7 @@ namespace PRIVARA.ViewModels
                     return;
             _workStruc.CaseCaseId = value;
             RaisePropertyChanged("CaseCaseId");
-            Dirty = RecordStatus.MODIFIED; }
+            Dirty = RecordStatus.Change; }
         }
 
         public int CorpQualifierId
@@ -55,7 +55,7 @@ namespace PRIVARA.ViewModels
                     return;
             _workStruc.CorpQualifierId = value;
             RaisePropertyChanged("CorpQualifierId");
-            Dirty = RecordStatus.MODIFIED; }
+            Dirty = RecordStatus.Change; }
         }
 
         public int LinkDateId
@@ -71,7 +71,7 @@ namespace PRIVARA.ViewModels
                         // depending on the link id read them.
                         RaisePropertyChanged("CaseInvestmentId");
                         RaisePropertyChanged("ResolvedDate");
-                        Dirty = RecordStatus.MODIFIED;
+                        Dirty = RecordStatus.Change;
                      }
 
                 RaisePropertyChanged("LinkDate");
@@ -88,7 +88,7 @@ namespace PRIVARA.ViewModels
                     return;
                 _workStruc.Label = value;
                 RaisePropertyChanged("Label");
-                Dirty = RecordStatus.MODIFIED; }
+                Dirty = RecordStatus.Change; }
         }
 
         public double TangibleValue
@@ -100,7 +100,7 @@ namespace PRIVARA.ViewModels
                     return;
                 _workStruc.TangibleValue = value;
                 RaisePropertyChanged("TangibleValue");
-                Dirty = RecordStatus.MODIFIED; }
+                Dirty = RecordStatus.Change; }
         }
 
         public double InTangibleValue
@@ -110,7 +110,7 @@ namespace PRIVARA.ViewModels
                     return;
                 _workStruc.InTangibleValue = value;
                 RaisePropertyChanged("InTangibleValue");
-                Dirty = RecordStatus.MODIFIED; }
+                Dirty = RecordStatus.Change; }
         }
 
         public int EcoIndicators
@@ -120,7 +120,7 @@ namespace PRIVARA.ViewModels
                     return;
                 _workStruc.EcoIndicators = value;
                 RaisePropertyChanged("EcoIndicators");
-                Dirty = RecordStatus.MODIFIED; }
+                Dirty = RecordStatus.Change; }
         }
 
         public bool IsNewInvestment
@@ -156,13 +156,13 @@ namespace PRIVARA.ViewModels
             {
                 // This lets a load routine wrap property notifications without flagging the record
                 // as edited. SAVED still goes through so a save can complete.
-                if (Loading > 0 && value != RecordStatus.SAVED)
+                if (Loading > 0 && value != RecordStatus.Clean)
                     return;
                 if (_workStruc.Status == value)
                     return;
                 // Only a record in the NONE state becomes MODIFIED. Any other status wins over an
                 // edit.
-                if (_workStruc.Status != RecordStatus.NONE && value == RecordStatus.MODIFIED)
+                if (_workStruc.Status != RecordStatus.Clean && value == RecordStatus.Change)
                     return;
                 _workStruc.Status = value;
             }
@@ -224,13 +224,13 @@ namespace PRIVARA.ViewModels
                         vm.Parent = Parent;
                     }
                     // NONE marks the row as unchanged right after loading.
-                    vm.Dirty = RecordStatus.NONE;   // Do not call a LogUpdate trigger that will save it again.
+                    vm.Dirty = RecordStatus.Clean;   // Do not call a LogUpdate trigger that will save it again.
                     pList.Add(vm);
                 }
             }
             catch (Exception ex)
             {
-                LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.DAL, LogLevelEnum.MAJOR);
+                LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.DataLayer, LogLevelEnum.Info);
             }
             finally
             {
@@ -365,7 +365,7 @@ namespace PRIVARA.ViewModels
 		/// </summary>
 		public void LinkChanged(object sender, PropertyChangedEventArgs e)
 		{
-            Dirty = RecordStatus.MODIFIED;
+            Dirty = RecordStatus.Change;
 		    RaisePropertyChanged("LinkDate");
 		}
 
@@ -378,7 +378,7 @@ namespace PRIVARA.ViewModels
                     return;
                 _workStruc.DepreciationCatId = value;
                 RaisePropertyChanged("DepreciationCatId");
-                Dirty = RecordStatus.MODIFIED; }
+                Dirty = RecordStatus.Change; }
         }
 
 	    public ComboKeyValuePair SelectedReportInvestmentCat
@@ -420,7 +420,7 @@ namespace PRIVARA.ViewModels
 
 					_workStruc.DepreciationCatId = value;
 					RaisePropertyChanged("DepreciationInvestmentCatId");
-					Dirty = RecordStatus.MODIFIED;
+					Dirty = RecordStatus.Change;
 				}
 			}
 		}
@@ -465,7 +465,7 @@ namespace PRIVARA.ViewModels
             // notification and asks for MODIFIED.
             set { _workStruc.InService = value;
                 RaisePropertyChanged("InService");
-                Dirty = RecordStatus.MODIFIED; }
+                Dirty = RecordStatus.Change; }
         }
 
         public double InvestmentMultiplier
@@ -475,7 +475,7 @@ namespace PRIVARA.ViewModels
             // MODIFIED.
             set { _workStruc.InvestmentMultiplier = value;
                 RaisePropertyChanged("InvestmentMultiplier");
-                Dirty = RecordStatus.MODIFIED; }
+                Dirty = RecordStatus.Change; }
         }
 
         public double CustomWorkingInterest
@@ -487,7 +487,7 @@ namespace PRIVARA.ViewModels
                     return;
                 _workStruc.CustomWorkingInterest = value;
                 RaisePropertyChanged("CustomWorkingInterest");
-                Dirty = RecordStatus.MODIFIED;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -500,7 +500,7 @@ namespace PRIVARA.ViewModels
                     return;
                 _workStruc.CustomInterestEnabled = value;
                 RaisePropertyChanged("CustomInterestEnabled");
-                Dirty = RecordStatus.MODIFIED;
+                Dirty = RecordStatus.Change;
             }
         }
 

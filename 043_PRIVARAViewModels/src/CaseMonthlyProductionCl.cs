@@ -29,7 +29,7 @@ namespace PRIVARA.ViewModels
                 RaisePropertyChanged((nameof(CaseMonthlyProductionId)));
                 // Every assignment marks the record ForceUpdate, even when the value is the same
                 // as before.
-                Dirty = RecordStatus.ForceUpdate;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -41,7 +41,7 @@ namespace PRIVARA.ViewModels
             {
                 _workStruc.CaseCaseId = value;
                 RaisePropertyChanged((nameof(CaseCaseId)));
-                Dirty = RecordStatus.ForceUpdate;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -53,7 +53,7 @@ namespace PRIVARA.ViewModels
             {
                 _workStruc.CorpProductId = value;
                 RaisePropertyChanged((nameof(CorpProductId)));
-                Dirty = RecordStatus.ForceUpdate;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -65,7 +65,7 @@ namespace PRIVARA.ViewModels
             {
                 _workStruc.CaseProductId = value;
                 RaisePropertyChanged((nameof(CaseProductId)));
-                Dirty = RecordStatus.ForceUpdate;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -77,7 +77,7 @@ namespace PRIVARA.ViewModels
             {
                 _workStruc.CorpScenarioId = value;
                 RaisePropertyChanged((nameof(CorpScenarioId)));
-                Dirty = RecordStatus.ForceUpdate;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -89,7 +89,7 @@ namespace PRIVARA.ViewModels
             {
                 _workStruc.ProductionMonth = value;
                 RaisePropertyChanged((nameof(ProductionMonth)));
-                Dirty = RecordStatus.ForceUpdate;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -101,7 +101,7 @@ namespace PRIVARA.ViewModels
             {
                 _workStruc.ProductionAmount = value;
                 RaisePropertyChanged((nameof(ProductionAmount)));
-                Dirty = RecordStatus.ForceUpdate;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -186,7 +186,7 @@ namespace PRIVARA.ViewModels
                     CaseMonthlyProductionCl view = (CaseMonthlyProductionCl)_struc;
                     // Freshly read rows are marked unchanged; otherwise the conversion keeps
                     // whatever status the struct carried and the next save would write them back.
-                    view.Dirty = RecordStatus.NoChange;
+                    view.Dirty = RecordStatus.Clean;
                     pList.Add(view);
                 }
             }
@@ -218,15 +218,15 @@ namespace PRIVARA.ViewModels
                     //get the individual viewmodel
                     CaseMonthlyProductionCl view = pList[i];
                     //see if we need to save or remove it
-                    if (view.Dirty != RecordStatus.NoChange)
+                    if (view.Dirty != RecordStatus.Clean)
                     {
                         //we need to convert back to a struct
                         CaseMonthlyProductionStruc structure = (CaseMonthlyProductionStruc)view;
                         //now determine what action is needed
                         switch (view.Dirty)
                         {
-                            case RecordStatus.ForceUpdate:
-                                structure.Status = RecordStatus.ForceUpdate;
+                            case RecordStatus.Change:
+                                structure.Status = RecordStatus.Change;
                                 // Replaces the stored row that has the same key with the edited
                                 // copy.
                                 CaseMonthlyProductionClass.CaseMonthlyProductionClassInstance.WorkList[structure] = structure;
@@ -271,9 +271,9 @@ namespace PRIVARA.ViewModels
                 //X Now determine what action is needed
                 switch (Dirty)
                 {
-                    case RecordStatus.ForceUpdate:
+                    case RecordStatus.Change:
                         //X If we are working then we need to see if it should be updated.
-                        structure.Status = RecordStatus.ForceUpdate;
+                        structure.Status = RecordStatus.Change;
                         CaseMonthlyProductionClass.CaseMonthlyProductionClassInstance.WorkList[structure] = structure;
                         break;
                     case RecordStatus.Insert:
@@ -298,7 +298,7 @@ namespace PRIVARA.ViewModels
                 }
 
                 // Rows with no change never reach the database.
-                if (Dirty != RecordStatus.NoChange)
+                if (Dirty != RecordStatus.Clean)
                 {
                     //X Now save or remove it
                     CaseMonthlyProductionClass.CaseMonthlyProductionClassInstance.setAll();
@@ -394,7 +394,7 @@ namespace PRIVARA.ViewModels
                 {
                     CaseMonthlyProductionCl view = (CaseMonthlyProductionCl)_struc;
                     // Same as the full load: rows read from the database start as unchanged.
-                    view.Dirty = RecordStatus.NoChange;
+                    view.Dirty = RecordStatus.Clean;
                     pList.Add(view);
                 }
             }

@@ -29,7 +29,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.CaseNotesId = value;
                     RaisePropertyChanged((nameof(CaseNotesId)));
-                    Dirty = RecordStatus.ForceUpdate;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -44,7 +44,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.CaseCaseId = value;
                     RaisePropertyChanged((nameof(CaseCaseId)));
-                    Dirty = RecordStatus.ForceUpdate;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -59,7 +59,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.NoteDate = value;
                     RaisePropertyChanged((nameof(NoteDate)));
-                    Dirty = RecordStatus.ForceUpdate;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -74,7 +74,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.Note = value;
                     RaisePropertyChanged(nameof(Note));
-                    Dirty = RecordStatus.ForceUpdate;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -86,7 +86,7 @@ namespace PRIVARA.ViewModels
             {
                 // A new note stays marked for insert when it is edited; moving it to update would
                 // try to update a row that does not exist yet.
-                if (_workStruc.Status == RecordStatus.Insert && value == RecordStatus.ForceUpdate)
+                if (_workStruc.Status == RecordStatus.Insert && value == RecordStatus.Change)
                 {
                     return;
                 }

@@ -46,7 +46,7 @@ namespace PRIVARA.ViewModels
 
                 _workStruc.ModelDeckSegmentId = value;
                 RaisePropertyChanged(nameof(ModelDeckSegmentId));
-                Dirty = RecordStatus.Updated;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -61,7 +61,7 @@ namespace PRIVARA.ViewModels
                 }
 
                 _workStruc.modelDeckSequence = value;
-                Dirty = RecordStatus.Updated;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged(nameof(ModelDeckSequence));
                 RaisePropertyChanged(nameof(IsLastSequence));
                 RaisePropertyChanged(nameof(ECLVisible));
@@ -87,7 +87,7 @@ namespace PRIVARA.ViewModels
                 }
 
                 _workStruc.modelDecklength = value;
-                Dirty = RecordStatus.Updated;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged(nameof(ModelDecklength));
                 RaisePropertyChanged(nameof(IsLastSequence));
                 RaisePropertyChanged(nameof(ECLVisible));
@@ -116,7 +116,7 @@ namespace PRIVARA.ViewModels
                 }
 
                 _workStruc.SegmentValue = value;
-                Dirty = RecordStatus.Updated;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged(nameof(SegmentValue));
             }
         }
@@ -175,7 +175,7 @@ namespace PRIVARA.ViewModels
                 }
 
                 Parent.LinkDate = value;
-                Dirty = RecordStatus.Updated;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -191,7 +191,7 @@ namespace PRIVARA.ViewModels
             }
 
             Parent.LinkDate = (CorpLinkDateCl)sender;
-            Dirty = RecordStatus.Updated;
+            Dirty = RecordStatus.Change;
             CaseOverStaticVarCl.IgnoreEcoEngineUpdate++;
             RaisePropertyChanged(nameof(ParentStartDate));
             CaseOverStaticVarCl.IgnoreEcoEngineUpdate--;
@@ -221,7 +221,7 @@ namespace PRIVARA.ViewModels
                 if (ModelDeckSequence == 1)
                 {
                     Parent.LinkDate.HardDate = dt;
-                    Parent.Dirty = RecordStatus.Updated;
+                    Parent.Dirty = RecordStatus.Change;
                     CaseOverStaticVarCl.IgnoreEcoEngineUpdate++;
                     RaisePropertyChanged(nameof(ParentStartDate));
                     RaisePropertyChanged(nameof(ModelStartDate));
@@ -259,7 +259,7 @@ namespace PRIVARA.ViewModels
         /// First means holding the smallest absolute sequence among segments not marked deleted;
         /// throws if all are deleted, since Min gets an empty set.
         /// </summary>
-        public bool IsFirstSequence => ModelDeckSequence == Parent.Segments.Where(o => o.Dirty != RecordStatus.IsDeleted).Select(o => Math.Abs(o.ModelDeckSequence)).Min();
+        public bool IsFirstSequence => ModelDeckSequence == Parent.Segments.Where(o => o.Dirty != RecordStatus.Delete).Select(o => Math.Abs(o.ModelDeckSequence)).Min();
 
         public bool DisplayLinkDate => IsFirstSequence;
 
@@ -276,11 +276,11 @@ namespace PRIVARA.ViewModels
             get => _workStruc.Status;
             set
             {
-                if (_workStruc.Status == RecordStatus.New)
+                if (_workStruc.Status == RecordStatus.Insert)
                 {
-                    if (value == RecordStatus.Deleted)
+                    if (value == RecordStatus.Delete)
                     {
-                        base.Dirty = RecordStatus.Unchanged;
+                        base.Dirty = RecordStatus.Clean;
                     }
                 }
                 else

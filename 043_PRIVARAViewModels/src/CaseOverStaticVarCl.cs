@@ -66,7 +66,7 @@ namespace PRIVARA.ViewModels {
                 }
 
                 _workStruc.CaseOverModelId = value;
-                Dirty = added ? RecordStatus.Added : RecordStatus.Updated;
+                Dirty = added ? RecordStatus.Insert : RecordStatus.Change;
                 RaisePropertyChanged(nameof(CaseOverModelId));
             }
         }
@@ -78,7 +78,7 @@ namespace PRIVARA.ViewModels {
                     return;
                 }
                 _workStruc.CaseOverLinkDateId = value;
-                Dirty = RecordStatus.Updated;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged(nameof(CaseOverLinkDateId));
             }
         }
@@ -123,7 +123,7 @@ namespace PRIVARA.ViewModels {
                         _workStruc.CaseOverLinkDate.LinkDate = CurrentUser.DefaultDate;
                     }
                 }
-                Dirty = RecordStatus.Updated;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged(nameof(CaseOverLinkDate));
             }
         }
@@ -187,7 +187,7 @@ namespace PRIVARA.ViewModels {
                     CaseOverLinkDate.HardDate = CurrentUser.DefaultDate;
                 }
 
-                Dirty = RecordStatus.Updated;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged(nameof(CaseOverLinkDateId));
             }
         }
@@ -211,7 +211,7 @@ namespace PRIVARA.ViewModels {
             get => _segments;
             set {
                 _segments = value;
-                Dirty    = RecordStatus.Updated;
+                Dirty    = RecordStatus.Change;
                 RaisePropertyChanged(nameof(Segments));
             }
         }
@@ -232,7 +232,7 @@ namespace PRIVARA.ViewModels {
                 }
 
                 // A null segment list counts as not overridden.
-                return CaseOverrideSegments?.Any(x => x.Status != RecordStatus.Removed) ?? false;
+                return CaseOverrideSegments?.Any(x => x.Status != RecordStatus.Delete) ?? false;
             }
         }
 
@@ -252,7 +252,7 @@ namespace PRIVARA.ViewModels {
                     return;
                 }
                 _workStruc.CaseOverrideSegments = value;
-                Dirty                           = RecordStatus.Updated;
+                Dirty                           = RecordStatus.Change;
                 RaisePropertyChanged(nameof(CaseOverrideSegments));
             }
         }
@@ -264,7 +264,7 @@ namespace PRIVARA.ViewModels {
                     return;
                 }
                 _workStruc.ModelSegments = value;
-                Dirty                    = RecordStatus.Updated;
+                Dirty                    = RecordStatus.Change;
                 RaisePropertyChanged(nameof(ModelSegments));
             }
         }
@@ -303,7 +303,7 @@ namespace PRIVARA.ViewModels {
 
                 // Segments marked Removed are kept for saving but take no part in the running
                 // total.
-                if (seg.Dirty == RecordStatus.Removed)
+                if (seg.Dirty == RecordStatus.Delete)
                     continue;
 
                 if (x < _segments.Count - 1 && seg.ModelDecklength < 1) {
@@ -363,7 +363,7 @@ namespace PRIVARA.ViewModels {
 
                 if (_workStruc == null || _workStruc.CaseOverrideSegments == null || _workStruc.ModelSegments == null) {
                     _firstSegment = new CaseOverSegments();
-                } else if (_workStruc.CaseOverrideSegments.Any(x => x.Status != RecordStatus.Removed)) {
+                } else if (_workStruc.CaseOverrideSegments.Any(x => x.Status != RecordStatus.Delete)) {
                     // FirstOrDefault may return a segment marked Removed if it comes first in the
                     // list, even though a live one exists further on.
                     _firstSegment = _workStruc.CaseOverrideSegments.FirstOrDefault();
@@ -428,7 +428,7 @@ namespace PRIVARA.ViewModels {
                         if (!caseSpecific) {
                             _workStruc.CaseOverLinkDateId = -1;
                             _workStruc.CaseOverModelId = -1;
-                            Dirty = RecordStatus.Updated;
+                            Dirty = RecordStatus.Change;
                             RaisePropertyChanged(nameof(IsCaseSpecific));
                             RaisePropertyChanged(nameof(DeleteCaseOverrideVisiblity));
                         }
@@ -442,16 +442,16 @@ namespace PRIVARA.ViewModels {
                         updated = true;
                         if (IsCaseSpecific) {
                             FirstSegment.SegmentValue = Convert.ToDouble(value);
-                            FirstSegment.Status = RecordStatus.Updated;
+                            FirstSegment.Status = RecordStatus.Change;
                         } else {
                             // The first override segment for a numeric value is sequence 1 with
                             // length -1 (open-ended). Id -1 marks it as not yet saved.
-                            _firstSegment = new CaseOverSegments { SegmentValue = Convert.ToDouble(value), ModelDeckSegmentId = -1, modelDeckSequence = 1, modelDecklength = -1, Status = RecordStatus.Added};
+                            _firstSegment = new CaseOverSegments { SegmentValue = Convert.ToDouble(value), ModelDeckSegmentId = -1, modelDeckSequence = 1, modelDecklength = -1, Status = RecordStatus.Insert};
                             _workStruc.CaseOverrideSegments.Add(_firstSegment);
                             _workStruc.CaseOverLinkDateId = -1;
                             _workStruc.CaseOverLinkDate   = new CorpLinkDateStruc();
                             _workStruc.CaseOverModelId    = -1;
-                            Dirty                         = RecordStatus.Updated;
+                            Dirty                         = RecordStatus.Change;
                             RaisePropertyChanged(nameof(IsCaseSpecific));
                             RaisePropertyChanged(nameof(DeleteCaseOverrideVisiblity));
                         }
@@ -469,7 +469,7 @@ namespace PRIVARA.ViewModels {
                         _workStruc.CaseOverLinkDateId = -1;
                         _workStruc.CaseOverLinkDate   = new CorpLinkDateStruc();
                         _workStruc.CaseOverModelId    = selectedModelId;
-                        Dirty                         = RecordStatus.Updated;
+                        Dirty                         = RecordStatus.Change;
                         RaisePropertyChanged(nameof(IsCaseSpecific));
                         RaisePropertyChanged(nameof(DeleteCaseOverrideVisiblity));
                         break;
@@ -480,7 +480,7 @@ namespace PRIVARA.ViewModels {
                 }
                 // Flags the whole case as having unsaved changes.
                 if (updated) {
-                    CurrentCaseCl.Instance.Dirty = RecordStatus.Updated;
+                    CurrentCaseCl.Instance.Dirty = RecordStatus.Change;
                 }
 
                 // The engine is updated on every accepted edit. A failure is only logged, and the
@@ -579,7 +579,7 @@ namespace PRIVARA.ViewModels {
 
             statVar.CaseOverModelId = model.ModelDeckId;
             // Set after CaseOverModelId, which would otherwise leave the status as Updated.
-            statVar.Dirty = RecordStatus.Added;
+            statVar.Dirty = RecordStatus.Insert;
             RaisePropertyChanged(nameof(EditValue));
             RaisePropertyChanged(nameof(DeleteCaseOverrideVisiblity));
         }
@@ -732,14 +732,14 @@ namespace PRIVARA.ViewModels {
             }
 
             if (Segments.Any()) Segments.Where(x => x.ModelDecklength < 1).ForEach(x => x.ModelDecklength = 12);
-            cos.Dirty = RecordStatus.Added;
+            cos.Dirty = RecordStatus.Insert;
             cos.ModelDeckSequence = Segments.Count + 1;
             cos.ModelDeckSegmentId = (Segments.Count + 1) * -1;
             cos.ModelDecklength = -1;
             cos.Parent = this;
             _workStruc.CaseOverrideSegments.Add((CaseOverSegments)cos);
             Segments.Add(cos);
-            CurrentCaseCl.Instance.Dirty = RecordStatus.Updated;
+            CurrentCaseCl.Instance.Dirty = RecordStatus.Change;
         }
 
         #endregion
@@ -813,7 +813,7 @@ namespace PRIVARA.ViewModels {
                     ModelDeckSegmentId = seg.ModelDeckSegmentId * -1,
                     modelDeckSequence = seg.ModelDeckSequence,
                     SegmentValue = seg.SegmentValue,
-                    Status = RecordStatus.Added
+                    Status = RecordStatus.Insert
                 };
                 CaseOverrideSegments.Add(newSeg);
             }
@@ -828,7 +828,7 @@ namespace PRIVARA.ViewModels {
             _segments.AddHandler(CurrentCaseCl.Instance.ListChanged);
             _segments.CollectionChanged += SegmentsCollectionChanged;
 
-            Dirty = RecordStatus.Added;
+            Dirty = RecordStatus.Insert;
             RaisePropertyChanged(nameof(Segments));
             RaisePropertyChanged(nameof(IsCaseSpecific));
             RaisePropertyChanged(nameof(DeleteCaseOverrideVisiblity));
@@ -855,11 +855,11 @@ namespace PRIVARA.ViewModels {
             // visited.
             for (var c = CaseOverrideSegments.Count - 1; c >= 0; c--) {
 
-                if (( CaseOverrideSegments[c]).Status == RecordStatus.Added) {
+                if (( CaseOverrideSegments[c]).Status == RecordStatus.Insert) {
                     CaseOverrideSegments.Remove(( CaseOverrideSegments[c]));
                     continue;
                 }
-                ( CaseOverrideSegments[c]).Status = RecordStatus.Removed;
+                ( CaseOverrideSegments[c]).Status = RecordStatus.Delete;
             }
 
             _firstSegment = null;
@@ -881,7 +881,7 @@ namespace PRIVARA.ViewModels {
             Segments.AddHandler(SegmentsChanged);
             Segments.AddHandler(CurrentCaseCl.Instance.ListChanged);
             Segments.CollectionChanged += SegmentsCollectionChanged;
-            Dirty = RecordStatus.Removed;
+            Dirty = RecordStatus.Delete;
             FixSegmentDates();
             // An empty name tells bindings that every property may have changed.
             RaisePropertyChanged(string.Empty);
@@ -938,7 +938,7 @@ namespace PRIVARA.ViewModels {
                     if (seg.ModelDeckSegmentId >= 0) {
                         seg.ModelDeckSequence = ++currentMaxSequence;
                         seg.ModelDeckSegmentId = seg.ModelDeckSequence * -1;
-                        seg.Dirty = RecordStatus.Added;
+                        seg.Dirty = RecordStatus.Insert;
                     }
 
                     if (seg.Parent == null) {
@@ -997,8 +997,8 @@ namespace PRIVARA.ViewModels {
                     // A segment that was saved (positive id, not Added) is kept and marked Removed
                     // so the save can delete it. An unsaved one is simply taken out of the
                     // override list.
-                    if (old.Dirty != RecordStatus.Added && old.ModelDeckSegmentId > 0) {
-                        old.Dirty = RecordStatus.Removed;
+                    if (old.Dirty != RecordStatus.Insert && old.ModelDeckSegmentId > 0) {
+                        old.Dirty = RecordStatus.Delete;
                     } else {
                         ((CaseOverStaticVarStruc)old.Parent).CaseOverrideSegments.Remove((CaseOverSegments)old);
                     }

@@ -49,7 +49,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.CaseOwnershipId == value) return;
                 _workStruc.CaseOwnershipId = value;
                 RaisePropertyChanged("CaseOwnershipId");
-                Dirty = RecordStatus.BeenEdited;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -61,7 +61,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.CorpQualifierId == value) return;
                 _workStruc.CorpQualifierId = value;
                 RaisePropertyChanged("CorpQualifierId");
-                Dirty = RecordStatus.BeenEdited;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -73,7 +73,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.CaseCaseId == value) return;
                 _workStruc.CaseCaseId = value;
                 RaisePropertyChanged("CaseCaseId");
-                Dirty = RecordStatus.BeenEdited;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -85,7 +85,7 @@ namespace PRIVARA.ViewModels
                 if (Math.Abs(_workStruc.InitialBalance - value) < Double.Epsilon) return;
                 _workStruc.InitialBalance = value;
                 RaisePropertyChanged("InitialBalance");
-                Dirty = RecordStatus.BeenEdited;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -106,7 +106,7 @@ namespace PRIVARA.ViewModels
                     else
                         _workStruc.Npi = value;
 
-                    Dirty = RecordStatus.BeenEdited;
+                    Dirty = RecordStatus.Change;
                 }
 
                 RaisePropertyChanged("Npi");
@@ -128,7 +128,7 @@ namespace PRIVARA.ViewModels
                 RaisePropertyChanged("DiscountRate");
                 RaisePropertyChanged("CashFlowOptionSelected");
                 RaisePropertyChanged("IsDiscountRateEnabled");
-                Dirty = RecordStatus.BeenEdited;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -143,7 +143,7 @@ namespace PRIVARA.ViewModels
                 if (Math.Abs(_workStruc.InterestRate - value) < Double.Epsilon) return;
                 _workStruc.InterestRate = value / 100;
                 RaisePropertyChanged("InterestRate");
-                Dirty = RecordStatus.BeenEdited;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -155,7 +155,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.IncludeInvestments == value) return;
                 _workStruc.IncludeInvestments = value;
                 RaisePropertyChanged("IncludeInvestments");
-                Dirty = RecordStatus.BeenEdited;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -168,7 +168,7 @@ namespace PRIVARA.ViewModels
                 _workStruc.ReversionValue = value;
                 RaisePropertyChanged("ReversionValue");
                 RaisePropertyChanged("Header");
-                Dirty = RecordStatus.BeenEdited;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -180,7 +180,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.InterestType == value) return;
                 _workStruc.InterestType = value;
                 RaisePropertyChanged("InterestType");
-                Dirty = RecordStatus.BeenEdited;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -192,7 +192,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.CorpProductId == value) return;
                 _workStruc.CorpProductId = value;
                 RaisePropertyChanged("CorpProductId");
-                Dirty = RecordStatus.BeenEdited;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -204,7 +204,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.NPIAdjNetVolume == value) return;
                 _workStruc.NPIAdjNetVolume = value;
                 RaisePropertyChanged("NpiAdjNetVolume");
-                Dirty = RecordStatus.BeenEdited;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -216,7 +216,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.ProductLabel == ProductsFunc.ProductDatabaseLabel(value)) return;
                 _workStruc.ProductLabel = ProductsFunc.ProductDatabaseLabel(value);
                 RaisePropertyChanged("ProductLabel");
-                Dirty = RecordStatus.BeenEdited;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -228,7 +228,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.LinkDateId == value) return;
                 _workStruc.LinkDateId = value;
                 RaisePropertyChanged("LinkDateId");
-                Dirty = RecordStatus.BeenEdited;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -365,7 +365,7 @@ namespace PRIVARA.ViewModels
                     RaisePropertyChanged("Header");
                 }
                 RaisePropertyChanged("CumProductNdx");
-                Dirty = RecordStatus.BeenEdited;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -435,7 +435,7 @@ namespace PRIVARA.ViewModels
             {
                 _workStruc.Action = (int)value;
                 RaisePropertyChanged("Action");
-                Dirty = RecordStatus.BeenEdited;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -453,7 +453,7 @@ namespace PRIVARA.ViewModels
                     else
                         _workStruc.Wi = value;
 
-                    Dirty = RecordStatus.BeenEdited;
+                    Dirty = RecordStatus.Change;
                 }
                 RaisePropertyChanged("Wi");
                 RaisePropertyChanged("Header");
@@ -524,7 +524,7 @@ namespace PRIVARA.ViewModels
                 // A newly inserted record keeps its Inserted status, so it is still saved as an
                 // insert. This check comes after InterestType, and InterestType sets BeenEdited
                 // itself when the value changes.
-                if (Dirty != RecordStatus.Inserted) Dirty = RecordStatus.BeenEdited;
+                if (Dirty != RecordStatus.Insert) Dirty = RecordStatus.Change;
             }
         }
         public IList<String> NetGrossList
@@ -683,7 +683,7 @@ namespace PRIVARA.ViewModels
                 else
                     _workStruc.Ri = value;
 
-                Dirty = RecordStatus.BeenEdited;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("Ri");
                 RaisePropertyChanged("Header");
                 RaisePropertyChanged("OwnershipBalanceVisibility");
@@ -707,7 +707,7 @@ namespace PRIVARA.ViewModels
                     else
                         _workStruc.Nri = value;
 
-                    Dirty = RecordStatus.BeenEdited;
+                    Dirty = RecordStatus.Change;
                 }
                 RaisePropertyChanged("Nri");
                 RaisePropertyChanged("OwnershipBalanceVisibility");
@@ -752,7 +752,7 @@ namespace PRIVARA.ViewModels
                 else
                     _workStruc.ORRI = value;
 
-                Dirty = RecordStatus.BeenEdited;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("Orri");
                 RaisePropertyChanged("Header");
             }
@@ -774,7 +774,7 @@ namespace PRIVARA.ViewModels
                 _reversionType = value;
                 _workStruc.ReversionType = (int)_reversionType;
                 RaisePropertyChanged("ReversionType");
-                Dirty = RecordStatus.BeenEdited;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -796,7 +796,7 @@ namespace PRIVARA.ViewModels
                 }
                 RaisePropertyChanged("ReversionType");
                 RaisePropertyChanged("ReversionNdx");
-                Dirty = RecordStatus.BeenEdited;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -878,7 +878,7 @@ namespace PRIVARA.ViewModels
                 // unchanged.
                 if (value == null || _workStruc.LinkDate == (CorpLinkDateStruc)value) return;
                 _workStruc.LinkDate = (CorpLinkDateStruc)value;
-                Dirty = RecordStatus.BeenEdited;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("LinkDate");
             }
         }
@@ -889,7 +889,7 @@ namespace PRIVARA.ViewModels
         /// </summary>
         public void LinkChanged(object sender, PropertyChangedEventArgs e)
         {
-            Dirty = RecordStatus.BeenEdited;
+            Dirty = RecordStatus.Change;
             CurrentCaseCl.Instance.ListChanged(this, e);
             RaisePropertyChanged("LinkDate");
             RaisePropertyChanged("Header");
@@ -1086,7 +1086,7 @@ namespace PRIVARA.ViewModels
             // The index refers to the case's qualified products, and an index out of range throws.
             // OwnershipHasProduct checks the bounds instead of throwing.
             var product = CurrentCaseCl.Instance.QualProducts.ElementAt(pProductNdx);
-            var newAdj = new CaseAdjOwnershipCl(product, this) {Dirty = RecordStatus.Inserted};
+            var newAdj = new CaseAdjOwnershipCl(product, this) {Dirty = RecordStatus.Insert};
             _adjOwnership.Add(newAdj);
             // The new adjustment is added both to the view-model list and to the struct list, so
             // the two stay in step for saving.
@@ -1112,14 +1112,14 @@ namespace PRIVARA.ViewModels
 
             // An adjustment that was never saved is simply dropped. A saved one is flagged Deleted
             // first, then removed from both lists in the same way.
-            if (pAdjOwn.Dirty == RecordStatus.Inserted)
+            if (pAdjOwn.Dirty == RecordStatus.Insert)
             {
                 _workStruc.adjOwnership.Remove((CaseAdjOwnershipStruc)pAdjOwn);
                 _adjOwnership.Remove(pAdjOwn);
             }
             else
             {
-                pAdjOwn.Dirty = RecordStatus.Deleted;
+                pAdjOwn.Dirty = RecordStatus.Delete;
                 _workStruc.adjOwnership.Remove((CaseAdjOwnershipStruc)pAdjOwn);
                 _adjOwnership.Remove(pAdjOwn);
             }

@@ -30,7 +30,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.CorpProductId = value;
                     RaisePropertyChanged(nameof(CorpProductId));
-                    Dirty = RecordStatus.Updated;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -48,7 +48,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.Label = value.Replace(" ", "_");
                     RaisePropertyChanged(nameof(Label));
-                    Dirty = RecordStatus.Updated;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }

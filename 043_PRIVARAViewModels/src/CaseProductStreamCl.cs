@@ -53,7 +53,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.CaseProductStreamId = value;
                     RaisePropertyChanged("CaseProductStreamId");
-                    Dirty = RecordStatus.Edited;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -75,7 +75,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.CaseProductId = value;
                     RaisePropertyChanged("CaseProductId");
-                    Dirty = RecordStatus.Edited;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -90,7 +90,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.CaseId = value;
                     RaisePropertyChanged("CaseId");
-                    Dirty = RecordStatus.Edited;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -105,7 +105,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.CorpProductId = value;
                     RaisePropertyChanged("CorpProductId");
-                    Dirty = RecordStatus.Edited;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -120,7 +120,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.CorpStreamId = value;
                     RaisePropertyChanged("CorpStreamId");
-                    Dirty = RecordStatus.Edited;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -135,7 +135,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.NetInterest = value;
                     RaisePropertyChanged("NetInterest");
-                    Dirty = RecordStatus.Edited;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -150,7 +150,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.AffectEcl = value;
                     RaisePropertyChanged("AffectEcl");
-                    Dirty = RecordStatus.Edited;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -165,7 +165,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.EclInterest = value;
                     RaisePropertyChanged("EclInterest");
-                    Dirty = RecordStatus.Edited;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -180,7 +180,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.CombinedMode = value;
                     RaisePropertyChanged("CombinedMode");
-                    Dirty = RecordStatus.Edited;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -195,7 +195,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.InputStream = value;
                     RaisePropertyChanged("InputStream");
-                    Dirty = RecordStatus.Edited;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -210,7 +210,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.InputIntType = value;
                     RaisePropertyChanged("InputIntType");
-                    Dirty = RecordStatus.Edited;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -232,7 +232,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.ProductLabel = value.Replace(" ", "_");
                     RaisePropertyChanged("ProductLabel");
-                    Dirty = RecordStatus.Edited;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -247,7 +247,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.StreamLabel = value;
                     RaisePropertyChanged("StreamLabel");
-                    Dirty = RecordStatus.Edited;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -262,7 +262,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.StreamAbbr = value;
                     RaisePropertyChanged("StreamAbbr");
-                    Dirty = RecordStatus.Edited;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -277,7 +277,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.StreamType = value;
                     RaisePropertyChanged("StreamType");
-                    Dirty = RecordStatus.Edited;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -343,13 +343,13 @@ namespace PRIVARA.ViewModels
                 {
                     var newObject = (CaseProductStreamCl)t;
                     // Resets the status in case the record kept one from a previous session.
-                    newObject.Dirty = RecordStatus.Unmodified;
+                    newObject.Dirty = RecordStatus.Clean;
                     pList.Add(newObject);
                 }
             }
             catch (Exception ex)
             {
-                LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.MisMatch, LogLevelEnum.Error);
+                LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.GUI, LogLevelEnum.Error);
             }
             finally
             {
@@ -368,11 +368,11 @@ namespace PRIVARA.ViewModels
                 for (var x = pList.Count - 1; x >= 0; x--)
                 {
                     CaseProductStreamCl oi = pList[x];
-                    if (oi.Dirty == RecordStatus.Unmodified) continue;
+                    if (oi.Dirty == RecordStatus.Clean) continue;
                     var curRec = (CaseProductStreamStruc)oi;
                     switch (oi.Dirty)
                     {
-                        case RecordStatus.New:
+                        case RecordStatus.Insert:
                             CaseProductStreamClass.CaseProductStreamClassInstance.WorkList.Add(curRec);
                             break;
 
@@ -387,7 +387,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.MisMatch, LogLevelEnum.Error);
+                LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.GUI, LogLevelEnum.Error);
             }
         }
 
@@ -398,7 +398,7 @@ namespace PRIVARA.ViewModels
                 var curRec = (CaseProductStreamStruc)this;
                 switch (Dirty)
                 {
-                    case RecordStatus.New:
+                    case RecordStatus.Insert:
                         CaseProductStreamClass.CaseProductStreamClassInstance.WorkList.Add(curRec);
                         break;
                     case RecordStatus.Delete:
@@ -409,11 +409,11 @@ namespace PRIVARA.ViewModels
                         break;
                 }
                 // Unmodified records skip the write entirely.
-                if (Dirty != RecordStatus.Unmodified) CaseProductStreamClass.CaseProductStreamClassInstance.setAll();
+                if (Dirty != RecordStatus.Clean) CaseProductStreamClass.CaseProductStreamClassInstance.setAll();
             }
             catch (Exception ex)
             {
-                LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.MisMatch, LogLevelEnum.Error);
+                LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.GUI, LogLevelEnum.Error);
             }
         }
 
@@ -846,9 +846,9 @@ namespace PRIVARA.ViewModels
         {
             // New and Delete states are kept so that a deck edit does not downgrade them to
             // Edited.
-            if (Dirty != RecordStatus.New && Dirty != RecordStatus.Delete)
+            if (Dirty != RecordStatus.Insert && Dirty != RecordStatus.Delete)
             {
-                Dirty = RecordStatus.Edited;
+                Dirty = RecordStatus.Change;
             }
         }
 

@@ -25,7 +25,7 @@ namespace PRIVARA.ViewModels
                 foreach (var workClass in CaseScenarioClass.CaseScenarioClassInstance.WorkList)
                 {
                     var cv = (CaseScenarioCl)workClass;
-                    cv.Dirty = RecordStatus.NotChanged;
+                    cv.Dirty = RecordStatus.Clean;
                     pList.Add(cv);
                 }
             }
@@ -47,29 +47,29 @@ namespace PRIVARA.ViewModels
                 for (int i = pList.Count - 1; i >= 0; i--)
                 {
                     CaseScenarioCl cv = pList[i];
-                    if (cv.Dirty != RecordStatus.NotChanged)
+                    if (cv.Dirty != RecordStatus.Clean)
                     {
-                        if (cv.Dirty == RecordStatus.Changing)
+                        if (cv.Dirty == RecordStatus.Change)
                         {
                             var workStruc = (CaseScenarioStruc)cv;
-                            workStruc.Status = RecordStatus.Changing;
+                            workStruc.Status = RecordStatus.Change;
                             CaseScenarioClass.CaseScenarioClassInstance.WorkList[workStruc] = workStruc;
                         }
-                        else if (cv.Dirty == RecordStatus.Added)
+                        else if (cv.Dirty == RecordStatus.Insert)
                         {
                             var workStruc = (CaseScenarioStruc)cv;
-                            workStruc.Status = RecordStatus.Added;
+                            workStruc.Status = RecordStatus.Insert;
                             CaseScenarioClass.CaseScenarioClassInstance.WorkList.Add(workStruc);  //   1-10-13  
                         }
 
-                        if (cv.Dirty == RecordStatus.PendingDelete)
+                        if (cv.Dirty == RecordStatus.Delete)
                         {
                             // get ready to delete the relationships to this
                             var workStruc = (CaseScenarioStruc) cv;
                             // Deletion takes the shared list's own entry for this key, so its
                             // status is set there. Nothing is removed from pList here.
                             workStruc = CaseScenarioClass.CaseScenarioClassInstance.WorkList[workStruc];
-                            workStruc.Status = RecordStatus.PendingDelete;
+                            workStruc.Status = RecordStatus.Delete;
                         }
                     }
                 }
@@ -89,24 +89,24 @@ namespace PRIVARA.ViewModels
                 for (int i = pList.Count - 1; i >= 0; i -= 1)
                 {
                     CaseScenarioCl cv = pList[i];
-                    if (cv.Dirty != RecordStatus.NotChanged)
+                    if (cv.Dirty != RecordStatus.Clean)
                     {
                         CaseScenarioStruc workStruc;
                         switch (cv.Dirty)
                         {
-                            case RecordStatus.Added:
+                            case RecordStatus.Insert:
                                 workStruc = (CaseScenarioStruc)cv;
-                                workStruc.Status = RecordStatus.Added;
+                                workStruc.Status = RecordStatus.Insert;
                                 CaseScenarioClass.CaseScenarioClassInstance.WorkList.Add(workStruc);
                                 break;
-                            case RecordStatus.Changing:
+                            case RecordStatus.Change:
                                 workStruc = (CaseScenarioStruc)cv;
-                                workStruc.Status = RecordStatus.Changing;
+                                workStruc.Status = RecordStatus.Change;
                                 CaseScenarioClass.CaseScenarioClassInstance.WorkList[workStruc] = workStruc;
                                 break;
-                            case RecordStatus.PendingDelete:
+                            case RecordStatus.Delete:
                                 workStruc = (CaseScenarioStruc)cv;
-                                workStruc.Status = RecordStatus.PendingDelete;
+                                workStruc.Status = RecordStatus.Delete;
                                 CaseScenarioClass.CaseScenarioClassInstance.WorkList[workStruc] = workStruc;
                                 pList.Remove(cv);
                                 break;
@@ -127,29 +127,29 @@ namespace PRIVARA.ViewModels
         {
             try
             {
-                if (Dirty != RecordStatus.NotChanged)
+                if (Dirty != RecordStatus.Clean)
                 {
                     // The new struct is never used, because every handled case replaces it.
                     var workStruc = new CaseScenarioStruc();
                     switch (Dirty)
                     {
-                        case RecordStatus.Changing:
+                        case RecordStatus.Change:
                             workStruc = (CaseScenarioStruc)this;
-                            workStruc.Status = RecordStatus.Changing;
+                            workStruc.Status = RecordStatus.Change;
                             CaseScenarioClass.CaseScenarioClassInstance.WorkList[workStruc] =
                                 CaseScenarioClass.CaseScenarioClassInstance.setById(workStruc);
                             break;
-                        case RecordStatus.Added:
+                        case RecordStatus.Insert:
                             workStruc = (CaseScenarioStruc)this;
-                            workStruc.Status = RecordStatus.Added;
+                            workStruc.Status = RecordStatus.Insert;
                             CaseScenarioClass.CaseScenarioClassInstance.WorkList.Add(
                                 CaseScenarioClass.CaseScenarioClassInstance.setById(workStruc));            //   1-10-13  
                             break;
-                        case RecordStatus.PendingDelete:
+                        case RecordStatus.Delete:
                             // get ready to delete the relationships to this
                             workStruc = (CaseScenarioStruc)this;
                             workStruc = CaseScenarioClass.CaseScenarioClassInstance.WorkList[workStruc];
-                            workStruc.Status = RecordStatus.PendingDelete;
+                            workStruc.Status = RecordStatus.Delete;
                             CaseScenarioClass.CaseScenarioClassInstance.WorkList.Remove(
                                 CaseScenarioClass.CaseScenarioClassInstance.setById(workStruc));
                             // setById has already dealt with the delete, so the tracked deletions

@@ -89,7 +89,7 @@ namespace PRIVARA.ViewModels
                     var cv = (CaseScenarioCl)workClass;
                     // Freshly loaded rows start as NotChanged, so Update and Save skip them until
                     // they are edited.
-                    cv.Dirty = RecordStatus.NotChanged;
+                    cv.Dirty = RecordStatus.Clean;
                     pList.Add(cv);
                 }
             }
@@ -124,7 +124,7 @@ namespace PRIVARA.ViewModels
                     workClass => workClass.ProjProjectId == pProjId && workClass.CorpScenarioId == pScenId))
                 {
                     var cv = (CaseScenarioCl)workClass;
-                    cv.Dirty = RecordStatus.NotChanged;
+                    cv.Dirty = RecordStatus.Clean;
                     _newList.Add(cv);
                 }
             }
@@ -285,7 +285,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.CaseScenarioId == value) return;
                 _workStruc.CaseScenarioId = value;
                 RaisePropertyChanged(nameof(CaseScenarioId));
-                Dirty = RecordStatus.Changing;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -301,7 +301,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.ProjProjectId == value) return;
                 _workStruc.ProjProjectId = value;
                 RaisePropertyChanged(nameof(ProjProjectId));
-                Dirty = RecordStatus.Changing;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -313,7 +313,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.CorpScenarioId == value) return;
                 _workStruc.CorpScenarioId = value;
                 RaisePropertyChanged(nameof(CorpScenarioId));
-                Dirty = RecordStatus.Changing;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -325,7 +325,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.CaseCaseId == value) return;
                 _workStruc.CaseCaseId = value;
                 RaisePropertyChanged(nameof(CaseCaseId));
-                Dirty = RecordStatus.Changing;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -341,7 +341,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.ExcludeSum == value) return;
                 _workStruc.ExcludeSum = value;
                 RaisePropertyChanged(nameof(ExcludeSum));
-                Dirty = RecordStatus.Changing;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -353,7 +353,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.ExcludeVol == value) return;
                 _workStruc.ExcludeVol = value;
                 RaisePropertyChanged(nameof(ExcludeVol));
-                Dirty = RecordStatus.Changing;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -365,7 +365,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.ExcludeCash == value) return;
                 _workStruc.ExcludeCash = value;
                 RaisePropertyChanged(nameof(ExcludeCash));
-                Dirty = RecordStatus.Changing;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -379,7 +379,7 @@ namespace PRIVARA.ViewModels
                 // The notified name "ECLDate" differs from the property name EclDate, so a binding
                 // to EclDate is not refreshed by it.
                 RaisePropertyChanged("ECLDate");
-                Dirty = RecordStatus.Changing;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -411,7 +411,7 @@ namespace PRIVARA.ViewModels
                 // Null is ignored, so a date cannot be cleared through this setter.
                 if (value == null || _workStruc.KillDate == (CorpLinkDateStruc)value) return;
                 _workStruc.KillDate = (CorpLinkDateStruc)value;
-                Dirty = RecordStatus.Changing;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged(nameof(KillDate));
             }
         }
@@ -439,7 +439,7 @@ namespace PRIVARA.ViewModels
             {
                 if (value == null || _workStruc.StartDate == (CorpLinkDateStruc)value) return;
                 _workStruc.StartDate = (CorpLinkDateStruc)value;
-                Dirty = RecordStatus.Changing;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged(nameof(StartDate));
             }
         }
@@ -449,7 +449,7 @@ namespace PRIVARA.ViewModels
         /// </summary>
         public void LinkChanged(object sender, PropertyChangedEventArgs e)
         {
-            Dirty = RecordStatus.Changing;
+            Dirty = RecordStatus.Change;
             RaisePropertyChanged(nameof(KillDate));
             RaisePropertyChanged(nameof(StartDate));
         }
@@ -464,7 +464,7 @@ namespace PRIVARA.ViewModels
                 if (Math.Abs(_workStruc.CaseDiscountFactor - value) <= double.Epsilon) return;
                 _workStruc.CaseDiscountFactor = value;
                 RaisePropertyChanged(nameof(CaseDiscountFactor));
-                Dirty = RecordStatus.Changing;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -476,7 +476,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.UPDDiscountFactor == value) return;
                 _workStruc.UPDDiscountFactor = value;
                 RaisePropertyChanged(nameof(UpdDiscountFactor));
-                Dirty = RecordStatus.Changing;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -488,7 +488,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.MaxEcoYears == value) return;
                 _workStruc.MaxEcoYears = value;
                 RaisePropertyChanged(nameof(MaxEcoYears));
-                Dirty = RecordStatus.Changing;
+                Dirty = RecordStatus.Change;
             }
         }
         public bool UpdMaxEcoYears
@@ -499,7 +499,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.UPDMaxEcoYears == value) return;
                 _workStruc.UPDMaxEcoYears = value;
                 RaisePropertyChanged(nameof(UpdMaxEcoYears));
-                Dirty = RecordStatus.Changing;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -511,7 +511,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.EcoStatus == value) return;
                 _workStruc.EcoStatus = value;
                 RaisePropertyChanged(nameof(EcoStatus));
-                Dirty = RecordStatus.Changing;
+                Dirty = RecordStatus.Change;
             }
         }
 

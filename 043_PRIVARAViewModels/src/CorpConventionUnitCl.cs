@@ -76,10 +76,10 @@ namespace PRIVARA.ViewModels
                     NBaseUnitLabel = Parent.UnitList.FirstOrDefault(u=> u.ConvUnitId == unit.NBaseUnitId)?.NUnitLabel;
                 }
                 RaisePropertyChanged("NUnitId");
-                Dirty = RecordStatus.MOD;
+                Dirty = RecordStatus.Change;
                 // A numerator change also marks the owning convention as modified so it gets
                 // saved.
-                _parent.Dirty = RecordStatus.MOD;
+                _parent.Dirty = RecordStatus.Change;
             }
         }
 
@@ -161,7 +161,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.CorpConventionUnitId = value;
                     RaisePropertyChanged("CorpConventionUnitId");
-                    Dirty = RecordStatus.MOD;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -178,7 +178,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.CorpConventionId = value;
                     RaisePropertyChanged("CorpConventionId");
-                    Dirty = RecordStatus.MOD;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -195,7 +195,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.CorpProductId = value;
                     RaisePropertyChanged("CorpProductId");
-                    Dirty = RecordStatus.MOD;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }        
@@ -221,7 +221,7 @@ namespace PRIVARA.ViewModels
                 // depends on the denominator.
                 RaisePropertyChanged("BaseUnitLabel");
                 RaisePropertyChanged("IsRatioProduct");
-                Dirty = RecordStatus.MOD;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -245,7 +245,7 @@ namespace PRIVARA.ViewModels
                     {
                         _workStruc.DisplayDecPlaces = 3;
                     }
-                    Dirty = RecordStatus.MOD;
+                    Dirty = RecordStatus.Change;
                     RaisePropertyChanged("DisplayDecPlaces");
                 }
             }
@@ -263,8 +263,8 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.NBaseUnitId = value;
                     RaisePropertyChanged("NBaseUnitId");
-                    Dirty = RecordStatus.MOD;
-                    _parent.Dirty = RecordStatus.MOD;
+                    Dirty = RecordStatus.Change;
+                    _parent.Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -281,7 +281,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.DBaseUnitId = value;
                     RaisePropertyChanged("DBaseUnitId");
-                    Dirty = RecordStatus.MOD;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -300,7 +300,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.ProductLabel = ProductsFunc.ProductDatabaseLabel(value);
                     RaisePropertyChanged("ProductLabel");
-                    Dirty = RecordStatus.MOD;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -317,7 +317,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.NUnitLabel = value;
                     RaisePropertyChanged("NUnitLabel");
-                    Dirty = RecordStatus.MOD;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -334,7 +334,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.DUnitLabel = value;
                     RaisePropertyChanged("DUnitLabel");
-                    Dirty = RecordStatus.MOD;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -392,7 +392,7 @@ namespace PRIVARA.ViewModels
                 foreach (var corpConventionUnitStruc in CorpConventionUnitClass.CorpConventionUnitClassInstance.WorkList)
                 {
                     var convUnitCpUnit = (CorpConventionUnitCl) corpConventionUnitStruc;
-                    convUnitCpUnit.Dirty = RecordStatus.UNMOD;
+                    convUnitCpUnit.Dirty = RecordStatus.Clean;
                     pList.Add(convUnitCpUnit);
                 }
             }
@@ -419,14 +419,14 @@ namespace PRIVARA.ViewModels
                 for (var i = pList.Count - 1; i >= 0; i--)
                 {
                     var item = pList[i];
-                    if (item.Dirty == RecordStatus.UNMOD) continue;
+                    if (item.Dirty == RecordStatus.Clean) continue;
                     var workStruc = (CorpConventionUnitStruc) item;
                     switch (item.Dirty)
                     {
-                        case RecordStatus.ADDED:
+                        case RecordStatus.Insert:
                                 CorpConventionUnitClass.CorpConventionUnitClassInstance.WorkList.Add(workStruc);
                             break;
-                        case RecordStatus.DEL:
+                        case RecordStatus.Delete:
                             pList.Remove(item);
                             break; 
                     }
@@ -449,16 +449,16 @@ namespace PRIVARA.ViewModels
                 var workStruc = (CorpConventionUnitStruc) this;
                 switch (Dirty)
                 {
-                    case RecordStatus.ADDED:                        
+                    case RecordStatus.Insert:                        
                         CorpConventionUnitClass.CorpConventionUnitClassInstance.WorkList.Add(workStruc);
                         break;
-                    case RecordStatus.DEL:
+                    case RecordStatus.Delete:
                         CorpConventionUnitClass.CorpConventionUnitClassInstance.WorkList.Remove(
                             CorpConventionUnitClass.CorpConventionUnitClassInstance.setById(workStruc));
                         CorpConventionUnitClass.CorpConventionUnitClassInstance.WorkList.DeletedList.Clear();
                         break;
                 }
-                if (Dirty != RecordStatus.UNMOD) CorpConventionUnitClass.CorpConventionUnitClassInstance.setAll();
+                if (Dirty != RecordStatus.Clean) CorpConventionUnitClass.CorpConventionUnitClassInstance.setAll();
             }
             catch (Exception ex)
             {

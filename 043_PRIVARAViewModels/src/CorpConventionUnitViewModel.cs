@@ -15,7 +15,7 @@ namespace PRIVARA.ViewModels
         /// <summary>
         /// True when any loaded row has an add, change or delete waiting to be saved.
         /// </summary>
-        public bool ListDirty => WorkList.Where(o => o.Dirty != RecordStatus.UNMOD).Any(o => true);
+        public bool ListDirty => WorkList.Where(o => o.Dirty != RecordStatus.Clean).Any(o => true);
 
         public override void Load() => WorkStruct.LoadList(_workList);
 

@@ -618,8 +618,8 @@ namespace PRIVARA.ViewModels
             CloneItem(clone.Label, currentConvention, clone);
             // Both the record and its work structure are marked New so the save that follows
             // inserts them.
-            clone.Data.Dirty = RecordStatus.New;
-            clone.Data.WorkStruc.Status = RecordStatus.New;
+            clone.Data.Dirty = RecordStatus.Insert;
+            clone.Data.WorkStruc.Status = RecordStatus.Insert;
 
             // Save the new convention right now because Cloning does not put it in a dirty state, it is not dirty.
             WorkStruct.Save(WorkList);
@@ -862,8 +862,8 @@ namespace PRIVARA.ViewModels
                 s.NUnitId = convUnitItem.NUnit.CorpUnitId;
                 s.NUnitLabel = convUnitItem.NUnit.Label;
 
-                convUnitItem.Data.Dirty = RecordStatus.Modified;
-                Dirty = RecordStatus.Modified;
+                convUnitItem.Data.Dirty = RecordStatus.Change;
+                Dirty = RecordStatus.Change;
             }
 
             return canSave;
@@ -938,7 +938,7 @@ namespace PRIVARA.ViewModels
                         DUnitId = convItem.DUnit?.CorpUnitId ?? 0,
                         DBaseUnitId = convItem.DUnit?.CorpBaseUnitId ?? 0,
                         DBaseUnitLabel = convItem.DUnit?.BaseLabel ?? string.Empty,
-                        Dirty = RecordStatus.New
+                        Dirty = RecordStatus.Insert
                     };
                 }
                 else
@@ -957,7 +957,7 @@ namespace PRIVARA.ViewModels
                         DUnitId = uvm.DUnitId,
                         DBaseUnitId = uvm.DBaseUnitId,
                         DBaseUnitLabel = uvm.DBaseUnitLabel,
-                        Dirty = RecordStatus.New
+                        Dirty = RecordStatus.Insert
                     };
                 }
 
@@ -967,7 +967,7 @@ namespace PRIVARA.ViewModels
                 x.UnitList.Add(convUvm);
             }
 
-            x.Dirty = RecordStatus.New;
+            x.Dirty = RecordStatus.Insert;
             WorkList.Add(x);
         }
 

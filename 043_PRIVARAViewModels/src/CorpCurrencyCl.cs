@@ -87,7 +87,7 @@ namespace PRIVARA.ViewModels
 
         public void DeleteSegment(CorpCurrencyExchangeCl segment)
         {
-            segment.Dirty = RecordStatus.Deleted;
+            segment.Dirty = RecordStatus.Delete;
             ExchList.Remove(segment);
             _workStruc.ExchList.Remove((CorpCurrencyExchangeStruc)segment);
         }
@@ -166,7 +166,7 @@ namespace PRIVARA.ViewModels
             if (e.Action != NotifyCollectionChangedAction.Add && e.Action != NotifyCollectionChangedAction.Remove) { return; }
             // New currencies skip realignment on add; only removals and adds to existing
             // currencies realign.
-            if (e.Action == NotifyCollectionChangedAction.Add && Dirty == RecordStatus.Added) { return; }// added segments get dates set automatically when added
+            if (e.Action == NotifyCollectionChangedAction.Add && Dirty == RecordStatus.Insert) { return; }// added segments get dates set automatically when added
 
             // the currency needs to be in the static list for the minimum start date to properly find it on load in case the paren is a new currency not yet in the database
             if (CorpCurrencyClass.CorpCurrencyClassInstance.WorkList.All(x => x.CorpCurrencyId != CorpCurrencyId))
@@ -265,7 +265,7 @@ namespace PRIVARA.ViewModels
                 if (Loading > 0)
                 {
                     // During loading the recalculated values must not mark records as changed.
-                    segment.Dirty = RecordStatus.Persisted;
+                    segment.Dirty = RecordStatus.Clean;
                 }
 
                 // need to keep track of the previous for the minimum date
@@ -306,7 +306,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.CorpCurrencyId != value)
                 {
                     _workStruc.CorpCurrencyId = value;
-                    Dirty = RecordStatus.Persisting;
+                    Dirty = RecordStatus.Clean;
                     RaisePropertyChanged("CorpCurrencyId");
                 }
             }
@@ -320,7 +320,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.Prefix != value)
                 {
                     _workStruc.Prefix = value;
-                    Dirty = RecordStatus.Persisting;
+                    Dirty = RecordStatus.Clean;
                     RaisePropertyChanged("Prefix");
                 }
             }
@@ -336,7 +336,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.Label != value)
                 {
                     _workStruc.Label = value;
-                    Dirty = RecordStatus.Persisting;
+                    Dirty = RecordStatus.Clean;
                     RaisePropertyChanged(LabelPropertyName);
                 }
             }
@@ -350,7 +350,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.StartDate != value)
                 {
                     _workStruc.StartDate = value;
-                    Dirty = RecordStatus.Persisting;
+                    Dirty = RecordStatus.Clean;
                     RaisePropertyChanged("StartDate");
                 }
             }
@@ -364,7 +364,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.CorpDefault != value)
                 {
                     _workStruc.CorpDefault = value;
-                    Dirty = RecordStatus.Persisting;
+                    Dirty = RecordStatus.Clean;
                     RaisePropertyChanged("CorpDefault");
                 }
             }
@@ -378,7 +378,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.CurrencyCode != value)
                 {
                     _workStruc.CurrencyCode = value;
-                    Dirty = RecordStatus.Persisting;
+                    Dirty = RecordStatus.Clean;
                     RaisePropertyChanged("CurrencyCode");
                 }
             }
@@ -392,7 +392,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.Symbol != value)
                 {
                     _workStruc.Symbol = value;
-                    Dirty = RecordStatus.Persisting;
+                    Dirty = RecordStatus.Clean;
                     RaisePropertyChanged("Symbol");
                 }
             }
@@ -447,7 +447,7 @@ namespace PRIVARA.ViewModels
                 foreach (CorpCurrencyStruc item in CorpCurrencyClass.CorpCurrencyClassInstance.WorkList)
                 {
                     CorpCurrencyCl itemVm = (CorpCurrencyCl)item;
-                    itemVm.Dirty = RecordStatus.Persisted;
+                    itemVm.Dirty = RecordStatus.Clean;
                     pList.Add(itemVm);
                 }
             }
@@ -470,18 +470,18 @@ namespace PRIVARA.ViewModels
                 for (int idx = pList.Count - 1; idx >= 0; idx--)
                 {
                     CorpCurrencyCl item = pList[idx];
-                    if (item.Dirty != RecordStatus.Persisted)
+                    if (item.Dirty != RecordStatus.Clean)
                     {
                         CorpCurrencyStruc itemStruc = (CorpCurrencyStruc)item;
                         switch (item.Dirty)
                         {
-                            case RecordStatus.Added:
+                            case RecordStatus.Insert:
                                 // Added records join the shared list before setAll writes
                                 // everything.
                                 CorpCurrencyClass.CorpCurrencyClassInstance.WorkList.Add(itemStruc);
                                 break;
 
-                            case RecordStatus.Deleted:
+                            case RecordStatus.Delete:
                                 pList.Remove(item);
                                 break;
                         }
@@ -503,11 +503,11 @@ namespace PRIVARA.ViewModels
                 var workStruct = (CorpCurrencyStruc)this;
                 switch (Dirty)
                 {
-                    case RecordStatus.Added:
+                    case RecordStatus.Insert:
                         CorpCurrencyClass.CorpCurrencyClassInstance.WorkList.Add(workStruct);
                         break;
 
-                    case RecordStatus.Deleted:
+                    case RecordStatus.Delete:
                         CorpCurrencyClass.CorpCurrencyClassInstance.WorkList.Remove(
                             CorpCurrencyClass.CorpCurrencyClassInstance.setById(workStruct));
                         // The deleted list is cleared right after the removal.
@@ -516,7 +516,7 @@ namespace PRIVARA.ViewModels
                 }
 
                 // Persisted records skip the write; any other status writes the whole shared list.
-                if (Dirty != RecordStatus.Persisted) 
+                if (Dirty != RecordStatus.Clean) 
                 { 
                     CorpCurrencyClass.CorpCurrencyClassInstance.setAll();
                 }

@@ -273,7 +273,7 @@ namespace PRIVARA.ViewModels
             var cur = sender as CorpCurrencyCl;
 
             // Deleted records are saved through DeleteCurrency, not through property changes.
-            if (cur == null || cur.Dirty == RecordStatus.DIRTY_DELETE)
+            if (cur == null || cur.Dirty == RecordStatus.Delete)
             {
                 return;
             }
@@ -281,10 +281,10 @@ namespace PRIVARA.ViewModels
             // An edit to a record still marked as added is saved as an update. It passes through
             // INVALID so the final assignment is a real change of value. The Dirty notifications
             // raised here return early at the top, so they do not start another Save.
-            if (cur.Dirty == RecordStatus.DIRTY_ADD)
+            if (cur.Dirty == RecordStatus.Insert)
             {
-                cur.Dirty = RecordStatus.INVALID;
-                cur.Dirty = RecordStatus.DIRTY_UPDATE;
+                cur.Dirty = RecordStatus.Clean;
+                cur.Dirty = RecordStatus.Change;
             }
 
             Save();
@@ -350,7 +350,7 @@ namespace PRIVARA.ViewModels
         {
             var newCurrency = new CorpCurrencyCl()
             {
-                Dirty = RecordStatus.DIRTY_ADD,
+                Dirty = RecordStatus.Insert,
                 StartDate = DateTime.Today,
                 Label = GetNewCurrencyLabel(),
                 CurrencyCode = GetNewCurrencyCode(),
@@ -364,7 +364,7 @@ namespace PRIVARA.ViewModels
                 ExchangeRate = 1,
                 Sequence = 0,
                 IsLastSegment = true,
-                Dirty = RecordStatus.DIRTY_ADD
+                Dirty = RecordStatus.Insert
             };
 
             // The segment is attached before the currency joins either list, so the first Save
@@ -452,7 +452,7 @@ namespace PRIVARA.ViewModels
                 CorpCurrencyId = currency.CorpCurrencyId,
                 ExchangeRate = 1,
                 Sequence = currency.ExchList.Last().Sequence + 1,
-                Dirty = RecordStatus.DIRTY_ADD
+                Dirty = RecordStatus.Insert
             };
 
             currency.AddSegment(newSegment);
@@ -738,7 +738,7 @@ namespace PRIVARA.ViewModels
 
             // The Dirty change is ignored by the property handler. The record is then removed from
             // WorkList before Save, so Save's delete branch does not see it.
-            currency.Dirty = RecordStatus.DIRTY_DELETE;
+            currency.Dirty = RecordStatus.Delete;
 
             WorkList.Remove(currency);
             CorpCurrencyClass.CorpCurrencyClassInstance.WorkList.Remove(currency);
@@ -759,16 +759,16 @@ namespace PRIVARA.ViewModels
 
                     switch (WorkList[i].Dirty)
                     {
-                        case RecordStatus.UNCHANGED:
+                        case RecordStatus.Clean:
                             continue;
-                        case RecordStatus.DIRTY_UPDATE:
-                            currency.Status = RecordStatus.DIRTY_UPDATE;
+                        case RecordStatus.Change:
+                            currency.Status = RecordStatus.Change;
                             break;
-                        case RecordStatus.DIRTY_ADD:
-                            currency.Status = RecordStatus.DIRTY_ADD;
+                        case RecordStatus.Insert:
+                            currency.Status = RecordStatus.Insert;
                             break;
-                        case RecordStatus.DIRTY_DELETE:
-                            currency.Status = RecordStatus.DIRTY_DELETE;
+                        case RecordStatus.Delete:
+                            currency.Status = RecordStatus.Delete;
                             CorpCurrencyClass.CorpCurrencyClassInstance.setById(currency);
                             WorkList.RemoveAt(i);
                             continue;
@@ -786,7 +786,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception e)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.PDM, LogLevelEnum.Exception, label: "CorpCurrencyViewModel.Save", lineNumber: new StackFrame(0, true).GetFileLineNumber(), vars: e.ExceptionInfo(true));
+                LogCl.Instance.LogMsg(LogSubsysEnum.Conversion, LogLevelEnum.Error, label: "CorpCurrencyViewModel.Save", lineNumber: new StackFrame(0, true).GetFileLineNumber(), vars: e.ExceptionInfo(true));
             }
         }
         #endregion

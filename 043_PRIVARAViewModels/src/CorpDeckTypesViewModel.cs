@@ -32,7 +32,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.CorpDeckTypesId = value;
                     RaisePropertyChanged("CorpDeckTypesId");
-                    Dirty = RecordStatus.Modified;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -46,7 +46,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.CorpQualifierTypeId = value;
                     RaisePropertyChanged("CorpQualifierTypeId");
-                    Dirty = RecordStatus.Modified;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -60,7 +60,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.DisplayLabel = value;
                     RaisePropertyChanged("DisplayLabel");
-                    Dirty = RecordStatus.Modified;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -74,7 +74,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.Abbr = value;
                     RaisePropertyChanged("Abbr");
-                    Dirty = RecordStatus.Modified;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -88,7 +88,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.Label = value;
                     RaisePropertyChanged("Label");
-                    Dirty = RecordStatus.Modified;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -102,7 +102,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.DoNotDelete = value;
                     RaisePropertyChanged("DoNotDelete");
-                    Dirty = RecordStatus.Modified;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -166,7 +166,7 @@ namespace PRIVARA.ViewModels
                 {
                     CorpDeckTypesCl c = (CorpDeckTypesCl)cs;
                     // Rows just read start as NoChange, so only later edits are picked up by Save.
-                    c.Dirty = RecordStatus.NoChange;
+                    c.Dirty = RecordStatus.Clean;
                     pList.Add(c);
                 }
             }
@@ -190,23 +190,23 @@ namespace PRIVARA.ViewModels
                 for (int i = pList.Count - 1; i >= 0; i--)
                 {
                     CorpDeckTypesCl c = pList[i];
-                    if (c.Dirty != RecordStatus.NoChange)
+                    if (c.Dirty != RecordStatus.Clean)
                     {
                         CorpDeckTypesStruc cs = new CorpDeckTypesStruc();
                         cs = (CorpDeckTypesStruc)c;
-                        if (c.Dirty == RecordStatus.Modified)
+                        if (c.Dirty == RecordStatus.Change)
                         {
                             // The stored entry is found by cs, then the wrapper's current fields
                             // are written back under Modified.
                             cs = CorpDeckTypesClass.CorpDeckTypesClassInstance.WorkList[cs];
                             cs = (CorpDeckTypesStruc)c;
-                            cs.Status = RecordStatus.Modified;
+                            cs.Status = RecordStatus.Change;
                             CorpDeckTypesClass.CorpDeckTypesClassInstance.WorkList[cs] = cs;
                         }
-                        else if (c.Dirty == RecordStatus.Added)
+                        else if (c.Dirty == RecordStatus.Insert)
                         {
                             cs = (CorpDeckTypesStruc)c;
-                            cs.Status = RecordStatus.Added;
+                            cs.Status = RecordStatus.Insert;
                             CorpDeckTypesClass.CorpDeckTypesClassInstance.WorkList.Add(cs);
                         }
 
@@ -237,23 +237,23 @@ namespace PRIVARA.ViewModels
             try
             {
                 // NoChange records are left alone and nothing is written.
-                if (Dirty != RecordStatus.NoChange)
+                if (Dirty != RecordStatus.Clean)
                 {
                     CorpDeckTypesStruc cs = new CorpDeckTypesStruc();
 
-                    if (Dirty == RecordStatus.Modified)
+                    if (Dirty == RecordStatus.Change)
                     {
                         cs = (CorpDeckTypesStruc)this;
-                        cs.Status = RecordStatus.Modified;
+                        cs.Status = RecordStatus.Change;
                         // The result of setById replaces the list entry, and _workStruc then
                         // refers to that entry, so the wrapper shows what was stored.
                         CorpDeckTypesClass.CorpDeckTypesClassInstance.WorkList[cs] = (CorpDeckTypesClass.CorpDeckTypesClassInstance.setById(cs));
                         _workStruc = CorpDeckTypesClass.CorpDeckTypesClassInstance.WorkList[cs];
                     }
-                    else if (Dirty == RecordStatus.Added)
+                    else if (Dirty == RecordStatus.Insert)
                     {
                         cs = (CorpDeckTypesStruc)this;
-                        cs.Status = RecordStatus.Added;
+                        cs.Status = RecordStatus.Insert;
                         // The result of setById becomes this wrapper's struct before it is added
                         // to WorkList.
                         cs = CorpDeckTypesClass.CorpDeckTypesClassInstance.setById(cs);

@@ -33,7 +33,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.CorpGroupingsId = value;
                     RaisePropertyChanged("CorpGroupingsId");
-                    Dirty = RecordStatus.Modified;
+                    Dirty = RecordStatus.Change;
                    
                 }
             }
@@ -47,7 +47,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.Label = value;
                     RaisePropertyChanged("Label");
-                    Dirty = RecordStatus.Modified;
+                    Dirty = RecordStatus.Change;
                    
                 }
             }
@@ -69,7 +69,7 @@ namespace PRIVARA.ViewModels
             // never null on a fresh record. In design mode no struct is created.
             if (!IsDesignMode())
             {
-                _workStruc = new CorpGroupingsStruc { Label = string.Empty, Status = RecordStatus.Added };
+                _workStruc = new CorpGroupingsStruc { Label = string.Empty, Status = RecordStatus.Insert };
                 
             }
         }
@@ -108,7 +108,7 @@ namespace PRIVARA.ViewModels
                 {
                     CorpGroupingsCl c = (CorpGroupingsCl)cs;
                     
-                    c.Dirty = RecordStatus.NoChange;
+                    c.Dirty = RecordStatus.Clean;
                     pList.Add(c);
                 }
             }
@@ -131,7 +131,7 @@ namespace PRIVARA.ViewModels
                 for (int i = pList.Count - 1; i >= 0; i--)
                 {
                     CorpGroupingsCl c = pList[i];
-                    if (c.Dirty != RecordStatus.NoChange)
+                    if (c.Dirty != RecordStatus.Clean)
                     {
                         var cs = (CorpGroupingsStruc)c;
                        
@@ -139,7 +139,7 @@ namespace PRIVARA.ViewModels
                         // step before setAll.
                         switch (c.Dirty)
                         {
-                            case RecordStatus.Added:
+                            case RecordStatus.Insert:
                                 CorpGroupingsClass.CorpGroupingsClassInstance.WorkList.Add(cs);
                                 break;
 
@@ -175,11 +175,11 @@ namespace PRIVARA.ViewModels
 
                 switch (Dirty)
                 {
-                    case RecordStatus.Modified:
+                    case RecordStatus.Change:
                         // The result of setById replaces the stored entry for this record.
                         CorpGroupingsClass.CorpGroupingsClassInstance.WorkList[cs] = (CorpGroupingsClass.CorpGroupingsClassInstance.setById(cs));
                         break;
-                    case RecordStatus.Added:
+                    case RecordStatus.Insert:
                         CorpGroupingsClass.CorpGroupingsClassInstance.WorkList.Add(CorpGroupingsClass.CorpGroupingsClassInstance.setById(cs));
                         break;
                     case RecordStatus.Delete:
@@ -192,7 +192,7 @@ namespace PRIVARA.ViewModels
                 }
 
                 // After the switch, any status other than NoChange also triggers setAll.
-                if (Dirty != RecordStatus.NoChange)
+                if (Dirty != RecordStatus.Clean)
                 {
 
                     CorpGroupingsClass.CorpGroupingsClassInstance.setAll();

@@ -35,7 +35,7 @@ namespace PRIVARA.ViewModels
                       RaisePropertyChanged(nameof(CorpIdCodeEntryId));
                       // Any real change marks the row UPDATED, even if it was INSERTED, so a new
                       // row edited before saving is then saved as an update.
-                      Dirty = RecordStatus.UPDATED; } }
+                      Dirty = RecordStatus.Change; } }
         }
 
         [UsedImplicitlyAttribute]
@@ -45,7 +45,7 @@ namespace PRIVARA.ViewModels
             set { if (_workStruc.CorpIdCodeId != value)
                     { _workStruc.CorpIdCodeId = value;
                       RaisePropertyChanged(nameof(CorpIdCodeId));
-                      Dirty = RecordStatus.UPDATED; } }
+                      Dirty = RecordStatus.Change; } }
         }
 
         [UsedImplicitlyAttribute]
@@ -55,7 +55,7 @@ namespace PRIVARA.ViewModels
             set { if (_workStruc.IdCodeValue != value)
                     { _workStruc.IdCodeValue = value;
                       RaisePropertyChanged(nameof(IdCodeValue));
-                      Dirty = RecordStatus.UPDATED; } }
+                      Dirty = RecordStatus.Change; } }
         }
 
         #endregion
@@ -112,13 +112,13 @@ namespace PRIVARA.ViewModels
             {
                 var newVar = (CorpIdCodeEntryCl)u;
                 // Rows fresh from the database start clean, whatever status the cast carried over.
-                newVar.Dirty = RecordStatus.UNMODIFIED;
+                newVar.Dirty = RecordStatus.Clean;
                 pList.Add(newVar);
             }
         }
         catch (Exception ex)
         {
-            LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.Views, LogLevelEnum.MAJOR);
+            LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.GUI, LogLevelEnum.Info);
         }
         finally
         {
@@ -140,26 +140,26 @@ namespace PRIVARA.ViewModels
             {   
                 var cView = pList[iCnt];
                 // Clean rows are skipped and never reach the database.
-                if (cView.Dirty == RecordStatus.UNMODIFIED) { continue; }
+                if (cView.Dirty == RecordStatus.Clean) { continue; }
                 var tWork = (CorpIdCodeEntryStruc)cView;
                 switch (cView.Dirty)
                 {
-                case RecordStatus.UPDATED:
+                case RecordStatus.Change:
                     tWork = (CorpIdCodeEntryStruc)cView;
-                    tWork.Status = RecordStatus.UPDATED;
+                    tWork.Status = RecordStatus.Change;
                     // The WorkList indexer finds the stored row matching tWork and replaces it.
                     CorpIdCodeEntryClass.CorpIdCodeEntryClassInstance.WorkList[tWork] = tWork;
                     break;
-                case RecordStatus.INSERTED:
+                case RecordStatus.Insert:
                     tWork = (CorpIdCodeEntryStruc)cView;
                     // An inserted row takes the table's next inserted id before it is added.
                     tWork.NextInsertedId = CorpIdCodeEntryClass.CorpIdCodeEntryClassInstance.NextInsertedId;
-                    tWork.Status = RecordStatus.INSERTED;
+                    tWork.Status = RecordStatus.Insert;
                     CorpIdCodeEntryClass.CorpIdCodeEntryClassInstance.WorkList.Add(tWork);
                     break;
-                case RecordStatus.DELETED:
+                case RecordStatus.Delete:
                     tWork = (CorpIdCodeEntryStruc)cView;
-                    tWork.Status = RecordStatus.DELETED;
+                    tWork.Status = RecordStatus.Delete;
                     CorpIdCodeEntryClass.CorpIdCodeEntryClassInstance.WorkList[tWork] = tWork;
                     // Deleted rows leave the screen list at once; the WorkList keeps them marked
                     // DELETED for setAll.
@@ -172,7 +172,7 @@ namespace PRIVARA.ViewModels
             }
         }
         catch(Exception ex)  {
-            LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.Views, LogLevelEnum.MAJOR);
+            LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.GUI, LogLevelEnum.Info);
         }
     }
 
@@ -183,34 +183,34 @@ namespace PRIVARA.ViewModels
     {
         try {
             // Nothing is written for an unmodified row.
-            if (Dirty == RecordStatus.UNMODIFIED) { return; }
+            if (Dirty == RecordStatus.Clean) { return; }
             
             var tWork = default(CorpIdCodeEntryStruc);
             switch (Dirty)
             {
-            case RecordStatus.UPDATED:
+            case RecordStatus.Change:
                 tWork = (CorpIdCodeEntryStruc)this;
-                tWork.Status = RecordStatus.UPDATED;
+                tWork.Status = RecordStatus.Change;
                 CorpIdCodeEntryClass.CorpIdCodeEntryClassInstance.WorkList[tWork] = CorpIdCodeEntryClass.CorpIdCodeEntryClassInstance.setById(tWork);
                 break;
-            case RecordStatus.INSERTED:
+            case RecordStatus.Insert:
                 tWork = (CorpIdCodeEntryStruc)this;
                 tWork.NextInsertedId = CorpIdCodeEntryClass.CorpIdCodeEntryClassInstance.NextInsertedId;
-                tWork.Status = RecordStatus.INSERTED;
+                tWork.Status = RecordStatus.Insert;
                 CorpIdCodeEntryClass.CorpIdCodeEntryClassInstance.WorkList.Add(CorpIdCodeEntryClass.CorpIdCodeEntryClassInstance.setById(tWork));
                 break;
             }
             // Deletion is handled outside the switch, and DeletedList is cleared afterwards so the
             // removed row is not processed again.
-            if (Dirty == RecordStatus.DELETED) {
+            if (Dirty == RecordStatus.Delete) {
                 tWork = CorpIdCodeEntryClass.CorpIdCodeEntryClassInstance.WorkList[(CorpIdCodeEntryStruc)this];
-                tWork.Status = RecordStatus.DELETED;
+                tWork.Status = RecordStatus.Delete;
                 CorpIdCodeEntryClass.CorpIdCodeEntryClassInstance.WorkList.Remove(CorpIdCodeEntryClass.CorpIdCodeEntryClassInstance.setById(tWork));
                 CorpIdCodeEntryClass.CorpIdCodeEntryClassInstance.WorkList.DeletedList.Clear();
             }
         }
         catch(Exception ex) {
-            LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.Views, LogLevelEnum.MAJOR);
+            LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.GUI, LogLevelEnum.Info);
         }
     }
     #endregion

@@ -46,7 +46,7 @@ namespace PRIVARA.ViewModels
                 foreach (var item in pIdCodes.Select(workClass => (CorpIdCodesCl)workClass))
                 {
                     // Freshly loaded rows start clean, so only later user edits count as changes.
-                    item.Dirty = RecordStatus.csRSClean;
+                    item.Dirty = RecordStatus.Clean;
 
                     // The reserved code is recognised only when both the label and id 8 match; a
                     // renamed row with id 8 stays editable.
@@ -82,7 +82,7 @@ namespace PRIVARA.ViewModels
 
                 foreach (var item in CorpIdCodesClass.CorpIdCodesClassInstance.WorkList.Select(workClass => (CorpIdCodesCl)workClass))
                 {
-                    item.Dirty = RecordStatus.csRSClean;
+                    item.Dirty = RecordStatus.Clean;
 
                     if (item.Label == "Unique ID" && item.CorpIdCodeId == 8)
                     {
@@ -123,7 +123,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.CorpIdCodeId = value;
                     RaisePropertyChanged(nameof(CorpIdCodeId));
-                    Dirty = RecordStatus.csRSDirty;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -138,7 +138,7 @@ namespace PRIVARA.ViewModels
                     _workStruc.IdCodeLevel = value;
                     RaisePropertyChanged(nameof(IdCodeLevel));
                     RaisePropertyChanged(nameof(LevelLabel));
-                    Dirty = RecordStatus.csRSDirty;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -199,12 +199,12 @@ namespace PRIVARA.ViewModels
                 _workStruc.Label = value.Trim().Replace(" ", "_").Replace("\\", "#");
 
                 //No need to do anything else if the item has NOT ALREADY been saved to the database
-                if (string.IsNullOrEmpty(existingLabel) || Dirty == RecordStatus.csRSNew)
+                if (string.IsNullOrEmpty(existingLabel) || Dirty == RecordStatus.Insert)
                     return;
 
                 // Kept so the status can be restored if the save below fails.
                 var existingStatus = Dirty;
-                Dirty = RecordStatus.csRSDirty;
+                Dirty = RecordStatus.Change;
 
                 try
                 {
@@ -259,7 +259,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.DoNotDelete = value;
                     RaisePropertyChanged(nameof(DoNotDelete));
-                    Dirty = RecordStatus.csRSDirty;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -273,7 +273,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.GroupLabel = value;
                     RaisePropertyChanged(nameof(GroupLabel));
-                    Dirty = RecordStatus.csRSDirty;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -289,7 +289,7 @@ namespace PRIVARA.ViewModels
 
                 _workStruc.TypeIdCode = (PhdVariantType)value;
                 RaisePropertyChanged(nameof(TypeIdCode));
-                Dirty = RecordStatus.csRSDirty;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -339,9 +339,9 @@ namespace PRIVARA.ViewModels
                     base.Dirty = _workStruc.Status;
 
                 // Flushed is never stored: it marks a finished save and becomes Clean.
-                if (value == RecordStatus.csRSFlushed)
+                if (value == RecordStatus.Clean)
                 {
-                    _workStruc.Status = RecordStatus.csRSClean;
+                    _workStruc.Status = RecordStatus.Clean;
                     base.Dirty = _workStruc.Status;
                     return;
                 }
@@ -390,7 +390,7 @@ namespace PRIVARA.ViewModels
                 // Translate table items into ViewModel items
                 foreach (var item in CorpIdCodesClass.CorpIdCodesClassInstance.WorkList.Select(workClass => (CorpIdCodesCl)workClass))
                 {
-                    item.Dirty = RecordStatus.csRSClean;
+                    item.Dirty = RecordStatus.Clean;
 
                     if (item.Label == "Unique ID" && item.CorpIdCodeId == 8)
                     {
@@ -423,33 +423,33 @@ namespace PRIVARA.ViewModels
                 for (var ix = pList.Count - 1; ix >= 0; ix--)
                 {
                     var item = pList[ix];
-                    if (item.Dirty != RecordStatus.csRSClean)
+                    if (item.Dirty != RecordStatus.Clean)
                     {
                         var data = default(CorpIdCodesStruc);
                         data = (CorpIdCodesStruc)item;
 
-                        if (item.Dirty == RecordStatus.csRSDirty)
+                        if (item.Dirty == RecordStatus.Change)
                         {
                             // Looks up the table entry only to update it in place after the view's
                             // values are taken.
                             data = CorpIdCodesClass.CorpIdCodesClassInstance.WorkList[data];
                             data = (CorpIdCodesStruc)item;
-                            data.Status = RecordStatus.csRSDirty;
+                            data.Status = RecordStatus.Change;
                             CorpIdCodesClass.CorpIdCodesClassInstance.WorkList[data] = data;
                         }
-                        else if (item.Dirty == RecordStatus.csRSNew)
+                        else if (item.Dirty == RecordStatus.Insert)
                         {
                             data = (CorpIdCodesStruc)item;
                             // New rows take the table's next inserted id before being queued.
                             data.NextInsertedId = CorpIdCodesClass.CorpIdCodesClassInstance.NextInsertedId;
-                            data.Status = RecordStatus.csRSNew;
+                            data.Status = RecordStatus.Insert;
                             CorpIdCodesClass.CorpIdCodesClassInstance.WorkList.Add(data);
                         }
 
-                        if (item.Dirty == RecordStatus.csRSDeleted)
+                        if (item.Dirty == RecordStatus.Delete)
                         {
                             data = (CorpIdCodesStruc)item;
-                            data.Status = RecordStatus.csRSDeleted;
+                            data.Status = RecordStatus.Delete;
                             CorpIdCodesClass.CorpIdCodesClassInstance.WorkList[data] = data;
                             pList.Remove(item);
                         }
@@ -471,22 +471,22 @@ namespace PRIVARA.ViewModels
             try
             {
                 // Nothing to write for a clean record.
-                if (Dirty == RecordStatus.csRSClean)
+                if (Dirty == RecordStatus.Clean)
                     return;
 
                 var retVal = 0;
                 switch (Dirty)
                 {
-                    case RecordStatus.csRSNew:
+                    case RecordStatus.Insert:
 
                         // setById's result replaces the local struct, so values set during the
                         // write, such as a new id, are kept.
                         _workStruc = CorpIdCodesClass.CorpIdCodesClassInstance.setById(_workStruc);
                         CorpIdCodesClass.CorpIdCodesClassInstance.WorkList.Add(_workStruc);
-                        Dirty = RecordStatus.csRSFlushed;
+                        Dirty = RecordStatus.Clean;
                         break;
 
-                    case RecordStatus.csRSDirty:
+                    case RecordStatus.Change:
 
                         // Adds the row to the table list if it is missing, so the index lookup
                         // below always finds a match.
@@ -498,13 +498,13 @@ namespace PRIVARA.ViewModels
 
                         if (retVal >= 0)
                             CorpIdCodesClass.CorpIdCodesClassInstance.WorkList[retVal] = CorpIdCodesClass.CorpIdCodesClassInstance.setById(_workStruc);
-                        Dirty = RecordStatus.csRSFlushed;
+                        Dirty = RecordStatus.Clean;
 
                         break;
                 }
 
                 // Only a deleted record goes on to removal; new and edited ones stop here.
-                if (Dirty != RecordStatus.csRSDeleted)
+                if (Dirty != RecordStatus.Delete)
                     return;
 
 

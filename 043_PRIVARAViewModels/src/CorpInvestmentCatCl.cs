@@ -37,7 +37,7 @@ namespace PRIVARA.ViewModels
             set { if (_workStruc.InvestmentCatId != value)
                     { _workStruc.InvestmentCatId = value;
                       RaisePropertyChanged(nameof(InvestmentCatId));
-                      Dirty = RecordStatus.UPDATED; } }
+                      Dirty = RecordStatus.Change; } }
         }
 
         [UsedImplicitlyAttribute]
@@ -49,7 +49,7 @@ namespace PRIVARA.ViewModels
                     { _workStruc.Label = value;
                       RaisePropertyChanged(nameof(Label));
                       // Any real change marks the row UPDATED, overriding an earlier INSERTED.
-                      Dirty = RecordStatus.UPDATED; } }
+                      Dirty = RecordStatus.Change; } }
         }
 
         [UsedImplicitlyAttribute]
@@ -59,7 +59,7 @@ namespace PRIVARA.ViewModels
             set { if (_workStruc.RunAfterEcl != value)
                     { _workStruc.RunAfterEcl = value;
                       RaisePropertyChanged(nameof(RunAfterEcl));
-                      Dirty = RecordStatus.UPDATED; } }
+                      Dirty = RecordStatus.Change; } }
         }
 
         #endregion
@@ -115,13 +115,13 @@ namespace PRIVARA.ViewModels
             {
                 var newVar = (CorpInvestmentCatCl)u;
                 // Rows fresh from the database start clean.
-                newVar.Dirty = RecordStatus.UNMODIFIED;
+                newVar.Dirty = RecordStatus.Clean;
                 pList.Add(newVar);
             }
         }
         catch (Exception ex)
         {
-            LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.Views, LogLevelEnum.MAJOR);
+            LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.GUI, LogLevelEnum.Info);
         }
         finally
         {
@@ -141,24 +141,24 @@ namespace PRIVARA.ViewModels
             for (var iCnt = pList.Count-1; iCnt >= 0; iCnt--)
             {   
                 var cView = pList[iCnt];
-                if (cView.Dirty == RecordStatus.UNMODIFIED) { continue; }
+                if (cView.Dirty == RecordStatus.Clean) { continue; }
                 var tWork = (CorpInvestmentCatStruc)cView;
                 switch (cView.Dirty)
                 {
-                case RecordStatus.UPDATED:
+                case RecordStatus.Change:
                     tWork = (CorpInvestmentCatStruc)cView;
-                    tWork.Status = RecordStatus.UPDATED;
+                    tWork.Status = RecordStatus.Change;
                     CorpInvestmentCatClass.CorpInvestmentCatClassInstance.WorkList[tWork] = tWork;
                     break;
-                case RecordStatus.INSERTED:
+                case RecordStatus.Insert:
                     tWork = (CorpInvestmentCatStruc)cView;
                     // Unlike identifier-code entries, no NextInsertedId is set before the add.
-                    tWork.Status = RecordStatus.INSERTED;
+                    tWork.Status = RecordStatus.Insert;
                     CorpInvestmentCatClass.CorpInvestmentCatClassInstance.WorkList.Add(tWork);
                     break;
-                case RecordStatus.DELETED:
+                case RecordStatus.Delete:
                     tWork = (CorpInvestmentCatStruc)cView;
-                    tWork.Status = RecordStatus.DELETED;
+                    tWork.Status = RecordStatus.Delete;
                     CorpInvestmentCatClass.CorpInvestmentCatClassInstance.WorkList[tWork] = tWork;
                     // Deleted rows leave the screen list; the WorkList keeps them marked DELETED
                     // for setAll.
@@ -170,7 +170,7 @@ namespace PRIVARA.ViewModels
             }
         }
         catch(Exception ex)  {
-            LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.Views, LogLevelEnum.MAJOR);
+            LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.GUI, LogLevelEnum.Info);
         }
     }
 
@@ -183,32 +183,32 @@ namespace PRIVARA.ViewModels
             var tWork = (CorpInvestmentCatStruc)this;
             switch (Dirty)
             {
-            case RecordStatus.UPDATED:
+            case RecordStatus.Change:
                 tWork = (CorpInvestmentCatStruc)this;
-                tWork.Status = RecordStatus.UPDATED;
+                tWork.Status = RecordStatus.Change;
                 CorpInvestmentCatClass.CorpInvestmentCatClassInstance.WorkList[tWork] = tWork;
                 break;
-            case RecordStatus.INSERTED:
+            case RecordStatus.Insert:
                 tWork = (CorpInvestmentCatStruc)this;
-                tWork.Status = RecordStatus.INSERTED;
+                tWork.Status = RecordStatus.Insert;
                 CorpInvestmentCatClass.CorpInvestmentCatClassInstance.WorkList.Add(tWork);
                 break;
-            case RecordStatus.DELETED:
+            case RecordStatus.Delete:
                 // The stored row is fetched through the indexer so the delete acts on the WorkList
                 // copy.
                 tWork = CorpInvestmentCatClass.CorpInvestmentCatClassInstance.WorkList[tWork];
-                tWork.Status = RecordStatus.DELETED;
+                tWork.Status = RecordStatus.Delete;
                 CorpInvestmentCatClass.CorpInvestmentCatClassInstance.WorkList.Remove(CorpInvestmentCatClass.CorpInvestmentCatClassInstance.setById(tWork));
                 // DeletedList is cleared so the removed row is not processed again by later saves.
                 CorpInvestmentCatClass.CorpInvestmentCatClassInstance.WorkList.DeletedList.Clear();
                 break;
             }
-            if (Dirty != RecordStatus.UNMODIFIED) {
+            if (Dirty != RecordStatus.Clean) {
                 CorpInvestmentCatClass.CorpInvestmentCatClassInstance.setAll();
             }
         }
         catch(Exception ex) {
-            LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.Views, LogLevelEnum.MAJOR);
+            LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.GUI, LogLevelEnum.Info);
         }
     }
     #endregion

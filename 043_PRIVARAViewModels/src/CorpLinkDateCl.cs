@@ -58,7 +58,7 @@ namespace PRIVARA.ViewModels {
                  if (_workStruc.CaseCaseId != value) {
                      _workStruc.CaseCaseId = value;
                      RaisePropertyChanged("CaseCaseId");
-                     Dirty = RecordStatus.Changed;
+                     Dirty = RecordStatus.Change;
                      UpdateSelectedCaseName();
                 }
             }
@@ -85,7 +85,7 @@ namespace PRIVARA.ViewModels {
                      ResolveLinkedDate();
                      RaisePropertyChanged("Offset");
                      RaisePropertyChanged("OffsetString");
-                     Dirty = RecordStatus.Changed;
+                     Dirty = RecordStatus.Change;
                  }
              }
         }
@@ -110,7 +110,7 @@ namespace PRIVARA.ViewModels {
              set {
                  if (_workStruc.ProductId != value) {
                      _workStruc.ProductId = value;
-                     Dirty = RecordStatus.Changed;
+                     Dirty = RecordStatus.Change;
                      ResolveLinkedDate();
                 }
                 // ProductId is announced even when the value did not change, so a product combo
@@ -133,7 +133,7 @@ namespace PRIVARA.ViewModels {
                      ResolveLinkedDate();
                      RaisePropertyChanged("LinkSegment");
                      RaisePropertyChanged("LinkSegmentString");
-                     Dirty = RecordStatus.Changed;
+                     Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -162,7 +162,7 @@ namespace PRIVARA.ViewModels {
                      ResolveLinkedDate();
                      RaisePropertyChanged("CumVal");
                      RaisePropertyChanged("CumValString");
-                     Dirty = RecordStatus.Changed;
+                     Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -227,7 +227,7 @@ namespace PRIVARA.ViewModels {
                 pList.Clear();
                 PRIVARA.PhdSql.Tables.Corp.CorpLinkDateClass.CorpLinkDateClassInstance.getAll();
                 foreach (var ldw in PRIVARA.PhdSql.Tables.Corp.CorpLinkDateClass.CorpLinkDateClassInstance.WorkList.Select(workClass => (CorpLinkDateCl) workClass)) {
-                    ldw.Dirty = RecordStatus.Saved;
+                    ldw.Dirty = RecordStatus.Clean;
                     pList.Add(ldw);
                 }
             }
@@ -244,17 +244,17 @@ namespace PRIVARA.ViewModels {
                 // the loop. A forward index would skip the item that follows each removal.
                 for (var i = pList.Count - 1; i >= 0; i--) {
                     var cLcl = pList[i];
-                    if(cLcl.Dirty == RecordStatus.Saved) continue;
+                    if(cLcl.Dirty == RecordStatus.Clean) continue;
                     var x = (PRIVARA.PhdSql.Tables.Corp.CorpLinkDateStruc)cLcl;
                     switch (cLcl.Dirty) {
-                        case RecordStatus.Saved:
+                        case RecordStatus.Clean:
                             break;
-                        case RecordStatus.Created:
-                            x.Status = RecordStatus.Created;
+                        case RecordStatus.Insert:
+                            x.Status = RecordStatus.Insert;
                             PRIVARA.PhdSql.Tables.Corp.CorpLinkDateClass.CorpLinkDateClassInstance.WorkList.Add(x);
                             break;
-                        case RecordStatus.Changed:
-                            x.Status = RecordStatus.Changed;
+                        case RecordStatus.Change:
+                            x.Status = RecordStatus.Change;
                             PRIVARA.PhdSql.Tables.Corp.CorpLinkDateClass.CorpLinkDateClassInstance.WorkList[x]=x;
                             break;
                         default:
@@ -262,8 +262,8 @@ namespace PRIVARA.ViewModels {
                     };
                     // Deleted is handled after the switch and outside it. The entry is marked in
                     // WorkList and removed from the UI list before setAll writes everything back.
-                    if (cLcl.Dirty != RecordStatus.Deleted)continue;
-                    x.Status = RecordStatus.Deleted;
+                    if (cLcl.Dirty != RecordStatus.Delete)continue;
+                    x.Status = RecordStatus.Delete;
                     PRIVARA.PhdSql.Tables.Corp.CorpLinkDateClass.CorpLinkDateClassInstance.WorkList[x]=x;
                     pList.Remove(cLcl);
                 }
@@ -276,23 +276,23 @@ namespace PRIVARA.ViewModels {
         public override void Save() {
             try {
                 // Saved records return at once, so Save is safe to call on unchanged items.
-                if (Dirty == RecordStatus.Saved) return;
+                if (Dirty == RecordStatus.Clean) return;
                 var x = new CorpLinkDateStruc();
                 switch (Dirty) {
-                    case RecordStatus.Saved:
+                    case RecordStatus.Clean:
                         break;
-                    case RecordStatus.Created:
+                    case RecordStatus.Insert:
                         x = (CorpLinkDateStruc)this;
-                        x.Status = RecordStatus.Created;
+                        x.Status = RecordStatus.Insert;
                         // For a created row, setById is expected to return the stored struct, for
                         // example one holding the newly assigned id. The view model takes that
                         // struct over while the struct sent in is what goes into WorkList.
                         _workStruc = PRIVARA.PhdSql.Tables.Corp.CorpLinkDateClass.CorpLinkDateClassInstance.setById(x);
                         PRIVARA.PhdSql.Tables.Corp.CorpLinkDateClass.CorpLinkDateClassInstance.WorkList.Add(x);
                         break;
-                    case RecordStatus.Changed:
+                    case RecordStatus.Change:
                         x = (CorpLinkDateStruc)this;
-                        x.Status = RecordStatus.Changed;
+                        x.Status = RecordStatus.Change;
                         PRIVARA.PhdSql.Tables.Corp.CorpLinkDateClass.CorpLinkDateClassInstance.WorkList[x] = PRIVARA.PhdSql.Tables.Corp.CorpLinkDateClass.CorpLinkDateClassInstance.setById(x);
                         _workStruc= PRIVARA.PhdSql.Tables.Corp.CorpLinkDateClass.CorpLinkDateClassInstance.WorkList[x];
                         break;
@@ -301,9 +301,9 @@ namespace PRIVARA.ViewModels {
                 };
                 // x starts as an empty struct, so for a deleted record the WorkList lookup uses a
                 // struct whose fields are all default, not this record's key.
-                if (Dirty == RecordStatus.Deleted) {
+                if (Dirty == RecordStatus.Delete) {
                     x = PRIVARA.PhdSql.Tables.Corp.CorpLinkDateClass.CorpLinkDateClassInstance.WorkList[x];
-                    x.Status = RecordStatus.Deleted;
+                    x.Status = RecordStatus.Delete;
                     PRIVARA.PhdSql.Tables.Corp.CorpLinkDateClass.CorpLinkDateClassInstance.WorkList.Remove(PRIVARA.PhdSql.Tables.Corp.CorpLinkDateClass.CorpLinkDateClassInstance.setById(x));
                     PRIVARA.PhdSql.Tables.Corp.CorpLinkDateClass.CorpLinkDateClassInstance.WorkList.DeletedList.Clear();
                 }
@@ -429,7 +429,7 @@ namespace PRIVARA.ViewModels {
                     // An empty name tells WPF that every property changed, which refreshes all
                     // visibility and text bindings.
                     RaisePropertyChanged(string.Empty);
-                    Dirty = RecordStatus.Changed;
+                    Dirty = RecordStatus.Change;
                     UpdateText();
                 }
                 // Runs even when nothing changed, so an entry that is not allowed for the current
@@ -759,7 +759,7 @@ namespace PRIVARA.ViewModels {
                 var dateChanged = ((_workStruc.LinkDate.Month != value.Month) || (_workStruc.LinkDate.Day != value.Day)) || !(_workStruc.LinkDate.Year == value.Year);
                 _workStruc.LinkDate = value;
                 if(dateChanged){
-                    Dirty = RecordStatus.Changed;
+                    Dirty = RecordStatus.Change;
                     RaisePropertyChanged("HardDate");
                     UpdateText();
                 }
@@ -781,7 +781,7 @@ namespace PRIVARA.ViewModels {
                             PRIVARA.PhdSql.Tables.Corp.CorpLinkDateClass.CorpLinkDateClassInstance.getByPk(new PRIVARA.PhdSql.Tables.Corp.CorpLinkDateStruc{LinkDateId=value});
                             foreach (var ldw in PRIVARA.PhdSql.Tables.Corp.CorpLinkDateClass.CorpLinkDateClassInstance.WorkList.Where(workClass => workClass.LinkDateId == value)) {
                                 _workStruc = ldw;
-                                Dirty = RecordStatus.Saved;
+                                Dirty = RecordStatus.Clean;
                                 break;
                             }
                         }
@@ -1002,7 +1002,7 @@ namespace PRIVARA.ViewModels {
                 }
             }
             catch (Exception ex) {
-                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.FuncFail, 0, 0, "CorpLinkDateCl.GetLinkString", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "CorpLinkDateCl.GetLinkString", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
             }
 
             return _noneType;
@@ -1262,7 +1262,7 @@ namespace PRIVARA.ViewModels {
                     }
                 }
                 catch (Exception ex) {
-                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.FuncFail, 0, 0, "CorpLinkDateCl.UpdateText", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
+                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "CorpLinkDateCl.UpdateText", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
                 }
 
             }
@@ -1394,7 +1394,7 @@ namespace PRIVARA.ViewModels {
                 LinkSegment = linkDate.LinkSegment,
                 LinkText = linkDate.LinkText,
                 LinkType = linkDate.LinkType,
-                Dirty = RecordStatus.Created
+                Dirty = RecordStatus.Insert
             };
             
             foreach (var handler in linkDate.Handlers) {

@@ -15,7 +15,7 @@ namespace PRIVARA.ViewModels
         {
             // Starts as a New record, so an unsaved working record is not mistaken for one read
             // from the database.
-            WorkStruct = new CorpLinkDateCl { Dirty = RecordStatus.New };
+            WorkStruct = new CorpLinkDateCl { Dirty = RecordStatus.Insert };
             ViewModelName = "CorpLinkDate";
         }
         public override void Load()
@@ -31,7 +31,7 @@ namespace PRIVARA.ViewModels
         {
             get
             {
-                var retval = new CorpLinkDateCl { Dirty = RecordStatus.New };
+                var retval = new CorpLinkDateCl { Dirty = RecordStatus.Insert };
                 foreach (var item in _workList.Where(t => t.LinkDateId == index.LinkDateId))
                 {
                     retval = item;

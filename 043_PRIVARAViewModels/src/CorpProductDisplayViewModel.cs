@@ -41,7 +41,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.CaseProjectionQualifierId = value;
                     RaisePropertyChanged(nameof(CaseProjectionQualifierId));
-                    Dirty = RecordStatus.Dirty;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -55,7 +55,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.CorpProductDisplayId = value;
                     RaisePropertyChanged(nameof(CorpProductDisplayId));
-                    Dirty = RecordStatus.Dirty;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -69,7 +69,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.CorpProductId = value;
                     RaisePropertyChanged(nameof(CorpProductId));
-                    Dirty = RecordStatus.Dirty;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -90,7 +90,7 @@ namespace PRIVARA.ViewModels
                 RaisePropertyChanged(nameof(ProjOverHist));
                 RaisePropertyChanged(nameof(IsNotReference));
 
-                Dirty = RecordStatus.Dirty;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -121,7 +121,7 @@ namespace PRIVARA.ViewModels
 
                 RaisePropertyChanged(nameof(PrintColor));
 
-                Dirty = RecordStatus.Dirty;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -135,7 +135,7 @@ namespace PRIVARA.ViewModels
 
                 RaisePropertyChanged(nameof(ProductColor));
 
-                Dirty = RecordStatus.Dirty;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -148,7 +148,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.DisplayAttr = value;
                     RaisePropertyChanged(nameof(DisplayAttr));
-                    Dirty = RecordStatus.Dirty;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -162,7 +162,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.HistSym = value;
                     RaisePropertyChanged(nameof(HistSym));
-                    Dirty = RecordStatus.Dirty;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -202,7 +202,7 @@ namespace PRIVARA.ViewModels
                 // same type is reselected.
                 if (_workStruc.ProdType != value)
                 {
-                    Dirty = RecordStatus.Dirty;
+                    Dirty = RecordStatus.Change;
                 }
               
                 _workStruc.ProdType = value;
@@ -252,7 +252,7 @@ namespace PRIVARA.ViewModels
 
                 RaisePropertyChanged(nameof(ProductLine));
 
-                Dirty = RecordStatus.Dirty;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -266,7 +266,7 @@ namespace PRIVARA.ViewModels
 
                 RaisePropertyChanged(nameof(ProductPLine));
 
-                Dirty = RecordStatus.Dirty;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -280,7 +280,7 @@ namespace PRIVARA.ViewModels
 
                 RaisePropertyChanged(nameof(ProductSymbol));
 
-                Dirty = RecordStatus.Dirty;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -369,7 +369,7 @@ namespace PRIVARA.ViewModels
 
                 RaisePropertyChanged(nameof(ProjOverHist));
 
-                Dirty = RecordStatus.Dirty;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -383,7 +383,7 @@ namespace PRIVARA.ViewModels
 
                 RaisePropertyChanged(nameof(ProjSym));
 
-                Dirty = RecordStatus.Dirty;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -401,7 +401,7 @@ namespace PRIVARA.ViewModels
                 RaisePropertyChanged(nameof(Header));
                 RaisePropertyChanged(nameof(IsNotReference));
 
-                Dirty = RecordStatus.Dirty;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -671,7 +671,7 @@ namespace PRIVARA.ViewModels
                     var newItem = (CorpProductDisplayCl)item;
                     // Rows just read from the database start clean. This overrides whatever status
                     // the struct arrived with.
-                    newItem.Dirty = RecordStatus.Saved;
+                    newItem.Dirty = RecordStatus.Clean;
                     pList.Add(newItem);
                 }
 
@@ -704,7 +704,7 @@ namespace PRIVARA.ViewModels
                 foreach (CorpProductDisplayStruc item in _workCl.WorkList)
                 {
                     var newItem = (CorpProductDisplayCl)item;
-                    newItem.Dirty = RecordStatus.Saved;
+                    newItem.Dirty = RecordStatus.Clean;
                     pList.Add(newItem);
                 }
 
@@ -732,30 +732,30 @@ namespace PRIVARA.ViewModels
                 for (int i = pList.Count - 1; i >= 0; i--)
                 {
                     var item = pList[i];
-                    if (item.Dirty == RecordStatus.Saved)
+                    if (item.Dirty == RecordStatus.Clean)
                         continue;
 
                     switch (item.Dirty)
                     {
-                        case RecordStatus.Dirty:
+                        case RecordStatus.Change:
                             var itemDirty = (CorpProductDisplayStruc)item;
                             // The status is re-stamped on the struct before it is handed to the
                             // work list, so the data layer sees the row's intent.
-                            itemDirty.Status = RecordStatus.Dirty;
+                            itemDirty.Status = RecordStatus.Change;
                             // The work list indexer is keyed by the struct itself, so the existing
                             // entry is replaced rather than a new one added.
                             _workCl.WorkList[itemDirty] = itemDirty;
                             break;
 
-                        case RecordStatus.New:
+                        case RecordStatus.Insert:
                             var itemNew = (CorpProductDisplayStruc)item;
-                            itemNew.Status = RecordStatus.New;
+                            itemNew.Status = RecordStatus.Insert;
                             _workCl.WorkList.Add(itemNew);
                             break;
 
-                        case RecordStatus.Deleted:
+                        case RecordStatus.Delete:
                             var itemDeleted = (CorpProductDisplayStruc)item;
-                            itemDeleted.Status = RecordStatus.Deleted;
+                            itemDeleted.Status = RecordStatus.Delete;
                             _workCl.WorkList[itemDeleted] = itemDeleted;
                             // The deleted row leaves the UI list at once. The database delete
                             // happens through setAll.
@@ -782,17 +782,17 @@ namespace PRIVARA.ViewModels
             {
                 switch (Dirty)
                 {
-                    case RecordStatus.Dirty:
+                    case RecordStatus.Change:
                         // setById returns the stored version of the struct, which replaces the
                         // working copy so database-assigned values are picked up.
                         _workStruc = _workCl.setById(_workStruc);
                         break;
-                    case RecordStatus.New:
+                    case RecordStatus.Insert:
                         // A new row must be in the work list before setById can store it.
                         _workCl.WorkList.Add(_workStruc);
                         _workStruc = _workCl.setById(_workStruc);
                         break;
-                    case RecordStatus.Deleted:
+                    case RecordStatus.Delete:
                         // The row is written as deleted, then taken out of the work list. The
                         // deleted list is emptied so a later setAll does not process the row
                         // again.

@@ -32,7 +32,7 @@ namespace PRIVARA.ViewModels
             {
                _workStruc.CorpProductTypesId = value;
                RaisePropertyChanged("CorpProductTypesId");
-               Dirty = RecordStatus.DIRTY;
+               Dirty = RecordStatus.Change;
             }
          }
       }
@@ -49,7 +49,7 @@ namespace PRIVARA.ViewModels
             // and a suffix is added on a clash, so bindings must re-read Label after setting it.
             _workStruc.Label = GetUniquelabel(value);
             RaisePropertyChanged("Label");
-            Dirty = RecordStatus.DIRTY;
+            Dirty = RecordStatus.Change;
          }
       }
 
@@ -63,7 +63,7 @@ namespace PRIVARA.ViewModels
                return;
             _workStruc.Description = value;
             RaisePropertyChanged("Description");
-            Dirty = RecordStatus.DIRTY;
+            Dirty = RecordStatus.Change;
          }
       }
 
@@ -76,7 +76,7 @@ namespace PRIVARA.ViewModels
                return;
             _workStruc.dbLabel = value;
             RaisePropertyChanged("DbLabel");
-            Dirty = RecordStatus.DIRTY;
+            Dirty = RecordStatus.Change;
          }
       }
 
@@ -142,7 +142,7 @@ namespace PRIVARA.ViewModels
                CorpProductTypesCl item = (CorpProductTypesCl)t;
                // Items just read from storage are reset to UNCHANGED so that loading alone never
                // queues them for saving.
-               item.Dirty = RecordStatus.UNCHANGED;
+               item.Dirty = RecordStatus.Clean;
                pList.Add(item);
             }
          }
@@ -168,24 +168,24 @@ namespace PRIVARA.ViewModels
             for (int currentIndex = workList.Count - 1; currentIndex >= 0; currentIndex--)
             {
                CorpProductTypesCl entityClass = workList[currentIndex];
-               if (entityClass.Dirty == RecordStatus.UNCHANGED)
+               if (entityClass.Dirty == RecordStatus.Clean)
                   continue;
                CorpProductTypesStruc tmpEntityStruc;
                switch (entityClass.Dirty)
                {
-                  case RecordStatus.DIRTY:
+                  case RecordStatus.Change:
                      tmpEntityStruc = (CorpProductTypesStruc)entityClass;
-                     tmpEntityStruc.Status = RecordStatus.DIRTY;
+                     tmpEntityStruc.Status = RecordStatus.Change;
                      CorpProductTypesClass.CorpProductTypesClassInstance.WorkList[tmpEntityStruc] = tmpEntityStruc;
                      break;
-                  case RecordStatus.ADD:
+                  case RecordStatus.Insert:
                      tmpEntityStruc = (CorpProductTypesStruc)entityClass;
-                     tmpEntityStruc.Status = RecordStatus.ADD;
+                     tmpEntityStruc.Status = RecordStatus.Insert;
                      CorpProductTypesClass.CorpProductTypesClassInstance.WorkList.Add(tmpEntityStruc);
                      break;
-                  case RecordStatus.DELETED:
+                  case RecordStatus.Delete:
                      tmpEntityStruc = (CorpProductTypesStruc)entityClass;
-                     tmpEntityStruc.Status = RecordStatus.DELETED;
+                     tmpEntityStruc.Status = RecordStatus.Delete;
                      CorpProductTypesClass.CorpProductTypesClassInstance.WorkList[tmpEntityStruc] = tmpEntityStruc;
                      pList.Remove(entityClass);
                      break;
@@ -207,30 +207,30 @@ namespace PRIVARA.ViewModels
          try
          {
             // Nothing is written for an UNCHANGED record.
-            if (Dirty == RecordStatus.UNCHANGED)
+            if (Dirty == RecordStatus.Clean)
                return;
             // This fresh struc is what the DELETED branch uses as its lookup key, since the switch
             // has no DELETED case to fill it from this record.
             var tmpEntityClassStruc = new CorpProductTypesStruc();
             switch (Dirty)
             {
-               case RecordStatus.DIRTY:
+               case RecordStatus.Change:
                   tmpEntityClassStruc = (CorpProductTypesStruc)this;
-                  tmpEntityClassStruc.Status = RecordStatus.DIRTY;
+                  tmpEntityClassStruc.Status = RecordStatus.Change;
                   CorpProductTypesClass.CorpProductTypesClassInstance
                      .WorkList[tmpEntityClassStruc] = CorpProductTypesClass.CorpProductTypesClassInstance.setById(tmpEntityClassStruc);
                   break;
-               case RecordStatus.ADD:
+               case RecordStatus.Insert:
                   tmpEntityClassStruc = (CorpProductTypesStruc)this;
-                  tmpEntityClassStruc.Status = RecordStatus.ADD;
+                  tmpEntityClassStruc.Status = RecordStatus.Insert;
                   CorpProductTypesClass.CorpProductTypesClassInstance
                      .WorkList.Add(CorpProductTypesClass.CorpProductTypesClassInstance.setById(tmpEntityClassStruc));
                   break;
             }
-            if (Dirty == RecordStatus.DELETED)
+            if (Dirty == RecordStatus.Delete)
             {
                tmpEntityClassStruc = CorpProductTypesClass.CorpProductTypesClassInstance.WorkList[tmpEntityClassStruc];
-               tmpEntityClassStruc.Status = RecordStatus.DELETED;
+               tmpEntityClassStruc.Status = RecordStatus.Delete;
                CorpProductTypesClass.CorpProductTypesClassInstance
                   .WorkList.Remove(CorpProductTypesClass.CorpProductTypesClassInstance.setById(tmpEntityClassStruc));
                CorpProductTypesClass.CorpProductTypesClassInstance.WorkList.DeletedList.Clear();

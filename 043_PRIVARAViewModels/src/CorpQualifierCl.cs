@@ -103,7 +103,7 @@ namespace PRIVARA.ViewModels
                 {
                     // The order matters here. The item is marked DELETED first so the parent's
                     // Save sends the delete, and only then is it taken out of the visible list.
-                    it.Dirty = RecordStatus.DELETED;
+                    it.Dirty = RecordStatus.Delete;
                     Parent.Save();
                     Parent.WorkList.Remove(it);
                 }
@@ -143,7 +143,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.CorpQualifierId = value;
                     RaisePropertyChanged("CorpQualifierId");
-                    this.Dirty = RecordStatus.MODIFIED;
+                    this.Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -162,7 +162,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.Label = value;
                     RaisePropertyChanged("Label");
-                    this.Dirty = RecordStatus.MODIFIED;
+                    this.Dirty = RecordStatus.Change;
                     // Label is the only column that is written to the database the moment it
                     // changes. While the loading counter is above zero (construction or list
                     // loading) the change is only marked MODIFIED and not saved.
@@ -185,7 +185,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.Abbr = value;
                     RaisePropertyChanged("Abbr");
-                    this.Dirty = RecordStatus.MODIFIED;
+                    this.Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -204,7 +204,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.DoNotDelete = value;
                     RaisePropertyChanged("DoNotDelete");
-                    this.Dirty = RecordStatus.MODIFIED;
+                    this.Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -223,7 +223,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.Notes = value;
                     RaisePropertyChanged("Notes");
-                    this.Dirty = RecordStatus.MODIFIED;
+                    this.Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -242,7 +242,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.QualTypeId = value;
                     RaisePropertyChanged("QualTypeId");
-                    this.Dirty = RecordStatus.MODIFIED;
+                    this.Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -261,7 +261,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.ScenarioId = value;
                     RaisePropertyChanged("ScenarioId");
-                    this.Dirty = RecordStatus.MODIFIED;
+                    this.Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -337,7 +337,7 @@ namespace PRIVARA.ViewModels
                     CorpQualifierCl cvm = (CorpQualifierCl)workStruc;
                     // Each loaded item is marked UNMODIFIED so that no change-tracking status from
                     // the load is taken as a pending edit.
-                    cvm.Dirty = RecordStatus.UNMODIFIED;
+                    cvm.Dirty = RecordStatus.Clean;
                     if (!pList.Where(x => x.CorpQualifierId == cvm.CorpQualifierId).Any())
                     {
                         pList.Add(cvm);
@@ -369,7 +369,7 @@ namespace PRIVARA.ViewModels
                 foreach (CorpQualifierStruc workStruc in CorpQualifierClass.CorpQualifierClassInstance.WorkList.OrderBy(x=> x.Label))
                 {
                     CorpQualifierCl cvm = (CorpQualifierCl)workStruc;
-                    cvm.Dirty = RecordStatus.UNMODIFIED;
+                    cvm.Dirty = RecordStatus.Clean;
                     if (!pList.Where(x => x.CorpQualifierId == cvm.CorpQualifierId).Any())
                     {
                         cvm.SetParent(pParent);
@@ -398,7 +398,7 @@ namespace PRIVARA.ViewModels
                 foreach (CorpQualifierStruc workStruc in CorpQualifierClass.CorpQualifierClassInstance.WorkList)
                 {
                     CorpQualifierCl cvm = (CorpQualifierCl)workStruc;
-                    cvm.Dirty = RecordStatus.UNMODIFIED;
+                    cvm.Dirty = RecordStatus.Clean;
                     pList.Add(cvm);
 
                 }
@@ -417,29 +417,29 @@ namespace PRIVARA.ViewModels
                 for (int j = pList.Count - 1; j >= 0; j--)
                 {
                     CorpQualifierCl cvm = pList[j];
-                    if (cvm.Dirty != RecordStatus.UNMODIFIED)
+                    if (cvm.Dirty != RecordStatus.Clean)
                     {
                         CorpQualifierStruc workStruc;
                         switch (cvm.Dirty)
                         {
-                            case RecordStatus.NEW:
+                            case RecordStatus.Insert:
                                 workStruc = (CorpQualifierStruc)cvm;
-                                workStruc.Status = RecordStatus.NEW;
+                                workStruc.Status = RecordStatus.Insert;
                                 CorpQualifierClass.CorpQualifierClassInstance.WorkList.Add(workStruc);
                                 break;
-                            case RecordStatus.MODIFIED:
+                            case RecordStatus.Change:
                                 workStruc = (CorpQualifierStruc)cvm;
-                                workStruc.Status = RecordStatus.MODIFIED;
+                                workStruc.Status = RecordStatus.Change;
                                 CorpQualifierClass.CorpQualifierClassInstance.WorkList[workStruc] = workStruc;
                                 break;
                         }
 
                         // Deletions are handled outside the switch, after NEW and MODIFIED.
-                        if (cvm.Dirty == RecordStatus.DELETED)
+                        if (cvm.Dirty == RecordStatus.Delete)
                         {
                             workStruc = (CorpQualifierStruc)cvm;
                             workStruc = CorpQualifierClass.CorpQualifierClassInstance.WorkList[workStruc];
-                            workStruc.Status = RecordStatus.DELETED;
+                            workStruc.Status = RecordStatus.Delete;
                         }
                     }
                 }
@@ -459,22 +459,22 @@ namespace PRIVARA.ViewModels
                 for (int i = pList.Count - 1; i >= 0; i--)
                 {
                     CorpQualifierCl pBase = pList[i];
-                    if (pBase.Dirty != RecordStatus.UNMODIFIED)
+                    if (pBase.Dirty != RecordStatus.Clean)
                     {
                         CorpQualifierStruc workStruc;
                         switch (pBase.Dirty)
                         {
-                            case RecordStatus.NEW:
+                            case RecordStatus.Insert:
                                 workStruc = (CorpQualifierStruc)pBase;
-                                workStruc.Status = RecordStatus.NEW;
+                                workStruc.Status = RecordStatus.Insert;
                                 // setById returns the stored record. For a new entry this result
                                 // is assigned only to the local variable and is not put back into
                                 // the item.
                                 workStruc = CorpQualifierClass.CorpQualifierClassInstance.setById(workStruc);
                                 break;
-                            case RecordStatus.MODIFIED:
+                            case RecordStatus.Change:
                                 workStruc = (CorpQualifierStruc)pBase;
-                                workStruc.Status = RecordStatus.MODIFIED;
+                                workStruc.Status = RecordStatus.Change;
                                 workStruc = CorpQualifierClass.CorpQualifierClassInstance.setById(workStruc);
                                 CorpQualifierClass.CorpQualifierClassInstance.WorkList[workStruc] = workStruc;
                                 break;
@@ -483,10 +483,10 @@ namespace PRIVARA.ViewModels
                         // A deleted record is written, taken out of WorkList, and its DeletedList
                         // is emptied. This stops the record from being processed again on a later
                         // save.
-                        if (pBase.Dirty == RecordStatus.DELETED)
+                        if (pBase.Dirty == RecordStatus.Delete)
                         {
                             workStruc = (CorpQualifierStruc)pBase;
-                            workStruc.Status = RecordStatus.DELETED;
+                            workStruc.Status = RecordStatus.Delete;
                             workStruc = CorpQualifierClass.CorpQualifierClassInstance.setById(workStruc);
                             CorpQualifierClass.CorpQualifierClassInstance.WorkList.Remove(workStruc);
                             CorpQualifierClass.CorpQualifierClassInstance.WorkList.DeletedList.Clear();
@@ -521,9 +521,9 @@ namespace PRIVARA.ViewModels
         /// With the default argument the current status is kept. The returned record replaces the
         /// wrapped one, so any values the store sets become visible through the item.
         /// </summary>
-        public void Save(RecordStatus pStatus = RecordStatus.UNMODIFIED)
+        public void Save(RecordStatus pStatus = RecordStatus.Clean)
         {
-            if (pStatus != RecordStatus.UNMODIFIED) _workStruc.Status = pStatus;
+            if (pStatus != RecordStatus.Clean) _workStruc.Status = pStatus;
             _workStruc = CorpQualifierClass.CorpQualifierClassInstance.setById(_workStruc);
         }
         /// <summary>

@@ -27,7 +27,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.CorpQualifierTypeId = value;
                     RaisePropertyChanged("CorpQualifierTypeId");
-                    Dirty = RecordStatus.Dirty;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -42,7 +42,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.DisplayLabel = value;
                     RaisePropertyChanged("DisplayLabel");
-                    Dirty = RecordStatus.Dirty;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -57,7 +57,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.Label = value;
                     RaisePropertyChanged("Label");
-                    Dirty = RecordStatus.Dirty;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -72,7 +72,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.DoNotDelete = value;
                     RaisePropertyChanged("DoNotDelete");
-                    Dirty = RecordStatus.Dirty;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -144,13 +144,13 @@ namespace PRIVARA.ViewModels
                         var t = (CorpQualifierTypeCl)x;
                         // The conversion does not set a status, so rows are marked Loaded here;
                         // otherwise Save would treat every row as changed.
-                        t.Dirty = RecordStatus.Loaded;
+                        t.Dirty = RecordStatus.Clean;
                         pList.Add(t);
                     }
                 }
                 catch (Exception ex)
                 {
-                    LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.Gui, LogLevelEnum.Error, 0, 0);
+                    LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0);
                 }
                 finally
                 {
@@ -173,20 +173,20 @@ namespace PRIVARA.ViewModels
                     for (int i = pList.Count - 1; i >= 0; i--)
                     {
                         var item = pList[i];
-                        if (item.Dirty != RecordStatus.Loaded)
+                        if (item.Dirty != RecordStatus.Clean)
                         {
                             CorpQualifierTypeStruc wStruct = new CorpQualifierTypeStruc();
-                            if (item.Dirty == RecordStatus.Dirty)
+                            if (item.Dirty == RecordStatus.Change)
                             {
                                 wStruct = (CorpQualifierTypeStruc)item;
-                                wStruct.Status = RecordStatus.Dirty;
+                                wStruct.Status = RecordStatus.Change;
                                 CorpQualifierTypeClass.CorpQualifierTypeClassInstance.WorkList[wStruct] = wStruct;
                             }
                             // add back so status is One
-                            else if (item.Dirty == RecordStatus.New)
+                            else if (item.Dirty == RecordStatus.Insert)
                             {
                                 wStruct = (CorpQualifierTypeStruc)item;
-                                wStruct.Status = RecordStatus.New;
+                                wStruct.Status = RecordStatus.Insert;
                                 CorpQualifierTypeClass.CorpQualifierTypeClassInstance.WorkList.Add(wStruct);
                             }
                             // A separate if, not else-if, so the Delete test runs against the
@@ -207,7 +207,7 @@ namespace PRIVARA.ViewModels
                 }
                 catch (Exception ex)
                 {
-                    LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.Gui, LogLevelEnum.Error, 0, 0);
+                    LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0);
                 }
             
         }
@@ -221,21 +221,21 @@ namespace PRIVARA.ViewModels
                 // so later reads see the stored values.
                 try
                 {
-                    if (Dirty != RecordStatus.Loaded)
+                    if (Dirty != RecordStatus.Clean)
                     {
                         CorpQualifierTypeStruc wStruct = new CorpQualifierTypeStruc();
-                        if (Dirty == RecordStatus.Dirty)
+                        if (Dirty == RecordStatus.Change)
                         {
                             wStruct = (CorpQualifierTypeStruc)this;
-                            wStruct.Status = RecordStatus.Dirty;
+                            wStruct.Status = RecordStatus.Change;
                             CorpQualifierTypeClass.CorpQualifierTypeClassInstance.WorkList[wStruct] = CorpQualifierTypeClass.CorpQualifierTypeClassInstance.setById(wStruct);
                             _workStruc = CorpQualifierTypeClass.CorpQualifierTypeClassInstance.WorkList[wStruct];
                         }
                         // add back so status is One
-                        else if (Dirty == RecordStatus.New)
+                        else if (Dirty == RecordStatus.Insert)
                         {
                             wStruct = (CorpQualifierTypeStruc)this;
-                            wStruct.Status = RecordStatus.New;
+                            wStruct.Status = RecordStatus.Insert;
                             wStruct = CorpQualifierTypeClass.CorpQualifierTypeClassInstance.setById(wStruct);
                             _workStruc = wStruct;
                             CorpQualifierTypeClass.CorpQualifierTypeClassInstance.WorkList.Add(wStruct);
@@ -255,7 +255,7 @@ namespace PRIVARA.ViewModels
                 }
                 catch (Exception ex)
                 {
-                    LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.Gui, LogLevelEnum.Error, 0, 0);
+                    LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0);
                 }
             
         }

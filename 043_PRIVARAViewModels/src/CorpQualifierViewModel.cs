@@ -82,11 +82,11 @@ namespace PRIVARA.ViewModels
             var workqual = new CorpQualifierCl
             {
                 Label          = GetUniquelabel("New Qual"),
-                Dirty          = RecordStatus.Added
+                Dirty          = RecordStatus.Insert
             };
 
             workqual.SetParent(this);
-            workqual.Save(RecordStatus.Added);
+            workqual.Save(RecordStatus.Insert);
             PhdBaseCl<CorpQualifierCl>.DecrementLoading();
 
             // Inserted at the top so the new row is first in the grid before the event asks it to

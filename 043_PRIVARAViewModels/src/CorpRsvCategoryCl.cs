@@ -43,7 +43,7 @@ namespace PRIVARA.ViewModels
 				_workStruc.RsvCategoryId = value;
 				RaisePropertyChanged(nameof(RsvCategoryId));
 				// Any real change marks the row Modified, even if it was Insert or Delete before.
-				Dirty = RecordStatus.Modified;
+				Dirty = RecordStatus.Change;
 			}
 		}
 		/// <summary>
@@ -58,7 +58,7 @@ namespace PRIVARA.ViewModels
 				if (_workStruc.Label == value) return;
 				_workStruc.Label = value;
 				RaisePropertyChanged(nameof(Label));
-				Dirty = RecordStatus.Modified;
+				Dirty = RecordStatus.Change;
 			}
 		}
 		/// <summary>
@@ -73,7 +73,7 @@ namespace PRIVARA.ViewModels
 				if (_workStruc.Abbr == value) return;
 				_workStruc.Abbr = value;
 				RaisePropertyChanged(nameof(Abbr));
-				Dirty = RecordStatus.Modified;
+				Dirty = RecordStatus.Change;
 			}
 		}
 		/// <summary>
@@ -88,7 +88,7 @@ namespace PRIVARA.ViewModels
 				if (_workStruc.RsvCatSortNumber == value) return;
 				_workStruc.RsvCatSortNumber = value;
 				RaisePropertyChanged(nameof(RsvCatSortNumber));
-				Dirty = RecordStatus.Modified;
+				Dirty = RecordStatus.Change;
 			}
 		}
 		/// <summary>
@@ -165,7 +165,7 @@ namespace PRIVARA.ViewModels
                 {
                     // Rows just read from the database start as Unmodified, so Save skips them
                     // until edited.
-                    vx.Dirty = RecordStatus.Unmodified;
+                    vx.Dirty = RecordStatus.Clean;
 					pList.Add(vx);
 				}
 			}
@@ -201,7 +201,7 @@ namespace PRIVARA.ViewModels
                 foreach (var vx in CorpRsvCategoryClass.CorpRsvCategoryClassInstance.WorkList.Select(
                     workClass => (CorpRsvCategoryCl) workClass))
                 {
-                    vx.Dirty = RecordStatus.Unmodified;
+                    vx.Dirty = RecordStatus.Clean;
 					pList.Add(vx);
 				}
 			}
@@ -231,15 +231,15 @@ namespace PRIVARA.ViewModels
 					var vm = pList[index];
 
 					// Unmodified rows are skipped and cause no write.
-					if (vm.Dirty == RecordStatus.Unmodified) continue;
+					if (vm.Dirty == RecordStatus.Clean) continue;
 
 					// cast it to workstruc
 					var workStruc = (CorpRsvCategoryStruc)vm;
 
 					switch(vm.Dirty)
 					{
-						case RecordStatus.Modified:
-							workStruc.Status = RecordStatus.Modified;                            										
+						case RecordStatus.Change:
+							workStruc.Status = RecordStatus.Change;                            										
 							// Replaces the matching entry in the work list with this row's struc
 							// before writing.
 							CorpRsvCategoryClass.CorpRsvCategoryClassInstance.WorkList[workStruc] = workStruc;
@@ -282,8 +282,8 @@ namespace PRIVARA.ViewModels
 
 				switch(Dirty)
 				{
-					case RecordStatus.Modified:
-						workStruc.Status = RecordStatus.Modified;                            										
+					case RecordStatus.Change:
+						workStruc.Status = RecordStatus.Change;                            										
 						CorpRsvCategoryClass.CorpRsvCategoryClassInstance.WorkList[workStruc] = workStruc;
 						break;
 					case RecordStatus.Insert:
@@ -301,7 +301,7 @@ namespace PRIVARA.ViewModels
 				}
 
 				// An Unmodified row changes nothing and triggers no write.
-				if (Dirty != RecordStatus.Unmodified)
+				if (Dirty != RecordStatus.Clean)
 				{
                     // write it
                     CorpRsvCategoryClass.CorpRsvCategoryClassInstance.setAll();

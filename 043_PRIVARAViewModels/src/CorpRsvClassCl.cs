@@ -41,7 +41,7 @@ namespace PRIVARA.ViewModels
 				_workStruc.RsvClassId = value;
 				RaisePropertyChanged(nameof(RsvClassId));
 				// Any real change sets Modified, overwriting an Insert or Delete status.
-				Dirty = RecordStatus.Modified;
+				Dirty = RecordStatus.Change;
 			}
 		}
 
@@ -57,7 +57,7 @@ namespace PRIVARA.ViewModels
 				if (_workStruc.Abbr == value) return;
 				_workStruc.Abbr = value;
 				RaisePropertyChanged(nameof(Abbr));
-				Dirty = RecordStatus.Modified;
+				Dirty = RecordStatus.Change;
 			}
 		}
 
@@ -73,7 +73,7 @@ namespace PRIVARA.ViewModels
 				if (_workStruc.Label == value) return;
 				_workStruc.Label = value;
 				RaisePropertyChanged(nameof(Label));
-				Dirty = RecordStatus.Modified;
+				Dirty = RecordStatus.Change;
 			}
 		}
 		/// <summary>
@@ -88,7 +88,7 @@ namespace PRIVARA.ViewModels
 				if (_workStruc.RsvClassSortNumber == value) return;
 				_workStruc.RsvClassSortNumber = value;
 				RaisePropertyChanged(nameof(RsvClassSortNumber));
-				Dirty = RecordStatus.Modified;
+				Dirty = RecordStatus.Change;
 			}
 		}
 		/// <summary>
@@ -176,7 +176,7 @@ namespace PRIVARA.ViewModels
 				{
 					var cls = (CorpRsvClassCl) w;
                     // Fresh rows start Unmodified so Save leaves them alone until edited.
-                    cls.Dirty = RecordStatus.Unmodified;
+                    cls.Dirty = RecordStatus.Clean;
 					pList.Add(cls);
 				}
 
@@ -211,7 +211,7 @@ namespace PRIVARA.ViewModels
                 foreach (var vx in CorpRsvClassClass.CorpRsvClassClassInstance.WorkList.Select(
                     workClass => (CorpRsvClassCl) workClass))
                 {
-                    vx.Dirty = RecordStatus.Unmodified;
+                    vx.Dirty = RecordStatus.Clean;
 					pList.Add(vx);
 				}
 			}
@@ -240,15 +240,15 @@ namespace PRIVARA.ViewModels
 					var vm = pList[index];
 
 					// Rows with no edits are not written.
-					if (vm.Dirty == RecordStatus.Unmodified) continue;
+					if (vm.Dirty == RecordStatus.Clean) continue;
 
 					// cast it to workstruc
 					var workStruc = (CorpRsvClassStruc)vm;
 
 					switch(vm.Dirty)
 					{
-						case RecordStatus.Modified:
-							workStruc.Status = RecordStatus.Modified;                            										
+						case RecordStatus.Change:
+							workStruc.Status = RecordStatus.Change;                            										
 							CorpRsvClassClass.CorpRsvClassClassInstance.WorkList[workStruc] = workStruc;
 							break;
 						case RecordStatus.Insert:
@@ -288,8 +288,8 @@ namespace PRIVARA.ViewModels
 
 				switch(Dirty)
 				{
-					case RecordStatus.Modified:
-						workStruc.Status = RecordStatus.Modified;                            										
+					case RecordStatus.Change:
+						workStruc.Status = RecordStatus.Change;                            										
 						CorpRsvClassClass.CorpRsvClassClassInstance.WorkList[workStruc] = workStruc;
 						break;
 					case RecordStatus.Insert:
@@ -309,7 +309,7 @@ namespace PRIVARA.ViewModels
 				}
 
 				// Only a changed row is written.
-				if (Dirty != RecordStatus.Unmodified)
+				if (Dirty != RecordStatus.Clean)
 				{
                     // write it
                     CorpRsvClassClass.CorpRsvClassClassInstance.setAll();

@@ -27,7 +27,7 @@ namespace PRIVARA.ViewModels
                 foreach (var corpScenarioStruc in CorpScenarioClass.CorpScenarioClassInstance.WorkList.Where(wc => wc.CorpScenarioId == pCorpSenarioId))
                 {
                     _workStruc = corpScenarioStruc;
-                    Dirty = RecordStatus.UNMOD;
+                    Dirty = RecordStatus.Clean;
                 }
             }
             catch (Exception ex)
@@ -60,7 +60,7 @@ namespace PRIVARA.ViewModels
             {
                 _workStruc.CorpScenarioId = value;
                 RaisePropertyChanged("CorpScenarioId");
-                Dirty = RecordStatus.MOD;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -74,7 +74,7 @@ namespace PRIVARA.ViewModels
             {
                 _workStruc.Label = value;
                 RaisePropertyChanged("Label");
-                Dirty = RecordStatus.MOD;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -88,7 +88,7 @@ namespace PRIVARA.ViewModels
             {
                 _workStruc.DoNotDelete = value;
                 RaisePropertyChanged("DoNotDelete");
-                Dirty = RecordStatus.MOD;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -130,7 +130,7 @@ namespace PRIVARA.ViewModels
                 CorpScenarioClass.CorpScenarioClassInstance.getAll();
                 foreach (var corpScenarioStruc in CorpScenarioClass.CorpScenarioClassInstance.WorkList.Select(wc => (CorpScenarioCl) wc))
                 {
-                    corpScenarioStruc.Dirty = RecordStatus.UNMOD;
+                    corpScenarioStruc.Dirty = RecordStatus.Clean;
                     pList.Add(corpScenarioStruc);
                 }
             }
@@ -156,22 +156,22 @@ namespace PRIVARA.ViewModels
                 for (var i = pList.Count - 1; i >= 0; i--)
                 {
                     var item = pList[i];
-                    if (item.Dirty == RecordStatus.UNMOD) continue;
+                    if (item.Dirty == RecordStatus.Clean) continue;
                     var workStruc = (CorpScenarioStruc) item;
                     switch (item.Dirty)
                     {                      
-                        case RecordStatus.MOD:
-                            workStruc.Status = RecordStatus.MOD;
+                        case RecordStatus.Change:
+                            workStruc.Status = RecordStatus.Change;
                             // The indexer on WorkList finds the stored row matching this struct
                             // and replaces it with the edited one.
                             CorpScenarioClass.CorpScenarioClassInstance.WorkList[workStruc] = workStruc;
                             break;                            
-                        case RecordStatus.ADDED:
-                            workStruc.Status = RecordStatus.ADDED;
+                        case RecordStatus.Insert:
+                            workStruc.Status = RecordStatus.Insert;
                                 CorpScenarioClass.CorpScenarioClassInstance.WorkList.Add(workStruc);
                             break;
-                        case RecordStatus.DEL:
-                            workStruc.Status = RecordStatus.DEL;
+                        case RecordStatus.Delete:
+                            workStruc.Status = RecordStatus.Delete;
                             CorpScenarioClass.CorpScenarioClassInstance.WorkList[workStruc] = workStruc;
                             // The row goes to WorkList as DEL before it leaves the visible list,
                             // so setAll still sees the deletion.
@@ -199,26 +199,26 @@ namespace PRIVARA.ViewModels
                 var workStruc = (CorpScenarioStruc) this;
                 switch (Dirty)
                 {
-                    case RecordStatus.MOD:                        
-                        workStruc.Status = RecordStatus.MOD;
+                    case RecordStatus.Change:                        
+                        workStruc.Status = RecordStatus.Change;
                         CorpScenarioClass.CorpScenarioClassInstance.WorkList[workStruc] = workStruc;
                         break;
-                    case RecordStatus.ADDED:
-                        workStruc.Status = RecordStatus.ADDED;
+                    case RecordStatus.Insert:
+                        workStruc.Status = RecordStatus.Insert;
                         CorpScenarioClass.CorpScenarioClassInstance.WorkList.Add(workStruc);
                         break;
-                    case RecordStatus.DEL:
+                    case RecordStatus.Delete:
                         // Reads the stored copy first so the DEL status is set on the instance
                         // WorkList actually holds.
                         workStruc = CorpScenarioClass.CorpScenarioClassInstance.WorkList[workStruc];
-                        workStruc.Status = RecordStatus.DEL;
+                        workStruc.Status = RecordStatus.Delete;
                         CorpScenarioClass.CorpScenarioClassInstance.WorkList.Remove(CorpScenarioClass.CorpScenarioClassInstance.setById(workStruc));
                         // DeletedList is emptied right after removal, so this delete path does not
                         // keep a deleted-row record for setAll.
                         CorpScenarioClass.CorpScenarioClassInstance.WorkList.DeletedList.Clear();
                         break;  
                 }
-                if (Dirty != RecordStatus.UNMOD)
+                if (Dirty != RecordStatus.Clean)
                 {
                     CorpScenarioClass.CorpScenarioClassInstance.setAll();
                 }

@@ -56,7 +56,7 @@ namespace PRIVARA.ViewModels
         /// </summary>
         public static CorpScenarioCl GetById(int pId)
         {
-            CorpScenarioCl Test = new CorpScenarioCl() { CorpScenarioId = pId , Dirty = RecordStatus.SYS_READ };
+            CorpScenarioCl Test = new CorpScenarioCl() { CorpScenarioId = pId , Dirty = RecordStatus.Clean };
             return Instance[Test ];
         }
 

@@ -20,7 +20,7 @@ namespace PRIVARA.ViewModels
         public int CorpStaticVariableId
         {
             get { return _workStruc.CorpStaticVariableId; }
-            set { if (_workStruc.CorpStaticVariableId != value) { _workStruc.CorpStaticVariableId = value; Dirty = RecordStatus.MODIFIED; RaisePropertyChanged(nameof(CorpStaticVariableId)); } }
+            set { if (_workStruc.CorpStaticVariableId != value) { _workStruc.CorpStaticVariableId = value; Dirty = RecordStatus.Change; RaisePropertyChanged(nameof(CorpStaticVariableId)); } }
         }
 
         public bool CanOverride
@@ -31,7 +31,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.CanOverride != value)
                 {
                     _workStruc.CanOverride = value;
-                    Dirty = RecordStatus.MODIFIED;
+                    Dirty = RecordStatus.Change;
                     RaisePropertyChanged(nameof(CanOverride));
                     try
                     {
@@ -54,7 +54,7 @@ namespace PRIVARA.ViewModels
                     }
                     catch
                     {
-                        LogCl.Instance.Error(LogSubsysEnum.PRIVARA, nameof(CorpStaticVariablesViewModel),
+                        LogCl.Instance.Error(LogSubsysEnum.GUI, nameof(CorpStaticVariablesViewModel),
                             "Could not change Override ability on the Static Variable.", true);
                     }
                     // The cursor is switched around the refresh event so that screens handling
@@ -96,7 +96,7 @@ namespace PRIVARA.ViewModels
                     return;
                 }
                 _workStruc.Label = checkedLabel;
-                _workStruc.Status = RecordStatus.MODIFIED;
+                _workStruc.Status = RecordStatus.Change;
                 try
                 {
                     _workStruc = CorpStaticVarClass.CorpStaticVarClassInstance.setById(_workStruc);
@@ -116,7 +116,7 @@ namespace PRIVARA.ViewModels
                 }
                 catch (Exception e)
                 {
-                    LogCl.Instance.Error(LogSubsysEnum.PRIVARA, nameof(CorpStaticVariablesViewModel),
+                    LogCl.Instance.Error(LogSubsysEnum.GUI, nameof(CorpStaticVariablesViewModel),
                         "Could not rename the Static Variable, make sure the name is unique, not matching other static variables, existing products, cash formulas or tokens.",
                         true);
                 }
@@ -124,7 +124,7 @@ namespace PRIVARA.ViewModels
                 // failure is only logged.
                 if (!CaseEco.Instance.UpdateCorpStaticVariable())
                 {
-                    LogCl.Instance.Error(LogSubsysEnum.PRIVARA, nameof(CorpStaticVariablesViewModel),
+                    LogCl.Instance.Error(LogSubsysEnum.GUI, nameof(CorpStaticVariablesViewModel),
                         CaseEco.Instance.LastError, true);
                 }
                 RaisePropertyChanged(nameof(Label));
@@ -146,7 +146,7 @@ namespace PRIVARA.ViewModels
                     _workStruc.TypeOf = value;
                     RaisePropertyChanged(nameof(TypeOf));
                     RaisePropertyChanged(nameof(TypeOfLabel));
-                    Dirty = RecordStatus.MODIFIED;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -176,7 +176,7 @@ namespace PRIVARA.ViewModels
         public bool IsCashFormula
         {
             get { return _workStruc.IsCashFormula; }
-            set { if (_workStruc.IsCashFormula != value) { _workStruc.IsCashFormula = value; RaisePropertyChanged(nameof(IsCashFormula)); Dirty = RecordStatus.MODIFIED; } }
+            set { if (_workStruc.IsCashFormula != value) { _workStruc.IsCashFormula = value; RaisePropertyChanged(nameof(IsCashFormula)); Dirty = RecordStatus.Change; } }
         }
 
         public bool InUse
@@ -256,7 +256,7 @@ namespace PRIVARA.ViewModels
                 {
                     var tempForVar = (CorpStaticVariableCl)forCorpStaticVarClass;
                     tempForVar.Parent = Parent;
-                    tempForVar.Dirty = RecordStatus.CLEAN;
+                    tempForVar.Dirty = RecordStatus.Clean;
                     pList.Add(tempForVar);
                 }
             }
@@ -286,7 +286,7 @@ namespace PRIVARA.ViewModels
                 {
                     var tempForVar = (CorpStaticVariableCl)forCorpStaticVarClass;
                     tempForVar.Parent = Parent;
-                    tempForVar.Dirty = RecordStatus.CLEAN;
+                    tempForVar.Dirty = RecordStatus.Clean;
                     pList.Add(tempForVar);
                 }
             }
@@ -317,7 +317,7 @@ namespace PRIVARA.ViewModels
                 {
                     var tempForVar = (CorpStaticVariableCl)forCorpStaticVarClass;
                     tempForVar.Parent = Parent;
-                    tempForVar.Dirty = RecordStatus.CLEAN;
+                    tempForVar.Dirty = RecordStatus.Clean;
                     pList.Add(tempForVar);
                 }
             }
@@ -348,7 +348,7 @@ namespace PRIVARA.ViewModels
                     var tempObj = pList[i];
                     switch (tempObj.Dirty)
                     {
-                        case RecordStatus.MODIFIED:
+                        case RecordStatus.Change:
                             // Contains and IndexOf compare structs using the struct's own
                             // equality. A row that is not matched is appended.
                             if (CorpStaticVarClass.CorpStaticVarClassInstance.WorkList.Contains((CorpStaticVariableStruc)tempObj))
@@ -357,11 +357,11 @@ namespace PRIVARA.ViewModels
                                 CorpStaticVarClass.CorpStaticVarClassInstance.WorkList.Add((CorpStaticVariableStruc)tempObj);
                             break;
 
-                        case RecordStatus.NEW:
+                        case RecordStatus.Insert:
                             CorpStaticVarClass.CorpStaticVarClassInstance.WorkList.Add((CorpStaticVariableStruc)tempObj);
                             break;
 
-                        case RecordStatus.DELETED:
+                        case RecordStatus.Delete:
                             if (CorpStaticVarClass.CorpStaticVarClassInstance.WorkList.Contains((CorpStaticVariableStruc)tempObj))
                                 CorpStaticVarClass.CorpStaticVarClassInstance.WorkList[CorpStaticVarClass.CorpStaticVarClassInstance.WorkList.IndexOf((CorpStaticVariableStruc)tempObj)] = (CorpStaticVariableStruc)tempObj;
                             else
@@ -389,20 +389,20 @@ namespace PRIVARA.ViewModels
             {
                 // Clean rows return before the switch, so a save with no changes never reaches
                 // setAll.
-                if (Dirty == RecordStatus.CLEAN)
+                if (Dirty == RecordStatus.Clean)
                     return;
                 switch (Dirty)
                 {
-                    case RecordStatus.MODIFIED:
+                    case RecordStatus.Change:
                         if (CorpStaticVarClass.CorpStaticVarClassInstance.WorkList.Contains((CorpStaticVariableStruc)this))
                             CorpStaticVarClass.CorpStaticVarClassInstance.WorkList[CorpStaticVarClass.CorpStaticVarClassInstance.WorkList.IndexOf((CorpStaticVariableStruc)this)] = (CorpStaticVariableStruc)this;
                         else
                             CorpStaticVarClass.CorpStaticVarClassInstance.WorkList.Add((CorpStaticVariableStruc)this);
                         break;
-                    case RecordStatus.NEW:
+                    case RecordStatus.Insert:
                         CorpStaticVarClass.CorpStaticVarClassInstance.WorkList.Add((CorpStaticVariableStruc)this);
                         break;
-                    case RecordStatus.DELETED:
+                    case RecordStatus.Delete:
                         if (CorpStaticVarClass.CorpStaticVarClassInstance.WorkList.Contains((CorpStaticVariableStruc)this))
                             CorpStaticVarClass.CorpStaticVarClassInstance.WorkList[CorpStaticVarClass.CorpStaticVarClassInstance.WorkList.IndexOf((CorpStaticVariableStruc)this)] = (CorpStaticVariableStruc)this;
                         else
@@ -565,7 +565,7 @@ namespace PRIVARA.ViewModels
             CorpStaticVariableStruc tracker = (CorpStaticVariableStruc)statVar;
             // The deletion goes through setById with status DELETED. The row is not removed from
             // any view list here.
-            tracker.Status = RecordStatus.DELETED;
+            tracker.Status = RecordStatus.Delete;
             CorpStaticVarClass.CorpStaticVarClassInstance.setById(tracker);
             if (!CaseEco.Instance.UpdateCorpStaticVariable())
             {

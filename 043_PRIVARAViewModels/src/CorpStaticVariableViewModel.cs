@@ -93,7 +93,7 @@ namespace PRIVARA.ViewModels
 	    public System.Windows.Input.ICommand DeleteStaticVariableCommand { get; private set; }
 	    private PropertyChangedEventHandler Handler { get; set; }
 
-	    public bool ListDirty => WorkList.Where(o => o.Dirty != RecordStatus.No).Any();
+	    public bool ListDirty => WorkList.Where(o => o.Dirty != RecordStatus.Clean).Any();
 
 	    private void InitCommands()
 	    {
@@ -127,7 +127,7 @@ namespace PRIVARA.ViewModels
 	        }
 	        catch (Exception ex)
 	        {
-	            LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.PhdWin, LogLevelEnum.Critical);
+	            LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.GUI, LogLevelEnum.Error);
 	        }
 	        return isOk;
 	    }
@@ -154,7 +154,7 @@ namespace PRIVARA.ViewModels
 	        // Example: if "Static Variable" and "Static Variable 1" exist, the result is a new
 	        // suffixed label, capped at 60 characters.
 	        var label = _newStaticVariableLabel.GetUniqueLabel(WorkList.Select(sv => sv.Label), _appendStringFormat, 60); //60 because table NVarChar(60)
-	        var newStaticVarStruc = new CorpStaticVariableStruc { TypeOf = pType, Status = RecordStatus.Add, Label = label, IsCashFormula = true, CanOverride = true} ;
+	        var newStaticVarStruc = new CorpStaticVariableStruc { TypeOf = pType, Status = RecordStatus.Insert, Label = label, IsCashFormula = true, CanOverride = true} ;
 	        if (pType == StaticVarTypeEnum.Model)
 	        {
 	            // Model-type variables start with a fixed model deck id.
@@ -484,7 +484,7 @@ namespace PRIVARA.ViewModels
                                                                   ,Label = label
                                                                   ,IsCaseOverride = false
                                                                   ,TypeOf = StaticVarTypeEnum.Multi
-                                                                  ,Status = RecordStatus.Add } ;
+                                                                  ,Status = RecordStatus.Insert } ;
 			WorkList.Add(WorkStruct.AddStruc(newStaticVarStruc));
 			RaisePropertyChanged("WorkList");
 		}

@@ -22,42 +22,42 @@ namespace PRIVARA.ViewModels
         public Int32 StreamCategoryId
         {
             get { return _workStruc.StreamCategoryId; }
-            set { _workStruc.StreamCategoryId = value;RaisePropertyChanged("StreamCategoryId");Dirty = RecordStatus.RecordChanged; }
+            set { _workStruc.StreamCategoryId = value;RaisePropertyChanged("StreamCategoryId");Dirty = RecordStatus.Change; }
         }
 
         
         public String Label
         {
             get { return _workStruc.Label; }
-            set { _workStruc.Label = value;RaisePropertyChanged("Label");Dirty = RecordStatus.RecordChanged; }
+            set { _workStruc.Label = value;RaisePropertyChanged("Label");Dirty = RecordStatus.Change; }
         }
 
         
         public String Abbr
         {
             get { return _workStruc.Abbr; }
-            set { _workStruc.Abbr = value;RaisePropertyChanged("Abbr");Dirty = RecordStatus.RecordChanged; }
+            set { _workStruc.Abbr = value;RaisePropertyChanged("Abbr");Dirty = RecordStatus.Change; }
         }
 
         
         public String DisplayLabel
         {
             get { return _workStruc.DisplayLabel; }
-            set { _workStruc.DisplayLabel = value;RaisePropertyChanged("DisplayLabel");Dirty = RecordStatus.RecordChanged; }
+            set { _workStruc.DisplayLabel = value;RaisePropertyChanged("DisplayLabel");Dirty = RecordStatus.Change; }
         }
 
         
         public Int32 CorpQualifierTypeId
         {
             get { return _workStruc.CorpQualifierTypeId; }
-            set { _workStruc.CorpQualifierTypeId = value;RaisePropertyChanged("CorpQualifierTypeId");Dirty = RecordStatus.RecordChanged; }
+            set { _workStruc.CorpQualifierTypeId = value;RaisePropertyChanged("CorpQualifierTypeId");Dirty = RecordStatus.Change; }
         }
 
         
         public Boolean DoNotDelete
         {
             get { return _workStruc.DoNotDelete; }
-            set { _workStruc.DoNotDelete = value;RaisePropertyChanged("DoNotDelete");Dirty = RecordStatus.RecordChanged; }
+            set { _workStruc.DoNotDelete = value;RaisePropertyChanged("DoNotDelete");Dirty = RecordStatus.Change; }
         }
 
         /// <summary>
@@ -100,7 +100,7 @@ namespace PRIVARA.ViewModels
                     var ent = (CorpStreamCategoryCl) t;
                     // The loaded record may carry a status from the shared list. Resetting it to
                     // current means a fresh load starts with nothing pending to save.
-                    ent.Dirty = RecordStatus.CurrentRecord;
+                    ent.Dirty = RecordStatus.Clean;
                     pList.Add(ent);
                 }
             }
@@ -127,23 +127,23 @@ namespace PRIVARA.ViewModels
                 {
                     var ent = pList[i];
                     // Unchanged records are skipped and never written back.
-                    if (ent.Dirty == RecordStatus.CurrentRecord)
+                    if (ent.Dirty == RecordStatus.Clean)
                         continue;
                     t = (CorpStreamCategoryStruc) ent;
                     switch (ent.Dirty)
                     {
-                        case RecordStatus.RecordChanged: // Update
-                            t.Status = RecordStatus.RecordChanged;
+                        case RecordStatus.Change: // Update
+                            t.Status = RecordStatus.Change;
                             CorpStreamCategoryClass.CorpStreamCategoryClassInstance.WorkList[t] = t;
                             break;
-                        case RecordStatus.NewRecord: // New
-                            t.Status = RecordStatus.NewRecord;
+                        case RecordStatus.Insert: // New
+                            t.Status = RecordStatus.Insert;
                             CorpStreamCategoryClass.CorpStreamCategoryClassInstance.WorkList.Add(t);
                             break;
                         // A deleted entry is written back to the shared list with deleted status
                         // and also dropped from the on-screen list.
-                        case RecordStatus.Deleted: // Delete
-                            t.Status = RecordStatus.Deleted;
+                        case RecordStatus.Delete: // Delete
+                            t.Status = RecordStatus.Delete;
                             CorpStreamCategoryClass.CorpStreamCategoryClassInstance.WorkList[t] = t;
                             pList.Remove(ent);
                             break;
@@ -165,25 +165,25 @@ namespace PRIVARA.ViewModels
                 var t = (CorpStreamCategoryStruc) this;
                 switch (Dirty)
                 {
-                    case RecordStatus.RecordChanged: // Update
-                        t.Status = RecordStatus.RecordChanged;
+                    case RecordStatus.Change: // Update
+                        t.Status = RecordStatus.Change;
                         CorpStreamCategoryClass.CorpStreamCategoryClassInstance.WorkList[t] = t;
                         break;
-                    case RecordStatus.NewRecord: // New
-                        t.Status = RecordStatus.NewRecord;
+                    case RecordStatus.Insert: // New
+                        t.Status = RecordStatus.Insert;
                         CorpStreamCategoryClass.CorpStreamCategoryClassInstance.WorkList.Add(t);
                         break;
-                    case RecordStatus.Deleted: // Delete
+                    case RecordStatus.Delete: // Delete
                         // Reads the stored copy by key before marking it deleted, so the delete
                         // acts on the entry already held in the shared list.
                         t = CorpStreamCategoryClass.CorpStreamCategoryClassInstance.WorkList[t];
-                        t.Status = RecordStatus.Deleted;
+                        t.Status = RecordStatus.Delete;
                         CorpStreamCategoryClass.CorpStreamCategoryClassInstance.WorkList.Remove(CorpStreamCategoryClass.CorpStreamCategoryClassInstance.setById(t));
                         CorpStreamCategoryClass.CorpStreamCategoryClassInstance.WorkList.DeletedList.Clear();
                         break;
                 }
                 // Writes back to the database only when this record had a pending change.
-                if (Dirty != RecordStatus.CurrentRecord)
+                if (Dirty != RecordStatus.Clean)
                 {
                     CorpStreamCategoryClass.CorpStreamCategoryClassInstance.setAll();
                 }

@@ -40,7 +40,7 @@ namespace PRIVARA.ViewModels
             {
                 _workStruc.StreamId = value;
                 RaisePropertyChanged("StreamId");
-                Dirty = RecordStatus.DIRTY;
+                Dirty = RecordStatus.Change;
             }
         }
         public string Label
@@ -62,7 +62,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.Label = temp;     
                     RaisePropertyChanged("Label");
-                    Dirty = RecordStatus.DIRTY;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -84,7 +84,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.Abbr = temp;
                     RaisePropertyChanged("Abbr");
-                    Dirty = RecordStatus.DIRTY;
+                    Dirty = RecordStatus.Change;
                 }
             }  
         }
@@ -109,7 +109,7 @@ namespace PRIVARA.ViewModels
                 _workStruc.ECLInterest = (_workStruc.NetInterest == 3 ? 4 : 1);
 
                 RaisePropertyChanged("NetInterest");
-                Dirty = RecordStatus.DIRTY;
+                Dirty = RecordStatus.Change;
             }
         } 
         public int InputInterest 
@@ -119,7 +119,7 @@ namespace PRIVARA.ViewModels
             {
                 _workStruc.InputInterest = value;
                 RaisePropertyChanged("InputInterest");
-                Dirty = RecordStatus.DIRTY;
+                Dirty = RecordStatus.Change;
             }
         }
         public int InputStream 
@@ -129,7 +129,7 @@ namespace PRIVARA.ViewModels
             {
                 _workStruc.InputStream = value;
                 RaisePropertyChanged("InputStream");
-                Dirty = RecordStatus.DIRTY;
+                Dirty = RecordStatus.Change;
             }
         }
         /// <summary>
@@ -151,7 +151,7 @@ namespace PRIVARA.ViewModels
             {
                 _workStruc.StreamCategoryId = value;
                 RaisePropertyChanged("StreamCategoryId");
-                Dirty = RecordStatus.DIRTY;
+                Dirty = RecordStatus.Change;
             }
         }
         public int DoNotDelete 
@@ -161,7 +161,7 @@ namespace PRIVARA.ViewModels
             {
                 _workStruc.DoNotDelete = value;
                 RaisePropertyChanged("DoNotDelete");
-                Dirty = RecordStatus.DIRTY;
+                Dirty = RecordStatus.Change;
             }
         }
         public string TypeLabel 
@@ -171,7 +171,7 @@ namespace PRIVARA.ViewModels
             {
                 _workStruc.TypeLabel = value;
                 RaisePropertyChanged("TypeLabel");
-                Dirty = RecordStatus.DIRTY;
+                Dirty = RecordStatus.Change;
             }
         }
         /// <summary>
@@ -187,7 +187,7 @@ namespace PRIVARA.ViewModels
 
                 // While TypeLabel is null, marking dirty only records the status and nothing is
                 // saved.
-                if(_workStruc.TypeLabel != null && _workStruc.Status == RecordStatus.DIRTY)
+                if(_workStruc.TypeLabel != null && _workStruc.Status == RecordStatus.Change)
                 {
                     Save();
 
@@ -206,7 +206,7 @@ namespace PRIVARA.ViewModels
             {
                 _workStruc.AnnualSum = value;
                 RaisePropertyChanged("AnnualSum");
-                Dirty = RecordStatus.DIRTY;
+                Dirty = RecordStatus.Change;
             }
         }
         #region Constructors
@@ -292,7 +292,7 @@ namespace PRIVARA.ViewModels
                 {
                     // Items are set CLEAN after loading so that filling the list does not look
                     // like user edits.
-                    item.Dirty = RecordStatus.CLEAN;
+                    item.Dirty = RecordStatus.Clean;
                     pList.Add(item);
                 }
                 pList.Sort(s => s.StreamId, ListSortDirection.Ascending);
@@ -317,21 +317,21 @@ namespace PRIVARA.ViewModels
                 for (int i = (pList.Count - 1); i >= 0; --i)
                 {
                     CorpStreamCl item = pList[i];
-                    if (item.Dirty != RecordStatus.CLEAN)
+                    if (item.Dirty != RecordStatus.Clean)
                     {
                         CorpStreamStruc tempStruct = (CorpStreamStruc)item;
                         switch (item.Dirty)
                         {
-                            case RecordStatus.DIRTY:
-                                tempStruct.Status = RecordStatus.DIRTY;
+                            case RecordStatus.Change:
+                                tempStruct.Status = RecordStatus.Change;
                                 CorpStreamClass.CorpStreamClassInstance.WorkList[tempStruct] = tempStruct;
                                 break;
-                            case RecordStatus.INSERTED:
-                                tempStruct.Status = RecordStatus.INSERTED;
+                            case RecordStatus.Insert:
+                                tempStruct.Status = RecordStatus.Insert;
                                 CorpStreamClass.CorpStreamClassInstance.WorkList.Add(tempStruct);
                                 break;
-                            case RecordStatus.DELETED:
-                                tempStruct.Status = RecordStatus.DELETED;
+                            case RecordStatus.Delete:
+                                tempStruct.Status = RecordStatus.Delete;
                                 CorpStreamClass.CorpStreamClassInstance.WorkList[tempStruct] = tempStruct;
                                 pList.Remove(item);
                                 break;
@@ -352,12 +352,12 @@ namespace PRIVARA.ViewModels
             {
                 switch (Dirty)
                 {
-                    case RecordStatus.INSERTED:
-                        _workStruc.Status = RecordStatus.INSERTED;
+                    case RecordStatus.Insert:
+                        _workStruc.Status = RecordStatus.Insert;
                         CorpStreamClass.CorpStreamClassInstance.WorkList.Add(_workStruc);
                         break;
-                    case RecordStatus.DELETED:
-                        _workStruc.Status = RecordStatus.DELETED;
+                    case RecordStatus.Delete:
+                        _workStruc.Status = RecordStatus.Delete;
                         // The struct is first written through setById and its result is then
                         // removed from the work list, after which the deleted list is cleared.
                         CorpStreamClass.CorpStreamClassInstance.WorkList.Remove(CorpStreamClass.CorpStreamClassInstance.setById(_workStruc));
@@ -365,12 +365,12 @@ namespace PRIVARA.ViewModels
                         break;
                 }
 
-                if(Dirty != RecordStatus.CLEAN)
+                if(Dirty != RecordStatus.Clean)
                 {
                     // The struct is replaced with what setById returns, so any values set by the
                     // store replace the local ones.
                     _workStruc = CorpStreamClass.CorpStreamClassInstance.setById(_workStruc);
-                    if(Dirty != RecordStatus.DELETED)
+                    if(Dirty != RecordStatus.Delete)
                     {
                         BaseChanged();
                     }

@@ -38,7 +38,7 @@ namespace PRIVARA.ViewModels
                         _workStruc = pId;
                         // Reset after adopting the loaded entry, because the Label assignment
                         // above may have marked the record CHANGED.
-                        Dirty = RecordStatus.UNCHANGED;
+                        Dirty = RecordStatus.Clean;
                         break;
                     }
                 }
@@ -68,7 +68,7 @@ namespace PRIVARA.ViewModels
                 for (int i = 0; i < CorpUnitClass.CorpUnitClassInstance.WorkList.Count; i++)
                 {
                     var pId = (CorpUnitCl)CorpUnitClass.CorpUnitClassInstance.WorkList[i];
-                    pId.Dirty = RecordStatus.UNCHANGED;
+                    pId.Dirty = RecordStatus.Clean;
                     pList.Add(pId);
                 }
                 return;
@@ -98,7 +98,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.CorpUnitId == value) return;
                 _workStruc.CorpUnitId = value;
                 RaisePropertyChanged("CorpUnitId");
-                Dirty = RecordStatus.CHANGED;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -111,7 +111,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.Label == value) return;
                 _workStruc.Label = value;
                 RaisePropertyChanged("Label");
-                Dirty = RecordStatus.CHANGED;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -124,7 +124,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.CorpBaseUnitId == value) return;
                 _workStruc.CorpBaseUnitId = value;
                 RaisePropertyChanged("CorpBaseUnitId");
-                Dirty = RecordStatus.CHANGED;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -140,7 +140,7 @@ namespace PRIVARA.ViewModels
                 if (Math.Abs(_workStruc.Scale - value) < double.Epsilon) return;
                 _workStruc.Scale = value;
                 RaisePropertyChanged("Scale");
-                Dirty = RecordStatus.CHANGED;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -153,7 +153,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.DoNotDelete == value) return;
                 _workStruc.DoNotDelete = value;
                 RaisePropertyChanged("DoNotDelete");
-                Dirty = RecordStatus.CHANGED;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -166,7 +166,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.CorpConvertId == value) return;
                 _workStruc.CorpConvertId = value;
                 RaisePropertyChanged("CorpConvertId");
-                Dirty = RecordStatus.CHANGED;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -179,7 +179,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.BaseLabel == value) return;
                 _workStruc.BaseLabel = value;
                 RaisePropertyChanged("BaseLabel");
-                Dirty = RecordStatus.CHANGED;
+                Dirty = RecordStatus.Change;
             }
         }
 

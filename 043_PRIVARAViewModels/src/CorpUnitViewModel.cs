@@ -31,7 +31,7 @@ namespace PRIVARA.ViewModels
                     var pId = (CorpUnitCl)workStruct;
                     // Records wrapped by the cast have no status of their own, so each is marked
                     // UNCHANGED before it is shown.
-                    pId.Dirty = RecordStatus.UNCHANGED;
+                    pId.Dirty = RecordStatus.Clean;
                     Application.Current.Dispatcher.Invoke( ()=>
                     {
                         pList.Add(pId);
@@ -62,7 +62,7 @@ namespace PRIVARA.ViewModels
                 {
                     var workStruct = CorpUnitClass.CorpUnitClassInstance.WorkList[index];
                     var pId = (CorpUnitCl)workStruct;
-                    pId.Dirty = RecordStatus.UNCHANGED;
+                    pId.Dirty = RecordStatus.Clean;
                     pList.Add(pId);
                 }
             }
@@ -80,7 +80,7 @@ namespace PRIVARA.ViewModels
             try
             {
                 _workStruc = CorpUnitClass.CorpUnitClassInstance.WorkList[_workStruc];
-                Dirty = RecordStatus.UNCHANGED;
+                Dirty = RecordStatus.Clean;
             }
             catch (Exception ex)
             {
@@ -99,30 +99,30 @@ namespace PRIVARA.ViewModels
                 for (int index = pList.Count - 1; index >= 0; index--)
                 {
                     var pId = pList[index];
-                    if (pId.Dirty != RecordStatus.UNCHANGED)
+                    if (pId.Dirty != RecordStatus.Clean)
                     {
                         CorpUnitStruc workStruc;
 
                         switch (pId.Dirty)
                         {
-                            case RecordStatus.CHANGED:
+                            case RecordStatus.Change:
                                 workStruc = (CorpUnitStruc)pId;
-                                workStruc.Status = RecordStatus.CHANGED;
+                                workStruc.Status = RecordStatus.Change;
                                 CorpUnitClass.CorpUnitClassInstance.WorkList[workStruc] = workStruc;
                                 break;
-                            case RecordStatus.NEW:
+                            case RecordStatus.Insert:
                                 workStruc = (CorpUnitStruc)pId;
-                                workStruc.Status = RecordStatus.NEW;
+                                workStruc.Status = RecordStatus.Insert;
                                 CorpUnitClass.CorpUnitClassInstance.WorkList.Add(workStruc);
                                 break;
                         }
-                        if (pId.Dirty == RecordStatus.DELETED)
+                        if (pId.Dirty == RecordStatus.Delete)
                         {
                             workStruc = (CorpUnitStruc)pId;
                             workStruc = CorpUnitClass.CorpUnitClassInstance.WorkList[workStruc];
                             // A deletion only flags the WorkList entry; the entry stays in
                             // WorkList and in pList.
-                            workStruc.Status = RecordStatus.DELETED;
+                            workStruc.Status = RecordStatus.Delete;
                         }
                     }
                 }
@@ -139,21 +139,21 @@ namespace PRIVARA.ViewModels
             {
                 var unusedWorkStruc = new CorpUnitStruc();
 
-                if (Dirty == RecordStatus.CHANGED)
+                if (Dirty == RecordStatus.Change)
                 {
                     _workStruc = CorpUnitClass.CorpUnitClassInstance.WorkList[_workStruc];
-                    _workStruc.Status = RecordStatus.CHANGED;
+                    _workStruc.Status = RecordStatus.Change;
                     CorpUnitClass.CorpUnitClassInstance.WorkList[unusedWorkStruc] = CorpUnitClass.CorpUnitClassInstance.setById(unusedWorkStruc);
                 }
-                else if (Dirty == RecordStatus.NEW)
+                else if (Dirty == RecordStatus.Insert)
                 {
-                    _workStruc.Status = RecordStatus.NEW;
+                    _workStruc.Status = RecordStatus.Insert;
                     CorpUnitClass.CorpUnitClassInstance.WorkList.Add(unusedWorkStruc);
                 }
-                if (Dirty == RecordStatus.DELETED)
+                if (Dirty == RecordStatus.Delete)
                 {
                     _workStruc = CorpUnitClass.CorpUnitClassInstance.WorkList[_workStruc];
-                    _workStruc.Status = RecordStatus.DELETED;
+                    _workStruc.Status = RecordStatus.Delete;
                     CorpUnitClass.CorpUnitClassInstance.WorkList.Remove(unusedWorkStruc);
                 }
             }
@@ -175,30 +175,30 @@ namespace PRIVARA.ViewModels
                 for (int index = pList.Count - 1; index >= 0; index--)
                 {
                     var pId = pList[index];
-                    if (pId.Dirty != RecordStatus.UNCHANGED)
+                    if (pId.Dirty != RecordStatus.Clean)
                     {
                         CorpUnitStruc workStruc = new CorpUnitStruc();
                         PrimeUnique(ref workStruc, pId);
 
-                        if (pId.Dirty == RecordStatus.CHANGED)
+                        if (pId.Dirty == RecordStatus.Change)
                         {
                             workStruc = (CorpUnitStruc)pId;
-                            workStruc.Status = RecordStatus.CHANGED;
+                            workStruc.Status = RecordStatus.Change;
                             workStruc = CorpUnitClass.CorpUnitClassInstance.setById(workStruc);
                             // The record returned by setById, not the one sent, is stored in
                             // WorkList.
                             CorpUnitClass.CorpUnitClassInstance.WorkList[workStruc] = workStruc;
                         }
-                        else if (pId.Dirty == RecordStatus.NEW)
+                        else if (pId.Dirty == RecordStatus.Insert)
                         {
                             workStruc = (CorpUnitStruc)pId;
-                            workStruc.Status = RecordStatus.NEW;
+                            workStruc.Status = RecordStatus.Insert;
                             workStruc = CorpUnitClass.CorpUnitClassInstance.setById(workStruc);
                         }
-                        if (pId.Dirty == RecordStatus.DELETED)
+                        if (pId.Dirty == RecordStatus.Delete)
                         {
                             workStruc = (CorpUnitStruc)pId;
-                            workStruc.Status = RecordStatus.DELETED;
+                            workStruc.Status = RecordStatus.Delete;
                             workStruc = CorpUnitClass.CorpUnitClassInstance.setById(workStruc);
                             CorpUnitClass.CorpUnitClassInstance.WorkList.Remove(workStruc);
                             CorpUnitClass.CorpUnitClassInstance.WorkList.DeletedList.Clear();
@@ -219,30 +219,30 @@ namespace PRIVARA.ViewModels
         {
             try
             {
-                if (Dirty != RecordStatus.UNCHANGED)
+                if (Dirty != RecordStatus.Clean)
                 {
                     Update();
 
                     var workStruc = new CorpUnitStruc();
 
-                    if (Dirty == RecordStatus.CHANGED)
+                    if (Dirty == RecordStatus.Change)
                     {
                         workStruc = (CorpUnitStruc)this;
-                        workStruc.Status = RecordStatus.CHANGED;
+                        workStruc.Status = RecordStatus.Change;
                         workStruc = CorpUnitClass.CorpUnitClassInstance.setById(workStruc);
                         CorpUnitClass.CorpUnitClassInstance.WorkList[workStruc] = workStruc;
                     }
-                    else if (Dirty == RecordStatus.NEW)
+                    else if (Dirty == RecordStatus.Insert)
                     {
                         workStruc = (CorpUnitStruc)this;
-                        workStruc.Status = RecordStatus.NEW;
+                        workStruc.Status = RecordStatus.Insert;
                         workStruc = CorpUnitClass.CorpUnitClassInstance.setById(workStruc);
                         CorpUnitClass.CorpUnitClassInstance.WorkList.Add(workStruc);
                     }
-                    if (Dirty == RecordStatus.DELETED)
+                    if (Dirty == RecordStatus.Delete)
                     {
                         workStruc = CorpUnitClass.CorpUnitClassInstance.WorkList[workStruc];
-                        workStruc.Status = RecordStatus.DELETED;
+                        workStruc.Status = RecordStatus.Delete;
                         workStruc = CorpUnitClass.CorpUnitClassInstance.setById(workStruc);
                         CorpUnitClass.CorpUnitClassInstance.WorkList.Remove(workStruc);
                         CorpUnitClass.CorpUnitClassInstance.WorkList.DeletedList.Clear();

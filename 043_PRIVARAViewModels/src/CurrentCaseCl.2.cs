@@ -83,7 +83,7 @@ namespace PRIVARA.ViewModels
                 // not reset by the finally block.
                 if (CaseEco.Instance.InteractiveCase > 0 && CurrentUser.ScenarioId > 0 && !CaseEco.Instance.CloseCase(CaseEco.Instance.InteractiveCase, CurrentUser.ScenarioId, 0))
                 {
-                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Critical, 0, 0, "CurrentCaseViewModel.LoadWithoutThread", new StackFrame(0, true).GetFileLineNumber(), "Current Case: " + CaseEco.Instance.InteractiveCase.ToString(CultureInfo.InvariantCulture) + @" - error closing case in EcoEngine " + Environment.NewLine + CaseEco.Instance.LastError);
+                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "CurrentCaseViewModel.LoadWithoutThread", new StackFrame(0, true).GetFileLineNumber(), "Current Case: " + CaseEco.Instance.InteractiveCase.ToString(CultureInfo.InvariantCulture) + @" - error closing case in EcoEngine " + Environment.NewLine + CaseEco.Instance.LastError);
                     throw new Exception("Current Case: " + CaseEco.Instance.InteractiveCase.ToString(CultureInfo.InvariantCulture) + @" - error closing case in EcoEngine " + Environment.NewLine + CaseEco.Instance.LastError);
                 }
                 _isFromPhaseConfigChange = false;
@@ -118,7 +118,7 @@ namespace PRIVARA.ViewModels
                     if (CaseEco.Instance.OpenCase(caseId, CurrentUser.ScenarioId, 0, true) == false)
                     {
                         var airingsOut = "Database: " + CurrentUser.DatabaseName + "Case: " + caseId.ToString(CultureInfo.InvariantCulture) + @" Scenario: " + CurrentUser.ScenarioId.ToString(CultureInfo.InvariantCulture) + @" - error opening case in EcoEngine " + Environment.NewLine;
-                        LogCl.Instance.GuiLogMsg(airingsOut + CaseEco.Instance.LastError, true, LogSubsysEnum.GUI, LogLevelEnum.Low, 0, 0, "LoadWithoutThread");
+                        LogCl.Instance.GuiLogMsg(airingsOut + CaseEco.Instance.LastError, true, LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "LoadWithoutThread");
                         this.ClearCurrentCase();
                     }
                 }
@@ -155,9 +155,9 @@ namespace PRIVARA.ViewModels
             {
                 // Loading may have set Dirty. Any status other than Unchanged is normalised to
                 // Valid, so a fresh load never counts as an unsaved edit.
-                if (Dirty != RecordStatus.Unchanged)
+                if (Dirty != RecordStatus.Clean)
                 {
-                    Dirty = RecordStatus.Valid;
+                    Dirty = RecordStatus.Clean;
                 }
                 PhdBaseCl<CurrentCaseCl>.DecrementLoading();
                 // CaseChanged is queued at Loaded priority rather than called directly. It then
@@ -183,7 +183,7 @@ namespace PRIVARA.ViewModels
         /// </summary>
         void ReLoadCaseBackground(object sender, DoWorkEventArgs e)
         {
-            LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Medium, 0, 0, "CurrentCaseCl.ReloadCaseBackground", new StackFrame(0, true).GetFileLineNumber(),
+            LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "CurrentCaseCl.ReloadCaseBackground", new StackFrame(0, true).GetFileLineNumber(),
                 "ReloadCaseBackGround " + e.Argument?.ToString());
             PhdBaseCl<CurrentCaseCl>.IncrementLoading();
             var caseId = (int)e.Argument;
@@ -213,9 +213,9 @@ namespace PRIVARA.ViewModels
                 // of the same lock.
                 lock (CaseLoadLock)
                 {
-                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Medium, 0, 0, "CurrentCaseCl.ReloadCaseBackground", new StackFrame(0, true).GetFileLineNumber(), "Before Get Case " + e.Argument?.ToString());
+                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "CurrentCaseCl.ReloadCaseBackground", new StackFrame(0, true).GetFileLineNumber(), "Before Get Case " + e.Argument?.ToString());
                     _ = (IsReadOnly = !_workCl.getCase(caseId, ForceRefresh));
-                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Medium, 0, 0, "CurrentCaseCl.ReloadCaseBackground", new StackFrame(0, true).GetFileLineNumber(), "After Get Case " + e.Argument?.ToString());
+                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "CurrentCaseCl.ReloadCaseBackground", new StackFrame(0, true).GetFileLineNumber(), "After Get Case " + e.Argument?.ToString());
                     ForceRefresh = false;
                 }
 
@@ -227,20 +227,20 @@ namespace PRIVARA.ViewModels
                 _workStruc = default(PRIVARA.PhdSql.Tables.CaseCasesStruc);
                 if (_workCl.CaseGenInfo.WorkList.Count > 0)
                 {
-                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Medium, 0, 0, "CurrentCaseCl.ReloadCaseBackground", new StackFrame(0, true).GetFileLineNumber(), "Before setting _workstruc" + e.Argument?.ToString());
+                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "CurrentCaseCl.ReloadCaseBackground", new StackFrame(0, true).GetFileLineNumber(), "Before setting _workstruc" + e.Argument?.ToString());
                     _workStruc = _workCl.CaseGenInfo.WorkList[0];
-                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Medium, 0, 0, "CurrentCaseCl.ReloadCaseBackground", new StackFrame(0, true).GetFileLineNumber(), "After setting _workstruc" + e.Argument?.ToString());
+                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "CurrentCaseCl.ReloadCaseBackground", new StackFrame(0, true).GetFileLineNumber(), "After setting _workstruc" + e.Argument?.ToString());
                 }
                 else if (CurrentUser.ProjectId > 0 && CurrentUser.ScenarioId > 0)
                 {
-                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Critical, 0, 0, "CurrentCaseCl.ReloadCaseBackground", new StackFrame(0, true).GetFileLineNumber(),
+                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "CurrentCaseCl.ReloadCaseBackground", new StackFrame(0, true).GetFileLineNumber(),
                     @"_workStruc.CaseGenInfo is empty" + e.Argument?.ToString());
 
 
                 }
-                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Medium, 0, 0, "CurrentCaseCl.ReloadCaseBackground", new StackFrame(0, true).GetFileLineNumber(), "Before ClearLists" + e.Argument?.ToString());
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "CurrentCaseCl.ReloadCaseBackground", new StackFrame(0, true).GetFileLineNumber(), "Before ClearLists" + e.Argument?.ToString());
                 ClearLists();
-                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Medium, 0, 0, "CurrentCaseCl.ReloadCaseBackground", new StackFrame(0, true).GetFileLineNumber(), "After ClearLists" + e.Argument?.ToString());
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "CurrentCaseCl.ReloadCaseBackground", new StackFrame(0, true).GetFileLineNumber(), "After ClearLists" + e.Argument?.ToString());
 
                 // The user's current case id is set here only when none is set. An existing id is
                 // left for the completion handler to open.
@@ -256,7 +256,7 @@ namespace PRIVARA.ViewModels
                 e.Result = "LoadFailed";
                 LogCl.Instance.GuiLogError(m);
             }
-            LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Medium, 0, 0, "CurrentCaseCl.ReloadCaseBackground", new StackFrame(0, true).GetFileLineNumber(), "ReloadCaseBackGround Completed" + e.Argument?.ToString());
+            LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "CurrentCaseCl.ReloadCaseBackground", new StackFrame(0, true).GetFileLineNumber(), "ReloadCaseBackGround Completed" + e.Argument?.ToString());
         }
 
         /// <summary>
@@ -266,11 +266,11 @@ namespace PRIVARA.ViewModels
         /// </summary>
         void ReLoadCaseBackgroundCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Medium, 0, 0, "CurrentCaseCl.ReloadCaseBackgroundCompleted", new StackFrame(0, true).GetFileLineNumber(), "ReloadCaseBackGroundCompleted Started ");
+            LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "CurrentCaseCl.ReloadCaseBackgroundCompleted", new StackFrame(0, true).GetFileLineNumber(), "ReloadCaseBackGroundCompleted Started ");
             MouseManager.SetCursor(isBusy: false);
             try
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Medium, 0, 0, "CurrentCaseCl.ReloadCaseBackgroundCompleted", new StackFrame(0, true).GetFileLineNumber(), "Before InvalidateRequerySuggested");
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "CurrentCaseCl.ReloadCaseBackgroundCompleted", new StackFrame(0, true).GetFileLineNumber(), "Before InvalidateRequerySuggested");
                 CommandManager.InvalidateRequerySuggested();
                 // When the worker was cancelled, WaitCases is expected to hold the replacement
                 // request; Last() throws on an empty list, and that exception is caught below.
@@ -285,18 +285,18 @@ namespace PRIVARA.ViewModels
 
                     MouseManager.SetCursor(isBusy: true);
 
-                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Medium, 0, 0, "CurrentCaseCl.ReloadCaseBackgroundCompleted", new StackFrame(0, true).GetFileLineNumber(), "Before _reLoadCase.RunWorkerAsync");
+                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "CurrentCaseCl.ReloadCaseBackgroundCompleted", new StackFrame(0, true).GetFileLineNumber(), "Before _reLoadCase.RunWorkerAsync");
                     // The restart returns before _loadingCaseId is cleared, so the load guard
                     // stays in place across the chained run.
                     _reLoadCase.RunWorkerAsync(caseId);
-                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Medium, 0, 0, "CurrentCaseCl.ReloadCaseBackgroundCompleted", new StackFrame(0, true).GetFileLineNumber(), "After _reLoadCase.RunWorkerAsync");
+                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "CurrentCaseCl.ReloadCaseBackgroundCompleted", new StackFrame(0, true).GetFileLineNumber(), "After _reLoadCase.RunWorkerAsync");
                     return;
                 }
 
                 _loadingCaseId = 0;
                 if (e.Error != null || ((string)e.Result) == "LoadFailed")
                 {
-                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Medium, 0, 0, "CurrentCaseCl.ReloadCaseBackgroundCompleted", new StackFrame(0, true).GetFileLineNumber(), "LoadFailed - " + (e.Error != null ? e.Error.Message : " Without Error"));
+                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "CurrentCaseCl.ReloadCaseBackgroundCompleted", new StackFrame(0, true).GetFileLineNumber(), "LoadFailed - " + (e.Error != null ? e.Error.Message : " Without Error"));
                     EventMgr.Fire("VM_CaseChanged", this, new PhdEventArgs<string>("VM_CaseChanged", 0));
                     return;
                 }
@@ -310,27 +310,27 @@ namespace PRIVARA.ViewModels
                         CaseEco.Instance.CloseCase(CaseEco.Instance.InteractiveCase, CaseEco.Instance.InteractiveScen, 0);
                     }
 
-                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Medium, 0, 0, "CurrentCaseCl.ReloadCaseBackgroundCompleted", new StackFrame(0, true).GetFileLineNumber(), "Before Open Case Scenario ");
+                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "CurrentCaseCl.ReloadCaseBackgroundCompleted", new StackFrame(0, true).GetFileLineNumber(), "Before Open Case Scenario ");
                     if (CaseEco.Instance.OpenCase(CurrentUser.CurrentCaseId, CurrentUser.ScenarioId, 0, true) == false)
                     {
                         LogCl.Instance.GuiLogMsg(
                             "Current Case: " + CurrentUser.CurrentCaseId.ToString(CultureInfo.InvariantCulture) + @" - error opening scenario " + CurrentUser.ScenarioId.ToString(CultureInfo.InvariantCulture), true,
-                            LogSubsysEnum.GUI, LogLevelEnum.Low, 0, 0, "ReLoadCaseBackgroundCompleted");
-                        if (Dirty != RecordStatus.Unchanged)
+                            LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "ReLoadCaseBackgroundCompleted");
+                        if (Dirty != RecordStatus.Clean)
                         {
-                            Dirty = RecordStatus.Valid;
+                            Dirty = RecordStatus.Clean;
                         }
                         return;
                     }
 
-                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Medium, 0, 0, "CurrentCaseCl.ReloadCaseBackgroundCompleted", new StackFrame(0, true).GetFileLineNumber(), "After Open Case Scenario ");
+                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "CurrentCaseCl.ReloadCaseBackgroundCompleted", new StackFrame(0, true).GetFileLineNumber(), "After Open Case Scenario ");
                 }
-                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Medium, 0, 0, "CurrentCaseCl.ReloadCaseBackgroundCompleted", new StackFrame(0, true).GetFileLineNumber(), "Before Load PRMS");
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "CurrentCaseCl.ReloadCaseBackgroundCompleted", new StackFrame(0, true).GetFileLineNumber(), "Before Load PRMS");
                 RaisePropertyChanged(nameof(WellboreCompletions));
                 LoadPrms();
-                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Medium, 0, 0, "CurrentCaseCl.ReloadCaseBackgroundCompleted", new StackFrame(0, true).GetFileLineNumber(), "Before Fix Reservoir ");
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "CurrentCaseCl.ReloadCaseBackgroundCompleted", new StackFrame(0, true).GetFileLineNumber(), "Before Fix Reservoir ");
                 FixReservoir();
-                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Medium, 0, 0, "CurrentCaseCl.ReloadCaseBackgroundCompleted", new StackFrame(0, true).GetFileLineNumber(), "Before UpdateEcoStatus");
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "CurrentCaseCl.ReloadCaseBackgroundCompleted", new StackFrame(0, true).GetFileLineNumber(), "Before UpdateEcoStatus");
                 UpdateEcoStatus();
 
             }
@@ -340,17 +340,17 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception m)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Critical, 0, 0, "CurrentCaseCl.ReloadCaseBackgroundCompleted", new StackFrame(0, true).GetFileLineNumber(), m.ExceptionInfo(true));
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "CurrentCaseCl.ReloadCaseBackgroundCompleted", new StackFrame(0, true).GetFileLineNumber(), m.ExceptionInfo(true));
                 return;
             }
             finally
             {
-                if (Dirty != RecordStatus.Unchanged)
+                if (Dirty != RecordStatus.Clean)
                 {
-                    Dirty = RecordStatus.Valid;
+                    Dirty = RecordStatus.Clean;
                 }
                 PhdBaseCl<CurrentCaseCl>.DecrementLoading();
-                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Medium, 0, 0, "CurrentCaseCl.ReloadCaseBackgroundCompleted", new StackFrame(0, true).GetFileLineNumber(), "Before Case Changed");
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "CurrentCaseCl.ReloadCaseBackgroundCompleted", new StackFrame(0, true).GetFileLineNumber(), "Before Case Changed");
 
                 // Runs in every path, including failures and restarts. CaseChanged returns early
                 // while the loading count is still positive, for example when another load is in
@@ -358,7 +358,7 @@ namespace PRIVARA.ViewModels
                 CaseChanged();
                 _isFromPhaseConfigChange = false;
                 caseNoteAdded = false;
-                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Medium, 0, 0, "CurrentCaseCl.ReloadCaseBackgroundCompleted", new StackFrame(0, true).GetFileLineNumber(), "ReloadCaseBackGround Completed " + ((long)_timer.Elapsed.TotalMilliseconds).ToString());
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "CurrentCaseCl.ReloadCaseBackgroundCompleted", new StackFrame(0, true).GetFileLineNumber(), "ReloadCaseBackGround Completed " + ((long)_timer.Elapsed.TotalMilliseconds).ToString());
                 _timer.Stop();
             }
         }
@@ -378,7 +378,7 @@ namespace PRIVARA.ViewModels
             RaisePropertyChanged(nameof(ReportDate));
             if (CaseEco.Instance.GetECLDate(CurrentUser.CurrentCaseId, CurrentUser.ScenarioId, 0, out _ecoStatusStruct) == false)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Critical, 0, 0, "CurrentCaseCl.UpdateEcoStatus", new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "CurrentCaseCl.UpdateEcoStatus", new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
             }
 
             RaisePropertyChanged(nameof(EcoStatus));
@@ -443,13 +443,13 @@ namespace PRIVARA.ViewModels
             // count as edits. Once the case is Updated, later changes are ignored.
             if (PhdBaseCl<CurrentCaseCl>.Loading > 0L || e != null && (e.PropertyName == "sortOrder" || e.PropertyName == "IsExpanded"))
                 return;
-            if (this.Dirty == RecordStatus.Updated)
+            if (this.Dirty == RecordStatus.Change)
             {
                 return;
             }
             if (sender is IDirty && ((IDirty)sender).IsLoading > 0L)
                 return;
-            this.Dirty = RecordStatus.Updated;
+            this.Dirty = RecordStatus.Change;
         }
         public void OwnershipListChanged(object sender, PropertyChangedEventArgs e)
         {
@@ -465,7 +465,7 @@ namespace PRIVARA.ViewModels
                 adjInvestItm = (PRIVARA.PhdSql.Tables.CaseOwnershipStruc)(CaseOwnershipCl)sender;
             PRIVARA.Common.Interfaces.ICaseOwnership thisstruct = adjInvestItm;
             if (!PRIVARA.PHD.EcoEngine.CaseEco.Instance.UpdateOwnership(ref thisstruct))
-                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Critical, 0, 0, "CurrentCaseCl.OwnershipListChanged", new StackFrame(0, true).GetFileLineNumber(), PRIVARA.PHD.EcoEngine.CaseEco.Instance.LastError);
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "CurrentCaseCl.OwnershipListChanged", new StackFrame(0, true).GetFileLineNumber(), PRIVARA.PHD.EcoEngine.CaseEco.Instance.LastError);
             this.SortOwnership();
             this.ListChanged(sender, e);
         }

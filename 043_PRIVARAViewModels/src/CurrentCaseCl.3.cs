@@ -343,7 +343,7 @@ namespace PRIVARA.ViewModels
             try
             {
                 _workStruc = new CaseCasesStruc();
-                _lclDirty = RecordStatus.ReadOnly;
+                _lclDirty = RecordStatus.Clean;
                 CurrentUserClass.Instance.CurrentCaseId = 0;
 
                 ClearLists();
@@ -438,7 +438,7 @@ namespace PRIVARA.ViewModels
                 {
                     throw;
                 }
-                LogCl.Instance.LogMsg(LogSubsysEnum.ViewModels, LogLevelEnum.Error, 0, 0, "CurrentCaseCl.Save", new StackFrame(0, true).GetFileLineNumber(), ex);
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "CurrentCaseCl.Save", new StackFrame(0, true).GetFileLineNumber(), ex);
             }
             return caseSavedSuccessfully;
         }
@@ -498,7 +498,7 @@ namespace PRIVARA.ViewModels
                 return SaveActions.No;
             }
 
-            if (Instance.Dirty == RecordStatus.ReadOnly)
+            if (Instance.Dirty == RecordStatus.Clean)
             {
                 return SaveActions.No;
             }
@@ -539,9 +539,9 @@ namespace PRIVARA.ViewModels
                 // A read-only case has nothing to write. Its product streams are still set to
                 // ReadOnly, and Case_Saved still fires, so listeners act the same as after a real
                 // save.
-                if (Dirty == RecordStatus.ReadOnly)
+                if (Dirty == RecordStatus.Clean)
                 {
-                    _workCl.CaseProductStreamList.ForEach(x => x.Status = RecordStatus.ReadOnly);
+                    _workCl.CaseProductStreamList.ForEach(x => x.Status = RecordStatus.Clean);
                     EventMgr.Fire("Case_Saved", this, new PhdEventArgs<string>("Case Saved", _loadingCaseId));
                     return true;
                 }
@@ -557,7 +557,7 @@ namespace PRIVARA.ViewModels
 
                 // A pending delete on the view model is copied to the header struct. The header
                 // then goes into slot 0 of CaseGenInfo, which always holds exactly one header.
-                if (Dirty == RecordStatus.PendingDelete)
+                if (Dirty == RecordStatus.Delete)
                 {
                     _workStruc.Status = Dirty;
                 }
@@ -568,11 +568,11 @@ namespace PRIVARA.ViewModels
                 if (_idCodesList != null)
                 {
                     IdCodesView.Refresh();
-                    foreach (var workClass in _idCodesList.WorkList.Where(workClass => workClass.Dirty != RecordStatus.ReadOnly))
+                    foreach (var workClass in _idCodesList.WorkList.Where(workClass => workClass.Dirty != RecordStatus.Clean))
                     {
                         if (workClass.CaseIdCodeEntryId == 0)
                         {
-                            workClass.Dirty = RecordStatus.PendingInsert;
+                            workClass.Dirty = RecordStatus.Insert;
                         }
                         _workCl.CaseIdCodesList[workClass] = workClass;
                     }
@@ -592,7 +592,7 @@ namespace PRIVARA.ViewModels
                 // failed check is logged but does not stop the save.
                 for (int ctlistndx = 0; ctlistndx < _workCl.CashTemplateList.Count; ctlistndx++)
                 {
-                    var dirtyFormulasList = _workCl.CashTemplateList[ctlistndx].FormulaList.Where(x => x.Status == RecordStatus.PendingUpdate).ToList();
+                    var dirtyFormulasList = _workCl.CashTemplateList[ctlistndx].FormulaList.Where(x => x.Status == RecordStatus.Change).ToList();
                     if (dirtyFormulasList.Any())
                     {
                         for (var i = 0; i < dirtyFormulasList.Count(); i++)
@@ -601,7 +601,7 @@ namespace PRIVARA.ViewModels
                             IModelCashFormula workStruc = dirtyFormulasList[i];
                             if (CaseEco.Instance.InteractiveCase > 0 && !CaseEco.Instance.ValidateCashFormula(ref workStruc, out retVal))
                             {
-                                LogCl.Instance.LogMsg(LogSubsysEnum.ViewModels, LogLevelEnum.Error, 0, 0, "CurrentCaseViewModel._saveCase", new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
+                                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "CurrentCaseViewModel._saveCase", new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
                             }
                         }
                     }
@@ -619,7 +619,7 @@ namespace PRIVARA.ViewModels
                     {
                         if (!CaseEco.Instance.UpdateCashTemplate(item, ActionType.written))
                         {
-                            LogCl.Instance.LogMsg(LogSubsysEnum.ViewModels, LogLevelEnum.Error, 0, 0, "CurrentCaseViewModel._saveCase", new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
+                            LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "CurrentCaseViewModel._saveCase", new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
                         }
                     }
                 }
@@ -659,7 +659,7 @@ namespace PRIVARA.ViewModels
                 {
                     throw;
                 }
-                LogCl.Instance.LogMsg(LogSubsysEnum.ViewModels, LogLevelEnum.Info, 0, 0, "CurrentCaseViewModel._saveCase", new StackFrame(0, true).GetFileLineNumber(), ex);
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "CurrentCaseViewModel._saveCase", new StackFrame(0, true).GetFileLineNumber(), ex);
                 DialogService.Instance.ShowExceptionError(ex);
             }
             finally
@@ -668,8 +668,8 @@ namespace PRIVARA.ViewModels
                 // the header struct becomes ReadOnly, so the next save does not write the same
                 // data again.
                 DecrementLoading();
-                Dirty = RecordStatus.PendingRead;
-                _workStruc.Status = RecordStatus.ReadOnly;
+                Dirty = RecordStatus.Clean;
+                _workStruc.Status = RecordStatus.Clean;
                 if (_wellboreCompletions != null) _wellboreCompletions.CaseSavedSuccessfully();
 
                 // A reload rebuilds everything, so monthly history, notes and static variables are
@@ -685,7 +685,7 @@ namespace PRIVARA.ViewModels
                     }
                     else
                     {
-                        LogCl.Instance.LogMsg(LogSubsysEnum.ViewModels, LogLevelEnum.Debug, 0, 0, "CurrentCaseCl._saveCase", new StackFrame(0, true).GetFileLineNumber(), "Loading Case " + CaseId);
+                        LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "CurrentCaseCl._saveCase", new StackFrame(0, true).GetFileLineNumber(), "Loading Case " + CaseId);
                         Load(CaseId);
                     }
                     caseNoteAdded = false;
@@ -773,7 +773,7 @@ namespace PRIVARA.ViewModels
             ICaseOwnership co = data;
             if (CaseEco.Instance.InteractiveCase > 0 && !CaseEco.Instance.UpdateOwnership(ref co, ActionType.created))
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.ViewModels, LogLevelEnum.Error, 0, 0, "CurrentCaseViewModel.AddNewOwnership", new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "CurrentCaseViewModel.AddNewOwnership", new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
             }
 
             _workCl.CaseOwnershipList.Add(data);

@@ -150,7 +150,7 @@ namespace PRIVARA.ViewModels
             // Every other property change is sent to CaseEco as ActionType.Add; a false result is
             // only logged as Severe and the edit stays in the list.
             if (!CaseEco.Instance.UpdateTemplateTranches((ModelTrancheStruc) tranches, ActionType.Add))
-                LogCl.Instance.LogMsg(LogSubsysEnum.CaseCl, LogLevelEnum.Severe, 0, 0, "CurrentCaseCl.TraunchListChanged", new System.Diagnostics.StackFrame(true).GetFileLineNumber(), 
+                LogCl.Instance.LogMsg(LogSubsysEnum.DataLayer, LogLevelEnum.Error, 0, 0, "CurrentCaseCl.TraunchListChanged", new System.Diagnostics.StackFrame(true).GetFileLineNumber(), 
                     CaseEco.Instance.LastError);
         }
 
@@ -187,7 +187,7 @@ namespace PRIVARA.ViewModels
             // UpdateTemplatePools fails and only a log entry is written.
             balancePool.Save();
             if (!CaseEco.Instance.UpdateTemplatePools((ModelBalancePoolStruc) balancePool, ActionType.Add))
-                LogCl.Instance.LogMsg(LogSubsysEnum.CaseCl, LogLevelEnum.Severe, 0, 0, "CurrentCaseCl.BalancePoolListChanged", new System.Diagnostics.StackFrame(true).GetFileLineNumber(), 
+                LogCl.Instance.LogMsg(LogSubsysEnum.DataLayer, LogLevelEnum.Error, 0, 0, "CurrentCaseCl.BalancePoolListChanged", new System.Diagnostics.StackFrame(true).GetFileLineNumber(), 
                     CaseEco.Instance.LastError);
         }
 
@@ -405,10 +405,10 @@ namespace PRIVARA.ViewModels
                 return false;
             }
             MouseManager.SetCursor(true);
-            PRIVARA.Constants.LogCl.Instance.LogMsg(LogSubsysEnum.CaseCl, LogLevelEnum.App, 0, 0, "CurrentCaseCl.OnCaseChanging", 
+            PRIVARA.Constants.LogCl.Instance.LogMsg(LogSubsysEnum.DataLayer, LogLevelEnum.Info, 0, 0, "CurrentCaseCl.OnCaseChanging", 
                  new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "Before _reLoadCase.RunWorkerAsync");
             LoadWithoutThread(cId);
-            PRIVARA.Constants.LogCl.Instance.LogMsg(LogSubsysEnum.CaseCl, LogLevelEnum.App, 0, 0, "CurrentCaseCl.OnCaseChanging", 
+            PRIVARA.Constants.LogCl.Instance.LogMsg(LogSubsysEnum.DataLayer, LogLevelEnum.Info, 0, 0, "CurrentCaseCl.OnCaseChanging", 
                 new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "After _reLoadCase.RunWorkerAsync");
             return true;
         }

@@ -34,21 +34,21 @@ namespace PRIVARA.ViewModels
             // only logged, and the row is removed from the lists either way.
             if ((PRIVARA.PHD.EcoEngine.CaseEco.Instance.InteractiveCase > 0) && (!CaseEco.Instance.UpdateOwnership(ref invst, ActionType.Delyte)))
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.ViewModel, LogLevelEnum.Error, 0, 0, "CurrentCaseViewModel.DeleteOwnership",
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "CurrentCaseViewModel.DeleteOwnership",
                     new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
             }
             // A New row is removed from the work list outright. Any other row stays in the work
             // list marked Deleted, so the deletion is still recorded there.
-            if (pOwnership.Dirty == RecordStatus.New)
+            if (pOwnership.Dirty == RecordStatus.Insert)
             {
                 _workCl.CaseOwnershipList.Remove(owner);
             }
             else
             {
-                pOwnership.Dirty = RecordStatus.Deleted;
+                pOwnership.Dirty = RecordStatus.Delete;
             }
             // The case itself is marked modified even when only a New row was dropped.
-            Instance.Dirty = RecordStatus.Modified;
+            Instance.Dirty = RecordStatus.Change;
 
             // The row leaves the displayed list in both cases.
             OwnershipList.Remove(pOwnership);
@@ -77,7 +77,7 @@ namespace PRIVARA.ViewModels
             }
             // Pending edits are saved before the forecast qualifier is copied to primary, so the
             // copy runs after them.
-            if (Instance.Dirty != RecordStatus.Unchanged)
+            if (Instance.Dirty != RecordStatus.Clean)
                 Instance.Save(onlyIfDirty: false, userPrompt: false);
             string catsJson = _workCl.CopyForecastHasDataQualifierToPrimary();
             // An empty or null result leaves the case list column untouched.
@@ -375,7 +375,7 @@ namespace PRIVARA.ViewModels
                 return;
             }
 
-            if (Instance.Dirty == RecordStatus.Unchanged)
+            if (Instance.Dirty == RecordStatus.Clean)
             {
                 SaveCaseSetPhase(newConfig.ModelPhaseConfigurationId);
             }
@@ -422,7 +422,7 @@ namespace PRIVARA.ViewModels
         public SaveActions PromptToSaveCurrentCase(string message)
         {
             var result = SaveActions.No;
-            if (Instance.Dirty != RecordStatus.Unchanged)
+            if (Instance.Dirty != RecordStatus.Clean)
             {
                 var userResult = DialogService.Instance.ShowConfirmationDialog(message, UIResources.DialogConfirmationTitle, PrivaraMessageBoxButtons.YesNoCancel, PrivaraMessageBoxModes.Question);
                 switch (userResult)
@@ -446,7 +446,7 @@ namespace PRIVARA.ViewModels
         #endregion
 
         #region multi/cut off
-        private static RecordStatus _lclDirty = RecordStatus.Unchanged;
+        private static RecordStatus _lclDirty = RecordStatus.Clean;
         private static readonly object StopLock = new object();
         #endregion
         private static readonly object CaseLoadLock = new object();
@@ -480,7 +480,7 @@ namespace PRIVARA.ViewModels
             set
             {
                 _workStruc.MultiplierValue = value;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("MultiplierValue");
             }
         }
@@ -511,7 +511,7 @@ namespace PRIVARA.ViewModels
             get { return _workStruc.Status; }
             set
             {
-                if (_workStruc.Status == RecordStatus.New)
+                if (_workStruc.Status == RecordStatus.Insert)
                     return;
 
                 base.Dirty = value;
@@ -532,7 +532,7 @@ namespace PRIVARA.ViewModels
         {
             // A new row starts Unchanged with a multiplier of 1, using the current user's scenario
             // and case.
-            _workStruc = new PRIVARA.PhdSql.Tables.Base.caseVolumeMultiStruc { Status = RecordStatus.Unchanged, ScenarioId = CurrentUser.ScenarioId, MultiplierValue = 1 };
+            _workStruc = new PRIVARA.PhdSql.Tables.Base.caseVolumeMultiStruc { Status = RecordStatus.Clean, ScenarioId = CurrentUser.ScenarioId, MultiplierValue = 1 };
             DeleteAdjVolumeCommand = new DelegateCommand(Execute);
             CaseId = CurrentUser.CurrentCaseId;
         }
@@ -574,7 +574,7 @@ namespace PRIVARA.ViewModels
                 }
                 catch (Exception eX)
                 {
-                    LogCl.Instance.LogMsg(LogSubsysEnum.ViewModel, LogLevelEnum.Error, 0, 0, "CaseVolumeMultiCl.RaisePropertyChanged",
+                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "CaseVolumeMultiCl.RaisePropertyChanged",
                         new StackFrame(0, true).GetFileLineNumber(), eX.Message);
                 }
             }
@@ -620,7 +620,7 @@ namespace PRIVARA.ViewModels
             {
                 _workStruc.CutoffValue = value;
                 // Editing the value marks the row Modified, unless it is New.
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("CutoffValue");
             }
         }
@@ -649,7 +649,7 @@ namespace PRIVARA.ViewModels
             {
                 _workStruc.CutOffEnabled = value;
                 // Toggling the cutoff also counts as an edit for the Dirty status.
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("CutOffEnabled");
             }
         }
@@ -658,7 +658,7 @@ namespace PRIVARA.ViewModels
             get { return _workStruc.Status; }
             set
             {
-                if (_workStruc.Status == RecordStatus.New)
+                if (_workStruc.Status == RecordStatus.Insert)
                     return;
 
                 base.Dirty = value;
@@ -673,7 +673,7 @@ namespace PRIVARA.ViewModels
             set
             {
                 _workStruc.NunitLabel = value;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("NunitLabel");
             }
         }
@@ -683,7 +683,7 @@ namespace PRIVARA.ViewModels
             set
             {
                 _workStruc.DunitLabel = value;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("DunitLabel");
             }
         }
@@ -700,7 +700,7 @@ namespace PRIVARA.ViewModels
         {
             // A new cutoff row starts Unchanged with the current user's scenario and case. No
             // cutoff value is preset.
-            _workStruc = new PRIVARA.PhdSql.Tables.CaseCutOffsStruc { Status = RecordStatus.Unchanged, ScenarioId = CurrentUser.ScenarioId};
+            _workStruc = new PRIVARA.PhdSql.Tables.CaseCutOffsStruc { Status = RecordStatus.Clean, ScenarioId = CurrentUser.ScenarioId};
             DeleteCutOffCommand = new DelegateCommand(Execute);
             CaseId = CurrentUser.CurrentCaseId;
         }
@@ -737,7 +737,7 @@ namespace PRIVARA.ViewModels
                 }
                 catch (Exception eX)
                 {
-                    LogCl.Instance.LogMsg(LogSubsysEnum.ViewModel, LogLevelEnum.Error, 0, 0, "CaseVolumeMultiCl.RaisePropertyChanged",
+                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "CaseVolumeMultiCl.RaisePropertyChanged",
                         new StackFrame(0, true).GetFileLineNumber(), eX.Message);
                 }
             }

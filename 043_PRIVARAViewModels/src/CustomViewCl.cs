@@ -110,13 +110,13 @@ namespace PRIVARA.ViewModels
                 {
                     var cv = (CustomViewCl)struc;
                         // Records just read from the database start clean.
-                        cv.Dirty = RecordStatus.No;
+                        cv.Dirty = RecordStatus.Clean;
                         pList.Add(cv);
                 }
 			}
 			catch (Exception e)
 			{
-				LogCl.Instance.GuiLogError(e, true, LogSubsysEnum.PhdWin, LogLevelEnum.Critical);
+				LogCl.Instance.GuiLogError(e, true, LogSubsysEnum.GUI, LogLevelEnum.Error);
 			}
 
 			finally
@@ -134,7 +134,7 @@ namespace PRIVARA.ViewModels
 				for (int wlIdx = pList.Count - 1; wlIdx >= 0; wlIdx--)
 				{
 					CustomViewCl wStruc = pList[wlIdx];
-					if (wStruc.Dirty != RecordStatus.No)
+					if (wStruc.Dirty != RecordStatus.Clean)
 					{
 						CustomViewStruc defStruc = (CustomViewStruc)wStruc;
 
@@ -145,8 +145,8 @@ namespace PRIVARA.ViewModels
 								CustomViewClass.CustomViewClassInstance.WorkList[defStruc] = defStruc;
 								break;
 
-							case RecordStatus.Add:
-								defStruc.Status = RecordStatus.Add;
+							case RecordStatus.Insert:
+								defStruc.Status = RecordStatus.Insert;
 								CustomViewClass.CustomViewClassInstance.WorkList.Add(defStruc);
 								break;
 
@@ -163,7 +163,7 @@ namespace PRIVARA.ViewModels
 			}
 			catch (Exception e)
 			{
-				LogCl.Instance.GuiLogError(e, true, LogSubsysEnum.PhdWin, LogLevelEnum.Critical);
+				LogCl.Instance.GuiLogError(e, true, LogSubsysEnum.GUI, LogLevelEnum.Error);
 			}
 		}
 		public override void Save()
@@ -178,8 +178,8 @@ namespace PRIVARA.ViewModels
 						CustomViewClass.CustomViewClassInstance.WorkList[defStruc] = defStruc;
 						break;
 
-					case RecordStatus.Add:
-						defStruc.Status = RecordStatus.Add;
+					case RecordStatus.Insert:
+						defStruc.Status = RecordStatus.Insert;
 						CustomViewClass.CustomViewClassInstance.WorkList.Add(defStruc);
 						break;
 
@@ -194,14 +194,14 @@ namespace PRIVARA.ViewModels
 						break;
 				}
                 // Dirty is read again here; a record that is clean is never written.
-                if (RecordStatus.No != Dirty)
+                if (RecordStatus.Clean != Dirty)
                 {
                     CustomViewClass.CustomViewClassInstance.setAll();
                 }
 			}
 			catch (Exception e)
 			{
-				LogCl.Instance.GuiLogError(e, true, LogSubsysEnum.PhdWin, LogLevelEnum.Critical);
+				LogCl.Instance.GuiLogError(e, true, LogSubsysEnum.GUI, LogLevelEnum.Error);
 			}
 		}
 

@@ -111,7 +111,7 @@ namespace PRIVARA.ViewModels
                         // not undo the removal from the lists.
                         if (!CaseEco.Instance.UpdateModelDeck(modelList))
                         {
-                            LogCl.Instance.LogMsg(LogSubsysEnum.DBS, LogLevelEnum.Error, 0, 0, nameof(DeckEditorViewModel) + "." + nameof(DeleteStream), new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
+                            LogCl.Instance.LogMsg(LogSubsysEnum.Database, LogLevelEnum.Error, 0, 0, nameof(DeckEditorViewModel) + "." + nameof(DeleteStream), new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
                         }
                     }
                     // GridId identifies one stream, so the loop stops at the first match and the

@@ -576,7 +576,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.Base, LogLevelEnum.High, 0, 0,
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0,
                     "DeckEditorViewModel.GetStreamListData", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(),
                     ex.ExceptionInfo());
             }
@@ -683,7 +683,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.Base, LogLevelEnum.High, 0, 0,
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0,
                     "DeckEditorViewModel.GetStreamListData", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(),
                     ex.ExceptionInfo());
             }
@@ -833,7 +833,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.Base, LogLevelEnum.High, 0, 0,
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0,
                     "DeckEditorViewModel.LoadProductList", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(),
                     ex.ExceptionInfo());
             }

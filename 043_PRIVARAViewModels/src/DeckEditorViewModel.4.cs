@@ -260,7 +260,7 @@ namespace PRIVARA.ViewModels
                 StartDate = deck.StartDate,
                 ProductLabel = deck.ProductLabel,
                 CapValue = deck.CapValue,
-                Dirty = RecordStatus.INSERTED
+                Dirty = RecordStatus.Insert
             };
 
             // Loading is decremented before the qualifier is reassigned and the segments are
@@ -298,7 +298,7 @@ namespace PRIVARA.ViewModels
                     Sequence = oldSegment.Sequence,
                     Length = oldSegment.Length,
                     GridId = oldSegment.GridId,
-                    Dirty = RecordStatus.INSERTED
+                    Dirty = RecordStatus.Insert
                 };
                 newModelDeck.AddSegment(deckSegment);
             }
@@ -323,7 +323,7 @@ namespace PRIVARA.ViewModels
                 CorpDeckTypesId = deck.CorpDeckTypesId,
                 DeckTypeLabel = deck.DeckTypeLabel,
                 CapValue = deck.CapValue,
-                Dirty = RecordStatus.INSERTED
+                Dirty = RecordStatus.Insert
             };
 
             // Every segment is re-pointed at the id the stream deck holds, so each segment and its
@@ -346,7 +346,7 @@ namespace PRIVARA.ViewModels
             // The sequence is 1-based and the insert position is 0-based. A deck with sequence 3
             // goes back in at index 2.
             AddDeckToProductStream(parentStream, newStreamDeck, deck.Sequence - 1);
-            DeckEditorHelper.ReportModelChange(newModelDeck, RecordStatus.UPDATED);
+            DeckEditorHelper.ReportModelChange(newModelDeck, RecordStatus.Change);
 
             if (!ExpandedItems.Contains(deck))
             {
@@ -436,7 +436,7 @@ namespace PRIVARA.ViewModels
 
             if (Loading <= 0)
             {
-                DeckEditorHelper.ReportModelChange(newProdStreamDeck.ModelDeck, RecordStatus.REPLACED);
+                DeckEditorHelper.ReportModelChange(newProdStreamDeck.ModelDeck, RecordStatus.Change);
             }
 
             parentStream.UpdatePriceInformation();
@@ -618,7 +618,7 @@ namespace PRIVARA.ViewModels
                 CorpQualfierTypesId = (int)StreamType,
                 ModelDeckSegmentList = new SortableObservableCollection<ModelDeckSegmentCl>(),
                 Action = GetDefaultAction(deckType.DeckTypeId, productStream.ProdStreamDeckList.Count == 1),
-                Dirty = RecordStatus.INSERTED
+                Dirty = RecordStatus.Insert
             };
             // Energy factor decks use the energy price units
             if (newModelDeck.CorpDeckTypesId==(int)DeckTypesEnum.ENERGY_FACTOR)
@@ -632,7 +632,7 @@ namespace PRIVARA.ViewModels
 
             ProdStreamDeckCl newProdStreamDeck = new ProdStreamDeckCl(newModelDeck, StreamType)
             {
-                Dirty = RecordStatus.INSERTED,
+                Dirty = RecordStatus.Insert,
                 ModelDeckId = newModelDeck.ModelDeckId,
                 GridId = Guid.NewGuid(),
                 Sequence = newModelDeck.Sequence,
@@ -703,9 +703,9 @@ namespace PRIVARA.ViewModels
         {
             // An INSERTED or DELETED state is never downgraded to UPDATED. Only untouched or
             // unknown states become UPDATED.
-            if (this.Dirty != RecordStatus.INSERTED && this.Dirty != RecordStatus.UPDATED && this.Dirty != RecordStatus.DELETED)
+            if (this.Dirty != RecordStatus.Insert && this.Dirty != RecordStatus.Change && this.Dirty != RecordStatus.Delete)
             {
-                this.Dirty = RecordStatus.UPDATED;
+                this.Dirty = RecordStatus.Change;
             }
         }
 

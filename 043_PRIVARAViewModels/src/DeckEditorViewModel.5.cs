@@ -68,7 +68,7 @@ namespace PRIVARA.ViewModels
 
                 if (!currResult)
                 {
-                    LogCl.Instance.LogMsg(LogSubsysEnum.Tbm, LogLevelEnum.Critical, 0, 0, "DeckEditorViewModel.ConvertModelValues", new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
+                    LogCl.Instance.LogMsg(LogSubsysEnum.DataLayer, LogLevelEnum.Error, 0, 0, "DeckEditorViewModel.ConvertModelValues", new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
                 }
 
                 // Something went wrong and we don't wanna mess up the existing case data, so we set to the multiplicative identity.
@@ -101,7 +101,7 @@ namespace PRIVARA.ViewModels
                 // it still holds the currency result, which is then logged a second time.
                 if (!currResult)
                 {
-                    LogCl.Instance.LogMsg(LogSubsysEnum.Tbm, LogLevelEnum.Critical, 0, 0, "DeckEditorViewModel.ConvertModelValues", new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
+                    LogCl.Instance.LogMsg(LogSubsysEnum.DataLayer, LogLevelEnum.Error, 0, 0, "DeckEditorViewModel.ConvertModelValues", new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
                 }
 
                 // Set the cap price according to the currency and unit factor.
@@ -712,7 +712,7 @@ namespace PRIVARA.ViewModels
                 CaseId = productStream.CaseId,
                 CorpProductId = productStream.CorpProductId,
                 ProductLabel = productStream.ProductLabel,
-                Dirty = RecordStatus.Inserted,
+                Dirty = RecordStatus.Insert,
                 CaseProductStreamId = 0,
             };
 
@@ -842,12 +842,12 @@ namespace PRIVARA.ViewModels
                 {
                     if (deck.ModelDeck.IsPublished || !(deck.ModelDeck.ModelDeckSegmentList.FirstOrDefault()?.AdjustedValue <= 0))
                     {
-                        DeckEditorHelper.ReportModelChange(deck.ModelDeck, RecordStatus.PendingAudit);
+                        DeckEditorHelper.ReportModelChange(deck.ModelDeck, RecordStatus.Clean);
                     }
                 }
                 else
                 {
-                    DeckEditorHelper.ReportModelChange(deck.ModelDeck, RecordStatus.PendingAudit);
+                    DeckEditorHelper.ReportModelChange(deck.ModelDeck, RecordStatus.Clean);
                 }
             }
             UpdateResolvedPrice(productStream);

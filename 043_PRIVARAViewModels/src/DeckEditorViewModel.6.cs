@@ -200,7 +200,7 @@ namespace PRIVARA.ViewModels
 
             // Marked Added after Initialize so the status holds for the record going into the case
             // list.
-            newProduct.Dirty = RecordStatus.Added;
+            newProduct.Dirty = RecordStatus.Insert;
 
             // The stream goes into the shared current-case list as well as this editor's list, so
             // both see it.
@@ -285,7 +285,7 @@ namespace PRIVARA.ViewModels
                 CaseProductId = qualifiedProduct.CaseProductId,
                 CorpProductId = qualifiedProduct.CorpProductId,
                 ProductLabel = qualifiedProduct.ProductLabel,
-                Dirty = RecordStatus.Added
+                Dirty = RecordStatus.Insert
             };
 
             newProduct.AddDeckMenuItems = CreateAddDeckMenuItems(newProduct, qualifiedProduct);
@@ -301,7 +301,7 @@ namespace PRIVARA.ViewModels
 
             SetAddDeckMenuItemsEnabled(newProduct);
 
-            newProduct.Dirty = RecordStatus.Added;
+            newProduct.Dirty = RecordStatus.Insert;
 
             CurrentCaseClass.CurrentCaseClassInstance.CaseProductStreamList.Add(newProduct);
 
@@ -538,17 +538,17 @@ namespace PRIVARA.ViewModels
                 return;
             // The deck is removed from both the view list and the base structure's list, and is
             // marked Deleted.
-            deck.Dirty = RecordStatus.Deleted;
+            deck.Dirty = RecordStatus.Delete;
             productStream.ProdStreamDeckList.Remove(deck);
             ((CaseProductStreamStruc)productStream).ProdStreamDeckList.Remove(deck);
             // The model deck ends up Deleted in all cases.
-            if (deck.ModelDeck.Dirty == RecordStatus.Added)
-                deck.ModelDeck.Dirty = RecordStatus.Deleted;
-            deck.ModelDeck.Dirty = RecordStatus.Deleted;
+            if (deck.ModelDeck.Dirty == RecordStatus.Insert)
+                deck.ModelDeck.Dirty = RecordStatus.Delete;
+            deck.ModelDeck.Dirty = RecordStatus.Delete;
             // Model changes are reported only outside loading, so programmatic removals stay
             // silent.
             if (Loading <= 0)
-                DeckEditorHelper.ReportModelChange(deck.ModelDeck, RecordStatus.Removed);
+                DeckEditorHelper.ReportModelChange(deck.ModelDeck, RecordStatus.Delete);
             // Callers removing several decks can pass false and update prices once.
             if (updatePrices)
                 UpdateResolvedPrice(productStream);

@@ -193,7 +193,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.GridEdit, LogLevelEnum.Normal, 0, 0, "DeckEditorViewModel.FilterPasteData", new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo(true));
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "DeckEditorViewModel.FilterPasteData", new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo(true));
             }
 
             return null;

@@ -655,7 +655,7 @@ namespace PRIVARA.ViewModels {
 
 			// Reported only after the unit and the energy-factor decks are updated, so the saved
 			// change carries the new UnitId and UnitText.
-			DeckEditorHelper.ReportModelChange(pricesDeck.ModelDeck, RecordStatus.Edited);
+			DeckEditorHelper.ReportModelChange(pricesDeck.ModelDeck, RecordStatus.Change);
 
 			UpdateResolvedPrice(energyFactorParent);
 		}
@@ -702,14 +702,14 @@ namespace PRIVARA.ViewModels {
 				return;
 			}
 			var productsToDelete = CaseProductStreamList.Where(product => product.ProductLabel == productLabel).ToList();
-			UpdateEco(productsToDelete, RecordStatus.Deleted);
+			UpdateEco(productsToDelete, RecordStatus.Delete);
 
 			foreach (var removeProduct in productsToDelete) {
 				// Rows that were never saved keep their New status, and only stored rows are
 				// marked Deleted. Changes are reported for every deck before any row is removed
 				// from the lists.
-				if (removeProduct.Dirty != RecordStatus.New) {
-					removeProduct.Dirty = RecordStatus.Deleted;
+				if (removeProduct.Dirty != RecordStatus.Insert) {
+					removeProduct.Dirty = RecordStatus.Delete;
 				}
 
 				CaseProductStreamList.Remove(removeProduct);

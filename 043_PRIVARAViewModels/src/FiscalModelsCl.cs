@@ -110,7 +110,7 @@ namespace PRIVARA.ViewModels
 
                 _workStruc.ModelCashTemplateId = value;
                 RaisePropertyChanged(nameof(ModelCashTemplateId));
-                Dirty = RecordStatus.Updated;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -125,7 +125,7 @@ namespace PRIVARA.ViewModels
                 }
 
                 _workStruc.Notes = value;
-                Dirty = RecordStatus.Updated;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged(nameof(Note));
             }
         }
@@ -237,7 +237,7 @@ namespace PRIVARA.ViewModels
                     MctStaticVariableList[0].Label = value;
                 }
 
-                Dirty = RecordStatus.Updated;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged(nameof(Label));
                 UpdateDeleteToolTip();
 
@@ -278,7 +278,7 @@ namespace PRIVARA.ViewModels
 
                 _workStruc.TreePath = value;
                 RaisePropertyChanged(nameof(TreePath));
-                Dirty = RecordStatus.Updated;
+                Dirty = RecordStatus.Change;
 
                 // Changing a path walks down the whole subtree: each child's setter runs
                 // UpdateTreePath on its own children in turn, and any child whose path already
@@ -891,11 +891,11 @@ namespace PRIVARA.ViewModels
                     }
 
                     // MUST mark the case entity as Dirty => We have changes to persist
-                    CurrentCaseCl.Instance.Dirty = RecordStatus.Updated;
+                    CurrentCaseCl.Instance.Dirty = RecordStatus.Change;
                 }
 
                 RaisePropertyChanged(nameof(IsApplied));
-                Dirty = RecordStatus.Updated;
+                Dirty = RecordStatus.Change;
                 UpdateDeleteToolTip();
 
                 // FromRemoval stops the forms reload event but comes after the flag and tooltip
@@ -1160,7 +1160,7 @@ namespace PRIVARA.ViewModels
                     var model = (FiscalModelsCl)list[i];
                     // Conversion marks models as changed, so each is reset to Unchanged before it
                     // is added.
-                    model.Dirty = RecordStatus.Unchanged;
+                    model.Dirty = RecordStatus.Clean;
                     model.SetParents(model);
                     model.LoadForms(true);
                     pList.Add(model);
@@ -1203,7 +1203,7 @@ namespace PRIVARA.ViewModels
 
                     LoadChildren(mct, model, appliedTemplates);
 
-                    mct.Dirty = RecordStatus.Unchanged;
+                    mct.Dirty = RecordStatus.Clean;
                     mct.SetParents(mct);
                     mct.LoadForms(true);
                     pList.Add(mct);
@@ -1256,7 +1256,7 @@ namespace PRIVARA.ViewModels
                 {
                     var m = pList[i];
 
-                    if (m.Dirty == RecordStatus.Unchanged)
+                    if (m.Dirty == RecordStatus.Clean)
                     {
                         continue;
                     }
@@ -1265,21 +1265,21 @@ namespace PRIVARA.ViewModels
 
                     switch (m.Dirty)
                     {
-                        case RecordStatus.Unchanged:
+                        case RecordStatus.Clean:
                             break;
-                        case RecordStatus.Updated:
+                        case RecordStatus.Change:
 
-                            s.Status = RecordStatus.Updated;
+                            s.Status = RecordStatus.Change;
                             FiscalModelsClassInstance.WorkList[s] = s;
                             break;
-                        case RecordStatus.New:
+                        case RecordStatus.Insert:
 
-                            s.Status = RecordStatus.New;
+                            s.Status = RecordStatus.Insert;
                             FiscalModelsClassInstance.WorkList.Add(s);
                             break;
-                        case RecordStatus.Deleted:
+                        case RecordStatus.Delete:
 
-                            s.Status = RecordStatus.Deleted;
+                            s.Status = RecordStatus.Delete;
                             FiscalModelsClassInstance.WorkList[s] = s;
                             pList.Remove(m);
                             break;
@@ -1306,24 +1306,24 @@ namespace PRIVARA.ViewModels
 
                 switch (Dirty)
                 {
-                    case RecordStatus.Unchanged:
+                    case RecordStatus.Clean:
                         break;
-                    case RecordStatus.Updated:
+                    case RecordStatus.Change:
 
-                        s.Status = RecordStatus.Updated;
+                        s.Status = RecordStatus.Change;
                         FiscalModelsClassInstance.WorkList[s] = s;
                         break;
-                    case RecordStatus.New:
+                    case RecordStatus.Insert:
 
-                        s.Status = RecordStatus.New;
+                        s.Status = RecordStatus.Insert;
                         FiscalModelsClassInstance.WorkList.Add(s);
                         break;
-                    case RecordStatus.Deleted:
+                    case RecordStatus.Delete:
 
                         // For a delete, the copy in the work list is marked and removed, then the
                         // deleted list is cleared in this call.
                         s = FiscalModelsClassInstance.WorkList[s];
-                        s.Status = RecordStatus.Deleted;
+                        s.Status = RecordStatus.Delete;
                         FiscalModelsClassInstance.WorkList.Remove(FiscalModelsClassInstance.setById(s));
 
                         FiscalModelsClassInstance.WorkList.DeletedList.Clear();
@@ -1331,7 +1331,7 @@ namespace PRIVARA.ViewModels
                 }
 
                 // Nothing is written for an unchanged model.
-                if (Dirty != RecordStatus.Unchanged)
+                if (Dirty != RecordStatus.Clean)
                 {
                     FiscalModelsClassInstance.setAll(); // if this is NOT here the new records are Not saved to the database
                 }
@@ -1434,10 +1434,10 @@ namespace PRIVARA.ViewModels
                 // After AddStaticVariable, the holder and the last entry in its list are marked
                 // Unchanged so a later save does not write them again.
                 MctStaticVariablesViewModel.Instance.AddStaticVariable(_workStruc.StaticVariables[0], (CorpStaticVariableCl)sdc);
-                _workStruc.StaticVariables[0].Status = RecordStatus.Unchanged;
+                _workStruc.StaticVariables[0].Status = RecordStatus.Clean;
                 var staticVarDeckStruc = _workStruc.StaticVariables[0].StaticVariableList.LastOrDefault();
                 if (staticVarDeckStruc != null) 
-                    staticVarDeckStruc.Status = RecordStatus.Unchanged;
+                    staticVarDeckStruc.Status = RecordStatus.Clean;
             }
         }
      

@@ -256,7 +256,7 @@ namespace PRIVARA.ViewModels
             try
             {
                 var label = CorpProductCl.GetUniquelabel("Cash Formula", null);
-                var struc = new CorpProductStruc { Label = label, Status = RecordStatus.New };
+                var struc = new CorpProductStruc { Label = label, Status = RecordStatus.Insert };
                 var prodList = DalProdList;
                 var newProd = (CorpProductCl)CorpProductClass.CorpProductClassInstance.AddCashFormulaProduct(CurrentCaseCl.Instance.CorpConventionId, struc, ref prodList);
                 _availFormulasList.Add(newProd);
@@ -265,7 +265,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Assert, 0, 0, "FiscalModelsClassViewModel.AddProductExecuted", new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "FiscalModelsClassViewModel.AddProductExecuted", new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
             }
         }
 
@@ -300,7 +300,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Assert, 0, 0, "FiscalModelsClassViewModel.DeleteProductExecuted", new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "FiscalModelsClassViewModel.DeleteProductExecuted", new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
             }
             
         }
@@ -491,7 +491,7 @@ namespace PRIVARA.ViewModels
                 RaisePropertyChanged("StaticVariablesVisibility");
                 RaisePropertyChanged("TrancheVisibility");
                 RaisePropertyChanged("BalancePoolVisibility");
-                if (Dirty == RecordStatus.New) return;
+                if (Dirty == RecordStatus.Insert) return;
                 SafeRefresh(ChildModelsView);
             }
         }
@@ -730,12 +730,12 @@ namespace PRIVARA.ViewModels
                         {
                             // Unknown marks a model that is being built by a copy; the copy
                             // routine saves it itself, so the handler leaves it alone.
-                            if (fmc.Dirty == RecordStatus.Unknown)
+                            if (fmc.Dirty == RecordStatus.Clean)
                                 continue;
                             // An existing model that arrives in a collection has been moved, so
                             // only its parent's struct list and its stored row need updating; no
                             // new handlers are attached.
-                            if (fmc.Dirty != RecordStatus.New)
+                            if (fmc.Dirty != RecordStatus.Insert)
                             {
                                 if (fmc.Parent != null)
                                 {
@@ -831,7 +831,7 @@ namespace PRIVARA.ViewModels
                                 // A failed delete marks the model Undeleted so it stays visible
                                 // and later Remove notifications for it are skipped by the Delete
                                 // check above.
-                                fmc.Dirty = RecordStatus.Undeleted;
+                                fmc.Dirty = RecordStatus.Clean;
                                 var list = par != null ? par.ChildModels : ChildModels;
                                 if (list == null)
                                     continue;
@@ -865,7 +865,7 @@ namespace PRIVARA.ViewModels
                                     }
                                     catch (Exception ec)
                                     {
-                                        LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Assert, 0, 0,
+                                        LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0,
                                                         "FiscalModelsClassViewModel.OnChildModelsCollectionChanged",
                                                         new StackFrame(0, true).GetFileLineNumber(), ec.Message);
                                     }
@@ -877,7 +877,7 @@ namespace PRIVARA.ViewModels
                                         if (ex.Message.Contains("FK_ModelCashTemp_ModelCashTemplate"))
                                             LogCl.Instance.Show(fmc.Label + " is in use and cannot be deleted.");
                                         else
-                                            LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Assert, 0, 0,
+                                            LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0,
                                                 "FiscalModelsClassViewModel.OnChildModelsCollectionChanged",
                                                 new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
                                     }
@@ -1010,14 +1010,14 @@ namespace PRIVARA.ViewModels
                     default:
                         // A Validated change on a formula that has never been saved, or that
                         // failed validation, must not reach the store or the engine.
-                        if (e.PropertyName == "Validated" && (formChanged.Dirty == RecordStatus.Unknown || !formChanged.Validated))
+                        if (e.PropertyName == "Validated" && (formChanged.Dirty == RecordStatus.Clean || !formChanged.Validated))
                             break;
                         formChanged.UpdateStruc(ModelCashFormulaClass.ModelCashFormulaClassInstance.setById(formChanged));
                         // The calculation engine keeps its own copy of each formula, so every
                         // saved edit is pushed there as well; a failure is only logged and the
                         // stored edit stands.
                         if (!CaseEco.Instance.UpdateCashFormula(formChanged, ActionType.Update))
-                            LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Assert, 0, 0, "FiscalModelsClassViewModel.OnModelPropertyChanged", new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
+                            LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "FiscalModelsClassViewModel.OnModelPropertyChanged", new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
                         // Turning on SumAcrossCases is copied to the formula's antecedents in the
                         // same model so that a summed result never depends on an unsummed input.
                         if (e.PropertyName == "SumAcrossCases" && formChanged.SumAcrossCases && formChanged.Dependants.Any())
@@ -1028,7 +1028,7 @@ namespace PRIVARA.ViewModels
                                 f.SumAcrossCases = formChanged.SumAcrossCases;
                                 f.UpdateStruc(ModelCashFormulaClass.ModelCashFormulaClassInstance.setById(f));
                                 if (!CaseEco.Instance.UpdateCashFormula(formChanged, ActionType.Update))
-                                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Assert, 0, 0, "FiscalModelsClassViewModel.OnModelPropertyChanged", new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
+                                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "FiscalModelsClassViewModel.OnModelPropertyChanged", new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
                             }
                         }
                         ModelsChanged = true;
@@ -1046,7 +1046,7 @@ namespace PRIVARA.ViewModels
                 case "IsApplied":
                     if(modelChanged.ModelCashTemplateId > 0)
                         if (!CaseEco.Instance.UpdateCaseCashTemplateLink(modelChanged.ModelCashTemplateId, modelChanged.IsApplied ? ActionType.Add : ActionType.Remove))
-                            LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Assert, 0, 0, "FiscalModelsClassViewModel.OnChildModelsColelctionChanged", new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
+                            LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "FiscalModelsClassViewModel.OnChildModelsColelctionChanged", new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
                     if (modelChanged.IsApplied)
                         CurrentCaseCl.Instance.ListChanged(null, null); //needed to initial refresh ecl on model applied
                     // The checked and unchecked events are raised after the current change
@@ -1445,7 +1445,7 @@ namespace PRIVARA.ViewModels
                                     var modelCashTemplate = templateViewModel.WorkList.FirstOrDefault(y => y.ModelCashTemplateId == modelSelected.ModelCashTemplateId);
                                     if (modelCashTemplate != null)
                                         if (!CaseEco.Instance.UpdateCashTemplate(modelCashTemplate, ActionType.Delete))
-                                            LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Assert, 0, 0, "FiscalModelsClassViewModel.DeleteFiscalModelOrCashFormula", new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
+                                            LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "FiscalModelsClassViewModel.DeleteFiscalModelOrCashFormula", new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
                                     // Setting Delete before detaching matters: the Remove
                                     // notification from detaching only deletes rows already
                                     // flagged Delete.
@@ -1464,7 +1464,7 @@ namespace PRIVARA.ViewModels
                                 }
                                 catch (Exception e)
                                 {
-                                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Assert, 0, 0, "FiscalModelsClassViewModel.DeleteFiscalModelOrCashFormula", new StackFrame(0, true).GetFileLineNumber(), e.ExceptionInfo());
+                                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "FiscalModelsClassViewModel.DeleteFiscalModelOrCashFormula", new StackFrame(0, true).GetFileLineNumber(), e.ExceptionInfo());
                                     // On failure the tree is reloaded from the store so the screen
                                     // matches what was really saved.
                                     Load();
@@ -1482,7 +1482,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Assert, 0, 0, "FiscalModelsClassViewModel.DeleteFiscalModelOrCashFormula", new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "FiscalModelsClassViewModel.DeleteFiscalModelOrCashFormula", new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
             }
         }
 
@@ -1547,7 +1547,7 @@ namespace PRIVARA.ViewModels
                     var modelCashTemplate = templateViewModel.WorkList.FirstOrDefault(y => y.ModelCashTemplateId == mcf.ModelCashTemplateId);
                     if (modelCashTemplate != null)
                         if (!CaseEco.Instance.UpdateCashTemplate(modelCashTemplate, ActionType.Delete))
-                            LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Assert, 0, 0, "FiscalModelsClassViewModel.DeleteFiscalModelOrCashFormula", new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
+                            LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "FiscalModelsClassViewModel.DeleteFiscalModelOrCashFormula", new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
                     // The formula is removed from the struct list and the view list separately;
                     // these are two collections and both have to be kept in step.
                     mp.FormulaList.Remove((ModelCashFormulaStruc)fModelCashFormula);
@@ -1585,7 +1585,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Assert, 0, 0, "FiscalModelsClassViewModel.RefreshFiscalModelAndAllChildModels", new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "FiscalModelsClassViewModel.RefreshFiscalModelAndAllChildModels", new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
             }
         }
 
@@ -1773,7 +1773,7 @@ namespace PRIVARA.ViewModels
             branchModel.Label = GetUniqueLabel(branchModel);
             if (branchModel.ChildModelsView.Filter != ModelFilter)
                 branchModel.ChildModelsView.Filter = ModelFilter;
-            branchModel.Dirty = RecordStatus.New;
+            branchModel.Dirty = RecordStatus.Insert;
             // Every model needs one template entry in its static-variable list; it is created here
             // with the model's own id.
             if (branchModel.MctStaticVariableList.Count <= 0)
@@ -1800,7 +1800,7 @@ namespace PRIVARA.ViewModels
             var modelCashTemplate = templateViewModel.WorkList.FirstOrDefault(y => y.ModelCashTemplateId == branchModel.ModelCashTemplateId);
             if (modelCashTemplate != null)
                 if (!CaseEco.Instance.UpdateCashTemplate(modelCashTemplate, ActionType.Add))
-                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Assert, 0, 0, "FiscalModelsClassViewModel.AddNewBranchFiscalModelCommandExecute", new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
+                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "FiscalModelsClassViewModel.AddNewBranchFiscalModelCommandExecute", new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
             // Sorting, selecting and entering label edit are queued until after the current add
             // has finished, because the collection cannot be changed during its own notification.
             Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new DispatcherOperationCallback(delegate
@@ -1875,7 +1875,7 @@ namespace PRIVARA.ViewModels
             fModel.Parent = targetModel;
             fModel.SetUniqueLabel(GetUniqueLabel(fModel));
             fModel.ModelCashTemplateId = _nextId--;
-            fModel.Dirty = RecordStatus.New;
+            fModel.Dirty = RecordStatus.Insert;
             if (fModel.MctStaticVariableList.Count <= 0)
             {
                 var ms = new MctStaticVariablesCl(new ModelCashTemplateStruc()
@@ -1898,7 +1898,7 @@ namespace PRIVARA.ViewModels
             var modelCashTemplate = templateViewModel.WorkList.FirstOrDefault(y => y.ModelCashTemplateId == fModel.ModelCashTemplateId);
             if (modelCashTemplate != null)
                 if (!CaseEco.Instance.UpdateCashTemplate(modelCashTemplate, ActionType.Add))
-                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Assert, 0, 0, "FiscalModelsClassViewModel.AddNewBranchFiscalModelCommandExecute", new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
+                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "FiscalModelsClassViewModel.AddNewBranchFiscalModelCommandExecute", new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
             Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new DispatcherOperationCallback(delegate
             {
                 targetModel.ChildModels.Sort(cmbox => cmbox.Label, ListSortDirection.Ascending);
@@ -2023,12 +2023,12 @@ namespace PRIVARA.ViewModels
                 var statVar = var;
                 statVar.Parent = mts;
                 statVar.FiscalModel = fm;
-                if (var.Dirty == RecordStatus.New)
+                if (var.Dirty == RecordStatus.Insert)
                 {
                     fm.AddStaticVariableToDal(statVar, true);
                     // The deck row was just saved with the variable, so it is marked as stored to
                     // avoid being written again.
-                    statVar.ModelDeck.Dirty = RecordStatus.Undeleted;
+                    statVar.ModelDeck.Dirty = RecordStatus.Clean;
                 }
                 if (string.IsNullOrEmpty(statVar.Label))
                     statVar.Label = StatVarFunc.Label(statVar.CorpStaticVariableId);
@@ -2061,7 +2061,7 @@ namespace PRIVARA.ViewModels
                 {
                     formulatest.Formula = "0" + Environment.NewLine + "//Invalid Formula, See Below" + Environment.NewLine +"//" + formulatest.Formula;
                     if (!CaseEco.Instance.ValidateCashFormula(ref formulatest, out description))
-                        LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Assert, 0, 0, "FiscalModelsClassViewModel.ValidateFormulas", new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
+                        LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "FiscalModelsClassViewModel.ValidateFormulas", new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
                 }
                 formula.XMLForm = formulatest.XMLForm;
                 formula.BinForm = formulatest.BinForm;
@@ -2072,7 +2072,7 @@ namespace PRIVARA.ViewModels
                     mf.Label = mf.ProductLabel;
                 }
                 mf.Parent = fm;
-                mf.Dirty = RecordStatus.Update;
+                mf.Dirty = RecordStatus.Change;
                 fm.FormulaList.Add(mf);
             }
 
@@ -2100,7 +2100,7 @@ namespace PRIVARA.ViewModels
             var modelCashTemplate = templateViewModel.WorkList.FirstOrDefault(y => y.ModelCashTemplateId == fm.ModelCashTemplateId);
             if (modelCashTemplate != null)
                 if (!CaseEco.Instance.UpdateCashTemplate(modelCashTemplate, ActionType.Add))
-                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Assert, 0, 0, "FiscalModelsClassViewModel.UpdateEcoEngine", new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
+                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "FiscalModelsClassViewModel.UpdateEcoEngine", new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
 
             foreach (var model in fm.ChildModels)
             {
@@ -2128,7 +2128,7 @@ namespace PRIVARA.ViewModels
                         f.Formula = form.Formula;
                         if (f.ModelCashFormulaId < 0)
                         {
-                            f.Status = RecordStatus.New;
+                            f.Status = RecordStatus.Insert;
                             mod.FormulaList[i] = FiscalModelsClass.FiscalModelsClassInstance.setById(f);
                         }
                     }
@@ -2222,7 +2222,7 @@ namespace PRIVARA.ViewModels
 
             // Unknown tells the collection handler to skip this model when it is added below,
             // since it is already saved.
-            copiedFm.Dirty = RecordStatus.Unknown;
+            copiedFm.Dirty = RecordStatus.Clean;
 
             if (copiedFm.ParentId == -1)
             {
@@ -2286,7 +2286,7 @@ namespace PRIVARA.ViewModels
                 FiscalModelsCl copiedFm = CloneModel(childModel);
                 copiedFm.Parent = pTargetModel;
                 copiedFm.ParentId = pTargetModel.ModelCashTemplateId;
-                copiedFm.Dirty = RecordStatus.New;
+                copiedFm.Dirty = RecordStatus.Insert;
                 copiedFm.UpdateStruc(FiscalModelsClass.FiscalModelsClassInstance.setById(copiedFm), true);
 
                 MctStaticVariablesViewModel.Instance.AddModel(copiedFm);
@@ -2323,7 +2323,7 @@ namespace PRIVARA.ViewModels
             CloneStaticVariablesList(modelToCopy, copiedFm);
             CloneBalancePools(modelToCopy, copiedFm);
             CloneTraunches(modelToCopy, copiedFm);
-            copiedFm.Dirty = RecordStatus.New;
+            copiedFm.Dirty = RecordStatus.Insert;
             return copiedFm;
         }
         
@@ -2340,7 +2340,7 @@ namespace PRIVARA.ViewModels
                 {
                     ModelTrancheId = (ModelTrancheClass.ModelTrancheClassInstance.LastAutoInc + 1) * -1,
                     Label = tranche.Label,
-                    Status = RecordStatus.New,
+                    Status = RecordStatus.Insert,
                     ModelCashTemplateId = pTargetModel.ModelCashTemplateId,
                     TrancheSegments = new phdBaseListCl<ModelTrancheSegmentStruc>()
                 };
@@ -2351,7 +2351,7 @@ namespace PRIVARA.ViewModels
                 {
                     var nSeg = new ModelTrancheSegmentCl
                     {
-                        Dirty = RecordStatus.New,
+                        Dirty = RecordStatus.Insert,
                         ModelTrancheId = ct.ModelTrancheId,
                         Sequence = seg.Sequence
                     };
@@ -2385,7 +2385,7 @@ namespace PRIVARA.ViewModels
                     ModelDeckSegmentId = seg.WorkStruc.ModelDeckSegmentId * -1,
                     SegmentValue = seg.WorkStruc.SegmentValue,
                     Sequence = seg.WorkStruc.Sequence,
-                    Status = RecordStatus.New
+                    Status = RecordStatus.Insert
                 };
                 var nSeg = new ModelDeckSegmentEditorCl
                 {
@@ -2393,7 +2393,7 @@ namespace PRIVARA.ViewModels
                     WorkStruc = ssInfo,
                     TotalLength = wellLength
                 };
-                nSeg.Dirty = RecordStatus.New;
+                nSeg.Dirty = RecordStatus.Insert;
                 wellLength += ssInfo.Length;
                 ptargetModel.Segments.Add(nSeg);
                 tStruc.Segments.Add(ssInfo);
@@ -2416,7 +2416,7 @@ namespace PRIVARA.ViewModels
                 ModelDeckId = pModelDeck.ModelDeckId * -1,
                 QualifierTypeLabel = pModelDeck.QualifierTypeLabel,
                 StartDate = pModelDeck.StartDate,
-                Dirty = RecordStatus.New
+                Dirty = RecordStatus.Insert
             };
             model.LinkStartDate = new CorpLinkDateStruc
             {
@@ -2430,7 +2430,7 @@ namespace PRIVARA.ViewModels
                 Offset = pModelDeck.LinkStartDate.Offset,
                 ProductId = pModelDeck.LinkStartDate.ProductId,
                 ProductLabel = pModelDeck.LinkStartDate.ProductLabel,
-                Status = RecordStatus.New
+                Status = RecordStatus.Insert
             };
             CloneSegments(model, pModelDeck);
             return model;
@@ -2455,7 +2455,7 @@ namespace PRIVARA.ViewModels
                 {
                     FiscalModel = targetModel,
                     Parent = mts,
-                    Dirty = RecordStatus.New
+                    Dirty = RecordStatus.Insert
                 };
                 // The corporate variable is matched by label in the source's template entry; when
                 // none matches, the copy keeps the one it was built from.
@@ -2504,7 +2504,7 @@ namespace PRIVARA.ViewModels
                     ReportProduct = form.ReportProduct,
                     ReportStream = form.ReportStream,
                     Label = form.Label,
-                    Dirty = RecordStatus.New,
+                    Dirty = RecordStatus.Insert,
                     Parent = pTargetModel
                 };
                 pTargetModel.FormulaList.Add(cForm);
@@ -2523,7 +2523,7 @@ namespace PRIVARA.ViewModels
                 var nStruc = new ModelBalancePoolStruc
                 {
                     Label = pool.Label,
-                    Status = RecordStatus.New,
+                    Status = RecordStatus.Insert,
                     ModelCashTemplateId = pTargetModel.ModelCashTemplateId,
                     MonthsPerPeriod = pool.MonthsPerPeriod,
                     NumberOfPeriods = pool.NumberOfPeriods
@@ -2656,7 +2656,7 @@ namespace PRIVARA.ViewModels
                 {
                     DetachCashFormulaFromSourceModel(sourceCashFormula);
                     AddCashFormulaToTargetModel(targetModel, sourceCashFormula);
-                    sourceCashFormula.Dirty = RecordStatus.Update;
+                    sourceCashFormula.Dirty = RecordStatus.Change;
                     sourceCashFormula.UpdateStruc(ModelCashFormulaClass.ModelCashFormulaClassInstance.setById(sourceCashFormula));
                 }
                 return;
@@ -2895,7 +2895,7 @@ namespace PRIVARA.ViewModels
                 Label = sourceAvailableCashFormula.Label,
                 ReportStream = -1,
                 ReportProduct = -3,
-                Dirty = RecordStatus.New
+                Dirty = RecordStatus.Insert
             };
         }
 
@@ -2935,7 +2935,7 @@ namespace PRIVARA.ViewModels
             SafeRefresh(targetModel.ChildModelsView);
             targetModel.RefreshIsLeafModel();
             // Update keeps the Remove from the old parent from being treated as a delete.
-            sourceModel.Dirty = RecordStatus.Update;
+            sourceModel.Dirty = RecordStatus.Change;
         }
 
         private void DetachCashFormulaFromSourceModel(ModelCashFormulaCl sourceCashFormula)
@@ -3323,7 +3323,7 @@ namespace PRIVARA.ViewModels
                 {
                     DetachCashFormulaFromSourceModel(sourceCashFormula);
                     AddCashFormulaToTargetModel(targetParent, sourceCashFormula);
-                    sourceCashFormula.Dirty = RecordStatus.Update;
+                    sourceCashFormula.Dirty = RecordStatus.Change;
                     sourceCashFormula.UpdateStruc(ModelCashFormulaClass.ModelCashFormulaClassInstance.setById(sourceCashFormula));
                 }
                 return;
@@ -3352,8 +3352,8 @@ namespace PRIVARA.ViewModels
                     if (mdVar != null)
                     {
                         sVar.ModelDeck = (ModelDeckEditorCl)mdVar;
-                        ((StaticVarDeckStruc)sVar).CorpStaticVariable.Status = RecordStatus.Update;
-                        targetParent.Dirty = RecordStatus.Update;
+                        ((StaticVarDeckStruc)sVar).CorpStaticVariable.Status = RecordStatus.Change;
+                        targetParent.Dirty = RecordStatus.Change;
                         MCTStaticVariablesClass.MCTStaticVariablesClassInstance.setById(targetParent.MctStaticVariableList[0]);
                         sVar.ModelChanged();
                         ChildModelsView.Refresh();
@@ -3421,7 +3421,7 @@ namespace PRIVARA.ViewModels
             MCTemplateStaticVarStruc vStruc = MCTStaticVariablesClass.MCTStaticVariablesClassInstance.setById(StatVarCl);
             foreach (var structStaticVariableDeckStruc in vStruc.StaticVariableList)
             {
-                structStaticVariableDeckStruc.Status = RecordStatus.Undeleted;
+                structStaticVariableDeckStruc.Status = RecordStatus.Clean;
                 foreach (var structModelDeckSegmentEditorStruc in structStaticVariableDeckStruc.ModelDeck.Segments)
                 {
                     if (structModelDeckSegmentEditorStruc.ModelDeckId != structStaticVariableDeckStruc.ModelDeck.ModelDeckId)
@@ -3429,7 +3429,7 @@ namespace PRIVARA.ViewModels
                         structModelDeckSegmentEditorStruc.ModelDeckId =
                             structStaticVariableDeckStruc.ModelDeck.ModelDeckId;
                     }
-                    structModelDeckSegmentEditorStruc.Status = RecordStatus.Undeleted;
+                    structModelDeckSegmentEditorStruc.Status = RecordStatus.Clean;
                 }
             }
             return vStruc;
@@ -4012,7 +4012,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Assert, 0, 0, "FiscalModelsCl.UpdateProduct", new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "FiscalModelsCl.UpdateProduct", new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
             }
             return success;
         }
@@ -4264,7 +4264,7 @@ namespace PRIVARA.ViewModels
                     FiscalModelsClass.FiscalModelsClassInstance.returnList.Remove(modFind);
                 return;
             }
-            struc.Status = RecordStatus.Unknown;
+            struc.Status = RecordStatus.Clean;
             var par = struc;
             while (par.parentModel != null)
                 par = par.parentModel;

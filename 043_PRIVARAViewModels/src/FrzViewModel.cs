@@ -164,7 +164,7 @@ namespace PRIVARA.ViewModels
 			var entityClassInstance = FieldsClass.FieldsClassInstance;
 			// Saved straight away with setAll, then the list is reloaded so the returned item is
 			// the stored copy found by its label.
-			FieldsCl tmpWorksStruc = new FieldsCl { Label = GetUniquelabel("Field"), Description = "New Field", Dirty = RecordStatus.ADD };
+			FieldsCl tmpWorksStruc = new FieldsCl { Label = GetUniquelabel("Field"), Description = "New Field", Dirty = RecordStatus.Insert };
 			entityClassInstance.WorkList.Add((FieldsStruc)tmpWorksStruc);
 			entityClassInstance.setAll();
 			SortableObservableCollection<FieldsCl> tmpFields = new SortableObservableCollection<FieldsCl>();

@@ -72,7 +72,7 @@ namespace PRIVARA.ViewModels
                 if (!CaseEco.Instance.GetProdDates(CurrentCaseCl.Instance.CaseId, CurrentUserClass.Instance.ScenarioId, 0,
                     CurrentCaseCl.Instance.MajorPhase, false, out prodDates))
                 {
-                    LogCl.Instance.DbgError(LogSubsysEnum.Graphs, "GraphTemplateCl.IsEnabled",
+                    LogCl.Instance.DbgError(LogSubsysEnum.Graphics, "GraphTemplateCl.IsEnabled",
                         CaseEco.Instance.LastError);
                     return;
                 }
@@ -515,7 +515,7 @@ namespace PRIVARA.ViewModels
                 }
                 catch (Exception ex)
                 {
-                    LogCl.Instance.LogMsg(LogSubsysEnum.Graphs, LogLevelEnum.Error, 0, 0, "GraphDialogViewManager", -1, ex);
+                    LogCl.Instance.LogMsg(LogSubsysEnum.Graphics, LogLevelEnum.Error, 0, 0, "GraphDialogViewManager", -1, ex);
                     DialogService.Instance.ShowMessage("There was an error saving the new graph.", "Error", false, null, null, PrivaraMessageBoxModes.Warning, null);
                 }
             }

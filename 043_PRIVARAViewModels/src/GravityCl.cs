@@ -132,13 +132,13 @@ namespace PRIVARA.ViewModels
 				// without marking the record dirty or asking the engine to recalculate.
 				if (_parent.Loading <= 0)
 				{
-					Dirty = RecordStatus.Dirty;
+					Dirty = RecordStatus.Change;
 
 					// The engine receives this.Gravity, which is the value in the current display
 					// units, not the raw stored value. A failure is only logged, and the new value
 					// stays in the record.
 					if (!CaseEco.Instance.UpdateCaseGravity(this.ProductId, this.Gravity, ActionType.Evaluate))
-						LogClExtension.GuiLogMsg(LogCl.Instance, "Failed to Update Gravity " + CaseEco.Instance.LastError, false, LogSubsysEnum.Db, LogLevelEnum.Low);
+						LogClExtension.GuiLogMsg(LogCl.Instance, "Failed to Update Gravity " + CaseEco.Instance.LastError, false, LogSubsysEnum.Database, LogLevelEnum.Info);
 				}
 
 				RaisePropertyChanged();

@@ -26,7 +26,7 @@ namespace PRIVARA.ViewModels
             SortNumber = 0;
             // Must stay after ApplyHurdles, whose setter has just marked the row Modified; this
             // puts a fresh row back to New.
-            Status = RecordStatus.New;
+            Status = RecordStatus.Insert;
             Children = new ObservableCollection<GridItem>();
         }
 
@@ -58,7 +58,7 @@ namespace PRIVARA.ViewModels
                     // value passed in. The row is marked Modified even if that result equals the
                     // old label.
                     _label = ViewModel.ValidateLabel(this, value);
-                    Status = RecordStatus.Modified;
+                    Status = RecordStatus.Change;
                 }
             }
         }
@@ -71,7 +71,7 @@ namespace PRIVARA.ViewModels
             {
                 // No equality check, so assigning the same value still marks the row Modified.
                 _abbr = value;
-                Status = RecordStatus.Modified;
+                Status = RecordStatus.Change;
             }
         }
 
@@ -87,7 +87,7 @@ namespace PRIVARA.ViewModels
             set 
             { 
                 _applyHurdles = value;
-                Status = RecordStatus.Modified;
+                Status = RecordStatus.Change;
             }
         }
 

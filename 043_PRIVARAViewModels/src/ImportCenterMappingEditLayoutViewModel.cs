@@ -224,7 +224,7 @@ namespace PRIVARA.ViewModels
         private void AddNewLayout(string newName)
         {
             // Id -1 with status New marks a layout that has no stored record yet.
-            var layout = new Layout(-1, newName, RecordStatus.New, null);
+            var layout = new Layout(-1, newName, RecordStatus.Insert, null);
             CurrentLayouts.Add(layout);
             SelectedLayout = layout;
         }
@@ -233,7 +233,7 @@ namespace PRIVARA.ViewModels
         {
             // Settings are copied but the id stays -1 so the copy is saved as a separate new
             // layout.
-            var layout = new Layout(-1, newName, RecordStatus.New, null)
+            var layout = new Layout(-1, newName, RecordStatus.Insert, null)
             {
                 CustomViewId = SelectedLayout.CustomViewId,
                 EditorXml = SelectedLayout.EditorXml,
@@ -242,7 +242,7 @@ namespace PRIVARA.ViewModels
             };
 
             // add selected layout's maps if they have not been deleted
-            foreach (var map in SelectedLayout.CustomMapList.Where(s => s.Status != RecordStatus.Deleted))
+            foreach (var map in SelectedLayout.CustomMapList.Where(s => s.Status != RecordStatus.Delete))
             {
                 // Map ids and LayoutId are reset to -1 and status to New, so each map is inserted
                 // as a new record for the copy rather than tied to the source layout.
@@ -257,7 +257,7 @@ namespace PRIVARA.ViewModels
                     Sequence = map.Sequence,
                     SrcColumn = map.SrcColumn,
                     SrcTable = map.SrcTable,
-                    Status = RecordStatus.New
+                    Status = RecordStatus.Insert
                 });
             }
             CurrentLayouts.Add(layout);

@@ -2021,7 +2021,7 @@ namespace PRIVARA.ViewModels
                 // On any error, both import kinds are cleared so the import stays disabled.
                 IsCannedImport = false;
                 IsPhdImport = false;
-                LogCl.Instance.LogMsg(LogSubsysEnum.Import, LogLevelEnum.Detail, 0, 0, "ImportCenterViewModel.CanImport",
+                LogCl.Instance.LogMsg(LogSubsysEnum.Conversion, LogLevelEnum.Debug, 0, 0, "ImportCenterViewModel.CanImport",
                                       new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
             }
 

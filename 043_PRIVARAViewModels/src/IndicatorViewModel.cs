@@ -35,7 +35,7 @@ namespace PRIVARA.ViewModels {
 				if (_workStruc.IndicatorId == value) {return;}
 				_workStruc.IndicatorId = value;
 				RaisePropertyChanged(nameof(IndicatorId));
-				Dirty = RecordStatus.Updated;
+				Dirty = RecordStatus.Change;
 			}
 		}
 
@@ -45,7 +45,7 @@ namespace PRIVARA.ViewModels {
 				if (_workStruc.Label == value) {return;}
 				_workStruc.Label = value;
 				RaisePropertyChanged(nameof(Label));
-				Dirty = RecordStatus.Updated;
+				Dirty = RecordStatus.Change;
 			}
 		}
 
@@ -55,7 +55,7 @@ namespace PRIVARA.ViewModels {
 				if (_workStruc.RuleSetId == value) {return;}
 				_workStruc.RuleSetId = value;
 				RaisePropertyChanged(nameof(RuleSetId));
-				Dirty = RecordStatus.Updated;
+				Dirty = RecordStatus.Change;
 			}
 		}
 
@@ -104,10 +104,10 @@ namespace PRIVARA.ViewModels {
 				// be visited.
 				for (int i = pList.Count - 1; i >= 0; i--) {
 					IndicatorCl b = pList[i];
-					if (b.Dirty == RecordStatus.Valid) {continue;}
+					if (b.Dirty == RecordStatus.Clean) {continue;}
 					TblStruct.IndicatorStruc workClass = (TblStruct.IndicatorStruc)b;
 					switch (b.Dirty) {
-						case RecordStatus.Deleted:
+						case RecordStatus.Delete:
 							// Deleted entries only leave the screen list here; Updated and Added
 							// entries are passed over.
 							pList.Remove(b);
@@ -185,7 +185,7 @@ namespace PRIVARA.ViewModels {
 
 		public bool ListDirty {
 			// True when any entry is Added, Updated or Deleted.
-			get { return WorkList.Where(o => o.Dirty != RecordStatus.Valid).Any();}
+			get { return WorkList.Where(o => o.Dirty != RecordStatus.Clean).Any();}
 		}
 	}
 }

@@ -55,17 +55,17 @@ namespace PRIVARA.ViewModels {
         public bool IsDirty {
             // A New record always counts as dirty, since it still has to be saved for the first
             // time.
-            get { return Status == RecordStatus.Changed || Status == RecordStatus.New; }
+            get { return Status == RecordStatus.Change || Status == RecordStatus.Insert; }
             set {
                 // A New record keeps its status here, so setting IsDirty to false cannot make it
                 // Unchanged before it is saved; only setting Status directly leaves New.
-                if (Status == RecordStatus.New) {
+                if (Status == RecordStatus.Insert) {
                     return;
                 }
                 if (value) {
-                    Status = RecordStatus.Changed;
+                    Status = RecordStatus.Change;
                 } else {
-                    Status = RecordStatus.Unchanged;
+                    Status = RecordStatus.Clean;
                 }
             }
         }

@@ -33,7 +33,7 @@ namespace PRIVARA.ViewModels {
 				if (_workStruc.LayoutId == value) {return;}
 				_workStruc.LayoutId = value;
 				RaisePropertyChanged(nameof(LayoutId));
-				Dirty = RecordStatus.Updated;
+				Dirty = RecordStatus.Change;
 			}
 		}
 
@@ -43,7 +43,7 @@ namespace PRIVARA.ViewModels {
 				if (_workStruc.Label == value) {return;}
 				_workStruc.Label = value;
 				RaisePropertyChanged(nameof(Label));
-				Dirty = RecordStatus.Updated;
+				Dirty = RecordStatus.Change;
 			}
 		}
 
@@ -73,21 +73,21 @@ namespace PRIVARA.ViewModels {
 				// Walks backwards so removing a Deleted entry keeps the remaining indexes valid.
 				for (int i = pList.Count - 1; i >= 0; i--) {
 					LayoutCl b = pList[i];
-					if (b.Dirty == RecordStatus.Valid) {continue;}
+					if (b.Dirty == RecordStatus.Clean) {continue;}
 					TblStruct.LayoutStruc workClass = (TblStruct.LayoutStruc)b;
 					switch (b.Dirty) {
-						case RecordStatus.Updated:
-							workClass.Status = RecordStatus.Updated;
+						case RecordStatus.Change:
+							workClass.Status = RecordStatus.Change;
 							// The indexer with the record as key replaces the matching stored
 							// entry.
 							LayoutClass.LayoutClassInstance.WorkList[workClass] = workClass;
 							break;
-						case RecordStatus.Added:
-							workClass.Status = RecordStatus.Added;
+						case RecordStatus.Insert:
+							workClass.Status = RecordStatus.Insert;
 							LayoutClass.LayoutClassInstance.WorkList.Add(workClass);
 							break;
-						case RecordStatus.Deleted:
-							workClass.Status = RecordStatus.Deleted;
+						case RecordStatus.Delete:
+							workClass.Status = RecordStatus.Delete;
 							// The Deleted status is written to the stored entry before the screen
 							// entry is dropped, so setAll can act on it.
 							LayoutClass.LayoutClassInstance.WorkList[workClass] = workClass;
@@ -106,19 +106,19 @@ namespace PRIVARA.ViewModels {
             try {
 				TblStruct.LayoutStruc workClass = (TblStruct.LayoutStruc)this;
 				switch (Dirty) {
-					case RecordStatus.Updated:
-						workClass.Status = RecordStatus.Updated;
+					case RecordStatus.Change:
+						workClass.Status = RecordStatus.Change;
 						LayoutClass.LayoutClassInstance.WorkList[workClass] = workClass;
 						break;
-					case RecordStatus.Added:
-						workClass.Status = RecordStatus.Added;
+					case RecordStatus.Insert:
+						workClass.Status = RecordStatus.Insert;
 						LayoutClass.LayoutClassInstance.WorkList.Add(workClass);
 						break;
-					case RecordStatus.Deleted:
+					case RecordStatus.Delete:
 						// The stored entry is fetched first so the Deleted status is set on the
 						// instance held in the list.
 						workClass = LayoutClass.LayoutClassInstance.WorkList[workClass];
-						workClass.Status = RecordStatus.Deleted;
+						workClass.Status = RecordStatus.Delete;
 						LayoutClass.LayoutClassInstance.WorkList.Remove(LayoutClass.LayoutClassInstance.setById(workClass));
 						// Clearing DeletedList right after Remove keeps the removed entry from
 						// being processed again later.
@@ -127,7 +127,7 @@ namespace PRIVARA.ViewModels {
 				}
 
 				// setAll is skipped when nothing changed.
-				if (Dirty != RecordStatus.Valid) {
+				if (Dirty != RecordStatus.Clean) {
 					LayoutClass.LayoutClassInstance.setAll();
 				}
 			} catch (Exception ex) {

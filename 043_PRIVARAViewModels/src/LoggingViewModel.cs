@@ -552,7 +552,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception e)
             {
-                LogCl.Instance.Error(LogSubsysEnum.GuiBaseLogging, "Log File Settings - Loading", e.ExceptionInfo(true), true);
+                LogCl.Instance.Error(LogSubsysEnum.GUI, "Log File Settings - Loading", e.ExceptionInfo(true), true);
             }
             finally
             {
@@ -592,7 +592,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception e)
             {
-                LogCl.Instance.Error(LogSubsysEnum.GuiBaseLogging, "Log File Settings - Loading", e.ExceptionInfo(true), true);
+                LogCl.Instance.Error(LogSubsysEnum.GUI, "Log File Settings - Loading", e.ExceptionInfo(true), true);
             }
 
             try
@@ -610,7 +610,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception e)
             {
-                LogCl.Instance.Error(LogSubsysEnum.GuiBaseLogging, "Log File Settings - Loading", e.ExceptionInfo(true), true);
+                LogCl.Instance.Error(LogSubsysEnum.GUI, "Log File Settings - Loading", e.ExceptionInfo(true), true);
             }
 
             try
@@ -621,7 +621,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception e)
             {
-                LogCl.Instance.Error(LogSubsysEnum.GuiBaseLogging, "Log File Settings - Loading", e.ExceptionInfo(true), true);
+                LogCl.Instance.Error(LogSubsysEnum.GUI, "Log File Settings - Loading", e.ExceptionInfo(true), true);
             }
 
             return false;
@@ -668,7 +668,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception e)
             {
-                LogCl.Instance.Error(LogSubsysEnum.GuiBaseLogging, "Log File Settings - Saving", e.ExceptionInfo(true), true);
+                LogCl.Instance.Error(LogSubsysEnum.GUI, "Log File Settings - Saving", e.ExceptionInfo(true), true);
             }
         }
 
@@ -703,7 +703,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception e)
             {
-                LogCl.Instance.Error(LogSubsysEnum.GuiBaseLogging, "Log File Settings - Clear Log File", e.ExceptionInfo(true), true);
+                LogCl.Instance.Error(LogSubsysEnum.GUI, "Log File Settings - Clear Log File", e.ExceptionInfo(true), true);
             }
             finally
             {
@@ -834,7 +834,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception e)
             {
-                LogCl.Instance.Error(LogSubsysEnum.GuiBaseLogging, "Log File Settings - Email", e.ExceptionInfo(true), true);
+                LogCl.Instance.Error(LogSubsysEnum.GUI, "Log File Settings - Email", e.ExceptionInfo(true), true);
             }
             finally
             {

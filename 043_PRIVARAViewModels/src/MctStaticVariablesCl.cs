@@ -44,7 +44,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.ModelCashTemplate.ModelCashTemplateId = value;
                     RaisePropertyChanged();
-                    Dirty = RecordStatus.Modified;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -109,7 +109,7 @@ namespace PRIVARA.ViewModels
             // this template; a false result is logged and not raised.
             if (!CaseEco.Instance.UpdateTemplateStaticVariable(obj.ModelCashTemplateId, new StaticVarDeckStruc(), ActionType.Delete))
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.DataBase, LogLevelEnum.High, 0, 0, "MctStaticVariablesCl.StaticVariableListChanged", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
+                LogCl.Instance.LogMsg(LogSubsysEnum.Database, LogLevelEnum.Info, 0, 0, "MctStaticVariablesCl.StaticVariableListChanged", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
             }
         }
         private bool StaticVariablesFilter(object obj)
@@ -303,7 +303,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception e)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.DataBase, LogLevelEnum.High, 0, 0, "MctStaticVariablesCl.LoadList", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), e.ExceptionInfo(true));
+                LogCl.Instance.LogMsg(LogSubsysEnum.Database, LogLevelEnum.Info, 0, 0, "MctStaticVariablesCl.LoadList", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), e.ExceptionInfo(true));
             }
 
             finally
@@ -342,7 +342,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception e)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.DataBase, LogLevelEnum.High, 0, 0, "MctStaticVariablesCl.LoadList", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), e.ExceptionInfo(true));
+                LogCl.Instance.LogMsg(LogSubsysEnum.Database, LogLevelEnum.Info, 0, 0, "MctStaticVariablesCl.LoadList", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), e.ExceptionInfo(true));
             }
             finally
             {
@@ -396,7 +396,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception e)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.DataBase, LogLevelEnum.High, 0, 0, "MctStaticVariablesCl.LoadList", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), e.ExceptionInfo(true));
+                LogCl.Instance.LogMsg(LogSubsysEnum.Database, LogLevelEnum.Info, 0, 0, "MctStaticVariablesCl.LoadList", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), e.ExceptionInfo(true));
             }
 
             finally
@@ -429,7 +429,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception e)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.DataBase, LogLevelEnum.High, 0, 0, "MctStaticVariablesCl.LoadList", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), e.ExceptionInfo(true));
+                LogCl.Instance.LogMsg(LogSubsysEnum.Database, LogLevelEnum.Info, 0, 0, "MctStaticVariablesCl.LoadList", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), e.ExceptionInfo(true));
             }
 
             finally
@@ -480,7 +480,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception e)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.DataBase, LogLevelEnum.High, 0, 0, "MctStaticVariablesCl.LoadList", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), e.ExceptionInfo(true));
+                LogCl.Instance.LogMsg(LogSubsysEnum.Database, LogLevelEnum.Info, 0, 0, "MctStaticVariablesCl.LoadList", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), e.ExceptionInfo(true));
             }
 
             finally
@@ -516,7 +516,7 @@ namespace PRIVARA.ViewModels
                     {
                         MCTStaticVariablesClass.MCTStaticVariablesClassInstance.WorkList.Add((MCTemplateStaticVarStruc) x);
                     }
-                    if ((RecordStatus)x.Dirty == RecordStatus.Deleted)
+                    if ((RecordStatus)x.Dirty == RecordStatus.Delete)
                     {
                         // Removing at index i shifts the next entry into i, and the loop then
                         // increments past it, so an entry directly after a deleted one is not
@@ -529,7 +529,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception e)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.DataBase, LogLevelEnum.High, 0, 0, "MctStaticVariablesCl.Save", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), e.ExceptionInfo(true));
+                LogCl.Instance.LogMsg(LogSubsysEnum.Database, LogLevelEnum.Info, 0, 0, "MctStaticVariablesCl.Save", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), e.ExceptionInfo(true));
             }
         }
 
@@ -547,7 +547,7 @@ namespace PRIVARA.ViewModels
 
                 switch (Dirty)
                 {
-                    case RecordStatus.Modified:
+                    case RecordStatus.Change:
                         {
                             if (MCTStaticVariablesClass.MCTStaticVariablesClassInstance.WorkList.Contains((MCTemplateStaticVarStruc) this))
                             {
@@ -560,12 +560,12 @@ namespace PRIVARA.ViewModels
 
                             break;
                         }
-                    case RecordStatus.New:
+                    case RecordStatus.Insert:
                         {
                             MCTStaticVariablesClass.MCTStaticVariablesClassInstance.WorkList.Add((MCTemplateStaticVarStruc) this);
                             break;
                         }
-                    case RecordStatus.Deleted:
+                    case RecordStatus.Delete:
                         {
                             if (MCTStaticVariablesClass.MCTStaticVariablesClassInstance.WorkList.Contains((MCTemplateStaticVarStruc) this))
                             {
@@ -587,7 +587,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception e)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.DataBase, LogLevelEnum.High, 0, 0, "MctStaticVariablesCl.Save", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), e.ExceptionInfo(true));
+                LogCl.Instance.LogMsg(LogSubsysEnum.Database, LogLevelEnum.Info, 0, 0, "MctStaticVariablesCl.Save", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), e.ExceptionInfo(true));
             }
         }
 
@@ -692,7 +692,7 @@ namespace PRIVARA.ViewModels
                 newItem.ModelDeck.Label = oldDeck.Label;
                 newItem.ModelDeck.ProductLabel = oldDeck.ProductLabel;
                 newItem.ModelDeck.QualifierTypeLabel = oldDeck.QualifierTypeLabel;
-                newItem.ModelDeck.Status = RecordStatus.New;
+                newItem.ModelDeck.Status = RecordStatus.Insert;
                 // Copied segments get decreasing negative ids (-1, -2, -3 for three segments) so
                 // none collides with a stored positive id, and each is flagged New so the save
                 // inserts it rather than updating the source template's rows.
@@ -704,7 +704,7 @@ namespace PRIVARA.ViewModels
                 {
                     item.ModelDeckId = newItem.ModelDeck.ModelDeckId;
                     item.ModelDeckSegmentId = nextNegativeId--;
-                    item.Status = RecordStatus.New;
+                    item.Status = RecordStatus.Insert;
                     newItem.ModelDeck.Segments.Add(item);
                 }
             }
@@ -713,11 +713,11 @@ namespace PRIVARA.ViewModels
             // with Length -1 and Sequence 1 is added for the new deck.
             if (!newItem.ModelDeck.Segments.Any())
             {
-                newItem.ModelDeck.Segments.Add(new ModelDeckSegmentEditorStruc { Length = -1, Sequence = 1, Status = RecordStatus.New, ModelDeckId = newItem.ModelDeck.ModelDeckId });
+                newItem.ModelDeck.Segments.Add(new ModelDeckSegmentEditorStruc { Length = -1, Sequence = 1, Status = RecordStatus.Insert, ModelDeckId = newItem.ModelDeck.ModelDeckId });
             }
 
             var newCl = (StaticVariableDeckCl) newItem;
-            newCl.Dirty = RecordStatus.New;
+            newCl.Dirty = RecordStatus.Insert;
 
             // Only Hard-type variables get a start date, taken from the user's default date; other
             // types keep whatever the deck supplied.
@@ -741,7 +741,7 @@ namespace PRIVARA.ViewModels
             {
                 if (!CaseEco.Instance.UpdateTemplateStaticVariable(_workStruc.ModelCashTemplate.ModelCashTemplateId, (StaticVarDeckStruc) newCl, ActionType.Create))
                 {
-                    LogCl.Instance.LogMsg(LogSubsysEnum.DataBase, LogLevelEnum.High, 0, 0, "MctStaticVariablesCl.AddStaticVariable", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
+                    LogCl.Instance.LogMsg(LogSubsysEnum.Database, LogLevelEnum.Info, 0, 0, "MctStaticVariablesCl.AddStaticVariable", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
                 }
             }
             catch
@@ -775,12 +775,12 @@ namespace PRIVARA.ViewModels
                 return;
             }
 
-            oldItem.Status = RecordStatus.Deleted;
-            oldItem.ModelDeck.Status = RecordStatus.Deleted;
+            oldItem.Status = RecordStatus.Delete;
+            oldItem.ModelDeck.Status = RecordStatus.Delete;
             // The corporate variable takes the caller's status, while the item and its deck are
             // marked Deleted and the template Modified so the save carries the deletion.
             oldItem.CorpStaticVariable.Status = statVar.Dirty;
-            tempLoad.Status = RecordStatus.Modified;
+            tempLoad.Status = RecordStatus.Change;
 
             if (tempLoad.StaticVariableList.IndexOf(oldItem) < 0)
             {
@@ -799,7 +799,7 @@ namespace PRIVARA.ViewModels
             if (
                 !(statVar.IsCaseOverride ? CaseEco.Instance.UpdateCaseStaticVariable(_workStruc.ModelCashTemplate.ModelCashTemplateId, oldItem, ActionType.Update) : CaseEco.Instance.UpdateTemplateStaticVariable(_workStruc.ModelCashTemplate.ModelCashTemplateId, oldItem, ActionType.Update)))
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.DataBase, LogLevelEnum.High, 0, 0, "MctStaticVariablesCl.RemoveStaticVariable", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
+                LogCl.Instance.LogMsg(LogSubsysEnum.Database, LogLevelEnum.Info, 0, 0, "MctStaticVariablesCl.RemoveStaticVariable", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
             }
 
             var argsTemp = new PhdEventArgs<string>(EventList.StaticVariables.Removed, statVar);

@@ -132,8 +132,8 @@ namespace PRIVARA.ViewModels
                     if (modelDeck != null)
                     {
                         v.ModelDeck = modelDeck;
-                        ((StaticVarDeckStruc)v).CorpStaticVariable.Status = RecordStatus.ChildDirty;
-                        t.Dirty = RecordStatus.ChildDirty;
+                        ((StaticVarDeckStruc)v).CorpStaticVariable.Status = RecordStatus.Change;
+                        t.Dirty = RecordStatus.Change;
                         t.SetStruc(MCTStaticVariablesClassInstance.setById(t));
                         v.ModelChanged();
                         TemplatesView.Refresh();
@@ -317,11 +317,11 @@ namespace PRIVARA.ViewModels
         {
             foreach (MctStaticVariablesCl w in WorkList)
             {
-                if (w.Dirty != RecordStatus.Dirty)
+                if (w.Dirty != RecordStatus.Change)
                     continue;
-                if (w.StaticVariableList.Any(s => s.Dirty == RecordStatus.Dirty))
+                if (w.StaticVariableList.Any(s => s.Dirty == RecordStatus.Change))
                     continue;
-                w.Dirty = w.StaticVariableList.Any(s => s.Dirty == RecordStatus.ChildDirty || s.Dirty == RecordStatus.MarkForDelete) ? RecordStatus.ChildDirty : RecordStatus.Clean;
+                w.Dirty = w.StaticVariableList.Any(s => s.Dirty == RecordStatus.Change || s.Dirty == RecordStatus.Delete) ? RecordStatus.Change : RecordStatus.Clean;
             }
         }
 
@@ -358,7 +358,7 @@ namespace PRIVARA.ViewModels
             // variable causes the template to be written back and saved at once.
             if (s.IsCaseOverride)
             {
-                CurrentCaseCl.Instance.Dirty = RecordStatus.ChildDirty;
+                CurrentCaseCl.Instance.Dirty = RecordStatus.Change;
             }
             else
             {
@@ -396,7 +396,7 @@ namespace PRIVARA.ViewModels
                 return;
             // The segment is flagged MarkForDelete before it leaves the collection, so the deleted
             // state travels with the object sent in the SegmentDeleted event.
-            s.Dirty = RecordStatus.MarkForDelete;
+            s.Dirty = RecordStatus.Delete;
             deck.Segments.Remove(s);
             deck.SegmentsChanged();
             EventMgr.Fire(EventList.StaticVariables.SegmentDeleted, this, new PhdEventArgs<string>("Static Variable SegmentDeleted", s));
@@ -423,7 +423,7 @@ namespace PRIVARA.ViewModels
                 // before that row; the row itself moves down one place.
                 int index = listVariable.StaticVariableList.IndexOf(s);
                 listVariable.StaticVariableList.Insert(index, deck);
-                CurrentCaseCl.Instance.Dirty = RecordStatus.ChildDirty;
+                CurrentCaseCl.Instance.Dirty = RecordStatus.Change;
                 RaisePropertyChanged("StatVarDisplayVisibility");
                 TemplatesView.Refresh();
             }
@@ -892,7 +892,7 @@ namespace PRIVARA.ViewModels
             StaticVariableDeckCl deck = widget.StaticVariableList.FirstOrDefault(y => y.ModelDeck.ModelDeckId == s.Parent.ModelDeckId);
             if (deck == null)
                 return;
-            s.Dirty = RecordStatus.MarkForDelete;
+            s.Dirty = RecordStatus.Delete;
             deck.Segments.Remove(s);
             deck.SegmentsChanged();
             EventMgr.Fire(EventList.StaticVariables.SegmentDeleted, this, new PhdEventArgs<string>("Static Variable SegmentDeleted", s));

@@ -34,7 +34,7 @@ namespace PRIVARA.ViewModels
 
                 _workStruc.CaseCashTemplateId = value;
                 RaisePropertyChanged(nameof(CaseCashTemplateId));
-                Dirty = RecordStatus.Updated;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -53,7 +53,7 @@ namespace PRIVARA.ViewModels
 
                 _workStruc.CaseScenarioId = value;
                 RaisePropertyChanged(nameof(CaseScenarioId));
-                Dirty = RecordStatus.Updated;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -77,7 +77,7 @@ namespace PRIVARA.ViewModels
 
                 _workStruc.ModelCashtemplateId = value;
                 RaisePropertyChanged(nameof(ModelCashtemplateId));
-                Dirty = RecordStatus.Updated;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -162,7 +162,7 @@ namespace PRIVARA.ViewModels
                 foreach (var x in CurrentCaseClass.CurrentCaseClassInstance.CaseFiscalModelsList)
                 {
                     var p = (MmCaseCashTemplateCl)x;
-                    p.Dirty = RecordStatus.Unchanged;
+                    p.Dirty = RecordStatus.Clean;
                     // Skips entries already present per the list's Contains, so duplicates in the
                     // source are added once.
                     if (!pList.Contains(p))
@@ -173,7 +173,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.DB, LogLevelEnum.Error, 0, 0, "MMCasCashTemplateCl.LoadList", new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
+                LogCl.Instance.LogMsg(LogSubsysEnum.Database, LogLevelEnum.Error, 0, 0, "MMCasCashTemplateCl.LoadList", new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
             }
             finally
             {
@@ -192,7 +192,7 @@ namespace PRIVARA.ViewModels
                 for (var i = pList.Count - 1; i >= 0; i--)
                 {
                     var p = pList[i];
-                    if (p.Dirty == RecordStatus.Unchanged)
+                    if (p.Dirty == RecordStatus.Clean)
                     {
                         continue;
                     }
@@ -200,19 +200,19 @@ namespace PRIVARA.ViewModels
                     MM_CaseCashTemplateStruc s;
                     switch (p.Dirty)
                     {
-                        case RecordStatus.Updated:
+                        case RecordStatus.Change:
                             s = (MM_CaseCashTemplateStruc)p;
-                            s.Status = RecordStatus.Updated;
+                            s.Status = RecordStatus.Change;
                             MM_CaseCashTemplateClass.MM_CaseCashTemplateClassInstance.WorkList[s] = s;
                             break;
-                        case RecordStatus.New:
+                        case RecordStatus.Insert:
                             s = (MM_CaseCashTemplateStruc)p;
-                            s.Status = RecordStatus.New;
+                            s.Status = RecordStatus.Insert;
                             MM_CaseCashTemplateClass.MM_CaseCashTemplateClassInstance.WorkList.Add(s);
                             break;
-                        case RecordStatus.IsDeleted:
+                        case RecordStatus.Delete:
                             s = (MM_CaseCashTemplateStruc)p;
-                            s.Status = RecordStatus.IsDeleted;
+                            s.Status = RecordStatus.Delete;
                             MM_CaseCashTemplateClass.MM_CaseCashTemplateClassInstance.WorkList[s] = s;
                             pList.Remove(p);
                             break;
@@ -225,7 +225,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.DB, LogLevelEnum.Error, 0, 0, "MMCasCashTemplateCl.Save", new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
+                LogCl.Instance.LogMsg(LogSubsysEnum.Database, LogLevelEnum.Error, 0, 0, "MMCasCashTemplateCl.Save", new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
             }
         }
 
@@ -236,7 +236,7 @@ namespace PRIVARA.ViewModels
         public override void Save()
         {
             try
-            { if (Dirty == RecordStatus.Unchanged)
+            { if (Dirty == RecordStatus.Clean)
                 {
                     return;
                 }
@@ -244,21 +244,21 @@ namespace PRIVARA.ViewModels
                 var s = new MM_CaseCashTemplateStruc();
                 switch (Dirty)
                 {
-                    case RecordStatus.Updated:
+                    case RecordStatus.Change:
                         s = (MM_CaseCashTemplateStruc)this;
-                        s.Status = RecordStatus.Updated;
+                        s.Status = RecordStatus.Change;
                         MM_CaseCashTemplateClass.MM_CaseCashTemplateClassInstance.WorkList[s] = MM_CaseCashTemplateClass.MM_CaseCashTemplateClassInstance.setById(s);
                         break;
-                    case RecordStatus.New:
+                    case RecordStatus.Insert:
                         s = (MM_CaseCashTemplateStruc)this;
-                        s.Status = RecordStatus.New;
+                        s.Status = RecordStatus.Insert;
                         MM_CaseCashTemplateClass.MM_CaseCashTemplateClassInstance.WorkList.Add(MM_CaseCashTemplateClass.MM_CaseCashTemplateClassInstance.setById(s));
                         break;
-                    case RecordStatus.IsDeleted:
+                    case RecordStatus.Delete:
                         // The deleted record is looked up in the work list by the empty struct
                         // created above, not by this record.
                         s = MM_CaseCashTemplateClass.MM_CaseCashTemplateClassInstance.WorkList[s];
-                        s.Status = RecordStatus.IsDeleted;
+                        s.Status = RecordStatus.Delete;
                         MM_CaseCashTemplateClass.MM_CaseCashTemplateClassInstance.WorkList.Remove(MM_CaseCashTemplateClass.MM_CaseCashTemplateClassInstance.setById(s));
                         MM_CaseCashTemplateClass.MM_CaseCashTemplateClassInstance.WorkList.DeletedList.Clear();
                         break;
@@ -266,7 +266,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.DB, LogLevelEnum.Error, 0, 0, "MMCasCashTemplateCl.LoadList", new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
+                LogCl.Instance.LogMsg(LogSubsysEnum.Database, LogLevelEnum.Error, 0, 0, "MMCasCashTemplateCl.LoadList", new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
             }
         }
 

@@ -39,7 +39,7 @@ namespace PRIVARA.ViewModels
             {
                 if (_workStruc.ModelBalancePoolId == value) return;
                 _workStruc.ModelBalancePoolId = value;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("ModelBalancePoolId");
             }
         }
@@ -55,7 +55,7 @@ namespace PRIVARA.ViewModels
                 string value1 = value.Replace(" ", "_");
                 if (_workStruc.Label == value1) return;
                 _workStruc.Label = value1;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("Label");
             }
         }
@@ -67,7 +67,7 @@ namespace PRIVARA.ViewModels
             {
                 if (_workStruc.MonthsPerPeriod == value) return;
                 _workStruc.MonthsPerPeriod = value;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("MonthsPerPeriod");
             }
         }
@@ -79,7 +79,7 @@ namespace PRIVARA.ViewModels
             {
                 if (_workStruc.NumberOfPeriods == value) return;
                 _workStruc.NumberOfPeriods = value;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("NumberOfPeriods");
             }
         }
@@ -102,7 +102,7 @@ namespace PRIVARA.ViewModels
                         ModelLabel = template.Label;
                         FullPath = template.TreePath;
                     }
-                    Dirty = RecordStatus.Modified;
+                    Dirty = RecordStatus.Change;
                 }
                 RaisePropertyChanged("ModelCashTemplateId");
             }
@@ -212,7 +212,7 @@ namespace PRIVARA.ViewModels
                     ModelBalancePoolCl workRow = (ModelBalancePoolCl)pList[colIndex];
                     // Untouched rows are neither added nor removed, but setAll below still runs
                     // for the whole list.
-                    if(workRow.Dirty == RecordStatus.Untouched) continue;
+                    if(workRow.Dirty == RecordStatus.Clean) continue;
                     ModelBalancePoolStruc temp = (ModelBalancePoolStruc)workRow;
                     switch(workRow.Dirty)
                     {
@@ -254,7 +254,7 @@ namespace PRIVARA.ViewModels
                         break;
                 }
                 // Writes to storage only when this row carries a pending change.
-                if(Dirty != RecordStatus.Untouched)
+                if(Dirty != RecordStatus.Clean)
                 {
                     ModelBalancePoolClass.ModelBalancePoolClassInstance.setAll();
                 }
@@ -379,7 +379,7 @@ namespace PRIVARA.ViewModels
             get
             {
                 // True as soon as any row is inserted, modified or marked for deletion.
-                return WorkList.Where(o => o.Dirty != RecordStatus.Untouched).Any();
+                return WorkList.Where(o => o.Dirty != RecordStatus.Clean).Any();
             }
         }
 

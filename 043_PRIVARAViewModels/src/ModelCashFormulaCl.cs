@@ -34,7 +34,7 @@ namespace PRIVARA.ViewModels
                 // Unlike the other setters, this one notifies before the Loading check, so id
                 // changes show even while loading.
                 if(Loading > 0) return;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
             }
         }
         #endregion
@@ -50,7 +50,7 @@ namespace PRIVARA.ViewModels
                 _workStruc.ModelCashTemplateId = value;
                 // During loading no notification is raised either, only the value is stored.
                 if(Loading > 0) return;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("ModelCashTemplateId");
             }
         }
@@ -66,7 +66,7 @@ namespace PRIVARA.ViewModels
                 if(_workStruc.Label == value) return;
                 _workStruc.Label = value;
                 if(Loading > 0) return;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("Label");
             }
         }
@@ -82,7 +82,7 @@ namespace PRIVARA.ViewModels
                 if(_workStruc.CorpProductId == value) return;
                 _workStruc.CorpProductId = value;
                 if(Loading > 0) return;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("CorpProductId");
             }
         }
@@ -113,7 +113,7 @@ namespace PRIVARA.ViewModels
                 if(_workStruc.IsDisabled == value) return;
                 _workStruc.IsDisabled = value;
                 if(Loading > 0) return;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("IsDisabled");
             }
         }
@@ -130,7 +130,7 @@ namespace PRIVARA.ViewModels
                 if(_workStruc.InterestType == value) return;
                 _workStruc.InterestType = value;
                 if(Loading > 0) return;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("InterestType");
             }
         }
@@ -147,7 +147,7 @@ namespace PRIVARA.ViewModels
                 if(_workStruc.ConvertCurrency == value) return;
                 _workStruc.ConvertCurrency = value;
                 if(Loading > 0) return;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("ConvertCurrency");
             }
         }
@@ -164,7 +164,7 @@ namespace PRIVARA.ViewModels
                 if(_workStruc.SumAcrossCases == value) return;
                 _workStruc.SumAcrossCases = value;
                 if(Loading > 0) return;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("SumAcrossCases");
             }
         }
@@ -180,7 +180,7 @@ namespace PRIVARA.ViewModels
                 if(_workStruc.AnnualSum == value) return;
                 _workStruc.AnnualSum = value;
                 if(Loading > 0) return;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("AnnualSum");
             }
         }
@@ -208,7 +208,7 @@ namespace PRIVARA.ViewModels
                 RaisePropertyChanged("ShowStreamComboBox");
                 RaisePropertyChanged("ShowInvestmentComboBox");
                 if(Loading > 0) return;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("ReportProduct");
                 RaisePropertyChanged("EnableDisplayUnit");
                 
@@ -242,7 +242,7 @@ namespace PRIVARA.ViewModels
                 // notification.
                 _workStruc.AffectEcl = true;
                 if(Loading > 0) return;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("ReportStream");
                 RaisePropertyChanged("EnableDisplayUnit");
                 
@@ -260,7 +260,7 @@ namespace PRIVARA.ViewModels
                 if(_workStruc.AffectEcl == value) return;
                 _workStruc.AffectEcl = value;
                 if(Loading > 0) return;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("AffectEcl");
             }
         }
@@ -279,7 +279,7 @@ namespace PRIVARA.ViewModels
                 if(_workStruc.IsDisabled == !value) return;
                 _workStruc.IsDisabled = !value;
                 if(Loading > 0) return;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("Enabled");
             }
         }
@@ -295,7 +295,7 @@ namespace PRIVARA.ViewModels
                 if(_workStruc.ProdcutLabel == value) return;
                 _workStruc.ProdcutLabel = value;
                 if(Loading > 0) return;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("ProductLabel");
             }
         }
@@ -316,7 +316,7 @@ namespace PRIVARA.ViewModels
                 if(_workStruc.Description == value) return;
                 _workStruc.Description = value;
                 if(Loading > 0) return;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("Description");
             }
         }
@@ -379,12 +379,12 @@ namespace PRIVARA.ViewModels
                 for(var i = pList.Count - 1; i >= 0; i--)
                 {
                     var pModelCashForm = pList[i];
-                    if(pModelCashForm.Dirty == RecordStatus.NotModified) continue;
+                    if(pModelCashForm.Dirty == RecordStatus.Clean) continue;
                     var pModelcashformStruc = (ModelCashFormulaStruc) pModelCashForm;
                     switch(pModelCashForm.Dirty)
                     {
-                        case RecordStatus.Modified:
-                            pModelcashformStruc.Status = RecordStatus.Modified;
+                        case RecordStatus.Change:
+                            pModelcashformStruc.Status = RecordStatus.Change;
                             if(ModelCashFormulaClass.ModelCashFormulaClassInstance.WorkList.Contains(pModelcashformStruc))
                             {
                                 ModelCashFormulaClass.ModelCashFormulaClassInstance.WorkList[pModelcashformStruc] =
@@ -395,12 +395,12 @@ namespace PRIVARA.ViewModels
                                 ModelCashFormulaClass.ModelCashFormulaClassInstance.WorkList.Add(pModelcashformStruc);
                             }
                             break;
-                        case RecordStatus.New:
-                            pModelcashformStruc.Status = RecordStatus.New;
+                        case RecordStatus.Insert:
+                            pModelcashformStruc.Status = RecordStatus.Insert;
                             ModelCashFormulaClass.ModelCashFormulaClassInstance.WorkList.Add(pModelcashformStruc);
                             break;
-                        case RecordStatus.Deleted:
-                            pModelcashformStruc.Status = RecordStatus.Deleted;
+                        case RecordStatus.Delete:
+                            pModelcashformStruc.Status = RecordStatus.Delete;
                             ModelCashFormulaClass.ModelCashFormulaClassInstance.WorkList[pModelcashformStruc] =
                                 pModelcashformStruc;
                             pList.Remove(pModelCashForm);
@@ -413,7 +413,7 @@ namespace PRIVARA.ViewModels
             catch(System.Exception e)
             {
                 // Failures are logged and swallowed; rows already handled stay applied.
-                LogCl.Instance.LogMsg(LogSubsysEnum.PHD, LogLevelEnum.Error, 0,0,"ModelCashFormulaCl.Save",new StackFrame(0, true).GetFileLineNumber(),e.ExceptionInfo(true));
+                LogCl.Instance.LogMsg(LogSubsysEnum.EcoEngine, LogLevelEnum.Error, 0,0,"ModelCashFormulaCl.Save",new StackFrame(0, true).GetFileLineNumber(),e.ExceptionInfo(true));
             }
         }
 
@@ -424,25 +424,25 @@ namespace PRIVARA.ViewModels
                 var pModelcashformStruc = (ModelCashFormulaStruc)this;
                 switch(this.Dirty)
                 {
-                    case RecordStatus.Modified:
+                    case RecordStatus.Change:
                         {
-                            pModelcashformStruc.Status = RecordStatus.Modified;
+                            pModelcashformStruc.Status = RecordStatus.Change;
                             ModelCashFormulaClass.ModelCashFormulaClassInstance.WorkList[pModelcashformStruc] =
                                 pModelcashformStruc;
                         }
                         break;
-                    case RecordStatus.New:
+                    case RecordStatus.Insert:
                         {
-                            pModelcashformStruc.Status = RecordStatus.New;
+                            pModelcashformStruc.Status = RecordStatus.Insert;
                             ModelCashFormulaClass.ModelCashFormulaClassInstance.WorkList.Add(pModelcashformStruc);
                         }
                         break;
-                    case RecordStatus.Deleted:
+                    case RecordStatus.Delete:
                         {
                             // Deletion works on the stored instance from WorkList rather than on
                             // this wrapper's struct.
                             pModelcashformStruc = ModelCashFormulaClass.ModelCashFormulaClassInstance.WorkList[pModelcashformStruc];
-                            pModelcashformStruc.Status = RecordStatus.Deleted;
+                            pModelcashformStruc.Status = RecordStatus.Delete;
                             ModelCashFormulaClass.ModelCashFormulaClassInstance.WorkList.Remove(
                                 ModelCashFormulaClass.ModelCashFormulaClassInstance.setById(pModelcashformStruc));
                             // Deleted list is cleared straight after removal.
@@ -451,14 +451,14 @@ namespace PRIVARA.ViewModels
                         break;
                 }
                 // Only a changed record triggers setAll.
-                if(this.Dirty != RecordStatus.NotModified)
+                if(this.Dirty != RecordStatus.Clean)
                 {
                     ModelCashFormulaClass.ModelCashFormulaClassInstance.setAll();
                 }
             }
             catch(System.Exception e)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.PHD, LogLevelEnum.Error, 0, 0, "ModelCashFormulaCl.Save", new StackFrame(0, true).GetFileLineNumber(), e.ExceptionInfo(true));
+                LogCl.Instance.LogMsg(LogSubsysEnum.EcoEngine, LogLevelEnum.Error, 0, 0, "ModelCashFormulaCl.Save", new StackFrame(0, true).GetFileLineNumber(), e.ExceptionInfo(true));
             }
         }
 
@@ -674,7 +674,7 @@ namespace PRIVARA.ViewModels
 
                 if(this.ErrorPosition < 0)
                 {
-                    _workStruc.Status = RecordStatus.Modified;
+                    _workStruc.Status = RecordStatus.Change;
                     var tmpid = _workStruc.ModelCashFormulaId;
                     // Table lookup may return a stored struct with a different id, so this
                     // object's id is put back afterwards.
@@ -740,8 +740,8 @@ namespace PRIVARA.ViewModels
                 RaisePropertyChanged("Formula");
                 // Already-Modified records skip the write; base.Dirty is used to avoid raising
                 // "Dirty" on each keystroke.
-                if(Loading > 0 || status || _workStruc.Status == RecordStatus.Modified) return;
-                base.Dirty = RecordStatus.Modified;
+                if(Loading > 0 || status || _workStruc.Status == RecordStatus.Change) return;
+                base.Dirty = RecordStatus.Change;
                 _workStruc.Status = base.Dirty;
             }
         }
@@ -769,7 +769,7 @@ namespace PRIVARA.ViewModels
                 _workStruc.Description = value;
                 RaisePropertyChanged("EditorDescription");
                 if(Loading > 0) return;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 // Besides marking this record, flags the model set as changed for the fiscal
                 // models screen.
                 FiscalModelsClassViewModel.Instance.ModelsChanged = true;

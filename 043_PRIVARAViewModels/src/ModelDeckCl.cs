@@ -151,7 +151,7 @@ namespace PRIVARA.ViewModels
                         RecordStatus status = seg.Status;
                         int id = seg.ModelDeckSegmentId;
                         _workStruc.ModelDeckSegmentList.Add(seg);
-                        if (status != RecordStatus.New && seg.ModelDeckSegmentId < 0)
+                        if (status != RecordStatus.Insert && seg.ModelDeckSegmentId < 0)
                         {
                             seg.ModelDeckSegmentId *= -1;
                         }
@@ -286,7 +286,7 @@ namespace PRIVARA.ViewModels
                 ModelDeckSegmentId = id,
                 GridId = Guid.NewGuid(),
                 Sequence = seqNo,
-                Dirty = RecordStatus.New
+                Dirty = RecordStatus.Insert
             };
 
             // Deck type 8 starts with a default value, either 37.432 or 1000 depending on whether
@@ -348,7 +348,7 @@ namespace PRIVARA.ViewModels
             // collection-changed handler then finds its id already present and does not add it a
             // second time.
             _workStruc.ModelDeckSegmentList.Add(segS);
-            if (status != RecordStatus.New && segS.ModelDeckSegmentId < 0)
+            if (status != RecordStatus.Insert && segS.ModelDeckSegmentId < 0)
             {
                 segS.ModelDeckSegmentId *= -1;
             }
@@ -408,9 +408,9 @@ namespace PRIVARA.ViewModels
 
             // Rows that were never saved are just dropped. Stored rows are marked Deleted so they
             // can be removed from the database.
-            if (segment.Dirty != RecordStatus.New)
+            if (segment.Dirty != RecordStatus.Insert)
             {
-                segment.Dirty = RecordStatus.Deleted;
+                segment.Dirty = RecordStatus.Delete;
             }
 
             // A length of -1 marks the open-ended last segment. This must be checked before the
@@ -437,7 +437,7 @@ namespace PRIVARA.ViewModels
             {
                 // For a deck that is not published, a segment deletion also marks the whole case
                 // as changed.
-                CurrentCaseCl.Instance.Dirty = RecordStatus.Modified;
+                CurrentCaseCl.Instance.Dirty = RecordStatus.Change;
             }
 
             if (suppressUpdate)
@@ -495,7 +495,7 @@ namespace PRIVARA.ViewModels
         private void OnSegmentCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             // Any change to the collection, including a Reset or Move, marks the deck as Modified.
-            Dirty = RecordStatus.Modified;
+            Dirty = RecordStatus.Change;
             switch (e.Action)
             {
                 case NotifyCollectionChangedAction.Add:
@@ -513,7 +513,7 @@ namespace PRIVARA.ViewModels
                         RecordStatus status = segS.Status;
                         _workStruc.ModelDeckSegmentList.Add(segS);
 
-                        if (status != RecordStatus.New && segS.ModelDeckSegmentId < 0)
+                        if (status != RecordStatus.Insert && segS.ModelDeckSegmentId < 0)
                         {
                             segS.ModelDeckSegmentId *= -1;
                         }
@@ -579,7 +579,7 @@ namespace PRIVARA.ViewModels
                 return;
             }
 
-            DeckEditorHelper.ReportModelChange(this, RecordStatus.Modified);
+            DeckEditorHelper.ReportModelChange(this, RecordStatus.Change);
             NotifyPriceUpdate();
         }
 
@@ -703,7 +703,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.Model, LogLevelEnum.Error);
+                LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.GUI, LogLevelEnum.Error);
             }
         }
 
@@ -719,7 +719,7 @@ namespace PRIVARA.ViewModels
                 return;
             }
 
-            DeckEditorHelper.ReportModelChange(this, RecordStatus.Modified);
+            DeckEditorHelper.ReportModelChange(this, RecordStatus.Change);
             NotifyPriceUpdate();
         }
 
@@ -846,7 +846,7 @@ namespace PRIVARA.ViewModels
                 ModelDeckSegmentId = id,
                 GridId = Guid.NewGuid(),
                 Sequence = seqNo,
-                Dirty = RecordStatus.New
+                Dirty = RecordStatus.Insert
             };
 
             return newSegment;
@@ -880,9 +880,9 @@ namespace PRIVARA.ViewModels
 
         private void SetDirty()
         {
-            if (Dirty != RecordStatus.New && Dirty != RecordStatus.Deleted && Dirty != RecordStatus.Modified)
+            if (Dirty != RecordStatus.Insert && Dirty != RecordStatus.Delete && Dirty != RecordStatus.Change)
             {
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -971,7 +971,7 @@ namespace PRIVARA.ViewModels
                 }
 
                 _workStruc.ModelDeckId = value;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("ModelDeckId");
             }
         }
@@ -990,7 +990,7 @@ namespace PRIVARA.ViewModels
                 // Changes made while loading do not mark the record as changed.
                 if (IsLoading < 1)
                 {
-                    Dirty = RecordStatus.Modified;
+                    Dirty = RecordStatus.Change;
                 }
 
                 RaisePropertyChanged("CorpDeckTypesId");
@@ -1008,7 +1008,7 @@ namespace PRIVARA.ViewModels
 
                     if (IsLoading < 1)
                     {
-                        Dirty = RecordStatus.Modified;
+                        Dirty = RecordStatus.Change;
                     }
                 }
 
@@ -1029,7 +1029,7 @@ namespace PRIVARA.ViewModels
                 _workStruc.UnitId = value;
                 if (IsLoading < 1)
                 {
-                    Dirty = RecordStatus.Modified;
+                    Dirty = RecordStatus.Change;
                 }
 
                 RaisePropertyChanged("UnitId");
@@ -1047,7 +1047,7 @@ namespace PRIVARA.ViewModels
                 }
 
                 _workStruc.UnitLabel = value;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("UnitLabel");
             }
         }
@@ -1063,7 +1063,7 @@ namespace PRIVARA.ViewModels
                 }
 
                 _workStruc.DUnitId = value;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("DUnitId");
             }
         }
@@ -1079,7 +1079,7 @@ namespace PRIVARA.ViewModels
                 }
 
                 _workStruc.DUnitLabel = value;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("DUnitLabel");
             }
         }
@@ -1096,7 +1096,7 @@ namespace PRIVARA.ViewModels
                 }
 
                 _workStruc.Label = value;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("Label");
             }
         }
@@ -1112,7 +1112,7 @@ namespace PRIVARA.ViewModels
                 }
 
                 _workStruc.CorpProductId = value;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("CorpProductId");
             }
         }
@@ -1130,7 +1130,7 @@ namespace PRIVARA.ViewModels
                 }
 
                 _workStruc.CorpDeckTypesId = value;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("CorpDeckTypeId");
             }
         }
@@ -1160,7 +1160,7 @@ namespace PRIVARA.ViewModels
                 }
 
                 _workStruc.Action = value;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("Action");
             }
         }
@@ -1217,7 +1217,7 @@ namespace PRIVARA.ViewModels
                 }
 
                 _workStruc.StartDate = (CorpLinkDateStruc)value;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("StartDate");
             }
         }
@@ -1250,10 +1250,10 @@ namespace PRIVARA.ViewModels
                     }
                 }
 
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 if (Loading <= 0)
                 {
-                    DeckEditorHelper.ReportModelChange(this, RecordStatus.Modified);
+                    DeckEditorHelper.ReportModelChange(this, RecordStatus.Change);
                 }
 
                 RaisePropertyChanged("CapValue");
@@ -1271,7 +1271,7 @@ namespace PRIVARA.ViewModels
                 }
 
                 _workStruc.CaseProductStreamId = value;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("CaseProductStreamId");
             }
         }
@@ -1287,7 +1287,7 @@ namespace PRIVARA.ViewModels
                 }
 
                 _workStruc.ProdStreamId = value;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("ProdStreamId");
             }
         }
@@ -1313,7 +1313,7 @@ namespace PRIVARA.ViewModels
                 }
 
                 _workStruc.CorpQualfierTypesId = value;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("CorpQualfierTypesId");
             }
         }
@@ -1329,7 +1329,7 @@ namespace PRIVARA.ViewModels
                 }
 
                 _workStruc.ProductLabel = value;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("ProductLabel");
             }
         }
@@ -1345,7 +1345,7 @@ namespace PRIVARA.ViewModels
                 }
 
                 _workStruc.DeckTypeLabel = value;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("DeckTypeLabel");
             }
         }
@@ -1361,7 +1361,7 @@ namespace PRIVARA.ViewModels
                 }
 
                 _workStruc.DoNotApplyCap = value;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("DoNotApplyCap");
             }
         }
@@ -1377,7 +1377,7 @@ namespace PRIVARA.ViewModels
                 }
 
                 _workStruc.UntilMajorCap = value;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("UntilMajorCap");
             }
         }
@@ -1393,7 +1393,7 @@ namespace PRIVARA.ViewModels
                 }
 
                 _workStruc.FixedEscalation = value;
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("FixedEscalation");
             }
         }
@@ -1431,8 +1431,8 @@ namespace PRIVARA.ViewModels
 
         public void LinkChanged(object sender, PropertyChangedEventArgs e)
         {
-            Dirty = RecordStatus.Modified;
-            CurrentCaseCl.Instance.Dirty = RecordStatus.Modified;
+            Dirty = RecordStatus.Change;
+            CurrentCaseCl.Instance.Dirty = RecordStatus.Change;
             RaisePropertyChanged("StartDate");
         }
 
@@ -1475,13 +1475,13 @@ namespace PRIVARA.ViewModels
                     // The cast runs through the ModelDeckSegmentList setter, which could mark the
                     // record, so it is set back to Unchanged afterwards.
                     ModelDeckCl tmpRec = (ModelDeckCl)item;
-                    tmpRec.Dirty = RecordStatus.Unchanged;
+                    tmpRec.Dirty = RecordStatus.Clean;
                     pList.Add(tmpRec);
                 }
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.Model, LogLevelEnum.Error, 0, 0, "ModelDeckCl.LoadList",
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "ModelDeckCl.LoadList",
                     new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo(true));
             }
             finally
@@ -1503,7 +1503,7 @@ namespace PRIVARA.ViewModels
                 for (int i = pList.Count - 1; i >= 0; i--)
                 {
                     ModelDeckCl tmpModelDeck = pList[i];
-                    if (tmpModelDeck.Dirty == RecordStatus.Unchanged)
+                    if (tmpModelDeck.Dirty == RecordStatus.Clean)
                     {
                         continue;
                     }
@@ -1511,11 +1511,11 @@ namespace PRIVARA.ViewModels
                     ModelDeckStruc tmpS = (ModelDeckStruc)tmpModelDeck;
                     switch (tmpModelDeck.Dirty)
                     {
-                        case RecordStatus.New:
+                        case RecordStatus.Insert:
                             ModelDeckClass.ModelDeckClassInstance.WorkList.Add(tmpS);
                             break;
 
-                        case RecordStatus.Deleted:
+                        case RecordStatus.Delete:
                             pList.Remove(tmpModelDeck);
                             break;
                     }
@@ -1527,7 +1527,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.Model, LogLevelEnum.Error, 0, 0, "ModelDeckCl.Save",
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "ModelDeckCl.Save",
                     new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo(true));
             }
         }
@@ -1539,11 +1539,11 @@ namespace PRIVARA.ViewModels
                 ModelDeckStruc tmpS = (ModelDeckStruc)this;
                 switch (Dirty)
                 {
-                    case RecordStatus.New:
+                    case RecordStatus.Insert:
                         ModelDeckClass.ModelDeckClassInstance.WorkList.Add(tmpS);
                         break;
 
-                    case RecordStatus.Deleted:
+                    case RecordStatus.Delete:
                         // The struc that setById returns is taken out of the work list.
                         // DeletedList is then cleared, which keeps setAll from sending a delete
                         // for it a second time.
@@ -1553,14 +1553,14 @@ namespace PRIVARA.ViewModels
                         break;
                 }
 
-                if (Dirty != RecordStatus.Unchanged)
+                if (Dirty != RecordStatus.Clean)
                 {
                     ModelDeckClass.ModelDeckClassInstance.setAll();
                 }
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.Model, LogLevelEnum.Error, 0, 0, "ModelDeckCl.Save",
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "ModelDeckCl.Save",
                     new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo(true));
             }
         }

@@ -69,7 +69,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.ModelDeckId = value;
                     this.RaisePropertyChanged("ModelDeckId");
-                    this.Dirty = RecordStatus.Dirty;
+                    this.Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -83,7 +83,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.IsPublished = value;
                     this.RaisePropertyChanged("IsPublished");
-                    this.Dirty = RecordStatus.Dirty;
+                    this.Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -99,7 +99,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.Label = value;
                     this.RaisePropertyChanged("Label");
-                    this.Dirty = RecordStatus.Dirty;
+                    this.Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -113,7 +113,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.QualifierTypeLabel = value;
                     this.RaisePropertyChanged("QualifierTypeLabel");
-                    this.Dirty = RecordStatus.Dirty;
+                    this.Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -143,7 +143,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.Action = value;
                     this.RaisePropertyChanged("Action");
-                    this.Dirty = RecordStatus.Dirty;
+                    this.Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -167,7 +167,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.CapValue = value;
                     this.RaisePropertyChanged("CapValue");
-                    this.Dirty = RecordStatus.Dirty;
+                    this.Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -201,7 +201,7 @@ namespace PRIVARA.ViewModels
                         {
                     _workStruc.DoNotApplyCap = value;
                     this.RaisePropertyChanged("DoNotApplyCap");
-                    this.Dirty = RecordStatus.Dirty;
+                    this.Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -337,7 +337,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception e)
             {
-                PRIVARA.Constants.LogCl.Instance.GuiLogError(LogSubsysEnum.ApplicationMain, e);
+                PRIVARA.Constants.LogCl.Instance.GuiLogError(LogSubsysEnum.GUI, e);
             }
             finally
             {
@@ -364,10 +364,10 @@ namespace PRIVARA.ViewModels
                     RecordStatus z = xx.Dirty;
                     switch (z)
                     {
-                        case RecordStatus.New:
+                        case RecordStatus.Insert:
                             ModelDeckEditorClass.ModelDeckEditorClassInstance.WorkList.Add(tblStruc);
                             break;
-                        case RecordStatus.Deleted:
+                        case RecordStatus.Delete:
                             pList.Remove(xx);
                             break;
                     }
@@ -378,7 +378,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception e)
             {
-                PRIVARA.Constants.LogCl.Instance.GuiLogError(LogSubsysEnum.ApplicationMain, e);
+                PRIVARA.Constants.LogCl.Instance.GuiLogError(LogSubsysEnum.GUI, e);
             }
         }
 
@@ -391,10 +391,10 @@ namespace PRIVARA.ViewModels
 
                 switch (Dirty)
                 {
-                    case RecordStatus.New:
+                    case RecordStatus.Insert:
                         ModelDeckEditorClass.ModelDeckEditorClassInstance.WorkList.Add(tblStruc);
                         break;
-                    case RecordStatus.Deleted:
+                    case RecordStatus.Delete:
                         // Resolves the stored entry through setById before removing it. The
                         // deleted list is then cleared.
                         ModelDeckEditorClass.ModelDeckEditorClassInstance.WorkList.Remove(ModelDeckEditorClass.ModelDeckEditorClassInstance.setById(tblStruc));
@@ -408,7 +408,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception e)
             {
-                PRIVARA.Constants.LogCl.Instance.GuiLogError(LogSubsysEnum.ApplicationMain, e);
+                PRIVARA.Constants.LogCl.Instance.GuiLogError(LogSubsysEnum.GUI, e);
             }
         }
 

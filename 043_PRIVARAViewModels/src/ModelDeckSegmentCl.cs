@@ -484,13 +484,13 @@ namespace PRIVARA.ViewModels
 
         private void SetDirty()
         {
-            if (Loading <= 0 && Dirty != RecordStatus.Dirty
-                && Dirty != RecordStatus.New
-                && Dirty != RecordStatus.Deleted
+            if (Loading <= 0 && Dirty != RecordStatus.Change
+                && Dirty != RecordStatus.Insert
+                && Dirty != RecordStatus.Delete
                 && PhdBaseCl<CurrentCaseCl>.Loading <= 0)
             {
-                this.Dirty = RecordStatus.Dirty;
-                CurrentCaseCl.Instance.Dirty = RecordStatus.Dirty;
+                this.Dirty = RecordStatus.Change;
+                CurrentCaseCl.Instance.Dirty = RecordStatus.Change;
             }
         }
 
@@ -507,7 +507,7 @@ namespace PRIVARA.ViewModels
                     return;
                 }
                 this._workStruc.ModelDeckSegmentId = value;
-                this.Dirty = RecordStatus.Dirty;
+                this.Dirty = RecordStatus.Change;
                 this.RaisePropertyChanged("ModelDeckSegmentId");
             }
         }
@@ -522,7 +522,7 @@ namespace PRIVARA.ViewModels
                     return;
                 }
                 this._workStruc.ModelDeckId = value;
-                this.Dirty = RecordStatus.Dirty;
+                this.Dirty = RecordStatus.Change;
                 this.RaisePropertyChanged("ModelDeckId");
             }
         }
@@ -566,13 +566,13 @@ namespace PRIVARA.ViewModels
                 foreach (ModelDeckSegmentStruc t in ModelDeckSegmentClass.ModelDeckSegmentClassInstance.WorkList)
                 {
                     ModelDeckSegmentCl tmpCV = (ModelDeckSegmentCl)t;
-                    tmpCV.Dirty = RecordStatus.Original;
+                    tmpCV.Dirty = RecordStatus.Clean;
                     pList.Add(tmpCV);
                 }
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.CaseVM, LogLevelEnum.Exception, 0, 0, "ModelDeckSegmentCl.LoadList",
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "ModelDeckSegmentCl.LoadList",
                     new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo(true));
             }
             finally
@@ -589,15 +589,15 @@ namespace PRIVARA.ViewModels
                 for (int i = pList.Count - 1; i >= 0; i--)
                 {
                     ModelDeckSegmentCl cv = pList[i];
-                    if (cv.Dirty != RecordStatus.Original)
+                    if (cv.Dirty != RecordStatus.Clean)
                     {
                         ModelDeckSegmentStruc workStruc = (ModelDeckSegmentStruc)cv;
                         switch (cv.Dirty)
                         {
-                            case RecordStatus.New:
+                            case RecordStatus.Insert:
                                 ModelDeckSegmentClass.ModelDeckSegmentClassInstance.WorkList.Add(workStruc);
                                 break;
-                            case RecordStatus.Deleted:
+                            case RecordStatus.Delete:
                                 pList.Remove(cv);
                                 break;
                         }
@@ -607,7 +607,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.CaseVM, LogLevelEnum.Exception, 0, 0, "ModelDeckSegmentCl.Save",
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "ModelDeckSegmentCl.Save",
                     new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo(true));
             }
 
@@ -620,24 +620,24 @@ namespace PRIVARA.ViewModels
                 ModelDeckSegmentStruc workStruc = (ModelDeckSegmentStruc)this;
                 switch (Dirty)
                 {
-                    case RecordStatus.New:
+                    case RecordStatus.Insert:
                         ModelDeckSegmentClass.ModelDeckSegmentClassInstance.WorkList.Add(workStruc);
                         break;
-                    case RecordStatus.Deleted:
+                    case RecordStatus.Delete:
                         ModelDeckSegmentClass.ModelDeckSegmentClassInstance.WorkList.Remove(ModelDeckSegmentClass
                             .ModelDeckSegmentClassInstance.setById(workStruc));
                         ModelDeckSegmentClass.ModelDeckSegmentClassInstance.WorkList.DeletedList.Clear();
                         break;
                 }
 
-                if (Dirty != RecordStatus.Original)
+                if (Dirty != RecordStatus.Clean)
                 {
                     ModelDeckSegmentClass.ModelDeckSegmentClassInstance.setAll();
                 }
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.CaseVM, LogLevelEnum.Exception, 0, 0, "ModelDeckSegmentCl.Save",
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "ModelDeckSegmentCl.Save",
                     new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo(true));
             }
 

@@ -68,7 +68,7 @@ namespace PRIVARA.ViewModels
                 if (WorkStruc.ModelDeckSegmentId != value)
                 {
                     WorkStruc.ModelDeckSegmentId = value;
-                    Dirty = RecordStatus.MODIFIED;
+                    Dirty = RecordStatus.Change;
                     RaisePropertyChanged(nameof(ModelDeckSegmentId));
                 }
             }
@@ -82,7 +82,7 @@ namespace PRIVARA.ViewModels
                 if (WorkStruc.ModelDeckId != value)
                 {
                     WorkStruc.ModelDeckId = value;
-                    Dirty = RecordStatus.MODIFIED;
+                    Dirty = RecordStatus.Change;
                     RaisePropertyChanged(nameof(ModelDeckId));
                 }
             }
@@ -96,7 +96,7 @@ namespace PRIVARA.ViewModels
                 if (WorkStruc.Sequence != value)
                 {
                     WorkStruc.Sequence = value;
-                    Dirty = RecordStatus.MODIFIED;
+                    Dirty = RecordStatus.Change;
                     RaisePropertyChanged(nameof(Sequence));
                 }
                 // These are raised even when the value is unchanged, so first and last flags
@@ -128,13 +128,13 @@ namespace PRIVARA.ViewModels
         /// </summary>
         public bool IsFirstSequence =>
             Sequence == Parent.Segments
-                .Where(o => o.Status != RecordStatus.DELETED)
+                .Where(o => o.Status != RecordStatus.Delete)
                 .Select(o => o.Sequence)
                 .Min();
 
         public bool IsLastSequence =>
             Sequence == Parent.Segments
-                .Where(o => o.Status != RecordStatus.DELETED)
+                .Where(o => o.Status != RecordStatus.Delete)
                 .Select(o => o.Sequence)
                 .Max();
 
@@ -146,7 +146,7 @@ namespace PRIVARA.ViewModels
             set
             {
                 WorkStruc.Length = value;
-                Dirty = RecordStatus.MODIFIED;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged(nameof(Months));
             }
         }
@@ -169,9 +169,9 @@ namespace PRIVARA.ViewModels
                 // no end date.
                 WorkStruc.Length = value < 1 ? (-1) : value;
                 // An inserted row stays inserted so that it is still written as a new record.
-                if (Dirty != RecordStatus.INSERTED)
+                if (Dirty != RecordStatus.Insert)
                 {
-                    Dirty = RecordStatus.MODIFIED;
+                    Dirty = RecordStatus.Change;
                 }
                 RaisePropertyChanged(nameof(Length));
             }
@@ -183,7 +183,7 @@ namespace PRIVARA.ViewModels
             set
             {
                 WorkStruc.SegmentValue = value;
-                Dirty = RecordStatus.MODIFIED;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged(nameof(SegmentValue));
             }
         }
@@ -193,7 +193,7 @@ namespace PRIVARA.ViewModels
             get => 0;
             set
             {
-                Dirty = RecordStatus.MODIFIED;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged(nameof(CustomInterest));
             }
         }
@@ -210,7 +210,7 @@ namespace PRIVARA.ViewModels
                 WorkStruc.Status = base.Dirty;
                 // Only a deletion made while a parent is attached goes on to detach the segment
                 // from the deck.
-                if ((WorkStruc.Status != RecordStatus.DELETED) || _parent == null)
+                if ((WorkStruc.Status != RecordStatus.Delete) || _parent == null)
                 {
                     return;
                 }
@@ -354,7 +354,7 @@ namespace PRIVARA.ViewModels
                 }
 
                 _parent.StartDate = value;
-                Dirty = RecordStatus.MODIFIED;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged(nameof(ParentStartDate));
                 // The counter stays raised while dependent dates are announced, so listeners that
                 // check it can skip engine updates. It is brought back down afterwards.
@@ -367,7 +367,7 @@ namespace PRIVARA.ViewModels
 
         public void LinkChanged(object sender, PropertyChangedEventArgs e)
         {
-            Dirty = RecordStatus.MODIFIED;
+            Dirty = RecordStatus.Change;
             RaisePropertyChanged(nameof(ParentStartDate));
             RaisePropertyChanged(nameof(ModelStartDate));
             RaisePropertyChanged(nameof(DisplayStartDate));
@@ -424,7 +424,7 @@ namespace PRIVARA.ViewModels
                 if (Sequence == 1)
                 {
                     _parent.StartDate.LinkDate = testDate;
-                    _parent.Status = RecordStatus.MODIFIED;
+                    _parent.Status = RecordStatus.Change;
                     RaisePropertyChanged(nameof(ParentStartDate));
                 }
                 else

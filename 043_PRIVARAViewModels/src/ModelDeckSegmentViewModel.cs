@@ -34,7 +34,7 @@ namespace PRIVARA.ViewModels
             get
             {
                 bool returnValue = (from o in WorkList
-                                    where o.Dirty != RecordStatus.CLEAN
+                                    where o.Dirty != RecordStatus.Clean
                                     select o).Any();
                 return returnValue;
             }
@@ -120,7 +120,7 @@ namespace PRIVARA.ViewModels
             if (_vm.WorkList.Count > 0)
             {
                 if (_vm.WorkList.CurrentItem >= 0 &&
-                    ((IDirty)_vm.WorkList.GetItemAt(_vm.WorkList.CurrentItem)).Dirty != RecordStatus.CLEAN)
+                    ((IDirty)_vm.WorkList.GetItemAt(_vm.WorkList.CurrentItem)).Dirty != RecordStatus.Clean)
                 {
                     ((t)_vm.WorkList.GetItemAt(_vm.WorkList.CurrentItem)).Save();
                 }
@@ -172,7 +172,7 @@ namespace PRIVARA.ViewModels
         public void Execute(object parameter)
         {
             if (_vm.WorkList.CurrentItem >= 0 &&
-                    ((IDirty)_vm.WorkList.GetItemAt(_vm.WorkList.CurrentItem)).Dirty != RecordStatus.CLEAN)
+                    ((IDirty)_vm.WorkList.GetItemAt(_vm.WorkList.CurrentItem)).Dirty != RecordStatus.Clean)
             {
                 ((t)_vm.WorkList.GetItemAt(_vm.WorkList.CurrentItem)).Save();
             }
@@ -302,7 +302,7 @@ namespace PRIVARA.ViewModels
         {
             // Reads the current item by its position, so there must be a current item for the
             // lookup to succeed.
-            return _vm.WorkList[_vm.WorkList.CurrentItem].Dirty != RecordStatus.CLEAN;
+            return _vm.WorkList[_vm.WorkList.CurrentItem].Dirty != RecordStatus.Clean;
         }
 
         public event EventHandler CanExecuteChanged

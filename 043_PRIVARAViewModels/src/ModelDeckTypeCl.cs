@@ -29,7 +29,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.ModelDeckTypesId = value;
                     RaisePropertyChanged(nameof(CorpDeckTypesId));
-                    Dirty = RecordStatus.MODIFIED;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -42,7 +42,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.ModelDeckLabel = value;
                     RaisePropertyChanged(nameof(ModelDeckLabel));
-                    Dirty = RecordStatus.MODIFIED;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -118,13 +118,13 @@ namespace PRIVARA.ViewModels
                     var x = (ModelDeckTypeCl)item;
                     // Objects built by the cast start NOTDIRTY, so ListDirty is false right after
                     // a load.
-                    x.Dirty = RecordStatus.NOTDIRTY;
+                    x.Dirty = RecordStatus.Clean;
                     pList.Add(x); // not using auto setting to not call a database read (paperless is slow)
                 }
             }
             catch (Exception exc)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.MVVM, LogLevelEnum.LOGERROR, 0, 0, "ModelDeckTypeCl.LoadList", new StackFrame(0, true).GetFileLineNumber(), exc.ExceptionInfo());
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "ModelDeckTypeCl.LoadList", new StackFrame(0, true).GetFileLineNumber(), exc.ExceptionInfo());
             }
             finally
             {
@@ -140,15 +140,15 @@ namespace PRIVARA.ViewModels
                 for (int i = pList.Count - 1; i >= 0; i--)
                 {
                     var item = pList[i];
-                    if (item.Dirty != RecordStatus.NOTDIRTY)
+                    if (item.Dirty != RecordStatus.Clean)
                     {
                         var x = (ModelDeckTypesStruc)item;
                         switch (item.Dirty)
                         {
-                            case RecordStatus.INSERTED:
+                            case RecordStatus.Insert:
                                 ModelDeckTypesClass.ModelDeckTypesClassInstance.WorkList.Add(x);
                                 break;
-                            case RecordStatus.DELETED:
+                            case RecordStatus.Delete:
                                 pList.Remove(item);
                                 break;
                         }
@@ -160,7 +160,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception e)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.MVVM, LogLevelEnum.LOGERROR, 0, 0, "ModelDeckTypeCl.Save", new StackFrame(0, true).GetFileLineNumber(), e.ExceptionInfo());
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "ModelDeckTypeCl.Save", new StackFrame(0, true).GetFileLineNumber(), e.ExceptionInfo());
             }
         }
 
@@ -171,10 +171,10 @@ namespace PRIVARA.ViewModels
                 var x = (ModelDeckTypesStruc)this; // fool the system. don't want to break MVVM right now.
                 switch (Dirty)
                 {
-                    case RecordStatus.INSERTED:
+                    case RecordStatus.Insert:
                         ModelDeckTypesClass.ModelDeckTypesClassInstance.WorkList.Add(x);
                         break;
-                    case RecordStatus.DELETED:
+                    case RecordStatus.Delete:
                         // setById looks up the stored entry that matches this struc, and that
                         // entry is the one removed from the work list.
                         ModelDeckTypesClass.ModelDeckTypesClassInstance.WorkList.Remove(ModelDeckTypesClass.ModelDeckTypesClassInstance.setById(x));
@@ -184,14 +184,14 @@ namespace PRIVARA.ViewModels
                         break;
                 }
                 // A NOTDIRTY record causes no write.
-                if (Dirty != RecordStatus.NOTDIRTY)
+                if (Dirty != RecordStatus.Clean)
                 {
                     ModelDeckTypesClass.ModelDeckTypesClassInstance.setAll();
                 }
             }
             catch (Exception e)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.MVVM, LogLevelEnum.LOGERROR, 0, 0, "ModelDeckTypeCl.Save", new StackFrame(0, true).GetFileLineNumber(), e.ExceptionInfo());
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "ModelDeckTypeCl.Save", new StackFrame(0, true).GetFileLineNumber(), e.ExceptionInfo());
             }
         }
         public int Compare(ModelDeckTypeCl x, ModelDeckTypeCl y)

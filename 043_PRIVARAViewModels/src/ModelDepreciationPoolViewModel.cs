@@ -27,7 +27,7 @@ namespace PRIVARA.ViewModels
 					if (_workStruc.ModelDepreciationPoolId == value) return;
 					_workStruc.ModelDepreciationPoolId = value;
 					RaisePropertyChanged("ModelDepreciationPoolId");
-					Dirty = RecordStatus.DIRTY;
+					Dirty = RecordStatus.Change;
 				}
 			}
 
@@ -42,7 +42,7 @@ namespace PRIVARA.ViewModels
 					if (_workStruc.ModelDepreciationId == value) return;
 					_workStruc.ModelDepreciationId = value;
 					RaisePropertyChanged("ModelDepreciationId");
-					Dirty = RecordStatus.DIRTY;
+					Dirty = RecordStatus.Change;
 				}
 			}
 
@@ -57,7 +57,7 @@ namespace PRIVARA.ViewModels
 					if (_workStruc.Label == value) return;
 					_workStruc.Label = value;
 					RaisePropertyChanged("Label");
-					Dirty = RecordStatus.DIRTY;
+					Dirty = RecordStatus.Change;
 				}
 			}
 
@@ -72,7 +72,7 @@ namespace PRIVARA.ViewModels
 					if (_workStruc.AllowCarryForward == value) return;
 					_workStruc.AllowCarryForward = value;
 					RaisePropertyChanged("AllowCarryForward");
-					Dirty = RecordStatus.DIRTY;
+					Dirty = RecordStatus.Change;
 				}
 			}
 
@@ -87,7 +87,7 @@ namespace PRIVARA.ViewModels
 					if (_workStruc.ModelCashTemplateId == value) return;
 					_workStruc.ModelCashTemplateId = value;
 					RaisePropertyChanged("ModelCashTemplateId");
-					Dirty = RecordStatus.DIRTY;
+					Dirty = RecordStatus.Change;
 				}
 			}
 
@@ -134,14 +134,14 @@ namespace PRIVARA.ViewModels
             // A pool that was never saved has no database row, so it is dropped from both the view
             // list and the class work list. A saved pool is marked DELETED before removal so the
             // save can still remove its row.
-            if (pool.Dirty == RecordStatus.NEW)
+            if (pool.Dirty == RecordStatus.Insert)
             {
                 ParentPoolVm.WorkList.Remove(pool);
                 ModelDepreciationPoolClass.ModelDepreciationPoolClassInstance.WorkList.Remove(_workStruc);
             }
             else
             {
-                pool.Dirty = RecordStatus.DELETED;
+                pool.Dirty = RecordStatus.Delete;
                 ParentPoolVm.WorkList.Remove(pool);
             }
             // The WorkList property notification is raised so bindings refresh after the removal.
@@ -160,13 +160,13 @@ namespace PRIVARA.ViewModels
             // For 12:00:00.5 this gives "Depreciation_Pool43200500", and a fractional value such
             // as 43200500.25 gives "Depreciation_Pool4320050025". Two pools added in the same
             // instant, or at the same time on different days, can therefore get equal labels.
-            var newDepreciationPoolObj = new ModelDepreciationPoolStruc { Label = lLabel, Status = RecordStatus.NEW, ModelCashTemplateId = pModelTemplateId };
+            var newDepreciationPoolObj = new ModelDepreciationPoolStruc { Label = lLabel, Status = RecordStatus.Insert, ModelCashTemplateId = pModelTemplateId };
             // The struct enters the class work list at once, before any save, so it is already
             // tracked when the save runs.
             ModelDepreciationPoolClass.ModelDepreciationPoolClassInstance.WorkList.Add(newDepreciationPoolObj);
             var newDepreciationPoolCl = (ModelDepreciationPoolCl)newDepreciationPoolObj;
             // NEW is set through the wrapper so both the base cache and the struct carry it.
-            newDepreciationPoolCl.Dirty = RecordStatus.NEW;
+            newDepreciationPoolCl.Dirty = RecordStatus.Insert;
             newDepreciationPoolCl.ParentPoolVm = ParentPoolVm;
             ParentPoolVm.ListChanged();
             return newDepreciationPoolCl;
@@ -264,7 +264,7 @@ namespace PRIVARA.ViewModels
                     var cv = (ModelDepreciationPoolCl)x;
                     // Records freshly read from the database start UNCHANGED. This overload loads
                     // every pool, not only those of one template.
-                    cv.Dirty = RecordStatus.UNCHANGED;
+                    cv.Dirty = RecordStatus.Clean;
                     pList.Add(cv);
                 }
             }
@@ -321,15 +321,15 @@ namespace PRIVARA.ViewModels
                 for (var i = pList.Count - 1; i >= 0; i--)
                 {
                     var cv = pList[i];
-                    if (cv.Dirty != RecordStatus.UNCHANGED)
+                    if (cv.Dirty != RecordStatus.Clean)
                     {
                         var workStruc = (ModelDepreciationPoolStruc)cv;
                         switch (cv.Dirty)
                         {
-                            case RecordStatus.NEW:
+                            case RecordStatus.Insert:
                                 ModelDepreciationPoolClass.ModelDepreciationPoolClassInstance.WorkList.Add(workStruc);
                                 break;
-                            case RecordStatus.DELETED:
+                            case RecordStatus.Delete:
                                 // Only the wrapper leaves the view list here. Writing the change
                                 // to the database is left to setAll.
                                 pList.Remove(cv);
@@ -354,10 +354,10 @@ namespace PRIVARA.ViewModels
 
                 switch (Dirty)
                 {
-                    case RecordStatus.NEW:
+                    case RecordStatus.Insert:
                         ModelDepreciationPoolClass.ModelDepreciationPoolClassInstance.WorkList.Add(workStruc);
                         break;
-                    case RecordStatus.DELETED:
+                    case RecordStatus.Delete:
                         // The struct is resolved through setById and removed from the work list.
                         // The deleted list is then cleared.
                         ModelDepreciationPoolClass.ModelDepreciationPoolClassInstance.WorkList.Remove(ModelDepreciationPoolClass.ModelDepreciationPoolClassInstance.setById(workStruc));
@@ -365,7 +365,7 @@ namespace PRIVARA.ViewModels
                         break;
                 }
                 // Nothing is written to the database for an unchanged record.
-                if (Dirty != RecordStatus.UNCHANGED)
+                if (Dirty != RecordStatus.Clean)
                     ModelDepreciationPoolClass.ModelDepreciationPoolClassInstance.setAll();
             }
             catch (Exception ex)
@@ -450,7 +450,7 @@ namespace PRIVARA.ViewModels
         {
             get
             {
-                return WorkList.Where(o => o.Dirty != RecordStatus.UNCHANGED).Any();
+                return WorkList.Where(o => o.Dirty != RecordStatus.Clean).Any();
             }
         }
         private SortableObservableCollection<ModelDepreciationCl> _deprModels;
@@ -518,7 +518,7 @@ namespace PRIVARA.ViewModels
                 for (var i = 0; i < e.OldItems.Count; i++)
                 {
                     var depPool = e.OldItems[i] as ModelDepreciationPoolCl;
-                    if (depPool != null && depPool.Dirty == RecordStatus.NEW)
+                    if (depPool != null && depPool.Dirty == RecordStatus.Insert)
                     {
                         CurrentCaseCl.Instance.ModelDepreciationPoolList.WorkList.Remove(depPool);
                         ModelDepreciationPoolClass.ModelDepreciationPoolClassInstance.WorkList.Remove((ModelDepreciationPoolStruc)depPool);
@@ -557,7 +557,7 @@ namespace PRIVARA.ViewModels
         private SortableObservableCollection<ModelDepreciationPoolCl> GetById(int pModelTemplateId)
         {
             // Pools marked DELETED are excluded, as well as pools of other templates.
-            return new SortableObservableCollection<ModelDepreciationPoolCl>(WorkList.Where(x => x.ModelCashTemplateId == pModelTemplateId && x.Dirty != RecordStatus.DELETED));
+            return new SortableObservableCollection<ModelDepreciationPoolCl>(WorkList.Where(x => x.ModelCashTemplateId == pModelTemplateId && x.Dirty != RecordStatus.Delete));
         }
 
         public override ModelDepreciationPoolCl this[ModelDepreciationPoolCl index]
@@ -587,7 +587,7 @@ namespace PRIVARA.ViewModels
                 dp.ModelDepreciationId = DeprModels.First().ModelsDepreciationId;
             }
             WorkList.Add(dp);
-            CurrentCaseCl.Instance.Dirty = RecordStatus.DIRTY;
+            CurrentCaseCl.Instance.Dirty = RecordStatus.Change;
             //keep in the Case Model Depreciation Pool too
             CurrentCaseCl.Instance.ModelDepreciationPoolList.WorkList.Add(dp);
         }
@@ -601,8 +601,8 @@ namespace PRIVARA.ViewModels
         {
             // The open case is flagged as changed before any branch runs, so even removing an
             // unsaved pool marks it.
-            CurrentCaseCl.Instance.Dirty = RecordStatus.DIRTY;
-            if (mt.Dirty == RecordStatus.NEW)
+            CurrentCaseCl.Instance.Dirty = RecordStatus.Change;
+            if (mt.Dirty == RecordStatus.Insert)
             {
                 WorkList.Remove(mt);
             }
@@ -611,7 +611,7 @@ namespace PRIVARA.ViewModels
                 // The pool is marked DELETED before it is removed, so the collection-changed
                 // handler does not treat it as NEW and purge it. This keeps it available for the
                 // save.
-                mt.Dirty = RecordStatus.DELETED;
+                mt.Dirty = RecordStatus.Delete;
                 WorkList.Remove(mt);
             }
         }

@@ -179,7 +179,7 @@ namespace PRIVARA.ViewModels
         if (_workStruc.ModelPhaseConfigurationId == value) { return; }
         _workStruc.ModelPhaseConfigurationId = value;
         RaisePropertyChanged("ModelPhaseConfigurationId");
-        Dirty = RecordStatus.Modified;
+        Dirty = RecordStatus.Change;
       }
     }
 
@@ -192,7 +192,7 @@ namespace PRIVARA.ViewModels
         _workStruc.CorpProductId = value;
         RaisePropertyChanged("CorpProductId");
         RaisePropertyChanged("Label");
-        Dirty = RecordStatus.Modified;
+        Dirty = RecordStatus.Change;
       }
     }
 
@@ -238,14 +238,14 @@ namespace PRIVARA.ViewModels
         RaisePropertyChanged("HistoryBasis");
         RaisePropertyChanged("IsEditFormulaButtonVisible");
         UpdateSha256Hash();
-        Dirty = RecordStatus.Modified;
+        Dirty = RecordStatus.Change;
         PhaseConfig?.ValidatePhaseConfig();
       }
     }
     public string HistoryBasisLabel
     {
       get { return _workStruc.HistoryBasisLabel; }
-      set { if (_workStruc.HistoryBasisLabel == value) { return; } _workStruc.HistoryBasisLabel = value; RaisePropertyChanged("HistoryBasisLabel"); Dirty = RecordStatus.Modified; }
+      set { if (_workStruc.HistoryBasisLabel == value) { return; } _workStruc.HistoryBasisLabel = value; RaisePropertyChanged("HistoryBasisLabel"); Dirty = RecordStatus.Change; }
     }
 
     public int ModelPhaseConfigProductsId
@@ -256,7 +256,7 @@ namespace PRIVARA.ViewModels
         if (_workStruc.ModelPhaseConfigProductsId == value) { return; }
         _workStruc.ModelPhaseConfigProductsId = value;
         RaisePropertyChanged("ModelPhaseConfigProductsId");
-        Dirty = RecordStatus.Modified;
+        Dirty = RecordStatus.Change;
       }
     }
     public int ProjectionBasis
@@ -269,14 +269,14 @@ namespace PRIVARA.ViewModels
         RaisePropertyChanged("ProjectionBasis");
         RaisePropertyChanged("IsEditFormulaButtonVisible");
         UpdateSha256Hash();
-        Dirty = RecordStatus.Modified;
+        Dirty = RecordStatus.Change;
         PhaseConfig?.ValidatePhaseConfig();
       }
     }
     public string ProjectionBasisLabel
     {
       get { return _workStruc.ProjectionBasisLabel; }
-      set { if (_workStruc.ProjectionBasisLabel == value) { return; } _workStruc.ProjectionBasisLabel = value; RaisePropertyChanged("ProjectionBasisLabel"); Dirty = RecordStatus.Modified; }
+      set { if (_workStruc.ProjectionBasisLabel == value) { return; } _workStruc.ProjectionBasisLabel = value; RaisePropertyChanged("ProjectionBasisLabel"); Dirty = RecordStatus.Change; }
     }
 
     public byte[] BinForm
@@ -476,12 +476,12 @@ namespace PRIVARA.ViewModels
         }
         // A formula already reset to PreSaveUnmodified is ignored, so saving it does not dirty the
         // parent again.
-        if (((IDirty)sender).Dirty == RecordStatus.PreSaveUnmodified)
+        if (((IDirty)sender).Dirty == RecordStatus.Clean)
         {
           return;
         }
       }
-      Dirty = RecordStatus.Modified;
+      Dirty = RecordStatus.Change;
       var struc = (ModelProductFormulaStruc)formula ?? new ModelProductFormulaStruc();
       var arg = new PhdEventArgs<List<ModelProductFormulaStruc>>("Updated", new List<ModelProductFormulaStruc> { struc });
       // Listeners receive a one-item list holding the changed formula's struct.
@@ -632,15 +632,15 @@ namespace PRIVARA.ViewModels
         for (var i = pList.Count - 1; i >= 0; i--)
         {
           var t = pList[i];
-          if (t.Dirty == RecordStatus.PreSaveUnmodified) { continue; }
+          if (t.Dirty == RecordStatus.Clean) { continue; }
           var ltirec = (ModelPhaseConfigProductsStruc)t;
 
           switch (t.Dirty)
           {
-            case RecordStatus.PreSaveNew:
+            case RecordStatus.Insert:
               ModelPhaseConfigProductsClass.ModelPhaseConfigProductsClassInstance.WorkList.Add(ltirec);
               break;
-            case RecordStatus.PreSaveDeleted:
+            case RecordStatus.Delete:
               pList.Remove(t);
               break;
           }
@@ -649,7 +649,7 @@ namespace PRIVARA.ViewModels
       }
       catch (Exception ex)
       {
-        LogCl.Instance.LogMsg(LogSubsysEnum.SvcPhaseConfig, LogLevelEnum.FatalError, 0, 0,
+        LogCl.Instance.LogMsg(LogSubsysEnum.Database, LogLevelEnum.Error, 0, 0,
           "ModelPhaseConfigProductsCl.Save", new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo(true));
 
       }
@@ -661,18 +661,18 @@ namespace PRIVARA.ViewModels
       {
         switch (Dirty)
         {
-          case RecordStatus.PreSaveModified:
+          case RecordStatus.Change:
             // setById returns the stored struct, which replaces the working copy so its status
             // becomes the new dirty state.
             _workStruc = ModelPhaseConfigProductsClass.ModelPhaseConfigProductsClassInstance.setById(_workStruc);
             _dirty = _workStruc.Status;
             break;
-          case RecordStatus.PreSaveNew:
+          case RecordStatus.Insert:
             ModelPhaseConfigProductsClass.ModelPhaseConfigProductsClassInstance.WorkList.Add(_workStruc);
             _workStruc = ModelPhaseConfigProductsClass.ModelPhaseConfigProductsClassInstance.setById(_workStruc);
             _dirty = _workStruc.Status;
             break;
-          case RecordStatus.PreSaveDeleted:
+          case RecordStatus.Delete:
             // A deleted row is removed by the instance returned from setById, then the deleted
             // list is cleared so it is not processed again.
             ModelPhaseConfigProductsClass.ModelPhaseConfigProductsClassInstance.WorkList.Remove(
@@ -687,7 +687,7 @@ namespace PRIVARA.ViewModels
       }
       catch (Exception ex)
       {
-        LogCl.Instance.LogMsg(LogSubsysEnum.SvcPhaseConfig, LogLevelEnum.FatalError, 0, 0,
+        LogCl.Instance.LogMsg(LogSubsysEnum.Database, LogLevelEnum.Error, 0, 0,
           "ModelPhaseConfigProductsCl.Save", new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo(true));
       }
     }

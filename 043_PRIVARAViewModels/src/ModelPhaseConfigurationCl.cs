@@ -40,7 +40,7 @@ namespace PRIVARA.ViewModels
             }
             _workStruc.ModelPhaseConfigurationId = value;
             RaisePropertyChanged(nameof(ModelPhaseConfigurationId));
-            Dirty = RecordStatus.Modified;
+            Dirty = RecordStatus.Change;
          }
       }
 
@@ -58,7 +58,7 @@ namespace PRIVARA.ViewModels
             }
             _workStruc.IsDefault = value;
             RaisePropertyChanged(nameof(IsDefault));
-            Dirty = RecordStatus.Modified;
+            Dirty = RecordStatus.Change;
          }
       }
 
@@ -93,7 +93,7 @@ namespace PRIVARA.ViewModels
             {
                _workStruc.Label = val;
                RaisePropertyChanged(nameof(Label));
-               Dirty = RecordStatus.Modified;
+               Dirty = RecordStatus.Change;
                Save();
             }
          }
@@ -113,7 +113,7 @@ namespace PRIVARA.ViewModels
             }
             _workStruc.MajorLabel = value;
             RaisePropertyChanged(nameof(MajorLabel));
-            Dirty = RecordStatus.Modified;
+            Dirty = RecordStatus.Change;
          }
       }
 
@@ -131,7 +131,7 @@ namespace PRIVARA.ViewModels
             }
             _workStruc.MajorPhaseId = value;
             RaisePropertyChanged(nameof(MajorPhaseId));
-            Dirty = RecordStatus.Modified;
+            Dirty = RecordStatus.Change;
          }
       }
 
@@ -149,7 +149,7 @@ namespace PRIVARA.ViewModels
             }
             _workStruc.MinorLabel = value;
             RaisePropertyChanged(nameof(MinorLabel));
-            Dirty = RecordStatus.Modified;
+            Dirty = RecordStatus.Change;
          }
       }
 
@@ -167,7 +167,7 @@ namespace PRIVARA.ViewModels
             }
             _workStruc.MinorPhaseId = value;
             RaisePropertyChanged(nameof(MinorPhaseId));
-            Dirty = RecordStatus.Modified;
+            Dirty = RecordStatus.Change;
          }
       }
 
@@ -228,7 +228,7 @@ namespace PRIVARA.ViewModels
             ValidatePhaseConfig();
 
             RaisePropertyChanged(nameof(PhaseAttribute));
-            Dirty = RecordStatus.Modified;
+            Dirty = RecordStatus.Change;
          }
 
       }
@@ -344,7 +344,7 @@ namespace PRIVARA.ViewModels
                         // flagged New and the save inserts it.
                         if (p.ModelPhaseConfigProductsId <= 0)
                         {
-                           p.Status = RecordStatus.New;
+                           p.Status = RecordStatus.Insert;
                         }
                         _workStruc.Products.Add(p);
                      }
@@ -369,7 +369,7 @@ namespace PRIVARA.ViewModels
                      {
                         var p = (ModelPhaseConfigProductsStruc)prod;
                         // The row is flagged Deleted before it is removed from the struct list.
-                        p.Status = RecordStatus.Deleted;
+                        p.Status = RecordStatus.Delete;
                         _workStruc.Products.Remove(p);
                      }
                   }
@@ -465,11 +465,11 @@ namespace PRIVARA.ViewModels
          {
             // The live collection is checked first. The struct list is used only while the
             // collection has not been built.
-            return _products.Any(x => x.CorpProductId == productId && !(x.Dirty == RecordStatus.Deleted));
+            return _products.Any(x => x.CorpProductId == productId && !(x.Dirty == RecordStatus.Delete));
          }
 
          return _workStruc.Products != null
-            && _workStruc.Products.Any(x => x.CorpProductId == productId && !(x.Status == RecordStatus.Deleted));
+            && _workStruc.Products.Any(x => x.CorpProductId == productId && !(x.Status == RecordStatus.Delete));
       }
       #endregion
 
@@ -601,14 +601,14 @@ namespace PRIVARA.ViewModels
                switch (p.Dirty)
                {
                   //Modified
-                  case RecordStatus.Modified:
+                  case RecordStatus.Change:
                      break;
                   //New
-                  case RecordStatus.New:
+                  case RecordStatus.Insert:
                      ModelPhaseConfigurationClass.ModelPhaseConfigurationClassInstance.WorkList.Add(ws);
                      break;
                   //Deleted
-                  case RecordStatus.Deleted:
+                  case RecordStatus.Delete:
                      pList.Remove(p);
                      break;
                }
@@ -634,14 +634,14 @@ namespace PRIVARA.ViewModels
          {
             switch (Dirty)
             {
-               case RecordStatus.New:
+               case RecordStatus.Insert:
                   ModelPhaseConfigurationClass.ModelPhaseConfigurationClassInstance.WorkList.Add(_workStruc);
                   // setById returns the stored struct, which replaces the local one. The status is
                   // then copied straight into _dirty, so the Dirty setter is not used.
                   _workStruc = ModelPhaseConfigurationClass.ModelPhaseConfigurationClassInstance.setById(_workStruc);
                   _dirty = _workStruc.Status;
                   break;
-               case RecordStatus.Deleted:
+               case RecordStatus.Delete:
                   ModelPhaseConfigurationClass.ModelPhaseConfigurationClassInstance.WorkList.Remove(
                      ModelPhaseConfigurationClass.ModelPhaseConfigurationClassInstance.setById(_workStruc));
                   // Clears DeletedList right after the removal, so the delete is not queued for a
@@ -650,7 +650,7 @@ namespace PRIVARA.ViewModels
                   _workStruc = ModelPhaseConfigurationClass.ModelPhaseConfigurationClassInstance.setById(_workStruc);
                   _dirty = _workStruc.Status;
                   break;
-               case RecordStatus.Modified:
+               case RecordStatus.Change:
                   _workStruc = ModelPhaseConfigurationClass.ModelPhaseConfigurationClassInstance.setById(_workStruc);
                   _dirty = _workStruc.Status;
                   break;
@@ -660,7 +660,7 @@ namespace PRIVARA.ViewModels
          catch (Exception e)
          {
             LogCl.Instance.LogMsg(
-               LogSubsysEnum.Common, LogLevelEnum.Error,
+               LogSubsysEnum.GUI, LogLevelEnum.Error,
                0,
                0, "ModelPhaseConfigurationCl.Save",
                new StackFrame(0, true).GetFileLineNumber(), e.ExceptionInfo(true));
@@ -764,7 +764,7 @@ namespace PRIVARA.ViewModels
                break;
             default:
                // Any other product edit is saved on that product right away, on its own.
-               selectedProduct.Dirty = RecordStatus.Modified;
+               selectedProduct.Dirty = RecordStatus.Change;
                selectedProduct.Save();
                break;
          }
@@ -1003,7 +1003,7 @@ namespace PRIVARA.ViewModels
 
       internal void UpdateSha256Hash()
       {
-         _workStruc.Status = RecordStatus.Modified;
+         _workStruc.Status = RecordStatus.Change;
          _workStruc.UpdateSha256Hash();
       }
    }

@@ -107,7 +107,7 @@ namespace PRIVARA.ViewModels
             get
             {
                 // True when any setup is inserted, changed or deleted but not saved yet.
-                return this.WorkList.Where(o => o.Dirty != RecordStatus.NoChange).Any();
+                return this.WorkList.Where(o => o.Dirty != RecordStatus.Clean).Any();
             }
         }
 
@@ -166,7 +166,7 @@ namespace PRIVARA.ViewModels
 
             ModelPhaseConfigProductsCl descriptor = new ModelPhaseConfigProductsCl
             {
-                Dirty = RecordStatus.Inserted,
+                Dirty = RecordStatus.Insert,
                 CorpProductId = product.CorpProductId,
                 ModelPhaseConfigurationId = phaseConfig.ModelPhaseConfigurationId,
                 IsMajorPhase = product.CorpProductId == phaseConfig.MajorPhaseId,
@@ -229,7 +229,7 @@ namespace PRIVARA.ViewModels
                 phaseConfig.Products.Remove(product);
             }
 
-            product.Dirty = RecordStatus.Deleted;
+            product.Dirty = RecordStatus.Delete;
             product.Save();
 
             PHD.EcoEngine.CaseEco.Instance.UpdateCorpProduct(product.CorpProductId, product.typeOf, product.Correctedlabel, PHD.EcoEngine.ActionType.Update);
@@ -251,7 +251,7 @@ namespace PRIVARA.ViewModels
                 {
                     phaseConfig.Products.Remove(product);
 
-                    product.Dirty = RecordStatus.Deleted;
+                    product.Dirty = RecordStatus.Delete;
                     product.Save();
 
                     // The engine is told of each removed product at once, inside the loop, not
@@ -305,7 +305,7 @@ namespace PRIVARA.ViewModels
                 _showDeleteConfirmation = !dontShow;
             }
 
-            obj.Dirty = RecordStatus.Deleted;
+            obj.Dirty = RecordStatus.Delete;
             obj.Save();
 
             WorkList.Remove(obj);
@@ -351,7 +351,7 @@ namespace PRIVARA.ViewModels
             // then runs without the removed items.
             foreach (ModelPhaseConfigurationCl item in items)
             {
-                item.Dirty = RecordStatus.Deleted;
+                item.Dirty = RecordStatus.Delete;
                 item.Save();
 
                 WorkList.Remove(item);
@@ -372,7 +372,7 @@ namespace PRIVARA.ViewModels
             string selectedItem = StringExtensions.GetUniqueLabel(nextStr, this.WorkList.Select(s => s.Label), "_{0}", 60);
             ModelPhaseConfigurationCl newPhaseConfig = new ModelPhaseConfigurationCl
             {
-                Dirty = RecordStatus.Inserted,
+                Dirty = RecordStatus.Insert,
                 Label = selectedItem
             };
 
@@ -386,7 +386,7 @@ namespace PRIVARA.ViewModels
 
                 ModelPhaseConfigProductsCl descriptor = new ModelPhaseConfigProductsCl()
                 {
-                    Dirty = RecordStatus.Inserted,
+                    Dirty = RecordStatus.Insert,
                     ModelPhaseConfigurationId = newPhaseConfig.ModelPhaseConfigurationId,
                     CorpProductId = i,
                     ProjectionBasis = (int)LabelProjectionBasisEnum.Sold,
@@ -437,7 +437,7 @@ namespace PRIVARA.ViewModels
             nextStr = StringExtensions.GetUniqueLabel(nextStr, this.WorkList.Select(s => s.Label), ModelPhaseConfigurationViewModel._copyPhaseConfigFormatString, 60);
             ModelPhaseConfigurationCl newPhaseConfig = new ModelPhaseConfigurationCl
             {
-                Dirty = RecordStatus.Inserted,
+                Dirty = RecordStatus.Insert,
                 Label = nextStr,
                 MajorPhaseId = savedItem.MajorPhaseId,
                 MinorPhaseId = savedItem.MinorPhaseId,
@@ -450,7 +450,7 @@ namespace PRIVARA.ViewModels
 
                 ModelPhaseConfigProductsCl descriptor = new ModelPhaseConfigProductsCl()
                 {
-                    Dirty = RecordStatus.Inserted,
+                    Dirty = RecordStatus.Insert,
                     ModelPhaseConfigurationId = newPhaseConfig.ModelPhaseConfigurationId,
                     CorpProductId = product.CorpProductId,
                     ProjectionBasis = product.ProjectionBasis,
@@ -468,7 +468,7 @@ namespace PRIVARA.ViewModels
                     // ModelPhaseConfigProductsId is taken from the source formula.
                     var price = new ModelProductFormulaCl()
                     {
-                        Dirty = RecordStatus.Inserted,
+                        Dirty = RecordStatus.Insert,
                         Formula = productFormula.Formula,
                         XmlForm = productFormula.XmlForm,
                         BinForm = productFormula.BinForm,
@@ -617,7 +617,7 @@ namespace PRIVARA.ViewModels
             {
                 if (this._selectedItem != null)
                 {
-                    if (this._selectedItem.Dirty != RecordStatus.NoChange)
+                    if (this._selectedItem.Dirty != RecordStatus.Clean)
                     {
                         this._selectedItem.Save();
                     }

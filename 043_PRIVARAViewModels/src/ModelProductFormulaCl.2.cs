@@ -44,14 +44,14 @@ namespace PRIVARA.ViewModels {
 				if (ModelProductFormulaClass.ModelProductFormulaClassInstance.WorkList.Count <= 0) {
 					// With no stored record this one stays Added; the Dirty setter then keeps it
 					// Added.
-					_workStruc.Status = RecordStatus.Added;
+					_workStruc.Status = RecordStatus.Insert;
 				}
 				ModelPhaseConfigProductsId = pModelPhaseConfigProductsId;
 				// Takes the first stored record for this product; marking it Valid keeps the load
 				// from counting as an edit.
 				foreach (ModelProductFormulaStruc modelProductFormulaStruc in ModelProductFormulaClass.ModelProductFormulaClassInstance.WorkList.Where(workClass => workClass.ModelPhaseConfigProductsId == pModelPhaseConfigProductsId)) {
 					_workStruc = modelProductFormulaStruc;
-					Dirty = RecordStatus.Valid;
+					Dirty = RecordStatus.Clean;
 					break;
 				}
 				// The formula text comes from the economics engine and is set while loading, so it
@@ -78,7 +78,7 @@ namespace PRIVARA.ViewModels {
 				if (_workStruc.XMLForm == value) {return;}
 				_workStruc.XMLForm = value;
 				RaisePropertyChanged("XmlForm");					
-				Dirty = RecordStatus.Updated;
+				Dirty = RecordStatus.Change;
 				// The phase configuration hash is refreshed because the compiled form it covers
 				// has changed.
 				PhaseConfig?.UpdateSha256Hash();
@@ -137,7 +137,7 @@ namespace PRIVARA.ViewModels {
 				_workStruc.BinForm = value;
 				// Every assignment marks the record changed, even when the same bytes are set
 				// again.
-				base.Dirty = RecordStatus.Updated;
+				base.Dirty = RecordStatus.Change;
 				Dirty = base.Dirty;
 			}
 		}

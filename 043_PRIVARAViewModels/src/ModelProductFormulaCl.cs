@@ -36,7 +36,7 @@ namespace PRIVARA.ViewModels {
 				if (_workStruc.ModelProductFormulaId == value) {return;}
 				_workStruc.ModelProductFormulaId = value;
 				RaisePropertyChanged(nameof(ModelProductFormulaId));
-				Dirty = RecordStatus.Updated;
+				Dirty = RecordStatus.Change;
 			}
 		}
 
@@ -46,7 +46,7 @@ namespace PRIVARA.ViewModels {
 				if (_workStruc.ModelPhaseConfigProductsId == value) {return;}
 				_workStruc.ModelPhaseConfigProductsId = value;
 				RaisePropertyChanged(nameof(ModelPhaseConfigProductsId));
-				Dirty = RecordStatus.Updated;
+				Dirty = RecordStatus.Change;
 			}
 		}
 
@@ -65,7 +65,7 @@ namespace PRIVARA.ViewModels {
 				if (Loading > 0) {return;}
 				if (oldVal) {return;}
 				if (String.IsNullOrEmpty(value)) {return;}
-				base.Dirty = RecordStatus.Updated;
+				base.Dirty = RecordStatus.Change;
 				_workStruc.Status = base.Dirty;
 			}
 		}
@@ -76,7 +76,7 @@ namespace PRIVARA.ViewModels {
 			set {
 				// An Added record stays Added until it is set Valid, so later edits cannot turn a
 				// new record into an Updated one.
-				if (_workStruc.Status == RecordStatus.Added && value != RecordStatus.Valid) {return;}
+				if (_workStruc.Status == RecordStatus.Insert && value != RecordStatus.Clean) {return;}
 				base.Dirty = value;
 				_workStruc.Status = base.Dirty;
 			}
@@ -108,12 +108,12 @@ namespace PRIVARA.ViewModels {
 				foreach (var pdbStruct in TblStruct.Corp.ModelProductFormulaClass.ModelProductFormulaClassInstance.WorkList) {
 					var cl = (ModelProductFormulaCl)pdbStruct;
 					// Marked Valid after the cast so loading does not count as an edit.
-					cl.Dirty = RecordStatus.Valid;
+					cl.Dirty = RecordStatus.Clean;
 					pList.Add(cl);
 				}
 			} catch (System.Exception ex) {
 				// An error is logged with this method name and the current source line.
-				LogCl.Instance.LogMsg(LogSubsysEnum.Gui, LogLevelEnum.Error, 0, 0, "ModelProductFormulaCl.LoadList", new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
+				LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "ModelProductFormulaCl.LoadList", new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
 			} finally {
 	            DecLoading();
 			}
@@ -129,15 +129,15 @@ namespace PRIVARA.ViewModels {
 				// Walks backwards so removing a Deleted entry keeps the remaining indexes valid.
 				for (int i = pList.Count - 1; i >= 0; i--) {
 					ModelProductFormulaCl b = pList[i];
-					if (b.Dirty == RecordStatus.Valid) {continue;}
+					if (b.Dirty == RecordStatus.Clean) {continue;}
 					var workClass = (TblStruct.Corp.ModelProductFormulaStruc)b;
 					switch (b.Dirty) {
-						case RecordStatus.Added:
+						case RecordStatus.Insert:
 							// Only Added records go to the store here; Updated ones are passed to
 							// setAll without an explicit write.
 							TblStruct.Corp.ModelProductFormulaClass.ModelProductFormulaClassInstance.WorkList.Add(workClass);
 							break;
-						case RecordStatus.Deleted:
+						case RecordStatus.Delete:
 							pList.Remove(b);
 							break;
 					}
@@ -145,7 +145,7 @@ namespace PRIVARA.ViewModels {
 					TblStruct.Corp.ModelProductFormulaClass.ModelProductFormulaClassInstance.setAll();
 				}
 			} catch (System.Exception ex) {
-				LogCl.Instance.LogMsg(LogSubsysEnum.Gui, LogLevelEnum.Error, 0, 0, "ModelProductFormulaCl.Save", new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
+				LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "ModelProductFormulaCl.Save", new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
 			}
         }
 
@@ -154,17 +154,17 @@ namespace PRIVARA.ViewModels {
 				// The status is read before setById replaces the record, so the switch below acts
 				// on the status the user saw.
 				var status = Dirty;
-				if (status != RecordStatus.Valid) {
+				if (status != RecordStatus.Clean) {
 					// An id of zero or less means the record was never stored, so it is forced to
 					// Added.
-					if (_workStruc.ModelProductFormulaId <= 0) { _workStruc.Status = RecordStatus.Added; }
+					if (_workStruc.ModelProductFormulaId <= 0) { _workStruc.Status = RecordStatus.Insert; }
 					_workStruc = TblStruct.Corp.ModelProductFormulaClass.ModelProductFormulaClassInstance.setById(_workStruc);
 				}
 				switch (status) {
-					case RecordStatus.Added:
+					case RecordStatus.Insert:
 						TblStruct.Corp.ModelProductFormulaClass.ModelProductFormulaClassInstance.WorkList.Add(_workStruc);
 						break;
-					case RecordStatus.Deleted:
+					case RecordStatus.Delete:
 						TblStruct.Corp.ModelProductFormulaClass.ModelProductFormulaClassInstance.WorkList.Remove(_workStruc);
 						// DeletedList is cleared right after Remove so the entry is not processed
 						// again later.
@@ -175,11 +175,11 @@ namespace PRIVARA.ViewModels {
 				// every formula save, even when nothing changed.
 				if (PhaseConfig != null) {
 					((TblStruct.Corp.ModelPhaseConfigurationStruc)PhaseConfig).UpdateSha256Hash();
-					((TblStruct.Corp.ModelPhaseConfigurationStruc)PhaseConfig).Status = RecordStatus.Updated;
+					((TblStruct.Corp.ModelPhaseConfigurationStruc)PhaseConfig).Status = RecordStatus.Change;
 					PhaseConfig.Save();
 				}
 			} catch (Exception ex) {
-					LogCl.Instance.LogMsg(LogSubsysEnum.Gui, LogLevelEnum.Error, 0, 0, "ModelProductFormulaCl.Save", new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
+					LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "ModelProductFormulaCl.Save", new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
 			}
         }
         /// <summary>

@@ -37,7 +37,7 @@ namespace PRIVARA.ViewModels
             {
                 if (this._workStruc.ModelTrancheId == value) return;
                 this._workStruc.ModelTrancheId = value;
-                this.Dirty = RecordStatus.MODIFIED;
+                this.Dirty = RecordStatus.Change;
                 this.RaisePropertyChanged(nameof(this.ModelTrancheId));
             }
         }
@@ -51,7 +51,7 @@ namespace PRIVARA.ViewModels
                 string newValue = value.Replace(" ", "_");  // no spaces in called name
                 if (this._workStruc.Label == newValue) return;
                 this._workStruc.Label = newValue;
-                this.Dirty = RecordStatus.MODIFIED;
+                this.Dirty = RecordStatus.Change;
                 this.RaisePropertyChanged(nameof(this.Label));
             }
         }
@@ -66,7 +66,7 @@ namespace PRIVARA.ViewModels
             {
                 if (_workStruc.ModelCashTemplateId == value) return;
                 _workStruc.ModelCashTemplateId = value;
-                Dirty = RecordStatus.MODIFIED;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged(nameof(ModelCashTemplateId));
             }
         }
@@ -143,13 +143,13 @@ namespace PRIVARA.ViewModels
         /// </summary>
         public void DeleteSegment(ModelTrancheSegmentCl segment)
         {
-            this.Dirty = RecordStatus.MODIFIED;                         // parent edited
-            segment.Dirty = RecordStatus.PHYSICALLY_DELETED;            // delete child only
+            this.Dirty = RecordStatus.Change;                         // parent edited
+            segment.Dirty = RecordStatus.Delete;            // delete child only
             this.Save();
             this._workStruc.TrancheSegments.Remove((ModelTrancheSegmentStruc)segment);         // remove local reference
             if (!EcoEngine.CaseEco.Instance.UpdateTemplateTranches(this._workStruc, EcoEngine.ActionType.MODIFY))
             {
-                LOG.Instance.GuiLogError(EcoEngine.CaseEco.Instance.LastError, true, LogSubsysEnum.CEL, LogLevelEnum.PROGRAMMER, 0, 0, nameof(DeleteSegment));
+                LOG.Instance.GuiLogError(EcoEngine.CaseEco.Instance.LastError, true, LogSubsysEnum.EcoEngine, LogLevelEnum.Debug, 0, 0, nameof(DeleteSegment));
             }
         }
         protected override void Dispose(bool native)
@@ -166,12 +166,12 @@ namespace PRIVARA.ViewModels
             var ndx = new ModelTrancheSegmentStruc
             {
                 ModelTrancheId = ModelTrancheId,
-                Status = RecordStatus.NEW
+                Status = RecordStatus.Insert
             };
             _workStruc.TrancheSegments.Add(ndx);
             var newSeg = (ModelTrancheSegmentCl)ndx;
             newSeg.Tranche = this;
-            Dirty = RecordStatus.MODIFIED;
+            Dirty = RecordStatus.Change;
             Segments.Add(newSeg);
             this.Save();
         }
@@ -215,11 +215,11 @@ namespace PRIVARA.ViewModels
                 || e.PropertyName == "BaseClass") return;
             if (!(sender is ModelTrancheSegmentCl seg)) return;
             if (seg.Tranche is null) return;
-            seg.Tranche.Dirty = RecordStatus.MODIFIED;
+            seg.Tranche.Dirty = RecordStatus.Change;
             seg.Tranche.Save();
             if (!EcoEngine.CaseEco.Instance.UpdateTemplateTranches(seg.Tranche._workStruc, EcoEngine.ActionType.MODIFY))
             {
-                LOG.Instance.GuiLogError(EcoEngine.CaseEco.Instance.LastError, true, LogSubsysEnum.CEL, LogLevelEnum.PROGRAMMER, 0, 0, nameof(SegListChanged));
+                LOG.Instance.GuiLogError(EcoEngine.CaseEco.Instance.LastError, true, LogSubsysEnum.EcoEngine, LogLevelEnum.Debug, 0, 0, nameof(SegListChanged));
             }
         }
         /// <summary>
@@ -252,7 +252,7 @@ namespace PRIVARA.ViewModels
                 {
                     newSeg.Sequence = ++nextSeq;
                     newSeg.ModelTrancheSegmentId = newSeg.Sequence * -1;
-                    newSeg.Dirty = RecordStatus.NEW;
+                    newSeg.Dirty = RecordStatus.Insert;
                     newSeg.Tranche = seg.Tranche;
                     newSeg.ModelTrancheId = seg.ModelTrancheId;
                     seg.Tranche._workStruc.TrancheSegments.Add((ModelTrancheSegmentStruc)newSeg);
@@ -284,7 +284,7 @@ namespace PRIVARA.ViewModels
                     .Select(workClass => (ModelTrancheCl)workClass))
                 {
                     x.ParentTrancheVm = this.ParentTrancheVm;
-                    x.Dirty = RecordStatus.NOCHANGE;
+                    x.Dirty = RecordStatus.Clean;
                     pList.Add(x);
                 }
             }
@@ -349,10 +349,10 @@ namespace PRIVARA.ViewModels
                     {
                         ModelTrancheClass.ModelTrancheClassInstance.WorkList.Add((ModelTrancheStruc)pExc);
                     }
-                    if (pExc.Dirty == RecordStatus.PHYSICALLY_DELETED)
+                    if (pExc.Dirty == RecordStatus.Delete)
                     {
                         if (ModelTrancheClass.ModelTrancheClassInstance.WorkList[
-                            ModelTrancheClass.ModelTrancheClassInstance.WorkList.IndexOf((ModelTrancheStruc)pExc)].Status == RecordStatus.NEW)
+                            ModelTrancheClass.ModelTrancheClassInstance.WorkList.IndexOf((ModelTrancheStruc)pExc)].Status == RecordStatus.Insert)
                         {
                             ModelTrancheClass.ModelTrancheClassInstance.WorkList.Remove(
                                 ModelTrancheClass.ModelTrancheClassInstance.WorkList[
@@ -382,7 +382,7 @@ namespace PRIVARA.ViewModels
 
                 switch (Dirty)
                 {
-                    case RecordStatus.NEW:
+                    case RecordStatus.Insert:
                         {
                             ModelTrancheClass.ModelTrancheClassInstance.WorkList.Add(workStruc);
 
@@ -394,14 +394,14 @@ namespace PRIVARA.ViewModels
 
                             break;
                         }
-                    case RecordStatus.PHYSICALLY_DELETED:
+                    case RecordStatus.Delete:
                         {
                             ModelTrancheClass.ModelTrancheClassInstance.WorkList.Remove(ModelTrancheClass.ModelTrancheClassInstance.setById(workStruc));
                             ModelTrancheClass.ModelTrancheClassInstance.WorkList.DeletedList.Clear();
                             break;
                         }
                 }
-                if (Dirty != RecordStatus.NOCHANGE)
+                if (Dirty != RecordStatus.Clean)
                 {
                     _workStruc = ModelTrancheClass.ModelTrancheClassInstance.setById((ModelTrancheStruc)this);
                     // Clearing raises a collection change that is not an Add, so the add handler
@@ -459,7 +459,7 @@ namespace PRIVARA.ViewModels
         }
         public void RemoveTranche(ModelTrancheCl pTranche)
         {
-            if (pTranche.Dirty == RecordStatus.NEW)
+            if (pTranche.Dirty == RecordStatus.Insert)
             {
                 ModelTrancheClass.ModelTrancheClassInstance.WorkList.Remove(_workStruc);
             }
@@ -475,14 +475,14 @@ namespace PRIVARA.ViewModels
             {
                 ParentTrancheVm.SelectedTranche = null;
             }
-            if (Dirty == RecordStatus.NEW)
+            if (Dirty == RecordStatus.Insert)
             {
                 ParentTrancheVm.WorkList.Remove(this);
                 ModelTrancheClass.ModelTrancheClassInstance.WorkList.Remove(_workStruc);
             }
             else
             {
-                Dirty = RecordStatus.PHYSICALLY_DELETED;
+                Dirty = RecordStatus.Delete;
                 ParentTrancheVm.WorkList.Remove(this);
             }
             this.Save();
@@ -501,7 +501,7 @@ namespace PRIVARA.ViewModels
             {
                 ModelTrancheId = (ModelTrancheClass.ModelTrancheClassInstance.LastAutoInc + 1) * (-1),
                 Label = label,
-                Status = RecordStatus.NEW,
+                Status = RecordStatus.Insert,
                 ModelCashTemplateId = modelCashTemplateId,
                 TrancheSegments = new phdBaseListCl<ModelTrancheSegmentStruc>()
             };
@@ -516,7 +516,7 @@ namespace PRIVARA.ViewModels
                 Sequence = 0,
                 Threshold = 0,
                 Value = 0,
-                Status = RecordStatus.NEW
+                Status = RecordStatus.Insert
             };
             ndx.TrancheSegments.Add(newSeg);
             // Segments property follows

@@ -27,7 +27,7 @@ namespace PRIVARA.ViewModels
         {
             get
             {
-                return WorkList.Where(o => o.Dirty != RecordStatus.Pristine).Any();
+                return WorkList.Where(o => o.Dirty != RecordStatus.Clean).Any();
             }
         }
         #endregion
@@ -114,7 +114,7 @@ namespace PRIVARA.ViewModels
                     foreach (var t in e.OldItems)
                     {
                         var model = t as ModelTrancheCl;
-                        if (model != null && model.Dirty == RecordStatus.Add)
+                        if (model != null && model.Dirty == RecordStatus.Insert)
                         {
                             CurrentCaseCl.Instance.ModelTrancheList.WorkList.Remove(model);
                             ModelTrancheClass.ModelTrancheClassInstance.WorkList.Remove((ModelTrancheStruc)model);
@@ -153,7 +153,7 @@ namespace PRIVARA.ViewModels
         {
             return new SortableObservableCollection<ModelTrancheCl>(from x in WorkList
                                                                     where x.ModelCashTemplateId == pModelTemplateId
-                                                                    && x.Dirty != RecordStatus.PendingDelete
+                                                                    && x.Dirty != RecordStatus.Delete
                                                                     select x);
         }
 
@@ -230,11 +230,11 @@ namespace PRIVARA.ViewModels
             if (SelectedTranche == mt)
                 SelectedTranche = null;
             mt.ParentTrancheVm = null;
-            if (mt.Dirty == RecordStatus.Add)
+            if (mt.Dirty == RecordStatus.Insert)
                 WorkList.Remove(mt);
             else
             {
-                mt.Dirty = RecordStatus.PendingDelete;
+                mt.Dirty = RecordStatus.Delete;
                 WorkList.Remove(mt);
             }
             mt.Save();
@@ -301,7 +301,7 @@ namespace PRIVARA.ViewModels
             {
                 if (_workStruc.ModelTrancheSegmentId == value) return;
                 _workStruc.ModelTrancheSegmentId = value;
-                Dirty = RecordStatus.Dirty;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("ModelTrancheSegmentId");
             }
         }
@@ -322,7 +322,7 @@ namespace PRIVARA.ViewModels
             {
                 if (_workStruc.ModelTrancheId == value) return;
                 _workStruc.ModelTrancheId = value;
-                Dirty = RecordStatus.Dirty;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("ModelTrancheId");
             }
         }
@@ -343,7 +343,7 @@ namespace PRIVARA.ViewModels
             {
                 if (_workStruc.Sequence == value) return;
                 _workStruc.Sequence = value;
-                Dirty = RecordStatus.Dirty;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("Sequence");
             }
         }
@@ -401,7 +401,7 @@ namespace PRIVARA.ViewModels
                 }
                 if (Utils.NumberEquals(_workStruc.Threshold, value, 1e-12)) return;
                 _workStruc.Threshold = value;
-                Dirty = RecordStatus.Dirty;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("Threshold");
             }
         }
@@ -468,7 +468,7 @@ namespace PRIVARA.ViewModels
 
                 if (Utils.NumberEquals(_workStruc.Value, value, 1e-12)) return;
                 _workStruc.Value = value;
-                Dirty = RecordStatus.Dirty;
+                Dirty = RecordStatus.Change;
                 RaisePropertyChanged("Value");
             }
         }
@@ -530,7 +530,7 @@ namespace PRIVARA.ViewModels
                     (workClass => (ModelTrancheSegmentCl)workClass)))
                 {
                     o.Tranche = Tranche;
-                    o.Dirty = RecordStatus.Pristine;
+                    o.Dirty = RecordStatus.Clean;
                     pList.Add(o);
                 }
 
@@ -558,7 +558,7 @@ namespace PRIVARA.ViewModels
                     (pId => pId.ModelTrancheId == pTranche.ModelTrancheId)))
                 {
                     o.Tranche = pTranche;
-                    o.Dirty = RecordStatus.Pristine;
+                    o.Dirty = RecordStatus.Clean;
                     pList.Add(o);
                 }
             }
@@ -579,14 +579,14 @@ namespace PRIVARA.ViewModels
                 for (var i = pList.Count - 1; i >= 0; i--)
                 {
                     var o = pList[i];
-                    if (o.Dirty == RecordStatus.Pristine) continue;
+                    if (o.Dirty == RecordStatus.Clean) continue;
                     var dummy = (ModelTrancheSegmentStruc)o;
                     switch (o.Dirty)
                     {
-                        case RecordStatus.Add:
+                        case RecordStatus.Insert:
                             _workCl.WorkList.Add(dummy);
                             break;
-                        case RecordStatus.PendingDelete:
+                        case RecordStatus.Delete:
                             pList.Remove(o);
                             break;
                     }
@@ -606,15 +606,15 @@ namespace PRIVARA.ViewModels
                 var dummy = (ModelTrancheSegmentStruc)this;
                 switch (Dirty)
                 {
-                    case RecordStatus.Add:
+                    case RecordStatus.Insert:
                         _workCl.WorkList.Add(dummy);
                         break;
-                    case RecordStatus.PendingDelete:
+                    case RecordStatus.Delete:
                         _workCl.WorkList.Remove(_workCl.setById(dummy));
                         _workCl.WorkList.DeletedList.Clear();
                         break;
                 }
-                if (Dirty != RecordStatus.Pristine)
+                if (Dirty != RecordStatus.Clean)
                     _workCl.setAll();
             }
             catch (Exception ex)

@@ -56,7 +56,7 @@ namespace PRIVARA.ViewModels
                 ProductLabel = product.Label,
                 UnitLabel = string.Empty,
                 EquivValue = 1,
-                Status = RecordStatus.New
+                Status = RecordStatus.Insert
             };
 
             WorkList.Add(newStruct);
@@ -146,13 +146,13 @@ namespace PRIVARA.ViewModels
             {
                 // Only entries added since the last load are removed outright; saved ones are kept
                 // and marked Deleted so the deletion can still be persisted.
-                if(stru.Dirty == RecordStatus.New)
+                if(stru.Dirty == RecordStatus.Insert)
                 {
                     WorkList.Remove(stru);
                 }
                 else
                 {
-                    stru.Dirty = RecordStatus.Deleted;
+                    stru.Dirty = RecordStatus.Delete;
                     // The filter only runs again on a refresh, and marking an entry Deleted does
                     // not change the collection itself, so the refresh is what hides the row.
                     DataCollection.Refresh();
@@ -167,7 +167,7 @@ namespace PRIVARA.ViewModels
         {
             var product = item as OilEquivalenceCl;
 
-            return product != null && product.Dirty != RecordStatus.Deleted;
+            return product != null && product.Dirty != RecordStatus.Delete;
         }
 
         #endregion Functions

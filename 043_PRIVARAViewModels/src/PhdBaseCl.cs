@@ -62,15 +62,15 @@ namespace PRIVARA.ViewModels
                 {
                     // Added and Deleted are sticky: once set, ordinary assignments no longer
                     // overwrite them.
-                    if (_dirty != RecordStatus.Deleted && _dirty != RecordStatus.Added)
+                    if (_dirty != RecordStatus.Delete && _dirty != RecordStatus.Insert)
                     {
                         _dirty = value;
                     }
                     // A Deleted record returns to Clean only when assigned Added or Clean, so
                     // deleting an added record and then re-adding it cancels out.
-                    if (_dirty == RecordStatus.Deleted)
+                    if (_dirty == RecordStatus.Delete)
                     {
-                        if (value == RecordStatus.Added || value == RecordStatus.Clean)
+                        if (value == RecordStatus.Insert || value == RecordStatus.Clean)
                         {
                             _dirty = RecordStatus.Clean;
                         }
@@ -81,7 +81,7 @@ namespace PRIVARA.ViewModels
                     _dirty = RecordStatus.Clean;
                 }
 
-                if (value == RecordStatus.Dirty)
+                if (value == RecordStatus.Change)
                 {
                     _dirty = RecordStatus.Clean;
                 }
@@ -185,7 +185,7 @@ namespace PRIVARA.ViewModels
                 }
                 catch (Exception Ex)
                 {
-                    LogCl.Instance.LogMsg(LogSubsysEnum.ViewMdlBase, LogLevelEnum.LOG_ERROR, 0, 0, "PhdBaseCl.RaisePropertyChanged", (new StackFrame(0, true)).GetFileLineNumber(), Ex.Message);
+                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "PhdBaseCl.RaisePropertyChanged", (new StackFrame(0, true)).GetFileLineNumber(), Ex.Message);
                 }
             }
         }

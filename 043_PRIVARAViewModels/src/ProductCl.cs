@@ -33,7 +33,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.System, LogLevelEnum.Error, 0, 0, "ProductCl.ProductCl",
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "ProductCl.ProductCl",
                      new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
             }
         }
@@ -62,13 +62,13 @@ namespace PRIVARA.ViewModels
                     TypeOf = rec.TypeOf;
                     // Setting each property above marks the row Changed, so Dirty must be reset
                     // last or a freshly read row would be saved back.
-                    Dirty = RecordStatus.Original;
+                    Dirty = RecordStatus.Clean;
                     break;
                 }
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.System, LogLevelEnum.Error, 0, 0, "ProductCl.ProductCl",
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "ProductCl.ProductCl",
                      new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
             }
             finally
@@ -98,13 +98,13 @@ namespace PRIVARA.ViewModels
                     lProdCl.TypeOf = rec.TypeOf;
                     // Must follow the property sets, which each flip Dirty to Changed; otherwise
                     // every loaded row would look edited.
-                    lProdCl.Dirty = RecordStatus.Original;
+                    lProdCl.Dirty = RecordStatus.Clean;
                     pList.Add(lProdCl);
                 }
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.System, LogLevelEnum.Error, 0, 0, "ProductCl.LoadList",
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "ProductCl.LoadList",
                      new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
             }
             finally
@@ -132,14 +132,14 @@ namespace PRIVARA.ViewModels
                     lProdCl.DoNotDelete = rec.DoNotDelete;
                     lProdCl.Label = rec.Label.Trim();
                     lProdCl.TypeOf = rec.TypeOf;
-                    lProdCl.Dirty = RecordStatus.Original;
+                    lProdCl.Dirty = RecordStatus.Clean;
                     pList.Add(lProdCl);
                 }
             }
 
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.System, LogLevelEnum.Error, 0, 0, "ProductCl.LoadList",
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "ProductCl.LoadList",
                      new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
             }
             finally
@@ -169,11 +169,11 @@ namespace PRIVARA.ViewModels
                 for (int i = (pList.Count - 1); i >= 0; i--)
                 {
                     ProductCl lRow = pList[i];
-                    if (lRow.Dirty != RecordStatus.Original)
+                    if (lRow.Dirty != RecordStatus.Clean)
                     {
                         CorpProductStruc lRecord = new CorpProductStruc();
                         lRecord.CorpProductId = lRow.CorpProductId;
-                        if (lRow.Dirty == RecordStatus.Changed)
+                        if (lRow.Dirty == RecordStatus.Change)
                         {
                             // The indexer looks the record up by key; the id check below skips the
                             // copy when the lookup comes back with a different record.
@@ -183,11 +183,11 @@ namespace PRIVARA.ViewModels
                                 lRecord.DoNotDelete = lRow.DoNotDelete;
                                 lRecord.Label = lRow.Label.Trim();
                                 lRecord.TypeOf = lRow.TypeOf;
-                                lRecord.Status = RecordStatus.Changed;
+                                lRecord.Status = RecordStatus.Change;
                                 workCl.WorkList[lRecord] = lRecord;
                             }
                         }
-                        else if (lRow.Dirty == RecordStatus.New)
+                        else if (lRow.Dirty == RecordStatus.Insert)
                         {
                             // A New row is added to the work list as is, with its own id; nothing
                             // here checks whether that id already exists.
@@ -195,13 +195,13 @@ namespace PRIVARA.ViewModels
                             lRecord.DoNotDelete = lRow.DoNotDelete;
                             lRecord.Label = lRow.Label.Trim();
                             lRecord.TypeOf = lRow.TypeOf;
-                            lRecord.Status = RecordStatus.New;
+                            lRecord.Status = RecordStatus.Insert;
                             workCl.WorkList.Add(lRecord);
                         }
 
                         // A separate check rather than another else-if, so a Deleted row is
                         // handled after the Changed and New branches have been passed over.
-                        if (lRow.Dirty == RecordStatus.Deleted)
+                        if (lRow.Dirty == RecordStatus.Delete)
                         {
                             lRecord = workCl.WorkList[lRecord];
                             workCl.WorkList.Remove(lRecord);
@@ -212,7 +212,7 @@ namespace PRIVARA.ViewModels
 
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.System, LogLevelEnum.Error, 0, 0, "ProductCl.Update",
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "ProductCl.Update",
                      new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
             }
         }
@@ -228,7 +228,7 @@ namespace PRIVARA.ViewModels
                 for (int i = 0; i < workCl.WorkList.Count; i++)
                 {
                     CorpProductStruc lRecord = workCl.WorkList[i];
-                    if (lRecord.Status != RecordStatus.Original)
+                    if (lRecord.Status != RecordStatus.Clean)
                     {
                         // Only records whose status is not Original are written; the stored struct
                         // is replaced by what setById returns.
@@ -243,7 +243,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.System, LogLevelEnum.Error, 0, 0, "ProductCl.Save",
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "ProductCl.Save",
                      new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
             }
         }
@@ -261,7 +261,7 @@ namespace PRIVARA.ViewModels
                 if (_CorpProductId != value)
                 {
                     _CorpProductId = value;
-                    Dirty = RecordStatus.Changed;
+                    Dirty = RecordStatus.Change;
                     RaisePropertyChanged("CorpProductId");
                 }
             }
@@ -277,7 +277,7 @@ namespace PRIVARA.ViewModels
                 if (_DoNotDelete != value)
                 {
                     _DoNotDelete = value;
-                    Dirty = RecordStatus.Changed;
+                    Dirty = RecordStatus.Change;
                     RaisePropertyChanged("DoNotDelete");
                 }
             }
@@ -293,7 +293,7 @@ namespace PRIVARA.ViewModels
                 if (_Label != value)
                 {
                     _Label = value;
-                    Dirty = RecordStatus.Changed;
+                    Dirty = RecordStatus.Change;
                     RaisePropertyChanged("Label");
                 }
             }
@@ -309,7 +309,7 @@ namespace PRIVARA.ViewModels
                 if (_Notes != value)
                 {
                     _Notes = value;
-                    Dirty = RecordStatus.Changed;
+                    Dirty = RecordStatus.Change;
                     RaisePropertyChanged("Notes");
                 }
             }
@@ -325,7 +325,7 @@ namespace PRIVARA.ViewModels
                 if (_TypeOf != value)
                 {
                     _TypeOf = value;
-                    Dirty = RecordStatus.Changed;
+                    Dirty = RecordStatus.Change;
                     RaisePropertyChanged("TypeOf");
                 }
             }
@@ -341,7 +341,7 @@ namespace PRIVARA.ViewModels
                 if (_ProdType != value)
                 {
                     _ProdType = value;
-                    Dirty = RecordStatus.Changed;
+                    Dirty = RecordStatus.Change;
                     RaisePropertyChanged("ProdType");
                 }
             }

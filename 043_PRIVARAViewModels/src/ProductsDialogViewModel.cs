@@ -171,7 +171,7 @@ namespace PRIVARA.ViewModels
                 }
                 catch (Exception exc)
                 {
-                    LogCl.Instance.LogMsg(LogSubsysEnum.UI, LogLevelEnum.Error, 0, 0, "ProductsDialogViewModel.ApplyExecute", new StackFrame(0, true).GetFileLineNumber(), exc.ExceptionInfo(true));
+                    LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "ProductsDialogViewModel.ApplyExecute", new StackFrame(0, true).GetFileLineNumber(), exc.ExceptionInfo(true));
                 }
                 CorpProductViewModel.Instance.SelectedProduct = prevSelected;
                 DialogService.Instance.ShowMessage("The name must be unique and cannot match existing products, cash formulas, static variables or tokens.", "ERROR", false, null, null, PrivaraMessageBoxModes.Warning, null);

@@ -45,7 +45,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.ERROR, 0, 0, "ProductsFunc.UnitId", new StackFrame(0, (true)).GetFileLineNumber(), (ex).ExceptionInfo());
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "ProductsFunc.UnitId", new StackFrame(0, (true)).GetFileLineNumber(), (ex).ExceptionInfo());
             }
             return result;
         }
@@ -68,7 +68,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.ERROR, 0, 0, "ProductsFunc.UnitLabel", new StackFrame(0, (true)).GetFileLineNumber(), (ex).ExceptionInfo());
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "ProductsFunc.UnitLabel", new StackFrame(0, (true)).GetFileLineNumber(), (ex).ExceptionInfo());
             }
             return result;
         }
@@ -113,7 +113,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.ERROR, 0, 0, "ProductsFunc.BaseUnitId", new StackFrame(0, (true)).GetFileLineNumber(), (ex).ExceptionInfo());
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "ProductsFunc.BaseUnitId", new StackFrame(0, (true)).GetFileLineNumber(), (ex).ExceptionInfo());
             }
             return result;
         }
@@ -134,7 +134,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.ERROR, 0, 0, "ProductsFunc.BaseUnitIdGraph", new StackFrame(0, (true)).GetFileLineNumber(), (ex).ExceptionInfo());
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "ProductsFunc.BaseUnitIdGraph", new StackFrame(0, (true)).GetFileLineNumber(), (ex).ExceptionInfo());
             }
             return result;
         }
@@ -155,7 +155,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.ERROR, 0, 0, "ProductsFunc.BaseUnitLabel", new StackFrame(0, (true)).GetFileLineNumber(), (ex).ExceptionInfo());
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "ProductsFunc.BaseUnitLabel", new StackFrame(0, (true)).GetFileLineNumber(), (ex).ExceptionInfo());
             }
             // The label fields may be null, so null collapses to an empty string here.
             return result ?? "";
@@ -194,7 +194,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.ERROR, 0, 0, "ProductsFunc.BaseUnitLabel", new StackFrame(0, (true)).GetFileLineNumber(), (ex).ExceptionInfo());
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "ProductsFunc.BaseUnitLabel", new StackFrame(0, (true)).GetFileLineNumber(), (ex).ExceptionInfo());
             }
             // Callers get an empty string rather than null when the chosen label field is null.
             return result ?? "";
@@ -213,7 +213,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.ERROR, 0, 0, "ProductsFunc.NUnitLabel", new StackFrame(0, (true)).GetFileLineNumber(), (ex).ExceptionInfo());
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "ProductsFunc.NUnitLabel", new StackFrame(0, (true)).GetFileLineNumber(), (ex).ExceptionInfo());
             }
             return result;
         }
@@ -231,7 +231,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.ERROR, 0, 0, "ProductsFunc.NUnitId", new StackFrame(0, (true)).GetFileLineNumber(), (ex).ExceptionInfo());
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "ProductsFunc.NUnitId", new StackFrame(0, (true)).GetFileLineNumber(), (ex).ExceptionInfo());
             }
             return result;
         }
@@ -249,7 +249,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.ERROR, 0, 0, "ProductsFunc.DUnitLabel", new StackFrame(0, (true)).GetFileLineNumber(), (ex).ExceptionInfo());
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "ProductsFunc.DUnitLabel", new StackFrame(0, (true)).GetFileLineNumber(), (ex).ExceptionInfo());
             }
             return result;
         }
@@ -267,7 +267,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.ERROR, 0, 0, "ProductsFunc.DUnitId", new StackFrame(0, (true)).GetFileLineNumber(), (ex).ExceptionInfo());
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "ProductsFunc.DUnitId", new StackFrame(0, (true)).GetFileLineNumber(), (ex).ExceptionInfo());
             }
             return result;
         }
@@ -296,7 +296,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.ERROR, 0, 0, "ProductsFunc.UnitScale", new StackFrame(0, (true)).GetFileLineNumber(), (ex).ExceptionInfo());
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "ProductsFunc.UnitScale", new StackFrame(0, (true)).GetFileLineNumber(), (ex).ExceptionInfo());
             }
             return result;
         }

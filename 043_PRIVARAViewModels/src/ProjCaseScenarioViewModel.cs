@@ -31,7 +31,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.ProjCaseScenarioId = value;
                     RaisePropertyChanged("ProjCaseScenarioId");
-                    Dirty = RecordStatus.DIRTY;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -45,7 +45,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.ProjProjectCaseId = value;
                     RaisePropertyChanged("ProjProjectCaseId");
-                    Dirty = RecordStatus.DIRTY;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -59,7 +59,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.CorpScenarioId = value;
                     RaisePropertyChanged("CorpScenarioId");
-                    Dirty = RecordStatus.DIRTY;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -73,7 +73,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.ReportDate = value;
                     RaisePropertyChanged("ReportDate");
-                    Dirty = RecordStatus.DIRTY;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -87,7 +87,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.ExcludeSum = value;
                     RaisePropertyChanged("ExcludeSum");
-                    Dirty = RecordStatus.DIRTY;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -104,7 +104,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.ExclideVol = value;
                     RaisePropertyChanged("ExclideVol");
-                    Dirty = RecordStatus.DIRTY;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -118,7 +118,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.ExcludeCash = value;
                     RaisePropertyChanged("ExcludeCash");
-                    Dirty = RecordStatus.DIRTY;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -132,7 +132,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.CorpLinkId = value;
                     RaisePropertyChanged("CorpLinkId");
-                    Dirty = RecordStatus.DIRTY;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -146,7 +146,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.ECLDate = value;
                     RaisePropertyChanged("ECLDate");
-                    Dirty = RecordStatus.DIRTY;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -160,7 +160,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.DepletionBasis = value;
                     RaisePropertyChanged("DepletionBasis");
-                    Dirty = RecordStatus.DIRTY;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -174,7 +174,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.DisableDefaultFedTax = value;
                     RaisePropertyChanged("DisableDefaultFedTax");
-                    Dirty = RecordStatus.DIRTY;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -188,7 +188,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.AllowPercentDepletion = value;
                     RaisePropertyChanged("AllowPercentDepletion");
-                    Dirty = RecordStatus.DIRTY;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -202,7 +202,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.AllowNegFedTax = value;
                     RaisePropertyChanged("AllowNegFedTax");
-                    Dirty = RecordStatus.DIRTY;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -216,7 +216,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.CaseDiscountFactor = value;
                     RaisePropertyChanged("CaseDiscountFactor");
-                    Dirty = RecordStatus.DIRTY;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -230,7 +230,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.MaxEcoYears = value;
                     RaisePropertyChanged("MaxEcoYears");
-                    Dirty = RecordStatus.DIRTY;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -244,7 +244,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.KillDate = value;
                     RaisePropertyChanged("KillDate");
-                    Dirty = RecordStatus.DIRTY;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -258,7 +258,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.InvestInflationId = value;
                     RaisePropertyChanged("InvestInflationId");
-                    Dirty = RecordStatus.DIRTY;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -272,7 +272,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.ExpenseInflationId = value;
                     RaisePropertyChanged("ExpenseInflationId");
-                    Dirty = RecordStatus.DIRTY;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }

@@ -28,7 +28,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.ProjIdCodeEntryId = value;
                     RaisePropertyChanged("ProjIdCodeEntryId");
-                    Dirty = RecordStatus.DIRTY;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -42,7 +42,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.ProjProjectId = value;
                     RaisePropertyChanged("ProjProjectId");
-                    Dirty = RecordStatus.DIRTY;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -56,7 +56,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.CorpIdCodeId = value;
                     RaisePropertyChanged("CorpIdCodeId");
-                    Dirty = RecordStatus.DIRTY;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -70,7 +70,7 @@ namespace PRIVARA.ViewModels
                 {
                     _workStruc.IdCodeValue = value;
                     RaisePropertyChanged("IdCodeValue");
-                    Dirty = RecordStatus.DIRTY;
+                    Dirty = RecordStatus.Change;
                 }
             }
         }
@@ -168,7 +168,7 @@ namespace PRIVARA.ViewModels
                 {
                     ProjIdCodeEntryCl tCl = (ProjIdCodeEntryCl)structLp;
                     // Setting the status here overrides whatever status the stored struct carried.
-                    tCl.Dirty = RecordStatus.NOT_DIRTY;
+                    tCl.Dirty = RecordStatus.Clean;
 
                     pList.Add(tCl);
                 }
@@ -176,7 +176,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception exc)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.DATA, LogLevelEnum.ERROR, 0, 0, "ProgIdCodeEntryCl.LoadList", new StackFrame(true).GetFileLineNumber(), exc.ExceptionInfo(true));
+                LogCl.Instance.LogMsg(LogSubsysEnum.DataLayer, LogLevelEnum.Error, 0, 0, "ProgIdCodeEntryCl.LoadList", new StackFrame(true).GetFileLineNumber(), exc.ExceptionInfo(true));
             }
             finally
             {
@@ -199,35 +199,35 @@ namespace PRIVARA.ViewModels
                 {
                     ProjIdCodeEntryCl val = pList[i];
 
-                    if (val.Dirty != RecordStatus.NOT_DIRTY)
+                    if (val.Dirty != RecordStatus.Clean)
                     {
                         ProjIdCodeEntryStruc structLp = default(ProjIdCodeEntryStruc);
                         structLp = (ProjIdCodeEntryStruc)val;
 
                         // DIRTY entries replace their existing row, NEW ones are appended with the
                         // next inserted id, and DELETED ones are flagged and dropped from pList.
-                        if (val.Dirty == RecordStatus.DIRTY)
+                        if (val.Dirty == RecordStatus.Change)
                         {
                             structLp = ProjIdCodeEntryClass.ProjIdCodeEntryClassInstance.WorkList[structLp];
 
                             structLp = (ProjIdCodeEntryStruc)val;
-                            structLp.Status = RecordStatus.DIRTY;
+                            structLp.Status = RecordStatus.Change;
                             ProjIdCodeEntryClass.ProjIdCodeEntryClassInstance.WorkList[structLp] = structLp;
                         }
-                        else if (val.Dirty == RecordStatus.NEW)
+                        else if (val.Dirty == RecordStatus.Insert)
                         {
                             structLp = (ProjIdCodeEntryStruc)val;
                             structLp.NextInsertedId = ProjIdCodeEntryClass.ProjIdCodeEntryClassInstance.NextInsertedId;
-                            structLp.Status = RecordStatus.NEW;
+                            structLp.Status = RecordStatus.Insert;
                             ProjIdCodeEntryClass.ProjIdCodeEntryClassInstance.WorkList.Add(structLp);
                         }
 
                         // A separate check rather than another else-if; it can only match when
                         // neither branch above did, since the status is not changed in between.
-                        if (val.Dirty == RecordStatus.DELETED)
+                        if (val.Dirty == RecordStatus.Delete)
                         {
                             structLp = (ProjIdCodeEntryStruc)val;
-                            structLp.Status = RecordStatus.DELETED;
+                            structLp.Status = RecordStatus.Delete;
                             ProjIdCodeEntryClass.ProjIdCodeEntryClassInstance.WorkList[structLp] = structLp;
                             pList.Remove(val);
                         }
@@ -242,7 +242,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception exc)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.DATA, LogLevelEnum.ERROR, 0, 0, "ProgIdCodeEntryCl.Save", new StackFrame(true).GetFileLineNumber(), exc.ExceptionInfo(true));
+                LogCl.Instance.LogMsg(LogSubsysEnum.DataLayer, LogLevelEnum.Error, 0, 0, "ProgIdCodeEntryCl.Save", new StackFrame(true).GetFileLineNumber(), exc.ExceptionInfo(true));
             }
         }
 
@@ -255,29 +255,29 @@ namespace PRIVARA.ViewModels
             try
             {
 
-                if (Dirty != RecordStatus.NOT_DIRTY)
+                if (Dirty != RecordStatus.Clean)
                 {
                     ProjIdCodeEntryStruc structLp = default(ProjIdCodeEntryStruc);
 
-                    if (this.Dirty == RecordStatus.DIRTY)
+                    if (this.Dirty == RecordStatus.Change)
                     {
                         structLp = (ProjIdCodeEntryStruc)this;
-                        structLp.Status = RecordStatus.DIRTY;
+                        structLp.Status = RecordStatus.Change;
                         ProjIdCodeEntryClass.ProjIdCodeEntryClassInstance.WorkList[structLp] = ProjIdCodeEntryClass.ProjIdCodeEntryClassInstance.setById(structLp);
                     }
-                    else if (Dirty == RecordStatus.NEW)
+                    else if (Dirty == RecordStatus.Insert)
                     {
                         structLp = (ProjIdCodeEntryStruc)this;
                         // A new record takes the next inserted id before it is appended.
                         structLp.NextInsertedId = ProjIdCodeEntryClass.ProjIdCodeEntryClassInstance.NextInsertedId;
-                        structLp.Status = RecordStatus.NEW;
+                        structLp.Status = RecordStatus.Insert;
                         ProjIdCodeEntryClass.ProjIdCodeEntryClassInstance.WorkList.Add(ProjIdCodeEntryClass.ProjIdCodeEntryClassInstance.setById(structLp));
                     }
 
-                    if (this.Dirty == RecordStatus.DELETED)
+                    if (this.Dirty == RecordStatus.Delete)
                     {
                         structLp = ProjIdCodeEntryClass.ProjIdCodeEntryClassInstance.WorkList[structLp];
-                        structLp.Status = RecordStatus.DELETED;
+                        structLp.Status = RecordStatus.Delete;
                         ProjIdCodeEntryClass.ProjIdCodeEntryClassInstance.WorkList.Remove(ProjIdCodeEntryClass.ProjIdCodeEntryClassInstance.setById(structLp));
                         ProjIdCodeEntryClass.ProjIdCodeEntryClassInstance.WorkList.DeletedList.Clear();
                     }
@@ -287,7 +287,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception exc)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.DATA, LogLevelEnum.ERROR, 0, 0, "ProgIdCodeEntryCl.Save", new StackFrame(true).GetFileLineNumber(), exc.ExceptionInfo(true));
+                LogCl.Instance.LogMsg(LogSubsysEnum.DataLayer, LogLevelEnum.Error, 0, 0, "ProgIdCodeEntryCl.Save", new StackFrame(true).GetFileLineNumber(), exc.ExceptionInfo(true));
             }
         }
 

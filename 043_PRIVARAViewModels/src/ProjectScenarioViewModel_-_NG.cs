@@ -32,7 +32,7 @@ namespace PRIVARA.ViewModels
             {
                 _workStruc.ProjectScenarioId = value;
                 RaisePropertyChanged("ProjectScenarioId");
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -44,7 +44,7 @@ namespace PRIVARA.ViewModels
             {
                 _workStruc.ProjProjectId = value;
                 RaisePropertyChanged("ProjProjectId");
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -56,7 +56,7 @@ namespace PRIVARA.ViewModels
             {
                 _workStruc.CorpScenarioId = value;
                 RaisePropertyChanged("CorpScenarioId");
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -68,7 +68,7 @@ namespace PRIVARA.ViewModels
             {
                 _workStruc.ReportDate = value;
                 RaisePropertyChanged("ReportDate");
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -141,7 +141,7 @@ namespace PRIVARA.ViewModels
                 foreach (ProjectScenarioStruc lrec in PhdSql.Tables.Projects.ProjectScenarioClass.ProjectScenarioClassInstance.WorkList)
                 {
                     var cl = (ProjectScenarioCl)lrec;
-                    cl.Dirty = RecordStatus.Unchanged;
+                    cl.Dirty = RecordStatus.Clean;
                     // add to view model collection
                     pList.Add(cl);
                 }
@@ -150,7 +150,7 @@ namespace PRIVARA.ViewModels
             catch (System.Exception ex)
             {
                 // A failure is logged and swallowed, so the caller may get a partly filled list.
-                LogCl.Instance.LogMsg(LogSubsysEnum.Gui, LogLevelEnum.Exception, 0, 0, "PorjectScenarioCl.LoadList", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo(true));
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "PorjectScenarioCl.LoadList", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo(true));
             }
             finally
             {
@@ -171,17 +171,17 @@ namespace PRIVARA.ViewModels
                 for (var i = pList.Count - 1; i >= 0; i--)
                 {
                     var cl = pList[i];
-                    if (cl.Dirty != RecordStatus.Unchanged)
+                    if (cl.Dirty != RecordStatus.Clean)
                     {
                         var workClass = (ProjectScenarioStruc)cl;
                         switch (cl.Dirty)
                         {
-                            case RecordStatus.Modified:
-                                workClass.Status = RecordStatus.Modified;
+                            case RecordStatus.Change:
+                                workClass.Status = RecordStatus.Change;
                                 ProjectScenarioClass.ProjectScenarioClassInstance.WorkList[workClass] = workClass;
                                 break;
-                            case RecordStatus.New:
-                                workClass.Status = RecordStatus.New;
+                            case RecordStatus.Insert:
+                                workClass.Status = RecordStatus.Insert;
 
                                 ProjectScenarioClass.ProjectScenarioClassInstance.WorkList.Add(workClass);
                                 break;
@@ -200,7 +200,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.Gui, LogLevelEnum.Exception, 0, 0, "PorjectScenarioCl.Save", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo(true));
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "PorjectScenarioCl.Save", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo(true));
             }
         }
 
@@ -211,12 +211,12 @@ namespace PRIVARA.ViewModels
                 var workClass = (ProjectScenarioStruc)this;
                 switch (Dirty)
                 {
-                    case RecordStatus.Modified:
-                        workClass.Status = RecordStatus.Modified;
+                    case RecordStatus.Change:
+                        workClass.Status = RecordStatus.Change;
                         ProjectScenarioClass.ProjectScenarioClassInstance.WorkList[workClass] = workClass;
                         break;
-                    case RecordStatus.New:
-                        workClass.Status = RecordStatus.New;
+                    case RecordStatus.Insert:
+                        workClass.Status = RecordStatus.Insert;
                         ProjectScenarioClass.ProjectScenarioClassInstance.WorkList.Add(workClass);
                         break;
                     case RecordStatus.Delete:
@@ -232,12 +232,12 @@ namespace PRIVARA.ViewModels
                         ProjectScenarioClass.ProjectScenarioClassInstance.WorkList.DeletedList.Clear();
                         break;
                 }
-                if (Dirty != RecordStatus.Unchanged)
+                if (Dirty != RecordStatus.Clean)
                     ProjectScenarioClass.ProjectScenarioClassInstance.setAll();
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.Gui, LogLevelEnum.Exception, 0, 0, "PorjectScenarioCl.Save", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo(true));
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "PorjectScenarioCl.Save", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo(true));
             }
         }
 
@@ -299,7 +299,7 @@ namespace PRIVARA.ViewModels
                     .Select(workClass => workClass))
                 {
                     var cl = (ProjectScenarioCl)lrec;
-                    cl.Dirty = RecordStatus.Unchanged;
+                    cl.Dirty = RecordStatus.Clean;
                     // add to view model collection
                     pList.Add(cl);
                 }
@@ -313,7 +313,7 @@ namespace PRIVARA.ViewModels
             }
             catch (System.Exception ex)
             {
-                LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.Gui, LogLevelEnum.Exception, 0, 0);
+                LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0);
             }
             finally
             {
@@ -340,14 +340,14 @@ namespace PRIVARA.ViewModels
                     .Select(workClass => workClass))
                 {
                     var cl = (ProjectScenarioCl)lrec;
-                    cl.Dirty = RecordStatus.Unchanged;
+                    cl.Dirty = RecordStatus.Clean;
                     // add to view model collection
                     pList.Add(cl);
                 }
             }
             catch (System.Exception ex)
             {
-                LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.Gui, LogLevelEnum.Exception, 0, 0);
+                LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0);
             }
         }
 

@@ -29,9 +29,9 @@ namespace PRIVARA.ViewModels
                 _projectLabel = value;
                 // A new record stays NewRecord however often it is edited, so it is still inserted
                 // rather than updated.
-                if (call && Status != RecordStatus.NewRecord)
+                if (call && Status != RecordStatus.Insert)
                 {
-                    Status = RecordStatus.UpdatedRecord;
+                    Status = RecordStatus.Change;
                 }
 
                 OnPropertyChanged();
@@ -45,9 +45,9 @@ namespace PRIVARA.ViewModels
             {
                 bool call = _projectNote != null;
                 _projectNote = value;
-                if (call && Status != RecordStatus.NewRecord)
+                if (call && Status != RecordStatus.Insert)
                 {
-                    Status = RecordStatus.UpdatedRecord;
+                    Status = RecordStatus.Change;
                 }
 
                 OnPropertyChanged();
@@ -63,9 +63,9 @@ namespace PRIVARA.ViewModels
                 // assignment does not mark the record updated.
                 bool call = _startDate > CurrentUser.DefaultDate;
                 _startDate = value;
-                if (call && Status != RecordStatus.NewRecord)
+                if (call && Status != RecordStatus.Insert)
                 {
-                    Status = RecordStatus.UpdatedRecord;
+                    Status = RecordStatus.Change;
                 }
 
                 OnPropertyChanged();

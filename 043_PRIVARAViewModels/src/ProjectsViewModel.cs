@@ -289,7 +289,7 @@ namespace PRIVARA.ViewModels
             // Other states, such as Insert, are kept.
             if (SelectedProject?.Status == 0)
             {
-                SelectedProject.Status = RecordStatus.Dirty;
+                SelectedProject.Status = RecordStatus.Change;
             }
 
             // Iterates backwards because Rows.Remove shifts the later rows.
@@ -304,7 +304,7 @@ namespace PRIVARA.ViewModels
                 }
                 else
                 {
-                    row[StatusFieldName] = (int)RecordStatus.Deleted;
+                    row[StatusFieldName] = (int)RecordStatus.Delete;
                     _projectManager.DeleteCase(row);
                 }
 
@@ -329,10 +329,10 @@ namespace PRIVARA.ViewModels
 
             if (SelectedProject?.Status == 0)
             {
-                SelectedProject.Status = RecordStatus.Dirty;
+                SelectedProject.Status = RecordStatus.Change;
             }
 
-            obj.Row[StatusFieldName] = (int)RecordStatus.Deleted;
+            obj.Row[StatusFieldName] = (int)RecordStatus.Delete;
             var caseId = DataRowExtensions.Field<int>(obj.Row, CaseIdFieldName);
             _projectManager.DeleteCase(obj.Row);
 
@@ -359,7 +359,7 @@ namespace PRIVARA.ViewModels
         public static bool CanSave()
         {
             // A negative ProjectId counts as unsaved even when Status reads NotDirty.
-            return _instance != null && _instance.Projects != null && _instance.Projects.Any(x => x.Status != RecordStatus.NotDirty || x.ProjectId < 0);
+            return _instance != null && _instance.Projects != null && _instance.Projects.Any(x => x.Status != RecordStatus.Clean || x.ProjectId < 0);
         }
 
         /// <summary>
@@ -370,7 +370,7 @@ namespace PRIVARA.ViewModels
         {
             // A Deleted project is never treated as dirty, so Save and Cancel stay disabled for
             // it.
-            return _selectedProject != null && (_selectedProject.ProjectId < 0 || _selectedProject.Status != RecordStatus.NotDirty && _selectedProject.Status != RecordStatus.Deleted);
+            return _selectedProject != null && (_selectedProject.ProjectId < 0 || _selectedProject.Status != RecordStatus.Clean && _selectedProject.Status != RecordStatus.Delete);
         }
 
         #region View Model
@@ -433,7 +433,7 @@ namespace PRIVARA.ViewModels
                 // Return if no row
                 if (_selectedProjectDataRow == null)
                 {
-                    return RecordStatus.NotDirty;
+                    return RecordStatus.Clean;
                 }
 
                 // The Status column holds an int, which is cast straight to RecordStatus. A DBNull
@@ -527,7 +527,7 @@ namespace PRIVARA.ViewModels
                         {
                             // If every project is NotDirty there is nothing to save. The selection
                             // then stays where it is and the new value is dropped.
-                            if (Projects.All(x => x.Status == RecordStatus.NotDirty))
+                            if (Projects.All(x => x.Status == RecordStatus.Clean))
                             {
                                 // Nothing has changed kill any new projects will already be cleared in cancel method!
                                 return;
@@ -536,7 +536,7 @@ namespace PRIVARA.ViewModels
                             // Saves the first dirty project other than the target, which is not
                             // always the old selection. First throws if there is none, and the
                             // catch below logs that.
-                            _selectedProject = Projects.First(x => x.ProjectId != value.ProjectId && x.Status != RecordStatus.NotDirty);
+                            _selectedProject = Projects.First(x => x.ProjectId != value.ProjectId && x.Status != RecordStatus.Clean);
 
                             // Save new projects
                             if (_selectedProject.Status == RecordStatus.Insert || _selectedProject.ProjectId < 0)
@@ -558,7 +558,7 @@ namespace PRIVARA.ViewModels
                                 _projectManager.SaveProjectsCases(row);
 
                                 _selectedProject.ProjectId = (int)row[0];
-                                _selectedProject.Status = RecordStatus.NotDirty;
+                                _selectedProject.Status = RecordStatus.Clean;
                             }
                             else
                             {
@@ -583,7 +583,7 @@ namespace PRIVARA.ViewModels
 
                             // Uses the SelectedProject getter, which returns null when
                             // _selectedProject has left Projects.
-                            SelectedProject.Status = RecordStatus.NotDirty; // To hide the Save Button
+                            SelectedProject.Status = RecordStatus.Clean; // To hide the Save Button
                         }
                         else
                         {
@@ -603,7 +603,7 @@ namespace PRIVARA.ViewModels
 
                                 if (SelectedProject.ProjectId > 0)
                                 {
-                                    SelectedProject.Status = RecordStatus.NotDirty; // To hide the Save Button
+                                    SelectedProject.Status = RecordStatus.Clean; // To hide the Save Button
                                 }
                             }
                         }
@@ -831,15 +831,15 @@ namespace PRIVARA.ViewModels
         /// </summary>
         private void OnCaseRowChanged(DataRow row)
         {
-            if ((int)row[StatusFieldName] == (int)RecordStatus.NotDirty)
+            if ((int)row[StatusFieldName] == (int)RecordStatus.Clean)
             {
                 // Stores the enum itself, not an int. Other writes to this column cast to int.
-                row[StatusFieldName] = RecordStatus.Dirty;
+                row[StatusFieldName] = RecordStatus.Change;
             }
 
-            if (_selectedProject != null && _selectedProject.Status == RecordStatus.NotDirty)
+            if (_selectedProject != null && _selectedProject.Status == RecordStatus.Clean)
             {
-                _selectedProject.Status = RecordStatus.Dirty;
+                _selectedProject.Status = RecordStatus.Change;
             }
 
             row.AcceptChanges();
@@ -948,7 +948,7 @@ namespace PRIVARA.ViewModels
                 for (var i = 0; i < _projectManager.ProjectCases.Rows.Count; i++)
                 {
                     var row = _projectManager.ProjectCases.Rows[i];
-                    if (row.RowState == DataRowState.Deleted || (int)row[StatusFieldName] == (int)RecordStatus.Deleted)
+                    if (row.RowState == DataRowState.Deleted || (int)row[StatusFieldName] == (int)RecordStatus.Delete)
                     {
                         continue;
                     }
@@ -1074,7 +1074,7 @@ namespace PRIVARA.ViewModels
                 }
 
                 ClearCache(pProj.ProjectId);
-                pProj.Status = RecordStatus.Deleted;
+                pProj.Status = RecordStatus.Delete;
 
                 if (_selectedProjectDataRow == null)
                 {
@@ -1083,7 +1083,7 @@ namespace PRIVARA.ViewModels
 
                 if (_selectedProjectDataRow != null)
                 {
-                    _selectedProjectDataRow[StatusFieldName] = (int)RecordStatus.Deleted;
+                    _selectedProjectDataRow[StatusFieldName] = (int)RecordStatus.Delete;
                     _projectManager.SaveProjectsCases(_selectedProjectDataRow);
                     // The row is saved as Deleted before it leaves the local table. Removing it
                     // first would leave nothing for SaveProjectsCases to write.
@@ -1124,7 +1124,7 @@ namespace PRIVARA.ViewModels
         {
             try
             {
-                pProj.Status = RecordStatus.Deleted;
+                pProj.Status = RecordStatus.Delete;
 
                 if (_selectedProjectDataRow == null)
                 {
@@ -1137,7 +1137,7 @@ namespace PRIVARA.ViewModels
                     {
                         var pmStruc = new PMStruc
                         {
-                            Status = RecordStatus.Deleted
+                            Status = RecordStatus.Delete
                         };
                         _projectManager.SetRow(_selectedProjectDataRow, pmStruc);
                         _projectManager.SaveProjectsCases(_selectedProjectDataRow);
@@ -1247,7 +1247,7 @@ namespace PRIVARA.ViewModels
 
                     // The user is asked only when the current case's link changed and the case has
                     // unsaved edits of its own. Cancel aborts the whole save.
-                    if (CurrentCaseLinkChanged && CurrentCaseCl.Instance.Dirty != RecordStatus.NotDirty)
+                    if (CurrentCaseLinkChanged && CurrentCaseCl.Instance.Dirty != RecordStatus.Clean)
                     {
                         var message = UIResources.ProjectsCaseSaveConfirmation;
 
@@ -1279,7 +1279,7 @@ namespace PRIVARA.ViewModels
 
                     var isInProjectManager = false;
 
-                    if (CurrentCaseLinkChanged && CurrentCaseCl.Instance.Dirty != RecordStatus.NotDirty && selectedResponse == SaveActions.Save)
+                    if (CurrentCaseLinkChanged && CurrentCaseCl.Instance.Dirty != RecordStatus.Clean && selectedResponse == SaveActions.Save)
                     {
                         // Indicate that we do not want to save to the PHD database first, so we do not have to remove the concurrency protection.
                         isInProjectManager = true;
@@ -1320,7 +1320,7 @@ namespace PRIVARA.ViewModels
             }
 
             // Clears the dirty settings. NotDirty -> no databinding changes
-            SelectedProject.Status = RecordStatus.NotDirty;
+            SelectedProject.Status = RecordStatus.Clean;
             // The reload keeps the selection by label, because a new project's id changes when it
             // is saved.
             InitializeProjects(); // They need to be reinitialized to reflect any new data.
@@ -1676,7 +1676,7 @@ namespace PRIVARA.ViewModels
         private bool RowIsDeleted(DataRow row)
         {
             var status = DataGridHelper.GetRowValue<int>(row, StatusFieldName);
-            return status.HasValue && status.Value == (int)RecordStatus.Deleted;
+            return status.HasValue && status.Value == (int)RecordStatus.Delete;
         }
 
         private bool RowIsEditable(DataRow row)
@@ -1863,9 +1863,9 @@ namespace PRIVARA.ViewModels
                 return;
             }
 
-            if (SelectedProject.Status == RecordStatus.NotDirty)
+            if (SelectedProject.Status == RecordStatus.Clean)
             {
-                SelectedProject.Status = RecordStatus.Dirty;
+                SelectedProject.Status = RecordStatus.Change;
             }
 
             var startDates = _projectManager.getStartDates(droppedItems.ToArray());

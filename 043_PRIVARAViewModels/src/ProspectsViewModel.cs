@@ -470,7 +470,7 @@ namespace PRIVARA.ViewModels
                 {
                     pRow = _projectManager.addProject(NewProjectLabel, ProjectStartDate);
 
-                    ProspectsStruc pPro = new ProspectsStruc() { ProjectId = SelectedProject.ProjectId, Status = RecordStatus.New, Label = NewProjectLabel, StartDate = ProjectStartDate };
+                    ProspectsStruc pPro = new ProspectsStruc() { ProjectId = SelectedProject.ProjectId, Status = RecordStatus.Insert, Label = NewProjectLabel, StartDate = ProjectStartDate };
                     SelectedProject.ProjectId = _prospectsClass.setById(pPro).ProjectId;
 
                     ProjectsViewModel.Instance.InitializeProjects(pRow, false);
@@ -525,7 +525,7 @@ namespace PRIVARA.ViewModels
                         {
                             Saving = false;
 
-                            LogCl.Instance.GuiLogError("Error Selecting Project", true, LogSubsysEnum.PhdSq, LogLevelEnum.ErrorMessages);
+                            LogCl.Instance.GuiLogError("Error Selecting Project", true, LogSubsysEnum.Database, LogLevelEnum.Error);
 
                             return;
                         }
@@ -564,7 +564,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.GuiLogError("Error Saving Prospect. " + Environment.NewLine + ex.ExceptionInfo(true), true, LogSubsysEnum.PhdSq, LogLevelEnum.ErrorMessages);
+                LogCl.Instance.GuiLogError("Error Saving Prospect. " + Environment.NewLine + ex.ExceptionInfo(true), true, LogSubsysEnum.Database, LogLevelEnum.Error);
             }
             finally
             {

@@ -259,7 +259,7 @@ namespace PRIVARA.ViewModels
             {
                 // A read or parse failure clears partial results, so the report is all or nothing.
                 ResultsList.Clear();
-                LogCl.Instance.LogMsg(LogSubsysEnum.General, LogLevelEnum.Error, 0, 0, @"Loading " + Title + @" Results",
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, @"Loading " + Title + @" Results",
                     new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
             }
         }

@@ -135,7 +135,7 @@ namespace PRIVARA.ViewModels
         /// </summary>
         public RecordStatus Dirty
         {
-            get => ListDirty ? RecordStatus.NeedsUpdating : RecordStatus.Unchanged;
+            get => ListDirty ? RecordStatus.Change : RecordStatus.Clean;
             set { }
         }
 

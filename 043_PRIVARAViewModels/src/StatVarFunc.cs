@@ -46,7 +46,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.System, LogLevelEnum.Error, 0, 0, "StatVarFunc.Label",
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "StatVarFunc.Label",
                      new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
             }
             // Stored labels use '#' for '/' and '_' for a space; for example "Sr_Debt#Equity" is
@@ -82,7 +82,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.System, LogLevelEnum.Error, 0, 0, "StatVarFunc.CanOverride",
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "StatVarFunc.CanOverride",
                      new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
             }
             return ret;

@@ -65,7 +65,7 @@ namespace PRIVARA.ViewModels
                 if ( _workStruc.CorpStaticVariable.CorpStaticVariableId == value ) return;
                 _workStruc.CorpStaticVariable.CorpStaticVariableId = value;
                 RaisePropertyChanged( "CorpStaticVariableId" );
-                Dirty = RecordStatus.Modified;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -239,7 +239,7 @@ namespace PRIVARA.ViewModels
                 for ( var i = 0; i < _workStruc.ModelDeck.Segments.Count; i++ )
                 {
                     var seg = _workStruc.ModelDeck.Segments[ i ];
-                    if ( seg.Status == RecordStatus.Deleted ) continue;
+                    if ( seg.Status == RecordStatus.Delete ) continue;
                     var isNew = false;
                     var sVar = _segments.FirstOrDefault( x => x != null && x.Sequence == seg.Sequence );
                     if ( sVar == null )
@@ -390,7 +390,7 @@ namespace PRIVARA.ViewModels
             {
                 var mds = _segments[ i ];
                 if ( mds == null ) break;
-                if ( mds.Dirty == RecordStatus.Deleted ) continue;
+                if ( mds.Dirty == RecordStatus.Delete ) continue;
                 if ( pDate <= CurrentUserClass.DefaultDate )
                 {
                     pDate = mds.SegStartDate;
@@ -491,7 +491,7 @@ namespace PRIVARA.ViewModels
                             var ds = new ModelDeckSegmentEditorStruc
                                      {
                                          SegmentValue = _workStruc.ModelDeck.CapValue,
-                                         Status = RecordStatus.New
+                                         Status = RecordStatus.Insert
                                      };
                             _workStruc.ModelDeck.Segments.Add( ds );
                         }		 
@@ -550,7 +550,7 @@ namespace PRIVARA.ViewModels
                         if ( Math.Abs( FirstSegment.SegmentValue - Convert.ToDouble( value ) ) < double.Epsilon ) return;
                         valChanged = true;
                         FirstSegment.SegmentValue = Convert.ToDouble( value );
-                        FirstSegment.Status = RecordStatus.Modified;
+                        FirstSegment.Status = RecordStatus.Change;
                         var seg = _segments.FirstOrDefault(x => x != null && x.Sequence == FirstSegment.Sequence);
                         if ( seg != null ) seg.SegmentValue = Convert.ToDouble( value );
                         break;
@@ -568,7 +568,7 @@ namespace PRIVARA.ViewModels
                     var res = false;
                     if ( IsCaseOverride )
                     {
-                        CurrentCaseCl.Instance.Dirty = RecordStatus.Modified;
+                        CurrentCaseCl.Instance.Dirty = RecordStatus.Change;
                         res = CaseEco.Instance.UpdateCaseStaticVariable( Parent.ModelCashTemplateId, _workStruc,
                                                                          ActionType.ChangeSegment );
                     }
@@ -576,9 +576,9 @@ namespace PRIVARA.ViewModels
                     {
                         // For template variables, Dirty is set to Modified so Save persists the
                         // change, then marked Saved afterwards.
-                        Parent.Dirty = RecordStatus.Modified; 
+                        Parent.Dirty = RecordStatus.Change; 
                         MctStaticVariablesViewModel.Instance.Save();
-                        Parent.Dirty = RecordStatus.Saved;
+                        Parent.Dirty = RecordStatus.Clean;
                         BuildSegments( );
                         res = CaseEco.Instance.UpdateTemplateStaticVariable( Parent.ModelCashTemplateId, _workStruc,
                                                                          ActionType.ChangeSegment );
@@ -708,7 +708,7 @@ namespace PRIVARA.ViewModels
         public static explicit operator StaticVariableDeckCl( CorpStaticVariableCl x )
         {
             if ( x == null ) throw new InvalidOperationException( );
-            return new StaticVariableDeckCl( x ) { Dirty = RecordStatus.New };
+            return new StaticVariableDeckCl( x ) { Dirty = RecordStatus.Insert };
         }
 
         public static explicit operator CorpStaticVariableCl( StaticVariableDeckCl x )
@@ -745,7 +745,7 @@ namespace PRIVARA.ViewModels
         public void AddSegment( ModelDeckSegmentEditorStruc mds )
         {
             LogCl.Instance.GuiLogMsg("Starting AddSegment");
-            mds.Status = RecordStatus.New;
+            mds.Status = RecordStatus.Insert;
             var mdsc = (ModelDeckSegmentEditorCl) mds;
             mdsc.Parent = (ModelDeckEditorStruc) ModelDeck;
             mds.Sequence = Segments.Count + 1;
@@ -757,7 +757,7 @@ namespace PRIVARA.ViewModels
             DecrementLoading( );
             if ( IsCaseOverride )
             {
-                CurrentCaseCl.Instance.Dirty = RecordStatus.Modified;
+                CurrentCaseCl.Instance.Dirty = RecordStatus.Change;
             }
             else
             {

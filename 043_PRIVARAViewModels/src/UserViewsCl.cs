@@ -34,7 +34,7 @@ public class UserViewsCl : PhdBaseCl<UserViewsCl>, IComparer<UserViewsCl>, IEqua
     set {
       _workStruc.GroupLabel = value;
       RaisePropertyChanged("GroupLabel");
-      if (Dirty != RecordStatus.Added) Dirty = RecordStatus.Changed;
+      if (Dirty != RecordStatus.Insert) Dirty = RecordStatus.Change;
     }
   }
   public int ViewsXamlId {
@@ -42,7 +42,7 @@ public class UserViewsCl : PhdBaseCl<UserViewsCl>, IComparer<UserViewsCl>, IEqua
     set {
       _workStruc.ViewsXamlId = value;
       RaisePropertyChanged("ViewsXamlId");
-      if (Dirty != RecordStatus.Added) Dirty = RecordStatus.Changed;
+      if (Dirty != RecordStatus.Insert) Dirty = RecordStatus.Change;
     }
   }
   public string Label {
@@ -70,7 +70,7 @@ public class UserViewsCl : PhdBaseCl<UserViewsCl>, IComparer<UserViewsCl>, IEqua
         string nextFreeLabel = GetUniquelabel(newLabel, _workStruc.GroupLabel);
         if (newLabel == nextFreeLabel) {
           _workStruc.Label = newLabel;
-          if (Dirty != RecordStatus.Added) Dirty = RecordStatus.Changed;
+          if (Dirty != RecordStatus.Insert) Dirty = RecordStatus.Change;
         }
         else {
           // A taken name is replaced by the next free one, passed back in display form. The nested
@@ -109,7 +109,7 @@ public class UserViewsCl : PhdBaseCl<UserViewsCl>, IComparer<UserViewsCl>, IEqua
     set {
       _workStruc.Protection = value;
       RaisePropertyChanged("ProtectionLevel");
-      if (Dirty != RecordStatus.Added) Dirty = RecordStatus.Changed;
+      if (Dirty != RecordStatus.Insert) Dirty = RecordStatus.Change;
     }
   }
 
@@ -121,7 +121,7 @@ public class UserViewsCl : PhdBaseCl<UserViewsCl>, IComparer<UserViewsCl>, IEqua
     set {
       _workStruc.ViewXaml = value;
       RaisePropertyChanged("ViewXaml");
-      if (Dirty != RecordStatus.Added) Dirty = RecordStatus.Changed;
+      if (Dirty != RecordStatus.Insert) Dirty = RecordStatus.Change;
     }
   }
   public bool IsHomeLayout {
@@ -168,7 +168,7 @@ public class UserViewsCl : PhdBaseCl<UserViewsCl>, IComparer<UserViewsCl>, IEqua
       return;
     InitialProtection = ProtectionLevels.Private;
     _workStruc = new UserViewsStruc() {
-      Status = RecordStatus.Added,
+      Status = RecordStatus.Insert,
       ViewContent = new phdBaseListCl<ViewContentStruc>()
     };
     HeaderIconTemplateName = "HeaderDefaultIcon";
@@ -206,7 +206,7 @@ public class UserViewsCl : PhdBaseCl<UserViewsCl>, IComparer<UserViewsCl>, IEqua
     // Only content rows still marked Added are copied into the struct. A row is skipped when one
     // already exists for the same view and the same control (for a control) or form (for a form),
     // so converting twice adds no duplicates.
-    var viewContents  = from v in x.ViewContent where (v.Dirty == RecordStatus.Added) select v;
+    var viewContents  = from v in x.ViewContent where (v.Dirty == RecordStatus.Insert) select v;
     foreach ( var vc in viewContents )
     {
       if (!(from v in result.ViewContent
@@ -240,9 +240,9 @@ public class UserViewsCl : PhdBaseCl<UserViewsCl>, IComparer<UserViewsCl>, IEqua
     try {
       for (int I = 0; I < pList.Count; I++) {
         UserViewsCl S = pList[I];
-        if (S.Dirty != RecordStatus.Unchanged) {
+        if (S.Dirty != RecordStatus.Clean) {
           switch (S.Dirty) {
-            case RecordStatus.Changed:
+            case RecordStatus.Change:
             if (UserViewsClass.UserViewsClassInstance.WorkList.Contains((UserViewsStruc)S)) {
               UserViewsClass.UserViewsClassInstance.WorkList[UserViewsClass.UserViewsClassInstance.WorkList.IndexOf((UserViewsStruc)S)] = (UserViewsStruc)S;
             }
@@ -254,10 +254,10 @@ public class UserViewsCl : PhdBaseCl<UserViewsCl>, IComparer<UserViewsCl>, IEqua
             }
 
             break;
-            case RecordStatus.Added:
+            case RecordStatus.Insert:
             UserViewsClass.UserViewsClassInstance.WorkList.Add((UserViewsStruc)S);
             break;
-            case RecordStatus.Deleted:
+            case RecordStatus.Delete:
             if (UserViewsClass.UserViewsClassInstance.WorkList.Contains((UserViewsStruc)S)) {
               UserViewsClass.UserViewsClassInstance.WorkList[UserViewsClass.UserViewsClassInstance.WorkList.IndexOf((UserViewsStruc)S)] = (UserViewsStruc)S;
             }
@@ -275,7 +275,7 @@ public class UserViewsCl : PhdBaseCl<UserViewsCl>, IComparer<UserViewsCl>, IEqua
       LogCl.Instance.GuiLogError(ex, sourceFilePath: "C:\\privara_vc\\PHDWin\\PRIVARA.ViewModels\\Generated ViewModels\\UserViewsViewModel.cs",
                        sourceLineNumber: 417, sourceMethodName: "Save",
                        logShowMessageBox: true,
-                       logSubsystem: LogSubsysEnum.Database, logCategory: LogLevelEnum.PhdError);
+                       logSubsystem: LogSubsysEnum.Database, logCategory: LogLevelEnum.Error);
     }
   }
 
@@ -283,10 +283,10 @@ public class UserViewsCl : PhdBaseCl<UserViewsCl>, IComparer<UserViewsCl>, IEqua
     try {
       // Unchanged layouts are never written; any setter that edits the struct must also mark
       // Dirty, or the edit is lost.
-      if (Dirty == RecordStatus.Unchanged) return;
+      if (Dirty == RecordStatus.Clean) return;
       if (string.IsNullOrEmpty(_workStruc.GroupLabel)) _workStruc.GroupLabel = "Display";
       switch (Dirty) {
-        case RecordStatus.Changed:
+        case RecordStatus.Change:
         if (UserViewsClass.UserViewsClassInstance.WorkList.Contains((UserViewsStruc)this)) {
           UserViewsClass.UserViewsClassInstance.WorkList[UserViewsClass.UserViewsClassInstance.WorkList.IndexOf((UserViewsStruc)this)] = (UserViewsStruc)this;
         }
@@ -294,14 +294,14 @@ public class UserViewsCl : PhdBaseCl<UserViewsCl>, IComparer<UserViewsCl>, IEqua
           UserViewsClass.UserViewsClassInstance.WorkList.Add((UserViewsStruc)this);
         }
         break;
-        case RecordStatus.Added:
+        case RecordStatus.Insert:
         UserViewsStruc tmp = (UserViewsStruc)this;
         // A new layout goes in with ViewsXamlId -1, marking it as not yet stored; the reload below
         // replaces this object's list entry with one built from the table.
         tmp.ViewsXamlId = -1;
         UserViewsClass.UserViewsClassInstance.WorkList.Add(tmp);
         break;
-        case RecordStatus.Deleted:
+        case RecordStatus.Delete:
         if (UserViewsClass.UserViewsClassInstance.WorkList.Contains((UserViewsStruc)this)) {
           UserViewsClass.UserViewsClassInstance.WorkList[UserViewsClass.UserViewsClassInstance.WorkList.IndexOf((UserViewsStruc)this)] = (UserViewsStruc)this;
         }
@@ -322,7 +322,7 @@ public class UserViewsCl : PhdBaseCl<UserViewsCl>, IComparer<UserViewsCl>, IEqua
       LogCl.Instance.GuiLogError(ex, sourceFilePath: "C:\\privara_vc\\PHDWin\\PRIVARA.ViewModels\\Generated ViewModels\\UserViewsViewModel.cs",
                        sourceLineNumber: 470, sourceMethodName: "Save",
                        logShowMessageBox: true,
-                       logSubsystem: LogSubsysEnum.Database, logCategory: LogLevelEnum.PhdError);
+                       logSubsystem: LogSubsysEnum.Database, logCategory: LogLevelEnum.Error);
     }
   }
   #endregion
@@ -509,7 +509,7 @@ public class UserViewsCl : PhdBaseCl<UserViewsCl>, IComparer<UserViewsCl>, IEqua
               vc.IsUsed = true;
             }
             cl.CanChangeAccessType = !IsReadOnlyView(cl._workStruc);
-            cl.Dirty = RecordStatus.Unchanged;
+            cl.Dirty = RecordStatus.Clean;
             pList.Add(cl);
           }
         }
@@ -518,7 +518,7 @@ public class UserViewsCl : PhdBaseCl<UserViewsCl>, IComparer<UserViewsCl>, IEqua
         LogCl.Instance.GuiLogError(ex, sourceFilePath: "C:\\privara_vc\\PHDWin\\PRIVARA.ViewModels\\Non-Generated ViewModels\\UserViewsViewModel - NG.cs",
                          sourceLineNumber: 111, sourceMethodName: "LoadList",
                          logShowMessageBox: true,
-                         logSubsystem: LogSubsysEnum.Database, logCategory: LogLevelEnum.PhdError);
+                         logSubsystem: LogSubsysEnum.Database, logCategory: LogLevelEnum.Error);
       }
       finally { DecrementLoading();}
     }
@@ -559,7 +559,7 @@ public class UserViewsCl : PhdBaseCl<UserViewsCl>, IComparer<UserViewsCl>, IEqua
       LogCl.Instance.GuiLogError(ex, sourceFilePath: "C:\\privara_vc\\PHDWin\\PRIVARA.ViewModels\\Non-Generated ViewModels\\UserViewsViewModel - NG.cs",
                        sourceLineNumber: 166, sourceMethodName: "GetUniquelabel",
                        logShowMessageBox: true,
-                       logSubsystem: LogSubsysEnum.Database, logCategory: LogLevelEnum.PhdError);
+                       logSubsystem: LogSubsysEnum.Database, logCategory: LogLevelEnum.Error);
     }
     return newLabel;
   }

@@ -175,18 +175,18 @@ namespace PRIVARA.ViewModels
             if (value == null) return;
             if (_selectedItem == value) return;
 
-            LogCl.Instance.LogMsg(LogSubsysEnum.ViewVw, LogLevelEnum.Med, 0, 0, "UserViewsViewModel.SelectedItem", new StackFrame(0, true).GetFileLineNumber(), "Start of Setter");
+            LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "UserViewsViewModel.SelectedItem", new StackFrame(0, true).GetFileLineNumber(), "Start of Setter");
 
             try
             {
                if (_selectedItem != null)
                {
-                  LogCl.Instance.LogMsg(LogSubsysEnum.ViewVw, LogLevelEnum.Med, 0, 0, "UserViewsViewModel.SelectedItem", new StackFrame(0, true).GetFileLineNumber(), "Before firing EventList.View.Changing");
+                  LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "UserViewsViewModel.SelectedItem", new StackFrame(0, true).GetFileLineNumber(), "Before firing EventList.View.Changing");
                   // View_Changing carries the id of the outgoing view, so listeners act before
                   // _selectedItem is replaced; it is only fired when a view was already selected,
                   // never on the first selection.
                   EventMgr.Fire("View_Changing", this, new PhdEventArgs<int>("View Changing", _selectedItem.ViewsXamlId));
-                  LogCl.Instance.LogMsg(LogSubsysEnum.ViewVw, LogLevelEnum.Med, 0, 0, "UserViewsViewModel.SelectedItem", new StackFrame(0, true).GetFileLineNumber(), "After firing EventList.View.Changing");
+                  LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "UserViewsViewModel.SelectedItem", new StackFrame(0, true).GetFileLineNumber(), "After firing EventList.View.Changing");
                }
 
                // LastSelectedView records the outgoing view in two cases only: with no current
@@ -208,7 +208,7 @@ namespace PRIVARA.ViewModels
                // Raised in finally so bindings are notified even when a listener or the layout
                // load throws.
                RaisePropertyChanged("SelectedItem");
-               LogCl.Instance.LogMsg(LogSubsysEnum.ViewVw, LogLevelEnum.Med, 0, 0, "UserViewsViewModel.SelectedItem", new StackFrame(0, true).GetFileLineNumber(), "End of Setter");
+               LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "UserViewsViewModel.SelectedItem", new StackFrame(0, true).GetFileLineNumber(), "End of Setter");
             }
          }
       }
@@ -384,12 +384,12 @@ namespace PRIVARA.ViewModels
                {
                   // Imported views were already saved when they were added, so they are marked
                   // Deleted here to undo them.
-                  importedView.Dirty = RecordStatus.Deleted;
+                  importedView.Dirty = RecordStatus.Delete;
                   Instance.WorkList.Remove(importedView);
                }
                catch (Exception exc)
                {
-                  LogCl.Instance.GuiLogError(exc, true, LogSubsysEnum.ViewVw, LogLevelEnum.Low, 0, 0);
+                  LogCl.Instance.GuiLogError(exc, true, LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0);
                }
             }
 
@@ -398,7 +398,7 @@ namespace PRIVARA.ViewModels
          UserViewsCl selectedItem = SelectedItem;
          // SelectedItem must not be null here; a deleted selection falls back to the first view
          // after reload.
-         if (selectedItem.Dirty == RecordStatus.Deleted) selectedItem = null;
+         if (selectedItem.Dirty == RecordStatus.Delete) selectedItem = null;
 
          // Load refills the list with new objects, so the old selection is matched again by
          // ViewsXamlId instead of by reference.
@@ -467,7 +467,7 @@ namespace PRIVARA.ViewModels
       {
          // Accept is enabled by any changed record, a count that differs from
          // InitialWorkListCount, such as after a removal, or pending imports.
-         return WorkList.Any(view => view.Dirty != RecordStatus.Unchanged) ||
+         return WorkList.Any(view => view.Dirty != RecordStatus.Clean) ||
                 InitialWorkListCount != WorkList.Count ||
                 ((_importedViews != null) && (_importedViews.Any()));
       }
@@ -492,7 +492,7 @@ namespace PRIVARA.ViewModels
                UserViewsCl entry = WorkList.FirstOrDefault(v => v.ViewsXamlId == nv.Key);
                // A rename is only broadcast for changed records whose label differs from the
                // snapshot, sent as the pair (old name, new name).
-               if (entry?.Dirty == RecordStatus.Changed)
+               if (entry?.Dirty == RecordStatus.Change)
                {
                   if (entry.Label != nv.Value)
                   {
@@ -516,7 +516,7 @@ namespace PRIVARA.ViewModels
 
          UserViewsCl selectedItem = SelectedItem;
          // The selection is captured before Save, because the reload replaces the item objects.
-         if (selectedItem.Dirty == RecordStatus.Deleted) selectedItem = null;
+         if (selectedItem.Dirty == RecordStatus.Delete) selectedItem = null;
 
          Save();
 
@@ -559,7 +559,7 @@ namespace PRIVARA.ViewModels
                FormsXamlId = paneInfo.ControlId,
                ControlId = paneInfo.ControlId,
                FormType = paneInfo.AddedType,
-               Dirty = RecordStatus.New,
+               Dirty = RecordStatus.Insert,
                IsUsed = true,
                ViewsXamlId = SelectedItem.ViewsXamlId
             };

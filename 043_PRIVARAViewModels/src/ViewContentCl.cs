@@ -25,7 +25,7 @@ public class ViewContentCl : PhdBaseCl<ViewContentCl>, IComparer<ViewContentCl>,
         {
             _workStruc.ViewsXmalId = value;
             RaisePropertyChanged("ViewsXamlId");
-            Dirty = RecordStatus.Modified;
+            Dirty = RecordStatus.Change;
         }
     }
 
@@ -39,7 +39,7 @@ public class ViewContentCl : PhdBaseCl<ViewContentCl>, IComparer<ViewContentCl>,
         {
             _workStruc.FormsXmalId = value;
             RaisePropertyChanged("FormsXamlId");
-            Dirty = RecordStatus.Modified;
+            Dirty = RecordStatus.Change;
         }
     }
 
@@ -53,7 +53,7 @@ public class ViewContentCl : PhdBaseCl<ViewContentCl>, IComparer<ViewContentCl>,
         {
             _workStruc.FormType = value;
             RaisePropertyChanged("FormType");
-            Dirty = RecordStatus.Modified;
+            Dirty = RecordStatus.Change;
         }
     }
 
@@ -67,7 +67,7 @@ public class ViewContentCl : PhdBaseCl<ViewContentCl>, IComparer<ViewContentCl>,
         {
             _workStruc.ControlId = value;
             RaisePropertyChanged("ControlId");
-            Dirty = RecordStatus.Modified;
+            Dirty = RecordStatus.Change;
         }
     }
 
@@ -159,7 +159,7 @@ public class ViewContentCl : PhdBaseCl<ViewContentCl>, IComparer<ViewContentCl>,
         {
             _workStruc = new ViewContentStruc
             {
-                Status = RecordStatus.New
+                Status = RecordStatus.Insert
             };
         }
     }

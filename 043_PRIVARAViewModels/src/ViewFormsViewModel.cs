@@ -23,7 +23,7 @@ namespace PRIVARA.ViewModels
     {
         private ViewFormsStruc _workStruc = new ViewFormsStruc()
         {
-            Status = RecordStatus.NEW,
+            Status = RecordStatus.Insert,
             Description = string.Empty,
         };
 
@@ -36,7 +36,7 @@ namespace PRIVARA.ViewModels
 
             _workStruc = new ViewFormsStruc()
             {
-                Status = RecordStatus.NEW,
+                Status = RecordStatus.Insert,
                 Description = string.Empty
             };
         }
@@ -63,7 +63,7 @@ namespace PRIVARA.ViewModels
             {
                 _workStruc.FormsXamlId = value;
                 RaisePropertyChanged(() => FormsXamlId);
-                Dirty = RecordStatus.CHANGED;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -76,7 +76,7 @@ namespace PRIVARA.ViewModels
             {
                 _workStruc.GroupLabel = string.IsNullOrWhiteSpace(value) ? string.Empty : value.Trim();
                 RaisePropertyChanged(() => GroupLabel);
-                Dirty = RecordStatus.CHANGED;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -87,7 +87,7 @@ namespace PRIVARA.ViewModels
             {
                 _workStruc.Label = string.IsNullOrWhiteSpace(value) ? string.Empty : value.Trim();
                 RaisePropertyChanged(() => Label);
-                Dirty = RecordStatus.CHANGED;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -112,7 +112,7 @@ namespace PRIVARA.ViewModels
                 }
                 _workStruc.Description = string.IsNullOrWhiteSpace(value) ? string.Empty : value.Trim();
                 RaisePropertyChanged(() => Description);
-                Dirty = RecordStatus.CHANGED;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -131,7 +131,7 @@ namespace PRIVARA.ViewModels
             {
                 _workStruc.FormXaml = string.IsNullOrWhiteSpace(value) ? string.Empty : value.Trim();
                 RaisePropertyChanged(() => FormXaml);
-                Dirty = RecordStatus.CHANGED;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -220,7 +220,7 @@ namespace PRIVARA.ViewModels
                         // Records just read from the store are marked CURRENT. Otherwise the
                         // property setters run by the cast would leave them looking CHANGED, and
                         // the next Save would write them all back.
-                        x.Dirty = RecordStatus.CURRENT;
+                        x.Dirty = RecordStatus.Clean;
                         pList.Add(x);
                     }
                 }
@@ -251,14 +251,14 @@ namespace PRIVARA.ViewModels
                 for (int i = pList.Count - 1; i >= 0; i--)
                 {
                     var x = (ViewFormsCl)pList[i];
-                    if (x.Dirty == RecordStatus.CURRENT)
+                    if (x.Dirty == RecordStatus.Clean)
                     {
                         continue;
                     }
 
                     switch (x.Dirty)
                     {
-                        case RecordStatus.CHANGED:
+                        case RecordStatus.Change:
                             // Contains and IndexOf find the entry through the comparison rules of
                             // ViewFormsStruc, which decide whether an existing entry is replaced
                             // or a new one is appended.
@@ -272,12 +272,12 @@ namespace PRIVARA.ViewModels
                             }
                             break;
 
-                        case RecordStatus.NEW:
+                        case RecordStatus.Insert:
                             ViewFormsClass.ViewFormsClassInstance.WorkList.Add((ViewFormsStruc)x);
                             break;
                         // DELETED records stay in WorkList with their DELETED status, so setAll
                         // receives them. They only leave the UI list.
-                        case RecordStatus.DELETED:
+                        case RecordStatus.Delete:
                             if (ViewFormsClass.ViewFormsClassInstance.WorkList.Contains((ViewFormsStruc)x))
                             {
                                 ViewFormsClass.ViewFormsClassInstance.WorkList[ViewFormsClass.ViewFormsClassInstance.WorkList.IndexOf((ViewFormsStruc)x)] = (ViewFormsStruc)x;
@@ -326,7 +326,7 @@ namespace PRIVARA.ViewModels
                 if (Description == null) { Description = string.Empty; }
                 switch (Dirty)
                 {
-                    case RecordStatus.CHANGED:
+                    case RecordStatus.Change:
                         if (ViewFormsClass.ViewFormsClassInstance.WorkList.Contains((ViewFormsStruc)this))
                         {
                             ViewFormsClass.ViewFormsClassInstance.WorkList[ViewFormsClass.ViewFormsClassInstance.WorkList.IndexOf((ViewFormsStruc)this)] = (ViewFormsStruc)this;
@@ -336,10 +336,10 @@ namespace PRIVARA.ViewModels
                             ViewFormsClass.ViewFormsClassInstance.WorkList.Add((ViewFormsStruc)this);
                         }
                         break;
-                    case RecordStatus.NEW:
+                    case RecordStatus.Insert:
                         ViewFormsClass.ViewFormsClassInstance.WorkList.Add((ViewFormsStruc)this);
                         break;
-                    case RecordStatus.DELETED:
+                    case RecordStatus.Delete:
                         if (ViewFormsClass.ViewFormsClassInstance.WorkList.Contains((ViewFormsStruc)this))
                         {
                             ViewFormsClass.ViewFormsClassInstance.WorkList[ViewFormsClass.ViewFormsClassInstance.WorkList.IndexOf((ViewFormsStruc)this)] = (ViewFormsStruc)this;
@@ -353,7 +353,7 @@ namespace PRIVARA.ViewModels
 
                 // Writes to the store only when this record has a pending change. A CURRENT record
                 // is skipped.
-                if (Dirty != RecordStatus.CURRENT)
+                if (Dirty != RecordStatus.Clean)
                 {
                     ViewFormsClass.ViewFormsClassInstance.setAll();
                 }
@@ -410,7 +410,7 @@ namespace PRIVARA.ViewModels
             {
                 _workStruc.ModelCashTemplateId = value;
                 NotifyOfPropertyChange(() => ModelId);
-                Dirty = RecordStatus.CHANGED;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -433,7 +433,7 @@ namespace PRIVARA.ViewModels
             {
                 _workStruc.FormType = value;
                 RaisePropertyChanged(() => FormType);
-                Dirty = RecordStatus.CHANGED;
+                Dirty = RecordStatus.Change;
             }
         }
 

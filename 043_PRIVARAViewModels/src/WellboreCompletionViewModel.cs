@@ -95,10 +95,10 @@ namespace PRIVARA.ViewModels
         /// </summary>
         public void CaseSavedSuccessfully()
         {
-            Dirty = RecordStatus.NotDirty;
+            Dirty = RecordStatus.Clean;
             foreach(var wc in WorkList)
             {
-                wc.Dirty = RecordStatus.NotDirty;
+                wc.Dirty = RecordStatus.Clean;
             }
         }
         public bool RecordsAreExpanded
@@ -239,13 +239,13 @@ namespace PRIVARA.ViewModels
         {
             var newWb = new WellboreCompletionStruc
             {
-                Status = RecordStatus.New,
+                Status = RecordStatus.Insert,
                 CaseId = CurrentCaseCl.Instance.CaseId
             };
             CurrentCaseClass.CurrentCaseClassInstance.WellBoreCompletionsList.Add(newWb);
             WorkList.Add(new WellboreCompletionCl(this, newWb)
             {
-                Dirty = RecordStatus.New,
+                Dirty = RecordStatus.Insert,
                 IsExpanded = true,
                 UseCollapsedTemplate = false
             });
@@ -281,7 +281,7 @@ namespace PRIVARA.ViewModels
 
             // The old records are discarded rather than saved, so the list's dirty state is
             // cleared before they are removed.
-            WorkList.Dirty = RecordStatus.NotDirty;
+            WorkList.Dirty = RecordStatus.Clean;
             RecordsAreExpanded = false;
             WorkList.Clear();
             WorkStruct.LoadList(WorkList);

@@ -79,7 +79,7 @@ namespace PRIVARA.ViewModels
                     return;
 
                 // Any later change to an existing note is written straight to the database.
-                Dirty = RecordStatus.Updated;
+                Dirty = RecordStatus.Change;
                 Save();
             }
         }
@@ -94,7 +94,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.ZonesId == value) return;
                 _workStruc.ZonesId = value;
                 RaisePropertyChanged("ZonesId");
-                Dirty = RecordStatus.Updated;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -106,7 +106,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.ReservoirId == value) return;
                 _workStruc.ReservoirId = value;
                 RaisePropertyChanged("ReservoirId");
-                Dirty = RecordStatus.Updated;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -118,7 +118,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.Abbr == value) return;
                 _workStruc.Abbr = value;
                 RaisePropertyChanged("Abbr");
-                Dirty = RecordStatus.Updated;
+                Dirty = RecordStatus.Change;
                 // Changing the abbreviation saves at once, unlike ZonesId, ReservoirId and
                 // Description, which only mark the record dirty.
                 Save();
@@ -156,7 +156,7 @@ namespace PRIVARA.ViewModels
                     _workStruc.Label = label;
                     RaisePropertyChanged("Label");
 
-                    Dirty = RecordStatus.Updated;
+                    Dirty = RecordStatus.Change;
                     Save();
                 }
             }
@@ -170,7 +170,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.Description == value) return;
                 _workStruc.Description = value;
                 RaisePropertyChanged("Description");
-                Dirty = RecordStatus.Updated;
+                Dirty = RecordStatus.Change;
             }
         }
 
@@ -263,10 +263,10 @@ namespace PRIVARA.ViewModels
                 // deleted record is removed and the method returns without calling setById again.
                 switch (Dirty)
                 {
-                    case RecordStatus.New:
+                    case RecordStatus.Insert:
                         ZonesClass.ZonesClassInstance.WorkList.Add(_workStruc);
                         break;
-                    case RecordStatus.Deleted:
+                    case RecordStatus.Delete:
                         ZonesClass.ZonesClassInstance.WorkList.Remove(ZonesClass.ZonesClassInstance.setById(_workStruc));
                         // The deleted list is emptied right after removal, so the deletion is not
                         // kept pending for a later setAll.
@@ -276,14 +276,14 @@ namespace PRIVARA.ViewModels
 
                 // Undefined records are never written; for the others the stored struc is replaced
                 // by what setById returns.
-                if (Dirty != RecordStatus.Undefined)
+                if (Dirty != RecordStatus.Clean)
                     _workStruc = ZonesClass.ZonesClassInstance.setById(_workStruc);
             }
             catch (Exception ex)
             {
                 // A failed save is logged and swallowed, so the caller cannot tell the record was
                 // not written.
-                LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.General);
+                LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.GUI);
             }
         }
         #region Comparion Members
@@ -350,7 +350,7 @@ namespace PRIVARA.ViewModels
             // record that is no longer in the tree.
             res.RemoveZone(i);
 
-            i.Dirty = RecordStatus.Deleted;
+            i.Dirty = RecordStatus.Delete;
             i.Save();
         }
     }//ZonesCl
@@ -581,7 +581,7 @@ namespace PRIVARA.ViewModels
             {
                 Label = _newFieldLabel.GetUniqueLabel(WorkList.Select(f => f.Label), "_{0}", 60),
                 Description = "New Field",
-                Dirty = RecordStatus.New,
+                Dirty = RecordStatus.Insert,
             };
 
             // The new field is added to the shared work list and saved before reloading, so the

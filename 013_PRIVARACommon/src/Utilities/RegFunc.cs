@@ -379,7 +379,7 @@ namespace PRIVARA.Common.Utilities
         /// <param name="title">addtional information if any</param>
         private static void ShowErrorMessage(System.Exception e, string title)
         {
-            LogCl.Instance.DbgError(LogSubsysEnum.Core, title, e);
+            LogCl.Instance.DbgError(LogSubsysEnum.GUI, title, e);
         }
         #endregion
     }

@@ -48,7 +48,7 @@ namespace PRIVARA.Behaviors.IGGrid
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.Project, LogLevelEnum.Error, 0, 0, "ScrollIntoViewBehavior.BringItemIntoView", new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo(true));
+                LogCl.Instance.LogMsg(LogSubsysEnum.Database, LogLevelEnum.Error, 0, 0, "ScrollIntoViewBehavior.BringItemIntoView", new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo(true));
             }
         }
     }

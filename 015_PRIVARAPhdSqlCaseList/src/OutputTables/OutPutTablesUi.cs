@@ -181,7 +181,7 @@ namespace PRIVARA.PhdSql.CaseList.OutputTables {
       this.ProtectionPos = 4;
 
       dc = new DataColumn("Status", System.Type.GetType("System.Int32"));
-      dc.DefaultValue = (int)RecordStatus.EvalOnly;
+      dc.DefaultValue = (int)RecordStatus.Clean;
       this.BlindDt.Columns.Add(dc);
       this.BlindStatusPos = 5;
 
@@ -237,7 +237,7 @@ namespace PRIVARA.PhdSql.CaseList.OutputTables {
       this.CasesDt.Columns.Add(dc);
 
       dc = new DataColumn("Status", System.Type.GetType("System.Int32"));
-      dc.DefaultValue = (int)RecordStatus.EvalOnly;
+      dc.DefaultValue = (int)RecordStatus.Clean;
       this.CasesDt.Columns.Add(dc);
       // Status is the tenth column added, so its index is 9.
       this.CaseStatusPos = 9;
@@ -273,7 +273,7 @@ namespace PRIVARA.PhdSql.CaseList.OutputTables {
       dr.SetField<string>(this.OutputTableLabelPos, name);
       dr.SetField<int>(this.ProtectionPos, 2);
       dr.SetField<int>(this.UserIdPos, currentUser.CurrentUserId);
-      dr.SetField<int>(BlindStatusPos, (int)RecordStatus.ToBeCreated);
+      dr.SetField<int>(BlindStatusPos, (int)RecordStatus.Insert);
 
       this.BlindDt.Rows.Add(dr);
 
@@ -287,7 +287,7 @@ namespace PRIVARA.PhdSql.CaseList.OutputTables {
     public DataRow AddColumn (int outTblId) {      
       DataRow dr = this.CasesDt.NewRow ();
       dr[this.CaseOutputTablesIdPos] = outTblId;
-      dr[this.CaseStatusPos] = (int)RecordStatus.ToBeCreated;
+      dr[this.CaseStatusPos] = (int)RecordStatus.Insert;
       this.CasesDt.Rows.Add (dr);
       return dr;
     }
@@ -303,21 +303,21 @@ namespace PRIVARA.PhdSql.CaseList.OutputTables {
       for (int i = 0; i < this.BlindDt.Rows.Count; i++) {
         DataRow dr = this.BlindDt.Rows[i];
         switch ((RecordStatus)dr.Field<int>(this.BlindStatusPos)) {
-            case RecordStatus.EvalOnly:
+            case RecordStatus.Clean:
               break;
-            case RecordStatus.ToBeCreated:
+            case RecordStatus.Insert:
               getKey = this.WriteOutTable(dr);
               // Only a created table whose key came back positive gets the real id and returns to
               // EvalOnly.
               if (getKey > 0) {
                 dr.SetField<int>(this.OutputTablesIdPos, getKey);
-                dr.SetField<int>(this.BlindStatusPos, (int)RecordStatus.EvalOnly);
+                dr.SetField<int>(this.BlindStatusPos, (int)RecordStatus.Clean);
               }
               break;
-            case RecordStatus.MarkedForUpdate:
+            case RecordStatus.Change:
               this.WriteOutTable(dr);
               break;
-            case RecordStatus.MarkedForDeletion:
+            case RecordStatus.Delete:
               this.WriteOutTable(dr);
               break;
             default:
@@ -337,11 +337,11 @@ namespace PRIVARA.PhdSql.CaseList.OutputTables {
     /// </summary>
     public void MarkOutTableForUpdate(DataRow dr, RecordStatus stat) {
       dr.SetField<int>(this.BlindStatusPos, (int)stat);
-      if (stat == RecordStatus.MarkedForDeletion) {
+      if (stat == RecordStatus.Delete) {
         int outTablesId = dr.Field<int>(this.OutputTablesIdPos);
         DataRow[] colrows = this.CasesDt.Select("OutputTablesId = " + outTablesId.ToString());
         for (int i = 0; i < colrows.Length; i++) {
-          this.MarkOutColumnForUpdate(colrows[i], RecordStatus.MarkedForDeletion);
+          this.MarkOutColumnForUpdate(colrows[i], RecordStatus.Delete);
         }
       }
     }

@@ -732,7 +732,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
       if( acceptChanges ) CasesDt.AcceptChanges();
       if( GrpType == Incr_RecomEnum.IncrRecompletion ) {
         if( linkedCheck ) {
-          CheckForProperties( currentUser.ScenarioId, row.Field<int>( 2 ), RecordStatus.Created );
+          CheckForProperties( currentUser.ScenarioId, row.Field<int>( 2 ), RecordStatus.Insert );
         }
       }
     }
@@ -851,7 +851,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
 
       // Updated modifies the existing record from getByPk. Any other action builds a new record
       // from the default stream list.
-      if( action == RecordStatus.Updated ) {
+      if( action == RecordStatus.Change ) {
         pStruc.CorpScenarioId = scenId;
         pStruc.CaseId = caseId;
         pStruc = propClass.getByPk( pStruc )[0];

@@ -71,7 +71,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups
             pkCol = new System.Data.DataColumn("Status", System.Type.GetType("System.Int32"));
             // New rows start as NONE, meaning unchanged, until an edit marks them INSERTED or
             // DELETED.
-            pkCol.DefaultValue = RecordStatus.NONE;
+            pkCol.DefaultValue = RecordStatus.Clean;
             BlindDt.Columns.Add(pkCol);
         }
 
@@ -105,7 +105,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups
                 // Status must stay the last fixed column. buildCaseListInstance removes every
                 // column after it when the sort changes.
                 pkCol = new System.Data.DataColumn("Status", System.Type.GetType("System.Int32"));
-                pkCol.DefaultValue = RecordStatus.NONE;
+                pkCol.DefaultValue = RecordStatus.Clean;
                 CasesDt.Columns.Add(pkCol);
             }
         }
@@ -355,7 +355,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups
             output[projectIdPos] = this.sq.NextValue;
             output[projectNamePos] = label;
             output[projectStartDatePos] = startDate;
-            output[projectStatusPos] = RecordStatus.INSERTED;
+            output[projectStatusPos] = RecordStatus.Insert;
 
             Projects.Rows.Add(output);
             return output;
@@ -474,7 +474,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups
                 dr[1] = rows[i].Field<int>(1);                // case id
                 dr[2] = rows[i].Field<string>(2);             // case name
                 dr[linkIdx] = rows[i].Field<bool>(linkIdx);   // linked to project start
-                dr[statusIdx] = RecordStatus.INSERTED;
+                dr[statusIdx] = RecordStatus.Insert;
                 CasesDt.Rows.Add(dr);
             }
         }
@@ -485,7 +485,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups
             int rowIdx = CasesDt.Rows.IndexOf(dr);
             // Deleted case rows are only flagged and stay in the table, so the save can send a
             // delete for each one. A row not in CasesDt gives index -1 and throws.
-            CasesDt.Rows[rowIdx].SetField<int>(statusIdx, (int)RecordStatus.DELETED);
+            CasesDt.Rows[rowIdx].SetField<int>(statusIdx, (int)RecordStatus.Delete);
         }
 
         /// <summary>
@@ -499,7 +499,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups
             for (int i = 0; i < rows.Length; i++)
             {
                 rowIdx = CasesDt.Rows.IndexOf(rows[i]);
-                CasesDt.Rows[rowIdx].SetField<int>(statusIdx, (int)RecordStatus.DELETED);
+                CasesDt.Rows[rowIdx].SetField<int>(statusIdx, (int)RecordStatus.Delete);
             }
         }
 
@@ -589,7 +589,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups
         private bool fillDataTables(ref DataTable projDt, ref DataRow projRow, ref DataTable casesDt)
         {
             bool output = true;
-            if (projRow.Field<int>(projectStatusPos) == (int)RecordStatus.DELETED)
+            if (projRow.Field<int>(projectStatusPos) == (int)RecordStatus.Delete)
             {
                 DeleteProject(projRow.Field<int>(projectIdPos));
                 output = false;

@@ -152,7 +152,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups
 
             try
             {
-                SetupParameters(dr, RecordStatus.Add);
+                SetupParameters(dr, RecordStatus.Insert);
 
                 phdAdo.openConnection();
                 // The stored procedure returns the new group id through outAutoId; only a positive
@@ -196,9 +196,9 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups
             {
                 // Column 2 of the group row carries the row action that is also sent to the
                 // procedure.
-                dr[2] = (int)RecordStatus.Edit;
+                dr[2] = (int)RecordStatus.Change;
 
-                SetupParameters(dr, RecordStatus.Edit);
+                SetupParameters(dr, RecordStatus.Change);
 
                 phdAdo.openConnection();
                 phdAdo.ExecuteNonQueryOut(ReportGroupUiConst.groupTableSpLabel, CommandType.StoredProcedure, 3);
@@ -547,7 +547,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups
 
             dtAdd = CreateRptGrpCasesTable();
 
-            FillRptGrpCasesTable(reportGrpId,  rows, dtAdd, RecordStatus.Add);
+            FillRptGrpCasesTable(reportGrpId,  rows, dtAdd, RecordStatus.Insert);
 
             WriteRptGrpCasesTable(dtAdd);
         }
@@ -635,7 +635,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups
                     row[0] = rptGrpId;
                     // Added rows come from the case list with the case id in column 0; deleted
                     // rows come from the case table with the case id in ReportCaseIdPos.
-                    if (stat == RecordStatus.Add)
+                    if (stat == RecordStatus.Insert)
                     {
                         row[1] = rows[i].Field<int>(0);
                     }

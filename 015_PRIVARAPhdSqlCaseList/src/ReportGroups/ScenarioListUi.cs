@@ -848,7 +848,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups  {
           qualSeq = QualifiersLbTable.Rows[i].Field<int>(CorpQualifierQualifierSequencePos);
           qualSeq += 1;
           QualifiersLbTable.Rows[i].SetField<int>(CorpQualifierQualifierSequencePos, qualSeq);
-          QualifiersLbTable.Rows[i].SetField<int>(CorpQualifierStatusPos, (int) RecordStatus.Update);
+          QualifiersLbTable.Rows[i].SetField<int>(CorpQualifierStatusPos, (int) RecordStatus.Change);
         }
       }
 
@@ -1011,7 +1011,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups  {
         dr.SetField<int>(0, projId);
         dr.SetField<int>(1, scenId);
         dr.SetField<int>(2, rows[i].Field<int>(1));
-        dr.SetField<int>(3, (int) RecordStatus.Add);
+        dr.SetField<int>(3, (int) RecordStatus.Insert);
         AddCasesTable.Rows.Add(dr);
       }
 
@@ -1067,12 +1067,12 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups  {
       // generated id when that id is positive.
       dr.SetField<int>(ProjectIdPos, -1);
       dr.SetField<string>(ProjectLabelPos, newLabel);
-      dr.SetField<int>(ProjectStatusPos, (int) RecordStatus.Add);
+      dr.SetField<int>(ProjectStatusPos, (int) RecordStatus.Insert);
       projectTable.Rows.Add(dr);
 
       if (autoSave) {
         SaveProject(dr);
-        dr.SetField<int>(ProjectStatusPos, (int) RecordStatus.Idle);
+        dr.SetField<int>(ProjectStatusPos, (int) RecordStatus.Clean);
         projectTable.AcceptChanges();
       }
       return dr;
@@ -1089,12 +1089,12 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups  {
       dr.SetField<string>(ProjectLabelPos, newLabel);
       // A row still pending Add stays Add, so the first save inserts it rather than updating a row
       // that does not exist.
-      if (dr.Field<int>(ProjectStatusPos) != (int) RecordStatus.Add)
-        dr.SetField<int>(ProjectStatusPos, (int) RecordStatus.Update);
+      if (dr.Field<int>(ProjectStatusPos) != (int) RecordStatus.Insert)
+        dr.SetField<int>(ProjectStatusPos, (int) RecordStatus.Change);
 
       if (autoSave) {
         SaveProject(dr);
-        dr.SetField<int>(ProjectStatusPos, (int) RecordStatus.Idle);
+        dr.SetField<int>(ProjectStatusPos, (int) RecordStatus.Clean);
         projectTable.AcceptChanges();
       }
 
@@ -1121,21 +1121,21 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups  {
       dt.Rows.Add(drNew);
 
       try {
-        if (drNew.Field<int>(ProjectStatusPos) == (int) RecordStatus.Add) {
+        if (drNew.Field<int>(ProjectStatusPos) == (int) RecordStatus.Insert) {
           par.ProjProjectId = -1;
           par.Label = drNew.Field<string>(ProjectLabelPos);
-          par.Status = RecordStatus.Add;
+          par.Status = RecordStatus.Insert;
           par = pp.setById(par);
           if (par.ProjProjectId > 0) {
             // update the ProjectId.
             dr.SetField<int>(ProjectIdPos, par.ProjProjectId);
           }
         }
-        else if (drNew.Field<int>(ProjectStatusPos) == (int) RecordStatus.Update) {
+        else if (drNew.Field<int>(ProjectStatusPos) == (int) RecordStatus.Change) {
           par.ProjProjectId = drNew.Field<int>(ProjectIdPos);
           par.Label = drNew.Field<string>(ProjectLabelPos);
           // write update
-          par.Status = RecordStatus.Update;
+          par.Status = RecordStatus.Change;
           pp.setById(par);
         }
         else {
@@ -1310,7 +1310,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups  {
       projectTable.Columns.Add(pos);
 
       pos = new DataColumn("Status", Type.GetType("System.Int32"));
-      pos.DefaultValue = (int) RecordStatus.Idle;
+      pos.DefaultValue = (int) RecordStatus.Clean;
       projectTable.Columns.Add(pos);
       // Status is the last column. Example: 17 columns give position 16.
       ProjectStatusPos = projectTable.Columns.Count - 1;
@@ -1402,7 +1402,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups  {
       col.DefaultValue = 0;
       qualifiersTable.Columns.Add(col);
       col = new DataColumn("Status", Type.GetType("System.Int32"));
-      col.DefaultValue = RecordStatus.Idle;
+      col.DefaultValue = RecordStatus.Clean;
       qualifiersTable.Columns.Add(col);
       col = new DataColumn("SysId", Type.GetType("System.Int32"));
       qualifiersTable.Columns.Add(col);
@@ -1693,7 +1693,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups  {
         // Put back into the table the generated scenario id.
         dr.SetField<int>(CorpScenarioMainGroupIdPos, outVal);
       }
-      dr.SetField<int>(CorpScenarioStatusPos, (int) RecordStatus.Idle);
+      dr.SetField<int>(CorpScenarioStatusPos, (int) RecordStatus.Clean);
     }
 
 
@@ -1822,7 +1822,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups  {
       QualifiersLbTable.Columns.Add(col);
 
       col = new DataColumn("Status", Type.GetType("System.Int32"));
-      col.DefaultValue = RecordStatus.Idle;
+      col.DefaultValue = RecordStatus.Clean;
       QualifiersLbTable.Columns.Add(col);
 
       col = new DataColumn("SysId", Type.GetType("System.Int32"));
@@ -1929,7 +1929,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups  {
       for (int i = 0; i < QualifiersLbTable.Rows.Count; i++) {
         row = QualifiersLbTable.Rows[i];
         // for each RecordStatus not Idle.
-        if ((RecordStatus) row[7] != RecordStatus.Idle) {
+        if ((RecordStatus) row[7] != RecordStatus.Clean) {
           curQualTypeId = row.Field<int>(5);
 
           // qualTypeList is never sorted, only appended to, so BinarySearch here is reliable only
@@ -1979,7 +1979,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups  {
           dr[4] = row[7];
 
           // SysId,
-          if ((RecordStatus) row[7] == RecordStatus.Add) {
+          if ((RecordStatus) row[7] == RecordStatus.Insert) {
             dr[5] = -1;
           }
           else {
@@ -2012,7 +2012,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups  {
       string newAbbr = UIResources.ProjScenAbbr;
       string newLabel = UIResources.ProjScenTitle;
       CheckLabelMatchA(ref newLabel, ref newAbbr);
-      SetupScenarioParameters(-1, newLabel, newAbbr, RecordStatus.Add);
+      SetupScenarioParameters(-1, newLabel, newAbbr, RecordStatus.Insert);
 
       // If the write returns 0 or less, no row is added and null is returned.
       int newId = WriteScenario(true, newLabel, newAbbr);
@@ -2029,7 +2029,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups  {
       string newAbbr = UIResources.ProjScenAbbr;
       string newLabel = UIResources.ProjScenTitle;
       CheckLabelMatchA(ref newLabel, ref newAbbr);
-      SetupScenarioParameters(-1, newLabel, newAbbr, RecordStatus.Add);
+      SetupScenarioParameters(-1, newLabel, newAbbr, RecordStatus.Insert);
 
       int newId = WriteScenario(true, projectId, false);
       if (newId > 0) {
@@ -2053,7 +2053,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups  {
       string newAbbr = csc.WorkList[0].Abbr;
 
       // These parameters are set but not executed here; only the project association is written.
-      SetupScenarioParameters(ScenId, newLabel, newAbbr, RecordStatus.Add);
+      SetupScenarioParameters(ScenId, newLabel, newAbbr, RecordStatus.Insert);
 
       DataRow dr = AddNewScenarioRowLb(projectId, ScenId, newLabel, newAbbr);
       // The row is added to the Scenario list table, but AcceptChanges is called on ScenarioTable.

@@ -188,7 +188,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
                 CasesDt.Rows.Add(row);
                 // Every added case is queued as a Recordsela action under the scenario label, so
                 // SetCases can send it later.
-                AddToUpdateTable(rows[i], scenId, scenLabel, RecordStatus.Recordsela);
+                AddToUpdateTable(rows[i], scenId, scenLabel, RecordStatus.Clean);
             }
 
             // add any linked scenariox to the update table
@@ -267,13 +267,13 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
         private void AddToUpdateTable(DataRow row, int scenId, string scenLabel, PRIVARA.Common.RecordStatus action) {
             DataRow newRow;
             DataRow[] rowUpdate;
-            if (action == RecordStatus.Recorddel) {     // delete case from scenario
+            if (action == RecordStatus.Delete) {     // delete case from scenario
                 // if this case was added (and is in the update table), remove it from the uopdate table
                 rowUpdate = CasesUpdateTable.Select("Label = '" + filterText(scenLabel) + "' and CaseId = " + row.Field<int>(0).ToString());
                 if (rowUpdate.Length > 0) {
                     // If a pending add is deleted, the two cancel out: the row is dropped and
                     // nothing reaches the database.
-                    if ((RecordStatus)rowUpdate[0].ItemArray[2] == RecordStatus.Recordsela) {
+                    if ((RecordStatus)rowUpdate[0].ItemArray[2] == RecordStatus.Clean) {
                         CasesUpdateTable.Rows.Remove(rowUpdate[0]);
                         return; // nothing to delete
                     }
@@ -297,7 +297,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
                 if (rowUpdate.Length > 0 && (string)rowUpdate[0].ItemArray[0] == scenLabel) {
                     // Re-adding a case that has a pending delete just cancels the delete. If an
                     // add is already pending, nothing changes, so no duplicate row is queued.
-                    if ((RecordStatus)rowUpdate[0].ItemArray[2] == RecordStatus.Recorddel) {
+                    if ((RecordStatus)rowUpdate[0].ItemArray[2] == RecordStatus.Delete) {
                         CasesUpdateTable.Rows.Remove(rowUpdate[0]);     // putting it back (in downloaded table)
                     }
                     return;
@@ -404,7 +404,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
                 return;
             }
             LinkedScenariosClass lsClass = LinkedScenariosClass.LinkedScenariosClassInstance;
-            AddToUpdateTable(rows, scenId, scenLabel, RecordStatus.Recorddel);
+            AddToUpdateTable(rows, scenId, scenLabel, RecordStatus.Delete);
           
             // also delete any linked scenarioy to the update table
             List<int> members = lsClass.GetLinkedMemebers(scenId);

@@ -22,7 +22,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
       InterestTypeId = -1;
       Label = string.Empty;
       Description = string.Empty;
-      Status = RecordStatus.Unchanged;
+      Status = RecordStatus.Clean;
     }
 
     #region Interface Implementation: IEquatable, IComparer, IComparable

@@ -246,7 +246,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
 
             switch (currentStruct.Status)
             {
-              case RecordStatus.Unchanged:
+              case RecordStatus.Clean:
                 {
                   // Unchanged tables still go through SetColumns, because their columns can have
                   // pending adds, changes or deletes even when the table row itself has not
@@ -254,7 +254,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
                   SetColumns(currentStruct, currentStruct.OutputTablesId);
                   break;
                 }
-              case RecordStatus.Added:
+              case RecordStatus.Insert:
                 {
                   // The new identity comes back from the upsert and must be set on the struct
                   // before SetColumns, because added columns take it as their OutputTablesId.
@@ -262,7 +262,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
                   SetColumns(currentStruct, currentStruct.OutputTablesId);
                   break;
                 }
-              case RecordStatus.Changed:
+              case RecordStatus.Change:
                 {
                   if (ValidUpdate(ref currentStruct))
                   {
@@ -275,7 +275,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
                   }
                   break;
                 }
-              case RecordStatus.Deleted:
+              case RecordStatus.Delete:
                 {
                   if (ValidUpdate(ref currentStruct))
                   {
@@ -317,18 +317,18 @@ namespace PRIVARA.PhdSql.Tables.Rpt
 
           switch (struc.Status)
           {
-            case RecordStatus.Unchanged:
+            case RecordStatus.Clean:
               {
                 SetColumns(struc, struc.OutputTablesId);
                 break;
               }
-            case RecordStatus.Added:
+            case RecordStatus.Insert:
               {
                 struc.OutputTablesId = UpsertTable(ref struc, PhdAdoClass);
                 SetColumns(struc, struc.OutputTablesId);
                 break;
               }
-            case RecordStatus.Changed:
+            case RecordStatus.Change:
               {
                 if (ValidUpdate(ref struc))
                 {
@@ -337,7 +337,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
                 }
                 break;
               }
-            case RecordStatus.Deleted:
+            case RecordStatus.Delete:
               {
                 if (ValidUpdate(ref struc))
                 {
@@ -408,7 +408,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
       {
         switch (tblStruc.Columns[j].Status)
         {
-          case RecordStatus.Added:
+          case RecordStatus.Insert:
             {
               tblStruc.Columns[j].OutputTablesId = newId;
               // Added columns get the parent id first. The stored procedure returns the new
@@ -416,14 +416,14 @@ namespace PRIVARA.PhdSql.Tables.Rpt
               tblStruc.Columns[j].OutputColsId = UpsertOutputCols(tblStruc.Columns[j]); //calls the upsert
               break;
             }
-          case RecordStatus.Changed:
+          case RecordStatus.Change:
             {
               // For a changed column the returned id is ignored, because the existing OutputColsId
               // stays the same.
               UpsertOutputCols(tblStruc.Columns[j]); //calls the upsert
               break;
             }
-          case RecordStatus.Deleted:
+          case RecordStatus.Delete:
             {
               //OutputCol records are related to an output row. We should always have a valid it
               if (delIds.Length > 0)
@@ -469,7 +469,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
 
       // The status is reset after the upsert so a later save does not write the column again. The
       // struct is a class, so the list element itself is updated.
-      struc.Status = RecordStatus.Unchanged;
+      struc.Status = RecordStatus.Clean;
 
       return autoId;
     }//termination of UpsertOutputCols
@@ -543,7 +543,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
       autoId = phdAdo.ExecuteNonQueryOut("PhdReports.rptMeta.Upsert_OutputTables", CommandType.StoredProcedure,
         (phdAdo.Command.Parameters.Count - 1));
 
-      struc.Status = RecordStatus.Unchanged;
+      struc.Status = RecordStatus.Clean;
 
       return autoId;
     }//termination of UpsertOutputTables
@@ -912,7 +912,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
 
       //The above don't save the object correctly. 
       //Search the current struct and see if it is marked for delete
-      if (data.Status == RecordStatus.Deleted)
+      if (data.Status == RecordStatus.Delete)
         base.WorkList.saveToDeleted(data);
 
       //Set the working list as dirty. This reflects whether it needs to be saved to non-volatile store.

@@ -46,7 +46,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
       InterestType = 0;
       OutputTablesId = 0;
       Protection = ProtectionLevels.NotProtected;
-      Status = RecordStatus.Unchanged;
+      Status = RecordStatus.Clean;
     }//termination of clear
 
     public bool Equals(OutputColsStruc struc)
@@ -165,7 +165,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
       {
         Columns = new phdBaseListCl<OutputColsStruc>(); //else we have the memory in use
       }
-      Status = RecordStatus.Unchanged;
+      Status = RecordStatus.Clean;
     }//termination of clear
 
     public bool Equals(OutputTablesStruc struc)

@@ -161,19 +161,19 @@ namespace PRIVARA.PhdSql.Tables.Rpt
             tmpInst = workList[inx];
             switch (tmpInst.Status)
             {
-              case RecordStatus.Inserted:
+              case RecordStatus.Insert:
                 // Only new rows take the returned id; a modified row keeps its existing
                 // ReportControlId.
                 tmpInst.ReportControlId = AddReport(tmpInst);
                 workList[inx] = tmpInst;
                 break;
-              case RecordStatus.Modified:
+              case RecordStatus.Change:
                 // Modified rows go through the same insert procedure as new ones, and the id it
                 // returns is dropped.
                 AddReport(tmpInst);
                 workList[inx] = tmpInst;
                 break;
-              case RecordStatus.MarkForDelete:
+              case RecordStatus.Delete:
                 DeleteReport(tmpInst.ReportControlId);
                 break;
             }
@@ -293,7 +293,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
       // Index 4 is outAutoId, after the four input parameters set in SetupUpdate.
       int autoId = phdAdo.ExecuteNonQueryOut("rptMeta.Upsert_ReportControl",
                                          CommandType.StoredProcedure, 4);
-      struc.Status = RecordStatus.Unchanged;
+      struc.Status = RecordStatus.Clean;
       return autoId;
     }
 
@@ -401,7 +401,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
       PhdDbEventArgs<ReportControlStruc> dbArgs =
         new PhdDbEventArgs<ReportControlStruc>(data, "ReportsRunningList");
       this.evMgr.Fire(ReportsRunningEvEnum.ReportsRunningListChanged, this, dbArgs);
-      if (data.Status == RecordStatus.MarkForDelete)
+      if (data.Status == RecordStatus.Delete)
       {
         // Rows marked for delete are copied to the deleted list, which setAll deletes first.
         this.WorkList.saveToDeleted(data);

@@ -34,7 +34,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
       ReportNamesId = 0;
       UserId = 0;
       ReportName = string.Empty;
-      Status = RecordStatus.Unchanged;
+      Status = RecordStatus.Clean;
     }
 
     #region Interface Implementation: IEquatable, IComparer, IComparable

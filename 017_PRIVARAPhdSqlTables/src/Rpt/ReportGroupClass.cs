@@ -187,7 +187,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
                                 // written back into the list.
                                 workList[ndx] = struc;
                                 break;
-                            case RecordStatus.Update:
+                            case RecordStatus.Change:
                                 UpsertTable(ref struc, PhdAdoClass);
                                 workList[ndx] = struc;
                                 break;
@@ -242,7 +242,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
                         case RecordStatus.Insert:
                             struc.ReportGroupId = UpsertTable(ref struc, PhdAdoClass);
                             break;
-                        case RecordStatus.Update:
+                        case RecordStatus.Change:
                             UpsertTable(ref struc, PhdAdoClass);
                             break;
                         case RecordStatus.Delete:
@@ -323,7 +323,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
                 CommandType.StoredProcedure, 3);
             
             // Marks the row as saved so that a later setAll skips it.
-            struc.Status = RecordStatus.NoChange;
+            struc.Status = RecordStatus.Clean;
 
             return retVal;
 

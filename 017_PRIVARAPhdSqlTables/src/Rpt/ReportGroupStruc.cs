@@ -27,7 +27,7 @@ public class ReportGroupStruc : IEquatable<ReportGroupStruc>,
 	{
 		ReportGroupId = -1;
 		Label = string.Empty;
-		Status = RecordStatus.Unknown;
+		Status = RecordStatus.Clean;
 	}
 	#region EquatableImplementation
 

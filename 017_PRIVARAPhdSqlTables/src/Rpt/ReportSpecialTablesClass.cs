@@ -159,17 +159,17 @@ namespace PRIVARA.PhdSql.Tables.Rpt
             workStruc = workList[inx];
             switch (workStruc.Status)
             {
-              case RecordStatus.Inserted:
+              case RecordStatus.Insert:
                 // Index 3 in UpsertTable is outAutoId, after the three inputs; the returned id is
                 // kept only for inserts.
                 workStruc.ReportSpecialTablesId = UpsertTable(ref workStruc, PhdAdoClass);
                 workList[inx] = workStruc;
                 break;
-              case RecordStatus.Modified:
+              case RecordStatus.Change:
                 UpsertTable(ref workStruc, PhdAdoClass);
                 workList[inx] = workStruc;
                 break;
-              case RecordStatus.MarkForDelete:
+              case RecordStatus.Delete:
                 deleteByPk(workStruc);
                 break;
             }
@@ -201,13 +201,13 @@ namespace PRIVARA.PhdSql.Tables.Rpt
           opened = OpenConn();
           switch (struc.Status)
           {
-            case RecordStatus.Inserted:
+            case RecordStatus.Insert:
               struc.ReportSpecialTablesId = UpsertTable(ref struc, PhdAdoClass);
               break;
-            case RecordStatus.Modified:
+            case RecordStatus.Change:
               UpsertTable(ref struc, PhdAdoClass);
               break;
-            case RecordStatus.MarkForDelete:
+            case RecordStatus.Delete:
               deleteByPk(struc);
               break;
           }
@@ -259,7 +259,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
       SetupUpdate(struc, phdAdo);
       int autoId = phdAdo.ExecuteNonQueryOut("PhdReports.rptMeta.Upsert_ReportSpecialTables",
                                          CommandType.StoredProcedure, 3);
-      struc.Status = RecordStatus.Unchanged;
+      struc.Status = RecordStatus.Clean;
       return autoId;
     }
 
@@ -356,7 +356,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
       PhdDbEventArgs<ReportSpecialTablesStruc> dbArgs =
         new PhdDbEventArgs<ReportSpecialTablesStruc>(data, "ReportSpecialTablesList");
       evMgr.Fire(ReportSpecialTablesEvEnum.ReportSpecialTablesListChanged, this, dbArgs);
-      if (data.Status == RecordStatus.MarkForDelete) WorkList.saveToDeleted(data);
+      if (data.Status == RecordStatus.Delete) WorkList.saveToDeleted(data);
       workList.ListDirty = true;
     }
 

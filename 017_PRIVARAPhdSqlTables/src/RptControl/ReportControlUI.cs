@@ -397,7 +397,7 @@ namespace PRIVARA.PhdSql.Tables.RptControl
 
             for (int i = 0; i < ReportList.Count; i++)
             {
-                if (ReportList[i].Status == RecordStatus.Deleted)
+                if (ReportList[i].Status == RecordStatus.Delete)
                 {
                     delCtrlIds.Add(ReportList[i].ReportControlId);
                 }

@@ -26,7 +26,7 @@ namespace PRIVARA.ProjectsProspects
       // are not equal.
       this.StartDate = DateTime.Now;
       this.Note = string.Empty;
-      this.Status = RecordStatus.NoChanges;
+      this.Status = RecordStatus.Clean;
     }
 
 

@@ -84,7 +84,7 @@ namespace PRIVARA.Controls.Behaviors
 			{
 				// Any failure is logged as fatal and swallowed, so a bad layout never propagates
 				// out of the text event.
-				LogCl.Instance.LogMsg(LogSubsysEnum.General, LogLevelEnum.Fatal, 0, 0, "SamDataGridFilterTextBehavior.TbTextChanged", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), ex);
+				LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "SamDataGridFilterTextBehavior.TbTextChanged", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), ex);
 			}
 		}
 

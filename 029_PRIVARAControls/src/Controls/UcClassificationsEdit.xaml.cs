@@ -478,13 +478,13 @@ namespace PRIVARA.Controls.Controls
             // This method requires the case be saved before proceeding
             // Ref: (ACA 1567)
 
-            if (CurrentCaseCl.Instance.Dirty != RecordStatus.NoChange)
+            if (CurrentCaseCl.Instance.Dirty != RecordStatus.Clean)
             {
                 CaseUtilities.Instance.CheckForSave(delegate(PrivaraDialogResults result)
                 {
                     // The case is checked again inside the callback, because it may have been
                     // saved or reverted while the prompt was open.
-                    if (CurrentCaseCl.Instance.Dirty != RecordStatus.NoChange)
+                    if (CurrentCaseCl.Instance.Dirty != RecordStatus.Clean)
                     {
                         switch (result)
                         {

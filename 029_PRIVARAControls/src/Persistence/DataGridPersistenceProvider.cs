@@ -110,7 +110,7 @@ namespace PRIVARA.Controls.Persistence
             }
             catch (Exception ex)
             {
-                LogCl.Instance.GuiLogMsg(ex.ExceptionInfo(true), false, LogSubsysEnum.Gui, LogLevelEnum.Error, 0, 0);
+                LogCl.Instance.GuiLogMsg(ex.ExceptionInfo(true), false, LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0);
             }
 
             return settings;

@@ -310,7 +310,7 @@ namespace PRIVARA.Controls.Persistence
 			}
 			catch (Exception ex)
 			{
-				LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.Gui, LogLevelEnum.Error, 0, 0);
+				LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0);
 			}
 		}
 

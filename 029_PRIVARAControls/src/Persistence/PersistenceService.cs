@@ -108,14 +108,14 @@ namespace PRIVARA.Controls.Persistence
         /// </summary>
         private bool HasContainerChanged(PersistenceContainersStruc container)
         {
-            if (container.Status == RecordStatus.NotModified)
+            if (container.Status == RecordStatus.Clean)
             {
-                if (container.PersistenceControlsList.Any(pc => pc.Status != RecordStatus.NotModified))
+                if (container.PersistenceControlsList.Any(pc => pc.Status != RecordStatus.Clean))
                 {
                     return true;
                 }
 
-                if (container.PersistenceControlsList.Any(pc => pc.PersistenceSettingsList.Any(s => s.Status != RecordStatus.NotModified)))
+                if (container.PersistenceControlsList.Any(pc => pc.PersistenceSettingsList.Any(s => s.Status != RecordStatus.Clean)))
                 {
                     return true;
                 }
@@ -128,15 +128,15 @@ namespace PRIVARA.Controls.Persistence
 
         private void ResetContainerStatus(PersistenceContainersStruc container)
         {
-            container.Status = RecordStatus.NotModified;
+            container.Status = RecordStatus.Clean;
 
             container.PersistenceControlsList.ForEach(pc =>
             {
-                pc.Status = RecordStatus.NotModified;
+                pc.Status = RecordStatus.Clean;
 
                 pc.PersistenceSettingsList.ForEach(s =>
                 {
-                    s.Status = RecordStatus.NotModified;
+                    s.Status = RecordStatus.Clean;
                 });
             });
         }
@@ -155,7 +155,7 @@ namespace PRIVARA.Controls.Persistence
             {
                 ViewId = viewId,
                 FormId = formId,
-                Status = RecordStatus.New,
+                Status = RecordStatus.Insert,
             };
         }
 
@@ -168,7 +168,7 @@ namespace PRIVARA.Controls.Persistence
                 ControlMap = controlMap,
                 ControlType = controlName,
                 SortId = sortId,
-                Status = RecordStatus.New,
+                Status = RecordStatus.Insert,
             };
         }
 
@@ -179,7 +179,7 @@ namespace PRIVARA.Controls.Persistence
                 PropertyInfo = propertyInfo,
                 Value = propertyValue,
                 ProviderType = providerType,
-                Status = RecordStatus.New,
+                Status = RecordStatus.Insert,
             };
         }
 

@@ -159,19 +159,19 @@ namespace PRIVARA.GridEditor {
     //..Internal SQL
     private void SetRow(ref GridOptionTypesStruc struc) {
       switch (struc.Status) {
-        case RecordStatus.NotChanged:
-        case RecordStatus.MarkForDelete:
+        case RecordStatus.Clean:
+        case RecordStatus.Delete:
         default:
           break;
 
-        case RecordStatus.Inserted:
+        case RecordStatus.Insert:
           throw new Exception("Inserts are not allowed on the Block Edit Options.");
 
-        case RecordStatus.Changed:
+        case RecordStatus.Change:
           UpsertTable(ref struc, PhdAdoClass);
           break;
 
-        case RecordStatus.Deleted:
+        case RecordStatus.Delete:
           throw new Exception("Deletes are not allowed on the Block Edit Options.");
       }
     }
@@ -208,7 +208,7 @@ namespace PRIVARA.GridEditor {
 
       int autoId = phdAdo.ExecuteNonQueryOut(PhdSqlCode.UpsertStatement, CommandType.Text, PhdAdoClass.Command.Parameters.Count - 1);
       // Marks the row clean after a successful write so a second setAll does not write it again.
-      struc.Status = RecordStatus.NotChanged;
+      struc.Status = RecordStatus.Clean;
       return autoId;
     }
     /*----------------------------------------------------------*/
@@ -353,7 +353,7 @@ namespace PRIVARA.GridEditor {
           PhdDbEventArgs<GridOptionTypesStruc>(data, "GridOptionTypesList");
       evMgr.Fire(GridOptionTypesEvEnum.GridOptionTypesListChanged, this, eventArgs);
 
-      if (data.Status == RecordStatus.Deleted) {
+      if (data.Status == RecordStatus.Delete) {
         // A row marked Deleted is kept aside in the list's deleted store; SetRow would still
         // refuse it on save.
         WorkList.saveToDeleted(data);
@@ -405,7 +405,7 @@ namespace PRIVARA.GridEditor {
         SubOptionsList.Clear();
       }
 
-      Status = RecordStatus.NotChanged;
+      Status = RecordStatus.Clean;
     }//..End Clear
 
     //..Comparer for Sort
@@ -471,7 +471,7 @@ namespace PRIVARA.GridEditor {
       OptionId = -1;
       Label = string.Empty;
       Description = string.Empty;
-      Status = RecordStatus.NotChanged;
+      Status = RecordStatus.Clean;
     }
 
     //..Comparer for Sort

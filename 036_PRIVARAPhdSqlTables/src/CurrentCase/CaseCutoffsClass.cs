@@ -213,7 +213,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
       for (int i = 0; i < this.cutoffsList.Count; i++) {
         // Unchanged rows are skipped; all other statuses, including deletes, go to the procedure
         // in the RowAction column.
-        if (cutoffsList[i].Status == RecordStatus.None) continue;
+        if (cutoffsList[i].Status == RecordStatus.Clean) continue;
 
         DataRow dr = dt.NewRow();
         // A scenario id of zero or less falls back to the current user's scenario.
@@ -251,7 +251,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
       phdAdo.AddInputParameter<bool>("inCutOffEnabled", struc.CutOffEnabled);
       
       phdAdo.AddOutputParameter<int>("outAutoId");
-      if (struc.Status == RecordStatus.New) {
+      if (struc.Status == RecordStatus.Insert) {
         // The output parameter is the last one added, so its index is the parameter count minus
         // one.
         retIdentity = phdAdo.ExecuteNonQueryOut(phdSqlCode.UpsertStatement, CommandType.Text, phdAdo.Command.Parameters.Count - 1);
@@ -261,7 +261,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
       }
       // Status is reset after the write, but the struct is passed by ref, so the caller's copy
       // changes too.
-      struc.Status = RecordStatus.None;
+      struc.Status = RecordStatus.Clean;
       return retIdentity;
     }
 

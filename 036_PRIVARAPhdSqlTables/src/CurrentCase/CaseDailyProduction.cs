@@ -91,7 +91,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             {
                 idx = productionTable.Columns.IndexOf("RecordStatus");
                 status = row.Field<int>(idx);
-                if (status == (int)RecordStatus.Added || status == (int)RecordStatus.Changed)
+                if (status == (int)RecordStatus.Insert || status == (int)RecordStatus.Change)
                 {
                     // The product status columns lie between startProductStatus and the OrigDate
                     // column, exclusive of OrigDate.
@@ -692,7 +692,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 struc.ProductionDay = ado.GetDateTime(2);
                 struc.ProductionAmount = ado.GetDouble(3);
                 // One struc instance is reused for every row, so prod must hold copies of it.
-                struc.Status = RecordStatus.Unchanged;
+                struc.Status = RecordStatus.Clean;
                 rowcount++;
                 prod.Add(struc);
                 hasRows = ado.Read();
@@ -835,7 +835,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 struc.CorpScenarioId = ado.GetInt32(1);
                 struc.ProductionDay = ado.GetDateTime(2);
                 struc.ProductionAmount = ado.GetDouble(3);
-                struc.Status = RecordStatus.Unchanged;
+                struc.Status = RecordStatus.Clean;
                 prod.Add(struc);
             }
         }

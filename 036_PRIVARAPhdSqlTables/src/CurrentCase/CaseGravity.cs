@@ -111,7 +111,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                     enit.productId = ado.GetInt32(productIdPos);
                     enit.Label = ado.GetString(labelPos).Trim();
                     enit.Gravity = ado.GetDouble(GravityPos);
-                    enit.Status = RecordStatus.unaltered;
+                    enit.Status = RecordStatus.Clean;
                     workList.Add(enit);
                 }
 
@@ -162,10 +162,10 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 // unaltered; walks backwards so removal skips nothing.
                 for (int i = this.workList.Count - 1; i >= 0; i--)
                 {
-                    if (this.workList[i].Status == RecordStatus.toDelete)
+                    if (this.workList[i].Status == RecordStatus.Delete)
                     {                                              
                         this.workList.RemoveAt(i);
-                    }else { this.workList[i].Status = RecordStatus.unaltered; }
+                    }else { this.workList[i].Status = RecordStatus.Clean; }
                 }
 
             }
@@ -190,7 +190,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         {
             for (int i = 0; i < this.workList.Count; i++)
             {
-                if (this.workList[i].Status != RecordStatus.unaltered)
+                if (this.workList[i].Status != RecordStatus.Clean)
                 {
                     DataRow dr = updateTable.NewRow();
                     dr[CaseIdPos] = workList[i].CaseId;
@@ -254,7 +254,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         }
         public void Clear()
         {
-            this.Status = RecordStatus.unaltered;
+            this.Status = RecordStatus.Clean;
         }
         public override bool Equals(object struc)
         {

@@ -108,15 +108,15 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
           switch (workStruct.Status)
           {
-            case RecordStatus.Added:
+            case RecordStatus.Insert:
               // workStruct is a copy taken from the list; the new key and OK status are set on
               // that copy and are not stored back into idCodeList.
               workStruct.CaseIdCodeEntryId = UpsertCaseIdCodeEntry(ref workStruct); // new inserted row.
               break;
-            case RecordStatus.Changed:
+            case RecordStatus.Change:
               UpsertCaseIdCodeEntry(ref workStruct);  // changed row
               break;
-            case RecordStatus.Deleted:
+            case RecordStatus.Delete:
               DeleteByPk(ref workStruct);
               break;
             default:
@@ -170,7 +170,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
       int autoId = phdAdo.ExecuteNonQueryOut("dbo.Upsert_CaseIdCodeEntry", CommandType.StoredProcedure, 7);
 
       // we are done with it so mark it as such.
-      struc.Status = RecordStatus.OK;
+      struc.Status = RecordStatus.Clean;
       return autoId;
     }
 
@@ -488,14 +488,14 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
       for (int i = 0; i < ownerAdjshipList.Count; i++)
       {
         workStruct = ownerAdjshipList[i];
-        if (workStruct.Status != RecordStatus.OK && workStruct.CaseAdjOwnershipId <= 0)
+        if (workStruct.Status != RecordStatus.Clean && workStruct.CaseAdjOwnershipId <= 0)
         {
-          workStruct.Status = RecordStatus.Added;
+          workStruct.Status = RecordStatus.Insert;
         }
 
         switch (workStruct.Status)
         {
-          case RecordStatus.Added:
+          case RecordStatus.Insert:
             // New rows take the parent CaseOwnershipId, and the key returned by the upsert is
             // stored back into the list.
             workStruct.CaseOwnershipId = struc.CaseOwnershipId;
@@ -503,7 +503,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             ownerAdjshipList[i] = workStruct;
             retVal = true;
             break;
-          case RecordStatus.Changed:
+          case RecordStatus.Change:
             UpsetCaseAdjOwnership(ref workStruct);
             ownerAdjshipList[i] = workStruct;
             retVal = true;
@@ -534,7 +534,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
       }
       for (int i = ownerAdjshipList.Count - 1; i >= 0; i--)
       {
-        if (ownerAdjshipList[i].Status == RecordStatus.Deleted)
+        if (ownerAdjshipList[i].Status == RecordStatus.Delete)
         {
           if (sb.Length > 0)
           {
@@ -582,7 +582,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
       int autoId = phdAdo.ExecuteNonQueryOut("dbo.Upsert_CaseAdjOwnership", CommandType.StoredProcedure, 7);
 
       // we are done with it so mark it as such.
-      struc.Status = RecordStatus.OK;
+      struc.Status = RecordStatus.Clean;
       return autoId;
     }
 

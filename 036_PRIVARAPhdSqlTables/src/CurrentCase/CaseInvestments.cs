@@ -85,7 +85,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
        {
            // Modified events are ignored while change events are switched off on the list. Inserts
            // and deletes always mark the list dirty.
-           if (inData.DbData.Status == RecordStatus.Modified && this.investmentList.ChangeEventsOff == true)
+           if (inData.DbData.Status == RecordStatus.Change && this.investmentList.ChangeEventsOff == true)
            {
                return;
            }
@@ -98,7 +98,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
            }
 
            //set the qualifier id for change effort if it's 0 if not blank.
-           if (inData.DbData.Status == RecordStatus.Inserted && inData.DbData.CorpQualifierId == 0)
+           if (inData.DbData.Status == RecordStatus.Insert && inData.DbData.CorpQualifierId == 0)
            {
                inData.DbData.CorpQualifierId = QualifierUserIsOn;
            }
@@ -185,25 +185,25 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                  var record = investmentList[k];
 
                 //reset fields to use a qualifier id, if you need to.
-                 if ((copyToQualifier == true) && (record.Status != RecordStatus.Deleted))
+                 if ((copyToQualifier == true) && (record.Status != RecordStatus.Delete))
                  {
                     record.CaseInvestmentId = -1;
-                    record.Status = RecordStatus.Inserted;
+                    record.Status = RecordStatus.Insert;
                     record.CorpQualifierId = qualId;
                  }
 
                  switch (record.Status)
                  {
-                    case RecordStatus.Inserted:
+                    case RecordStatus.Insert:
                        //set the case id if less than zero in case inserted is in a local list, not the phd list
                        if (record.CaseCaseId <= 0)
                        {
                           record.CaseCaseId = currentUser.CurrentCaseId;
                        }
                        //set the Link date to an Inserted Status if it isn't Inserted (for phdbase requirements to record the change)
-                       if(record.LinkDate.Status != RecordStatus.Inserted)
+                       if(record.LinkDate.Status != RecordStatus.Insert)
                        {
-                          record.LinkDate.Status = RecordStatus.Inserted;
+                          record.LinkDate.Status = RecordStatus.Insert;
                        }
                        //-(1) Write the link dates to link dates (if any) to get new id
                        record.LinkDateId = linkDates.writeLinkDates(phdAdo, ref record, copyToQualifier); 
@@ -213,11 +213,11 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                        break;
 
 
-                    case RecordStatus.Modified:
+                    case RecordStatus.Change:
                        //set the Link date to an update Status if it isn't (for phdbase requirements to record the change)
-                       if(record.LinkDate.Status != RecordStatus.Modified)
+                       if(record.LinkDate.Status != RecordStatus.Change)
                        {
-                          record.LinkDate.Status = RecordStatus.Modified;
+                          record.LinkDate.Status = RecordStatus.Change;
                        }
                        //-(1) Update the link dates, we don't have to check for ids here because the link dates table can't be
                        //     updated directly by the user, so it will change when inserted or deleted
@@ -227,7 +227,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                        modified = true;
                        break;
 
-                    case RecordStatus.Deleted:
+                    case RecordStatus.Delete:
                        //if we're not copying to a qualifier, delete, otherwise do nothing.
                        if (copyToQualifier == false)
                        {
@@ -289,7 +289,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
            {
                 if (investmentList[k].CorpQualifierId == currentUser.InvestmentQualifierId)
                 {
-                    investmentList[k].Status = RecordStatus.Deleted;
+                    investmentList[k].Status = RecordStatus.Delete;
                     investmentList.RemoveAt(k);
                 }
                 else
@@ -303,7 +303,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
          for (int k = 0; k < ((List<CaseInvestmentStruc>)qualifierDisplayList).Count; k++)
           {
               qualRecord = qualifierDisplayList[k];
-              qualRecord.Status = RecordStatus.Inserted;
+              qualRecord.Status = RecordStatus.Insert;
               qualRecord.CaseInvestmentId = -1;
               qualRecord.CorpQualifierId = currentUser.InvestmentQualifierId;
               investmentList.AddFromRead(qualRecord);
@@ -326,7 +326,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             for (int k = (inflationList.Count - 1); k >= 0; k--)
             {
                 //found it. Bail the loop
-                if ((inflationList[k].Status != RecordStatus.Unchanged) && (inflationList[k].assigned == true))
+                if ((inflationList[k].Status != RecordStatus.Clean) && (inflationList[k].assigned == true))
                 {
                     assignedRecord = inflationList[k];
                     // The kept row is moved to the user's qualifier, like the rows copied below.
@@ -404,7 +404,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
            for (int k = 0; k < investmentList.Count; k++)
            {
                struc = investmentList[k];
-               if ((struc.Status == RecordStatus.Inserted) && (struc.CorpQualifierId <= 0))
+               if ((struc.Status == RecordStatus.Insert) && (struc.CorpQualifierId <= 0))
                {
                    if (qualWd == userId)
                    {
@@ -417,13 +417,13 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                    } 
                }
 
-               if ((qualWd != userId) && (struc.Status !=RecordStatus.Unchanged))
+               if ((qualWd != userId) && (struc.Status !=RecordStatus.Clean))
                {
                    ret = true;
                    break;
                }
 
-               if ((qualWd != userId) && (struc.LinkDate.Status != RecordStatus.Unchanged))
+               if ((qualWd != userId) && (struc.LinkDate.Status != RecordStatus.Clean))
                {
                    ret = true;
                    break;
@@ -448,7 +448,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                struc = inflationList[k];
                // A changed inflation row that belongs to a qualifier other than the user's also
                // forces a copy.
-               if ((struc.Status != RecordStatus.Unchanged) &&
+               if ((struc.Status != RecordStatus.Clean) &&
                    struc.CorpQualifierId != userId)
                {
                    ret = true;
@@ -512,7 +512,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
            // The row is marked Unchanged once it is written, so a second write does not send it
            // again.
-           struc.Status = RecordStatus.Unchanged;
+           struc.Status = RecordStatus.Clean;
            return id;
        }
 
@@ -594,7 +594,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                struc.InflationModelId= phdAdo.GetInt32(2);
                struc.ModelLabel = phdAdo.GetString(3).Trim();
                struc.assigned = phdAdo.GetBoolean(4);
-               struc.Status = RecordStatus.Unchanged;
+               struc.Status = RecordStatus.Clean;
 
                inflationList.AddFromRead(struc);
            }
@@ -646,7 +646,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                struc.InflationModelId= phdAdo.GetInt32(2);
                struc.ModelLabel = phdAdo.GetString(3).Trim();
                struc.assigned = phdAdo.GetBoolean(4);
-               struc.Status = RecordStatus.Unchanged;
+               struc.Status = RecordStatus.Clean;
 
                qualifierInflationList.AddFromRead(struc);
            }
@@ -669,7 +669,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
            for (int k = 0; k < inflationList.Count; k++)
            {
                struc = inflationList[k];
-               if (struc.Status != RecordStatus.Unchanged)
+               if (struc.Status != RecordStatus.Clean)
                {
                    assignedCount++;
                    assignedIdx = k;
@@ -852,7 +852,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                // the list.
                if (investmentList[k].CorpQualifierId == currentUser.InvestmentQualifierId)
                {
-                   investmentList[k].Status = RecordStatus.Deleted;
+                   investmentList[k].Status = RecordStatus.Delete;
                    investmentList.RemoveAt(k);
                }
            }

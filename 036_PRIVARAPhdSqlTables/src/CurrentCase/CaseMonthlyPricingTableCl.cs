@@ -79,7 +79,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             {
                 // Once a record is Added it stays Added, so a later Changed or Deleted does not
                 // hide that the row is new. The event below still fires for the requested value.
-                if (status != RecordStatus.Added)
+                if (status != RecordStatus.Insert)
                     status = value;
 
                 EventManager.PhdDbEventArgs<MonthProductionStruc> e = new PRIVARA.EventManager.PhdDbEventArgs<MonthProductionStruc>(this,
@@ -90,11 +90,11 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 // Added record therefore fires the delete event while the status remains Added.
                 switch (value)
                 {
-                    case RecordStatus.Changed:
+                    case RecordStatus.Change:
                         type = "MonthProductionListChanged";
                         EventManager.PhdEventMgrCl.EventManager.Fire<EventManager.PhdDbEventArgs<MonthProductionStruc>>(type, this, e);
                         break;
-                    case RecordStatus.Deleted:
+                    case RecordStatus.Delete:
                         type = "MonthProductionListDeleted";
                         EventManager.PhdEventMgrCl.EventManager.Fire<EventManager.PhdDbEventArgs<MonthProductionStruc>>(type, this, e);
                         break;
@@ -159,7 +159,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             // Each Add uses up one negative id, even for a struc that already has an id. This
             // overwrites any id a row loaded from the database already had.
             item.CaseAdjOwnershipId = this.sg.NextValue;
-            item.Status = RecordStatus.Added;
+            item.Status = RecordStatus.Insert;
             base.Add(item);
         } // end public void Add()
 
@@ -181,7 +181,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         public void Insert(int ndx, CaseAdjOwnershipStruc item)
         {
             item.CaseAdjOwnershipId = this.sg.NextValue;
-            item.Status = RecordStatus.Added;
+            item.Status = RecordStatus.Insert;
             base.Insert(ndx, item);
         } // end public void Insert()
 
@@ -198,7 +198,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             foreach (CaseAdjOwnershipStruc cols in items)
             {
                 cols.CaseAdjOwnershipId = this.sg.NextValue;
-                cols.Status = RecordStatus.Added;
+                cols.Status = RecordStatus.Insert;
             } // end foreach
             base.InsertRange(ndx, items);
         } // end public void InsertRange()
@@ -211,8 +211,8 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             {
                 // Setting by position marks the row Changed unless it is Added, which keeps an
                 // insert from turning into an update.
-                if (value.Status != RecordStatus.Added)
-                    value.Status = RecordStatus.Changed;
+                if (value.Status != RecordStatus.Insert)
+                    value.Status = RecordStatus.Change;
                 base[ndx] = value;
             }
         } // end indexer Rowstatus
@@ -296,7 +296,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         public void Add(CaseOwnershipStruc item)
         {
             item.CaseOwnershipId = this.sg.NextValue;
-            item.Status = RecordStatus.Added;
+            item.Status = RecordStatus.Insert;
             base.Add(item);
         } // end public void Add()
 
@@ -318,7 +318,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         public void Insert(int ndx, CaseOwnershipStruc item)
         {
             item.CaseOwnershipId = this.sg.NextValue;
-            item.Status = RecordStatus.Added;
+            item.Status = RecordStatus.Insert;
             base.Insert(ndx, item);
         } // end public void Insert()
 
@@ -332,7 +332,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             foreach (CaseOwnershipStruc cols in items)
             {
                 cols.CaseOwnershipId = this.sg.NextValue;
-                cols.Status = RecordStatus.Added;
+                cols.Status = RecordStatus.Insert;
             } // end foreach
             base.InsertRange(ndx, items);
         } // end public void InsertRange()

@@ -214,7 +214,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 caseNotesStruc.NoteDate = phdAdo.GetDateTime(NoteDatePos);
                 caseNotesStruc.Note = phdAdo.GetString(NotePos).Trim();
                 caseNotesStruc.CaseNotesId = phdAdo.GetInt32(CaseNotesIdPos);
-                caseNotesStruc.Status = RecordStatus.NoChanged;
+                caseNotesStruc.Status = RecordStatus.Clean;
             }
 
             return caseNotesStruc;
@@ -224,7 +224,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         {
             // Nothing is sent when the report note is unchanged and there are no live or deleted
             // notes to write.
-            if((ReportNote.Status == RecordStatus.NoChanged) &&
+            if((ReportNote.Status == RecordStatus.Clean) &&
                 (notesList == null || (notesList.Count <= 0 && notesList.DeletedList.Count <= 0)))
             {
                 return;
@@ -243,7 +243,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 // procedure receives them along with the live rows.
                 for (int loop = notesList.DeletedList.Count - 1; loop >= 0; loop--)
                 {
-                    notesList.DeletedList[loop].Status = RecordStatus.Deleted;
+                    notesList.DeletedList[loop].Status = RecordStatus.Delete;
                     AddTableRow(notesList.DeletedList[loop], tmpScenId);
                 } // end for loop
 
@@ -317,7 +317,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         private void WriteReportNote()
         {
             bool closeAdo = false;
-            if (ReportNote.Status == RecordStatus.NoChanged)
+            if (ReportNote.Status == RecordStatus.Clean)
             {
                 return;
             }

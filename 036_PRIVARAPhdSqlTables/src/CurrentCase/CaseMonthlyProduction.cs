@@ -581,7 +581,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         {
             // Unchanged products produce no row. The caller reuses the same unadded row for the
             // next status.
-            if (status == RecordStatus.Unchanged)
+            if (status == RecordStatus.Clean)
             {
                 return false;
             }
@@ -733,7 +733,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
             // A deletion in a monthly row is handled by DeleteValues. Deletions in the prior row
             // (index 0) fall through to a normal value set.
-            if (prodList[0].Status == RecordStatus.Deleted && prodList[0].RowIndex > 0)
+            if (prodList[0].Status == RecordStatus.Delete && prodList[0].RowIndex > 0)
             {
                 DeleteValues(prodList);
                 dr = base.SetProductValue(prodList[0].RowIndex, prodList[0].ColumnName, prodList[0].ProductionAmount, prodList[0].IsForecastCell);
@@ -1193,7 +1193,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
             DataColumn dc = new DataColumn("RecordStatus", System.Type.GetType("System.Int32"));
             // A default of 0 means new rows start out unchanged, assuming 0 is
-            // RecordStatus.Unchanged.
+            // RecordStatus.Clean.
             dc.DefaultValue = 0;
             dt.Columns.Add(dc);
 

@@ -142,7 +142,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
 			for( int i = this.staticVariables.Count-1; i >= 0; i-- )
 			{
-				this.staticVariables[i].Status = RecordStatus.MarkForDelete;
+				this.staticVariables[i].Status = RecordStatus.Delete;
 				this.staticVariables.RemoveAt( i );
 			}
 		}
@@ -765,7 +765,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 			{
 				struc = staticVariables[i];
 
-				if ( struc.Status == RecordStatus.MarkForDelete )
+				if ( struc.Status == RecordStatus.Delete )
 				{
 					DeleteOverride( struc, scenId, caseId );
 					staticVariables.RemoveAt( i );
@@ -783,13 +783,13 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 				{
 					// Status None means the override itself is unchanged, but its segments may
 					// have been edited.
-					case RecordStatus.None:
+					case RecordStatus.Clean:
 					{
 						ProcessSegments( struc, rfCompleted );
 						break;
 					}
 
-					case RecordStatus.Inserted:
+					case RecordStatus.Insert:
 					{
 						insertOverride( struc, scenId, caseId, fiscalModelsQualId );
 						break;
@@ -797,7 +797,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
 					// Changed overrides go through the same update procedure as inserts, with the
 					// whole segment table sent again.
-					case RecordStatus.ValueChanged:
+					case RecordStatus.Change:
 					{
 						insertOverride( struc, scenId, caseId, fiscalModelsQualId );
 						break;
@@ -836,7 +836,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
 			for ( int i = struc.CaseOverrideSegments.Count - 1; i >= 0; i-- )
 			{
-				if( struc.CaseOverrideSegments[i].Status == RecordStatus.MarkForDelete )
+				if( struc.CaseOverrideSegments[i].Status == RecordStatus.Delete )
 				{
 					// The result is a comma-separated id list, for example "12, 9, 4", in reverse
 					// list order.
@@ -858,7 +858,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
 			if ( struc.TypeOf == StaticVarTypeEnum.Scalar )
 			{
-				if ( struc.Status != RecordStatus.None )
+				if ( struc.Status != RecordStatus.Clean )
 				{
 					updateOverride( struc, rfCompleted );
 				}
@@ -870,13 +870,13 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 			{
 				switch ( struc.CaseOverrideSegments[i].Status )
 				{
-					case RecordStatus.Inserted:
+					case RecordStatus.Insert:
 					{
 						saveSegment = true;
 						break;
 					}
 
-					case RecordStatus.ValueChanged:
+					case RecordStatus.Change:
 					{
 						saveSegment = true;
 						break;
@@ -924,7 +924,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
 			for ( int i = struc.CaseOverrideSegments.Count - 1; i >= 0; i-- )
 			{
-				if( struc.CaseOverrideSegments[i].Status == RecordStatus.MarkForDelete )
+				if( struc.CaseOverrideSegments[i].Status == RecordStatus.Delete )
 				{
 					if ( sb.Length > 0 )
 					{
@@ -1048,7 +1048,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 			{
 				DataRow dr = segTable.NewRow();
 
-				if ( struc.CaseOverrideSegments[j].Status == RecordStatus.Inserted )
+				if ( struc.CaseOverrideSegments[j].Status == RecordStatus.Insert )
 				{
 					dr[0] = this.sg.NextValue;
 				}
@@ -1215,7 +1215,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 			staticVariables[ndx].CaseOverLinkDate.LinkType = staticVariables[ndx].LinkDate.LinkType;
 			staticVariables[ndx].CaseOverLinkDate.Offset = staticVariables[ndx].LinkDate.Offset;
 			staticVariables[ndx].CaseOverLinkDate.ProductId = staticVariables[ndx].LinkDate.ProductId;
-			staticVariables[ndx].CaseOverLinkDate.Status = RecordStatus.Inserted;
+			staticVariables[ndx].CaseOverLinkDate.Status = RecordStatus.Insert;
 
 			// After this assignment CaseOverLinkDate and LinkDate refer to the same
 			// CorpLinkDateStruc object, so a later change to either link date is seen through
@@ -1224,7 +1224,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
 			staticVariables[ndx].CaseOverLinkDateId = -1;
 
-			staticVariables[ndx].Status = RecordStatus.Inserted;
+			staticVariables[ndx].Status = RecordStatus.Insert;
 			staticVariables[ndx].CaseOverModelId = sg.NextValue;
 
 			CaseOverSegments segment;
@@ -1238,7 +1238,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 				segment.modelDecklength = modelSegs[i].modelDecklength;
 				segment.modelDeckSequence = modelSegs[i].modelDeckSequence;
 				segment.SegmentValue = modelSegs[i].SegmentValue;
-				segment.Status = RecordStatus.Inserted; // mark for add
+				segment.Status = RecordStatus.Insert; // mark for add
 				staticVariables[ndx].CaseOverrideSegments.Add( segment );
 			}
 

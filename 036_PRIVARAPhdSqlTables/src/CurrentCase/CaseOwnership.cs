@@ -262,7 +262,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
       strOwn.LinkDate = linkstruc;
       strOwn.adjOwnership = new CaseAdjOwnershipList();
 
-      strOwn.Status = RecordStatus.Unchanged;
+      strOwn.Status = RecordStatus.Clean;
 
       return strOwn;
 
@@ -395,20 +395,20 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
           {
             struc.CaseOwnershipId = -1;
             struc.CorpQualifierId = updateId;
-            struc.Status = RecordStatus.New;
+            struc.Status = RecordStatus.Insert;
           }
 
           switch (struc.Status)
           {
-            case RecordStatus.New:
+            case RecordStatus.Insert:
               if (!clearPrimary)
               {
                 struc.CorpQualifierId = this.currentUser.OwnershipQualifierId;
               }
 
-              if (struc.LinkDate.Status != RecordStatus.New)
+              if (struc.LinkDate.Status != RecordStatus.Insert)
               {
-                struc.LinkDate.Status = RecordStatus.New;
+                struc.LinkDate.Status = RecordStatus.Insert;
               }
               this.linkDates.writeLinkDates(this.phdAdo, ref struc, clearPrimary);
 
@@ -423,10 +423,10 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
               doUpdate = true;
               break;
 
-            case RecordStatus.Modified:
-              if (struc.LinkDate.Status != RecordStatus.Modified)
+            case RecordStatus.Change:
+              if (struc.LinkDate.Status != RecordStatus.Change)
               {
-                struc.LinkDate.Status = RecordStatus.Modified;
+                struc.LinkDate.Status = RecordStatus.Change;
               }
               this.linkDates.writeLinkDates(this.phdAdo, ref struc, clearPrimary);
               this.UpsetCaseOwnership(ref struc);
@@ -443,7 +443,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
               for (int j = 0; j < struc.adjOwnership.Count; j++)
               {
                 struc.adjOwnership[j].CaseAdjOwnershipId = -1;
-                struc.adjOwnership[j].Status = RecordStatus.New;
+                struc.adjOwnership[j].Status = RecordStatus.Insert;
               }
             }
 
@@ -497,7 +497,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
       // Walks backward so that RemoveAt does not shift the rows still to be checked.
       for (int i = this.CaseOwnershipList.Count - 1; i >= 0; i--)
       {
-        if (this.CaseOwnershipList[i].Status == RecordStatus.Deleted)
+        if (this.CaseOwnershipList[i].Status == RecordStatus.Delete)
         {
           if (dIds.Length > 0)
           {
@@ -569,7 +569,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
       // key.
       int id = this.phdAdo.ExecuteNonQueryOut("dbo.Upsert_CaseOwnership", CommandType.StoredProcedure, (this.phdAdo.Command.Parameters.Count - 1));
 
-      struc.Status = RecordStatus.Unchanged;
+      struc.Status = RecordStatus.Clean;
       return id;
     }
 
@@ -594,7 +594,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
       this.reloadReversionDefaults(this.ownershipList[0]);
 
-      this.ownershipList[0].Status = RecordStatus.Modified;
+      this.ownershipList[0].Status = RecordStatus.Change;
 
     }
 
@@ -620,7 +620,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         {
           // Rows of the current qualifier are dropped from the list directly; the others go
           // through deleteElement so they are recorded for deletion from the database.
-          this.ownershipList[i].Status = RecordStatus.Deleted;
+          this.ownershipList[i].Status = RecordStatus.Delete;
           this.ownershipList.RemoveAt(i);
         }
         else
@@ -638,16 +638,16 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         for (int j = 0; j < struc.adjOwnership.Count; j++)
         {
           adjStruc = struc.adjOwnership[j];
-          adjStruc.Status = RecordStatus.New;
+          adjStruc.Status = RecordStatus.Insert;
           adjStruc.CaseOwnershipId = -1;
           adjStruc.CaseAdjOwnershipId = -1;
           struc.adjOwnership[j] = adjStruc;
         }
 
-        struc.Status = RecordStatus.New;
+        struc.Status = RecordStatus.Insert;
         struc.CaseOwnershipId = -1;
         struc.LinkDate.LinkDateId = -1;
-        struc.LinkDate.Status = RecordStatus.New;
+        struc.LinkDate.Status = RecordStatus.Insert;
         // A qualifier id of 0 makes the first row differ from the user's ownership qualifier,
         // which sends the next write down the copy path.
         struc.CorpQualifierId = 0;
@@ -717,11 +717,11 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
       defStruc.ORRI = this.phdAdo.GetDouble(CaseOwnershipConst.defORRIPos);
       defStruc.NPIAdjNetVolume = this.phdAdo.GetBoolean(CaseOwnershipConst.defNPIAdjNetVolumePos);
       defStruc.Action = this.phdAdo.GetInt32(CaseOwnershipConst.defActionPos);
-      defStruc.Status = RecordStatus.Modified;
+      defStruc.Status = RecordStatus.Change;
       // The link date is reset to the current time and marked modified so it is saved with the
       // row.
       defStruc.LinkDate.LinkDate = DateTime.Now;
-      defStruc.LinkDate.Status = RecordStatus.Modified;
+      defStruc.LinkDate.Status = RecordStatus.Change;
       defStruc.LinkDate.LinkType = Link_DatesEnum.Ownership;
 
     }

@@ -658,7 +658,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             struc.ModelDeckSegmentList = new ModelDeckSegmentListCl();
             // Everything read from the database starts as Unchanged, so only edits made after
             // loading are written.
-            struc.Status = RecordStatus.Unchanged;
+            struc.Status = RecordStatus.Clean;
             return struc;
         }
 
@@ -671,7 +671,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 Length = phdAdo.GetInt32(lengthPos),
                 SegmentValue = phdAdo.GetDouble(segmentValuePos),
                 Sequence = phdAdo.GetInt32(segSequencePos),
-                Status = RecordStatus.Unchanged,
+                Status = RecordStatus.Clean,
             };
             return struc;
         }
@@ -733,7 +733,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                             // qualifier. The source rows are left untouched.
                             if (!linkedByShrinkage && ShrinkageUpdateHasData)
                             {
-                                cpsstruc.Status = RecordStatus.NewDataRow;
+                                cpsstruc.Status = RecordStatus.Insert;
                                 cpsstruc.CaseProductStreamId = -1;
                                 MarkProdStreamDeckForInsert(ref cpsstruc, currentUser.ShrinkageQualifierId);
                             }
@@ -741,7 +741,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                         case (int)StreamTypeEnum.Price:
                             if (!linkedByPrices && pricesUpdateHasData)
                             {
-                                cpsstruc.Status = RecordStatus.NewDataRow;
+                                cpsstruc.Status = RecordStatus.Insert;
                                 cpsstruc.CaseProductStreamId = -1;
                                 // Only the price branch sets the stream's qualifier here. For the
                                 // other types, writeCaseProductStream(ref) sets it from the user's
@@ -753,7 +753,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                         case (int)StreamTypeEnum.Expense:
                             if ( !LinkedByExpenses && expensesUpdateHasData)
                             {
-                                cpsstruc.Status = RecordStatus.NewDataRow;
+                                cpsstruc.Status = RecordStatus.Insert;
                                 cpsstruc.CaseProductStreamId = -1;
                                 MarkProdStreamDeckForInsert(ref cpsstruc, currentUser.ExpensesQualiferId);
                             }
@@ -762,8 +762,8 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
                     switch (cpsstruc.Status)
                     {
-                        case RecordStatus.NewDataRow:
-                        case RecordStatus.ChangedByHuman:
+                        case RecordStatus.Insert:
+                        case RecordStatus.Change:
                             writeCaseProductStream(ref cpsstruc);
                             // The element is written back to the list so that the new id and the
                             // Unchanged status are kept.
@@ -925,12 +925,12 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             rtn = phdAdo.ExecuteNonQueryOut("dbo.Upsert_CaseProductStream", System.Data.CommandType.StoredProcedure
                     , phdAdo.Command.Parameters.Count - 1);
 
-            if ((int)struc.Status == (int)RecordStatus.NewDataRow && rtn > 0)
+            if ((int)struc.Status == (int)RecordStatus.Insert && rtn > 0)
             {
                 struc.CaseProductStreamId = rtn;
             }
 
-            struc.Status = RecordStatus.Unchanged;
+            struc.Status = RecordStatus.Clean;
         }
 
         /// <summary>
@@ -957,14 +957,14 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                     ProdStreamDeckStruc psdsStruc = psdStruc[j];
                     switch (psdsStruc.Status)
                     {
-                        case RecordStatus.Unchanged:
+                        case RecordStatus.Clean:
                             // An unchanged deck may still own changed model decks or segments, so
                             // those are always written.
                             writeModelDeck(ref psdsStruc.modelDeckList, psdsStruc.ProdStreamDeckId, caseProductStreamList[i].CorpProductId);
                             break;
-                        case RecordStatus.NewDataRow:
-                        case RecordStatus.ChangedByHuman:
-                            if ((int)psdsStruc.Status == (int)RecordStatus.NewDataRow)
+                        case RecordStatus.Insert:
+                        case RecordStatus.Change:
+                            if ((int)psdsStruc.Status == (int)RecordStatus.Insert)
                             {
                                 // A new deck takes its parent stream's id, which is assigned in
                                 // the stream pass just before. It is sent with id -1 so that the
@@ -984,7 +984,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                             writeProdStreamDeck(ref psdsStruc);
                             writeModelDeck(ref psdsStruc.modelDeckList, psdsStruc.ProdStreamDeckId, caseProductStreamList[i].CorpProductId);
                             break;
-                        case RecordStatus.MarkedForDeletion:
+                        case RecordStatus.Delete:
                             phdAdo.CmdText = "cases.Del_ProdStreamDeck";
                             phdAdo.CmdType = System.Data.CommandType.StoredProcedure;
                             phdAdo.clearParameters();
@@ -1041,14 +1041,14 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
             phdAdo.AddOutputParameter<int>("outAutoId");
 
-            if (struc.Status == RecordStatus.NewDataRow )
+            if (struc.Status == RecordStatus.Insert )
             {
                 int rtn = phdAdo.ExecuteNonQueryOut("dbo.Upsert_ProdStreamDeck", System.Data.CommandType.StoredProcedure
                     , phdAdo.Command.Parameters.Count - 1);
                 if (rtn > 0)
                 {
                     struc.ProdStreamDeckId = rtn;
-                    struc.Status = RecordStatus.Unchanged;
+                    struc.Status = RecordStatus.Clean;
                 }
             }
             else
@@ -1057,7 +1057,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 phdAdo.CmdText = "dbo.Upsert_ProdStreamDeck";
                 phdAdo.ExecuteNonQuery();
 
-                struc.Status = RecordStatus.Unchanged;
+                struc.Status = RecordStatus.Clean;
             }
         }
 
@@ -1093,7 +1093,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             // not being copied are also deleted from the database.
             for (int i = caseProductStreamList.Count - 1; i >= 0; --i)
             {
-                if (caseProductStreamList[i].Status == RecordStatus.MarkedForDeletion)
+                if (caseProductStreamList[i].Status == RecordStatus.Delete)
                 {
                     if (ShrinkageUpdateHasData && caseProductStreamList[i].StreamType == (int)StreamTypeEnum.Accounting)
                     {
@@ -1215,11 +1215,11 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 }
                 switch (mdStruc.Status)
                 {
-                    case RecordStatus.Unchanged:
+                    case RecordStatus.Clean:
                         writeModelDeckSegment(ref mdStruc);
                         break;
-                    case RecordStatus.NewDataRow:
-                    case RecordStatus.ChangedByHuman:
+                    case RecordStatus.Insert:
+                    case RecordStatus.Change:
                         mdStruc.ProdStreamId = prodStreamId;
                         // The unit is chosen in this order: owned product decks use the lookup
                         // under product 10007, decks whose type label contains "percent" use unit
@@ -1328,7 +1328,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             // A new unpublished deck sends -1 as its link date id, so the upsert does not keep a
             // link date for it. A published deck and any existing row send the link date it
             // already has.
-            if ( mdStruc.Status == RecordStatus.NewDataRow)
+            if ( mdStruc.Status == RecordStatus.Insert)
             {
                 if ( mdStruc.IsPublished) // an admin deck, keep these
                 {
@@ -1377,7 +1377,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                     , phdAdo.Command.Parameters.Count - 1);
                 // A new or changed deck takes the returned id only if it has no id yet. This keeps
                 // a published deck that was copied with its id in place.
-                if (mdStruc.Status != RecordStatus.Unchanged && mdStruc.Status != RecordStatus.MarkedForDeletion)
+                if (mdStruc.Status != RecordStatus.Clean && mdStruc.Status != RecordStatus.Delete)
                 {
                     if (mdStruc.ModelDeckId <= 0 && rtn > 0)
                     {
@@ -1386,12 +1386,12 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 }
                 else
                 {
-                    if (mdStruc.Status == RecordStatus.NewDataRow && rtn > 0)
+                    if (mdStruc.Status == RecordStatus.Insert && rtn > 0)
                     {
                         mdStruc.ModelDeckId = rtn;
                     }
                 }
-                mdStruc.Status = RecordStatus.Unchanged;
+                mdStruc.Status = RecordStatus.Clean;
 
                 // Segments are written only after the deck has its final id, because new segments
                 // take it as their parent id.
@@ -1439,7 +1439,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
             for (int i = 0; i < mdList.Count; ++i)
             {
-                if (mdList[i].Status == RecordStatus.MarkedForDeletion )
+                if (mdList[i].Status == RecordStatus.Delete )
                 {
                     if (sb.Length > 0)
                     {
@@ -1476,10 +1476,10 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
             for (int i = 0; i < mdssList.Count; i++)
             {
-                if ((int)mdssList[i].Status != (int)RecordStatus.Unchanged)
+                if ((int)mdssList[i].Status != (int)RecordStatus.Clean)
                 {
                     ModelDeckSegmentStruc workStruct = mdssList[i];
-                    if (workStruct.Status == RecordStatus.NewDataRow)
+                    if (workStruct.Status == RecordStatus.Insert)
                     {
                         workStruct.ModelDeckId = struc.ModelDeckId;
                     }
@@ -1504,11 +1504,11 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             rtn = phdAdo.ExecuteNonQueryOut("dbo.Upsert_ModelDeckSegment", System.Data.CommandType.StoredProcedure
                 , phdAdo.Command.Parameters.Count - 1);
 
-            if (struc.Status == RecordStatus.NewDataRow && rtn > 0)
+            if (struc.Status == RecordStatus.Insert && rtn > 0)
             {
                 struc.ModelDeckSegmentId = rtn;
             }
-            struc.Status = RecordStatus.Unchanged;
+            struc.Status = RecordStatus.Clean;
         }
 
         /// <summary>
@@ -1533,7 +1533,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             }
             for (int i = struc.ModelDeckSegmentList.Count - 1; i >= 0; i--)
             {
-                if (struc.ModelDeckSegmentList[i].Status == RecordStatus.MarkedForDeletion)
+                if (struc.ModelDeckSegmentList[i].Status == RecordStatus.Delete)
                 {
                     if (sb.Length > 0)
                     {
@@ -1867,7 +1867,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             switch (cpsStruc.StreamType)
             {
                 case (int)StreamTypeEnum.Accounting:
-                    if (!ShrinkageUpdateHasData && cpsStruc.Status != RecordStatus.Unchanged)
+                    if (!ShrinkageUpdateHasData && cpsStruc.Status != RecordStatus.Clean)
                     {
                         if (shrinkageQualWd != currentUser.ShrinkageQualifierId)
                         {
@@ -1882,7 +1882,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                     }
                     break;
                 case (int)StreamTypeEnum.Price:
-                    if (!pricesUpdateHasData && cpsStruc.Status != RecordStatus.Unchanged)
+                    if (!pricesUpdateHasData && cpsStruc.Status != RecordStatus.Clean)
                     {
                         if (PricesQualWd != currentUser.PricesQualiferId)
                         {
@@ -1897,7 +1897,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                     }
                     break;
                 case (int)StreamTypeEnum.Expense:
-                    if (cpsStruc.Status != RecordStatus.Unchanged)
+                    if (cpsStruc.Status != RecordStatus.Clean)
                     {
                         if (ExpensesQualWd != currentUser.ExpensesQualiferId)
                         {
@@ -1923,7 +1923,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             ProdStreamDeckListCl prodStreamDeckList = struc.ProdStreamDeckList;
             for (int i = prodStreamDeckList.Count - 1; i >= 0; --i )
             {
-                if (prodStreamDeckList[i].Status != RecordStatus.Unchanged)
+                if (prodStreamDeckList[i].Status != RecordStatus.Clean)
                 {
                     switch (streamType)
                     {
@@ -1963,7 +1963,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             for (int i = DeckList.Count - 1; i >= 0; --i)
             {
                 ModelDeckStruc mdStruc = DeckList[i];
-                if (mdStruc.Status != RecordStatus.Unchanged)
+                if (mdStruc.Status != RecordStatus.Clean)
                 {
                     switch (streamType)
                     {
@@ -1992,7 +1992,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                     switch (streamType)
                     {
                         case StreamTypeEnum.Accounting:
-                            if (mdStruc.StartDate.Status != RecordStatus.Unchanged)
+                            if (mdStruc.StartDate.Status != RecordStatus.Clean)
                             {
                                 if (qualId != currentUser.ShrinkageQualifierId)
                                 {
@@ -2005,7 +2005,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                             }
                             break;
                         case StreamTypeEnum.Price:
-                            if (mdStruc.StartDate.Status != RecordStatus.Unchanged)
+                            if (mdStruc.StartDate.Status != RecordStatus.Clean)
                             {
                                 if (qualId != currentUser.PricesQualiferId)
                                 {
@@ -2018,7 +2018,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                             }
                             break;
                         case StreamTypeEnum.Expense:
-                            if (mdStruc.StartDate.Status != RecordStatus.Unchanged)
+                            if (mdStruc.StartDate.Status != RecordStatus.Clean)
                             {
                                 if ( qualId != currentUser.ExpensesQualiferId )
                                 {
@@ -2048,7 +2048,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             // Just checking for a status...
             for (int j = (segs.Count - 1); j >= 0; --j)
             {
-                if (segs[j].Status != RecordStatus.Unchanged)
+                if (segs[j].Status != RecordStatus.Clean)
                 {
                     switch (streamType)
                     {
@@ -2091,17 +2091,17 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             {
                 switch (struc.ProdStreamDeckList[j].Status)
                 {
-                    case RecordStatus.Unchanged:
-                    case RecordStatus.ChangedByHuman:
-                        struc.ProdStreamDeckList[j].Status = RecordStatus.NewDataRow;
+                    case RecordStatus.Clean:
+                    case RecordStatus.Change:
+                        struc.ProdStreamDeckList[j].Status = RecordStatus.Insert;
                         struc.ProdStreamDeckList[j].ProdStreamDeckId = -1;
                         struc.ProdStreamDeckList[j].CorpQualifierId = newQualId;
                         break;
-                    case RecordStatus.NewDataRow:
+                    case RecordStatus.Insert:
                         struc.ProdStreamDeckList[j].ProdStreamDeckId = -1;
                         struc.ProdStreamDeckList[j].CorpQualifierId = newQualId;
                         break;
-                    case RecordStatus.MarkedForDeletion:
+                    case RecordStatus.Delete:
                         struc.ProdStreamDeckList.RemoveAt(j);
                         // continue skips the model deck step, because the index no longer refers
                         // to the deck that was removed.
@@ -2123,13 +2123,13 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 ModelDeckStruc mdStruc = DeckList[ i ];
                 switch (mdStruc.Status)
                 {
-                    case RecordStatus.Unchanged:
-                    case RecordStatus.ChangedByHuman:
-                        mdStruc.Status = RecordStatus.NewDataRow;
+                    case RecordStatus.Clean:
+                    case RecordStatus.Change:
+                        mdStruc.Status = RecordStatus.Insert;
                         if ( !mdStruc.IsPublished )
                             mdStruc.ModelDeckId = -1;
                         break;
-                    case RecordStatus.MarkedForDeletion:
+                    case RecordStatus.Delete:
                         DeckList.RemoveAt( i );
                         break;
                 }
@@ -2148,13 +2148,13 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 ModelDeckSegmentStruc workStruct = segs[i];
                 switch (workStruct.Status)
                 {
-                    case RecordStatus.Unchanged:
-                    case RecordStatus.ChangedByHuman:
-                        workStruct.Status = RecordStatus.NewDataRow;
+                    case RecordStatus.Clean:
+                    case RecordStatus.Change:
+                        workStruct.Status = RecordStatus.Insert;
                         workStruct.ModelDeckId = -1;
                         workStruct.ModelDeckSegmentId = -1;
                         break;
-                    case RecordStatus.MarkedForDeletion:
+                    case RecordStatus.Delete:
                         segs.RemoveAt(i);
                         break;
                 }
@@ -2168,7 +2168,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         /// </summary>
         private void checkCpsQualifierForZero( ref CaseProductStreamStruc cpsStruc )
         {
-            if ( cpsStruc.Status == RecordStatus.NewDataRow && cpsStruc.CorpQualifierId <= 0 )
+            if ( cpsStruc.Status == RecordStatus.Insert && cpsStruc.CorpQualifierId <= 0 )
             {
                 switch ( cpsStruc.StreamType )
                 {
@@ -2202,7 +2202,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 {
                     if (caseProductStreamList[0].CorpQualifierId == currentUser.PricesQualiferId)
                     {
-                        caseProductStreamList[i].Status = RecordStatus.MarkedForDeletion;
+                        caseProductStreamList[i].Status = RecordStatus.Delete;
                         caseProductStreamList.RemoveAt(i);
                     }
                     else
@@ -2235,7 +2235,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         /// </summary>
         private void markAllForInsert(ref CaseProductStreamStruc struc, int qualifierId)
         {
-            struc.Status = RecordStatus.NewDataRow;
+            struc.Status = RecordStatus.Insert;
 
             for (int j = 0; j < struc.ProdStreamDeckList.Count; ++j)
             {
@@ -2243,24 +2243,24 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 {
                     for (int l = 0; l < struc.ProdStreamDeckList[j].modelDeckList[k].ModelDeckSegmentList.Count; ++l)
                     {
-                        struc.ProdStreamDeckList[j].modelDeckList[k].ModelDeckSegmentList[l].Status = RecordStatus.NewDataRow;
+                        struc.ProdStreamDeckList[j].modelDeckList[k].ModelDeckSegmentList[l].Status = RecordStatus.Insert;
                         if ( !struc.ProdStreamDeckList[ j].modelDeckList[ k ].IsPublished )
                         {
                             struc.ProdStreamDeckList[j].modelDeckList[k].ModelDeckSegmentList[l].ModelDeckId = -1;
                         }
                         struc.ProdStreamDeckList[j].modelDeckList[k].ModelDeckSegmentList[l].ModelDeckSegmentId = -1;
                     }
-                    struc.ProdStreamDeckList[j].modelDeckList[k].Status = RecordStatus.NewDataRow;
+                    struc.ProdStreamDeckList[j].modelDeckList[k].Status = RecordStatus.Insert;
                     if ( ! struc.ProdStreamDeckList[ j ].modelDeckList[ k ].IsPublished )
                     {
                         struc.ProdStreamDeckList[j].modelDeckList[k].ModelDeckId = -1;
                     }
                     struc.ProdStreamDeckList[j].modelDeckList[k].LinkDateId = -1;
                     struc.ProdStreamDeckList[j].modelDeckList[k].StartDate.LinkDateId = -1;
-                    struc.ProdStreamDeckList[j].modelDeckList[k].StartDate.Status = RecordStatus.NewDataRow;
+                    struc.ProdStreamDeckList[j].modelDeckList[k].StartDate.Status = RecordStatus.Insert;
                 }
                 struc.ProdStreamDeckList[j].CaseProductStreamId = -1;
-                struc.ProdStreamDeckList[j].Status = RecordStatus.NewDataRow;
+                struc.ProdStreamDeckList[j].Status = RecordStatus.Insert;
                 struc.ProdStreamDeckList[j].CorpQualifierId = qualifierId;
                 struc.ProdStreamDeckList[j].ProdStreamDeckId = -1;
             }
@@ -2271,7 +2271,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         {
             for (int k = 0; k < segments.Count; ++k)
             {
-                segments[k].Status = RecordStatus.NewDataRow;
+                segments[k].Status = RecordStatus.Insert;
                 segments[k].ModelDeckId = -1;
                 segments[k].ModelDeckSegmentId = -1;
             }
@@ -2296,7 +2296,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 {
                     if ( caseProductStreamList[i].CorpQualifierId == currentUser.ExpensesQualiferId )
                     {
-                        caseProductStreamList[i].Status = RecordStatus.MarkedForDeletion;
+                        caseProductStreamList[i].Status = RecordStatus.Delete;
                     }
                     else
                     {
@@ -2376,7 +2376,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 {
                     if ( caseProductStreamList[i].CorpQualifierId == currentUser.ShrinkageQualifierId )
                     {
-                        caseProductStreamList[i].Status = RecordStatus.MarkedForDeletion;
+                        caseProductStreamList[i].Status = RecordStatus.Delete;
                     }
                     else
                     {

@@ -33,7 +33,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
       // Any id already on the item is overwritten, so re-adding a record read from the database
       // marks it as new with a temporary id.
       item.CaseProductStreamId = sg.NextValue ;
-      item.Status = RecordStatus.Added;
+      item.Status = RecordStatus.Insert;
       base.Add(item);
     }
 
@@ -58,7 +58,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
     public void Insert(int csIndex, CaseProductStreamStruc item)
     {
       item.CaseProductStreamId = sg.NextValue ;
-      item.Status = RecordStatus.Added;
+      item.Status = RecordStatus.Insert;
       base.Insert(csIndex, item);
     }
 
@@ -75,7 +75,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         // The ids are stamped before the base insert, so if the base insert throws the items keep
         // the new ids and status anyway.
         item.CaseProductStreamId = sg.NextValue ;
-        item.Status = RecordStatus.Added;
+        item.Status = RecordStatus.Insert;
       }
       // The enumerable is walked twice, so it must yield the same objects both times; a lazily
       // built sequence would get ids on copies that are never inserted.

@@ -196,7 +196,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         // database.
         switch (cvList[0].Status)
         {
-          case RecordStatus.added:
+          case RecordStatus.Insert:
 						struc = cvList[0];
 						// An added record takes the id returned by the procedure, so a later write
 						// of it takes the modified branch with a real key.
@@ -205,7 +205,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 						// new id to stick.
 						cvList[0] = struc;
             break;
-          case RecordStatus.modified:
+          case RecordStatus.Change:
 						struc = cvList[0];
 						upsertVolumetric(ref struc);
 						cvList[0] = struc;

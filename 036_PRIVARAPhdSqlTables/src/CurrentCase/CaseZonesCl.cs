@@ -105,7 +105,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
         for (int i = zonesList.Count - 1; i>= 0; i--) {
           structure = zonesList[i];
           switch (structure.Status) {
-            case RecordStatus.New:
+            case RecordStatus.Insert:
               // The temporary id is kept so production rows keyed by it can be moved onto the
               // database-assigned id.
               oldZoneId = structure.CompletionId;
@@ -115,7 +115,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
               zonesList[i] = structure;
               primeChildRows(structure, oldZoneId, caseTh, testProducts);
               break;
-            case RecordStatus.Dirty:
+            case RecordStatus.Change:
               UpsertCaseZones(structure);
               zonesList[i] = structure;
               break;
@@ -216,7 +216,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
       phdAdo.AddOutputParameter<int>("outAutoId");
 
       int rslt = phdAdo.ExecuteNonQueryOut("dbo.Upsert_CaseZones", CommandType.StoredProcedure, phdAdo.Command.Parameters.Count - 1);
-      struc.Status = RecordStatus.None;
+      struc.Status = RecordStatus.Clean;
       return rslt;
     }
 

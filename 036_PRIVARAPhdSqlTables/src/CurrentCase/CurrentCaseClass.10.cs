@@ -323,9 +323,9 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 cppStruc = caseProjections[0].productProjectionList[rndx];
                 cppStruc.LockMajorEUR = workStruc.LockMajEUR;
                 // New records stay New so they are inserted, not updated, on save.
-                if (cppStruc.Status != RecordStatus.New)
+                if (cppStruc.Status != RecordStatus.Insert)
                 {
-                    cppStruc.Status = RecordStatus.Modified;
+                    cppStruc.Status = RecordStatus.Change;
                 }
                 // The struct is a copy, so it must be written back into the list for the change to
                 // stick.

@@ -34,10 +34,10 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             if (isAdd)
             {
                 modStruc.StartDate.LinkDateId = -1;
-                modStruc.StartDate.Status = RecordStatus.Added;
+                modStruc.StartDate.Status = RecordStatus.Insert;
             }
             modStruc.ProjSegmentList = new phdBaseListCl<ModelProjSegmentStruc>();
-            modStruc.Status = RecordStatus.Added;
+            modStruc.Status = RecordStatus.Insert;
         }
 
 
@@ -93,7 +93,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 segStruc.Status = forecastProduct.Segments[segmentIndex].Status;
                 // Added segments get id -1 so the save path inserts them; any other status keeps
                 // the stored SegId.
-                if (segStruc.Status == RecordStatus.Added)
+                if (segStruc.Status == RecordStatus.Insert)
                     segStruc.ModelProjSegmentId = -1;
                 else
                     segStruc.ModelProjSegmentId = forecastProduct.Segments[segmentIndex].SegId;
@@ -363,10 +363,10 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         {
             // Only the first group property row is written, and only when it changed. The returned
             // struct is marked Untouched and stored back so the next write skips it.
-            if (GroupPropertiesList.Count > 0 && GroupPropertiesList[0].Status != RecordStatus.Untouched)
+            if (GroupPropertiesList.Count > 0 && GroupPropertiesList[0].Status != RecordStatus.Clean)
             {
                 CaseGroupPropertyStruc caseGroupProperty = caseGroups.setById(GroupPropertiesList[0], phdAdo);
-                caseGroupProperty.Status = RecordStatus.Untouched;
+                caseGroupProperty.Status = RecordStatus.Clean;
                 GroupPropertiesList[0] = caseGroupProperty;
             }
         }

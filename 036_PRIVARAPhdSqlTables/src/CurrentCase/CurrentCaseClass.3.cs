@@ -843,7 +843,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                     // instead of updated.
                     if (updateHasData) {
                         if (mpStruc.IsPublished == false) {
-                            mpStruc.Status = RecordStatus.Add;
+                            mpStruc.Status = RecordStatus.Insert;
                             mpStruc.ModelProjectionId = -1;
                             // No other operation is required because the projections are not saved in the 
                             // Case Model projection data.
@@ -853,14 +853,14 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                     }
                         switch (mpStruc.Status) {
                             case RecordStatus.Clean:
-                                if (mpStruc.StartDate.Status == RecordStatus.Edit) {
+                                if (mpStruc.StartDate.Status == RecordStatus.Change) {
                                     updateModelProjection(ref mpStruc, ref cppStruc, false);
                                     mpStruc.Status = RecordStatus.Clean;
                                     cppStruc.modelProjections[i] = mpStruc;
                                     bFound = true;
                                 }
                                 break;
-                            case RecordStatus.Add:
+                            case RecordStatus.Insert:
                                 // Inserting a projection needs at least one segment; an empty or
                                 // null segment list fails the whole save.
                                 if (mpStruc.ProjSegmentList == null || mpStruc.ProjSegmentList.Count < 1) {
@@ -871,7 +871,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                                 cppStruc.modelProjections[i] = mpStruc;
                                 bFound = true;
                                 break;
-                            case RecordStatus.Edit:
+                            case RecordStatus.Change:
                                 updateModelProjection(ref mpStruc, ref cppStruc, false);
                                 mpStruc.Status = RecordStatus.Clean;
                                 cppStruc.modelProjections[i] = mpStruc;

@@ -38,11 +38,11 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
 				return changedModelProjection;
 			}
 			for (int i = 0; i < modelProjectionList.Count; ++i) {
-				if (modelProjectionList[i].Status != RecordStatus.Current) {
+				if (modelProjectionList[i].Status != RecordStatus.Clean) {
 					changedModelProjection = true;
 					break;
 				}
-				if (modelProjectionList[i].StartDate.Status != RecordStatus.Current) {
+				if (modelProjectionList[i].StartDate.Status != RecordStatus.Clean) {
 					changedModelProjection = true;
 					break;
 				}
@@ -71,7 +71,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
 				return changedModelProjSegment;
 			}
 			for (int i = 0; i < projSegmentList.Count; ++i) {
-				if (projSegmentList[i].Status != RecordStatus.Current) {
+				if (projSegmentList[i].Status != RecordStatus.Clean) {
 					changedModelProjSegment = true;
 					break;
 				}
@@ -98,7 +98,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
 				return changedModelProjSchedSeg;
 			}
 			for (int i = 0; i < schedSegList.Count; ++i) {
-				if (schedSegList[i].Status != RecordStatus.Current) {
+				if (schedSegList[i].Status != RecordStatus.Clean) {
 					changedModelProjSchedSeg = true;
 					break;
 				}
@@ -508,7 +508,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
 				this.phdAdo.CmdType = System.Data.CommandType.StoredProcedure;
 				this.phdAdo.CmdText = "cases.upd_CaseProjectionQualifier";
 				this.phdAdo.ExecuteNonQuery();
-				struc.Status = RecordStatus.Current;
+				struc.Status = RecordStatus.Clean;
 			} catch (System.Exception ex) {
 				throw new System.Exception("Update of Projection Qualifier failed.", ex);
 			}
@@ -553,12 +553,12 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
 			for (int i = cppList.Count - 1; i >= 0; i--) {
 				cppStruc = cppList[i];
 				if (updateHasData) {
-					cppStruc.Status = RecordStatus.IsNew;
+					cppStruc.Status = RecordStatus.Insert;
 					cppStruc.CaseProjectionQualifierId = struc.CaseProjectionQualifierId;
 				} else {
 					// A new qualifier passes its fresh id and its IsNew status to children that
 					// have no qualifier id yet (id 0 or less).
-					if (struc.Status == RecordStatus.IsNew && cppStruc.CaseProjectionQualifierId <= 0) {
+					if (struc.Status == RecordStatus.Insert && cppStruc.CaseProjectionQualifierId <= 0) {
 						cppStruc.CaseProjectionQualifierId = struc.CaseProjectionQualifierId;
 						cppStruc.Status = struc.Status;
 					}
@@ -570,19 +570,19 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
 					cppStruc.Status = struc.Status;
 				}
 				switch (cppStruc.Status) {
-					case RecordStatus.IsNew:
+					case RecordStatus.Insert:
 						insertCaseProdProjection(ref cppStruc);
 						// Structs are value copies, so the updated id and status are written back
 						// into the list.
 						cppList[i] = cppStruc;
 						TableIdCl.ProjectionsUpdated = true;
 						break;
-					case RecordStatus.WasUpdated:
+					case RecordStatus.Change:
 						updateCaseProdProjection(ref cppStruc);
 						cppList[i] = cppStruc;
 						TableIdCl.ProjectionsUpdated = true;
 						break;
-					case RecordStatus.IsDeleted:
+					case RecordStatus.Delete:
 						if (!updateHasData) {
 							this.deleteCaseProdProjection(ref cppStruc);
 							cppList.RemoveAt(i);
@@ -632,7 +632,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
 				// this upsert, which returns the product projection id.
 				prodProjId = phdAdo.ExecuteNonQueryOut("cases.upsert_productProjection", CommandType.StoredProcedure, 7);
 				cppStruc.CaseProductProjectionId = prodProjId;
-				cppStruc.Status = RecordStatus.Current;
+				cppStruc.Status = RecordStatus.Clean;
 			} catch (System.Exception ex) {
 				//flag the transaction error for the caller, so CCClass.LoadService.Save can rollback the transaction
 				phdAdo.TransactionError = true;

@@ -140,7 +140,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             CaseProductProjectionStruc cpp = new CaseProductProjectionStruc();
 
             //don't process deleted records
-            if (newItem.Status == RecordStatus.Deleted)
+            if (newItem.Status == RecordStatus.Delete)
                 return;
 
             //dont' process events from any thread other than the one that created this collection
@@ -173,7 +173,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 cpp.QiOffset = 0;
                 cpp.BeginCumOffset = 0;
                 cpp.ProductId = newItem.CorpProductId;
-                cpp.Status = RecordStatus.Inserted;
+                cpp.Status = RecordStatus.Insert;
                 cpp.modelProjections = new phdBaseListCl<ModelProjectionStruc>();
 
                 modelPrj.CumXProductId = MajorPhaseId;
@@ -184,14 +184,14 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 modelPrj.StartDate.Clear();
                 modelPrj.StartDate.LinkDate = newItem.SegmentDate;
                 modelPrj.StartDate.LinkType = Link_DatesEnum.D_HEDATE;
-                modelPrj.StartDate.Status = RecordStatus.Inserted;
+                modelPrj.StartDate.Status = RecordStatus.Insert;
                 modelPrj.ProjSegmentList = new phdBaseListCl<ModelProjSegmentStruc>();
                 modelPrj.IsPublished = false;
-                modelPrj.Status = RecordStatus.Inserted;
+                modelPrj.Status = RecordStatus.Insert;
                 // PrimeSegmentStructure sets ModelProjSegmentId to -1 when the segment's status is
                 // Inserted, so the database assigns the real id on save.
                 PrimeSegmentStructure(ref modelProjSegment, ref newItem);
-                modelProjSegment.Status = RecordStatus.Inserted;
+                modelProjSegment.Status = RecordStatus.Insert;
                 if (modelProjSegment.ModelProjSchedSegmentList == null)
                 {
                     modelProjSegment.ModelProjSchedSegmentList = new phdBaseListCl<ModelProjSchedSegmentStruc>();
@@ -257,17 +257,17 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                     // A start date that is not yet Inserted keeps its record and only its date is
                     // changed; an Inserted one is replaced by the segment's link date. Both end as
                     // Updated.
-                    if (modelPrj.StartDate.Status != RecordStatus.Inserted)
+                    if (modelPrj.StartDate.Status != RecordStatus.Insert)
                     {
                         modelPrj.StartDate.LinkDate = newItem.linkDate.LinkDate;
-                        modelPrj.StartDate.Status = RecordStatus.Updated;
+                        modelPrj.StartDate.Status = RecordStatus.Change;
                     }
                     else
                     {
                         modelPrj.StartDate = newItem.linkDate;
-                        modelPrj.StartDate.Status = RecordStatus.Updated;
+                        modelPrj.StartDate.Status = RecordStatus.Change;
                     }
-                    modelPrj.Status = RecordStatus.Updated;
+                    modelPrj.Status = RecordStatus.Change;
                     //put the prj object back into its collection
                     caseProjections[0].productProjectionList[cppNdx].modelProjections[0] = modelPrj;
                 }
@@ -388,7 +388,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 ModelProjSchedSegmentStruc emptySchedItem;
 
                 //don't process deleted records
-                if (newSed.Status == RecordStatus.Deleted)
+                if (newSed.Status == RecordStatus.Delete)
                     return;
 
                 //find the index for the CPP to which we are adding this segment
@@ -426,9 +426,9 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                     //start dates can only be changed on a first segment
                     prj.IsPublished = newSed.IsPublished;
                     //update but leave insert untouched
-                    if (prj.Status != RecordStatus.Inserted)
+                    if (prj.Status != RecordStatus.Insert)
                     {
-                        prj.Status = RecordStatus.Updated;
+                        prj.Status = RecordStatus.Change;
                     }
                     caseProjections[0].productProjectionList[cppNdx].modelProjections[0] = prj;
                 }
@@ -473,7 +473,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                         // forced to Inserted whatever status the graph gave it.
                         if (deckItem.DeckSegId <= 0)
                         {
-                            deckItem.Status = RecordStatus.Inserted;
+                            deckItem.Status = RecordStatus.Insert;
                         }
                         else
                         {
@@ -510,7 +510,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                         //store the item only if it has a valid ID
                         if (schedItem.ModelProjSchedSegmentId <= 0)
                         {
-                            schedItem.Status = RecordStatus.Inserted;
+                            schedItem.Status = RecordStatus.Insert;
                         }
                         else
                         {
@@ -549,9 +549,9 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 }
                 // Inserted segments stay Inserted; any other segment is marked Updated so it is
                 // saved.
-                if (modelProjSegItem.Status != RecordStatus.Inserted)
+                if (modelProjSegItem.Status != RecordStatus.Insert)
                 {
-                    modelProjSegItem.Status = RecordStatus.Updated;
+                    modelProjSegItem.Status = RecordStatus.Change;
                 }
                 prj.ProjSegmentList[newSed.SegNdx] = modelProjSegItem;
                 // Written back so the caller gets the link date and model projection id filled in
@@ -633,7 +633,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             segStruc.Qf = gsiStruc.Q_End;
             segStruc.Segment = gsiStruc.SegNdx;
             segStruc.Status = gsiStruc.Status;
-            if (segStruc.Status == RecordStatus.Inserted)
+            if (segStruc.Status == RecordStatus.Insert)
                 segStruc.ModelProjSegmentId = -1;
             else
                 segStruc.ModelProjSegmentId = gsiStruc.SegId;
@@ -760,7 +760,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             {
                 struc.CaseProjectionQualifierId = origId;
                 struc.CorpQualifierId = currentUser.ProjectionQualifierId;
-                struc.Status = RecordStatus.Updated;
+                struc.Status = RecordStatus.Change;
                 CaseProjections.ListDirty = true;
                 caseProjections[0] = struc;
             }
@@ -768,7 +768,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             {
                 struc.CaseProjectionQualifierId = -1;
                 struc.CorpQualifierId = currentUser.ProjectionQualifierId;
-                struc.Status = RecordStatus.Inserted;
+                struc.Status = RecordStatus.Insert;
                 CaseProjections.ListDirty = true;
                 caseProjections[0] = struc;
             }
@@ -821,7 +821,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             {
                 struc = products[i];
                 markModelProjectionsInserted(struc.modelProjections);
-                struc.Status = RecordStatus.Inserted;
+                struc.Status = RecordStatus.Insert;
                 struc.CaseProjectionQualifierId = -1;
                 struc.CaseProductProjectionId = -1;
                 products[i] = struc;
@@ -839,7 +839,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             {
                 struc = modelList[i];
                 insertProjSegments(struc.ProjSegmentList);
-                struc.Status = RecordStatus.Inserted;
+                struc.Status = RecordStatus.Insert;
                 struc.ModelProjectionId = -1;
                 modelList[i] = struc;
                 modelList.ListDirty = true;
@@ -862,7 +862,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 {
                     insertDeckSegments(segs[i].DeckProjectionList);
                 }
-                struc.Status = RecordStatus.Inserted;
+                struc.Status = RecordStatus.Insert;
                 struc.ModelProjSegmentId = -1;
                 segs[i] = struc;
                 segs.ListDirty = true;
@@ -875,7 +875,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             for (int i = sched.Count - 1; i >= 0; i--)
             {
                 struc = sched[i];
-                struc.Status = RecordStatus.Inserted;
+                struc.Status = RecordStatus.Insert;
                 struc.ModelProjSchedSegmentId = -1;
                 sched[i] = struc;
                 sched.ListDirty = true;
@@ -889,7 +889,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             for (int i = decks.Count - 1; i >= 0; i--)
             {
                 struc = decks[i];
-                struc.Status = RecordStatus.Inserted;
+                struc.Status = RecordStatus.Insert;
                 struc.DeckSegId = -1;
                 decks[i] = struc;
                 decks.ListDirty = true;

@@ -45,8 +45,8 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             x = scenList[0];
             // A save happens only when the scenario row or either of its dates is dirty; an
             // unchanged row causes no database call.
-            if (x.Status == RecordStatus.Dirty || x.StartDate.Status == RecordStatus.Dirty
-               || x.KillDate.Status == RecordStatus.Dirty)
+            if (x.Status == RecordStatus.Change || x.StartDate.Status == RecordStatus.Change
+               || x.KillDate.Status == RecordStatus.Change)
             {
                // Ensure that the start date has typeof PointInTime for writing.
                x.KillDate.TypeOf = (byte)DateTypeEnum.RelativeTo;
@@ -113,7 +113,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
          // Marking the row current after the procedure runs stops the next save from writing it
          // again.
-         struc.Status = RecordStatus.Current;
+         struc.Status = RecordStatus.Clean;
       }
 
       /// <summary>
@@ -221,7 +221,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                tmp.ProductId = -1;
                tmp.MultiplierValue = 1.0;
                tmp.DefaultVolumeValue = 1.0;
-               tmp.Status = RecordStatus.Current;
+               tmp.Status = RecordStatus.Clean;
                multiplier.multiplierList.Add(tmp);
             }
          }
@@ -850,9 +850,9 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                   var tmp = multiplier.multiplierList[0];
                   tmp.DefaultVolumeValue = value;
                   // A new row stays new so it is inserted, not updated.
-                  if (tmp.Status != RecordStatus.New)
+                  if (tmp.Status != RecordStatus.Insert)
                   {
-                     tmp.Status = RecordStatus.Dirty;
+                     tmp.Status = RecordStatus.Change;
                   }
                   // Value-type entry: the modified copy is written back into the list.
                   multiplier.multiplierList[0] = tmp;

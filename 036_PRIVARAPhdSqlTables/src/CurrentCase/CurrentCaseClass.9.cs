@@ -249,7 +249,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                                     workDeckSegStruc.DeckSegId = workModelProjectionStruc.ProjSegmentList[segNdx].DeckProjectionList[j].DeckSegId;
                                     // Entries copied from memory are marked Unchanged so they are
                                     // not treated as edits.
-                                    workDeckSegStruc.Status = RecordStatus.Unchanged;
+                                    workDeckSegStruc.Status = RecordStatus.Clean;
                                     workSegmentInfoStruc.DeckProjectionList.Add(workDeckSegStruc);
                                 }
                             }
@@ -279,7 +279,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                             workSchedSeg.ProdDate = workSegmentInfoStruc.SegmentDate.AddMonths(workSchedSeg.MonthOffset);
                             workSchedSeg.SchedSegId = workModelProjectionStruc.ProjSegmentList[segNdx].ModelProjSchedSegmentList[j].ModelProjSchedSegmentId;
                             workSchedSeg.ProjectionSegId = workModelProjectionStruc.ProjSegmentList[segNdx].ModelProjSchedSegmentList[j].ModelProjSegmentId;
-                            workSchedSeg.Status = RecordStatus.Unchanged;
+                            workSchedSeg.Status = RecordStatus.Clean;
                             workSegmentInfoStruc.SchedSegList.AddFromRead(workSchedSeg);
                         }
                         // The result list is created only when at least one segment exists.

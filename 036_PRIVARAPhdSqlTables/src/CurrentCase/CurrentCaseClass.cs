@@ -253,9 +253,9 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
             corpStaticVariableStruc.xmal = struc.xmal;
             corpStaticVariableStruc.CanOverride = struc.CanOverRide;
             if (corpStaticVariableStruc.CorpStaticVariableId <= 0)
-                corpStaticVariableStruc.Status = RecordStatus.Inserted;
+                corpStaticVariableStruc.Status = RecordStatus.Insert;
             else
-                corpStaticVariableStruc.Status = RecordStatus.Modified;
+                corpStaticVariableStruc.Status = RecordStatus.Change;
             corpStaticVariableStruc.TypeOf = struc.TypeOf;
             corpStaticVariableStruc.IsCashFormula = true;
             corpStaticVariableStruc = (CorpStaticVariableStruc)staticVarClass.setById(corpStaticVariableStruc);
@@ -298,7 +298,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
                 sstruc.ModelDeckSegmentId = struc.CaseOverrideSegments[i].ModelDeckSegmentId;
                 sstruc.Sequence = struc.CaseOverrideSegments[i].modelDeckSequence;
                 sstruc.SegmentValue = struc.CaseOverrideSegments[i].SegmentValue;
-                sstruc.Status = RecordStatus.NoChange;
+                sstruc.Status = RecordStatus.Clean;
                 deckStruc.ModelDeck.Segments.AddFromRead(sstruc);
             }
             return deckStruc;
@@ -437,7 +437,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
             cStruc.RsvClassLabel = this.prmsStruc.category;
             cStruc.RsvCatSortNumber = this.prmsStruc.subcategoryId;
             cStruc.RsvCatLabel = this.prmsStruc.subcategory;
-            cStruc.Status = RecordStatus.Modified;
+            cStruc.Status = RecordStatus.Change;
             this.CaseGenInfo.WorkList[0] = cStruc;
         }
 
@@ -514,8 +514,8 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
                 cppStruc.LockMajorEUR = product.LockMajEUR;
                 // A row still marked Inserted keeps that status, so it is inserted rather than
                 // updated when saved.
-                if (cppStruc.Status != RecordStatus.Inserted)
-                    cppStruc.Status = RecordStatus.Modified;
+                if (cppStruc.Status != RecordStatus.Insert)
+                    cppStruc.Status = RecordStatus.Change;
             }
             if (modStruc.StartDate == null)
                 modStruc.StartDate = new CorpLinkDateStruc();
@@ -571,15 +571,15 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
                         mpStruc = this.caseProjections[0].productProjectionList[cppNdx].modelProjections[0];
                     // A start date already marked Inserted keeps that status, so a link date that
                     // has not been saved is not turned into an update.
-                    if (mpStruc.StartDate.Status != RecordStatus.Inserted) {
+                    if (mpStruc.StartDate.Status != RecordStatus.Insert) {
                         if (mpStruc.StartDate == null)
                             mpStruc.StartDate = new CorpLinkDateStruc();
                         this.setLinkDate(mpStruc.StartDate, forecastProduct.Segments[segmentIndex].linkDate);
-                        mpStruc.StartDate.Status = RecordStatus.Modified;
+                        mpStruc.StartDate.Status = RecordStatus.Change;
                     }
                     else {
                         this.setLinkDate(mpStruc.StartDate, forecastProduct.Segments[segmentIndex].linkDate);
-                        mpStruc.StartDate.Status = RecordStatus.Inserted;
+                        mpStruc.StartDate.Status = RecordStatus.Insert;
                     }
                     if (this.caseProjections[0].productProjectionList[cppNdx].modelProjections.Count <= 0) {
                         this.caseProjections[0].productProjectionList[cppNdx].modelProjections.Add((ModelProjectionStruc)mpStruc);
@@ -610,7 +610,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
             CaseProductProjectionStruc cppStruc;
             ModelProjectionStruc modStruc = new ModelProjectionStruc();
             ModelProjSegmentStruc segmStruc = new ModelProjSegmentStruc();
-            if (forecastProduct.Segments[segmentIndex].Status == RecordStatus.NoChange)
+            if (forecastProduct.Segments[segmentIndex].Status == RecordStatus.Clean)
                 return;
             gsiStruc = forecastProduct.Segments[segmentIndex];
             mtcppNdx = this.LocateCaseProductProjection(ref gsiStruc);
@@ -627,8 +627,8 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
 
             modStruc = this.caseProjections[0].productProjectionList[mtcppNdx].modelProjections[0];
             modStruc.BeginCum = forecastProduct.Segments[segmentIndex].BegCum;
-            if (modStruc.Status != RecordStatus.Inserted)
-                modStruc.Status = RecordStatus.Modified;
+            if (modStruc.Status != RecordStatus.Insert)
+                modStruc.Status = RecordStatus.Change;
             this.caseProjections[0].productProjectionList[mtcppNdx].modelProjections[0] = modStruc;
 
             // Segments are addressed by gsiStruc.SegNdx, not by segmentIndex. The deck and
@@ -703,7 +703,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
             cppStruc.CaseProjectionQualifierId = forecastProduct.CaseProjectionQualifierId;
             // new
             cppStruc.modelProjections = new phdBaseListCl<ModelProjectionStruc>();
-            cppStruc.Status = RecordStatus.Inserted;
+            cppStruc.Status = RecordStatus.Insert;
         }
 
     }

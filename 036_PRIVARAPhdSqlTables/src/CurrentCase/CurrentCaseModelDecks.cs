@@ -103,7 +103,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
       }
       // Set after the setters above, because each of them raises Dirty; status is not Added, so it
       // moves to Unchanged.
-      lStruc.Status = RecordStatus.Unchanged;
+      lStruc.Status = RecordStatus.Clean;
       // Created last, so Clear is never reached with a null segment list here.
       lStruc.modelDeckSegments = new phdBaseListCl<ccModelDeckSegmentStruc>();
       return lStruc;

@@ -91,7 +91,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
 			DateOffset = 0;
 			QiOffSet = 0;
 			NextInsertedId = 0;
-			Status = RecordStatus.None;
+			Status = RecordStatus.Clean;
 		}
 
 		/// <summary>

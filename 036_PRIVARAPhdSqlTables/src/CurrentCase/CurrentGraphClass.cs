@@ -514,20 +514,20 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
                 switch (action)
                 {
-                    case RecordStatus.Unchanged:
+                    case RecordStatus.Clean:
                         {
                             prodcutsCl.setGraphProducts(ado, struc);
                             graphTitles.SetAll(ado, struc);
                             // An otherwise unchanged graph is still upserted when only its
                             // reference line check state has changed, because those flags are
                             // stored on the graph record.
-                            if (struc.ReflineCheckedState.Status != RecordStatus.Unchanged)
+                            if (struc.ReflineCheckedState.Status != RecordStatus.Clean)
                             {
                                 UpsertGraph(ref struc, ado);
                             }
                             break;
                         }
-                    case RecordStatus.Created:
+                    case RecordStatus.Insert:
                         {
                             // A new graph takes the id that comes back from the upsert, and its
                             // products and titles are saved afterwards so that they refer to this
@@ -552,7 +552,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                             graphTitles.SetAll(ado, struc);
                             break;
                         }
-                    case RecordStatus.Updated:
+                    case RecordStatus.Change:
                         {
                             UpsertGraph(ref struc, ado);
                             if (ndx >= 0)
@@ -567,7 +567,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                             graphTitles.SetAll(ado, struc);
                             break;
                         }
-                    case RecordStatus.Deleted:
+                    case RecordStatus.Delete:
                         {
                             DeleteGraph(ref struc, ado);
                             if ((struc.commentsList != null) && (struc.commentsList.Count > 0))
@@ -849,7 +849,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 for (int ndx = graphList.DeletedList.Count - 1; ndx >= 0; ndx--)
                 {
                     struc = graphList.DeletedList[ndx];
-                    struc.Status = RecordStatus.Deleted;
+                    struc.Status = RecordStatus.Delete;
                     setById(ado, ref struc, ndx);
                 }
                 graphList.DeletedList.Clear();
@@ -894,7 +894,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             for (int ndx = struc.GraphStartEndList.DeletedList.Count - 1; ndx >= 0; ndx--)
             {
                 seStruc = struc.GraphStartEndList.DeletedList[ndx];
-                seStruc.Status = RecordStatus.Deleted;
+                seStruc.Status = RecordStatus.Delete;
                 upsert_StartEnd(ref seStruc, ado);
             }
 
@@ -904,21 +904,21 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
                 switch (seStruc.Status)
                 {
-                    case RecordStatus.Unchanged:
+                    case RecordStatus.Clean:
                         break;
-                    case RecordStatus.Created:
+                    case RecordStatus.Insert:
                         seStruc.ParentId = struc.GraphId;
                         seStruc.GraphStartEndId = upsert_StartEnd(ref seStruc, ado);
-                        seStruc.Status = RecordStatus.Unchanged;
+                        seStruc.Status = RecordStatus.Clean;
                         struc.GraphStartEndList[ndx] = seStruc;
                         break;
-                    case RecordStatus.Updated:
+                    case RecordStatus.Change:
                         seStruc.ParentId = struc.GraphId;
                         upsert_StartEnd(ref seStruc, ado);
-                        seStruc.Status = RecordStatus.Unchanged;
+                        seStruc.Status = RecordStatus.Clean;
                         struc.GraphStartEndList[ndx] = seStruc;
                         break;
-                    case RecordStatus.Deleted:
+                    case RecordStatus.Delete:
                         seStruc.ParentId = struc.GraphId;
                         upsert_StartEnd(ref seStruc, ado);
                         // Because the loop runs backwards, RemoveAt does not shift the items that
@@ -1101,7 +1101,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             int autoid = phdAdo.ExecuteNonQueryOut("phdGrp.Upsert_Graph", CommandType.StoredProcedure, phdAdo.Command.Parameters.Count - 1);
             // The record is marked Unchanged as soon as it is upserted, so a second save of the
             // same struc does not write it again.
-            struc.Status = RecordStatus.Unchanged;            
+            struc.Status = RecordStatus.Clean;            
             return autoid;
         }
 
@@ -1322,7 +1322,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             struc.FontFamily = list[ndx].FontFamily;
             struc.GraphId = list[ndx].GraphId;
             struc.GraphTitleId = list[ndx].GraphTitleId;
-            struc.Status = RecordStatus.Unchanged;
+            struc.Status = RecordStatus.Clean;
             struc.titleLines = null;
             struc.TitlesBottomFreeText = list[ndx].TitlesBottomFreeText;
             struc.TitlesConfig = list[ndx].TitlesConfig;
@@ -1342,7 +1342,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 struc.CorpIdCodeId = list[ndx].titleLines[tlNdx].CorpIdCodeId;
                 struc.GraphTitleId = list[ndx].titleLines[tlNdx].GraphTitleId;
                 struc.GraphTitleLinesId = list[ndx].titleLines[tlNdx].GraphTitleLinesId;
-                struc.Status = RecordStatus.Unchanged;
+                struc.Status = RecordStatus.Clean;
                 struc.TitleCategory = list[ndx].titleLines[tlNdx].TitleCategory;
                 struc.TitleId = list[ndx].titleLines[tlNdx].TitleId;
                 struc.TitleLabelFlag = list[ndx].titleLines[tlNdx].TitleLabelFlag;
@@ -1653,7 +1653,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 // can be tied to it before the database assigns real ids.
                 lastTitleId--;
                 graphTitleStruct.GraphTitleId = lastTitleId;
-                graphTitleStruct.Status = RecordStatus.Created;
+                graphTitleStruct.Status = RecordStatus.Insert;
                 graphTitleStruct.TitlesConfig = graphTemplateStruc.GraphTitleList[ndx].TitlesConfig;
                 graphTitleStruct.TitleType = graphTemplateStruc.GraphTitleList[ndx].TitleType;
                 graphTitleStruct.TitlesTopFreeText = graphTemplateStruc.GraphTitleList[ndx].TitlesTopFreeText;
@@ -1669,7 +1669,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 graphTemplateStruc.GraphTitleList[ndx].TitleLines.Count; lineNdx++)
                 {
                     graphTitleLineStruct.GraphTitleId = graphTitleStruct.GraphTitleId;
-                    graphTitleLineStruct.Status = RecordStatus.Created;
+                    graphTitleLineStruct.Status = RecordStatus.Insert;
                     graphTitleLineStruct.GraphTitleLinesId = 0;
                     graphTitleLineStruct.CorpIdCodeId =
                         graphTemplateStruc.GraphTitleList[ndx].TitleLines[lineNdx].CorpIdCodeId;
@@ -1703,7 +1703,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                     graphTemplateStruc.GraphProductList[ndx].CorpProductId,
                     graphTemplateStruc.GraphProductList[ndx].ZoneId))
                     continue;
-                graphProductStruct.Status = RecordStatus.Created;
+                graphProductStruct.Status = RecordStatus.Insert;
                 graphProductStruct.GraphId = graphStruc.GraphId;
                 graphProductStruct.GraphProductId = 0;
                 graphProductStruct.ProductOrder = graphTemplateStruc.GraphProductList[ndx].ProductOrder;
@@ -1737,7 +1737,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 // The ParentId is set to the template id here; updateStartEnd replaces it with the
                 // graph id when the created rows are saved.
                 graphStartEndStruc.ParentId = graphTemplateStruc.GraphTemplateId;
-                graphStartEndStruc.Status = RecordStatus.Created;
+                graphStartEndStruc.Status = RecordStatus.Insert;
                 graphStruc.GraphStartEndList.AddFromRead(graphStartEndStruc);
             }
         }
@@ -1748,8 +1748,8 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             graphStruc.GraphTemplateId = graphTemplateStruc.GraphTemplateId;
             // Created graphs keep their status; unchanged ones are flagged Updated so that the
             // template values get saved.
-            if (graphStruc.Status == RecordStatus.Unchanged)
-                graphStruc.Status = RecordStatus.Updated;
+            if (graphStruc.Status == RecordStatus.Clean)
+                graphStruc.Status = RecordStatus.Change;
             graphStruc.BackEndColor = graphTemplateStruc.BackEndColor;
             graphStruc.BackStartColor = graphTemplateStruc.BackStartColor;
             graphStruc.GraphEndColor = graphTemplateStruc.GraphEndColor;

@@ -65,7 +65,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 workStruct = struc.productList[ndx];
                 switch (workStruct.Status)
                 {
-                    case RecordStatus.New:
+                    case RecordStatus.Insert:
                         /* if the graph id is null, set it to current graph id */
                         if (workStruct.GraphId <= 0)
                         {
@@ -76,7 +76,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                         struc.productList[ndx] = workStruct;
                         writeOccured = true;
                         break;
-                    case RecordStatus.Modified:
+                    case RecordStatus.Change:
                         this.UpsertGraphProduct(ref workStruct, ado, ndx);
                         struc.productList[ndx] = workStruct;
                         writeOccured = true;
@@ -123,7 +123,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
             for (int ndx = this.productList.Count - 1; ndx >= 0; ndx--)
             {
-                if (this.productList[ndx].Status == RecordStatus.Deleted)
+                if (this.productList[ndx].Status == RecordStatus.Delete)
                 {
                     if (idStr.Length > 0)
                     {
@@ -199,7 +199,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 // which is 20 with 20 inputs. Unlike the comment class, this needs no edit when
                 // inputs are added.
                 autoincrement = phdAdo.ExecuteNonQueryOut(sqlCmd, System.Data.CommandType.StoredProcedure, phdAdo.Command.Parameters.Count - 1);
-                struc.Status = RecordStatus.Unchanged;
+                struc.Status = RecordStatus.Clean;
             }
             catch (Exception ex)
             {

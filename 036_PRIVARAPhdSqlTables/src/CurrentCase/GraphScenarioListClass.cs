@@ -267,13 +267,13 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                     workStruc = list[i];
                     switch (workStruc.Status)
                     {
-                        case RecordStatus.ADD:
+                        case RecordStatus.Insert:
                             // A new row takes the id returned from the upsert so later saves
                             // update it instead of inserting it again.
                             workStruc.GraphScenarioId = UpsertGraphScenario(ref workStruc);
                             list[i] = workStruc;
                             break;
-                        case RecordStatus.CHANGED:
+                        case RecordStatus.Change:
 
                             UpsertGraphScenario(ref workStruc);
                             list[i] = workStruc;
@@ -314,7 +314,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             // Walks backwards so RemoveAt does not shift rows that have not been checked yet.
             for (int i = GraphScenList.Count - 1; i >= 0; i--)
             {
-                if (GraphScenList[i].Status == RecordStatus.DELETE)
+                if (GraphScenList[i].Status == RecordStatus.Delete)
                 {
                     if (workStr.Length > 0)
                     {
@@ -363,7 +363,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             // The 6 is passed through to ExecuteNonQueryOut unchanged.
             int result = phdAdo.ExecuteNonQueryOut("phdGrp.Upsert_GraphScenario", CommandType.StoredProcedure, 6);
 
-            struc.Status = RecordStatus.DEFAULT;
+            struc.Status = RecordStatus.Clean;
             return result;
         }
     }

@@ -241,7 +241,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 {
                     // Records without a GraphId greater than 0 are not written in either insert or
                     // update.
-                    case RecordStatus.INSERT:
+                    case RecordStatus.Insert:
                         if (struc.GraphId > 0)
                         {                          
                             // An id of -1 makes the upsert procedure insert; the new id comes back
@@ -257,7 +257,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                                 for (int j = 0; j < struc.titleLines.Count; j++)
                                 {
                                     tempStruc = struc.titleLines[j];
-                                    tempStruc.Status = RecordStatus.INSERT;
+                                    tempStruc.Status = RecordStatus.Insert;
                                     struc.titleLines[j] = tempStruc;
                                 }
                                 SaveGraphTileLinesList(ado, struc.titleLines, struc.GraphTitleId);
@@ -266,7 +266,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
                         break;
 
-                    case RecordStatus.UPDATE:
+                    case RecordStatus.Change:
                         if (struc.GraphId > 0)
                         {                            
                             UpsertGraphTitle(ref struc);
@@ -280,7 +280,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
                     // The struct is cleared even when nothing was deleted because GraphId was not
                     // greater than 0.
-                    case RecordStatus.DELETE:
+                    case RecordStatus.Delete:
                         if (struc.GraphId > 0)
                             DeleteSingle(struc);
                         struc.Clear();
@@ -335,11 +335,11 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                     tempStruc = graphTitles[i];
                     switch (tempStruc.Status)
                     {
-                        case RecordStatus.DELETE:
+                        case RecordStatus.Delete:
                             continue;
                         // A title that is itself unchanged is still saved when any of its lines
                         // has changed; the first changed line decides, then the inner loop stops.
-                        case RecordStatus.SKIP:
+                        case RecordStatus.Clean:
                             graphTitles[i] = tempStruc;
                             
                             if (tempStruc.titleLines == null)
@@ -347,22 +347,22 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
                             for (int j = 0; j < tempStruc.titleLines.Count; j++)
                             {
-                                if (tempStruc.titleLines[j].Status != RecordStatus.SKIP && tempStruc.GraphId > 0)
+                                if (tempStruc.titleLines[j].Status != RecordStatus.Clean && tempStruc.GraphId > 0)
                                 {
                                     // A title id of exactly 1 is treated as not yet stored and is
                                     // inserted with id -1.
                                     if (tempStruc.GraphTitleId == 1)
                                     {
-                                        tempStruc.Status = RecordStatus.INSERT;
+                                        tempStruc.Status = RecordStatus.Insert;
                                         tempStruc.GraphTitleId = -1;
                                     }
                                     else
-                                        tempStruc.Status = RecordStatus.UPDATE;
+                                        tempStruc.Status = RecordStatus.Change;
 
 
-                                    if (tempStruc.Status == RecordStatus.INSERT)
+                                    if (tempStruc.Status == RecordStatus.Insert)
                                         tempStruc.GraphTitleId = UpsertGraphTitle(ref tempStruc, ado);
-                                    else if(tempStruc.Status == RecordStatus.UPDATE)
+                                    else if(tempStruc.Status == RecordStatus.Change)
                                         UpsertGraphTitle(ref tempStruc, ado);
                                     
                                       graphTitles[i] = tempStruc;
@@ -378,7 +378,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
                             break;
 
-                        case RecordStatus.INSERT:
+                        case RecordStatus.Insert:
                             if (tempStruc.GraphId <= 0)
                                 continue;
 
@@ -393,7 +393,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                                 for (int j = 0; j < tempStruc.titleLines.Count; j++)
                                 {
                                     lineWorkStruc = tempStruc.titleLines[j];
-                                    lineWorkStruc.Status = RecordStatus.INSERT;
+                                    lineWorkStruc.Status = RecordStatus.Insert;
                                     tempStruc.titleLines[j] = lineWorkStruc;
                                 }
                                 SaveGraphTileLinesList(ado, tempStruc.titleLines, tempStruc.GraphTitleId);
@@ -401,7 +401,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
                                 break;
 
-                        case RecordStatus.UPDATE:
+                        case RecordStatus.Change:
                             
                             if (tempStruc.GraphId > 0)
                             {
@@ -447,7 +447,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             // add in all the primary key values for all structs markedfor delete
             for (int i = this.Count - 1; i >= 0; i--)
             {
-                if (GraphTitlesList[i].Status == RecordStatus.DELETE)
+                if (GraphTitlesList[i].Status == RecordStatus.Delete)
                 {
                     if (sb.Length > 0)
                         sb.Append(", ");
@@ -533,7 +533,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             // stay the last one added.
             int result = ado.ExecuteNonQueryOut(@"phdGrp.Upsert_GraphTitle", System.Data.CommandType.StoredProcedure, (ado.Command.Parameters.Count - 1));
 
-            struc.Status = RecordStatus.SKIP;
+            struc.Status = RecordStatus.Clean;
 
             return result;
         }
@@ -553,7 +553,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             // determine if anything needs to be done
             for (int i = 0; i < linesList.Count; i++)
             {
-                if (linesList[i].Status != RecordStatus.SKIP)
+                if (linesList[i].Status != RecordStatus.Clean)
                 {
                     foundAction = true;
                     break;
@@ -607,17 +607,17 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             {
                 tempLinesStruc = linesList[i];
                 // Forcing INSERT makes every remaining line take the insert branch.
-                tempLinesStruc.Status = RecordStatus.INSERT;
+                tempLinesStruc.Status = RecordStatus.Insert;
                 switch (tempLinesStruc.Status)
                 {
-                    case RecordStatus.INSERT:
+                    case RecordStatus.Insert:
                         tempLinesStruc.GraphTitleId = newId;
                         tempLinesStruc.GraphTitleLinesId = -1;      // Override id
                         tempLinesStruc.GraphTitleLinesId = this.UpsertGraphTitleLines(ref tempLinesStruc, ado);
                         linesList[i] = tempLinesStruc;
                         break;
 
-                    case RecordStatus.UPDATE:
+                    case RecordStatus.Change:
                         UpsertGraphTitleLines(ref tempLinesStruc, ado);
                         linesList[i] = tempLinesStruc;
                         break;
@@ -659,7 +659,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             // Index of outAutoId, which is added last.
             int result = ado.ExecuteNonQueryOut(@"phdGrp.Upsert_GraphTitleLines", System.Data.CommandType.StoredProcedure, (ado.Command.Parameters.Count - 1));
 
-            struc.Status = RecordStatus.SKIP;
+            struc.Status = RecordStatus.Clean;
 
             return result;
         }

@@ -37,7 +37,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
       if (item.ModelDeckId <= 0)
       {
         item.ModelDeckId = sg.NextValue ;
-        item.Status = RecordStatus.Added;
+        item.Status = RecordStatus.Insert;
       }
   
       base.Add(item);
@@ -67,7 +67,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
       if (item.ModelDeckId <= 0)
       {
         item.ModelDeckId = sg.NextValue ;
-        item.Status = RecordStatus.Added;
+        item.Status = RecordStatus.Insert;
       }
  
       base.Insert(csIndex, item);
@@ -86,7 +86,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         // Unlike Add and Insert, every item is renumbered and marked Added here, including those
         // already holding a positive id.
         item.ModelDeckId = sg.NextValue ;
-        item.Status = RecordStatus.Added;
+        item.Status = RecordStatus.Insert;
       }
       // The enumerable is enumerated twice, so it must return the same objects on both passes.
       base.InsertRange(csIndex, items);

@@ -34,7 +34,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
       // Every added segment is renumbered and marked Added, even if it came from the database with
       // a real id.
       item.ModelDeckSegmentId = sg.NextValue ;
-      item.Status = RecordStatus.Added;
+      item.Status = RecordStatus.Insert;
       base.Add(item);
     }
 
@@ -60,7 +60,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
     {
       // Overwrites any existing id; the record is treated as new from here on.
       item.ModelDeckSegmentId = sg.NextValue ;
-      item.Status = RecordStatus.Added;
+      item.Status = RecordStatus.Insert;
       base.Insert(csIndex, item);
     }
 
@@ -77,7 +77,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         // Ids and status are set before insertion; an exception in the base insert leaves them
         // changed.
         item.ModelDeckSegmentId = sg.NextValue ;
-        item.Status = RecordStatus.Added;
+        item.Status = RecordStatus.Insert;
       }
       // The sequence is enumerated a second time here, so it must produce the same instances.
       base.InsertRange(csIndex, items);

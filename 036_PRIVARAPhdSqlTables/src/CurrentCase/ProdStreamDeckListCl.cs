@@ -34,7 +34,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
       // Any prior id is replaced and the record becomes Added, including records read from the
       // database.
       item.ProdStreamDeckId = sg.NextValue;
-      item.Status = RecordStatus.Added;
+      item.Status = RecordStatus.Insert;
       base.Add(item);
     }
 
@@ -61,7 +61,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
     {
       // Same stamping as Add before the positional insert.
       item.ProdStreamDeckId = sg.NextValue;
-      item.Status = RecordStatus.Added;
+      item.Status = RecordStatus.Insert;
       base.Insert(csIndex, item);
     }
 
@@ -78,7 +78,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         // Stamped in a first pass; the enumerable must yield the same objects again for the base
         // insert.
         item.ProdStreamDeckId = sg.NextValue;
-        item.Status = RecordStatus.Added;
+        item.Status = RecordStatus.Insert;
       }
       // If this throws, the items already carry new ids and Added status.
       base.InsertRange(csIndex, items);

@@ -673,8 +673,8 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
         protected virtual bool primeUpdateRow(DataRow destRow, DataRow srcRow, string colLabel, int caseId, RecordStatus status)
         {
-            // RecordStatus.None means nothing changed, so no row is primed.
-            if (status == RecordStatus.None)
+            // RecordStatus.Clean means nothing changed, so no row is primed.
+            if (status == RecordStatus.Clean)
             {
                 return false;
             }

@@ -24,13 +24,13 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
       {
         // Once Added, the status is sticky, so a new record stays Added until the object is
         // rebuilt.
-        if (status != RecordStatus.Added)
+        if (status != RecordStatus.Insert)
         {
           status = value;
         }
         // The event still fires on Committed even when the stored status stays Added, because it
         // tests the incoming value.
-        if (!EventsOff && value == RecordStatus.Committed)
+        if (!EventsOff && value == RecordStatus.Clean)
         {
           PhdDbEventArgs<QualifiedProductsStruc> args = new PhdDbEventArgs<QualifiedProductsStruc>(this, "Case Qualified Product");
           evMgr.Fire("CaseQualifiedProductListChanged", this, args);

@@ -36,7 +36,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             }
             // An Added record keeps that status, so later status changes cannot hide that it is
             // new.
-            if (status != RecordStatus.Added)
+            if (status != RecordStatus.Insert)
             {
                 status = value;
             }
@@ -183,7 +183,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
       // Throws if the segment list has not been created yet; fillWorkStruc creates it only after
       // setting the fields.
       this.modelDeckSegments.Clear();
-      status = RecordStatus.Unchanged;
+      status = RecordStatus.Clean;
     }
     /// <summary>
     /// A helper function, used to compare outgoing objects to incoming objects

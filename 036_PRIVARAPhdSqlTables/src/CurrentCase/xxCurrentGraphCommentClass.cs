@@ -65,7 +65,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 {
                     // A new note with no chart id takes the chart id of the struct. The id the
                     // procedure returns is dropped here, so GraphCommentId stays as it was.
-                    case RecordStatus.New:
+                    case RecordStatus.Insert:
 
                         /* if the graph id is null, set it to current graph id */
                         if (workStruct.GraphId <= 0)
@@ -76,7 +76,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                         this.UpsertGraphComment(ref workStruct, ado);
                         struc.commentsList[ndx] = workStruct;
                         break;
-                    case RecordStatus.Modified:
+                    case RecordStatus.Change:
                         this.UpsertGraphComment(ref workStruct, ado);
                         struc.commentsList[ndx] = workStruct;
                         break;
@@ -105,7 +105,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
             for (int ndx = this.commentList.Count - 1; ndx >= 0; ndx--)
             {
-                if (this.commentList[ndx].Status == RecordStatus.Deleted)
+                if (this.commentList[ndx].Status == RecordStatus.Delete)
                 {
                     if (idStr.Length > 0)
                     {
@@ -204,7 +204,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             // sits at 20.
             const int outputPositionIndex = 20; // Must increment if more input vars added
             int autoincrement = phdAdo.ExecuteNonQueryOut(sqlCmd, System.Data.CommandType.StoredProcedure, outputPositionIndex);
-            struc.Status = RecordStatus.Unchanged;
+            struc.Status = RecordStatus.Clean;
             return autoincrement;
         }
     }

@@ -97,7 +97,7 @@ namespace PRIVARA.PhdSql.Tables.GraphProducts
             // Segments sees it empty.
             if (Segments == null) { Segments = new phdBaseListCl<GraphSegmentInfoStruc>(); }
             else { Segments.Clear(); }
-            Status = RecordStatus.Normal;
+            Status = RecordStatus.Clean;
         }
 
         /// <summary>

@@ -73,7 +73,7 @@ namespace PRIVARA.PhdSql.Tables.GraphProducts {
             UnitsD = -1;
             BaseUnitN = -1;
             UnitsN = -1;
-            Status = RecordStatus.Active;
+            Status = RecordStatus.Clean;
         }//end clear
     }//end class GraphProductData
 

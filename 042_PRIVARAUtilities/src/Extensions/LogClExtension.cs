@@ -18,14 +18,14 @@ namespace PRIVARA.Utilities.Extensions
             // shown message is always logged first.
             if (dialog) logcl.Error(subsys, mthd, msg, false);
             // Only the FATAL level throws here; lower levels log and return.
-            if (level == LogLevelEnum.FATAL) throw new Exception(msg);
+            if (level == LogLevelEnum.Error) throw new Exception(msg);
         }
 
         /// <summary>
         /// Despite the FATAL default level, this overload throws only when isFatal is true, which
         /// defaults to false.
         /// </summary>
-        public static void GuiLogError(this LogCl logcl, string msg, bool dialog = true, LogSubsysEnum subsys = LogSubsysEnum.GUI, LogLevelEnum level = LogLevelEnum.FATAL, int errorNum = 0, int state = 0, [CallerMemberName] string memberName = "", [CallerFilePath] string sourceFilePath = "", [CallerLineNumber] int errLine = 0, bool isFatal = false)
+        public static void GuiLogError(this LogCl logcl, string msg, bool dialog = true, LogSubsysEnum subsys = LogSubsysEnum.GUI, LogLevelEnum level = LogLevelEnum.Error, int errorNum = 0, int state = 0, [CallerMemberName] string memberName = "", [CallerFilePath] string sourceFilePath = "", [CallerLineNumber] int errLine = 0, bool isFatal = false)
         {
             string mthd = Path.GetFileName(sourceFilePath.Trim()) + " Method: " + memberName;
             logcl.LogMsg(subsys, level, errorNum, state, mthd, errLine, msg);
@@ -33,7 +33,7 @@ namespace PRIVARA.Utilities.Extensions
             if (isFatal) throw new Exception(msg);
         }
 
-        public static void GuiLogMsg(this LogCl logcl, string msg, bool dialog = false, LogSubsysEnum subsys = LogSubsysEnum.GUI, LogLevelEnum level = LogLevelEnum.INFORM, int errorNum = 0, int state = 0, [CallerMemberName] string memberName = "", [CallerFilePath] string sourceFilePath = "", [CallerLineNumber] int errLine = 0)
+        public static void GuiLogMsg(this LogCl logcl, string msg, bool dialog = false, LogSubsysEnum subsys = LogSubsysEnum.GUI, LogLevelEnum level = LogLevelEnum.Info, int errorNum = 0, int state = 0, [CallerMemberName] string memberName = "", [CallerFilePath] string sourceFilePath = "", [CallerLineNumber] int errLine = 0)
         {
             string mthd = Path.GetFileName(sourceFilePath.Trim()) + " Method: " + memberName;
             logcl.LogMsg(subsys, level, errorNum, state, mthd, errLine, msg);
@@ -44,7 +44,7 @@ namespace PRIVARA.Utilities.Extensions
         /// Unlike the string overload, isFatal defaults to true here, so this call throws unless
         /// the caller opts out.
         /// </summary>
-        public static void GuiLogError(this LogCl logcl, Exception ex, bool dialog = true, LogSubsysEnum subsys = LogSubsysEnum.GUI, LogLevelEnum level = LogLevelEnum.FATAL, int errorNum = 0, int state = 0, [CallerMemberName] string memberName = "", [CallerFilePath] string sourceFilePath = "", [CallerLineNumber] int errLine = 0, bool isFatal = true)
+        public static void GuiLogError(this LogCl logcl, Exception ex, bool dialog = true, LogSubsysEnum subsys = LogSubsysEnum.GUI, LogLevelEnum level = LogLevelEnum.Error, int errorNum = 0, int state = 0, [CallerMemberName] string memberName = "", [CallerFilePath] string sourceFilePath = "", [CallerLineNumber] int errLine = 0, bool isFatal = true)
         {
             string mthd = Path.GetFileName(sourceFilePath.Trim()) + " Method: " + memberName;
             logcl.LogMsg(subsys, level, errorNum, state, mthd, errLine, ex.ExceptionInfo(true));
@@ -58,7 +58,7 @@ namespace PRIVARA.Utilities.Extensions
         /// <summary>
         /// Both GraphLogError overloads always throw after logging, whatever the level passed.
         /// </summary>
-        public static void GraphLogError(this LogCl logcl, string msg, bool dialog = true, LogSubsysEnum subsys = LogSubsysEnum.GRAPHIC, LogLevelEnum level = LogLevelEnum.FATAL, int errorNum = 0, int state = 0, [CallerMemberName] string memberName = "", [CallerFilePath] string sourceFilePath = "", [CallerLineNumber] int errLine = 0)
+        public static void GraphLogError(this LogCl logcl, string msg, bool dialog = true, LogSubsysEnum subsys = LogSubsysEnum.Graphics, LogLevelEnum level = LogLevelEnum.Error, int errorNum = 0, int state = 0, [CallerMemberName] string memberName = "", [CallerFilePath] string sourceFilePath = "", [CallerLineNumber] int errLine = 0)
         {
             string mthd = Path.GetFileName(sourceFilePath.Trim()) + " Method: " + memberName;
             logcl.LogMsg(subsys, level, errorNum, state, mthd, errLine, msg);
@@ -67,7 +67,7 @@ namespace PRIVARA.Utilities.Extensions
 
         }
 
-        public static void GraphLogError(this LogCl logcl, Exception ex, bool dialog = true, LogSubsysEnum subsys = LogSubsysEnum.GRAPHIC, LogLevelEnum level = LogLevelEnum.FATAL, int errorNum = 0, int state = 0, [CallerMemberName] string memberName = "", [CallerFilePath] string sourceFilePath = "", [CallerLineNumber] int errLine = 0)
+        public static void GraphLogError(this LogCl logcl, Exception ex, bool dialog = true, LogSubsysEnum subsys = LogSubsysEnum.Graphics, LogLevelEnum level = LogLevelEnum.Error, int errorNum = 0, int state = 0, [CallerMemberName] string memberName = "", [CallerFilePath] string sourceFilePath = "", [CallerLineNumber] int errLine = 0)
         {
             string mthd = Path.GetFileName(sourceFilePath.Trim()) + " Method: " + memberName;
             logcl.LogMsg(subsys, level, errorNum, state, mthd, errLine, ex.ExceptionInfo(true));

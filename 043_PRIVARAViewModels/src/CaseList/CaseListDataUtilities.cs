@@ -279,7 +279,7 @@ namespace PRIVARA.ViewModels.CaseList {
                 }
                 catch (Exception ex)
                 {
-                    LogCl.Instance.Error(LogSubsysEnum.Gui, nameof(LoadCases), ex.ExceptionInfo(true), true);
+                    LogCl.Instance.Error(LogSubsysEnum.GUI, nameof(LoadCases), ex.ExceptionInfo(true), true);
                 }
             }
             else
@@ -1149,7 +1149,7 @@ namespace PRIVARA.ViewModels.CaseList {
             try {
                 _caseData = PRIVARA.PhdSql.CaseList.CaseListCl.Instance;
             } catch (Exception ex) {
-                LogCl.Instance.LogMsg(LogSubsysEnum.Gui, LogLevelEnum.Error, 0, 0, $"{nameof(CaseListDataUtilities)}.{nameof(EnsureCaseData)}", new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo(true));
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, $"{nameof(CaseListDataUtilities)}.{nameof(EnsureCaseData)}", new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo(true));
             }
         }
 

@@ -503,7 +503,7 @@ namespace PRIVARA.ViewModels.CaseList
                 var result = CaseUtilities.Instance.ChangeCurrentCase(caseId);
                 // If the user cancels the save prompt, the switch is abandoned unless the case is
                 // marked not to be saved.
-                if (CurrentCaseCl.Instance.Dirty != RecordStatus.DontSave && result == PrivaraDialogResults.Cancel) return;
+                if (CurrentCaseCl.Instance.Dirty != RecordStatus.Clean && result == PrivaraDialogResults.Cancel) return;
                 UpdateCurrentCase(caseId);
                 _currentCase = value;                
                 OnPropertyChanged("CurrentCase");
@@ -2057,7 +2057,7 @@ namespace PRIVARA.ViewModels.CaseList
                 if (e.Error != null)
                 {
                     Loading = false;
-                    LogCl.Instance.GuiLogMsg(e.Error.ExceptionInfo(true), false, LogSubsysEnum.DbTableIo, LogLevelEnum.Error);
+                    LogCl.Instance.GuiLogMsg(e.Error.ExceptionInfo(true), false, LogSubsysEnum.DataLayer, LogLevelEnum.Error);
                     DialogService.Instance.ShowMessage(
                         "There was a problem loading the Case List: " + Environment.NewLine +
                         e.Error.Message + Environment.NewLine +
@@ -2325,7 +2325,7 @@ namespace PRIVARA.ViewModels.CaseList
             }
             catch(Exception ex)
             {
-                LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.DbTableIo, LogLevelEnum.Trace);
+                LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.DataLayer, LogLevelEnum.Debug);
             }
         }
 
@@ -2426,7 +2426,7 @@ namespace PRIVARA.ViewModels.CaseList
         { 
             if (!PRIVARA.PHD.EcoEngine.CaseEco.Instance.CompileGroup(_caseIdsToCompile))
             {
-                LogCl.Instance.GuiLogError(PRIVARA.PHD.EcoEngine.CaseEco.Instance.LastError, true, LogSubsysEnum.DbTableIo, LogLevelEnum.Trace, showMessage: false);
+                LogCl.Instance.GuiLogError(PRIVARA.PHD.EcoEngine.CaseEco.Instance.LastError, true, LogSubsysEnum.DataLayer, LogLevelEnum.Debug, showMessage: false);
             }
         }
         void ShowLoader(bool show, string message="Processing")

@@ -76,7 +76,7 @@ namespace PRIVARA.ViewModels.Classes
 
         private static void OnTaskCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (e.Result is Exception ex) LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.Ui, LogLevelEnum.Error);
+            if (e.Result is Exception ex) LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.GUI, LogLevelEnum.Error);
             // Events and the model refresh touch WPF-bound collections, so they are marshalled to
             // the dispatcher thread.
             Application.Current.Dispatcher.BeginInvoke(new Action(() =>
@@ -391,7 +391,7 @@ namespace PRIVARA.ViewModels.Classes
                     var template = ModelCashTemplateFromFiscalModelsStruc(mcs);
                     AddBalancePools(oldId, tempId, lit);
                     AddTranches(oldId, tempId, lit);
-                    var mcts = new MCTemplateStaticVarStruc { ModelCashTemplate = template, Status = RecordStatus.Staged };
+                    var mcts = new MCTemplateStaticVarStruc { ModelCashTemplate = template, Status = RecordStatus.Clean };
                     // Static variables are filled before UpdateCorpStaticVariable, so that corp
                     // variables created from the staged rows are known when formulas are added.
                     FillStaticVariableList(mcts, oldId);
@@ -635,7 +635,7 @@ namespace PRIVARA.ViewModels.Classes
                     var tempFormula = cff.Formula;
                     cff = ModelCashFormulaClass.ModelCashFormulaClassInstance.setById(cff);
                     cff.Formula = tempFormula;
-                    cff.Status = RecordStatus.Modified;
+                    cff.Status = RecordStatus.Change;
                     mcs.FormulaList.Add(cff);
                 }
             }
@@ -676,7 +676,7 @@ namespace PRIVARA.ViewModels.Classes
             if (x == null) throw new InvalidOperationException();
             var retVal = new StaticVarDeckStruc
             {
-                Status = RecordStatus.Staged,
+                Status = RecordStatus.Clean,
                 CorpStaticVariable = GetCorpStaticVariablefromRow(x),
                 FromImport = true
 
@@ -703,7 +703,7 @@ namespace PRIVARA.ViewModels.Classes
             var origId = 0;
             var retVal = new CorpStaticVariableStruc
             {
-                Status = RecordStatus.Staged,
+                Status = RecordStatus.Clean,
                 CorpStaticVariableId = -1
             };
             for (var i = 0; i < x.Table.Columns.Count; i++)
@@ -727,7 +727,7 @@ namespace PRIVARA.ViewModels.Classes
             if (list.Any())
             {
                 retVal.CorpStaticVariableId = list.First().CorpStaticVariableId;
-                retVal.Status = RecordStatus.Created;
+                retVal.Status = RecordStatus.Insert;
                 // Identical ids need no rewrite in forms. Dictionary.Add throws if the same staged
                 // id appears twice for one template.
                 if(origId != retVal.CorpStaticVariableId)
@@ -803,7 +803,7 @@ namespace PRIVARA.ViewModels.Classes
             if (x == null) throw new InvalidOperationException();
             CorpLinkDateStruc retVal = new()
             {
-                Status = RecordStatus.Staged,
+                Status = RecordStatus.Clean,
             };
             for (var i = 0; i < x.Table.Columns.Count; i++)
             {
@@ -838,7 +838,7 @@ namespace PRIVARA.ViewModels.Classes
             if (x == null) throw new InvalidOperationException();
             var retVal = new ModelCashFormulaStruc
             {
-                Status = RecordStatus.Staged,
+                Status = RecordStatus.Clean,
                 XMLForm = Empty,
                 BinForm = new byte[0]
             };
@@ -862,7 +862,7 @@ namespace PRIVARA.ViewModels.Classes
                             Note = Empty,
                             Label = retVal.ProdcutLabel,
                             TypeOf = Product_TypesEnum.General,
-                            Status = RecordStatus.Staged,
+                            Status = RecordStatus.Clean,
                             TypeOfLabel = Empty
                         };
                         prd = CorpProductClass.CorpProductClassInstance.setById(prd);
@@ -917,7 +917,7 @@ namespace PRIVARA.ViewModels.Classes
                                 Note = Empty,
                                 Label = retVal.ProdcutLabel,
                                 TypeOf = Product_TypesEnum.General,
-                                Status = RecordStatus.Staged,
+                                Status = RecordStatus.Clean,
                                 TypeOfLabel = Empty
                             };
                             prd = CorpProductClass.CorpProductClassInstance.setById(prd);
@@ -957,7 +957,7 @@ namespace PRIVARA.ViewModels.Classes
             var retVal = new FiscalModelsStruc
             {
                 Notes = Empty,
-                Status = RecordStatus.Staged
+                Status = RecordStatus.Clean
             };
             for (var i = 0; i < x.Table.Columns.Count; i++)
             {
@@ -988,7 +988,7 @@ namespace PRIVARA.ViewModels.Classes
             if (x == null) throw new InvalidOperationException();
             var retVal = new ModelDeckEditorStruc
             {
-                Status = RecordStatus.Staged,
+                Status = RecordStatus.Clean,
                 ProductLabel = Empty,
                 DeckTypeLabel = Empty,
                 QualifierTypeLabel = Empty,
@@ -1108,7 +1108,7 @@ namespace PRIVARA.ViewModels.Classes
         private static ModelDeckSegmentEditorStruc ModelDeckSegmentfromRow(DataRow x)
         {
             if (x == null) throw new InvalidOperationException();
-            var retVal = new ModelDeckSegmentEditorStruc { Status = RecordStatus.Staged, ModelDeckSegmentId = -1 };
+            var retVal = new ModelDeckSegmentEditorStruc { Status = RecordStatus.Clean, ModelDeckSegmentId = -1 };
             for (var i = 0; i < x.Table.Columns.Count; i++)
             {
                 var c = x.Table.Columns[i];
@@ -1132,7 +1132,7 @@ namespace PRIVARA.ViewModels.Classes
         {
             if (x == null)
                 throw new InvalidOperationException();
-            var retVal = new ModelBalancePoolStruc { Status = RecordStatus.Staged };
+            var retVal = new ModelBalancePoolStruc { Status = RecordStatus.Clean };
             for (var i = 0; i < x.Table.Columns.Count; i++)
             {
                 var c = x.Table.Columns[i];
@@ -1204,7 +1204,7 @@ namespace PRIVARA.ViewModels.Classes
         {
             if (x == null)
                 throw new InvalidOperationException();
-            var retVal = new ViewFormsStruc { Status = RecordStatus.Staged  };
+            var retVal = new ViewFormsStruc { Status = RecordStatus.Clean  };
             for (var i = 0; i < x.Table.Columns.Count; i++)
             {
                 var c = x.Table.Columns[i];
@@ -1236,7 +1236,7 @@ namespace PRIVARA.ViewModels.Classes
         {
             if (x == null)
                 throw new InvalidOperationException();
-            var retVal = new ModelTrancheStruc() { Status = RecordStatus.Staged };
+            var retVal = new ModelTrancheStruc() { Status = RecordStatus.Clean };
             for (var i = 0; i < x.Table.Columns.Count; i++)
             {
                 var c = x.Table.Columns[i];
@@ -1258,7 +1258,7 @@ namespace PRIVARA.ViewModels.Classes
         {
             if (x == null)
                 throw new InvalidOperationException();
-            var retVal = new ModelTrancheSegmentStruc() { Status = RecordStatus.Staged };
+            var retVal = new ModelTrancheSegmentStruc() { Status = RecordStatus.Clean };
             for (var i = 0; i < x.Table.Columns.Count; i++)
             {
                 var c = x.Table.Columns[i];
@@ -1293,13 +1293,13 @@ namespace PRIVARA.ViewModels.Classes
             // only logged as a warning.
             if (CaseEco.Instance.ValidateCashFormula(ref mcf, out var errorCount))
             {
-                cfs.Status = RecordStatus.Modified;
+                cfs.Status = RecordStatus.Change;
                 cfs = ModelCashFormulaClass.ModelCashFormulaClassInstance.setById(cfs);
 
                 return;
             }
 
-            LogCl.Instance.LogMsg(LogSubsysEnum.Ui, LogLevelEnum.Warn, CaseEco.Instance.LastError, 0, 0, false);
+            LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, CaseEco.Instance.LastError, 0, 0, false);
         }
 
         #endregion

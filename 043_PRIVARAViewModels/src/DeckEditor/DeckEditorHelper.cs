@@ -18,7 +18,7 @@ namespace PRIVARA.ViewModels.DeckEditor
         /// </summary>
         /// <param name="viewModel">The row model which is changed.</param>
         /// <param name="status">The status of the change.</param>
-        public static void ReportModelChange(ModelDeckCl viewModel, RecordStatus status = RecordStatus.Modified)
+        public static void ReportModelChange(ModelDeckCl viewModel, RecordStatus status = RecordStatus.Change)
         {
             if (viewModel is null)
             {
@@ -31,7 +31,7 @@ namespace PRIVARA.ViewModels.DeckEditor
             // Status starts as the row's own dirty state and is overridden only when a non-default
             // status is passed in.
             clonedModel.Status = viewModel.Dirty;
-            if (status != RecordStatus.Modified)
+            if (status != RecordStatus.Change)
             {
                 clonedModel.Status = status;
             }
@@ -54,7 +54,7 @@ namespace PRIVARA.ViewModels.DeckEditor
         /// </summary>
         /// <param name="viewModels">The collection of row models which are changed.</param>
         /// <param name="status">The status of the change.</param>
-        public static void ReportModelChange(ObservableCollection<ProdStreamDeckCl> viewModels, RecordStatus status = RecordStatus.Modified)
+        public static void ReportModelChange(ObservableCollection<ProdStreamDeckCl> viewModels, RecordStatus status = RecordStatus.Change)
         {
             if (viewModels is null)
             {
@@ -69,7 +69,7 @@ namespace PRIVARA.ViewModels.DeckEditor
                 clonedModel.ProdStreamId = viewModel.CorpStreamId;
                 // Unlike the single-row overload, status is not copied from a dirty flag, so with
                 // the default the clone keeps the status ShallowClone gave it.
-                if (status != RecordStatus.Modified)
+                if (status != RecordStatus.Change)
                 {
                     clonedModel.Status = status;
                 }
@@ -98,7 +98,7 @@ namespace PRIVARA.ViewModels.DeckEditor
         /// </summary>
         /// <param name="viewModel">The row model which is changed.</param>
         /// <param name="status">The status of the change.</param>
-        public static void ReportModelChange(ModelDeckModelsCl viewModel, RecordStatus status = RecordStatus.Modified)
+        public static void ReportModelChange(ModelDeckModelsCl viewModel, RecordStatus status = RecordStatus.Change)
         {
             if (viewModel is null)
             {
@@ -107,7 +107,7 @@ namespace PRIVARA.ViewModels.DeckEditor
 
             // Create the clone struct for the model that changed.
             ModelDeckStruc clonedModel = viewModel.ShallowClone();
-            if (status != RecordStatus.Modified)
+            if (status != RecordStatus.Change)
             {
                 clonedModel.Status = status;
             }

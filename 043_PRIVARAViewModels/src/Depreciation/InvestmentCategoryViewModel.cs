@@ -35,7 +35,7 @@ namespace PRIVARA.ViewModels.Depreciation
 				// saved.
 				model = new CorpInvestmentCatStruc
 				{
-					Status = RecordStatus.INSERTED,
+					Status = RecordStatus.Insert,
 					InvestmentCatId = -5,
 					ReportCategoryId = initialReportCategory.ReportCategoryId,
 					ReportCategoryLabel = initialReportCategory.Label

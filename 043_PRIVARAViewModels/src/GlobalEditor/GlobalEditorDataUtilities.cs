@@ -93,7 +93,7 @@ namespace PRIVARA.ViewModels.GlobalEditor
             }
             catch (Exception e)
             {
-                LogCl.Instance.GuiLogError(e, true, LogSubsysEnum.Other, LogLevelEnum.Units);
+                LogCl.Instance.GuiLogError(e, true, LogSubsysEnum.GUI, LogLevelEnum.Info);
             }
         }
 

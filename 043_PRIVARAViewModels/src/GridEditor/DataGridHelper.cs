@@ -786,7 +786,7 @@ namespace PRIVARA.ViewModels.GridEditor
                 if (!dataRow.Table.Columns.Contains("RecordStatus"))
                     return;
 
-                RecordStatus status = RecordStatus.Unchanged;
+                RecordStatus status = RecordStatus.Clean;
 
                 var statusVal = dataRow["RecordStatus"];
 
@@ -795,10 +795,10 @@ namespace PRIVARA.ViewModels.GridEditor
                 else if (statusVal is RecordStatus)
                     status = (RecordStatus)statusVal;
 
-                if (status == RecordStatus.New || status == RecordStatus.DeletedNew)
+                if (status == RecordStatus.Insert || status == RecordStatus.Delete)
                     return;
 
-                dataRow["RecordStatus"] = (int)RecordStatus.ChangedNotSaved;
+                dataRow["RecordStatus"] = (int)RecordStatus.Change;
             }
             catch (Exception ex)
             {

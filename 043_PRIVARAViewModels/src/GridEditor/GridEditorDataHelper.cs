@@ -518,7 +518,7 @@ public class GridEditorDataHelper {
             }
             // A status that is neither an int nor a RecordStatus, such as DBNull, is treated as
             // UnChanged and becomes Updated.
-            RecordStatus recordStatus = RecordStatus.UnChanged;
+            RecordStatus recordStatus = RecordStatus.Clean;
             object statusObj = dataRow.Row[RecordStatusFieldName];
             if (statusObj is int) {
                 recordStatus = (RecordStatus) (int) statusObj;
@@ -530,11 +530,11 @@ public class GridEditorDataHelper {
             // them instead of updating them. Every other status is written back as the int value
             // of Updated.
             switch (recordStatus) {
-                case RecordStatus.New:
-                case RecordStatus.Deleted:
+                case RecordStatus.Insert:
+                case RecordStatus.Delete:
                     break;
                 default:
-                    dataRow.Row[RecordStatusFieldName] = (int) RecordStatus.Updated;
+                    dataRow.Row[RecordStatusFieldName] = (int) RecordStatus.Change;
                     break;
             }
         }

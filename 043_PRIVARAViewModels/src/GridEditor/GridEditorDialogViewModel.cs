@@ -59,7 +59,7 @@ namespace PRIVARA.ViewModels.GridEditor {
           }
         }
         catch (Exception ex) {
-          LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.ViewModels, LogLevelEnum.Error);
+          LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.GUI, LogLevelEnum.Error);
         }
 
         MinimumHeight = 240;
@@ -1100,7 +1100,7 @@ namespace PRIVARA.ViewModels.GridEditor {
           continue;
 
         var recState = DataGridHelper.GetRecordStatus(row);
-        if (!recState.HasValue || recState.Value == RecordStatus.Deleted)
+        if (!recState.HasValue || recState.Value == RecordStatus.Delete)
           continue;
 
         rows.Add(row);
@@ -1203,7 +1203,7 @@ namespace PRIVARA.ViewModels.GridEditor {
         }
       }
       catch (Exception ex) {
-        LogCl.Instance.LogMsg(LogSubsysEnum.ViewModels, LogLevelEnum.Error, "GridEditorDataHelper.GetCellData", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
+        LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, "GridEditorDataHelper.GetCellData", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
       }
 
       return false;
@@ -1295,10 +1295,10 @@ namespace PRIVARA.ViewModels.GridEditor {
     }
 
     private void CheckIfCurrentCaseIsModified() {
-      CurrentCaseIsModified = RecordStatus.NoAction;
+      CurrentCaseIsModified = RecordStatus.Clean;
 
       if (IsGeneralInfoGrid && DeletedGeneralInfoCases.Contains(CurrentCaseCl.Instance.CaseId)) {
-        CurrentCaseIsModified = RecordStatus.Deleted;
+        CurrentCaseIsModified = RecordStatus.Delete;
         return;
       }
 
@@ -1309,10 +1309,10 @@ namespace PRIVARA.ViewModels.GridEditor {
 
       foreach (var row in rows.DataRows) {
         var rowState = DataGridHelper.GetRecordStatus(row.Value.Row);
-        if (!rowState.HasValue || rowState.Value == RecordStatus.NoAction)
+        if (!rowState.HasValue || rowState.Value == RecordStatus.Clean)
           continue;
 
-        CurrentCaseIsModified = RecordStatus.UnknownModified;
+        CurrentCaseIsModified = RecordStatus.Clean;
         break;
       }
     }
@@ -1343,9 +1343,9 @@ namespace PRIVARA.ViewModels.GridEditor {
       }
 
       try {
-        if (CurrentCaseIsModified != RecordStatus.NoAction) {
+        if (CurrentCaseIsModified != RecordStatus.Clean) {
           // Delete/Clear the loaded case, if it was deleted.
-          if (CurrentCaseIsModified == RecordStatus.Deleted) {
+          if (CurrentCaseIsModified == RecordStatus.Delete) {
             // Unload the current case and fire deleted case event for any cases deleted from the general info grid editor.
             CurrentCaseCl.Instance.EventMgr.Fire("CaseList_Delete", this, new PhdEventArgs<string>(GridStaticText.COLUMN_DELETEDCASES, DeletedGeneralInfoCases));
 
@@ -1393,7 +1393,7 @@ namespace PRIVARA.ViewModels.GridEditor {
         }
       }
       catch (Exception ex) {
-        LogCl.Instance.LogMsg(LogSubsysEnum.ViewModels, LogLevelEnum.Error, "GridEditorCompleted", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
+        LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, "GridEditorCompleted", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
       }
     }
 #pragma warning restore U2U1012 // EventHandler wrapper methods must be named after the event.
@@ -1646,7 +1646,7 @@ namespace PRIVARA.ViewModels.GridEditor {
       }
 
       if (TableData != null) {
-        TableData.RowFilter = $"RecordStatus <> {(int)RecordStatus.Deleted}";
+        TableData.RowFilter = $"RecordStatus <> {(int)RecordStatus.Delete}";
       }
 
       return true;
@@ -1687,7 +1687,7 @@ namespace PRIVARA.ViewModels.GridEditor {
         var recordStatus = DataGridHelper.GetRecordStatus(row);
         // New rows were never saved, so they are removed from the table instead of being marked
         // deleted.
-        if (recordStatus.HasValue && recordStatus.Value == RecordStatus.New) {
+        if (recordStatus.HasValue && recordStatus.Value == RecordStatus.Insert) {
           var rowIndex = row.Table.Rows.IndexOf(row);
           if (rowIndex >= 0) {
             row.Table.Rows.RemoveAt(rowIndex);
@@ -1726,7 +1726,7 @@ namespace PRIVARA.ViewModels.GridEditor {
         return newRow;
       }
       catch (Exception ex) {
-        LogCl.Instance.GuiLogMsg(ex.ExceptionInfo(), false, LogSubsysEnum.ViewModels);
+        LogCl.Instance.GuiLogMsg(ex.ExceptionInfo(), false, LogSubsysEnum.GUI);
         DialogService.Instance.Error("There was an error adding a new row. See log file for more details.","Error");
       }
 
@@ -1769,7 +1769,7 @@ namespace PRIVARA.ViewModels.GridEditor {
         CopyInvestmentsData(targetRow, sourceRow);
       }
       catch (Exception ex) {
-        LogCl.Instance.LogMsg(LogSubsysEnum.ViewModels, LogLevelEnum.Error, "GridEditorDataHelper.CopyEssentialDataToNewRow", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
+        LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, "GridEditorDataHelper.CopyEssentialDataToNewRow", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
       }
     }
 
@@ -2249,7 +2249,7 @@ namespace PRIVARA.ViewModels.GridEditor {
           continue;
 
         RecordStatus? rs = DataGridHelper.GetRecordStatus(row);
-        if (rs == null || rs.Value == RecordStatus.Deleted)
+        if (rs == null || rs.Value == RecordStatus.Delete)
           continue;
 
         rowsToResequence.Add(row);

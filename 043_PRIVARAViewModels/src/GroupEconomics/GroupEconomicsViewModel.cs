@@ -201,7 +201,7 @@ namespace PRIVARA.ViewModels.GroupEconomics
                 _currentCaseGroupProperties.UseBlendedOwnership = value;
                 // Changes made during a load keep NoStatus, so loading a case never marks its
                 // group record for saving. The same pattern is used in every option setter.
-                _currentCaseGroupProperties.Status = Loading > 0 ? RecordStatus.NoStatus : RecordStatus.Changed;
+                _currentCaseGroupProperties.Status = Loading > 0 ? RecordStatus.Clean : RecordStatus.Change;
                 IsDirty = Loading <= 0;
             }
         }
@@ -215,7 +215,7 @@ namespace PRIVARA.ViewModels.GroupEconomics
                 _casesCanDieBeforeEcoLimit = value;
                 OnPropertyChanged("CasesCanDieBeforeEcoLimit");
                 _currentCaseGroupProperties.CasesCanDieBeforeTheGEL = value;
-                _currentCaseGroupProperties.Status = Loading > 0 ? RecordStatus.NoStatus : RecordStatus.Changed;
+                _currentCaseGroupProperties.Status = Loading > 0 ? RecordStatus.Clean : RecordStatus.Change;
                 IsDirty = Loading <= 0;
             }
         }
@@ -229,7 +229,7 @@ namespace PRIVARA.ViewModels.GroupEconomics
                 _sumDailyHistory = value;
                 OnPropertyChanged("SumDailyHistory");
                 _currentCaseGroupProperties.SumDaily = value;
-                _currentCaseGroupProperties.Status = Loading > 0 ? RecordStatus.NoStatus : RecordStatus.Changed;
+                _currentCaseGroupProperties.Status = Loading > 0 ? RecordStatus.Clean : RecordStatus.Change;
                 IsDirty = Loading <= 0;
             }
         }
@@ -242,7 +242,7 @@ namespace PRIVARA.ViewModels.GroupEconomics
                 if (_bOEAllocation == value) return;
                 _bOEAllocation = value;
                 _currentCaseGroupProperties.BOEAllocations = value;
-                _currentCaseGroupProperties.Status = Loading > 0 ? RecordStatus.NoStatus : RecordStatus.Changed;
+                _currentCaseGroupProperties.Status = Loading > 0 ? RecordStatus.Clean : RecordStatus.Change;
                 IsDirty = Loading <= 0;
 
                 OnPropertyChanged("BOEAllocation");
@@ -260,7 +260,7 @@ namespace PRIVARA.ViewModels.GroupEconomics
                 _disableGELforQC = value;
                 OnPropertyChanged("DisableGELforQC");
                 _currentCaseGroupProperties.DisableGELforQC = value;
-                _currentCaseGroupProperties.Status = Loading > 0 ? RecordStatus.NoStatus : RecordStatus.Changed;
+                _currentCaseGroupProperties.Status = Loading > 0 ? RecordStatus.Clean : RecordStatus.Change;
                 // Raising this flag around IsDirty keeps the case-level Dirty flag unchanged.
                 // Toggling the QC switch marks this view as pending, but not the case record.
                 _isFromDisableGELforQC = true;
@@ -349,7 +349,7 @@ namespace PRIVARA.ViewModels.GroupEconomics
                     // is being toggled.
                     if (!_isFromDisableGELforQC)
                     {
-                        CurrentCaseCl.Instance.Dirty = RecordStatus.Changed;
+                        CurrentCaseCl.Instance.Dirty = RecordStatus.Change;
                     }
                 }
 
@@ -408,7 +408,7 @@ namespace PRIVARA.ViewModels.GroupEconomics
                 IsDirty = Loading <= 0;
                 if (value == null) return;
                 _currentCaseGroupProperties.VolumeGather = (GatherVolumeUntilEnum)value.EnumValue;
-                _currentCaseGroupProperties.Status = Loading > 0 ? RecordStatus.NoStatus : RecordStatus.Changed;
+                _currentCaseGroupProperties.Status = Loading > 0 ? RecordStatus.Clean : RecordStatus.Change;
                 // The GatherUntilChanged event is raised only for normalized-curve groups.
                 if (SelectedGroupEconomicsType != null && SelectedGroupEconomicsType.Data.EnumValue == NormalizedCurveTypeValue)
                 {
@@ -428,7 +428,7 @@ namespace PRIVARA.ViewModels.GroupEconomics
                 IsDirty = Loading <= 0;
                 if (value == null) return;
                 _currentCaseGroupProperties.VolumeInterest = (VolumeInterestEnum)value.EnumValue;
-                _currentCaseGroupProperties.Status = Loading > 0 ? RecordStatus.NoStatus : RecordStatus.Changed;
+                _currentCaseGroupProperties.Status = Loading > 0 ? RecordStatus.Clean : RecordStatus.Change;
             }
         }
 
@@ -443,7 +443,7 @@ namespace PRIVARA.ViewModels.GroupEconomics
                 IsDirty = Loading <= 0;
                 if (value == null) return;
                 _currentCaseGroupProperties.NormalizeOn = (NormalizeOnEnum)value.EnumValue;
-                _currentCaseGroupProperties.Status = Loading > 0 ? RecordStatus.NoStatus : RecordStatus.Changed;
+                _currentCaseGroupProperties.Status = Loading > 0 ? RecordStatus.Clean : RecordStatus.Change;
                 // Fired even while loading, unlike the dirty flag, so listeners also see option
                 // values restored from a case.
                 EventMgr.Fire("NormalizedOnChanged", this, new PhdEventArgs<object>("Group Eco Normalized On changed"));
@@ -461,7 +461,7 @@ namespace PRIVARA.ViewModels.GroupEconomics
                 IsDirty = Loading <= 0;
                 if (value == null) return;
                 _currentCaseGroupProperties.BeginNormalization =  (BeginNormalizationEnum)value.EnumValue; 
-                _currentCaseGroupProperties.Status = Loading > 0 ? RecordStatus.NoStatus : RecordStatus.Changed;
+                _currentCaseGroupProperties.Status = Loading > 0 ? RecordStatus.Clean : RecordStatus.Change;
                 EventMgr.Fire("BeginNormalizationChanged", this, new PhdEventArgs<object>("Group Eco Begin Normalization changed"));
             }
         }
@@ -833,7 +833,7 @@ namespace PRIVARA.ViewModels.GroupEconomics
                 return false;
             IsDirty = Loading <= 0;
             _currentCaseGroupProperties.SumPlot = (GroupTypesEnum)_newGroupEconomicsType.EnumValue;
-            _currentCaseGroupProperties.Status = Loading > 0 ? RecordStatus.NoStatus : RecordStatus.Changed;
+            _currentCaseGroupProperties.Status = Loading > 0 ? RecordStatus.Clean : RecordStatus.Change;
             // The type change is saved right after the reload. The reload discarded the old edits,
             // so this save carries only the new group type.
             CurrentCaseCl.Instance.Save(true, false, true);
@@ -852,7 +852,7 @@ namespace PRIVARA.ViewModels.GroupEconomics
         {
             MouseManager.StartTransaction();
             LoadingViewModel.Instance.StartLoading(this);
-            if (CurrentCaseCl.Instance.Dirty == RecordStatus.NoStatus)
+            if (CurrentCaseCl.Instance.Dirty == RecordStatus.Clean)
             {
                 _buildCaselistData.RunWorkerAsync();
             }
@@ -1950,7 +1950,7 @@ namespace PRIVARA.ViewModels.GroupEconomics
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.Gui, LogLevelEnum.Error, 0, 0, "GroupEconomicsViewModel.AddCases", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo(true));
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "GroupEconomicsViewModel.AddCases", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo(true));
                 DialogService.Instance.ShowMessage(UIResources.GroupEcoDupCaseAddErrorMessage, "Error", false, null, null, PrivaraMessageBoxModes.Warning);
             }
 
@@ -2043,7 +2043,7 @@ namespace PRIVARA.ViewModels.GroupEconomics
             var saveChanges = false;
             // Pending edits on the current case must be resolved before the type changes. That is
             // because the type change itself saves the case.
-            if (Loading <= 0 && CurrentCaseCl.Instance.Dirty != RecordStatus.NoStatus)
+            if (Loading <= 0 && CurrentCaseCl.Instance.Dirty != RecordStatus.Clean)
             {
                 // saveChanges is set from inside this callback. It only affects the block below if
                 // the dialog service invokes the callback before Show returns.
@@ -2132,13 +2132,13 @@ namespace PRIVARA.ViewModels.GroupEconomics
                     return;
                 IsDirty = Loading <= 0;
                 _currentCaseGroupProperties.SumPlot = (GroupTypesEnum)value.Data.EnumValue;
-                _currentCaseGroupProperties.Status = Loading > 0 ? RecordStatus.NoStatus : RecordStatus.Changed;
+                _currentCaseGroupProperties.Status = Loading > 0 ? RecordStatus.Clean : RecordStatus.Change;
                 // The case-level type and the group SumPlot are kept equal. Both must change
                 // together, or the saved case and its group record disagree.
                 CurrentCaseCl.Instance.CaseType = value.Data.EnumValue;
                 try
                 {
-                    CurrentCaseCl.Instance.CaseScenarioStruc.Status = RecordStatus.Changed;
+                    CurrentCaseCl.Instance.CaseScenarioStruc.Status = RecordStatus.Change;
                     CurrentCaseCl.Instance.Save(true, true, true);
                     //only fire this if we've successfully saved
                     _loading += 1;
@@ -2177,7 +2177,7 @@ namespace PRIVARA.ViewModels.GroupEconomics
                             Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                             {
                                 _loading += 1;
-                                CurrentCaseCl.Instance.Dirty = RecordStatus.NoStatus;
+                                CurrentCaseCl.Instance.Dirty = RecordStatus.Clean;
                                 _selectedGroupEconomicsType = oldValue;
                                 var selectionIndex = CaseTypes.IndexOf(_selectedGroupEconomicsType);
                                 // An index of -1 means the old option is not in CaseTypes, for
@@ -2474,7 +2474,7 @@ namespace PRIVARA.ViewModels.GroupEconomics
                 return;
             if (e.PropertyName != "IsOn")
                 return;
-            _currentCaseGroupProperties.Status = RecordStatus.Changed;
+            _currentCaseGroupProperties.Status = RecordStatus.Change;
         }
 
         private void OnCaseListDeleted(object sender, PhdEventArgs<string> ea)

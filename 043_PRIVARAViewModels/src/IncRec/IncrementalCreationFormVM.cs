@@ -890,7 +890,7 @@ namespace PRIVARA.ViewModels.IncRec
             }
             catch (Exception ex)
             {
-                LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.Gui, LogLevelEnum.Error);
+                LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.GUI, LogLevelEnum.Error);
             }
             finally
             {
@@ -1075,7 +1075,7 @@ namespace PRIVARA.ViewModels.IncRec
             {
                 DialogService.Instance.ShowMessage("There was an error adding cases to the incrementals editor.",
                     "Error", false);
-                LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.Gui, LogLevelEnum.Error);
+                LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.GUI, LogLevelEnum.Error);
             }
         }
 
@@ -1288,7 +1288,7 @@ namespace PRIVARA.ViewModels.IncRec
             {
                 DialogService.Instance.ShowMessage("There was an error adding cases to the incrementals editor.",
                         "Error", false);
-                LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.Gui, LogLevelEnum.Error);
+                LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.GUI, LogLevelEnum.Error);
             }
         }
 

@@ -125,7 +125,7 @@ namespace PRIVARA.ViewModels.MergeWizard
             }
             catch (Exception exc)
             {
-                Constants.LogCl.Instance.LogMsg(LogSubsysEnum.lgSubsysUiWpfView, LogLevelEnum.lgLevelError, 0, 0,
+                Constants.LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0,
                   "SelectMergeCriteriaStepViewModel.DeleteDroppedSelectionExecute",
                   new StackFrame(0, true).GetFileLineNumber(),
                   exc.ExceptionInfo(true));

@@ -515,7 +515,7 @@ namespace PRIVARA.ViewModels.ModelEditor {
             }
             var deckType = product.DeckType;
             DeleteProduct(product);
-            deckType.Dirty = RecordStatus.Updated;
+            deckType.Dirty = RecordStatus.Change;
             SaveDeckType(deckType);
          });
       }
@@ -534,7 +534,7 @@ namespace PRIVARA.ViewModels.ModelEditor {
             for (int i = deckType.Products.Count - 1; i >= 0; i--) {
                var product = deckType._products[i];
                DeleteProduct(product);
-               deckType.Dirty = RecordStatus.Updated;
+               deckType.Dirty = RecordStatus.Change;
             }
             SaveDeckType(deckType);
          });
@@ -695,7 +695,7 @@ namespace PRIVARA.ViewModels.ModelEditor {
          SaveDeckType(deckType);
          // Report the change if processing a current case deck
          if (CurrentUser.CurrentCaseId > 0) {
-            DeckEditorHelper.ReportModelChange(model, RecordStatus.Updated);
+            DeckEditorHelper.ReportModelChange(model, RecordStatus.Change);
          }
          return false;
       }
@@ -891,7 +891,7 @@ namespace PRIVARA.ViewModels.ModelEditor {
          viewModel.StartDate.HardDate = CurrentCaseCl.Instance.LaterDate.HardDate;
          viewModel.StartDate.LinkDateType = LinkDateType.Deck;
          viewModel.StartDate.LinkType = Link_DatesEnum.REALITY_CHECK;
-         viewModel.Dirty = RecordStatus.New;
+         viewModel.Dirty = RecordStatus.Insert;
          viewModel.AddSegment();
          // Add model to deck type
          deckType.AddModelDeck(viewModel);
@@ -962,7 +962,7 @@ namespace PRIVARA.ViewModels.ModelEditor {
          }
          // The model is marked Deleted before it leaves both lists. A later save of the deck type
          // applies the deletion.
-         model.Dirty = RecordStatus.Deleted;
+         model.Dirty = RecordStatus.Delete;
          product.Models.Remove(model);
          product.DeckType.ModelDeckList.Remove(model);
       }

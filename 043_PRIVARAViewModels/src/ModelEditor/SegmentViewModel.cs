@@ -520,7 +520,7 @@ namespace PRIVARA.ViewModels.ModelEditor
       {
         return;
       }
-      Dirty = RecordStatus.Modified;
+      Dirty = RecordStatus.Change;
     }
 
     #endregion

@@ -1588,7 +1588,7 @@ namespace PRIVARA.ViewModels.Preferences
                                 Key1 = key1,
                                 Key2 = key2,
                                 Key3 = key3,
-                                Status = RecordStatus.Added
+                                Status = RecordStatus.Insert
                             };
 
                             editKeys.Add(keyConfig);
@@ -1613,7 +1613,7 @@ namespace PRIVARA.ViewModels.Preferences
 
             foreach (var item in deleteList)
             {
-                item.Status = RecordStatus.Deleted;
+                item.Status = RecordStatus.Delete;
                 hasDbChanges = true;
             }
 
@@ -1663,7 +1663,7 @@ namespace PRIVARA.ViewModels.Preferences
 
                     if (edited)
                     {
-                        dbItem.Status = RecordStatus.Edited;
+                        dbItem.Status = RecordStatus.Change;
                         hasDbChanges = true;
                     }
                 }
@@ -1765,7 +1765,7 @@ namespace PRIVARA.ViewModels.Preferences
 
             foreach (var item in deleteList)
             {
-                item.Status = RecordStatus.Deleted;
+                item.Status = RecordStatus.Delete;
                 hasDbChanges = true;
             }
 
@@ -1779,7 +1779,7 @@ namespace PRIVARA.ViewModels.Preferences
                         userId = userId,
                         ElementId = item.Item1,
                         KeyTip = item.Item2,
-                        Status = RecordStatus.Added
+                        Status = RecordStatus.Insert
                     };
                     
                     _dalData.KeyTipOverrides.Add(newKeyTip);
@@ -1801,7 +1801,7 @@ namespace PRIVARA.ViewModels.Preferences
 
                     if (edited)
                     {
-                        dbItem.Status = RecordStatus.Edited;
+                        dbItem.Status = RecordStatus.Change;
                         hasDbChanges = true;
                     }
                 }

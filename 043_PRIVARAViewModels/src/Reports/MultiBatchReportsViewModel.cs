@@ -557,7 +557,7 @@ namespace PRIVARA.ViewModels.Reports
 
                 foreach (var deleted in deletedGroups)
                 {
-                    deleted.Status = RecordStatus.Deleted;
+                    deleted.Status = RecordStatus.Delete;
                     storeData = true;
                 }
 
@@ -582,9 +582,9 @@ namespace PRIVARA.ViewModels.Reports
                         {
                             storeData = true;
                             // Same rule as for children: a group not yet stored stays NewToFile.
-                            if (existingReportData.Status != RecordStatus.NewToFile)
+                            if (existingReportData.Status != RecordStatus.Insert)
                             {
-                                existingReportData.Status = RecordStatus.ChangetoFile;
+                                existingReportData.Status = RecordStatus.Change;
                             }
                         }
                     }
@@ -619,7 +619,7 @@ namespace PRIVARA.ViewModels.Reports
                 BatchReportsId = id,
                 ReportId = dataItem.Id,
                 ordinalPos = ordinalPos,
-                Status = RecordStatus.NewToFile
+                Status = RecordStatus.Insert
             };
 
             var reportType = dataItem.SelectedReport ?? CurrentReport;
@@ -720,7 +720,7 @@ namespace PRIVARA.ViewModels.Reports
             report.BatchReportsId = id;
             report.BatchName = group.Label;
             report.ProtectionLevel = group.ProtectionLevel;
-            report.Status = RecordStatus.NewToFile;
+            report.Status = RecordStatus.Insert;
 
             // Children are numbered 0, 1, 2, ... in on-screen order.
             var ordinalPos = 0;
@@ -760,7 +760,7 @@ namespace PRIVARA.ViewModels.Reports
             // taken out of ReportStrucs here.
             foreach (var deletedChildReport in deletedChildren)
             {
-                deletedChildReport.Status = RecordStatus.Deleted;
+                deletedChildReport.Status = RecordStatus.Delete;
                 existingReportData.ReportStrucs.Remove(deletedChildReport);
                 foundChange = true;
             }
@@ -786,9 +786,9 @@ namespace PRIVARA.ViewModels.Reports
                     {
                         // A record not yet written keeps NewToFile, so it is still inserted rather
                         // than updated.
-                        if (existingChildData.Status != RecordStatus.NewToFile)
+                        if (existingChildData.Status != RecordStatus.Insert)
                         {
-                            existingChildData.Status = RecordStatus.ChangetoFile;
+                            existingChildData.Status = RecordStatus.Change;
                         }
 
                         foundChange = true;
@@ -806,9 +806,9 @@ namespace PRIVARA.ViewModels.Reports
             }
 
             // Also marks the group changed when only its children changed.
-            if (foundChange && existingReportData.Status != RecordStatus.NewToFile)
+            if (foundChange && existingReportData.Status != RecordStatus.Insert)
             {
-                existingReportData.Status = RecordStatus.ChangetoFile;
+                existingReportData.Status = RecordStatus.Change;
             }
 
             return foundChange;

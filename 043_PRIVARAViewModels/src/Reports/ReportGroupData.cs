@@ -263,7 +263,7 @@ namespace PRIVARA.ViewModels.Reports
             {
                 // Lookup failures are logged and reported as null, so callers see "not found"
                 // rather than an exception.
-                LogCl.Instance.LogMsg(LogSubsysEnum.EcoPll,
+                LogCl.Instance.LogMsg(LogSubsysEnum.EcoInterface,
                 LogLevelEnum.Error,
                 0,
                 0,

@@ -231,7 +231,7 @@ namespace PRIVARA.ViewModels.Reports
         {
             // The table is marked first, then each of its columns, and finally it is taken out of
             // the list used for name checks and the new "All" check.
-            _data.MarkOutTableForUpdate(tableRow, RecordStatus.RecordDeleted);
+            _data.MarkOutTableForUpdate(tableRow, RecordStatus.Delete);
 
             int tableId = GetTableId(tableRow);
             // Columns are matched by table id through the columns table's default view, so any row
@@ -264,7 +264,7 @@ namespace PRIVARA.ViewModels.Reports
             }
             else
             {
-                _data.MarkOutColumnForUpdate(columnRow, RecordStatus.RecordDeleted);
+                _data.MarkOutColumnForUpdate(columnRow, RecordStatus.Delete);
                 // trying to save label as null will break Web because of a CHECK constraint
                 columnRow[ColumnLabelColumnLabel] = string.Empty;
                 // -1 marks the column as out of the visible order; the reordering methods skip or
@@ -686,7 +686,7 @@ namespace PRIVARA.ViewModels.Reports
         /// </summary>
         public void SetColumnEdit(DataRow columnRow)
         {
-            _data.MarkOutColumnForUpdate(columnRow, RecordStatus.RecordEdited);
+            _data.MarkOutColumnForUpdate(columnRow, RecordStatus.Change);
         }
 
         /// <summary>
@@ -825,7 +825,7 @@ namespace PRIVARA.ViewModels.Reports
             // Ensure the row is "edit"ted unless it is a new table
             if (!IsTableNew(tableRow))
             {
-                _data.MarkOutTableForUpdate(tableRow, RecordStatus.RecordEdited);
+                _data.MarkOutTableForUpdate(tableRow, RecordStatus.Change);
             }
         }
         #endregion
@@ -935,15 +935,15 @@ namespace PRIVARA.ViewModels.Reports
         private void SetChangedStatus(DataRow row)
         {
             // Only unchanged rows become edited, so rows already new or deleted keep that status.
-            if ((RecordStatus)row[ColumnStatusColumnLabel] == RecordStatus.RecordUnchanged)
+            if ((RecordStatus)row[ColumnStatusColumnLabel] == RecordStatus.Clean)
             {
                 if (IsRowTable(row))
                 {
-                    _data.MarkOutTableForUpdate(row, RecordStatus.RecordEdited);
+                    _data.MarkOutTableForUpdate(row, RecordStatus.Change);
                 }
                 else
                 {
-                    _data.MarkOutColumnForUpdate(row, RecordStatus.RecordEdited);
+                    _data.MarkOutColumnForUpdate(row, RecordStatus.Change);
                 }
             }
         }
@@ -955,11 +955,11 @@ namespace PRIVARA.ViewModels.Reports
         {
             if (IsRowTable(row))
             {
-                _data.MarkOutTableForUpdate(row, RecordStatus.RecordNew);
+                _data.MarkOutTableForUpdate(row, RecordStatus.Insert);
             }
             else
             {
-                _data.MarkOutColumnForUpdate(row, RecordStatus.RecordNew);
+                _data.MarkOutColumnForUpdate(row, RecordStatus.Insert);
             }
         }
 

@@ -197,9 +197,9 @@ namespace PRIVARA.ViewModels.ScenarioManager
             // Status changes only from NoChange to Edited, so other statuses, such as a new
             // record, are kept. Once dirty, later calls do nothing.
             if (IsDirty) return;
-            if (Model.Status == RecordStatus.NoChange)
+            if (Model.Status == RecordStatus.Clean)
             {
-                Model.Status = RecordStatus.Edited;
+                Model.Status = RecordStatus.Change;
             }
             IsDirty = true;
         }

@@ -162,7 +162,7 @@ namespace PRIVARA.ViewModels.ScenarioManager
             }
             catch (Exception ex)
             {
-                LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.ScnrRuns, LogLevelEnum.High, 0, 0, "CaseDelete");
+                LogCl.Instance.GuiLogError(ex, true, LogSubsysEnum.EcoEngine, LogLevelEnum.Info, 0, 0, "CaseDelete");
             }
         }
 

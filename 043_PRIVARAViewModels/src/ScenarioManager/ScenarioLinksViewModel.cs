@@ -105,10 +105,10 @@ namespace PRIVARA.ViewModels.ScenarioManager
         /// </summary>
         protected override void SetDirty()
         {
-            if (IsDirty && Model.Status != RecordStatus.None) return;
-            if (Model.Status == RecordStatus.None)
+            if (IsDirty && Model.Status != RecordStatus.Clean) return;
+            if (Model.Status == RecordStatus.Clean)
             {
-                Model.Status = RecordStatus.Update;
+                Model.Status = RecordStatus.Change;
             }
             IsDirty = true;
         }

@@ -540,7 +540,7 @@ namespace PRIVARA.ViewModels.ScenarioManager
                             }
                             catch (Exception e)
                             {
-                                LogCl.Instance.GuiLogError(e, true, LogSubsysEnum.Database, LogLevelEnum.Critical,
+                                LogCl.Instance.GuiLogError(e, true, LogSubsysEnum.Database, LogLevelEnum.Error,
                                     0, 0);
                             }
                         }
@@ -584,7 +584,7 @@ namespace PRIVARA.ViewModels.ScenarioManager
                             }
                             catch (Exception e)
                             {
-                                LogCl.Instance.GuiLogError(e, true, LogSubsysEnum.Database, LogLevelEnum.Critical,
+                                LogCl.Instance.GuiLogError(e, true, LogSubsysEnum.Database, LogLevelEnum.Error,
                                     0, 0);
                             }
                         }
@@ -598,7 +598,7 @@ namespace PRIVARA.ViewModels.ScenarioManager
                 }
                 catch (Exception e)
                 {
-                    LogCl.Instance.GuiLogError(e, true, LogSubsysEnum.Database, LogLevelEnum.Critical,
+                    LogCl.Instance.GuiLogError(e, true, LogSubsysEnum.Database, LogLevelEnum.Error,
                         0, 0);
                 }
                 #endregion
@@ -615,7 +615,7 @@ namespace PRIVARA.ViewModels.ScenarioManager
             catch (Exception e)
             {
                 ShowLoader(false);
-                LogCl.Instance.GuiLogError(e, true, LogSubsysEnum.Database, LogLevelEnum.Critical,
+                LogCl.Instance.GuiLogError(e, true, LogSubsysEnum.Database, LogLevelEnum.Error,
                     0, 0);
             }
             // Reached on both success and failure, so the indicator always stops and the dialog

@@ -44,7 +44,7 @@ namespace PRIVARA.ViewModels.ViewModels
                 if (_parent.SelectedProject.CashAccural != value)
                 {
                     _parent.SelectedProject.CashAccural = value;
-                    _parent.SelectedProject.Status = RecordStatus.Updated;
+                    _parent.SelectedProject.Status = RecordStatus.Change;
                 }
             }
         }
@@ -58,7 +58,7 @@ namespace PRIVARA.ViewModels.ViewModels
                 if (_parent.SelectedProject.Discounting != value)
                 {
                     _parent.SelectedProject.Discounting = value;
-                    _parent.SelectedProject.Status = RecordStatus.Updated;
+                    _parent.SelectedProject.Status = RecordStatus.Change;
                 }
             }
         }
@@ -72,7 +72,7 @@ namespace PRIVARA.ViewModels.ViewModels
                 if (_parent.SelectedProject.EconomicBasis != value)
                 {
                     _parent.SelectedProject.EconomicBasis = value;
-                    _parent.SelectedProject.Status = RecordStatus.Updated;
+                    _parent.SelectedProject.Status = RecordStatus.Change;
                 }
             }
         }
@@ -89,7 +89,7 @@ namespace PRIVARA.ViewModels.ViewModels
                     // The parent's label display is refreshed before the status changes, and only
                     // when the label differs.
                     _parent.UpdateProjectLabel(value);
-                    _parent.SelectedProject.Status = RecordStatus.Updated;
+                    _parent.SelectedProject.Status = RecordStatus.Change;
                 }
             }
         }
@@ -103,7 +103,7 @@ namespace PRIVARA.ViewModels.ViewModels
                 if (_parent.SelectedProject.MaxEcoYears != value)
                 {
                     _parent.SelectedProject.MaxEcoYears = value;
-                    _parent.SelectedProject.Status = RecordStatus.Updated;
+                    _parent.SelectedProject.Status = RecordStatus.Change;
                 }
             }
         }
@@ -117,7 +117,7 @@ namespace PRIVARA.ViewModels.ViewModels
                 if (_parent.SelectedProject.NumberOfDiscounts != value)
                 {
                     _parent.SelectedProject.NumberOfDiscounts = value;
-                    _parent.SelectedProject.Status = RecordStatus.Updated;
+                    _parent.SelectedProject.Status = RecordStatus.Change;
                 }
             }
         }
@@ -144,7 +144,7 @@ namespace PRIVARA.ViewModels.ViewModels
                 if (System.Math.Abs(_parent.SelectedProject.PrimaryDiscountFactor - value) > 0)
                 {
                     _parent.SelectedProject.PrimaryDiscountFactor = value;
-                    _parent.SelectedProject.Status = RecordStatus.Updated;
+                    _parent.SelectedProject.Status = RecordStatus.Change;
                 }
             }
         }
@@ -157,7 +157,7 @@ namespace PRIVARA.ViewModels.ViewModels
                 _projectNote = value;
                 if (_parent.SelectedProject.ProjectNote == value) return;
                 _parent.SelectedProject.ProjectNote = value;
-                _parent.SelectedProject.Status = RecordStatus.Updated;
+                _parent.SelectedProject.Status = RecordStatus.Change;
             }
         }
 
@@ -172,7 +172,7 @@ namespace PRIVARA.ViewModels.ViewModels
                 _projectTitleBlock = value;
                 if (_parent.SelectedProject.ProjectReportNote == value) return;
                 _parent.SelectedProject.ProjectReportNote = value;
-                _parent.SelectedProject.Status = RecordStatus.Updated;
+                _parent.SelectedProject.Status = RecordStatus.Change;
             }
         }
 
@@ -219,7 +219,7 @@ namespace PRIVARA.ViewModels.ViewModels
 
                 // Every assignment marks the row Updated, even during load and even when the value
                 // is unchanged.
-                Status = RecordStatus.Updated;
+                Status = RecordStatus.Change;
             }
         }
 

@@ -422,7 +422,7 @@ namespace PRIVARA.ViewModels.ViewModels
                 if (selectedEnum != SelectedProject.Discounting)
                 {
                     SelectedProject.Discounting = selectedEnum;
-                    SelectedProject.Status = RecordStatus.Updated;
+                    SelectedProject.Status = RecordStatus.Change;
                 }
 
                 // The n-times-per-year field is shown or hidden from the discounting text, so its
@@ -466,7 +466,7 @@ namespace PRIVARA.ViewModels.ViewModels
                 }
 
                 SelectedProject.EconomicBasis = selectedEnum;
-                SelectedProject.Status = RecordStatus.Updated;
+                SelectedProject.Status = RecordStatus.Change;
             }
         }
 
@@ -502,7 +502,7 @@ namespace PRIVARA.ViewModels.ViewModels
                 }
 
                 SelectedProject.CashAccural = selectedEnum;
-                SelectedProject.Status = RecordStatus.Updated;
+                SelectedProject.Status = RecordStatus.Change;
             }
         }
 
@@ -549,7 +549,7 @@ namespace PRIVARA.ViewModels.ViewModels
             // The rates are written back only if at least one row is marked Updated. Then all ten
             // are copied, changed or not, and the project is flagged Updated. The rows' own Status
             // values are left as they are.
-            if (DiscountRates.Any(r => r.Status == RecordStatus.Updated))
+            if (DiscountRates.Any(r => r.Status == RecordStatus.Change))
             {
                 Loading = true;
 
@@ -609,7 +609,7 @@ namespace PRIVARA.ViewModels.ViewModels
                 }
 
                 Loading = false;
-                SelectedProject.Status = RecordStatus.Updated;
+                SelectedProject.Status = RecordStatus.Change;
             }
         }
 
@@ -708,16 +708,16 @@ namespace PRIVARA.ViewModels.ViewModels
             // edits can then be told apart in CheckListChanges.
             DiscountRates.Clear();
 
-            DiscountRates.Add(new AnnualDiscountRates(this) { Pw = 'A', Value = SelectedProject.Pwa, Status = RecordStatus.Unchanged });
-            DiscountRates.Add(new AnnualDiscountRates(this) { Pw = 'B', Value = SelectedProject.Pwb, Status = RecordStatus.Unchanged });
-            DiscountRates.Add(new AnnualDiscountRates(this) { Pw = 'C', Value = SelectedProject.Pwc, Status = RecordStatus.Unchanged });
-            DiscountRates.Add(new AnnualDiscountRates(this) { Pw = 'D', Value = SelectedProject.Pwd, Status = RecordStatus.Unchanged });
-            DiscountRates.Add(new AnnualDiscountRates(this) { Pw = 'E', Value = SelectedProject.Pwe, Status = RecordStatus.Unchanged });
-            DiscountRates.Add(new AnnualDiscountRates(this) { Pw = 'F', Value = SelectedProject.Pwf, Status = RecordStatus.Unchanged });
-            DiscountRates.Add(new AnnualDiscountRates(this) { Pw = 'G', Value = SelectedProject.Pwg, Status = RecordStatus.Unchanged });
-            DiscountRates.Add(new AnnualDiscountRates(this) { Pw = 'H', Value = SelectedProject.Pwh, Status = RecordStatus.Unchanged });
-            DiscountRates.Add(new AnnualDiscountRates(this) { Pw = 'I', Value = SelectedProject.Pwi, Status = RecordStatus.Unchanged });
-            DiscountRates.Add(new AnnualDiscountRates(this) { Pw = 'J', Value = SelectedProject.Pwj, Status = RecordStatus.Unchanged });
+            DiscountRates.Add(new AnnualDiscountRates(this) { Pw = 'A', Value = SelectedProject.Pwa, Status = RecordStatus.Clean });
+            DiscountRates.Add(new AnnualDiscountRates(this) { Pw = 'B', Value = SelectedProject.Pwb, Status = RecordStatus.Clean });
+            DiscountRates.Add(new AnnualDiscountRates(this) { Pw = 'C', Value = SelectedProject.Pwc, Status = RecordStatus.Clean });
+            DiscountRates.Add(new AnnualDiscountRates(this) { Pw = 'D', Value = SelectedProject.Pwd, Status = RecordStatus.Clean });
+            DiscountRates.Add(new AnnualDiscountRates(this) { Pw = 'E', Value = SelectedProject.Pwe, Status = RecordStatus.Clean });
+            DiscountRates.Add(new AnnualDiscountRates(this) { Pw = 'F', Value = SelectedProject.Pwf, Status = RecordStatus.Clean });
+            DiscountRates.Add(new AnnualDiscountRates(this) { Pw = 'G', Value = SelectedProject.Pwg, Status = RecordStatus.Clean });
+            DiscountRates.Add(new AnnualDiscountRates(this) { Pw = 'H', Value = SelectedProject.Pwh, Status = RecordStatus.Clean });
+            DiscountRates.Add(new AnnualDiscountRates(this) { Pw = 'I', Value = SelectedProject.Pwi, Status = RecordStatus.Clean });
+            DiscountRates.Add(new AnnualDiscountRates(this) { Pw = 'J', Value = SelectedProject.Pwj, Status = RecordStatus.Clean });
 
             // The edit view model gets the same DiscountRates collection instance, so edits made
             // there and in this grid are the same rows.

@@ -27,7 +27,7 @@ namespace PRIVARA.Controls.Controls.CaseEdit
 
             // Only a new record gets the expanded section and a default product; existing records
             // keep their saved values.
-            if (owner.Dirty != RecordStatus.New)
+            if (owner.Dirty != RecordStatus.Insert)
                 return;
 
             OwnExp.IsExpanded = true;

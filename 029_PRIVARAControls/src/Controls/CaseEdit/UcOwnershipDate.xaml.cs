@@ -29,7 +29,7 @@ namespace PRIVARA.Controls.Controls.CaseEdit
             OwnershipLinkDateButton.LinkDate.UpdateText();
 
             // Only a new record opens expanded.
-            if (owner.Dirty != RecordStatus.New)
+            if (owner.Dirty != RecordStatus.Insert)
                 return;
 
             OwnExp.IsExpanded = true;

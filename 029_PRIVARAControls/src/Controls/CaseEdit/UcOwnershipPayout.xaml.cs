@@ -31,7 +31,7 @@ namespace PRIVARA.Controls.Controls.CaseEdit
             PhdBaseCl<CaseOwnershipCl>.DecrementLoading();
 
             // Only a new record opens expanded.
-            if (owner.Dirty != RecordStatus.New)
+            if (owner.Dirty != RecordStatus.Insert)
                 return;
             OwnExp.IsExpanded = true;
 

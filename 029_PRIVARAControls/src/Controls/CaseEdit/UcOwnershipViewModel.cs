@@ -312,7 +312,7 @@ namespace PRIVARA.Controls.Controls.CaseEdit
             // The row is added to OwnershipList and also handed to AddNewOwnership; the case is
             // then marked as updated so the change counts as unsaved.
             Instance.AddNewOwnership(newOwnership);
-            Instance.Dirty = RecordStatus.Update;
+            Instance.Dirty = RecordStatus.Change;
         }
 
         public bool CanExecute(ReversionTypeEnum selectedValue)

@@ -55,7 +55,7 @@ namespace PRIVARA.Controls.Windows.Handlers
         }
         catch (Exception ex)
         {
-          LogCl.Instance.LogMsg(LogSubsysEnum.PlusControls, LogLevelEnum.Error, t: "DragDropHandler.Drop", xInfo: ex.ExceptionInfo());
+          LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, t: "DragDropHandler.Drop", xInfo: ex.ExceptionInfo());
         }
       }
       else

@@ -238,7 +238,7 @@ namespace PRIVARA.Controls.Windows.Surface
           }
           catch (Exception exception)
           {
-            Constants.LogCl.Instance.LogMsg(LogSubsysEnum.Forms, LogLevelEnum.ERROR, 0, 0, "DesignerView.OnContentControlDrop", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), exception.ExceptionInfo(true));
+            Constants.LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "DesignerView.OnContentControlDrop", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), exception.ExceptionInfo(true));
           }
           // A component drop returns even when creation failed, so it never falls through to the
           // other payload types.

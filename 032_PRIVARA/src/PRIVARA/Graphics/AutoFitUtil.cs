@@ -1384,7 +1384,7 @@ namespace PRIVARA.Graphics
                 LinkDate = product.ProjectionStartDate.LinkDate,
                 LinkType = product.ProjectionStartDate.LinkType,
                 ProductId = product.ProductId,
-                Status = RecordStatus.Unchanged
+                Status = RecordStatus.Clean
             };
             si.Q_Beg = newSegment.q_Beg;
             si.Q_End = newSegment.q_End;
@@ -1399,7 +1399,7 @@ namespace PRIVARA.Graphics
             si.Decline = newSegment.decline;
             si.DeclMin = newSegment.declMin;
             si.BFactor = newSegment.bFactor;
-            si.Status = RecordStatus.Unchanged;
+            si.Status = RecordStatus.Clean;
             si.DMinDate = CurrentUser.DefaultDate;
             si.SchedSegList = new phdBaseListCl<GraphSchedSegmentInfoStruc>();
             si.ProjSchedListisDirty = false;
@@ -3213,13 +3213,13 @@ namespace PRIVARA.Graphics
             // Status stays Unchanged only when the source was unchanged; any other state is saved
             // as Modified. The schedule list is marked dirty so it gets regenerated from the new
             // curve.
-            if (sourceSegment.Segment.Status == RecordStatus.Unchanged)
+            if (sourceSegment.Segment.Status == RecordStatus.Clean)
             {
-                newSegment.Status = RecordStatus.Unchanged;
+                newSegment.Status = RecordStatus.Clean;
             }
             else
             {
-                newSegment.Status = RecordStatus.Modified;
+                newSegment.Status = RecordStatus.Change;
             }
 
             newSegment.SchedSegList = new phdBaseListCl<GraphSchedSegmentInfoStruc>();

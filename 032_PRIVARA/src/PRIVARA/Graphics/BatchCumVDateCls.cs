@@ -99,7 +99,7 @@ namespace PRIVARA.Graphics
             }
             catch (Exception xEx)
             {
-                LogCl.Instance.DbgError(LogSubsysEnum.Graph, "ProductsClass.FetchCums", xEx.ToString());
+                LogCl.Instance.DbgError(LogSubsysEnum.Graphics, "ProductsClass.FetchCums", xEx.ToString());
                 Reset();
                 return false;
             }
@@ -148,7 +148,7 @@ namespace PRIVARA.Graphics
             }
             catch (Exception e)
             {
-                LogCl.Instance.GraphLogError(e, true, LogSubsysEnum.Graph, LogLevelEnum.Debug, 0, 0, "GetCum");
+                LogCl.Instance.GraphLogError(e, true, LogSubsysEnum.Graphics, LogLevelEnum.Debug, 0, 0, "GetCum");
             }
 
             return retVal;

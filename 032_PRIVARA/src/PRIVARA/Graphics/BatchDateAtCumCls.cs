@@ -104,7 +104,7 @@ namespace PRIVARA.Graphics
                     _dateArray.Length != _cumArray.Length)
                 {
                     LogCl.Instance.GraphLogError("Batch GetDateAtCum failed.", 
-                                         true, LogSubsysEnum.Graph, 
+                                         true, LogSubsysEnum.Graphics, 
                                          LogLevelEnum.Debug, 0, 0, "FetchDates");
 
                     Reset();
@@ -113,7 +113,7 @@ namespace PRIVARA.Graphics
             }
             catch (Exception xEx)
             {
-                LogCl.Instance.DbgError(LogSubsysEnum.Graph, "ProductsClass.FetchDates", xEx.ToString());
+                LogCl.Instance.DbgError(LogSubsysEnum.Graphics, "ProductsClass.FetchDates", xEx.ToString());
                 Reset();
                 return false;
             }

@@ -103,7 +103,7 @@ namespace PRIVARA.Graphics
                         {
                             LogCl.Instance.GraphLogError(
                                 "DisplayProjections.DrawRTProjections OpenCase failed. EcoEngine error: " +
-                                CaseEco.Instance.LastError, true, LogSubsysEnum.Graphing, LogLevelEnum.Error);
+                                CaseEco.Instance.LastError, true, LogSubsysEnum.Graphics, LogLevelEnum.Error);
                         }
                         CaseEco.Instance.GetAllProdDates(_graph.BaseCaseId, corpScenarioIdToDraw, corpQualifierIdToDraw, out prodDatesList);
                     }
@@ -116,7 +116,7 @@ namespace PRIVARA.Graphics
                             {
                                 LogCl.Instance.GraphLogError(
                                     "DisplayProjections.DrawRTProjections OpenCase failed. EcoEngine error: " +
-                                    CaseEco.Instance.LastError, true, LogSubsysEnum.Graphing, LogLevelEnum.Error);
+                                    CaseEco.Instance.LastError, true, LogSubsysEnum.Graphics, LogLevelEnum.Error);
                             }
                         }
                     }
@@ -219,7 +219,7 @@ namespace PRIVARA.Graphics
                         {
                             LogCl.Instance.GraphLogError(
                                 "DisplayProjections.DrawScenarioQualifier CloseCase failed. EcoEngine error: " +
-                                CaseEco.Instance.LastError, true, LogSubsysEnum.Graphing, LogLevelEnum.Error);
+                                CaseEco.Instance.LastError, true, LogSubsysEnum.Graphics, LogLevelEnum.Error);
                         }
                     }
 
@@ -229,7 +229,7 @@ namespace PRIVARA.Graphics
                         {
                             LogCl.Instance.GraphLogError(
                                 "DisplayProjections.DrawScenarioQualifier CloseCase failed. EcoEngine error: " +
-                                CaseEco.Instance.LastError, true, LogSubsysEnum.Graphing, LogLevelEnum.Error);
+                                CaseEco.Instance.LastError, true, LogSubsysEnum.Graphics, LogLevelEnum.Error);
                         }
                     }
 
@@ -346,7 +346,7 @@ namespace PRIVARA.Graphics
             {
                 LogCl.Instance.GraphLogError(
                     "DisplayProjections.DrawIncRecomp CloseCase failed. EcoEngine error: " + CaseEco.Instance.LastError,
-                    true, LogSubsysEnum.Graphing, LogLevelEnum.Error);
+                    true, LogSubsysEnum.Graphics, LogLevelEnum.Error);
             }
         }
 
@@ -459,7 +459,7 @@ namespace PRIVARA.Graphics
                 var xVals = _graph.PlotRenderer.GetXValues(graphProduct, minProdDate, maxProdDate, plotVals.Length);
                 if (xVals.Count != plotVals.Length)
                 {
-                    LogCl.Instance.DbgError(LogSubsysEnum.Graphing, "Load_Data.DrawStreamCat", "XValue and YValue count do not match");
+                    LogCl.Instance.DbgError(LogSubsysEnum.Graphics, "Load_Data.DrawStreamCat", "XValue and YValue count do not match");
                 }
                 for (int i = 0; i < xVals.Count; i++)
                 {
@@ -600,7 +600,7 @@ namespace PRIVARA.Graphics
                     var xvals = _graph.PlotRenderer.GetXValues(graphProduct, caseStartDate, eclDate, outVals.Length);
                     if (xvals.Count != outVals.Length)
                     {
-                        LogCl.Instance.DbgError(LogSubsysEnum.Graphing, "Load_Data.DrawStreamCat", "XValue and YValue count do not match");
+                        LogCl.Instance.DbgError(LogSubsysEnum.Graphics, "Load_Data.DrawStreamCat", "XValue and YValue count do not match");
                     }
                     for (var i = 0; i < xvals.Count; i++)
                     {
@@ -672,7 +672,7 @@ namespace PRIVARA.Graphics
             {
                 LogCl.Instance.GraphLogError(
                     "DisplayProjections.DrawBaseQualifier CloseCase failed. EcoEngine error: " +
-                    CaseEco.Instance.LastError, true, LogSubsysEnum.Graphing, LogLevelEnum.Error);
+                    CaseEco.Instance.LastError, true, LogSubsysEnum.Graphics, LogLevelEnum.Error);
             }
         }
 

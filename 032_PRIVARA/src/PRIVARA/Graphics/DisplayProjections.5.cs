@@ -1033,7 +1033,7 @@ namespace PRIVARA.Graphics
                         }
                         break;
                     default:
-                        LogCl.Instance.Error(LogSubsysEnum.General, "DisplayProjections.GetProjectionRateRT", "typecurve not implemented in drawRTSegment.   " + product.Segments[segNdx].SegmentType.ToString(), true);
+                        LogCl.Instance.Error(LogSubsysEnum.GUI, "DisplayProjections.GetProjectionRateRT", "typecurve not implemented in drawRTSegment.   " + product.Segments[segNdx].SegmentType.ToString(), true);
                         break;
                 }
             }

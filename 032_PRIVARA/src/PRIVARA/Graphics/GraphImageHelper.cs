@@ -164,7 +164,7 @@ namespace PRIVARA.Graphics
                 var cbs = new CorpBitmapsStruc
                 {
                     CorpBitMapId = corpBitmapId,
-                    Status = RecordStatus.StatusDeleted,
+                    Status = RecordStatus.Delete,
                 };
                 var cbc = CorpBitmapsClass.CorpBitmapsClassInstance;
                 cbc.AddEventsOff = true;
@@ -196,11 +196,11 @@ namespace PRIVARA.Graphics
             cbc.DeleteEventsOff = true;
             if (cbs.CorpBitMapId <= 0)
             {
-                cbs.Status = RecordStatus.StatusNewRec;
+                cbs.Status = RecordStatus.Insert;
             }
             else
             {
-                cbs.Status = RecordStatus.StatusUpdate;
+                cbs.Status = RecordStatus.Change;
             }
 
             // A clashing label is renamed up to 98 times: the label is cut to 58 characters and a
@@ -358,7 +358,7 @@ namespace PRIVARA.Graphics
                         Image = ms.ToArray(),
                         Label = label,
                         NumberBytes = (int) ms.Length,
-                        Status = RecordStatus.StatusNewRec,
+                        Status = RecordStatus.Insert,
                         TypeOf = (int) imageFormatEnum,
                     };
                     ms.Position = 0;

@@ -119,7 +119,7 @@ namespace PRIVARA.Graphics
                 // through the ref argument, which starts at -1.
                 if (!result)
                 {
-                    Constants.LogCl.Instance.Error(LogSubsysEnum.Graphing, "GraphManager.OnSaseSaving", "CopyGraphStructToTemplate failed to save to DAL", true);
+                    Constants.LogCl.Instance.Error(LogSubsysEnum.Graphics, "GraphManager.OnSaseSaving", "CopyGraphStructToTemplate failed to save to DAL", true);
                 }
 
                 graph.GraphTemplateId = newTemplateId;
@@ -151,9 +151,9 @@ namespace PRIVARA.Graphics
                             // Every segment is forced back to Good so that a save made while the
                             // graph was still active does not leave segments marked as pending
                             // changes.
-                            if (seg.Segment.Status != RecordStatus.Good)
+                            if (seg.Segment.Status != RecordStatus.Clean)
                             {
-                                seg.Segment.Status = RecordStatus.Good;
+                                seg.Segment.Status = RecordStatus.Clean;
                             }
 
                             switch (seg.SegmentType)
@@ -168,13 +168,13 @@ namespace PRIVARA.Graphics
                                             foreach (var split in seg.Segment.SchedSegList)
                                             {
                                                 // modified and/or transferred splits can make it here
-                                                if (split.Status == RecordStatus.ModifiedTransferred)
+                                                if (split.Status == RecordStatus.Change)
                                                 {
-                                                    split.Status = RecordStatus.Good;
+                                                    split.Status = RecordStatus.Clean;
                                                 }
-                                                else if (split.Status == RecordStatus.New && split.ProjectionSegId > 0)
+                                                else if (split.Status == RecordStatus.Insert && split.ProjectionSegId > 0)
                                                 {
-                                                    split.Status = RecordStatus.Good;
+                                                    split.Status = RecordStatus.Clean;
                                                 }
                                             }
 
@@ -186,13 +186,13 @@ namespace PRIVARA.Graphics
                                             foreach (var deck in seg.Segment.DeckProjectionList)
                                             {
                                                 // modified and/or transferred decks can make it here
-                                                if (deck.Status == RecordStatus.ModifiedTransferred)
+                                                if (deck.Status == RecordStatus.Change)
                                                 {
-                                                    deck.Status = RecordStatus.Good;
+                                                    deck.Status = RecordStatus.Clean;
                                                 }
-                                                else if (deck.Status == RecordStatus.New && deck.ProjectionSegId > 0)
+                                                else if (deck.Status == RecordStatus.Insert && deck.ProjectionSegId > 0)
                                                 {
-                                                    deck.Status = RecordStatus.Good;
+                                                    deck.Status = RecordStatus.Clean;
                                                 }
                                             }
 
@@ -816,7 +816,7 @@ namespace PRIVARA.Graphics
                     // goes ahead.
                     if (CaseEco.Instance.OpenCase(CurrentCaseId, ActiveScenario, displayQualifier.QualifierId, false) == false)
                     {
-                        Constants.LogCl.Instance.GraphLogError($"OnDisplayQualifierChanged OpenCase failed. EcoEngine error: {CaseEco.Instance.LastError}", true, LogSubsysEnum.Graphing, LogLevelEnum.Error);
+                        Constants.LogCl.Instance.GraphLogError($"OnDisplayQualifierChanged OpenCase failed. EcoEngine error: {CaseEco.Instance.LastError}", true, LogSubsysEnum.Graphics, LogLevelEnum.Error);
                     }
                 }
 
@@ -842,7 +842,7 @@ namespace PRIVARA.Graphics
                 {
                     if (CaseEco.Instance.CloseCase(CurrentCaseId, ActiveScenario, displayQualifier.QualifierId) == false)
                     {
-                        Constants.LogCl.Instance.GraphLogError($"OnDisplayQualifierChanged CloseCase failed. EcoEngine error: {CaseEco.Instance.LastError}", true, LogSubsysEnum.Graphing, LogLevelEnum.Error);
+                        Constants.LogCl.Instance.GraphLogError($"OnDisplayQualifierChanged CloseCase failed. EcoEngine error: {CaseEco.Instance.LastError}", true, LogSubsysEnum.Graphics, LogLevelEnum.Error);
                     }
                 }
             }

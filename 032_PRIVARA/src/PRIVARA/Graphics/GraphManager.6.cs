@@ -97,7 +97,7 @@ namespace PRIVARA.Graphics
             newGraph.IsIpPlot = false;
             newGraph.PointSize = 1;
             newGraph.TemplateVersion = new Guid();
-            newGraph.Status = RecordStatus.Active;
+            newGraph.Status = RecordStatus.Clean;
             newGraph.TitleQualifierIdOne = 0;
             newGraph.TitleQualifierIdTwo = 0;
             newGraph.TitleScenarioIdOne = 1;
@@ -144,7 +144,7 @@ namespace PRIVARA.Graphics
                         GraphStartEndId = -1,
                         GraphStartEndRule = GraphStartEndRuleEnum.YearsBeforeReportDate,
                         ParentId = newGraph.GraphId,
-                        Status = RecordStatus.Active
+                        Status = RecordStatus.Clean
                     };
                     newGraph.GraphStartEndList.Add(gse);
                     gse = new GraphStartEndStruc
@@ -154,7 +154,7 @@ namespace PRIVARA.Graphics
                         GraphStartEndId = -1,
                         GraphStartEndRule = GraphStartEndRuleEnum.YearsFromStart,
                         ParentId = newGraph.GraphId,
-                        Status = RecordStatus.Active
+                        Status = RecordStatus.Clean
                     };
                     newGraph.GraphStartEndList.Add(gse);
 
@@ -185,7 +185,7 @@ namespace PRIVARA.Graphics
                     gse.GraphStartEndRule = GraphStartEndRuleEnum.CalendarYearNumber;
                     gse.GraphRuleOffset = newGraph.RTStartYear;
                     gse.GraphStartOrEnd = GraphStartOrEndEnum.Start;
-                    gse.Status = RecordStatus.Active;
+                    gse.Status = RecordStatus.Clean;
                     newGraph.GraphStartEndList.Add(gse);
                     gse = new GraphStartEndStruc();
                     gse.Clear();
@@ -193,7 +193,7 @@ namespace PRIVARA.Graphics
                     gse.GraphStartEndRule = GraphStartEndRuleEnum.YearsFromStart;
                     gse.GraphRuleOffset = newGraph.RTNumberYears;
                     gse.GraphStartOrEnd = GraphStartOrEndEnum.End;
-                    gse.Status = RecordStatus.Active;
+                    gse.Status = RecordStatus.Clean;
                     newGraph.GraphStartEndList.Add(gse);
 
                     // The default of -1 means the graph uses the major phase product. This must be
@@ -263,7 +263,7 @@ namespace PRIVARA.Graphics
                         GraphStartEndId = -1,
                         GraphStartEndRule = GraphStartEndRuleEnum.UserSetDate,
                         ParentId = newGraph.GraphId,
-                        Status = RecordStatus.Active
+                        Status = RecordStatus.Clean
                     };
                     newGraph.GraphStartEndList.Add(gse);
                     gse = new GraphStartEndStruc
@@ -273,7 +273,7 @@ namespace PRIVARA.Graphics
                         GraphStartEndId = -1,
                         GraphStartEndRule = GraphStartEndRuleEnum.UserSetEndDate,
                         ParentId = newGraph.GraphId,
-                        Status = RecordStatus.Active
+                        Status = RecordStatus.Clean
                     };
                     newGraph.GraphStartEndList.Add(gse);
 

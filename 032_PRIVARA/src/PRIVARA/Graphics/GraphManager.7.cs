@@ -204,7 +204,7 @@ namespace PRIVARA.Graphics
                         {
                             // A failure here is logged and not thrown, so the title, beta bend and
                             // editor steps below still run.
-                            LogCl.Instance.GuiLogError(e, true, LogSubsysEnum.GUI, LogLevelEnum.DeveloperError, 0, 0, "RefreshAfterEcoEngineEvent");
+                            LogCl.Instance.GuiLogError(e, true, LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "RefreshAfterEcoEngineEvent");
                         }
                         finally
                         {
@@ -265,7 +265,7 @@ namespace PRIVARA.Graphics
                         var rppMajor1 = CurrentCaseData.GetRibbonProduct(MajorPhaseProductId);
                         if (!GetProdDates(CurrentCaseData, ActiveScenario, 0, MajorPhaseProductId, false, out ProdDates dates, false))
                         {
-                            LogCl.Instance.GraphLogError(CaseEcoInstance.LastError, true, LogSubsysEnum.Graphics, LogLevelEnum.DeveloperError, 0, 0, "RefreshAfterEcoEngineEvent");
+                            LogCl.Instance.GraphLogError(CaseEcoInstance.LastError, true, LogSubsysEnum.Graphics, LogLevelEnum.Error, 0, 0, "RefreshAfterEcoEngineEvent");
                         }
                         // The major's last projection date becomes the end date for dependents
                         // locked to the major's EUR.
@@ -566,7 +566,7 @@ namespace PRIVARA.Graphics
                                 // Padded months repeat the value of the last scheduled point.
                                 monthData.ProductValue = sliderPoint.ProductValue;
                                 monthData.MonthOffset = monthOffset;
-                                monthData.Status = RecordStatus.Added;
+                                monthData.Status = RecordStatus.Insert;
                                 sliderSegment.AddScheduledSegment(monthData);
                                 monthOffset += 1;
                             }
@@ -933,7 +933,7 @@ namespace PRIVARA.Graphics
             {
                 // A missing record is created even when deletion was requested, so a delete with
                 // no match adds the line.
-                caseRefLine = new CaseReferenceLine {XAxisType = axisType, LineType = refLine.LineType, caseId = CurrentCaseId, Status = RecordStatus.Added};
+                caseRefLine = new CaseReferenceLine {XAxisType = axisType, LineType = refLine.LineType, caseId = CurrentCaseId, Status = RecordStatus.Insert};
                 isNewRefLine = true;
             }
             else if (deleteReferenceLine)
@@ -988,8 +988,8 @@ namespace PRIVARA.Graphics
                 // still inserted and not updated.
                 switch (caseRefLine.Status)
                 {
-                    case RecordStatus.Unchanged:
-                        caseRefLine.Status = RecordStatus.Modified;
+                    case RecordStatus.Clean:
+                        caseRefLine.Status = RecordStatus.Change;
                         break;
                 }
             }

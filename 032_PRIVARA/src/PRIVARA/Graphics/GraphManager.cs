@@ -611,9 +611,9 @@ namespace PRIVARA.Graphics
             set
             {
                 _isDirty = value;
-                if (_isDirty && CurrentCaseCl.Instance.Dirty == RecordStatus.Saved)
+                if (_isDirty && CurrentCaseCl.Instance.Dirty == RecordStatus.Clean)
                 {
-                    CurrentCaseCl.Instance.Dirty = RecordStatus.Dirty;
+                    CurrentCaseCl.Instance.Dirty = RecordStatus.Change;
                     // Prompts WPF to re-query command CanExecute so save commands update with the
                     // new dirty state.
                     CommandManager.InvalidateRequerySuggested();

@@ -63,7 +63,7 @@ namespace PRIVARA.Graphics
                 // is out of range.
                 if (caseData.IsNewForecastProduct(forecastProduct))
                 {
-                    forecastProduct.Status = RecordStatus.Added;
+                    forecastProduct.Status = RecordStatus.Insert;
                     caseData.ForecastProducts.Add(forecastProduct);
                 }
                 // An index outside the segment list is not an error. The product may still have
@@ -82,15 +82,15 @@ namespace PRIVARA.Graphics
                 // segment keeps its status, and an Unchanged one is not saved.
                 switch (forecastProduct.Segments[segmentIndex].Status)
                 {
-                    case RecordStatus.Added:
+                    case RecordStatus.Insert:
                         currentCaseData.SegmentWasAdded(forecastProduct, segmentIndex);
                         ClearSegmentStatus(forecastProduct.Segments[segmentIndex]);
                         break;
-                    case RecordStatus.Changed:
+                    case RecordStatus.Change:
                         currentCaseData.SegmentWasChanged(forecastProduct, segmentIndex);
                         ClearSegmentStatus(forecastProduct.Segments[segmentIndex]);
                         break;
-                    case RecordStatus.Deleted:
+                    case RecordStatus.Delete:
                         currentCaseData.SegmentWasDeleted(forecastProduct, segmentIndex);
                         break;
                 }
@@ -107,22 +107,22 @@ namespace PRIVARA.Graphics
         /// </summary>
         private static void ClearSegmentStatus(GraphSegmentInfoStruc segment)
         {
-            if (segment.Status == RecordStatus.Added || segment.Status == RecordStatus.Changed)
+            if (segment.Status == RecordStatus.Insert || segment.Status == RecordStatus.Change)
             {
-                segment.Status = RecordStatus.Unchanged;
+                segment.Status = RecordStatus.Clean;
             }
 
             if (segment.SchedSegList != null)
             {
                 foreach (GraphSchedSegmentInfoStruc item in segment.SchedSegList)
                 {
-                    if (item.Status == RecordStatus.Changed)
+                    if (item.Status == RecordStatus.Change)
                     {
-                        item.Status = RecordStatus.Unchanged;
+                        item.Status = RecordStatus.Clean;
                     }
-                    else if (item.Status == RecordStatus.Added && item.ProjectionSegId > 0)
+                    else if (item.Status == RecordStatus.Insert && item.ProjectionSegId > 0)
                     {
-                        item.Status = RecordStatus.Unchanged;
+                        item.Status = RecordStatus.Clean;
                     }
                 }
                 // Rows removed from the list were already sent by the save that just ran. Clearing
@@ -136,13 +136,13 @@ namespace PRIVARA.Graphics
             {
                 foreach (GraphSegmentDeckStruc item in segment.DeckProjectionList)
                 {
-                    if (item.Status == RecordStatus.Changed)
+                    if (item.Status == RecordStatus.Change)
                     {
-                        item.Status = RecordStatus.Unchanged;
+                        item.Status = RecordStatus.Clean;
                     }
-                    else if (item.Status == RecordStatus.Added && item.ProjectionSegId > 0)
+                    else if (item.Status == RecordStatus.Insert && item.ProjectionSegId > 0)
                     {
-                        item.Status = RecordStatus.Unchanged;
+                        item.Status = RecordStatus.Clean;
                     }
                 }
                 if (segment.DeckProjectionList.DeletedList != null && segment.DeckProjectionList.DeletedList.Count > 0)

@@ -193,7 +193,7 @@ namespace PRIVARA.Graphics
                         {
                              tempStartEndStruc.GraphRuleOffset = RCXMin;
                          }
-                        tempStartEndStruc.Status = RecordStatus.Modified;
+                        tempStartEndStruc.Status = RecordStatus.Change;
                         // The edited copy is written back into the list, and it is marked Modified
                         // so that it is saved.
                         _graph.GraphData.GraphStartEndList[i] = tempStartEndStruc;
@@ -207,7 +207,7 @@ namespace PRIVARA.Graphics
                     {
                         var tempStartEndStruc = _graph.GraphData.GraphStartEndList[i];
                         tempStartEndStruc.GraphRuleOffset = RCXMax;
-                        tempStartEndStruc.Status = RecordStatus.Modified;
+                        tempStartEndStruc.Status = RecordStatus.Change;
                         _graph.GraphData.GraphStartEndList[i] = tempStartEndStruc;
 
                     }
@@ -302,7 +302,7 @@ namespace PRIVARA.Graphics
                     {
                         var newStruc = _graph.GraphData.GraphStartEndList[i];
                         newStruc.GraphRuleOffset = startYear;
-                        newStruc.Status = RecordStatus.Modified;
+                        newStruc.Status = RecordStatus.Change;
                         _graph.GraphData.GraphStartEndList[i] = newStruc;
                     }
                 }
@@ -314,7 +314,7 @@ namespace PRIVARA.Graphics
                     {
                         var newStruc = _graph.GraphData.GraphStartEndList[i];
                         newStruc.GraphRuleOffset = numOfYears;
-                        newStruc.Status = RecordStatus.Modified;
+                        newStruc.Status = RecordStatus.Change;
                         _graph.GraphData.GraphStartEndList[i] = newStruc;
                     }
                 }

@@ -174,7 +174,7 @@ namespace PRIVARA.Graphics
                     return false;
 
                 template = list[0];
-                template.Status = RecordStatus.STATUS_DELETED;
+                template.Status = RecordStatus.Delete;
 
                 DalTemplate.setById(template, false);
 
@@ -228,7 +228,7 @@ namespace PRIVARA.Graphics
             }
 
             template.Label = templateName;
-            template.Status = RecordStatus.STATUS_MODIFIED;
+            template.Status = RecordStatus.Change;
 
             try
             {
@@ -329,8 +329,8 @@ namespace PRIVARA.Graphics
 
             // New and deleted records keep their status. Only an unmodified record is marked
             // modified, so that it gets saved.
-            if (graphStruc.Status == RecordStatus.STATUS_UNMODIFIED)
-                graphStruc.Status = RecordStatus.STATUS_MODIFIED;
+            if (graphStruc.Status == RecordStatus.Clean)
+                graphStruc.Status = RecordStatus.Change;
 
             graphStruc.BackEndColor = templateToCopyToGraph.BackEndColor;
             graphStruc.BackStartColor = templateToCopyToGraph.BackStartColor;
@@ -371,7 +371,7 @@ namespace PRIVARA.Graphics
             foreach (GraphStartEndStruc se in templateToCopyToGraph.GraphStartEndList)
             {
                 se.ParentId = graphStruc.GraphId;
-                se.Status = RecordStatus.STATUS_NEW;
+                se.Status = RecordStatus.Insert;
                 graphStruc.GraphStartEndList.Add(se);
             }
 
@@ -465,7 +465,7 @@ namespace PRIVARA.Graphics
                 orderCounter--;
                 title.GraphTitleId = orderCounter;
 
-                title.Status = RecordStatus.STATUS_NEW;
+                title.Status = RecordStatus.Insert;
 
                 title.TitlesConfig = templateToCopyToGraph.GraphTitleList[i].TitlesConfig;
                 title.TitleType = templateToCopyToGraph.GraphTitleList[i].TitleType;
@@ -487,7 +487,7 @@ namespace PRIVARA.Graphics
                 for (int j = 0; j < templateToCopyToGraph.GraphTitleList[i].TitleLines.Count; j++)
                 {
                     titleLine.GraphTitleId = title.GraphTitleId;
-                    titleLine.Status = RecordStatus.STATUS_NEW;
+                    titleLine.Status = RecordStatus.Insert;
                     titleLine.GraphTitleLinesId = 0;
                     titleLine.CorpIdCodeId = templateToCopyToGraph.GraphTitleList[i].TitleLines[j].CorpIdCodeId;
                     titleLine.TitleLocation = templateToCopyToGraph.GraphTitleList[i].TitleLines[j].TitleLocation;
@@ -634,7 +634,7 @@ namespace PRIVARA.Graphics
                 }
             }
 
-            gpd.Status = RecordStatus.STATUS_NEW;
+            gpd.Status = RecordStatus.Insert;
 
             gpd.GraphId = graphId;
             // -1 marks a row that has not been saved yet.
@@ -836,9 +836,9 @@ namespace PRIVARA.Graphics
             newTemplateToSave.ReflineCheckedState = graphStruc.ReflineCheckedState;
 
             if (addingTemplateRecord)
-                newTemplateToSave.Status = RecordStatus.STATUS_NEW;
+                newTemplateToSave.Status = RecordStatus.Insert;
             else
-                newTemplateToSave.Status = RecordStatus.STATUS_MODIFIED;
+                newTemplateToSave.Status = RecordStatus.Change;
 
             //old template got deleted because the delete in graphtemplate table deleted this table
             //as well as all child rows in this table and the producttable
@@ -856,7 +856,7 @@ namespace PRIVARA.Graphics
                 GraphStartEndStruc graphStartEnd = graphStruc.GraphStartEndList[i];
 
                 graphStartEnd.ParentId = newTemplateToSave.GraphTemplateId;
-                graphStartEnd.Status = RecordStatus.STATUS_NEW;
+                graphStartEnd.Status = RecordStatus.Insert;
                 graphStartEnd.GraphStartEndId = 0;
 
                 newTemplateToSave.GraphStartEndList.Add(graphStartEnd);
@@ -941,7 +941,7 @@ namespace PRIVARA.Graphics
                         {
                             GraphTemplateProductStruc graphTemplateProduct = new GraphTemplateProductStruc()
                             {
-                                Status = RecordStatus.STATUS_NEW,
+                                Status = RecordStatus.Insert,
                                 GraphTemplateId = newTemplateToSave.GraphTemplateId,
                                 ProductOrder = newTemplateToSave.GraphProductList.Count,
                                 TitlePosition = gpd.TitlePosition,
@@ -1003,7 +1003,7 @@ namespace PRIVARA.Graphics
 
                         GraphTemplateProductStruc graphTemplateProduct = new GraphTemplateProductStruc()
                         {
-                            Status = RecordStatus.STATUS_NEW,
+                            Status = RecordStatus.Insert,
                             GraphTemplateId = newTemplateToSave.GraphTemplateId,
                             ProductOrder = prod.ProductOrder,
                             TitlePosition = prod.TitlePosition,
@@ -1074,7 +1074,7 @@ namespace PRIVARA.Graphics
                     newTitle.GraphTemplateTitleId = orderCounter;
 
                     newTitle.GraphTemplateId = newTemplateToSave.GraphTemplateId;
-                    newTitle.Status = RecordStatus.STATUS_NEW;
+                    newTitle.Status = RecordStatus.Insert;
 
                     newTitle.TitlesConfig = baseTitles[i].TitlesConfig;
                     newTitle.TitleType = baseTitles[i].TitleType;
@@ -1102,7 +1102,7 @@ namespace PRIVARA.Graphics
                             TitleLabelFlag = baseTitles[i].titleLines[j].TitleLabelFlag,
                             TitleId = baseTitles[i].titleLines[j].TitleId,
                             TitleCategory = baseTitles[i].titleLines[j].TitleCategory,
-                            Status = RecordStatus.STATUS_NEW,
+                            Status = RecordStatus.Insert,
                         };
 
                         newTitle.TitleLines.Add(newTitleLines);

@@ -233,7 +233,7 @@ namespace PRIVARA.Graphics
             {
                 _workStruc = new GraphTitleLinesStruc()
                 {
-                    Status = RecordStatus.Added
+                    Status = RecordStatus.Insert
                 },
                 CorpIdCodeId = x.IdCodeId,
                 TitleCategory = (int)x.CategoryId,

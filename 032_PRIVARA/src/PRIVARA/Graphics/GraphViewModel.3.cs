@@ -677,7 +677,7 @@ namespace PRIVARA.Graphics
                             {
                                 var graphRule = this.GraphData.GraphStartEndList.FirstOrDefault(r => r.GraphStartEndRule == GraphStartEndRuleEnum.UserSpecifiedValue);
                                 graphRule.GraphRuleOffset = newMinLog;
-                                graphRule.Status = RecordStatus.Changed;
+                                graphRule.Status = RecordStatus.Change;
                             }
                         }
 

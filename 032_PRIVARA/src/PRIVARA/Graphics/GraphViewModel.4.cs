@@ -719,8 +719,8 @@ namespace PRIVARA.Graphics
 				// still gets a partial graph.
 				if (!this.SetUpBatchGraph())
 				{
-					LogCl.Instance.LogMsg(LogSubsysEnum.RatePlot,
-						LogLevelEnum.Low, 0, 0, "BuildPrintBatchGraph",
+					LogCl.Instance.LogMsg(LogSubsysEnum.Graphics,
+						LogLevelEnum.Info, 0, 0, "BuildPrintBatchGraph",
 						-1, "SetUpBatchGraph failed for caseId " +
 						this.CaseId.ToString() + " and graphId " + this.GraphId.ToString());
 				}
@@ -730,24 +730,24 @@ namespace PRIVARA.Graphics
 
 				if (!this.DisplayProjections.DrawProjections(-1, -1, true, this.SelectedProduct, true, DateTime.Now, false))
 				{
-					LogCl.Instance.LogMsg(LogSubsysEnum.RatePlot,
-						LogLevelEnum.Low, 0, 0, "BuildPrintBatchGraph",
+					LogCl.Instance.LogMsg(LogSubsysEnum.Graphics,
+						LogLevelEnum.Info, 0, 0, "BuildPrintBatchGraph",
 						-1, "DrawProjections failed for caseId " +
 						this.CaseId.ToString() + " and graphId " + this.GraphId.ToString());
 				}
 
 				if (!this.DrawHistory(false))
 				{
-					LogCl.Instance.LogMsg(LogSubsysEnum.RatePlot,
-						LogLevelEnum.Low, 0, 0, "BuildPrintBatchGraph",
+					LogCl.Instance.LogMsg(LogSubsysEnum.Graphics,
+						LogLevelEnum.Info, 0, 0, "BuildPrintBatchGraph",
 						-1, "DrawHistory failed for caseId " +
 						this.CaseId.ToString() + " and graphId " + this.GraphId.ToString());
 				}
 
 				if (!this.DrawNonBaseProducts(true, -1))
 				{
-					LogCl.Instance.LogMsg(LogSubsysEnum.RatePlot,
-						LogLevelEnum.Low, 0, 0, "BuildPrintBatchGraph",
+					LogCl.Instance.LogMsg(LogSubsysEnum.Graphics,
+						LogLevelEnum.Info, 0, 0, "BuildPrintBatchGraph",
 						-1, "DrawReference failed for caseId " +
 						this.CaseId.ToString() + " and graphId " + this.GraphId.ToString());
 				}

@@ -446,7 +446,7 @@ public partial class GraphViewModel : NotifiableDataViewModel
 
             if (!DrawNonBaseProducts(true, -1))
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.Graphics, LogLevelEnum.Low, 0, 0, "GraphViewModel.BuildGraph", -1, "DrawNonBaseProducts returned false");
+                LogCl.Instance.LogMsg(LogSubsysEnum.Graphics, LogLevelEnum.Info, 0, 0, "GraphViewModel.BuildGraph", -1, "DrawNonBaseProducts returned false");
             }
 
 
@@ -696,7 +696,7 @@ public partial class GraphViewModel : NotifiableDataViewModel
         }
         if (gpvms == GraphPropertyViewModelSaveFlag.RebuildGraph)
         {
-            GraphData.GraphDefinitionData.ReflineCheckedState.Status = RecordStatus.Modified;
+            GraphData.GraphDefinitionData.ReflineCheckedState.Status = RecordStatus.Change;
         }
 
         return gpvms;

@@ -4791,7 +4791,7 @@ namespace PRIVARA.Graphics
                 }
             }
 
-            tagClReferenceLine.Status = RecordStatus.Modified;
+            tagClReferenceLine.Status = RecordStatus.Change;
             _graph.DisplayProjections.MouseActionDrawReferenceLine(tagClReferenceLine);
         }
 
@@ -4897,7 +4897,7 @@ namespace PRIVARA.Graphics
 
                 if (_graph.MajorPhaseProduct != null)
                     _graph.DisplayProjections.MouseActionDrawReferenceLine(tagClTempReferenceLine, false);
-                tagClTempReferenceLine.Status = RecordStatus.Modified;
+                tagClTempReferenceLine.Status = RecordStatus.Change;
             }
 
             _graph.DisplayProjections.DrawReferenceLineHotPoints();
@@ -5093,7 +5093,7 @@ namespace PRIVARA.Graphics
                         {      // move all lines a percent
                             tagClReferenceLines[x].XValues[0] *= xRatio;
                             tagClReferenceLines[x].XValues[1] *= xRatio;
-                            tagClReferenceLines[x].Status = RecordStatus.Modified;
+                            tagClReferenceLines[x].Status = RecordStatus.Change;
                             _graph.DisplayProjections.MouseActionDrawReferenceLine(tagClReferenceLines[x], false);
                         }
                     }

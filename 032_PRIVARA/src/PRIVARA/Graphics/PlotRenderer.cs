@@ -1736,7 +1736,7 @@ namespace PRIVARA.Graphics
                                 // make sure the calculated x-values are equal to the count of monthlyRates
                                 if (xVals.Count != monthlyRateArr.Length)
                                 {
-                                    LogCl.Instance.DbgError(LogSubsysEnum.Assets, "Load_Data.DrawStreamCat", "XValue and YValue count do not match");
+                                    LogCl.Instance.DbgError(LogSubsysEnum.GUI, "Load_Data.DrawStreamCat", "XValue and YValue count do not match");
                                 }
 
                                 for (var i = 0; i < xVals.Count; i++)
@@ -2012,7 +2012,7 @@ namespace PRIVARA.Graphics
             // make sure the calculated x-values are equal to the count of monthlyRates
             if (Xvalues.Count != cumValues.Length)
             {
-                LogCl.Instance.DbgError(LogSubsysEnum.Assets, "Load_Data.DrawStreamCat", "XValue and YValue count do not match");
+                LogCl.Instance.DbgError(LogSubsysEnum.GUI, "Load_Data.DrawStreamCat", "XValue and YValue count do not match");
             }
 
             for (var i = 0; i < Xvalues.Count; i++)

@@ -90,7 +90,7 @@ namespace PRIVARA.Graphics
                 }
                 catch (Exception ex)
                 {
-                    LogCl.Instance.LogMsg(LogSubsysEnum.Graphics, LogLevelEnum.Exception, 0, 0, "ScenarioTreeList.FindQualifier", -1, ex);
+                    LogCl.Instance.LogMsg(LogSubsysEnum.Graphics, LogLevelEnum.Error, 0, 0, "ScenarioTreeList.FindQualifier", -1, ex);
                     corpQualifierId = 0;
                 }
             }
@@ -299,7 +299,7 @@ namespace PRIVARA.Graphics
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.Graphics, LogLevelEnum.Exception, 0, 0, "ScenarioTreeList.BuildScenarioTreeList", -1, ex);
+                LogCl.Instance.LogMsg(LogSubsysEnum.Graphics, LogLevelEnum.Error, 0, 0, "ScenarioTreeList.BuildScenarioTreeList", -1, ex);
                 corpQualifierId = -1;
             }
 

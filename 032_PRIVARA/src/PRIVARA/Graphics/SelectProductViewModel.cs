@@ -312,7 +312,7 @@ namespace PRIVARA.Graphics
         }
         catch(Exception err)
         {
-          LogCl.Instance.GraphLogError(err, true, LogSubsysEnum.GRAPH, LogLevelEnum.Exception);
+          LogCl.Instance.GraphLogError(err, true, LogSubsysEnum.Graphics, LogLevelEnum.Error);
         }
 
         this.OnPropertyChanged("AvailableProducts");
@@ -397,7 +397,7 @@ namespace PRIVARA.Graphics
 
         SelectedGraphProduct selProd = new SelectedGraphProduct(prod)
         {
-          Dirty = RecordStatus.Unchanged,
+          Dirty = RecordStatus.Clean,
           ProductOrder = prod.ProductOrder,
           TitlePosition = prod.TitlePosition,
           CorpProductId = prod.ProductId,
@@ -647,7 +647,7 @@ namespace PRIVARA.Graphics
         }
         catch (Exception err)
         {
-          LogCl.Instance.GraphLogError(err, true, LogSubsysEnum.GRAPH, LogLevelEnum.Exception);
+          LogCl.Instance.GraphLogError(err, true, LogSubsysEnum.Graphics, LogLevelEnum.Error);
         }
       }
       // Add
@@ -675,7 +675,7 @@ namespace PRIVARA.Graphics
           }
           catch (Exception err)
           {
-            LogCl.Instance.GraphLogError(err, true, LogSubsysEnum.GRAPH, LogLevelEnum.Exception);
+            LogCl.Instance.GraphLogError(err, true, LogSubsysEnum.Graphics, LogLevelEnum.Error);
           }
         }
       }
@@ -1112,7 +1112,7 @@ namespace PRIVARA.Graphics
         // through the switch and are not flagged.
         if (c1 == StreamCatTypeEnum.None || c2 == StreamCatTypeEnum.None)
         {
-          LogCl.Instance.DbgError(LogSubsysEnum.GRAPH, "SelectProductViewModel.IsProductDuplicate", "Cannot find Stream or Category");
+          LogCl.Instance.DbgError(LogSubsysEnum.Graphics, "SelectProductViewModel.IsProductDuplicate", "Cannot find Stream or Category");
         }
 
         if (c1 == c2)
@@ -1371,7 +1371,7 @@ namespace PRIVARA.Graphics
       }
       catch (Exception err)
       {
-        LogCl.Instance.GraphLogError(err, true, LogSubsysEnum.GRAPH, LogLevelEnum.Exception);
+        LogCl.Instance.GraphLogError(err, true, LogSubsysEnum.Graphics, LogLevelEnum.Error);
       }
 
       return (SortableObservableCollection<CompletionsListItem>)retVal;
@@ -1462,7 +1462,7 @@ namespace PRIVARA.Graphics
         ProductOrder = this.SelectedProducts.Count,
         DropProductCommand = this.DropProductCommand,
         DeleteProductCommand = this.DeleteProductCommand,
-        Dirty = RecordStatus.New
+        Dirty = RecordStatus.Insert
       };
 
 
@@ -1589,7 +1589,7 @@ namespace PRIVARA.Graphics
 
       removeCollection.Remove(product);
       product.TitlePosition = titlePosition;
-      product.Dirty = RecordStatus.Changed;
+      product.Dirty = RecordStatus.Change;
 
       var insertPosition = positionBeforeItem != null ? addCollection.IndexOf(positionBeforeItem) : -1;
       if (insertPosition > -1)

@@ -551,7 +551,7 @@ namespace PRIVARA.Graphics
             InterestListEnabled = true;
             IsCumable = false;
             InPhase = false;
-            Dirty = RecordStatus.Saved;
+            Dirty = RecordStatus.Clean;
             GraphProductId = 0;
         }
 

@@ -128,7 +128,7 @@ namespace PRIVARA.Graphics
             }
             catch (Exception ex)
             {
-                LogCl.Instance.GraphLogError(Extensions.ExceptionInfo(ex, true), true, LogSubsysEnum.Graph, LogLevelEnum.Exceptions_ErrorB);
+                LogCl.Instance.GraphLogError(Extensions.ExceptionInfo(ex, true), true, LogSubsysEnum.Graphics, LogLevelEnum.Error);
             }
             finally
             {
@@ -357,7 +357,7 @@ namespace PRIVARA.Graphics
             }
             catch (Exception ex)
             {
-                LogCl.Instance.GraphLogError(Extensions.ExceptionInfo(ex, true), true, LogSubsysEnum.Graph, LogLevelEnum.Exceptions_ErrorB);
+                LogCl.Instance.GraphLogError(Extensions.ExceptionInfo(ex, true), true, LogSubsysEnum.Graphics, LogLevelEnum.Error);
             }
             finally
             {

@@ -100,7 +100,7 @@ namespace PRIVARA.ViewModels.SortFilter.Data
                 ProtectionLevel = ProtectionLevels.System,
                 filterGroups = new phdBaseListCl<FilterGroupStruc>(),
                 Description = string.Empty,
-                Status = RecordStatus.Persisted
+                Status = RecordStatus.Clean
             };
 
             foreach (var group in CreateBaseGroups())
@@ -125,7 +125,7 @@ namespace PRIVARA.ViewModels.SortFilter.Data
             }
 
             var copy = CopyFilter(item, newLabel);
-            copy.Status = RecordStatus.Persisted;
+            copy.Status = RecordStatus.Clean;
             SaveFilter(copy);
             copy.FilterId = copy.C_ListFilterId;
             return CreateSavedItem(copy);
@@ -375,7 +375,7 @@ namespace PRIVARA.ViewModels.SortFilter.Data
             {
                 C_ListColumnsId = source.C_ListColumnsId,
                 FilterValue = string.Empty,
-                Status = RecordStatus.Persisted
+                Status = RecordStatus.Clean
             };
 
             // Date and second boolean sources store the .NET type name as the column type; every
@@ -394,7 +394,7 @@ namespace PRIVARA.ViewModels.SortFilter.Data
             }
 
             parent.filterFields.Add(filterField);
-            parent.Status = RecordStatus.Dirty;
+            parent.Status = RecordStatus.Change;
 
             // Fields from the group labelled "ID Codes" are flagged for the view model. New fields
             // sit one indentation deeper than their parent group.
@@ -445,7 +445,7 @@ namespace PRIVARA.ViewModels.SortFilter.Data
             {
                 C_ListColumnsId = source.C_ListColumnsId,
                 FilterValue = string.Empty,
-                Status = RecordStatus.Persisted
+                Status = RecordStatus.Clean
             };
 
             switch (source.SourceId)
@@ -472,7 +472,7 @@ namespace PRIVARA.ViewModels.SortFilter.Data
                 parent.filterFields.Insert(index, filterField);
             }
 
-            parent.Status = RecordStatus.Dirty;
+            parent.Status = RecordStatus.Change;
 
             return new FilterFieldViewModel(filterField, source, group?.Label == "ID Codes") { Indentation = parentGroup.Indentation + 1 };
         }
@@ -495,7 +495,7 @@ namespace PRIVARA.ViewModels.SortFilter.Data
                 FilterType = FilterTypeEnum.FilterAny,
                 filterFields = new phdBaseListCl<FilterFieldsStruc>(),
                 subGroups = new phdBaseListCl<FilterGroupStruc>(),
-                Status = RecordStatus.Persisted
+                Status = RecordStatus.Clean
             };
 
             parent.filterGroups.Add(model);
@@ -549,14 +549,14 @@ namespace PRIVARA.ViewModels.SortFilter.Data
                 oldParent.subGroups.Remove(model);
             }
 
-            oldParent.Status = RecordStatus.Dirty;
+            oldParent.Status = RecordStatus.Change;
 
             // The new parent's group Id is recorded on the moved group so the parent link survives
             // saving.
             model.ParentGroupId = parent.FilterGroupId;
-            model.Status = RecordStatus.Dirty;
+            model.Status = RecordStatus.Change;
 
-            parent.Status = RecordStatus.Dirty;
+            parent.Status = RecordStatus.Change;
 
             // An out-of-range index, including a negative one, appends the group at the end.
             if (index < 0 || index >= parent.subGroups.Count)
@@ -598,13 +598,13 @@ namespace PRIVARA.ViewModels.SortFilter.Data
                 oldParent.subGroups.Remove(model);
             }
 
-            oldParent.Status = RecordStatus.Dirty;
+            oldParent.Status = RecordStatus.Change;
 
             // Groups placed directly on the filter have no parent group, recorded as Id 0.
             model.ParentGroupId = 0;
-            model.Status = RecordStatus.Dirty;
+            model.Status = RecordStatus.Change;
 
-            parent.Status = RecordStatus.Dirty;
+            parent.Status = RecordStatus.Change;
 
             if (index < 0 || index >= parent.filterGroups.Count)
             {
@@ -647,12 +647,12 @@ namespace PRIVARA.ViewModels.SortFilter.Data
                 oldParent.filterGroups.Remove(model);
             }
 
-            oldParent.Status = RecordStatus.Dirty;
+            oldParent.Status = RecordStatus.Change;
 
             model.ParentGroupId = parent.FilterGroupId;
-            model.Status = RecordStatus.Dirty;
+            model.Status = RecordStatus.Change;
 
-            parent.Status = RecordStatus.Dirty;
+            parent.Status = RecordStatus.Change;
 
             if (index < 0 || index >= parent.subGroups.Count)
             {
@@ -705,12 +705,12 @@ namespace PRIVARA.ViewModels.SortFilter.Data
                 oldParent.filterGroups.Remove(model);
             }
 
-            oldParent.Status = RecordStatus.Dirty;
+            oldParent.Status = RecordStatus.Change;
 
             model.ParentGroupId = 0;
-            model.Status = RecordStatus.Dirty;
+            model.Status = RecordStatus.Change;
 
-            parent.Status = RecordStatus.Dirty;
+            parent.Status = RecordStatus.Change;
 
             if (index < 0 || index >= parent.filterGroups.Count)
             {
@@ -754,7 +754,7 @@ namespace PRIVARA.ViewModels.SortFilter.Data
                 oldParent.filterFields.Remove(model);
             }
 
-            model.Status = RecordStatus.Dirty;
+            model.Status = RecordStatus.Change;
 
             // ReSharper disable once InvertIf
             if (insertIndex < 0 || insertIndex >= parent.filterFields.Count)
@@ -766,7 +766,7 @@ namespace PRIVARA.ViewModels.SortFilter.Data
                 parent.filterFields.Insert(insertIndex, model);
             }
 
-            parent.Status = RecordStatus.Dirty;
+            parent.Status = RecordStatus.Change;
         }
 
         /// <summary>
@@ -790,7 +790,7 @@ namespace PRIVARA.ViewModels.SortFilter.Data
             group.Model.filterFields.Clear();
             // ReSharper disable once PossibleNullReferenceException
             parentGroup.Model.subGroups.Remove(group.Model);
-            parentGroup.Model.Status = RecordStatus.Dirty;
+            parentGroup.Model.Status = RecordStatus.Change;
         }
 
         /// <summary>
@@ -811,7 +811,7 @@ namespace PRIVARA.ViewModels.SortFilter.Data
             group.Model.subGroups.Clear();
             group.Model.filterFields.Clear();
             filter.Model.filterGroups.Remove(group.Model);
-            filter.Model.Status = RecordStatus.Dirty;
+            filter.Model.Status = RecordStatus.Change;
         }
 
         /// <summary>
@@ -830,7 +830,7 @@ namespace PRIVARA.ViewModels.SortFilter.Data
             }
 
             parentGroup.Model.filterFields.Remove(field.Model);
-            parentGroup.Model.Status = RecordStatus.Dirty;
+            parentGroup.Model.Status = RecordStatus.Change;
         }
 
         /// <summary>
@@ -855,14 +855,14 @@ namespace PRIVARA.ViewModels.SortFilter.Data
             var groupModel = filter.Model.filterGroups[1];
             groupModel.subGroups.Clear();
             groupModel.filterFields.Clear();
-            groupModel.Status = RecordStatus.Dirty;
+            groupModel.Status = RecordStatus.Change;
             // ReSharper disable once PossibleNullReferenceException   - we have checked the count of groups in the model
             for (int i = model.filterGroups.Count - 1, end = 2; i >= end; i--)
             {
                 model.filterGroups.RemoveAt(i);
             }
 
-            filter.Model.Status = RecordStatus.Dirty;
+            filter.Model.Status = RecordStatus.Change;
         }
 
         /// <summary>
@@ -1062,14 +1062,14 @@ namespace PRIVARA.ViewModels.SortFilter.Data
                     FilterType = FilterTypeEnum.FilterAny,
                     filterFields = new phdBaseListCl<FilterFieldsStruc>(),
                     subGroups = new phdBaseListCl<FilterGroupStruc>(),
-                    Status = RecordStatus.Persisted
+                    Status = RecordStatus.Clean
                 },
                 new FilterGroupStruc
                 {
                     FilterType = FilterTypeEnum.FilterAny,
                     filterFields = new phdBaseListCl<FilterFieldsStruc>(),
                     subGroups = new phdBaseListCl<FilterGroupStruc>(),
-                    Status = RecordStatus.Persisted
+                    Status = RecordStatus.Clean
                 }
             };
 

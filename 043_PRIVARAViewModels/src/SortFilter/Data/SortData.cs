@@ -95,7 +95,7 @@ namespace PRIVARA.ViewModels.SortFilter.Data
                 UserId = CurrentUserClass.Instance.CurrentUserId,
                 ProtectionLevel = ProtectionLevels.Everyone,
                 Description = string.Empty,
-                Status = RecordStatus.New
+                Status = RecordStatus.Insert
             };
 
             // A freshly built struct sets no sort fields here, so this block only runs if the
@@ -122,7 +122,7 @@ namespace PRIVARA.ViewModels.SortFilter.Data
             var copy = CopySort(sort, newLabel);
             // Marked New after copying so the save inserts a record instead of updating the
             // source.
-            copy.Status = RecordStatus.New;
+            copy.Status = RecordStatus.Insert;
 
             SaveSort(copy);
             return CreateSavedItem(copy);
@@ -280,8 +280,8 @@ namespace PRIVARA.ViewModels.SortFilter.Data
                 parent.SubTotalFields.Insert(index, subTotal);
             }
 
-            sort.Status = RecordStatus.Proposed;
-            parent.Status = RecordStatus.Proposed;
+            sort.Status = RecordStatus.Clean;
+            parent.Status = RecordStatus.Clean;
             return new SortSubTotalViewModel(subTotal);
         }
 
@@ -328,8 +328,8 @@ namespace PRIVARA.ViewModels.SortFilter.Data
                 sort.sortFields.Insert(index, topLevel);
             }
 
-            parent.Status = RecordStatus.Proposed;
-            sort.Status = RecordStatus.Proposed;
+            parent.Status = RecordStatus.Clean;
+            sort.Status = RecordStatus.Clean;
 
             return new SortAttributeViewModel(topLevel);
         }
@@ -363,7 +363,7 @@ namespace PRIVARA.ViewModels.SortFilter.Data
                 sort.sortFields.Insert(index, attribute);
             }
 
-            sort.Status = RecordStatus.Proposed;
+            sort.Status = RecordStatus.Clean;
 
             return new SortAttributeViewModel(attribute);
         }
@@ -396,7 +396,7 @@ namespace PRIVARA.ViewModels.SortFilter.Data
                 attribute.SubTotalFields.Insert(index, subTotal);
             }
 
-            attribute.Status = RecordStatus.Proposed;
+            attribute.Status = RecordStatus.Clean;
 
             return new SortSubTotalViewModel(subTotal);
         }
@@ -451,8 +451,8 @@ namespace PRIVARA.ViewModels.SortFilter.Data
                 editor.sortFields.Insert(insertIndex, model);
             }
 
-            editor.Status = RecordStatus.Proposed;
-            model.Status = RecordStatus.Proposed;
+            editor.Status = RecordStatus.Clean;
+            model.Status = RecordStatus.Clean;
         }
 
         public void MoveSubTotalToParentAttribute(SortSubTotalViewModel subTotal, SortAttributeViewModel originalParent, SortAttributeViewModel newParent, int index = -1)
@@ -495,8 +495,8 @@ namespace PRIVARA.ViewModels.SortFilter.Data
 
             // link it to new parent
             model.C_ListSortFieldsId = newParent.SortFieldId;
-            model.Status = RecordStatus.Proposed;
-            original.Status = RecordStatus.Proposed;
+            model.Status = RecordStatus.Clean;
+            original.Status = RecordStatus.Clean;
 
             // add it to the new list
             if (index < 0 || index >= parent.SubTotalFields.Count)
@@ -508,7 +508,7 @@ namespace PRIVARA.ViewModels.SortFilter.Data
                 parent.SubTotalFields.Insert(index, model);
             }
 
-            parent.Status = RecordStatus.Proposed;
+            parent.Status = RecordStatus.Clean;
         }
 
         public void DeleteAttribute(SortAttributeViewModel attribute, SortEditorViewModel parent)
@@ -531,7 +531,7 @@ namespace PRIVARA.ViewModels.SortFilter.Data
             }
 
             // record has changed
-            model.Status = RecordStatus.Proposed;
+            model.Status = RecordStatus.Clean;
         }
 
         public void DeleteSubTotal(SortSubTotalViewModel subTotal, SortAttributeViewModel parent)
@@ -554,7 +554,7 @@ namespace PRIVARA.ViewModels.SortFilter.Data
             }
 
             // record has changed
-            model.Status = RecordStatus.Proposed;
+            model.Status = RecordStatus.Clean;
         }
 
         /// <summary>
@@ -677,7 +677,7 @@ namespace PRIVARA.ViewModels.SortFilter.Data
                 C_ListSortFieldsId = parentId,
                 C_ListSubTotalId = -1,
                 C_ListColumnsId = field.ColumnId,
-                Status = RecordStatus.New
+                Status = RecordStatus.Insert
             };
         }
 
@@ -704,7 +704,7 @@ namespace PRIVARA.ViewModels.SortFilter.Data
                 Place = false,
                 SortDir = PhdSortDirEnum.Ascending,
                 SubTotalFields = new phdBaseListCl<SubTotalStruc>(),
-                Status = RecordStatus.New
+                Status = RecordStatus.Insert
             };
         }
 
@@ -725,7 +725,7 @@ namespace PRIVARA.ViewModels.SortFilter.Data
                 Place = false,
                 SortDir = PhdSortDirEnum.Descending,
                 SubTotalFields = new phdBaseListCl<SubTotalStruc>(),
-                Status = RecordStatus.New
+                Status = RecordStatus.Insert
             };
         }
 
@@ -742,7 +742,7 @@ namespace PRIVARA.ViewModels.SortFilter.Data
                 C_ListSortFieldsId = sortFieldId,
                 C_ListSubTotalId = -1,
                 C_ListColumnsId = field.Id,
-                Status = RecordStatus.New
+                Status = RecordStatus.Insert
             };
         }
     }

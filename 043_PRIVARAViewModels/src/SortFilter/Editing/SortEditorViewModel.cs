@@ -253,7 +253,7 @@ namespace PRIVARA.ViewModels.SortFilter.Editing
 
 		protected override void SetDirty()
 		{
-			Model.Status = RecordStatus.Modified;
+			Model.Status = RecordStatus.Change;
 			base.SetDirty();
 		}
 
@@ -536,7 +536,7 @@ namespace PRIVARA.ViewModels.SortFilter.Editing
 					foreach (SortAttributeViewModel attribute in e.OldItems)
 					{
 						attribute.PropertyChanged -= OnAttributePropertyChanged;
-						attribute.Model.Status = RecordStatus.Deleted;
+						attribute.Model.Status = RecordStatus.Delete;
 						attribute.Dispose();
 					}
 				}
@@ -547,7 +547,7 @@ namespace PRIVARA.ViewModels.SortFilter.Editing
 				foreach (SortAttributeViewModel attribute in e.NewItems)
 				{
 					attribute.PropertyChanged += OnAttributePropertyChanged;
-					attribute.Model.Status = RecordStatus.New;
+					attribute.Model.Status = RecordStatus.Insert;
 				}
 			}
 

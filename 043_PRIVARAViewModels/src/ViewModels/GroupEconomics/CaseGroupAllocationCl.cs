@@ -24,7 +24,7 @@ namespace PRIVARA.ViewModels.ViewModels.GroupEconomics
                 _workStruc.scenarioId = value;
                 // Every real change marks the row CHANGED, and through the Dirty override marks
                 // the current case as well.
-                Dirty        = RecordStatus.CHANGED;
+                Dirty        = RecordStatus.Change;
                 RaisePropertyChanged(nameof(ScenarioId));
             }
         }
@@ -40,7 +40,7 @@ namespace PRIVARA.ViewModels.ViewModels.GroupEconomics
                 }
 
                 _workStruc.caseId = value;
-                Dirty        = RecordStatus.CHANGED;
+                Dirty        = RecordStatus.Change;
                 RaisePropertyChanged(nameof(CaseId));
             }
         }
@@ -56,7 +56,7 @@ namespace PRIVARA.ViewModels.ViewModels.GroupEconomics
                 }
 
                 _workStruc.rsvCatSortNumber = value;
-                Dirty        = RecordStatus.CHANGED;
+                Dirty        = RecordStatus.Change;
                 RaisePropertyChanged(nameof(RsvCatSortNumber));
             }
         }
@@ -72,7 +72,7 @@ namespace PRIVARA.ViewModels.ViewModels.GroupEconomics
                 }
 
                 _workStruc.subcatLabel = value;
-                Dirty        = RecordStatus.CHANGED;
+                Dirty        = RecordStatus.Change;
                 RaisePropertyChanged(nameof(SubcatLabel));
             }
         }
@@ -88,7 +88,7 @@ namespace PRIVARA.ViewModels.ViewModels.GroupEconomics
                 }
 
                 _workStruc.isOn = value;
-                Dirty        = RecordStatus.CHANGED;
+                Dirty        = RecordStatus.Change;
                 RaisePropertyChanged(nameof(IsOn));
             }
         }
@@ -129,8 +129,8 @@ namespace PRIVARA.ViewModels.ViewModels.GroupEconomics
                 base.Dirty = value;
                 // Only CHANGED is passed on to the current case; other states leave the case as it
                 // is.
-                if(base.Dirty == RecordStatus.CHANGED)
-                    CaseList.CurrentCaseCl.Instance.Dirty = RecordStatus.CHANGED;
+                if(base.Dirty == RecordStatus.Change)
+                    CaseList.CurrentCaseCl.Instance.Dirty = RecordStatus.Change;
             }
         }
 

@@ -572,7 +572,7 @@ namespace PRIVARA.PhdSql.Tables.Base
         rowAction = (RecordStatus)(dt.Rows[ind].Field<int>(actionPos));
 
         if (rowAction == RecordStatus.Insert ||
-            rowAction == RecordStatus.Update)
+            rowAction == RecordStatus.Change)
         {
           if (dt.Rows[ind].Field<bool>(linkedPos))
           {

@@ -318,7 +318,7 @@ namespace PRIVARA.Graphics.AutofitOptions
 
                 if (anyChanges)
                 {
-                    _savedData.Status = saveAsNew ? RecordStatus.New : RecordStatus.Updated;
+                    _savedData.Status = saveAsNew ? RecordStatus.Insert : RecordStatus.Change;
                     _autofitData.WriteAutofitValues(_savedData);
                 }
             }

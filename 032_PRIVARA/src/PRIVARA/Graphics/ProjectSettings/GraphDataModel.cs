@@ -295,7 +295,7 @@ namespace PRIVARA.Graphics.ProjectSettings
                 for (var count = 0; count < dalGraphScenarioList.Count; count++)
                 {
                     // deleted records for this scenario/qualifier, skip it
-                    if (dalGraphScenarioList[count].Status == RecordStatus.DeletedFromDataBase)
+                    if (dalGraphScenarioList[count].Status == RecordStatus.Delete)
                     {
                         continue;
                     }
@@ -332,9 +332,9 @@ namespace PRIVARA.Graphics.ProjectSettings
                             row.CorpQualifierId = 0;
                             row.CorpScenarioId = GraphManager.ActiveScenario;
 
-                            if (row.Status != RecordStatus.NewToDataBase)
+                            if (row.Status != RecordStatus.Insert)
                             {
-                                row.Status = RecordStatus.UpdateDataBase;
+                                row.Status = RecordStatus.Change;
                             }
 
                             // GraphScenarioStruc is a struct, so the edited copy has to be written
@@ -516,7 +516,7 @@ namespace PRIVARA.Graphics.ProjectSettings
                     }
                 }
 
-                titles.Status = RecordStatus.NewToDataBase;
+                titles.Status = RecordStatus.Insert;
                 list.Add(titles);
             }
         }
@@ -554,7 +554,7 @@ namespace PRIVARA.Graphics.ProjectSettings
                         var graphComment = data.GetDalData();
                         // A note that has not been inserted yet stays NewToDataBase, so the save
                         // still inserts it.
-                        graphComment.Status = comments[i].Status == RecordStatus.NewToDataBase ? RecordStatus.NewToDataBase : RecordStatus.UpdateDataBase;
+                        graphComment.Status = comments[i].Status == RecordStatus.Insert ? RecordStatus.Insert : RecordStatus.Change;
                         comments[i] = graphComment;
                         comments.ListDirty = true;
                         saved = true;
@@ -577,7 +577,7 @@ namespace PRIVARA.Graphics.ProjectSettings
                     var dalData = data.GetDalData();
                     dalData.GraphCommentId = newId;
                     dalData.GraphId = GraphId;
-                    dalData.Status = RecordStatus.NewToDataBase;
+                    dalData.Status = RecordStatus.Insert;
                     dalData.CaseId = CaseData.CaseId;
                     comments.Add(dalData);
                     comments.ListDirty = true;
@@ -605,7 +605,7 @@ namespace PRIVARA.Graphics.ProjectSettings
                     if (comments[i].GraphId != GraphId) continue;
                     if (comments[i].GraphCommentId != noteId) continue;
 
-                    comment.Status = RecordStatus.DeletedFromDataBase;
+                    comment.Status = RecordStatus.Delete;
                     // The comment is a struct copy, so the deleted status takes effect only once
                     // it is written back into the list.
                     comments[i] = comment;
@@ -647,9 +647,9 @@ namespace PRIVARA.Graphics.ProjectSettings
                     {
                         // Only an untouched record becomes an update. New or deleted status is
                         // left as it is.
-                        if (_graphDefinitionData.Status == RecordStatus.StatusUnknown)
+                        if (_graphDefinitionData.Status == RecordStatus.Clean)
                         {
-                            _graphDefinitionData.Status = RecordStatus.UpdateDataBase;
+                            _graphDefinitionData.Status = RecordStatus.Change;
                         }
 
                         CaseData.Graphs.ListDirty = true;
@@ -684,9 +684,9 @@ namespace PRIVARA.Graphics.ProjectSettings
                 if (_graphDefinitionData.BiggieOn != value)
                 {
                     _graphDefinitionData.BiggieOn = value;
-                    if (_graphDefinitionData.Status == RecordStatus.StatusUnknown)
+                    if (_graphDefinitionData.Status == RecordStatus.Clean)
                     {
-                        _graphDefinitionData.Status = RecordStatus.UpdateDataBase;
+                        _graphDefinitionData.Status = RecordStatus.Change;
                     }
                 }
             }
@@ -700,9 +700,9 @@ namespace PRIVARA.Graphics.ProjectSettings
                 if (_graphDefinitionData.GraphOrder != value)
                 {
                     _graphDefinitionData.GraphOrder = value;
-                    if (_graphDefinitionData.Status == RecordStatus.StatusUnknown)
+                    if (_graphDefinitionData.Status == RecordStatus.Clean)
                     {
-                        _graphDefinitionData.Status = RecordStatus.UpdateDataBase;
+                        _graphDefinitionData.Status = RecordStatus.Change;
                     }
                 }
             }
@@ -718,9 +718,9 @@ namespace PRIVARA.Graphics.ProjectSettings
                 if (_graphDefinitionData.GraphTemplateId != value)
                 {
                     _graphDefinitionData.GraphTemplateId = value;
-                    if (_graphDefinitionData.Status == RecordStatus.StatusUnknown)
+                    if (_graphDefinitionData.Status == RecordStatus.Clean)
                     {
-                        _graphDefinitionData.Status = RecordStatus.UpdateDataBase;
+                        _graphDefinitionData.Status = RecordStatus.Change;
                     }
                 }
             }
@@ -734,9 +734,9 @@ namespace PRIVARA.Graphics.ProjectSettings
                 if (_graphDefinitionData.TemplateVersion != value)
                 {
                     _graphDefinitionData.TemplateVersion = value;
-                    if (_graphDefinitionData.Status == RecordStatus.StatusUnknown)
+                    if (_graphDefinitionData.Status == RecordStatus.Clean)
                     {
-                        _graphDefinitionData.Status = RecordStatus.UpdateDataBase;
+                        _graphDefinitionData.Status = RecordStatus.Change;
                     }
                 }
             }
@@ -750,9 +750,9 @@ namespace PRIVARA.Graphics.ProjectSettings
                 if (_graphDefinitionData.Label != value)
                 {
                     _graphDefinitionData.Label = value;
-                    if (_graphDefinitionData.Status == RecordStatus.StatusUnknown)
+                    if (_graphDefinitionData.Status == RecordStatus.Clean)
                     {
-                        _graphDefinitionData.Status = RecordStatus.UpdateDataBase;
+                        _graphDefinitionData.Status = RecordStatus.Change;
                     }
                 }
             }
@@ -766,9 +766,9 @@ namespace PRIVARA.Graphics.ProjectSettings
                 if (_graphDefinitionData.NumLogCycles != value)
                 {
                     _graphDefinitionData.NumLogCycles = value;
-                    if (_graphDefinitionData.Status == RecordStatus.StatusUnknown)
+                    if (_graphDefinitionData.Status == RecordStatus.Clean)
                     {
-                        _graphDefinitionData.Status = RecordStatus.UpdateDataBase;
+                        _graphDefinitionData.Status = RecordStatus.Change;
                     }
                 }
             }
@@ -781,9 +781,9 @@ namespace PRIVARA.Graphics.ProjectSettings
                 if (_graphDefinitionData.GraphBitMapId != value)
                 {
                     _graphDefinitionData.GraphBitMapId = value;
-                    if (_graphDefinitionData.Status == RecordStatus.StatusUnknown)
+                    if (_graphDefinitionData.Status == RecordStatus.Clean)
                     {
-                        _graphDefinitionData.Status = RecordStatus.UpdateDataBase;
+                        _graphDefinitionData.Status = RecordStatus.Change;
                     }
                 }
             }
@@ -797,9 +797,9 @@ namespace PRIVARA.Graphics.ProjectSettings
                 if (_graphDefinitionData.GraphStartColor != value)
                 {
                     _graphDefinitionData.GraphStartColor = value;
-                    if (_graphDefinitionData.Status == RecordStatus.StatusUnknown)
+                    if (_graphDefinitionData.Status == RecordStatus.Clean)
                     {
-                        _graphDefinitionData.Status = RecordStatus.UpdateDataBase;
+                        _graphDefinitionData.Status = RecordStatus.Change;
                     }
                 }
             }
@@ -813,9 +813,9 @@ namespace PRIVARA.Graphics.ProjectSettings
                 if (_graphDefinitionData.GraphEndColor != value)
                 {
                     _graphDefinitionData.GraphEndColor = value;
-                    if (_graphDefinitionData.Status == RecordStatus.StatusUnknown)
+                    if (_graphDefinitionData.Status == RecordStatus.Clean)
                     {
-                        _graphDefinitionData.Status = RecordStatus.UpdateDataBase;
+                        _graphDefinitionData.Status = RecordStatus.Change;
                     }
                 }
             }
@@ -829,9 +829,9 @@ namespace PRIVARA.Graphics.ProjectSettings
                 if (_graphDefinitionData.GridColor != value)
                 {
                     _graphDefinitionData.GridColor = value;
-                    if (_graphDefinitionData.Status == RecordStatus.StatusUnknown)
+                    if (_graphDefinitionData.Status == RecordStatus.Clean)
                     {
-                        _graphDefinitionData.Status = RecordStatus.UpdateDataBase;
+                        _graphDefinitionData.Status = RecordStatus.Change;
                     }
                 }
             }
@@ -846,9 +846,9 @@ namespace PRIVARA.Graphics.ProjectSettings
                 if (Utils.NumberNotEquals(_graphDefinitionData.GraphOpacity, value))
                 {
                     _graphDefinitionData.GraphOpacity = value;
-                    if (_graphDefinitionData.Status == RecordStatus.StatusUnknown)
+                    if (_graphDefinitionData.Status == RecordStatus.Clean)
                     {
-                        _graphDefinitionData.Status = RecordStatus.UpdateDataBase;
+                        _graphDefinitionData.Status = RecordStatus.Change;
                     }
                 }
             }
@@ -862,9 +862,9 @@ namespace PRIVARA.Graphics.ProjectSettings
                 if (_graphDefinitionData.GraphAlign != value)
                 {
                     _graphDefinitionData.GraphAlign = value;
-                    if (_graphDefinitionData.Status == RecordStatus.StatusUnknown)
+                    if (_graphDefinitionData.Status == RecordStatus.Clean)
                     {
-                        _graphDefinitionData.Status = RecordStatus.UpdateDataBase;
+                        _graphDefinitionData.Status = RecordStatus.Change;
                     }
                 }
             }
@@ -879,9 +879,9 @@ namespace PRIVARA.Graphics.ProjectSettings
                 if (_graphDefinitionData.PointSize != onlyPointSize)
                 {
                     _graphDefinitionData.PointSize = onlyPointSize;
-                    if (_graphDefinitionData.Status == RecordStatus.StatusUnknown)
+                    if (_graphDefinitionData.Status == RecordStatus.Clean)
                     {
-                        _graphDefinitionData.Status = RecordStatus.UpdateDataBase;
+                        _graphDefinitionData.Status = RecordStatus.Change;
                     }
                 }
             }
@@ -895,9 +895,9 @@ namespace PRIVARA.Graphics.ProjectSettings
                 if (_graphDefinitionData.ComVsize != value)
                 {
                     _graphDefinitionData.ComVsize = value;
-                    if (_graphDefinitionData.Status == RecordStatus.StatusUnknown)
+                    if (_graphDefinitionData.Status == RecordStatus.Clean)
                     {
-                        _graphDefinitionData.Status = RecordStatus.UpdateDataBase;
+                        _graphDefinitionData.Status = RecordStatus.Change;
                     }
                 }
             }
@@ -911,9 +911,9 @@ namespace PRIVARA.Graphics.ProjectSettings
                 if (_graphDefinitionData.ComPsize != value)
                 {
                     _graphDefinitionData.ComPsize = value;
-                    if (_graphDefinitionData.Status == RecordStatus.StatusUnknown)
+                    if (_graphDefinitionData.Status == RecordStatus.Clean)
                     {
-                        _graphDefinitionData.Status = RecordStatus.UpdateDataBase;
+                        _graphDefinitionData.Status = RecordStatus.Change;
                     }
                 }
             }
@@ -954,9 +954,9 @@ namespace PRIVARA.Graphics.ProjectSettings
                 if (_graphDefinitionData.GraphType != intValue)
                 {
                     _graphDefinitionData.GraphType = intValue;
-                    if (_graphDefinitionData.Status == RecordStatus.StatusUnknown)
+                    if (_graphDefinitionData.Status == RecordStatus.Clean)
                     {
-                        _graphDefinitionData.Status = RecordStatus.UpdateDataBase;
+                        _graphDefinitionData.Status = RecordStatus.Change;
                     }
                 }
             }
@@ -985,9 +985,9 @@ namespace PRIVARA.Graphics.ProjectSettings
                 if (_graphDefinitionData.BaseUnit != value)
                 {
                     _graphDefinitionData.BaseUnit = value;
-                    if (_graphDefinitionData.Status == RecordStatus.StatusUnknown)
+                    if (_graphDefinitionData.Status == RecordStatus.Clean)
                     {
-                        _graphDefinitionData.Status = RecordStatus.UpdateDataBase;
+                        _graphDefinitionData.Status = RecordStatus.Change;
                     }
                 }
             }
@@ -1002,9 +1002,9 @@ namespace PRIVARA.Graphics.ProjectSettings
                 if (_graphDefinitionData.DailyVolumeIndex != value)
                 {
                     _graphDefinitionData.DailyVolumeIndex = value;
-                    if (_graphDefinitionData.Status == RecordStatus.StatusUnknown)
+                    if (_graphDefinitionData.Status == RecordStatus.Clean)
                     {
-                        _graphDefinitionData.Status = RecordStatus.UpdateDataBase;
+                        _graphDefinitionData.Status = RecordStatus.Change;
                     }
                 }
             }
@@ -1018,9 +1018,9 @@ namespace PRIVARA.Graphics.ProjectSettings
                 if (_graphDefinitionData.RCXProd != value)
                 {
                     _graphDefinitionData.RCXProd = value;
-                    if (_graphDefinitionData.Status == RecordStatus.StatusUnknown)
+                    if (_graphDefinitionData.Status == RecordStatus.Clean)
                     {
-                        _graphDefinitionData.Status = RecordStatus.UpdateDataBase;
+                        _graphDefinitionData.Status = RecordStatus.Change;
                     }
                 }
             }
@@ -1033,9 +1033,9 @@ namespace PRIVARA.Graphics.ProjectSettings
                 if (Utils.NumberNotEquals(_graphDefinitionData.RCXMin, value))
                 {
                     _graphDefinitionData.RCXMin = value;
-                    if (_graphDefinitionData.Status == RecordStatus.StatusUnknown)
+                    if (_graphDefinitionData.Status == RecordStatus.Clean)
                     {
-                        _graphDefinitionData.Status = RecordStatus.UpdateDataBase;
+                        _graphDefinitionData.Status = RecordStatus.Change;
                     }
                 }
             }
@@ -1048,9 +1048,9 @@ namespace PRIVARA.Graphics.ProjectSettings
                 if (Utils.NumberNotEquals(_graphDefinitionData.RCXMax, value))
                 {
                     _graphDefinitionData.RCXMax = value;
-                    if (_graphDefinitionData.Status == RecordStatus.StatusUnknown)
+                    if (_graphDefinitionData.Status == RecordStatus.Clean)
                     {
-                        _graphDefinitionData.Status = RecordStatus.UpdateDataBase;
+                        _graphDefinitionData.Status = RecordStatus.Change;
                     }
                 }
             }
@@ -1067,9 +1067,9 @@ namespace PRIVARA.Graphics.ProjectSettings
                 if (_graphDefinitionData.RTNumberYears != value)
                 {
                     _graphDefinitionData.RTNumberYears = value;
-                    if (_graphDefinitionData.Status == RecordStatus.StatusUnknown)
+                    if (_graphDefinitionData.Status == RecordStatus.Clean)
                     {
-                        _graphDefinitionData.Status = RecordStatus.UpdateDataBase;
+                        _graphDefinitionData.Status = RecordStatus.Change;
                     }
                 }
             }
@@ -1082,9 +1082,9 @@ namespace PRIVARA.Graphics.ProjectSettings
                 if (_graphDefinitionData.RTStartYear != value)
                 {
                     _graphDefinitionData.RTStartYear = value;
-                    if (_graphDefinitionData.Status == RecordStatus.StatusUnknown)
+                    if (_graphDefinitionData.Status == RecordStatus.Clean)
                     {
-                        _graphDefinitionData.Status = RecordStatus.UpdateDataBase;
+                        _graphDefinitionData.Status = RecordStatus.Change;
                     }
                 }
             }
@@ -1223,9 +1223,9 @@ namespace PRIVARA.Graphics.ProjectSettings
                 if (_graphDefinitionData.RtAxisStyle != value)
                 {
                     _graphDefinitionData.RtAxisStyle = value;
-                    if (_graphDefinitionData.Status == RecordStatus.StatusUnknown)
+                    if (_graphDefinitionData.Status == RecordStatus.Clean)
                     {
-                        _graphDefinitionData.Status = RecordStatus.UpdateDataBase;
+                        _graphDefinitionData.Status = RecordStatus.Change;
                     }
                 }
             }
@@ -1239,9 +1239,9 @@ namespace PRIVARA.Graphics.ProjectSettings
                 if (_graphDefinitionData.XLogCycles != value)
                 {
                     _graphDefinitionData.XLogCycles = value;
-                    if (_graphDefinitionData.Status == RecordStatus.StatusUnknown)
+                    if (_graphDefinitionData.Status == RecordStatus.Clean)
                     {
-                        _graphDefinitionData.Status = RecordStatus.UpdateDataBase;
+                        _graphDefinitionData.Status = RecordStatus.Change;
                     }
                 }
             }
@@ -1255,9 +1255,9 @@ namespace PRIVARA.Graphics.ProjectSettings
                 if (_graphDefinitionData.ShowIncrRecomp != value)
                 {
                     _graphDefinitionData.ShowIncrRecomp = value;
-                    if (_graphDefinitionData.Status == RecordStatus.StatusUnknown)
+                    if (_graphDefinitionData.Status == RecordStatus.Clean)
                     {
-                        _graphDefinitionData.Status = RecordStatus.UpdateDataBase;
+                        _graphDefinitionData.Status = RecordStatus.Change;
                     }
                 }
             }
@@ -1374,9 +1374,9 @@ namespace PRIVARA.Graphics.ProjectSettings
                     {
                         // NewToDataBase is preserved so that a product that has not been inserted
                         // yet is not sent as an update.
-                        if (product.Status != RecordStatus.NewToDataBase)
+                        if (product.Status != RecordStatus.Insert)
                         {
-                            product.Status = RecordStatus.UpdateDataBase;
+                            product.Status = RecordStatus.Change;
                         }
 
                         dalGraphProductList[index] = product;
@@ -1427,12 +1427,12 @@ namespace PRIVARA.Graphics.ProjectSettings
                     var index = dalGraphProductList.IndexOf(product);
                     if (index >= 0)
                     {
-                        product.Status = RecordStatus.UpdateDataBase;
+                        product.Status = RecordStatus.Change;
                         dalGraphProductList[index] = product;
                     }
                     else
                     {
-                        product.Status = RecordStatus.NewToDataBase;
+                        product.Status = RecordStatus.Insert;
                         dalGraphProductList.Add(product);
                     }
                 }
@@ -1462,7 +1462,7 @@ namespace PRIVARA.Graphics.ProjectSettings
                     // caller's copy.
                     if (index >= 0)
                     {
-                        product.Status = RecordStatus.DeletedFromDataBase;
+                        product.Status = RecordStatus.Delete;
                         dalGraphProductList.RemoveAt(index);
                     }
                 }

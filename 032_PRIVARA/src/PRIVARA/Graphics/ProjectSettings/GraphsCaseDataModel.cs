@@ -637,13 +637,13 @@ namespace PRIVARA.Graphics.ProjectSettings
             // with update status.
             if (IsNewForecastProduct(product))
             {
-                product.Status = RecordStatus.add;
+                product.Status = RecordStatus.Insert;
                 // ForecastProducts returns the live case list here, so the add reaches the case.
                 ForecastProducts.Add(product);
             }
             else if (_currentCaseClassData != null)
             {
-                product.Status = RecordStatus.update;
+                product.Status = RecordStatus.Change;
                 _currentCaseClassData.UpdateForecastProduct(product);
             }
         }
@@ -864,7 +864,7 @@ namespace PRIVARA.Graphics.ProjectSettings
                 return null;
             // Comments marked for deletion are left out, so they are not drawn before they are
             // saved.
-            return annotations.Where(c => c.GraphId == graphId && c.Status != RecordStatus.delete).ToList();
+            return annotations.Where(c => c.GraphId == graphId && c.Status != RecordStatus.Delete).ToList();
         }
         public List<LinkedDataStruc> GetLinkedData(int graphId)
         {
@@ -1963,7 +1963,7 @@ namespace PRIVARA.Graphics.ProjectSettings
             prod.PlotDaily = false;
             prod.ProductOrder = productOrder;
             prod.TitlePosition = titlePosition;
-            prod.Status = RecordStatus.add;
+            prod.Status = RecordStatus.Insert;
             prod.YAttrib = 0;
             prod.AutoScale = GlobalConst.AUTOSCALE_UNITS;
             prod.ProdLabel = string.Empty;

@@ -775,7 +775,7 @@ namespace PRIVARA.Graphics.Projections
                             segStruc.ProdDate = lastDate;
                             segStruc.ProductValue = lastScheduledPoint.ProductValue;
                             segStruc.MonthOffset = 0;
-                            segStruc.Status = RecordStatus.Added;
+                            segStruc.Status = RecordStatus.Insert;
                             SelectedSegment.AddScheduledSegment(segStruc);
                         }
 

@@ -1065,7 +1065,7 @@ namespace PRIVARA.Graphics.Projections
 
             // A dirty case must be saved before a model is applied. Declining the prompt cancels
             // the apply entirely.
-            if (CurrentCaseCl.Instance.Dirty != RecordStatus.Unchanged)
+            if (CurrentCaseCl.Instance.Dirty != RecordStatus.Clean)
             {
                 if (DialogService.Instance.ShowMessage(
                     "The current case needs to be saved before applying a Model. Save the case before continuing?",
@@ -1093,7 +1093,7 @@ namespace PRIVARA.Graphics.Projections
 
             // The same save-first rule as ApplyGraphTemplate applies: a declined prompt opens
             // nothing.
-            if (CurrentCaseCl.Instance.Dirty != RecordStatus.Unchanged)
+            if (CurrentCaseCl.Instance.Dirty != RecordStatus.Clean)
             {
                 if (DialogService.Instance.ShowMessage(
                     "The current case needs to be saved before applying a Model. Save the case before continuing?",

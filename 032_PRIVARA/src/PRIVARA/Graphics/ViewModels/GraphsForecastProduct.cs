@@ -91,9 +91,9 @@ namespace PRIVARA.Graphics.ViewModels
 
                 // A record that is still new keeps its NewRecord status, so it is inserted later
                 // rather than updated.
-                if (ForecastData.Status != RecordStatus.NewRecord)
+                if (ForecastData.Status != RecordStatus.Insert)
                 {
-                    ForecastData.Status = RecordStatus.Modified;
+                    ForecastData.Status = RecordStatus.Change;
                 }
 
                 if (updateDal)

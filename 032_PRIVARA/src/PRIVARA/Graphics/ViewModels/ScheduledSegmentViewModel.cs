@@ -32,9 +32,9 @@ namespace PRIVARA.Graphics.ViewModels
                 if (Utils.NumberNotEquals(Data.ProductValue, value))
                 {
                     Data.ProductValue = value;
-                    if (Data.Status != RecordStatus.NewRecord && Data.Status != RecordStatus.NewButDeleted)
+                    if (Data.Status != RecordStatus.Insert && Data.Status != RecordStatus.Delete)
                     {
-                        Data.Status = RecordStatus.Modified;
+                        Data.Status = RecordStatus.Change;
                     }
                     OnPropertyChanged(nameof(ProductValue));
                     OnPropertyChanged(nameof(ScaledProductValue));
@@ -135,9 +135,9 @@ namespace PRIVARA.Graphics.ViewModels
                 if (GraphUtil.DateNotEquals(Data.ProdDate, zeroTimeDate))
                 {                 
                     Data.ProdDate = zeroTimeDate;
-                    if (Data.Status != RecordStatus.NewRecord && Data.Status != RecordStatus.NewButDeleted)
+                    if (Data.Status != RecordStatus.Insert && Data.Status != RecordStatus.Delete)
                     {
-                        Data.Status = RecordStatus.Modified;
+                        Data.Status = RecordStatus.Change;
                     }
 
                     // offset is how many months are in between this date and the parent segment. We update
@@ -211,9 +211,9 @@ namespace PRIVARA.Graphics.ViewModels
                 if (Data.MonthOffset != value)
                 {
                     Data.MonthOffset = value;
-                    if (Data.Status != RecordStatus.NewRecord && Data.Status != RecordStatus.NewButDeleted)
+                    if (Data.Status != RecordStatus.Insert && Data.Status != RecordStatus.Delete)
                     {
-                        Data.Status = RecordStatus.Modified;
+                        Data.Status = RecordStatus.Change;
                     }
                     OnPropertyChanged(nameof(MonthOffset));
                 }
@@ -225,7 +225,7 @@ namespace PRIVARA.Graphics.ViewModels
         /// </summary>
         public bool IsDirty
         {
-            get { return Data.Status != RecordStatus.NotModified; }
+            get { return Data.Status != RecordStatus.Clean; }
         }
 
         public GraphSchedSegmentInfoStruc Data { get; set; }

@@ -113,7 +113,7 @@ namespace PRIVARA.Graphics.YAxis
             }
             catch (Exception e)
             {
-                LogCl.Instance.GraphLogError(e, true, LogSubsysEnum.Yaxisdlg, LogLevelEnum.Error, 0, 0);
+                LogCl.Instance.GraphLogError(e, true, LogSubsysEnum.Graphics, LogLevelEnum.Error, 0, 0);
                 IsValid = false;
             }
         }
@@ -264,7 +264,7 @@ namespace PRIVARA.Graphics.YAxis
             }
             catch (Exception e)
             {
-                LogCl.Instance.GraphLogError(e, true, LogSubsysEnum.Yaxisdlg, LogLevelEnum.Error, 0, 0);
+                LogCl.Instance.GraphLogError(e, true, LogSubsysEnum.Graphics, LogLevelEnum.Error, 0, 0);
             }
             return true;
         }
