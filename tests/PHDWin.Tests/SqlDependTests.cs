@@ -1,0 +1,25 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+namespace PHDWin.Tests
+{
+    public class SqlDependTests
+    {
+        [Fact]
+        public void Started_WithTheWrongNumberOfArguments_EndsWithoutReachingADatabase()
+        {
+            var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sqldepend.exe");
+            var mono = System.Type.GetType("Mono.Runtime") != null;
+            var start = new ProcessStartInfo(mono ? "mono" : exe, (mono ? "\"" + exe + "\" " : "") + "/server:nowhere /database:none")
+            { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+            using (var p = Process.Start(start))
+            {
+                Assert.True(p.WaitForExit(30000));
+                Assert.True(p.ExitCode == 0, p.StandardError.ReadToEnd() + p.StandardOutput.ReadToEnd());
+                Assert.Equal(string.Empty, p.StandardError.ReadToEnd());
+            }
+        }
+    }
+}
