@@ -36,10 +36,7 @@ namespace Package
                     // The process is a console app, so its console would otherwise stay open
                     // behind the window.
                     HideConsoleWindow();
-                    BindingErrorListener.Listen();
-                    var model = new WpfWindowModel(new DeploymentExecutor(), new DatabaseNameListProvider(), new FileNamePicker());
-                    var window = new MainWindow {DataContext = model};
-                    new Application().Run(window);
+                    ShowMainWindow();
                 }
                 else
                 {
@@ -77,6 +74,14 @@ namespace Package
                 ex.ShowMsg();
                 return 1;
             }
+        }
+
+        private static void ShowMainWindow()
+        {
+            BindingErrorListener.Listen();
+            var model = new WpfWindowModel(new DeploymentExecutor(), new DatabaseNameListProvider(), new FileNamePicker());
+            var window = new MainWindow {DataContext = model};
+            new Application().Run(window);
         }
 
         private static void HideConsoleWindow()

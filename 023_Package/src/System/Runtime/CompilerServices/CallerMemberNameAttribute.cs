@@ -5,7 +5,7 @@ namespace System.Runtime.CompilerServices
     /// 4.0.
     /// </summary>
     [AttributeUsage(AttributeTargets.Parameter, AllowMultiple = false, Inherited = true)]
-    public sealed class CallerMemberNameAttribute : Attribute
+    internal sealed class CallerMemberNameAttribute : Attribute
     {
         /// <summary>
         /// Constructor for CallerMemberNameAttribute
