@@ -11,8 +11,11 @@ namespace PRIVARA.PhdSql.Framework.Dal
 	/// </summary>
 	public class AdoInstances : IComparable<AdoInstances>,IComparer<AdoInstances>
 	{
-		public IPhdAdo ado;
-		public string id;
+		/// <summary>
+		/// Each field is volatile on its own, so a reader may see a new ado with an old id.
+		/// </summary>
+		public volatile IPhdAdo ado;
+		public volatile string id;
 		public string callerName;
 
 		#region IComparable<AdoInstances> Members

@@ -305,6 +305,8 @@ namespace PRIVARA.PhdSql.Framework.Dal
 
 		void AddTableParameterByType(string tName, string typeName, DataTable dt);
 
+		void AddTableParameterByType<t>(string tName, string typeName, t dt);
+
 		void AddInputParameter<t>(string paramname, t val);
 
 		void AddInputParameter(string paramName, object val);

@@ -8,8 +8,16 @@ namespace PRIVARA.PhdSql.Framework.Dal
     /// Carries the subsystem, state, line and procedure details of a database error alongside the
     /// message.
     /// </summary>
-    public class PhdException : System.Exception
+    public class PhdDbException : System.Exception
     {
+        public PhdDbException(string message) : base(message) { }
+
+        /// <summary>
+        /// Rethrows another error under this type, keeping its message and the error itself as
+        /// the inner exception.
+        /// </summary>
+        public PhdDbException(System.Exception inner) : base(inner.Message, inner) { }
+
         public LogSubsysEnum SystemId { get; set; }
         public int State { get; set; }
         public string ResourceId { get; set; }

@@ -427,4 +427,24 @@ namespace PRIVARA.PhdSql.CreateDal
         }
         #endregion Static Methods
     }
+
+    #region Public Classes
+
+    /// <summary>
+    /// The connection count class. This class keeps track of how many clients
+    /// are using a dal instance and what connection string it is using.
+    /// </summary>
+    class connectionCount
+    {
+        /// <summary>
+        /// The connection string that accessors for this label are built with.
+        /// </summary>
+        internal PhdSqlConnStrCl connStr;
+        /// <summary>
+        /// How many callers have created an accessor under this label. It starts at 1 on first
+        /// creation.
+        /// </summary>
+        internal int    count;
+    }
+    #endregion Public Classes
 }
