@@ -1,5 +1,5 @@
 using System;
-using Ciloci.Flee;
+using Flee.PublicTypes;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -31,12 +31,12 @@ namespace PRIVARA.PhdSql.Evaluation
         {
             switch (pType)
             {
-                case PhdVariantType.PhdDoubleType:
-                    this.ParamValue.currentType = PhdVariantType.PhdDoubleType;
+                case PhdVariantType.Double:
+                    this.ParamValue.currentType = PhdVariantType.Double;
                     this.ParamValue.DoubleField = System.Convert.ToDouble(pValue);
                     break;
-                case PhdVariantType.PhdIntegerType:
-                    this.ParamValue.currentType = PhdVariantType.PhdIntegerType;
+                case PhdVariantType.Int:
+                    this.ParamValue.currentType = PhdVariantType.Int;
                     // Text that is not a whole number in Int32 range throws, for example "2.5" or
                     // "3000000000".
                     this.ParamValue.IntField = System.Convert.ToInt32(pValue);

@@ -3,8 +3,6 @@ using System.Linq;
 
 namespace PRIVARA.Common
 {
-    public enum PhdVariantType { Int, String, DateTime, Double, None }; 
-
     /// <summary>
     /// Holds one value at a time. currentType records which setter ran last, and each getter throws
     /// unless its own type is current.

@@ -11,6 +11,7 @@ using System.Security.Principal;
 
 using PRIVARA.Common;
 using PRIVARA.Constants;
+using ConnectionType = VisualQueryBuilder.Enums.ConnectionType;
 
 using VisualQueryBuilder.Enums;
 using VisualQueryBuilder.Interfaces;

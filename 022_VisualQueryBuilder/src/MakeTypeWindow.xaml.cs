@@ -8,19 +8,11 @@ using System.Windows.Input;
 using System.Data;
 using System.Data.SqlClient;
 using VisualQueryBuilder.Entities;
-using VisualQueryBuilder.Constants;
 using VisualQueryBuilder.Windows;
-using VisualQueryBuilder.Connector;
 using VisualQueryBuilder.Managers;
 using VisualQueryBuilder.Enums;
 using VisualQueryBuilder.Controls;
 using SyntaxHighlightBox;
-using VisualQueryBuilder.Connector.SQLServer;
-using VisualQueryBuilder.Connector.Access;
-using VisualQueryBuilder.Connector.Oracle;
-using VisualQueryBuilder.Connector.MySQL;
-using VisualQueryBuilder.Connector.OleDB;
-using VisualQueryBuilder.Pages;
 using System.Data.Odbc;
 
 namespace VisualQueryBuilder

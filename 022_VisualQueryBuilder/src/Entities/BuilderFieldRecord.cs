@@ -13,7 +13,7 @@ namespace VisualQueryBuilder.Entities
         public bool Output_Show { get; set; }
 
         /// <summary>
-        /// Any ClauseType other than None or Having needs an entry here, or ColName and
+        /// Any ClauseType other than Where or Having needs an entry here, or ColName and
         /// FieldExpression throw KeyNotFoundException. Each format starts with a double quote
         /// before the function name.
         /// </summary>
@@ -46,7 +46,7 @@ namespace VisualQueryBuilder.Entities
             get
             {
                 // Having counts as no aggregate, so the plain quoted column is returned.
-                if (ClauseType != ClauseType.None && ClauseType != ClauseType.Having)
+                if (ClauseType != ClauseType.Where && ClauseType != ClauseType.Having)
                 {
                     return string.Format(_aggrFuncs[ClauseType], "\"" + TableAlias + "\".\"" + _colName + "\"");
                 }
@@ -63,7 +63,7 @@ namespace VisualQueryBuilder.Entities
         {
             get
             {
-                if (ClauseType != ClauseType.None && ClauseType != ClauseType.Having)
+                if (ClauseType != ClauseType.Where && ClauseType != ClauseType.Having)
                 {
                     return string.Format(_aggrFuncs[ClauseType], "\"" + _fieldName + "\"");
                 }

@@ -1,4 +1,3 @@
-using Irony.Parsing;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -313,7 +312,7 @@ namespace VisualQueryBuilder.Managers
             {
                 // The error is shown through the dispatcher so the message is created on the UI
                 // thread even when schema loading runs on a worker thread.
-                App.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke((Action)(() =>
                 {
                     MessagesManager.Create(MessageType.Error, "An error occured while retrieving service data.", ex);
                 }));

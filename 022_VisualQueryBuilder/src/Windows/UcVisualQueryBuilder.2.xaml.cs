@@ -17,14 +17,12 @@ namespace VisualQueryBuilder.Windows
     using DesignerItems;
     using Entities;
     using Enums;
-    using Exceptions;
     using Managers;
     using Microsoft.Win32;
     using Properties;
-    using RZUpdater;
     using SqlQueryParser;
-    using TabControl;
     using PRIVARA.Constants;
+    using ConnectionType = VisualQueryBuilder.Enums.ConnectionType;
     /// <summary>
     /// Interaction logic for UcVisualQueryBuilder.xaml
     /// </summary>
@@ -682,7 +680,7 @@ namespace VisualQueryBuilder.Windows
         /// <param name="e">The <see cref="System.Windows.Input.ExecutedRoutedEventArgs"/> instance containing the event data.</param>
         private void PrintExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            ApplicationCommands.Print.Execute(null, this._dc.First());
+            ApplicationCommands.Print.Execute(null, _dc.First());
         }
         /// <summary>
         /// Handles the PrintCanExecute event of the print command.
@@ -994,7 +992,7 @@ namespace VisualQueryBuilder.Windows
         {
             // Loading is routed as ApplicationCommands.Open to the first designer canvas, which
             // handles it.
-            ApplicationCommands.Open.Execute(null, this._dc.First());
+            ApplicationCommands.Open.Execute(null, _dc.First());
         }
         /// <summary>
         /// Handles the CanExecute event of the Load Workspace command.
@@ -1033,7 +1031,7 @@ namespace VisualQueryBuilder.Windows
         private void SaveWorkspaceExecuted(object sender, ExecutedRoutedEventArgs e)
         {
             // Saving is routed as ApplicationCommands.Save to the first designer canvas.
-            ApplicationCommands.Save.Execute(null, this._dc.First());
+            ApplicationCommands.Save.Execute(null, _dc.First());
         }
         /// <summary>
         /// Handles the CanExecute event of the Save Workspace command.

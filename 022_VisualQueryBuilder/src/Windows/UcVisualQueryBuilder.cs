@@ -1,12 +1,4 @@
-using ColumnHeaderGenerator;
-using ICSharpCode.AvalonEdit;
-using ICSharpCode.AvalonEdit.Folding;
-using ICSharpCode.AvalonEdit.Highlighting;
-using ICSharpCode.AvalonEdit.Highlighting.Xshd;
-using Irony.Compiler;
-using Irony.Parsing;
 using Microsoft.Win32;
-using QueryBuilder;
 using SyntaxHighlightBox;
 using System;
 using System.Collections.Generic;
@@ -20,24 +12,12 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
-using PRIVARA.Controls;
-using PRIVARA_Models_2022_08_.Models.Constants;
-using VisualQueryBuilder.Annotations;
-using VisualQueryBuilder.Components;
 using VisualQueryBuilder.Controls;
 using VisualQueryBuilder.DesignerItems;
 using VisualQueryBuilder.Entities;
-using VisualQueryBuilder.Entities.VisualQueryBuilder.Stuff;
 using VisualQueryBuilder.Enums;
-using VisualQueryBuilder.Factories;
 using VisualQueryBuilder.Interfaces;
-using VisualQueryBuilder.Logger;
 using VisualQueryBuilder.Managers;
-using VisualQueryBuilder.Repositories;
-using VisualQueryBuilder.StructuredQL;
-using VisualQueryBuilder.StructuredQL.Lexer;
-using VisualQueryBuilder.StructuredQL.Parser;
-using VisualQueryBuilder.StructuredQL.SQLStructure;
 using VisualQueryBuilder.Wpf.Controls;
 
 namespace VisualQueryBuilder.Windows

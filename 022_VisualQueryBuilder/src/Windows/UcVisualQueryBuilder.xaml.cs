@@ -562,7 +562,7 @@ namespace VisualQueryBuilder.Windows
         {
             VisualQueryBuilder.Model.ConnectionModel connectionModel = null;
 
-            VisualQueryBuilder.Windows.ConnectionDlg dlg = new VisualQueryBuilder.Windows.ConnectionDlg();
+            VisualQueryBuilder.ConnectionDlg dlg = new VisualQueryBuilder.ConnectionDlg();
 
             Nullable<bool> result = dlg.ShowDialog();
             if (result.HasValue && result.Value)
