@@ -2,9 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
-using PHDBlackBoxLib;
-using PhdSqlLib;
 using PRIVARA.PhdSql.Framework.Dal;
+using PRIVARA.Common;
 using PRIVARA.Common.Interfaces;
 using PRIVARA.EventManager;
 using PRIVARA.Constants;
@@ -67,7 +66,7 @@ namespace PRIVARA.PHD.EcoEngine
       
       if (b)
       {
-        PRIVARA.PhdSql.CreateDal.phdSqlDalCl phdSqlDal = PRIVARA.PhdSql.CreateDal.phdSqlDalCl.CreatePhdSqlDal(false, "");
+        IPhdAdo phdSqlDal = PRIVARA.PhdSql.CreateDal.phdSqlDalCl.CreatePhdSqlDal(false, "");
         if (phdSqlDal == null)
         {
           b = false;

@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
-using PRIVARA.Common.CaseInfo;
-using PRIVARA.Common.Catalogs;
-using PRIVARA.Common.CatalogStructs;
 using PRIVARA.Common.Events;
 using PRIVARA.EventManager;
-using PRIVARA.PHD.Common.Frame;
 
 namespace PRIVARA.PHD.EcoEngine
 {
@@ -16,8 +12,8 @@ namespace PRIVARA.PHD.EcoEngine
     class EcoEvents
     {
         /// <summary>
-        /// Returns 0 for handled events, the echoed value for a ping, and -1 when the event type
-        /// has no handler.
+        /// Returns 0 for handled events, the port a PetroVisual event carries, and -1 when the
+        /// event type has no handler.
         /// </summary>
         public int Handle(EcoMessage msg, CmdProc pCmd)
         {
@@ -25,53 +21,53 @@ namespace PRIVARA.PHD.EcoEngine
             // The reply goes back on the same socket the event arrived on, and it is sent for
             // every event, including unknown ones, so the engine is never left waiting.
             EcoMessage ret = new EcoMessage(msg.m_sock);
-            ret.Cmd = (int)EcoMessage.CmdTypes.Return;
+            ret.Cmd = CmdRsp.OK;
             // The first int of every event message is the event type; each handler below then
             // reads its own fields in the exact order the engine wrote them.
-            EcoMessage.EvtTypes ev = (EcoMessage.EvtTypes)msg.GetInt();
+            int ev = msg.GetInt();
             switch (ev)
             {
-                case EcoMessage.EvtTypes.NewECL:
+                case EvtType.NewECL:
                     NewECL(msg);
                     break;
-                case EcoMessage.EvtTypes.TextMsg:
+                case EvtType.TextReceived:
                     TextReceived(msg);
                     break;
-                case EcoMessage.EvtTypes.Broadcast:
+                case EvtType.BcstTextRcvd:
                     BcstTextRcvd(msg);
                     break;
-                case EcoMessage.EvtTypes.ReportProgress:
+                case EvtType.ReportProgress:
                     ReportProgress(msg);
                     break;
-                case EcoMessage.EvtTypes.GroupCompileProgress:
+                case EvtType.GroupCompileProgress:
                     GroupCompileProgress(msg);
                     break;
-                case EcoMessage.EvtTypes.LicenseWarning:
+                case EvtType.NetLicenseWarn:
                     NetLicenseWarn();
                     break;
-                case EcoMessage.EvtTypes.LicenseShutdown:
+                case EvtType.NetLicenseKill:
                     NetLicenseKill();
                     break;
-                case EcoMessage.EvtTypes.SelectedCases:
+                case EvtType.SelectCases:
                     // A failed case request turns the reply into an error result instead of a
                     // plain Return, so the engine learns that the window rejected it.
                     if( !SelectCases(msg,pCmd) )
-                        ret.Cmd = (int)EcoMessage.EvErrorResult;
+                        ret.Cmd = CmdRsp.Error;
                     break;
-                case EcoMessage.EvtTypes.ActivateCase:
+                case EvtType.ActivateCase:
                     if( !ActivateCase(msg,pCmd) )
-                        ret.Cmd = (int)EcoMessage.EvErrorResult;
+                        ret.Cmd = CmdRsp.Error;
                     break;
-                case EcoMessage.EvtTypes.BookmarkedCase:
+                case EvtType.BookmarkCases:
                     if( !BookmarkCases(msg, pCmd) )
-                        ret.Cmd = (int)EcoMessage.EvErrorResult;
+                        ret.Cmd = CmdRsp.Error;
                     break;
-                case EcoMessage.EvtTypes.PingTest:
-                    // A ping echoes the int it carries back as the return code, so the caller can
-                    // match the reply to the ping.
+                case EvtType.PetroVisual:
+                    // Carries the local port of the PetroVisual command connection; returning it
+                    // makes the reader open that connection.
                     rc = msg.GetInt();
                     break;
-                case EcoMessage.EvtTypes.CaseHistoryUpdated:
+                case EvtType.HistoryUpdated:
                     HistoryUpdated(msg);
                     break;
                 default:
@@ -208,15 +204,15 @@ namespace PRIVARA.PHD.EcoEngine
 
         private void HistoryUpdated(EcoMessage msg)
         {
-            var mask = (CaseHistoryMask)msg.GetInt();
+            var mask = (uint)msg.GetInt();
             // Both flags can be set in one message, and then both the monthly and the daily event
             // are raised, each in its own dispatcher call.
-            if( ( mask & CaseHistoryMask.Monthly ) == CaseHistoryMask.Monthly )
+            if( ( mask & HistoryMask.Monthly ) == HistoryMask.Monthly )
             {
                 PhdEventArgs<string> args = new PhdEventArgs<string>( "From EcoEngine", 0 );
                 System.Windows.Application.Current?.Dispatcher.BeginInvoke(new Action(() => { PhdEventMgrCl.EventManager.Fire("Case_MonthlyHistoryChanged", this, args); }), System.Windows.Threading.DispatcherPriority.Send);
             }
-            if( ( mask & CaseHistoryMask.Daily ) == CaseHistoryMask.Daily )
+            if( ( mask & HistoryMask.Daily ) == HistoryMask.Daily )
             {
                 PhdEventArgs<string> args = new PhdEventArgs<string>( "From EcoEngine", 0 );
                 System.Windows.Application.Current?.Dispatcher.BeginInvoke(new Action(() => { PhdEventMgrCl.EventManager.Fire("Case_DailyHistoryChanged", this, args); }), System.Windows.Threading.DispatcherPriority.Send);

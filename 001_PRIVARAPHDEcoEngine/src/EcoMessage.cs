@@ -281,7 +281,7 @@ namespace PRIVARA.PHD.EcoEngine
 
         public Int16 GetShort()
         {
-            if (!GetDesc((UInt16)DescType.Short) || GetLength() != 1)
+            if (!GetDesc((UInt16)ValType.Short) || GetLength() != 1)
                 return 0;
 
             Int16 val = BitConverter.ToInt16(m_data, m_index);
@@ -291,7 +291,7 @@ namespace PRIVARA.PHD.EcoEngine
 
         public int GetInt()
         {
-            if (!GetDesc((UInt16)DescType.Int) || GetLength() != 1)
+            if (!GetDesc((UInt16)ValType.Int) || GetLength() != 1)
                 return 0;
 
             int val;
@@ -302,7 +302,7 @@ namespace PRIVARA.PHD.EcoEngine
 
         public long GetInt64()
         {
-            if (!GetDesc((UInt16)DescType.Int64) || GetLength() != 1)
+            if (!GetDesc((UInt16)ValType.Int64) || GetLength() != 1)
                 return 0;
 
             long val;
@@ -313,7 +313,7 @@ namespace PRIVARA.PHD.EcoEngine
 
         public double GetDouble()
         {
-            if (!GetDesc((UInt16)DescType.Double) || GetLength() != 1)
+            if (!GetDesc((UInt16)ValType.Double) || GetLength() != 1)
                 return 0;
 
             double val;
@@ -324,7 +324,7 @@ namespace PRIVARA.PHD.EcoEngine
 
         public DateTime GetDate()
         {
-            if (!GetDesc((UInt16)DescType.Date) || GetLength() != 1)
+            if (!GetDesc((UInt16)ValType.Date) || GetLength() != 1)
                 return new DateTime(1799, 12, 31, 0, 0, 0);
 
             int year;
@@ -362,7 +362,7 @@ namespace PRIVARA.PHD.EcoEngine
 
         public string GetString()
         {
-            if (!GetDesc((UInt16)DescType.String))
+            if (!GetDesc((UInt16)ValType.String))
                 return "";
 
             int iLength;
@@ -385,7 +385,7 @@ namespace PRIVARA.PHD.EcoEngine
 
         public byte[] GetByteArray()
         {
-            if (!GetDesc((UInt16)DescType.ByteArray))
+            if (!GetDesc((UInt16)ValType.ByteArray))
                 return null;
 
             int iLength;
@@ -409,7 +409,7 @@ namespace PRIVARA.PHD.EcoEngine
             if (m_index + 4 + 4 >= m_bufSize)
                 IncreaseBufferSize();
 
-            SetDesc((UInt16)DescType.Int);
+            SetDesc((UInt16)ValType.Int);
             SetLength(1);
 
             for (int count = 0; count < 4; count++)
@@ -428,7 +428,7 @@ namespace PRIVARA.PHD.EcoEngine
             if (m_index + val.Length * 2 + 4 >= m_bufSize)
                 IncreaseBufferSize();
 
-            SetDesc((UInt16)DescType.String);
+            SetDesc((UInt16)ValType.String);
             SetLength((UInt16)val.Length);
 
             for (int current = 0; current < val.Length; current++)
@@ -447,7 +447,7 @@ namespace PRIVARA.PHD.EcoEngine
             if (m_index + 16 + 4 >= m_bufSize)
                 IncreaseBufferSize();
 
-            SetDesc((UInt16)DescType.Date);
+            SetDesc((UInt16)ValType.Date);
             SetLength(1);
 
             int count;
@@ -497,7 +497,7 @@ namespace PRIVARA.PHD.EcoEngine
             if (m_index + bArray.Length + 4 >= m_bufSize)
                 IncreaseBufferSize();
 
-            SetDesc((UInt16)DescType.ByteArray);
+            SetDesc((UInt16)ValType.ByteArray);
             SetLength((UInt16)bArray.Length);
             if (bArray.Length > 0)
             {
@@ -514,7 +514,7 @@ namespace PRIVARA.PHD.EcoEngine
             if (m_index + 8 + 4 >= m_bufSize)
                 IncreaseBufferSize();
 
-            SetDesc((UInt16)DescType.Int64);
+            SetDesc((UInt16)ValType.Int64);
             SetLength(1);
 
             for (int count = 0; count < 8; count++)
@@ -529,7 +529,7 @@ namespace PRIVARA.PHD.EcoEngine
             if (m_index + 8 + 4 >= m_bufSize)
                 IncreaseBufferSize();
 
-            SetDesc((UInt16)DescType.Double);
+            SetDesc((UInt16)ValType.Double);
             SetLength(1);
 
             for (int count = 0; count < 8; count++)

@@ -24,7 +24,8 @@ namespace PRIVARA.PHD.EcoEngine
     {
         Delete = 0,
         Add = 1,
-        Update = 2
+        Update = 2,
+        Assign = 3
     }
     public struct BlendedOwn
     {

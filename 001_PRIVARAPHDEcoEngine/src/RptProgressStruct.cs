@@ -3,12 +3,22 @@ namespace PRIVARA.PHD.EcoEngine
     /// <summary>
     /// Report engine progress info
     /// </summary>
-    public struct RptProgressStruct
+    public struct ReportProgressStruct
     {
+        public ReportProgressStruct(int reportId, string label)
+        {
+            this.reportId = reportId;
+            this.label = label;
+            progressCount = 0;
+            progressTotalCount = 0;
+        }
+
         /// <summary>
         /// Value type, so each update passed along is copied.
         /// </summary>
         public int reportId;
-        public int progressPct; // number between 0 and 100
+        public string label;
+        public int progressCount; // done so far, out of progressTotalCount
+        public int progressTotalCount;
     }
 }

@@ -3,15 +3,10 @@ using System.ComponentModel;
 using System.Collections;
 using System.Collections.Generic;
 using Clarion;
-using SV = SoftVelocity.Clarion.Runtime.Procedures;
 using RTL = Clarion.RTL;
 
 namespace loadDataReader
 {
-    using BYTE = Clarion.ClaByte;
-    using SIGNED = Clarion.ClaLong;
-    using UNSIGNED = Clarion.ClaInt;
-    using LONG = Clarion.ClaInt;
     using CSTRING = Clarion.ClaString;
     
     /// <summary>

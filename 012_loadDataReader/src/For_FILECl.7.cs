@@ -1,17 +1,6 @@
 using System;
-using SoftVelocity.Runtime.Core;
-using SoftVelocity.Runtime.Core.Model.Basic;
-using SoftVelocity.Runtime.Core.Model.BasicTable;
-using SoftVelocity.Runtime.Core.Model.Borders.Base;
-using SoftVelocity.Runtime.Core.Model.Common.File;
-using SoftVelocity.Runtime.Core.Model.Data;
-using SoftVelocity.Runtime.Core.Model.File;
-using SoftVelocity.Runtime.Core.Model.Queue;
-using SoftVelocity.Runtime.Core.Model.Table;
-using SoftVelocity.Runtime.Core.Model.Window;
-using SoftVelocity.Runtime.Procedures;
+using Clarion;
 using PRIVARA;
-using PRIVARA.Modil;
 using PRIVARA.PhdSql.Tables;
 using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.PhdSql.Tables.Tbm;
@@ -65,7 +54,7 @@ namespace loadDataReader
             initbp = false;
             // The tranche table, HasInitBP and RFSum are reset before NumFormToBigStr runs,
             // because that call may set the flags again for this record.
-            Clear(GlobalFileDefine.__CLA_CVar_tfvars);
+            RTLProcs.CLEAR(GlobalFileDefine.__CLA_CVar_tfvars);
             HasInitBP = false;
             RFSum = false;
             // While NumForGCount is -1 or lower, nothing is parsed and the result stays "NONE".
@@ -151,7 +140,7 @@ namespace loadDataReader
                         // For example, with lpos = 1, strin starts at index 12.
                         if (HasInitBP)
                         {
-                            pos1 = GetFormula.Length();
+                            pos1 = GetFormula.Length;
                             lpos = GetFormula.StringPos("INITBALPOOL(",(true));
                             strin.AssignString(GetFormula.Substring(lpos - 1 + 12, pos1 - lpos - 12 + 1));
                             len = strin.StringPos(",",(false));
@@ -159,14 +148,14 @@ namespace loadDataReader
                             fldname.AssignString(row);
                             // The first argument is kept both as text (fldname) and as its numeric
                             // cast (qq).
-                            qq = (int) Conversion.CastStringLong(row);
-                            pos1 = strin.Length();
+                            qq = (int) RTLSupport.CastStringToLong(row);
+                            pos1 = strin.Length;
                             strin.AssignString(strin.Substring(len, pos1 - len));
                             len = strin.StringPos(",",(false));
                             row.AssignString(strin.Substring((int) 0, len - 1));
 
                             i = (int) GetValFromStr(row);
-                            pos1 = strin.Length();
+                            pos1 = strin.Length;
                             strin.AssignString(strin.Substring(len, pos1 - len));
                             len = strin.StringPos(",",(false));
                             // A further comma means there are five arguments, which selects a
@@ -178,7 +167,7 @@ namespace loadDataReader
                                 row.AssignString(strin.Substring((int) 0, len - 1));
 
                                 j = (int) GetValFromStr(row);
-                                pos1 = strin.Length();
+                                pos1 = strin.Length;
                                 strin.AssignString(strin.Substring(len, pos1 - len));
                                 len = strin.StringPos(",",(false));
                                 row.AssignString(strin.Substring((int) 0, len - 1));
@@ -205,20 +194,20 @@ namespace loadDataReader
 
                         if (RFSum)
                         {
-                            Clear(GlobalFileDefine.__CLA_CVar_ProductNameQ.__GetRecord());
+                            RTLProcs.CLEAR(GlobalFileDefine.__CLA_CVar_ProductNameQ.__GetRecord());
                             GlobalFileDefine.__CLA_CVar_ProductNameQ.__CLA_RECORD.Pcode = CurFormProd;
                             // The summary row is only added when the product code is found in
                             // ProductNameQ. Otherwise nothing is registered, but the result is
                             // still "NONE".
-                            Get(GlobalFileDefine.__CLA_CVar_ProductNameQ, (int) 1);
-                            if (!(Execute.ERRORCODE() != 0))
+                            RTLProcs.GET(GlobalFileDefine.__CLA_CVar_ProductNameQ, new int[] { 1 });
+                            if (!(RTLProcs.ERRORCODE() != 0))
                             {
                                 __CLA_CVar_RFSumQ.__CLA_RECORD.LseId = CurLease;
                                 __CLA_CVar_RFSumQ.__CLA_RECORD.pcode = CurFormProd;
                                 __CLA_CVar_RFSumQ.__CLA_RECORD.label.AssignString(GlobalFileDefine
                                     .__CLA_CVar_ProductNameQ
                                     .__CLA_RECORD.ShowDescr);
-                                Add(__CLA_CVar_RFSumQ);
+                                RTLProcs.ADD(__CLA_CVar_RFSumQ);
                             }
 
                             GetFormula.AssignString("NONE");
@@ -231,7 +220,7 @@ namespace loadDataReader
                         // in tfvars, and SetTranche registers them.
                         if ((int) lpos > 0)
                         {
-                            pos1 = GetFormula.Length();
+                            pos1 = GetFormula.Length;
                             lpos = GetFormula.StringPos("TRANCHEFACTOR(",(true));
                             strin.AssignString(GetFormula.Substring(lpos + 13, pos1 - lpos - 13));
                             len = strin.StringPos(",",(false));
@@ -240,9 +229,9 @@ namespace loadDataReader
                             // floor is moved to the first ")" after that comma.
                             if ((int) floor < len)
                             {
-                                pos1 = strin.Length();
+                                pos1 = strin.Length;
                                 floor = len + strin.Substring(len, pos1 - len).StringPos(")",(false)) - 1;
-                                pos1 = strin.Length();
+                                pos1 = strin.Length;
                             }
 
                             row.AssignString(strin.Substring((int) 0, len - 1));
@@ -252,12 +241,12 @@ namespace loadDataReader
                             // stops early once the rate is ended by ")" rather than a comma.
                             while (qi <= (int) 4)
                             {
-                                pos1 = strin.Length();
+                                pos1 = strin.Length;
                                 strin.AssignString(strin.Substring(len, pos1 - len));
                                 len = strin.StringPos(",",(false));
                                 row.AssignString(strin.Substring((int) 0, len - 1));
                                 GlobalFileDefine.__CLA_CVar_tfvars[qi].level = (double) GetValFromStr(row);
-                                pos1 = strin.Length();
+                                pos1 = strin.Length;
                                 strin.AssignString(strin.Substring(len, pos1 - len));
                                 len = strin.StringPos(",|)",(false));
                                 top = strin.StringPos(")",(false));
@@ -274,7 +263,7 @@ namespace loadDataReader
                             // floorOld holds the count of pairs actually read, for example 2 for
                             // two pairs.
                             floorOld = qi;
-                            pos1 = GetFormula.Length();
+                            pos1 = GetFormula.Length;
 
                             fldname.AssignString("tr" + GlobalFor_FileCl.__CLA_CVar_For_File.__CLA_CVar_Record.LSE_ID.ToString() + "_" +  GlobalFor_FileCl.__CLA_CVar_For_File.__CLA_CVar_Record.ProductCode.ToString());
                             paycalc = par.SetTranche(fldname,  floorOld,CurLease);
@@ -290,24 +279,24 @@ namespace loadDataReader
                         // rest of the arguments, starting from the first comma after the field.
                         if ((int) lpos > 0)
                         {
-                            pos1 = GetFormula.Length();
+                            pos1 = GetFormula.Length;
                             lpos = GetFormula.StringPos("Compare(",(true));
                             strin.AssignString(GetFormula.Substring(lpos + 7, pos1 - lpos - 7));
                             len = strin.StringPos(",",(false));
                             row.AssignString(strin.Substring((int) 0, len - 1));
                             fldname.AssignString(row);
-                            pos1 = strin.Length();
+                            pos1 = strin.Length;
                             strin.AssignString(strin.Substring(len, pos1 - len));
                             len = strin.StringPos(")",(false));
                             row.AssignString(strin.Substring((int) 0, len - 1));
                             len = strin.StringPos(",",(false));
-                            pos1 = strin.Length();
+                            pos1 = strin.Length;
                             strin.AssignString(strin.Substring(len - 1, pos1 - len + 1));
                             GetFormula.AssignString(GetFormula.Substring((int) 0, lpos - 1) + fldname + " = " + row +
                                                     strin);
                         }
 
-                        if (StringEqual(StringFuncs.CLIP(GetFormula), ""))
+                        if (RTLSupport.StringEqual(RTLProcs.CLIP(GetFormula), ""))
                         {
                             GetFormula.AssignString("NONE");
                         }
@@ -317,14 +306,14 @@ namespace loadDataReader
                         // and OIL2.
                         if ((int) CurveSubtraction == 0)
                         {
-                            if (CurFormProd == (int) 1 && StringFuncs.INSTRING("GAS1",StringFuncs.CLIP(GetFormula),(int) 1,(int)1) > 0 &&
-                                StringFuncs.INSTRING("GAS2",StringFuncs.CLIP(GetFormula),(int) 1,(int)1) > 0)
+                            if (CurFormProd == (int) 1 && RTLProcs.INSTRING("GAS1",RTLProcs.CLIP(GetFormula),(int) 1,(int)1) > 0 &&
+                                RTLProcs.INSTRING("GAS2",RTLProcs.CLIP(GetFormula),(int) 1,(int)1) > 0)
                             {
                                 CurveSubtraction = (int) 1;
                             }
 
-                            if (CurFormProd == (int) 2 && StringFuncs.INSTRING("OIL1",StringFuncs.CLIP(GetFormula),(int) 1,(int)1) > 0 &&
-                                StringFuncs.INSTRING("OIL2",StringFuncs.CLIP(GetFormula),(int) 1,(int)1) > 0)
+                            if (CurFormProd == (int) 2 && RTLProcs.INSTRING("OIL1",RTLProcs.CLIP(GetFormula),(int) 1,(int)1) > 0 &&
+                                RTLProcs.INSTRING("OIL2",RTLProcs.CLIP(GetFormula),(int) 1,(int)1) > 0)
                             {
                                 CurveSubtraction = (int) 2;
                             }
@@ -338,7 +327,7 @@ namespace loadDataReader
             }
 
             // Trailing blanks are clipped from the returned text.
-            return new ClaString(new ClaString(StringFuncs.CLIP(GetFormula), (int) 0), (int) 0);
+            return new ClaString(new ClaString(RTLProcs.CLIP(GetFormula), (int) 0), (int) 0);
         }
     }
 }

@@ -6,18 +6,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using EcoIface;
-using SoftVelocity.ClaRun.Database;
-using PRIVARA.ClaRun.W2K;
 using System.Data;
 
 using Clarion;
-using SoftVelocity.Clarion.Runtime.Procedures;
-using SoftVelocity.Clarion.Runtime;
-using SoftVelocity.Clarion.Runtime.Classes;
-using SoftVelocity.Clarion.Runtime.Drawing.Fonts;
-using SoftVelocity.ClaRun.Dal;
 using PRIVARA.Constants;
-using PRIVARA.PhdSql.Enumerables;
 
 namespace loadDataReader
 {
@@ -247,7 +239,7 @@ namespace loadDataReader
         
         public override System.ComponentModel.PropertyDescriptorCollection  __CLA___GetTypeProperties(System.Type tp) 
         { 
-            return RTL.CDataBindingSupport.GenPropertyList(tp);
+            return Clarion.RTL.CDataBindingSupport.GenPropertyList(tp);
         } 
         #endregion CDataBindingSupport members
     
@@ -557,7 +549,7 @@ namespace loadDataReader
             {
               errmsg.AssignString(GlobalFor_FileCl.__CLA_CVar_For_File.__CLA_CVar_Record.ProductCode.ToString());
               GlobalFileDefine.__CLA_CVar_ProductNameQ.__CLA_RECORD.Pcode = GlobalFor_FileCl.__CLA_CVar_For_File.__CLA_CVar_Record.ProductCode;
-              RTLProcs.GET(GlobalFileDefine.__CLA_CVar_ProductNameQ, 1);
+              RTLProcs.GET(GlobalFileDefine.__CLA_CVar_ProductNameQ, new int[] { 1 });
               if (!RTLSupport.CastNumToBool(RTLProcs.ERRORCODE()))
               {
                 
@@ -567,7 +559,7 @@ namespace loadDataReader
               errproduct.AssignString(errmsg);
               errmsg.AssignString(GlobalFor_FileCl.__CLA_CVar_For_File.__CLA_CVar_Record.ArcSeq.ToString());
               GlobalFileDefine.__CLA_CVar_ArcQueue.__CLA_RECORD.ArcId = GlobalFor_FileCl.__CLA_CVar_For_File.__CLA_CVar_Record.ArcSeq;
-              RTLProcs.GET(GlobalFileDefine.__CLA_CVar_ArcQueue, 2);
+              RTLProcs.GET(GlobalFileDefine.__CLA_CVar_ArcQueue, new int[] { 2 });
               if (!RTLSupport.CastNumToBool(RTLProcs.ERRORCODE()))
               {
                 

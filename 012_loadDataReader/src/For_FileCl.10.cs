@@ -2,7 +2,6 @@
 using System;
 using System.Data;
 using Clarion;
-using Clarion.Runtime;
 
 namespace loadDataReader {
     public partial class For_FileCl : claTableClass {

@@ -1,5 +1,4 @@
 using Clarion;
-using SoftVelocity.Clarion.Runtime.Procedures;
 using System;
 using System.Data;
 using PRIVARA.PhdSql.Framework.Dal;

@@ -7,26 +7,6 @@ namespace loadDataReader
   using System.Collections;
   using System.ComponentModel;
   using Clarion;
-  using Clarion.Windows.Forms;
-  using Clarion.Data;
-  using Clarion.Application;
-  using sqlReader;
-  using Clarion.ABC;
-  using Clarion.Compile;
-  using Clarion.Compile.Attributes;
-  using Clarion.Configuration;
-  using Clarion.Data.Filters;
-  using Clarion.Devices;
-  using Clarion.Profile;
-  using Clarion.RegularExpressions;
-  using Clarion.Resources;
-  using Clarion.Serialization;
-  using Clarion.Strings;
-  using Clarion.Windows;
-  using Clarion.Windows.Controls;
-  using Clarion.Windows.TopSpeed;
-  using Clarion.Xml;
-  using Clarion.IO;
   
   public partial class For_FileCl : claTableClass
   {

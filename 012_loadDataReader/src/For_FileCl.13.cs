@@ -1,10 +1,7 @@
 using System;
 using System.Collections;
 using System.ComponentModel;
-using C = Clarion.Validate;
 using Clarion;
-using Clarion.Winform;
-using Clarion.Core;
 using System.Collections.Generic;
 namespace loadDataReader
 {
@@ -61,7 +58,7 @@ namespace loadDataReader
 
 		 public override PropertyDescriptorCollection __CLA___GetTypeProperties(Type tp)
 		 {
-			return RTL.CDataBindingSupport.GenPropertyList(tp);
+			return Clarion.RTL.CDataBindingSupport.GenPropertyList(tp);
 		 }
 
 		 [ClassTypeAttribute(EClassType.Group)]
@@ -290,7 +287,7 @@ namespace loadDataReader
 
 		 public override PropertyDescriptorCollection __CLA___GetTypeProperties(Type tp)
 		 {
-			return RTL.CDataBindingSupport.GenPropertyList(tp);
+			return Clarion.RTL.CDataBindingSupport.GenPropertyList(tp);
 		 }
 
 	  }
@@ -333,7 +330,7 @@ namespace loadDataReader
 
 		 public override PropertyDescriptorCollection __CLA___GetTypeProperties(Type tp)
 		 {
-			return RTL.CDataBindingSupport.GenPropertyList(tp);
+			return Clarion.RTL.CDataBindingSupport.GenPropertyList(tp);
 		 }
 
 		 [ClassTypeAttribute(EClassType.Group)]
@@ -522,7 +519,7 @@ namespace loadDataReader
 
 		 public override PropertyDescriptorCollection __CLA___GetTypeProperties(Type tp)
 		 {
-			return RTL.CDataBindingSupport.GenPropertyList(tp);
+			return Clarion.RTL.CDataBindingSupport.GenPropertyList(tp);
 		 }
 
 		 [ClassTypeAttribute(EClassType.Group)]
@@ -733,7 +730,7 @@ namespace loadDataReader
 
 		 public override PropertyDescriptorCollection __CLA___GetTypeProperties(Type tp)
 		 {
-			return RTL.CDataBindingSupport.GenPropertyList(tp);
+			return Clarion.RTL.CDataBindingSupport.GenPropertyList(tp);
 		 }
 
 		 [ClassTypeAttribute(EClassType.Group)]

@@ -7,8 +7,6 @@ namespace loadDataReader
 {
 	public partial class For_FileCl: claTableClass
 	{
-		[Clarion.NotTypeOnlyAttribute]
-		[Clarion.ClassTypeAttribute(Clarion.EClassType.Queue)]
 		public partial class RFSumQ: Clarion.CQueue,Clarion.IClaClass,IEnumerable<RFSumQ.__CLA_QGrp_RFSumQ>
 		{
 			/// <summary>
@@ -1002,6 +1000,61 @@ namespace loadDataReader
 				:base(pre)
 				{
 					__CLA___ClaInit();
+				}
+				void __CLA___ClaInit()
+				{
+					lse_id=(int)(0);
+					ArcSeq=(int)(0);
+					ProjHasPrecedence=(int)(0);
+					RecompletionOffset=(int)(0);
+				}
+				public override void ___CLA_CopyFrom(Object grpFrom)
+				{
+					__CLA_QGrp_qualifierprojs o=(__CLA_QGrp_qualifierprojs)grpFrom;
+					base.___CLA_CopyFrom(grpFrom);
+					lse_id=o.lse_id;
+					ArcSeq=o.ArcSeq;
+					ProjHasPrecedence=o.ProjHasPrecedence;
+					RecompletionOffset=o.RecompletionOffset;
+				}
+				/// <summary>
+				/// idx is zero-based and follows the order of __CLA____FldNames.
+				/// </summary>
+				public int __CLA___Compare(Clarion.IQRecord grp, int idx)
+				{
+					__CLA_QGrp_qualifierprojs gr = (__CLA_QGrp_qualifierprojs)grp;
+					switch(idx)
+					{
+						case 0:
+						return lse_id.CompareTo(gr.lse_id);
+						case 1:
+						return ArcSeq.CompareTo(gr.ArcSeq);
+						case 2:
+						return ProjHasPrecedence.CompareTo(gr.ProjHasPrecedence);
+						case 3:
+						return RecompletionOffset.CompareTo(gr.RecompletionOffset);
+					}
+					throw new ArgumentOutOfRangeException();
+				}
+				public void __CLA___SetAuxKey(int auxKey)
+				{
+					__CLA___AuxKey=auxKey;
+				}
+				public int __CLA___GetAuxKey()
+				{
+					return __CLA___AuxKey;
+				}
+				public Clarion.IQRecord __CLA___Clone()
+				{
+					return (Clarion.IQRecord)__CLA____Clone();
+				}
+				public void __CLA___CopyFrom(Clarion.IQRecord grp)
+				{
+					base.__CLA_CopyFrom((Clarion.CGroup)grp);
+				}
+				void Clarion.IClaClass.__CLA_CopyFrom(object grpFrom)
+				{
+					base.__CLA_CopyFrom(grpFrom);
 				}
 			}
 #region __CLA____FldNames definition

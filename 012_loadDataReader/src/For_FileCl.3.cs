@@ -1,7 +1,5 @@
-using SoftVelocity.Clarion.Runtime.Classes;
 namespace loadDataReader {
     using System;
-    using SoftVelocity.Clarion.FileIO;
     using Clarion;
 
     public partial class For_FileCl : claTableClass 
@@ -316,7 +314,7 @@ namespace loadDataReader {
                         // product below 11950.
                         if (RTLSupport.StringEqual(strSingleValue, "")) {
                             if (prodID > 0 && CurFormProd < 11950) {
-                                SetStatVar(2, 1, prodID, GlobalFor_FileCl.__CLA_CVar_For_File.__CLA_CVar_Record.LSE_ID, GlobalFor_FileCl.__CLA_CVar_For_File.__CLA_CVar_Record.ProductCode, 0, __CLA_CVar_NumForG[intSegmentLoop].ValueReal);
+                                par.SetStatVar(2, 1, prodID, GlobalFor_FileCl.__CLA_CVar_For_File.__CLA_CVar_Record.LSE_ID, GlobalFor_FileCl.__CLA_CVar_For_File.__CLA_CVar_Record.ProductCode, 0, __CLA_CVar_NumForG[intSegmentLoop].ValueReal);
                             } else {
                                 strSingleValue.AssignString(FormatRealToString(__CLA_CVar_NumForG[intSegmentLoop].ValueReal));
                             }

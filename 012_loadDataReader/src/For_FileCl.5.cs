@@ -4,7 +4,6 @@ namespace loadDataReader
 {
     using System;
     using Clarion;
-    using Clarion.Runtime;
     
     public partial class For_FileCl : claTableClass
     {
@@ -1022,7 +1021,7 @@ namespace loadDataReader
             // Key 3 of poolq is read by newpoolid, so the key field is set before the GET. The
             // depr flag read next comes from that lookup.
             GlobalFileDefine.__CLA_CVar_poolq.__CLA_RECORD.newpoolid = poolid;
-            RTLProcs.GET(GlobalFileDefine.__CLA_CVar_poolq, 3);
+            RTLProcs.GET(GlobalFileDefine.__CLA_CVar_poolq, new int[] { 3 });
             if (GlobalFileDefine.__CLA_CVar_poolq.__CLA_RECORD.depr)
             {
                 outstr.AssignString(par.ReplaceString(oldstr, strmatch, cbstr2, 0));

@@ -5,10 +5,6 @@ namespace loadDataReader
     using System;
     using System.Data;
     using Clarion;
-    using Clarion.Framework;
-    using Clarion.Framework.Model;
-    using Clarion.Properties;
-    using Clarion.Runtime;
     using System.Runtime.CompilerServices;
     using PRIVARA.PhdSql.Framework.Dal;
     using PRIVARA.PhdSql.CreateDal;

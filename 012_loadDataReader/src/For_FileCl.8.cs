@@ -1,14 +1,9 @@
 using System;
 using System.Data.SqlClient;
 using Clarion;
-using Clarion.Procedures;
-using SvClarionRuntime;
-using privaraBaseClasses;
-using privaraBaseClasses.FileBase;
 using PRIVARA.PhdSql;
 using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.PhdSql.Tables.Corp;
-using PRIVARA.PhdSql.Tables.PhaseSched;
 using PRIVARA.PhdSql.Tables.Tbm;
 
 

@@ -1,20 +1,7 @@
 using System;
 using Clarion;
-using Clarion.Builtins;
-using Clarion.Controls;
-using Clarion.Rdo;
-using Clarion.Validate;
-using Clarion.Menu;
-using Clarion.Internal;
-using Clarion.Controls.DataGridViewImplementation;
-using Clarion.Reports;
-using Clarion.Schedulers;
-using Clarion.ABWindow;
-using Clarion.NetAbcl;
-using Clarion.Exceptions;
 using System.Data;
 using System.Data.Common;
-using PRIVARA.PhdSql.Framework.DAL;
 namespace loadDataReader {
   public partial class For_FileCl : claTableClass {
 
@@ -62,12 +49,12 @@ namespace loadDataReader {
       {
         // The pcode is read from the ProductNameQ buffer as it stands after the name lookup, not
         // from the corp product id.
-        nglyieldpcode = GlobalFileDefine. ProductNameQ . Pcode;
+        nglyieldpcode = GlobalFileDefine.ProductNameQ.__CLA_RECORD.Pcode;
       }
       CurveSubtraction = 0;
-      RTLProcs.FREE(qualifierprojs);
-      RTLProcs.FREE(cpqdoneq);
-      RTLProcs.FREE(CaseProductQueue);
+      RTLProcs.FREE(__CLA_CVar_qualifierprojs);
+      RTLProcs.FREE(__CLA_CVar_cpqdoneq);
+      RTLProcs.FREE(__CLA_CVar_CaseProductQueue);
       // -777 matches no archive the loop compares against, so the first record always counts as a
       // new archive.
       LastArc = -777;
@@ -133,7 +120,7 @@ namespace loadDataReader {
             if (!(par.GetLseData(GlobalFor_FileCl. For_File . Record.LSE_ID)))
             {
               isCurArc = false;
-              if ((GlobalFileDefine. lsedata . CurArcSeq == GlobalFor_FileCl. For_File . Record.ArcSeq))
+              if ((GlobalFileDefine.lsedata.__CLA_RECORD.CurArcSeq == GlobalFor_FileCl. For_File . Record.ArcSeq))
               {
                 isCurArc = true;
               }
@@ -163,8 +150,8 @@ namespace loadDataReader {
                   // -3, need no entry there.
                   if ((GlobalFor_FileCl. For_File . Record.ArcSeq > 0))
                   {
-                    GlobalFileDefine. ArcQueue . ArcId = GlobalFor_FileCl. For_File . Record.ArcSeq;
-                    RTLProcs.GET(GlobalFileDefine. ArcQueue ,2);
+                    GlobalFileDefine.ArcQueue.__CLA_RECORD.ArcId = GlobalFor_FileCl. For_File . Record.ArcSeq;
+                    RTLProcs.GET(GlobalFileDefine. ArcQueue ,new int[] { 2 });
                     if (RTLSupport.CastNumToBool(RTLProcs.ERRORCODE()))
                     {
                       LastArc = GlobalFor_FileCl. For_File . Record.ArcSeq;
@@ -193,25 +180,25 @@ namespace loadDataReader {
                   if ((isFirstProj > 1))
                   {
                     doProjQual();
-                    RTLProcs.FREE(qualifierprojs);
-                    RTLProcs.FREE(indq);
+                    RTLProcs.FREE(__CLA_CVar_qualifierprojs);
+                    RTLProcs.FREE(__CLA_CVar_indq);
                     isFirstProj = 1;
                   }
                 }
                 // For the lease's current archive, one placeholder qualifier row with ArcSeq -999
                 // is added per lease. The GET makes sure it is added only once.
-                if (!(par.GetLseData(GlobalFor_FileCl. For_File . Record.LSE_ID)) && (GlobalFileDefine. lsedata . CurArcSeq == GlobalFor_FileCl. For_File . Record.ArcSeq))
+                if (!(par.GetLseData(GlobalFor_FileCl. For_File . Record.LSE_ID)) && (GlobalFileDefine.lsedata.__CLA_RECORD.CurArcSeq == GlobalFor_FileCl. For_File . Record.ArcSeq))
                 {
-                  qualifierprojs.Record.lse_id = GlobalFor_FileCl. For_File . Record.LSE_ID;
-                  qualifierprojs.Record.ArcSeq = -999;
-                  RTLProcs.GET(qualifierprojs,1,2);
+                  __CLA_CVar_qualifierprojs.__CLA_RECORD.lse_id = GlobalFor_FileCl. For_File . Record.LSE_ID;
+                  __CLA_CVar_qualifierprojs.__CLA_RECORD.ArcSeq = -999;
+                  RTLProcs.GET(__CLA_CVar_qualifierprojs,1,2);
                   if (RTLSupport.CastNumToBool(RTLProcs.ERRORCODE()))
                   {
-                    qualifierprojs.Record.lse_id = GlobalFor_FileCl. For_File . Record.LSE_ID;
-                    qualifierprojs.Record.ArcSeq = -999;
-                    qualifierprojs.Record.ProjHasPrecedence = 0;
-                    qualifierprojs.Record.RecompletionOffset = 0;
-                    RTLProcs.ADD(qualifierprojs);
+                    __CLA_CVar_qualifierprojs.__CLA_RECORD.lse_id = GlobalFor_FileCl. For_File . Record.LSE_ID;
+                    __CLA_CVar_qualifierprojs.__CLA_RECORD.ArcSeq = -999;
+                    __CLA_CVar_qualifierprojs.__CLA_RECORD.ProjHasPrecedence = 0;
+                    __CLA_CVar_qualifierprojs.__CLA_RECORD.RecompletionOffset = 0;
+                    RTLProcs.ADD(__CLA_CVar_qualifierprojs);
                   }
                 }
                 try
@@ -240,7 +227,7 @@ namespace loadDataReader {
                       idCaseCorp = par.GetCorpProdIdFromName("Case");
                       StreamProdNum = 7;
                       SetCPS(GlobalFor_FileCl. For_File . Record.LSE_ID,StreamProdNum,idCaseCorp,1,0,GlobalFor_FileCl. For_File . Record.ArcSeq);
-                      GlobalFileDefine. lsedata . HasProduct = true;
+                      GlobalFileDefine.lsedata.__CLA_RECORD.HasProduct = true;
                       RTLProcs.PUT(GlobalFileDefine. lsedata );
                     }
                   }
@@ -249,7 +236,7 @@ namespace loadDataReader {
                   dbgstr.AssignString("6");
                   par.LogTimeCum("loadForFileSection" + dbgstr , true );
                   isConv = par.GetLseData(GlobalFor_FileCl. For_File . Record.LSE_ID);
-                  if ((GlobalFileDefine. lsedata . CurArcSeq == GlobalFor_FileCl. For_File . Record.ArcSeq))
+                  if ((GlobalFileDefine.lsedata.__CLA_RECORD.CurArcSeq == GlobalFor_FileCl. For_File . Record.ArcSeq))
                   {
                     CurArcHasForRec = true;
                   }
@@ -258,28 +245,28 @@ namespace loadDataReader {
                   // projections and leave WasLegal as it was.
                   if ((GlobalFor_FileCl. For_File . Record.TypeCurve == 11))
                   {
-                    if ((GlobalFileDefine. lsedata . CurArcSeq == GlobalFor_FileCl. For_File . Record.ArcSeq))
+                    if ((GlobalFileDefine.lsedata.__CLA_RECORD.CurArcSeq == GlobalFor_FileCl. For_File . Record.ArcSeq))
                     {
                       RTLProcs.CLEAR(GlobalFileDefine. SchedExpQ ); 
-                      GlobalFileDefine. SchedExpQ . pcode = GlobalFor_FileCl. For_File . Record.ProductCode;
-                      RTLProcs.GET(GlobalFileDefine. SchedExpQ ,1);
+                      GlobalFileDefine.SchedExpQ.__CLA_RECORD.pcode = GlobalFor_FileCl. For_File . Record.ProductCode;
+                      RTLProcs.GET(GlobalFileDefine. SchedExpQ ,new int[] { 1 });
                       // A SchedExpQ entry is added only for product codes above 35 that are not
                       // already queued. Its label comes from the product's ShowDescr.
                       if (RTLSupport.CastNumToBool(RTLProcs.ERRORCODE()) && (GlobalFor_FileCl. For_File . Record.ProductCode > 35))
                       {
-                        GlobalFileDefine. SchedExpQ . pcode = GlobalFor_FileCl. For_File . Record.ProductCode;
-                        GlobalFileDefine. ProductNameQ . Pcode = GlobalFor_FileCl. For_File . Record.ProductCode;
-                        RTLProcs.GET(GlobalFileDefine. ProductNameQ ,1);
-                        GlobalFileDefine. SchedExpQ . label . AssignString(GlobalFileDefine. ProductNameQ . ShowDescr);
+                        GlobalFileDefine.SchedExpQ.__CLA_RECORD.pcode = GlobalFor_FileCl. For_File . Record.ProductCode;
+                        GlobalFileDefine.ProductNameQ.__CLA_RECORD.Pcode = GlobalFor_FileCl. For_File . Record.ProductCode;
+                        RTLProcs.GET(GlobalFileDefine. ProductNameQ ,new int[] { 1 });
+                        GlobalFileDefine.SchedExpQ.__CLA_RECORD.label . AssignString(GlobalFileDefine.ProductNameQ.__CLA_RECORD.ShowDescr);
                         // StreamSwitch[3] of 2 makes the entry case-based and uses "Case". Any
                         // other value makes it well-based and uses "Total_Wells".
                         if ((GlobalFor_FileCl. For_File . Record.StreamSwitch[ 3 ] == 2))
                         {
-                          GlobalFileDefine. SchedExpQ . wellbased = false;
+                          GlobalFileDefine.SchedExpQ.__CLA_RECORD.wellbased = false;
                         }
                         else
                         {
-                          GlobalFileDefine. SchedExpQ . wellbased = true;
+                          GlobalFileDefine.SchedExpQ.__CLA_RECORD.wellbased = true;
                         }
                         RTLProcs.ADD(GlobalFileDefine. SchedExpQ );
                       }
@@ -298,7 +285,7 @@ namespace loadDataReader {
                   }
                   // WasLegal still holds the value from the previous loaded record here, because
                   // it is set after this check.
-                  if (((!(WasLegal)) && (GlobalFileDefine. lsedata . CurArcSeq == GlobalFor_FileCl. For_File . Record.ArcSeq)))
+                  if (((!(WasLegal)) && (GlobalFileDefine.lsedata.__CLA_RECORD.CurArcSeq == GlobalFor_FileCl. For_File . Record.ArcSeq)))
                   {
                     par.CheckProdInConv(GlobalFor_FileCl. For_File . Record.ProductCode,GlobalFor_FileCl. For_File . Record.UnitsN,GlobalFor_FileCl. For_File . Record.UnitsD);
                   }
@@ -316,19 +303,19 @@ namespace loadDataReader {
                     WasLegal = false;
                   }
                   prodSum++;
-                  RTLProcs.CLEAR(NumForG);
+                  RTLProcs.CLEAR(__CLA_CVar_NumForG);
                   // NumForGCount is the last index, not a count. With NumCount 0 it is -1 and the
                   // copy loop does not run.
                   NumForGCount = GlobalFor_FileCl. For_File . Record.NumCount - 1;
                   ProdNum = 0;
                   for (int lastForm = GlobalFor_FileCl. For_File . Record.NumCount - 1; ProdNum <= lastForm; ProdNum++)
                   {
-                    NumForG[ProdNum].Action = GlobalFor_FileCl. For_File . Record.NumForm[ProdNum].Action;
-                    NumForG[ProdNum].DATEVAL = GlobalFor_FileCl. For_File . Record.NumForm[ProdNum].DATEVAL;
-                    NumForG[ProdNum].PCode = GlobalFor_FileCl. For_File . Record.NumForm[ProdNum].PCode;
-                    NumForG[ProdNum].ProdValType = GlobalFor_FileCl. For_File . Record.NumForm[ProdNum].ProdValType;
-                    NumForG[ProdNum].ValueReal = (double)GlobalFor_FileCl. For_File . Record.NumForm[ProdNum].ValueReal;
-                    NumForG[ProdNum].ValueType = GlobalFor_FileCl. For_File . Record.NumForm[ProdNum].ValueType;
+                    __CLA_CVar_NumForG[ProdNum].Action = GlobalFor_FileCl. For_File . Record.NumForm[ProdNum].Action;
+                    __CLA_CVar_NumForG[ProdNum].DATEVAL = GlobalFor_FileCl. For_File . Record.NumForm[ProdNum].DATEVAL;
+                    __CLA_CVar_NumForG[ProdNum].PCode = GlobalFor_FileCl. For_File . Record.NumForm[ProdNum].PCode;
+                    __CLA_CVar_NumForG[ProdNum].ProdValType = GlobalFor_FileCl. For_File . Record.NumForm[ProdNum].ProdValType;
+                    __CLA_CVar_NumForG[ProdNum].ValueReal = (double)GlobalFor_FileCl. For_File . Record.NumForm[ProdNum].ValueReal;
+                    __CLA_CVar_NumForG[ProdNum].ValueType = GlobalFor_FileCl. For_File . Record.NumForm[ProdNum].ValueType;
                   }
                   par.LogTimeCum("loadForFileSection" + dbgstr , false );
                   dbgstr.AssignString("6BB");
@@ -341,27 +328,27 @@ namespace loadDataReader {
                     // A formula is queued only when it is neither blank nor "NONE".
                     if ((((RTLSupport.StringNotEqual(RTLProcs.CLIP(lseProdArc),"")) && (RTLSupport.StringNotEqual(RTLProcs.CLIP(lseProdArc),"NONE")))))
                     {
-                      CashFormQ.Record.lseid = GlobalFor_FileCl. For_File . Record.LSE_ID;
-                      CashFormQ.Record.CorpProductId = par.GetCorpProdId(GlobalFor_FileCl. For_File . Record.ProductCode);
-                      CashFormQ.Record.formstr.AssignString(RTLProcs.CLIP(lseProdArc));
+                      __CLA_CVar_CashFormQ.__CLA_RECORD.lseid = GlobalFor_FileCl. For_File . Record.LSE_ID;
+                      __CLA_CVar_CashFormQ.__CLA_RECORD.CorpProductId = par.GetCorpProdId(GlobalFor_FileCl. For_File . Record.ProductCode);
+                      __CLA_CVar_CashFormQ.__CLA_RECORD.formstr.AssignString(RTLProcs.CLIP(lseProdArc));
                       // Each flag is true when its StreamSwitch[16] bit is clear: bit 1 for
                       // AnnualSum, bit 2 for ConvCurr, bit 8 for sumAcrossCases. For example, 3
                       // gives AnnualSum false, ConvCurr false and sumAcrossCases true.
-                      CashFormQ.Record.AnnualSum = ((GlobalFor_FileCl. For_File . Record.StreamSwitch[ 16 ] & 1) != 1);
-                      CashFormQ.Record.ConvCurr = ((GlobalFor_FileCl. For_File . Record.StreamSwitch[ 16 ] & 2) != 2);
-                      CashFormQ.Record.interestType = 1;
-                      GlobalFileDefine. CashSwitchQ . lseId = GlobalFor_FileCl. For_File . Record.LSE_ID;
-                      GlobalFileDefine. CashSwitchQ . ProductCode = GlobalFor_FileCl. For_File . Record.ProductCode;
+                      __CLA_CVar_CashFormQ.__CLA_RECORD.AnnualSum = ((GlobalFor_FileCl. For_File . Record.StreamSwitch[ 16 ] & 1) != 1);
+                      __CLA_CVar_CashFormQ.__CLA_RECORD.ConvCurr = ((GlobalFor_FileCl. For_File . Record.StreamSwitch[ 16 ] & 2) != 2);
+                      __CLA_CVar_CashFormQ.__CLA_RECORD.interestType = 1;
+                      GlobalFileDefine.CashSwitchQ.__CLA_RECORD.lseId = GlobalFor_FileCl. For_File . Record.LSE_ID;
+                      GlobalFileDefine.CashSwitchQ.__CLA_RECORD.ProductCode = GlobalFor_FileCl. For_File . Record.ProductCode;
                       RTLProcs.GET(GlobalFileDefine. CashSwitchQ ,1,2);
-                      CashFormQ.Record.isDisabled = false;
-                      CashFormQ.Record.TemplId = 0;
-                      CashFormQ.Record.RepProduct = 0;
+                      __CLA_CVar_CashFormQ.__CLA_RECORD.isDisabled = false;
+                      __CLA_CVar_CashFormQ.__CLA_RECORD.TemplId = 0;
+                      __CLA_CVar_CashFormQ.__CLA_RECORD.RepProduct = 0;
                       // GetCorpStream reads the current record state, so it must run after
                       // ProductCode has been remapped.
-                      CashFormQ.Record.RepStream = GetCorpStream();
-                      CashFormQ.Record.sumAcrossCases = ((GlobalFor_FileCl. For_File . Record.StreamSwitch[ 16 ] & 8) != 8);
-                      CashFormQ.Record.AffectEcl = GlobalFileDefine. CashSwitchQ . AffectEcl;
-                      RTLProcs.ADD(CashFormQ);
+                      __CLA_CVar_CashFormQ.__CLA_RECORD.RepStream = GetCorpStream();
+                      __CLA_CVar_CashFormQ.__CLA_RECORD.sumAcrossCases = ((GlobalFor_FileCl. For_File . Record.StreamSwitch[ 16 ] & 8) != 8);
+                      __CLA_CVar_CashFormQ.__CLA_RECORD.AffectEcl = GlobalFileDefine.CashSwitchQ.__CLA_RECORD.AffectEcl;
+                      RTLProcs.ADD(__CLA_CVar_CashFormQ);
                     }
                   }
                   else
@@ -373,11 +360,11 @@ namespace loadDataReader {
                       lseProdArc.AssignString(GetFormula(false));
                       if ((((RTLSupport.StringNotEqual(RTLProcs.CLIP(lseProdArc),"")) && (RTLSupport.StringNotEqual(RTLProcs.CLIP(lseProdArc),"NONE")))))
                       {
-                        ProdFormQ.Record.lseid = GlobalFor_FileCl. For_File . Record.LSE_ID;
-                        ProdFormQ.Record.arcid = GlobalFor_FileCl. For_File . Record.ArcSeq;
-                        ProdFormQ.Record.CorpProductId = par.GetCorpProdId(GlobalFor_FileCl. For_File . Record.ProductCode);
-                        ProdFormQ.Record.formstr.AssignString(RTLProcs.CLIP(lseProdArc));
-                        RTLProcs.ADD(ProdFormQ);
+                        __CLA_CVar_ProdFormQ.__CLA_RECORD.lseid = GlobalFor_FileCl. For_File . Record.LSE_ID;
+                        __CLA_CVar_ProdFormQ.__CLA_RECORD.arcid = GlobalFor_FileCl. For_File . Record.ArcSeq;
+                        __CLA_CVar_ProdFormQ.__CLA_RECORD.CorpProductId = par.GetCorpProdId(GlobalFor_FileCl. For_File . Record.ProductCode);
+                        __CLA_CVar_ProdFormQ.__CLA_RECORD.formstr.AssignString(RTLProcs.CLIP(lseProdArc));
+                        RTLProcs.ADD(__CLA_CVar_ProdFormQ);
                       }
                     }
                   }
@@ -387,53 +374,53 @@ namespace loadDataReader {
                   if (!(WasLegal))
                   {
                     CheckIndQ();
-                    RTLProcs.CLEAR(CaseProductQueue); 
-                    CaseProductQueue.Record.lse_id = GlobalFor_FileCl. For_File . Record.LSE_ID;
-                    CaseProductQueue.Record.Pcode = GlobalFor_FileCl. For_File . Record.ProductCode;
-                    CaseProductQueue.Record.ArcSeq = GlobalFor_FileCl. For_File . Record.ArcSeq;
+                    RTLProcs.CLEAR(__CLA_CVar_CaseProductQueue); 
+                    __CLA_CVar_CaseProductQueue.__CLA_RECORD.lse_id = GlobalFor_FileCl. For_File . Record.LSE_ID;
+                    __CLA_CVar_CaseProductQueue.__CLA_RECORD.Pcode = GlobalFor_FileCl. For_File . Record.ProductCode;
+                    __CLA_CVar_CaseProductQueue.__CLA_RECORD.ArcSeq = GlobalFor_FileCl. For_File . Record.ArcSeq;
                     // A case product row is added only once per lease, product and archive.
-                    RTLProcs.GET(CaseProductQueue,1,2,3);
+                    RTLProcs.GET(__CLA_CVar_CaseProductQueue,1,2,3);
                     if (RTLSupport.CastNumToBool(RTLProcs.ERRORCODE()))
                     {
-                      CaseProductQueue.Record.lse_id = GlobalFor_FileCl. For_File . Record.LSE_ID;
-                      CaseProductQueue.Record.Pcode = GlobalFor_FileCl. For_File . Record.ProductCode;
-                      CaseProductQueue.Record.ArcSeq = GlobalFor_FileCl. For_File . Record.ArcSeq;
-                      CaseProductQueue.Record.ProjBasis = GetProjectionBasis(GlobalFor_FileCl. For_File . Record.TypeCurve);
-                      CaseProductQueue.Record.HistBasis = GetHistoryBasis(GlobalFor_FileCl. For_File . Record.TypeHist);
+                      __CLA_CVar_CaseProductQueue.__CLA_RECORD.lse_id = GlobalFor_FileCl. For_File . Record.LSE_ID;
+                      __CLA_CVar_CaseProductQueue.__CLA_RECORD.Pcode = GlobalFor_FileCl. For_File . Record.ProductCode;
+                      __CLA_CVar_CaseProductQueue.__CLA_RECORD.ArcSeq = GlobalFor_FileCl. For_File . Record.ArcSeq;
+                      __CLA_CVar_CaseProductQueue.__CLA_RECORD.ProjBasis = GetProjectionBasis(GlobalFor_FileCl. For_File . Record.TypeCurve);
+                      __CLA_CVar_CaseProductQueue.__CLA_RECORD.HistBasis = GetHistoryBasis(GlobalFor_FileCl. For_File . Record.TypeHist);
                       // Only when the projection basis is 3 or the history basis is 2 does the row
                       // carry a binary formula.
-                      if (((CaseProductQueue.Record.ProjBasis == 3) || (CaseProductQueue.Record.HistBasis == 2)))
+                      if (((__CLA_CVar_CaseProductQueue.__CLA_RECORD.ProjBasis == 3) || (__CLA_CVar_CaseProductQueue.__CLA_RECORD.HistBasis == 2)))
                       {
                         // A product with no formula of its own, other than the lease's major
                         // phase, gets the default blank formula. If that default is empty, the
                         // buffer is cleared so that no stale formula reaches BinForm.
-                        if (((GlobalFor_FileCl. For_File . Record.NumCount <= 0) && (GlobalFor_FileCl. For_File . Record.ProductCode != GlobalFileDefine. lsedata . MajorPhase)))
+                        if (((GlobalFor_FileCl. For_File . Record.NumCount <= 0) && (GlobalFor_FileCl. For_File . Record.ProductCode != GlobalFileDefine.lsedata.__CLA_RECORD.MajorPhase)))
                         {
-                          ProdFormQ.Record.lseid = GlobalFor_FileCl. For_File . Record.LSE_ID;
-                          ProdFormQ.Record.arcid = GlobalFor_FileCl. For_File . Record.ArcSeq;
-                          ProdFormQ.Record.CorpProductId = par.GetCorpProdId(GlobalFor_FileCl. For_File . Record.ProductCode);
-                          ProdFormQ.Record.formstr.AssignString(GetBlankFormDefault(GlobalFor_FileCl. For_File . Record.ProductCode));
-                          if ((RTLSupport.StringNotEqual(RTLProcs.CLIP(ProdFormQ.Record.formstr),"")))
+                          __CLA_CVar_ProdFormQ.__CLA_RECORD.lseid = GlobalFor_FileCl. For_File . Record.LSE_ID;
+                          __CLA_CVar_ProdFormQ.__CLA_RECORD.arcid = GlobalFor_FileCl. For_File . Record.ArcSeq;
+                          __CLA_CVar_ProdFormQ.__CLA_RECORD.CorpProductId = par.GetCorpProdId(GlobalFor_FileCl. For_File . Record.ProductCode);
+                          __CLA_CVar_ProdFormQ.__CLA_RECORD.formstr.AssignString(GetBlankFormDefault(GlobalFor_FileCl. For_File . Record.ProductCode));
+                          if ((RTLSupport.StringNotEqual(RTLProcs.CLIP(__CLA_CVar_ProdFormQ.__CLA_RECORD.formstr),"")))
                           {
-                            RTLProcs.ADD(ProdFormQ);
+                            RTLProcs.ADD(__CLA_CVar_ProdFormQ);
                           }
                           else
                           {
-                            RTLProcs.CLEAR(ProdFormQ); 
+                            RTLProcs.CLEAR(__CLA_CVar_ProdFormQ); 
                           }
                         }
                         // BinForm is built from the ProdFormQ buffer as left by the formula steps
                         // above, and is empty if that buffer has no formula.
-                        if ((RTLSupport.StringNotEqual(RTLProcs.CLIP(ProdFormQ.Record.formstr),"")))
+                        if ((RTLSupport.StringNotEqual(RTLProcs.CLIP(__CLA_CVar_ProdFormQ.__CLA_RECORD.formstr),"")))
                         {
-                          CaseProductQueue.Record.BinForm = GetBinForm(ProdFormQ.Record.formstr);
+                          __CLA_CVar_CaseProductQueue.__CLA_RECORD.BinForm = GetBinForm(__CLA_CVar_ProdFormQ.__CLA_RECORD.formstr);
                         }
                         else
                         {
-                          CaseProductQueue.Record.BinForm = "";
+                          __CLA_CVar_CaseProductQueue.__CLA_RECORD.BinForm = "";
                         }
                       }
-                      RTLProcs.ADD(CaseProductQueue);
+                      RTLProcs.ADD(__CLA_CVar_CaseProductQueue);
                     }
                   }
                   par.LogTimeCum("loadForFileSection" + dbgstr , false );
@@ -441,41 +428,41 @@ namespace loadDataReader {
                   par.LogTimeCum("loadForFileSection" + dbgstr , true );
                   if (!(WasLegal))
                   {
-                    qualifierprojs.Record.lse_id = GlobalFor_FileCl. For_File . Record.LSE_ID;
+                    __CLA_CVar_qualifierprojs.__CLA_RECORD.lse_id = GlobalFor_FileCl. For_File . Record.LSE_ID;
                     // In qualifierprojs, archive -3 is stored as -2.
                     if ((GlobalFor_FileCl. For_File . Record.ArcSeq == -3))
                     {
-                      qualifierprojs.Record.ArcSeq = -2;
+                      __CLA_CVar_qualifierprojs.__CLA_RECORD.ArcSeq = -2;
                     }
                     else
                     {
-                      qualifierprojs.Record.ArcSeq = GlobalFor_FileCl. For_File . Record.ArcSeq;
+                      __CLA_CVar_qualifierprojs.__CLA_RECORD.ArcSeq = GlobalFor_FileCl. For_File . Record.ArcSeq;
                     }
-                    RTLProcs.GET(qualifierprojs,1,2);
+                    RTLProcs.GET(__CLA_CVar_qualifierprojs,1,2);
                     if (RTLSupport.CastNumToBool(RTLProcs.ERRORCODE()))
                     {
-                      qualifierprojs.Record.lse_id = GlobalFor_FileCl. For_File . Record.LSE_ID;
+                      __CLA_CVar_qualifierprojs.__CLA_RECORD.lse_id = GlobalFor_FileCl. For_File . Record.LSE_ID;
                       if ((GlobalFor_FileCl. For_File . Record.ArcSeq == -3))
                       {
-                        qualifierprojs.Record.ArcSeq = -2;
+                        __CLA_CVar_qualifierprojs.__CLA_RECORD.ArcSeq = -2;
                       }
                       else
                       {
-                        qualifierprojs.Record.ArcSeq = GlobalFor_FileCl. For_File . Record.ArcSeq;
+                        __CLA_CVar_qualifierprojs.__CLA_RECORD.ArcSeq = GlobalFor_FileCl. For_File . Record.ArcSeq;
                       }
-                      qualifierprojs.Record.ProjHasPrecedence = 0;
-                      qualifierprojs.Record.RecompletionOffset = 0;
-                      RTLProcs.ADD(qualifierprojs);
+                      __CLA_CVar_qualifierprojs.__CLA_RECORD.ProjHasPrecedence = 0;
+                      __CLA_CVar_qualifierprojs.__CLA_RECORD.RecompletionOffset = 0;
+                      RTLProcs.ADD(__CLA_CVar_qualifierprojs);
                     }
                   }
                   par.LogTimeCum("loadForFileSection" + dbgstr , false );
                   dbgstr.AssignString("8");
                   par.LogTimeCum("loadForFileSection" + dbgstr , true );
-                  flattq.Record.lse_id = GlobalFor_FileCl. For_File . Record.LSE_ID;
-                  flattq.Record.arcseq = GlobalFor_FileCl. For_File . Record.ArcSeq;
-                  flattq.Record.pcode = GlobalFor_FileCl. For_File . Record.ProductCode;
+                  __CLA_CVar_flattq.__CLA_RECORD.lse_id = GlobalFor_FileCl. For_File . Record.LSE_ID;
+                  __CLA_CVar_flattq.__CLA_RECORD.arcseq = GlobalFor_FileCl. For_File . Record.ArcSeq;
+                  __CLA_CVar_flattq.__CLA_RECORD.pcode = GlobalFor_FileCl. For_File . Record.ProductCode;
                   // A record listed in flattq is treated as flat.
-                  RTLProcs.GET(flattq,2,1,3);
+                  RTLProcs.GET(__CLA_CVar_flattq,2,1,3);
                   if (!(RTLSupport.CastNumToBool(RTLProcs.ERRORCODE())))
                   {
                     isFlat = true;
@@ -519,7 +506,7 @@ namespace loadDataReader {
                       isConv = par.GetLseData(GlobalFor_FileCl. For_File . Record.LSE_ID);
                       // For the current archive of a non-conv lease, the projection is added a
                       // second time under ArcSeq -999, with its own key and segments.
-                      if (!( isConv ) && (GlobalFileDefine. lsedata . CurArcSeq == GlobalFor_FileCl. For_File . Record.ArcSeq))
+                      if (!( isConv ) && (GlobalFileDefine.lsedata.__CLA_RECORD.CurArcSeq == GlobalFor_FileCl. For_File . Record.ArcSeq))
                       {
                         newRow = ModelProjection.NewRow();
                         newRow[0] = GlobalFor_FileCl. For_File . Record.LSE_ID;
@@ -549,7 +536,7 @@ namespace loadDataReader {
                   par.LogTimeCum("loadForFileSection" + dbgstr , true );
                   ProdNum = 1;
                   isConv = par.GetLseData(GlobalFor_FileCl. For_File . Record.LSE_ID);
-                  lseProdArc.AssignString(GlobalFileDefine. lsedata . CurArcSeq + " : " + GlobalFor_FileCl. For_File . Record.ArcSeq);
+                  lseProdArc.AssignString(GlobalFileDefine.lsedata.__CLA_RECORD.CurArcSeq + " : " + GlobalFor_FileCl. For_File . Record.ArcSeq);
                   // Shrink and stream settings are made only for archives above -3, so archive -3
                   // records end here.
                   if ((GlobalFor_FileCl. For_File . Record.ArcSeq > -3))
@@ -561,18 +548,18 @@ namespace loadDataReader {
                     {
                       continue;
                     }
-                    GlobalFileDefine. ShrQ . lseid = GlobalFor_FileCl. For_File . Record.LSE_ID;
-                    GlobalFileDefine. ShrQ . arc = GlobalFor_FileCl. For_File . Record.ArcSeq;
-                    GlobalFileDefine. ShrQ . pcode = GlobalFor_FileCl. For_File . Record.ProductCode;
+                    GlobalFileDefine.ShrQ.__CLA_RECORD.lseid = GlobalFor_FileCl. For_File . Record.LSE_ID;
+                    GlobalFileDefine.ShrQ.__CLA_RECORD.arc = GlobalFor_FileCl. For_File . Record.ArcSeq;
+                    GlobalFileDefine.ShrQ.__CLA_RECORD.pcode = GlobalFor_FileCl. For_File . Record.ProductCode;
                     // Shrink is on when StreamSwitch[4] is positive. The same switch also decides
                     // whether stream 1 is registered below.
                     if ((GlobalFor_FileCl. For_File . Record.StreamSwitch[ 4 ] > 0))
                     {
-                      GlobalFileDefine. ShrQ . shrinkon = true;
+                      GlobalFileDefine.ShrQ.__CLA_RECORD.shrinkon = true;
                     }
                     else
                     {
-                      GlobalFileDefine. ShrQ . shrinkon = false;
+                      GlobalFileDefine.ShrQ.__CLA_RECORD.shrinkon = false;
                     }
                     RTLProcs.ADD(GlobalFileDefine. ShrQ );
                     idCaseCorp = par.GetCorpProdId(GlobalFor_FileCl. For_File . Record.ProductCode);
@@ -628,8 +615,8 @@ namespace loadDataReader {
                 {
                   // The error names the lease, product, archive and step. Queues already added to
                   // for this record keep their entries.
-                  GlobalFileDefine. UserErrorQ . casecaseid = GlobalFor_FileCl. For_File . Record.LSE_ID;
-                  GlobalFileDefine. UserErrorQ . errstr.AssignString("ForFile error for product " + GlobalFor_FileCl. For_File . Record.ProductCode.ToString() + " in archive " + GlobalFor_FileCl. For_File . Record.ArcSeq.ToString() + " in step " + dbgstr + " Error of: "+ ex.Message );
+                  GlobalFileDefine.UserErrorQ.__CLA_RECORD.casecaseid = GlobalFor_FileCl. For_File . Record.LSE_ID;
+                  GlobalFileDefine.UserErrorQ.__CLA_RECORD.errstr.AssignString("ForFile error for product " + GlobalFor_FileCl. For_File . Record.ProductCode.ToString() + " in archive " + GlobalFor_FileCl. For_File . Record.ArcSeq.ToString() + " in step " + dbgstr + " Error of: "+ ex.Message );
                   RTLProcs.ADD(GlobalFileDefine. UserErrorQ );
                 }
               }

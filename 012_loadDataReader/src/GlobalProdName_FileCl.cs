@@ -1,10 +1,6 @@
 #pragma warning disable 109
 
 using Clarion;
-using TableDefinitions;
-using TABLE = TableDefinitions.ProdName_File;
-using TABLES = TableDefinitions.Tables;
-using global;
 
 namespace loadDataReader
 {

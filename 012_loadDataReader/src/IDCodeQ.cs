@@ -1,9 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using SoftVelocity.Clarion.Runtime.Procedures;
-using SoftVelocity.Clarion.Runtime.Classes;
-using SoftVelocity.Clarion.FileIO;
 using PRIVARA.Constants;
 using PRIVARA.Common;
 using PRIVARA.PhdSql.CreateDal;

@@ -1,14 +1,10 @@
 using System;
 using System.IO;
 using Clarion;
-using SOFTVELOCITY.CLARION.RUNTIME.PROCEDUREBASECLASS;
-using ClarionFile=SoftVelocity.Clarion.Runtime.Classes.ClarionFile;
 using System.IO;
 using PRIVARA.PhdSql.Framework.Dal;
 using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.PhdSql.Tables.Base;
-using PRIVARA.PhdSql.Tables.Seg;
-using PRIVARA.PhdSql.Common;
 using PRIVARA.PhdSql.Tables.Tbm;
 using PRIVARA.PhdSql.Tables;
 

@@ -2,8 +2,6 @@
 namespace loadDataReader {
 using System.Text.RegularExpressions;
 using Clarion;
-using SoftVelocity.Clarion.Runtime;
-using SoftVelocity.Clarion.Runtime.Procedures;
 using EcoIface;
 public partial class ImportPhdTpsBaseCl
 {
@@ -591,7 +589,7 @@ public partial class ImportPhdTpsBaseCl
 			statvarstruc = new PRIVARA.PhdSql.Tables.MM_GlobalStatVarStruc();
 			statvarstruc.CorpStaticVariableId = statvarid;
 			statvarstruc.ModelDeckId = (System.Int32)retv;
-			statvarstruc.Status = PRIVARA.Common.RecordStatus.Active;
+			statvarstruc.Status = PRIVARA.Common.RecordStatus.Insert;
 			modelglobalstatvarclass.setById(statvarstruc);
 			newid = (System.Int32) modelglobalstatvarclass.LastAutoInc;
 			if ( newid <= 0 )
@@ -668,7 +666,7 @@ public partial class ImportPhdTpsBaseCl
 
 
 		GlobalFileDefine.__CLA_CVar_poolq.__CLA_RECORD.label.AssignString(lpstr);
-		RTLProcs.GET(GlobalFileDefine.__CLA_CVar_poolq,4);
+		RTLProcs.GET(GlobalFileDefine.__CLA_CVar_poolq,new int[] { 4 });
 		// A pool already mapped in this run under the same label is not created again.
 		if ( GlobalFileDefine.__CLA_CVar_poolq.__CLA_RECORD.newpoolid > 0 )
 		{
@@ -677,7 +675,7 @@ public partial class ImportPhdTpsBaseCl
 
 		RTLProcs.CLEAR(GlobalFileDefine.__CLA_CVar_IDCodeLabelQ.__GetRecord());
 		GlobalFileDefine.__CLA_CVar_IDCodeLabelQ.__CLA_RECORD.Label.AssignString(lpstr);
-		RTLProcs.GET(GlobalFileDefine.__CLA_CVar_IDCodeLabelQ,5);
+		RTLProcs.GET(GlobalFileDefine.__CLA_CVar_IDCodeLabelQ,new int[] { 5 });
 		// A static variable with the pool's label is deleted first, presumably so the label is not
 		// held twice.
 		if ( RTLProcs.ERRORCODE() == 0 && GlobalFileDefine.__CLA_CVar_IDCodeLabelQ.__CLA_RECORD.stat > 0 )
@@ -708,7 +706,7 @@ public partial class ImportPhdTpsBaseCl
 			poolstruc.MonthsPerPeriod = lampp;
 			poolstruc.NumberOfPeriods = lanop;
 			poolstruc.ModelCashTemplateId = (System.Int32)modelcashtemplateid;
-			poolstruc.Status = PRIVARA.Common.RecordStatus.Active;
+			poolstruc.Status = PRIVARA.Common.RecordStatus.Insert;
 			poolstruc = modelbalancepoolclass.setById(poolstruc);
             retv = (System.Int32)poolstruc.ModelBalancePoolId;
 			GlobalFileDefine.__CLA_CVar_poolq.__CLA_RECORD.lseid = lseid;

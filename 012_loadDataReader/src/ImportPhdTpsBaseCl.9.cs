@@ -7,14 +7,8 @@ using System.Text.RegularExpressions;
 using PRIVARA.PhdSql.Framework.Dal;
 using PRIVARA.PhdSql.Tables;
 using PRIVARA.PhdSql.Tables.Base;
-using PRIVARA.PhdSql.Tables.Base.Misc;
-using PRIVARA.PhdSql.Tables.Cases;
 using PRIVARA.PhdSql.Tables.Corp;
-using PRIVARA.PhdSql.Tables.Pdp;
 using PRIVARA.PhdSql.Tables.Tbm;
-using SoftVelocity.Clarion.Runtime.Procedures.Implementation;
-using SoftVelocity.Clarion.Runtime.Classes;
-using PRIVARA.PhdSql.Tables.Corp.Preferences;
 
 namespace loadDataReader
 {
@@ -178,7 +172,7 @@ namespace loadDataReader
                 if (!(RTLProcs.ERRORCODE() > 0))
                 {
                     GlobalFileDefine.__CLA_CVar_CorpUnitQ.__CLA_RECORD.CorpUnitId = GlobalFileDefine.__CLA_CVar_ConvUnitQ.__CLA_RECORD.NUnit;
-                    RTLProcs.GET(GlobalFileDefine.__CLA_CVar_CorpUnitQ, 1);
+                    RTLProcs.GET(GlobalFileDefine.__CLA_CVar_CorpUnitQ, new int[] { 1 });
                     if (!(RTLProcs.ERRORCODE() > 0))
                     {
                         // The base unit of the convention's unit is preferred. If that unit is
@@ -498,14 +492,14 @@ namespace loadDataReader
                         // Key 4 of ModelCashTemplateQ maps the stored template id to its
                         // ModelCashTemplateId. The ERRORCODE is not checked, so a miss links
                         // whatever record the queue buffer holds.
-                        RTLProcs.GET(GlobalFileDefine.__CLA_CVar_ModelCashTemplateQ, 4);
+                        RTLProcs.GET(GlobalFileDefine.__CLA_CVar_ModelCashTemplateQ, new int[] { 4 });
                         defusid = GlobalFileDefine.__CLA_CVar_ModelCashTemplateQ.__CLA_RECORD.ModelCashTemplateId;
                         // A state template is linked even when CaseCaseId is 0; only the
                         // CaseCashTempQ link below checks the case id.
                         LinkCashTemplate(defusid, caseidfrom);
                     }
                     GlobalFileDefine.__CLA_CVar_CaseCashTempQ.__CLA_RECORD.lseid = GlobalFileDefine.__CLA_CVar_lsedata.__CLA_RECORD.lse_id;
-                    RTLProcs.GET(GlobalFileDefine.__CLA_CVar_CaseCashTempQ, 1);
+                    RTLProcs.GET(GlobalFileDefine.__CLA_CVar_CaseCashTempQ, new int[] { 1 });
                     if (!(RTLProcs.ERRORCODE() > 0))
                     {
                         templateid = GlobalFileDefine.__CLA_CVar_CaseCashTempQ.__CLA_RECORD.cashtempid;
@@ -659,10 +653,10 @@ namespace loadDataReader
                     GlobalFileDefine.__CLA_CVar_ScenQ.__CLA_RECORD.label.AssignString(GlobalFileDefine.__CLA_CVar_LinkedScenQ.__CLA_RECORD.parlab);
                     // The ERRORCODE is not checked, so a label missing from Corp.Scenario takes
                     // the id left in the buffer from the last read.
-                    RTLProcs.GET(GlobalFileDefine.__CLA_CVar_ScenQ, 2);
+                    RTLProcs.GET(GlobalFileDefine.__CLA_CVar_ScenQ, new int[] { 2 });
                     GlobalFileDefine.__CLA_CVar_LinkedScenQ.__CLA_RECORD.parid = GlobalFileDefine.__CLA_CVar_ScenQ.__CLA_RECORD.scenid;
                     GlobalFileDefine.__CLA_CVar_ScenQ.__CLA_RECORD.label.AssignString(GlobalFileDefine.__CLA_CVar_LinkedScenQ.__CLA_RECORD.childlab);
-                    RTLProcs.GET(GlobalFileDefine.__CLA_CVar_ScenQ, 2);
+                    RTLProcs.GET(GlobalFileDefine.__CLA_CVar_ScenQ, new int[] { 2 });
                     GlobalFileDefine.__CLA_CVar_LinkedScenQ.__CLA_RECORD.childid = GlobalFileDefine.__CLA_CVar_ScenQ.__CLA_RECORD.scenid;
                     RTLProcs.ADD(GlobalFileDefine.__CLA_CVar_LinkedScenQ);
                 }

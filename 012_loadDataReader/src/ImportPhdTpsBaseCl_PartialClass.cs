@@ -532,5 +532,14 @@ public partial class ImportPhdTpsBaseCl
         LogTimeCum(new ClaString("GetScaleConvention"), false);
         return sconv;
     }
+    /// <summary>
+    /// True for a Clarion date that can be turned into a calendar date here: after 1 Jan 1900 and
+    /// before 1 Jan 2200, the range the link dates are taken from.
+    /// </summary>
+    [NonProc]
+    public bool GoodDate(int date)
+    {
+        return date > RTLProcs.DATE(1, 1, 1900) && date < RTLProcs.DATE(1, 1, 2200);
+    }
 }
 } // namespace

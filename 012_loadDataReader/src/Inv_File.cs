@@ -37,14 +37,12 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Runtime.Remoting;
 using Clarion;
-using DA = PRIVARA.PhdSql.Framework.Dal.DataAccessors;
-using CN = Clarion.Runtime.Constants;
 using SCG = System.Collections.Generic;
 using System.Data;
 
 namespace loadDataReader
 {
-  public class Inv_FileCl: Clarion.Runtime.claTableClass 
+  public class Inv_FileCl: claTableClass 
   {
 
     [ClaOffset(1)]

@@ -1,8 +1,6 @@
 using System;
 using System.Data;
 using Clarion;
-using Clarion.Runtime;
-using Clarion.Runtime.CWA;
 using loadDataReader;
 using PRIVARA.PhdSql.Framework.Dal;
 
@@ -71,7 +69,7 @@ namespace loadDataReader
                 // The loop ends at the first failed read, which is the normal end of the file.
                 if (next() != 0)
                 {
-                    errmsg.AssignString(record.ToString() + ":" + errMsg);
+                    errmsg.AssignString(record.ToString() + ":" + errmsg);
                     return;
                 }
                 record++;
@@ -523,7 +521,7 @@ namespace loadDataReader
                     if (PCode >= 40)
                     {
                         GlobalFileDefine.__CLA_CVar_SchedExpQ.__CLA_RECORD.pcode = PCode;
-                        RTLProcs.GET(GlobalFileDefine.__CLA_CVar_SchedExpQ, 1);
+                        RTLProcs.GET(GlobalFileDefine.__CLA_CVar_SchedExpQ, new int[] { 1 });
                         if (RTLProcs.ERRORCODE() != 0)
                         {
                             ptype = par.GetCorpProdId(PCode);
@@ -569,7 +567,7 @@ namespace loadDataReader
                 return;
             }
             GlobalFileDefine.__CLA_CVar_TaxStatVarQ.__CLA_RECORD.caseid = GlobalFileDefine.__CLA_CVar_lsedata.__CLA_RECORD.CaseCaseId;
-            RTLProcs.GET(GlobalFileDefine.__CLA_CVar_TaxStatVarQ, 1);
+            RTLProcs.GET(GlobalFileDefine.__CLA_CVar_TaxStatVarQ, new int[] { 1 });
             // Makes sure the case has a tax variable entry before any rate is stored.
             if (RTLProcs.ERRORCODE() != 0)
             {
@@ -586,7 +584,7 @@ namespace loadDataReader
             else
             {
                 GlobalFileDefine.__CLA_CVar_ProductNameQ.__CLA_RECORD.Pcode = GlobalLseSegment_FileCl.__CLA_CVar_LseSegment_File.__CLA_CVar_Record.ProductCode;
-                RTLProcs.GET(GlobalFileDefine.__CLA_CVar_ProductNameQ, 1);
+                RTLProcs.GET(GlobalFileDefine.__CLA_CVar_ProductNameQ, new int[] { 1 });
                 if (RTLProcs.ERRORCODE() != 0)
                 {
                     return;
@@ -621,11 +619,11 @@ namespace loadDataReader
         {
             ClaString lbl = new ClaString(__CLA_lbl__CLA_ID_129);
             GlobalFileDefine.__CLA_CVar_CorpStaticVariableQ.__CLA_RECORD.Label.AssignString(RTLProcs.UPPER(RTLProcs.CLIP((string)lbl)));
-            RTLProcs.GET(GlobalFileDefine.__CLA_CVar_CorpStaticVariableQ, 2);
+            RTLProcs.GET(GlobalFileDefine.__CLA_CVar_CorpStaticVariableQ, new int[] { 2 });
             if (RTLProcs.ERRORCODE() == 0 && GlobalFileDefine.__CLA_CVar_CorpStaticVariableQ.__CLA_RECORD.CorpStaticVariableId > 0 && GlobalFileDefine.__CLA_CVar_CorpStaticVariableQ.__CLA_RECORD.CorpStaticVariableId <= 10)
             {
                 GlobalFileDefine.__CLA_CVar_TaxStatVarQ.__CLA_RECORD.caseid = GlobalFileDefine.__CLA_CVar_lsedata.__CLA_RECORD.CaseCaseId;
-                RTLProcs.GET(GlobalFileDefine.__CLA_CVar_TaxStatVarQ, 1);
+                RTLProcs.GET(GlobalFileDefine.__CLA_CVar_TaxStatVarQ, new int[] { 1 });
                 // If the case has no entry yet, one is added with this single value set. Otherwise
                 // only this slot is replaced, and the values already stored in other slots are
                 // kept.

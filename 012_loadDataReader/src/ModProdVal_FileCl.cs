@@ -1,8 +1,5 @@
 using System;
 using System.Data;
-using SoftVelocity.Clarion.Runtime.Procedures;        
-using SoftVelocity.Clarion.Runtime.Classes;           
-using eco009Iface;
 using EcoIface;
 using PRIVARA.Common;
 using PRIVARA.PhdSql.Framework.Dal;                       
@@ -36,7 +33,7 @@ base( iAdo, GlobalModProdVal_FileCl.__CLA_CVar_ModProdVal_File)
 			ClaString modpath = new ClaString(modname);
 			// The data file is the fixed name "!Modprodval" inside the folder given as modname, so
 			// callers pass a folder and not a file.
-			f[Clarion.CPROP.PATH] = Clarion.RTLProcs.CLIP( modpath ) + "\\!Modprodval" ;
+			f[Clarion.PROP.Name] = Clarion.RTLProcs.CLIP( modpath ) + "\\!Modprodval" ;
 			par = mpar;
 			// Only the last path segment is kept, so this holds the folder's own name rather than
 			// the full path.
@@ -158,7 +155,7 @@ private void __CLA___ClaInit()
 						// An EscModQ entry for this model id overrides both the deck type and the
 						// add flag taken from the file.
 						GlobalFileDefine.__CLA_CVar_EscModQ.__CLA_RECORD.mpvid = modid;
-						RTLProcs.GET(GlobalFileDefine.__CLA_CVar_EscModQ,1 );
+						RTLProcs.GET(GlobalFileDefine.__CLA_CVar_EscModQ,new int[] { 1 });
 						if(!RTLSupport.CastNumToBool(RTLProcs.ERRORCODE()))
 						{
 						 	dectyp = GlobalFileDefine.__CLA_CVar_EscModQ.__CLA_RECORD.DeckType;
@@ -229,7 +226,7 @@ private void __CLA___ClaInit()
 			  } 
 			  prodid = par.GetCorpProdIdFromName(GlobalModProdVal_FileCl.__CLA_CVar_ModProdVal_File.__CLA_CVar_RECORD.PRODUCTNAME);
 			  GlobalFileDefine.__CLA_CVar_CorpCurrQ.__CLA_RECORD.label.AssignString(RTLProcs.UPPER(GlobalModProdVal_FileCl.__CLA_CVar_ModProdVal_File.__CLA_CVar_RECORD.CURRENCY));
-				RTLProcs.GET(GlobalFileDefine.__CLA_CVar_CorpCurrQ,2 );
+				RTLProcs.GET(GlobalFileDefine.__CLA_CVar_CorpCurrQ,new int[] { 2 });
 				// An unknown currency, or one with no positive new id, falls back to currency id
 				// 1.
 				if(RTLSupport.CastNumToBool(RTLProcs.ERRORCODE()) || GlobalFileDefine.__CLA_CVar_CorpCurrQ.__CLA_RECORD.newid <= 0) 
@@ -249,7 +246,7 @@ private void __CLA___ClaInit()
 				{
 					fromsql.AssignString(GlobalModProdVal_FileCl.__CLA_CVar_ModProdVal_File.__CLA_CVar_RECORD.UNITSTR);
 					GlobalFileDefine.__CLA_CVar_CorpUnitQ.__CLA_RECORD.Label.AssignString(RTLProcs.UPPER(RTLProcs.CLIP(GlobalModProdVal_FileCl.__CLA_CVar_ModProdVal_File.__CLA_CVar_RECORD.UNITSTR)));
-					RTLProcs.GET(GlobalFileDefine.__CLA_CVar_CorpUnitQ,2 );
+					RTLProcs.GET(GlobalFileDefine.__CLA_CVar_CorpUnitQ,new int[] { 2 });
 					if(!RTLSupport.CastNumToBool(RTLProcs.ERRORCODE()))
 					{
 						baseid = GlobalFileDefine.__CLA_CVar_CorpUnitQ.__CLA_RECORD.CorpUnitId;
@@ -257,7 +254,7 @@ private void __CLA___ClaInit()
 					else
 					{
 						__CLA_CVar_umq.__CLA_RECORD.olduid = GlobalModProdVal_FileCl.__CLA_CVar_ModProdVal_File.__CLA_CVar_RECORD.UnitId;
-						RTLProcs.GET(__CLA_CVar_umq,2 );
+						RTLProcs.GET(__CLA_CVar_umq,new int[] { 2 });
 						if(!RTLSupport.CastNumToBool(RTLProcs.ERRORCODE()))
 						{
 							baseid = __CLA_CVar_umq.__CLA_RECORD.corpunitid;
@@ -272,7 +269,7 @@ private void __CLA___ClaInit()
 						if(addit == 0)
 						{
 							GlobalFileDefine.__CLA_CVar_CorpUnitQ.__CLA_RECORD.Label.AssignString("%");
-							RTLProcs.GET(GlobalFileDefine.__CLA_CVar_CorpUnitQ,2 );
+							RTLProcs.GET(GlobalFileDefine.__CLA_CVar_CorpUnitQ,new int[] { 2 });
 							if(RTLSupport.CastNumToBool(RTLProcs.ERRORCODE())) 
 							{
 								// If no "%" unit exists either, unit id 1 is used.
@@ -292,7 +289,7 @@ private void __CLA___ClaInit()
 				if(!GlobalFileDefine.ModelsFileOnly)
 				{
 			  		GlobalFileDefine.__CLA_CVar_CorpUnitQ.__CLA_RECORD.CorpUnitId = baseid;
-			  		RTLProcs.GET(GlobalFileDefine.__CLA_CVar_CorpUnitQ,1 );
+			  		RTLProcs.GET(GlobalFileDefine.__CLA_CVar_CorpUnitQ,new int[] { 1 });
 			  		if(!RTLSupport.CastNumToBool(RTLProcs.ERRORCODE())) 
 			  		{
 					 	// Units with convert id 1 or 2 are stored as their base unit. The unit's

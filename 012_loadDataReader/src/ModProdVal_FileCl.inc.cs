@@ -1,9 +1,6 @@
 using Clarion;
 using Clarion.RTL;
-using eco009Iface;
 using EcoIface;
-using SoftVelocity.Clarion.Runtime.Classes;
-using SoftVelocity.Clarion.Runtime.Procedures;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,10 +1,6 @@
 #pragma warning disable 109
 
 using Clarion;
-using TableDefinitions;
-using TABLE = TableDefinitions.ProdName_File;
-using TABLES = TableDefinitions.Tables;
-using global;
 using System;
 using System.Data;
 using PRIVARA.PhdSql.Framework.Dal;
@@ -24,7 +20,7 @@ namespace loadDataReader
             __CLA___ClaInit();
             ClaString modname = new ClaString(__CLA_modname__CLA_ID_134, false);
 
-            this.f[PROP._NAME] = RTLProcs.CLIP((string)(modname)) + "\\!ModSegment";
+            this.f[PROP.Name] = RTLProcs.CLIP((string)(modname)) + "\\!ModSegment";
             this.par = mpar;
         }
 
@@ -372,7 +368,7 @@ namespace loadDataReader
                         RTLProcs.CLEAR(GlobalFileDefine.__CLA_CVar_TaxStatVarQ.__GetRecord());
                         GlobalFileDefine.__CLA_CVar_TaxStatVarQ.__CLA_RECORD.caseid = caseid;
                         TaxStatVarQ statVarQ = GlobalFileDefine.__CLA_CVar_TaxStatVarQ;
-                        RTLProcs.GET(statVarQ, (1));
+                        RTLProcs.GET(statVarQ, new int[] { 1 });
                         if ((RTLProcs.ERRORCODE() != 0))
                         {
                             GlobalFileDefine.__CLA_CVar_TaxStatVarQ.__CLA_RECORD.caseid = caseid;
@@ -560,7 +556,7 @@ namespace loadDataReader
 
             GlobalFileDefine.__CLA_CVar_CorpStaticVariableQ.__CLA_RECORD.Label.AssignString(RTLProcs.UPPER(RTLProcs.CLIP(sname)));
             CorpStaticVariableQ corpVarQ = GlobalFileDefine.__CLA_CVar_CorpStaticVariableQ;
-            RTLProcs.GET(corpVarQ, (2));
+            RTLProcs.GET(corpVarQ, new int[] { 2 });
             if ((RTLProcs.ERRORCODE() == 0))
             {
                 if (GlobalFileDefine.__CLA_CVar_CorpStaticVariableQ.__CLA_RECORD.CorpStaticVariableId > 0 && GlobalFileDefine.__CLA_CVar_CorpStaticVariableQ.__CLA_RECORD.CorpStaticVariableId <= 10)

@@ -5,41 +5,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using Clarion;
-using Clarion.Collections;
-using Clarion.Converters;
-using Clarion.IO;
-using Clarion.Properties;
-using Clarion.Report;
-using Clarion.Reports;
-using Clarion.Resources.Reports;
-using Clarion.Strings;
-using Clarion.Windows;
-using Clarion.Windows.Forms;
 using System.Linq.Expressions;
-using Clarion.NetModel;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
-using SoftVelocity.Clarion;
-using SoftVelocity.Clarion.Database;
-using SoftVelocity.Clarion.Database.Attributes;
-using SoftVelocity.Clarion.Database.Enums;
-using SoftVelocity.Clarion.Database.Interfaces;
-using SoftVelocity.Clarion.DataBinding.Extensions;
-using SoftVelocity.Clarion.FileIO;
-using SoftVelocity.Clarion.Globalization;
-using SoftVelocity.Clarion.Graphics;
-using SoftVelocity.Clarion.RTL;
-using SoftVelocity.Clarion.RTL.Procedures.Load;
-using SoftVelocity.Clarion.RTL.Procedures.Standard;
-using SoftVelocity.Clarion.Runtime.Classes;
-using SoftVelocity.Clarion.Runtime.NetModel;
-using SoftVelocity.Clarion.Sql;
-using SoftVelocity.Clarion.Translators.Regular_Expressions;
-using SoftVelocity.Clarion.Translators.SQL;
-using SoftVelocity.Clarion.Win32.Common;
-using SoftVelocity.Clarion.Win32.Gui;
-using SoftVelocity.Clarion.Win32.Windows;
-using SoftVelocity.Clarion.Xml;
 
 namespace loadDataReader
 {
@@ -210,7 +178,7 @@ namespace loadDataReader
             }
             public IQRecord __CLA___Clone()
             {
-                return __CLA____Clone();
+                return (IQRecord)__CLA____Clone();
             }
             public void __CLA___CopyFrom(IQRecord grp)
             {

@@ -7,7 +7,6 @@ namespace loadDataReader
     using System.Data;
     using System.Diagnostics;
     using Clarion;
-    using Clarion.Framework;
     using PRIVARA.PhdSql.Framework.Dal;
     using PRIVARA.PhdSql.Tables;
     using PRIVARA.PhdSql.Tables.Corp;
@@ -168,7 +167,7 @@ namespace loadDataReader
     
             public IQRecord __CLA___Clone()
             {
-                return this.__CLA____Clone();
+                return (IQRecord)this.__CLA____Clone();
             }
     
             public void __CLA___CopyFrom(IQRecord grp)
@@ -218,7 +217,7 @@ namespace loadDataReader
     
         public override System.ComponentModel.PropertyDescriptorCollection __CLA___GetTypeProperties(System.Type tp)
         {
-            return RTL.CDataBindingSupport.GenPropertyList(tp);
+            return Clarion.RTL.CDataBindingSupport.GenPropertyList(tp);
         }
     
         public new virtual System.Collections.Generic.IEnumerator<__CLA_QGrp_pj> GetEnumerator()
@@ -240,9 +239,9 @@ namespace loadDataReader
         public class __CLA_QGrp_prodlist : CGroup, IClaClass, IQRecord 
         {
             [ClaGroupOffset(0)] 
-            [Clarion.Framework.ClaType(Clarion.Framework.EClaType.String)]
+            [ClaType(EClaType.String)]
             [ClaOffset(1)] 
-            [Clarion.Framework.FieldValueType(Clarion.Framework.EFieldValueType.Var)]
+            [FieldValueType(EFieldValueType.Var)]
             public ClaString name = new ClaString(ClaString.EStringKind.Fixed);
     
             [ClaGroupOffset(0)] 
@@ -330,7 +329,7 @@ namespace loadDataReader
     
             public IQRecord __CLA___Clone()
             {
-                return this.__CLA____Clone();
+                return (IQRecord)this.__CLA____Clone();
             }
     
             public void __CLA___CopyFrom(IQRecord grp)
@@ -380,7 +379,7 @@ namespace loadDataReader
     
         public override System.ComponentModel.PropertyDescriptorCollection __CLA___GetTypeProperties(System.Type tp)
         {
-            return RTL.CDataBindingSupport.GenPropertyList(tp);
+            return Clarion.RTL.CDataBindingSupport.GenPropertyList(tp);
         }
     
         public new virtual System.Collections.Generic.IEnumerator<__CLA_QGrp_prodlist> GetEnumerator()
@@ -411,7 +410,7 @@ namespace loadDataReader
             ClaString phdname = new ClaString( __CLA_phdname__CLA_ID_136);
             
             // The file path is the trimmed phd name followed by \!ProductNames.
-            f[EXTEND.FILENAME] = Clarion.RTLProcs.CLIP(phdname) + @"\!ProductNames";
+            f[PROP.Name] = Clarion.RTLProcs.CLIP(phdname) + @"\!ProductNames";
             par =  mpar;
 
 

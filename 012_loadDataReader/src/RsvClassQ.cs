@@ -1,9 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using SoftVelocity.Clarion.FileIO;
-using SoftVelocity.Clarion.Runtime.Procedures;
-using SoftVelocity.Clarion.Runtime.Classes;
 using PRIVARA.PhdSql.Framework.Dal;
 using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.PhdSql.Tables.Tbm;

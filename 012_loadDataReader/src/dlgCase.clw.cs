@@ -1,6 +1,4 @@
 using Clarion;
-using Clarion.Procedures;
-using Clarion.FileIO;
 using loadDataReader;
 using System;
 
@@ -165,7 +163,7 @@ namespace loadDataReader
         ((IClaClass)m_rec).__CLA_CopyFrom(grpp.m_rec);
       }
 
-      public override System.ComponentModel.PropertyDescriptorCollection __CLA___GetTypeProperties(Type tp) => RTL.CDataBindingSupport.GenPropertyList(tp);
+      public override System.ComponentModel.PropertyDescriptorCollection __CLA___GetTypeProperties(Type tp) => Clarion.RTL.CDataBindingSupport.GenPropertyList(tp);
 
       // wrapper for virtual function GetEnumerator(), which provides typed enumeration.
       public virtual System.Collections.Generic.IEnumerator<DelCaseQ.__CLA_QGrp_DelCaseQ> GetEnumerator()

@@ -1,6 +1,4 @@
 using Clarion;
-using Clarion.Procedures;
-using Clarion.FileIO;
 using loadDataReader;
 using System;
 using PRIVARA.Constants;
@@ -262,7 +260,7 @@ namespace loadDataReader
         ((IClaClass)m_rec).__CLA_CopyFrom(grpp.m_rec);
       }
 
-      public override System.ComponentModel.PropertyDescriptorCollection __CLA___GetTypeProperties(Type tp) => RTL.CDataBindingSupport.GenPropertyList(tp);
+      public override System.ComponentModel.PropertyDescriptorCollection __CLA___GetTypeProperties(Type tp) => Clarion.RTL.CDataBindingSupport.GenPropertyList(tp);
 
       // wrapper for virtual function GetEnumerator(), which provides typed enumeration.
       public virtual System.Collections.Generic.IEnumerator<lsedata.__CLA_QGrp_lsedata> GetEnumerator()

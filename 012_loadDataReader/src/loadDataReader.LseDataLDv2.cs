@@ -45,7 +45,7 @@ namespace loadDataReader {
             ((IClaClass) m_rec).__CLA_CopyFrom(f.m_rec);
         }
         public override PropertyDescriptorCollection __CLA___GetTypeProperties(Type tp) {
-            return RTL.CDataBindingSupport.GenPropertyList(tp);
+            return Clarion.RTL.CDataBindingSupport.GenPropertyList(tp);
         }
         [ClassType(EClassType.Instance)]
         [ClaGroupOffset(0)]
@@ -273,7 +273,7 @@ namespace loadDataReader {
             ((IClaClass) m_rec).__CLA_CopyFrom(f.m_rec);
         }
         public override PropertyDescriptorCollection __CLA___GetTypeProperties(Type tp) {
-            return RTL.CDataBindingSupport.GenPropertyList(tp);
+            return Clarion.RTL.CDataBindingSupport.GenPropertyList(tp);
         }
         [ClassType(EClassType.Instance)]
         [ClaGroupOffset(0)]
@@ -479,7 +479,7 @@ namespace loadDataReader {
             ((IClaClass) m_rec).__CLA_CopyFrom(f.m_rec);
         }
         public override PropertyDescriptorCollection __CLA___GetTypeProperties(Type tp) {
-            return RTL.CDataBindingSupport.GenPropertyList(tp);
+            return Clarion.RTL.CDataBindingSupport.GenPropertyList(tp);
         }
         [ClassType(EClassType.Instance)]
         [ClaGroupOffset(0)]

@@ -1,6 +1,4 @@
 using Clarion;
-using Clarion.Procedures;
-using Clarion.FileIO;
 using loadDataReader;
 using System;
 
@@ -184,7 +182,7 @@ namespace loadDataReader
         ((IClaClass)m_rec).__CLA_CopyFrom(grpp.m_rec);
       }
 
-      public override System.ComponentModel.PropertyDescriptorCollection __CLA___GetTypeProperties(Type tp) => RTL.CDataBindingSupport.GenPropertyList(tp);
+      public override System.ComponentModel.PropertyDescriptorCollection __CLA___GetTypeProperties(Type tp) => Clarion.RTL.CDataBindingSupport.GenPropertyList(tp);
 
       // wrapper for virtual function GetEnumerator(), which provides typed enumeration.
       public virtual System.Collections.Generic.IEnumerator<CFTemplateQ.__CLA_QGrp_CFTemplateQ> GetEnumerator()
@@ -344,7 +342,7 @@ namespace loadDataReader
         ((IClaClass)m_rec).__CLA_CopyFrom(grpp.m_rec);
       }
 
-      public override System.ComponentModel.PropertyDescriptorCollection __CLA___GetTypeProperties(Type tp) => RTL.CDataBindingSupport.GenPropertyList(tp);
+      public override System.ComponentModel.PropertyDescriptorCollection __CLA___GetTypeProperties(Type tp) => Clarion.RTL.CDataBindingSupport.GenPropertyList(tp);
 
       // wrapper for virtual function GetEnumerator(), which provides typed enumeration.
       public virtual System.Collections.Generic.IEnumerator<OldTempQ.__CLA_QGrp_OldTempQ> GetEnumerator()

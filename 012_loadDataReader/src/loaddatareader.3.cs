@@ -3,7 +3,6 @@ namespace loadDataReader
 {
     using System;
     using Clarion;
-    using Clarion.Runtime;
 
     [ClassType(EClassType.Queue), NotTypeOnly]
 internal class CorpStaticVariableQ : CQueue, IClaClass, System.Collections.Generic.IEnumerable<CorpStaticVariableQ.__CLA_QGrp_CorpStaticVariableQ>
@@ -115,7 +114,7 @@ internal class CorpStaticVariableQ : CQueue, IClaClass, System.Collections.Gener
         /// </summary>
         public IQRecord __CLA___Clone()
         {
-            return this.__CLA____Clone();
+            return (IQRecord)this.__CLA____Clone();
         }
         void IClaClass.__CLA_CopyFrom(object f)
         {
@@ -188,7 +187,6 @@ internal class CorpStaticVariableQ : CQueue, IClaClass, System.Collections.Gener
 {
     using System;
     using Clarion;
-    using Clarion.Runtime;
 
     [ClassType(EClassType.Queue), NotTypeOnly]
 internal class TaxQ : CQueue, IClaClass, System.Collections.Generic.IEnumerable<TaxQ.__CLA_QGrp_TaxQ>
@@ -319,7 +317,7 @@ internal class TaxQ : CQueue, IClaClass, System.Collections.Generic.IEnumerable<
         }
         public IQRecord __CLA___Clone()
         {
-            return this.__CLA____Clone();
+            return (IQRecord)this.__CLA____Clone();
         }
         void IClaClass.__CLA_CopyFrom(object f)
         {
@@ -379,7 +377,6 @@ internal class TaxQ : CQueue, IClaClass, System.Collections.Generic.IEnumerable<
 {
     using System;
     using Clarion;
-    using Clarion.Runtime;
 
     [ClassType(EClassType.Queue), NotTypeOnly]
     [ClaGroupOffset(0)]
@@ -507,7 +504,7 @@ internal class IntListQ : CQueue, IClaClass, System.Collections.Generic.IEnumera
         }
         public IQRecord __CLA___Clone()
         {
-            return this.__CLA____Clone();
+            return (IQRecord)this.__CLA____Clone();
         }
         void IClaClass.__CLA_CopyFrom(object f)
         {
@@ -568,7 +565,6 @@ internal class IntListQ : CQueue, IClaClass, System.Collections.Generic.IEnumera
 {
     using System;
     using Clarion;
-    using Clarion.Runtime;
 
     [ClassType(EClassType.Queue), NotTypeOnly]
 internal class TaxMCTQ : CQueue, IClaClass, System.Collections.Generic.IEnumerable<TaxMCTQ.__CLA_QGrp_TaxMCTQ>
@@ -669,7 +665,7 @@ internal class TaxMCTQ : CQueue, IClaClass, System.Collections.Generic.IEnumerab
         }
         public IQRecord __CLA___Clone()
         {
-            return this.__CLA____Clone();
+            return (IQRecord)this.__CLA____Clone();
         }
         void IClaClass.__CLA_CopyFrom(object f)
         {

@@ -1,0 +1,45 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using PRIVARA.PHD.EcoEngine;
+using Xunit;
+
+namespace PHDWin.Tests
+{
+    public class EcoEngineTests
+    {
+        [Fact]
+        public void EcoMessage_SentOverASocket_IsReceivedWithItsCommandAndValuesInOrder()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            using (var client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp))
+            {
+                client.Connect((IPEndPoint)listener.LocalEndpoint);
+                using (var server = listener.AcceptSocket())
+                {
+                    var date = new DateTime(2020, 5, 6, 7, 8, 9);
+                    var sent = new EcoMessage(client, CmdType.OpenCase);
+                    sent.AddInt(42);
+                    sent.AddString("abc");
+                    sent.AddDate(date);
+                    sent.AddDouble(1.5);
+                    sent.AddInt64(1L << 40);
+                    Assert.True(sent.Send(false));
+
+                    var received = new EcoMessage(server);
+                    Assert.True(received.Receive());
+                    Assert.Equal(CmdType.OpenCase, received.Cmd);
+                    Assert.Equal(sent.GetSize(), received.GetSize());
+                    Assert.Equal(42, received.GetInt());
+                    Assert.Equal("abc", received.GetString());
+                    Assert.Equal(date, received.GetDate());
+                    Assert.Equal(1.5, received.GetDouble());
+                    Assert.Equal(1L << 40, received.GetInt64());
+                }
+            }
+            listener.Stop();
+            Assert.False(new EcoMessage(null, CmdType.OpenCase).Send());
+        }
+    }
+}
