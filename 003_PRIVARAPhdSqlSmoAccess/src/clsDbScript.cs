@@ -39,15 +39,15 @@ namespace PRIVARA.PhdSql.SmoAccess
             }
         }
         /// <summary>
-        /// Returns mainPhdDb when every name in SupportDbs.dbList is present, idleNoPhd when some
-        /// are missing (their enum values go to missingDbs), and notPhdSystem when none exist and
-        /// checkForOneOrMain finds nothing either. missingDbs is always a new list, even when it
-        /// stays empty.
+        /// Returns validInstance when every name in SupportDbs.dbList is present, oneOrMoreMissing
+        /// when some are missing (their enum values go to missingDbs), and emptyInstance when none
+        /// exist and checkForOneOrMain finds nothing either. missingDbs is always a new list, even
+        /// when it stays empty.
         /// </summary>
         public InstanceStatusEnum checkForAllSupport(out List<supportDbEnum> missingDbs)
         {
             DataSet ds;
-            InstanceStatusEnum cnstVal = InstanceStatusEnum.mainPhdDb;
+            InstanceStatusEnum cnstVal = InstanceStatusEnum.validInstance;
             missingDbs = new List<supportDbEnum>();
             // database_id values 1 to 4 are the system databases, so they are filtered out. The
             // #dbNames# token is replaced by formatDbQuery before the query runs.
@@ -67,11 +67,10 @@ namespace PRIVARA.PhdSql.SmoAccess
                 cnstVal = checkForOneOrMain();
             }
 
-            if (cnstVal != InstanceStatusEnum.notPhdSystem)
+            if (cnstVal != InstanceStatusEnum.emptyInstance)
             {
-                // The row count is compared with the length of the whole dbList, but the IN list
-                // holds only phdAuditDb through phdCtmDb. The two must match for this count
-                // comparison to mean that everything is present.
+                // The row count is compared with the length of the whole dbList, which the IN
+                // list holds from phdUsers through phdReports.
                 if (ds.Tables[0].Rows.Count < SupportDbs.dbList.Count)
                 {
                     for (int i = 0; i < SupportDbs.dbList.Count; i++)
@@ -85,10 +84,10 @@ namespace PRIVARA.PhdSql.SmoAccess
                         }
                     }
 
-                    cnstVal = InstanceStatusEnum.idleNoPhd;
+                    cnstVal = InstanceStatusEnum.oneOrMoreMissing;
                 }
                 else
-                    cnstVal = InstanceStatusEnum.mainPhdDb;
+                    cnstVal = InstanceStatusEnum.validInstance;
             }
             
             return cnstVal;
@@ -108,11 +107,11 @@ namespace PRIVARA.PhdSql.SmoAccess
         }
 
         /// <summary>
-        /// Returns notPhdSystem when no matching user database exists, and mainPhdDb otherwise.
+        /// Returns emptyInstance when no matching user database exists, and validInstance otherwise.
         /// </summary>
         public InstanceStatusEnum checkForOneOrMain()
         {
-            InstanceStatusEnum cnstVal = InstanceStatusEnum.mainPhdDb;
+            InstanceStatusEnum cnstVal = InstanceStatusEnum.validInstance;
             // owner_sid 1 is the sa login. In LIKE, '_' matches exactly one character, so 'phd_'
             // matches four-letter names such as "phdx" and not longer names.
             string qry = @"select d.name
@@ -124,7 +123,7 @@ namespace PRIVARA.PhdSql.SmoAccess
             makeServer();
             DataSet ds = db.ExecuteWithResults(qry);
             if (ds.Tables[0].Rows.Count == 0)
-                return InstanceStatusEnum.notPhdSystem;
+                return InstanceStatusEnum.emptyInstance;
 
             return cnstVal;
         }
@@ -144,14 +143,14 @@ namespace PRIVARA.PhdSql.SmoAccess
 
         /// <summary>
         /// Builds a quoted, comma-separated list of the dbList names for every enum value from
-        /// phdAuditDb to phdCtmDb inclusive, e.g. 'A', 'B', 'C' for three entries. The names are
+        /// phdUsers to phdReports inclusive, e.g. 'A', 'B', 'C' for three entries. The names are
         /// put straight into the SQL text.
         /// </summary>
         private string formatDbQuery(string query)
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
 
-            for (supportDbEnum i = supportDbEnum.phdAuditDb; i <= supportDbEnum.phdCtmDb; i++)
+            for (supportDbEnum i = supportDbEnum.phdUsers; i <= supportDbEnum.phdReports; i++)
             {
                 if (sb.Length > 0) sb.Append(", ");
                 sb.Append("'" + SupportDbs.dbList[(int)i].dbName + "'");

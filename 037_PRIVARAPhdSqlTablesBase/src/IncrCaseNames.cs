@@ -50,6 +50,8 @@ namespace PRIVARA.PhdSql.Tables.Base
             // Replaces the one-case result from any earlier call; the returned list is the same
             // static instance every time.
             genInfoIncrNames.Clear();
+            if (incrText == null)
+                readIncrText();
             ado.clearParameters();
             // The group type id is fixed at 8 for this procedure.
             ado.AddInputParameter<int>("inGrpTypeId", 8);
@@ -59,6 +61,23 @@ namespace PRIVARA.PhdSql.Tables.Base
             ado.CmdText = "corp.readIncrNameOneCase";
             readResult(false);
             return genInfoIncrNames;
+        }
+
+        /// <summary>read all increments of the cases of a scenario</summary>
+        /// <param name="scenId"></param>
+        /// <returns></returns>
+        public static struc readIncrNames(int scenId)
+        {
+            incrNames.Clear();
+            if (incrText == null)
+                readIncrText();
+            ado.clearParameters();
+            ado.AddInputParameter<int>("inGrpTypeId", 8);
+            ado.AddInputParameter<int>("inScenId", scenId);
+            ado.CmdType = CommandType.StoredProcedure;
+            ado.CmdText = "corp.readIncrNames";
+            readResult();
+            return incrNames;
         }
 
         /// <summary>Read the Increment Names</summary>

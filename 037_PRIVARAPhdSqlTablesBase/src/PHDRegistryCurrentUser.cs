@@ -1,5 +1,4 @@
 using System;
-using PRIVARA.PhdSql.Framework.Access;
 using PRIVARA.Constants;
 
 namespace PRIVARA.PhdSql.Tables.Base
@@ -30,15 +29,21 @@ namespace PRIVARA.PhdSql.Tables.Base
         {
             bool success = false;
 
-            // Any other enum value leaves subkeyPath as it was before.
+            // The areas of PHDWin each have a subkey of their own under the PHDWin key.
             switch (pw)
             {
                 case Phd_WinEnum.phd :
+                case Phd_WinEnum.PhdCurrentUser :
+                case Phd_WinEnum.isTransfer :
                     this.subkeyPath = phdSubkeyLabel;
                     break;
 
                 case Phd_WinEnum.phdwin :
                     this.subkeyPath = phdWinSubkeyLabel;
+                    break;
+
+                default :
+                    this.subkeyPath = phdWinSubkeyLabel + "\\" + pw.ToString();
                     break;
             }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using PRIVARA.PhdSql.Framework.Access;
 
 namespace PRIVARA.PhdSql.Tables.Base
 {

@@ -2,8 +2,6 @@ using System;
 using System.Data;
 using System.Text;
 using PRIVARA.Constants;
-using PRIVARA.PhdSql.Framework.Access;
-using PRIVARA.PhdSql.PhdSqlTreeView;
 using PRIVARA.PhdSql.CreateDal;
 using PRIVARA.PhdSql.Framework.Dal;
 using PRIVARA.Common;

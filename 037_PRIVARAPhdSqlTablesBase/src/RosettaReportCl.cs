@@ -39,6 +39,21 @@ namespace PRIVARA.PhdSql.Tables.Base
         /// </summary>
         public string Label { get; }
 
+        private static RosettaReportCl rosettaInstance;
+
+        /// <summary>
+        /// A shared instance without a report id, made on first use.
+        /// </summary>
+        public static RosettaReportCl RosettaInstance
+        {
+            get
+            {
+                if (rosettaInstance == null)
+                    rosettaInstance = new RosettaReportCl(0);
+                return rosettaInstance;
+            }
+        }
+
         /// <summary>
         /// Constructor assumes connection strings are already initialized.
         /// Init in the phd main app.

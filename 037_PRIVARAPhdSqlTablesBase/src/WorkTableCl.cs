@@ -5,7 +5,6 @@ using System.Data.SqlClient;
 using System.Collections.Generic;
 using System.Text;
 
-using PRIVARA.Common.Parser;
 using PRIVARA.Constants;
 using PRIVARA.PhdSql.Framework.Dal;
 

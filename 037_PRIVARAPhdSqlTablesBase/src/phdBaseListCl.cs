@@ -111,7 +111,7 @@ namespace PRIVARA.PhdSql.Tables.Base
             // For this one element type the list is emptied through RemoveAt, so each item is
             // copied to DeletedList and raises a delete event. Every other type is cleared
             // silently and also loses its saved deletions.
-            if (GetType().ToString() == "PRIVARA.PhdSql.Tables.phdBaseListCl`1[PRIVARA.PhdSql.Tables.GraphSegmentInfoStruc]")
+            if (GetType().ToString() == "PRIVARA.PhdSql.Tables.Base.phdBaseListCl`1[PRIVARA.PhdSql.Tables.GraphSegmentInfoStruc]")
             {
                 for (int i = Count - 1; i >= 0; i--)
                     RemoveAt(i);
@@ -394,10 +394,7 @@ namespace PRIVARA.PhdSql.Tables.Base
 
             try
             {
-                // The loop treats numberToRemove as an inclusive end index, while base.RemoveRange
-                // below treats numberToRemove - 1 as a count. Both readings meet only when
-                // startNdx is 0. For example, RemoveRange(0, 3) saves indices 0 to 3 but removes
-                // items 0 to 2.
+                // numberToRemove is the inclusive end index, as RemoveAll passes Count - 1.
                 for (int i = startNdx; i <= numberToRemove; i++)
                 {
                     saveToDeleted(i);
@@ -411,8 +408,8 @@ namespace PRIVARA.PhdSql.Tables.Base
             try
             {
                 // Only one delete event fires for the whole range.
-                OnDeleteEvent(this[numberToRemove - 1]);
-                base.RemoveRange(startNdx, numberToRemove - 1);
+                OnDeleteEvent(this[numberToRemove]);
+                base.RemoveRange(startNdx, numberToRemove - startNdx + 1);
             }
             catch (Exception ex)
             {

@@ -31,7 +31,7 @@ namespace PRIVARA.PhdSql.Tables.Base
 
         private phdSqlCodeTable  phdSqlCode;
 
-        private IPhdAdo phdAdoCl;
+        protected IPhdAdo phdAdoClass;
 
         private String  classLabel = null;
         private int lastAutoInc;   // When insert, the last auto incremented id.
@@ -127,8 +127,8 @@ namespace PRIVARA.PhdSql.Tables.Base
 
         public IPhdAdo PhdAdoClass
         {
-            get { return phdAdoCl; }
-            set { phdAdoCl = value; }
+            get { return phdAdoClass; }
+            set { phdAdoClass = value; }
         }
 
         //List of elements.
@@ -175,9 +175,9 @@ namespace PRIVARA.PhdSql.Tables.Base
         {
             if (!phdSqlDalCl.HasDalBeenCreated(dalLabel))
             {
-                Constants.PhdSqlConnStrCl currConnStr = phdSqlDalCl.GetDefaultConnStr();
+                PRIVARA.Constants.PhdSqlConnStrCl currConnStr = phdSqlDalCl.GetDefaultConnStr();
 
-                Constants.PhdSqlConnStrCl newConnStr = new Constants.PhdSqlConnStrCl();
+                PRIVARA.Constants.PhdSqlConnStrCl newConnStr = new PRIVARA.Constants.PhdSqlConnStrCl();
                 newConnStr.AsyncConnection = currConnStr.AsyncConnection;
                 newConnStr.DataBaseLabel = dbLabel;
                 newConnStr.IntegratedSecurity = currConnStr.IntegratedSecurity;
@@ -201,8 +201,8 @@ namespace PRIVARA.PhdSql.Tables.Base
         /// </summary>
         ~phdSqlBaseTable()
         {
-            if (phdAdoCl != null)
-                phdSqlDalCl.RemoveFromList(phdAdoCl.adoId);
+            if (phdAdoClass != null)
+                phdSqlDalCl.RemoveFromList(phdAdoClass.adoId);
         }
 
         /// <summary>
@@ -396,7 +396,7 @@ namespace PRIVARA.PhdSql.Tables.Base
             finally
             {
                 AddEventsOff = eventsWereOff;
-                phdAdoCl.CloseReader();
+                phdAdoClass.CloseReader();
                 if (weOpenedConnection)
                     PhdAdoClass.closeConnection();
             }

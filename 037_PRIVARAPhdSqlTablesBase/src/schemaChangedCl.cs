@@ -5,7 +5,6 @@ using System.Text;
 using PRIVARA.PhdSql.Framework.Dal;
 using System.Data;
 using PRIVARA.PhdSql.CreateDal;
-using PRIVARA.PhdSql.Framework.Access;
 using PRIVARA.Constants;
 
 namespace PRIVARA.PhdSql.Tables.Base

@@ -161,9 +161,9 @@ namespace PRIVARA.ProjectsProspects
 
     public NormalizedOnEnum GetNormalizedOnEnum(int caseId, int projectId)
     {
-      // CriticalRate is returned when the procedure gives no row; with several rows the last one
+      // TotalWells is returned when the procedure gives no row; with several rows the last one
       // wins.
-      NormalizedOnEnum tempEnum = NormalizedOnEnum.CriticalRate;
+      NormalizedOnEnum tempEnum = NormalizedOnEnum.TotalWells;
 
       PhdAdoClass.clearParameters();
 
