@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using PRIVARA.Common;
 using PRIVARA.EventManager;
 using PRIVARA.PhdSql.Framework.Dal;
-using PRIVARA.PhdSql.Tables.IdentCodes;
 
 namespace PRIVARA.PhdSql.Tables.Projects {
   /// <summary>

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using PRIVARA.Common;
 using PRIVARA.EventManager;
 using PRIVARA.PhdSql.Framework.Dal;
+using PRIVARA.PhdSql.Tables.Base;
 
 
 namespace PRIVARA.PhdSql.Tables.Projects {
@@ -12,8 +13,8 @@ namespace PRIVARA.PhdSql.Tables.Projects {
   /// Unlike the id-code entry this is a reference type, and the constructor calls Clear, so a new
   /// instance starts with the defaults below rather than zeros.
   /// </summary>
-  public class ProjProjectStruc : IEquatable<ProjProjectStruc>, IComparer<ProjProjectStruc>, IComparable<ProjProjectStruc> {
-    public ProjProjectStruc() {
+  public class ProjectPropertiesStruc : IEquatable<ProjectPropertiesStruc>, IComparer<ProjectPropertiesStruc>, IComparable<ProjectPropertiesStruc> {
+    public ProjectPropertiesStruc() {
       Clear();
     }
     //<CSCodeGenerator> ---------- Begin Cut Here for Struct fields ---------- Do NOT change this line!
@@ -29,7 +30,7 @@ namespace PRIVARA.PhdSql.Tables.Projects {
       set {
         discounting = value;
         switch (discounting) {
-          case DiscountingTypeEnum.Continuous:
+          case DiscountingTypeEnum.Continuously:
             NumberOfDiscounts = 0;
             break;
           default:
@@ -52,7 +53,8 @@ namespace PRIVARA.PhdSql.Tables.Projects {
     public Double Pwi { get; set; }
     public Double Pwj { get; set; }
     public String ProjectNote { get; set; }
-    public String ReportNote { get; set; }
+    public String ProjectReportNote { get; set; }
+    public phdBaseListCl<ProjPropScenClass> ScenariosList { get; set; }
     public RecordStatus Status { get; set; }
     #region from business table
     #endregion
@@ -64,12 +66,12 @@ namespace PRIVARA.PhdSql.Tables.Projects {
       //<CSCodeGenerator> ---------- Begin Cut Here for Struct fields ---------- Do NOT change this line!
       ProjProjectId = -1;
       Label = String.Empty;
-      CashAccural = CashAccrualEnum.Accrual;
-      Discounting = DiscountingTypeEnum.Linear;
+      CashAccural = CashAccrualEnum.End_of_Month;
+      Discounting = DiscountingTypeEnum.n_Times_a_Year;
       // This is assigned after Discounting, so the count of 1 stands even if the default method
       // above were Continuous, whose setter zeroes it.
       NumberOfDiscounts = 1;
-      EconomicBasis = EconomicBasisEnum.Yearly;
+      EconomicBasis = EconomicBasisEnum.Calendar_Year;
       MaxEcoYears = 50;
       PrimaryDiscountFactor = 0.1;
       // The ten present-worth rates default to 0.05 through 0.5 in steps of 0.05, rising from Pwa
@@ -85,15 +87,16 @@ namespace PRIVARA.PhdSql.Tables.Projects {
       Pwi = 0.45;
       Pwj = 0.5;
       ProjectNote = String.Empty;
-      ReportNote = String.Empty;
+      ProjectReportNote = String.Empty;
+      ScenariosList = new phdBaseListCl<ProjPropScenClass>();
       Status = RecordStatus.Clean;
       //</CSCodeGenerator> ---------- End Cut Here for Struct fields ---------- Do NOT change this line!
     }
 
     public override Boolean Equals(Object struc) {
-      return Equals((ProjProjectStruc)struc);
+      return Equals((ProjectPropertiesStruc)struc);
     }
-    public static Boolean operator ==(ProjProjectStruc leftSide, ProjProjectStruc rightSide) {
+    public static Boolean operator ==(ProjectPropertiesStruc leftSide, ProjectPropertiesStruc rightSide) {
       // The reference check comes first, so two nulls are equal and Equals is never called on a
       // null left side; exactly one null gives false.
       if(ReferenceEquals(leftSide, rightSide)) {
@@ -105,7 +108,7 @@ namespace PRIVARA.PhdSql.Tables.Projects {
       }
       return leftSide.Equals(rightSide);
     }
-    public static Boolean operator !=(ProjProjectStruc leftSide, ProjProjectStruc rightSide) {
+    public static Boolean operator !=(ProjectPropertiesStruc leftSide, ProjectPropertiesStruc rightSide) {
       return !(leftSide == rightSide);
     }
     public override String ToString() {
@@ -115,8 +118,8 @@ namespace PRIVARA.PhdSql.Tables.Projects {
       return base.GetHashCode();
     }
 
-    #region IEquatable<ProjProjectStruc>, IComparer<ProjProjectStruc>, IComparable<ProjProjectStruc> Members
-    public Boolean Equals(ProjProjectStruc struc) {
+    #region IEquatable<ProjectPropertiesStruc>, IComparer<ProjectPropertiesStruc>, IComparable<ProjectPropertiesStruc> Members
+    public Boolean Equals(ProjectPropertiesStruc struc) {
       Boolean retValue = true;
       // Status takes no part in equality, so records differing only in status compare equal.
       if (ReferenceEquals(struc, null)) return false;
@@ -142,15 +145,15 @@ namespace PRIVARA.PhdSql.Tables.Projects {
       if (Pwi != struc.Pwi) return false;
       if (Pwj != struc.Pwj) return false;
       if (ProjectNote != struc.ProjectNote) return false;
-      if (ReportNote != struc.ReportNote) return false;
+      if (ProjectReportNote != struc.ProjectReportNote) return false;
       //</CSCodeGenerator> ---------- End Cut Here for Struct fields ---------- Do NOT change this line!
 
       return retValue;
     }//Equals
-    public Int32 CompareTo(ProjProjectStruc ls) {
+    public Int32 CompareTo(ProjectPropertiesStruc ls) {
       return Compare(this, ls);
     }//CompareTo
-    public Int32 Compare(ProjProjectStruc ls, ProjProjectStruc rs) {
+    public Int32 Compare(ProjectPropertiesStruc ls, ProjectPropertiesStruc rs) {
       // Ordering uses Label alone, ignoring case, so "abc" and "ABC" compare 0; a null label sorts
       // before any string.
       return String.Compare(ls.Label, rs.Label, true);

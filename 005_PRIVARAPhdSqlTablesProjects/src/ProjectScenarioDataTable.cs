@@ -1,7 +1,6 @@
 using PRIVARA.Common;
 using PRIVARA.EventManager;
 using PRIVARA.PhdSql.Framework.Dal;
-using PRIVARA.PhdSql.Tables.IdentCodes;
 
 namespace PRIVARA.PhdSql.Tables.Projects {
   /// <summary>

@@ -3,7 +3,6 @@ using System;
 using PRIVARA.Common;
 using PRIVARA.EventManager;
 using PRIVARA.PhdSql.Framework.Dal;
-using PRIVARA.PhdSql.Tables.IdentCodes;
 
 namespace PRIVARA.PhdSql.Tables.Projects {
   /// <summary>
