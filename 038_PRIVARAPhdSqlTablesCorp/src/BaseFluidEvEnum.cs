@@ -1,4 +1,3 @@
-using PRIVARA.PhdSql.Accessory.Classes;
 
 namespace PRIVARA.PhdSql.Tables.Corp
 {

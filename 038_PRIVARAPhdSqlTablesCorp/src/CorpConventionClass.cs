@@ -106,7 +106,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
     /// </summary>
     public bool hasBeenLoaded()
     {
-      bool aMatch = Framework.UpdateGuidList.readIsCurrent("corp", "Convention");
+      bool aMatch = UpdateGuidList.readIsCurrent("corp", "Convention");
 
       if (aMatch)
       {

@@ -6,7 +6,6 @@ namespace PRIVARA.PhdSql.Tables.Corp
     using PRIVARA.EventManager;
     using PRIVARA.PhdSql.Framework.Dal;
     using PRIVARA.PhdSql.Tables.Base;
-    using PRIVARA.PhdSql.TableSearchClasses;
 
     /// <summary>
     /// Column ids of the convention unit table. The trailing label and base unit ids come after the

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using PRIVARA.EventManager;
 using PRIVARA.Common;
+using PRIVARA.PhdSql.Tables.Base;
 
 namespace PRIVARA.PhdSql.Tables.Corp {
   /// <summary>
@@ -28,7 +29,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
       this.DoNotDelete = 0;
       this.InUse = false;
       this.CorpDefault = 0;
-      this.Status = PRIVARA.Common.RecordStatus.Unchanged;
+      this.Status = PRIVARA.Common.RecordStatus.Clean;
     }
 
     public override bool Equals(Object struc) {
@@ -116,7 +117,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
       this.DUnitId = 0;
       this.DisplayDecPlaces = 0;
       this.BaseDUnitLabel = string.Empty;
-      this.Status = PRIVARA.Common.RecordStatus.Unchanged;
+      this.Status = PRIVARA.Common.RecordStatus.Clean;
     }
     public override bool Equals(Object struc) {
       return this.Equals((CorpConventionUnitStruc)struc);

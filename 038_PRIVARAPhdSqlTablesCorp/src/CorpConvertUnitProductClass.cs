@@ -5,7 +5,6 @@ using PRIVARA.Common;
 using PRIVARA.EventManager;
 using PRIVARA.PhdSql.Framework.Dal;
 using PRIVARA.PhdSql.Tables.Base;
-using PRIVARA.PhdSql.Tables.Properties.Constants;
 
 namespace PRIVARA.PhdSql.Tables.Corp
 {

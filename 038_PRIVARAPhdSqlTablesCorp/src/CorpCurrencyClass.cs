@@ -4,6 +4,7 @@ using System.Data;
 using PRIVARA.EventManager;
 using PRIVARA.PhdSql.Framework.Dal;
 using PRIVARA.Common;
+using PRIVARA.PhdSql.Tables.Base;
 
 namespace PRIVARA.PhdSql.Tables.Corp {
     #region Events

@@ -501,7 +501,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
         // The result is taken from the RetV output parameter of the statement named
         // ExchSequenceCount.
-        count = base.PhdAdoClass.ExecuteNonQueryOut(temp, CommandType.Text);
+        count = base.PhdAdoClass.ExecuteNonQueryOut(temp, CommandType.Text, base.PhdAdoClass.Command.Parameters.Count - 1);
 
       }
       catch (PhdDbException exc)

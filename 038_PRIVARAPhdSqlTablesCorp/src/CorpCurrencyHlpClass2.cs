@@ -3,7 +3,6 @@ namespace PRIVARA.PhdSql.Tables.Corp
     using PRIVARA.EventManager;
     using PRIVARA.PhdSql.Framework.Dal;
     using PRIVARA.PhdSql.Tables.Base;
-    using PRIVARA.PhdSql.TableSearchClasses;
 
     /// <summary>
     /// Column ids of the currency exchange table. The sequence and numberOfMonths columns order the

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using PRIVARA.Common;
 using PRIVARA.PhdSql.Tables.Base;
-using PRIVARA.PhdSql.Tables.Properties.Constants;
 
 namespace PRIVARA.PhdSql.Tables.Corp
 {

@@ -40,8 +40,8 @@ namespace PRIVARA.PhdSql.Tables.Corp {
             set {
                 // Values outside the two supported orders are ignored silently, so no renumber and
                 // no reload happen for them.
-                if(value != DeckTypeSortOrder.ModelDeckOrder && 
-                   value != DeckTypeSortOrder.DisplayOrder)
+                if(value != DeckTypeSortOrder.Escalation && 
+                   value != DeckTypeSortOrder.Differential)
                     return;
 
                 // The field is assigned before RenumberSortOrder runs because the stored procedure

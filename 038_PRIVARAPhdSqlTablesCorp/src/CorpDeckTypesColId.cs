@@ -4,7 +4,6 @@ namespace PRIVARA.PhdSql.Tables.Corp
     using PRIVARA.EventManager;
     using PRIVARA.PhdSql.Framework.Dal;
     using PRIVARA.PhdSql.Tables.Base;
-    using PRIVARA.PhdSql.TableSearchClasses;
 
     /// <summary>
     /// Column ids of the deck types table. ProductLabel and ZoneLabel are capitalised, unlike the

@@ -1,8 +1,5 @@
 using PRIVARA.Constants;
-using PRIVARA.PhdSql.Accessory.Classes;
 using PRIVARA.PhdSql.Tables.Base;
-using PRIVARA.PhdSql.TableSearchClasses;
-using PRIVARA.PhdSql.TableSearchClasses.DefaultHandelers;
 
 namespace PRIVARA.PhdSql.Tables.Corp
 {

@@ -145,13 +145,13 @@ namespace PRIVARA.PhdSql.Tables.Corp
         /// </summary>
         public void Clear()
         {
-            // The id resets to -1 and both enums to NotFound, while LevelLabel and TypeLabel keep
+            // The id resets to -1 and both enums to None, while LevelLabel and TypeLabel keep
             // their previous values.
             corpIdCodeId = -1;
-            idCodeLevel = IdCodeLevelEnum.NotFound;
+            idCodeLevel = IdCodeLevelEnum.None;
             groupLabel = string.Empty;
             label = string.Empty;
-            typeIdCode  = PhdVariantType.NotFound;
+            typeIdCode  = PhdVariantType.None;
             doNotDelete = false;
             nextInsertedId = 0; // used only for insert
             status = RecordStatus.Clean; // this record

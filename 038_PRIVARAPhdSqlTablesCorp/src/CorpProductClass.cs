@@ -442,9 +442,9 @@ namespace PRIVARA.PhdSql.Tables.Corp
             workStruct.CorpProductId = PhdAdoClass.GetInt32(0);
             workStruct.Label = PhdAdoClass.GetString(1).Trim();
             workStruct.TypeOf = (Product_TypesEnum)PhdAdoClass.GetInt32(2);
-            // Only CashStatus labels have '#' turned into '/'. The fillWorkStruct overloads that
+            // Only Cash labels have '#' turned into '/'. The fillWorkStruct overloads that
             // take an ado do not do this conversion.
-            if (workStruct.TypeOf == Product_TypesEnum.CashStatus)
+            if (workStruct.TypeOf == Product_TypesEnum.Cash)
             {
                 if (workStruct.Label.Contains("#"))
                 {
@@ -495,7 +495,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
             for (int i = 0; i < workList.Count; i++)
             {
-                if (workList[i].TypeOf == Product_TypesEnum.CashFormula)
+                if (workList[i].TypeOf == Product_TypesEnum.Cash)
                 {
 
                     aStruc = fillFromList(i);
@@ -544,7 +544,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             // afterwards is taken as proof that the insert succeeded.
             struc.CorpProductId = -1;
             struc.Status = RecordStatus.Insert;
-            struc.TypeOf = Product_TypesEnum.CashFormula;
+            struc.TypeOf = Product_TypesEnum.Cash;
             if (struc.Note == null)
             {
                 struc.Note = string.Empty;
@@ -767,7 +767,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
         /// <summary>
         /// return True if this is a model product.
         /// The product must have a CorpProductId above 0 and either be labelled "Case" or be of
-        /// type Standard, Additive, IntraCompany or NetPercentOfGross.
+        /// a volume type (Gas or Non_Gas).
         /// </summary>
         /// <param name="struc"></param>
         private bool modelFilterRef(ref CorpProductStruc struc)
@@ -783,10 +783,8 @@ namespace PRIVARA.PhdSql.Tables.Corp
                 {
                     valid = true;
                 }
-                else if ((struc.TypeOf == Product_TypesEnum.ProdStd) ||
-                        (struc.TypeOf == Product_TypesEnum.ProdAdditive) ||
-                        (struc.TypeOf == Product_TypesEnum.IntraCompany) ||
-                        (struc.TypeOf == Product_TypesEnum.NetPercentOfGross))
+                else if ((struc.TypeOf == Product_TypesEnum.Gas) ||
+                        (struc.TypeOf == Product_TypesEnum.Non_Gas))
                 {
                     valid = true;
                 }

@@ -661,14 +661,14 @@ namespace PRIVARA.PhdSql.Tables.Corp
                 int lastId = 0;
                 // Arguments are positional and must follow the procedure's parameter order. The
                 // fourth is always 0.
-                PhdAdoClass.callSp("Ins_CorpQualifierAndType",
+                PhdAdoClass.callSp("Ins_CorpQualifierAndType", new object[] {
                     struc.ScenarioId,
                     struc.Label, 
                     struc.Abbr,
                     0,
                     struc.DoNotDelete,
                     struc.QualTypeId,
-                    lastId);
+                    lastId });
             }
             catch (Exception error_)
             {

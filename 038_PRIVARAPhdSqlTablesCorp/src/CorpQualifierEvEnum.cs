@@ -2,7 +2,6 @@ using PRIVARA.Common;
 using PRIVARA.EventManager;
 using PRIVARA.PhdSql.Framework.Dal;
 using PRIVARA.PhdSql.Tables.Base;
-using PRIVARA.PhdSql.TableSearchClasses;
 
 namespace PRIVARA.PhdSql.Tables.Corp
 {

@@ -8,7 +8,6 @@ namespace PRIVARA.PhdSql.Tables.Corp
     using PRIVARA.EventManager;
     using PRIVARA.PhdSql.Framework.Dal;
     using PRIVARA.PhdSql.Tables.Base;
-    using PRIVARA.PhdSql.TableSearchClasses;
 
     /// <summary>
     /// Column ids of the qualifier table. qualTypeId and scenarioId have no matching label in

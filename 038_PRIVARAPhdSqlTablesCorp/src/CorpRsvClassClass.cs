@@ -7,13 +7,11 @@ using System.Linq.Expressions;
 using System.Text;
 using System.Data;
 
-using PRIVARA.Data.Table;
 using PRIVARA.Common;
 using PRIVARA.PhdSql.Framework.Dal;
 using PRIVARA.Constants;
 using PRIVARA.PhdSql.Tables.Base;
 
-using PRIVARA.PhdSql.Framework.Helpers;
 
 using PRIVARA.EventManager;
 

@@ -10,8 +10,6 @@ using PRIVARA.EventManager;
 
 namespace PRIVARA.PhdSql.Tables.Corp
 {
-   public enum CorpScenarioQualifierLinkEvEnum { CorpScenarioQualifierLinkListChanged, CorpScenarioQualifierLinkListDeleted }
-
    /// <summary>
    /// Table wrapper for Corp.ScenarioQualifierLink. Every public read and write runs under lockObj,
    /// so one instance serialises its own calls, but separate instances share nothing.

@@ -75,9 +75,9 @@ namespace PRIVARA.PhdSql.Tables.Corp
       get { return typeOf; }
       set
         {
-        // Every type other than Product resets ModelDeckId to -1, so TypeOf must be set before
+        // Every type other than Model resets ModelDeckId to -1, so TypeOf must be set before
         // ModelDeckId when both are assigned.
-        if (value != StaticVarTypeEnum.Product)
+        if (value != StaticVarTypeEnum.Model)
           {
           modelDeckId = -1;
           }
@@ -95,11 +95,11 @@ namespace PRIVARA.PhdSql.Tables.Corp
       get { return modelDeckId; }
       set
         {
-        // Any positive deck id forces the type to Product. Zero or a negative value leaves the
+        // Any positive deck id forces the type to Model. Zero or a negative value leaves the
         // type unchanged.
         if (value > 0)
           {
-          TypeOf = StaticVarTypeEnum.Product;
+          TypeOf = StaticVarTypeEnum.Model;
           }
 
         modelDeckId = value;
@@ -116,7 +116,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
     public void Clear()
       {
       CorpStaticVariableId = -1;
-      TypeOf = StaticVarTypeEnum.Unknown;
+      TypeOf = StaticVarTypeEnum.None;
       Label = string.Empty;
       IsCashFormula = false;
       xmal = string.Empty;

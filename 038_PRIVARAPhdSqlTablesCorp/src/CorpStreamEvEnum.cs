@@ -1,4 +1,3 @@
-using PRIVARA.PhdSql.Accessory.Classes;
 using PRIVARA.PhdSql.Tables.Base;
 
 namespace PRIVARA.PhdSql.Tables.Corp

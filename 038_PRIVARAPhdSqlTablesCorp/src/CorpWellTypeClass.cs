@@ -212,7 +212,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
           for (int i = 0; i < workList.Count; i++) {
             // setById sets Status to None, which means a row is written only once during this
             // pass.
-            if (workList[i].Status == RecordStatus.Insert) {
+            if (workList[i].Status == RecordStatus.Change) {
               struc = workList[i];
               setById(struc);
             }
@@ -268,11 +268,11 @@ namespace PRIVARA.PhdSql.Tables.Corp {
 
           switch (struc.Status) {
             case RecordStatus.Insert:
-              // Only a New row takes the id returned by UpsertTable; an Upsert keeps its current
+              // Only a New row takes the id returned by UpsertTable; a changed row keeps its current
               // id.
               struc.CorpWellTypeId = UpsertTable(ref struc, PhdAdoClass);
               break;
-            case RecordStatus.Insert:
+            case RecordStatus.Change:
               UpsertTable(ref struc, PhdAdoClass);
               break;
             case RecordStatus.Delete:

@@ -1,8 +1,6 @@
 using PRIVARA.EventManager;
-using PRIVARA.PhdSql.Accessory.Classes;
 using PRIVARA.PhdSql.Framework.Dal;
 using PRIVARA.PhdSql.Tables.Base;
-using PRIVARA.PhdSql.TableSearchClasses;
 
 namespace PRIVARA.PhdSql.Tables.Corp
 {

@@ -2,10 +2,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
 {
     using System;
 
-    using PRIVARA.PhdSql.Accessory.Classes;
     using PRIVARA.PhdSql.Tables.Base;
-    using PRIVARA.PhdSql.TableSearchClasses;
-    using PRIVARA.PhdSql.TableSearchClasses.DefaultHandelers;
 
     /// <summary>
     /// The label strings here contain spaces, so they do not follow the column-name pattern of the

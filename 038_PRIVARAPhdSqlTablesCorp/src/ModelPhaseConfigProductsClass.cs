@@ -5,7 +5,6 @@ using System.Windows;
 
 using PRIVARA.Common;
 using PRIVARA.EventManager;
-using PRIVARA.PhdSql.Common;
 using PRIVARA.PhdSql.Framework.Dal;
 using PRIVARA.PhdSql.Tables.Base;
 

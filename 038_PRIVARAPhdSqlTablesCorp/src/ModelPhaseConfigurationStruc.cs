@@ -61,7 +61,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             MinorPhaseId = 0;
             IsDefault = false;
             DoNotDelete = false;
-            PhaseAttribute = PhaseAttributesEnum.Recovery;
+            PhaseAttribute = PhaseAttributesEnum.None;
             ClearAdditional();
             Status = RecordStatus.Clean;
         }

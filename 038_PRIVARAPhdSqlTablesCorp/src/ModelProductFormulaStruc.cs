@@ -44,8 +44,8 @@ namespace PRIVARA.PhdSql.Tables.Corp
                 }
                 else
                 {
-                    // CaseEco.Instance fills _canonicalFormula in place through the ref argument.
-                    CaseEco.Instance.GetCanonicalFormula(_xmlForm, ref _canonicalFormula);
+                    // CaseEco.Instance fills _canonicalFormula through the out argument.
+                    CaseEco.Instance.GetCanonicalFormula(_xmlForm, out _canonicalFormula);
                 }
             }
         }

@@ -40,7 +40,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
     }
     //--------------------------------------------------------------------------
     public static List<ModelUnits> gasUnits(DeckModelUnitTypeEnum typeOf) {
-      if (typeOf == DeckModelUnitTypeEnum.energyMass) {
+      if (typeOf == DeckModelUnitTypeEnum.Energy) {
         if (energyUnitsList != null && energyUnitsList.Count > 0) {
           return energyUnitsList;
         }

@@ -96,7 +96,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
     }
 
     /// <summary>
-    /// Keeps Oil and Condensate products only. The ids 0 and 2 are always excluded.
+    /// Keeps Non_Gas (liquid volume) products only. The ids 0 and 2 are always excluded.
     /// </summary>
     bool oilEquivProductFiter(CorpProductStruc struc) {
       bool rv = true;
@@ -109,8 +109,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
         rv = false;
       }
 
-      if ((struc.TypeOf != Product_TypesEnum.Oil) &&
-          (struc.TypeOf != Product_TypesEnum.Condensate)) {
+      if (struc.TypeOf != Product_TypesEnum.Non_Gas) {
         rv = false;
       }
 

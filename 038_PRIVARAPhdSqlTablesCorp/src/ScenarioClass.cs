@@ -327,8 +327,8 @@ namespace PRIVARA.PhdSql.Tables.Corp
             // The row action sent is the status before this call; the status is reset to Unchanged
             // only after the procedure returns, so a failure leaves the row still marked for a
             // retry by setAll.
-            int retVal = phdAdo.ExecuteNonQueryOut("Corp.Upsert_Scenario", command_type: CommandType.StoredProcedure, 
-                                                   paramPosition: phdAdo.Command.Parameters.Count - 1);
+            int retVal = phdAdo.ExecuteNonQueryOut("Corp.Upsert_Scenario", cmdType: CommandType.StoredProcedure, 
+                                                   outPos: phdAdo.Command.Parameters.Count - 1);
 
             struc.Status = RecordStatus.Clean;
             return retVal;
@@ -583,12 +583,12 @@ namespace PRIVARA.PhdSql.Tables.Corp
             {
                 row[9] = 1;
             }
-            // Any CashAccrual value other than Cash or Accrual is stored as Accrual and written
-            // back into the struct.
-            if ((struc.settings.CashAccrual != CashAccrualEnum.Cash) &&
-                 (struc.settings.CashAccrual != CashAccrualEnum.Accrual))
+            // Any CashAccrual value other than End_of_Month or Mid_Month is stored as Mid_Month and
+            // written back into the struct.
+            if ((struc.settings.CashAccrual != CashAccrualEnum.End_of_Month) &&
+                 (struc.settings.CashAccrual != CashAccrualEnum.Mid_Month))
             {
-                struc.settings.CashAccrual = CashAccrualEnum.Accrual;
+                struc.settings.CashAccrual = CashAccrualEnum.Mid_Month;
             }
             row[10] = (int)struc.settings.CashAccrual;
             row[11] = struc.settings.ScenarioNotes;

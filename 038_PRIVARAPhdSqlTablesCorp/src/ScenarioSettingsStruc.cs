@@ -16,12 +16,12 @@ namespace PRIVARA.PhdSql.Tables.Corp
 			{
 				return reportingPeriod;
 			}
-			// Choosing Annual forces the start period back to 1, so an annual basis never keeps a
+			// Choosing Calendar_Year forces the start period back to 1, so a calendar basis never keeps a
 			// month offset.
 			set
 			{
 				reportingPeriod = value;
-				if (reportingPeriod == EconomicBasisEnum.Annual)
+				if (reportingPeriod == EconomicBasisEnum.Calendar_Year)
 				{
 					startOfPeriod = 1;
 				}
@@ -34,11 +34,11 @@ namespace PRIVARA.PhdSql.Tables.Corp
 			{
 				return startOfPeriod;
 			}
-			// Under Annual the value is ignored and 1 is kept. Otherwise 1 to 12 is stored, and
+			// Under Calendar_Year the value is ignored and 1 is kept. Otherwise 1 to 12 is stored, and
 			// anything else, such as 0 or 13, falls back to 1 without raising.
 			set
 			{
-				if (reportingPeriod == EconomicBasisEnum.Annual)
+				if (reportingPeriod == EconomicBasisEnum.Calendar_Year)
 				{
 					startOfPeriod = 1;
 					return;
@@ -98,14 +98,14 @@ namespace PRIVARA.PhdSql.Tables.Corp
 			ReportDate = new DateTime(DateTime.Now.Year, 1, 1);
 			// The period is set before StartOfPeriod because the start setter reads the period
 			// already stored.
-			ReportingPeriod = EconomicBasisEnum.Annual;
+			ReportingPeriod = EconomicBasisEnum.Calendar_Year;
 			StartOfPeriod = 1;
 			MaxEcoYears = 50;
 			PrimaryDiscount = 0.0;
 			DiscountDate = new DateTime(DateTime.Now.Year, 1, 1);
-			DiscountingMethod = DiscountingTypeEnum.Discrete;
+			DiscountingMethod = DiscountingTypeEnum.n_Times_a_Year;
 			DiscountsPerYear = 1;
-			CashAccrual = CashAccrualEnum.Accrual;
+			CashAccrual = CashAccrualEnum.Mid_Month;
 			ScenarioNotes = string.Empty;
 			ReportNotes = string.Empty;
 			Status = RecordStatus.Clean;

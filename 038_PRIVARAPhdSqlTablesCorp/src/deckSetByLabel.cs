@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using PRIVARA.Common;
 using PRIVARA.PhdSql.Tables.Base;
-using PRIVARA.PhdSql.Tables.Properties.Constants;
 
 
 namespace PRIVARA.PhdSql.Tables.Corp

@@ -28,13 +28,13 @@ namespace PRIVARA.PhdSql.Tables.Base
         public void Clear()
             {
             Label = String.Empty;
-            TypeOf = TokenTypeOf.UNKNOWN;
+            TypeOf = TokenTypeOf.None;
             EcoId = -1;
             Arguments = 0;
             NeedsIdxMonth = false;
             RefrencesEcl = false;
 			CashFormula = false;
-            Status = PRIVARA.Common.RecordStatus.UNKNOWN;
+            Status = PRIVARA.Common.RecordStatus.Clean;
             }
 
         public override bool Equals(object struc)

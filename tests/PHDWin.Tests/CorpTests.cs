@@ -1,0 +1,41 @@
+using System;
+using System.Data.SqlClient;
+using System.Reflection;
+using PRIVARA.Constants;
+using PRIVARA.PhdSql.CreateDal;
+using PRIVARA.PhdSql.Tables.Base;
+using PRIVARA.PhdSql.Tables.Corp;
+using Xunit;
+
+namespace PHDWin.Tests
+{
+    public class CorpTests
+    {
+        [Fact]
+        public void GetByPk_OfARangeOfIds_SelectsBetweenBothBoundsWithParameters()
+        {
+            phdSqlDalCl.CreatePhdSqlDal("corp-tests", new PhdSqlConnStrCl("127.0.0.1,1", "db", "u", "p"));
+            var bitmaps = CorpBitmapsClass.CorpBitmapsClassNewInstance("corp-tests");
+
+            Assert.ThrowsAny<Exception>(() => bitmaps.getByPk(new CorpBitmapsStruc { CorpBitMapId = 3 }, new CorpBitmapsStruc { CorpBitMapId = 9 }));
+
+            var cmd = (SqlCommand)bitmaps.PhdAdoClass.Command;
+            var sql = (string)typeof(phdSqlBaseTable<CorpBitmapsStruc>).GetProperty("SqlStr", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(bitmaps);
+            Assert.StartsWith("select CorpBitMapId, Label", sql);
+            Assert.EndsWith("from Corp.Bitmaps where ( (CorpBitMapId >=  @startCorpBitMapId) and (CorpBitMapId <=  @endCorpBitMapId) ) order by Label", sql);
+            Assert.Equal(3, cmd.Parameters["startCorpBitMapId"].Value);
+            Assert.Equal(9, cmd.Parameters["endCorpBitMapId"].Value);
+        }
+
+        [Fact]
+        public void CorpProduct_SortsByIdAloneButEqualsComparesItsFields()
+        {
+            var oil = new CorpProductStruc { CorpProductId = 3, Label = "Oil" };
+            var gas = new CorpProductStruc { CorpProductId = 3, Label = "Gas" };
+
+            Assert.Equal(0, oil.CompareTo(gas));
+            Assert.False(oil.Equals(gas));
+            Assert.True(oil.Equals(new CorpProductStruc { CorpProductId = 3, Label = "Oil" }));
+        }
+    }
+}
