@@ -131,7 +131,7 @@ namespace PhdAdhoc
             sqlRow.OrigCodeLabel = origLbl;
             // Marked Modified and saved through setById; the original group and label identify the
             // stored record even when group or label were edited.
-            sqlRow.Status = PRIVARA.Common.RecordStatus.Modified;
+            sqlRow.Status = PRIVARA.Common.RecordStatus.Change;
             sqlScript.setById (sqlRow);
             }
 
@@ -144,7 +144,7 @@ namespace PhdAdhoc
             SqlScriptsClass sqlScript = new SqlScriptsClass ();
             sqlRow.OrigCodeGroup = origGrp;
             sqlRow.OrigCodeLabel = origLbl;
-            sqlRow.Status = PRIVARA.Common.RecordStatus.Deleted;
+            sqlRow.Status = PRIVARA.Common.RecordStatus.Delete;
             sqlScript.deleteByPk (sqlRow);
             }
 

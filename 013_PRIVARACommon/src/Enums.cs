@@ -5,6 +5,7 @@ namespace PRIVARA.Common
 {
     public enum Deck_ActionsEnum
     {
+        None = 0,
         Deck_Multi = 1,
         Deck_Pct = 2,
         Deck_Add = 3,

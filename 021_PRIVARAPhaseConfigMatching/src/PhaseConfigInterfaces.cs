@@ -116,13 +116,13 @@ namespace PRIVARA.PhaseConfig.Matching
 
         /// <summary>
         /// Gets or sets the xml form of the rule as used in PHD
-        /// only valid when the <see cref="ProductType"/> is <see cref="Product_TypesEnum.Formula"/>
+        /// only valid when the <see cref="ProductType"/> is <see cref="Product_TypesEnum.Pseudo"/>
         /// </summary>
         string XMLForm { get; set; }
 
         /// <summary>
         /// Gets or sets the binary form of the rule as used in PHD
-        /// only valid when the <see cref="ProductType"/> is <see cref="Product_TypesEnum.Formula"/>
+        /// only valid when the <see cref="ProductType"/> is <see cref="Product_TypesEnum.Pseudo"/>
         /// </summary>
         /// <remarks>the product formula object flattened to a binary form</remarks>
         byte[] BinForm { get; set; }

@@ -539,7 +539,7 @@ namespace PRIVARA.PhaseConfig.Matching
                 byte[] _binProdFormula = pci.BinForm;
 
                 // Account for replacing cids in equations, this operation should return TRUE by default
-                if (String.IsNullOrEmpty(_prodFormula) || CaseEco.Instance.SearchReplaceFormulaProducts(_prodIdsDict, ref _prodFormula, ref _binProdFormula))
+                if (String.IsNullOrEmpty(_prodFormula) || CaseEco.Instance.SearchReplaceFormulaProducts(_prodIdsDict, ref _prodFormula, out _binProdFormula))
                 {
                     _pcp.CorpProductId = _prodCatId;
                     _pcp.BinForm = _binProdFormula;

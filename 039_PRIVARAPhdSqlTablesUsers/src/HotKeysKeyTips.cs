@@ -94,7 +94,7 @@ namespace PRIVARA.PhdSql.Tables.Users
         #endregion
 
         #region Write: Store the changed key tips and hot keys.
-        // Only overrides whose status is not the default value are written.
+        // Only overrides whose status is not Clean are written.
         // There are two tables, one for KeyTips and one for HotKeys, passed as table parameters
         // to a single upsert in one transaction.
         public void SetHotKeys()
@@ -155,7 +155,7 @@ namespace PRIVARA.PhdSql.Tables.Users
             fillHotKeysTable();
         }
         /// <summary>
-        /// Rows marked DefaultValue are skipped; the status goes into rowAction so the server can
+        /// Rows left Clean (unchanged) are skipped; the status goes into rowAction so the server can
         /// tell how to apply each row.
         /// </summary>
         private void fillHotKeysTable()
@@ -164,7 +164,7 @@ namespace PRIVARA.PhdSql.Tables.Users
             int ix;
             for (ix = 0; ix < this.hotKeyOverrides.Count; ix ++)
             {
-                if (this.hotKeyOverrides[ix].Status != PRIVARA.Common.RecordStatus.DefaultValue)
+                if (this.hotKeyOverrides[ix].Status != PRIVARA.Common.RecordStatus.Clean)
                 {
                     row = this.hotkeysTable.NewRow();
 
@@ -190,7 +190,7 @@ namespace PRIVARA.PhdSql.Tables.Users
             int ix;
             for (ix = 0; ix < this.keyTipOverrides.Count; ix++)
             {
-                if (this.keyTipOverrides[ix].Status != PRIVARA.Common.RecordStatus.DefaultValue)
+                if (this.keyTipOverrides[ix].Status != PRIVARA.Common.RecordStatus.Clean)
                 {
                     row = this.keyTipsTable.NewRow();
 

@@ -1,11 +1,6 @@
 using System.Data.SqlClient;
-using PRIVARA.Data;
 using PRIVARA.EventManager;
-using PRIVARA.PhdSql.Csla.Fnx;
-using PRIVARA.PhdSql.Framework.Dal.Params;
 using PRIVARA.PhdSql.Tables.Base;
-using PRIVARA.PhdSql.Framework.Bll;
-using PRIVARA.PhdSql.Framework.Bll.Params;
 using PRIVARA.PhdSql;
 
 namespace PRIVARA.PhdSql.Tables.Users {

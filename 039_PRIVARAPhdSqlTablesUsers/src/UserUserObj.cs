@@ -4,16 +4,8 @@ using System.Data.SqlClient;
 
 using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.PhdSql;
-using PRIVARA.PhdSql.Framework.Bll;
-using PRIVARA.PhdSql.Framework.Bll.Params;
-using PRIVARA.PhdSql.Csla.Framework.Assy;
-using PRIVARA.EventManager.Params;
-using PRIVARA.XapDataSource.Dal.XapView;
 using PRIVARA.Common;
-using PRIVARA.PhdSql.Framework.Dal.Params;
-using PRIVARA.PhdSql.Csla.Fnx;
 using PRIVARA.PhdSql.Framework.Dal;
-using PRIVARA.PhdSql.Framework.Bll.Interfaces;
 using PRIVARA.Constants;
 using PRIVARA.EventManager;
 using PRIVARA.PhdSql.CreateDal;

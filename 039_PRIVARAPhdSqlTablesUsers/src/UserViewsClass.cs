@@ -257,7 +257,7 @@ namespace PRIVARA.PhdSql.Tables.Users {
 
     private void DeleteByPk(ref UserViewsStruc struc) {
       // Only the owner may delete a view unless its protection is None.
-      if (struc.UserId != currentUser.CurrentUserId && struc.Protection != ProtectionLevels.None) {
+      if (struc.UserId != currentUser.CurrentUserId && struc.Protection != ProtectionLevels.All) {
         throw new System.Exception("Attempt to delete a Public or Private View by a USer that is not the owner.");
       }
       PhdAdoClass.clearParameters();
@@ -318,7 +318,7 @@ namespace PRIVARA.PhdSql.Tables.Users {
     /// <param name="ndx">The index into the workList</param>
     private void UpsertLayout(int ndx) {
       // Same owner rule as delete: a non-owner may save only views whose protection is None.
-      if (workList[ndx].UserId != currentUser.CurrentUserId && workList[ndx].Protection != ProtectionLevels.None) {
+      if (workList[ndx].UserId != currentUser.CurrentUserId && workList[ndx].Protection != ProtectionLevels.All) {
         throw new System.Exception("Attempt to update a Public or Private View by a USer that is not the owner.");
       }
       SetupParameters(ndx);
@@ -349,7 +349,7 @@ namespace PRIVARA.PhdSql.Tables.Users {
         PhdAdoClass.AddInputParameter<int>("inViewXamlId", struc.ViewsXamlId);
         PhdAdoClass.AddInputParameter<int>("inCurrentUserId", currentUser.CurrentUserId);
       }
-      if (struc.Protection == ProtectionLevels.None) {
+      if (struc.Protection == ProtectionLevels.All) {
         PhdAdoClass.AddInputParameter<int>("inUserId", 0);
       } else {
         PhdAdoClass.AddInputParameter<int>("inUserId", currentUser.CurrentUserId);

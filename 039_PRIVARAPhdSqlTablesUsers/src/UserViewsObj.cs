@@ -5,11 +5,8 @@ using System.Data.SqlClient;
 using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.PhdSql;
 
-using PRIVARA.PhdSql.Framework.Dal.Params;
 using PRIVARA.EventManager;
-using PRIVARA.PhdSql.Framework.Bll;
 using PRIVARA.Common;
-using PRIVARA.PhdSql.Framework.Bll.Params;
 
 namespace PRIVARA.PhdSql.Tables.Users {
    /// <summary>
@@ -61,7 +58,7 @@ namespace PRIVARA.PhdSql.Tables.Users {
       /// it sees it emptied. GroupLabel, SelectedForm, ActiveForm and UserId are not reset.
       /// </summary>
       public void Clear() {
-         ViewsXamlId = -1; Protection = ProtectionLevels.Undefined;
+         ViewsXamlId = -1; Protection = ProtectionLevels.PRIVARA;
          Label = string.Empty; ViewXaml = string.Empty; DoNotDelete = false;
          if ( ViewContent == null ){
             ViewContent = new PRIVARA.PhdSql.Tables.Base.phdBaseListCl<ViewContentStruc>();

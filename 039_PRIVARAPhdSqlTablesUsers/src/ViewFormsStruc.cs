@@ -4,11 +4,8 @@ using System.Data.SqlClient;
 
 using PRIVARA.PhdSql.Tables.Base;
 
-using PRIVARA.PhdSql.Framework.Dal.Params;
 using PRIVARA.EventManager;
-using PRIVARA.PhdSql.Framework.Bll;
 using PRIVARA.Common;
-using PRIVARA.PhdSql.Framework.Bll.Params;
 
 namespace PRIVARA.PhdSql.Tables.Users {
    /// <summary>
@@ -57,7 +54,7 @@ namespace PRIVARA.PhdSql.Tables.Users {
          FormXaml = string.Empty;
          Description = string.Empty;
          DoNotDelete = false; 
-         FormType = FormTypeEnum.Undefined;
+         FormType = FormTypeEnum.NonGraph;
          Status = RecordStatus.Clean;
       }
       /// <summary>

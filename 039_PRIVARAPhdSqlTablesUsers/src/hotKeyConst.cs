@@ -1,12 +1,7 @@
 using System.Data.SqlClient;
 using System.Windows;
 
-using PRIVARA.PhdSql.Framework.Params;
-using PRIVARA.Data;
 using PRIVARA.EventManager;
-using PRIVARA.PhdSql.Framework.Dal.Params;
-using PRIVARA.PhdSql.Framework.Bll;
-using PRIVARA.PhdSql.Framework.Bll.Params;
 using PRIVARA.PhdSql;
 
 namespace PRIVARA.PhdSql.Tables.Users {

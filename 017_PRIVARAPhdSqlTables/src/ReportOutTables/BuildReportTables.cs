@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using PRIVARA.PhdSql.Tables.Base;
-using PRIVARA.PhdSql.Tables.Meta;
 
 using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.PhdSql.Tables.Rpt;
@@ -242,7 +241,7 @@ namespace PRIVARA.PhdSql.Tables.ReportOutTables
           }
           else
           {
-            workTable.AddRptColumn(cols[i].colLabel, cols[i].colType, cols[i].MaxSize);
+            workTable.AddRptColumn(cols[i].colLabel, cols[i].colType, cols[i].MaxSize, false, false);
           }
           if (buldIndexes == false)
           {
@@ -271,7 +270,7 @@ namespace PRIVARA.PhdSql.Tables.ReportOutTables
         }
         if (checkScenCol == true)
         {
-          workTable.AddRptColumn("Scenario", "nchar", 60, false);
+          workTable.AddRptColumn("Scenario", "nchar", 60, false, false);
           workTable.AddPkColumn("Scenario", " asc ");
         }
       }
@@ -302,14 +301,14 @@ namespace PRIVARA.PhdSql.Tables.ReportOutTables
           if ((RptClDefine.DefaultEconColumns[i].PkCol == true) && (this.BuildRptIndexes == false))
           {
             workTable.AddRptColumn(RptClDefine.DefaultEconColumns[i].colLabel, RptClDefine.DefaultEconColumns[i].colType,
-              RptClDefine.DefaultEconColumns[i].MaxSize, false);
+              RptClDefine.DefaultEconColumns[i].MaxSize, false, false);
             workTable.AddPkColumn(RptClDefine.DefaultEconColumns[i].colLabel, " asc ");
           }
           else
             if (RptClDefine.DefaultEconColumns[i].colLabel == "FiscalYears")
             {
               workTable.AddRptColumn(RptClDefine.DefaultEconColumns[i].colLabel, RptClDefine.DefaultEconColumns[i].colType,
-              RptClDefine.DefaultEconColumns[i].MaxSize, false);
+              RptClDefine.DefaultEconColumns[i].MaxSize, false, false);
             }
             else
             {
@@ -339,14 +338,14 @@ namespace PRIVARA.PhdSql.Tables.ReportOutTables
           if ((RptClDefine.DefaultEconColumns[i].PkCol == true) && (this.BuildRptIndexes == false))
           {
             workTable.AddRptColumn(RptClDefine.DefaultEconColumns[i].colLabel, RptClDefine.DefaultEconColumns[i].colType,
-              RptClDefine.DefaultEconColumns[i].MaxSize, false);
+              RptClDefine.DefaultEconColumns[i].MaxSize, false, false);
             workTable.AddPkColumn(RptClDefine.DefaultEconColumns[i].colLabel, " asc ");
           }
           else
             if (RptClDefine.DefaultEconColumns[i].colLabel == "FiscalYears")
             {
               workTable.AddRptColumn(RptClDefine.DefaultEconColumns[i].colLabel, RptClDefine.DefaultEconColumns[i].colType,
-              RptClDefine.DefaultEconColumns[i].MaxSize, false);
+              RptClDefine.DefaultEconColumns[i].MaxSize, false, false);
             }
             else
             {
@@ -409,7 +408,7 @@ namespace PRIVARA.PhdSql.Tables.ReportOutTables
           if ((RptClDefine.DefaultEconColumns[i].PkCol == true) && (this.BuildRptIndexes == false))
           {
             workTable.AddRptColumn(RptClDefine.DefaultEconColumns[i].colLabel, RptClDefine.DefaultEconColumns[i].colType,
-              RptClDefine.DefaultEconColumns[i].MaxSize, false);
+              RptClDefine.DefaultEconColumns[i].MaxSize, false, false);
             workTable.AddPkColumn(RptClDefine.DefaultEconColumns[i].colLabel, " asc ");
           }
           else
@@ -436,7 +435,7 @@ namespace PRIVARA.PhdSql.Tables.ReportOutTables
           if ((RptClDefine.DefaultEconColumns[i].PkCol == true) && (this.BuildRptIndexes == false))
           {
             workTable.AddRptColumn(RptClDefine.DefaultEconColumns[i].colLabel, RptClDefine.DefaultEconColumns[i].colType,
-              RptClDefine.DefaultEconColumns[i].MaxSize, false);
+              RptClDefine.DefaultEconColumns[i].MaxSize, false, false);
             workTable.AddPkColumn(RptClDefine.DefaultEconColumns[i].colLabel, " asc ");
           }
           else
@@ -499,8 +498,8 @@ namespace PRIVARA.PhdSql.Tables.ReportOutTables
       // matches. In that case the entry has an empty colNames list.
       for (int i = 0; i < outTables.Count; i++)
       {
-        this.LoadGrossVolumeExcludes(outTables[i].tableName, PRIVARA.Common.ExcludeVolumesEnum.eAllVolumes, ReportId, dbName);
-        LoadNetGrossVolumeExcludes(outTables[i].tableName, PRIVARA.Common.ExcludeVolumesEnum.eGrossVolumes, ReportId, dbName);
+        this.LoadGrossVolumeExcludes(outTables[i].tableName, PRIVARA.Common.ExcludeVolumesEnum.FromSummaryReports, ReportId, dbName);
+        LoadNetGrossVolumeExcludes(outTables[i].tableName, PRIVARA.Common.ExcludeVolumesEnum.GrossVolumeFromSummary, ReportId, dbName);
       }
       this.ado.closeConnection();
     }

@@ -368,14 +368,14 @@ namespace PRIVARA.PhdSql.Tables.ReportOutTables
         }
 
         /// <summary>
-        /// Subtracts the volumes of excluded cases from the summaries. The ExcludeVolume pass runs
-        /// first, then the ExcludeNetworkVolume pass, each with its own case list and its own
+        /// Subtracts the volumes of excluded cases from the summaries. The FromSummaryReports pass runs
+        /// first, then the GrossVolumeFromSummary pass, each with its own case list and its own
         /// transaction.
         /// </summary>
         internal void writeExcludeQueries(List<VolumeExcludeTable> excludeTables, List<VolumeExcludeTable> netExcludeTables, int reportControlId, bool runAsync)
         {
-            processExcludeList(excludeTables, reportControlId, PRIVARA.Common.ExcludeVolumesEnum.ExcludeVolume, runAsync);
-            processExcludeList(netExcludeTables, reportControlId, PRIVARA.Common.ExcludeVolumesEnum.ExcludeNetworkVolume, runAsync);
+            processExcludeList(excludeTables, reportControlId, PRIVARA.Common.ExcludeVolumesEnum.FromSummaryReports, runAsync);
+            processExcludeList(netExcludeTables, reportControlId, PRIVARA.Common.ExcludeVolumesEnum.GrossVolumeFromSummary, runAsync);
         }
 
         /// <summary>
@@ -595,7 +595,7 @@ namespace PRIVARA.PhdSql.Tables.ReportOutTables
         /// Multi-scenario counterpart of BuildUpdateQuery. There is no Scenario column in the
         /// insert list, and the statement goes to multiScenarioQueryList.
         /// </summary>
-        public void BuildUpdateQueryMultiScen(int reportControlId, string tName, EconOutTables outTable, bool isTotalTable, PRIVARA.Constants.ScenarioGroupOption scenGrpOption = ScenarioGroupOption.PrimaryScenario)
+        public void BuildUpdateQueryMultiScen(int reportControlId, string tName, EconOutTables outTable, bool isTotalTable, PRIVARA.Constants.ScenarioGroupOption scenGrpOption = ScenarioGroupOption.Separate)
         {
             StringBuilder from = new StringBuilder(@" from phdrpt.ReportSummaries_## rs
           inner join #tableName# #prefix# on 

@@ -217,7 +217,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt {
 				ado.BeginTransaction();
 				// Only a new batch takes the generated key from the output parameter, which is the
 				// last one added; an id of 0 or less leaves the -1 placeholder unchanged.
-				if (brStruc.Status == t.RecordStatus.New) {
+				if (brStruc.Status == t.RecordStatus.Insert) {
 					int autoId = ado.ExecuteNonQueryOut("BatchPrint.upsertBatchReports", CommandType.StoredProcedure, ado.Command.Parameters.Count - 1);
 					if (autoId > 0) {
 						brStruc.BatchReportsId = autoId;
@@ -227,7 +227,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt {
 				}
 				// The batch is marked Unchanged as soon as the call succeeds; its detail rows keep
 				// their own Status values, which are not reset here.
-				brStruc.Status = t.RecordStatus.Unchanged;
+				brStruc.Status = t.RecordStatus.Clean;
 			} catch (System.Exception e) {
 				// Setting TransactionError before EndTransaction in the finally block is what
 				// decides whether the work is committed or rolled back.
@@ -300,7 +300,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt {
 			for (int i = 0; i < brStruc.ReportStrucs.Count; i++) {
 				// Unchanged details are not sent, so a batch with nothing changed passes an empty
 				// table.
-				if (brStruc.ReportStrucs[i].Status != t.RecordStatus.Unchanged) {
+				if (brStruc.ReportStrucs[i].Status != t.RecordStatus.Clean) {
 					row = updateTable.NewRow();
 					row[BatchReportsConst.tableBatchNamesIdPos] = brStruc.BatchReportsId;
 					row[BatchReportsConst.tableBatchNamePos] = brStruc.BatchName;
@@ -310,7 +310,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt {
 					row[BatchReportsConst.tableSortIdPos] = brStruc.ReportStrucs[i].SortId;
 					row[BatchReportsConst.tableFilterIdPos] = brStruc.ReportStrucs[i].FilterId;
 					row[BatchReportsConst.tableOrdinalPos] = brStruc.ReportStrucs[i].ordinalPos;
-					if (brStruc.ReportStrucs[i].Status == t.RecordStatus.New) {
+					if (brStruc.ReportStrucs[i].Status == t.RecordStatus.Insert) {
 						// A new detail has no key yet, so it gets a number from the sequence
 						// generator; the detail's own ReportId is not updated with that value.
 						row[BatchReportsConst.tableReportIdPos] = sg.NextValue;
@@ -453,7 +453,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt {
 			ReportGroupId = -1;
 			ReportGroupLabel = string.Empty;
 			ReportGroupProtectionLevel = 0;
-			Status = t.RecordStatus.Unchanged;
+			Status = t.RecordStatus.Clean;
 		}
 	}
 }

@@ -369,7 +369,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
     {
       bool result = false;
       //If not protected the user can update
-      if (struc.Protection == ProtectionLevels.NotProtected)
+      if (struc.Protection == ProtectionLevels.All)
         return true;
 
       //If you are the owner you can update
@@ -515,7 +515,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
 
       // Unprotected tables are saved with UserId 0, so they have no owner. Protected tables become
       // owned by whoever saves them.
-      if (struc.Protection == ProtectionLevels.NotProtected)
+      if (struc.Protection == ProtectionLevels.All)
         struc.UserId = 0;
       else
         struc.UserId = currentUser.CurrentUserId;
@@ -659,7 +659,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
 
       // CanUpdate uses the same rule as ValidUpdate, worked out once at read time for the current
       // user.
-      if (workStruct.Protection == ProtectionLevels.NotProtected)
+      if (workStruct.Protection == ProtectionLevels.All)
         workStruct.CanUpdate = true;
       else if (workStruct.UserId == currentUser.CurrentUserId)
         workStruct.CanUpdate = true;
@@ -681,7 +681,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
         ColumnOrder = PhdAdoClass.GetInt32(ReportsConst.ColumnOrderPos),
         Label = PhdAdoClass.GetString(ReportsConst.ColLabelPos).Trim(),
         InterestType = PhdAdoClass.GetInt32(ReportsConst.InterestTypePos),
-        Protection = ProtectionLevels.NotProtected,
+        Protection = ProtectionLevels.All,
         ProductLabel = PhdAdoClass.GetString(ReportsConst.ProductLabelPos).Trim(),
         StreamLabel = PhdAdoClass.GetString(ReportsConst.StreamLabelPos).Trim()
       };

@@ -45,7 +45,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
       Label = string.Empty;
       InterestType = 0;
       OutputTablesId = 0;
-      Protection = ProtectionLevels.NotProtected;
+      Protection = ProtectionLevels.All;
       Status = RecordStatus.Clean;
     }//termination of clear
 

@@ -448,7 +448,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
                             case PRIVARA.Common.RecordStatus.Insert:
                                 struc.ReportNamesId = UpsertTable(ref struc);
                                 break;
-                            case PRIVARA.Common.RecordStatus.Update:
+                            case PRIVARA.Common.RecordStatus.Change:
                                 UpsertTable(ref struc);
                                 break;
                             case PRIVARA.Common.RecordStatus.Delete:
@@ -494,7 +494,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
                         case PRIVARA.Common.RecordStatus.Insert:
                             struc.ReportNamesId = UpsertTable(ref struc);
                             break;
-                        case PRIVARA.Common.RecordStatus.Update:
+                        case PRIVARA.Common.RecordStatus.Change:
                             UpsertTable(ref struc);
                             break;
                         case PRIVARA.Common.RecordStatus.Delete:
@@ -686,7 +686,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
             SetupUpdate(struc);
             int retId = this.PhdAdoClass.ExecuteNonQueryOut("PhdReports.rptMeta.Upsert_ReportNames", System.Data.CommandType.StoredProcedure,
                 this.PhdAdoClass.Command.Parameters.Count - 1);
-            struc.Status = PRIVARA.Common.RecordStatus.Select;
+            struc.Status = PRIVARA.Common.RecordStatus.Clean;
 
             return retId;
         }
@@ -699,7 +699,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
             this.PhdAdoClass.AddInputParameter<bool>("inIsAssigned", struc.IsAssigned);
 
             int retVal = this.PhdAdoClass.ExecuteNonQuery("phdReports.rptMeta.Upsert_MMRptToSpecial");
-            struc.Status = PRIVARA.Common.RecordStatus.Select;
+            struc.Status = PRIVARA.Common.RecordStatus.Clean;
 
             return retVal;
         }
@@ -1016,7 +1016,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
                 case PRIVARA.Common.RecordStatus.Insert:
                     rptStruc = setById(rptStruc);
                     break;
-                case PRIVARA.Common.RecordStatus.Update:
+                case PRIVARA.Common.RecordStatus.Change:
                     setById(rptStruc);
                     rptStruc = readCurrent(rptStruc.ReportNamesId);
                     break;
@@ -1080,7 +1080,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
                 outStruc.Label = inStruc.Label;
                 outStruc.Status = Common.RecordStatus.Insert;
             }
-            else { outStruc.Status = Common.RecordStatus.Update; }
+            else { outStruc.Status = Common.RecordStatus.Change; }
             outStruc.ReportName = inStruc.ReportName;
             outStruc.ReportType = inStruc.ReportType;
             outStruc.NumberYears = inStruc.NumberYears;
@@ -1193,7 +1193,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
             else
             {
                 struc = dbStruc;
-                struc.Status = Common.RecordStatus.Update;
+                struc.Status = Common.RecordStatus.Change;
             }
             string tempPath = CreatePackageDirectory(packagePath);
             ReadCsFiles(rptPath, saveFiles);
@@ -1486,7 +1486,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
 
         public PRIVARA.Common.ReportNameUse ReportNameInUse(string fullPath)
         {
-            PRIVARA.Common.ReportNameUse retVal = PRIVARA.Common.ReportNameUse.Usable;
+            PRIVARA.Common.ReportNameUse retVal = PRIVARA.Common.ReportNameUse.InUse;
             int idx;
             ReportNamesStruc temp = new ReportNamesStruc();
             string tempName = Path.GetFileNameWithoutExtension(fullPath);
@@ -1496,9 +1496,9 @@ namespace PRIVARA.PhdSql.Tables.Rpt
                 temp.GroupLabel = tempName.Substring(0, idx);
                 temp.Label = tempName.Substring(idx + 1);
                 temp = this.getByLabel(temp);
-                if (temp.ReportNamesId <= 0) { retVal = PRIVARA.Common.ReportNameUse.CanCreate; }
+                if (temp.ReportNamesId <= 0) { retVal = PRIVARA.Common.ReportNameUse.NotInUse; }
             }
-            else { retVal = Common.ReportNameUse.Invalid; }
+            else { retVal = Common.ReportNameUse.InvalidName; }
             return retVal;
         }
 
@@ -1512,7 +1512,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
             try
             {
                 openHere = db.OpenConn(true);
-                if (struc.Status == PRIVARA.Common.RecordStatus.Update)
+                if (struc.Status == PRIVARA.Common.RecordStatus.Change)
                 {
                     ReportNamesStruc dbStruc = db.getByLabel(struc.GroupLabel, struc.Label);
                     dbStruc = db.getByIdWithCode(dbStruc.ReportNamesId, false, true);
@@ -1644,7 +1644,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
                 }
                 if (sr.ReadLine() == "Insert") { struc.Status = PRIVARA.Common.RecordStatus.Insert; }
                 else  // this is for deletes as we really should not get a report with this value
-                { struc.Status = PRIVARA.Common.RecordStatus.Update; }
+                { struc.Status = PRIVARA.Common.RecordStatus.Change; }
 
             }
             catch (Exception err) { throw new Exception("Unable to read the report definition from the package directory.", err); }
@@ -2002,7 +2002,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
                 temp.Label = this.PhdAdoClass.GetString(1).Trim();
                 temp.InterestType = this.PhdAdoClass.GetInt32(2);
                 temp.ProtectionBool = this.PhdAdoClass.GetBoolean(3);
-                temp.Protection = PRIVARA.Common.ProtectionLevels.DoNotUpdae;
+                temp.Protection = PRIVARA.Common.ProtectionLevels.PRIVARA;
                 temp.RunningTotal = this.PhdAdoClass.GetBoolean(4);
                 temp.StreamLabel = this.PhdAdoClass.GetString(5).Trim();
                 temp.ProductLabel = this.PhdAdoClass.GetString(6).Trim();

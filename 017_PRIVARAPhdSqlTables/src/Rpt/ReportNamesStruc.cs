@@ -68,7 +68,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
             if (ReportGraphs == null) { ReportGraphs = new List<ReportStructGraphs>(); }
             else { ReportGraphs.Clear(); }
 
-            Status = Common.RecordStatus.New;
+            Status = Common.RecordStatus.Insert;
         }
 
         public override bool Equals(object struc) { return Equals((ReportNamesStruc)struc); }

@@ -87,7 +87,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
             get
             {
                 if ((rptTypeOptions == null) || (rptTypeOptions.Count <= 0))
-                    rptTypeOptions = LoadRptOpt(ReportOptions.TypeOf);
+                    rptTypeOptions = LoadRptOpt(ReportOptions.ReportTypes);
 
                 return rptTypeOptions;
             }
@@ -110,7 +110,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
             ado.AddInputParameter<Byte>("inTypeOf", ((Byte)typeOf));
 
             ado.CmdType = System.Data.CommandType.Text;
-            if (typeOf == ReportOptions.TypeOf)
+            if (typeOf == ReportOptions.ReportTypes)
             {
                 // Reads the id into both of the first two columns so the reader keeps the same
                 // layout as sqlSelect.
@@ -122,7 +122,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
 
             try
             {
-                if (typeOf == ReportOptions.TypeOf)
+                if (typeOf == ReportOptions.ReportTypes)
                     rosettaInstalled = RosettaReportCl.RosettaInstance.IsRosettaInstalled();
 
                 ado.openConnection();
@@ -132,7 +132,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
                 {
                     item = new DisplayReportOptions(ado.GetInt32(0), ado.GetString(2).Trim());
                     // The Rosetta type is listed only when Rosetta is installed.
-                    if ((typeOf == ReportOptions.TypeOf) && (item.ReportOptionId == (Int32)ReportTypeOf.Rosetta))
+                    if ((typeOf == ReportOptions.ReportTypes) && (item.ReportOptionId == (Int32)ReportTypesEnum.Rosetta))
                     {
                         if (rosettaInstalled)
                             newList.Add(item);

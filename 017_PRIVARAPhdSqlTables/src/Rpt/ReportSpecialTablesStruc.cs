@@ -25,7 +25,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
             ReportSpecialTablesId = -1;
             ReportNamesId = 0;
             Label = string.Empty;
-            Status = Common.RecordStatus.New;
+            Status = Common.RecordStatus.Insert;
         }
 
         /// <summary>

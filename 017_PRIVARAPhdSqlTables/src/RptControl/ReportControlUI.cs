@@ -95,7 +95,7 @@ namespace PRIVARA.PhdSql.Tables.RptControl
             int userId = CurrentUserClass.Instance.CurrentUserId;
             string databaseName = CurrentUserClass.Instance.DatabaseName;
 
-            return getReportControl(ReportCtrlUsers.user, ReportCtrlUiTypes.All, databaseName);
+            return getReportControl(ReportCtrlUsers.CurrentUser, ReportCtrlUiTypes.Standard, databaseName);
         }
 
         /// <summary>
@@ -153,13 +153,13 @@ namespace PRIVARA.PhdSql.Tables.RptControl
         }
 
         /// <summary>
-        /// ReportCtrlUsers.user sends the current user's id; any other value sends 0.
+        /// ReportCtrlUsers.CurrentUser sends the current user's id; any other value sends 0.
         /// </summary>
         int setUserId(ReportCtrlUsers users)
         {
             int userId;
 
-            if (users == ReportCtrlUsers.user)
+            if (users == ReportCtrlUsers.CurrentUser)
             {
                 userId = CurrentUserClass.Instance.CurrentUserId;
             }
@@ -367,7 +367,7 @@ namespace PRIVARA.PhdSql.Tables.RptControl
             int userId = CurrentUserClass.Instance.CurrentUserId;
             string databaseName = CurrentUserClass.Instance.DatabaseName;
 
-            return getReportControl(ReportCtrlUsers.user, ReportCtrlUiTypes.All, databaseName);
+            return getReportControl(ReportCtrlUsers.CurrentUser, ReportCtrlUiTypes.Standard, databaseName);
         }
 
 
