@@ -22,7 +22,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
             backupData bkUp = (backupData)bkData;
             // Starts as success and is not reset per database, so when skipBackup is set every
             // user database is marked as passed.
-            DatabaseUpgradeEnum upgradeMsg = DatabaseUpgradeEnum.Success_Exit_Code;
+            DatabaseUpgradeEnum upgradeMsg = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
 
             for (int i = 0; i < bkUp.versionNumbers.Count; i++)
             {
@@ -40,7 +40,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
                         upgradeMsg = runBackup(bkUp.constr, bkUp.versionNumbers[i].VersionStr, bkUp.versionNumbers[i].recoveryModel);
                     }
 
-                    if (upgradeMsg == DatabaseUpgradeEnum.Success_Exit_Code)
+                    if (upgradeMsg == DatabaseUpgradeEnum.DatabaseUpgradeSuccess)
                     {
                         Trace.WriteLine("PHDwin, Backup User Database for " + bkUp.versionNumbers[i].dbName + " Passed.");
                         bkUp.versionNumbers[i].backupPassed = true;
@@ -58,12 +58,12 @@ namespace PRIVARA.PhdSql.ManageDatabase
 
         protected static DatabaseUpgradeEnum runBackup(PhdSqlConnStrCl connstr, string startVerNumber, recoveryModelEnum recoveryModel)
         {
-            DatabaseUpgradeEnum ret = DatabaseUpgradeEnum.Success_Exit_Code;
+            DatabaseUpgradeEnum ret = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
 
             // backup the database
             if (backupBefore(connstr, startVerNumber, recoveryModel) != 0)
             {
-                ret = DatabaseUpgradeEnum.Backup_UserDb_Failed;
+                ret = DatabaseUpgradeEnum.BackupFailed;
             }
 
             return ret;

@@ -60,7 +60,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
 
       // Walks the enum from usersDb to reportsDb; it relies on those values being consecutive and
       // matching SupportDbs.dbList indexes.
-      for (supportDbEnum db = supportDbEnum.usersDb; db <= supportDbEnum.reportsDb; db++)
+      for (supportDbEnum db = supportDbEnum.phdUsers; db <= supportDbEnum.phdReports; db++)
       {
         // Each result overwrites the last, so the return value shows only whether the last
         // database was created.
@@ -73,7 +73,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
     {
       bool retv = false;
       bool isCreated = true;
-      supportDbEnum dbName_enum = supportDbEnum.usersDb;
+      supportDbEnum dbName_enum = supportDbEnum.phdUsers;
 
       for (int i = 0; i < SupportDbs.dbList.Count; i++)
       {

@@ -226,7 +226,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
       DatabaseUpgradeResults upGradeCheck = upDb.CheckForUpgrade(false);
       // Only the rules database is upgraded, and only when its version and create script do not
       // match.
-      if (upGradeCheck.RulesDatabase == DatabaseUpgradeEnum.DbVersionAndCreateScriptMismatch)
+      if (upGradeCheck.RulesDatabase == DatabaseUpgradeEnum.DatabaseIsOlder)
       {
         upDb.upgradeSupportDb(DbIndex.rulesDb);
       }

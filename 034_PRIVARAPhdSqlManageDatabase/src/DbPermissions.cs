@@ -725,7 +725,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
         {
             // Unknown also covers a database missing from sys.databases, in which case no row is
             // read.
-            ServiceBrokerEnum retVal = ServiceBrokerEnum.Unknown;
+            ServiceBrokerEnum retVal = ServiceBrokerEnum.AttemptFailed;
             string sqlcmd =
                 "select d.is_broker_enabled\r\n" +
                 "          from sys.databases d\r\n" +
@@ -743,11 +743,11 @@ namespace PRIVARA.PhdSql.ManageDatabase
 
                 if (ado.Read())
                     if (ado.GetBoolean(0))
-                        retVal = ServiceBrokerEnum.Enabled;
+                        retVal = ServiceBrokerEnum.IsEnabled;
             }
             catch (Exception ex)
             {
-                retVal = ServiceBrokerEnum.NotEnabled;
+                retVal = ServiceBrokerEnum.NotEnable;
             }
             finally
             {
@@ -766,13 +766,13 @@ namespace PRIVARA.PhdSql.ManageDatabase
         {
             ServiceBrokerEnum retVal = IsBrokerEnabled();
 
-            if (retVal == ServiceBrokerEnum.Enabled)
+            if (retVal == ServiceBrokerEnum.IsEnabled)
                 return retVal;
 
             // Enabling the broker needs ALTER SETTINGS on the server, so without it nothing is
             // attempted.
             if (!CheckAlterSettings())
-                retVal = ServiceBrokerEnum.NotEnoughPermission;
+                retVal = ServiceBrokerEnum.AlterPermissionOff;
             else
             {
                 retVal = EnableServiceBroker();
@@ -781,14 +781,14 @@ namespace PRIVARA.PhdSql.ManageDatabase
                 {
                     // When enable_broker fails, new_broker is tried, which gives the database a
                     // new broker identifier instead of reusing the old one.
-                    case ServiceBrokerEnum.Unknown:
-                    case ServiceBrokerEnum.NotEnabled:
+                    case ServiceBrokerEnum.AttemptFailed:
+                    case ServiceBrokerEnum.NotEnable:
                         retVal = EnableNewServiceBroker();
-                        retVal = (retVal == ServiceBrokerEnum.RequestComplete) ? 
-                            ServiceBrokerEnum.Enabled : ServiceBrokerEnum.Unknown;
+                        retVal = (retVal == ServiceBrokerEnum.AttemptPassed) ? 
+                            ServiceBrokerEnum.IsEnabled : ServiceBrokerEnum.AttemptFailed;
                         break;
-                    case ServiceBrokerEnum.RequestComplete:
-                        retVal = ServiceBrokerEnum.Enabled;
+                    case ServiceBrokerEnum.AttemptPassed:
+                        retVal = ServiceBrokerEnum.IsEnabled;
                         break;
                 }
             }
@@ -802,7 +802,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
 
         private ServiceBrokerEnum EnableServiceBroker()
         {
-            ServiceBrokerEnum retVal = ServiceBrokerEnum.RequestComplete;
+            ServiceBrokerEnum retVal = ServiceBrokerEnum.AttemptPassed;
             // The name is trimmed and every ] is doubled so it can sit inside [] as a delimited
             // identifier. "rollback immediate" ends other sessions' open transactions so the ALTER
             // does not wait for them.
@@ -820,7 +820,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
             }
             catch (Exception ex)
             {
-                retVal = ServiceBrokerEnum.NotEnabled;
+                retVal = ServiceBrokerEnum.NotEnable;
             }
             finally
             {
@@ -833,7 +833,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
 
         private ServiceBrokerEnum EnableNewServiceBroker()
         {
-            ServiceBrokerEnum retVal = ServiceBrokerEnum.RequestComplete;
+            ServiceBrokerEnum retVal = ServiceBrokerEnum.AttemptPassed;
             string sqlCmd = "alter database [" + connStr.DataBaseLabel.Trim().Replace("]", "]]") + "] set new_broker with rollback immediate; ";
 
             ado.clearParameters();
@@ -847,7 +847,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
             }
             catch (Exception ex)
             {
-                retVal = ServiceBrokerEnum.NotEnabled;
+                retVal = ServiceBrokerEnum.NotEnable;
             }
             finally
             {

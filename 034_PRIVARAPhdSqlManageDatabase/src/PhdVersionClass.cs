@@ -103,7 +103,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
         {
           compareResult = CompareNumbers(CodeList[i], dbList[i]);
           dbList[i].CompareResult = compareResult;
-          if (compareResult == DatabaseUpgradeEnum.updated)
+          if (compareResult == DatabaseUpgradeEnum.DatabaseIsOlder)
             retVal = true;
         }
       }
@@ -127,7 +127,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
         { 
           compareResult = CompareNumbers(CodeList[i], dbList[i]);
           dbList[i].CompareResult = compareResult;
-          if (compareResult == DatabaseUpgradeEnum.updated)
+          if (compareResult == DatabaseUpgradeEnum.DatabaseIsOlder)
             retVal = true;
         }
       }
@@ -136,12 +136,12 @@ namespace PRIVARA.PhdSql.ManageDatabase
 
     private DatabaseUpgradeEnum CompareNumbers(PhdVersionStruc codeStruc, PhdVersionStruc dbStruc)
     {
-      DatabaseUpgradeEnum stat = DatabaseUpgradeEnum.same;
+      DatabaseUpgradeEnum stat = DatabaseUpgradeEnum.NoUpgradeNeeded;
       
       // A label mismatch means the two lists are out of step, for example when FillDbList read no
       // row for one database. In that case "java_needed" is returned instead of comparing numbers.
       if (codeStruc.dbLabel != dbStruc.dbLabel)
-        stat = DatabaseUpgradeEnum.java_needed;
+        stat = DatabaseUpgradeEnum.DatabaseDoesNotExist;
       else
         stat = codeStruc.EqualVersion(dbStruc);
       return stat;

@@ -19,35 +19,35 @@ namespace PRIVARA.PhdSql.ManageDatabase {
       /// NameMisMatch without comparing numbers.
       /// </summary>
       public DatabaseUpgradeEnum EqualVersion( PhdVersionStruc struc ) {
-         DatabaseUpgradeEnum matchResult = DatabaseUpgradeEnum.Match;
+         DatabaseUpgradeEnum matchResult = DatabaseUpgradeEnum.NoUpgradeNeeded;
 
-         if ( dbLabel != struc.dbLabel ) { matchResult = DatabaseUpgradeEnum.NameMisMatch; } else {
+         if ( dbLabel != struc.dbLabel ) { matchResult = DatabaseUpgradeEnum.DatabaseDoesNotExist; } else {
             matchResult = CompareFields( MajorVer, struc.MajorVer );
             // A major or minor upgrade clears SchemaOnly on both objects, while a build or
             // pre-release upgrade sets it; so 5.2.10 against 5.2.9 marks schema only, but 5.3.0
             // against 5.2.9 does not.
-            if ( matchResult == DatabaseUpgradeEnum.Upgrade ) {
+            if ( matchResult == DatabaseUpgradeEnum.DatabaseIsOlder ) {
                struc.SchemaOnly = false;
                SchemaOnly = false;
             }
-            if ( matchResult == DatabaseUpgradeEnum.Match ) {
+            if ( matchResult == DatabaseUpgradeEnum.NoUpgradeNeeded ) {
                matchResult = CompareFields( MinorVer, struc.MinorVer );
-               if ( matchResult == DatabaseUpgradeEnum.Upgrade ) {
+               if ( matchResult == DatabaseUpgradeEnum.DatabaseIsOlder ) {
                   struc.SchemaOnly = false;
                   SchemaOnly = false;
                }
             }
-            if ( matchResult == DatabaseUpgradeEnum.Match ) {
+            if ( matchResult == DatabaseUpgradeEnum.NoUpgradeNeeded ) {
                matchResult = CompareFields( BuildNumber, struc.BuildNumber );
-               if ( matchResult == DatabaseUpgradeEnum.Upgrade ) {
+               if ( matchResult == DatabaseUpgradeEnum.DatabaseIsOlder ) {
                   struc.SchemaOnly = true;
                   SchemaOnly = true;
                }
             }
 
-            if ( matchResult == DatabaseUpgradeEnum.Match ) {
+            if ( matchResult == DatabaseUpgradeEnum.NoUpgradeNeeded ) {
                matchResult = CompareFields( PreRelaseNumber, struc.PreRelaseNumber );
-               if ( matchResult == DatabaseUpgradeEnum.Upgrade ) {
+               if ( matchResult == DatabaseUpgradeEnum.DatabaseIsOlder ) {
                   struc.SchemaOnly = true;
                   SchemaOnly = true;
                }
@@ -60,20 +60,20 @@ namespace PRIVARA.PhdSql.ManageDatabase {
       /// the whole comparison. Code greater than database means Upgrade, less means Downgrade.
       /// </summary>
       private DatabaseUpgradeEnum CompareFields( string codeVer, string dbVer ) {
-         DatabaseUpgradeEnum matchResult = DatabaseUpgradeEnum.Match;
+         DatabaseUpgradeEnum matchResult = DatabaseUpgradeEnum.NoUpgradeNeeded;
          int cv;
          if ( !int.TryParse( codeVer, out cv ) ) { throw new Exception( "Invalid code version number read." ); }
          int dbv;
          if ( !int.TryParse( dbVer, out dbv ) ) { throw new Exception( "Invalid database version number read." ); }
          switch ( cv.CompareTo( dbv ) ) {
             case 0:
-               matchResult = DatabaseUpgradeEnum.Match;
+               matchResult = DatabaseUpgradeEnum.NoUpgradeNeeded;
                break;
             case 1:
-               matchResult = DatabaseUpgradeEnum.Upgrade;
+               matchResult = DatabaseUpgradeEnum.DatabaseIsOlder;
                break;
             case -1:
-               matchResult = DatabaseUpgradeEnum.Downgrade;
+               matchResult = DatabaseUpgradeEnum.DatabaseIsNewer;
                break;
          }
 

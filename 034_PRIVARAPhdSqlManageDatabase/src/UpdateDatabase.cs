@@ -208,22 +208,22 @@ namespace PRIVARA.PhdSql.ManageDatabase
             {
                 case DbIndex.rulesDb:
                     backupBefore("PhdRules");
-                    ProcessUpgradeStatus(DatabaseUpgradeEnum.Upgrade, "Rules", "PhdRules", DbIndex.rulesDb, versions.dbList[2]);
+                    ProcessUpgradeStatus(DatabaseUpgradeEnum.DatabaseIsOlder, "Rules", "PhdRules", DbIndex.rulesDb, versions.dbList[2]);
                     break;
 
                 case DbIndex.defaultsDb:
                     backupBefore("PhdDefaults");
-                    ProcessUpgradeStatus(DatabaseUpgradeEnum.Upgrade, "Defaults", "PhdDefaults", DbIndex.defaultsDb, versions.dbList[3]);
+                    ProcessUpgradeStatus(DatabaseUpgradeEnum.DatabaseIsOlder, "Defaults", "PhdDefaults", DbIndex.defaultsDb, versions.dbList[3]);
                     break;
 
                 case DbIndex.userDb:
                     backupBefore("PhdUsers");
-                    ProcessUpgradeStatus(DatabaseUpgradeEnum.Upgrade, "Users", "PhdUsers", DbIndex.userDb, versions.dbList[4]);
+                    ProcessUpgradeStatus(DatabaseUpgradeEnum.DatabaseIsOlder, "Users", "PhdUsers", DbIndex.userDb, versions.dbList[4]);
                     break;
 
                 case DbIndex.reportDb:
                     backupBefore("PhdReports");
-                    ProcessUpgradeStatus(DatabaseUpgradeEnum.Upgrade, "Reports", "PhdReports", DbIndex.reportDb, versions.dbList[1]);
+                    ProcessUpgradeStatus(DatabaseUpgradeEnum.DatabaseIsOlder, "Reports", "PhdReports", DbIndex.reportDb, versions.dbList[1]);
                     break;
 
                 default: 
@@ -288,14 +288,14 @@ namespace PRIVARA.PhdSql.ManageDatabase
             results.ReportDatabase =    ProcessUpgradeStatus(tempCall.versions.DbUpgradeStatus(DbIndex.reportDb), "Reports", "PhdReports",DbIndex.reportDb, tempCall.versions.dbList[1]);                                    
             
             // Only an UpToDate status skips the main upgrade; any other status runs the main tool.
-            if (tempCall.versions.DbUpgradeStatus(DbIndex.mainDb) == DatabaseUpgradeEnum.UpToDate)
+            if (tempCall.versions.DbUpgradeStatus(DbIndex.mainDb) == DatabaseUpgradeEnum.NoUpgradeNeeded)
             {
-                results.MainDatabase = DatabaseUpgradeEnum.UpToDate;
+                results.MainDatabase = DatabaseUpgradeEnum.NoUpgradeNeeded;
             }
             else
             {
                 results.MainDatabase = ProcessMainUpgrade(tempCall.versions.dbList[0]);
-                if (results.MainDatabase == DatabaseUpgradeEnum.Completed)
+                if (results.MainDatabase == DatabaseUpgradeEnum.DatabaseUpgradeSuccess)
                 {
                     // This uses the versions field of this instance, not tempCall; they are the
                     // same object only when the argument is this instance, as UpgradeTheDatabases
@@ -317,18 +317,18 @@ namespace PRIVARA.PhdSql.ManageDatabase
         public DatabaseUpgradeEnum ProcessUpgradeStatus(DatabaseUpgradeEnum db, string token, string dbName, DbIndex ndx, PhdVersionStruc verStruc)
         {
             // Any status other than UpToDate or Upgrade falls through and is reported as Failed.
-            DatabaseUpgradeEnum retResult = DatabaseUpgradeEnum.Failed;
+            DatabaseUpgradeEnum retResult = DatabaseUpgradeEnum.DatabaseUpgradeFailed;
 
             switch (db)
             {
-                case DatabaseUpgradeEnum.UpToDate:
-                    retResult = DatabaseUpgradeEnum.UpToDate;
+                case DatabaseUpgradeEnum.NoUpgradeNeeded:
+                    retResult = DatabaseUpgradeEnum.NoUpgradeNeeded;
                     break;
 
-                case DatabaseUpgradeEnum.Upgrade:
+                case DatabaseUpgradeEnum.DatabaseIsOlder:
                     if (! ProcessUpgrade(token, dbName, verStruc))
                     {
-                        retResult = DatabaseUpgradeEnum.Failed;
+                        retResult = DatabaseUpgradeEnum.DatabaseUpgradeFailed;
                     }
                     else
                     {
@@ -359,12 +359,12 @@ namespace PRIVARA.PhdSql.ManageDatabase
                                     break;
 
                             }
-                            retResult = DatabaseUpgradeEnum.Completed;
+                            retResult = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
                         }
                         catch (Exception e)
                         {
                             errorList.Add("Database upgrade failed, " + e.Message);
-                            retResult = DatabaseUpgradeEnum.Failed;
+                            retResult = DatabaseUpgradeEnum.DatabaseUpgradeFailed;
                         }
                     }
                     break;
@@ -378,7 +378,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
         /*********************************************************************/
         public DatabaseUpgradeEnum ProcessMainUpgrade(PhdVersionStruc verStruc)
         {
-            DatabaseUpgradeEnum retResult = DatabaseUpgradeEnum.Completed;
+            DatabaseUpgradeEnum retResult = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
             string postUpdpath;
             string preUpdpath;
 
@@ -399,7 +399,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
             // add up to three messages.
             if (!ValidPaths(preUpdpath, postUpdpath, start.FileName))
             {
-                return DatabaseUpgradeEnum.Failed;
+                return DatabaseUpgradeEnum.DatabaseUpgradeFailed;
             }
 
             if (integratedSecurity)
@@ -422,7 +422,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
             if (proc.ExitCode != 0)
             {
                 errorList.Add("The process for the database " + databaseName + " failed to complete.");
-                retResult = DatabaseUpgradeEnum.Failed;
+                retResult = DatabaseUpgradeEnum.DatabaseUpgradeFailed;
             }
             return retResult;
 

@@ -42,7 +42,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
     /// <returns></returns>
     public DatabaseUpgradeEnum checkCompatability()
     {
-      DatabaseUpgradeEnum retv = DatabaseUpgradeEnum.DatabaseOk;
+      DatabaseUpgradeEnum retv = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
       List<string> dbsToUpdate = new List<string>();
 
       IPhdAdo ado = phdSqlDalCl.CreatePhdSqlDal("tempDb", connStr);
@@ -70,13 +70,13 @@ namespace PRIVARA.PhdSql.ManageDatabase
           }
           else
           {
-            retv = DatabaseUpgradeEnum.noPermissionCompatabilityMode;
+            retv = DatabaseUpgradeEnum.NoAlterDbPermission;
           }
         }
       }
       catch (Exception)
       {
-        retv = DatabaseUpgradeEnum.dataReaderError;
+        retv = DatabaseUpgradeEnum.SetCompatabilityModeFailed;
       }
       finally
       {
@@ -92,7 +92,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
 
     DatabaseUpgradeEnum updateCompatability(IPhdAdo ado, List<string> dbNames)
     {
-      DatabaseUpgradeEnum retv = DatabaseUpgradeEnum.DatabaseOk;
+      DatabaseUpgradeEnum retv = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
 
       string alterCompat = "alter database [#dbName#] set compatibility_level = 130;";
       StringBuilder command = new StringBuilder();
@@ -113,7 +113,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
       }
       catch (Exception)
       {
-        retv = DatabaseUpgradeEnum.alterCompatabilityError;
+        retv = DatabaseUpgradeEnum.SetCompatabilityModeFailed;
       }
       return retv;
     }

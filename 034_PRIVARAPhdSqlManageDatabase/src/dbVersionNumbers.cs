@@ -1,5 +1,4 @@
 using System;
-using PRIVARA.PhdSql.DatabaseAccess;
 using PRIVARA.PhdSql.CreateDal;
 using PRIVARA.Constants;
 using System.Data.SqlTypes;

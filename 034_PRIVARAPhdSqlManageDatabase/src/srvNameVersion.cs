@@ -11,6 +11,7 @@ using PRIVARA.Common;
 using PRIVARA.Constants;
 using PRIVARA.PhdSql.SmoAccess;
 using PRIVARA.PhdSql.CreateDal;
+using PRIVARA.PhdSql.Framework.Dal;
 
 namespace PRIVARA.PhdSql.ManageDatabase
 {
@@ -233,20 +234,20 @@ namespace PRIVARA.PhdSql.ManageDatabase
       stat = chkDbs.checkForAllSupport(out missingDbs);
       switch(stat)
       {
-        case InstanceStatusEnum.db_empty:
+        case InstanceStatusEnum.emptyInstance:
           retStr = missingDatabase;
           break;
-        case InstanceStatusEnum.OldInstance:
+        case InstanceStatusEnum.validInstance:
           retStr = getOldestVersionNumber(sc);
           break;
-        case InstanceStatusEnum.OldInstanceMissingDbs:
+        case InstanceStatusEnum.oneOrMoreMissing:
           stat = anyOldlDbFiles(sc, missingDbs);
-          if (stat == InstanceStatusEnum.mdfOrLdfExists)
+          if (stat == InstanceStatusEnum.OldFilesFound)
             retStr = "-4";
           else
           {
             stat = createMissing(sc, missingDbs);
-            if (stat == InstanceStatusEnum.createOfMissingDbFailed)
+            if (stat == InstanceStatusEnum.creationFailed)
               retStr = "-5";
             else
               retStr = getOldestVersionNumber(sc);
@@ -269,7 +270,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
       Exception ex;
 
       conStr = new PhdSqlConnStrCl();
-      stat = InstanceStatusEnum.OldInstance;
+      stat = InstanceStatusEnum.validInstance;
       conStr.SrvLabel = sc.srvConn.ServerInstance;
       conStr.DataBaseLabel = "master";
       conStr.IntegratedSecurity = true;
@@ -285,7 +286,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
         }
         catch (Exception e)
         {
-          stat = InstanceStatusEnum.createOfMissingDbFailed;
+          stat = InstanceStatusEnum.creationFailed;
           errorList.Add(e.Message);
           ex = e.InnerException;
           while (ex != null)
@@ -306,7 +307,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
     private InstanceStatusEnum anyOldlDbFiles(PhdServerConnection sc, List<supportDbEnum> missingDbs)
     {
       PhdSqlConnStrCl conStr = new PhdSqlConnStrCl();
-      InstanceStatusEnum stat = InstanceStatusEnum.OldInstance;
+      InstanceStatusEnum stat = InstanceStatusEnum.validInstance;
 
       conStr.SrvLabel = sc.srvConn.ServerInstance;
       conStr.DataBaseLabel = "master";
@@ -321,12 +322,12 @@ namespace PRIVARA.PhdSql.ManageDatabase
         // match the list order.
         if (dbPrecence.CheckForMdf(SupportDbs.dbList[(int)(missingDbs[i])].dbName))
         {
-          stat = InstanceStatusEnum.mdfOrLdfExists;
+          stat = InstanceStatusEnum.OldFilesFound;
           errorList.Add(mdfLdfErrorMsg.Replace("#type#", "MDF").Replace("#srvPath#", dbPrecence.MdfPath));
         }
         if (dbPrecence.CheckForLog(SupportDbs.dbList[(int)(missingDbs[i])].dbName))
         {
-          stat = InstanceStatusEnum.mdfOrLdfExists;
+          stat = InstanceStatusEnum.OldFilesFound;
           errorList.Add(mdfLdfErrorMsg.Replace("#type#", "LDF").Replace("#srvPath#", dbPrecence.LdfPath));
         }
       }
@@ -337,7 +338,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
     {
       Database db;
       DataSet ds;
-      InstanceStatusEnum stat = InstanceStatusEnum.OldInstance;
+      InstanceStatusEnum stat = InstanceStatusEnum.validInstance;
 
 
       missingDbs = new List<supportDbEnum>();
@@ -369,7 +370,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
         // is treated as empty.
         ds = db.ExecuteWithResults(listMissingDb);
         if (ds.Tables[0].Rows.Count == 0)
-          return InstanceStatusEnum.db_empty;
+          return InstanceStatusEnum.emptyInstance;
       }
       // Fewer than four rows means at least one support database is missing. Only the first three
       // dbList entries are checked here.
@@ -380,10 +381,10 @@ namespace PRIVARA.PhdSql.ManageDatabase
           if (ds.Tables[0].Select("name = '" + SupportDbs.dbList[i].dbName + "'").Length == 0)
             missingDbs.Add((supportDbEnum)i);
         }
-        stat = InstanceStatusEnum.OldInstanceMissingDbs;
+        stat = InstanceStatusEnum.oneOrMoreMissing;
       }
       else
-        stat = InstanceStatusEnum.OldInstance;
+        stat = InstanceStatusEnum.validInstance;
 
       db = null;
       ds.Tables[0].Rows.Clear();
@@ -393,13 +394,13 @@ namespace PRIVARA.PhdSql.ManageDatabase
     }
 
     /// <summary>
-    /// Walks the enum from Reports to Users. Every value in that range must have an entry in
+    /// Walks the enum from phdUsers to phdReports. Every value in that range must have an entry in
     /// SupportDbs.dbList.
     /// </summary>
     private void formatDbQuery(StringBuilder sb)
     {
-      for (supportDbEnum i = supportDbEnum.Reports;
-           i <= supportDbEnum.Users;
+      for (supportDbEnum i = supportDbEnum.phdUsers;
+           i <= supportDbEnum.phdReports;
            i++)
       {
         if (sb.Length > 0)

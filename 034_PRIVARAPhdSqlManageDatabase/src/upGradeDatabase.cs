@@ -156,7 +156,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
         /// <returns></returns>
         public DatabaseUpgradeEnum canMainDatabaseUpgrade(PhdVersionStruc startVersion = null, bool skipBackup = false)
         {
-            DatabaseUpgradeEnum returnValue = DatabaseUpgradeEnum.goodEnd;
+            DatabaseUpgradeEnum returnValue = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
 
             PHDRegistryCurrentUser reg = new PHDRegistryCurrentUser(Phd_WinEnum.RunTIme);
             int regBackVal = 0;
@@ -179,19 +179,19 @@ namespace PRIVARA.PhdSql.ManageDatabase
             // does not decide the return value.
             if (otherUserLoggedIn(""))
             {
-                returnValue = DatabaseUpgradeEnum.otherUserError;
+                returnValue = DatabaseUpgradeEnum.OtherUserLoggedIn;
             }
 
             compatabilityMode compTest = new compatabilityMode(connStr);
             returnValue = compTest.checkCompatability();
             Trace.WriteLine("Phdwin, After user check, Result " + returnValue.ToString());
-            if (returnValue == DatabaseUpgradeEnum.goodEnd)
+            if (returnValue == DatabaseUpgradeEnum.DatabaseUpgradeSuccess)
             {
                 // checkBackupPermissions always returns true. It only stores whether backup rights
                 // exist in backupPermission, so this branch never reports noBackupPermission.
                 if(!checkBackupPermissions())
                 {
-                    returnValue = DatabaseUpgradeEnum.noBackupPermission;
+                    returnValue = DatabaseUpgradeEnum.NoBackupPermission;
                     Trace.WriteLine("Phdwin, User does not have back up permission.");
                 }
                 else
@@ -199,7 +199,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
                     returnValue = setup(startVersion);
                 }
             }
-            if (returnValue == DatabaseUpgradeEnum.goodEnd)
+            if (returnValue == DatabaseUpgradeEnum.DatabaseUpgradeSuccess)
             {
                 Trace.WriteLine("Phdwin, End can main upgrade, passed.");
             }
@@ -222,10 +222,10 @@ namespace PRIVARA.PhdSql.ManageDatabase
             // because the package list and the work folder would not exist yet.
             if (!setUpPassed)
             {
-                return DatabaseUpgradeEnum.setupNotRun;
+                return DatabaseUpgradeEnum.SetupNotCalled;
             }
             DatabaseUpgradeEnum result = processUpgrades(processAllDatabases);
-            if (result == DatabaseUpgradeEnum.goodEnd)
+            if (result == DatabaseUpgradeEnum.DatabaseUpgradeSuccess)
             {
                 setEclStatus();
                 Trace.WriteLine("Phdwin, upgrade main passed.");
@@ -315,22 +315,22 @@ namespace PRIVARA.PhdSql.ManageDatabase
         /// <returns></returns>
         private DatabaseUpgradeEnum setup(PhdVersionStruc startVersion)
         {
-            DatabaseUpgradeEnum returnValue = DatabaseUpgradeEnum.goodEnd;
+            DatabaseUpgradeEnum returnValue = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
             
             returnValue = checkForOtherDbs();
-            if (returnValue != DatabaseUpgradeEnum.goodEnd)
+            if (returnValue != DatabaseUpgradeEnum.DatabaseUpgradeSuccess)
             {
                 return returnValue;
             }
 
             returnValue = loadZipFiles(startVersion);
-            if (returnValue != DatabaseUpgradeEnum.goodEnd)
+            if (returnValue != DatabaseUpgradeEnum.DatabaseUpgradeSuccess)
             {
                 return returnValue;
             }
 
             returnValue = makeWorkPath();
-            if (returnValue != DatabaseUpgradeEnum.goodEnd)
+            if (returnValue != DatabaseUpgradeEnum.DatabaseUpgradeSuccess)
             {
                 return returnValue;
             }
@@ -354,7 +354,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
         /// <returns></returns>
         private DatabaseUpgradeEnum processUpgrades(bool processAllDatabases = false)
         {
-            DatabaseUpgradeEnum returnValue = DatabaseUpgradeEnum.goodEnd;
+            DatabaseUpgradeEnum returnValue = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
             upgradeVerNumber startVerNumber, endVerNumber;
             bool backupDone = false;
 
@@ -391,7 +391,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
                         returnValue = runBackup(upgradeFileList[i].filePath, startVerNumber, endVerNumber);
                     }
                 }
-                if (returnValue == DatabaseUpgradeEnum.goodEnd)
+                if (returnValue == DatabaseUpgradeEnum.DatabaseUpgradeSuccess)
                 {
                     Trace.WriteLine("Phdwin, back up passed");
                     backupDone = true;
@@ -418,7 +418,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
         /// <returns></returns>
         private DatabaseUpgradeEnum runScripts(upgradeVerNumber startVerNumber, bool processAllDatabases)
         {
-            DatabaseUpgradeEnum retCode = DatabaseUpgradeEnum.goodEnd;
+            DatabaseUpgradeEnum retCode = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
             if (!mainOnly || processAllDatabases)
             {
                 // process the support dbs scripts.
@@ -427,7 +427,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
                 retCode = processAllScripts(startVerNumber);
                 // process the main db scripts.
                 // not ok with some older versions that the support dbs do not have all files in them
-                if (retCode == DatabaseUpgradeEnum.goodEnd)
+                if (retCode == DatabaseUpgradeEnum.DatabaseUpgradeSuccess)
                 {
                     retCode = processDbScripts("PhdMain*.sql", "dbo.phdVersion", "PhdMain");
                 }
@@ -450,7 +450,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
         /// <returns></returns>
         private DatabaseUpgradeEnum processAllScripts(upgradeVerNumber startVerNumber)
         {
-            DatabaseUpgradeEnum returnValue = DatabaseUpgradeEnum.goodEnd;
+            DatabaseUpgradeEnum returnValue = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
             for (int i=0; i<supportDbNames.Count; i++)
             {
                 // some old upgrades do not run users scripts.
@@ -477,7 +477,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
         /// <returns></returns>
         private DatabaseUpgradeEnum processDbScripts(string dbLabel, string versionTableName, string dbName)
         {
-            DatabaseUpgradeEnum returnValue = DatabaseUpgradeEnum.goodEnd;
+            DatabaseUpgradeEnum returnValue = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
             List<string> filesInOrder;
             int retCode = 0;
 
@@ -488,7 +488,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
             string[] dbScripts = Directory.GetFiles(workPath, dbLabel);
             if (dbScripts.Length < 4)
             {                
-                return DatabaseUpgradeEnum.missingScriptFilesError;
+                return DatabaseUpgradeEnum.NoSqlFilesFound;
             }
 
 
@@ -525,19 +525,19 @@ namespace PRIVARA.PhdSql.ManageDatabase
                 switch (dbName)
                 {
                     case "PhdUsers":
-                        returnValue = DatabaseUpgradeEnum.usersErrorEnd;
+                        returnValue = DatabaseUpgradeEnum.UsersUpgradefailed;
                         break;
                     case "PhdRules":
-                        returnValue = DatabaseUpgradeEnum.rulesErrorEnd;
+                        returnValue = DatabaseUpgradeEnum.RulesUpgradefailed;
                         break;
                     case "PhdDefaults":
-                        returnValue = DatabaseUpgradeEnum.defaultsErrorEnd;
+                        returnValue = DatabaseUpgradeEnum.DefaultssUpgradefailed;
                         break;
                     case "PhdReports":
-                        returnValue = DatabaseUpgradeEnum.reportErrorEnd;
+                        returnValue = DatabaseUpgradeEnum.ReportsUpgradefailed;
                         break;
                     case "PhdMain":
-                        returnValue = DatabaseUpgradeEnum.unknownError;
+                        returnValue = DatabaseUpgradeEnum.DatabaseUpgradeFailed;
                         break;
                     default:
                         break;
@@ -764,7 +764,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
         /// <returns></returns>
         public DatabaseUpgradeEnum loadZipFiles(PhdVersionStruc startVersion)
         {
-            DatabaseUpgradeEnum retCode = DatabaseUpgradeEnum.goodEnd;
+            DatabaseUpgradeEnum retCode = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
 
             if (startVersion != null)
             {
@@ -794,7 +794,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
                 upgradeFiles = Directory.GetFiles(Environment.CurrentDirectory, "*upgradescripts.zip");
                 if (upgradeFiles.Length == 0)
                 {
-                    retCode = DatabaseUpgradeEnum.missingUpgradeFileError;
+                    retCode = DatabaseUpgradeEnum.MissingFiles;
                     return retCode;
                 }
                 retCode = fillUpgradeList();
@@ -808,7 +808,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
         /// <returns></returns>
         protected DatabaseUpgradeEnum makeWorkPath()
         {
-            DatabaseUpgradeEnum retCode = DatabaseUpgradeEnum.goodEnd;
+            DatabaseUpgradeEnum retCode = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
             if (workPath == null)
             {
                 setWorkPath();
@@ -823,7 +823,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
             }
             catch (Exception)
             {
-                retCode = DatabaseUpgradeEnum.workLocationError;
+                retCode = DatabaseUpgradeEnum.CreateWorkDirFailed;
             }
             return retCode;
         }
@@ -866,7 +866,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
         /// <returns></returns>
         public DatabaseUpgradeEnum fillUpgradeList()
         {
-            DatabaseUpgradeEnum retCode = DatabaseUpgradeEnum.goodEnd;
+            DatabaseUpgradeEnum retCode = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
             upgradeVerNumber dbVersion;
             int pos;
             string buildNumberAsString = string.Empty;
@@ -901,7 +901,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
             upgradeIndex = upgradeFileList.BinarySearch(dbStartVersion);
             if (upgradeIndex < 0)
             { // error could not find the db version.
-                return DatabaseUpgradeEnum.startVerNotFoundError;
+                return DatabaseUpgradeEnum.BackupListNoIndex;
             }
             return retCode;
         }
@@ -981,7 +981,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
         /// <returns></returns>
         public DatabaseUpgradeEnum checkForOtherDbs()
         {
-            DatabaseUpgradeEnum retCode = DatabaseUpgradeEnum.goodEnd;
+            DatabaseUpgradeEnum retCode = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
             DatabaseManager dbm;
             if (this.connStr.IntegratedSecurity)
             {
@@ -993,7 +993,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
             }
             if (!dbm.CheckForOthers())
             {
-                retCode = DatabaseUpgradeEnum.otherDatabasePresentError;
+                retCode = DatabaseUpgradeEnum.CheckForOthersFailed;
             }
             return retCode;
         }
@@ -1007,13 +1007,13 @@ namespace PRIVARA.PhdSql.ManageDatabase
         /// <returns></returns>
         private DatabaseUpgradeEnum runBackup(string filePath, upgradeVerNumber startVerNumber, upgradeVerNumber endVerNumber)
         {
-            DatabaseUpgradeEnum retCode = DatabaseUpgradeEnum.goodEnd;
+            DatabaseUpgradeEnum retCode = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
             if (mainOnly)
             {
                 if (backupBefore(connStr, filePath, startVerNumber, endVerNumber) != 0)
                 {
                     Trace.WriteLine("Phdwin, backup failed for " + connStr.SrvLabel.Trim() + " " + connStr.DataBaseLabel.Trim() + " " + filePath);
-                    return DatabaseUpgradeEnum.backUpMainError;
+                    return DatabaseUpgradeEnum.BackupFailed;
                 }
             }
             else
@@ -1022,11 +1022,11 @@ namespace PRIVARA.PhdSql.ManageDatabase
                 // stops the loop and the main backup.
                 if (backupInstanceDatabases(connStr, filePath, startVerNumber, endVerNumber) != 0)
                 {
-                    return DatabaseUpgradeEnum.backUpMainError;
+                    return DatabaseUpgradeEnum.BackupFailed;
                 }
                 if (backupMainDatabase(connStr, filePath, startVerNumber, endVerNumber) != 0)
                 {
-                    retCode = DatabaseUpgradeEnum.backUpMainError;
+                    retCode = DatabaseUpgradeEnum.BackupFailed;
                 }
             }
             return retCode;
@@ -1136,27 +1136,27 @@ namespace PRIVARA.PhdSql.ManageDatabase
             supNames.dbName        = "PhdUsers";
             supNames.vesionTableName = "phdUsers.phdUser.PhdVersion";
             supNames.scriptName    = "PhdUsers*.sql";
-            supNames.failureId     = DatabaseUpgradeEnum.usersErrorEnd;
+            supNames.failureId     = DatabaseUpgradeEnum.UsersUpgradefailed;
             supportDbNames.Add(supNames);
             supNames = new supportDbInformation();
             supNames.dbName          = "PhdRules";
             supNames.vesionTableName = "PhdRules.Imp.PhdVersion";
             supNames.scriptName      = "PhdRules*.sql";
-            supNames.failureId       = DatabaseUpgradeEnum.rulesErrorEnd;
+            supNames.failureId       = DatabaseUpgradeEnum.RulesUpgradefailed;
             supportDbNames.Add(supNames);
 
             supNames = new supportDbInformation();
             supNames.dbName = "PhdDefaults";
             supNames.vesionTableName = "phdDefaults.Defaults.PhdVersion";
             supNames.scriptName = "PhdDefaults*.sql";
-            supNames.failureId = DatabaseUpgradeEnum.defaultsErrorEnd;
+            supNames.failureId = DatabaseUpgradeEnum.DefaultssUpgradefailed;
             supportDbNames.Add(supNames);
 
             supNames = new supportDbInformation();
             supNames.dbName = "PhdReports";
             supNames.vesionTableName = "phdReports.PhdRpt.PhdVersion";
             supNames.scriptName = "PhdReports*.sql";
-            supNames.failureId = DatabaseUpgradeEnum.reportsErrorEnd;
+            supNames.failureId = DatabaseUpgradeEnum.ReportsUpgradefailed;
             supportDbNames.Add(supNames);
 
         }

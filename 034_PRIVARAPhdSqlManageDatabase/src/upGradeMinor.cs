@@ -72,7 +72,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
                 // 6/20/2018 Check to make sure that ALTER permissions exists for the user before starting the upgrade.
                 if (!checkAlterDbPermission())
                 {
-                    retVal.Add(DatabaseUpgradeEnum.noAlterDatabasePermissions);
+                    retVal.Add(DatabaseUpgradeEnum.NoAlterDbPermission);
                 }
                 else
                 {
@@ -90,12 +90,12 @@ namespace PRIVARA.PhdSql.ManageDatabase
                     err = ugBase.canMainDatabaseUpgrade(versStruc, true);
                     // The upgrade runs only when the check returns canUpgrade. Any other result is
                     // passed to the caller unchanged.
-                    if (err == DatabaseUpgradeEnum.canUpgrade)
+                    if (err == DatabaseUpgradeEnum.DatabaseUpgradeSuccess)
                     {
                         err = ugBase.upgradeMainDatabase(false);
                         // Here canUpgrade stands for success. On failure, the inner object's
                         // errors are copied into this object's ErrorList.
-                        if (err != DatabaseUpgradeEnum.canUpgrade)
+                        if (err != DatabaseUpgradeEnum.DatabaseUpgradeSuccess)
                         {
                             retVal.Add(err);
                             for (int i = 0; i < ugBase.ErrorList.Count; ++i)
@@ -114,7 +114,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
                 // false.
                 for (int i = 0; i < retVal.Count; ++i)
                 {
-                    if (retVal[i] != DatabaseUpgradeEnum.canUpgrade)
+                    if (retVal[i] != DatabaseUpgradeEnum.DatabaseUpgradeSuccess)
                     {
                         hitError = true;
                         break;
@@ -145,50 +145,50 @@ namespace PRIVARA.PhdSql.ManageDatabase
                 // phdUsers database update
                 //
                 if (callTheSmoMinor(workPath + @"\phdUsersChangeMinor.sql", "phdUser.phdVersion",
-                    "phdUsers", versions.CodeList[(int)PhdDatabaseEnum.phdUsersDB]) != 0)
+                    "phdUsers", versions.CodeList[(int)DbIndex.userDb]) != 0)
                 {
-                    retVal.Add(DatabaseUpgradeEnum.badUsersUpgrade);
+                    retVal.Add(DatabaseUpgradeEnum.UsersUpgradefailed);
                 }
 
                 //
                 // phdRules database update
                 //
                 if (callTheSmoMinor(workPath + @"\phdRulesChangeMinor.sql", "imp.phdVersion",
-                    "phdRules", versions.CodeList[(int)PhdDatabaseEnum.phdRulesDB]) != 0)
+                    "phdRules", versions.CodeList[(int)DbIndex.rulesDb]) != 0)
                 {
-                    retVal.Add(DatabaseUpgradeEnum.badRulesUpgrade);
+                    retVal.Add(DatabaseUpgradeEnum.RulesUpgradefailed);
                 }
 
                 //
                 // phdDefaults database update
                 //
                 if (callTheSmoMinor(workPath + @"\phdDefaultsChangeMinor.sql", "defaults.phdVersion",
-                    "phdDefaults", versions.CodeList[(int)PhdDatabaseEnum.phdDefaultsDB]) != 0)
+                    "phdDefaults", versions.CodeList[(int)DbIndex.defaultsDb]) != 0)
                 {
-                    retVal.Add(DatabaseUpgradeEnum.badDefaultUpgrade);
+                    retVal.Add(DatabaseUpgradeEnum.DefaultssUpgradefailed);
                 }
 
                 //
                 // phdReportsDB database update
                 //
                 if (callTheSmoMinor(workPath + @"\phdReportsChangeMinor.sql", "phdRpt.phdVersion",
-                    "phdReports", versions.CodeList[(int)PhdDatabaseEnum.reportsDB]) != 0)
+                    "phdReports", versions.CodeList[(int)DbIndex.reportDb]) != 0)
                 {
-                    retVal.Add(DatabaseUpgradeEnum.badReportsUpgrade);
+                    retVal.Add(DatabaseUpgradeEnum.ReportsUpgradefailed);
                 }
 
                 //
                 // Main Data database update
                 //
                 if (callTheSmoMinor(workPath + @"\phdMainChangeMinor.sql", "dbo.phdVersion",
-                      connStr.DataBaseLabel, versions.CodeList[(int)PhdDatabaseEnum.ecoDB]) != 0)
+                      connStr.DataBaseLabel, versions.CodeList[(int)DbIndex.mainDb]) != 0)
                 {
-                    retVal.Add(DatabaseUpgradeEnum.badDbUpgrade);
+                    retVal.Add(DatabaseUpgradeEnum.MainDatabaseUpgradeFailed);
                 }
             }
             else
             {
-                retVal.Add(DatabaseUpgradeEnum.noScriptFileFound);
+                retVal.Add(DatabaseUpgradeEnum.NoSqlFilesFound);
             }
             return retVal;
         }
@@ -225,7 +225,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
         {
             setWorkPath();
             DatabaseUpgradeEnum status = makeWorkPath();
-            if (status == DatabaseUpgradeEnum.noError)
+            if (status == DatabaseUpgradeEnum.DatabaseUpgradeSuccess)
             {
                 cleanWorkDir(workPath);
             }
@@ -234,20 +234,20 @@ namespace PRIVARA.PhdSql.ManageDatabase
 
         private DatabaseUpgradeEnum unzipMinorScript()
         {
-            DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.noError;
+            DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
             upgradeFiles =
                 Directory.GetFiles(Environment.CurrentDirectory, minorUpgradeZipName);
             // A missing zip skips the copy, and the unzip below never runs.
             if (upgradeFiles.Length == 0)
             {
-                retVal = DatabaseUpgradeEnum.noMinorUpgradeZipFileFound;
+                retVal = DatabaseUpgradeEnum.NoZipFilesFound;
             }
             else
             {
                 retVal = copyMinorZip();
             }
 
-            if (retVal == DatabaseUpgradeEnum.noError)
+            if (retVal == DatabaseUpgradeEnum.DatabaseUpgradeSuccess)
             {
                 PhdZipFiles zipF = new PhdZipFiles();
                 zipF.UnZipDirectory(workPath, workPath, @"");
@@ -256,7 +256,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
                 string[] checkForScripts = Directory.GetFiles(workPath, "*.sql");
                 if (checkForScripts.Length == 0)
                 {
-                    retVal = DatabaseUpgradeEnum.noScriptsInZipFile;
+                    retVal = DatabaseUpgradeEnum.NoSqlFilesFound;
                 }
             }
             return retVal;
@@ -264,13 +264,13 @@ namespace PRIVARA.PhdSql.ManageDatabase
 
         private DatabaseUpgradeEnum copyMinorZip()
         {
-            DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.noError;
+            DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
             // An existing copy in workPath is overwritten, so a rerun always uses the current zip.
             File.Copy(Environment.CurrentDirectory + "\\" + minorUpgradeZipName,
                       workPath + "\\" + minorUpgradeZipName, true);
             if (!File.Exists(workPath + "\\" + minorUpgradeZipName))
             {
-                retVal = DatabaseUpgradeEnum.noMinorUpgradeZipFileFound;
+                retVal = DatabaseUpgradeEnum.NoZipFilesFound;
             }
             return retVal;
         }

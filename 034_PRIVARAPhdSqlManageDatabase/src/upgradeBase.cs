@@ -105,21 +105,21 @@ namespace PRIVARA.PhdSql.ManageDatabase
 
     protected DatabaseUpgradeEnum setup(dbVersionNumbers vn)
     {
-      DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.success;
+      DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
 
       // check to see if other databases are in this instance
       retVal = checkForOtherDbs();
-      if (retVal != DatabaseUpgradeEnum.success)
+      if (retVal != DatabaseUpgradeEnum.DatabaseUpgradeSuccess)
         return retVal;
 
       // create working folder if it does not exist
       retVal = makeWorkPath();
-      if (retVal != DatabaseUpgradeEnum.success)
+      if (retVal != DatabaseUpgradeEnum.DatabaseUpgradeSuccess)
         return retVal;
 
       // Open the folder and get zip files for processing
       retVal = findScriptFiles(vn);
-      if (retVal != DatabaseUpgradeEnum.success)
+      if (retVal != DatabaseUpgradeEnum.DatabaseUpgradeSuccess)
         return retVal;
 
       // unzip the script files from the collected file list
@@ -129,7 +129,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
           "The directory used to store the upgrade files does not " +
           "contain the correct number of files.  The upgrade of databases " +
           "in the instance cannot be completed.");
-        retVal = DatabaseUpgradeEnum.unzipError;
+        retVal = DatabaseUpgradeEnum.UnzipScriptFilesFailed;
       }
 
       return retVal;
@@ -137,7 +137,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
 
     public DatabaseUpgradeEnum checkForOtherDbs()
     {
-      DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.success;
+      DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
       DatabaseManager dbMgrForOthers;
 
       // Integrated security uses the Windows login; otherwise the stored user name and password
@@ -155,7 +155,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
           connStr.PassW, false, false);
 
       if (dbMgrForOthers.CheckForOthers() == false)
-        retVal = DatabaseUpgradeEnum.otherDbExists;
+        retVal = DatabaseUpgradeEnum.CheckForOthersFailed;
 
       return retVal;
     }
@@ -248,9 +248,9 @@ namespace PRIVARA.PhdSql.ManageDatabase
       string startVerNumber,
       recoveryModelEnum rModel)
     {
-      DatabaseUpgradeEnum resultStatus = DatabaseUpgradeEnum.success;
+      DatabaseUpgradeEnum resultStatus = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
       if (backupBefore(connstr, startVerNumber, rModel) != 0)
-        resultStatus = DatabaseUpgradeEnum.backupFailed;
+        resultStatus = DatabaseUpgradeEnum.BackupFailed;
       return resultStatus;
     }
 
@@ -300,7 +300,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
     /// If no zip files the exit. 
     public DatabaseUpgradeEnum loadZipFiles()
     {
-      DatabaseUpgradeEnum resultStatus = DatabaseUpgradeEnum.success;
+      DatabaseUpgradeEnum resultStatus = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
 
       // get directory of exe, list the zip files there
       upgradeFiles = Directory.GetFiles(Environment.CurrentDirectory, "*upgradescripts.zip");
@@ -309,7 +309,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
       if (upgradeFiles.Length == 0)
       {
         errors.AddMessageLog("Zip files were not found in the current directory.");
-        resultStatus = DatabaseUpgradeEnum.noZipFIles;
+        resultStatus = DatabaseUpgradeEnum.NoZipFilesFound;
       }
       else
         resultStatus = fillUpgradeList();
@@ -321,7 +321,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
     /// and add all of the rest of the files for the upgrade
     public DatabaseUpgradeEnum findScriptFiles(dbVersionNumbers vn)
     {
-      DatabaseUpgradeEnum resultStatus = DatabaseUpgradeEnum.success;
+      DatabaseUpgradeEnum resultStatus = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
       if (upgradeFileList == null)
         upgradeFileList = new List<upgradeVerNumber>();
       string searchfileStart = vn.ToString() + "_To_";
@@ -330,7 +330,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
       string[] zipFileList = Directory.GetFiles(Directory.GetCurrentDirectory(), "*_upgradescripts.zip");
       if (zipFileList.Length == 0)
       {
-        resultStatus = DatabaseUpgradeEnum.noZipFIles;
+        resultStatus = DatabaseUpgradeEnum.NoZipFilesFound;
       }
       else
       {
@@ -341,7 +341,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
 
     public DatabaseUpgradeEnum fillUpgradeList(dbVersionNumbers vn, string[] files)
     {
-      DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.success;
+      DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
       //we are testing the build numbers for certain cases
       //we can skip because our build is already above the range of upgrades
       //or we can upgrade because our build is in the range of our upgrades.
@@ -410,7 +410,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
 
     public DatabaseUpgradeEnum fillUpgradeList()
     {
-      DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.success;
+      DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
       upgradeVerNumber nextUpgrade;
       int indexOfStart;
 
@@ -500,7 +500,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
 
     protected DatabaseUpgradeEnum makeWorkPath()
     {
-      DatabaseUpgradeEnum resultStatus = DatabaseUpgradeEnum.success;
+      DatabaseUpgradeEnum resultStatus = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
       setWorkPath();
       if (Directory.Exists(workPath) == true)
         return resultStatus;
@@ -512,7 +512,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
       catch (Exception ex)
       {
         errors.AddMessageLog("Creating working directories failed. " + ex.Message);
-        resultStatus = DatabaseUpgradeEnum.cannotMakeWorkPath;
+        resultStatus = DatabaseUpgradeEnum.CreateWorkDirFailed;
       }
       return resultStatus;
     }

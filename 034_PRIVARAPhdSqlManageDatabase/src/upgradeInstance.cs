@@ -121,7 +121,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
     /// <returns></returns>
     public DatabaseUpgradeEnum processInstanceUpgrade()
     {
-      DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.Success;
+      DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
 
       minorUpgradeStatus statusTable = new minorUpgradeStatus( connStr);
 
@@ -129,14 +129,14 @@ namespace PRIVARA.PhdSql.ManageDatabase
       // them.
       retVal = processBackups( skipBackup);
 
-      if ( retVal == DatabaseUpgradeEnum.Success)
+      if ( retVal == DatabaseUpgradeEnum.DatabaseUpgradeSuccess)
       {
         #region support database
         // Support databases are upgraded before the main databases. The main upgrade only starts
         // if every support database succeeded.
         retVal = processSupportUpgrades();
 
-        if ( retVal != DatabaseUpgradeEnum.Success)
+        if ( retVal != DatabaseUpgradeEnum.DatabaseUpgradeSuccess)
         {
           // A rollback is only possible when backups were taken. With skipBackup the result stays
           // SupportUpgrade.
@@ -144,9 +144,9 @@ namespace PRIVARA.PhdSql.ManageDatabase
           {
             // SupportRollback is returned only when the restore itself fails. A successful restore
             // leaves the result SupportUpgrade.
-            if ( rollbackSupportDbs() == DatabaseUpgradeEnum.SupportRollback)
+            if ( rollbackSupportDbs() == DatabaseUpgradeEnum.supportRollbackFailed)
             {
-              retVal = DatabaseUpgradeEnum.SupportRollback;
+              retVal = DatabaseUpgradeEnum.supportRollbackFailed;
             }
           }
         }
@@ -154,10 +154,10 @@ namespace PRIVARA.PhdSql.ManageDatabase
         {
           #endregion support database
           retVal = processMainUpgrades();
-          if ( retVal == DatabaseUpgradeEnum.Success)
+          if ( retVal == DatabaseUpgradeEnum.DatabaseUpgradeSuccess)
           {
             retVal = validateUpgrade();
-            if ( retVal == DatabaseUpgradeEnum.Success)
+            if ( retVal == DatabaseUpgradeEnum.DatabaseUpgradeSuccess)
             {
               // The schema is exported only after every main database validated at the target
               // build.
@@ -205,7 +205,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
     /// </summary>
     private DatabaseUpgradeEnum validateUpgrade()
     {
-      DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.Success;
+      DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
 
       // This runs before versions are re-read, so the message reports the build each database had
       // before the upgrade.
@@ -237,7 +237,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
           {
             errors.AddMessageLog("The database " + VersionNumbers[i].dbName +
               " upgrade failed, the database is in " + VersionNumbers[i].VersionStr + " build.");
-            retVal = DatabaseUpgradeEnum.Failed;
+            retVal = DatabaseUpgradeEnum.DatabaseUpgradeFailed;
           }
         }
       }
@@ -250,7 +250,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
     /// </summary>
     public DatabaseUpgradeEnum processSupportUpgrades()
     {
-      DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.Success;
+      DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
       List<dbVersionNumbers> supportVersions = buildSupportVerList();
       // Support databases are upgraded lowest version first.
       supportVersions.Sort();
@@ -261,13 +261,13 @@ namespace PRIVARA.PhdSql.ManageDatabase
 
         // The version row is stamped only after the scripts succeed, so a failed database keeps
         // its old build number.
-        if ( retVal == DatabaseUpgradeEnum.Success)
+        if ( retVal == DatabaseUpgradeEnum.DatabaseUpgradeSuccess)
         {
           updateSupportVersion( supportVersions[i]);
         }
         else
         {
-          retVal = DatabaseUpgradeEnum.SupportUpgrade;
+          retVal = DatabaseUpgradeEnum.supportUpgradeFailed;
           // The first failure stops the loop, leaving later support databases untouched for the
           // rollback.
           break;
@@ -284,7 +284,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
     private void updateSupportVersion( dbVersionNumbers dbInUse)
     {
 
-      string preRelease = VersionNumbers[0].preReleaseNumber;
+      string preRelease = VersionNumbers[0].preReleaseNumber.ToString();
 
       // Matching is case-insensitive. Any other name updates nothing.
       switch ( dbInUse.dbName.ToLower())
@@ -310,7 +310,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
     /// <returns></returns>
     public DatabaseUpgradeEnum processMainUpgrades()
     {
-      DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.Success;
+      DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
 
       for (int i = 0; i < VersionNumbers.Count; i++)
       {
@@ -322,7 +322,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
             retVal = processDatabaseUpgrade(VersionNumbers[i]);
             // A failure does not stop the loop, so the returned value reflects only the last
             // database processed. Earlier failures are reported by validateUpgrade.
-            if (retVal == DatabaseUpgradeEnum.Success)
+            if (retVal == DatabaseUpgradeEnum.DatabaseUpgradeSuccess)
             {
               updateVersionNumber( VersionNumbers[i].dbName + ".dbo.PhdVersion", endVersionNumber);
               VersionNumbers[i].upgradePassed = true;                            
@@ -341,7 +341,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
     /// <returns></returns>
     public DatabaseUpgradeEnum processDatabaseUpgrade(dbVersionNumbers vn)
     {
-      DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.Success;
+      DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
 
       string buildNumber;
       List<string> dbScriptFiles;
@@ -381,7 +381,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
             else
             {
               System.Diagnostics.Trace.WriteLine("PHDwin, SMO call failed for " + vn.dbName + " " + buildNumber);
-              retVal = DatabaseUpgradeEnum.Failed;
+              retVal = DatabaseUpgradeEnum.DatabaseUpgradeFailed;
               vn.upgradePassed = false;
               // An SMO failure stops further version steps for this database, so it is never
               // scripted past the failed step.
@@ -391,7 +391,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
           else
           {
             System.Diagnostics.Trace.WriteLine("PHDwin, Script file load failed for " + vn.dbName + " " + buildNumber);
-            retVal = DatabaseUpgradeEnum.Failed;
+            retVal = DatabaseUpgradeEnum.DatabaseUpgradeFailed;
           }
         }
       }
@@ -433,7 +433,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
     /// <returns></returns>
     public DatabaseUpgradeEnum canInstanceUpgrade( bool skipBackup = false)
     {
-      DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.Success;
+      DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
 
       // check the skip backup setting
       PHDRegistryCurrentUser reg = new PHDRegistryCurrentUser( Phd_WinEnum.PhdDatabaseUpgrade);
@@ -457,18 +457,18 @@ namespace PRIVARA.PhdSql.ManageDatabase
       // we cannot backup without an Adminstrator priviledge.
       if ( !skipBackup && !HasBackuPermission())
       {
-        retVal = DatabaseUpgradeEnum.AdminRequired;
+        retVal = DatabaseUpgradeEnum.NoBackupPermission;
       }
       else
       {
         if ( readRecoveryModels() != 0)
         {
-          retVal = DatabaseUpgradeEnum.LoadFileNeeded;
+          retVal = DatabaseUpgradeEnum.MissingFiles;
         }
 
         if ( readVersionNumbers() != 0)
         {
-          retVal = DatabaseUpgradeEnum.LoadFileNeeded;
+          retVal = DatabaseUpgradeEnum.MissingFiles;
         }
 
         // setup receives the lowest-version database, because the version query sorts ascending.
@@ -477,7 +477,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
 
       // if everything else passed then check if the SQL Server compatabilty
       // mode needs to be updated
-      if ( retVal == DatabaseUpgradeEnum.Success)
+      if ( retVal == DatabaseUpgradeEnum.DatabaseUpgradeSuccess)
       {
         compatabilityMode comp = new compatabilityMode( connStr);
         retVal = comp.checkCompatability();  
@@ -494,7 +494,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
     /// <returns></returns>
     private DatabaseUpgradeEnum checkCompatability()
     {
-      DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.Success;
+      DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
       List<string> dbList = new List<string>();
       IPhdAdo ado = phdSqlDalCl.CreatePhdSqlDal("tempDb", connStr);
 
@@ -526,13 +526,13 @@ namespace PRIVARA.PhdSql.ManageDatabase
           }
           else
           {
-            retVal = DatabaseUpgradeEnum.AlterNeeded;
+            retVal = DatabaseUpgradeEnum.NoAlterDbPermission;
           }
         }
       }
       catch (Exception)
       {
-        retVal = DatabaseUpgradeEnum.Failed;
+        retVal = DatabaseUpgradeEnum.DatabaseUpgradeFailed;
         System.Diagnostics.Trace.WriteLine("Phdwin, Compatability mode failed.");
       }
       finally
@@ -556,7 +556,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
     /// <returns></returns>
     private DatabaseUpgradeEnum updateCompatability( IPhdAdo ado, List<string> dbNames)
     {
-      DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.Success;
+      DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
       string updateString = "alter database #dbName# set compatibility_level = 130; ";
       StringBuilder sb = new StringBuilder();
 
@@ -577,7 +577,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
       }
       catch (Exception)
       {
-        retVal = DatabaseUpgradeEnum.AlterNeeded;
+        retVal = DatabaseUpgradeEnum.NoAlterDbPermission;
       }
 
       return retVal;
@@ -628,13 +628,13 @@ namespace PRIVARA.PhdSql.ManageDatabase
       switch ( VersionNumbers[0].CompareTo( testVersion))
       {
         case -1:
-          retVal = DatabaseUpgradeEnum.UpgradeNeeded;
+          retVal = DatabaseUpgradeEnum.DatabaseIsOlder;
           break;
         case 0:
           retVal = DatabaseUpgradeEnum.NoUpgradeNeeded;
           break;
         case 1:
-          retVal = DatabaseUpgradeEnum.SupportPackInstalled;
+          retVal = DatabaseUpgradeEnum.DatabaseIsNewer;
           break;
       }
 
@@ -653,7 +653,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
     {
       PhdSqlConnStrCl constr;
       List<dbVersionNumbers> supportVersions = null;
-      DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.Success;
+      DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
 
       // make a master db conn string
       constr = makeConnectionString();
@@ -680,7 +680,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
       }
 
       // Do the support database backup first
-      if ( retVal == DatabaseUpgradeEnum.Success)
+      if ( retVal == DatabaseUpgradeEnum.DatabaseUpgradeSuccess)
       {
         // Support databases are backed up first. A failure there skips the main backups.
         retVal = backupSupportDbs(constr, ref supportVersions, skipBackup);
@@ -689,7 +689,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
       System.Diagnostics.Trace.WriteLine("PHDwin, Backup User Databases.");
 
       // then the main databases
-      if ( retVal == DatabaseUpgradeEnum.Success)
+      if ( retVal == DatabaseUpgradeEnum.DatabaseUpgradeSuccess)
       {
         if ((int)Registry.GetValue(@"HKEY_CURRENT_USER\SOFTWARE\PRIVARA Consultants\PHD",
           "limitRFThread", 0) == 1)
@@ -709,7 +709,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
         }
       }
 
-      if (retVal == DatabaseUpgradeEnum.Success)
+      if (retVal == DatabaseUpgradeEnum.DatabaseUpgradeSuccess)
       {
         System.Diagnostics.Trace.WriteLine("PHDwin, Backup User Databases passed.");
       }
@@ -726,7 +726,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
     /// <returns></returns>
     private DatabaseUpgradeEnum backupAllMulti( PhdSqlConnStrCl constr, bool skipBackup)
     {
-      DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.Success;
+      DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
       int dbCount = VersionNumbers.Count - 1;
 
       if ( dbCount < (minDatabasesForMulti * 2))
@@ -759,7 +759,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
 
     private DatabaseUpgradeEnum backupAllOne( PhdSqlConnStrCl constr, int numberThreads, bool skipBackups)
     {
-      DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.Success;
+      DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
       // One list and one event per thread. numberThreads must be at least 1.
       List<dbVersionNumbers>[] versionNumbers = new List<dbVersionNumbers>[numberThreads];
 
@@ -795,7 +795,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
     private DatabaseUpgradeEnum rollbackSupportDbs()
     {
       string fileName, bkPath, extVersion;
-      DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.Success;
+      DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
 
       bkPath = readBackupPath();
       List<dbVersionNumbers> supportVersions = buildSupportVerList();
@@ -826,7 +826,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
       catch (Exception e)
       {
         errors.AddMessageLog("Roll back of the support databases failed. Server Error -> " + e.Message);
-        retVal = DatabaseUpgradeEnum.SupportRollback;
+        retVal = DatabaseUpgradeEnum.supportRollbackFailed;
       }
 
       return retVal;
@@ -903,7 +903,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
     private DatabaseUpgradeEnum backupSupportDbs( PhdSqlConnStrCl constr, ref List<dbVersionNumbers> supportVersions, bool skipBackup)
     {
       int current = 0;
-      DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.Success;
+      DatabaseUpgradeEnum retVal = DatabaseUpgradeEnum.DatabaseUpgradeSuccess;
 
       for (int i = 0; i < supportVersions.Count; i++)
       {
@@ -919,7 +919,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
           retVal = runBackup(constr, supportVersions[i].VersionStr, supportVersions[i].recoveryModel);
         }
 
-        if (retVal == DatabaseUpgradeEnum.Success)
+        if (retVal == DatabaseUpgradeEnum.DatabaseUpgradeSuccess)
         {
           System.Diagnostics.Trace.WriteLine("PHDwin, Backup Support passed for " + constr.DataBaseLabel);
           supportVersions[i].backupPassed = true;
@@ -931,7 +931,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
             errors.AddMessageLog("Backup failed for the support database " + supportVersions[i].dbName.Trim() + ". Server Error -> When not a simulated error, this would be the exception message from the server.");
           }
 
-          retVal = DatabaseUpgradeEnum.SupportBackup;
+          retVal = DatabaseUpgradeEnum.supportBackupFailed;
           // The first failed support backup stops the loop.
           break;
         }

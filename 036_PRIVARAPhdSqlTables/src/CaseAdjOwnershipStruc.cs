@@ -37,7 +37,7 @@ namespace PRIVARA.PhdSql.Tables
 			Wi = 0;
 			ProductLabel = string.Empty;
 			// BadType marks a product type not yet set.
-			ProductType = Product_TypesEnum.BadType;
+			ProductType = Product_TypesEnum.None;
 			Status = RecordStatus.Clean;
 		}
 

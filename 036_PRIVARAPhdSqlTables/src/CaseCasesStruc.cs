@@ -131,7 +131,7 @@ namespace PRIVARA.PhdSql.Tables
         string field;
         public string Field
         {
-            get { return field; }
+            get { return this.field; }
             set
             {
                 this.field = value;

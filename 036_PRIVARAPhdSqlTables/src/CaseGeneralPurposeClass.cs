@@ -667,7 +667,7 @@ namespace PRIVARA.PhdSql.Tables
                 // The stored procedure's arguments are positional and must stay in column order.
                 // The returned structure is always a new, empty one.
                 ado.callSp("Ins_CaseGeneralPurpose",
-                            struc.CaseCaseId,struc.Latitude,struc.Longitude,struc.Location,struc.Gradient,struc.TubingInnerDiameter,struc.TotalDepth,struc.Azimuth,struc.GasGather,struc.OilGather,struc.Area );
+                            new object[] { struc.CaseCaseId,struc.Latitude,struc.Longitude,struc.Location,struc.Gradient,struc.TubingInnerDiameter,struc.TotalDepth,struc.Azimuth,struc.GasGather,struc.OilGather,struc.Area });
             }
             catch (PhdDbException pExp) 
             {
@@ -841,7 +841,7 @@ namespace PRIVARA.PhdSql.Tables
             // A deletion needs only the key column in the row table, because DeleteRowsSql joins
             // on CaseCaseId alone.
             addRowToTable(
-                             struc.CaseCaseId);
+                             new object[] { struc.CaseCaseId });
         }
 
         protected void addInsertRowToTable(CaseGeneralPurposeStruc struc, int autoColNumber)
@@ -853,7 +853,7 @@ namespace PRIVARA.PhdSql.Tables
         protected void addRowToTable(CaseGeneralPurposeStruc struc)
         {
             addRowToTable(
-                             struc.CaseCaseId, struc.Latitude, struc.Longitude, struc.Location, struc.Gradient, struc.TubingInnerDiameter, struc.TotalDepth, struc.Azimuth, struc.GasGather, struc.OilGather, struc.Area);
+                             new object[] { struc.CaseCaseId, struc.Latitude, struc.Longitude, struc.Location, struc.Gradient, struc.TubingInnerDiameter, struc.TotalDepth, struc.Azimuth, struc.GasGather, struc.OilGather, struc.Area });
         }
 
         protected void buildTableSchema()

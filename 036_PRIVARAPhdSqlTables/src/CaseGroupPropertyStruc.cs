@@ -9,7 +9,6 @@ using PRIVARA.PhdSql.Framework.Dal;
 using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.PhdSql.Tables.Corp;
 
-using EEM = PRIVARA.EventManager.EventMgr;
 
 namespace PRIVARA.PhdSql.Tables
 {
@@ -196,14 +195,14 @@ namespace PRIVARA.PhdSql.Tables
          CorpScenarioId = -1;
          CaseId = -1;
          SumPlot = GroupTypesEnum.GroupByElevation;
-         VolumeInterest = VolumeInterestEnum.All;
-         VolumeGather = GatherVolumeUntilEnum.NoLessThanOnePercent;
+         VolumeInterest = VolumeInterestEnum.Gross;
+         VolumeGather = GatherVolumeUntilEnum.EconomicLimit;
          IncludeTestData = false;
-         EconomicLife = EconomicLifeEnum.BeforeFlow;
-         CaseLife = CaseLifeEnum.DefaultLife;
+         EconomicLife = EconomicLifeEnum.NotLinked;
+         CaseLife = CaseLifeEnum.CanDieEarly;
          DebugMode = false;
-         NormalizeOn = NormalizeOnEnum.EOCApportionedFinalCase;
-         BeginNormalization = BeginNormalizationEnum.EOCApportionedFinalCase;
+         NormalizeOn = NormalizeOnEnum.TotalWells;
+         BeginNormalization = BeginNormalizationEnum.StartOfProduction;
          // A cleared instance is marked New whatever its earlier status was.
          Status = RecordStatus.Insert;
       }

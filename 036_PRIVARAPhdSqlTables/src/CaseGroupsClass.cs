@@ -461,7 +461,7 @@ namespace PRIVARA.PhdSql.Tables
 
       // For Multi-Unit cases (All and AGU), Economic Life is always set to GEL.
       if (struc.SumPlot == GroupTypesEnum.SumPlotAll || struc.SumPlot == GroupTypesEnum.AggregateUnitSumPlot)
-       struc.EconomicLife = EconomicLifeEnum.Gel;
+       struc.EconomicLife = EconomicLifeEnum.GEL;
 
       // EconomicLife must be forced to Gel before this line, or the stored value would not match
       // the rule for SumPlotAll and AggregateUnitSumPlot.

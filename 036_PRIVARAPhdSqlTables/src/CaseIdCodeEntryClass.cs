@@ -317,17 +317,17 @@ namespace PRIVARA.PhdSql.Tables {
                     // it is silently left out of the save.
                     default:
                         return;
-                    case PhdVariantType.Text:
+                    case PhdVariantType.String:
                         // New rows pass 0 as the extra argument, unlike the update path below.
                         // Only the value column that matches CorpIdCodeType is filled; the other
                         // two go as DBNull. The last slot carries Status into the RowAction
                         // column.
                         addRowToTable(new object[] {struc.CaseIdCodeEntryId,struc.CaseCaseId,struc.CorpIdCodeId,DBNull.Value,DBNull.Value,struc.StringValue, struc.Status}, 0);
                         return;
-                    case PhdVariantType.Numeric:
+                    case PhdVariantType.Double:
                         addRowToTable(new object[] {struc.CaseIdCodeEntryId,struc.CaseCaseId,struc.CorpIdCodeId,DBNull.Value,struc.DoubleValue,DBNull.Value, struc.Status}, 0);
                         return;
-                    case PhdVariantType.Date:
+                    case PhdVariantType.DateTime:
                         addRowToTable(new object[] {struc.CaseIdCodeEntryId,struc.CaseCaseId,struc.CorpIdCodeId,struc.DateValue,DBNull.Value,DBNull.Value, struc.Status}, 0);                    
                         return;                                                            
                 }			
@@ -338,13 +338,13 @@ namespace PRIVARA.PhdSql.Tables {
                 // again add nothing.
                 default:
                     return;
-                case PhdVariantType.Text:
+                case PhdVariantType.String:
                     addRowToTable(new object[] {struc.CaseIdCodeEntryId,struc.CaseCaseId,struc.CorpIdCodeId,DBNull.Value,DBNull.Value,struc.StringValue, struc.Status});
                     return;
-                case PhdVariantType.Numeric:
+                case PhdVariantType.Double:
                     addRowToTable(new object[] {struc.CaseIdCodeEntryId,struc.CaseCaseId,struc.CorpIdCodeId,DBNull.Value,struc.DoubleValue,DBNull.Value, struc.Status});
                     return;
-                case PhdVariantType.Date:
+                case PhdVariantType.DateTime:
                     addRowToTable(new object[] {struc.CaseIdCodeEntryId,struc.CaseCaseId,struc.CorpIdCodeId,struc.DateValue,DBNull.Value,DBNull.Value, struc.Status});                    
                     return;                                                            
             }			

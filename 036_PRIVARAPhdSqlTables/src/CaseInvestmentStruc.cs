@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using PRIVARA.Common;
 using PRIVARA.Common.Events;
-using PRIVARA.Common.Exceptions;
 using PRIVARA.Common.Interfaces;
 using PRIVARA.PhdSql.Framework.Dal;
 using PRIVARA.PhdSql.Tables.Base;

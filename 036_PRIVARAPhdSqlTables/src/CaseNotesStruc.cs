@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using PRIVARA.Common;
-using PRIVARA.Common.Exceptions;
 using PRIVARA.PhdSql.Framework.Dal;
 
 namespace PRIVARA.PhdSql.Tables

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Runtime.Remoting.Contexts;
 
 using PRIVARA.Common;
-using PRIVARA.Common.Exceptions;
 using PRIVARA.Common.Interfaces;
 using PRIVARA.PhdSql.Framework.Dal;
 using PRIVARA.PhdSql.Tables.Base;

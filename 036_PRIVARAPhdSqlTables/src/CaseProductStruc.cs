@@ -28,7 +28,7 @@ namespace PRIVARA.PhdSql.Tables {
 		public void Clear() {
 			CaseCaseId = 0;
 			CorpProductId = 0;
-			TypeOf = Product_TypesEnum.Undefined;
+			TypeOf = Product_TypesEnum.None;
 			ProductLabel = String.Empty;
 			TypeLabel = String.Empty;
 			Status = RecordStatus.Insert;

@@ -294,7 +294,7 @@ namespace PRIVARA.PhdSql.Tables
 
                     // Only a NEW record asks for the key the server generates. Updates and deletes
                     // already carry their key.
-                    if (struc.Status == PRIVARA.Common.RecordStatus.NEW)
+                    if (struc.Status == PRIVARA.Common.RecordStatus.Insert)
                     {
                         LastAutoInc = PhdAdoClass.IUD_TableWithId(
                             "IUD_CaseProjectionQualifier",
@@ -305,7 +305,7 @@ namespace PRIVARA.PhdSql.Tables
                         PhdAdoClass.IUD_Table("IUD_CaseProjectionQualifier", storedProc);
                     }
                     returnStruc = struc;
-                    if (struc.Status == PRIVARA.Common.RecordStatus.NEW)
+                    if (struc.Status == PRIVARA.Common.RecordStatus.Insert)
                     {
                         // The generated key is copied into the returned record so the caller can
                         // address it afterwards.
@@ -313,7 +313,7 @@ namespace PRIVARA.PhdSql.Tables
                     }
                     // The status is reset to NONE so a later setAll does not send this record
                     // again.
-                    returnStruc.Status = PRIVARA.Common.RecordStatus.NONE;
+                    returnStruc.Status = PRIVARA.Common.RecordStatus.Clean;
                 }
                 catch (PhdDbException pdbe)
                 {
@@ -348,7 +348,7 @@ namespace PRIVARA.PhdSql.Tables
                     PhdAdoClass.ClearRows();
                     addRowToIUDTable(struc);
 
-                    if (struc.Status == PRIVARA.Common.RecordStatus.NEW)
+                    if (struc.Status == PRIVARA.Common.RecordStatus.Insert)
                     {
                         LastAutoInc = ado.IUD_TableWithId(
                             "IUD_CaseProjectionQualifier", // Stored procedure
@@ -364,11 +364,11 @@ namespace PRIVARA.PhdSql.Tables
                             true);                      // Keep records in table
                     }
                     returnStruc = struc;
-                    if (struc.Status == PRIVARA.Common.RecordStatus.NEW)
+                    if (struc.Status == PRIVARA.Common.RecordStatus.Insert)
                     {
                         returnStruc.CaseProjectionQualifierId = LastAutoInc;
                     }
-                    returnStruc.Status = PRIVARA.Common.RecordStatus.NONE;
+                    returnStruc.Status = PRIVARA.Common.RecordStatus.Clean;
                 }
                 catch (PhdDbException pdbe)
                 {
@@ -397,9 +397,9 @@ namespace PRIVARA.PhdSql.Tables
                     // sent once from DeletedList in the next loop, so they are not staged twice.
                     for (int i = 0; i < workList.Count; i++)
                     {
-                        if (workList[i].Status != PRIVARA.Common.RecordStatus.DELETED)
+                        if (workList[i].Status != PRIVARA.Common.RecordStatus.Delete)
                         {
-                            if (workList[i].Status != PRIVARA.Common.RecordStatus.NONE)
+                            if (workList[i].Status != PRIVARA.Common.RecordStatus.Clean)
                             {
                                 addRowToIUDTable(workList[i]);
                             }
@@ -436,11 +436,11 @@ namespace PRIVARA.PhdSql.Tables
             CaseProjectionQualifierStruc struc)
         {
             // Unchanged records never reach the staged table.
-            if (struc.Status == PRIVARA.Common.RecordStatus.NONE)
+            if (struc.Status == PRIVARA.Common.RecordStatus.Clean)
             {
                 return;
             }
-            else if (struc.Status == PRIVARA.Common.RecordStatus.NEW)
+            else if (struc.Status == PRIVARA.Common.RecordStatus.Insert)
             {
                 // NEW records are staged through the array overload. The other statuses use the
                 // field list below.
@@ -458,12 +458,12 @@ namespace PRIVARA.PhdSql.Tables
             // Status is the last value, so it fills the RowAction column built last in
             // buildTableSchema.
             base.addRowToTable(
-                struc.CaseProjectionQualifierId,
+                new object[] { struc.CaseProjectionQualifierId,
                 struc.CaseCaseId,
                 struc.CorpQualifierId,
                 struc.ProjectionHasPrecedence,
                 struc.RecompletionOffset,
-                struc.Status);
+                struc.Status });
         }
         #endregion
 
@@ -618,7 +618,7 @@ namespace PRIVARA.PhdSql.Tables
             evMgr.Fire<CaseProjectionQualifierEvEnum, PhdDbEventArgs<CaseProjectionQualifierStruc>>(
                     CaseProjectionQualifierEvEnum.CaseProjectionQualifierListChanged, this, eArgs);
             // Moving a DELETED record to the deleted list is what lets setAll send its delete.
-            if (data.Status == PRIVARA.Common.RecordStatus.DELETED)
+            if (data.Status == PRIVARA.Common.RecordStatus.Delete)
             {
                 WorkList.saveToDeleted(data);
             }
@@ -639,11 +639,11 @@ namespace PRIVARA.PhdSql.Tables
             CaseProjectionQualifierStruc struc)
         {
             base.addRowToTable(
-                struc.CaseProjectionQualifierId,
+                new object[] { struc.CaseProjectionQualifierId,
                 struc.CaseCaseId,
                 struc.CorpQualifierId,
                 struc.ProjectionHasPrecedence,
-                struc.RecompletionOffset);
+                struc.RecompletionOffset });
         }
 
         protected void buildTableSchema()

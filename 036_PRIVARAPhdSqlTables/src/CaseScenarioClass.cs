@@ -665,7 +665,7 @@ namespace PRIVARA.PhdSql.Tables {
       createDataTable("CaseScenario");
 
       // CaseScenarioId is the only key column in the in-memory table.
-      buildTableSchema("CaseScenarioId", "int", isKey: true);
+      buildTableSchema("CaseScenarioId", "int", true);
       buildTableSchema("ProjProjectId", "int");
       buildTableSchema("CorpScenarioId", "int");
       buildTableSchema("CaseCaseId", "int");

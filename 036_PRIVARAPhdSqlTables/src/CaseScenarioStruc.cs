@@ -68,7 +68,7 @@ namespace PRIVARA.PhdSql.Tables {
 			Deleted = false;
 			ModelPhaseConfigurationId = 0;
 			ExcludeSum = false;
-			ExcludeVol = ExcludeVolumesEnum.NotExclude;
+			ExcludeVol = ExcludeVolumesEnum.NotExcluded;
 			ExcludeCash = false;
 			ReportDate = CurrentUser.DefaultDate;
 			CaseDiscountFactor = 0;

@@ -489,9 +489,9 @@ namespace PRIVARA.PhdSql.Tables
             {
                 addRowToTable
                     (
-                        struc.CompletionId, struc.CorpZoneId, struc.CaseCaseId, 
+                        new object[] { struc.CompletionId, struc.CorpZoneId, struc.CaseCaseId, 
                         struc.ApiCode, struc.LPref, struc.UPref,
-                        struc.Status
+                        struc.Status }
                     );
 	        }
         } // end of addRowToIUDTable
@@ -674,8 +674,8 @@ namespace PRIVARA.PhdSql.Tables
         {
             addRowToTable
             (
-                    struc.CompletionId, struc.CorpZoneId, struc.CaseCaseId, 
-                    struc.ApiCode, struc.LPref, struc.UPref
+                    new object[] { struc.CompletionId, struc.CorpZoneId, struc.CaseCaseId, 
+                    struc.ApiCode, struc.LPref, struc.UPref }
             );
         } // end of addRowToTable
 

@@ -397,7 +397,7 @@ namespace PRIVARA.PhdSql.Tables
 
             // UNDEFINED means nothing is pending, so the struct is returned as given and the
             // database is not touched.
-            if (struc.Status == Common.RecordStatus.UNDEFINED)
+            if (struc.Status == Common.RecordStatus.Clean)
                 return struc;
  
             // Only a connection opened here is closed in the finally block. A connection the
@@ -415,12 +415,12 @@ namespace PRIVARA.PhdSql.Tables
                     // Inserts run without a transaction of their own. Updates and deletes begin
                     // one, which the finally block ends. The failing helper sets TransactionError
                     // before throwing, so EndTransaction runs after the flag is set.
-                    case Common.RecordStatus.INSERTED:
+                    case Common.RecordStatus.Insert:
                     {
                         returnStruc = insertRow(struc);
                         break;
                     }
-                    case Common.RecordStatus.UPDATED:
+                    case Common.RecordStatus.Change:
                     {
                         PhdAdoClass.BeginTransaction();
                         savedTransaction = true;
@@ -428,7 +428,7 @@ namespace PRIVARA.PhdSql.Tables
                         returnStruc = updateRow(struc);
                         break;
                     }
-                    case Common.RecordStatus.DELETED:
+                    case Common.RecordStatus.Delete:
                     {
                         PhdAdoClass.BeginTransaction();
                         savedTransaction = true;
@@ -658,7 +658,7 @@ namespace PRIVARA.PhdSql.Tables
 
             // Column 0 is CorpIdCodeEntryId, passed as the auto-increment column. InsertRowsSql
             // leaves it out, so the server assigns the new ids.
-            addListToTable(Common.RecordStatus.INSERTED, 0);
+            addListToTable(Common.RecordStatus.Insert, 0);
 
             PhdAdoClass.UpdateRows(TableTypeName, InsertRowsSql);
          }
@@ -672,7 +672,7 @@ namespace PRIVARA.PhdSql.Tables
             PhdAdoClass.ClearRows();
 
 
-            addListToTable(Common.RecordStatus.UPDATED);
+            addListToTable(Common.RecordStatus.Change);
 
             PhdAdoClass.UpdateRows(TableTypeName, UpdateRowsSql);
          }
@@ -831,7 +831,7 @@ namespace PRIVARA.PhdSql.Tables
                 {
                     returnStruc = struc;
                     returnStruc.NextInsertedId = 0;
-                    returnStruc.Status = PRIVARA.Common.RecordStatus.UNDEFINED;
+                    returnStruc.Status = PRIVARA.Common.RecordStatus.Clean;
                     returnStruc.CorpIdCodeEntryId = autoIncValue;
                     LastAutoInc = autoIncValue;
                 }
@@ -880,7 +880,7 @@ namespace PRIVARA.PhdSql.Tables
                 }
 
                 returnStruc = struc;
-                returnStruc.Status = PRIVARA.Common.RecordStatus.UNDEFINED;
+                returnStruc.Status = PRIVARA.Common.RecordStatus.Clean;
 
                 // The cached entry matching struc is replaced, so the list holds the saved values
                 // with status UNDEFINED.
@@ -968,7 +968,7 @@ namespace PRIVARA.PhdSql.Tables
 
             // Marking an entry DELETED queues it on DeletedList, and deleteAllFromList removes
             // those rows on the next setAll.
-            if (data.Status == PRIVARA.Common.RecordStatus.DELETED)
+            if (data.Status == PRIVARA.Common.RecordStatus.Delete)
             {
                 WorkList.saveToDeleted(data);
             }

@@ -7,7 +7,6 @@ using System.Windows;
 using PRIVARA;
 using PRIVARA.Common;
 using PRIVARA.Constants;
-using PRIVARA.DataLayer;
 using PRIVARA.EventManager;
 
 namespace PRIVARA.PhdSql.Tables

@@ -8,7 +8,6 @@ using System.Windows;
 using PRIVARA;
 using PRIVARA.Common;
 using PRIVARA.Constants;
-using PRIVARA.DataLayer;
 using PRIVARA.EventManager;
 using EcoIface.DeclineModel;
 

@@ -663,16 +663,16 @@ namespace PRIVARA.PhdSql.Tables
             {
                 if (addStruc.ModelCashTemplateId == ccClass.CaseTemplateLinks[ndx].EndId)
                 {
-                    addStruc.LinkedStatus = FiscalModelsLinkEnum.linkedAndPrimary;
+                    addStruc.LinkedStatus = FiscalModelsLinkEnum.Linked;
                 }
                 else
                 {
-                    addStruc.LinkedStatus = FiscalModelsLinkEnum.linkedAsChild;
+                    addStruc.LinkedStatus = FiscalModelsLinkEnum.Referenced;
                 }
             }
             else
             {
-                addStruc.LinkedStatus = FiscalModelsLinkEnum.noLink;
+                addStruc.LinkedStatus = FiscalModelsLinkEnum.NotUsed;
             }
 
             currentList.AddFromRead(addStruc);
@@ -1023,7 +1023,7 @@ namespace PRIVARA.PhdSql.Tables
             {
                 FiscalModelsStruc struc = list[index];
 
-                if ((struc.LinkedStatus == FiscalModelsLinkEnum.linkedAndPrimary))
+                if ((struc.LinkedStatus == FiscalModelsLinkEnum.Linked))
                 {
                     AddLinkRow(list[index].ModelCashTemplateId, projId, currentUser.FiscalModelsQualifierId, caseId, insertLinkTable);
                 }
@@ -1051,7 +1051,7 @@ namespace PRIVARA.PhdSql.Tables
             {
                 FiscalModelsStruc struc = list[index];
 
-                if ((struc.LinkedStatus == FiscalModelsLinkEnum.noLink) && (struc.Status != RecordStatus.Clean))
+                if ((struc.LinkedStatus == FiscalModelsLinkEnum.NotUsed) && (struc.Status != RecordStatus.Clean))
                 {
                     AddLinkRow(list[index].ModelCashTemplateId, projId, currentUser.FiscalModelsQualifierId, caseId, deleteLinkTable);
                 }
@@ -1101,7 +1101,7 @@ namespace PRIVARA.PhdSql.Tables
             {
                 struc = modelsList[relsNdx];
 
-                if (struc.LinkedStatus == FiscalModelsLinkEnum.linkedAndPrimary)
+                if (struc.LinkedStatus == FiscalModelsLinkEnum.Linked)
                 {
                     row = deleteLinkTable.NewRow();
                     row[0] = currentProject;
@@ -1871,14 +1871,14 @@ namespace PRIVARA.PhdSql.Tables
         {
             FiscalModelsStruc checkStruc;
             checkStruc = struc.parentModel;
-            struc.LinkedStatus = FiscalModelsLinkEnum.noLink;
+            struc.LinkedStatus = FiscalModelsLinkEnum.NotUsed;
             CheckDuplicate(struc);
 
             if (checkStruc != null)
             {
                 do
                 {
-                    checkStruc.LinkedStatus = FiscalModelsLinkEnum.noLink;
+                    checkStruc.LinkedStatus = FiscalModelsLinkEnum.NotUsed;
                     CheckDuplicate(checkStruc);
                     checkStruc = checkStruc.parentModel;
                 }
@@ -1919,13 +1919,13 @@ namespace PRIVARA.PhdSql.Tables
         {
             FiscalModelsStruc checkStruc;
             checkStruc = struc.parentModel;
-            struc.LinkedStatus = FiscalModelsLinkEnum.linkedAndPrimary;
+            struc.LinkedStatus = FiscalModelsLinkEnum.Linked;
 
             if (checkStruc != null)
             {
                 do
                 {
-                    checkStruc.LinkedStatus = FiscalModelsLinkEnum.linkedAsChild;
+                    checkStruc.LinkedStatus = FiscalModelsLinkEnum.Referenced;
                     checkStruc = checkStruc.parentModel;
                 }
                 while (checkStruc != null);
@@ -1943,9 +1943,9 @@ namespace PRIVARA.PhdSql.Tables
 
                 FiscalModelsStruc tempStruc = list[ndx];
 
-                if (tempStruc.LinkedStatus != FiscalModelsLinkEnum.noLink)
+                if (tempStruc.LinkedStatus != FiscalModelsLinkEnum.NotUsed)
                 {
-                    tempStruc.LinkedStatus = FiscalModelsLinkEnum.noLink;
+                    tempStruc.LinkedStatus = FiscalModelsLinkEnum.NotUsed;
                     ClearAllTags(tempStruc.childModels);
                 }
 
@@ -1974,17 +1974,17 @@ namespace PRIVARA.PhdSql.Tables
                 {
                     if (currentStruc.ModelCashTemplateId == ccClass.CaseTemplateLinks[loc].EndId)
                     {
-                        currentStruc.LinkedStatus = FiscalModelsLinkEnum.linkedAndPrimary;
+                        currentStruc.LinkedStatus = FiscalModelsLinkEnum.Linked;
                     }
                     else
                     {
-                        currentStruc.LinkedStatus = FiscalModelsLinkEnum.linkedAsChild;
+                        currentStruc.LinkedStatus = FiscalModelsLinkEnum.Referenced;
                         SetTagsCaseLoad(currentList[ndx].childModels);
                     }
                 }
                 else
                 {
-                    currentStruc.LinkedStatus = FiscalModelsLinkEnum.noLink;
+                    currentStruc.LinkedStatus = FiscalModelsLinkEnum.NotUsed;
                 }
             }
         }

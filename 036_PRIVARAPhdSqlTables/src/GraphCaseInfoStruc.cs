@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
-using PrivaraData = PRIVARA.PhdSql.CreateDal.PRIVARAData;
 using PRIVARA.Common;
 
 namespace PRIVARA.PhdSql.Tables

@@ -8,7 +8,6 @@ using System.Windows.Media;
 using PRIVARA;
 using PRIVARA.Common;
 using PRIVARA.Constants;
-using PRIVARA.DataLayer;
 using PRIVARA.EventManager;
 
 namespace PRIVARA.PhdSql.Tables
@@ -237,7 +236,7 @@ namespace PRIVARA.PhdSql.Tables
       QualifierId = 0;
       NextInsertedId = 0;
       CorpStreamId = 0;
-      SomeInterest = Stream_InterestEnum.InterestType_Unknown;
+      SomeInterest = Stream_InterestEnum.Int_Gross;
       Status = RecordStatus.Clean;
     }
 

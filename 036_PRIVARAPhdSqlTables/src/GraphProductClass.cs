@@ -618,7 +618,7 @@ namespace PRIVARA.PhdSql.Tables {
             // These two values have no column in the table, so every row read gets the same fixed
             // values.
             this.workStruct.CorpStreamId = 0;
-            this.workStruct.StreamInterest = Stream_InterestEnum.PROD;
+            this.workStruct.StreamInterest = Stream_InterestEnum.Int_Gross;
         }
         #endregion
 

@@ -4,8 +4,6 @@ using System.Windows.Media;
 
 using PRIVARA.Common;
 
-using PRIVARA.ADO;
-using PRIVARA.ADO.Schema;
 
 namespace PRIVARA.PhdSql.Tables
 {
@@ -125,7 +123,7 @@ namespace PRIVARA.PhdSql.Tables
 		{
 			prodNdx = -1;
 			CorpProductId = -1;
-			ProdType = GraphProdTypeEnum.empty;
+			ProdType = GraphProdTypeEnum.None;
 			IsCashFormula = false;
 			ZoneId = -1;
 			QualifierId = -1;
@@ -149,9 +147,9 @@ namespace PRIVARA.PhdSql.Tables
 			CumXProd = -1;
 			LockMajEUR = false;
 
-			TypeHist = History_BasisEnum.empty;
-			ProjectionBasis = ProjectionBasisEnum.empty;
-			ProductType = Product_TypesEnum.empty;
+			TypeHist = History_BasisEnum.None;
+			ProjectionBasis = ProjectionBasisEnum.None;
+			ProductType = Product_TypesEnum.None;
 			MinProjDate = CurrentUser.DefaultDate;
 			MaxProjDate = CurrentUser.DefaultDate;
 			MinFormDate = CurrentUser.DefaultDate;
@@ -167,7 +165,7 @@ namespace PRIVARA.PhdSql.Tables
 			// Unlike the other ids, the stream id resets to 0, not -1.
 			CorpStreamId = 0;
 			// The stream interest resets to GrossGas rather than to an empty value.
-			StreamInterest = Stream_InterestEnum.GrossGas;
+			StreamInterest = Stream_InterestEnum.Int_Gross;
 			SaveQualifierId = -1;
 			IsMouseMove = false;
 			// A cleared value starts as UNCHANGED, so resetting alone does not mark it for saving.

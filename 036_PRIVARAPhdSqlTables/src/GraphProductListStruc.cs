@@ -3,8 +3,6 @@ using System.Collections.Generic;
 
 using PRIVARA.Common;
 
-using PRIVARA.ADO;
-using PRIVARA.ADO.Schema;
 
 
 

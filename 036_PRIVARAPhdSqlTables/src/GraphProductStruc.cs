@@ -8,7 +8,6 @@ using System.Windows;
 using PRIVARA;
 using PRIVARA.Common;
 using PRIVARA.Constants;
-using PRIVARA.DataLayer;
 using PRIVARA.EventManager;
 
 namespace PRIVARA.PhdSql.Tables
@@ -248,7 +247,7 @@ namespace PRIVARA.PhdSql.Tables
       ProdType = 0;
       PlotCum = false;
       CorpStreamId = 0;
-      StreamInterest = Stream_InterestEnum.InterestType_Unknown;
+      StreamInterest = Stream_InterestEnum.Int_Gross;
       NextInsertedId = 0;
       Status = RecordStatus.Clean;
     }

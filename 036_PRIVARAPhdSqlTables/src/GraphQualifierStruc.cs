@@ -2,7 +2,6 @@ using System;
 using PRIVARA.Constants;
 using EcoIface;
 using PRIVARA.Common;
-using PRIVARA.PhdSql.Framework.Tables;
 using PRIVARA.PhdSql.Framework.Dal;
 using System.Collections.Generic;
 
@@ -74,7 +73,7 @@ namespace PRIVARA.PhdSql.Tables
             this.CorpQualifierId = 0;
             this.IsBaseCaseProjection = 0;
             this.NextInsertedId = 0;
-            this.Status = PRIVARA.Common.RecordStatus.OK;
+            this.Status = PRIVARA.Common.RecordStatus.Clean;
         }
 
         //Override Equals

@@ -6,7 +6,6 @@ namespace PRIVARA.PhdSql.Tables
     using System.Collections.Generic;
     using PRIVARA.Common;
 
-    using IncRecomDict = IDictionary<Incr_RecomEnum, int>;
 
     /// <summary>
     /// Equality uses only DeckSegId, while ordering uses ProjectionSegId then Segment. Two decks

@@ -249,7 +249,7 @@ public class GraphSegmentInfoClass : phdSqlBaseTable<GraphSegmentInfoStruc> {
         GraphSegmentInfoStruc sstruc = new GraphSegmentInfoStruc();
         sstruc.ModelProjectionId = struc.ProjectionId;
         sstruc.SegNdx = struc.Segment;
-        sstruc.TypeCurve = Projection_TypesEnum.ModelFit;
+        sstruc.TypeCurve = Projection_TypesEnum.Proj_ProjSched;
 
         // BinarySearch needs WorkList sorted the way the struct comparison orders it; the probe
         // carries only projection id, segment index and ModelFit as the curve type, so parents are

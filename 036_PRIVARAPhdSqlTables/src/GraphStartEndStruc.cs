@@ -25,8 +25,8 @@ namespace PRIVARA.PhdSql.Tables
         {
             this.GraphStartEndId = -1;
             this.ParentId = -1;
-            this.GraphStartOrEnd = GraphStartOrEndEnum.Unknown;
-            this.GraphStartEndRule = GraphStartEndRuleEnum.Unknown;
+            this.GraphStartOrEnd = GraphStartOrEndEnum.Start;
+            this.GraphStartEndRule = GraphStartEndRuleEnum.None;
             this.GraphRuleOffset = 0.0;
 
             this.Status = RecordStatus.Clean;

@@ -734,17 +734,17 @@ namespace PRIVARA.PhdSql.Tables
             // send the current user id. Any other value adds no inUserId parameter.
             switch ((int)struc.Protection)
             {
-                case (int)ProtectionLevels.PrivaraLevel:
+                case (int)ProtectionLevels.PRIVARA:
                     throw new Exception("A PRIVARA Protection Level Template cannot be added or altered.");
 
-                case (int)ProtectionLevels.CorpLevel:
+                case (int)ProtectionLevels.All:
                     phdAdo.AddInputParameter<int>("inUserId", 0);
                     break;
 
-                case (int)ProtectionLevels.DivLevel:
+                case (int)ProtectionLevels.Public:
                     phdAdo.AddInputParameter<int>("inUserId", PRIVARA.Common.CurrentUserClass.Instance.CurrentUserId);
                     break;
-                case (int)ProtectionLevels.UserLevel:
+                case (int)ProtectionLevels.Private:
                     phdAdo.AddInputParameter<int>("inUserId", PRIVARA.Common.CurrentUserClass.Instance.CurrentUserId);
                     break;
             }
@@ -1079,7 +1079,7 @@ namespace PRIVARA.PhdSql.Tables
             // Protection, user id and user name are not read from the row. Every loaded template
             // starts at the corp level with user 0. This also decides the inUserId sent by
             // SetupUpdate.
-            workStruct.Protection = ProtectionLevels.CorpLevel;
+            workStruct.Protection = ProtectionLevels.All;
             workStruct.UserId = 0;
             workStruct.UserName = "";
 

@@ -79,7 +79,7 @@ namespace PRIVARA.PhdSql.Tables
             CorpStreamCategoryId = 0;
             CorpStreamId = 0;
             ShowLabel = false;
-            TitlePosition = TitlePositionEnum.Default;
+            TitlePosition = TitlePositionEnum.Left;
             Status = RecordStatus.Clean;
             ProductLabel = string.Empty;
             StreamLabel = string.Empty;

@@ -17,7 +17,7 @@ namespace PRIVARA.PhdSql.Tables
         public void Clear()
         {
             this.Label = String.Empty;
-            this.GraphStyle = GraphStyleEnum.Unknown;
+            this.GraphStyle = GraphStyleEnum.rateTime;
 
             this.Status = RecordStatus.Clean;
         }

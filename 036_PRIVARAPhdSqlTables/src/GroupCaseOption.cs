@@ -52,7 +52,7 @@ namespace PRIVARA.PhdSql.Tables
         // again on every access.
         if ((caseTypeList == null) || (caseTypeList.Count <= 0))
         {
-          caseTypeList = fillList(GroupCaseEnum.GROUPS_TABLE);
+          caseTypeList = fillList(GroupCaseEnum.SumPlot);
         }
         return caseTypeList;
       }
@@ -64,7 +64,7 @@ namespace PRIVARA.PhdSql.Tables
       {
         if ((economicLifeList == null) || (economicLifeList.Count <= 0))
         {
-          economicLifeList = fillList(GroupCaseEnum.ECO_LIFE);
+          economicLifeList = fillList(GroupCaseEnum.EconomicLife);
         }
         return economicLifeList;
       }
@@ -77,7 +77,7 @@ namespace PRIVARA.PhdSql.Tables
       {
         if ((caseLifeList == null) || (caseLifeList.Count <= 0))
         {
-          caseLifeList = fillList(GroupCaseEnum.CASE_LIFE_TYPE);
+          caseLifeList = fillList(GroupCaseEnum.CaseLife);
         }
         return caseLifeList;
       }
@@ -90,7 +90,7 @@ namespace PRIVARA.PhdSql.Tables
       {
         if ((volumeGatherList == null) || (volumeGatherList.Count <= 0))
         {
-          volumeGatherList = fillList(GroupCaseEnum.VOLUME_GATHER_POINT);
+          volumeGatherList = fillList(GroupCaseEnum.VolumeGather);
         }
         return volumeGatherList;
       }
@@ -103,7 +103,7 @@ namespace PRIVARA.PhdSql.Tables
       {
         if ((volumeInterestList == null) || (volumeInterestList.Count <= 0))
         {
-          volumeInterestList = fillList(GroupCaseEnum.VOLUME_INTEREST_POINT);
+          volumeInterestList = fillList(GroupCaseEnum.VolumeInterest);
         }
         return volumeInterestList;
       }
@@ -120,7 +120,7 @@ namespace PRIVARA.PhdSql.Tables
       // The parameter is added for both queries, although only the second query refers to it.
       ado.AddInputParameter<byte>("inTypeId", (byte)typeId);
       ado.CmdType = System.Data.CommandType.Text;
-      if (typeId == GroupCaseEnum.GROUPS_TABLE)
+      if (typeId == GroupCaseEnum.SumPlot)
       {
         // Enum values of 50 and above are left out of this list, along with two labels matched by
         // their exact text.

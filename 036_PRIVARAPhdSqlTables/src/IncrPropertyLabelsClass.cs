@@ -337,7 +337,7 @@ namespace PRIVARA.PhdSql.Tables
             workStruct.IncrPropertyLabelId = base.PhdAdoClass.GetInt32(IncrPropLblConst.IncrPropertyLabelIdPos);
             // Labels are trimmed, so padded database values compare equal to their plain text.
             workStruct.Label = base.PhdAdoClass.GetString(IncrPropLblConst.LabelPos).Trim();
-            workStruct.PropertyType = IncrementalPropertyEnum.CaseProp;
+            workStruct.PropertyType = IncrementalPropertyEnum.Static;
         }
         private void PrimeOrdinals()
         {
@@ -395,7 +395,7 @@ namespace PRIVARA.PhdSql.Tables
 
                 workStruct.IncrPropertyLabelId = base.PhdAdoClass.GetInt32(0);
                 workStruct.Label = base.PhdAdoClass.GetString(1).Trim();
-                workStruct.PropertyType = IncrementalPropertyEnum.StreamProp;
+                workStruct.PropertyType = IncrementalPropertyEnum.Stream;
 
                 workList.AddFromRead(workStruct);
             }
@@ -427,7 +427,7 @@ namespace PRIVARA.PhdSql.Tables
 
                 workStruct.IncrPropertyLabelId = base.PhdAdoClass.GetInt32(0);
                 workStruct.Label = base.PhdAdoClass.GetString(1).Trim();
-                 workStruct.PropertyType = IncrementalPropertyEnum.TemplateProp;
+                 workStruct.PropertyType = IncrementalPropertyEnum.Template;
 
                 workList.AddFromRead(workStruct);
             }
@@ -445,7 +445,7 @@ namespace PRIVARA.PhdSql.Tables
             if (base.WorkList.Count > 0)
             {
                 // The loop stops at the first row that is not a template label.
-                for (int i = base.WorkList.Count - 1; base.WorkList[i].PropertyType == IncrementalPropertyEnum.TemplateProp; i--)
+                for (int i = base.WorkList.Count - 1; base.WorkList[i].PropertyType == IncrementalPropertyEnum.Template; i--)
                 {
                     base.WorkList.RemoveAt(i);
                 }

@@ -27,7 +27,7 @@ namespace PRIVARA.PhdSql.Tables
         {
             this.IncrPropertyLabelId = -1;
             this.Label = String.Empty;
-            this.PropertyType = IncrementalPropertyEnum.Unknown;
+            this.PropertyType = IncrementalPropertyEnum.None;
 
             this.Status = RecordStatus.Clean;
         }

@@ -335,12 +335,9 @@ namespace PRIVARA.PhdSql.Tables
           StaticVarDeckStruc svdStruc = struc.StaticVariableList[i];
           // Every deck saved through this class is stamped as a cash formula deck, whatever type
           // it carried before.
-          svdStruc.ModelDeck.DeckType = DeckTypesEnum.CashFormula;
+          svdStruc.ModelDeck.DeckType = DeckTypesEnum.Deck_StaticVariable;
           switch (svdStruc.ModelDeck.Status)
           {
-            case RecordStatus.Clean:
-              ProcessModelDeck(svdStruc.ModelDeck);
-              break;
             case RecordStatus.Clean:
               ProcessModelDeck(svdStruc.ModelDeck);
               break;
@@ -386,12 +383,9 @@ namespace PRIVARA.PhdSql.Tables
       for (int i = 0; i < struc.StaticVariableList.Count; i++)
       {
         StaticVarDeckStruc svdStruc = struc.StaticVariableList[i];
-        svdStruc.ModelDeck.DeckType = DeckTypesEnum.CashFormula;
+        svdStruc.ModelDeck.DeckType = DeckTypesEnum.Deck_StaticVariable;
         switch (svdStruc.ModelDeck.Status)
         {
-          case RecordStatus.Clean:
-            ProcessModelDeck(svdStruc.ModelDeck);
-            break;
           case RecordStatus.Clean:
             ProcessModelDeck(svdStruc.ModelDeck);
             break;

@@ -380,8 +380,8 @@ namespace PRIVARA.PhdSql.Tables
 
         private void setupSqlStatements()
         {
-            TableId = TableIdCl.TableId(nameof(phdSqlTableIdEnum.MM_CaseCashTemplate));
-            TableName = nameof(phdSqlTableIdEnum.MM_CaseCashTemplate);
+            TableId = TableIdCl.TableId("MM_CaseCashTemplate");
+            TableName = "MM_CaseCashTemplate";
             baseSelect = "select CaseCashTemplateId, ModelCashtemplateId, CaseScenarioId\r\n" +
   "  from dbo.MM_CaseCashTemplate";
             DefaultOrderBy = " order by MM_CaseCashTemplate.CaseCashTemplateId";

@@ -52,7 +52,7 @@ namespace PRIVARA.PhdSql.Tables
                   ModelDeckId = -1;
                   // NextInsertedId resets to 0, not -1, unlike the ids above.
                   NextInsertedId = 0;
-                  Status = PRIVARA.Common.RecordStatus.None;
+                  Status = PRIVARA.Common.RecordStatus.Clean;
             }
       }
 
@@ -107,7 +107,7 @@ namespace PRIVARA.PhdSql.Tables
                   CaseProjectionQualifierId = -1;
                   ModelDeckId = -1;
                   NextInsertedId = 0;
-                  Status = PRIVARA.Common.RecordStatus.None;
+                  Status = PRIVARA.Common.RecordStatus.Clean;
             }
       }
 }

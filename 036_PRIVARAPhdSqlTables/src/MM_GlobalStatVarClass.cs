@@ -546,8 +546,8 @@ namespace PRIVARA.PhdSql.Tables
                 // Inserts go through the Ins_MM_GlobalStatVar stored procedure with the arguments
                 // in key-column order.
                 ado.callSp("Ins_MM_GlobalStatVar",
-                           struc.CorpStaticVariableId,
-                           struc.ModelDeckId);
+                           new object[] { struc.CorpStaticVariableId,
+                           struc.ModelDeckId });
             }
             catch (PhdDbException ex)
             {
@@ -664,8 +664,8 @@ namespace PRIVARA.PhdSql.Tables
         protected void addDeleteToRowTable(MM_GlobalStatVarStruc struc)
         {
             addRowToTable(
-                struc.CorpStaticVariableId, 
-            	struc.ModelDeckId);
+                new object[] { struc.CorpStaticVariableId, 
+            	struc.ModelDeckId });
         }
 
 		protected void addInsertRowToTable(MM_GlobalStatVarStruc struc, int autoColNumber)
@@ -678,8 +678,8 @@ namespace PRIVARA.PhdSql.Tables
         protected void addRowToTable( MM_GlobalStatVarStruc struc)
         {
             addRowToTable(
-            	struc.CorpStaticVariableId, 
-            	struc.ModelDeckId);
+            	new object[] { struc.CorpStaticVariableId, 
+            	struc.ModelDeckId });
         }
 
         /// <summary>

@@ -746,7 +746,7 @@ namespace PRIVARA.PhdSql.Tables
                 // The insert goes through a stored procedure with the three keys in the same order
                 // as baseSelect. The struc returned is a new, empty one, not the one passed in.
                 ado.callSp("Ins_MM_TemplateStatVar",
-                struc.CorpStaticVariableId, struc.ModelCashTemplateId, struc.ModelDeckId);
+                new object[] { struc.CorpStaticVariableId, struc.ModelCashTemplateId, struc.ModelDeckId });
            	}
             catch (PhdDbException e)
             {

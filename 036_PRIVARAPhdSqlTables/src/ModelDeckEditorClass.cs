@@ -507,13 +507,13 @@ namespace PRIVARA.PhdSql.Tables
   /// stored as eNone, and LinkType eUnknown is stored as 0. The output parameter is added last
   /// because callers read it by index Count - 1.
   /// </summary>
-  private void SetupUpdate(ModelDeckEditorStruc struc, IPhdAdo phdAdo, ModelDeckTypeEnum fromId = ModelDeckTypeEnum.eUnknown, int corpStaticVarId = 0) {
+  private void SetupUpdate(ModelDeckEditorStruc struc, IPhdAdo phdAdo, ModelDeckTypeEnum fromId = ModelDeckTypeEnum.None, int corpStaticVarId = 0) {
    phdAdo.clearParameters();
 
    phdAdo.AddInputParameter<int>("inModelDeckId", struc.ModelDeckId);
    phdAdo.AddInputParameter<bool>("inIsPublished", struc.IsPublished);
-   if (struc.Action == Deck_ActionsEnum.eUnknown) {
-    struc.Action = Deck_ActionsEnum.eNone;
+   if (struc.Action == Deck_ActionsEnum.None) {
+    struc.Action = Deck_ActionsEnum.None;
    }
    phdAdo.AddInputParameter<int>("inAction", (int)struc.Action);
    phdAdo.AddInputParameter<double>("inCapValue", struc.CapValue);
@@ -523,7 +523,7 @@ namespace PRIVARA.PhdSql.Tables
     phdAdo.AddInputParameter<int>("inLinkDateId", struc.StartDate.LinkDateId);
    phdAdo.AddInputParameter<int>("inCaseCaseId", struc.StartDate.CaseCaseId);
    phdAdo.AddInputParameter<DateTime>("inLinkDate", struc.StartDate.LinkDate);
-   if (struc.StartDate.LinkType == Link_DatesEnum.eUnknown) {
+   if (struc.StartDate.LinkType == Link_DatesEnum.None) {
     phdAdo.AddInputParameter<int>("inLinkType", 0);
    }
    else {
@@ -556,15 +556,15 @@ namespace PRIVARA.PhdSql.Tables
   }
 
   /// <summary>
-  /// A positive staticVarId selects eLastYear for SetupUpdate. Zero or a negative value selects
-  /// eUnknown.
+  /// A positive staticVarId selects CorpStaticVariable for SetupUpdate. Zero or a negative value selects
+  /// None.
   /// </summary>
   int UpsertTable(ref ModelDeckEditorStruc struc, IPhdAdo phdAdo, Int32 staticVarId = 0) {
    if (staticVarId <= 0) {
-    SetupUpdate(struc, phdAdo, ModelDeckTypeEnum.eUnknown, staticVarId);
+    SetupUpdate(struc, phdAdo, ModelDeckTypeEnum.None, staticVarId);
    }
    else {
-    SetupUpdate(struc, phdAdo, ModelDeckTypeEnum.eLastYear, staticVarId);
+    SetupUpdate(struc, phdAdo, ModelDeckTypeEnum.CorpStaticVariable, staticVarId);
    }
    int autoId = phdAdo.ExecuteNonQueryOut("dbo.Upsert_ModelDeckEditor", CommandType.StoredProcedure, PhdAdoClass.Command.Parameters.Count - 1);
 

@@ -124,7 +124,7 @@ namespace PRIVARA.PhdSql.Tables
             IsPublished = false;
             Label = string.Empty;
             CorpProductId = 0;
-            Action = Deck_ActionsEnum.Replace;
+            Action = Deck_ActionsEnum.Deck_Multi;
             // An existing StartDate and Segments list are cleared in place rather than replaced,
             // so any holder of those references sees the reset. Either one is created only when it
             // is still null.

@@ -5,9 +5,7 @@ using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.PhdSql.Framework.Dal;
 using System.Data.SqlClient;
-using cv = PRIVARA.Constants.Validation;
 using PRIVARA.Common;
-using cs = PRIVARA.Common.Sql;
 
 namespace PRIVARA.PhdSql.Tables
 {
@@ -61,7 +59,7 @@ namespace PRIVARA.PhdSql.Tables
             Label = string.Empty;
             CorpProductId = 0;
             DeckTypesId = -1;
-            Action = Deck_ActionsEnum.HalfStep;
+            Action = Deck_ActionsEnum.Deck_Multi;
             CapValue = 0.0;
             UnitId = 1;
             CurrencyId = 1;

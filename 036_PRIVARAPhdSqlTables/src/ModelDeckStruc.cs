@@ -112,7 +112,7 @@ namespace PRIVARA.PhdSql.Tables
             CorpProductId = 0;
             CorpDeckTypeId = 0;
             Sequence = 0;
-            Action = Deck_ActionsEnum._NotSpecifiedInDb;
+            Action = Deck_ActionsEnum.None;
             CapValue = 0;
             NextInsertedId = 0;
             IsEnergy = false;

@@ -672,7 +672,7 @@ namespace PRIVARA.PhdSql.Tables
             {
                 struc.LinkDateId = -1;
                 struc.StartDate.Clear();
-                struc.StartDate.LinkType = Link_DatesEnum.Inaccessible;
+                struc.StartDate.LinkType = Link_DatesEnum.Link_Hard;
                 struc.StartDate.LinkDateId = -1;
                 struc.StartDate.Status = RecordStatus.Insert;
             }

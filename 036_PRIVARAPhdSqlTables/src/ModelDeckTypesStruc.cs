@@ -5,9 +5,7 @@ using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.PhdSql.Framework.Dal;
 using System.Data.SqlClient;
-using cv = PRIVARA.Constants.Validation;
 using PRIVARA.Common;
-using cs = PRIVARA.Common.Sql;
 
 namespace PRIVARA.PhdSql.Tables
 {

@@ -246,12 +246,12 @@ namespace PRIVARA.PhdSql.Tables
                     case PRIVARA.Common.RecordStatus.Insert:
                         retStruc = insertRow(struc);
                         break;
-                    case PRIVARA.Common.RecordStatus.Update:
+                    case PRIVARA.Common.RecordStatus.Change:
                         PhdAdoClass.BeginTransaction();
                         transOpened = true;
                         retStruc = this.updateRow(struc);
                         break;
-                    case PRIVARA.Common.RecordStatus.DeleteRow:
+                    case PRIVARA.Common.RecordStatus.Delete:
                         PhdAdoClass.BeginTransaction();
                         transOpened = true;
                         this.deleteRow(struc);
@@ -734,7 +734,7 @@ solveFor = @InSolveFor
         {
             // Only the key goes into the row table, matching DeleteRowsSql, which joins on
             // ModelProjSegmentId alone.
-            base.addRowToTable(struc.ModelProjSegmentId);
+            base.addRowToTable(new object[] { struc.ModelProjSegmentId });
         }
 
         protected void addInsertRowToTable(ModelProjSegmentStruc struc, Int32 autoColNumber)
@@ -758,7 +758,7 @@ solveFor = @InSolveFor
         protected void addRowToTable(ModelProjSegmentStruc struc)
         {
             base.addRowToTable(
-                struc.ModelProjSegmentId,
+                new object[] { struc.ModelProjSegmentId,
                 struc.ModelProjectionId,
                 struc.Segment,
                 struc.ProjectionType,
@@ -769,7 +769,7 @@ solveFor = @InSolveFor
                 struc.BFactor,
                 struc.SegmentCum,
                 struc.DMin,
-                struc.SolveFor
+                struc.SolveFor }
                 );
         }
 

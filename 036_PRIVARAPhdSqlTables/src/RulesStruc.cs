@@ -29,7 +29,7 @@ namespace PRIVARA.PhdSql.Tables
             ActionItemId = 0;
             ActionLabel = string.Empty;
             Append = string.Empty;
-            Status = Common.RecordStatus.None;
+            Status = Common.RecordStatus.Clean;
         }
 
         public override bool Equals(object struc)

@@ -37,7 +37,7 @@ namespace PRIVARA.PhdSql.Tables
             FromImport = false;
             CorpStaticVariable = new CorpStaticVariableStruc();
             ModelDeck = new ModelDeckEditorStruc();
-            Status = Common.RecordStatus.None;
+            Status = Common.RecordStatus.Clean;
         }
 
         public void Clear()

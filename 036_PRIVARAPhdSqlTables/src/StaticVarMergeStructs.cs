@@ -318,7 +318,7 @@ namespace PRIVARA.PhdSql.Tables
             // Compare calls CompareTo on this label, so it must stay non-null whenever the
             // instance is the left-hand argument.
             StaticVariableLabel = String.Empty;
-            TypeOf = StaticVarTypeEnum._;
+            TypeOf = StaticVarTypeEnum.None;
             ModelDeckId = -1;
             CaseOverModelId = -1;
             // Both lists are emptied in place, so other holders of the same references see the

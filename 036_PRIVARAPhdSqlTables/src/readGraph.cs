@@ -159,7 +159,7 @@ namespace PRIVARA.PhdSql.Tables
             work.GraphTitleId = list[ndx].GraphTitleId;
             // Marked as created, so a default copy that is later saved gets inserted as a new
             // record for this chart.
-            work.Status = CommonConst.RECORD_STATUS_CREATED;
+            work.Status = RecordStatus.Insert;
             work.titleLines = null;
             work.TitlesBottomFreeText = list[ndx].TitlesBottomFreeText;
             work.TitlesConfig = list[ndx].TitlesConfig;
@@ -181,7 +181,7 @@ namespace PRIVARA.PhdSql.Tables
                 workLine.CorpIdCodeId = list[ndx].titleLines[ii].CorpIdCodeId;
                 workLine.GraphTitleId = list[ndx].titleLines[ii].GraphTitleId;
                 workLine.GraphTitleLinesId = list[ndx].titleLines[ii].GraphTitleLinesId;
-                workLine.Status = CommonConst.RECORD_STATUS_CREATED;
+                workLine.Status = RecordStatus.Insert;
                 workLine.TitleCategory = list[ndx].titleLines[ii].TitleCategory;
                 workLine.TitleId = list[ndx].titleLines[ii].TitleId;
                 workLine.TitleLabelFlag = list[ndx].titleLines[ii].TitleLabelFlag;

@@ -114,7 +114,7 @@ namespace PRIVARA.PhdSql.Tables
                 int ii = corpProducts.WorkList.BinarySearch(corpWork);
                 if (ii >= 0)
                 {
-                    if (corpProducts.WorkList[ii].TypeOf == Product_TypesEnum.CashFormula)
+                    if (corpProducts.WorkList[ii].TypeOf == Product_TypesEnum.Cash)
                     {
                         workStruct.IsCashFormula = true;
                     }

@@ -7,7 +7,6 @@ namespace PRIVARA.PhdSql.Tables {
 
   using PRIVARA.Common;
   using PRIVARA.EventManager;
-  using PRIVARA.ECONOLIFE.Econ;
   using PRIVARA.PhdSql.Framework.Dal;
   using PRIVARA.PhdSql.Tables.Base;
 

@@ -5,7 +5,6 @@ using System.Data;
 using PRIVARA.Common;
 using PRIVARA.PhdSql.Framework.Dal;
 using PRIVARA.PhdSql.Tables.Base;
-using PRIVARA.PhdSql.Tables.Global;
 using PRIVARA.PhdSql.CreateDal;
 
 namespace PRIVARA.PhdSql.Tables.CurrentCase

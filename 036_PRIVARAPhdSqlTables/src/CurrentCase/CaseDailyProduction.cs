@@ -206,7 +206,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         private bool validBasis(ModelPhaseConfigProductsStruc struc)
         {
             bool ok = false;
-            if (struc.HistoryBasis == History_BasisEnum.ON) ok = true;
+            if (struc.HistoryBasis == History_BasisEnum.Hist_Sched) ok = true;
 
             return ok;
         }
@@ -214,9 +214,9 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         private bool validProduct(ModelPhaseConfigProductsStruc struc)
         {
             bool ok = false;
-            if (struc.ProductType == Product_TypesEnum.Oil) ok = true;
+            if (struc.ProductType == Product_TypesEnum.Non_Gas) ok = true;
             if (struc.ProductType == Product_TypesEnum.Gas) ok = true;
-            if (struc.ProductType == Product_TypesEnum.Water) ok = true;
+            if (struc.ProductType == Product_TypesEnum.Non_Gas) ok = true;
             return ok;
         }
 
@@ -233,7 +233,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             
             if (DisplayList == null)
             {
-                DisplayList = new List<PhdSql.Tables.Base.ProductionColumns>();
+                DisplayList = new List<ProductionColumns>();
             }
             cunit.Clear();
             if (struc.CorpProductId > 0)
@@ -259,7 +259,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             }
             else
             {
-                col.EditStatus = GridEditStatusEnum.EnableAll;
+                col.EditStatus = GridEditStatusEnum.Edit;
                 col.IsProduct = true;
                 col.DecimalPlaces = cunit.DisplayDecPlaces;
                 col.nUnitId = cunit.NUnitId;
@@ -295,7 +295,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             }
             if (DisplayList == null)
             {
-                DisplayList = new List<PhdSql.Tables.Base.ProductionColumns>();
+                DisplayList = new List<ProductionColumns>();
             }
             else
             {

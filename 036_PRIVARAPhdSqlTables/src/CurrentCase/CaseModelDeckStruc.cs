@@ -45,7 +45,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
          CorpQualifierId               = 0;
          ModelDeckId                   = 0;
          NextInsertedId                = 0;
-         Status                        = PRIVARA.Common.RecordStatus.NEW;       
+         Status                        = PRIVARA.Common.RecordStatus.Insert;       
       }
 
 

@@ -1535,13 +1535,13 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             pc.ProductId = productId;
             // Allocated history products recalculate everything on edit; other bases recalculate
             // nothing.
-            if (struc.HistoryBasis == History_BasisEnum.Allocated)
+            if (struc.HistoryBasis == History_BasisEnum.Hist_Form)
             {
-                pc.EditStatus = GridEditStatusEnum.ReCalcAll;
+                pc.EditStatus = GridEditStatusEnum.FixedAllowEdit;
             }
             else
             {
-                pc.EditStatus = GridEditStatusEnum.NoRecalc;
+                pc.EditStatus = GridEditStatusEnum.Edit;
             }
             pc.HistoryBasis = struc.HistoryBasis;
             pc.typeProduct = struc.ProductType;
@@ -1557,7 +1557,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 pc.DecimalPlaces = struc2.DisplayDecPlaces;
                 pc.nUnitId = struc2.NUnitId;
                 pc.nUnitLabel = struc2.NUnitLabel;
-                if (typeOf == Product_TypesEnum.Operating_Costs)
+                if (typeOf == Product_TypesEnum.Cash)
                 {
                     pc.baseNUnitLabel = struc2.NUnitLabel;
                     pc.baseDUnitLabel = struc2.DUnitLabel;
@@ -1589,7 +1589,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             int x = AddDisplayColumns(struc, ndx, productId, Product_TypesEnum.None);
             pc = DisplayList[DisplayList.Count - 1];
             // Cumulative columns always recalculate on edit, whatever the product's history basis.
-            pc.EditStatus = GridEditStatusEnum.ReCalcAll;
+            pc.EditStatus = GridEditStatusEnum.FixedAllowEdit;
             pc.ColumnLabel = struc.ProductLabel.Trim() + ' ' + cumable;
             // The display label has no space after cumColExt, for example "Cum Oil", while the
             // data label is "Oil Cum ".

@@ -856,7 +856,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 				DeleteOverrideSegment( sb );
 			}
 
-			if ( struc.TypeOf == StaticVarTypeEnum.Scalar )
+			if ( struc.TypeOf == StaticVarTypeEnum.SingleNumeric )
 			{
 				if ( struc.Status != RecordStatus.Clean )
 				{
@@ -955,7 +955,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 			this.ado.AddInputParameter<DateTime>( "@inLinkDate", struc.CaseOverLinkDate.LinkDate );
 
 			// isNull is stored as None before sending. This also changes the struc in memory.
-			if ( struc.CaseOverLinkDate.LinkType == Link_DatesEnum.isNull )
+			if ( struc.CaseOverLinkDate.LinkType == Link_DatesEnum.None )
 			{
 				struc.CaseOverLinkDate.LinkType = Link_DatesEnum.None;
 			}
@@ -993,7 +993,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 			this.ado.AddInputParameter<int>( "inCaseCaseId", struc.CaseOverLinkDate.CaseCaseId );
 			this.ado.AddInputParameter<DateTime>( "@inLinkDate", struc.CaseOverLinkDate.LinkDate );
 
-			if ( struc.CaseOverLinkDate.LinkType == Link_DatesEnum.isNull )
+			if ( struc.CaseOverLinkDate.LinkType == Link_DatesEnum.None )
 			{
 				struc.CaseOverLinkDate.LinkType = Link_DatesEnum.None;
 			}

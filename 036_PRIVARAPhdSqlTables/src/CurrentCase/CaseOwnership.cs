@@ -722,7 +722,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
       // row.
       defStruc.LinkDate.LinkDate = DateTime.Now;
       defStruc.LinkDate.Status = RecordStatus.Change;
-      defStruc.LinkDate.LinkType = Link_DatesEnum.Ownership;
+      defStruc.LinkDate.LinkType = Link_DatesEnum.Link_Hard;
 
     }
 

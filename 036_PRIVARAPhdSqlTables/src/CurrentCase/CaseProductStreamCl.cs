@@ -161,7 +161,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             {
                 // Iterates backwards so that RemoveAt does not shift the entries still to be
                 // checked.
-                if (caseProductStreamList[i].CorpStreamId == (int)StreamTypeEnum.Price)
+                if (caseProductStreamList[i].CorpStreamId == (int)StreamTypeEnum.Rev)
                 {
                     caseProductStreamList.RemoveAt(i);
                 }
@@ -223,7 +223,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             // need to clear out old stuff first...
             for (int i = caseProductStreamList.Count - 1; i >= 0; --i)
             {
-                if ( caseProductStreamList[ i ].CorpStreamId == (int)StreamTypeEnum.Expense )
+                if ( caseProductStreamList[ i ].CorpStreamId == (int)StreamTypeEnum.Exp )
                 {
                     caseProductStreamList.RemoveAt(i);
                 }
@@ -277,7 +277,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             // need to clear out old stuff first...
             for (int i = caseProductStreamList.Count - 1; i >= 0; --i)
             {
-                if ( caseProductStreamList[ i ].CorpStreamId == (int)StreamTypeEnum.Accounting )
+                if ( caseProductStreamList[ i ].CorpStreamId == (int)StreamTypeEnum.Shr )
                 {
                     caseProductStreamList.RemoveAt(i);
                 }
@@ -640,7 +640,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
             // For accounting streams, a rate change deck shows its unit per month. Example: a
             // label "bbl " becomes "bbl/month".
-            if (phdAdo.GetInt32(StreamCategoryIdPos) == (int)StreamTypeEnum.Accounting && struc.Action == Deck_ActionsEnum.RateChange)
+            if (phdAdo.GetInt32(StreamCategoryIdPos) == (int)StreamTypeEnum.Shr && struc.Action == Deck_ActionsEnum.Deck_Multi)
             {
                 struc.UnitLabel = struc.UnitLabel.Trim() + "/month";
             }
@@ -727,7 +727,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
                     switch (cpsstruc.StreamType)
                     {
-                        case (int)StreamTypeEnum.Accounting:
+                        case (int)StreamTypeEnum.Shr:
                             // The stream is copied. It is re-inserted under the user's qualifier
                             // with a new id, and all of its decks are marked for insert under that
                             // qualifier. The source rows are left untouched.
@@ -738,7 +738,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                                 MarkProdStreamDeckForInsert(ref cpsstruc, currentUser.ShrinkageQualifierId);
                             }
                             break;
-                        case (int)StreamTypeEnum.Price:
+                        case (int)StreamTypeEnum.Rev:
                             if (!linkedByPrices && pricesUpdateHasData)
                             {
                                 cpsstruc.Status = RecordStatus.Insert;
@@ -750,7 +750,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                                 MarkProdStreamDeckForInsert(ref cpsstruc, currentUser.PricesQualiferId);
                             }
                             break;
-                        case (int)StreamTypeEnum.Expense:
+                        case (int)StreamTypeEnum.Exp:
                             if ( !LinkedByExpenses && expensesUpdateHasData)
                             {
                                 cpsstruc.Status = RecordStatus.Insert;
@@ -794,7 +794,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             {
                 if (ShrinkageUpdateHasData || shrinkageCopied)
                 {
-                    updateDecksWithData(currentUser.ShrinkageQualifierId, (int)StreamTypeEnum.Accounting);
+                    updateDecksWithData(currentUser.ShrinkageQualifierId, (int)StreamTypeEnum.Shr);
                 }
             }
 
@@ -802,7 +802,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             {
                 if (pricesUpdateHasData || pricesCopied)
                 {
-                    updateDecksWithData( currentUser.PricesQualiferId, (int)StreamTypeEnum.Price);
+                    updateDecksWithData( currentUser.PricesQualiferId, (int)StreamTypeEnum.Rev);
                 }
             }
             
@@ -810,7 +810,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             {
                 if (expensesUpdateHasData || expensesCopied)
                 {
-                    updateDecksWithData( currentUser.ExpensesQualiferId, (int)StreamTypeEnum.Expense);
+                    updateDecksWithData( currentUser.ExpensesQualiferId, (int)StreamTypeEnum.Exp);
                 }
             }
 
@@ -842,13 +842,13 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
             switch (streamType)
             {
-                case (int)StreamTypeEnum.Accounting:
+                case (int)StreamTypeEnum.Shr:
                     phdAdo.AddInputParameter<string>("inQualTypeLabel", "Shrinkage");
                     break;
-                case (int)StreamTypeEnum.Price:
+                case (int)StreamTypeEnum.Rev:
                     phdAdo.AddInputParameter<string>("inQualTypeLabel", "Prices");
                     break;
-                case (int)StreamTypeEnum.Expense:
+                case (int)StreamTypeEnum.Exp:
                     phdAdo.AddInputParameter<string>("inQualTypeLabel", "Expenses");
                     break;
             }
@@ -867,12 +867,12 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
             // Streams loaded from another case are never written through this path while the
             // incremental flag for their type is set.
-            if ( struc.StreamType == (int)StreamTypeEnum.Price && PriceIsIncrmental )
+            if ( struc.StreamType == (int)StreamTypeEnum.Rev && PriceIsIncrmental )
             {
                 return;
             }
 
-            if ( struc.StreamType == (int)StreamTypeEnum.Expense && ExpenseIsIncrmental )
+            if ( struc.StreamType == (int)StreamTypeEnum.Exp && ExpenseIsIncrmental )
             {
                 return;
             }
@@ -889,19 +889,19 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             // qualifier id saved earlier is not kept.
             switch ( struc.StreamType )
             {
-                case (int)StreamTypeEnum.Accounting:
+                case (int)StreamTypeEnum.Shr:
                     if ( struc.CorpQualifierId != this.currentUser.ShrinkageQualifierId )
                     {
                         struc.CorpQualifierId = this.currentUser.ShrinkageQualifierId;
                     }
                     break;
-                case (int)StreamTypeEnum.Price:
+                case (int)StreamTypeEnum.Rev:
                     if (struc.CorpQualifierId != this.currentUser.PricesQualiferId)
                     {
                         struc.CorpQualifierId = this.currentUser.PricesQualiferId;
                     }
                     break;
-                case (int)StreamTypeEnum.Expense:
+                case (int)StreamTypeEnum.Exp:
                     if (struc.CorpQualifierId != this.currentUser.ExpensesQualiferId)
                     {
                         struc.CorpQualifierId = this.currentUser.ExpensesQualiferId;
@@ -1073,11 +1073,11 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             {
                 // Skips a deleted stream whose type is being copied. Its row belongs to the
                 // qualifier holding the data, and that row has to stay.
-                if ( ! this.ShrinkageUpdateHasData ||  caseProductStreamList.DeletedList[i].StreamType != (int)StreamTypeEnum.Accounting )
+                if ( ! this.ShrinkageUpdateHasData ||  caseProductStreamList.DeletedList[i].StreamType != (int)StreamTypeEnum.Shr )
                 {
-                    if ( ! this.pricesUpdateHasData || caseProductStreamList.DeletedList[i].StreamType != (int)StreamTypeEnum.Price)
+                    if ( ! this.pricesUpdateHasData || caseProductStreamList.DeletedList[i].StreamType != (int)StreamTypeEnum.Rev)
                     {
-                        if ( ! this.expensesUpdateHasData || caseProductStreamList.DeletedList[i].StreamType != (int)StreamTypeEnum.Expense)
+                        if ( ! this.expensesUpdateHasData || caseProductStreamList.DeletedList[i].StreamType != (int)StreamTypeEnum.Exp)
                         {
                             if (sb.Length > 0)
                             {
@@ -1095,15 +1095,15 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             {
                 if (caseProductStreamList[i].Status == RecordStatus.Delete)
                 {
-                    if (ShrinkageUpdateHasData && caseProductStreamList[i].StreamType == (int)StreamTypeEnum.Accounting)
+                    if (ShrinkageUpdateHasData && caseProductStreamList[i].StreamType == (int)StreamTypeEnum.Shr)
                     {
                         caseProductStreamList.RemoveAt( i );
                     }
-                    else if ( pricesUpdateHasData && caseProductStreamList[i].StreamType == (int)StreamTypeEnum.Price)
+                    else if ( pricesUpdateHasData && caseProductStreamList[i].StreamType == (int)StreamTypeEnum.Rev)
                     {
                         caseProductStreamList.RemoveAt(i);
                     }
-                    else if ( expensesUpdateHasData && caseProductStreamList[i].StreamType == (int)StreamTypeEnum.Expense)
+                    else if ( expensesUpdateHasData && caseProductStreamList[i].StreamType == (int)StreamTypeEnum.Exp)
                     {
                         caseProductStreamList.RemoveAt(i);
                     }
@@ -1307,7 +1307,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             // written back to the struct, not only sent.
             if (mdStruc.Action <= 0)
             {
-                mdStruc.Action = Deck_ActionsEnum.RateChange;
+                mdStruc.Action = Deck_ActionsEnum.Deck_Multi;
             }
             
             phdAdo.AddInputParameter<int>("inAction", (int)mdStruc.Action );
@@ -1866,7 +1866,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         {
             switch (cpsStruc.StreamType)
             {
-                case (int)StreamTypeEnum.Accounting:
+                case (int)StreamTypeEnum.Shr:
                     if (!ShrinkageUpdateHasData && cpsStruc.Status != RecordStatus.Clean)
                     {
                         if (shrinkageQualWd != currentUser.ShrinkageQualifierId)
@@ -1877,11 +1877,11 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                     }
                     else if ( !ShrinkageUpdateHasData )
                     {
-                        CheckProdStream(ref cpsStruc, StreamTypeEnum.Accounting, shrinkageQualWd);
+                        CheckProdStream(ref cpsStruc, StreamTypeEnum.Shr, shrinkageQualWd);
                         break;
                     }
                     break;
-                case (int)StreamTypeEnum.Price:
+                case (int)StreamTypeEnum.Rev:
                     if (!pricesUpdateHasData && cpsStruc.Status != RecordStatus.Clean)
                     {
                         if (PricesQualWd != currentUser.PricesQualiferId)
@@ -1892,11 +1892,11 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                     }
                     else if (!pricesUpdateHasData)
                     {
-                        CheckProdStream(ref cpsStruc, StreamTypeEnum.Price, PricesQualWd);
+                        CheckProdStream(ref cpsStruc, StreamTypeEnum.Rev, PricesQualWd);
                         break;
                     }
                     break;
-                case (int)StreamTypeEnum.Expense:
+                case (int)StreamTypeEnum.Exp:
                     if (cpsStruc.Status != RecordStatus.Clean)
                     {
                         if (ExpensesQualWd != currentUser.ExpensesQualiferId)
@@ -1907,7 +1907,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                     }
                     else if ( !expensesUpdateHasData ) 
                     {
-                        CheckProdStream(ref cpsStruc, StreamTypeEnum.Expense, ExpensesQualWd);
+                        CheckProdStream(ref cpsStruc, StreamTypeEnum.Exp, ExpensesQualWd);
                         break;
                     }
                     break;
@@ -1927,19 +1927,19 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 {
                     switch (streamType)
                     {
-                        case StreamTypeEnum.Accounting:
+                        case StreamTypeEnum.Shr:
                             if (qualId != currentUser.ShrinkageQualifierId)
                             {
                                 ShrinkageUpdateHasData = true;
                             }
                             break;
-                        case StreamTypeEnum.Price:
+                        case StreamTypeEnum.Rev:
                             if (qualId != currentUser.PricesQualiferId)
                             {
                                 pricesUpdateHasData = true;
                             }
                             break;
-                        case StreamTypeEnum.Expense:
+                        case StreamTypeEnum.Exp:
                             if ( qualId != currentUser.ExpensesQualiferId )
                             {
                                 expensesUpdateHasData = true;
@@ -1967,19 +1967,19 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 {
                     switch (streamType)
                     {
-                        case StreamTypeEnum.Accounting:
+                        case StreamTypeEnum.Shr:
                             if (qualId != currentUser.ShrinkageQualifierId)
                             {
                                 ShrinkageUpdateHasData = true;
                             }
                             break;
-                        case StreamTypeEnum.Price:
+                        case StreamTypeEnum.Rev:
                             if (qualId != currentUser.PricesQualiferId)
                             {
                                 pricesUpdateHasData = true;
                             }
                             break;
-                        case StreamTypeEnum.Expense:
+                        case StreamTypeEnum.Exp:
                             if ( qualId != currentUser.ExpensesQualiferId )
                             {
                                 expensesUpdateHasData = true;
@@ -1991,7 +1991,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 {
                     switch (streamType)
                     {
-                        case StreamTypeEnum.Accounting:
+                        case StreamTypeEnum.Shr:
                             if (mdStruc.StartDate.Status != RecordStatus.Clean)
                             {
                                 if (qualId != currentUser.ShrinkageQualifierId)
@@ -2004,7 +2004,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                                 CheckSegList(mdStruc.ModelDeckSegmentList, streamType, qualId);
                             }
                             break;
-                        case StreamTypeEnum.Price:
+                        case StreamTypeEnum.Rev:
                             if (mdStruc.StartDate.Status != RecordStatus.Clean)
                             {
                                 if (qualId != currentUser.PricesQualiferId)
@@ -2017,7 +2017,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                                 CheckSegList(mdStruc.ModelDeckSegmentList, streamType, qualId);
                             }
                             break;
-                        case StreamTypeEnum.Expense:
+                        case StreamTypeEnum.Exp:
                             if (mdStruc.StartDate.Status != RecordStatus.Clean)
                             {
                                 if ( qualId != currentUser.ExpensesQualiferId )
@@ -2052,19 +2052,19 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 {
                     switch (streamType)
                     {
-                        case StreamTypeEnum.Accounting:
+                        case StreamTypeEnum.Shr:
                             if (shrinkageQualWd != currentUser.ShrinkageQualifierId)
                             {
                                 ShrinkageUpdateHasData = true;
                             }
                             break;
-                        case StreamTypeEnum.Price:
+                        case StreamTypeEnum.Rev:
                             if (PricesQualWd != currentUser.PricesQualiferId)
                             {
                                 pricesUpdateHasData = true;
                             }
                             break;
-                        case StreamTypeEnum.Expense:
+                        case StreamTypeEnum.Exp:
                             if (ExpensesQualWd != currentUser.ExpensesQualiferId)
                             {
                                 expensesUpdateHasData = true;
@@ -2172,13 +2172,13 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             {
                 switch ( cpsStruc.StreamType )
                 {
-                    case (int)StreamTypeEnum.Accounting:
+                    case (int)StreamTypeEnum.Shr:
                         cpsStruc.CorpQualifierId = currentUser.ShrinkageQualifierId;
                         break;
-                    case (int)StreamTypeEnum.Price:
+                    case (int)StreamTypeEnum.Rev:
                         cpsStruc.CorpQualifierId = PricesQualWd;
                         break;
-                    case (int)StreamTypeEnum.Expense:
+                    case (int)StreamTypeEnum.Exp:
                         cpsStruc.CorpQualifierId = ExpensesQualWd;
                         break;
                 }
@@ -2284,7 +2284,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         internal void copyExpenses(qualifierStatusBarStruc sbStruc)
         {
             CaseProductStreamStruc cpsStruc;
-            List<int> streamFilterList = loadStreamTypeFilter(StreamTypeEnum.Expense);
+            List<int> streamFilterList = loadStreamTypeFilter(StreamTypeEnum.Exp);
             // LoadCasePrices picks its procedure from sbStruc.typeLabel, so this loads expenses
             // when the label says so.
             LoadCasePrices(sbStruc);
@@ -2365,7 +2365,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         internal void copyShrinkage(qualifierStatusBarStruc sbStruc)
         {
             CaseProductStreamStruc cpsStruc;
-            List<int> streamFilterList = loadStreamTypeFilter(StreamTypeEnum.Accounting);
+            List<int> streamFilterList = loadStreamTypeFilter(StreamTypeEnum.Shr);
 
             LoadCasePrices(sbStruc);
 

@@ -110,7 +110,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
     /// <code>   
     /// CaseProductStreamStruc item = new CaseProductStreamStruc();
     /// item.CorpProductId = 45; 
-    /// item.QualifierType = CorpQualifierTypeEnum.INPUT;
+    /// item.QualifierType = CorpQualifierTypeEnum.Default;
     /// CaseProductStreamListCl caseProductStreamList = phdSqlController.CaseProductStreamList;
     /// CaseProductStreamStruc caseProductStreamStruc = caseProductStreamList[item];
     /// </code>
@@ -157,7 +157,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
     /// <code>   
     /// CaseProductStreamStruc item = new CaseProductStreamStruc();
     /// item.CorpProductId = 45; 
-    /// item.QualifierType = CorpQualifierTypeEnum.INPUT;
+    /// item.QualifierType = CorpQualifierTypeEnum.Default;
     /// CaseProductStreamListCl caseProductStreamList = phdSqlController.CaseProductStreamList;
     /// CaseProductStreamStruc caseProductStreamStruc = caseProductStreamList[item];
     /// </code>

@@ -35,10 +35,10 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         /// </summary>
         public CaseReferenceLine()
         {
-            // Defaults are Qi and NullStyle, with no indicator and hidden, until set from the
+            // Defaults are Quarter and MonthsOfs, with no indicator and hidden, until set from the
             // database.
-            this.LineType = PRIVARA.Common.ReferenceLineType.Qi;
-            this.XAxisType = PRIVARA.Common.RTXAxisStyleEnum.NullStyle;
+            this.LineType = PRIVARA.Common.ReferenceLineType.Quarter;
+            this.XAxisType = PRIVARA.Common.RTXAxisStyleEnum.MonthsOfs;
             this.DrawLineIndicator = false;
             this.XValues = new List<double>();
             this.YValues = new List<double>();

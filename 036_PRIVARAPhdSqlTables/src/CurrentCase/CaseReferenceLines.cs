@@ -208,7 +208,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             }                 
             for (int i = this.RefLines.Count - 1; i >= 0; i--)
             {                
-                if (this.RefLines[i].Status == PRIVARA.Common.RecordStatus.toDelete)
+                if (this.RefLines[i].Status == PRIVARA.Common.RecordStatus.Delete)
                 {                    
                     AddDataRow(this.RefLines[i]);
                     this.RefLines.RemoveAt(i);
@@ -229,7 +229,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
             for (int i = 0; i < this.RefLines.Count; i++)
             {
-                if (this.RefLines[i].Status != PRIVARA.Common.RecordStatus.unaltered)
+                if (this.RefLines[i].Status != PRIVARA.Common.RecordStatus.Clean)
                 {                    
                     AddDataRow(this.RefLines[i]);
                     fillValueTable(xValueTable, this.RefLines[i], this.RefLines[i].XValues);

@@ -16,7 +16,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
     public class CaseTestHistory:ProductionTables, IComparer<ProductionDates>
     {
         private List<Int32> loadedCompletions;
-        internal TestHistorySort HistorySort = TestHistorySort.ByDate;
+        internal TestHistorySort HistorySort = TestHistorySort.DateTimeCompletion;
 
         private SequenceGenerator sg = new SequenceGenerator(-1, -1);
 
@@ -375,7 +375,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
             productionTable.Merge(dt);
             dv.Table = productionTable;
-            if (HistorySort == TestHistorySort.ByDate)
+            if (HistorySort == TestHistorySort.DateTimeCompletion)
             {
                 dv.Sort = "Date asc, Time asc, [Well Number]";
             }
@@ -621,7 +621,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
             dtParam = new dataTableParams();
             dtParam.ParamName = "orderById";
-            dtParam.ParamValue = (Int32)TestHistorySort.ByDate;
+            dtParam.ParamValue = (Int32)TestHistorySort.DateTimeCompletion;
             parameterList.Add(dtParam);
 
             ado.LoadTable(productionTable, "cases.LoadTestHistoryRange", ado, parameterList, CommandType.StoredProcedure);
@@ -762,7 +762,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         private Boolean validProduct(ModelPhaseConfigProductsStruc struc)
         {
             bool result = false;
-            if (struc.ProductType == Product_TypesEnum.Corporate_Scheduling)
+            if (struc.ProductType == Product_TypesEnum.TestProduct)
                 result = true;
             return result;
         }
@@ -805,7 +805,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 if (iPCs.ColumnLabel.Contains("Status") == false)
                 {
                     AddDisplayColumns(cc, iPCs.ProductId, index);
-                    iPCs.typeProduct = Product_TypesEnum.Corporate_Scheduling;
+                    iPCs.typeProduct = Product_TypesEnum.TestProduct;
                 }
             }
         }
@@ -896,7 +896,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             ProductionColumns pc = new ProductionColumns();
             pc.ColumnIndex = 0;
             pc.StatusIndex = 0;
-            pc.EditStatus = GridEditStatusEnum.GridEditReadOnly;
+            pc.EditStatus = GridEditStatusEnum.ReadOnly;
             pc.ColumnLabel = "Well Number";
             pc.DisplayLabel = "Well Number";
             pc.StatusIndex = -1;
@@ -914,7 +914,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             pc = new ProductionColumns();
             pc.ColumnIndex = 1;
             pc.StatusIndex = -1;
-            pc.EditStatus = GridEditStatusEnum.GridEditHidden;
+            pc.EditStatus = GridEditStatusEnum.Hidden;
             pc.ColumnLabel = "CompletionId";
             pc.DisplayLabel = "CompletionId";
             pc.StatusIndex = -1;
@@ -931,7 +931,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             pc = new ProductionColumns();
             pc.ColumnIndex = 2;
             pc.StatusIndex = -1;
-            pc.EditStatus = GridEditStatusEnum.GridEditDate;
+            pc.EditStatus = GridEditStatusEnum.Date;
             pc.ColumnLabel = "Date";
             pc.DisplayLabel = "Date";
             pc.IsProduct = false;
@@ -945,7 +945,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             pc = new ProductionColumns();
             pc.ColumnIndex = 3;
             pc.StatusIndex = -1;
-            pc.EditStatus = GridEditStatusEnum.GridEditDate;
+            pc.EditStatus = GridEditStatusEnum.Date;
             pc.ColumnLabel = "Time";
             pc.DisplayLabel = "Time";
             pc.IsProduct = false;

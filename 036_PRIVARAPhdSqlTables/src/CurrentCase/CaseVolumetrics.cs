@@ -261,7 +261,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
       // Walks backward so RemoveAt does not shift the indexes still to be visited.
       for (int i = (CaseVolumetricsList.Count - 1); i >= 0; i--)
       {
-        if (CaseVolumetricsList[i].Status == PRIVARA.Common.RecordStatus.deleted)
+        if (CaseVolumetricsList[i].Status == PRIVARA.Common.RecordStatus.Delete)
         {
           if (sqlBld.Length > 0)
             sqlBld.Append(", ");

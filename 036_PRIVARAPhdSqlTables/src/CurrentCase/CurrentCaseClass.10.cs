@@ -11,7 +11,6 @@ using PRIVARA.PhdSql.Framework.Dal;
 
 using PRIVARA.Common;
 using PRIVARA.Common.Interfaces;
-using static PRIVARA.Common.StaticMethods;
 
 namespace PRIVARA.PhdSql.Tables.CurrentCase
 {
@@ -29,8 +28,8 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 workStruc.LockMajEUR = false;
                 workStruc.CaseBasisId = -1;
                 workStruc.CaseProductId = -1;
-                workStruc.ProjectionBasis = ProjectionBasisEnum.Cumulative;
-                workStruc.TypeHist = History_BasisEnum.Gas;
+                workStruc.ProjectionBasis = ProjectionBasisEnum.CumBased;
+                workStruc.TypeHist = History_BasisEnum.Hist_Sched;
                 workStruc.CaseQualifeirProductId = -1;
                 workStruc.ModelsProjectionId = -1;
                 workStruc.IsPublished = false;
@@ -42,8 +41,8 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 workStruc.LockMajEUR = false;
                 workStruc.CaseBasisId = -1;
                 workStruc.CaseProductId = -1;
-                workStruc.ProjectionBasis = ProjectionBasisEnum.Cumulative;
-                workStruc.TypeHist = History_BasisEnum.Gas;
+                workStruc.ProjectionBasis = ProjectionBasisEnum.CumBased;
+                workStruc.TypeHist = History_BasisEnum.Hist_Sched;
                 workStruc.CaseQualifeirProductId = -1;
                 workStruc.ModelsProjectionId = -1;
                 workStruc.IsPublished = false;
@@ -170,14 +169,14 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                     // rest as monthly gas, always with stream 0 and working interest.
                     if (workStruc.ZoneId > 0)
                     {
-                        cpdStruc.ProdType = (int)GraphProdTypeEnum.TestGasWet;
+                        cpdStruc.ProdType = (int)GraphProdTypeEnum.Test;
                     }
                     else
                     {
-                        cpdStruc.ProdType = (int)GraphProdTypeEnum.MonthlyGas;
+                        cpdStruc.ProdType = (int)GraphProdTypeEnum.MonthlySched;
                     }
                     cpdStruc.CorpStreamId = 0;
-                    cpdStruc.StreamInterest = Stream_InterestEnum.WorkingInterest;
+                    cpdStruc.StreamInterest = Stream_InterestEnum.Int_CoWI;
                     // Second lookup with the fallback key; if this also misses, the product gets
                     // the fixed purple default style below.
                     try
@@ -191,7 +190,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 }
                 // Both empty branches set the same style and qualifier; the user forecast branch
                 // also clears cpdStruc first.
-                if (isEmpty && workStruc.ProductType != Product_TypesEnum.UserForeCast)
+                if (isEmpty && workStruc.ProductType != Product_TypesEnum.Pseudo)
                 {
                     workStruc.ProductColor = Colors.Purple;
                     workStruc.PrintColor = Colors.Purple;
@@ -205,7 +204,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                     return;
                 }
                 else
-                if (isEmpty && workStruc.ProductType == Product_TypesEnum.UserForeCast)
+                if (isEmpty && workStruc.ProductType == Product_TypesEnum.Pseudo)
                 {
                     cpdStruc.Clear();
                     workStruc.ProductColor = Colors.Purple;
@@ -480,7 +479,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             {
                 // For incremental general info, history is saved against the base case of the
                 // incremental history property; otherwise the base case id is 0.
-                incrBaseCaseId = incrmentalProperties.getProperty(StaticIncrementalPropertyEnum.History).baseCaseId;
+                incrBaseCaseId = incrmentalProperties.getProperty(StaticIncrementalPropertyEnum.MonthlyHistory).baseCaseId;
             }
 
             // The case id is copied over first so setAll writes to the current case.

@@ -612,11 +612,11 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 return; // don't update if empty
 
             CaseIncrPropertiesCl tIncr = null;
-            tIncr = incrmentalProperties.getProperty(StaticIncrementalPropertyEnum.AssoProductPrice);
+            tIncr = incrmentalProperties.getProperty(StaticIncrementalPropertyEnum.Prices);
             linkedByPrices = tIncr.IsLinked;
-            tIncr = incrmentalProperties.getProperty(StaticIncrementalPropertyEnum.AssoProductExpense);
+            tIncr = incrmentalProperties.getProperty(StaticIncrementalPropertyEnum.Expenses);
             linkedByExpenses = tIncr.IsLinked;
-            tIncr = incrmentalProperties.getProperty(StaticIncrementalPropertyEnum.AssoProductShrinkage);
+            tIncr = incrmentalProperties.getProperty(StaticIncrementalPropertyEnum.Shrinkage);
             linkedByShrikage = tIncr.IsLinked;
             // When price, expense and shrinkage are all linked to the base case, the streams
             // belong to the base case and nothing is written here.
@@ -632,13 +632,13 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             // reassigned to the linked base case's id before writing.
             if (GenInfoIsIncremental)
             {
-                tIncr = incrmentalProperties.getProperty(StaticIncrementalPropertyEnum.AssoProductPrice);
+                tIncr = incrmentalProperties.getProperty(StaticIncrementalPropertyEnum.Prices);
                 for (int x = 0; x < caseProductStreamCl.caseProductStreamList.Count; x += 1)
                 {
                     if (caseProductStreamCl.caseProductStreamList[x].CorpStreamId == 2)  // prices
                         caseProductStreamCl.caseProductStreamList[x].CaseId = tIncr.baseCaseId;
                 }
-                tIncr = incrmentalProperties.getProperty(StaticIncrementalPropertyEnum.AssoProductExpense);
+                tIncr = incrmentalProperties.getProperty(StaticIncrementalPropertyEnum.Expenses);
                 for (int x = 0; x < caseProductStreamCl.caseProductStreamList.Count; x += 1)
                 {
                     if (caseProductStreamCl.caseProductStreamList[x].CorpStreamId == 3)  // expenses

@@ -32,7 +32,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 modelPhaseConfigCl = ModelPhaseConfigurationClass.ModelPhaseConfigurationClassInstance;
             }
             // get the configuration that is in the current case.
-            if (incrmentalProperties.IsLinkedBy(StaticIncrementalPropertyEnum.PhaseConfiguration)) {
+            if (incrmentalProperties.IsLinkedBy(StaticIncrementalPropertyEnum.ProjectionsAll)) {
                 ReadPhaseConfig(currentUser.ScenarioId, 0, incrmentalProperties.properties[4].baseCaseId);
             } else {
                 ReadPhaseConfig(currentUser.ScenarioId, qualId, CaseCaseId);
@@ -133,7 +133,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 {
                     return false;
                 }
-                if (phaseList[0].PhaseAttribute == PhaseAttributesEnum.Water) {
+                if (phaseList[0].PhaseAttribute == PhaseAttributesEnum.WaterFlood) {
                     bRet = true;
                 }
                 return bRet;

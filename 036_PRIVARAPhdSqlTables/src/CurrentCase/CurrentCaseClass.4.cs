@@ -5,12 +5,10 @@ using System.Data;
 using PRIVARA.Common;
 using PRIVARA.PhdSql.Framework.Dal;
 using PRIVARA.PhdSql.Framework;
-using PRIVARA.PhdSql.Framework.LogWriter;
 using PRIVARA.PhdSql.Tables;
 using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.PhdSql.Tables.GraphProducts;
 using PRIVARA.PhdSql.Tables.Projects;
-using PRIVARA.PhdSql.Tables.Corp.CorpQualifier;
 
 using PRIVARA.Constants;
 

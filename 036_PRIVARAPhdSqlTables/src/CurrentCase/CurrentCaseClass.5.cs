@@ -183,7 +183,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 modelPrj.StartDate = new CorpLinkDateStruc();
                 modelPrj.StartDate.Clear();
                 modelPrj.StartDate.LinkDate = newItem.SegmentDate;
-                modelPrj.StartDate.LinkType = Link_DatesEnum.D_HEDATE;
+                modelPrj.StartDate.LinkType = Link_DatesEnum.Link_Eop;
                 modelPrj.StartDate.Status = RecordStatus.Insert;
                 modelPrj.ProjSegmentList = new phdBaseListCl<ModelProjSegmentStruc>();
                 modelPrj.IsPublished = false;
@@ -277,7 +277,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 modelProjSegment.Segment = newItem.SegNdx;
                 modelProjSegment.BFactor = newItem.BFactor;
                 modelProjSegment.ModelProjectionId = newItem.ModelProjectionId;
-                if (newItem.TypeCurve != Projection_TypesEnum.DECLINE_EXP_DIV)
+                if (newItem.TypeCurve != Projection_TypesEnum.Proj_DeckProjection)
                 {
                     // Segment length is stored in whole seconds between SegmentDate and
                     // SegmentEnd, e.g. a 30-day segment gives 2,592,000. DECLINE_EXP_DIV segments
@@ -413,7 +413,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                         {
                             newSed.linkDate = new CorpLinkDateStruc();
                             newSed.linkDate = prj.StartDate;
-                            newSed.linkDate.LinkType = Link_DatesEnum.D_HEDATE;
+                            newSed.linkDate.LinkType = Link_DatesEnum.Link_Eop;
                             newSed.linkDate.LinkDate = newSed.SegmentDate;
                         }
                         else
@@ -640,7 +640,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             segStruc.BFactor = gsiStruc.BFactor;
             segStruc.ModelProjectionId = gsiStruc.ModelProjectionId;
 
-            if (gsiStruc.TypeCurve != Projection_TypesEnum.DECLINE_EXP_DIV)
+            if (gsiStruc.TypeCurve != Projection_TypesEnum.Proj_DeckProjection)
             {
                 System.TimeSpan tsLen = new System.TimeSpan(gsiStruc.SegmentEnd.Ticks - gsiStruc.SegmentDate.Ticks);
                 segStruc.SegmentLength = System.Convert.ToInt64(tsLen.TotalSeconds);

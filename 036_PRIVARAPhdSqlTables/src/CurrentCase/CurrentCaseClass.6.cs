@@ -7,9 +7,7 @@ using PRIVARA.EventManager;
 using PRIVARA.PhdSql.Framework.Dal;
 using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.PhdSql.Tables.Corp;
-using PRIVARA.PhdSql.Tables.Financial;
 using PRIVARA.PhdSql.Tables.GraphProducts;
-using PRIVARA.PhdSql.Tables.Misc;
 using PRIVARA.PhdSql.Tables.Projects;
 
 namespace PRIVARA.PhdSql.Tables.CurrentCase
@@ -279,7 +277,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
       /// </summary>
       private bool checkForvalidProject()
       {
-         bool isValidProject = ProjProjectClass.ProjProjectClassInstance.doesProjectExist(phdAdo, currentUser.ProjectId);
+         bool isValidProject = ProjectPropertiesClass.ProjectPropertiesClassInstance.getByPk(currentUser.ProjectId).Count > 0;
 
          if (!isValidProject)
          {
@@ -610,7 +608,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             {
                return false;
             }
-            return incrmentalProperties.IsLinkedBy(StaticIncrementalPropertyEnum.EcoOption);
+            return incrmentalProperties.IsLinkedBy(StaticIncrementalPropertyEnum.EcoOptions);
          }
       }
 
@@ -633,7 +631,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             {
                return false;
             }
-            return incrmentalProperties.IsLinkedBy(StaticIncrementalPropertyEnum.GenInfo);
+            return incrmentalProperties.IsLinkedBy(StaticIncrementalPropertyEnum.GeneralInfo);
          }
       }
       public bool ShrinkageIsIncremental
@@ -668,7 +666,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             {
                return false;
             }
-            return incrmentalProperties.IsLinkedBy(StaticIncrementalPropertyEnum.Investment);
+            return incrmentalProperties.IsLinkedBy(StaticIncrementalPropertyEnum.Investments);
          }
       }
       public bool PriceIsIncremental
@@ -679,7 +677,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             {
                return false;
             }
-            return incrmentalProperties.IsLinkedBy(StaticIncrementalPropertyEnum.Price);
+            return incrmentalProperties.IsLinkedBy(StaticIncrementalPropertyEnum.Prices);
          }
       }
 
@@ -691,7 +689,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             {
                return false;
             }
-            return incrmentalProperties.IsLinkedBy(StaticIncrementalPropertyEnum.Expense);
+            return incrmentalProperties.IsLinkedBy(StaticIncrementalPropertyEnum.Expenses);
          }
       }
 
@@ -703,7 +701,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             {
                return false;
             }
-            return incrmentalProperties.IsLinkedBy(StaticIncrementalPropertyEnum.Monthly);
+            return incrmentalProperties.IsLinkedBy(StaticIncrementalPropertyEnum.MonthlyHistory);
          }
       }
 
@@ -715,7 +713,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             {
                return false;
             }
-            return incrmentalProperties.IsLinkedBy(StaticIncrementalPropertyEnum.Daily);
+            return incrmentalProperties.IsLinkedBy(StaticIncrementalPropertyEnum.DailyData);
          }
       }
 
@@ -739,7 +737,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             {
                return false;
             }
-            return incrmentalProperties.IsLinkedBy(StaticIncrementalPropertyEnum.Projection);
+            return incrmentalProperties.IsLinkedBy(StaticIncrementalPropertyEnum.ProjectionsAll);
          }
       }
 
@@ -755,7 +753,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             }
             // The incremental properties are indexed from zero while the enum starts at one, hence
             // the minus one.
-            return incrmentalProperties.properties[(int)StaticIncrementalPropertyEnum.Projection - 1].baseCaseId;
+            return incrmentalProperties.properties[(int)StaticIncrementalPropertyEnum.ProjectionsAll - 1].baseCaseId;
          }
       }
 

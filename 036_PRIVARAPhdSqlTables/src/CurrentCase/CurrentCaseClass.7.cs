@@ -318,7 +318,8 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 			// Index 0 must exist here. LoadCase calls this even when readCase found no rows, but
 			// in that case CheckForDeleted has already thrown.
 			CaseCasesStruc struc = CaseGenInfo.WorkList[0];
-			struc.nameWithExtension = caseincrNames.updateGenInfoIncrLabel(struc.nameWithExtension, struc.OrigCaseId);
+			IncrCaseNames.readIncrName(struc.OrigCaseId);
+			struc.nameWithExtension = IncrCaseNames.updateCaseName(struc.nameWithExtension, struc.OrigCaseId);
 			CaseGenInfo.WorkList[0] = struc;
 		}
 		
@@ -608,7 +609,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 				markProjectionsInserted(caseId, qualId, caseProjections[0], caseProjections[0].CaseProjectionQualifierId, true);
 				CaseProjectionQualifierStruc struc = caseProjections[0];
 				struc.CorpQualifierId = currentUser.ProjectionQualifierId;
-				struc.Status = Common.RecordStatus.Inserted;
+				struc.Status = Common.RecordStatus.Insert;
 				caseProjections[0] = struc;
 			}
 			else
@@ -619,7 +620,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 				CaseProjectionQualifierStruc struc = caseProjections[0];
 				struc.CaseProjectionQualifierId = -1;
 				struc.CorpQualifierId = currentUser.ProjectionQualifierId;
-				struc.Status = Common.RecordStatus.Inserted;
+				struc.Status = Common.RecordStatus.Insert;
 				caseProjections[0] = struc;
 			}
 			ReadPhaseConfig(qualId);

@@ -7,9 +7,7 @@ using System.Data.SqlClient;
 using Microsoft.Win32;
 using PRIVARA.Common;
 using PRIVARA.EventManager;
-using PRIVARA.PHD.EcoValuesNSP;
 using PRIVARA.PhdSql.CreateDal;
-using PRIVARA.PhdSql.CreateDal.Clients;
 using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.PhdSql.Tables.GraphProducts;
@@ -339,7 +337,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         {
             ModelCashTemplateClass cashTemplate = ModelCashTemplateClass.ModelCashTemplateClassInstance;
             ModelCashFormulaStruc returnFormula = new ModelCashFormulaStruc();
-            newFormula.Status = PRIVARA.Common.RecordStatus.Modified;
+            newFormula.Status = PRIVARA.Common.RecordStatus.Change;
             return cashTemplate.UpdateCashFormula(ref newFormula, FormulaList);
 
 
@@ -353,7 +351,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         public void DeleteCashFormula(int templateId, ref ModelCashFormulaStruc newFormula, phdBaseListCl<ModelCashFormulaStruc> FormulaList)
         {
             ModelCashTemplateClass cashTemplate = ModelCashTemplateClass.ModelCashTemplateClassInstance;
-            newFormula.Status = PRIVARA.Common.RecordStatus.Deleted;
+            newFormula.Status = PRIVARA.Common.RecordStatus.Delete;
 
             cashTemplate.UpdateCashFormula(ref newFormula, FormulaList);
 
@@ -898,7 +896,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             // For an incremental general info case, the rows are saved under the base case taken
             // from the StartYear property.
             if (GenInfoIsIncremental) {
-                baseCaseId = incrmentalProperties.getProperty(StaticIncrementalPropertyEnum.StartYear).baseCaseId;
+                baseCaseId = incrmentalProperties.getProperty(StaticIncrementalPropertyEnum.GeneralInfo).baseCaseId;
             }
             lock (lockObj) {
                 try {

@@ -47,8 +47,8 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
             // Stream-level and location-search requests get a new empty list each time, and that
             // list is not cached.
-            if (struc.CorpStreamId != 0 || struc.StreamInterest != Stream_InterestEnum.NotInit ||
-                struc.ProdType == GraphProdTypeEnum.LocationSearch)
+            if (struc.CorpStreamId != 0 || struc.StreamInterest != Stream_InterestEnum.Int_Gross ||
+                struc.ProdType == GraphProdTypeEnum.Test)
             {
                 bl = new phdBaseListCl<GraphSegmentInfoStruc>();
                 return bl;
@@ -194,7 +194,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                             (Projection_TypesEnum) workModelProjectionStruc.ProjSegmentList[segNdx].ProjectionType;
                         // History segments hold their begin and end cumulatives directly in Qi and
                         // Qf. They do not advance the running cumulative.
-                        if (workSegmentInfoStruc.TypeCurve == Projection_TypesEnum.History)
+                        if (workSegmentInfoStruc.TypeCurve == Projection_TypesEnum.Proj_DeckProjection)
                         {
                             workSegmentInfoStruc.BegCum = workModelProjectionStruc.ProjSegmentList[segNdx].Qi;
                             workSegmentInfoStruc.EndCum = workModelProjectionStruc.ProjSegmentList[segNdx].Qf;
@@ -209,7 +209,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                         // SegmentLength is in months for history segments and in seconds for all
                         // others. For example, a length of 12 on a history segment adds one year,
                         // while 86400 on a decline segment adds one day.
-                        if (workSegmentInfoStruc.TypeCurve == Projection_TypesEnum.History)
+                        if (workSegmentInfoStruc.TypeCurve == Projection_TypesEnum.Proj_DeckProjection)
                         {
                             workSegmentInfoStruc.SegmentEnd = linkDate.AddMonths((int)
                                 workModelProjectionStruc.ProjSegmentList[segNdx].SegmentLength);
@@ -223,7 +223,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                         // deck extension below. The extension therefore lengthens only this
                         // segment and does not shift the ones after it.
                         linkDate = workSegmentInfoStruc.SegmentEnd;
-                        if (workSegmentInfoStruc.TypeCurve == Projection_TypesEnum.History)
+                        if (workSegmentInfoStruc.TypeCurve == Projection_TypesEnum.Proj_DeckProjection)
                         {
                             //load the deck
                             workSegmentInfoStruc.DeckProjectionList = new phdBaseListCl<GraphSegmentDeckStruc>();
@@ -742,7 +742,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 // When the product list is empty, struc is left untouched and true is still
                 // returned.
                 workStruc.IsCashFormula = false;
-                if (corpProductStruc.TypeOf == Product_TypesEnum.CashFormula)
+                if (corpProductStruc.TypeOf == Product_TypesEnum.Cash)
                 {
                     workStruc.IsCashFormula = true;
                 }
@@ -942,7 +942,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 // configuration says.
                 if (workStruc.ZoneId > 0)
                 {
-                    workStruc.TypeHist = History_BasisEnum.ByZone;
+                    workStruc.TypeHist = History_BasisEnum.Hist_Sched;
                 }
                 else
                 {

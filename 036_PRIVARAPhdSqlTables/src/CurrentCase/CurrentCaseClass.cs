@@ -9,7 +9,6 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
     using PRIVARA.PhdSql.Framework.Dal;
     using PRIVARA.PhdSql.Tables.Base;
     using PRIVARA.PhdSql.Tables.Corp;
-    using PRIVARA.PhdSql.Tables.Corp.Cash;
     using PRIVARA.PhdSql.Tables.GraphProducts;
 
     public partial class CurrentCaseClass {

@@ -363,7 +363,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
             phdAdo.clearParameters();
             phdAdo.AddInputParameter<int>("inCaseId", caseId);
-            phdAdo.AddInputParameter<int>("inTypeOfLimit", (int) Product_TypesEnum.CashFormulaAbandonMent);
+            phdAdo.AddInputParameter<int>("inTypeOfLimit", (int) Product_TypesEnum.Cash);
             phdAdo.CmdType = CommandType.Text;
             phdAdo.CmdText = @"select caseProd.CorpProductId,  
            corpProd.Label, corpProd.TypeOf,
@@ -1603,7 +1603,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 int index = corpProdCl.WorkList.BinarySearch(corpProdStruc);
                 if (index >= 0)
                 {
-                    if (corpProdCl.WorkList[index].TypeOf == Product_TypesEnum.CashFormula)
+                    if (corpProdCl.WorkList[index].TypeOf == Product_TypesEnum.Cash)
                         workStruct.IsCashFormula = true;
                     else
                         workStruct.IsCashFormula = false;

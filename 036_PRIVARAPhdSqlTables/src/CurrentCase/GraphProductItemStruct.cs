@@ -4,7 +4,6 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
     using System.Windows.Media;
 
     using PRIVARA.Common;
-    using PRIVARA.PhdSql.Tables.PhdTables;
 
     /// <summary>
     /// A chart product as it appears in the selection list. It sorts by group label, then by

@@ -6,8 +6,6 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
     using PRIVARA.Common;
     using PRIVARA.PhdSql.Framework.Dal;
 
-    using CCaseTable = PRIVARA.PhdSql.Tables.CurrentCase.CurrentCaseTableClass;
-    using Phd = PRIVARA.PhdSql.Tables.PhdTableDictionaryClass;
     using PhdBase = PRIVARA.PhdSql.Tables.Base.phdBaseListCl<PRIVARA.PhdSql.Tables.CurrentCase.GraphProductItemStruct>;
 
     /// <summary>

@@ -102,7 +102,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             GraphProductItemStruct workStruct = new GraphProductItemStruct();
             workStruct.CorpProdutId = ado.GetInt32(0);
             workStruct.ProductLabel = ado.GetString(1).Trim();
-            workStruct.ProductType = Product_TypesEnum.CASH;
+            workStruct.ProductType = Product_TypesEnum.Cash;
             workStruct.ReportStream = ado.GetInt32(4); ;
             workStruct.IsCumProduct = false;
             workStruct.GraphProductColorType = (GraphProdTypeEnum)(-1);

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using PRIVARA.Common;
-using PRIVARA.Common.Enums;
-using PRIVARA.Common.DbEnums;
 using PRIVARA.Common.Interfaces;
 using PRIVARA.PhdSql.Tables;
 using PRIVARA.PhdSql.Tables.Projects;
@@ -43,27 +41,25 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 eco.GetMonthlyValues(
                     caseId: caseId,
                     scenarioId: scenarioId,
-                    remarksSet: 0,
-                    productId: productId,
-                    productNode: 0,
-                    econLimit: 0,
-                    startDate: production.productionDates.minFormDate,
-                    endDate: production.productionDates.maxFormDate,
-                    alternativeUsed: 0,
-                    monthlyValues: out production.productionValues,
-                    getRemarks: false,
-                    remarksId: 0
+                    qualifierId: 0,
+                    corpProductId: productId,
+                    stream: 0,
+                    intType: 0,
+                    start: production.productionDates.minFormDate,
+                    end: production.productionDates.maxFormDate,
+                    prec: Precedence.Case,
+                    vals: out production.productionValues
                     );
             else
                 eco.GetMonthlyCumValues(
                     caseId: caseId,
                     scenarioId: scenarioId,
-                    remarksSet: 0,
-                    productId: productId,
-                    beginDate: production.productionDates.minFormDate,
-                    endDate: production.productionDates.maxFormDate,
-                    econLimit: 0,
-                    monthlyCumValues: out production.cumValues
+                    qualifierId: 0,
+                    corpProductId: productId,
+                    start: production.productionDates.minFormDate,
+                    end: production.productionDates.maxFormDate,
+                    precedence: (int)Precedence.Case,
+                    vals: out production.cumValues
                     );
         }
         public bool getProductDate(int caseId, int scenarioId,
@@ -139,27 +135,25 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                     eco.GetMonthlyValues(
                         caseId: caseId,
                         scenarioId: scenarioId,
-                        remarksSet: 0,
-                        productId: production[i].productId,
-                        productNode: 0,
-                        econLimit: 0,
-                        startDate: production[i].productionDates.minFormDate,
-                        endDate: production[i].productionDates.maxFormDate,
-                        alternativeUsed: 0,
-                        monthlyValues: out production[i].productionValues,
-                        getRemarks: false,
-                        remarksId: 0
+                        qualifierId: 0,
+                        corpProductId: production[i].productId,
+                        stream: 0,
+                        intType: 0,
+                        start: production[i].productionDates.minFormDate,
+                        end: production[i].productionDates.maxFormDate,
+                        prec: Precedence.Case,
+                        vals: out production[i].productionValues
                         );
                 else
                     eco.GetMonthlyCumValues(
                        caseId: caseId,
                        scenarioId: scenarioId,
-                       remarksSet: 0,
-                       productId: production[i].productId,
-                       beginDate: production[i].productionDates.minFormDate,
-                       endDate: production[i].productionDates.maxFormDate,
-                       econLimit: 0,
-                       monthlyCumValues: out production[i].cumValues
+                       qualifierId: 0,
+                       corpProductId: production[i].productId,
+                       start: production[i].productionDates.minFormDate,
+                       end: production[i].productionDates.maxFormDate,
+                       precedence: (int)Precedence.Case,
+                       vals: out production[i].cumValues
                        );
             }
         }
@@ -178,27 +172,25 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                     eco.GetMonthlyValues(
                         caseId: caseId,
                         scenarioId: scenarioId,
-                        remarksSet: 0,
-                        productId: production[i].productId,
-                        productNode: 0,
-                        econLimit: 0,
-                        startDate: production[i].productionDates.minHistDate,
-                        endDate: production[i].productionDates.maxHistDate,
-                        alternativeUsed: 0,
-                        monthlyValues: out production[i].productionValues,
-                        getRemarks: false,
-                        remarksId: 0
+                        qualifierId: 0,
+                        corpProductId: production[i].productId,
+                        stream: 0,
+                        intType: 0,
+                        start: production[i].productionDates.minHistDate,
+                        end: production[i].productionDates.maxHistDate,
+                        prec: Precedence.Case,
+                        vals: out production[i].productionValues
                         );
                 else
                     eco.GetMonthlyCumValues(
                        caseId: caseId,
                        scenarioId: scenarioId,
-                       remarksSet: 0,
-                       productId: production[i].productId,
-                       beginDate: production[i].productionDates.minHistDate,
-                       endDate: production[i].productionDates.maxHistDate,
-                       econLimit: 0,
-                       monthlyCumValues: out production[i].cumValues
+                       qualifierId: 0,
+                       corpProductId: production[i].productId,
+                       start: production[i].productionDates.minHistDate,
+                       end: production[i].productionDates.maxHistDate,
+                       precedence: (int)Precedence.Case,
+                       vals: out production[i].cumValues
                        );
             }
         }
@@ -213,10 +205,10 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             eco.GetDependentProducts(
                 caseId: caseId,
                 scenarioId: scenarioId,
-                remarksSet: 0,
-                productId: productId,
-                dependentPorducts: out dependent,
-                depBasis: DepBasis.depBasisProduct
+                qualifierId: 0,
+                corpProductId: productId,
+                depProducts: out dependent,
+                depBasis: DepBasis.Projection
                 );
             return dependent;
         }
@@ -296,10 +288,10 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             eco.GetProdDates(
                 caseId: caseId,
                 scenarioId: scenarioId,
-                remarksSet: 0,
-                productId: production.productId,
-                forceRedo: false,
-                theProdDates: out production.productionDates
+                qualifierId: 0,
+                corpProductId: production.productId,
+                ignoreHist: false,
+                dates: out production.productionDates
                 );
         }
         /// <summary>
@@ -311,10 +303,10 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             return eco.GetProdDates(
                 caseId: caseId,
                 scenarioId: scenarioId,
-                remarksSet: 0,
-                productId: changedData.productId,
-                forceRedo: false,
-                theProdDates: out changedData.productionDates
+                qualifierId: 0,
+                corpProductId: changedData.productId,
+                ignoreHist: false,
+                dates: out changedData.productionDates
                 );
         }
         /// <summary>
@@ -327,16 +319,14 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             return eco.GetMonthlyValues(
                 caseId: caseId,
                 scenarioId: scenarioId,
-                remarksSet: 0,
-                productId: changedData.productId,
-                productNode: 0,
-                econLimit: 0,
-                startDate: changedData.eclChangedDate,
-                endDate: changedData.productionDates.maxProjDate,
-                alternativeUsed: 0,
-                monthlyValues: out changedData.forecastValues,
-                getRemarks: false,
-                remarksId: 0
+                qualifierId: 0,
+                corpProductId: changedData.productId,
+                stream: 0,
+                intType: 0,
+                start: changedData.eclChangedDate,
+                end: changedData.productionDates.maxProjDate,
+                prec: Precedence.Case,
+                vals: out changedData.forecastValues
                 );
         }
         /// <summary>
@@ -349,12 +339,12 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             eco.GetMonthlyCumValues(
                 caseId: caseId,
                 scenarioId: scenarioId,
-                remarksSet: 0,
-                productId: production.productId,
-                beginDate: d,
-                endDate: production.productionDates.maxHistDate,
-                econLimit: 0,
-                monthlyCumValues: out production.cumValues
+                qualifierId: 0,
+                corpProductId: production.productId,
+                start: d,
+                end: production.productionDates.maxHistDate,
+                precedence: (int)Precedence.Case,
+                vals: out production.cumValues
                 );
         }
         /// <summary>
@@ -365,12 +355,12 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             eco.GetMonthlyCumValues(
                 caseId: caseId,
                 scenarioId: scenarioId,
-                remarksSet: 0,
-                productId: changed.productId,
-                beginDate: changed.eclChangedDate,
-                endDate: changed.productionDates.maxProjDate,
-                econLimit: 0,
-                monthlyCumValues: out changed.cumValues
+                qualifierId: 0,
+                corpProductId: changed.productId,
+                start: changed.eclChangedDate,
+                end: changed.productionDates.maxProjDate,
+                precedence: (int)Precedence.Case,
+                vals: out changed.cumValues
                 );
         }
 
@@ -383,16 +373,14 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             eco.GetMonthlyValues(
                 caseId: caseId,
                 scenarioId: scenarioId,
-                remarksSet: 0,
-                productId: production.productId,
-                productNode: 0,
-                econLimit: 0,
-                startDate: d,
-                endDate: production.productionDates.maxHistDate,
-                alternativeUsed: 0,
-                monthlyValues: out production.productionValues,
-                getRemarks: false,
-                remarksId: 0
+                qualifierId: 0,
+                corpProductId: production.productId,
+                stream: 0,
+                intType: 0,
+                start: d,
+                end: production.productionDates.maxHistDate,
+                prec: Precedence.Case,
+                vals: out production.productionValues
                 );
         }
 
@@ -402,16 +390,14 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             eco.GetMonthlyValues(
                 caseId: caseId,
                 scenarioId: scenarioId,
-                remarksSet: 0,
-                productId: production.productId,
-                productNode: 0,
-                econLimit: 0,
-                startDate: d,
-                endDate: production.productionDates.maxFormDate,
-                alternativeUsed: 0,
-                monthlyValues: out production.productionValues,
-                getRemarks: false,
-                remarksId: 0
+                qualifierId: 0,
+                corpProductId: production.productId,
+                stream: 0,
+                intType: 0,
+                start: d,
+                end: production.productionDates.maxFormDate,
+                prec: Precedence.Case,
+                vals: out production.productionValues
                 );
         }
 
@@ -424,8 +410,8 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             double priorHistory;
             if(!eco.GetPriorHistory(caseId: caseId,
                 scenarioId: scenarioId, 
-                remarksSet: 0, productId: productId,
-                priorHistory: out priorHistory))
+                qualifierId: 0, corpProductId: productId,
+                val: out priorHistory))
                 priorHistory = -1;
             return priorHistory;
         }

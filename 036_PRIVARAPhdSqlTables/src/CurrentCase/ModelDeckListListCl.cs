@@ -120,7 +120,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
     /// <code>   
     /// ModelDeckStruc item = new ModelDeckStruc();
     /// item.CorpProductId = 45; 
-    /// item.QualifierType = CorpQualifierTypeEnum.INPUT;
+    /// item.QualifierType = CorpQualifierTypeEnum.Default;
     /// ModelDeckListListCl ModelDeckList = phdSqlController.ModelDeckList;
     /// ModelDeckStruc ModelDeckStruc = ModelDeckList[item];
     /// </code>
@@ -165,7 +165,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
     /// <code>   
     /// ModelDeckStruc item = new ModelDeckStruc();
     /// item.CorpProductId = 45; 
-    /// item.QualifierType = CorpQualifierTypeEnum.INPUT;
+    /// item.QualifierType = CorpQualifierTypeEnum.Default;
     /// ModelDeckListListCl ModelDeckList = phdSqlController.ModelDeckList;
     /// ModelDeckStruc ModelDeckStruc = ModelDeckList[item];
     /// </code>

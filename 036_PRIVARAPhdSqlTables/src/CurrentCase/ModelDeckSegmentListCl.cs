@@ -111,7 +111,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
     /// <code>   
     /// ModelDeckSegmentStruc item = new ModelDeckSegmentStruc();
     /// item.CorpProductId = 45; 
-    /// item.QualifierType = CorpQualifierTypeEnum.INPUT;
+    /// item.QualifierType = CorpQualifierTypeEnum.Default;
     /// ModelDeckSegmentListCl ModelDeckSegmentList = phdSqlController.ModelDeckSegmentList;
     /// ModelDeckSegmentStruc ModelDeckSegmentStruc = ModelDeckSegmentList[item];
     /// </code>
@@ -157,7 +157,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
     /// <code>   
     /// ModelDeckSegmentStruc item = new ModelDeckSegmentStruc();
     /// item.CorpProductId = 45; 
-    /// item.QualifierType = CorpQualifierTypeEnum.INPUT;
+    /// item.QualifierType = CorpQualifierTypeEnum.Default;
     /// ModelDeckSegmentListCl ModelDeckSegmentList = phdSqlController.ModelDeckSegmentList;
     /// ModelDeckSegmentStruc ModelDeckSegmentStruc = ModelDeckSegmentList[item];
     /// </code>

@@ -112,7 +112,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
     /// <code>   
     /// ProdStreamDeckStruc item = new ProdStreamDeckStruc();
     /// item.CorpProductId = 45; 
-    /// item.QualifierType = CorpQualifierTypeEnum.INPUT;
+    /// item.QualifierType = CorpQualifierTypeEnum.Default;
     /// ProdStreamDeckListListCl ProdStreamDeckList = phdSqlController.ProdStreamDeckList;
     /// ProdStreamDeckStruc ProdStreamDeckStruc = ProdStreamDeckList[item];
     /// </code>
@@ -156,7 +156,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
     /// <code>   
     /// ProdStreamDeckStruc item = new ProdStreamDeckStruc();
     /// item.CorpProductId = 45; 
-    /// item.QualifierType = CorpQualifierTypeEnum.INPUT;
+    /// item.QualifierType = CorpQualifierTypeEnum.Default;
     /// ProdStreamDeckListListCl ProdStreamDeckList = phdSqlController.ProdStreamDeckList;
     /// ProdStreamDeckStruc ProdStreamDeckStruc = ProdStreamDeckList[item];
     /// </code>

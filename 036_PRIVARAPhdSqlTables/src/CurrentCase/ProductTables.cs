@@ -21,9 +21,9 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         public static bool validCumProduct(PRIVARA.Common.Product_TypesEnum typeOf)
         {
             bool retVal = false;
-            if (typeOf == PRIVARA.Common.Product_TypesEnum.pdtDryGas) return true;
-            if (typeOf == PRIVARA.Common.Product_TypesEnum.pdtOil) return true;
-            if (typeOf == PRIVARA.Common.Product_TypesEnum.pdtCondensate) return true;
+            if (typeOf == PRIVARA.Common.Product_TypesEnum.Gas) return true;
+            if (typeOf == PRIVARA.Common.Product_TypesEnum.Non_Gas) return true;
+            if (typeOf == PRIVARA.Common.Product_TypesEnum.Non_Gas) return true;
             
             return retVal;
         }
@@ -40,12 +40,12 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         public static bool validProduct(ModelPhaseConfigProductsStruc struc)
         {
             bool retVal = false;
-            if (struc.ProductType == PRIVARA.Common.Product_TypesEnum.pdtDryGas) return true;
-            if (struc.ProductType == PRIVARA.Common.Product_TypesEnum.pdtOil) return true;
-            if (struc.ProductType == PRIVARA.Common.Product_TypesEnum.pdtResidueGas) return true;
-            if (struc.ProductType == PRIVARA.Common.Product_TypesEnum.pdtCondensate) return true;
-            if (struc.ProductType == PRIVARA.Common.Product_TypesEnum.pdtNGL) return true;
-            if (struc.ProductType == PRIVARA.Common.Product_TypesEnum.pdtProp) return true;
+            if (struc.ProductType == PRIVARA.Common.Product_TypesEnum.Gas) return true;
+            if (struc.ProductType == PRIVARA.Common.Product_TypesEnum.Non_Gas) return true;
+            if (struc.ProductType == PRIVARA.Common.Product_TypesEnum.Gas) return true;
+            if (struc.ProductType == PRIVARA.Common.Product_TypesEnum.Non_Gas) return true;
+            if (struc.ProductType == PRIVARA.Common.Product_TypesEnum.Non_Gas) return true;
+            if (struc.ProductType == PRIVARA.Common.Product_TypesEnum.Non_Gas) return true;
 
             return retVal;
         }

@@ -4,10 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Data;
-using Constants.Constants;
-using Constants.EventArguments;
 using EcoIface;
-using EventManager;
 using PRIVARA.Common.Interfaces;
 using PRIVARA.Common;
 using PRIVARA.PhdSql.CreateDal;
@@ -232,7 +229,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             pc = new ProductionColumns();
             pc.ColumnIndex = 0;
             pc.StatusIndex = -1;
-            pc.EditStatus = GridEditStatusEnum.ViewOnly;
+            pc.EditStatus = GridEditStatusEnum.ReadOnly;
             pc.ColumnLabel = "Date";
             pc.DisplayLabel = "Date";
             pc.IsProduct = false;
@@ -252,7 +249,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             pc = new ProductionColumns();
             pc.ColumnIndex = 0;
             pc.StatusIndex = -1;
-            pc.EditStatus = GridEditStatusEnum.ViewOnly;
+            pc.EditStatus = GridEditStatusEnum.ReadOnly;
             pc.ColumnLabel = "Date";
             pc.DisplayLabel = "Date";
             pc.IsProduct = false;
@@ -379,7 +376,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             pc = new ProductionColumns();
             pc.ColumnLabel = "Note";
             pc.DisplayLabel = "Notes";
-            pc.EditStatus = GridEditStatusEnum.ViewOnly;
+            pc.EditStatus = GridEditStatusEnum.ReadOnly;
             pc.IsProduct = false;
             pc.ColumnIndex = DisplayList.Count;
             pc.StatusIndex = -1;

@@ -104,9 +104,9 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
       // Ids use the failure code as "not set"; CorpConventionUnitId uses a literal -1 instead.
       ProductId = (int)OpdCode.Failure;
       ProductLabel = string.Empty;
-      ProductType = Product_TypesEnum.NORMAL_PRODUCT;
-      HistoryBasis = History_BasisEnum.NOT_APPLICABLE;
-      ProjectionBasis = Projection_BasisEnum.ARPS;
+      ProductType = Product_TypesEnum.Non_Gas;
+      HistoryBasis = History_BasisEnum.None;
+      ProjectionBasis = Projection_BasisEnum.Basis_Time;
       CorpConventionUnitId = -1;
       NUnitId = (int)OpdCode.Failure;
       NUnitLabel = string.Empty;

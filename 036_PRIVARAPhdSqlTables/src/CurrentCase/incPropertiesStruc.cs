@@ -65,8 +65,8 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                     CaseIncrPropertiesCl edit;
                     
                     edit = new CaseIncrPropertiesCl();
-                    edit.propertyId = StaticIncrementalPropertyEnum.TcfPerEuo;
-                    edit.label = StaticIncrementalPropertyEnum.TcfPerEuo.ToString();
+                    edit.propertyId = StaticIncrementalPropertyEnum.DailyData;
+                    edit.label = StaticIncrementalPropertyEnum.DailyData.ToString();
                     edit.IsLinked = ado.GetBoolean(0);
                     edit.baseCaseId = ado.GetInt32(1);
                     // A base case of 0 or of this case itself does not make the case incremental.
@@ -74,88 +74,88 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                     properties.Add(edit);
 
                     edit = new CaseIncrPropertiesCl();
-                    edit.propertyId = StaticIncrementalPropertyEnum.SepPreToEur;
-                    edit.label = StaticIncrementalPropertyEnum.SepPreToEur.ToString();
+                    edit.propertyId = StaticIncrementalPropertyEnum.Investments;
+                    edit.label = StaticIncrementalPropertyEnum.Investments.ToString();
                     edit.IsLinked = ado.GetBoolean(2);
                     edit.baseCaseId = ado.GetInt32(3);
                     if (edit.baseCaseId != 0 && edit.baseCaseId != caseId) { IsIncrmental = true; }
                     properties.Add(edit);                                            
                      
                     edit = new CaseIncrPropertiesCl();
-                    edit.propertyId = StaticIncrementalPropertyEnum.FlowPreToEur;
-                    edit.label = StaticIncrementalPropertyEnum.FlowPreToEur.ToString();
+                    edit.propertyId = StaticIncrementalPropertyEnum.MonthlyHistory;
+                    edit.label = StaticIncrementalPropertyEnum.MonthlyHistory.ToString();
                     edit.IsLinked = ado.GetBoolean(4);
                     edit.baseCaseId = ado.GetInt32(5);
                     if (edit.baseCaseId != 0 && edit.baseCaseId != caseId) { IsIncrmental = true; }
                     properties.Add(edit);                    
                      
                     edit = new CaseIncrPropertiesCl();
-                    edit.propertyId = StaticIncrementalPropertyEnum.GasPreToOil;
-                    edit.label = StaticIncrementalPropertyEnum.GasPreToOil.ToString();
+                    edit.propertyId = StaticIncrementalPropertyEnum.Ownership;
+                    edit.label = StaticIncrementalPropertyEnum.Ownership.ToString();
                     edit.IsLinked = ado.GetBoolean(6);
                     edit.baseCaseId = ado.GetInt32(7);
                     if (edit.baseCaseId != 0 && edit.baseCaseId != caseId) { IsIncrmental = true; }
                     properties.Add(edit);
 
                     edit = new CaseIncrPropertiesCl();
-                    edit.propertyId = StaticIncrementalPropertyEnum.SepShrinkage;
-                    edit.label = StaticIncrementalPropertyEnum.SepShrinkage.ToString();
+                    edit.propertyId = StaticIncrementalPropertyEnum.ProjectionsAll;
+                    edit.label = StaticIncrementalPropertyEnum.ProjectionsAll.ToString();
                     edit.IsLinked = ado.GetBoolean(8);
                     edit.baseCaseId = ado.GetInt32(9);
                     if (edit.baseCaseId != 0 && edit.baseCaseId != caseId) { IsIncrmental = true; }
                     properties.Add(edit);
 
                     edit = new CaseIncrPropertiesCl();
-                    edit.propertyId = StaticIncrementalPropertyEnum.RemCapBegin;
-                    edit.label = StaticIncrementalPropertyEnum.RemCapBegin.ToString();
+                    edit.propertyId = StaticIncrementalPropertyEnum.FiscalModels;
+                    edit.label = StaticIncrementalPropertyEnum.FiscalModels.ToString();
                     edit.IsLinked = ado.GetBoolean(10);
                     edit.baseCaseId = ado.GetInt32(11);
                     if (edit.baseCaseId != 0 && edit.baseCaseId != caseId) { IsIncrmental = true; }
                     properties.Add(edit);
 
                     edit = new CaseIncrPropertiesCl();
-                    edit.propertyId = StaticIncrementalPropertyEnum.RemTechBegin;
-                    edit.label = StaticIncrementalPropertyEnum.RemTechBegin.ToString();
+                    edit.propertyId = StaticIncrementalPropertyEnum.EcoOptions;
+                    edit.label = StaticIncrementalPropertyEnum.EcoOptions.ToString();
                     edit.IsLinked = ado.GetBoolean(12);
                     edit.baseCaseId = ado.GetInt32(13);
                     if (edit.baseCaseId != 0 && edit.baseCaseId != caseId) { IsIncrmental = true; }
                     properties.Add(edit);
 
                     edit = new CaseIncrPropertiesCl();
-                    edit.propertyId = StaticIncrementalPropertyEnum.RemCapEnd;
-                    edit.label = StaticIncrementalPropertyEnum.RemCapEnd.ToString();
+                    edit.propertyId = StaticIncrementalPropertyEnum.GeneralInfo;
+                    edit.label = StaticIncrementalPropertyEnum.GeneralInfo.ToString();
                     edit.IsLinked = ado.GetBoolean(14);
                     edit.baseCaseId = ado.GetInt32(15);
                     if (edit.baseCaseId != 0 && edit.baseCaseId != caseId) { IsIncrmental = true; }
                     properties.Add(edit);
 
                     edit = new CaseIncrPropertiesCl();
-                    edit.propertyId = StaticIncrementalPropertyEnum.RemTechEnd;
-                    edit.label = StaticIncrementalPropertyEnum.RemTechEnd.ToString();
+                    edit.propertyId = StaticIncrementalPropertyEnum.TestData;
+                    edit.label = StaticIncrementalPropertyEnum.TestData.ToString();
                     edit.IsLinked = ado.GetBoolean(16);
                     edit.baseCaseId = ado.GetInt32(17);
                     if (edit.baseCaseId != 0 && edit.baseCaseId != caseId) { IsIncrmental = true; }
                     properties.Add(edit);                   
 
                     edit = new CaseIncrPropertiesCl();
-                    edit.propertyId = StaticIncrementalPropertyEnum.RemUltimateTech;
-                    edit.label = StaticIncrementalPropertyEnum.RemUltimateTech.ToString();
+                    edit.propertyId = StaticIncrementalPropertyEnum.Prices;
+                    edit.label = StaticIncrementalPropertyEnum.Prices.ToString();
                     edit.IsLinked = ado.GetBoolean(18);
                     edit.baseCaseId = ado.GetInt32(19);
                     if (edit.baseCaseId != 0 && edit.baseCaseId != caseId) { IsIncrmental = true; }
                     properties.Add(edit);
 
                     edit = new CaseIncrPropertiesCl();
-                    edit.propertyId = StaticIncrementalPropertyEnum.YearsToPayout;
-                    edit.label = StaticIncrementalPropertyEnum.YearsToPayout.ToString();
+                    edit.propertyId = StaticIncrementalPropertyEnum.Expenses;
+                    edit.label = StaticIncrementalPropertyEnum.Expenses.ToString();
                     edit.IsLinked = ado.GetBoolean(20);
                     edit.baseCaseId = ado.GetInt32(21);
                     if (edit.baseCaseId != 0 && edit.baseCaseId != caseId) { IsIncrmental = true; }
                     properties.Add(edit);
 
                     edit = new CaseIncrPropertiesCl();
-                    edit.propertyId = StaticIncrementalPropertyEnum.RreGas;
-                    edit.label = StaticIncrementalPropertyEnum.RreGas.ToString();
+                    edit.propertyId = StaticIncrementalPropertyEnum.Shrinkage;
+                    edit.label = StaticIncrementalPropertyEnum.Shrinkage.ToString();
                     edit.IsLinked = ado.GetBoolean(22);
                     edit.baseCaseId = ado.GetInt32(23);
                     if (edit.baseCaseId != 0 && edit.baseCaseId != caseId) { IsIncrmental = true; }

@@ -141,13 +141,13 @@ namespace PRIVARA.PhdSql.Tables.GraphProducts
 
             switch (key.ProductType)
             {
-                case Common.GraphProdTypeEnum.ReferenceLine:
+                case Common.GraphProdTypeEnum.ReferenceLines:
                     tempCpType.CorpProductId = key.ProductId;
                     workStruc.ProductLabel = "ReferenceLine";
                     workStruc.ProductType = Common.Product_TypesEnum.ReferenceLine;
                     break;
 
-                case Common.GraphProdTypeEnum.Cash:
+                case Common.GraphProdTypeEnum.CashFormula:
                     tempCpType.CorpProductId = key.ProductId;
 
                     // BinarySearch only finds entries if the corp product list is sorted in the
@@ -162,7 +162,7 @@ namespace PRIVARA.PhdSql.Tables.GraphProducts
                         workStruc.ProductLabel = "Unnamed Cash Formula";
                     }
 
-                    workStruc.ProductType = Common.Product_TypesEnum.Cash_Formula;
+                    workStruc.ProductType = Common.Product_TypesEnum.Cash;
                     break;
 
                 default:

@@ -77,9 +77,9 @@ namespace PRIVARA.PhdSql.Tables.GraphProducts
             // -1 marks an id as unset, so a cleared key sorts before any key whose ProductId is 0
             // or more.
             ProductId = -1;
-            ProductType = GraphProdTypeEnum.UnknownGraphProductType;
+            ProductType = GraphProdTypeEnum.None;
             StreamId = -1;
-            StreamInterest = Stream_InterestEnum.general;
+            StreamInterest = Stream_InterestEnum.Int_Gross;
             StreamCategoryId = -1;
             PlotCum = false;
         }

@@ -83,15 +83,15 @@ namespace PRIVARA.PhdSql.Tables.GraphProducts
             // unchanged. Only the fields below are reset.
             CaseProjectionQualifierId = -1;
             ProductId = -1;
-            ProductTypeId = Product_TypesEnum.UNDEFINED;
+            ProductTypeId = Product_TypesEnum.None;
             ModelProjectionId = -1;
             ProjectionStartDate = new CorpLinkDateStruc();
             LockMajEUR = false;
             CumXProd = -1;
             // Unlike the other flags, ProjHasPrecedence defaults to true.
             ProjHasPrecedence = true;
-            HistoryBasis = History_BasisEnum.Undefined;
-            ProjectionBasis = ProjectionBasisEnum.Undefined;
+            HistoryBasis = History_BasisEnum.None;
+            ProjectionBasis = ProjectionBasisEnum.None;
             // On the first call, from the constructor, the list does not exist yet. After that the
             // same list is emptied rather than replaced, so anything holding a reference to
             // Segments sees it empty.

@@ -52,7 +52,7 @@ namespace PRIVARA.PhdSql.Tables.GraphProducts {
             CorpProductId = -1;
             CorpStreamId = -1;
             CorpStreamCategoryId = -1;
-            StreamInterest = Stream_InterestEnum.Undefine;
+            StreamInterest = Stream_InterestEnum.Int_Gross;
             PlotCum = false;
             CompletionId = -1;
             // Unlike the id fields above, this one starts at 0 rather than -1.
@@ -60,7 +60,7 @@ namespace PRIVARA.PhdSql.Tables.GraphProducts {
             NotInPhase = false;                         //20120915
             IsCashFormula = false;                      //20130618
             ProductOrder = -1;
-            TitlePosition = TitlePositionEnum.LeftAlign;
+            TitlePosition = TitlePositionEnum.Left;
             GraphEndLabel = false;
             GraphHistory = false;
             GraphForcast = false;
@@ -95,7 +95,7 @@ namespace PRIVARA.PhdSql.Tables.GraphProducts {
         public void Clear() {
             ProductId  = -1;
             Label = string.Empty;
-            TypeOf = Product_TypesEnum.Undefine;
+            TypeOf = Product_TypesEnum.None;
         }//end clear
         /// <summary>
         /// Orders by ProductId alone, so List.Sort places equal ids in no fixed order. A null

@@ -1,6 +1,4 @@
 using System;
-using PRIVARA.PhdSql.Tables.Enums;
-using Trcsql;
 
 namespace PRIVARA.PhdSql.Tables.GraphProducts {
     #region Constants
