@@ -17,6 +17,8 @@ namespace PRIVARA.PhdSql.Tables.Tbm {
       private static readonly CorpPurposeInvestmentClass instance = 
                               new CorpPurposeInvestmentClass();
 
+      private object lockObj;
+
       public static CorpPurposeInvestmentClass CorpPurposeInvestmentClassInstance {
           get { return instance; }
       }
@@ -203,7 +205,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm {
             phdAdo.AddInputParameter("inInvestmentCatId", struc.InvestmentCatId);
             // This must stay the last parameter, because UpsertTable passes Count - 1 as the
             // output index.
-            phdAdo.AddOutputParameter("outAutoId");
+            phdAdo.AddOutputParameter<int>("outAutoId");
       }
 
 

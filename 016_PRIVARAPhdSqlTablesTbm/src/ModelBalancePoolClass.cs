@@ -287,7 +287,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm {
          phdAdo.AddInputParameter("inModelCashTemplateId", struc.ModelCashTemplateId);
          // The output parameter must be added last, because UpsertTable reads it at index Count -
          // 1.
-         phdAdo.AddOutputParameter("outAutoId");
+         phdAdo.AddOutputParameter<int>("outAutoId");
       }
 
 

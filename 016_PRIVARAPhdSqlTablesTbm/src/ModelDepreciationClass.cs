@@ -7,7 +7,6 @@ using PRIVARA.EventManager;
 using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.PhdSql.Framework.Dal;
 namespace PRIVARA.PhdSql.Tables.Tbm {
-  public enum ModelDepreciationEvEnum { ModelDepreciationListAdded, ModelDepreciationListChanged, ModelDepreciationListDeleted } // Events prepared for by this class
 
   public class ModelDepreciationClass : phdSqlBaseTable<ModelDepreciationStruc> {
     //**********************************************************************
@@ -58,7 +57,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm {
       // getAll and getByFk clear the list first, so it holds only the rows from this read.
       Clear();
       try {
-       closeConn = OpenConn (readOnly: false);
+       closeConn = OpenConn (withTrans: false);
         ReadRows ();
       }
       catch (Exception ex) {
@@ -74,7 +73,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm {
       PrepRead (mdMethodsId);
       Clear();
       try {
-       closeConn = OpenConn (readOnly: false);
+       closeConn = OpenConn (withTrans: false);
         ReadRows ();
       }
       catch (Exception ex) {
@@ -102,7 +101,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm {
         // cleared first.
         PrepRead (inLabel);
         try {
-         closeConn = OpenConn (readOnly: false);
+         closeConn = OpenConn (withTrans: false);
           ReadRows ();
         }
         catch (Exception ex) {
@@ -139,7 +138,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm {
             where md.Label like 'New Model%'
             order by md.ModelDepreciationId; ";
       try {
-         closeConn = OpenConn(readOnly: true);
+         closeConn = OpenConn(withTrans: true);
         PhdAdoClass.ExecuteReader ();
         while (PhdAdoClass.Read ()) {
           existingNewList.Add (PhdAdoClass.GetString (0).Trim ());
@@ -199,7 +198,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm {
     }
 
     public int Add_CorpModelDepreciation() {
-      OpenConn (readOnly: false);
+      OpenConn (withTrans: false);
       PhdAdoClass.CmdText = "PhdMerge.Corp_UpsertModelDepreciation";
       PhdAdoClass.CmdType = CommandType.StoredProcedure;
       return PhdAdoClass.ExecuteNonQuery ();
@@ -215,7 +214,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm {
       // state with every other caller of the singleton.
       lock (lockObj) {
         try {
-          closeConn = OpenConn(readOnly: false);
+          closeConn = OpenConn(withTrans: false);
           PhdAdoClass.CmdType = CommandType.StoredProcedure;
           PhdAdoClass.CmdText = "Model.upsert_depreciation";
           // FillTables leaves deprTable empty when neither the model nor any segment has changed,
@@ -571,7 +570,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm {
           from PhdDefaults.Labels.DeprConvention ldc
           order by ldc.label";
       try {
-        closeConn = OpenConn(readOnly: false);
+        closeConn = OpenConn(withTrans: false);
         PhdAdoClass.ExecuteReader ();
         while (PhdAdoClass.Read ()) {
           LabelDeprConvention temp = new LabelDeprConvention (PhdAdoClass.GetInt32 (0), PhdAdoClass.GetString (1).Trim ());

@@ -10,7 +10,6 @@ using PRIVARA.PhdSql.Framework.Dal;
 using PRIVARA.PhdSql.Tables.Base;
 
 using System.Data;
-using PRIVARA.PhdSql.Tables.Base.Descriptions;
 using PRIVARA.Constants;
 
 #endregion

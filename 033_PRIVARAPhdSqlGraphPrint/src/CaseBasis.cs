@@ -14,8 +14,8 @@ namespace PRIVARA.PhdSql.GraphPrint
         public CaseBasis()
 		{
             productId = -1;
-            projectionBasis = Common.ProjectionBasisEnum.unknown;
-            historyBasis = Common.History_BasisEnum.unknown;
+            projectionBasis = Common.ProjectionBasisEnum.None;
+            historyBasis = Common.History_BasisEnum.None;
 		}
 
         /// <summary>
