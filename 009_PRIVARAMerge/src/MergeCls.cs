@@ -1263,7 +1263,7 @@ namespace PRIVARA.Merge
         {
             Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, (DispatcherOperationCallback)delegate
             {
-                DialogService.Instance.ShowMessage(message, heaader, false, null, null, PrivaraMessageBoxModes.OkOnly, null);
+                DialogService.Instance.ShowMessage(message, heaader, false, null, null, PrivaraMessageBoxModes.Information, null);
 
                 return null;
             }, null);

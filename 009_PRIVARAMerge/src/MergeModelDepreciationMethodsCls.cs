@@ -227,7 +227,7 @@ namespace PRIVARA.Merge
         {
             skipInsert = SkipInsertOptions.insertRecord;
             sourceStruc.ModelDepreciationMethodsId = -1;
-            sourceStruc.Status = PRIVARA.Common.RecordStatus.New;
+            sourceStruc.Status = PRIVARA.Common.RecordStatus.Insert;
         }
 
         public bool IsDatabaseUniqueConflict(ModelDepreciationMethodsStruc struc, out string tableFieldName, out string uniqueConflict)
@@ -273,8 +273,8 @@ namespace PRIVARA.Merge
         public void UpdateStruc(ref ModelDepreciationMethodsStruc x, string newStr)
         {
             x.Label = newStr;
-            if (x.Status != PRIVARA.Common.RecordStatus.New)
-                x.Status = PRIVARA.Common.RecordStatus.Modified;
+            if (x.Status != PRIVARA.Common.RecordStatus.Insert)
+                x.Status = PRIVARA.Common.RecordStatus.Change;
         }
     }
 

@@ -20,8 +20,8 @@ namespace PRIVARA.Merge
 		{
 			x.Label = newStr;
 			// A record still pending insert stays Add; marking it Update would lose the insert.
-			if (x.Status != Common.RecordStatus.Add)
-				x.Status = Common.RecordStatus.Update;
+			if (x.Status != Common.RecordStatus.Insert)
+				x.Status = Common.RecordStatus.Change;
 		}
 	}
 }

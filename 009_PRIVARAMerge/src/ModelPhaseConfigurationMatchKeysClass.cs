@@ -104,7 +104,7 @@ namespace PRIVARA.Merge
 		public void SetInsertFields(ref Corp.ModelPhaseConfigurationStruc struc, out SkipInsertOptions skipInsert)
 		{
 			skipInsert = SkipInsertOptions.insertRecord;
-			struc.Status = Common.RecordStatus.Add;
+			struc.Status = Common.RecordStatus.Insert;
 			// An Id of -1 with status Add marks a new record; the database assigns the real key.
 			struc.ModelPhaseConfigurationId = -1;
 			// A copied configuration is never made the default, which would otherwise compete with

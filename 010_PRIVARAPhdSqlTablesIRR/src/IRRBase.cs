@@ -222,7 +222,7 @@ namespace PRIVARA.PhdSql.Tables.IRR
                 case Incr_RecomEnum.Incremental:
                     connection.Cmd.CommandText = "links.read_IncrementalTree";
                     break;
-                case Incr_RecomEnum.Recompletions:
+                case Incr_RecomEnum.Recompletion:
                     connection.Cmd.CommandText = "links.read_RecompletionTree";
                     break;
                 case Incr_RecomEnum.RiskTree:
@@ -432,7 +432,7 @@ namespace PRIVARA.PhdSql.Tables.IRR
 
                     break;
 
-                case Incr_RecomEnum.Recompletions:
+                case Incr_RecomEnum.Recompletion:
                     // Recompletion scenario Id may also be assigned here if the scenario
                     // is linked to a parent.
                     int recompScenarioId = IsLinkedRecompScenario();
@@ -442,7 +442,7 @@ namespace PRIVARA.PhdSql.Tables.IRR
                         workingScenarioId = recompScenarioId;
 
                         // Get all the recompletion ids for exclusion from this list.
-                        getAllBaseIncRecIds(recompScenarioId, Incr_RecomEnum.Recompletions);
+                        getAllBaseIncRecIds(recompScenarioId, Incr_RecomEnum.Recompletion);
                     }
                     else
                     {
@@ -716,7 +716,7 @@ namespace PRIVARA.PhdSql.Tables.IRR
             {
                 // We are only working with Recompletion case names, this check should prevent any
                 // errors with incremental names using the case list.
-                if (Linktype == Incr_RecomEnum.Recompletions)
+                if (Linktype == Incr_RecomEnum.Recompletion)
                     formatChildName(workList[i]);
 
 
@@ -1560,7 +1560,7 @@ namespace PRIVARA.PhdSql.Tables.IRR
             connection.Cmd.Parameters[1].SqlDbType = SqlDbType.Structured;
 
             connection.Cmd.CommandType = CommandType.StoredProcedure;
-            if (Linktype == Incr_RecomEnum.Recompletions)
+            if (Linktype == Incr_RecomEnum.Recompletion)
             {
                 connection.Cmd.CommandText = "links.insertSingleCases";
             }

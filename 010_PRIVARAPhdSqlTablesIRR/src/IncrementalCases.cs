@@ -41,7 +41,7 @@ namespace PRIVARA.PhdSql.Tables.IRR
         /// Creates an IncrementalCases class with one new work list (phdBaseListCl) of type IncrementalStruct.
         /// </summary>
         public IncrementalCases():
-            base(Incr_RecomEnum.Incr)
+            base(Incr_RecomEnum.Incremental)
         {
         }
         /// <summary>
@@ -471,7 +471,7 @@ namespace PRIVARA.PhdSql.Tables.IRR
             row.SetField<SqlHierarchyId>(IRRTempTableConst.hIdPos, struc.hId);
             // The group type is always written as the incremental type here, not the instance link
             // type.
-            row.SetField<int>(IRRTempTableConst.GroupTypePos, (int)Incr_RecomEnum.Incr);
+            row.SetField<int>(IRRTempTableConst.GroupTypePos, (int)Incr_RecomEnum.Incremental);
             row.SetField<int>(IRRTempTableConst.ScenarioIdPos, cu.ScenarioId);
             row.SetField<int>(IRRTempTableConst.caseIdPos, struc.caseId);
             row.SetField<string>(IRRTempTableConst.ClassificationPos, struc.Classification);

@@ -48,7 +48,7 @@ namespace PRIVARA.PhdSql.Tables.IRR
     #endregion
     #region Constructor/Destructor and Setup functions
     public RecompletionCases()
-      : base(Incr_RecomEnum.Recompletions)
+      : base(Incr_RecomEnum.Recompletion)
     {
 
 
@@ -492,7 +492,7 @@ namespace PRIVARA.PhdSql.Tables.IRR
       var tableCol = tempUpdateTable.NewRow();
 
       tableCol.SetField<SqlHierarchyId>(IRRTempTableConst.hIdPos, struc.hId);
-      tableCol.SetField<int>(IRRTempTableConst.GroupTypePos, (int)Incr_RecomEnum.Recompletions);
+      tableCol.SetField<int>(IRRTempTableConst.GroupTypePos, (int)Incr_RecomEnum.Recompletion);
       tableCol.SetField<int>(IRRTempTableConst.ScenarioIdPos, cu.ScenarioId);
       tableCol.SetField<int>(IRRTempTableConst.caseIdPos, struc.caseId);
       tableCol.SetField<string>(IRRTempTableConst.ClassificationPos, struc.Classification);

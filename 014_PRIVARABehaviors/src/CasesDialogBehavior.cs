@@ -48,7 +48,7 @@ namespace PRIVARA.Behaviors
             // while the flag still suppresses re-entry.
             e.Cancel = true;
             _confirmationIsOpen = true;
-            PrivaraDialogResults dr = DialogService.Instance.ShowConfirmationDialog(UIResources.CaseSaveConfirmation, UIResources.DialogConfirmationTitle, PrivaraMessageBoxButtons.YesNoCancel, PrivaraMessageBoxModes.None);
+            PrivaraDialogResults dr = DialogService.Instance.ShowConfirmationDialog(UIResources.CaseSaveConfirmation, UIResources.DialogConfirmationTitle, PrivaraMessageBoxButtons.YesNoCancel, PrivaraMessageBoxModes.Question);
 
             switch (dr)
             {

@@ -156,7 +156,7 @@ namespace PRIVARA.Behaviors
                 AssociatedObject.GetBindingExpression(Selector.SelectedValueProperty)?.UpdateSource();
                 AssociatedObject.GetBindingExpression(Selector.SelectedItemProperty)?.UpdateSource();
             }
-            else if (DialogService.Instance.ShowConfirmationDialog(Message, DialogTitle, PrivaraMessageBoxButtons.YesNo, PrivaraMessageBoxModes.None) == PrivaraDialogResults.Yes)
+            else if (DialogService.Instance.ShowConfirmationDialog(Message, DialogTitle, PrivaraMessageBoxButtons.YesNo, PrivaraMessageBoxModes.Question) == PrivaraDialogResults.Yes)
             {
                 // Write back to the bound object with confirmation.
                 AssociatedObject.GetBindingExpression(Selector.SelectedValueProperty)?.UpdateSource();

@@ -26,7 +26,7 @@ namespace PRIVARA.Behaviors
 
             if (accessItem == null ||
                 !accessItem.CanChangeAccessType ||
-                accessItem.ProtectionLevel == ProtectionLevels.None)
+                accessItem.ProtectionLevel == ProtectionLevels.All)
             {
                 AssociatedObject.ToolTip = "Protection Level can't be changed.";
             }
@@ -55,24 +55,24 @@ namespace PRIVARA.Behaviors
             switch (accessItem.ProtectionLevel)
             {
                 case ProtectionLevels.Public:
-                    accessItem.ProtectionLevel = ProtectionLevels.PrivateInactive;
+                    accessItem.ProtectionLevel = ProtectionLevels.Private;
                     break;
 
-                case ProtectionLevels.PrivateInactive:
-                    accessItem.ProtectionLevel = ProtectionLevels.None;
+                case ProtectionLevels.Private:
+                    accessItem.ProtectionLevel = ProtectionLevels.All;
                     break;
 
                 // A clean item stays at None. A dirty one returns to PrivateInactive if that was
                 // its initial level, and to Public otherwise.
-                case ProtectionLevels.None:
+                case ProtectionLevels.All:
                     if (accessItem is IDirty pdirty && pdirty.Dirty == RecordStatus.Clean)
                     {
                         return;
                     }
 
-                    if (accessItem.InitialProtection == ProtectionLevels.PrivateInactive)
+                    if (accessItem.InitialProtection == ProtectionLevels.Private)
                     {
-                        accessItem.ProtectionLevel = ProtectionLevels.PrivateInactive;
+                        accessItem.ProtectionLevel = ProtectionLevels.Private;
                     }
                     else
                     {

@@ -35,24 +35,24 @@ namespace PRIVARA.Behaviors
             switch (accessItem.ProtectionLevel)
             {
                 case ProtectionLevels.Public:
-                    accessItem.ProtectionLevel = ProtectionLevels.PrivateInactive;
+                    accessItem.ProtectionLevel = ProtectionLevels.Private;
                     break;
 
-                case ProtectionLevels.PrivateInactive:
-                    accessItem.ProtectionLevel = ProtectionLevels.None;
+                case ProtectionLevels.Private:
+                    accessItem.ProtectionLevel = ProtectionLevels.All;
                     break;
 
                 // A clean item stays at None. A dirty one returns to its initial PrivateInactive,
                 // or to Public.
-                case ProtectionLevels.None:
+                case ProtectionLevels.All:
                     if (accessItem is IDirty pdirty && pdirty.Dirty == RecordStatus.Clean)
                     {
                         return;
                     }
 
-                    if (accessItem.InitialProtection == ProtectionLevels.PrivateInactive)
+                    if (accessItem.InitialProtection == ProtectionLevels.Private)
                     {
-                        accessItem.ProtectionLevel = ProtectionLevels.PrivateInactive;
+                        accessItem.ProtectionLevel = ProtectionLevels.Private;
                     }
                     else
                     {

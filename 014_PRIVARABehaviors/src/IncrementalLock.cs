@@ -13,7 +13,7 @@ namespace PRIVARA.Behaviors
         /// Elements default to NotIncremental unless they are tagged explicitly.
         /// </summary>
         public static readonly DependencyProperty LockTypeProperty =
-            DependencyProperty.RegisterAttached("LockType", typeof(StaticIncrementalPropertyEnum), typeof(IncrementalLock), new PropertyMetadata(StaticIncrementalPropertyEnum.NotIncremental));
+            DependencyProperty.RegisterAttached("LockType", typeof(StaticIncrementalPropertyEnum), typeof(IncrementalLock), new PropertyMetadata(StaticIncrementalPropertyEnum.None));
 
         public static StaticIncrementalPropertyEnum GetLockType(DependencyObject obj)
         {

@@ -329,7 +329,7 @@ namespace PRIVARA.Behaviors
                 // Monthly history moves the Date column to the front, so a list of Well Number,
                 // Date, Oil becomes Date, Well Number, Oil; the list returned by GetColumnDetails
                 // is reordered in place.
-                if (EditorType == ProductionEditorTypeEnum.MonthlyHistory) {
+                if (EditorType == ProductionEditorTypeEnum.Monthly) {
                     var dateColumnInfo = columns.FirstOrDefault(c => c.ColumnLabel == "Date");
                     if (dateColumnInfo != null) {
                         int index = columns.IndexOf(dateColumnInfo);
@@ -369,11 +369,11 @@ namespace PRIVARA.Behaviors
                     columnIndex++;
                     bool isHistoryType = false;                
                     Style editorStyle = new Style();
-                    bool allowEdit = ((GridEditStatusEnum)columnInfo.EditStatus).HasFlag(GridEditStatusEnum.AllowEdit);
+                    bool allowEdit = ((GridEditStatusEnum)columnInfo.EditStatus).HasFlag(GridEditStatusEnum.Edit);
                     bool readOnly = ((GridEditStatusEnum)columnInfo.EditStatus).HasFlag(GridEditStatusEnum.ReadOnly);
                     // A column is hidden when flagged hidden, when it is RecordStatus, or when it
                     // has no display label.
-                    bool hideOnly = ((GridEditStatusEnum)columnInfo.EditStatus).HasFlag(GridEditStatusEnum.HiddenColumn)
+                    bool hideOnly = ((GridEditStatusEnum)columnInfo.EditStatus).HasFlag(GridEditStatusEnum.Hidden)
                         || columnInfo.ColumnLabel == "RecordStatus" || string.IsNullOrEmpty(columnInfo.DisplayLabel);
 
                     Field field = new Field() {
@@ -424,12 +424,12 @@ namespace PRIVARA.Behaviors
                         // Monthly history and other editor types use different base numeric
                         // styles; if the base style resource is not found, no mask is set and the
                         // column falls back to the plain text editor style.
-                        var baseEditorStyle = EditorType == ProductionEditorTypeEnum.MonthlyHistory ? GetMonthlyNumericEditorStyle(editorStyle.TargetType) : GetNumericEditorStyle(editorStyle.TargetType);
+                        var baseEditorStyle = EditorType == ProductionEditorTypeEnum.Monthly ? GetMonthlyNumericEditorStyle(editorStyle.TargetType) : GetNumericEditorStyle(editorStyle.TargetType);
                         if (baseEditorStyle != null) {
                             editorStyle.BasedOn = baseEditorStyle;
                             editorStyle.Setters.Add(new Setter(XamNumericEditor.MaskProperty, mask));
 
-                            if (EditorType == ProductionEditorTypeEnum.MonthlyHistory) {
+                            if (EditorType == ProductionEditorTypeEnum.Monthly) {
                                 if (columnInfo.DisplayLabel == "Days On") {
                                     editorStyle.Setters.Add(new EventSetter(ValueEditor.ValueChangedEvent, new RoutedPropertyChangedEventHandler<object>(GridEditorDataHelper.OnDaysOnValueChanged)));
                                     DataGridClipboardHelper.AddCustomCellTypeConverter(DataGrid, columnInfo.DisplayLabel, GridEditorDataHelper.CopyCellDataForClipboard, GridEditorDataHelper.ValidateDaysOnColumnPaste);
@@ -467,7 +467,7 @@ namespace PRIVARA.Behaviors
                                 editorStyle.Setters.Add(new Setter(XamMaskedEditor.MaskProperty, mask));
 
                                 double cellWidth = 88;
-                                if (EditorType == ProductionEditorTypeEnum.MonthlyHistory) {
+                                if (EditorType == ProductionEditorTypeEnum.Monthly) {
                                     // Monthly history shows only month and year, so the fixed date
                                     // cell is narrower, 76 instead of 88.
                                     cellWidth = 76;

@@ -477,7 +477,7 @@ namespace PRIVARA.PhdSql.CaseList
 
             switch (typeOf)
                 {
-                case CaseListSpecial.Classification:
+                case CaseListSpecial.PrmsTypes:
                     tempList = selections.Classification;
                     break;
 
@@ -493,11 +493,11 @@ namespace PRIVARA.PhdSql.CaseList
                     tempList = selections.WellType;
                     break;
 
-                case CaseListSpecial.ExcludedVolumes:
+                case CaseListSpecial.ExcludeVols:
                     tempList = selections.ExcludedVolumesList;
                     break;
 
-                case CaseListSpecial.PhaseConfiguration:
+                case CaseListSpecial.PhaseConfig:
                     tempList = selections.PhaseConfigurationList;
                     break;
 
@@ -505,11 +505,11 @@ namespace PRIVARA.PhdSql.CaseList
                     tempList = selections.CaseType;
                     break;
 
-                case CaseListSpecial.CommercialStatusType:
+                case CaseListSpecial.CommercialStatus:
                     tempList = selections.CommercialStatusType;
                     break;
 
-                case CaseListSpecial.ConventionsType:
+                case CaseListSpecial.Convention:
                     tempList = selections.ConventionsType;
                     break;
 
@@ -563,8 +563,8 @@ namespace PRIVARA.PhdSql.CaseList
                 switch (flds.FilterOperator)
                     {
                     // Relative-day operators store this fixed placeholder date as their value.
-                    case CompareOperatorEnum.DaysBefore:
-                    case CompareOperatorEnum.DaysFrom:
+                    case CompareOperatorEnum.dateIsEmpty:
+                    case CompareOperatorEnum.dateIsNotEmpty:
                         ado.AddInputParameter<string>("inFilterValue", "1799-12-31");
                         break;
                     default:
@@ -1175,7 +1175,7 @@ namespace PRIVARA.PhdSql.CaseList
 
             switch (typeOf)
                 {
-                case CaseListSpecial.Classification:
+                case CaseListSpecial.PrmsTypes:
                     tempList = selections.Classification;
                     break;
 
@@ -1190,25 +1190,25 @@ namespace PRIVARA.PhdSql.CaseList
                 case CaseListSpecial.WellType:
                     break;
 
-                case CaseListSpecial.ExcludedVolumes:
+                case CaseListSpecial.ExcludeVols:
                     tempList = selections.ExcludedVolumesList;
                     break;
 
-                case CaseListSpecial.PhaseConfiguration:
+                case CaseListSpecial.PhaseConfig:
                     tempList = selections.PhaseConfigurationList;
                     break;
 
-                case CaseListSpecial.LinkOwner:
+                case CaseListSpecial.ResortCaseList:
                     break;
 
-                case CaseListSpecial.WellOwner:
+                case CaseListSpecial.Currency:
                     break;
 
-                case CaseListSpecial.CommercialStatusType:
+                case CaseListSpecial.CommercialStatus:
                     tempList = selections.CommercialStatusType;
                     break;
 
-                case CaseListSpecial.ConventionsType:
+                case CaseListSpecial.Convention:
                     tempList = selections.ConventionsType;
                     break;
 
@@ -1250,12 +1250,12 @@ namespace PRIVARA.PhdSql.CaseList
 
             switch (tempStruc.SpecialCase)
             {
-                case CaseListSpecial.WellCategory:
+                case CaseListSpecial.AllTypes:
                     tempStruc.FilterValue = marsReaderFields.GetString(4).Trim();
                     tempStruc.SpecialValue = GetSpecialId(tempStruc.SpecialCase, tempStruc.FilterValue);
                     break;
 
-                case CaseListSpecial.Classification:
+                case CaseListSpecial.PrmsTypes:
                     tempStruc.FilterValue = marsReaderFields.GetString(4).Trim();
                     tempStruc.SpecialValue = GetSpecialId(tempStruc.SpecialCase, tempStruc.FilterValue);
                     break;
@@ -1275,27 +1275,27 @@ namespace PRIVARA.PhdSql.CaseList
                     tempStruc.SpecialValue = GetSpecialId(tempStruc.SpecialCase, tempStruc.FilterValue);
                     break;
 
-                case CaseListSpecial.ConventionsType:
+                case CaseListSpecial.Convention:
                     tempStruc.FilterValue = marsReaderFields.GetString(4).Trim();
                     tempStruc.SpecialValue = GetSpecialId(tempStruc.SpecialCase, tempStruc.FilterValue);
                     break;
 
-                case CaseListSpecial.WellOwner:
+                case CaseListSpecial.Currency:
                     tempStruc.FilterValue = marsReaderFields.GetString(4).Trim();
                     tempStruc.SpecialValue = GetSpecialId(tempStruc.SpecialCase, tempStruc.FilterValue);
                     break;
 
-                case CaseListSpecial.LinkOwner:
+                case CaseListSpecial.ResortCaseList:
                     tempStruc.FilterValue = marsReaderFields.GetString(4).Trim();
                     tempStruc.SpecialValue = GetSpecialId(tempStruc.SpecialCase, tempStruc.FilterValue);
                     break;
 
-                case CaseListSpecial.ExcludedVolumes:
+                case CaseListSpecial.ExcludeVols:
                     tempStruc.FilterValue = marsReaderFields.GetString(4).Trim();
                     tempStruc.SpecialValue = GetSpecialId(tempStruc.SpecialCase, tempStruc.FilterValue);
                     break;
 
-                case CaseListSpecial.PhaseConfiguration:
+                case CaseListSpecial.PhaseConfig:
                     tempStruc.FilterValue = marsReaderFields.GetString(4).Trim();
                     tempStruc.SpecialValue = GetSpecialId(tempStruc.SpecialCase, tempStruc.FilterValue);
                     break;
@@ -1305,27 +1305,14 @@ namespace PRIVARA.PhdSql.CaseList
                     tempStruc.SpecialValue = GetSpecialId(tempStruc.SpecialCase, tempStruc.FilterValue);
                     break;
 
-                case CaseListSpecial.CommercialStatusType:
+                case CaseListSpecial.CommercialStatus:
                     tempStruc.FilterValue = marsReaderFields.GetString(4).Trim();
                     tempStruc.SpecialValue = GetSpecialId(tempStruc.SpecialCase, tempStruc.FilterValue);
                     break;
                 
                 // Dates are shown in the current culture's short format. The shown text is saved
                 // in origFilterValue, so an unchanged date is saved back from origYMD.
-                case CaseListSpecial.ConvertedDateValue:
-
-                    if (tempStruc.ColumnType == "System.DateTime")
-                        {
-                        tempDate = Convert.ToDateTime(marsReaderFields.GetString(4).Trim());
-                        tempStruc.FilterValue = tempDate.ToShortDateString();
-                        tempStruc.origFilterValue = tempStruc.FilterValue;
-                        }
-                    else
-                        tempStruc.FilterValue = marsReaderFields.GetString(4).Trim();
-
-                    break;
-
-                case CaseListSpecial.NoneExists:
+                case CaseListSpecial.None:
 
                     if (tempStruc.ColumnType == "System.DateTime")
                         {

@@ -344,7 +344,7 @@ namespace PRIVARA.PhdSql.CaseList
 
                 // Every aggregates join collapses to a single join on the current user's scenario,
                 // added once no matter how many entries refer to it.
-                if (tmpStruc.TablesIdLeft == (int)TableIdEnum.aggregates) //30
+                if (tmpStruc.TablesIdLeft == (int)economicTabelId.EconomicTableId) //30
                 {
                     if (!AggregateTableDone)
                     {

@@ -840,7 +840,7 @@ namespace PRIVARA.PhdSql.CaseList
             // The incremental attribute is stored as ss.IsIncremental rather than in the
             // attributes column, so this filter is written as a literal comparison with 1 and
             // takes no parameter.
-            if (flds.SpecialCase == CaseListSpecial.caseAttributes &&
+            if (flds.SpecialCase == CaseListSpecial.CaseType &&
                 flds.SpecialValue == incrementalId)
             {
                 sb.Append("ss.IsIncremental");
@@ -857,16 +857,16 @@ namespace PRIVARA.PhdSql.CaseList
                 // the text the user typed in FilterValue.
                 switch (flds.SpecialCase)
                 {
-                    case CaseListSpecial.caseAttributes:
-                    case CaseListSpecial.EconomicsFlag:
-                    case CaseListSpecial.majorPhase:
-                    case CaseListSpecial.priceGroup:
-                    case CaseListSpecial.reserveTypes:
-                    case CaseListSpecial.revenueGroup:
-                    case CaseListSpecial.Save_Info:
-                    case CaseListSpecial.segmentTypes:
-                    case CaseListSpecial.themeWorking:
-                    case CaseListSpecial.themeWorkingEcon:
+                    case CaseListSpecial.CaseType:
+                    case CaseListSpecial.CommercialStatus:
+                    case CaseListSpecial.PhaseConfig:
+                    case CaseListSpecial.Currency:
+                    case CaseListSpecial.RsvClassCategory:
+                    case CaseListSpecial.Convention:
+                    case CaseListSpecial.AllTypes:
+                    case CaseListSpecial.WellType:
+                    case CaseListSpecial.RsvClass:
+                    case CaseListSpecial.RsvCategory:
                         {
                             sortParamsList.Add(new SortParams(paramLabel,
                                 flds.SpecialValue, DbType.Int32));
@@ -885,16 +885,16 @@ namespace PRIVARA.PhdSql.CaseList
 
                 switch (flds.SpecialCase)
                 {
-                    case CaseListSpecial.caseAttributes:
-                    case CaseListSpecial.EconomicsFlag:
-                    case CaseListSpecial.majorPhase:
-                    case CaseListSpecial.priceGroup:
-                    case CaseListSpecial.reserveTypes:
-                    case CaseListSpecial.revenueGroup:
-                    case CaseListSpecial.Save_Info:
-                    case CaseListSpecial.segmentTypes:
-                    case CaseListSpecial.themeWorking:
-                    case CaseListSpecial.themeWorkingEcon:
+                    case CaseListSpecial.CaseType:
+                    case CaseListSpecial.CommercialStatus:
+                    case CaseListSpecial.PhaseConfig:
+                    case CaseListSpecial.Currency:
+                    case CaseListSpecial.RsvClassCategory:
+                    case CaseListSpecial.Convention:
+                    case CaseListSpecial.AllTypes:
+                    case CaseListSpecial.WellType:
+                    case CaseListSpecial.RsvClass:
+                    case CaseListSpecial.RsvCategory:
                         {
                             sb.Append(CaseListDictionary.getOperator(flds.FilterOperator) + flds.SpecialValue.ToString());
                             break;
@@ -1341,7 +1341,7 @@ namespace PRIVARA.PhdSql.CaseList
                 selectStr.Append(CaseNameDisplay());
             else
             {
-                if (sort.sortFields[index].SpecialCase == CaseListSpecial.pqNumber)
+                if (sort.sortFields[index].SpecialCase == CaseListSpecial.AllTypes)
                 {
                     selectStr.Append(sort.sortFields[index].ActualSelectColumn + " [" +
                         sort.sortFields[index].ColumnLabel + "]");
@@ -1422,7 +1422,7 @@ namespace PRIVARA.PhdSql.CaseList
                 case PhdSortDirEnum.Desc:
                     if (orderStr.Length > 0)
                         orderStr.Append(", ");
-                    if (sort.sortFields[index].SpecialCase == CaseListSpecial.pqNumber)
+                    if (sort.sortFields[index].SpecialCase == CaseListSpecial.AllTypes)
                     {
                         // For pqNumber the sort column text is a list of columns, so "desc" is put
                         // after the Number part instead of at the end.
@@ -1459,7 +1459,7 @@ namespace PRIVARA.PhdSql.CaseList
                 {
                     if (sort.sortFields[ot].SortDir == PhdSortDirEnum.Desc)
                     {
-                        if (sort.sortFields[ot].SpecialCase == CaseListSpecial.pqNumber)
+                        if (sort.sortFields[ot].SpecialCase == CaseListSpecial.AllTypes)
                         {
                             string wdk = sort.sortFields[ot].ActualSortColumn.Replace("Number", "Number desc ");
                             rankStr[i].Append(rankStr[i - 1].ToString() + ", " +
@@ -1482,7 +1482,7 @@ namespace PRIVARA.PhdSql.CaseList
                 {
                     if (sort.sortFields[ot].SortDir == PhdSortDirEnum.Desc)
                     {
-                        if (sort.sortFields[ot].SpecialCase == CaseListSpecial.pqNumber)
+                        if (sort.sortFields[ot].SpecialCase == CaseListSpecial.AllTypes)
                         {
                             rankStr[i].Append(sort.sortFields[ot].SortTableAlias + "." +
                                 sort.sortFields[ot].ActualSortColumn.Replace("Number", "Number desc"));
@@ -1549,7 +1549,7 @@ namespace PRIVARA.PhdSql.CaseList
             for (int i = 0; i < (groupCount - 1); i++)
             {
                 if (i > 0) countQuery.Append(", ");
-                if (sort.sortFields[seqId].SpecialCase == CaseListSpecial.pqNumber)
+                if (sort.sortFields[seqId].SpecialCase == CaseListSpecial.AllTypes)
                 {
                     // The pqNumber special case counts a fixed column and strips "desc" without
                     // surrounding spaces, because its sort column text is rewritten by
@@ -1571,45 +1571,41 @@ namespace PRIVARA.PhdSql.CaseList
             for (int i = 0; i < (groupCount - 1); seqId++, i++)
             {
                 countQuery.Append(", ");
-                if (sort.sortFields[seqId].SpecialCase == CaseListSpecial.pqNumber)
-                {
-                    countQuery.Append(sort.sortFields[seqId].ActualSelectColumn +
-                        " [Label" + i.ToString() + "]");
-                }
-                else
-                {
-                    if (sort.sortFields[seqId].IdCodeId > 0)
-                    {
-                        switch (sort.sortFields[seqId].ActualColumnType)
-                        {
-                            case "System.String":
-                                countQuery.Append(" isnull(" + sort.sortFields[seqId].SelectTableAlias + "." +
-                                    sort.sortFields[seqId].ActualSelectColumn + ",'Unknown " +
-                                    sort.sortFields[seqId].ColumnLabel.Trim() +
-                                    "') [Label" + i.ToString() + "]");
-                                break;
-                            case "System.DateTime":
-                                countQuery.Append(" isnull(cast(" + sort.sortFields[seqId].SelectTableAlias + "." +
-                                    sort.sortFields[seqId].ActualSelectColumn + " as varchar(20))" + ",'Unknown " +
-                                    sort.sortFields[seqId].ColumnLabel.Trim() +
-                                    "') [Label" + i.ToString() + "]");
-                                break;
-                            case "System.Double":
-                                countQuery.Append(" isnull(cast(" + sort.sortFields[seqId].SelectTableAlias + "." +
-                                    sort.sortFields[seqId].ActualSelectColumn + " as varchar(20)),'Unknown " +
-                                    sort.sortFields[seqId].ColumnLabel.Trim() +
-                                    "') [Label" + i.ToString() + "]");
-                                break;
-                        }
-                    }
-                    else
-                    {
-                        string txt = formatUnknown.formatForUnknown(sort.sortFields[seqId].SelectTableAlias,
-                            sort.sortFields[seqId].ActualSelectColumn, sort.sortFields[seqId].ActualColumnType, "");
-                        countQuery.Append(txt + "[Label" + i.ToString() + "]");
-                    }
-                }
+                string label = LabelColumn(seqId);
+                if (label != null)
+                    countQuery.Append(label + "[Label" + i.ToString() + "]");
             }
+        }
+
+        /// <summary>
+        /// The label expression of a group field, as the count query selects it (null for an id
+        /// code field of any other type).
+        /// </summary>
+        internal string LabelColumn(int seqId)
+        {
+            if (sort.sortFields[seqId].SpecialCase == CaseListSpecial.AllTypes)
+                return sort.sortFields[seqId].ActualSelectColumn + " ";
+            if (sort.sortFields[seqId].IdCodeId > 0)
+            {
+                switch (sort.sortFields[seqId].ActualColumnType)
+                {
+                    case "System.String":
+                        return " isnull(" + sort.sortFields[seqId].SelectTableAlias + "." +
+                            sort.sortFields[seqId].ActualSelectColumn + ",'Unknown " +
+                            sort.sortFields[seqId].ColumnLabel.Trim() + "') ";
+                    case "System.DateTime":
+                        return " isnull(cast(" + sort.sortFields[seqId].SelectTableAlias + "." +
+                            sort.sortFields[seqId].ActualSelectColumn + " as varchar(20))" + ",'Unknown " +
+                            sort.sortFields[seqId].ColumnLabel.Trim() + "') ";
+                    case "System.Double":
+                        return " isnull(cast(" + sort.sortFields[seqId].SelectTableAlias + "." +
+                            sort.sortFields[seqId].ActualSelectColumn + " as varchar(20)),'Unknown " +
+                            sort.sortFields[seqId].ColumnLabel.Trim() + "') ";
+                }
+                return null;
+            }
+            return formatUnknown.formatForUnknown(sort.sortFields[seqId].SelectTableAlias,
+                sort.sortFields[seqId].ActualSelectColumn, sort.sortFields[seqId].ActualColumnType, "");
         }
 
         /// <summary>

@@ -406,7 +406,7 @@ namespace PRIVARA.PhdSql.CaseList
         private void UpdateSortOrder(SortOrderStruc so)
         {
             Boolean lOpened = false;
-            if (so.ProtectionLevel == ProtectionLevels.None)
+            if (so.ProtectionLevel == ProtectionLevels.All)
             {
                 return;
             }
@@ -414,7 +414,7 @@ namespace PRIVARA.PhdSql.CaseList
             if (so.C_ListSortOrderId > 0)
             {
                 if (so.UserId != CurrentUserClass.Instance.CurrentUserId &&
-                    so.ProtectionLevel != ProtectionLevels.Community)
+                    so.ProtectionLevel != ProtectionLevels.All)
                     {
                         return;
                     }
@@ -546,7 +546,7 @@ namespace PRIVARA.PhdSql.CaseList
             ado.AddInputParameter<bool>("inHeadersOn"       , struc.HeadersOn);
 
             // Community layouts are stored with UserId 0, which readers treat as shared.
-            if (struc.ProtectionLevel == ProtectionLevels.Community)
+            if (struc.ProtectionLevel == ProtectionLevels.All)
             {
                 ado.AddInputParameter<Int32>("inUserId", 0);
             }
@@ -950,8 +950,8 @@ namespace PRIVARA.PhdSql.CaseList
             pStruc.DoNotDelete = ado.GetBoolean(11);
             pStruc.SpecialCase = (CaseListSpecial) ado.GetByte(20);
             // Comment-type special fields require the list to be sorted again after loading.
-            if (pStruc.SpecialCase == CaseListSpecial.SettingsComment 
-                    || pStruc.SpecialCase == CaseListSpecial.GuardianComment)
+            if (pStruc.SpecialCase == CaseListSpecial.ResortCaseList 
+                    || pStruc.SpecialCase == CaseListSpecial.ResortCaseList)
             {
                 sortStruc.resortRequired = true;
             }
@@ -989,8 +989,8 @@ namespace PRIVARA.PhdSql.CaseList
             pStruc.GroupField = marsReader.GetBoolean(10);
             pStruc.DoNotDelete = marsReader.GetBoolean(11);
             pStruc.SpecialCase = (CaseListSpecial) marsReader.GetByte(20);
-            if (pStruc.SpecialCase == CaseListSpecial.SettingsComment
-                   || pStruc.SpecialCase == CaseListSpecial.GuardianComment)
+            if (pStruc.SpecialCase == CaseListSpecial.ResortCaseList
+                   || pStruc.SpecialCase == CaseListSpecial.ResortCaseList)
             {
                 sortStruc.resortRequired = true;
             }

@@ -11,6 +11,7 @@ using System.Threading;
 using PRIVARA.Common;
 using PRIVARA.PhdSql.Framework.Dal;
 using PRIVARA.PhdSql.ManageDatabase;
+using PRIVARA.PhdSql.Tables;
 using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.PhdSql.Tables.Corp;
 
@@ -211,7 +212,7 @@ namespace PRIVARA.PhdSql.CaseList
         /// filter and scenario stay as they are.
         /// </summary>
         public int WriteReportIds(BatchReportStruc brs, int reportNamesId, string rptDest, int conventionId, int currencyId, string currencyPrefix,
-                                  out CaseListCl cl, ReportCaseSums rcs = ReportCaseSums.CasesAndSums, string theme = "PRIVARA.Default",
+                                  out CaseListCl cl, ReportCaseSums rcs = ReportCaseSums.CasesAndSummaries, string theme = "PRIVARA.Default",
                                   string rptName = "", int currentCaseId = 0)
         {
             int ret = -1;
@@ -379,7 +380,7 @@ namespace PRIVARA.PhdSql.CaseList
                     // destinations. Other destinations return without clearing the multi-scenario
                     // state.
                     rpt.reportId = rptCl.multiScenRptIdList[multiScenRptIdList.Count - 1];
-                    if (rpt.reportDestination != ReportDetinations.Screen && rpt.reportDestination != ReportDetinations.DataOnly)
+                    if (rpt.reportDestination != ReportDetinations.Preview && rpt.reportDestination != ReportDetinations.Data_Only)
                         return;
 
                     if (rns.EcoOutput)
@@ -396,7 +397,7 @@ namespace PRIVARA.PhdSql.CaseList
                     return;
 
                 case "Dev Express":
-                    if (reportDestination == ReportDetinations.DataOnly)
+                    if (reportDestination == ReportDetinations.Data_Only)
                         return;
                     break;
             }//  end switch
@@ -540,7 +541,7 @@ namespace PRIVARA.PhdSql.CaseList
         }//  end DeleteAllSummaries
 
         public int WriteSelectedReportIds(List<int> caseIds, int reportNamesId, string rptDest, int conventionId, int currencyId, string currencyPrefix,
-                                          bool currentCase = false, ReportCaseSums rcs = ReportCaseSums.CasesAndSums, string rptName = "", bool withCaseList = true)
+                                          bool currentCase = false, ReportCaseSums rcs = ReportCaseSums.CasesAndSummaries, string rptName = "", bool withCaseList = true)
         {
             selectedReport = true;
             currentScenarioId = currentUser.ScenarioId;
@@ -553,7 +554,7 @@ namespace PRIVARA.PhdSql.CaseList
         }//  end WriteSelectedReportIds
 
         public List<int> WriteSelectedReportIds(List<int> caseIds, List<ScenarioRpt> scenarios, int reportNamesId, string rptDest, int conventionId,
-                                                int currencyId, string currencyPrefix, bool currentCase = false, ReportCaseSums rcs = ReportCaseSums.CasesAndSums,
+                                                int currencyId, string currencyPrefix, bool currentCase = false, ReportCaseSums rcs = ReportCaseSums.CasesAndSummaries,
                                                 string rptName = "", bool withCaseList = true, ScenarioGroupOption scenGrpOption = ScenarioGroupOption.Separate)
         {
             if (multiScenCaseIds == null)
@@ -580,7 +581,7 @@ namespace PRIVARA.PhdSql.CaseList
         /// -1.
         /// </summary>
         internal List<int> WriteSelectedReportIdsMultiple(List<int> caseIds, List<ScenarioRpt> scenarios, int reportNamesId, string rptDest, int conventionId,
-                                                          int currencyId, string currencyPrefix, bool currentCase = false, ReportCaseSums rcs = ReportCaseSums.CasesAndSums,
+                                                          int currencyId, string currencyPrefix, bool currentCase = false, ReportCaseSums rcs = ReportCaseSums.CasesAndSummaries,
                                                           string rptName = "", bool withCaseList = true, ScenarioGroupOption scenGrpOption = ScenarioGroupOption.Separate)
         {
             ScenarioRpt scenRpt = default(ScenarioRpt);
@@ -657,7 +658,7 @@ namespace PRIVARA.PhdSql.CaseList
         }//  end WriteSelectedReportIdsMultiple
 
         public int WriteReportIds(int reportNamesId, string rptDest, int conventionId, int currencyId, string currencyPrefix,
-                                  ReportCaseSums rcs = ReportCaseSums.CasesAndSums, string rptName = "", bool withCaseList = true)
+                                  ReportCaseSums rcs = ReportCaseSums.CasesAndSummaries, string rptName = "", bool withCaseList = true)
         {
             selectedReport = false;
             singleCase = false;
@@ -678,7 +679,7 @@ namespace PRIVARA.PhdSql.CaseList
         }//  end WriteReportIds
 
         public List<int> WriteReportIds(int reportNamesId, List<ScenarioRpt> scenarios, string rptDest, int conventionId, int currencyId,
-                                        string currencyPrefix, ReportCaseSums rcs = ReportCaseSums.CasesAndSums, string rptName = "",
+                                        string currencyPrefix, ReportCaseSums rcs = ReportCaseSums.CasesAndSummaries, string rptName = "",
                                         bool withCaseList = true, ScenarioGroupOption scenGrpOption = ScenarioGroupOption.Separate)
         {
             selectedReport = false;
@@ -703,7 +704,7 @@ namespace PRIVARA.PhdSql.CaseList
         /// list.
         /// </summary>
         internal List<int> WriteReportIdsMultiple(int reportNamesId, List<ScenarioRpt> scenarios, string rptDest, int conventionId, int currencyId,
-                                                  string currencyPrefix, List<CaseIdIndexCl> rows, ReportCaseSums rcs = ReportCaseSums.CasesAndSums,
+                                                  string currencyPrefix, List<CaseIdIndexCl> rows, ReportCaseSums rcs = ReportCaseSums.CasesAndSummaries,
                                                   string rptName = "", bool withCaseList = true, ScenarioGroupOption scenGrpOption = ScenarioGroupOption.Separate)
         {
             ReportDetinations dest;
@@ -913,7 +914,7 @@ namespace PRIVARA.PhdSql.CaseList
         /// </summary>
         internal int WriteSelectedReport(List<int> caseIds, int scenarioId, int rptNamesId, ReportDetinations rptDestination, int conventionId,
                                          int currencyId, string currencyPrefix, bool isMultiScen, bool currentCase = false,
-                                         ReportCaseSums rcs = ReportCaseSums.CasesAndSums, string rptName = "")
+                                         ReportCaseSums rcs = ReportCaseSums.CasesAndSummaries, string rptName = "")
         {
             int reportId;
 
@@ -989,7 +990,7 @@ namespace PRIVARA.PhdSql.CaseList
         }//  end removeAllSums
 
         internal int WriteReport(int rptNamesId, ReportDetinations rptDestination, int conventionId, int currencyId, string currencyPrefix,
-                                 bool isMultiScen, ReportCaseSums rcs = ReportCaseSums.CasesAndSums, string theme = "PRIVARA.Default", string rptName = "")
+                                 bool isMultiScen, ReportCaseSums rcs = ReportCaseSums.CasesAndSummaries, string theme = "PRIVARA.Default", string rptName = "")
         {
             bool oneCase = true;
 
@@ -1026,7 +1027,7 @@ namespace PRIVARA.PhdSql.CaseList
         }//  end WriteReport
 
         internal int WriteReportMulti(int rptNamesId, ReportDetinations rptDestination, int conventionId, int currencyId, string currencyPrefix,
-                                      int scenarioId, ReportCaseSums rcs = ReportCaseSums.CasesAndSums, string theme = "PRIVARA.Default", string rptName = "")
+                                      int scenarioId, ReportCaseSums rcs = ReportCaseSums.CasesAndSummaries, string theme = "PRIVARA.Default", string rptName = "")
         {
             bool oneCase = true;
 
@@ -1458,7 +1459,7 @@ namespace PRIVARA.PhdSql.CaseList
 
                 // sql_depend is started only when Service Broker cannot be used; the running copy
                 // is always stopped first.
-                if (perms.IsBrokerEnabled() == ServiceBrokerEnum.Enabled && perms.CheckServiceBroker() != ServiceBrokerEnum.Failed)
+                if (perms.IsBrokerEnabled() == ServiceBrokerEnum.IsEnabled && perms.CheckServiceBroker() != ServiceBrokerEnum.AttemptFailed)
                     startDepend = 0;
             }//  end if
 
@@ -1510,7 +1511,7 @@ namespace PRIVARA.PhdSql.CaseList
 
             // Data only reports are stored with report type 1; other destinations keep the
             // default.
-            if (reportDestination == ReportDetinations.DataOnly)
+            if (reportDestination == ReportDetinations.Data_Only)
                 rcs.ReportType = 1;
 
             rcs.ReportControlId = rcc.AddReport(rcs);
@@ -1912,7 +1913,7 @@ namespace PRIVARA.PhdSql.CaseList
 
             // A grand total is added when the first sort field groups or only sums are wanted. It
             // goes to the bottom only when placement says Bottom and there are sums or subtotals.
-            if (sortOrder.sortFields[0].GroupField || reportCaseSums == ReportCaseSums.SumsOnly)
+            if (sortOrder.sortFields[0].GroupField || reportCaseSums == ReportCaseSums.SummariesOnly)
             {
                 ret = AddGrandTotal.addToTop;
                 if (TotalBlind.Rows[0].Field<bool>(4) || sortOrder.sortFields[0].SubTotalFields.Count > 0)
@@ -2337,7 +2338,7 @@ namespace PRIVARA.PhdSql.CaseList
             switch (rptDest)
             {
                 case "Data Only":
-                    ret = ReportDetinations.DataOnly;
+                    ret = ReportDetinations.Data_Only;
                     break;
                 case "Excel Xlsx":
                     ret = ReportDetinations.ExcelXlsx;
@@ -2346,13 +2347,13 @@ namespace PRIVARA.PhdSql.CaseList
                     ret = ReportDetinations.ExcelXls;
                     break;
                 case "PDF":
-                    ret = ReportDetinations.Pdf;
+                    ret = ReportDetinations.PDF;
                     break;
                 case "Printer":
                     ret = ReportDetinations.Printer;
                     break;
                 default:
-                    ret = ReportDetinations.Screen;
+                    ret = ReportDetinations.Preview;
                     break;
             }//  end switch
 
@@ -2830,8 +2831,8 @@ namespace PRIVARA.PhdSql.CaseList
         private void updateCaseNames()
         {
             Trace.WriteLine("Begin Call Read Incr names Case List " + Thread.CurrentThread.ManagedThreadId);
-            PRIVARA.PhdSql.Tables.Base.caseincrNames.readIncrNames(CurrentUserClass.Instance.ScenarioId);
-            PRIVARA.PhdSql.Tables.Base.caseincrNames.updateCaseListIncrLabel(this.CaseListTable);
+            IncrCaseNames.readIncrNames(CurrentUserClass.Instance.ScenarioId);
+            IncrCaseNames.updateCaseNames(this.CaseListTable, this.CaseIdList);
             Trace.WriteLine("End Call Read Incr names Case List " + Thread.CurrentThread.ManagedThreadId);
         }//  end updateCaseNames
 
@@ -2840,8 +2841,8 @@ namespace PRIVARA.PhdSql.CaseList
             if (this.CLCurrentCaseTable.Select("IsIncremental = 1").Length == 0)
                 return;
 
-            PRIVARA.PhdSql.Tables.Base.caseincrNames.readIncrNames(CurrentUserClass.Instance.ScenarioId);
-            PRIVARA.PhdSql.Tables.Base.caseincrNames.updateCaseListIncrLabel(this.CLCurrentCaseTable);
+            IncrCaseNames.readIncrNames(CurrentUserClass.Instance.ScenarioId);
+            IncrCaseNames.updateCaseNames(this.CLCurrentCaseTable, "CaseCaseId");
         }
 
         private void checkForGrandTotal()
@@ -4535,8 +4536,8 @@ namespace PRIVARA.PhdSql.CaseList
             for (int i = 0; i < sortOrder.sortFields.Count; i++)
             {
                 CaseListSpecial cls = sortOrder.sortFields[i].SpecialCase;
-                if (cls == CaseListSpecial.Classification ||
-                     cls == CaseListSpecial.Category || cls == CaseListSpecial.Subcategory)
+                if (cls == CaseListSpecial.PrmsTypes ||
+                     cls == CaseListSpecial.RsvCategory || cls == CaseListSpecial.RsvClass)
                 {
                     hasSpecialNode = true;
                     continue;
@@ -4577,8 +4578,8 @@ namespace PRIVARA.PhdSql.CaseList
             for (int i = 0; i < sortOrder.sortFields.Count; i++)
             {
                 CaseListSpecial cls = sortOrder.sortFields[i].SpecialCase;
-                if (cls == CaseListSpecial.Classification ||
-                     cls == CaseListSpecial.Category || cls == CaseListSpecial.Subcategory)
+                if (cls == CaseListSpecial.PrmsTypes ||
+                     cls == CaseListSpecial.RsvCategory || cls == CaseListSpecial.RsvClass)
                 {
                     ret = true;
                     continue;
@@ -4657,7 +4658,7 @@ namespace PRIVARA.PhdSql.CaseList
                     if (sortOrder.sortFields[j1].GroupField == false )
                         break;
 
-                    if (sortOrder.sortFields[j1].SpecialCase == CaseListSpecial.EcoStatus)
+                    if (sortOrder.sortFields[j1].SpecialCase == CaseListSpecial.CommercialStatus)
                     {
                         commStatus.Label = comValue;
                         ndx = CommStatusList.values.BinarySearch(commStatus);
@@ -4672,7 +4673,7 @@ namespace PRIVARA.PhdSql.CaseList
                         extraQuery.Replace("Label" + (j1 - 1).ToString(),
                         sortOrder.sortFields[j1].SelectTableAlias + "." + sortOrder.sortFields[j1].ActualSortColumn);
                     }//  end else
-                    if (sortOrder.sortFields[j1].SpecialCase == CaseListSpecial.Cat_and_SubCat)
+                    if (sortOrder.sortFields[j1].SpecialCase == CaseListSpecial.RsvClassCategory)
                     {
                         extraQuery = new StringBuilder(buldSubTotalExtraQuery(extraQuery.ToString(), sortOrder.sortFields[j1]));
                     }//  end if
@@ -4689,16 +4690,16 @@ namespace PRIVARA.PhdSql.CaseList
 
                     switch (sortOrder.sortFields[subtotalIndex].SpecialCase)
                     {
-                        case CaseListSpecial.Cat_and_SubCat:
+                        case CaseListSpecial.RsvClassCategory:
                             // For Cat_and_SubCat the value sits three columns past the usual
                             // position.
                             comValue = Convert.ToString (dt.Rows[j][actualColumnType + 3]);
                             break;
 
-                        case CaseListSpecial.Classification:
-                        case CaseListSpecial.Category:
-                        case CaseListSpecial.Subcategory:
-                        case CaseListSpecial.EcoStatus:
+                        case CaseListSpecial.PrmsTypes:
+                        case CaseListSpecial.RsvCategory:
+                        case CaseListSpecial.RsvClass:
+                        case CaseListSpecial.CommercialStatus:
                             comValue = Convert.ToString( dt.Rows[j][actualColumnType]);
                             break;
 
@@ -4716,14 +4717,14 @@ namespace PRIVARA.PhdSql.CaseList
 
                     switch (sortOrder.sortFields[subtotalIndex].SpecialCase)
                     {
-                        case CaseListSpecial.Cat_and_SubCat:
+                        case CaseListSpecial.RsvClassCategory:
                             labelVal = Convert.ToString( dt.Rows[j][actualColumnType + 3]);
                             break;
 
-                        case CaseListSpecial.Classification:
-                        case CaseListSpecial.Category:
-                        case CaseListSpecial.Subcategory:
-                        case CaseListSpecial.EcoStatus:
+                        case CaseListSpecial.PrmsTypes:
+                        case CaseListSpecial.RsvCategory:
+                        case CaseListSpecial.RsvClass:
+                        case CaseListSpecial.CommercialStatus:
                             labelVal = Convert.ToString( dt.Rows[j][actualColumnType]);
                             break;
 
@@ -4807,7 +4808,7 @@ namespace PRIVARA.PhdSql.CaseList
             {
                 if (labels[i].Contains(","))
                 {
-                    if (struc.SpecialCase == CaseListSpecial.Cat_and_SubCat)
+                    if (struc.SpecialCase == CaseListSpecial.RsvClassCategory)
                     {
                         // Expects three comma separated values (class, category, subcategory)
                         // after the equals sign.

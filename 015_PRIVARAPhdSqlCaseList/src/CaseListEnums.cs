@@ -83,4 +83,8 @@ namespace PRIVARA.PhdSql.CaseList {
   public enum GlobalEditOperatorEnum { ApplyReplace = 5, StringCase = 6 }
   internal enum groupType { Titles = 0, Sorts = 1, Fitlers = 2, All = 3 }
   public enum SortFilterOperation { Add = 0, Modify = 1, Delete = 2, ModifyAndRename = 3 }
+  /// <summary>
+  /// Whether the scenarios of a multi-scenario report share one qualifier sequence.
+  /// </summary>
+  public enum QualifierForRptEnum { Equal = 0, Different = 1 }
 }

@@ -39,8 +39,8 @@ namespace PRIVARA.PhdSql.CaseList {
         private bool summariesActive = true;
         public int reportNamesId = 0;
         public int reportId = 0;
-        public ReportCaseSums reportCaseSums = ReportCaseSums.casesSummaries;
-        public ReportDetinations reportDestination = ReportDetinations.display;
+        public ReportCaseSums reportCaseSums = ReportCaseSums.CasesAndSummaries;
+        public ReportDetinations reportDestination = ReportDetinations.Preview;
         public int currentScenarioId = 0;
         public int CaseId = 0;
         public bool CurrentCase = false;
@@ -56,7 +56,7 @@ namespace PRIVARA.PhdSql.CaseList {
         #region constructors
 
         public CaseListRpt() {
-            ado = phdSqlDalCl.CreatePhdSqlDal(useTransaction: true);
+            ado = phdSqlDalCl.CreatePhdSqlDal(true);
             databaseName = phdSqlDalCl.GetDefaultConnStr().DataBaseLabel;
            
         }
@@ -256,11 +256,11 @@ namespace PRIVARA.PhdSql.CaseList {
                 case "Excel":
                     // CSV and Excel reports only produce output for file or csvOut destinations.
                     // For any other destination nothing is started.
-                    if (l.reportDestination != ReportDetinations.file && l.reportDestination != ReportDetinations.csvOut) return;
+                    if (l.reportDestination != ReportDetinations.Rosetta && l.reportDestination != ReportDetinations.Data_Only) return;
                     // Both destinations take the same call. The destination decides inside
                     // ProcessCVSOutput whether the report data is deleted afterwards.
                     if (struc.EcoOutput & caseList.WithCaseList) {
-                        if (l.reportDestination == ReportDetinations.file) {
+                        if (l.reportDestination == ReportDetinations.Rosetta) {
                             makeCsvTables(struc, l.reportDestination);
                         } else {
                             makeCsvTables(struc, l.reportDestination);
@@ -274,7 +274,7 @@ namespace PRIVARA.PhdSql.CaseList {
                 // Dev Express does nothing for csvOut. For other destinations it leaves the switch
                 // and the executable is launched below, as are report types with no case here.
                 case "Dev Express":
-                    if (l.reportDestination == ReportDetinations.csvOut) return;
+                    if (l.reportDestination == ReportDetinations.Data_Only) return;
                     break;
 
             } //end switch
@@ -530,12 +530,12 @@ namespace PRIVARA.PhdSql.CaseList {
             DataTable dt = caseList.caseListTable.CaseListTable;
             int listStart = 8;  //starting with ScenName
             int notStop = dt.Columns.IndexOf("BlindId");
-            wt.AddColumn("[Case Id]", "int");
+            wt.AddColumn("[Case Id]", "int", false);
             // Every column after the id is created as nchar(60), with the case id as primary key.
-            wt.AddColumn("[Case Name]", "nchar", 60);
+            wt.AddColumn("[Case Name]", "nchar", 60, false);
             for (int i = listStart; i < notStop; i++) {
                 if (!(dt.Columns[i].ColumnName.Contains("Case Name"))) {
-                    wt.AddColumn(dt.Columns[i].ColumnName, "nchar", 60);
+                    wt.AddColumn(dt.Columns[i].ColumnName, "nchar", 60, false);
                 }
             }
             wt.AddPkColumn("[Case Id]", "");
@@ -571,12 +571,12 @@ namespace PRIVARA.PhdSql.CaseList {
             bool hit;
             List<string> nmList;
             string outPath;
-            CSVTableExport cv = new CSVTableExport(phdSqlDalCl.GetDefaultConnStr().SrvLabel, "phdReports", csvJoin: csvOut.csvJoin,  csvSelectCols: csvOut.csvSelectCols);
+            CSVTableExport cv = new CSVTableExport(phdSqlDalCl.GetDefaultConnStr().SrvLabel, "phdReports", csvOut.csvJoin, csvOut.csvSelectCols);
             outPath = Directory.GetCurrentDirectory() + @"\reports\CSV";
             nmList = readOutTableName(rptStruc.ReportNamesId);
             
             for (int i = 0; i < nmList.Count; i++) {
-                if (dest == ReportDetinations.file) {
+                if (dest == ReportDetinations.Rosetta) {
                     if (rptStruc.NumberYears == 0) {
                         hit = cv.CVSExport("PhdRpt", nmList[i] + "Tot_" + reportId.ToString(), outPath, nmList[i] + "_" + reportId.ToString(), reportId);
                     }
@@ -602,7 +602,7 @@ namespace PRIVARA.PhdSql.CaseList {
             }
             // Report data is only deleted for the file destination. The export table is dropped in
             // both cases.
-            if (dest == ReportDetinations.file) deleteCVSReportData();
+            if (dest == ReportDetinations.Rosetta) deleteCVSReportData();
             csvOut.DropTable();
         }
 
@@ -620,7 +620,7 @@ namespace PRIVARA.PhdSql.CaseList {
             nmList = readOutTableName(rptStruc.ReportNamesId);
 
             for (int i = 0; i < nmList.Count; i++) {
-                if (dest == ReportDetinations.file) {
+                if (dest == ReportDetinations.Rosetta) {
                     hit = cv.CVSExport("PhdRpt", nmList[i] + "_" + reportId.ToString(), outPath, nmList[i] + "_" + reportId.ToString(),reportId);
                 }
                 else {
@@ -741,7 +741,7 @@ namespace PRIVARA.PhdSql.CaseList {
                 removeUnwantedSummaries(reportId);
                 // Redundant summaries are only removed when the threshold is exactly 1 and the
                 // report does not ask for all case details.
-                if (caseList.sortOrder.TotalThreshold == 1 && this.reportCaseSums != ReportCaseSums.allCaseDetails)
+                if (caseList.sortOrder.TotalThreshold == 1 && this.reportCaseSums != ReportCaseSums.CasesOnly)
 
                     removeRedundantSummaries(reportId);
                 
@@ -761,18 +761,18 @@ namespace PRIVARA.PhdSql.CaseList {
             // casesSummaries keeps everything. Each other setting runs the stored procedure that
             // removes its part of the case list.
             switch (reportCaseSums) {
-                case ReportCaseSums.noCasesOrSummaries:
+                case ReportCaseSums.GrandTotalOnly:
 
                     summariesActive = false;
                     DeleteAllSummaries(reportId, "PhdReports.rptData.RemoveSummariesFromCaseList");
                     break;
-                case ReportCaseSums.allCaseDetails:
+                case ReportCaseSums.CasesOnly:
                     DeleteAllSummaries(reportId, "PhdReports.rptData.RemoveCasesAndSumsFromCaseList");
                     break;
-                case ReportCaseSums.summariesOnly:
+                case ReportCaseSums.SummariesOnly:
                     DeleteAllSummaries(reportId, "PhdReports.rptData.RemoveCasesFromCaseList");                    
                     break;
-                case ReportCaseSums.casesSummaries:
+                case ReportCaseSums.CasesAndSummaries:
                     break;
             }
 
@@ -1075,5 +1075,16 @@ namespace PRIVARA.PhdSql.CaseList {
         }
 #endregion
 
+    }
+
+    /// <summary>
+    /// Orders case list entries by their row index in the case list.
+    /// </summary>
+    public class sortCaseIdIndexClByIndex : IComparer<CaseIdIndexCl>
+    {
+        public int Compare(CaseIdIndexCl x, CaseIdIndexCl y)
+        {
+            return x.index.CompareTo(y.index);
+        }
     }
 }

@@ -12,4 +12,12 @@ namespace PRIVARA.PhdSql.CaseList
             return (ls.GroupLabel.Trim().CompareTo(rs.GroupLabel.Trim()));
         }
     }
+
+    class FilterCompareGroup : IComparer<FilterStruc>
+    {
+        public int Compare(FilterStruc ls, FilterStruc rs)
+        {
+            return (ls.GroupLabel.Trim().CompareTo(rs.GroupLabel.Trim()));
+        }
+    }
 }

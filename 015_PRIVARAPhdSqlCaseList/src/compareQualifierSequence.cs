@@ -49,7 +49,7 @@ namespace PRIVARA.PhdSql.CaseList {
                 return false;
             }
             for (int i = 0; i < sortOrder.sortFields.Count; i++) {
-                if (sortOrder.sortFields[i].SortDir != SortDrctnEnum.NoSort) {
+                if (sortOrder.sortFields[i].SortDir != PhdSortDirEnum.None) {
                     int qualType = sortOrder.sortFields[i].C_ListColumnsId;
                     // BinarySearch is only reliable if the procedure returns qualifier types in
                     // ascending order.

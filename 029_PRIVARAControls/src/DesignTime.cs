@@ -415,7 +415,7 @@ namespace PRIVARA.Controls
             {
                 switch (statvar.TypeOf)
                 {
-                    case StaticVarTypeEnum.Numeric:
+                    case StaticVarTypeEnum.SingleNumeric:
                         dataType = "Numeric";
                         break;
                     case StaticVarTypeEnum.Date:
@@ -629,13 +629,13 @@ namespace PRIVARA.Controls
                         fieldTextBox.DataContext = statvar;
                         switch (statvar.TypeOf)
                         {
-                            case StaticVarTypeEnum.Numeric:
+                            case StaticVarTypeEnum.SingleNumeric:
                                 dataType = "Numeric";
                                 break;
                             case StaticVarTypeEnum.Date:
                                 dataType = "Date";
                                 break;
-                            case StaticVarTypeEnum.LabelOnly:
+                            case StaticVarTypeEnum.Model:
                                 {
                                     // LabelOnly fields accept dropped model variables. The Any
                                     // check keeps repeated passes over the same form from stacking
@@ -860,10 +860,10 @@ namespace PRIVARA.Controls
             Type fieldType;
             switch (idCode.Type)
             {
-                case DataType.Numeric:
+                case DataType.Double:
                     fieldType = typeof(double);
                     break;
-                case DataType.Date:
+                case DataType.DateTime:
                     fieldType = typeof(DateTime);
                     break;
                 default:
@@ -880,7 +880,7 @@ namespace PRIVARA.Controls
             Type fieldType;
             switch (statVar.TypeOf)
             {
-                case StaticVarTypeEnum.Numeric:
+                case StaticVarTypeEnum.SingleNumeric:
                     fieldType = typeof(double);
                     break;
                 case StaticVarTypeEnum.Date:
@@ -889,7 +889,7 @@ namespace PRIVARA.Controls
                 default:
                     // Types listed between Numeric and Date in the enum are treated as numbers.
                     // Any other type outside those two named cases becomes a string.
-                    fieldType = statVar.TypeOf > StaticVarTypeEnum.Numeric && statVar.TypeOf < StaticVarTypeEnum.Date
+                    fieldType = statVar.TypeOf > StaticVarTypeEnum.SingleNumeric && statVar.TypeOf < StaticVarTypeEnum.Date
                         ? typeof(double)
                         : typeof(string);
                     break;
@@ -907,7 +907,7 @@ namespace PRIVARA.Controls
             Type fieldType;
             switch (idCode.TypeOf)
             {
-                case StaticVarTypeEnum.Numeric:
+                case StaticVarTypeEnum.SingleNumeric:
                     fieldType = typeof(double);
                     break;
                 case StaticVarTypeEnum.Date:
@@ -1427,7 +1427,7 @@ namespace PRIVARA.Controls
                     fieldTextBox.DataContext = statVar;
                     switch (statVar.TypeOf)
                     {
-                        case StaticVarTypeEnum.Numeric:
+                        case StaticVarTypeEnum.SingleNumeric:
                             dataType = "Numeric";
                             // These are sample values so that numeric and date editors show
                             // something in the designer: 0.0 and 1 January 2000. They overwrite
@@ -1438,7 +1438,7 @@ namespace PRIVARA.Controls
                             dataType = "Date";
                             statVar.EditValue = new DateTime(2000, 1, 1);
                             break;
-                        case StaticVarTypeEnum.LabelOnly:
+                        case StaticVarTypeEnum.Model:
                             {
                                 var behaviorCollection = Interaction.GetBehaviors(fieldTextBox);
                                 if (null != behaviorCollection)
@@ -1623,7 +1623,7 @@ namespace PRIVARA.Controls
             {
                 switch (statvar.TypeOf)
                 {
-                    case StaticVarTypeEnum.Numeric:
+                    case StaticVarTypeEnum.SingleNumeric:
                         dataType = "Numeric";
                         break;
                     case StaticVarTypeEnum.Date:

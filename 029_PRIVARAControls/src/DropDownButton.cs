@@ -164,7 +164,7 @@ namespace PRIVARA.Controls
 			// open attaches them exactly once.
 			if (UpdateDynamicMenuCallback != null)
 			{
-				UpdateDynamicMenuCallback(CommandMenuCallbackCode.Update);
+				UpdateDynamicMenuCallback(CommandMenuCallbackCode.DropDownOpening);
 				DropDown.PreviewKeyDown += OnDropDownPreviewKeyDown;
 				DropDown.PreviewKeyUp += OnDropDownPreviewKeyUp;
 				DropDown.Closed += OnDropDownClosed;

@@ -73,16 +73,16 @@ namespace PRIVARA.Controls
                 case ActionStepTypeEnum.DropList:
                 resourceKey = DateTemplateKey;
                 break;
-                case ActionStepTypeEnum.PickDate:
+                case ActionStepTypeEnum.Date:
                 resourceKey = DateEntryTemplateKey;
                 break;
-                case ActionStepTypeEnum.SpinDate:
+                case ActionStepTypeEnum.DateSpin:
                 resourceKey = DateSpinTemplateKey;
                 break;
-                case ActionStepTypeEnum.SpinList:
+                case ActionStepTypeEnum.LinkDate:
                 resourceKey = DropListTemplateKey;
                 break;
-                case ActionStepTypeEnum.MultilineEntry:
+                case ActionStepTypeEnum.MultiLineEntry:
                 resourceKey = MultilineEntryTemplateKey;
                 break;
                 case ActionStepTypeEnum.NumericEntry:
@@ -97,16 +97,16 @@ namespace PRIVARA.Controls
                     resourceKey = NumericEntryTemplateKey;
                 }                 
                 break;
-                case ActionStepTypeEnum.NumericOperatorsEntry:
+                case ActionStepTypeEnum.NumericOperators:
                 resourceKey = NumericOperatorsTemplateKey;
                 break;
                 case ActionStepTypeEnum.NumericSpin:
                 resourceKey = NumericSpinTemplateKey;
                 break;
-                case ActionStepTypeEnum.PercentageNumericEntry:
+                case ActionStepTypeEnum.Percentage:
                 resourceKey = PercentageEntryTemplateKey;
                 break;
-                case ActionStepTypeEnum.StringOperatorsEntry:
+                case ActionStepTypeEnum.StringOperators:
                 resourceKey = StringOperatorsTemplateKey;
                 break;
                 case ActionStepTypeEnum.TextEntry:

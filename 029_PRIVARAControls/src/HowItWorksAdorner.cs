@@ -57,7 +57,7 @@ namespace PRIVARA.Controls
             if (_hiwProperties.ItemSelector == HowItWorksItemSelectors.None) { return; }
 
             //show only on the active record, or on a record whose hierarchy item is the active one
-            if (_hiwProperties.ItemSelector == HowItWorksItemSelectors.ShowOnAnyActiveItem)
+            if (_hiwProperties.ItemSelector == HowItWorksItemSelectors.Active)
             {
                 // For a grid host, the item container must be a DataRecord, or the cast throws.
                 if (_hiwProperties.ItemItemsHostType == HowItWorksItemsHostTypes.XamDataGrid)
@@ -74,7 +74,7 @@ namespace PRIVARA.Controls
 
             //used in 3 places for the xamDataGrids. don't draw the ToolTip unless the record
             //belongs to the first record of the ItemItemsHost the item belongs to..
-            else if (_hiwProperties.ItemSelector == HowItWorksItemSelectors.ShowOnFirstItemInItemItemsHost)
+            else if (_hiwProperties.ItemSelector == HowItWorksItemSelectors.First)
             {
                 if (_hiwProperties.ItemItemsHostType == HowItWorksItemsHostTypes.XamDataGrid)
                 {
@@ -84,7 +84,7 @@ namespace PRIVARA.Controls
             }
 
             //Tooltip is only allowed on the Last item visually displayed for the ItemItemsHost...
-            else if (_hiwProperties.ItemSelector == HowItWorksItemSelectors.ShowOnLastItemInItemItemsHost)
+            else if (_hiwProperties.ItemSelector == HowItWorksItemSelectors.Last)
             {
 
                 if (_hiwProperties.ItemItemsHostType == HowItWorksItemsHostTypes.XamDataGrid)
@@ -95,7 +95,7 @@ namespace PRIVARA.Controls
                     //xamDataGrid will either have records, or not (if null)
                     if (((DataRecord)_hiwItemInfo.ItemContainer).VisibleIndex != lastItem.VisibleIndex) { return; }
                 }
-                else if (_hiwProperties.ItemItemsHostType == HowItWorksItemsHostTypes.StackPanel)
+                else if (_hiwProperties.ItemItemsHostType == HowItWorksItemsHostTypes.TreeView)
                 {
                     UIElementCollection uieList = (_hiwItemInfo.ItemItemsHost as StackPanel).Children;
                     // The host must be a StackPanel with at least one child, or this fails.

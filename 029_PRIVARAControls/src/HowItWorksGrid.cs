@@ -193,7 +193,7 @@ namespace PRIVARA.Controls
             _hiwProperties[element] = props;
             // Item info is looked up without a check in ShowHowItWorksHandler, so an element whose
             // selector is Self stays unregistered and throws KeyNotFoundException when shown.
-            if (props.ItemSelector != HowItWorksItemSelectors.Self)
+            if (props.ItemSelector != HowItWorksItemSelectors.NotAnItem)
             {
                 RegisterItemInfo(element, props);
             }
@@ -220,7 +220,7 @@ namespace PRIVARA.Controls
         {
             HowItWorksItemInfo hiwii = new HowItWorksItemInfo();
             hiwii.Element = element;
-            if (props.ItemItemsHostType == HowItWorksItemsHostTypes.DataGrid)
+            if (props.ItemItemsHostType == HowItWorksItemsHostTypes.XamDataGrid)
             {
                 // For grid items, the container is the DataRecord of the nearest record presenter.
                 // If none is found, both container and host stay null.

@@ -57,7 +57,7 @@ namespace PRIVARA.Controls
                         {
                             switch (result)
                             {
-                                case PrivaraDialogResults.Save:
+                                case PrivaraDialogResults.Yes:
                                     {
                                         CurrentCaseCl.Instance.Save(false, false, true);
                                         break;

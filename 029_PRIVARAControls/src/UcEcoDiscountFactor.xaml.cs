@@ -30,7 +30,7 @@ namespace PRIVARA.Controls
             {
                 return;
             }
-            IncrementalLock.SetLockType(this, StaticIncrementalPropertyEnum.NominalDiscountFactor);
+            IncrementalLock.SetLockType(this, StaticIncrementalPropertyEnum.EcoOptions);
             DataContext = CurrentCaseCl.Instance;
         }
 

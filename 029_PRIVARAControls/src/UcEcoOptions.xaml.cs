@@ -29,7 +29,7 @@ namespace PRIVARA.Controls
             { return; }
 
             // Ties this form to the incremental lock for the economic parameters.
-            IncrementalLock.SetLockType(this, StaticIncrementalPropertyEnum.EcoEconomicParams);
+            IncrementalLock.SetLockType(this, StaticIncrementalPropertyEnum.EcoOptions);
             DataContext = CurrentCaseCl.Instance;
         }
 

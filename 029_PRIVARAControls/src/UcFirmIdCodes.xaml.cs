@@ -182,7 +182,7 @@ namespace PRIVARA.Controls
                                 case PhdVariantType.String:
                                     field.StringValue = clipboardData[i][offset];
                                     break;
-                                case PhdVariantType.Number:
+                                case PhdVariantType.Double:
                                     field.DoubleValue = Convert.ToDouble(clipboardData[i][offset]);
                                     break;
                                 case PhdVariantType.DateTime:

@@ -162,15 +162,15 @@ namespace PRIVARA.Controls
                 return;
             }
 
-            if (stat.TypeOf == StaticVarTypeEnum.NumericType)
+            if (stat.TypeOf == StaticVarTypeEnum.SingleNumeric)
             {
                 e.FieldLayout = ((XamDataGrid)sender).FieldLayouts["Segments"];
             }
-            if (stat.TypeOf == StaticVarTypeEnum.DateType)
+            if (stat.TypeOf == StaticVarTypeEnum.Date)
             {
                 e.FieldLayout = ((XamDataGrid)sender).FieldLayouts["Segments"];
             }
-            if (stat.TypeOf == StaticVarTypeEnum.MultiSegment)
+            if (stat.TypeOf == StaticVarTypeEnum.MultiNumeric)
             {
                 e.FieldLayout = ((XamDataGrid)sender).FieldLayouts["MultiSegment"];
             }
@@ -219,7 +219,7 @@ namespace PRIVARA.Controls
             // Types other than numeric and date keep the cell's default editor.
             switch (stat.TypeOf)
             {
-                    case StaticVarTypeEnum.NumericType:
+                    case StaticVarTypeEnum.SingleNumeric:
                     {
                         var newStyle = new Style(typeof(Infragistics.Windows.Editors.XamNumericEditor),
                             (Style)FindResource(typeof(Infragistics.Windows.Editors.XamNumericEditor)));
@@ -246,7 +246,7 @@ namespace PRIVARA.Controls
                         cell.EditAsType = typeof(Double);
                         break;
                     }
-                    case StaticVarTypeEnum.DateType:
+                    case StaticVarTypeEnum.Date:
                     {
                         var newStyle = new Style(typeof(Infragistics.Windows.Editors.XamDateTimeEditor),
                             (Style)FindResource(typeof(Infragistics.Windows.Editors.XamDateTimeEditor)));

@@ -366,7 +366,7 @@ namespace PRIVARA.Controls
             {
                 var deck = dr?.DataItem as StaticVariableDeckCl;
                 // Decks of fiscal-model type always open expanded.
-                if (deck?.TypeOf == PRIVARA.Common.StaticVarTypeEnum.FISCAL_MODEL)
+                if (deck?.TypeOf == PRIVARA.Common.StaticVarTypeEnum.Model)
                     dr.IsExpanded = true;
                 return;
             }

@@ -47,7 +47,7 @@ namespace PRIVARA.Controls
 					// it is.
 					createDefaultForm = true; 
 					// The type is set before the designer receives the form.
-					viewModel.Form.FormType = viewModel.IsCashTemplate ? PRIVARA.Common.FormTypeEnum.CashForm : PRIVARA.Common.FormTypeEnum.ReportStandard;
+					viewModel.Form.FormType = viewModel.IsCashTemplate ? PRIVARA.Common.FormTypeEnum.Tranche : PRIVARA.Common.FormTypeEnum.NonGraph;
 				}
 
 				// Instantiate the designer

@@ -313,7 +313,7 @@ namespace PRIVARA.Controls
                 }
                 catch (Exception ex)
                 {
-                    LogCl.Instance.GuiLogMsg(Extensions.ExceptionInfo(ex, true), false, Constants.LogSubsysEnum.UI, Constants.LogLevelEnum.Warning);
+                    LogCl.Instance.GuiLogMsg(Extensions.ExceptionInfo(ex, true), false, Constants.LogSubsysEnum.GUI, Constants.LogLevelEnum.Info);
                 }
             }
         }
@@ -446,7 +446,7 @@ namespace PRIVARA.Controls
                     }
                     catch (Exception ex)
                     {
-                        LogCl.Instance.GuiLogError(ex, true, Constants.LogSubsysEnum.UI, Constants.LogLevelEnum.NoErrNotification);
+                        LogCl.Instance.GuiLogError(ex, true, Constants.LogSubsysEnum.GUI, Constants.LogLevelEnum.Info);
                     }
                 }), DispatcherPriority.Render, null);
             }
@@ -561,7 +561,7 @@ namespace PRIVARA.Controls
                 }
                 catch (Exception ex)
                 {
-                    LogCl.Instance.GuiLogError(ex, true, Constants.LogSubsysEnum.UI, Constants.LogLevelEnum.NoErrNotification);
+                    LogCl.Instance.GuiLogError(ex, true, Constants.LogSubsysEnum.GUI, Constants.LogLevelEnum.Info);
                 }
             }
 
@@ -869,7 +869,7 @@ namespace PRIVARA.Controls
                 }
                 catch (Exception ex)
                 {
-                    LogCl.Instance.GuiLogError(ex, true, Constants.LogSubsysEnum.UI, Constants.LogLevelEnum.NoErrNotification);
+                    LogCl.Instance.GuiLogError(ex, true, Constants.LogSubsysEnum.GUI, Constants.LogLevelEnum.Info);
                 }
             }
 

@@ -32,7 +32,7 @@ namespace PRIVARA.Controls
         public UcInvestmentLandscapeEditor()
 		{
 			// The lock type is set before the view model and the XAML are created.
-			IncrementalLock.SetLockType(this, StaticIncrementalPropertyEnum.StaticIncrementalProperty);
+			IncrementalLock.SetLockType(this, StaticIncrementalPropertyEnum.Investments);
 			DataContext = new InvestmentLandscapeEditorViewModel();
 			InitializeComponent();
 			SetValue(FiscalFormEx.QualifierTypeIdProperty, 6);

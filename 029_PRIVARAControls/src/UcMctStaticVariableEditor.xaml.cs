@@ -189,7 +189,7 @@ namespace PRIVARA.Controls
 
 			// Multi-segment decks get their own field layout; every other type uses the Segments
 			// layout.
-			if (d.TypeOf == StaticVarTypeEnum.SSA8250MultiSegment)
+			if (d.TypeOf == StaticVarTypeEnum.MultiNumeric)
 			{
 				e.FieldLayout = ((XamDataGrid)sender).FieldLayouts["MultiSegment"];
 			}
@@ -240,7 +240,7 @@ namespace PRIVARA.Controls
 
 			switch (data.TypeOf)
 			{
-				case StaticVarTypeEnum.Number:
+				case StaticVarTypeEnum.SingleNumeric:
 					var numStyle = new Style(
 						typeof(XamNumericEditor),
 						(Style)FindResource(typeof(XamNumericEditor))
@@ -292,7 +292,7 @@ namespace PRIVARA.Controls
 					cell.EditorStyle = dateStyle;
 					cell.EditAsType = typeof(DateTime);
 					break;
-				case StaticVarTypeEnum.SSATextBox:
+				case StaticVarTypeEnum.Model:
 
 					var txtStyle = new Style(
 						typeof(XamTextEditor),

@@ -14,7 +14,7 @@ namespace PRIVARA.Controls
 		public UcDailyProduction()
 			: base(ProductionEditorTypeEnum.Daily)
 		{
-			PRIVARA.Behaviors.IncrementalLock.SetLockType(this, StaticIncrementalPropertyEnum.WellValuesDaily);
+			PRIVARA.Behaviors.IncrementalLock.SetLockType(this, StaticIncrementalPropertyEnum.DailyData);
 		}
 	}
 
@@ -23,7 +23,7 @@ namespace PRIVARA.Controls
 		public UcMonthlyProduction()
 			: base(ProductionEditorTypeEnum.Monthly)
 		{
-			PRIVARA.Behaviors.IncrementalLock.SetLockType(this, StaticIncrementalPropertyEnum.WellValuesMonthly);
+			PRIVARA.Behaviors.IncrementalLock.SetLockType(this, StaticIncrementalPropertyEnum.MonthlyHistory);
 		}
 	}
 }

@@ -603,7 +603,7 @@ namespace PRIVARA.Controls
             CorpProductViewModel.Instance.FilterString = String.Empty;
             var productDialog = new ProductsDialogViewModel();
             DialogService.Instance.Show(productDialog);
-            if (productDialog.DialogResult == PrivaraDialogResults.Ok)
+            if (productDialog.DialogResult == PrivaraDialogResults.Yes)
             {
                 FormulaEditor.RefreshTokens();
             }
@@ -1611,7 +1611,7 @@ namespace PRIVARA.Controls
                     {
                         switch (result)
                         {
-                            case PrivaraDialogResults.Ok:
+                            case PrivaraDialogResults.Yes:
                                 CurrentCaseCl.Instance.Save();
                                 break;
                             case PrivaraDialogResults.No:

@@ -84,7 +84,7 @@ namespace PRIVARA.Controls
 				Loaded += OnProductionEditorLoaded;
 
 			// This will help manage layout of lists containing larger amounts of products, e.g. Test Data.
-			ProductsList.ItemTemplate = TryFindResource(editorType == ProductionEditorTypeEnum.testData
+			ProductsList.ItemTemplate = TryFindResource(editorType == ProductionEditorTypeEnum.Test
 																				? "TestProductTemplate"
 																				: "QualifiedProductTemplate") as DataTemplate;
 		}
@@ -182,7 +182,7 @@ namespace PRIVARA.Controls
 			_lclEvent.addEventItem("Case_MonthlyHistoryChanged", _onMonthlyDataChanged);
 
 			// Only the monthly editor listens for ECL updates.
-			if (_editorType == ProductionEditorTypeEnum.monthlyData)
+			if (_editorType == ProductionEditorTypeEnum.Monthly)
 			{
 				_onEclChanged = OnEclChanged;
 				_lclEvent.addEventItem("NewECL", _onEclChanged);
@@ -349,7 +349,7 @@ namespace PRIVARA.Controls
 		{
 			// Each editor rebuilds only for its own kind of data. It skips the rebuild while the
 			// view model is itself updating the graph, which would otherwise re-trigger it.
-			if (_editorType == ProductionEditorTypeEnum.dailyData &&
+			if (_editorType == ProductionEditorTypeEnum.Daily &&
 				 ViewModel != null &&
 				 !ViewModel.EditorUpdatingGraph)
 			{
@@ -361,7 +361,7 @@ namespace PRIVARA.Controls
 
 		private bool OnTestDataChanged(object sender, PhdEventArgs<string> ea)
 		{
-			if (_editorType == ProductionEditorTypeEnum.testData &&
+			if (_editorType == ProductionEditorTypeEnum.Test &&
 				 ViewModel != null &&
 				 !ViewModel.EditorUpdatingGraph)
 			{
@@ -376,7 +376,7 @@ namespace PRIVARA.Controls
 			// Note: we need to update Monthly Production data even if the Monthly tab is hidden
 			// in the details user control, since settings off that tab interact with the
 			// algorithms in other calculation engines.
-			if (_editorType == ProductionEditorTypeEnum.monthlyData &&
+			if (_editorType == ProductionEditorTypeEnum.Monthly &&
 				 ViewModel != null &&
 				 !ViewModel.EditorUpdatingGraph)
 			{
@@ -430,7 +430,7 @@ private void OnDataGridSelectedItemsChanged(object sender, SelectedItemsChangedE
 
 	// BSPC-1903.  Set the right-click menu item header based on the type of editor.
 	// This will be overridden when multiple records are selected.
-	if (ViewModel.EditorType == ProductionEditorTypeEnum.monthlyData)
+	if (ViewModel.EditorType == ProductionEditorTypeEnum.Monthly)
 		DeleteRowMenuItem.Header = selectedCount == 1 ? "Clear Selected Row" : "Clear Selected Rows";
 	else
 		DeleteRowMenuItem.Header = selectedCount == 1 ? "Delete Selected Row" : "Delete Selected Rows";
@@ -502,13 +502,13 @@ private void UpdateDataContext(bool firstLoad = false)
 	// previous view model.
 	switch (_editorType)
 	{
-		case ProductionEditorTypeEnum.dailyData:
+		case ProductionEditorTypeEnum.Daily:
 			editorViewModel = CurrentCaseCl.Instance.DailyProduction;
 			break;
-		case ProductionEditorTypeEnum.testData:
+		case ProductionEditorTypeEnum.Test:
 			editorViewModel = CurrentCaseCl.Instance.TestProduction;
 			break;
-		case ProductionEditorTypeEnum.monthlyData:
+		case ProductionEditorTypeEnum.Monthly:
 			editorViewModel = CurrentCaseCl.Instance.MonthlyProduction;
 			break;
 	}

@@ -56,8 +56,8 @@ namespace PRIVARA.Controls
             ViewModels.ProspectsViewModel.Instance.Initialize();
             Granularity = new List<GranularityDisplay>
             {
-                new GranularityDisplay{ Value = (int)ViewModels.ProspectGranularity.Days, Label = "Days"},
-                new GranularityDisplay{ Value = (int)ViewModels.ProspectGranularity.Months, Label = "Months"}
+                new GranularityDisplay{ Value = (int)ViewModels.ProspectGranularity.Day, Label = "Days"},
+                new GranularityDisplay{ Value = (int)ViewModels.ProspectGranularity.Month, Label = "Months"}
             };
         }
 

@@ -22,7 +22,7 @@ namespace PRIVARA.Controls
         {
             // An empty label together with a non-positive ViewsXamlId marks the view as new, so it
             // is flagged for Add before binding.
-            if (string.IsNullOrEmpty(pView.Label) && pView.ViewsXamlId <= 0) pView.Dirty = PRIVARA.Common.RecordStatus.Add;
+            if (string.IsNullOrEmpty(pView.Label) && pView.ViewsXamlId <= 0) pView.Dirty = PRIVARA.Common.RecordStatus.Insert;
             _view = pView;
             // DataContext is set before InitializeComponent so bindings resolve against the view
             // from the start.

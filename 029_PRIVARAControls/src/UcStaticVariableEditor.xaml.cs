@@ -162,7 +162,7 @@ namespace PRIVARA.Controls
             if (!(e.Item is StaticVariableDeckCl staticVar)) return;
             switch (staticVar.TypeOf)
             {
-                case StaticVarTypeEnum.Monthly:
+                case StaticVarTypeEnum.MultiNumeric:
                     e.FieldLayout = ((XamDataGrid)sender).FieldLayouts["MultiSegment"];
                     break;
 
@@ -205,7 +205,7 @@ namespace PRIVARA.Controls
             // record. Other types keep the column's default editor.
             switch (sType.TypeOf)
             {
-                case StaticVarTypeEnum.Decimal:
+                case StaticVarTypeEnum.SingleNumeric:
                     editCell.EditorStyle = GenerateStyle("1");
                     editCell.EditAsType = typeof(double);
                     break;
@@ -216,7 +216,7 @@ namespace PRIVARA.Controls
                     editCell.EditAsType = typeof(DateTime);
                     break;
 
-                case StaticVarTypeEnum.String:
+                case StaticVarTypeEnum.Model:
 
                     editCell.EditorStyle = GenerateStyle("3");
                     editCell.EditAsType = typeof(string);

@@ -115,10 +115,10 @@ namespace PRIVARA.Controls
             if (statVar.TypeOf == StaticVarTypeEnum.Date)
                 e.FieldLayout = ((XamDataGrid)sender).FieldLayouts["Segments"];
 
-            if (statVar.TypeOf == StaticVarTypeEnum.Numeric)
+            if (statVar.TypeOf == StaticVarTypeEnum.SingleNumeric)
                 e.FieldLayout = ((XamDataGrid)sender).FieldLayouts["Segments"];
 
-            if (statVar.TypeOf == StaticVarTypeEnum.MultiSegment)
+            if (statVar.TypeOf == StaticVarTypeEnum.MultiNumeric)
                 e.FieldLayout = ((XamDataGrid)sender).FieldLayouts["MultiSegment"];
         }
 
@@ -157,7 +157,7 @@ namespace PRIVARA.Controls
 
             switch (selView.TypeOf)
             {
-                case StaticVarTypeEnum.Numeric:
+                case StaticVarTypeEnum.SingleNumeric:
                     // The new style is based on the application's own XamNumericEditor style, so
                     // theme setters still apply. The binding updates the source only when the
                     // editor loses focus.

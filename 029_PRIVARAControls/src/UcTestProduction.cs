@@ -10,7 +10,7 @@ namespace PRIVARA.Controls
         {
             // Tags this editor with the test-production lock type so IncrementalLock treats it
             // separately from other production editors.
-            IncrementalLock.SetLockType( this, StaticIncrementalPropertyEnum.TestProduction );
+            IncrementalLock.SetLockType( this, StaticIncrementalPropertyEnum.TestData );
         }
     }
 }

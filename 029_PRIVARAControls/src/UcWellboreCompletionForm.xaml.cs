@@ -110,7 +110,7 @@ namespace PRIVARA.Controls
                 switch (ViewModels.Classes.DialogService.Instance.ShowConfirmationDialog(
                     UIResources.WellboreCompletionClosingConfirm, UIResources.DialogConfirmationTitle, 
                     ViewModels.Classes.PrivaraMessageBoxButtons.YesNo, 
-                    ViewModels.Classes.PrivaraMessageBoxModes.ExclamationAndQuestion))
+                    ViewModels.Classes.PrivaraMessageBoxModes.Warning))
                 {
                     // Yes saves the current case before disposing; No disposes without saving. Any
                     // other result does neither.

@@ -48,7 +48,7 @@ namespace PRIVARA.Controls
         #region Constructors
 
         public ucDeckEditorView()
-            : this(StreamTypeEnum.NA) { }
+            : this(StreamTypeEnum.None) { }
 
         /// <summary>
         /// Initializes a new instance of the ucDeckEditorView class.
@@ -95,11 +95,11 @@ namespace PRIVARA.Controls
             {
                 // Only oil and gas get a lock type. For any other stream type, including NA, no
                 // lock type is set.
-                case StreamTypeEnum.oil:
-                    IncrementalLock.SetLockType(this, StaticIncrementalPropertyEnum.OilStreamLock);
+                case StreamTypeEnum.Exp:
+                    IncrementalLock.SetLockType(this, StaticIncrementalPropertyEnum.Expenses);
                     break;
-                case StreamTypeEnum.gas:
-                    IncrementalLock.SetLockType(this, StaticIncrementalPropertyEnum.GasStreamLock);
+                case StreamTypeEnum.Rev:
+                    IncrementalLock.SetLockType(this, StaticIncrementalPropertyEnum.Prices);
                     break;
             }
 

@@ -26,7 +26,7 @@ namespace PRIVARA.Controls
             if (DesignerProperties.GetIsInDesignMode(this))
                 return;
 
-            IncrementalLock.SetLockType(this, StaticIncrementalPropertyEnum.PrimaryXamTree);
+            IncrementalLock.SetLockType(this, StaticIncrementalPropertyEnum.Ownership);
             var model = new UcOwnershipViewModel();
 
             #region Drop Menu Items

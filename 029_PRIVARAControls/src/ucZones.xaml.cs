@@ -396,7 +396,7 @@ namespace PRIVARA.Controls
 
 					switch (result)
 					{
-						case PrivaraDialogResults.Save:
+						case PrivaraDialogResults.Yes:
 							CurrentCaseCl.Instance.Save();
 							break;
 						case PrivaraDialogResults.Cancel:

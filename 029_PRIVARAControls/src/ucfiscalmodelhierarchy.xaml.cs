@@ -316,7 +316,7 @@ namespace PRIVARA.Controls
             {
                 return;
             }
-            if (record?.DataItem is StaticVariableDeckCl varDeckCl && varDeckCl.TypeOf == StaticVarTypeEnum.CashFormula)
+            if (record?.DataItem is StaticVariableDeckCl varDeckCl && varDeckCl.TypeOf == StaticVarTypeEnum.MultiNumeric)
             {
                 record.IsExpanded = true;
             }

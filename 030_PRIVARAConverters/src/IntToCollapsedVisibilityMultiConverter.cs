@@ -53,12 +53,12 @@ namespace PRIVARA.Converters
             // Always gives two entries, since the binding expects one per source; with
             // "ReverseLogic" the first becomes MIDYEAR_DATE.
             object[] convertedValue = new object[2];
-            convertedValue[0] = Link_DatesEnum.EFFECTIVE_DATE;
-            convertedValue[1] = Link_DatesEnum.EFFECTIVE_DATE;
+            convertedValue[0] = Link_DatesEnum.Link_Hard;
+            convertedValue[1] = Link_DatesEnum.Link_Hard;
 
             if ((string)parameter == "ReverseLogic")
             {
-                convertedValue[0] = Link_DatesEnum.MIDYEAR_DATE;
+                convertedValue[0] = Link_DatesEnum.Link_Start;
             }
 
             return convertedValue;

@@ -58,7 +58,7 @@ namespace PRIVARA.Converters
 
             // Only Segment and Interpolation show the control. Any other enum value, null, or a
             // value of another type stays Collapsed.
-            if (value is Link_DatesEnum && ((Link_DatesEnum)value == Link_DatesEnum.Segment || (Link_DatesEnum)value == Link_DatesEnum.Interpolation))
+            if (value is Link_DatesEnum && ((Link_DatesEnum)value == Link_DatesEnum.Link_Seg || (Link_DatesEnum)value == Link_DatesEnum.Link_Declseg))
             {
                 output = Visibility.Visible;
             }

@@ -48,14 +48,14 @@ namespace PRIVARA.Converters
             // Always gives two entries, since the binding expects one per source; the incoming
             // value is not read.
             object[] convertedValue = new object[2];
-            convertedValue[0] = Link_DatesEnum.EFFECTIVE_DATE;
-            convertedValue[1] = Link_DatesEnum.EFFECTIVE_DATE;
+            convertedValue[0] = Link_DatesEnum.Link_Hard;
+            convertedValue[1] = Link_DatesEnum.Link_Hard;
 
             // With "ReverseLogic" the first entry becomes MIDYEAR_DATE and the second stays
             // EFFECTIVE_DATE.
             if ((string)parameter == "ReverseLogic")
             {
-                convertedValue[0] = Link_DatesEnum.MIDYEAR_DATE;
+                convertedValue[0] = Link_DatesEnum.Link_Start;
             }
 
             return convertedValue;

@@ -35,7 +35,7 @@ namespace PRIVARA.Converters
             {
                 // Every other link date, and any value that is not a Link_DatesEnum, collapses the
                 // element.
-                if ((Link_DatesEnum)value == Link_DatesEnum.RENEWAL_DATE || (Link_DatesEnum)value == Link_DatesEnum.PRICING_DATE || (Link_DatesEnum)value == Link_DatesEnum.EFFECTIVE_DATE)
+                if ((Link_DatesEnum)value == Link_DatesEnum.Link_Seg || (Link_DatesEnum)value == Link_DatesEnum.Link_Declseg || (Link_DatesEnum)value == Link_DatesEnum.Link_Hard)
                 {
                     visibility_ = Visibility.Visible;
                 }

@@ -85,9 +85,9 @@ namespace PRIVARA.Converters
                 // Protection-date and public map to the public icon, private maps to the private
                 // icon, and every other level, including AllProtection, falls through to the
                 // public icon.
-                return (prter == ProtectionLevels.PRIVARAProtectionDate || prter == ProtectionLevels.PublicProtection
+                return (prter == ProtectionLevels.PRIVARA || prter == ProtectionLevels.Public
                     ? _publicGeometry
-                    : prter == ProtectionLevels.PrivateProtection
+                    : prter == ProtectionLevels.Private
                         ? _privateGeometry
                         : _publicGeometry);
             }

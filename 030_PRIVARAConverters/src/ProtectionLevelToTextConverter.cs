@@ -52,13 +52,13 @@ namespace PRIVARA.Converters
                 // without a case here shows as blank.
                 switch (protLevel)
                 {
-                    case ProtectionLevels.PRIVARAProtectionDate:
+                    case ProtectionLevels.PRIVARA:
                         return UIResources.PRIVARAProtectionLevelText;
-                    case ProtectionLevels.AllProtection:
+                    case ProtectionLevels.All:
                         return UIResources.AllRadioText;
-                    case ProtectionLevels.PublicProtection:
+                    case ProtectionLevels.Public:
                         return UIResources.SortDialogPublicLabel;
-                    case ProtectionLevels.PrivateProtection:
+                    case ProtectionLevels.Private:
                         return UIResources.PrivateRadioText;
                     default:
                         return string.Empty;

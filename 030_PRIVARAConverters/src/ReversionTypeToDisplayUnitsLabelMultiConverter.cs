@@ -41,8 +41,8 @@ namespace PRIVARA.Converters
                 var caseRevType = (ReversionTypeEnum)values[0];
                 switch (caseRevType)
                 {
-                    case ReversionTypeEnum.DATE:  convertedValue = "Date";  break;
-                    case ReversionTypeEnum.EQCR_REVERSION_QUAL_PROD:
+                    case ReversionTypeEnum.Date:  convertedValue = "Date";  break;
+                    case ReversionTypeEnum.Cum:
                         // If values[1] is not an int the label stays empty.
                         if (values[1] is int)
                         {
@@ -61,7 +61,7 @@ namespace PRIVARA.Converters
                         }
                         break;
                     // For example, a case whose currency symbol is "$" shows "m$".
-                    case ReversionTypeEnum.DOLLAR:  convertedValue = "m" + CurrencyFunc.GetSymbol(CurrentCaseCl.Instance.CurrencyId);  break;
+                    case ReversionTypeEnum.Payout:  convertedValue = "m" + CurrencyFunc.GetSymbol(CurrentCaseCl.Instance.CurrencyId);  break;
                     default:
                         convertedValue = string.Empty;
                         break;

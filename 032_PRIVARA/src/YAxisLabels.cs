@@ -105,7 +105,7 @@ PRIVARA.Graphics
                         GetProductMinMax(product, out minY, out maxY, Graph.IsYAxisLog(), calcLogCycles, product.DayFactor, true);
                     }
 
-                    if (product.ProductType == Product_TypesEnum.RATIO)
+                    if (product.ProductType == Product_TypesEnum.Ratio)
                     {
                         // Ratio products store min and max multiplied by the ratio display factor.
                         product.MinY = minY * GraphManager.GetRatioYConvFactor(product);
@@ -390,10 +390,10 @@ PRIVARA.Graphics
                 {
                     // By && precedence, this reads as (not an eco result AND a volume stream) OR
                     // cumulative volume. Cumulative volume plots daily even for eco results.
-                    if (product.ProductDataType != GraphProdTypeEnum.ECO_RESULT &&
-                        product.ProductDataType != GraphProdTypeEnum.ECO_RESULT1 &&
+                    if (product.ProductDataType != GraphProdTypeEnum.CashFormula &&
+                        product.ProductDataType != GraphProdTypeEnum.CashFormula &&
                         (GraphUtil.IsVolumeStream(product.ProductType, product.StreamId, product.StreamCategoryId)) ||
-                        product.ProductType == Product_TypesEnum.VOL_PROD_CUM
+                        product.ProductType == Product_TypesEnum.Cumable_Scalar
                         )
                     {
                         dayFactor = DayFactorEnum.plotDaily;
@@ -413,7 +413,7 @@ PRIVARA.Graphics
         private bool DateIsWithinGraphBounds(DateTime date)
         {
             double relativeCumeDate;
-            if (Graph.GraphStyle == GraphStyleEnum.ShowRelativeCum)
+            if (Graph.GraphStyle == GraphStyleEnum.rateCum)
             {
                 // In relative-cumulative mode, "within bounds" compares the cumulative volume at
                 // the date against the X range, not the date.
@@ -423,7 +423,7 @@ PRIVARA.Graphics
                     0,
                     Graph.MajorPhaseProductId,
                     date,
-                    Precedence.HISTORY_ONLY,
+                    Precedence.HistoryOnly,
                     out relativeCumeDate
                 ) && (relativeCumeDate >= Graph.GraphData.RCXMin &&
                       relativeCumeDate <= Graph.GraphData.RCXMax);
@@ -463,7 +463,7 @@ PRIVARA.Graphics
             }
 
             DateTime valueDate = CurrentUser.DefaultDate;
-            Precedence precedence = Precedence.PROJECTION_ONLY;
+            Precedence precedence = Precedence.ProjectionOnly;
 
             if (GraphUtil.DateIsValid(product.Model.CaseData.ReportDate) && DateIsWithinGraphBounds(product.Model.CaseData.ReportDate))
             {
@@ -472,13 +472,13 @@ PRIVARA.Graphics
                     product.Model.CaseData.ReportDate >= prodDates.minHistDate &&
                     product.Model.CaseData.ReportDate <= prodDates.maxHistDate)
                 {
-                    precedence = Precedence.HISTORY_ONLY;
+                    precedence = Precedence.HistoryOnly;
                 }
                 else if (GraphUtil.DateIsValid(prodDates.maxProjDate) && GraphUtil.DateIsValid(prodDates.minProjDate) &&
                          product.Model.CaseData.ReportDate >= prodDates.minProjDate &&
                          product.Model.CaseData.ReportDate <= prodDates.maxProjDate)
                 {
-                    precedence = Precedence.PROJECTION_ONLY;
+                    precedence = Precedence.ProjectionOnly;
                 }
                 else
                 {
@@ -486,12 +486,12 @@ PRIVARA.Graphics
                     if (GraphUtil.DateIsValid(prodDates.maxHistDate) && DateIsWithinGraphBounds(prodDates.maxHistDate))
                     {
                         valueDate = prodDates.maxHistDate;
-                        precedence = Precedence.HISTORY_ONLY;
+                        precedence = Precedence.HistoryOnly;
                     }
                     else if (GraphUtil.DateIsValid(prodDates.minProjDate) && DateIsWithinGraphBounds(prodDates.minProjDate))
                     {
                         valueDate = prodDates.minProjDate;
-                        precedence = Precedence.PROJECTION_ONLY;
+                        precedence = Precedence.ProjectionOnly;
                     }
                     else
                     {
@@ -502,12 +502,12 @@ PRIVARA.Graphics
             else if (GraphUtil.DateIsValid(prodDates.maxHistDate) && DateIsWithinGraphBounds(prodDates.maxHistDate))
             {
                 valueDate = prodDates.maxHistDate;
-                precedence = Precedence.HISTORY_ONLY;
+                precedence = Precedence.HistoryOnly;
             }
             else if (GraphUtil.DateIsValid(prodDates.minProjDate) && DateIsWithinGraphBounds(prodDates.minProjDate))
             {
                 valueDate = prodDates.minProjDate;
-                precedence = Precedence.PROJECTION_ONLY;
+                precedence = Precedence.ProjectionOnly;
             }
             else
             {
@@ -568,7 +568,7 @@ PRIVARA.Graphics
             }
 
 
-            Precedence precedence = Precedence.PROJECTION_ONLY;
+            Precedence precedence = Precedence.ProjectionOnly;
 
             double minVValue = -1;
             double maxVValue = -1;
@@ -604,10 +604,10 @@ PRIVARA.Graphics
             // It goes to history instead, unless the basis is constant.
             bool isProductLowSG = product.Segments.Any() &&
                                   Utils.NumberEqualsZero(product.Segments[0].BegQ) &&
-                                  Utils.NumberEqualsZero(product.Segments.Last().EndQ) && product.ProjectionBasis != ProjectionBasisEnum.CONSTANT;
+                                  Utils.NumberEqualsZero(product.Segments.Last().EndQ) && product.ProjectionBasis != ProjectionBasisEnum.Formula;
             if (GraphUtil.DateIsValid(prodDates.maxProjDate) && GraphUtil.DateIsValid(prodDates.minProjDate) && !isProductLowSG)
             {
-                precedence = Precedence.PROJECTION_ONLY;
+                precedence = Precedence.ProjectionOnly;
 
                 // When the forecast start is off the graph, the value at the graph's first date is
                 // used in its place. The same is done at the end with the last date.
@@ -615,7 +615,7 @@ PRIVARA.Graphics
                 {
                     // A constant-basis forecast has no meaningful segment rates, so its value is
                     // read from the engine at the date.
-                    if (product.ProjectionBasis == ProjectionBasisEnum.CONSTANT)
+                    if (product.ProjectionBasis == ProjectionBasisEnum.Formula)
                     {
                         if (!CaseEco.Instance.GetProductValue(product.CaseId, Graph.CaseData.ActiveScenario.CorpScenarioId, 0,
                                 product.ProductId,
@@ -641,7 +641,7 @@ PRIVARA.Graphics
 
                 if (DateIsWithinGraphBounds(prodDates.maxProjDate))
                 {
-                    if (product.ProjectionBasis == ProjectionBasisEnum.CONSTANT)
+                    if (product.ProjectionBasis == ProjectionBasisEnum.Formula)
                     {
                         if (!CaseEco.Instance.GetProductValue(product.CaseId, Graph.CaseData.ActiveScenario.CorpScenarioId, 0,
                                 product.ProductId,
@@ -668,7 +668,7 @@ PRIVARA.Graphics
             }
             else if (GraphUtil.DateIsValid(prodDates.maxHistDate) && GraphUtil.DateIsValid(prodDates.minHistDate))
             {
-                precedence = Precedence.HISTORY_ONLY;
+                precedence = Precedence.HistoryOnly;
 
                 var firstDate = prodDates.minHistDate;
                 var lastDate = prodDates.maxHistDate;
@@ -685,7 +685,7 @@ PRIVARA.Graphics
                     lastDate = graphLastDate;
                 }
 
-                var histDataCls = new HistDataCls((ForecastProductViewModel)product, GraphProdTypeEnum.NODATA, -1, false);
+                var histDataCls = new HistDataCls((ForecastProductViewModel)product, GraphProdTypeEnum.None, -1, false);
 
                 // Count(m => true) enumerates the sequence, so a lazy source is walked once here.
                 if (histDataCls == null || histDataCls.MonHxData == null || histDataCls.MonHxData.Count(m => true) == 0)
@@ -1029,8 +1029,8 @@ PRIVARA.Graphics
                     {
                         switch (product.ProjectionBasis)
                         {
-                            case ProjectionBasisEnum.CONTINUES:
-                            case ProjectionBasisEnum.INHERITS:
+                            case ProjectionBasisEnum.TimeBased:
+                            case ProjectionBasisEnum.CumBased:
                                 {
                                     // With no history, a decline forecast's first rate is used, or
                                     // its last rate for inverse rates, where the largest value
@@ -1057,7 +1057,7 @@ PRIVARA.Graphics
                                     checkMax = GraphConst.DefaultMaxQ;
                                     break;
                                 }
-                            case ProjectionBasisEnum.CONSTANT:
+                            case ProjectionBasisEnum.Formula:
                                 {
                                     var invRate = product.IsInverseRate;
                                     DateTime firstMajSeg;
@@ -1249,7 +1249,7 @@ PRIVARA.Graphics
                 }
             }
 
-            if (product.ProductId == 4 && product.ProductDataType != GraphProdTypeEnum.ECO_RESULT)
+            if (product.ProductId == 4 && product.ProductDataType != GraphProdTypeEnum.CashFormula)
             {
                 if (isYAxisLog && numLogCycles > 0 && maxY < Math.Pow(10, numLogCycles))
                 {
@@ -1383,7 +1383,7 @@ PRIVARA.Graphics
 
         private void ValidateMinMaxNumbers(GraphProductViewModel product, ref double checkMin, ref double checkMax, DayFactorEnum dayFactor)
         {
-            var histData = new HistDataCls((ForecastProductViewModel)product, GraphProdTypeEnum.NODATA, -1, product.SmoothEnabled, product.PreCumValue);
+            var histData = new HistDataCls((ForecastProductViewModel)product, GraphProdTypeEnum.None, -1, product.SmoothEnabled, product.PreCumValue);
             bool normalized;
             for (int i = 0;
                 i < histData.Count;
@@ -1411,7 +1411,7 @@ PRIVARA.Graphics
             if (product.PlotDaily)
             {
                 var histDataDaily = new HistDataCls(GraphManager.GetCaseData(product), product.ProductId, GraphManager.ActiveScenario, 0, 
-                    GraphProdTypeEnum.FORECAST, product.StreamCategoryId, product.StreamId, product.StreamInterest, 
+                    GraphProdTypeEnum.MonthlySched, product.StreamCategoryId, product.StreamId, product.StreamInterest, 
                     product.CompletionId, product.ProductType);// use datamodel.eco data
 
                 for (int i = 0; i < histDataDaily.Count; i++)
@@ -1492,7 +1492,7 @@ PRIVARA.Graphics
 
             if (GraphManager.CurrentCaseData.GetConventionUnitStruc(product.ProductId, out var unitStruc))
             {
-                if (product.ProductType == Product_TypesEnum.RATIO)
+                if (product.ProductType == Product_TypesEnum.Ratio)
                 {
                     unitsN = unitStruc.NUnitId;
                     unitsD = unitStruc.DUnitId;
@@ -1505,7 +1505,7 @@ PRIVARA.Graphics
             }
             else
             {
-                if (product.ProductType == Product_TypesEnum.RATIO)
+                if (product.ProductType == Product_TypesEnum.Ratio)
                 {
                     unitsN = product.UnitsN;
                     unitsD = product.UnitsD;
@@ -1535,7 +1535,7 @@ PRIVARA.Graphics
                         retval = title + " (" + prefix + UnitsCls.currencySymbol + "/" + UnitsCls.GetUnitName(unitsN, unitsD) + ")";
                         return retval;
                     case GraphManager.ProductAttribute.Base:
-                    case GraphManager.ProductAttribute.Rate:
+                    case GraphManager.ProductAttribute.Stream:
                         // Base and rate streams other than stream 1 are titled per time unit,
                         // following the graph's base unit.
                         if (product.StreamId != 1)
@@ -1579,13 +1579,7 @@ PRIVARA.Graphics
                     default:
                         switch (product.ProductDataType)
                         {
-                            case GraphProdTypeEnum.ECO_RESULT:
-                                if (noProductName)
-                                    retval = ret;
-                                else
-                                    retval = title + " (" + ret + ")";
-                                break;
-                            case GraphProdTypeEnum.ECO_RESULT1:
+                            case GraphProdTypeEnum.CashFormula:
                                 if (noProductName)
                                     retval = ret;
                                 else
@@ -1728,7 +1722,7 @@ PRIVARA.Graphics
                     if (unitScale == product.UnitScaleCount && !Utils.NumberEqualsZero(remainder)) return product.UnitScaleCount;
 
                     // Rates never scale below units.
-                    if (product.ProductType == Product_TypesEnum.RATE && unitScale < 0)
+                    if (product.ProductType == Product_TypesEnum.Ratio && unitScale < 0)
                     {
                         product.UnitScaleCount = 0;
                         return product.UnitScaleCount;
@@ -1793,7 +1787,7 @@ PRIVARA.Graphics
                         unitScale = (int)(Math.Ceiling(divBy3 / 3D) - 1);
                     }
 
-                    if (product.ProductType == Product_TypesEnum.RATE && unitScale < 0)
+                    if (product.ProductType == Product_TypesEnum.Ratio && unitScale < 0)
                     {
                         product.UnitScaleCount = 0;
                         return product.UnitScaleCount;
@@ -1938,7 +1932,7 @@ PRIVARA.Graphics
 
             var hxUnits = UnitsCls.GetUnitStdName(UnitConst.BASE_DAYS_UNIT);
 
-            if (product.ProductDataType == GraphProdTypeEnum.ECO_RESULT2)
+            if (product.ProductDataType == GraphProdTypeEnum.CashFormula)
             {
                 retval = product.Label + " (" + GetProductPrefix(product.UnitScaleCount) + "$)";
             }

@@ -829,10 +829,10 @@ namespace PRIVARA.PhdSql.ScenarioManager
             }
 
             // Any value other than Accrual or Cash is forced to Cash in the struc and in the row.
-            if ((struc.settings.CashAccrual != CashAccrualEnum.Accrual) &&
-                (struc.settings.CashAccrual != CashAccrualEnum.Cash))
+            if ((struc.settings.CashAccrual != CashAccrualEnum.Mid_Month) &&
+                (struc.settings.CashAccrual != CashAccrualEnum.End_of_Month))
             {
-                struc.settings.CashAccrual = CashAccrualEnum.Cash;
+                struc.settings.CashAccrual = CashAccrualEnum.End_of_Month;
             }
             r[10] = (int)struc.settings.CashAccrual;
 

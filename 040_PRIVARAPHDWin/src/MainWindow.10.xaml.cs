@@ -396,14 +396,14 @@ namespace PRIVARA.PHDWin
         {
             // Merge runs only against a database whose version compares Same. Any difference shows
             // the message and stops.
-            if (MsConnectData.CompareVersion(CurrentUser.DatabaseVersion) != VersionDiff.Same)
+            if (MsConnectData.CompareVersion(CurrentUser.DatabaseVersion) != VersionDiff.IsEqual)
             {
                 var message = DatabasePrefix.RemovePhdFromName(CurrentUser.DatabaseName) + " is incompatible with this version of Merge." + Environment.NewLine + "You must be logged in to a database with a version of " + MsConnectData.GetVersion();
                 // The dialog is queued on the dispatcher, so it appears after this click handler
                 // has returned.
                 Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new DispatcherOperationCallback(delegate
                 {
-                    DialogService.Instance.ShowConfirmationDialog(message, "Database Version Incompatible", PrivaraMessageBoxButtons.OK);
+                    DialogService.Instance.ShowConfirmationDialog(message, "Database Version Incompatible", PrivaraMessageBoxButtons.Ok);
                     return null;
                 }), null);
                 return;

@@ -80,9 +80,9 @@ namespace PRIVARA.PHDWin
 
             ViewsLoader.LoadProjectViews();
 
-            if (selectedFormType == FormTypeEnum.Widget && selectedFormId.HasValue)
+            if (selectedFormType == FormTypeEnum.NonGraph && selectedFormId.HasValue)
             {
-                this.GraphLoader(FormTypeEnum.Widget, selectedFormId.Value, "");
+                this.GraphLoader(FormTypeEnum.NonGraph, selectedFormId.Value, "");
             }
 
             // The argument is true only when the selected id equals the current case, scenario or
@@ -103,7 +103,7 @@ namespace PRIVARA.PHDWin
                 {
                     // Only widget panes carry a graph; for other form types the graph lookup is
                     // skipped.
-                    var graph = selectedFormType.Value == FormTypeEnum.Widget
+                    var graph = selectedFormType.Value == FormTypeEnum.NonGraph
                         ? GraphManager.GetGraphFromTabItem(dockPane.Pane)
                         : null;
 

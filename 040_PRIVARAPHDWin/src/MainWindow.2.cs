@@ -62,84 +62,84 @@ public partial class MainWindow : IMainWindow, IReloadCase, IGraphLoader, IDockP
 
         if (viewInfo.FormType == FormTypeEnum.Graph)
         {
-            topicId = HelpId.HIDH_CFT_VIEW_MAIN;
+            topicId = HelpId.Graphs;
         }
         else
         {
             switch (viewInfo.ControlId)
             {
                 case ScreenKeys.SCREEN_PROJECT_REVIEW:
-                    topicId = HelpId.HIDH_PROJ_START;
+                    topicId = HelpId.PRMS_Projects;
                     break;
                 case ScreenKeys.SCREEN_COMPANY_RESULTS:
-                    topicId = HelpId.HIDH_FORMS_COMPANY_RESULTS;
+                    topicId = HelpId.Reports;
                     break;
                 case ScreenKeys.SCREEN_OTHER_CORP_FACTORS:
-                    topicId = HelpId.HIDH_FORMS_OTHERCORP;
+                    topicId = HelpId.Eco_Options;
                     break;
                 case ScreenKeys.SCREEN_GLOBAL_ASSUMPTIONS:
-                    topicId = HelpId.HIDH_CFT_VIEW_CFA_ASSUMPTIONS;
+                    topicId = HelpId.General_Scenario_Settings;
                     break;
                 case ScreenKeys.SCREEN_GLOBAL_SETTINGS:
-                    topicId = HelpId.HIDH_GLOBAL_SETTINGS_EDITOR;
+                    topicId = HelpId.General_Scenario_Settings;
                     break;
                 case ScreenKeys.SCREEN_CAPITAL_RECOVERY:
-                    topicId = HelpId.HIDH_CFT_VIEW_CAPITAL_RECOVERY;
+                    topicId = HelpId.Investments_Depreciation;
                     break;
                 case ScreenKeys.SCREEN_BONUS_DEPRECIATION:
-                    topicId = HelpId.HIDH_CFT_VIEW_SS_BONUS_DEPRECIATION;
+                    topicId = HelpId.Depreciation_Methods;
                     break;
                 case ScreenKeys.SCREEN_WORKING_CAPITAL:
-                    topicId = HelpId.HIDH_CFT_VIEW_SS_WORKING_CAPITAL;
+                    topicId = HelpId.Investments;
                     break;
                 case ScreenKeys.SCREEN_OTHER_CORP_TAXES:
-                    topicId = HelpId.HIDH_CFT_VIEW_SS_NON_CORP_TAXES;
+                    topicId = HelpId.State_Tax_Template;
                     break;
                 case ScreenKeys.SCREEN_ES_ASSUMPTIONS:
-                    topicId = HelpId.HIDH_CFT_VIEW_ENVIRONMENTAL_ASSUMPTIONS;
+                    topicId = HelpId.Eco_Options;
                     break;
                 case ScreenKeys.SCREEN_ES_SECTION:
-                    topicId = HelpId.HIDH_ES_DATA_ENTRY;
+                    topicId = HelpId.Entering_Case_Data;
                     break;
                 case ScreenKeys.SCREEN_GLOBAL_CONSTANTS:
-                    topicId = HelpId.HIDH_GLOBAL_CONSTANTS_EDITOR;
+                    topicId = HelpId.Static_Variables;
                     break;
                 case ScreenKeys.SCREEN_ECON_SECTION:
-                    topicId = HelpId.HIDH_VIEW_ESCALATION_EDITOR;
+                    topicId = HelpId.Prices;
                     break;
                 case ScreenKeys.SCREEN_GLOBAL_ASSUMPTIONS_DELETED:
-                    topicId = HelpId.HIDH_GLOBAL_ASSUMPTIONS_DELETED;
+                    topicId = HelpId.General_Scenario_Settings;
                     break;
 
                 case ScreenKeys.SCREEN_PROJECT:
-                    topicId = HelpId.HIDH_HOME_MANUAL_CREATE_PROJECT;
+                    topicId = HelpId.PRMS_Projects;
                     break;
                 case ScreenKeys.SCREEN_GLOBAL_EQUATIONS:
-                    topicId = HelpId.HIDH_GLOBAL_EQUATIONS;
+                    topicId = HelpId.Cash_Formulas;
                     break;
                 case ScreenKeys.SCREEN_GLOBAL_VALUES_SVS:
-                    topicId = HelpId.HIDH_SENSITIVITY_EDIT_DATA;
+                    topicId = HelpId.Scenario_Explanation;
                     break;
                 case ScreenKeys.SCREEN_GLOBAL_VALUES_EVS:
-                    topicId = HelpId.HIDH_SENSITIVITY_EDIT_EXTERNAL;
+                    topicId = HelpId.Scenario_Links;
                     break;
                 case ScreenKeys.SCREEN_USER_CONSTANTS:
-                    topicId = HelpId.HIDH_USER_CONSTANTS;
+                    topicId = HelpId.Static_Variables;
                     break;
                 case ScreenKeys.SCREEN_EXTERNAL_VALUES:
-                    topicId = HelpId.HIDH_EXTERNAL_VARIABLE;
+                    topicId = HelpId.Static_Variables;
                     break;
                 case 1040:
-                    topicId = HelpId.HIDH_SCREEN_1040;
+                    topicId = HelpId.PRMS_Projects;
                     break;
                 case 1041:
-                    topicId = HelpId.HIDH_SCREEN_1041;
+                    topicId = HelpId.Prospect_Rig_Scheduler;
                     break;
                 case 1042:
-                    topicId = HelpId.HIDH_SCREEN_1042;
+                    topicId = HelpId.Prospect_Rig_Scheduler;
                     break;
                 case 1043:
-                    topicId = HelpId.HIDH_SCREEN_1043;
+                    topicId = HelpId.Prospect_Rig_Scheduler;
                     break;
             }
         }
@@ -240,7 +240,7 @@ public partial class MainWindow : IMainWindow, IReloadCase, IGraphLoader, IDockP
                 GraphManager.InitializeGraphDocument(graphId, contentPane);
             }
 
-            HelpProvider.Help.SetTopicId(contentPane, HelpId.HIDH_CFT_VIEW_MAIN);
+            HelpProvider.Help.SetTopicId(contentPane, HelpId.Graphs);
         }
         else if (!(contentPane.Content is EmptyFormContent))
         {
@@ -290,7 +290,7 @@ public partial class MainWindow : IMainWindow, IReloadCase, IGraphLoader, IDockP
                 GraphManager.InitializeGraphDocument(graphId, contentPane);
             }
 
-            HelpProvider.Help.SetTopicId(contentPane, HelpId.HIDH_CFT_VIEW_MAIN);
+            HelpProvider.Help.SetTopicId(contentPane, HelpId.Graphs);
         }
         else if (!(contentPane.Content is EmptyFormContent))
         {
@@ -325,7 +325,7 @@ public partial class MainWindow : IMainWindow, IReloadCase, IGraphLoader, IDockP
                 }
 
                 break;
-            case FormTypeEnum.FiscalTerm:
+            case FormTypeEnum.Tranche:
                 var formsCl = viewInfo as ViewFormsCl;
                 if (formsCl != null && formsCl.ModelId > 0 && CurrentCaseCl.Instance.TemplateIsLinked(formsCl.ModelId))
                 {
@@ -337,7 +337,7 @@ public partial class MainWindow : IMainWindow, IReloadCase, IGraphLoader, IDockP
                 }
 
                 break;
-            case FormTypeEnum.Form:
+            case FormTypeEnum.NonGraph:
                 control = this.BuildForm(viewInfo, null);
                 break;
         }
@@ -532,7 +532,7 @@ public partial class MainWindow : IMainWindow, IReloadCase, IGraphLoader, IDockP
                     saveAction = SaveActions.Save;
                     break;
                 case PrivaraDialogResults.No:
-                    saveAction = SaveActions.DontSave;
+                    saveAction = SaveActions.No;
                     break;
                 case PrivaraDialogResults.Cancel:
                     saveAction = SaveActions.Cancel;
@@ -642,7 +642,7 @@ public partial class MainWindow : IMainWindow, IReloadCase, IGraphLoader, IDockP
             }
 
             var lastPart = nameParts[nameParts.Length - 1];
-            if (formsCl.FormType == FormTypeEnum.FiscalTerm)
+            if (formsCl.FormType == FormTypeEnum.Tranche)
             {
                 if (ViewManager.FiscalTermIdFromControlId(Convert.ToInt32(lastPart)) != formsCl.FormsXamlId)
                 {
@@ -688,7 +688,7 @@ public partial class MainWindow : IMainWindow, IReloadCase, IGraphLoader, IDockP
             return;
         }
 
-        foreach (var viewPane in ViewManager.PanesInView.Where(x => x.AddedType == FormTypeEnum.FiscalTerm))
+        foreach (var viewPane in ViewManager.PanesInView.Where(x => x.AddedType == FormTypeEnum.Tranche))
         {
             // FiscalTerms is locked for each rebuild so the form reads a consistent set of terms.
             lock (CurrentCaseCl.Instance.FiscalTerms)
@@ -705,7 +705,7 @@ public partial class MainWindow : IMainWindow, IReloadCase, IGraphLoader, IDockP
             return;
         }
 
-        foreach (var viewPane in ViewManager.PanesInView.Where(x => x.AddedType == FormTypeEnum.FiscalTerm))
+        foreach (var viewPane in ViewManager.PanesInView.Where(x => x.AddedType == FormTypeEnum.Tranche))
         {
             lock (CurrentCaseCl.Instance.FiscalTerms)
             {

@@ -189,7 +189,7 @@ namespace PRIVARA.PHDWin
 		private void _reconnectEcoEngine(PrivaraDialogResults results) {
 			// NO means the user chose to close. The case is marked clean first so closing does not
 			// prompt to save changes the crashed engine may have lost.
-			if (results == PrivaraDialogResults.NO) {
+			if (results == PrivaraDialogResults.No) {
 				if (CurrentCaseCl.Loading <= 0) {
 					CurrentCaseCl.Instance.Dirty = RecordStatus.Clean;
 				}
@@ -200,7 +200,7 @@ namespace PRIVARA.PHDWin
 
 			// YES only comes from the dirty-case dialog, so the save is attempted only when there
 			// are pending changes and no case load is in progress.
-			if (results == PrivaraDialogResults.YES && CurrentCaseCl.Loading <= 0 &&
+			if (results == PrivaraDialogResults.Yes && CurrentCaseCl.Loading <= 0 &&
 			    CurrentCaseCl.Instance.Dirty != RecordStatus.Clean) {
 				CurrentCaseCl.Instance.Save();
 			}
@@ -217,9 +217,9 @@ namespace PRIVARA.PHDWin
 						DialogService.Instance.ShowConfirmationDialog(
 							sMsg,
 							"Shutting Down",
-							PrivaraMessageBoxButtons.OKCANCEL,
-							PrivaraMessageBoxModes.ModelessAsync);
-						_reconnectEcoEngine(PrivaraDialogResults.NO);
+							PrivaraMessageBoxButtons.OkCancel,
+							PrivaraMessageBoxModes.Question);
+						_reconnectEcoEngine(PrivaraDialogResults.No);
 					}
 
 					return null;
@@ -286,8 +286,8 @@ namespace PRIVARA.PHDWin
 				DialogService.Instance.ShowConfirmationDialog(
 					message,
 					"License Not Available",
-					PrivaraMessageBoxButtons.OK,
-					PrivaraMessageBoxModes.Modeless);
+					PrivaraMessageBoxButtons.Ok,
+					PrivaraMessageBoxModes.Warning);
 				return null;
 			}), null);
 
@@ -310,10 +310,10 @@ namespace PRIVARA.PHDWin
 				var results = DialogService.Instance.ShowConfirmationDialog(
 					message,
 					"License Not Available",
-					PrivaraMessageBoxButtons.OKCANCEL,
-					PrivaraMessageBoxModes.Modeless);
+					PrivaraMessageBoxButtons.OkCancel,
+					PrivaraMessageBoxModes.Warning);
 
-				if (results == PrivaraDialogResults.OK) {
+				if (results == PrivaraDialogResults.Yes) {
 					CurrentCaseCl.Instance.Save();
 				}
 
@@ -353,8 +353,8 @@ namespace PRIVARA.PHDWin
 				var retVal = DialogService.Instance.ShowConfirmationDialog(
 					sMsg,
 					dirty ? "Save Changes?" : "Economics Engine",
-					dirty ? PrivaraMessageBoxButtons.YESNOCANCEL : PrivaraMessageBoxButtons.OKCANCEL,
-					dirty ? PrivaraMessageBoxModes.ModelessAsync : PrivaraMessageBoxModes.Modeless);
+					dirty ? PrivaraMessageBoxButtons.YesNoCancel : PrivaraMessageBoxButtons.OkCancel,
+					dirty ? PrivaraMessageBoxModes.Question : PrivaraMessageBoxModes.Warning);
 
 				// Whatever the dialog returns goes straight to the reconnect logic. NO closes the
 				// window, YES saves first, and any other result just reconnects.
@@ -432,7 +432,7 @@ namespace PRIVARA.PHDWin
 			// Each fiscal model pane is built while holding the lock on the case's FiscalTerms, so
 			// other code locking the same object cannot change the terms mid-build. The lock is
 			// released even if the build throws.
-			foreach (var p in ViewManager.PanesInView.Where(x => x.AddedType == FormTypeEnum.Model))
+			foreach (var p in ViewManager.PanesInView.Where(x => x.AddedType == FormTypeEnum.NonGraph))
 			{
 
 				bool lockTaken = false;
@@ -533,7 +533,7 @@ namespace PRIVARA.PHDWin
 				LogClExtension.GuiLogMsg(LogCl.Instance, "Before Building FiscalTermForms");
 
 
-				foreach (var p in ViewManager.PanesInView.Where(x => x.AddedType == FormTypeEnum.Model))
+				foreach (var p in ViewManager.PanesInView.Where(x => x.AddedType == FormTypeEnum.NonGraph))
 				{
 
 					bool lockTaken = false;
@@ -622,7 +622,7 @@ namespace PRIVARA.PHDWin
 		// ReSharper disable once MemberCanBePrivate.Global
 		public void OnFiscalModelTaxesChanged(object sender, PhdEventArgs<string> ea)
 		{
-			foreach (var p in ViewManager.PanesInView.Where(x => x.AddedType == FormTypeEnum.Form))
+			foreach (var p in ViewManager.PanesInView.Where(x => x.AddedType == FormTypeEnum.NonGraph))
 			{
 				// Only initialized edit forms get runtime values. A form pane that is not
 				// initialized is disposed instead.

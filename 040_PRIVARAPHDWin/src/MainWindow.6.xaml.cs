@@ -461,7 +461,7 @@ namespace PRIVARA.PHDWin
 									return null;
 								}
 								var dr = DialogService.Instance.ShowMultiButtonMessage(errMsg, "Invalid Phase Configuration", true, "Edit", "Close");
-								if (dr == PrivaraDialogResults.Button1)
+								if (dr == PrivaraDialogResults.Yes)
 									openPhaseConfig();
 								// The list is cleared after the dialog closes, whichever button
 								// was chosen. A later DisplayPhaseErrorList call then shows

@@ -172,7 +172,7 @@ namespace PRIVARA.PHDWin {
 			this._onReportRunningChanged = this.OnReportsRunningChanged;
 			this._onRefreshAfterImport = this.OnRefreshAfterImport;
 			LclEvent.addEventItem("Project_Changed", _onProjectChanged);
-			LclEvent.addEventItem(GlobalEventEnum.ScenarioChanged, _onScenarioChanged);
+			LclEvent.addEventItem(GlobalEventEnum.ScenarioUpdated, _onScenarioChanged);
 			LclEvent.addEventItem("Scenario_Changing", _onScenarioChanging);
 			LclEvent.addEventItem("ProjectListChanged", _onProjectListChanged);
 			LclEvent.addEventItem("ScenarioListChanged", _onScenarioListChanged);

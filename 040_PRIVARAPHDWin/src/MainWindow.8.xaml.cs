@@ -362,8 +362,8 @@ namespace PRIVARA.PHDWin
             {
                 SaveNewSelectedViewLayout();
             }
-            else if ((_lvm.SelectedItem.ProtectionLevel == ProtectionLevels.UserOnly && _lvm.SelectedItem.UserId != CurrentUser.CurrentUserId) ||
-                _lvm.SelectedItem.ProtectionLevel == ProtectionLevels.CannotEdit)
+            else if ((_lvm.SelectedItem.ProtectionLevel == ProtectionLevels.Private && _lvm.SelectedItem.UserId != CurrentUser.CurrentUserId) ||
+                _lvm.SelectedItem.ProtectionLevel == ProtectionLevels.PRIVARA)
             {
                 string message = string.Format("You don't have permission to change the {0} view.\r\nWould you like to create a new View?", _lvm.SelectedItem.Label);
                 var result = DialogService.Instance.ShowConfirmationDialog(message, UIResources.DialogConfirmationTitle);
@@ -387,7 +387,7 @@ namespace PRIVARA.PHDWin
             UserViewsCl vm = new UserViewsCl(_lvm.SelectedItem == null ? string.Empty : _lvm.SelectedItem.Label, true, SaveViewXml)
             {
                 ViewXaml = string.Empty,
-                ProtectionLevel = ProtectionLevels.UserAndGlobal
+                ProtectionLevel = ProtectionLevels.All
             };
             vm.Dirty = RecordStatus.Insert;
 
@@ -455,7 +455,7 @@ namespace PRIVARA.PHDWin
         private void CurrencyButtonClick(object sender, RoutedEventArgs e)
         {
             var vm = new ViewModels.Currency.CurrencyDialogViewModel();
-            DialogService.Instance.Show(vm, HelpId.CorpUcCurrency);
+            DialogService.Instance.Show(vm, HelpId.Currency_Conversions);
         }
 
         public bool InSingleUser
@@ -469,7 +469,7 @@ namespace PRIVARA.PHDWin
 
         private void ConvRibbonButtonClick(object sender, RoutedEventArgs e)
         {
-            DialogService.Instance.Show(CorpConventionViewModel.Instance, HelpId.CorpConvention);
+            DialogService.Instance.Show(CorpConventionViewModel.Instance, HelpId.Unit_Conventions);
         }
 
         private void UnitsButtonClick(object sender, RoutedEventArgs e)
@@ -523,7 +523,7 @@ namespace PRIVARA.PHDWin
 
         private void ProspectsRibbonButtonClick(object sender, RoutedEventArgs e)
         {
-            OpenFormAsSidePane("ProspectsPane", 1041, FormTypeEnum.ProspectsSidePane);
+            OpenFormAsSidePane("ProspectsPane", 1041, FormTypeEnum.NonGraph);
         }
 
 

@@ -139,7 +139,7 @@ namespace PRIVARA.PHDWin
                 System.Windows.Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new System.Windows.Threading.DispatcherOperationCallback(b =>
                 {
                     DialogService.Instance.ShowConfirmationDialog(message, caption,
-                                                    PrivaraMessageBoxButtons.OK, PrivaraMessageBoxModes.Warning);
+                                                    PrivaraMessageBoxButtons.Ok, PrivaraMessageBoxModes.Warning);
                     return null;
                 }), null);
 
@@ -349,7 +349,7 @@ namespace PRIVARA.PHDWin
                 System.Windows.Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new System.Windows.Threading.DispatcherOperationCallback(b =>
                 {
                    
-                    DialogService.Instance.ShowConfirmationDialog(message, caption, PrivaraMessageBoxButtons.OK, PrivaraMessageBoxModes.Warning);
+                    DialogService.Instance.ShowConfirmationDialog(message, caption, PrivaraMessageBoxButtons.Ok, PrivaraMessageBoxModes.Warning);
                     return null;
                 }), null);
                 MouseManager.SetCursor(false);
@@ -492,7 +492,7 @@ namespace PRIVARA.PHDWin
                 System.Windows.Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new System.Windows.Threading.DispatcherOperationCallback(b =>
                 {
                     DialogService.Instance.ShowConfirmationDialog(message, caption,
-                                                    PrivaraMessageBoxButtons.OK, PrivaraMessageBoxModes.Warning);
+                                                    PrivaraMessageBoxButtons.Ok, PrivaraMessageBoxModes.Warning);
                     return null;
                 }), null);
 

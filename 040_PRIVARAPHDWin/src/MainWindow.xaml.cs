@@ -344,7 +344,7 @@ namespace PRIVARA.PHDWin
                 IDocumentViewInfo viewInfo = null;
                 switch (formType)
                 {
-                    case FormTypeEnum.Form:
+                    case FormTypeEnum.NonGraph:
                         viewInfo = ViewFormsViewModel.Instance.GetById(controlId);
                         break;
 
@@ -386,7 +386,7 @@ namespace PRIVARA.PHDWin
                 case FormTypeEnum.Graph:
                     GraphList.SearchableView.RefreshUsed(addedType, controlId);
                     break;
-                case FormTypeEnum.Form:
+                case FormTypeEnum.NonGraph:
                 case FormTypeEnum.Tranche:
                     FormsList.SearchableView.RefreshUsed(addedType, controlId);
                     break;
@@ -552,7 +552,7 @@ namespace PRIVARA.PHDWin
             MainTabGroup.Items.Add(contentPane);
         }
 
-        private void OpenFormAsSidePane(string containerPaneName, int formId, FormTypeEnum formType = FormTypeEnum.Form)
+        private void OpenFormAsSidePane(string containerPaneName, int formId, FormTypeEnum formType = FormTypeEnum.NonGraph)
         {
             try
             {
@@ -560,7 +560,7 @@ namespace PRIVARA.PHDWin
                 IDocumentViewInfo viewInfo = null;
                 switch (formType)
                 {
-                    case FormTypeEnum.Form:
+                    case FormTypeEnum.NonGraph:
                         viewInfo = ViewFormsViewModel.Instance.GetById(formId);
                         break;
 

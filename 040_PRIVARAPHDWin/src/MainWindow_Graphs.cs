@@ -58,13 +58,13 @@ namespace PRIVARA.PHDWin
                 // Outside walk mode the graph mode follows the tab: Forecast on the forecast tab,
                 // Analog on any other tab. SetGraphMode is called only when the mode actually
                 // changes.
-                var newMode = (_selectedRibbonTabItem.Name == "ForecastHeader") ? GraphModeEnum.Forecast : GraphModeEnum.Analog;
+                var newMode = (_selectedRibbonTabItem.Name == "ForecastHeader") ? GraphModeEnum.Forecast : GraphModeEnum.Normal;
                 if (GraphManager.Editor.GraphMode != newMode)
                     GraphManager.Editor.SetGraphMode(newMode);
                 // On a non-forecast tab the handler stops here and never pulls a graph pane into
                 // view. If the graphs pane is active and unpinned, it is flown in first so it does
                 // not stay expanded over the data.
-                if (newMode == GraphModeEnum.Analog && _selectedRibbonTabItem.Name != "ForecastHeader")
+                if (newMode == GraphModeEnum.Normal && _selectedRibbonTabItem.Name != "ForecastHeader")
                 {
                     // we're showing the database tab because we're loading data - don't change graphs.
                     if (GraphsDock.IsActivePane && !GraphsDock.IsPinned) GraphsDock.ExecuteCommand(ContentPaneCommands.FlyIn);
@@ -431,7 +431,7 @@ namespace PRIVARA.PHDWin
             // Adds a Standard graph labelled "New Graph". A slot of -1, template 0 and product -1
             // appear to leave those choices to the graph manager. It is not saved as a template,
             // and unlike NewGraph it passes false for the fourth flag.
-            GraphManager.NewGraph(GraphStyleEnum.Standard, SpecialtyGraphEnum.None, "New Graph", false, -1, 0, -1, false);
+            GraphManager.NewGraph(GraphStyleEnum.rateTime, SpecialtyGraphEnum.None, "New Graph", false, -1, 0, -1, false);
         }
 
         /// <summary>
@@ -470,7 +470,7 @@ namespace PRIVARA.PHDWin
         public void NewNormalizedCurveGraph(string label, int productId, int slotNumber)
         {
             // Uses the Normalized style with the given product id and no template (0).
-            GraphManager.NewGraph(GraphStyleEnum.Normalized, SpecialtyGraphEnum.None, label, true, slotNumber, 0, productId, false);
+            GraphManager.NewGraph(GraphStyleEnum.spaghettiPlot, SpecialtyGraphEnum.None, label, true, slotNumber, 0, productId, false);
         }
         /// <summary>
         /// Is the Graph Mode: Normalized Curve.

@@ -506,15 +506,15 @@ namespace PRIVARA.PHDWin
                 // command and differ only in the SetPrimQualEnum parameter.
                 case "SetPrimQual":
                     applicationCommand = CurrentCaseCl.Instance.SetForecastPrimQualCommand;
-                    parameter = SetPrimQualEnum.Current;
+                    parameter = SetPrimQualEnum.CopySave;
                     break;
                 case "SetPrimQualNextCaseList":
                     applicationCommand = CurrentCaseCl.Instance.SetForecastPrimQualCommand;
-                    parameter = SetPrimQualEnum.NextInCaseList;
+                    parameter = SetPrimQualEnum.CopySaveAdvance;
                     break;
                 case "SetPrimQualNextNotPrimary":
                     applicationCommand = CurrentCaseCl.Instance.SetForecastPrimQualCommand;
-                    parameter = SetPrimQualEnum.NextNotPrimary;
+                    parameter = SetPrimQualEnum.CopySaveNextCaseNoPrimary;
                     break;
             }
 
@@ -1293,7 +1293,7 @@ namespace PRIVARA.PHDWin
 
             // In graph editor mode, the forecast dock switches the ribbon to the forecast tab
             // instead of flying out.
-            if (Equals(sendingPane.Name, "ForecastPaneDock") && GraphManager.GraphMode == GraphModeEnum.Editor)
+            if (Equals(sendingPane.Name, "ForecastPaneDock") && GraphManager.GraphMode == GraphModeEnum.Forecast)
             {
                 SetRibbonTabItem("ForecastHeader");
                 return;

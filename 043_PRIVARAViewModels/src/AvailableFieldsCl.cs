@@ -3,9 +3,6 @@ using System.Linq;
 using System.ComponentModel;
 using System.Windows;
 using PRIVARA.Common;
-using PRIVARA.Data;
-using PRIVARA.Data.WPartsTables;
-using PRIVARA.AppWorkFlow;
 using PRIVARA.Constants;
 
 namespace PRIVARA.ViewModels

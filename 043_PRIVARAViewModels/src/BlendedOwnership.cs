@@ -1,8 +1,6 @@
-using PhdData.IndependentClasses;
 using System;
 using PRIVARA.EventManager;
 using PRIVARA.Common;
-using PRIVARA.Common.SortableObservableCollection;
 using Caliburn.Micro;
 using System.Windows;
 using PRIVARA.PHD.EcoEngine;
@@ -11,7 +9,6 @@ using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.PhdSql.Tables.Tbm;
 using PRIVARA.PhdSql.Tables.Rpt;
 using PRIVARA.Utilities.Extensions;
-using phdEvaluation;
 
 namespace PRIVARA.ViewModels
 {

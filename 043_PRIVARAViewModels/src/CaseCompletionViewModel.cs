@@ -7,15 +7,8 @@ using PRIVARA.Core;
 using PRIVARA.EventManager;
 using PRIVARA.PhdSql.ManageDatabase;
 using PRIVARA.PhdSql.Tables;
-using PRIVARA.PhdSql.Tables.AppRegTbls;
-using PRIVARA.PhdSql.Tables.CaseList;
-using PRIVARA.PhdSql.Tables.CaseList.Tables;
-using PRIVARA.PhdSql.Tables.Completion;
 using PRIVARA.PhdSql.Tables.CurrentCase;
-using PRIVARA.PhdSql.Tables.FlatDB.FlatTables;
 using PRIVARA.PhdSql.Tables.Users;
-using PRIVARA.PhdSql.Tables.Wellbore;
-using PRIVARA.PhdSql.Tables.Wellbore.Tables;
 using PRIVARA.Utilities.Extensions;
 
 namespace PRIVARA.ViewModels

@@ -3,20 +3,15 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 
-using PRIVARA.Common.Classes;
 using PRIVARA.EventManager;
 using PRIVARA.ViewModels;
 using PRIVARA.ViewModels.Classes;
-using PRIVARA.PhdBaseClass;
 using PRIVARA.PhdSql.Tables.Corp;
-using PRIVARA.PhdSql.Tables.Base.Interfaces;
 using PRIVARA.Core.Extensions;
-using PRIVARA.Interfaces;
 using PRIVARA.ViewModels.Interfaces;
 using PRIVARA.Common;
 using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.Constants;
-using PRIVARA.Utilities.Classes;
 using PRIVARA.Utilities.Extensions;
 
 namespace PRIVARA.ViewModels

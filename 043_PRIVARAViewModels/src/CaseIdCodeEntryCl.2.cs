@@ -1,5 +1,4 @@
 using Caliburn.Micro;
-using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
 using Newtonsoft.Json;
 using System;
 using System.Globalization;
@@ -10,13 +9,11 @@ using PRIVARA.EventManager;
 using PRIVARA.PhdSql.Tables;
 using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.PhdSql.Tables.IRR;
-using PRIVARA.PhdSql.Tables.Lookups.ViewModels;
 using PRIVARA.Resources;
 using PRIVARA.Utilities.Extensions;
 using PRIVARA.PhdSql.Framework.Dal;
 using PRIVARA.PhdSql.Tables.Rpt;
 using System.Xml.Serialization;
-using PRIVARA.PhdSql.ManageDatabase.FrameWork;
 
 namespace PRIVARA.ViewModels
 {
@@ -42,7 +39,7 @@ namespace PRIVARA.ViewModels
                     }
                     switch (_workStruc.CorpIdCodeType)
                     {
-                        case PhdVariantType.Date:
+                        case PhdVariantType.DateTime:
                             // Dates on or before 2 January 1800 display as blank. Dates are
                             // formatted with the invariant culture's short pattern, for example
                             // 03/15/2021.
@@ -54,7 +51,7 @@ namespace PRIVARA.ViewModels
 
                             break;
 
-                        case PhdVariantType.Numeric:
+                        case PhdVariantType.Double:
                             if (!double.IsNaN(_workStruc.DoubleValue))
                             {
                                 return _workStruc.DoubleValue.ToString(CultureInfo.InvariantCulture);
@@ -62,7 +59,7 @@ namespace PRIVARA.ViewModels
 
                             break;
 
-                        case PhdVariantType.Text:
+                        case PhdVariantType.String:
                             // Assumes StringValue is not null; a text code cleared through
                             // EditValue sets it to null and also clears HasValue, so this line is
                             // not reached for it.
@@ -80,13 +77,13 @@ namespace PRIVARA.ViewModels
             {
                 switch (_workStruc.CorpIdCodeType)
                 {
-                    case PhdVariantType.Date:
+                    case PhdVariantType.DateTime:
                         return DateValue;
 
-                    case PhdVariantType.Numeric:
+                    case PhdVariantType.Double:
                         return DoubleValue;
 
-                    case PhdVariantType.Text:
+                    case PhdVariantType.String:
                         return StringValue;
                 }
 
@@ -101,16 +98,16 @@ namespace PRIVARA.ViewModels
                 {
                     switch (_workStruc.CorpIdCodeType)
                     {
-                        case PhdVariantType.Date:
+                        case PhdVariantType.DateTime:
                             _workStruc.DateValue =
                                 CurrentUserClass.DefaultDate;
                             break;
 
-                        case PhdVariantType.Numeric:
+                        case PhdVariantType.Double:
                             _workStruc.DoubleValue = Double.NaN;
                             break;
 
-                        case PhdVariantType.Text:
+                        case PhdVariantType.String:
                             _workStruc.StringValue = null;
                             break;
 
@@ -125,7 +122,7 @@ namespace PRIVARA.ViewModels
                 }
                 switch (_workStruc.CorpIdCodeType)
                 {
-                    case PhdVariantType.Date:
+                    case PhdVariantType.DateTime:
                         // Unparseable input becomes the default date, which DateValue then reads
                         // as null, but HasValue is still set below.
                         if (!DateTime.TryParse(value.ToString(), out DateTime tReturn))
@@ -141,7 +138,7 @@ namespace PRIVARA.ViewModels
                         _workStruc.DateValue = tReturn;
                         break;
 
-                    case PhdVariantType.Numeric:
+                    case PhdVariantType.Double:
                         // Parses with the current culture. Unparseable text stores NaN, and the
                         // NaN check stops repeated bad input from re-marking the row.
                         if (double.TryParse(value.ToString(), out double dReturn))
@@ -163,7 +160,7 @@ namespace PRIVARA.ViewModels
                         _workStruc.DoubleValue = dReturn;
                         break;
 
-                    case PhdVariantType.Text:
+                    case PhdVariantType.String:
                         if (_workStruc.StringValue == value.ToString())
                         {
                             return;

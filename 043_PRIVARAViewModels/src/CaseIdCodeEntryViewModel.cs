@@ -5,9 +5,7 @@ using PRIVARA.EventManager;
 using PRIVARA.Common;
 using Caliburn.Micro;
 using static PRIVARA.Constants.Constants;
-using PRIVARA.CommonInterfaces;
 using PRIVARA.PhdSql.Tables.Base;
-using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
 
 namespace PRIVARA.ViewModels
 {

@@ -321,7 +321,7 @@ namespace PRIVARA.ViewModels
 			     // as modified.
 			     if (_workStruc.LinkDate == null)
 			     {
-                    _workStruc.LinkDate = new CorpLinkDateStruc {LinkType = Link_DatesEnum.SPECIFIC, LinkDate = CurrentUser.DefaultDate};
+                    _workStruc.LinkDate = new CorpLinkDateStruc {LinkType = Link_DatesEnum.Link_Hard, LinkDate = CurrentUser.DefaultDate};
                     _linkDate = (CorpLinkDateCl)_workStruc.LinkDate;
                     _linkDate.AddHandler(LinkChanged);
 				}
@@ -409,12 +409,12 @@ namespace PRIVARA.ViewModels
 					// none exists yet.
 					if (IsAbandonment(value))
 					{
-						LinkDate.LinkType = Link_DatesEnum.ABANDON;
+						LinkDate.LinkType = Link_DatesEnum.Link_Ecl;
 						RaisePropertyChanged("LinkDate");
 					}
-					else if (LinkDate.LinkType == Link_DatesEnum.ABANDON)
+					else if (LinkDate.LinkType == Link_DatesEnum.Link_Ecl)
 					{
-						LinkDate.LinkType = Link_DatesEnum.SPECIFIC;
+						LinkDate.LinkType = Link_DatesEnum.Link_Hard;
 						RaisePropertyChanged("LinkDate");
 					}
 

@@ -92,7 +92,7 @@ namespace PRIVARA.ViewModels {
             get {
                 if (_workStruc.CaseOverLinkDate == null) {
                     _caseOverLinkDate = null;
-                    _workStruc.CaseOverLinkDate = new CorpLinkDateStruc { LinkDate = CurrentUser.DefaultDate, LinkType = Link_DatesEnum.HardDate };
+                    _workStruc.CaseOverLinkDate = new CorpLinkDateStruc { LinkDate = CurrentUser.DefaultDate, LinkType = Link_DatesEnum.Link_Hard };
                 } else {
                     if (_workStruc.CaseOverLinkDate.LinkDate < CurrentUser.DefaultDate) {
                         _workStruc.CaseOverLinkDate.LinkDate = CurrentUser.DefaultDate;
@@ -103,7 +103,7 @@ namespace PRIVARA.ViewModels {
                     // A wrapper built on a None link type would resolve to nothing, so it is
                     // forced to a hard date.
                     if (_workStruc.CaseOverLinkDate.LinkType == Link_DatesEnum.None) {
-                        _workStruc.CaseOverLinkDate.LinkType = Link_DatesEnum.HardDate;
+                        _workStruc.CaseOverLinkDate.LinkType = Link_DatesEnum.Link_Hard;
                     }
                      _caseOverLinkDate = (CorpLinkDateCl)_workStruc.CaseOverLinkDate;
                 }
@@ -339,9 +339,9 @@ namespace PRIVARA.ViewModels {
                 switch (_workStruc.TypeOf) {
                     case StaticVarTypeEnum.Date:
                         return "Date";
-                    case StaticVarTypeEnum.Numeric:
+                    case StaticVarTypeEnum.SingleNumeric:
                         return "Numeric";
-                    case StaticVarTypeEnum.MultiSegment:
+                    case StaticVarTypeEnum.MultiNumeric:
                         return "Multi-Segment";
                     case StaticVarTypeEnum.Model:
                         return "Model";
@@ -393,7 +393,7 @@ namespace PRIVARA.ViewModels {
                             return _workStruc.CaseOverLinkDate.LinkDate;
                         }
                         return _workStruc.LinkDate.LinkDate;
-                    case StaticVarTypeEnum.Numeric:
+                    case StaticVarTypeEnum.SingleNumeric:
                         return FirstSegment.SegmentValue;
                     case StaticVarTypeEnum.Model:
                         if (_workStruc.ModelDeckId == -1 && _workStruc.CaseOverModelId == -1) {
@@ -434,7 +434,7 @@ namespace PRIVARA.ViewModels {
                         }
                 
                         break;
-                    case StaticVarTypeEnum.Numeric:
+                    case StaticVarTypeEnum.SingleNumeric:
                         // An exact-match check with a double.Epsilon tolerance means only
                         // identical values are skipped.
                         if (Math.Abs(FirstSegment.SegmentValue - Convert.ToDouble(value)) < double.Epsilon) {
@@ -473,7 +473,7 @@ namespace PRIVARA.ViewModels {
                         RaisePropertyChanged(nameof(IsCaseSpecific));
                         RaisePropertyChanged(nameof(DeleteCaseOverrideVisiblity));
                         break;
-                    case StaticVarTypeEnum.MultiSegment:
+                    case StaticVarTypeEnum.MultiNumeric:
                         return;
                     default:
                         return;
@@ -891,9 +891,9 @@ namespace PRIVARA.ViewModels {
             RaisePropertyChanged(nameof(IsCaseSpecific));
             RaisePropertyChanged(nameof(DeleteCaseOverrideVisiblity));
 
-            // ActionType.None is sent instead of Update, with the payload now built from the
+            // ActionType.Delete is sent instead of Update, with the payload now built from the
             // template values.
-            if (!CaseEco.Instance.UpdateCaseStaticVariable(ModelCashTemplateId, (StaticVarDeckStruc)this, ActionType.None)) {
+            if (!CaseEco.Instance.UpdateCaseStaticVariable(ModelCashTemplateId, (StaticVarDeckStruc)this, ActionType.Delete)) {
                 LogCl.Instance.GuiLogError(CaseEco.Instance.LastError);
             }
         }
@@ -950,7 +950,7 @@ namespace PRIVARA.ViewModels {
                     }
                     seg.Parent.FixSegmentDates();
 
-                    if (!CaseEco.Instance.UpdateCaseStaticVariable(seg.Parent.ModelCashTemplateId, (StaticVarDeckStruc)seg.Parent, ActionType.Insert)) {
+                    if (!CaseEco.Instance.UpdateCaseStaticVariable(seg.Parent.ModelCashTemplateId, (StaticVarDeckStruc)seg.Parent, ActionType.Add)) {
                         LogCl.Instance.GuiLogError(CaseEco.Instance.LastError);
                     }
 
@@ -1020,7 +1020,7 @@ namespace PRIVARA.ViewModels {
                     if (owner == null) {
                         return;
                     }
-                    if (!CaseEco.Instance.UpdateCaseStaticVariable(owner.Parent.ModelCashTemplateId, (StaticVarDeckStruc)owner.Parent, ActionType.None)) {
+                    if (!CaseEco.Instance.UpdateCaseStaticVariable(owner.Parent.ModelCashTemplateId, (StaticVarDeckStruc)owner.Parent, ActionType.Delete)) {
                         LogCl.Instance.GuiLogError(CaseEco.Instance.LastError);
                     }
                 }

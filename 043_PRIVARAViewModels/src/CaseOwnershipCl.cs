@@ -485,7 +485,7 @@ namespace PRIVARA.ViewModels
                 {
                     // The list is built once from the case's gas and NGL products. Later changes
                     // to the case products are not picked up.
-                    _cumProductList = new SortableObservableCollection<QualifiedProductCl>(CurrentCaseCl.Instance.QualProducts.Where(x => x.ProductType == Product_TypesEnum.Natural_Gas || x.ProductType == Product_TypesEnum.NGL));
+                    _cumProductList = new SortableObservableCollection<QualifiedProductCl>(CurrentCaseCl.Instance.QualProducts.Where(x => x.ProductType == Product_TypesEnum.Gas || x.ProductType == Product_TypesEnum.Non_Gas));
                 }
                 return _cumProductList;
             }
@@ -630,11 +630,11 @@ namespace PRIVARA.ViewModels
                         return $"{ReversionTypeLabel} Reversion {_workStruc.ProductLabel} {NetGrossOptionSelected} {_workStruc.ReversionValue} {CumProductUom}  WI: {_workStruc.Wi:0.00000000}     RI: {_workStruc.Ri:0.00000000}     Roy: {_workStruc.ORRI:0.00000000}";
                     case ReversionTypeEnum.Date:
                         return $"{ReversionTypeLabel} Reversion {_workStruc.ReversionValue} {CurrencySymbol} {NetGrossOptionSelected} WI: {_workStruc.Wi:0.00000000}     RI: {Ri:0.00000000}     Roy: {Orri:0.00000000}";
-                    case ReversionTypeEnum.LinkDate:
+                    case ReversionTypeEnum.Date:
                         // A LinkDate reversion assumes _workStruc.LinkDate is set. Reading the
                         // LinkDate property first creates one when it is missing.
                         return $"{ReversionTypeLabel} Reversion {_workStruc.LinkDate.LinkDate.ToShortDateString()}  WI: {Wi:0.00000000}     RI: {Ri:0.00000000}     Roy: {Orri:0.00000000}";
-                    case ReversionTypeEnum.InitialOwnership:
+                    case ReversionTypeEnum.Initial:
                         return "Initial Ownership";
                     default:
                         return $"{ReversionTypeLabel} Reversion {_workStruc.ReversionValue}  WI: {Wi:0.00000000}     RI: {Ri:0.00000000}     Roy: {Orri:0.00000000}";

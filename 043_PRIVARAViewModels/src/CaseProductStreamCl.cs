@@ -9,7 +9,6 @@ using PRIVARA.Common;
 using PRIVARA.Constants;
 using PRIVARA.Core;
 using PRIVARA.Core.Extensions;
-using PRIVARA.PdhSql.Enums;
 using PRIVARA.PHD.EcoEngine;
 using PRIVARA.PhdSql.Tables;
 using PRIVARA.PhdSql.Tables.Corp;
@@ -527,15 +526,15 @@ namespace PRIVARA.ViewModels
             // qualifier at its default.
             switch ((StreamTypeEnum)(workStream.StreamCategoryId))
             {
-                case StreamTypeEnum.Revenue:
+                case StreamTypeEnum.Rev:
                     CorpQualifierId = CurrentUserClass.Instance.PricesQualiferId;
                     break;
 
-                case StreamTypeEnum.Shrinkage:
+                case StreamTypeEnum.Shr:
                     CorpQualifierId = CurrentUserClass.Instance.ShrinkageQualifierId;
                     break;
 
-                case StreamTypeEnum.Expense:
+                case StreamTypeEnum.Exp:
                     CorpQualifierId = CurrentUserClass.Instance.ExpensesQualiferId;
                     break;
 
@@ -718,7 +717,7 @@ namespace PRIVARA.ViewModels
                 // Unit order: program-cost decks use the energy label, then a unit override, then
                 // the model deck's unit, and last the stream's unit.
                 string unitLabel;
-                if (prod.CorpDeckTypesId == (int)DeckTypesEnum.ProgramCost)
+                if (prod.CorpDeckTypesId == (int)DeckTypesEnum.Deck_Price)
                 {
                     unitLabel = GasEnergyPriceCl.EnergyPriceDeckLabels(CurrentCaseCl.Instance.CorpConventionId);
                 }
@@ -742,7 +741,7 @@ namespace PRIVARA.ViewModels
                 {
                     currencyLabel = prod.ModelDeck.CurrencyText;
                 }
-                else if (prod.CorpDeckTypesId == (int)DeckTypesEnum.ProgramCost)
+                else if (prod.CorpDeckTypesId == (int)DeckTypesEnum.Deck_Price)
                 {
                     currencyLabel = string.Empty;
                 } 
@@ -754,7 +753,7 @@ namespace PRIVARA.ViewModels
 
                 // Required for GRG (General Revenue and General Gathering Rates,
                 // which do not need unit, but doing so anyway)
-                if (prod.CorpDeckTypesId == (int)DeckTypesEnum.Uplift)
+                if (prod.CorpDeckTypesId == (int)DeckTypesEnum.Deck_Add_Differential)
                 {
                     // The unit id from an uplift deck is kept here and applied to later
                     // gathering-rate decks, so the order of decks in the list matters.
@@ -762,8 +761,8 @@ namespace PRIVARA.ViewModels
                 }
 
                 // Required for Gas/liquid Gathering rates
-                if ((prod.CorpDeckTypesId == (int)DeckTypesEnum.GasGatheringRates) ||
-                    (prod.CorpDeckTypesId == (int)DeckTypesEnum.LiquidGatheringRates))
+                if ((prod.CorpDeckTypesId == (int)DeckTypesEnum.Deck_Expense) ||
+                    (prod.CorpDeckTypesId == (int)DeckTypesEnum.Deck_Expense))
                 {
                     // Gathering-rate decks take the unit from the most recent uplift deck. If none
                     // came before, they get the last unit kept, which starts at 0.
@@ -824,14 +823,14 @@ namespace PRIVARA.ViewModels
             // when expenses are incremental.
             switch ((StreamTypeEnum)StreamType)
             {
-                case StreamTypeEnum.Revenue:
+                case StreamTypeEnum.Rev:
                     if (CurrentCaseClass.CurrentCaseClassInstance.PriceIsIncremental)
                     {
                         return true;
                     }
                     break;
 
-                case StreamTypeEnum.Expense:
+                case StreamTypeEnum.Exp:
                     if (CurrentCaseClass.CurrentCaseClassInstance.ExpenseIsIncremental)
                     {
                         return true;

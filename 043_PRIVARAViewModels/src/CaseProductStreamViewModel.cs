@@ -9,7 +9,7 @@ namespace PRIVARA.ViewModels
         /// </summary>
         public bool ListDirty
         {
-            get { return WorkList.Where(o => o.Dirty != Common.RecordStatus.Unmodified).Any(); }
+            get { return WorkList.Where(o => o.Dirty != Common.RecordStatus.Clean).Any(); }
         }
 
         public CaseProductStreamViewModel()

@@ -10,7 +10,6 @@ using PRIVARA.PhdSql.Tables.CurrentCase;
 using PRIVARA.PhdSql.Tables.Corp;
 using PrivaraPhdCalendar = PRIVARA.PhdSql.Tables.Corp.Calendar;
 using Microsoft.CSharp.RuntimeBinder;
-using PRIVARA.ViewModels.DataProviders;
 
 namespace PRIVARA.ViewModels
 {

@@ -7,7 +7,6 @@ using PRIVARA.EventManager;
 using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.Utilities.Extensions;
 using PRIVARA.ViewModels.Classes;
-using PRIVARA.ViewModels.Events;
 
 
 namespace PRIVARA.ViewModels

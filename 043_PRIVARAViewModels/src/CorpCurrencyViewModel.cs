@@ -413,7 +413,7 @@ namespace PRIVARA.ViewModels
 
                 viewModel.OnDialogClosed = (result) =>
                 {
-                    if (result == PrivaraDialogResults.Ok)
+                    if (result == PrivaraDialogResults.Yes)
                     {
                         DeleteCurrency(currency);
                     }

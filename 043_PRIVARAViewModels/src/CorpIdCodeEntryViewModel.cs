@@ -3,7 +3,6 @@ using Caliburn.Micro;
 using PRIVARA.Common;
 using PRIVARA.PhdSql.Tables;
 using PRIVARA.PhdSql.Tables.Base;
-using PRIVARA.Models.WorkLists;
 using PRIVARA.Utilities.Extensions;
 using PRIVARA.Constants;
 using System.Windows;

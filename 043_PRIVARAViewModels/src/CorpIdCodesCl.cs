@@ -5,7 +5,6 @@ using JetBrains.Annotations;
 using PRIVARA.Constants;
 using PRIVARA.Common;
 using PRIVARA.EventManager;
-using PRIVARA.PhdSql.Framework.Dal.Interfaces;
 using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.Utilities.Extensions;
 using PRIVARA.PhdSql.Tables.Corp;
@@ -151,15 +150,15 @@ namespace PRIVARA.ViewModels
                 // Levels other than corporate, project and case give an empty label.
                 switch (IdCodeLevel)
                 {
-                    case IdCodeLevelEnum.ccIdLevelCorp:
+                    case IdCodeLevelEnum.CorpId:
                         retVal = "Corporate";
                         break;
 
-                    case IdCodeLevelEnum.ccIdLevelProj:
+                    case IdCodeLevelEnum.ProjectId:
                         retVal = "Project";
                         break;
 
-                    case IdCodeLevelEnum.ccIdLevelCase:
+                    case IdCodeLevelEnum.CaseId:
                         retVal = "Case";
                         break;
 
@@ -302,13 +301,13 @@ namespace PRIVARA.ViewModels
                 // Type values other than string, numeric and date give an empty label.
                 switch ((int)_workStruc.TypeIdCode)
                 {
-                    case (int)PhdVariantType.csString:
+                    case (int)PhdVariantType.String:
                         retVal = "String";
                         break;
-                    case (int)PhdVariantType.csNumeric:
+                    case (int)PhdVariantType.Double:
                         retVal = "Number";
                         break;
-                    case (int)PhdVariantType.csDate:
+                    case (int)PhdVariantType.DateTime:
                         retVal = "Date";
                         break;
                 }

@@ -2,7 +2,6 @@ using System.Linq;
 using JetBrains.Annotations;
 using Caliburn.Micro;
 using PRIVARA.Common;
-using PRIVARA.Models.WorkLists;
 using PRIVARA.PhdSql.Tables;
 using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.PhdSql.Tables.Corp;

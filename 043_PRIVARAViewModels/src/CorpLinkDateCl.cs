@@ -197,7 +197,7 @@ namespace PRIVARA.ViewModels {
             // taken from the current case's LaterDate. This runs before the view model is built
             // and changes the struct that was passed in.
             if(x.LinkType == Link_DatesEnum.None && x.LinkDate <= CurrentUser.DefaultDate){
-                x.LinkType = Link_DatesEnum.HardDate;
+                x.LinkType = Link_DatesEnum.Link_Hard;
                 x.LinkDate = ViewModels.CurrentCaseCl.Instance.LaterDate.HardDate;
             }
 
@@ -215,7 +215,7 @@ namespace PRIVARA.ViewModels {
             // Loading is raised while the type and date are set, so the LinkType setter does not
             // register for engine events or resolve the date for a plain DateTime value.
             lcl.BeginLoading();
-            lcl.LinkType = Link_DatesEnum.HardDate;
+            lcl.LinkType = Link_DatesEnum.Link_Hard;
             lcl.HardDate = x;
             lcl.EndLoading();
 
@@ -397,7 +397,7 @@ namespace PRIVARA.ViewModels {
             set {
                 // Setting HardDate again still takes effect when the stored date is still
                 // DefaultDate, so a default year-start date can be put in place.
-                if((_workStruc.LinkType != value) || ((value == Link_DatesEnum.HardDate) && (_workStruc.LinkDate == PRIVARA.Common.CurrentUser.DefaultDate))) {
+                if((_workStruc.LinkType != value) || ((value == Link_DatesEnum.Link_Hard) && (_workStruc.LinkDate == PRIVARA.Common.CurrentUser.DefaultDate))) {
                     switch (value) {
                         case Link_DatesEnum.None:
                             // None is never stored: it is saved as a hard date holding
@@ -408,11 +408,11 @@ namespace PRIVARA.ViewModels {
                             break;
                         default:
                             // assign default value based on link type
-                            if (_workStruc.LinkDate == PRIVARA.Common.CurrentUser.DefaultDate && value == Link_DatesEnum.HardDate) {
+                            if (_workStruc.LinkDate == PRIVARA.Common.CurrentUser.DefaultDate && value == Link_DatesEnum.Link_Hard) {
                                 // A new hard date with no value defaults to January 1 of the
                                 // current year, for example 1/1 of this year.
                                 _workStruc.LinkDate = new System.DateTime(System.DateTime.Today.Year, 1, 1);
-                            } else if(value == Link_DatesEnum.ProjectionStartDate) {
+                            } else if(value == Link_DatesEnum.Link_Start) {
                                 // Projection start gets the current case start date copied in at
                                 // once, so HardDate has a value to show before any engine event
                                 // arrives.
@@ -441,19 +441,19 @@ namespace PRIVARA.ViewModels {
         private void ValidateProductId() {
             // The product id 10006 and segment 0 are forced here. Setting LinkSegment to 0 goes
             // through the one-based setter and stores 0.
-            if ((_workStruc.LinkType == Link_DatesEnum.MaxEurTwoYearAverage && AssignMajorPhaseProductToSegment)) {
+            if ((_workStruc.LinkType == Link_DatesEnum.Link_Seg && AssignMajorPhaseProductToSegment)) {
                 //Semi-hard code product to Major Phase
                 ProductId = 10006;
                 LinkSegment = 0;
             }
             
-            else if (_workStruc.LinkType == Link_DatesEnum.EndUseExpense) {
+            else if (_workStruc.LinkType == Link_DatesEnum.Link_FProd) {
                 //Semi-hard code product to Major Phase
                 ProductId = 10006;
                 LinkSegment = 0;
             }
             
-            else if ((_workStruc.LinkType == Link_DatesEnum.MaxEurTwoYearAverage) && (LinkSegment == 1)) {
+            else if ((_workStruc.LinkType == Link_DatesEnum.Link_Seg) && (LinkSegment == 1)) {
                 //Semi-hard code product to Major Phase
                 ProductId = 10006;
 
@@ -568,19 +568,19 @@ namespace PRIVARA.ViewModels {
         
         public Link_DatesEnum HardDateType {
             get {
-                return Link_DatesEnum.HardDate;
+                return Link_DatesEnum.Link_Hard;
             }
         }
         
         public bool IsLinkDate {
             get {
-                return _workStruc.LinkType != Link_DatesEnum.HardDate;
+                return _workStruc.LinkType != Link_DatesEnum.Link_Hard;
             }
         }
         
         public bool IsUserSpecified {
             get {
-                return _workStruc.LinkType == Link_DatesEnum.HardDate;
+                return _workStruc.LinkType == Link_DatesEnum.Link_Hard;
             }
         }
         const string MonthYearMask = "mm/yyyy";
@@ -621,7 +621,7 @@ namespace PRIVARA.ViewModels {
                 RaisePropertyChanged("DateTimeFormat");
                 // Only hard dates show the date formatted in LinkText. Linked types keep the label
                 // text.
-                if (LinkType == Link_DatesEnum.HardDate) {
+                if (LinkType == Link_DatesEnum.Link_Hard) {
                     UpdateText();
                 }
             }
@@ -646,7 +646,7 @@ namespace PRIVARA.ViewModels {
         
         public System.Windows.Visibility HardDateVisibility {
             get {
-                if (LinkType != Link_DatesEnum.HardDate) {
+                if (LinkType != Link_DatesEnum.Link_Hard) {
                     return System.Windows.Visibility.Collapsed;
                 }
                 
@@ -655,12 +655,12 @@ namespace PRIVARA.ViewModels {
         }
         public System.Windows.Visibility OffsetVisibility {
             get {
-                if ((LinkType == Link_DatesEnum.OtherCaseStart) || (LinkType == Link_DatesEnum.OtherCaseProductStart) || (LinkType == Link_DatesEnum.MaxEurTwoYearAverage) ||(LinkType == Link_DatesEnum.EndUseExpense) || 
-                    (LinkType == Link_DatesEnum.TotalEconomicLifeDate) || LinkType == Link_DatesEnum.OwnershipStartDate || LinkType == Link_DatesEnum.Max20YearImpulse || LinkType == Link_DatesEnum.Nyi) {
+                if ((LinkType == Link_DatesEnum.Link_Ecl) || (LinkType == Link_DatesEnum.Link_Sop) || (LinkType == Link_DatesEnum.Link_Seg) ||(LinkType == Link_DatesEnum.Link_FProd) || 
+                    (LinkType == Link_DatesEnum.Link_Eop) || LinkType == Link_DatesEnum.Link_EndProj || LinkType == Link_DatesEnum.Link_Declseg || LinkType == Link_DatesEnum.Link_Cum) {
                     return System.Windows.Visibility.Visible;
                 }
 
-                if (LinkType == Link_DatesEnum.ProjectionStartDate) {
+                if (LinkType == Link_DatesEnum.Link_Start) {
                     // Projection start has an offset only for start and kill dates, and for a
                     // projection start date when the case is not a recompletion case.
                     if (LinkDateType == LinkDateType.CaseStart || LinkDateType == LinkDateType.CaseKill ||
@@ -674,7 +674,7 @@ namespace PRIVARA.ViewModels {
         }
         public System.Windows.Visibility CaseVisibility {
             get {
-                if (LinkType == Link_DatesEnum.OtherCaseStart) {
+                if (LinkType == Link_DatesEnum.Link_Ecl) {
                     return System.Windows.Visibility.Visible;
                 }
                 
@@ -698,8 +698,8 @@ namespace PRIVARA.ViewModels {
 
         public System.Windows.Visibility ProductVisibility {
             get {
-                if ((LinkType == Link_DatesEnum.OtherCaseProductStart) ||  (LinkType == Link_DatesEnum.MaxEurTwoYearAverage) ||(LinkType == Link_DatesEnum.TotalEconomicLifeDate) ||  
-                    LinkType == Link_DatesEnum.OwnershipStartDate || LinkType == Link_DatesEnum.EndUseExpense || LinkType == Link_DatesEnum.Max20YearImpulse || LinkType == Link_DatesEnum.Nyi) {
+                if ((LinkType == Link_DatesEnum.Link_Sop) ||  (LinkType == Link_DatesEnum.Link_Seg) ||(LinkType == Link_DatesEnum.Link_Eop) ||  
+                    LinkType == Link_DatesEnum.Link_EndProj || LinkType == Link_DatesEnum.Link_FProd || LinkType == Link_DatesEnum.Link_Declseg || LinkType == Link_DatesEnum.Link_Cum) {
                     return System.Windows.Visibility.Visible;
                 }
                 
@@ -708,7 +708,7 @@ namespace PRIVARA.ViewModels {
         }
         public System.Windows.Visibility CumVisibility {
             get {
-                if (LinkType == Link_DatesEnum.Nyi) {
+                if (LinkType == Link_DatesEnum.Link_Cum) {
                     return System.Windows.Visibility.Visible;
                 }
                 
@@ -717,7 +717,7 @@ namespace PRIVARA.ViewModels {
         }
         public System.Windows.Visibility SegmentVisibility {
             get {
-                if (LinkType == Link_DatesEnum.MaxEurTwoYearAverage) {
+                if (LinkType == Link_DatesEnum.Link_Seg) {
                     return System.Windows.Visibility.Visible;
                 }
                 
@@ -812,8 +812,8 @@ namespace PRIVARA.ViewModels {
 
         public string LinkDateToolTip {
             get {
-                if (LinkType != Link_DatesEnum.HardDate) {
-                    if (LinkType == Link_DatesEnum.ProjectStartDate && LinkDateType == LinkDateType.CaseStart) {
+                if (LinkType != Link_DatesEnum.Link_Hard) {
+                    if (LinkType == Link_DatesEnum.Link_Proj && LinkDateType == LinkDateType.CaseStart) {
                         // A date at or before DefaultDate is shown as "(Not Available)" rather
                         // than as a year.
                         return "Linked to Project Start Date"+ ((HardDate <= CurrentUser.DefaultDate) ? " (Not Available)" : " (" + HardDate.ToString(DateTimeFormat) + ")");
@@ -858,7 +858,7 @@ namespace PRIVARA.ViewModels {
         /// DefaultDate is treated as "not available" and written back as DefaultDate.
         /// </summary>
         public void ResolveLinkedDate(){
-            if (_workStruc == null || (_workStruc.LinkType == Link_DatesEnum.HardDate) || (_workStruc.LinkType == Link_DatesEnum.None)) {
+            if (_workStruc == null || (_workStruc.LinkType == Link_DatesEnum.Link_Hard) || (_workStruc.LinkType == Link_DatesEnum.None)) {
                 return;
             }
 
@@ -893,8 +893,8 @@ namespace PRIVARA.ViewModels {
             if (_loading > 0) return;
             switch (pType) {
                 case Link_DatesEnum.None:
-                case Link_DatesEnum.HardDate:
-                case Link_DatesEnum.ProjectionStartDate:
+                case Link_DatesEnum.Link_Hard:
+                case Link_DatesEnum.Link_Start:
                     UnRegisterResolvedDateChanged();
                     return;
                 default:
@@ -910,7 +910,7 @@ namespace PRIVARA.ViewModels {
             // an other-case link ignores the event.
             if (ea.Data is EcoStatusStruct pData) {
                 switch (LinkType) {
-                    case Link_DatesEnum.OtherCaseStart:
+                    case Link_DatesEnum.Link_Ecl:
                         if ((pData.mask & 0x01) == 0x01) {
                             if (pData.eclDate > CurrentUser.DefaultDate) {
                                 HardDate = pData.eclDate;
@@ -921,14 +921,14 @@ namespace PRIVARA.ViewModels {
                             return false;
                         }
                         break;
-                    case Link_DatesEnum.OtherCaseProductStart:
-                    case Link_DatesEnum.TotalEconomicLifeDate:
-                    case Link_DatesEnum.Max20YearImpulse:
-                    case Link_DatesEnum.MaxEurTwoYearAverage:
-                    case Link_DatesEnum.OwnershipStartDate:
-                    case Link_DatesEnum.EndUseExpense:
-                    case Link_DatesEnum.Nyi:
-                    case Link_DatesEnum.ProjectStartDate:
+                    case Link_DatesEnum.Link_Sop:
+                    case Link_DatesEnum.Link_Eop:
+                    case Link_DatesEnum.Link_Declseg:
+                    case Link_DatesEnum.Link_Seg:
+                    case Link_DatesEnum.Link_EndProj:
+                    case Link_DatesEnum.Link_FProd:
+                    case Link_DatesEnum.Link_Cum:
+                    case Link_DatesEnum.Link_Proj:
                         // Product-based links only resolve again when the event lists their
                         // product. The handler returns false in every case.
                         if (pData.products.Contains(ProductId)) {
@@ -1024,14 +1024,14 @@ namespace PRIVARA.ViewModels {
                 //--ETrans & Case Summary Options
 
                 case LinkDateType.Investment:
-                    _typeList.Add(GetLinkString(Link_DatesEnum.Nyi));                       //8.  YI
-                    _typeList.Add(GetLinkString(Link_DatesEnum.Max20YearImpulse));          //7.  Max 20 Year Impulse
-                    _typeList.Add(GetLinkString(Link_DatesEnum.OtherCaseStart));            //4.  Other Case Start
-                    _typeList.Add(GetLinkString(Link_DatesEnum.EndUseExpense));             //9.  End Use Expense
-                    _typeList.Add(GetLinkString(Link_DatesEnum.TotalEconomicLifeDate));     //3.  Total Economic Life
-                    _typeList.Add(GetLinkString(Link_DatesEnum.HardDate));                  //0.  Hard Date
-                    _typeList.Add(GetLinkString(Link_DatesEnum.MaxEurTwoYearAverage));      //6.  Max EUR
-                    _typeList.Add(GetLinkString(Link_DatesEnum.ProjectionStartDate));       //1.  Corp Projection Start Date
+                    _typeList.Add(GetLinkString(Link_DatesEnum.Link_Cum));                       //8.  YI
+                    _typeList.Add(GetLinkString(Link_DatesEnum.Link_Declseg));          //7.  Max 20 Year Impulse
+                    _typeList.Add(GetLinkString(Link_DatesEnum.Link_Ecl));            //4.  Other Case Start
+                    _typeList.Add(GetLinkString(Link_DatesEnum.Link_FProd));             //9.  End Use Expense
+                    _typeList.Add(GetLinkString(Link_DatesEnum.Link_Eop));     //3.  Total Economic Life
+                    _typeList.Add(GetLinkString(Link_DatesEnum.Link_Hard));                  //0.  Hard Date
+                    _typeList.Add(GetLinkString(Link_DatesEnum.Link_Seg));      //6.  Max EUR
+                    _typeList.Add(GetLinkString(Link_DatesEnum.Link_Start));       //1.  Corp Projection Start Date
                     break;
 
                 //--Other Date Options
@@ -1040,35 +1040,35 @@ namespace PRIVARA.ViewModels {
                     // Start dates offer just one type. Recompletion cases are tied to the parent
                     // case start, and a date already linked to the project start keeps that link.
                     if (IsRecompletionCase()) {
-                        _typeList.Add(GetLinkString(Link_DatesEnum.OtherCaseStart));        //4.  Other Case Start
+                        _typeList.Add(GetLinkString(Link_DatesEnum.Link_Ecl));        //4.  Other Case Start
                         LinkedCaseIsReadOnly = true;
-                    } else if (LinkType == Link_DatesEnum.ProjectStartDate) {
-                        _typeList.Add(GetLinkString(Link_DatesEnum.ProjectStartDate));      //10.  Project Start Date
+                    } else if (LinkType == Link_DatesEnum.Link_Proj) {
+                        _typeList.Add(GetLinkString(Link_DatesEnum.Link_Proj));      //10.  Project Start Date
                     } else {
-                        _typeList.Add(GetLinkString(Link_DatesEnum.HardDate));              //0.  Hard Date
+                        _typeList.Add(GetLinkString(Link_DatesEnum.Link_Hard));              //0.  Hard Date
                     }
                     break;
                 
                 case LinkDateType.CaseKill:
                     _typeList.Add(GetLinkString(Link_DatesEnum.None));                      //-1.  Disabled
-                    _typeList.Add(GetLinkString(Link_DatesEnum.Nyi));                       //8.  YI
-                    _typeList.Add(GetLinkString(Link_DatesEnum.OtherCaseStart));            //4.  Other Case Start
-                    _typeList.Add(GetLinkString(Link_DatesEnum.HardDate));                  //0.  Hard Date
-                    _typeList.Add(GetLinkString(Link_DatesEnum.ProjectionStartDate));       //1.  Corp Projection Start Date
+                    _typeList.Add(GetLinkString(Link_DatesEnum.Link_Cum));                       //8.  YI
+                    _typeList.Add(GetLinkString(Link_DatesEnum.Link_Ecl));            //4.  Other Case Start
+                    _typeList.Add(GetLinkString(Link_DatesEnum.Link_Hard));                  //0.  Hard Date
+                    _typeList.Add(GetLinkString(Link_DatesEnum.Link_Start));       //1.  Corp Projection Start Date
                     break;            
                 
                 //--Other Date Options
                 
                 case LinkDateType.Deck:
                 case LinkDateType.StaticVariable:
-                    _typeList.Add(GetLinkString(Link_DatesEnum.Max20YearImpulse));          //7.  Max 20 Year Impulse
-                    _typeList.Add(GetLinkString(Link_DatesEnum.EndUseExpense));             //9.  End Use Expense
-                    _typeList.Add(GetLinkString(Link_DatesEnum.HardDate));                  //0.  Hard Date
-                    _typeList.Add(GetLinkString(Link_DatesEnum.MaxEurTwoYearAverage));      //6.  Max EUR
-                    _typeList.Add(GetLinkString(Link_DatesEnum.ProjectionStartDate));       //1.  Corp Projection Start Date
+                    _typeList.Add(GetLinkString(Link_DatesEnum.Link_Declseg));          //7.  Max 20 Year Impulse
+                    _typeList.Add(GetLinkString(Link_DatesEnum.Link_FProd));             //9.  End Use Expense
+                    _typeList.Add(GetLinkString(Link_DatesEnum.Link_Hard));                  //0.  Hard Date
+                    _typeList.Add(GetLinkString(Link_DatesEnum.Link_Seg));      //6.  Max EUR
+                    _typeList.Add(GetLinkString(Link_DatesEnum.Link_Start));       //1.  Corp Projection Start Date
                     break;
                 case LinkDateType.DateStaticVariable:
-                    _typeList.Add(GetLinkString(Link_DatesEnum.HardDate));                  //0.  Hard Date
+                    _typeList.Add(GetLinkString(Link_DatesEnum.Link_Hard));                  //0.  Hard Date
                     break;
 
                 //--User Options
@@ -1077,32 +1077,32 @@ namespace PRIVARA.ViewModels {
                 case LinkDateType.ProjectionRecompletionStart:
                     
                     if (IsRecompletionCase()) {
-                        _typeList.Add(GetLinkString(Link_DatesEnum.ProjectionStartDate));   //1.  Corp Projection Start Date
+                        _typeList.Add(GetLinkString(Link_DatesEnum.Link_Start));   //1.  Corp Projection Start Date
                     } else {
-                        _typeList.Add(GetLinkString(Link_DatesEnum.HardDate));              //0.  Hard Date
-                        _typeList.Add(GetLinkString(Link_DatesEnum.ProjectionStartDate));   //1.  Corp Projection Start Date
+                        _typeList.Add(GetLinkString(Link_DatesEnum.Link_Hard));              //0.  Hard Date
+                        _typeList.Add(GetLinkString(Link_DatesEnum.Link_Start));   //1.  Corp Projection Start Date
                         
                         if (AssignMajorPhaseProductToSegment) {
-                            _typeList.Add(GetLinkString(Link_DatesEnum.MaxEurTwoYearAverage)); //6.Max EUR
+                            _typeList.Add(GetLinkString(Link_DatesEnum.Link_Seg)); //6.Max EUR
                         }
                     }
                     break;
                 
                 case LinkDateType.GlobalEditorProjectionStart:
-                    _typeList.Add(GetLinkString(Link_DatesEnum.HardDate));                  //0.  Hard Date
-                    _typeList.Add(GetLinkString(Link_DatesEnum.ProjectionStartDate));       //1.  Corp Projection Start Date
+                    _typeList.Add(GetLinkString(Link_DatesEnum.Link_Hard));                  //0.  Hard Date
+                    _typeList.Add(GetLinkString(Link_DatesEnum.Link_Start));       //1.  Corp Projection Start Date
                     break;
 
                 //--Ownership Options
 
                 case LinkDateType.Ownership:
-                    _typeList.Add(GetLinkString(Link_DatesEnum.Max20YearImpulse));          //7.  Max 20 Year Impulse
-                    _typeList.Add(GetLinkString(Link_DatesEnum.EndUseExpense));             //9.  End Use Expense
-                    _typeList.Add(GetLinkString(Link_DatesEnum.HardDate));                  //0.  Hard Date
-                    _typeList.Add(GetLinkString(Link_DatesEnum.MaxEurTwoYearAverage));      //6.  Max EUR
+                    _typeList.Add(GetLinkString(Link_DatesEnum.Link_Declseg));          //7.  Max 20 Year Impulse
+                    _typeList.Add(GetLinkString(Link_DatesEnum.Link_FProd));             //9.  End Use Expense
+                    _typeList.Add(GetLinkString(Link_DatesEnum.Link_Hard));                  //0.  Hard Date
+                    _typeList.Add(GetLinkString(Link_DatesEnum.Link_Seg));      //6.  Max EUR
                     break;
                 case LinkDateType.InitialOwnership:
-                    _typeList.Add(GetLinkString(Link_DatesEnum.ProjectionStartDate));       //1.  Corp Projection Start Date
+                    _typeList.Add(GetLinkString(Link_DatesEnum.Link_Start));       //1.  Corp Projection Start Date
                     break;
             }
 
@@ -1174,14 +1174,14 @@ namespace PRIVARA.ViewModels {
                 _workStruc.LinkType = HardDateType;
                 _workStruc.LinkDate = CurrentUser.DefaultDate;
             }
-            if (LinkType == Link_DatesEnum.HardDate) {
+            if (LinkType == Link_DatesEnum.Link_Hard) {
                 ValidateHardDate();
             }
 
             if (_typeList.All(x => x.LinkType != LinkType)) {
-                if (_typeList.Any(x => x.LinkType == Link_DatesEnum.HardDate)) {
+                if (_typeList.Any(x => x.LinkType == Link_DatesEnum.Link_Hard)) {
                     // A hard date is preferred as the fallback whenever the list offers one.
-                    LinkType = Link_DatesEnum.HardDate;
+                    LinkType = Link_DatesEnum.Link_Hard;
                 } else {
                     LinkType = _typeList.First().LinkType;
                 }
@@ -1240,22 +1240,22 @@ namespace PRIVARA.ViewModels {
             var iLinkText = string.Empty;
             if (_workStruc.LinkType != Link_DatesEnum.None) {
                 try {
-                    if ((_workStruc.LinkType == Link_DatesEnum.ProjectStartDate) && (LinkDateType == LinkDateType.CaseStart)) {
+                    if ((_workStruc.LinkType == Link_DatesEnum.Link_Proj) && (LinkDateType == LinkDateType.CaseStart)) {
                         iLinkText = _workStruc.LinkDate.Date.ToString(DateTimeFormat);
-                    } else if ((_workStruc.LinkType == Link_DatesEnum.OtherCaseStart) && (LinkDateType == LinkDateType.CaseKill) && (_workStruc.CaseCaseId == 0)) {
+                    } else if ((_workStruc.LinkType == Link_DatesEnum.Link_Ecl) && (LinkDateType == LinkDateType.CaseKill) && (_workStruc.CaseCaseId == 0)) {
                         iLinkText = "ECL";
                     } else {
                         iLinkText = GetLinkDateString(_workStruc);
                     }
                     
-                    if ((LinkType == Link_DatesEnum.HardDate) && (string.IsNullOrEmpty(DateTimeFormat) == false) && string.IsNullOrEmpty(iLinkText) == false && DateTime.TryParse(iLinkText, out var tmpDate)) {
+                    if ((LinkType == Link_DatesEnum.Link_Hard) && (string.IsNullOrEmpty(DateTimeFormat) == false) && string.IsNullOrEmpty(iLinkText) == false && DateTime.TryParse(iLinkText, out var tmpDate)) {
                         var formattedDate = tmpDate.ToString(DateTimeFormat);
                         if (string.IsNullOrEmpty(formattedDate) == false) {
                             iLinkText = formattedDate;
                         }
                     }
 
-                    if ((_workStruc.LinkType == Link_DatesEnum.MaxEurTwoYearAverage) && AssignMajorPhaseProductToSegment && string.IsNullOrEmpty(iLinkText) == false) {
+                    if ((_workStruc.LinkType == Link_DatesEnum.Link_Seg) && AssignMajorPhaseProductToSegment && string.IsNullOrEmpty(iLinkText) == false) {
                         // The long phase name is shortened to fit when the major phase product is
                         // forced.
                         iLinkText = iLinkText.Replace("Major Phase", "Maj");
@@ -1279,8 +1279,8 @@ namespace PRIVARA.ViewModels {
             if(newLinkType == LinkType) return;
             if(LinkDateType != LinkDateType.CaseStart) return;
             switch (newLinkType) {
-                case Link_DatesEnum.HardDate:
-                case Link_DatesEnum.ProjectStartDate:
+                case Link_DatesEnum.Link_Hard:
+                case Link_DatesEnum.Link_Proj:
                     // The start-date list is reduced to the new type alone before it is set, so
                     // ValidateLinkType accepts it and does not fall back.
                     TypeList.Clear();
@@ -1294,8 +1294,8 @@ namespace PRIVARA.ViewModels {
             if(newLinkType == LinkType) return;
             if(LinkDateType != LinkDateType.CaseStart) return;
             switch (newLinkType) {
-                case Link_DatesEnum.HardDate:
-                case Link_DatesEnum.ProjectStartDate:
+                case Link_DatesEnum.Link_Hard:
+                case Link_DatesEnum.Link_Proj:
                     TypeList.Clear();
                     _typeList.Add(GetLinkString(newLinkType));
                     LinkType = newLinkType;
@@ -1344,7 +1344,7 @@ namespace PRIVARA.ViewModels {
         public void TriggerHandlers() {
             if(IgnoreHandlers) return;
             // Saved records do not notify, so listeners only hear about unsaved edits.
-            if(_workStruc.Status == PRIVARA.Common.RecordStatus.Saved) return;
+            if(_workStruc.Status == PRIVARA.Common.RecordStatus.Clean) return;
             if (_handlers.Count <= 0) return;
             foreach(var handler in _handlers) {
                 handler(this, new PropertyChangedEventArgs("LinkDateChanged"));
@@ -1368,7 +1368,7 @@ namespace PRIVARA.ViewModels {
             var resultString = PRIVARA.PhdSql.Evaluation.LinkDateStrings.LdToString(struc);
             // The offset is appended in brackets, for example " (-2)", for projection start links
             // with a non-zero offset.
-            if ((struc.LinkType == Link_DatesEnum.ProjectionStartDate) && (iOffset != 0)) {
+            if ((struc.LinkType == Link_DatesEnum.Link_Start) && (iOffset != 0)) {
                 struc.Offset = iOffset;
                 resultString += string.Format(" ({0})", iOffset);
             }
@@ -1420,7 +1420,7 @@ namespace PRIVARA.ViewModels {
         }
 
         public static void CopyLinkDateData(DateTime sourceDate, CorpLinkDateCl targetDate) {
-            targetDate.LinkType = Link_DatesEnum.HardDate;
+            targetDate.LinkType = Link_DatesEnum.Link_Hard;
             targetDate.HardDate = sourceDate;
             
             targetDate.UpdateText();

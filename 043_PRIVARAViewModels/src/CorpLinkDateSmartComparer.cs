@@ -29,38 +29,38 @@ namespace PRIVARA.ViewModels
             }
 
             // Two current case links count as equal whatever else they hold.
-            if (linkDateX.LinkType == Link_DatesEnum.CURRENT_CASE && linkDateY.LinkType == Link_DatesEnum.CURRENT_CASE)
+            if (linkDateX.LinkType == Link_DatesEnum.Link_Start && linkDateY.LinkType == Link_DatesEnum.Link_Start)
             {
                 return 0;
             }
 
-            if (linkDateX.LinkType == Link_DatesEnum.CURRENT_CASE
-                && linkDateY.LinkType != Link_DatesEnum.CURRENT_CASE)
+            if (linkDateX.LinkType == Link_DatesEnum.Link_Start
+                && linkDateY.LinkType != Link_DatesEnum.Link_Start)
             {
                 return -1;
             }
 
-            if (linkDateX.LinkType != Link_DatesEnum.CURRENT_CASE
-                && linkDateY.LinkType == Link_DatesEnum.CURRENT_CASE)
+            if (linkDateX.LinkType != Link_DatesEnum.Link_Start
+                && linkDateY.LinkType == Link_DatesEnum.Link_Start)
             {
                 return 1;
             }
 
-            if (linkDateX.LinkType == Link_DatesEnum.HARD
-                && linkDateY.LinkType == Link_DatesEnum.HARD)
+            if (linkDateX.LinkType == Link_DatesEnum.Link_Hard
+                && linkDateY.LinkType == Link_DatesEnum.Link_Hard)
             {
                 // Two hard links are ordered by HardDate alone.
                 return linkDateX.HardDate.CompareTo(linkDateY.HardDate);
             }
 
-            if (linkDateX.LinkType == Link_DatesEnum.HARD
-                && linkDateY.LinkType != Link_DatesEnum.HARD)
+            if (linkDateX.LinkType == Link_DatesEnum.Link_Hard
+                && linkDateY.LinkType != Link_DatesEnum.Link_Hard)
             {
                 return -1;
             }
 
-            if (linkDateX.LinkType != Link_DatesEnum.HARD
-                && linkDateY.LinkType == Link_DatesEnum.HARD)
+            if (linkDateX.LinkType != Link_DatesEnum.Link_Hard
+                && linkDateY.LinkType == Link_DatesEnum.Link_Hard)
             {
                 return 1;
             }

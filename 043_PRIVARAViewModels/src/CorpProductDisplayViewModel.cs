@@ -290,16 +290,16 @@ namespace PRIVARA.ViewModels
             // Ccrs product.
             if (CorpProductViewModel.Instance.SelectedProduct == null) return false;
 
-            if (CorpProductViewModel.Instance.SelectedProduct.TypeOf == (int)Product_TypesEnum.Ccrs)
+            if (CorpProductViewModel.Instance.SelectedProduct.TypeOf == (int)Product_TypesEnum.Cumable_Scalar)
             {
                 return false;
             }
 
             // have to apply to some type of stream for productions, so dailies have to be rejected
-            if (_workStruc.ProdType == (int)GraphProdTypeEnum.Daily && !allowDaily) return false;
+            if (_workStruc.ProdType == (int)GraphProdTypeEnum.DailySched && !allowDaily) return false;
             // Only a gross row with no stream (id 0) can be referenced. Any specific stream or
             // non-gross interest disables it.
-            if (_workStruc.CorpStreamId != 0 || _workStruc.StreamInterest != Stream_InterestEnum.Gross) return false;
+            if (_workStruc.CorpStreamId != 0 || _workStruc.StreamInterest != Stream_InterestEnum.Int_Gross) return false;
 
             return true;
         }
@@ -326,11 +326,11 @@ namespace PRIVARA.ViewModels
                     // record Dirty when the values actually change.
                     switch ((Product_TypesEnum)CorpProductViewModel.Instance.SelectedProduct.TypeOf)
                     {
-                        case Product_TypesEnum.Estimate:
-                        case Product_TypesEnum.Summary:
-                        case Product_TypesEnum.Econ:
+                        case Product_TypesEnum.Ratio:
+                        case Product_TypesEnum.Scalar:
+                        case Product_TypesEnum.TestProduct:
                             CorpStreamId = 0;
-                            StreamInterest = Stream_InterestEnum.Gross;
+                            StreamInterest = Stream_InterestEnum.Int_Gross;
                             return false;
                     }
 
@@ -340,9 +340,9 @@ namespace PRIVARA.ViewModels
                     {
                         case GraphProdTypeEnum.None:
                         case GraphProdTypeEnum.Test:
-                        case GraphProdTypeEnum.Daily:
+                        case GraphProdTypeEnum.DailySched:
                             CorpStreamId = 0;
-                            StreamInterest = Stream_InterestEnum.Gross;
+                            StreamInterest = Stream_InterestEnum.Int_Gross;
                             return false;
                     }
 
@@ -413,11 +413,11 @@ namespace PRIVARA.ViewModels
                 // An interest value not listed here yields an empty label.
                 switch (_workStruc.StreamInterest)
                 {
-                    case Stream_InterestEnum.Net: label = "Net"; break;
-                    case Stream_InterestEnum.WorkInterest: label = "WI"; break;
-                    case Stream_InterestEnum.PriceDeck: label = "ECL"; break;
-                    case Stream_InterestEnum.RoyaltyInterest: label = "ORRI"; break;
-                    case Stream_InterestEnum.Gross: label = "Gross"; break;
+                    case Stream_InterestEnum.Int_Net: label = "Net"; break;
+                    case Stream_InterestEnum.Int_CoWI: label = "WI"; break;
+                    case Stream_InterestEnum.Int_Ecl: label = "ECL"; break;
+                    case Stream_InterestEnum.Int_ORRI: label = "ORRI"; break;
+                    case Stream_InterestEnum.Int_Gross: label = "Gross"; break;
                 }
 
                 return label;
@@ -490,41 +490,41 @@ namespace PRIVARA.ViewModels
                         // With no selected product the Cash_Flow set (Cum, Daily, Monthly) is
                         // used.
                         LogCl.Instance.GuiLogError(ex);
-                        prodType = Product_TypesEnum.Cash_Flow;
+                        prodType = Product_TypesEnum.Cash;
                     }
                     switch (prodType)
                     {
-                        case Product_TypesEnum.AFEProjection:
+                        case Product_TypesEnum.Gas:
                             _productTypes.Add(CumTypeItem);
                             _productTypes.Add(DailyTypeItem);
                             _productTypes.Add(MonthlyTypeItem);
                             break;
-                        case Product_TypesEnum.Ccrs:
+                        case Product_TypesEnum.Cumable_Scalar:
                             _productTypes.Add(CumTypeItem);
                             _productTypes.Add(MonthlyTypeItem);
                             break;
-                        case Product_TypesEnum.Summary:
+                        case Product_TypesEnum.Scalar:
                             _productTypes.Add(DailyTypeItem);
                             _productTypes.Add(MonthlyTypeItem);
                             break;
-                        case Product_TypesEnum.Estimate:
+                        case Product_TypesEnum.Ratio:
                             _productTypes.Add(DailyTypeItem);
                             _productTypes.Add(MonthlyTypeItem);
                             break;
-                        case Product_TypesEnum.Econ:
+                        case Product_TypesEnum.TestProduct:
                             _productTypes.Add(TestTypeItem);
                             break;
-                        case Product_TypesEnum.Cash_Flow:
+                        case Product_TypesEnum.Cash:
                             _productTypes.Add(CumTypeItem);
                             _productTypes.Add(DailyTypeItem);
                             _productTypes.Add(MonthlyTypeItem);
                             break;
-                        case Product_TypesEnum.Forecast:
+                        case Product_TypesEnum.Non_Gas:
                             _productTypes.Add(CumTypeItem);
                             _productTypes.Add(DailyTypeItem);
                             _productTypes.Add(MonthlyTypeItem);
                             break;
-                        case Product_TypesEnum.ProFormaForecast:
+                        case Product_TypesEnum.Pseudo:
                             _productTypes.Add(DailyTypeItem);
                             _productTypes.Add(MonthlyTypeItem);
                             break;
@@ -549,11 +549,11 @@ namespace PRIVARA.ViewModels
                 if (ret == null)
                 {
                     ret = new ObservableCollection<InterestItem>();
-                    ret.Add(new InterestItem { Label = "ECL", Id = Stream_InterestEnum.PriceDeck });
-                    ret.Add(new InterestItem { Label = "Gross", Id = Stream_InterestEnum.Gross });
-                    ret.Add(new InterestItem { Label = "Net", Id = Stream_InterestEnum.Net });
-                    ret.Add(new InterestItem { Label = "ORRI", Id = Stream_InterestEnum.RoyaltyInterest });
-                    ret.Add(new InterestItem { Label = "WI", Id = Stream_InterestEnum.WorkInterest });
+                    ret.Add(new InterestItem { Label = "ECL", Id = Stream_InterestEnum.Int_Ecl });
+                    ret.Add(new InterestItem { Label = "Gross", Id = Stream_InterestEnum.Int_Gross });
+                    ret.Add(new InterestItem { Label = "Net", Id = Stream_InterestEnum.Int_Net });
+                    ret.Add(new InterestItem { Label = "ORRI", Id = Stream_InterestEnum.Int_ORRI });
+                    ret.Add(new InterestItem { Label = "WI", Id = Stream_InterestEnum.Int_CoWI });
                     _interestTypes = ret;
                 }
                 return ret;

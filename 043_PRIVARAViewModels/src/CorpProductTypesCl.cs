@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using PRIVARA.Common;
-using PRIVARA.Common.Extensions;
 using PRIVARA.Constants;
 using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.Utilities.Extensions;

@@ -159,13 +159,13 @@ namespace PRIVARA.ViewModels
             {
                 switch (_workStruc.TypeOf)
                 {
-                    case StaticVarTypeEnum.SVAR_DATE:
+                    case StaticVarTypeEnum.Date:
                         return "Date";
-                    case StaticVarTypeEnum.SVAR_NUMERIC:
+                    case StaticVarTypeEnum.SingleNumeric:
                         return "Numeric";
-                    case StaticVarTypeEnum.SVAR_STRING:
+                    case StaticVarTypeEnum.MultiNumeric:
                         return "Multi-Segment";
-                    case StaticVarTypeEnum.SVAR_MODEL:
+                    case StaticVarTypeEnum.Model:
                         return "Model";
                     default:
                         return "None";

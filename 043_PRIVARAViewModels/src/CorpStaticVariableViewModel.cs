@@ -15,7 +15,6 @@ namespace PRIVARA.ViewModels
 	using PRIVARA.Constants;
 	using Constants;
 	using Core;
-	using ExtMethods;
 	using Utilities.Extensions;
 	using EventManager;
 	using PhdSql.Tables;
@@ -138,11 +137,11 @@ namespace PRIVARA.ViewModels
 	    }
 	    private void AddNumeric()
 	    {
-	        AddStatVar(StaticVarTypeEnum.Numeric);
+	        AddStatVar(StaticVarTypeEnum.SingleNumeric);
 	    }
 	    private void AddMulti()
 	    {
-	        AddStatVar(StaticVarTypeEnum.Multi);
+	        AddStatVar(StaticVarTypeEnum.MultiNumeric);
 	    }
 	    private void AddModel()
 	    {
@@ -483,7 +482,7 @@ namespace PRIVARA.ViewModels
 			var newStaticVarStruc = new CorpStaticVariableStruc { IsCashFormula = true
                                                                   ,Label = label
                                                                   ,IsCaseOverride = false
-                                                                  ,TypeOf = StaticVarTypeEnum.Multi
+                                                                  ,TypeOf = StaticVarTypeEnum.MultiNumeric
                                                                   ,Status = RecordStatus.Insert } ;
 			WorkList.Add(WorkStruct.AddStruc(newStaticVarStruc));
 			RaisePropertyChanged("WorkList");

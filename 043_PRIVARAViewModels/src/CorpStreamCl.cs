@@ -5,19 +5,14 @@ using PRIVARA.EventManager;
 using Caliburn.Micro;
 using PRIVARA.Common;
 using PRIVARA.Utilities.Extensions;
-using PRIVARA.Common.SortableObservableCollection;
 using System.Data.SqlClient;
-using PhdData.IndependentClasses;
 using System.Windows;
 using System.ComponentModel;
 
 
-using PhdConstants;
-using PRIVARA.Common.SortableObservableCollection;
 
 using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.PhdSql.Tables.Base;
-using PRIVARA.PhaseConfiguration;
 using PRIVARA.Utilities.Extensions;
 using PRIVARA.Common;
 using PRIVARA.Constants;
@@ -99,7 +94,7 @@ namespace PRIVARA.ViewModels
                     if ((int)item == _workStruc.NetInterest)
                         return (Ownership_InterestEnum)item;
                 }
-                return Ownership_InterestEnum.WI;
+                return Ownership_InterestEnum.Own_WI;
             }
             set
             {

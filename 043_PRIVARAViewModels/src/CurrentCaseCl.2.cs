@@ -18,13 +18,8 @@ using PRIVARA.PHD.EcoEngine;
 using PRIVARA.ViewModels.GroupEconomics;
 using System.Diagnostics;
 using PRIVARA.Resources;
-using PRIVARA.ViewModels.Classes.DataConnections;
-using PRIVARA.ViewModels.ModelSetUp;
 using PRIVARA.EventManager;
-using PRIVARA.ViewModels.Projects;
-using PRIVARA.ViewModels.ModelIrr;
 using PRIVARA.Utilities.Extensions;
-using PRIVARA.ViewModels.ModelBulkEdit.WellBore;
 
 namespace PRIVARA.ViewModels
 {
@@ -374,7 +369,7 @@ namespace PRIVARA.ViewModels
         /// </summary>
         private void UpdateEcoStatus()
         {
-            _ecoStatusStruct = new EcoStatusStruct() { eclDate = CurrentUser.DefaultDate, ecoStatus = EcoStatus.EcoStatusType_Invalid, discValue = 0.0 };
+            _ecoStatusStruct = new EcoStatusStruct() { eclDate = CurrentUser.DefaultDate, ecoStatus = EcoStatus.Unresolved, discValue = 0.0 };
             RaisePropertyChanged(nameof(ReportDate));
             if (CaseEco.Instance.GetECLDate(CurrentUser.CurrentCaseId, CurrentUser.ScenarioId, 0, out _ecoStatusStruct) == false)
             {

@@ -8,11 +8,9 @@ using System.Linq;
 using System.Windows;
 using Caliburn.Micro;
 using PRIVARA.Common;
-using PRIVARA.Common.EcoBridge;
 using PRIVARA.Common.Interfaces;
 using PRIVARA.Constants;
 using PRIVARA.Core;
-using PRIVARA.Core.Translation;
 using PRIVARA.EventManager;
 using PRIVARA.PhdSql.CaseList;
 using PRIVARA.PhdSql.Framework.Dal;
@@ -24,10 +22,8 @@ using PRIVARA.PhdSql.Tables.IRR;
 using PRIVARA.PHD.EcoEngine;
 using PRIVARA.Resources.Properties;
 using PRIVARA.Utilities.Extensions;
-using PRIVARA.ViewModels.Annotations;
 using PRIVARA.ViewModels.CaseList;
 using PRIVARA.ViewModels.Classes;
-using PRIVARA.ViewModels.GlobalEditType;
 using PRIVARA.ViewModels.IncRec;
 using PRIVARA.ViewModels.ScenarioManager;
 
@@ -52,7 +48,7 @@ namespace PRIVARA.ViewModels
                 {
                     return null;
                 }
-                return _testProduction ?? (_testProduction = new ProductionEditorViewModel(ProductionEditorTypeEnum.ViewTest));
+                return _testProduction ?? (_testProduction = new ProductionEditorViewModel(ProductionEditorTypeEnum.Test));
             }
             set { _testProduction = value; }
         }
@@ -617,7 +613,7 @@ namespace PRIVARA.ViewModels
                 {
                     foreach (var item in _workCl.CashTemplateList)
                     {
-                        if (!CaseEco.Instance.UpdateCashTemplate(item, ActionType.written))
+                        if (!CaseEco.Instance.UpdateCashTemplate(item, ActionType.Update))
                         {
                             LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "CurrentCaseViewModel._saveCase", new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
                         }
@@ -771,7 +767,7 @@ namespace PRIVARA.ViewModels
         {
             var data = (CaseOwnershipStruc)pOwnership;
             ICaseOwnership co = data;
-            if (CaseEco.Instance.InteractiveCase > 0 && !CaseEco.Instance.UpdateOwnership(ref co, ActionType.created))
+            if (CaseEco.Instance.InteractiveCase > 0 && !CaseEco.Instance.UpdateOwnership(ref co, ActionType.Add))
             {
                 LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "CurrentCaseViewModel.AddNewOwnership", new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
             }

@@ -16,11 +16,8 @@ using PRIVARA.Constants;
 using PRIVARA.Core;
 using PRIVARA.Core.Extensions;
 using PRIVARA.EventManager;
-using PRIVARA.Import;
 using PRIVARA.PHD.EcoEngine;
-using PRIVARA.PhdSql.Evaluation;
 using PRIVARA.PhdSql.Framework.Dal;
-using PRIVARA.PhdSql.Framework.Interfaces;
 using PRIVARA.PhdSql.Tables;
 using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.PhdSql.Tables.Corp;
@@ -31,12 +28,8 @@ using PRIVARA.PhdSql.Tables.Rpt;
 using PRIVARA.PhdSql.Tables.Tbm;
 using PRIVARA.PhdSql.Tables.Users;
 using PRIVARA.Resources;
-using PRIVARA.Resources.Exceptions;
 using PRIVARA.Utilities;
 using PRIVARA.ViewModels.CaseList;
-using PRIVARA.ViewModels.GlobalEditor.Edit;
-using PRIVARA.ViewModels.GlobalEditor.Edit.ModelTranche;
-using PRIVARA.ViewModels.ProspectList;
 using PRIVARA.ViewModels.Reports;
 
 namespace PRIVARA.ViewModels
@@ -695,7 +688,7 @@ namespace PRIVARA.ViewModels
             RaisePropertyChanged(nameof(ModelPhaseConfigLabel));
             // Economics status goes back to uncomputed on the user's default date until the new
             // case is run.
-            EcoStatusValues = new EcoStatusStruct { eclDate = CurrentUser.DefaultDate, ecoStatus = EcoStatus.Uncomputed, discValue = 0 };
+            EcoStatusValues = new EcoStatusStruct { eclDate = CurrentUser.DefaultDate, ecoStatus = EcoStatus.Unresolved, discValue = 0 };
             RaisePropertyChanged(nameof(ReportDate));
             RaisePropertyChanged(nameof(StartDate));
             RaisePropertyChanged(nameof(WellboreCompletions));

@@ -32,7 +32,7 @@ namespace PRIVARA.ViewModels
             ICaseOwnership invst = owner;
             // The engine is updated only when InteractiveCase is above zero. A failure there is
             // only logged, and the row is removed from the lists either way.
-            if ((PRIVARA.PHD.EcoEngine.CaseEco.Instance.InteractiveCase > 0) && (!CaseEco.Instance.UpdateOwnership(ref invst, ActionType.Delyte)))
+            if ((PRIVARA.PHD.EcoEngine.CaseEco.Instance.InteractiveCase > 0) && (!CaseEco.Instance.UpdateOwnership(ref invst, ActionType.Delete)))
             {
                 LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "CurrentCaseViewModel.DeleteOwnership",
                     new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
@@ -88,10 +88,10 @@ namespace PRIVARA.ViewModels
 
             switch (option)
             {
-                case SetPrimQualEnum.SaveAndMoveNext:
+                case SetPrimQualEnum.CopySaveAdvance:
                     Instance.MoveNextCase();
                     break;
-                case SetPrimQualEnum.SaveAndMoveToBlank:
+                case SetPrimQualEnum.CopySaveNextCaseNoPrimary:
                     // The move happens only when the index is above zero and below the row count.
                     // Any other result keeps the current case open.
                     int newcaseindex = PRIVARA.PhdSql.CaseList.CaseListCl.Instance.findNextCaseHasDataQualNotPrimary(CaseId);

@@ -6,7 +6,6 @@ namespace PRIVARA.ViewModels
 	using Common;
 	using Constants;
 	using Core;
-	using ExtMethods;
 	using Utilities.Extensions;
 	using EventManager;
 	using PhdSql.Tables;

@@ -10,16 +10,11 @@ using PRIVARA.Common;
 using PRIVARA.Common.Interfaces;
 using PRIVARA.Constants;
 using PRIVARA.PhdSql.CaseList;
-using PRIVARA.PhdSql.Managers;
 using PRIVARA.PhdSql.Tables;
 using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.PhdSql.Tables.CurrentCase;
-using PRIVARA.PhdSql.Tables.Delegates;
-using PRIVARA.PhdSql.Tables.EconLic;
-using PRIVARA.PhdSql.Tables.Interfaces;
 using PRIVARA.PHD.EcoEngine;
-using PRIVARA.PhdSql.Tables.Lery;
 using PRIVARA.ViewModels.DeckEditor;
 using PRIVARA.ViewModels.Interfaces;
 using PRIVARA.ViewModels.Classes;
@@ -47,7 +42,7 @@ namespace PRIVARA.ViewModels
 
             // Energy factor and exempt expense decks are reset rather than removed, so the stream
             // keeps one deck of each of these types; every other type is taken out of the stream.
-            if (op == DeckTypesEnum.EnergyFactor || op == DeckTypesEnum.ExemptExpense)
+            if (op == DeckTypesEnum.Deck_Energy_Factor || op == DeckTypesEnum.Deck_Expense)
             {
                 ResetDeck(deck);
             }
@@ -74,9 +69,9 @@ namespace PRIVARA.ViewModels
                 {
                     // A stream that was never saved only needs to leave the lists; streams already
                     // in the database are flagged Deleted so the save pass removes their rows.
-                    if (CaseProductStreamList[i].Dirty != Common.RecordStatus.New)
+                    if (CaseProductStreamList[i].Dirty != Common.RecordStatus.Insert)
                     {
-                        CaseProductStreamList[i].Dirty = Common.RecordStatus.Deleted; //mark for db delete
+                        CaseProductStreamList[i].Dirty = Common.RecordStatus.Delete; //mark for db delete
                     }
                     // The stream is removed from both the case-wide list and this editor's list;
                     // removing it from only one would leave the two out of step.
@@ -99,7 +94,7 @@ namespace PRIVARA.ViewModels
                             // sequence of 0 or below is sent as 1.
                             remModel.Sequence = Math.Max(1, model.Sequence);
                             remModel.ProdStreamId = retStream.CorpStreamId;
-                            remModel.Status = Common.RecordStatus.Deleted;
+                            remModel.Status = Common.RecordStatus.Delete;
                             modelList.Add(remModel);
                         }
                     }
@@ -255,8 +250,8 @@ namespace PRIVARA.ViewModels
                     // For types other than these four, some stream must still have an enabled
                     // add-deck menu entry for the type; if the loop reaches the last stream with
                     // no match, the drop is refused.
-                    if (model.DeckTypesId != (int)DeckTypesEnum.ExemptExpense && model.DeckTypesId != (int)DeckTypesEnum.EnergyFactor &&
-                        model.DeckTypesId != (int)DeckTypesEnum.CorporateExemptExpense && model.DeckTypesId != (int)DeckTypesEnum.TaxCredit)
+                    if (model.DeckTypesId != (int)DeckTypesEnum.Deck_Expense && model.DeckTypesId != (int)DeckTypesEnum.Deck_Energy_Factor &&
+                        model.DeckTypesId != (int)DeckTypesEnum.Deck_Expense && model.DeckTypesId != (int)DeckTypesEnum.Deck_StaticVariable)
                     {
                         for (int i = 0; i < dec.CaseProductStreamList.Count; i++)
                         {
@@ -272,18 +267,18 @@ namespace PRIVARA.ViewModels
                     // Packager streams accept only exempt expense, exempt expense asset, standard,
                     // risk and standard expense decks; standard and risk also need their product
                     // label among the current products.
-                    if (dec.StreamType == StreamTypeEnum.Packager)
+                    if (dec.StreamType == StreamTypeEnum.Exp)
                     {
-                        if (model.DeckTypesId == (int)DeckTypesEnum.Standard || model.DeckTypesId == (int)DeckTypesEnum.Risk)
+                        if (model.DeckTypesId == (int)DeckTypesEnum.Deck_Price || model.DeckTypesId == (int)DeckTypesEnum.Deck_Percent_Differential)
                         {
                             if (!dec._currentProducts.Contains(model.ProductLabel))
                             {
                                 return false;
                             }
                         }
-                        if (model.DeckTypesId != (int)DeckTypesEnum.ExemptExpense && model.DeckTypesId != (int)DeckTypesEnum.ExemptExpenseAsset &&
-                            model.DeckTypesId != (int)DeckTypesEnum.Standard && model.DeckTypesId != (int)DeckTypesEnum.Risk &&
-                            model.DeckTypesId != (int)DeckTypesEnum.StandardExpense)
+                        if (model.DeckTypesId != (int)DeckTypesEnum.Deck_Expense && model.DeckTypesId != (int)DeckTypesEnum.Deck_Expense &&
+                            model.DeckTypesId != (int)DeckTypesEnum.Deck_Price && model.DeckTypesId != (int)DeckTypesEnum.Deck_Percent_Differential &&
+                            model.DeckTypesId != (int)DeckTypesEnum.Deck_Expense)
                         {
                             return false;
                         }
@@ -291,18 +286,18 @@ namespace PRIVARA.ViewModels
                     // Product streams accept scrap, exempt expense asset, standard, risk, standard
                     // expense and energy factor decks, with the same product label rule for
                     // standard and risk.
-                    if (dec.StreamType == StreamTypeEnum.Product)
+                    if (dec.StreamType == StreamTypeEnum.Shr)
                     {
-                        if (model.DeckTypesId == (int)DeckTypesEnum.Standard || model.DeckTypesId == (int)DeckTypesEnum.Risk)
+                        if (model.DeckTypesId == (int)DeckTypesEnum.Deck_Price || model.DeckTypesId == (int)DeckTypesEnum.Deck_Percent_Differential)
                         {
                             if (!dec._currentProducts.Contains(model.ProductLabel))
                             {
                                 return false;
                             }
                         }
-                        if (model.DeckTypesId != (int)DeckTypesEnum.Scrap && model.DeckTypesId != (int)DeckTypesEnum.ExemptExpenseAsset &&
-                            model.DeckTypesId != (int)DeckTypesEnum.Standard && model.DeckTypesId != (int)DeckTypesEnum.Risk &&
-                            model.DeckTypesId != (int)DeckTypesEnum.StandardExpense && model.DeckTypesId != (int)DeckTypesEnum.EnergyFactor)
+                        if (model.DeckTypesId != (int)DeckTypesEnum.Deck_Shrinkage_Percent && model.DeckTypesId != (int)DeckTypesEnum.Deck_Expense &&
+                            model.DeckTypesId != (int)DeckTypesEnum.Deck_Price && model.DeckTypesId != (int)DeckTypesEnum.Deck_Percent_Differential &&
+                            model.DeckTypesId != (int)DeckTypesEnum.Deck_Expense && model.DeckTypesId != (int)DeckTypesEnum.Deck_Energy_Factor)
                         {
                             return false;
                         }
@@ -310,7 +305,7 @@ namespace PRIVARA.ViewModels
                     // Corporate streams accept only tax credit and corporate exempt expense decks;
                     // if a stream for the product already exists, its menu must still allow that
                     // type.
-                    if (dec.StreamType == StreamTypeEnum.Corporate)
+                    if (dec.StreamType == StreamTypeEnum.Tax)
                     {
                         if (dec.CaseProductStreamList.Any(x => x.CorpProductId == model.CorpProductId))
                         {
@@ -320,7 +315,7 @@ namespace PRIVARA.ViewModels
                                 return false;
                             }
                         }
-                        if (model.DeckTypesId != (int)DeckTypesEnum.TaxCredit && model.DeckTypesId != (int)DeckTypesEnum.CorporateExemptExpense)
+                        if (model.DeckTypesId != (int)DeckTypesEnum.Deck_StaticVariable && model.DeckTypesId != (int)DeckTypesEnum.Deck_Expense)
                         {
                             return false;
                         }
@@ -329,9 +324,9 @@ namespace PRIVARA.ViewModels
                     // Product-bound types (for example standard, risk or scrap) are accepted only
                     // when a stream for the model's product is already present; the remaining
                     // types are refused when any deck already belongs to the model's product.
-                    if (model.DeckTypesId != (int)DeckTypesEnum.ExemptExpense && model.DeckTypesId != (int)DeckTypesEnum.TaxCredit &&
-                        model.DeckTypesId != (int)DeckTypesEnum.StandardExpense && model.DeckTypesId != (int)DeckTypesEnum.ExemptExpenseAsset &&
-                        model.DeckTypesId != (int)DeckTypesEnum.EnergyFactor && model.DeckTypesId != (int)DeckTypesEnum.CorporateExemptExpense)
+                    if (model.DeckTypesId != (int)DeckTypesEnum.Deck_Expense && model.DeckTypesId != (int)DeckTypesEnum.Deck_StaticVariable &&
+                        model.DeckTypesId != (int)DeckTypesEnum.Deck_Expense && model.DeckTypesId != (int)DeckTypesEnum.Deck_Expense &&
+                        model.DeckTypesId != (int)DeckTypesEnum.Deck_Energy_Factor && model.DeckTypesId != (int)DeckTypesEnum.Deck_Expense)
                     {
                         if (dec.CaseProductStreamList.Any(x => x.CorpProductId == model.CorpProductId))
                         {
@@ -391,8 +386,8 @@ namespace PRIVARA.ViewModels
                         CaseProductStreamCl caseStream = null;
                         // Exempt expense asset and standard expense models are applied to every
                         // stream in the editor, not only to the stream of the model's product.
-                        if (model.DeckTypesId == (int)DeckTypesEnum.ExemptExpenseAsset ||
-                            model.DeckTypesId == (int)DeckTypesEnum.StandardExpense)
+                        if (model.DeckTypesId == (int)DeckTypesEnum.Deck_Expense ||
+                            model.DeckTypesId == (int)DeckTypesEnum.Deck_Expense)
                         {
                             //Expnse Prod
                             for (int i = 0; i < dec.CaseProductStreamList.Count; i++)
@@ -445,8 +440,8 @@ namespace PRIVARA.ViewModels
                         }
                         else
                         {
-                            if (model.DeckTypesId == (int)DeckTypesEnum.Standard ||
-                                model.DeckTypesId == (int)DeckTypesEnum.Risk)
+                            if (model.DeckTypesId == (int)DeckTypesEnum.Deck_Price ||
+                                model.DeckTypesId == (int)DeckTypesEnum.Deck_Percent_Differential)
                             {
                                 // Standard and risk models are never used to create a stream; they
                                 // are skipped when no stream for their product exists.
@@ -520,7 +515,7 @@ namespace PRIVARA.ViewModels
                                     }
                                 }
                                 //scrap probably always new product
-                                else if (model.DeckTypesId == (int) DeckTypesEnum.Scrap)
+                                else if (model.DeckTypesId == (int) DeckTypesEnum.Deck_Shrinkage_Percent)
                                 {
                                     caseStream = AddProduct(model);
                                     SetAddDeckMenuItemsEnabled(caseStream);
@@ -528,12 +523,12 @@ namespace PRIVARA.ViewModels
 
                                     var currentProduct = ProductList.FirstOrDefault(prod => prod.CorpProductId == caseStream.CorpProductId);
                                     InitializeChangeUnitTypeMenu(caseStream, currentProduct);
-                                    var energyDeck = caseStream.ProdStreamDeckList.FirstOrDefault(prod => prod.CorpDeckTypesId == (int)DeckTypesEnum.EnergyFactor);
+                                    var energyDeck = caseStream.ProdStreamDeckList.FirstOrDefault(prod => prod.CorpDeckTypesId == (int)DeckTypesEnum.Deck_Energy_Factor);
                                     if (energyDeck != null)
                                     {
                                         foreach (var item in energyDeck.ChangeUnitTypeItems)
                                         {
-                                            if (((Tuple<CaseProductStreamCl, enrgryFactorLabels>)item.CommandParameter).Item2.UnitType == (int)DeckModelUnitTypeEnum.PerMMBTU)
+                                            if (((Tuple<CaseProductStreamCl, enrgryFactorLabels>)item.CommandParameter).Item2.UnitType == (int)DeckModelUnitTypeEnum.Energy)
                                             {
                                                 energyDeck.SelectedChangeUnitTypeItem = item;
                                             }
@@ -549,10 +544,10 @@ namespace PRIVARA.ViewModels
                                 {
                                     var addExEx = false;
                                     //Add these to all products
-                                    if (model.DeckTypesId == (int)DeckTypesEnum.CorporateExemptExpense ||
-                                        model.DeckTypesId == (int)DeckTypesEnum.TaxCredit ||
-                                        model.DeckTypesId == (int)DeckTypesEnum.EnergyFactor ||
-                                        model.DeckTypesId == (int)DeckTypesEnum.ExemptExpense)
+                                    if (model.DeckTypesId == (int)DeckTypesEnum.Deck_Expense ||
+                                        model.DeckTypesId == (int)DeckTypesEnum.Deck_StaticVariable ||
+                                        model.DeckTypesId == (int)DeckTypesEnum.Deck_Energy_Factor ||
+                                        model.DeckTypesId == (int)DeckTypesEnum.Deck_Expense)
                                     {
                                         addExEx = true;
                                     }
@@ -604,9 +599,9 @@ namespace PRIVARA.ViewModels
                                     // A scrap drop does not add a deck directly: the energy factor
                                     // deck is refreshed first, which leaves a scrap deck in the
                                     // stream, and that deck is then replaced with the model.
-                                    if (model.DeckTypesId == (int)DeckTypesEnum.Scrap)
+                                    if (model.DeckTypesId == (int)DeckTypesEnum.Deck_Shrinkage_Percent)
                                     {
-                                        var energyDeck = caseStream.ProdStreamDeckList.FirstOrDefault(prod => prod.CorpDeckTypesId == (int)DeckTypesEnum.EnergyFactor);
+                                        var energyDeck = caseStream.ProdStreamDeckList.FirstOrDefault(prod => prod.CorpDeckTypesId == (int)DeckTypesEnum.Deck_Energy_Factor);
                                         if (energyDeck == null)
                                         {
                                             continue;
@@ -718,8 +713,8 @@ namespace PRIVARA.ViewModels
             // The parent stream's resolved price is recalculated because the replaced deck can
             // change it.
             UpdateResolvedPrice(parentStream);
-            if (model.DeckTypesId == (int) DeckTypesEnum.StandardExpense || model.DeckTypesId == (int) DeckTypesEnum.StandardExpense ||
-                model.DeckTypesId == (int) DeckTypesEnum.ExemptExpenseAsset)
+            if (model.DeckTypesId == (int) DeckTypesEnum.Deck_Expense || model.DeckTypesId == (int) DeckTypesEnum.Deck_Expense ||
+                model.DeckTypesId == (int) DeckTypesEnum.Deck_Expense)
             {
                 // For expense and expense asset decks the major phase cap is switched off on both
                 // the model options and the source options.

@@ -10,7 +10,6 @@ using PRIVARA.Constants;
 using Newtonsoft.Json;
 using PRIVARA.Core.Extensions;
 using PRIVARA.EventManager;
-using PRIVARA.PhaseConfig.Matching.Logic;
 using PRIVARA.PhdSql.Tables;
 using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.PhdSql.Tables.CurrentCase;
@@ -57,7 +56,7 @@ namespace PRIVARA.ViewModels
                     // When the stream is still empty and a type 1 deck arrives (and is not being
                     // unpublished), the first default deck for the stream type is added first, so
                     // the dropped deck joins a stream that already has its default.
-                    if (model.DeckTypesId == 1 && stream.ProdStreamDeckList.Count <= 0 && model.Action != Deck_ActionsEnum.UnPublish)
+                    if (model.DeckTypesId == 1 && stream.ProdStreamDeckList.Count <= 0 && model.Action != Deck_ActionsEnum.None)
                     {
 
                         ProductDefaults productDefault = new ProductDefaults();
@@ -186,7 +185,7 @@ namespace PRIVARA.ViewModels
                     }
 
                     // Expense streams accept only these five deck types.
-                    if (stream.StreamType == (int)StreamTypeEnum.Expenses && 
+                    if (stream.StreamType == (int)StreamTypeEnum.Exp && 
                         model.DeckTypesId != (int)Deck_TypesEnum.Transportation_Adj_Other_Cost 
                         && model.DeckTypesId != (int)Deck_TypesEnum.MarketCenter_NetBack
                         && model.DeckTypesId != (int)Deck_TypesEnum.EnergyEquivalenceFactor
@@ -197,7 +196,7 @@ namespace PRIVARA.ViewModels
                         return false;
                     }
 
-                    if (stream.StreamType == (int)StreamTypeEnum.Revenues)
+                    if (stream.StreamType == (int)StreamTypeEnum.Rev)
                     {
                         // On revenue streams, equivalence factor decks need a deck of the same
                         // product to already be on the stream.
@@ -224,7 +223,7 @@ namespace PRIVARA.ViewModels
 
                     // Shrinkage streams accept only average fee adjustments and revenue recovery
                     // fees.
-                    if (stream.StreamType == (int)StreamTypeEnum.Shrinkage
+                    if (stream.StreamType == (int)StreamTypeEnum.Shr
                         && model.DeckTypesId != (int) Deck_TypesEnum.Forecast_AverageFees_Adj
                         && model.DeckTypesId != (int)Deck_TypesEnum.RevenueRecoveryFees)
                     {
@@ -791,18 +790,18 @@ namespace PRIVARA.ViewModels
                     // back to "Available".
                     switch (StreamType)
                     {
-                        case StreamTypeEnum.Expenses:
+                        case StreamTypeEnum.Exp:
                             QpList = CurrentCaseClass.CurrentCaseClassInstance.getAllQualifiedProducts("Expenses");
                             break;
-                        case StreamTypeEnum.Shrinkage:
+                        case StreamTypeEnum.Shr:
                             QpList = CurrentCaseClass.CurrentCaseClassInstance.getAllQualifiedProducts("Shrinkage");
                             break;
 
-                        case StreamTypeEnum.Revenues:
+                        case StreamTypeEnum.Rev:
                             QpList = CurrentCaseClass.CurrentCaseClassInstance.getAllQualifiedProducts("Prices");
                             break;
 
-                        case StreamTypeEnum.Available:
+                        case StreamTypeEnum.Base:
                             QpList = CurrentCaseClass.CurrentCaseClassInstance.getAllQualifiedProducts("Available");
                             break;
                         default:
@@ -817,8 +816,8 @@ namespace PRIVARA.ViewModels
                         foreach (ProductDefaults product in qpList)
                         {
                             // Operations and unallocable products are never listed.
-                            if (product.ProductType != Product_TypesEnum.Operations
-                                && product.ProductType != Product_TypesEnum.Unallocable)
+                            if (product.ProductType != Product_TypesEnum.Cash
+                                && product.ProductType != Product_TypesEnum.Pseudo)
                             {
                                 product.GetDefaults(StreamType);
                                 tempProductList.Add(product);

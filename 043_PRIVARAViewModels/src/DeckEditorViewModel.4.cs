@@ -60,7 +60,7 @@ namespace PRIVARA.ViewModels
             // Get the decks from the product defaults.
             // Sort the decks by using the deck order from the db.
             IEnumerable<MenuItemViewModel> temp = currentProductDefaults.DefaultDecks
-                .Where(deckType => (DeckTypesEnum)deckType.DeckTypeId != DeckTypesEnum.ENERGY_FACTOR)
+                .Where(deckType => (DeckTypesEnum)deckType.DeckTypeId != DeckTypesEnum.Deck_Energy_Factor)
                 .Select(deck => new MenuItemViewModel
                 {
                     Description = deck.Label,
@@ -100,18 +100,18 @@ namespace PRIVARA.ViewModels
 
                 // Nomination and conversion decks are limited to one per stream, whatever their
                 // sequence.
-                if ((DeckTypesEnum)deckType.DeckTypeId == DeckTypesEnum.NOMINATION)
+                if ((DeckTypesEnum)deckType.DeckTypeId == DeckTypesEnum.Deck_Price)
                 {
-                    if (stream.ProdStreamDeckList.Any(deck => (DeckTypesEnum)deck.CorpDeckTypesId == DeckTypesEnum.NOMINATION))
+                    if (stream.ProdStreamDeckList.Any(deck => (DeckTypesEnum)deck.CorpDeckTypesId == DeckTypesEnum.Deck_Price))
                     {
                         menuItem.IsEnabled = false;
                         continue;
                     }
                 }
 
-                if ((DeckTypesEnum)deckType.DeckTypeId == DeckTypesEnum.CONVERSION)
+                if ((DeckTypesEnum)deckType.DeckTypeId == DeckTypesEnum.Deck_Energy_Factor)
                 {
-                    if (stream.ProdStreamDeckList.Any(deck => (DeckTypesEnum)deck.CorpDeckTypesId == DeckTypesEnum.CONVERSION))
+                    if (stream.ProdStreamDeckList.Any(deck => (DeckTypesEnum)deck.CorpDeckTypesId == DeckTypesEnum.Deck_Energy_Factor))
                     {
                         menuItem.IsEnabled = false;
                         continue;
@@ -120,10 +120,10 @@ namespace PRIVARA.ViewModels
 
                 // Volumes and other-income decks may appear more than once per stream, so they are
                 // blocked only when a deck of that type already uses this menu item's sequence.
-                if ((DeckTypesEnum)deckType.DeckTypeId == DeckTypesEnum.VOLUMES)
+                if ((DeckTypesEnum)deckType.DeckTypeId == DeckTypesEnum.Deck_Shrinkage_Percent)
                 {
                     if (stream.ProdStreamDeckList.Any(deck =>
-                        (DeckTypesEnum)deck.CorpDeckTypesId == DeckTypesEnum.VOLUMES &&
+                        (DeckTypesEnum)deck.CorpDeckTypesId == DeckTypesEnum.Deck_Shrinkage_Percent &&
                         deck.Sequence == menuItem.Sequence))
                     {
                         menuItem.IsEnabled = false;
@@ -131,9 +131,9 @@ namespace PRIVARA.ViewModels
                     }
                 }
 
-                if ((DeckTypesEnum)deckType.DeckTypeId == DeckTypesEnum.OTHER_INCOME)
+                if ((DeckTypesEnum)deckType.DeckTypeId == DeckTypesEnum.Deck_Percent_Escalation)
                 {
-                    if (stream.ProdStreamDeckList.Any(deck => (DeckTypesEnum)deck.CorpDeckTypesId == DeckTypesEnum.OTHER_INCOME &&
+                    if (stream.ProdStreamDeckList.Any(deck => (DeckTypesEnum)deck.CorpDeckTypesId == DeckTypesEnum.Deck_Percent_Escalation &&
                         deck.Sequence == menuItem.Sequence))
                     {
                         menuItem.IsEnabled = false;
@@ -272,11 +272,11 @@ namespace PRIVARA.ViewModels
             switch (parentStream.StreamType)
             {
                 case 2:
-                    newModelDeck.CorpQualfierTypesId = (int)StreamTypeEnum.CRUDE;
+                    newModelDeck.CorpQualfierTypesId = (int)CorpQualifierTypeEnum.Prices;
                     break;
 
                 case 3:
-                    newModelDeck.CorpQualfierTypesId = (int)StreamTypeEnum.GAS;
+                    newModelDeck.CorpQualfierTypesId = (int)CorpQualifierTypeEnum.Expenses;
                     break;
 
                 default:
@@ -336,7 +336,7 @@ namespace PRIVARA.ViewModels
             newStreamDeck.SourceOptions = GenerateDeckOptions(newStreamDeck);
 
             // Keeps the energy factor deck's unit when unpublishing it
-            if(newModelDeck.CorpDeckTypesId==(int)DeckTypesEnum.ENERGY_FACTOR)
+            if(newModelDeck.CorpDeckTypesId==(int)DeckTypesEnum.Deck_Energy_Factor)
             {
                 newModelDeck.UnitId = ProductsFunc.NUnitId(CurrentCaseCl.Instance.CorpConventionId, ProductsFunc.ProductId("Energy_Factor"));
                 newModelDeck.UnitText = GasEnergyPriceCl.EnergyPriceDeckLabels(CurrentCaseCl.Instance.CorpConventionId);
@@ -363,9 +363,9 @@ namespace PRIVARA.ViewModels
             {
                 // Major-phase capping is switched back on only for unused RBOB, fuel-oil and RFG
                 // models, and only when the unpublished deck was expanded.
-                if (deck.ModelDeck.Model.DeckTypesId == (int)DeckTypesEnum.RBOB ||
-                    deck.ModelDeck.Model.DeckTypesId == (int)DeckTypesEnum.FUEL_OIL ||
-                    deck.ModelDeck.Model.DeckTypesId == (int)DeckTypesEnum.RFG)
+                if (deck.ModelDeck.Model.DeckTypesId == (int)DeckTypesEnum.Deck_Price ||
+                    deck.ModelDeck.Model.DeckTypesId == (int)DeckTypesEnum.Deck_Add_Differential ||
+                    deck.ModelDeck.Model.DeckTypesId == (int)DeckTypesEnum.Deck_Percent_Differential)
                 {
                     if (deck.ModelDeck.Model.IsUsed == false)
                     {
@@ -442,7 +442,7 @@ namespace PRIVARA.ViewModels
             parentStream.UpdatePriceInformation();
             // Replacing a nomination deck can change units, so the change-unit menu is rebuilt
             // from this product's defaults.
-            if (newProdStreamDeck.CorpDeckTypesId == (int)DeckTypesEnum.NOMINATION)
+            if (newProdStreamDeck.CorpDeckTypesId == (int)DeckTypesEnum.Deck_Price)
             {
                 ProductDefaults defaults = ProductList.FirstOrDefault(prod => prod.CorpProductId == parentStream.CorpProductId);
                 InitializeChangeUnitTypeMenu(parentStream, defaults);
@@ -491,23 +491,22 @@ namespace PRIVARA.ViewModels
             // The ALT flag has no effect on the chosen action.
             switch ((DeckTypesEnum)pDeckTypesId)
             {
-                case DeckTypesEnum.NOMINATION:
-                case DeckTypesEnum.ENERGY_FACTOR:
-                case DeckTypesEnum.CONVERSION:
-                    return Deck_ActionsEnum.PRICE;
+                case DeckTypesEnum.Deck_Price:
+                case DeckTypesEnum.Deck_Energy_Factor:
+                    return Deck_ActionsEnum.Deck_Multi;
 
-                case DeckTypesEnum.RVP_SHOULDER:
-                case DeckTypesEnum.FUEL_OIL:
-                    return Deck_ActionsEnum.ADJUSTMENT;
+                case DeckTypesEnum.Deck_Percent_Differential:
+                case DeckTypesEnum.Deck_Add_Differential:
+                    return Deck_ActionsEnum.Deck_Add;
 
-                case DeckTypesEnum.VOLUMES:
-                    return Deck_ActionsEnum.CAPACITY;
+                case DeckTypesEnum.Deck_Shrinkage_Percent:
+                    return Deck_ActionsEnum.Deck_Pct;
 
-                case DeckTypesEnum.OTHER_INCOME:
-                    return Deck_ActionsEnum.ADJUSTMENT;
+                case DeckTypesEnum.Deck_Percent_Escalation:
+                    return Deck_ActionsEnum.Deck_Add;
 
                 default:
-                    return Deck_ActionsEnum.CAPACITY;
+                    return Deck_ActionsEnum.Deck_Pct;
             }
         }
 
@@ -529,34 +528,34 @@ namespace PRIVARA.ViewModels
 
             // Crude and product editors always use their own stream type. Only the gas editor
             // chooses by product type.
-            if (StreamType == StreamTypeEnum.CRUDE)
+            if (StreamType == StreamTypeEnum.Exp)
             {
-                streamType = (int)StreamTypeEnum.CRUDE;
+                streamType = (int)StreamTypeEnum.Exp;
             }
-            else if (StreamType == StreamTypeEnum.PRODUCT)
+            else if (StreamType == StreamTypeEnum.Shr)
             {
-                streamType = (int)StreamTypeEnum.PRODUCT;
+                streamType = (int)StreamTypeEnum.Shr;
             }
-            else if (StreamType == StreamTypeEnum.GAS)
+            else if (StreamType == StreamTypeEnum.Rev)
             {
                 switch (defaults.ProductType)
                 {
-                    case Product_TypesEnum.GAS_PLANT_PRODUCTS:
-                    case Product_TypesEnum.SHAREABLE:
-                    case Product_TypesEnum.VALUE_DEDUCTS:
-                        streamType = (int)StreamTypeEnum.GAS;
+                    case Product_TypesEnum.Gas:
+                    case Product_TypesEnum.Non_Gas:
+                    case Product_TypesEnum.Scalar:
+                        streamType = (int)StreamTypeEnum.Rev;
                         break;
 
-                    case Product_TypesEnum.OTHER_ENTITIES:
-                        streamType = (int)StreamTypeEnum.OTHER;
+                    case Product_TypesEnum.Cash:
+                        streamType = (int)StreamTypeEnum.Tax;
                         break;
 
                     // Only reference product 10004 maps to the additive stream. Other reference
                     // products keep the first default stream.
-                    case Product_TypesEnum.REFERENCE_PRODUCTS:
+                    case Product_TypesEnum.Pseudo:
                         if (defaults.CorpProductId == 10004)
                         {
-                            streamType = (int)StreamTypeEnum.ADDITIVE;
+                            streamType = (int)StreamTypeEnum.Base;
                         }
                         break;
                 }
@@ -621,7 +620,7 @@ namespace PRIVARA.ViewModels
                 Dirty = RecordStatus.Insert
             };
             // Energy factor decks use the energy price units
-            if (newModelDeck.CorpDeckTypesId==(int)DeckTypesEnum.ENERGY_FACTOR)
+            if (newModelDeck.CorpDeckTypesId==(int)DeckTypesEnum.Deck_Energy_Factor)
             {
                  newModelDeck.UnitId  = ProductsFunc.NUnitId(CurrentCaseCl.Instance.CorpConventionId, ProductsFunc.ProductId("Energy_Factor"));
                  newModelDeck.UnitText =   GasEnergyPriceCl.EnergyPriceDeckLabels(CurrentCaseCl.Instance.CorpConventionId);

@@ -15,7 +15,6 @@ using PRIVARA.PhdSql.CreateDal;
 using PRIVARA.PhdSql.Tables;
 using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.PhdSql.Tables.CurrentCase;
-using PRIVARA.PhdSql.Tables.EditMethod;
 using PRIVARA.PhdSql.Tables.Projects;
 using PRIVARA.Resources;
 using PRIVARA.ViewModels.DeckEditor;
@@ -584,19 +583,19 @@ namespace PRIVARA.ViewModels
                                     }
                                     // Product 10004 in the expenses category is limited to stream
                                     // 7 and to deletable streams.
-                                    if (StreamType == StreamTypeEnum.Expenses && product.CorpProductId == 10004)
+                                    if (StreamType == StreamTypeEnum.Exp && product.CorpProductId == 10004)
                                     {
                                         return wl.StreamId == 7 || wl.DoNotDelete == 0;
                                     }
-                                    if (StreamType == StreamTypeEnum.Expenses && productDefaults.ProductType == Product_TypesEnum.Return)
+                                    if (StreamType == StreamTypeEnum.Exp && productDefaults.ProductType == Product_TypesEnum.Cash)
                                     {
                                         return wl.StreamId == 6 || wl.DoNotDelete == 0;
                                     }
-                                    if (productDefaults.ProductType == Product_TypesEnum.Purchase || productDefaults.ProductType == Product_TypesEnum.Sales)
+                                    if (productDefaults.ProductType == Product_TypesEnum.Gas || productDefaults.ProductType == Product_TypesEnum.Non_Gas)
                                     {
                                         return (wl.StreamId >= 1 && wl.StreamId <= 5) || wl.StreamId == 8 || wl.StreamId == 9 || wl.DoNotDelete == 0;
                                     }
-                                    if (productDefaults.ProductType == Product_TypesEnum.Generic)
+                                    if (productDefaults.ProductType == Product_TypesEnum.Scalar)
                                     {
                                         return wl.StreamId == 2 || wl.StreamId == 3 || wl.StreamId == 5 || wl.StreamId == 7 || wl.StreamId == 8 || wl.StreamId == 9 || wl.DoNotDelete == 0;
                                     }
@@ -647,20 +646,20 @@ namespace PRIVARA.ViewModels
                             if (wl.StreamCategoryId == (int)StreamType)
                             {
                                 // Check for special product types when creating a new product group
-                                if (StreamType == StreamTypeEnum.Expenses && product.CorpProductId == 10004)
+                                if (StreamType == StreamTypeEnum.Exp && product.CorpProductId == 10004)
                                 {
                                     return (wl.StreamId == 7 || wl.DoNotDelete == 0);
                                 }
-                                if (StreamType == StreamTypeEnum.Expenses && product.ProductType == Product_TypesEnum.Return)
+                                if (StreamType == StreamTypeEnum.Exp && product.ProductType == Product_TypesEnum.Cash)
                                 {
                                     return (wl.StreamId == 6 || wl.DoNotDelete == 0);
                                 }
-                                else if (product.ProductType == Product_TypesEnum.Purchase ||
-                                    product.ProductType == Product_TypesEnum.Sales)
+                                else if (product.ProductType == Product_TypesEnum.Gas ||
+                                    product.ProductType == Product_TypesEnum.Non_Gas)
                                 {
                                     return (wl.StreamId >= 1 && wl.StreamId <= 5) || wl.StreamId == 8 || wl.StreamId == 9 || wl.DoNotDelete == 0;
                                 }
-                                if (product.ProductType == Product_TypesEnum.Generic)
+                                if (product.ProductType == Product_TypesEnum.Scalar)
                                 {
                                     return wl.StreamId == 2 || wl.StreamId == 3 || wl.StreamId == 5 || wl.StreamId == 7 || wl.StreamId == 8 || wl.StreamId == 9 || wl.DoNotDelete == 0;
                                 }
@@ -719,13 +718,13 @@ namespace PRIVARA.ViewModels
             // Other stream types keep the default qualifier.
             switch (StreamType)
             {
-                case StreamTypeEnum.Prices:
+                case StreamTypeEnum.Rev:
                     newStream.CorpQualifierId = CurrentUserClass.Instance.PricesQualiferId;
                     break;
-                case StreamTypeEnum.Shrinkage:
+                case StreamTypeEnum.Shr:
                     newStream.CorpQualifierId = CurrentUserClass.Instance.ShrinkageQualifierId;
                     break;
-                case StreamTypeEnum.Expenses:
+                case StreamTypeEnum.Exp:
                     newStream.CorpQualifierId = CurrentUserClass.Instance.ExpensesQualiferId;
                     break;
             }

@@ -8,17 +8,13 @@ using System.Diagnostics;
 using System.Linq;
 using System.Windows;
 using PRIVARA.Common;
-using PRIVARA.Common.CaseEco;
 using PRIVARA.Common.Interfaces;
 using PRIVARA.Constants;
 using PRIVARA.EventManager;
-using PRIVARA.EventManager.Events;
 using PRIVARA.GlobalEditor;
-using PRIVARA.Import;
 using PRIVARA.PhaseConfig.Matching;
 using PRIVARA.PHD.EcoEngine;
 using PRIVARA.PhdSql.ManageDatabase;
-using PRIVARA.PhdSql.ProductionWell;
 using PRIVARA.PhdSql.Tables;
 using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.PhdSql.Tables.Corp;
@@ -28,14 +24,8 @@ using PRIVARA.Resources.Properties;
 using PRIVARA.Utilities;
 using PRIVARA.ViewModels.Classes;
 using PRIVARA.ViewModels.DeckEditor;
-using PRIVARA.ViewModels.Extensions;
 using PRIVARA.ViewModels.Interfaces;
 using PRIVARA.ViewModels.ModelEditor;
-using PRIVARA.ViewModels.PhaseConfig;
-using PRIVARA.ViewModels.PhaseMatching;
-using PRIVARA.ViewModels.ScenarioManager.Segments;
-using PRIVARA.ViewModels.Shared;
-using PRIVARA.ViewModels.SubSystem;
 
 namespace PRIVARA.ViewModels
 {
@@ -101,24 +91,24 @@ namespace PRIVARA.ViewModels
             // deck.
             switch (this.StreamType)
             {
-                case StreamTypeEnum.Oil:
-                    result.AddRange(new int[] { (int)DeckTypesEnum.RevSep, (int)DeckTypesEnum.ApconSc, (int)DeckTypesEnum.ApbrkLorSc });
+                case StreamTypeEnum.Exp:
+                    result.AddRange(new int[] { (int)DeckTypesEnum.Deck_Expense, (int)DeckTypesEnum.Deck_Percent_Escalation, (int)DeckTypesEnum.Deck_Add_Escalation });
                     break;
-                case StreamTypeEnum.Gas:
+                case StreamTypeEnum.Rev:
 
                     int[] types;
                     // The Gas order follows the corporate deck type sort direction. Ascending puts
                     // Stepups and FlrCeil right after Prices. Otherwise ApconSc and ApbrkLorSc
                     // come before them. Inj is last either way.
-                    if (CorpDeckTypesClass.CorpDeckTypesClassInstance.CurrentSortDirection == DeckTypeSortOrder.Ascending)
-                        types = new int[] { (int)DeckTypesEnum.Prices, (int)DeckTypesEnum.Stepups, (int)DeckTypesEnum.FlrCeil, (int)DeckTypesEnum.ApconSc, (int)DeckTypesEnum.ApbrkLorSc, (int)DeckTypesEnum.Inj };
+                    if (CorpDeckTypesClass.CorpDeckTypesClassInstance.CurrentSortDirection == DeckTypeSortOrder.Differential)
+                        types = new int[] { (int)DeckTypesEnum.Deck_Price, (int)DeckTypesEnum.Deck_Percent_Differential, (int)DeckTypesEnum.Deck_Add_Differential, (int)DeckTypesEnum.Deck_Percent_Escalation, (int)DeckTypesEnum.Deck_Add_Escalation, (int)DeckTypesEnum.Deck_Energy_Factor };
                     else
-                        types = new int[] { (int)DeckTypesEnum.Prices, (int)DeckTypesEnum.ApconSc, (int)DeckTypesEnum.ApbrkLorSc, (int)DeckTypesEnum.Stepups, (int)DeckTypesEnum.FlrCeil, (int)DeckTypesEnum.Inj };
+                        types = new int[] { (int)DeckTypesEnum.Deck_Price, (int)DeckTypesEnum.Deck_Percent_Escalation, (int)DeckTypesEnum.Deck_Add_Escalation, (int)DeckTypesEnum.Deck_Percent_Differential, (int)DeckTypesEnum.Deck_Add_Differential, (int)DeckTypesEnum.Deck_Energy_Factor };
 
                     result.AddRange(types);
                     break;
-                case StreamTypeEnum.NGL:
-                    result.Add((int)DeckTypesEnum.Geofactor);
+                case StreamTypeEnum.Shr:
+                    result.Add((int)DeckTypesEnum.Deck_Shrinkage_Percent);
                     break;
             }
             return result;
@@ -186,8 +176,8 @@ namespace PRIVARA.ViewModels
             if (!skipDefault)
             {
                 // First() throws if every default deck is Review, Others or adjSen.
-                var defaultStreamType = qualifiedProduct.DefaultDecks.First(x => x.StreamCategoryId != (int)DeckTypesEnum.Review &&
-                    x.StreamCategoryId != (int)DeckTypesEnum.Others && x.StreamCategoryId != (int)DeckTypesEnum.adjSen);
+                var defaultStreamType = qualifiedProduct.DefaultDecks.First(x => x.StreamCategoryId != (int)DeckTypesEnum.Deck_Shrinkage_Percent &&
+                    x.StreamCategoryId != (int)DeckTypesEnum.Deck_Expense && x.StreamCategoryId != (int)DeckTypesEnum.Deck_Energy_Factor);
                 deck = AddDeck(newProduct, defaultStreamType, -1);
                 ExpandItem(deck);
             }
@@ -292,8 +282,8 @@ namespace PRIVARA.ViewModels
 
 
             // First() throws if no default deck other than Review, Others or adjSen exists.
-            var defaultStreamType = qualifiedProduct.DefaultDecks.First(x => x.StreamCategoryId != (int)DeckTypesEnum.Review &&
-                x.StreamCategoryId != (int)DeckTypesEnum.Others && x.StreamCategoryId != (int)DeckTypesEnum.adjSen);
+            var defaultStreamType = qualifiedProduct.DefaultDecks.First(x => x.StreamCategoryId != (int)DeckTypesEnum.Deck_Shrinkage_Percent &&
+                x.StreamCategoryId != (int)DeckTypesEnum.Deck_Expense && x.StreamCategoryId != (int)DeckTypesEnum.Deck_Energy_Factor);
             ProdStreamDeckCl deck = AddDeck(newProduct, defaultStreamType, -1);
             ExpandItem(deck);
 
@@ -345,10 +335,10 @@ namespace PRIVARA.ViewModels
         private bool InitializeChangeUnitTypeMenu(CaseProductStreamCl productStream, ProductDefaults defaults)
         {
             // Unit type menus apply only to Wet products in a Gas editor.
-            if (productStream == null || defaults == null || StreamType != StreamTypeEnum.Gas || defaults.ProductType != Product_TypesEnum.Wet)
+            if (productStream == null || defaults == null || StreamType != StreamTypeEnum.Rev || defaults.ProductType != Product_TypesEnum.Gas)
                 return false;
 
-            ProdStreamDeckCl pricesDeck = productStream.ProdStreamDeckList.FirstOrDefault(x => (DeckTypesEnum)x.CorpDeckTypesId == DeckTypesEnum.Prices);
+            ProdStreamDeckCl pricesDeck = productStream.ProdStreamDeckList.FirstOrDefault(x => (DeckTypesEnum)x.CorpDeckTypesId == DeckTypesEnum.Deck_Price);
 
             // Without a Prices deck there is no unit menu. Any energy factor deck is still
             // reconciled, which removes it.
@@ -366,7 +356,7 @@ namespace PRIVARA.ViewModels
                     return false;
 
                 // Get the default decks for energy factors
-                var energyFactorDecks = defaults.DefaultDecks.Where(deckType => deckType.DeckTypeId == (int)DeckTypesEnum.adjSen).ToList();
+                var energyFactorDecks = defaults.DefaultDecks.Where(deckType => deckType.DeckTypeId == (int)DeckTypesEnum.Deck_Energy_Factor).ToList();
                 if (!energyFactorDecks.Any())
                     return false;
 
@@ -409,7 +399,7 @@ namespace PRIVARA.ViewModels
         {
             // Only Prices decks in a Gas editor carry an energy factor deck. When no stream is
             // passed, the owning stream is found by searching the editor's streams.
-            if (StreamType != StreamTypeEnum.Gas || pricesDeck == null || pricesDeck.CorpDeckTypesId != (int)DeckTypesEnum.Prices)
+            if (StreamType != StreamTypeEnum.Rev || pricesDeck == null || pricesDeck.CorpDeckTypesId != (int)DeckTypesEnum.Deck_Price)
                 return false;
             if (productStream == null)
             {
@@ -434,14 +424,14 @@ namespace PRIVARA.ViewModels
         private bool AddRemoveEnergyFactorDeck(CaseProductStreamCl productStream, ProductDefaults defaults, ProdStreamDeckCl pricesDeck = null)
         {
             bool handled = false;
-            if (productStream == null || defaults == null || StreamType != StreamTypeEnum.Gas || defaults.ProductType != Product_TypesEnum.Wet)
+            if (productStream == null || defaults == null || StreamType != StreamTypeEnum.Rev || defaults.ProductType != Product_TypesEnum.Gas)
                 return false;
 
             if (pricesDeck == null)
-                pricesDeck = productStream.ProdStreamDeckList.FirstOrDefault(x => (DeckTypesEnum)x.CorpDeckTypesId == DeckTypesEnum.Prices);
+                pricesDeck = productStream.ProdStreamDeckList.FirstOrDefault(x => (DeckTypesEnum)x.CorpDeckTypesId == DeckTypesEnum.Deck_Price);
 
             // The first adjSen deck on the stream is taken as its energy factor deck.
-            ProdStreamDeckCl energyDeck = productStream.ProdStreamDeckList.FirstOrDefault(x => (DeckTypesEnum)x.CorpDeckTypesId == DeckTypesEnum.adjSen);
+            ProdStreamDeckCl energyDeck = productStream.ProdStreamDeckList.FirstOrDefault(x => (DeckTypesEnum)x.CorpDeckTypesId == DeckTypesEnum.Deck_Energy_Factor);
 
             if (pricesDeck == null)
             {
@@ -459,7 +449,7 @@ namespace PRIVARA.ViewModels
                 // override.
                 if (pricesDeck.IsPublished && pricesDeck.ModelDeck != null)
                 {
-                    showDeck = GetModelUnitType(pricesDeck.ModelDeck, pricesDeck.CorpDeckTypesId) == DeckModelUnitTypeEnum.gorSer;
+                    showDeck = GetModelUnitType(pricesDeck.ModelDeck, pricesDeck.CorpDeckTypesId) == DeckModelUnitTypeEnum.Energy;
                 }
                 else
                 {
@@ -588,12 +578,12 @@ namespace PRIVARA.ViewModels
             {
                 switch (StreamType)
                 {
-                    case StreamTypeEnum.Gas:
-                        return GridOptions.ScenarioManagerGasProduct;
-                    case StreamTypeEnum.NGL:
-                        return GridOptions.ScenarioManagerNGLProduct;
-                    case StreamTypeEnum.Oil:
-                        return GridOptions.ScenarioManagerOilProduct;
+                    case StreamTypeEnum.Rev:
+                        return GridOptions.Revenue;
+                    case StreamTypeEnum.Shr:
+                        return GridOptions.Shrinkage;
+                    case StreamTypeEnum.Exp:
+                        return GridOptions.Expenses;
                     default:
                         return GridOptions.None;
                 }

@@ -12,13 +12,8 @@ using System.Windows.Threading;
 using PRIVARA.Common;
 using PRIVARA.Common.Events;
 using PRIVARA.Constants;
-using PRIVARA.Controls.Grid;
-using PRIVARA.Controls.Grid.Windows;
 using PRIVARA.Core;
 using PRIVARA.Core.Extensions;
-using PRIVARA.Core.ViewServices;
-using PRIVARA.Eco;
-using PRIVARA.Eco.DbAccess;
 using PRIVARA.EventManager;
 using PRIVARA.GlobalEditor;
 using PRIVARA.PhdSql.Tables;
@@ -27,9 +22,6 @@ using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.Resources;
 using PRIVARA.ViewModels.DeckEditor;
 using PRIVARA.ViewModels.Interfaces;
-using PRIVARA.PhdSql.Tables.User;
-using PRIVARA.PhdSql.Tables.FeatureLimit;
-using PRIVARA.Controls.Controls;
 
 namespace PRIVARA.ViewModels {
 	public partial class DeckEditorViewModel : PhdBaseCl<DeckEditorViewModel>, IDataGridEditorViewModel, IBasicDataGridEditorViewModel {
@@ -107,18 +99,18 @@ namespace PRIVARA.ViewModels {
 
 			// An Unknown stream type falls back to Expense, so the title, qualifier and translator
 			// always receive a concrete type.
-			StreamType = pStreamType == StreamTypeEnum.Unknown ? StreamTypeEnum.Expense : pStreamType;
+			StreamType = pStreamType == StreamTypeEnum.None ? StreamTypeEnum.Exp : pStreamType;
 
 			QualifierType = CurrentUserClass.Instance.GetQualifierType(StreamType);
 
 			switch (StreamType) {
-				case StreamTypeEnum.Shrinkage:
+				case StreamTypeEnum.Shr:
 					DeckEditorTitle = "Shrinkage";
 					break;
-				case StreamTypeEnum.Price:
+				case StreamTypeEnum.Rev:
 					DeckEditorTitle = "Prices";
 					break;
-				case StreamTypeEnum.Expense:
+				case StreamTypeEnum.Exp:
 					DeckEditorTitle = "Expenses";
 					break;
 				default:
@@ -372,7 +364,7 @@ namespace PRIVARA.ViewModels {
 		}
 
 		private void InsertCopiedSegment() {
-			InsertPasteAction?.Invoke(GridAddRowPositionEnum.Inserted);
+			InsertPasteAction?.Invoke(GridAddRowPositionEnum.Above);
 		}
 
 		private bool CanInsertCopiedSegment() {
@@ -434,15 +426,15 @@ namespace PRIVARA.ViewModels {
 
 		private bool EditorIsReadOnly() {
 			switch (StreamType) {
-				case StreamTypeEnum.Expense:
+				case StreamTypeEnum.Exp:
 					if (CurrentCase.CurrentCaseClass.CurrentCaseClassInstance.ExpenseIsIncremental) { return true; }
 
 					break;
-				case StreamTypeEnum.Price:
+				case StreamTypeEnum.Rev:
 					if (CurrentCase.CurrentCaseClass.CurrentCaseClassInstance.PriceIsIncremental) { return true; }
 
 					break;
-				case StreamTypeEnum.Shrinkage:
+				case StreamTypeEnum.Shr:
 					if (CurrentCase.CurrentCaseClass.CurrentCaseClassInstance.ShrinkageIsIncremental) { return true; }
 
 					break;

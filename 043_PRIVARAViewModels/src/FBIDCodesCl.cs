@@ -170,39 +170,39 @@ namespace PRIVARA.ViewModels
                 }
 
                 // With Data
-                if (_filterDisplayMode == 2 && cl.CorpIdCodeType == PhdVariantType.STR &&
+                if (_filterDisplayMode == 2 && cl.CorpIdCodeType == PhdVariantType.String &&
                     !string.IsNullOrEmpty(cl.StringValue))
                 {
                     return true;
                 }
 
                 // Without Data
-                if (_filterDisplayMode == 3 && cl.CorpIdCodeType == PhdVariantType.STR &&
+                if (_filterDisplayMode == 3 && cl.CorpIdCodeType == PhdVariantType.String &&
                     string.IsNullOrEmpty(cl.StringValue))
                 {
                     return true;
                 }
 
                 // With Data
-                if (_filterDisplayMode == 2 && cl.CorpIdCodeType == PhdVariantType.NUM && cl.DoubleValue > 0)
+                if (_filterDisplayMode == 2 && cl.CorpIdCodeType == PhdVariantType.Double && cl.DoubleValue > 0)
                 {
                     return true;
                 }
 
                 // Without Data
-                if (_filterDisplayMode == 3 && cl.CorpIdCodeType == PhdVariantType.NUM && cl.DoubleValue <= 0)
+                if (_filterDisplayMode == 3 && cl.CorpIdCodeType == PhdVariantType.Double && cl.DoubleValue <= 0)
                 {
                     return true;
                 }
             
                 // With Data
-                if (_filterDisplayMode == 2 && cl.CorpIdCodeType == PhdVariantType.DAT && cl.DateValue.HasValue)
+                if (_filterDisplayMode == 2 && cl.CorpIdCodeType == PhdVariantType.DateTime && cl.DateValue.HasValue)
                 {
                     return true;
                 }
 
                 // Without Data
-                if (_filterDisplayMode == 3 && cl.CorpIdCodeType == PhdVariantType.DAT && !cl.DateValue.HasValue)
+                if (_filterDisplayMode == 3 && cl.CorpIdCodeType == PhdVariantType.DateTime && !cl.DateValue.HasValue)
                 {
                     return true;
                 }
@@ -223,39 +223,39 @@ namespace PRIVARA.ViewModels
                 }
 
                 // With Data
-                if (_filterDisplayMode == 2 && cl.CorpIdCodeType == PhdVariantType.STR &&
+                if (_filterDisplayMode == 2 && cl.CorpIdCodeType == PhdVariantType.String &&
                     !string.IsNullOrEmpty(cl.StringValue))
                 {
                     return true;
                 }
 
                 // Without Data
-                if (_filterDisplayMode == 3 && cl.CorpIdCodeType == PhdVariantType.STR &&
+                if (_filterDisplayMode == 3 && cl.CorpIdCodeType == PhdVariantType.String &&
                     string.IsNullOrEmpty(cl.StringValue))
                 {
                     return true;
                 }
 
                 // With Data
-                if (_filterDisplayMode == 2 && cl.CorpIdCodeType == PhdVariantType.NUM && cl.DoubleValue > 0)
+                if (_filterDisplayMode == 2 && cl.CorpIdCodeType == PhdVariantType.Double && cl.DoubleValue > 0)
                 {
                     return true;
                 }
 
                 // Without Data
-                if (_filterDisplayMode == 3 && cl.CorpIdCodeType == PhdVariantType.NUM && cl.DoubleValue <= 0)
+                if (_filterDisplayMode == 3 && cl.CorpIdCodeType == PhdVariantType.Double && cl.DoubleValue <= 0)
                 {
                     return true;
                 }
             
                 // With Data
-                if (_filterDisplayMode == 2 && cl.CorpIdCodeType == PhdVariantType.DAT && cl.DateValue.HasValue)
+                if (_filterDisplayMode == 2 && cl.CorpIdCodeType == PhdVariantType.DateTime && cl.DateValue.HasValue)
                 {
                     return true;
                 }
 
                 // Without Data
-                if (_filterDisplayMode == 3 && cl.CorpIdCodeType == PhdVariantType.DAT && !cl.DateValue.HasValue)
+                if (_filterDisplayMode == 3 && cl.CorpIdCodeType == PhdVariantType.DateTime && !cl.DateValue.HasValue)
                 {
                     return true;
                 }
@@ -270,39 +270,39 @@ namespace PRIVARA.ViewModels
                 }
 
                 // With Data
-                if (_filterDisplayMode == 2 && cl.CorpIdCodeType == PhdVariantType.STR &&
+                if (_filterDisplayMode == 2 && cl.CorpIdCodeType == PhdVariantType.String &&
                     !string.IsNullOrEmpty(cl.StringValue))
                 {
                     return true;
                 }
 
                 // Without Data
-                if (_filterDisplayMode == 3 && cl.CorpIdCodeType == PhdVariantType.STR &&
+                if (_filterDisplayMode == 3 && cl.CorpIdCodeType == PhdVariantType.String &&
                     string.IsNullOrEmpty(cl.StringValue))
                 {
                     return true;
                 }
 
                 // With Data
-                if (_filterDisplayMode == 2 && cl.CorpIdCodeType == PhdVariantType.NUM && cl.DoubleValue > 0)
+                if (_filterDisplayMode == 2 && cl.CorpIdCodeType == PhdVariantType.Double && cl.DoubleValue > 0)
                 {
                     return true;
                 }
 
                 // Without Data
-                if (_filterDisplayMode == 3 && cl.CorpIdCodeType == PhdVariantType.NUM && cl.DoubleValue <= 0)
+                if (_filterDisplayMode == 3 && cl.CorpIdCodeType == PhdVariantType.Double && cl.DoubleValue <= 0)
                 {
                     return true;
                 }
             
                 // With Data
-                if (_filterDisplayMode == 2 && cl.CorpIdCodeType == PhdVariantType.DAT && cl.DateValue.HasValue)
+                if (_filterDisplayMode == 2 && cl.CorpIdCodeType == PhdVariantType.DateTime && cl.DateValue.HasValue)
                 {
                     return true;
                 }
 
                 // Without Data
-                if (_filterDisplayMode == 3 && cl.CorpIdCodeType == PhdVariantType.DAT && !cl.DateValue.HasValue)
+                if (_filterDisplayMode == 3 && cl.CorpIdCodeType == PhdVariantType.DateTime && !cl.DateValue.HasValue)
                 {
                     return true;
                 }
@@ -311,7 +311,7 @@ namespace PRIVARA.ViewModels
         
             // Here text is trimmed before the empty test. A value of spaces that matches the
             // search is therefore treated as empty, unlike in the no-search branch.
-            if (cl.CorpIdCodeType == PhdVariantType.STR && cl.StringValue != null && cl.StringValue.ToUpper()
+            if (cl.CorpIdCodeType == PhdVariantType.String && cl.StringValue != null && cl.StringValue.ToUpper()
                     .Contains(_idCodefilterString.ToUpper()))
             {
                 // All
@@ -333,7 +333,7 @@ namespace PRIVARA.ViewModels
                 }
             }
 
-            if (cl.CorpIdCodeType == PhdVariantType.NUM)
+            if (cl.CorpIdCodeType == PhdVariantType.Double)
             {
                 // The invariant culture keeps the decimal point fixed, so 12.5 is searched as
                 // "12.5" whatever the user's locale.
@@ -361,7 +361,7 @@ namespace PRIVARA.ViewModels
                 
             }
 
-            if (cl.CorpIdCodeType == PhdVariantType.DAT)
+            if (cl.CorpIdCodeType == PhdVariantType.DateTime)
             {
                 // Dates without a value are never matched by search text. They only appear through
                 // a label or group match.

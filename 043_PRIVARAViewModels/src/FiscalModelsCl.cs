@@ -547,7 +547,7 @@ namespace PRIVARA.ViewModels
 
             // A failed pool update is logged at Info level and is not shown to the user, unlike
             // the static variable path above.
-            if (!CaseEco.Instance.UpdateTemplatePools((ModelBalancePoolStruc)cl, ActionType.Save))
+            if (!CaseEco.Instance.UpdateTemplatePools((ModelBalancePoolStruc)cl, ActionType.Update))
             {
                 LogCl.Instance.LogMsg(LogSubsysEnum.Database, LogLevelEnum.Info, 0, 0, $"{nameof(FiscalModelsClassViewModel)}.{nameof(BalancePoolListChanged)}", new StackFrame(0, true).GetFileLineNumber(),
                   CaseEco.Instance.LastError);
@@ -658,7 +658,7 @@ namespace PRIVARA.ViewModels
             cl.IsExpanded = true;
             cl.Save();
 
-            if (!CaseEco.Instance.UpdateTemplateTranches(cl, ActionType.Save))
+            if (!CaseEco.Instance.UpdateTemplateTranches(cl, ActionType.Update))
             {
                 LogCl.Instance.LogMsg(LogSubsysEnum.Database, LogLevelEnum.Info, 0, 0, $"{nameof(FiscalModelsClassViewModel)}.{nameof(TrancheListChanged)}", new StackFrame(0, true).GetFileLineNumber(),
                   CaseEco.Instance.LastError);
@@ -818,7 +818,7 @@ namespace PRIVARA.ViewModels
                 // stored flag is the only source.
                 if (!AppliedOverride)
                 {
-                    _isApplied = _workStruc.LinkedStatus == FiscalModelsLinkEnum.Locked;
+                    _isApplied = _workStruc.LinkedStatus == FiscalModelsLinkEnum.Linked;
                 }
                
                 return _isApplied;

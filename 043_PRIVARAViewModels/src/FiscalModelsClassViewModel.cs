@@ -386,7 +386,7 @@ namespace PRIVARA.ViewModels
             for(var i = 0; i < DalProdList.Count; i++)
             {
                 var csp = DalProdList[i];
-                if (csp.CorpProductId != 0 && csp.TypeOf == Product_TypesEnum.Formula && 
+                if (csp.CorpProductId != 0 && csp.TypeOf == Product_TypesEnum.Pseudo && 
                     !_availFormulasList.Any(x => x.CorpProductId == csp.CorpProductId))
                     _availFormulasList.Add((CorpProductCl)csp);
             }
@@ -1045,7 +1045,7 @@ namespace PRIVARA.ViewModels
                 // link.
                 case "IsApplied":
                     if(modelChanged.ModelCashTemplateId > 0)
-                        if (!CaseEco.Instance.UpdateCaseCashTemplateLink(modelChanged.ModelCashTemplateId, modelChanged.IsApplied ? ActionType.Add : ActionType.Remove))
+                        if (!CaseEco.Instance.UpdateCaseCashTemplateLink(modelChanged.ModelCashTemplateId, modelChanged.IsApplied ? ActionType.Add : ActionType.Delete))
                             LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "FiscalModelsClassViewModel.OnChildModelsColelctionChanged", new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
                     if (modelChanged.IsApplied)
                         CurrentCaseCl.Instance.ListChanged(null, null); //needed to initial refresh ecl on model applied
@@ -3202,7 +3202,7 @@ namespace PRIVARA.ViewModels
             {
                 if (dropptions[0] is ModelDeckModelsCl)
                 {
-                    return parameter.TargetObject is StaticVariableDeckCl s2 && s2.TypeOf == StaticVarTypeEnum.Direct;
+                    return parameter.TargetObject is StaticVariableDeckCl s2 && s2.TypeOf == StaticVarTypeEnum.Model;
                 }
                 else
                 {
@@ -3534,7 +3534,7 @@ namespace PRIVARA.ViewModels
                 {
                     _productList = new SortableObservableCollection<CorpProductCl>();
                     var result = CorpProductViewModel.Instance.LoadIncludeCase();
-                    var products = result.Where(wl => wl.TypeOf != (int)Product_TypesEnum.Formula && wl.TypeOf != (int)Product_TypesEnum.Investment && wl.TypeOf != (int)Product_TypesEnum.Expense);
+                    var products = result.Where(wl => wl.TypeOf != (int)Product_TypesEnum.Pseudo && wl.TypeOf != (int)Product_TypesEnum.Cash && wl.TypeOf != (int)Product_TypesEnum.Cash);
                     foreach (var prod in products)
                         _productList.Add(prod);
                     if (!_productList.Any(c => c.CorpProductId == CorpProductCl.ReferenceId) && _productList.Count > 1)

@@ -109,7 +109,7 @@ namespace PRIVARA.ViewModels
                 case TokenGroupType.Interest:
                     if (_formulaType == FormulaType.Cash)
                     {
-                        AddTokensByType(pList, TokenTypeOf.InterestTypeOf, "Interest"); //Interest
+                        AddTokensByType(pList, TokenTypeOf.Interest, "Interest"); //Interest
                     }
                     break;
 
@@ -118,44 +118,44 @@ namespace PRIVARA.ViewModels
 
                     if (_formulaType == FormulaType.Cash)
                     {
-                        AddTokensByType(pList, TokenTypeOf.Expenses, "Functions"); //ExpenseTypeOf
+                        AddTokensByType(pList, TokenTypeOf.CfFunction, "Functions"); //ExpenseTypeOf
                     }
 
                     if (_formulaType == FormulaType.Cash)
                     {
-                        AddTokensByType(pList, TokenTypeOf.GLGroup, "Functions"); //GLGroup
+                        AddTokensByType(pList, TokenTypeOf.BalPool, "Functions"); //GLGroup
                     }
                     break;
 
                 case TokenGroupType.MiscModifer:
                     if (_formulaType == FormulaType.Cash)
                     {
-                        AddTokensByType(pList, TokenTypeOf.MiscModifier, "Misc Modifiers");
+                        AddTokensByType(pList, TokenTypeOf.Modifiers, "Misc Modifiers");
                     }
                     break;
 
                 case TokenGroupType.Investment:
                     if (_formulaType == FormulaType.Cash)
                     {
-                        AddTokensByType(pList, TokenTypeOf.InvestmentTypeOf, "Investments and Depreciation"); //investment                        
+                        AddTokensByType(pList, TokenTypeOf.InvestDep, "Investments and Depreciation"); //investment                        
                     }
                     break;
 
                 case TokenGroupType.Timing:
                     if (_formulaType == FormulaType.Cash)
                     {
-                        AddTokensByType(pList, TokenTypeOf.TimingTypeOf, "Timing"); //Timing
+                        AddTokensByType(pList, TokenTypeOf.Timing, "Timing"); //Timing
                     }
                     break;
 
                 case TokenGroupType.Operator:
-                    AddTokensByType(pList, TokenTypeOf.ArithmaticOp, "Operators"); //Arithmatic
-                    AddTokensByType(pList, TokenTypeOf.LogicalOp, "Operators"); //Logical                   
-                    AddTokensByType(pList, TokenTypeOf.Equation, "Operators"); //Equation
-                    AddTokensByType(pList, TokenTypeOf.ConditionalOp, "Operators"); //Conditional
+                    AddTokensByType(pList, TokenTypeOf.TermOp, "Operators"); //Arithmatic
+                    AddTokensByType(pList, TokenTypeOf.ExpressionOp, "Operators"); //Logical                   
+                    AddTokensByType(pList, TokenTypeOf.RelationalOp, "Operators"); //Equation
+                    AddTokensByType(pList, TokenTypeOf.IfOp, "Operators"); //Conditional
                     if (_formulaType == FormulaType.Cash)
                     {
-                        AddTokensByType(pList, TokenTypeOf.TextualOp, "Operators"); //Textual
+                        AddTokensByType(pList, TokenTypeOf.FactorOp, "Operators"); //Textual
                     }
                     break;
             }

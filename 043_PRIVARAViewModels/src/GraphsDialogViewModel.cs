@@ -118,8 +118,8 @@ namespace PRIVARA.ViewModels
                             if (prod.ProductId == 4)
                                 continue;
 
-                            if (prod.TypeOf == Product_TypesEnum.FluidProductionRate 
-                                || prod.TypeOf == Product_TypesEnum.Formula)
+                            if (prod.TypeOf == Product_TypesEnum.Non_Gas 
+                                || prod.TypeOf == Product_TypesEnum.Pseudo)
                             {
                                 ProductsList.Add(prod);
                             }
@@ -133,10 +133,10 @@ namespace PRIVARA.ViewModels
                             if (prod.ProductId == 4)
                                 continue;
 
-                            if (prod.TypeOf == Product_TypesEnum.FluidProductionRate 
-                                || prod.TypeOf == Product_TypesEnum.Formula
+                            if (prod.TypeOf == Product_TypesEnum.Non_Gas 
+                                || prod.TypeOf == Product_TypesEnum.Pseudo
                                 ||
-                                prod.TypeOf == Product_TypesEnum.NormalizedProduction)
+                                prod.TypeOf == Product_TypesEnum.Gas)
                             {
                                 ProductsList.Add(prod);
                             }
@@ -172,8 +172,8 @@ namespace PRIVARA.ViewModels
                 var tempStartEndStruc = new GraphStartEndStruc();
                 if (i == 0)
                 {
-                    graphTemplateWorkItem.RTAxisStyle = RTXAxisStyleEnum.RateLog;
-                    graphTemplateWorkItem.GraphStyle = (int)GraphStyleEnum.RateTime;
+                    graphTemplateWorkItem.RTAxisStyle = RTXAxisStyleEnum.MonthsOfs;
+                    graphTemplateWorkItem.GraphStyle = (int)GraphStyleEnum.rateTime;
 
                     graphTemplateWorkItem.GraphLabel = "New Rate Time";
                     graphTemplateWorkItem.Label = "New Rate Time";
@@ -182,7 +182,7 @@ namespace PRIVARA.ViewModels
                 {
                     // A Rate Cum graph plots against the major phase of the current case.
                     graphTemplateWorkItem.XProd = CurrentCaseCl.Instance.ModelPhaseConfig.MajorPhaseId;
-                    graphTemplateWorkItem.GraphStyle = (int)GraphStyleEnum.RateCum;
+                    graphTemplateWorkItem.GraphStyle = (int)GraphStyleEnum.rateCum;
 
                     graphTemplateWorkItem.GraphLabel = "New Rate Cum";
                     graphTemplateWorkItem.Label = "New Rate Cum";
@@ -316,7 +316,7 @@ namespace PRIVARA.ViewModels
                     IsNewGraph = (item.WorkItem.GraphTemplateId == -1);
                     NewGraphLabel = CheckForUniqueName(item.GraphLabel);
                     // Any style other than Rate Time maps to Rate Cum.
-                    GraphTypeIndex = item.GraphStyle == (int)GraphStyleEnum.RateTime ? 0 : 1;
+                    GraphTypeIndex = item.GraphStyle == (int)GraphStyleEnum.rateTime ? 0 : 1;
                 }
             }
         }
@@ -508,7 +508,7 @@ namespace PRIVARA.ViewModels
                     }
                     else
                     {
-                        var graphType = GraphTypeIndex == 0 ? GraphStyleEnum.RateTime : GraphStyleEnum.RateCum;
+                        var graphType = GraphTypeIndex == 0 ? GraphStyleEnum.rateTime : GraphStyleEnum.rateCum;
                         var graphTemplate = GraphTemplatesList[GraphTemplateSelected].WorkItem;
                         graphLoader.NewTemplatedGraph(graphType, graphTemplate.GraphTemplateId, NewGraphLabel, _slotNumber, SaveNewGraphAsTemplateIsChecked);
                     }

@@ -96,7 +96,7 @@ namespace PRIVARA.ViewModels
         private static void ShowAddGraphExecute()
         {
             var vm = new GraphsDialogViewModel();
-            DialogService.Instance.Show(vm, HelpId.FormsHelpRateTime_ByEffort);
+            DialogService.Instance.Show(vm, HelpId.Graphs);
         }
 
         /// <summary>

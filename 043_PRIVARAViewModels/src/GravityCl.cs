@@ -8,7 +8,6 @@ using PRIVARA.PHD.EcoEngine;
 using PRIVARA.PhdSql.Tables.CurrentCase;
 using PRIVARA.Utilities;
 using PRIVARA.Utilities.Extensions;
-using PRIVARA.ViewModels.Base;
 using PRIVARA.ViewModels.Classes;
 
 namespace PRIVARA.ViewModels
@@ -137,7 +136,7 @@ namespace PRIVARA.ViewModels
 					// The engine receives this.Gravity, which is the value in the current display
 					// units, not the raw stored value. A failure is only logged, and the new value
 					// stays in the record.
-					if (!CaseEco.Instance.UpdateCaseGravity(this.ProductId, this.Gravity, ActionType.Evaluate))
+					if (!CaseEco.Instance.UpdateCaseGravity(this.ProductId, this.Gravity, ActionType.Update))
 						LogClExtension.GuiLogMsg(LogCl.Instance, "Failed to Update Gravity " + CaseEco.Instance.LastError, false, LogSubsysEnum.Database, LogLevelEnum.Info);
 				}
 

@@ -11,8 +11,6 @@ using PRIVARA.Common.Utilities;
 using PRIVARA.Constants;
 using Caliburn.Micro;
 using System.Threading;
-using Microsoft.WindowsAPICodePack.Dialogs;
-using Microsoft.WindowsAPICodePack.Shell;
 using Infragistics;
 using PRIVARA.Core;
 using System.Collections.ObjectModel;
@@ -22,13 +20,11 @@ using System.Data.SqlClient;
 using PRIVARA.ViewModels.Classes;
 using System.Linq;
 using PRIVARA.PhdSql.Tables;
-using PRIVARA.PHD.ConstantsEnums;
 using PRIVARA.PhdSql.Tables.Users;
 using PRIVARA.PhdSql.Tables.Projects;
 using System.Timers;
 using PRIVARA.EventManager;
 using System.ComponentModel.DataAnnotations;
-using DeepCloner.Core;
 using PRIVARA.ViewModels.Non_Generated_ViewModels;
 using System.Data;
 using PRIVARA.PhdSql.Tables.Corp;
@@ -38,8 +34,6 @@ using PRIVARA.ViewModels;
 using PRIVARA;
 using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.PhaseConfig.Matching;
-using PRIVARA.PhdSql.Tables.Linking;
-using PRIVARA.Import;
 
 namespace PRIVARA.ViewModels
 {

@@ -4,7 +4,6 @@ namespace PRIVARA.ViewModels {
 	using Infragistics.Windows.DataPresenter;
 	using PRIVARA.EventManager;
 	using Classes = Classes;
-	using PRIVARA.ViewModels.Extensions;
 	using Common = PRIVARA.Common;
 	using PRIVARA.PhdSql.Tables.Users;
 	using PRIVARA.Utilities;
@@ -16,7 +15,6 @@ namespace PRIVARA.ViewModels {
 	using System.Linq;
 	using PRIVARA.Common;
 	using PRIVARA.ViewModels.Classes;
-	using PRIVARA.Utilities.SystemResource;
 	using PRIVARA.PhdSql.Tables;
 	using TblStruct = PRIVARA.PhdSql.Tables;
 

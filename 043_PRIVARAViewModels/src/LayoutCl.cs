@@ -30,7 +30,7 @@ namespace PRIVARA.ViewModels {
 					}
 					// Set last so building the wrapper and its maps does not leave it marked
 					// changed.
-					cl.Dirty = PRIVARA.Common.RecordStatus.Valid;
+					cl.Dirty = PRIVARA.Common.RecordStatus.Clean;
 					pList.Add(cl);
 				}
 

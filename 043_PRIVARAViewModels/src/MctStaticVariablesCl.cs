@@ -721,7 +721,7 @@ namespace PRIVARA.ViewModels
 
             // Only Hard-type variables get a start date, taken from the user's default date; other
             // types keep whatever the deck supplied.
-            if (statVar.TypeOf == StaticVarTypeEnum.Hard)
+            if (statVar.TypeOf == StaticVarTypeEnum.Date)
             {
                 newCl.StartDate.HardDate = CurrentUser.DefaultDate;
             }
@@ -739,7 +739,7 @@ namespace PRIVARA.ViewModels
             // in the lists even when the engine did not take the change.
             try
             {
-                if (!CaseEco.Instance.UpdateTemplateStaticVariable(_workStruc.ModelCashTemplate.ModelCashTemplateId, (StaticVarDeckStruc) newCl, ActionType.Create))
+                if (!CaseEco.Instance.UpdateTemplateStaticVariable(_workStruc.ModelCashTemplate.ModelCashTemplateId, (StaticVarDeckStruc) newCl, ActionType.Add))
                 {
                     LogCl.Instance.LogMsg(LogSubsysEnum.Database, LogLevelEnum.Info, 0, 0, "MctStaticVariablesCl.AddStaticVariable", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
                 }

@@ -16,7 +16,6 @@ using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.PhdSql.Tables.CurrentCase;
 using PRIVARA.ViewModels.Classes;
-using PRIVARA.ViewModels.PhdMvvm;
 using static PRIVARA.PhdSql.Tables.MCTStaticVariablesClass;
 using static PRIVARA.PhdSql.Tables.CurrentCase.CurrentCaseClass;
 
@@ -277,7 +276,7 @@ namespace PRIVARA.ViewModels
             if (objects[0] is ModelDeckModelsCl)
             {
                 var sv = parameter.TargetObject as StaticVariableDeckCl;
-                return (sv != null) && sv.TypeOf == StaticVarTypeEnum.Models;
+                return (sv != null) && sv.TypeOf == StaticVarTypeEnum.Model;
             }
 
             if (!(objects[0] is CorpStaticVariableCl dv))
@@ -292,7 +291,7 @@ namespace PRIVARA.ViewModels
         }
         private bool CanAddSegment(StaticVariableDeckCl s)
         {
-            return s.TypeOf == StaticVarTypeEnum.Projection && s.Segments != null;
+            return s.TypeOf == StaticVarTypeEnum.MultiNumeric && s.Segments != null;
         }
         private void AddSegmentExecute(StaticVariableDeckCl s)
         {

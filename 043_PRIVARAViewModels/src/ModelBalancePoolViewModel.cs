@@ -534,7 +534,7 @@ namespace PRIVARA.ViewModels
             WorkList.Add(nt);
             // If the engine rejects the update, the failure is logged and the event still fires.
             // The pool stays in the list.
-            if(CaseEco.Instance.UpdateTemplatePools((ModelBalancePoolStruc)nt, PRIVARA.PHD.EcoEngine.ActionType.AddUpdate) == false)
+            if(CaseEco.Instance.UpdateTemplatePools((ModelBalancePoolStruc)nt, PRIVARA.PHD.EcoEngine.ActionType.Update) == false)
             {
                 LogCl.Instance.GuiLogError(CaseEco.Instance.LastError, true);
             }

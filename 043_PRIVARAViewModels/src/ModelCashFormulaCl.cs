@@ -695,7 +695,7 @@ namespace PRIVARA.ViewModels
 
 
                 // The engine is updated even when the formula is invalid.
-                CaseEco.Instance.UpdateCashFormula(_workStruc, ActionType.Edit);
+                CaseEco.Instance.UpdateCashFormula(_workStruc, ActionType.Update);
                 return this.ErrorPosition;
             }
             return -1;

@@ -731,7 +731,7 @@ namespace PRIVARA.ViewModels
                 return CurrentUserClass.DefaultDate;
             }
 
-            if (StartDate.LinkType == Link_DatesEnum.HardDate)
+            if (StartDate.LinkType == Link_DatesEnum.Link_Hard)
             {
                 return StartDate.HardDate;
             }
@@ -770,8 +770,8 @@ namespace PRIVARA.ViewModels
                 {
                     // A first segment with a hard or original link keeps its own dates, so a
                     // change to the case date does not move any segment.
-                    if (firstSegment.LinkDate.LinkType == Link_DatesEnum.HardDate ||
-                        firstSegment.LinkDate.LinkType == Link_DatesEnum.Original)
+                    if (firstSegment.LinkDate.LinkType == Link_DatesEnum.Link_Hard ||
+                        firstSegment.LinkDate.LinkType == Link_DatesEnum.Link_Hard)
                     {
                         return;
                     }
@@ -1178,7 +1178,7 @@ namespace PRIVARA.ViewModels
                     _workStruc.StartDate = new CorpLinkDateStruc
                     {
                         LinkDate = CurrentCaseCl.Instance.LaterDate.HardDate,
-                        LinkType = Link_DatesEnum.Original
+                        LinkType = Link_DatesEnum.Link_Hard
                     };
                 }
 

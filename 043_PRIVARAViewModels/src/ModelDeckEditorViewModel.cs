@@ -6,7 +6,6 @@ using System.ComponentModel;
 using System.Data;
 using PRIVARA.Common;
 using PRIVARA.PhdSql.Tables.Corp;
-using PRIVARA.PhdSql.Tables.UI.Windows;
 using PRIVARA.PhdSql.Tables;
 using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.Constants;

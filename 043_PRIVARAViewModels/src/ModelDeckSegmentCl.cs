@@ -25,7 +25,7 @@ namespace PRIVARA.ViewModels
             ParentViewModel = modelDeckCl;
             ParentViewModel.PropertyChanged += ParentViewModel_PropertyChanged;
             Parent = (ModelDeckStruc)modelDeckCl;
-            IsPercent = ParentViewModel.Action == Common.Deck_ActionsEnum.Escalation;
+            IsPercent = ParentViewModel.Action == Common.Deck_ActionsEnum.Deck_Esc;
         }
 
         public ModelDeckSegmentCl(ModelDeckCl modelDeckCl)
@@ -36,8 +36,8 @@ namespace PRIVARA.ViewModels
             ParentViewModel = modelDeckCl;
             ParentViewModel.PropertyChanged += ParentViewModel_PropertyChanged;
             Parent = (ModelDeckStruc)modelDeckCl;
-            IsPercent = ParentViewModel.Action == Common.Deck_ActionsEnum.Escalation;
-            DisplayShrinkageUnit = !IsPercent && (ParentViewModel.CorpDeckTypesId == 1 || ParentViewModel.CorpDeckTypesId == 16) && ParentViewModel.Action == Common.Deck_ActionsEnum.Current;
+            IsPercent = ParentViewModel.Action == Common.Deck_ActionsEnum.Deck_Esc;
+            DisplayShrinkageUnit = !IsPercent && (ParentViewModel.CorpDeckTypesId == 1 || ParentViewModel.CorpDeckTypesId == 16) && ParentViewModel.Action == Common.Deck_ActionsEnum.Deck_Add;
             DisplayAddEscalationUnit = ParentViewModel.CorpDeckTypesId == 15 || ParentViewModel.CorpDeckTypesId == 14;
             DisplayCurrencyAndUnit = !DisplayShrinkageUnit && !DisplayAddEscalationUnit && !IsPercent;
             
@@ -64,8 +64,8 @@ namespace PRIVARA.ViewModels
             Parent = (ModelDeckStruc)p;
             ParentViewModel = p;
             ParentViewModel.PropertyChanged += ParentViewModel_PropertyChanged;
-            IsPercent = ParentViewModel.Action == Common.Deck_ActionsEnum.Escalation;
-            DisplayShrinkageUnit = !IsPercent && (ParentViewModel.CorpDeckTypesId == 1 || ParentViewModel.CorpDeckTypesId == 16) && ParentViewModel.Action == Common.Deck_ActionsEnum.Current;
+            IsPercent = ParentViewModel.Action == Common.Deck_ActionsEnum.Deck_Esc;
+            DisplayShrinkageUnit = !IsPercent && (ParentViewModel.CorpDeckTypesId == 1 || ParentViewModel.CorpDeckTypesId == 16) && ParentViewModel.Action == Common.Deck_ActionsEnum.Deck_Add;
             DisplayAddEscalationUnit = ParentViewModel.CorpDeckTypesId == 15 || ParentViewModel.CorpDeckTypesId == 14;
             DisplayCurrencyAndUnit = !DisplayShrinkageUnit && !DisplayAddEscalationUnit && !IsPercent;
             MinLength = DefaultMinLength; //let this be in months for now because many decks are monthly

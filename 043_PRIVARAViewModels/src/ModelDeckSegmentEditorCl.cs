@@ -330,7 +330,7 @@ namespace PRIVARA.ViewModels
                 // subscribed once.
                 if (_parent.StartDate == null)
                 {
-                    _parent.StartDate = new CorpLinkDateStruc { LinkType = Link_DatesEnum.HARD, LinkDate = CurrentUser.DefaultDate };
+                    _parent.StartDate = new CorpLinkDateStruc { LinkType = Link_DatesEnum.Link_Hard, LinkDate = CurrentUser.DefaultDate };
                     _linkDate = (CorpLinkDateCl)_parent.StartDate;
                     _linkDate.AddHandler(LinkChanged);
                 }
@@ -373,7 +373,7 @@ namespace PRIVARA.ViewModels
             RaisePropertyChanged(nameof(DisplayStartDate));
         }
 
-        public bool DisplayStartDate => Sequence > 1 && ParentStartDate.LinkType == Link_DatesEnum.HARD;
+        public bool DisplayStartDate => Sequence > 1 && ParentStartDate.LinkType == Link_DatesEnum.Link_Hard;
 
         public DateTime ModelStartDate
         {
@@ -386,7 +386,7 @@ namespace PRIVARA.ViewModels
 
                 // Dates can only be worked out from a hard link. Any other link type falls back to
                 // the default date.
-                if (ParentStartDate.LinkType != Link_DatesEnum.HARD)
+                if (ParentStartDate.LinkType != Link_DatesEnum.Link_Hard)
                 {
                     return CurrentUser.DefaultDate;
                 }
@@ -404,7 +404,7 @@ namespace PRIVARA.ViewModels
                     return CurrentUser.DefaultDate;
                 }
 
-                if (ParentStartDate.LinkType != Link_DatesEnum.HARD)
+                if (ParentStartDate.LinkType != Link_DatesEnum.Link_Hard)
                 {
                     return CurrentUser.DefaultDate;
                 }

@@ -4,19 +4,14 @@ using PRIVARA.EventManager;
 using Caliburn.Micro;
 using PRIVARA.Common;
 using PRIVARA.Utilities.Extensions;
-using PRIVARA.Common.SortableObservableCollection;
 using System.Data.SqlClient;
 using System.Data;
-using PhdData.IndependentClasses;
 using System.Windows;
 
 
-using PhdConstants;
-using PRIVARA.Common.SortableObservableCollection;
 
 using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.PhdSql.Tables.Base;
-using PRIVARA.PhaseConfiguration;
 using PRIVARA.Utilities.Extensions;
 using PRIVARA.Common;
 using PRIVARA.Constants;

@@ -8,7 +8,7 @@ namespace PRIVARA.ViewModels
         /// <summary>
         /// True if any loaded type is inserted, modified or deleted.
         /// </summary>
-        public bool ListDirty => WorkList.Any(o => o.Dirty != PRIVARA.Common.RecordStatus.NOTDIRTY);
+        public bool ListDirty => WorkList.Any(o => o.Dirty != PRIVARA.Common.RecordStatus.Clean);
 
         public ModelDeckTypeViewModel()
         {

@@ -51,7 +51,7 @@ namespace PRIVARA.ViewModels
         /// <summary>
         /// True when any deck is new, modified or marked for delete; false for an empty list.
         /// </summary>
-        public bool ListDirty => WorkList.Where(o => o.Dirty != Common.RecordStatus.Unchanged).Any();
+        public bool ListDirty => WorkList.Where(o => o.Dirty != Common.RecordStatus.Clean).Any();
 
         public ModelDeckViewModel()
         {

@@ -147,7 +147,7 @@ namespace PRIVARA.ViewModels
           typeOf = ProductsFunc.ProductType(CorpProductId);
           // Volume and Loss products count as volume products; every other type, including an
           // unknown one, sets the flag true.
-          _notVolumeProduct = (typeOf != Product_TypesEnum.Volume && typeOf != Product_TypesEnum.Loss);
+          _notVolumeProduct = (typeOf != Product_TypesEnum.Gas && typeOf != Product_TypesEnum.Non_Gas);
         }
         return _notVolumeProduct;
       }
@@ -585,7 +585,7 @@ namespace PRIVARA.ViewModels
       // The type is resolved eagerly here, so NotVolumeProduct reads a cached value instead of the
       // -1 marker.
       r.typeOf = ProductsFunc.ProductType(r.CorpProductId);
-      r.NotVolumeProduct = (r.typeOf != Product_TypesEnum.Volume && r.typeOf != Product_TypesEnum.Loss);
+      r.NotVolumeProduct = (r.typeOf != Product_TypesEnum.Gas && r.typeOf != Product_TypesEnum.Non_Gas);
       return r;
     }
 

@@ -572,7 +572,7 @@ namespace PRIVARA.ViewModels
          catch (Exception e)
          {
             LogCl.Instance.LogMsg(
-               PRIVARA.Constants.LogSubsysEnum.Common, LogLevelEnum.Error,
+               PRIVARA.Constants.LogSubsysEnum.GUI, LogLevelEnum.Error,
                0,
                0, "ModelPhaseConfigurationCl.Loadlist",
                new StackFrame(0, true).GetFileLineNumber(), e.ExceptionInfo(true));
@@ -620,7 +620,7 @@ namespace PRIVARA.ViewModels
          catch (Exception e)
          {
             LogCl.Instance.LogMsg(
-               PRIVARA.Constants.LogSubsysEnum.Common, LogLevelEnum.Error,
+               PRIVARA.Constants.LogSubsysEnum.GUI, LogLevelEnum.Error,
                0,
                0, "ModelPhaseConfigurationCl.Save",
                new StackFrame(0, true).GetFileLineNumber(), e.ExceptionInfo(true));
@@ -948,8 +948,8 @@ namespace PRIVARA.ViewModels
                phases.IsMinorPhase = phases.CorpProductId == MinorPhaseId;
 
                // Oil/Gas/Liquids/Water/Other
-               phases.NotVolumeProduct = prodPhaseType != Product_TypesEnum.PrimaryPhase
-                                         && prodPhaseType != Product_TypesEnum.SecondaryPhase;
+               phases.NotVolumeProduct = prodPhaseType != Product_TypesEnum.Gas
+                                         && prodPhaseType != Product_TypesEnum.Non_Gas;
 
                oCol.Add(phases);
             }

@@ -171,12 +171,12 @@ namespace PRIVARA.ViewModels
                 ModelPhaseConfigurationId = phaseConfig.ModelPhaseConfigurationId,
                 IsMajorPhase = product.CorpProductId == phaseConfig.MajorPhaseId,
                 IsMinorPhase = product.CorpProductId == phaseConfig.MinorPhaseId,
-                NotVolumeProduct = product.TypeOf != (int)Product_TypesEnum.Oil && product.TypeOf != (int)Product_TypesEnum.Gas
+                NotVolumeProduct = product.TypeOf != (int)Product_TypesEnum.Non_Gas && product.TypeOf != (int)Product_TypesEnum.Gas
             };
 
             List<LabelProjectionBasisStruc> defLabelsList;
 
-            if (product.TypeOf == (int)Product_TypesEnum.Oil || product.TypeOf == (int)Product_TypesEnum.Gas)
+            if (product.TypeOf == (int)Product_TypesEnum.Non_Gas || product.TypeOf == (int)Product_TypesEnum.Gas)
             {
                 defLabelsList = this.ProjectionLabels.WorkList.Where(pl => pl.LabelProjectionBasisId != 2).ToList();
             }
@@ -193,7 +193,7 @@ namespace PRIVARA.ViewModels
 
             // Water injection products start on the gathered basis for both projection and
             // history. Every other type starts on sold.
-            if (product.TypeOf == (int)Product_TypesEnum.WaterInjection)
+            if (product.TypeOf == (int)Product_TypesEnum.Non_Gas)
             {
                 descriptor.ProjectionBasis = (int)LabelProjectionBasisEnum.Gathered;
                 descriptor.HistoryBasis = (int)LabelHistoryBasisEnum.Gathered;
@@ -393,12 +393,12 @@ namespace PRIVARA.ViewModels
                     HistoryBasis = (int)LabelHistoryBasisEnum.Sold,
                     IsMajorPhase = i == newPhaseConfig.MajorPhaseId,
                     IsMinorPhase = i == newPhaseConfig.MinorPhaseId,
-                    NotVolumeProduct = productType != Product_TypesEnum.Oil && productType != Product_TypesEnum.Gas
+                    NotVolumeProduct = productType != Product_TypesEnum.Non_Gas && productType != Product_TypesEnum.Gas
                 };
 
                 List<LabelProjectionBasisStruc> defLabelsList;
 
-                if (productType == Product_TypesEnum.Oil || productType == Product_TypesEnum.Gas)
+                if (productType == Product_TypesEnum.Non_Gas || productType == Product_TypesEnum.Gas)
                 {
                     defLabelsList = this.ProjectionLabels.WorkList.Where(pl => pl.LabelProjectionBasisId != 2).ToList();
                 }
@@ -667,10 +667,10 @@ namespace PRIVARA.ViewModels
                     case PhaseAttributesEnum.None:
                         return 0;
 
-                    case PhaseAttributesEnum.Shared:
+                    case PhaseAttributesEnum.WaterFlood:
                         return 1;
 
-                    case PhaseAttributesEnum.NonOperator:
+                    case PhaseAttributesEnum.GasPlant:
                         return 2;
                 }
 
@@ -691,13 +691,13 @@ namespace PRIVARA.ViewModels
 
                     case 1:
                         {
-                            this.SelectedItem.PhaseAttribute = PhaseAttributesEnum.Shared;
+                            this.SelectedItem.PhaseAttribute = PhaseAttributesEnum.WaterFlood;
                             break;
                         }
 
                     case 2:
                         {
-                            this.SelectedItem.PhaseAttribute = PhaseAttributesEnum.NonOperator;
+                            this.SelectedItem.PhaseAttribute = PhaseAttributesEnum.GasPlant;
                             break;
                         }
                 }

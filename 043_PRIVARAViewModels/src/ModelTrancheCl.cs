@@ -147,7 +147,7 @@ namespace PRIVARA.ViewModels
             segment.Dirty = RecordStatus.Delete;            // delete child only
             this.Save();
             this._workStruc.TrancheSegments.Remove((ModelTrancheSegmentStruc)segment);         // remove local reference
-            if (!EcoEngine.CaseEco.Instance.UpdateTemplateTranches(this._workStruc, EcoEngine.ActionType.MODIFY))
+            if (!EcoEngine.CaseEco.Instance.UpdateTemplateTranches(this._workStruc, EcoEngine.ActionType.Update))
             {
                 LOG.Instance.GuiLogError(EcoEngine.CaseEco.Instance.LastError, true, LogSubsysEnum.EcoEngine, LogLevelEnum.Debug, 0, 0, nameof(DeleteSegment));
             }
@@ -217,7 +217,7 @@ namespace PRIVARA.ViewModels
             if (seg.Tranche is null) return;
             seg.Tranche.Dirty = RecordStatus.Change;
             seg.Tranche.Save();
-            if (!EcoEngine.CaseEco.Instance.UpdateTemplateTranches(seg.Tranche._workStruc, EcoEngine.ActionType.MODIFY))
+            if (!EcoEngine.CaseEco.Instance.UpdateTemplateTranches(seg.Tranche._workStruc, EcoEngine.ActionType.Update))
             {
                 LOG.Instance.GuiLogError(EcoEngine.CaseEco.Instance.LastError, true, LogSubsysEnum.EcoEngine, LogLevelEnum.Debug, 0, 0, nameof(SegListChanged));
             }

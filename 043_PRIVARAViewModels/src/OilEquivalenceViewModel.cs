@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows.Data;
 using PRIVARA.Core;
 using PRIVARA.PhdSql.Tables.Corp;
-using PRIVARA.ConstantsLib.ReservesEvalCsts;
 using PRIVARA.ViewModels.Classes;
 using System.Windows.Input;
 using PRIVARA.Common;

@@ -71,11 +71,11 @@ namespace PRIVARA.ViewModels
             var allDecks = cc.WorkList.ToList();
             if (allDecks.Any())
             {
-                if (pStreamType == StreamTypeEnum.Corporate)
+                if (pStreamType == StreamTypeEnum.Tax)
                 {
                     // Corporate defaults are only corporate-category decks, ordered by
                     // DeckSequence.
-                    var corpDecks = allDecks.Where(x => x.StreamCategoryId == (int) StreamTypeEnum.Corporate).OrderBy(x => x.DeckSequence)
+                    var corpDecks = allDecks.Where(x => x.StreamCategoryId == (int) StreamTypeEnum.Tax).OrderBy(x => x.DeckSequence)
                         .ToList();
                     if (corpDecks.Any())
                     {
@@ -87,7 +87,7 @@ namespace PRIVARA.ViewModels
                     foreach (var d in allDecks)
                     {
                         // Plant and Facility also take decks of type 14 or 15 from any category.
-                        if (d.StreamCategoryId == (int) pStreamType || ((d.DeckTypeId == 15 || d.DeckTypeId == 14) && (pStreamType == StreamTypeEnum.Plant || pStreamType == StreamTypeEnum.Facility)))
+                        if (d.StreamCategoryId == (int) pStreamType || ((d.DeckTypeId == 15 || d.DeckTypeId == 14) && (pStreamType == StreamTypeEnum.Rev || pStreamType == StreamTypeEnum.Exp)))
                         {
                             _defaultDecks.Add(d);
                         }

@@ -34,10 +34,10 @@ namespace PRIVARA.ViewModels
             // Unknown enum values map to an empty string, which makes HasProjectionBasis false.
             switch (product.ProjectionBasis)
             {
-                case ProjectionBasisEnum.Time:
+                case ProjectionBasisEnum.TimeBased:
                     ProjectionBasis = "Time";
                     break;
-                case ProjectionBasisEnum.Cum:
+                case ProjectionBasisEnum.CumBased:
                     ProjectionBasis = "Cum";
                     break;
                 case ProjectionBasisEnum.Formula:
@@ -49,10 +49,10 @@ namespace PRIVARA.ViewModels
             }
             switch (product.HistoryBasis)
             {
-                case History_BasisEnum.Scheduled:
+                case History_BasisEnum.Hist_Sched:
                     HistoryBasis = "Scheduled";
                     break;
-                case History_BasisEnum.Formula:
+                case History_BasisEnum.Hist_Form:
                     HistoryBasis = "Formula";
                     break;
                 default:

@@ -6,7 +6,6 @@ using Caliburn.Micro;
 using PRIVARA.Common;
 using PRIVARA.ViewModels.Classes;
 using PRIVARA.Resources.Properties;
-using PRIVARA.PhdSql.Tables.Production;
 using PRIVARA.PhdSql.CaseList;
 
 namespace PRIVARA.ViewModels

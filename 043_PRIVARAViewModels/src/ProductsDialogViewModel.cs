@@ -54,21 +54,21 @@ namespace PRIVARA.ViewModels
             // yet.
             if (!ProductTypesCollection.Any())
             {
-                ProductTypesCollection.Add(Product_TypesEnum.CashFormula, "Cash Formula");
-                ProductTypesCollection.Add(Product_TypesEnum.CumableScalar, "Cumable Scalar");
+                ProductTypesCollection.Add(Product_TypesEnum.Cash, "Cash Formula");
+                ProductTypesCollection.Add(Product_TypesEnum.Cumable_Scalar, "Cumable Scalar");
                 ProductTypesCollection.Add(Product_TypesEnum.Gas, "Gases");
-                ProductTypesCollection.Add(Product_TypesEnum.Fluid, "Fluids/Solids");
+                ProductTypesCollection.Add(Product_TypesEnum.Non_Gas, "Fluids/Solids");
                 ProductTypesCollection.Add(Product_TypesEnum.Pseudo, "Pseudo");
                 ProductTypesCollection.Add(Product_TypesEnum.Ratio, "Ratio");
                 ProductTypesCollection.Add(Product_TypesEnum.Scalar, "Scalar");
-                ProductTypesCollection.Add(Product_TypesEnum.Test, "Test Product");
-                ProductTypesCollection.Add(Product_TypesEnum.WellCount, "Well Count");
+                ProductTypesCollection.Add(Product_TypesEnum.TestProduct, "Test Product");
+                ProductTypesCollection.Add(Product_TypesEnum.Well_Count, "Well Count");
             }
 
             // Fluid is preferred as the default type; otherwise the first entry, which is the
             // first by label when the types came from products.
-            if (ProductTypesCollection.Any(p => p.Key == Product_TypesEnum.Fluid))
-                ProductTypeSelected = ProductTypesCollection.FirstOrDefault(p => p.Key == Product_TypesEnum.Fluid);
+            if (ProductTypesCollection.Any(p => p.Key == Product_TypesEnum.Non_Gas))
+                ProductTypeSelected = ProductTypesCollection.FirstOrDefault(p => p.Key == Product_TypesEnum.Non_Gas);
             else
                 ProductTypeSelected = ProductTypesCollection.First();
 
@@ -181,7 +181,7 @@ namespace PRIVARA.ViewModels
 
             // The engine is updated and the event fired only after a successful add, using the id
             // and corrected label the add assigned.
-            CaseEco.Instance.UpdateCorpProduct(newProduct.CorpProductId, (Product_TypesEnum)newProduct.TypeOf, newProduct.CorrectedLabel, ActionType.Added);
+            CaseEco.Instance.UpdateCorpProduct(newProduct.CorpProductId, (Product_TypesEnum)newProduct.TypeOf, newProduct.CorrectedLabel, ActionType.Add);
             var args = new PhdEventArgs<CorpProductCl>(EventList.CorpProducts.NewProductAdded, newProduct);
             EventMgr.Fire(EventList.CorpProducts.NewProductAdded, this, args);
 

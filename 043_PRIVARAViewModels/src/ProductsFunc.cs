@@ -85,18 +85,18 @@ namespace PRIVARA.ViewModels
                     return (false);
                 });
                 Product_TypesEnum _Type = ProductType(pProductId);
-                if (_Type == Product_TypesEnum.PRODUCT && _UnitData.NUnitId == 1)
+                if (_Type == Product_TypesEnum.Non_Gas && _UnitData.NUnitId == 1)
                 {
                     // A PRODUCT whose numerator unit id is 1 maps to base unit 36, and one with
                     // unit id 13 maps to 35; these two checks must stay ahead of the general
                     // PRODUCT branch.
                     result = 36;
                 }
-                else if (_Type == Product_TypesEnum.PRODUCT && _UnitData.NUnitId == 13)
+                else if (_Type == Product_TypesEnum.Non_Gas && _UnitData.NUnitId == 13)
                 {
                     result = 35;
                 }
-                else if (_Type == Product_TypesEnum.PRODUCT)
+                else if (_Type == Product_TypesEnum.Non_Gas)
                 {
                     result = _UnitData.NBaseUnitId;
                 }
@@ -377,7 +377,7 @@ namespace PRIVARA.ViewModels
 
         static public Product_TypesEnum ProductType(int pProductID)
         {
-            Product_TypesEnum result = Product_TypesEnum.NONE;
+            Product_TypesEnum result = Product_TypesEnum.None;
             if (IsDesignMode()) { return result; }
             try
             {
@@ -426,7 +426,7 @@ namespace PRIVARA.ViewModels
         /// </summary>
         static public Common.TypeCurveEnum ProjectionBasis(int pProductID)
         {
-            Common.TypeCurveEnum result = Common.TypeCurveEnum.DETERMINISTIC;
+            Common.TypeCurveEnum result = Common.TypeCurveEnum.None;
             if (IsDesignMode()) { return result; }
             return result;
         }

@@ -2,9 +2,6 @@ using System;
 using PRIVARA.Common;
 using PRIVARA.Core;
 using PRIVARA.PhdSql.Tables;
-using PRIVARA.PhdSql.Tables.AppRegTbls;
-using PRIVARA.PhdSql.Tables.Prospects.ProspectTables;
-using PRIVARA.PhdSql.Tables.Prospects.ProspectSeriesCasesTables;
 using PRIVARA.PhdSql.Tables.Users;
 
 namespace PRIVARA.ViewModels
@@ -27,7 +24,7 @@ namespace PRIVARA.ViewModels
             Timing = new ProjectTiming
             {
                 Spacing = 30,
-                Granularity = ProspectOffsetTypeEnum.Years
+                Granularity = ProspectOffsetTypeEnum.months
             };
             LateralLength = 1.0;
             Proppant = 1.0;

@@ -24,12 +24,10 @@ using PRIVARA.PhdSql.Tables.CurrentCase;
 using VmExpressions = System.Linq.Expressions;
 using Color = System.Windows.Media.Color;
 using System.Windows.Documents;
-using ApplyTemplates;
 using Point = System.Windows.Point;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Windows.Threading;
-using PRIVARA.PhdSql.Tables.ProjectsProspects;
 
 namespace PRIVARA.ViewModels
 {
@@ -970,15 +968,15 @@ namespace PRIVARA.ViewModels
                             var normMethod = _prospectsClass.GetNormalizedOnEnum(Convert.ToInt32(row["CaseCaseId"]), 1);
                             switch (normMethod)
                             {
-                                case NormalizedOnEnum.NotNormalized:
+                                case NormalizedOnEnum.TotalWells:
                                     prospSeries.IsLateralLengthEnabled = false;
                                     prospSeries.IsProppantEnabled = false;
                                     break;
-                                case NormalizedOnEnum.Oil:
+                                case NormalizedOnEnum.Proppant:
                                     prospSeries.IsProppantEnabled = true;
                                     prospSeries.IsLateralLengthEnabled = false;
                                     break;
-                                case NormalizedOnEnum.Gas:
+                                case NormalizedOnEnum.LateralLength:
                                     prospSeries.IsLateralLengthEnabled = true;
                                     prospSeries.IsProppantEnabled = false;
                                     break;
@@ -1006,15 +1004,15 @@ namespace PRIVARA.ViewModels
                                 var normMethod = _prospectsClass.GetNormalizedOnEnum(Convert.ToInt32(row["CaseCaseId"]), 1);
                                 switch (normMethod)
                                 {
-                                    case NormalizedOnEnum.NotNormalized:
+                                    case NormalizedOnEnum.TotalWells:
                                         prospSeries.IsLateralLengthEnabled = false;
                                         prospSeries.IsProppantEnabled = false;
                                         break;
-                                    case NormalizedOnEnum.Oil:
+                                    case NormalizedOnEnum.Proppant:
                                         prospSeries.IsProppantEnabled = true;
                                         prospSeries.IsLateralLengthEnabled = false;
                                         break;
-                                    case NormalizedOnEnum.Gas:
+                                    case NormalizedOnEnum.LateralLength:
                                         prospSeries.IsLateralLengthEnabled = true;
                                         prospSeries.IsProppantEnabled = false;
                                         break;
@@ -1048,15 +1046,15 @@ namespace PRIVARA.ViewModels
                                 var normMethod = _prospectsClass.GetNormalizedOnEnum(Convert.ToInt32(firstRow["CaseCaseId"]), 1);
                                 switch (normMethod)
                                 {
-                                    case NormalizedOnEnum.NotNormalized:
+                                    case NormalizedOnEnum.TotalWells:
                                         prospSeries.IsLateralLengthEnabled = false;
                                         prospSeries.IsProppantEnabled = false;
                                         break;
-                                    case NormalizedOnEnum.Oil:
+                                    case NormalizedOnEnum.Proppant:
                                         prospSeries.IsProppantEnabled = true;
                                         prospSeries.IsLateralLengthEnabled = false;
                                         break;
-                                    case NormalizedOnEnum.Gas:
+                                    case NormalizedOnEnum.LateralLength:
                                         prospSeries.IsLateralLengthEnabled = true;
                                         prospSeries.IsProppantEnabled = false;
                                         break;

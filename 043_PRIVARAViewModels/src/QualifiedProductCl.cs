@@ -59,7 +59,7 @@ public class QualifiedProductCl : PhdBaseCl<QualifiedProductCl>, IComparer<Quali
     {
         get
         {
-            if (HistoryBasis == History_BasisEnum.Model)
+            if (HistoryBasis == History_BasisEnum.Hist_Form)
             {
                 // With a model phase config, the model formula of the first matching product is
                 // tried first and the case formula is the fallback when it comes back empty.

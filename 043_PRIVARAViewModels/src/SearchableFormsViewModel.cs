@@ -76,9 +76,9 @@ namespace PRIVARA.ViewModels
             string lastGroupName = string.Empty;
             foreach (var item in FormsByGroup)
             {
-                if (item.item.FormType != FormTypeEnum.Form && item.item.FormType != FormTypeEnum.Fiscal)
+                if (item.item.FormType != FormTypeEnum.NonGraph && item.item.FormType != FormTypeEnum.Tranche)
                     continue;
-                if (item.item.FormType == FormTypeEnum.Fiscal)
+                if (item.item.FormType == FormTypeEnum.Tranche)
                 {
                     int modelId;
                     // If Description does not parse, modelId becomes 0, and that 0 is stored as

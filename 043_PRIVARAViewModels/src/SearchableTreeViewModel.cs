@@ -6,15 +6,11 @@ namespace PRIVARA.ViewModels
 	using PRIVARA.PhdSql.CaseList;
 	using PRIVARA.Common;
 	using PRIVARA.Constants;
-	using PRIVARA.Constants.Filters;
-	using PRIVARA.Constants.Phd;
-	using PRIVARA.Constants.Phd.Filters;
 	using PRIVARA.Core;
 	using PRIVARA.Core.Extensions;
 	using PRIVARA.EventManager;
 	using PRIVARA.PhaseConfig.Matching;
 	using PRIVARA.PhdSql;
-	using PRIVARA.PhdSql.Constants;
 	using PRIVARA.PhdSql.Tables.Users;
 	using PRIVARA.PhdSql.ScenarioManager;
 	using System.Collections.Generic;

@@ -30,7 +30,7 @@ namespace PRIVARA.ViewModels
             if (parameter == null || parameter.Data == null || parameter.TargetObject == null)
                 return DropLocation.None; // Nothing dropped
 
-            return DropLocation.Middle;
+            return DropLocation.Over;
         }
     }
 }

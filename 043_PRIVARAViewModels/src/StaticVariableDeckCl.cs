@@ -52,7 +52,7 @@ namespace PRIVARA.ViewModels
 
         public bool IsParentRecord
         {
-            get { return TypeOf == PRIVARA.Common.StaticVarTypeEnum.ParentRecord; }
+            get { return TypeOf == PRIVARA.Common.StaticVarTypeEnum.MultiNumeric; }
         }
 
         public int CorpStaticVariableId
@@ -153,16 +153,16 @@ namespace PRIVARA.ViewModels
             {
                 switch ( _workStruc.CorpStaticVariable.TypeOf )
                 {
-                    case StaticVarTypeEnum.DateLink:
+                    case StaticVarTypeEnum.Date:
                         return "Date";
 
-                    case StaticVarTypeEnum.Numeric:
+                    case StaticVarTypeEnum.SingleNumeric:
                         return "Numeric";
 
-                    case StaticVarTypeEnum.ParentRecord:
+                    case StaticVarTypeEnum.MultiNumeric:
                         return "Multi-Segment";
 
-                    case StaticVarTypeEnum.UserDefinedList1:
+                    case StaticVarTypeEnum.Model:
                         return "Model";
                 }
                 return "None";
@@ -349,7 +349,7 @@ namespace PRIVARA.ViewModels
                 {
                     CurrentCaseCl.Instance.ListChanged( sender, e );
                     res = CaseEco.Instance.UpdateCaseStaticVariable( Parent.ModelCashTemplateId, _workStruc,
-                                                                     ActionType.ChangeSegment );
+                                                                     ActionType.Update );
                 }
                 else
                 {
@@ -366,7 +366,7 @@ namespace PRIVARA.ViewModels
                     BuildSegments( );
                     LogCl.Instance.GuiLogMsg("Before UpdateTemplateStaticVariable");
                     res = CaseEco.Instance.UpdateTemplateStaticVariable( Parent.ModelCashTemplateId, _workStruc,
-                                                                         ActionType.ChangeSegment );
+                                                                         ActionType.Update );
                     LogCl.Instance.GuiLogMsg("After UpdateTemplateStaticVariable");
                 }
                 if ( !res ) LogCl.Instance.GuiLogError(CaseEco.Instance.LastError, true);
@@ -450,15 +450,15 @@ namespace PRIVARA.ViewModels
                 var sType = _workStruc.CorpStaticVariable.TypeOf;
                 switch ( sType )
                 {
-                    case StaticVarTypeEnum.Numeric:
+                    case StaticVarTypeEnum.SingleNumeric:
                         return
                             FirstSegment.SegmentValue.ToString(CultureInfo.InvariantCulture);
 
-                    case StaticVarTypeEnum.DateLink:
+                    case StaticVarTypeEnum.Date:
                         var date = StartDate.HardDate;
                         return date.ToShortDateString( );
 
-                    case StaticVarTypeEnum.UserDefinedList1:
+                    case StaticVarTypeEnum.Model:
                         if ( !_workStruc.ModelDeck.IsPublished || string.IsNullOrEmpty( _workStruc.ModelDeck.Label ) )
                             return "No Model";
                         return _workStruc.ModelDeck.Label;
@@ -509,11 +509,11 @@ namespace PRIVARA.ViewModels
             {
                 switch ( _workStruc.CorpStaticVariable.TypeOf )
                 {
-                    case StaticVarTypeEnum.DateLink:
+                    case StaticVarTypeEnum.Date:
                         return StartDate.HardDate;
-                    case StaticVarTypeEnum.Numeric:
+                    case StaticVarTypeEnum.SingleNumeric:
                         return FirstSegment.SegmentValue;
-                    case StaticVarTypeEnum.UserDefinedList1:
+                    case StaticVarTypeEnum.Model:
                         if ( !_workStruc.ModelDeck.IsPublished || string.IsNullOrEmpty( _workStruc.ModelDeck.Label ) )
                             return "No Model";
                         return _workStruc.ModelDeck.Label;
@@ -529,7 +529,7 @@ namespace PRIVARA.ViewModels
                 var valChanged = false;
                 switch ( _workStruc.CorpStaticVariable.TypeOf )
                 {
-                    case StaticVarTypeEnum.DateLink:
+                    case StaticVarTypeEnum.Date:
                         // A date edit needs an existing deck start date. Without one the edit is
                         // dropped.
                         if ( _workStruc.ModelDeck.StartDate == null ) return;
@@ -544,7 +544,7 @@ namespace PRIVARA.ViewModels
                             mds.SegStartDate = Convert.ToDateTime( value );
                         }
                         break;
-                    case StaticVarTypeEnum.Numeric:
+                    case StaticVarTypeEnum.SingleNumeric:
                         // An equality test for doubles. A difference below double.Epsilon counts
                         // as no change.
                         if ( Math.Abs( FirstSegment.SegmentValue - Convert.ToDouble( value ) ) < double.Epsilon ) return;
@@ -554,7 +554,7 @@ namespace PRIVARA.ViewModels
                         var seg = _segments.FirstOrDefault(x => x != null && x.Sequence == FirstSegment.Sequence);
                         if ( seg != null ) seg.SegmentValue = Convert.ToDouble( value );
                         break;
-                    case StaticVarTypeEnum.UserDefinedList1:
+                    case StaticVarTypeEnum.Model:
                         // A model value must be an int ModelDeckId. Any other type throws on the
                         // unbox.
                         if ( _workStruc.ModelDeck.ModelDeckId == (int)value ) return;
@@ -570,7 +570,7 @@ namespace PRIVARA.ViewModels
                     {
                         CurrentCaseCl.Instance.Dirty = RecordStatus.Change;
                         res = CaseEco.Instance.UpdateCaseStaticVariable( Parent.ModelCashTemplateId, _workStruc,
-                                                                         ActionType.ChangeSegment );
+                                                                         ActionType.Update );
                     }
                     else
                     {
@@ -581,7 +581,7 @@ namespace PRIVARA.ViewModels
                         Parent.Dirty = RecordStatus.Clean;
                         BuildSegments( );
                         res = CaseEco.Instance.UpdateTemplateStaticVariable( Parent.ModelCashTemplateId, _workStruc,
-                                                                         ActionType.ChangeSegment );
+                                                                         ActionType.Update );
                     }
                     if ( !res )  LogCl.Instance.GuiLogError(CaseEco.Instance.LastError, true);
                     RaiseChangedEvent( "EditValue" );

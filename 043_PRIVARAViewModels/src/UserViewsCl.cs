@@ -94,7 +94,7 @@ public class UserViewsCl : PhdBaseCl<UserViewsCl>, IComparer<UserViewsCl>, IEqua
   {
     get
     {
-      if (ProtectionLevel == ProtectionLevels.ReadOnlyOrphan)
+      if (ProtectionLevel == ProtectionLevels.PRIVARA)
         return "A default view can't be edited.";
       if (ProtectionLevel == ProtectionLevels.Public && UserId != CurrentUser.CurrentUserId)
         return "Public views from other users can't be edited.";
@@ -211,8 +211,8 @@ public class UserViewsCl : PhdBaseCl<UserViewsCl>, IComparer<UserViewsCl>, IEqua
     {
       if (!(from v in result.ViewContent
             where v.ViewsXmalId.Equals(vc.ViewsXamlId) &&
-              ( ((v.FormType.Equals (FormTypeEnum.Control)) && v.ControlId.Equals (vc.ControlId)) ||
-                ((v.FormType.Equals (FormTypeEnum.Form)) && v.FormsXmalId.Equals (vc.FormsXamlId)) )
+              ( ((v.FormType.Equals (FormTypeEnum.NonGraph)) && v.ControlId.Equals (vc.ControlId)) ||
+                ((v.FormType.Equals (FormTypeEnum.NonGraph)) && v.FormsXmalId.Equals (vc.FormsXamlId)) )
             select v).Any()) result.ViewContent.Add((ViewContentStruc)vc);
     }
 
@@ -532,7 +532,7 @@ public class UserViewsCl : PhdBaseCl<UserViewsCl>, IComparer<UserViewsCl>, IEqua
   #endregion
 
   public static bool IsReadOnlyView(UserViewsStruc workStruc) {
-    if (workStruc.Protection == ProtectionLevels.ReadOnlyOrphan) {
+    if (workStruc.Protection == ProtectionLevels.PRIVARA) {
       return true;
     }
     if (workStruc.UserId != CurrentUser.CurrentUserId &&

@@ -8,7 +8,6 @@ using System.Windows.Input;
 using PRIVARA.Common;
 using PRIVARA.Constants;
 using PRIVARA.Core;
-using PRIVARA.DataLayer;
 using PRIVARA.EventManager;
 using PRIVARA.PhdSql.CreateDal;
 using PRIVARA.PhdSql.Framework.Dal;
@@ -18,9 +17,7 @@ using PRIVARA.Utilities.Extensions;
 using PRIVARA.ViewModels.Classes;
 using PRIVARA.Utilities;
 using System.Diagnostics;
-using PRIVARA.PhdSql.EvaluationModel;
 using PRIVARA.ViewModels.ViewDialog;
-using PRIVARA.PhdSql.EvaluationLogic;
 using PRIVARA.PhdSql.Tables.Rpt;
 
 namespace PRIVARA.ViewModels

@@ -259,8 +259,8 @@ public class ViewContentCl : PhdBaseCl<ViewContentCl>, IComparer<ViewContentCl>,
             return x.FormType.Equals(y.FormType);
         }
 
-        var controlX = (x.FormType == FormTypeEnum.Control) ? x.ControlId : x.FormsXamlId;
-        var controlY = (y.FormType == FormTypeEnum.Control) ? y.ControlId : y.FormsXamlId;
+        var controlX = (x.FormType == FormTypeEnum.NonGraph) ? x.ControlId : x.FormsXamlId;
+        var controlY = (y.FormType == FormTypeEnum.NonGraph) ? y.ControlId : y.FormsXamlId;
         return controlX.Equals(controlY);
     }
 

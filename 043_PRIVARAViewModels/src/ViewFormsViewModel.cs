@@ -621,7 +621,7 @@ namespace PRIVARA.ViewModels
             return _workList.FirstOrDefault(s => s.FormsXamlId == formsXamlId);
         }
 
-        public bool OpenViewForm(int formId, FormTypeEnum formType = FormTypeEnum.SYSTEM)
+        public bool OpenViewForm(int formId, FormTypeEnum formType = FormTypeEnum.NonGraph)
         {
             // If the form is already open in a pane, it is only activated and no add event is
             // fired.

@@ -249,7 +249,7 @@ namespace PRIVARA.ViewModels
                 IsExpanded = true,
                 UseCollapsedTemplate = false
             });
-            CurrentCaseCl.Instance.Dirty = PRIVARA.Common.RecordStatus.DescendentDirty;
+            CurrentCaseCl.Instance.Dirty = PRIVARA.Common.RecordStatus.Change;
         }
 
         /// <summary>

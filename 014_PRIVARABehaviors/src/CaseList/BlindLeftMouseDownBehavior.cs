@@ -48,13 +48,13 @@ namespace PRIVARA.Behaviors.CaseList
             switch (Keyboard.Modifiers)
             {
                 case ModifierKeys.Control:
-                    parameter.SelectionType = GroupSelectionType.Toggle;
+                    parameter.SelectionType = GroupSelectionType.Add;
                     break;
                 case ModifierKeys.Shift:
-                    parameter.SelectionType = GroupSelectionType.Extend;
+                    parameter.SelectionType = GroupSelectionType.AddRange;
                     break;
                 case ModifierKeys.None:
-                    parameter.SelectionType = GroupSelectionType.New;
+                    parameter.SelectionType = GroupSelectionType.Select;
                     break;
                 // Any other modifier mix, such as Ctrl+Shift or Alt, returns before Handled is
                 // set, so the click goes on to the grid.

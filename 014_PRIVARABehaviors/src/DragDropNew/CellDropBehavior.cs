@@ -50,15 +50,15 @@ namespace PRIVARA.Behaviors.DragDropNew
         /// </summary>
         private FrameworkElement ConfigureDropIndicator(CellValuePresenter cellPresenter, DragDropMoveEventArgs e)
         {
-            bool dropLocationUp = DropLocation.HasFlag(DropLocation.Up);
-            bool dropLocationDown = DropLocation.HasFlag(DropLocation.Down);
+            bool dropLocationUp = DropLocation.HasFlag(DropLocation.Above);
+            bool dropLocationDown = DropLocation.HasFlag(DropLocation.Below);
             bool dropLocationOver = DropLocation.HasFlag(DropLocation.Over);
             // When the view model validates locations, each configured flag survives only if the
             // validator also allowed it in DragEnter.
             if (ValidateDropLocationsInViewModel && LocationValidator != null)
             {
-                dropLocationUp = dropLocationUp && _validDropLocation.HasFlag(DropLocation.Up);
-                dropLocationDown = dropLocationDown && _validDropLocation.HasFlag(DropLocation.Down);
+                dropLocationUp = dropLocationUp && _validDropLocation.HasFlag(DropLocation.Above);
+                dropLocationDown = dropLocationDown && _validDropLocation.HasFlag(DropLocation.Below);
                 dropLocationOver = dropLocationOver && _validDropLocation.HasFlag(DropLocation.Over);
             }
 

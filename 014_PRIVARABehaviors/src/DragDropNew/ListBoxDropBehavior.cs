@@ -23,7 +23,7 @@ namespace PRIVARA.Behaviors.DragDropNew
         public ListBoxDropBehavior()
         {
             // List boxes default to inserting above an item or dropping onto the list as a whole.
-            DropLocation = DropLocation.Up | DropLocation.Over;
+            DropLocation = DropLocation.Above | DropLocation.Over;
         }
         #endregion
 
@@ -109,7 +109,7 @@ namespace PRIVARA.Behaviors.DragDropNew
                     // appear right at the top of the list item
                     indicatorPosition.Y -= 2;
                     Parameter.TargetObject = item.DataContext;
-                    CurrentIndicatorPosition = DropLocation.Up;
+                    CurrentIndicatorPosition = DropLocation.Above;
                 }
                 else
                 {

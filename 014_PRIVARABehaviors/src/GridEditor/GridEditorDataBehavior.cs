@@ -195,7 +195,7 @@ namespace PRIVARA.Behaviors.GridEditor {
             var hasTableIsLinkedColumn = TableData.Table.Columns.Contains("IsLinked");
             // Reversion handling is on only in the reversion editor, and only when both "Rev.
             // Date" and "Reversion Type" are in the layout.
-            var hasReversionColumns = GridEditorDataHelper.Instance.EditorType == GridOptions.ReversionEditor && ColumnData.Any(c => c.gridDisplayElement.Any(g => g.DisplayLabel == "Rev. Date"))
+            var hasReversionColumns = GridEditorDataHelper.Instance.EditorType == GridOptions.Ownership && ColumnData.Any(c => c.gridDisplayElement.Any(g => g.DisplayLabel == "Rev. Date"))
                 && ColumnData.Any(c => c.gridDisplayElement.Any(g => g.DisplayLabel == "Reversion Type"));
             foreach (var grid in ColumnData) {
                 bool isIDCodeGrid = grid.GroupLabel.ToLower().Contains("id codes");
@@ -203,14 +203,14 @@ namespace PRIVARA.Behaviors.GridEditor {
                 bool? isLinked = null;
                 foreach (var gridParams in grid.gridDisplayElement.OrderBy(col => col.Sequence).ToList()) {
                     //for Reservoir splitters each element except "Deep Water" is linked by default, this can be changed by a "IsLinked" for individual rows
-                    if (hasIsLinkedDisplayColumn && GridEditorDataHelper.Instance.EditorType == GridOptions.ReservoirEditor) {
+                    if (hasIsLinkedDisplayColumn && GridEditorDataHelper.Instance.EditorType == GridOptions.GeneralInfo) {
                         if (gridParams.DisplayLabel == "Deep Water") {
                             isLinked = false;
                         } else if (isLinked == false) { //keep everything after Deep Water linked
                             isLinked = true;
                         }
                     }
-                    bool hideGridColumn = gridParams.EditStatus.HasFlag(GridEditStatusEnum.hidecolumn);
+                    bool hideGridColumn = gridParams.EditStatus.HasFlag(GridEditStatusEnum.Hidden);
                     if (!hideGridColumn) {
                         string columnName = gridParams.DisplayLabel;
                         string columnLabel = gridParams.DisplayLabel.Trim();
@@ -220,22 +220,22 @@ namespace PRIVARA.Behaviors.GridEditor {
                             bool dictinctStyleFound = false;
                             var f = new Field();
                             var editorStyle = new Style();
-                            bool isReadOnly = gridParams.EditStatus.HasFlag(GridEditStatusEnum.readonlyreference);
-                            bool isUdfOrLookup = gridParams.EditStatus.HasFlag(GridEditStatusEnum.isUDF) || gridParams.EditStatus.HasFlag(GridEditStatusEnum.isLookupColumn);
-                            bool colcondReadOnly = gridParams.EditStatus.HasFlag(GridEditStatusEnum.colcondreadonly);
+                            bool isReadOnly = gridParams.EditStatus.HasFlag(GridEditStatusEnum.ReadOnly);
+                            bool isUdfOrLookup = gridParams.EditStatus.HasFlag(GridEditStatusEnum.Key) || gridParams.EditStatus.HasFlag(GridEditStatusEnum.Drop);
+                            bool colcondReadOnly = gridParams.EditStatus.HasFlag(GridEditStatusEnum.Edit);
                             // A colcondreadonly flag removes the column-wide lock. The reference
                             // colour from isReadOnly still applies.
                             bool isReadOnlyColumn = isReadOnly && !colcondReadOnly;
-                            bool isColumnCalculated = gridParams.EditStatus.HasFlag(GridEditStatusEnum.calculatedcolumn) || gridParams.EditControl == GridEditControlEnum.calculated;
+                            bool isColumnCalculated = gridParams.EditStatus.HasFlag(GridEditStatusEnum.NotForDisplay) || gridParams.EditControl == GridEditControlEnum.NumericDouble;
                             bool isCaseId = columnLabel.ToUpper() == "CASE ID";
                             f.SetValue(DragIncrement.AllowIncrementProperty, gridParams.AllowIncrement);
                             // In model grids, every editable, non-calculated column takes this
                             // branch, so the Case ID, UDF and numeric branches below never run for
                             // them.
                             if (hasModelColumn && !isReadOnlyColumn && !isColumnCalculated) {
-                                bool isComboLookupColumn = gridParams.EditStatus.HasFlag(GridEditStatusEnum.iscombolookupcolumn);
-                                bool lookupColumnEdit = gridParams.EditStatus.HasFlag(GridEditStatusEnum.lkpcoledit);
-                                bool deepWaterStyle = GridEditorDataHelper.Instance.EditorType == GridOptions.ReservoirEditor && (columnName == "Classification" || columnName == "Category" || columnName == "Field");
+                                bool isComboLookupColumn = gridParams.EditStatus.HasFlag(GridEditStatusEnum.Drop);
+                                bool lookupColumnEdit = gridParams.EditStatus.HasFlag(GridEditStatusEnum.EditDrop);
+                                bool deepWaterStyle = GridEditorDataHelper.Instance.EditorType == GridOptions.GeneralInfo && (columnName == "Classification" || columnName == "Category" || columnName == "Field");
                                 // Writes go to the data item on every value change, so row-state
                                 // converters see the new value at once.
                                 f.Settings.DataItemUpdateTrigger = DataItemUpdateTrigger.OnCellValueChange;
@@ -276,7 +276,7 @@ namespace PRIVARA.Behaviors.GridEditor {
                                 }
                                 // This is forced read-only even if the layout marks it editable.
                                 isReadOnlyColumn = true; //Case ID must be read-only
-                            } else if (columnName.ToUpper() == "CASE NAME" && GridEditorDataHelper.Instance.EditorType == GridOptions.ReservoirEditor) {
+                            } else if (columnName.ToUpper() == "CASE NAME" && GridEditorDataHelper.Instance.EditorType == GridOptions.GeneralInfo) {
                                 editorStyle.TargetType = typeof(XamTextEditor);
                                 var textboxStyle = FindEditorStyle("GridEditorGenInfoCaseNameEditorStyle", editorStyle.TargetType);
                                 if (textboxStyle != null) {
@@ -293,7 +293,7 @@ namespace PRIVARA.Behaviors.GridEditor {
                                 var linkedUdfTextboxStyle = FindEditorStyle("GridEditorLinkedDateEditorStyle", editorStyle.TargetType);
                                 if (linkedUdfTextboxStyle != null) {
                                     editorStyle.BasedOn = linkedUdfTextboxStyle;
-                                    if (GridEditorDataHelper.Instance.EditorType == GridOptions.FORPSGridEditor) {
+                                    if (GridEditorDataHelper.Instance.EditorType == GridOptions.Ownership) {
                                         var maskBinding = new Binding("DataItem") {
                                             Converter = DataGrid.TryFindResource("GridEditorLinkedDateMaskConverter") as IValueConverter,
                                             ConverterParameter = currentCultureMask
@@ -310,11 +310,11 @@ namespace PRIVARA.Behaviors.GridEditor {
                                     if (mmOption) {
                                         // In the FORPS editor the parameter is the field's
                                         // DataContext. Elsewhere it is the literal "Month".
-                                        var param = GridEditorDataHelper.Instance.EditorType == GridOptions.FORPSGridEditor ? f.DataContext : "Month"; //We already have month-year, we just need it converted if applicable
+                                        var param = GridEditorDataHelper.Instance.EditorType == GridOptions.Ownership ? f.DataContext : "Month"; //We already have month-year, we just need it converted if applicable
                                         f.ConverterParameter = param;
                                     }
                                 }
-                            } else if(gridParams.EditControl == GridEditControlEnum.TEXTBOX && GridEditorDataHelper.Instance.EditorType == GridOptions.FORPSGridEditor && IsOwnershipNumberValues(columnLabel)){
+                            } else if(gridParams.EditControl == GridEditControlEnum.String && GridEditorDataHelper.Instance.EditorType == GridOptions.Ownership && IsOwnershipNumberValues(columnLabel)){
                                 f.Settings.CellMinWidth = 80;
                                 f.Settings.EditAsType = typeof(double);
                                 // Allow up to 12 pre decimal places since some values may be about a 1000
@@ -335,9 +335,9 @@ namespace PRIVARA.Behaviors.GridEditor {
                                     DataGridClipboardHelper.AddCustomCellTypeConverter(DataGrid, columnLabel, GridEditorDataHelper.CopyCellDataForClipboard, ValidateOwnershipValueColumnPaste);
                                 }
                             } else {
-                                if (gridParams.EditControl == GridEditControlEnum.TEXTBOX) {
+                                if (gridParams.EditControl == GridEditControlEnum.String) {
                                     var shortFormat = false;
-                                    if(GridEditorDataHelper.Instance.EditorType == GridOptions.MonthlyHistory && columnLabel == "Sequence") {
+                                    if(GridEditorDataHelper.Instance.EditorType == GridOptions.MonthlyHist && columnLabel == "Sequence") {
                                         shortFormat = true; //use short format for "Sequence" in the Monthly History editor
                                     }
                                     if (!shortFormat) {
@@ -350,7 +350,7 @@ namespace PRIVARA.Behaviors.GridEditor {
                                         // fallback is used.
                                         editorStyle.Setters.Add(new Setter(XamMaskedEditor.TrimFractionalZerosProperty, true));
                                         string masking;
-                                        if(GridEditorDataHelper.Instance.EditorType == GridOptions.MonthlyHistory && columnLabel == "Days On") {
+                                        if(GridEditorDataHelper.Instance.EditorType == GridOptions.MonthlyHist && columnLabel == "Days On") {
                                             // special case where days on are only a max of 2 decimal places
                                             masking = "{double:2.1}";
                                             if (numberBoxStyle != null) {
@@ -358,12 +358,12 @@ namespace PRIVARA.Behaviors.GridEditor {
                                             }
                                             DataGridClipboardHelper.AddCustomCellTypeConverter(DataGrid, columnLabel, GridEditorDataHelper.CopyCellDataForClipboard, GridEditorDataHelper.ValidateDaysOnColumnPaste);
                                         } else {
-                                            if(GridEditorDataHelper.Instance.EditorType == GridOptions.MonthlyHistory) {
+                                            if(GridEditorDataHelper.Instance.EditorType == GridOptions.MonthlyHist) {
                                                 // Monthly history numbers cannot be negative,
                                                 // because the constraint has MinInclusive 0.
                                                 f.ValueConstraint = MonthlyHistoryValueConstraint;
                                             }
-                                            if (GridEditorDataHelper.Instance.EditorType == GridOptions.ReservoirEditor) {
+                                            if (GridEditorDataHelper.Instance.EditorType == GridOptions.GeneralInfo) {
                                                 if (columnLabel.Equals("Longitude", StringComparison.OrdinalIgnoreCase) || 
                                                     columnLabel.Equals("Latitude", StringComparison.OrdinalIgnoreCase)) {
                                                     //  when formatted with 12 prefix number places, this limit is -999.99999999.
@@ -385,7 +385,7 @@ namespace PRIVARA.Behaviors.GridEditor {
                                             dictinctStyleFound = true;
                                         }
                                     }
-                                } else if (gridParams.EditControl == GridEditControlEnum.MASKEDINPUT) {
+                                } else if (gridParams.EditControl == GridEditControlEnum.NumericInteger) {
                                     f.Settings.CellMinWidth = 60;
                                     f.Settings.EditAsType = typeof(int);
                                     editorStyle.TargetType = typeof(XamNumericEditor);
@@ -401,7 +401,7 @@ namespace PRIVARA.Behaviors.GridEditor {
                                             f.Converter = seqeunceConverter; //apply specific converter
                                         }
                                     }
-                                } else if (gridParams.EditControl == GridEditControlEnum.DATEPICKER || gridParams.IsDateTimeData) {
+                                } else if (gridParams.EditControl == GridEditControlEnum.Date || gridParams.IsDateTimeData) {
                                     var currentCultureMask = PHDWinWPFHelper.GetCurrentCultureMask(DateMask);
                                     f.Settings.CellMinWidth = 82;
                                     var dateConverter = DataGrid.TryFindResource("DateToStringConverter") as IValueConverter;
@@ -416,7 +416,7 @@ namespace PRIVARA.Behaviors.GridEditor {
                                         editorStyle.Setters.Add(new Setter(TextEditorBase.NullTextProperty, ""));
                                         dictinctStyleFound = true;
                                     }
-                                } else if (gridParams.EditControl == GridEditControlEnum.CHECKBOX) {
+                                } else if (gridParams.EditControl == GridEditControlEnum.Bool) {
                                     f.Settings.CellMinWidth = 60;
                                     f.Settings.CellMaxWidth = 112;
                                     editorStyle.TargetType = typeof(XamCheckEditor);
@@ -444,7 +444,7 @@ namespace PRIVARA.Behaviors.GridEditor {
                                             dictinctStyleFound = true;
                                         }
                                     }
-                                } else if(GridEditorDataHelper.Instance.EditorType == GridOptions.Track && columnLabel == "Time") {
+                                } else if(GridEditorDataHelper.Instance.EditorType == GridOptions.TestData && columnLabel == "Time") {
                                     f.EditAsType = typeof(string);
                                     // Fixed at 72 by pinning the minimum, maximum and current
                                     // width together.
@@ -475,7 +475,7 @@ namespace PRIVARA.Behaviors.GridEditor {
                             bool linkableField = false;
                             if (hasModelColumn) {
                                 // combo filters for Heirarchies
-                                if (!(GridEditorDataHelper.Instance.EditorType == GridOptions.ReservoirEditor 
+                                if (!(GridEditorDataHelper.Instance.EditorType == GridOptions.GeneralInfo 
                                     && (dictinctStyleFound || columnName == "Classification" || columnName == "Category" || columnName == "Subcategory"))) { //depending on column
                                     if (IsLinkedSetterBinding != null) {
                                         // all non-reference columns will be enabled or not based on "Is Linked" field - changes made to linked set status of fields that are not model (ie: rev. or X-over) are overwritten
@@ -530,7 +530,7 @@ namespace PRIVARA.Behaviors.GridEditor {
                                     editorStyle.Setters.Add(new EventSetter(XamTextEditor.ValueChangedEvent, new RoutedPropertyChangedEventHandler<object>(OnReversionTypeValueChanged)));
                                 }
                             }
-                            if(GridEditorDataHelper.Instance.EditorType == GridOptions.MonthlyHistory) {
+                            if(GridEditorDataHelper.Instance.EditorType == GridOptions.MonthlyHist) {
                                 Binding binding = null;
                                 if (columnLabel == "Value") {
                                     binding = GetStaticVariableBinding(columnLabel);
@@ -577,7 +577,7 @@ namespace PRIVARA.Behaviors.GridEditor {
                                 f.Tag = grid.GroupLabel;
                             }
                             f.AllowEdit = !isReadOnlyColumn;
-                            if (gridParams.EditStatus.HasFlag(GridEditStatusEnum.fixedcolumn)) {
+                            if (gridParams.EditStatus.HasFlag(GridEditStatusEnum.Fixed)) {
                                 f.FixedLocation = FixedFieldLocation.FixedToNearEdge;
                             }
                             // Hidden and Case ID columns cannot be toggled by the user, and no
@@ -640,7 +640,7 @@ namespace PRIVARA.Behaviors.GridEditor {
             GridEditorDataHelper.Instance.MarkRowAsEdited(record);
             if(GridEditorDataHelper.Instance.EditorType == GridOptions.Investments) {
                 UpdateInvestmentMultiplier(record, cell.Field.Name);
-            } else if(GridEditorDataHelper.Instance.EditorType == GridOptions.FORPSGridEditor) {
+            } else if(GridEditorDataHelper.Instance.EditorType == GridOptions.Ownership) {
                 UpdateAdjRecordStatus(record, cell.Field.Name);
             }
         }
@@ -671,7 +671,7 @@ namespace PRIVARA.Behaviors.GridEditor {
         }
 
         private void UpdateAdjRecordStatus(DataRecord record, string columnName) {
-            if (GridEditorDataHelper.Instance.EditorType != GridOptions.FORPSGridEditor) {
+            if (GridEditorDataHelper.Instance.EditorType != GridOptions.Ownership) {
                 return;
             }
             if (record == null || string.IsNullOrEmpty(columnName)) { return; }
@@ -692,7 +692,7 @@ namespace PRIVARA.Behaviors.GridEditor {
         }
 
         protected override bool ValidateDate(DataRecord record, DateTime date, string displayString) {
-            if (GridEditorDataHelper.Instance.EditorType == GridOptions.MonthlyHistory) {
+            if (GridEditorDataHelper.Instance.EditorType == GridOptions.MonthlyHist) {
                 var rowData = record?.DataItem as DataRowView;
                 if (rowData == null || rowData.Row == null) { return true; }
                 var parent = DataGrid?.DataContext as GridEditorDialogViewModel;
@@ -954,7 +954,7 @@ namespace PRIVARA.Behaviors.GridEditor {
             ValidateSelectedComboItemString(combo); // important to put this before we open the drop down cause the indexer doesn't trigger change notification for comboGrids - this way we get notified if there's no valid data in the editor when it's started
             combo.IsDropDownOpen = true;
             var valueP = combo.GetVisualParent<CellValuePresenter>();
-            if(valueP != null && GridEditorDataHelper.Instance.EditorType == GridOptions.ReservoirEditor) {
+            if(valueP != null && GridEditorDataHelper.Instance.EditorType == GridOptions.GeneralInfo) {
                 if(valueP.Field.Name == "Classification" ||
                     valueP.Field.Name == "Category" ||
                     valueP.Field.Name == "Field") {
@@ -1237,9 +1237,9 @@ namespace PRIVARA.Behaviors.GridEditor {
 
         private bool IsDeckEditor {
             get{
-                return GridEditorDataHelper.Instance.EditorType == GridOptions.Deck ||
-                GridEditorDataHelper.Instance.EditorType == GridOptions.Econ ||
-                GridEditorDataHelper.Instance.EditorType == GridOptions.Ecopx;
+                return GridEditorDataHelper.Instance.EditorType == GridOptions.Revenue ||
+                GridEditorDataHelper.Instance.EditorType == GridOptions.EcoOptions ||
+                GridEditorDataHelper.Instance.EditorType == GridOptions.EcoOptions;
             }
         }
 
@@ -1371,7 +1371,7 @@ namespace PRIVARA.Behaviors.GridEditor {
             GroupStyle groupStyle = new GroupStyle();
             var template = e.FieldChooser.Template;
             var listBox = template.FindName("fieldsListBox", e.FieldChooser) as ListBox;
-            if (GridEditorDataHelper.Instance.EditorType == GridOptions.ReservoirEditor) {
+            if (GridEditorDataHelper.Instance.EditorType == GridOptions.GeneralInfo) {
                 //since there's no Expander styles on other grids - having this as a global style results in an empty grouping
                 groupStyle.ContainerStyle = template.Resources["FCGroupItemStyleWithExpander"] as Style;
                 if (listBox != null) {

@@ -17,7 +17,7 @@ namespace PRIVARA.Behaviors.IGGrid
 
     public CellButtonCellSelectionBehavior()
     {
-      var converter = new MultiBoolToVisibilityConverter { ConverterMode = MultiMode.Or };
+      var converter = new MultiBoolToVisibilityConverter { ConverterMode = MultiMode.One };
       var multiBinding = new MultiBinding { Converter = converter };
 
       multiBinding.Bindings.Add(new Binding(nameof(CellValuePresenter.IsMouseOverRecord))

@@ -105,7 +105,7 @@ namespace PRIVARA.Behaviors.IGGrid
         /// <summary>
         /// NotSet is returned while no editor view model is available.
         /// </summary>
-        public GridOptions GridEditorType => ViewModel?.GridEditorType ?? GridOptions.NotSet;
+        public GridOptions GridEditorType => ViewModel?.GridEditorType ?? GridOptions.None;
         
         /// <summary>
         /// Reads false and ignores writes while no basic view model is available.

@@ -109,7 +109,7 @@ namespace PRIVARA.Behaviors.Window
             // Only WinForm-hosted panes are matched, by comparing a string Header with the title
             // text; the first match wins, so duplicate headers resolve to the earliest pane in the
             // list.
-            var pane = ViewManager.PanesInView.Where(x => x.AddedType == FormTypeEnum.WinForm).ToList()
+            var pane = ViewManager.PanesInView.Where(x => x.AddedType == FormTypeEnum.NonGraph).ToList()
                 .FirstOrDefault(p => p.Pane.Header is string && (string)p.Pane.Header == AssociatedObject.Text);
             if (null != (pane) && null != (pane.Pane.Image))
             {

@@ -6,7 +6,6 @@ using System.Globalization;
 using PRIVARA.PhdSql.CaseList.ReportGroups;
 using PRIVARA.Common;
 using PRIVARA.Constants;
-using PRIVARA.DataBaseObj;
 using PRIVARA.PhdSql.CreateDal;
 using PRIVARA.PhdSql.Tables;
 

@@ -10,15 +10,10 @@ using System.Threading;
 using System.Windows.Documents;
 
 using PRIVARA.Common;
-using PRIVARA.PhdSql.Base;
 using PRIVARA.PhdSql.CaseList.Report_Groups;
-using PRIVARA.PhdSql.DataObjects;
-using PRIVARA.PhdSql.Dbvalidation;
 using PRIVARA.PhdSql.Framework.Dal;
 using PRIVARA.PhdSql.Tables;
 using PRIVARA.PhdSql.Tables.Base;
-using PRIVARA.PhdSql.Tables.Groups;
-using PRIVARA.PhdSql.Tables.Phd;
 
 namespace PRIVARA.PhdSql.CaseList.ReportGroups {
 	public class GroupCasesUi : GroupHeadersCl {
@@ -156,21 +151,10 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
 			}
 		}
 		/// <summary>
-		/// The binary search requires incrGraph to be sorted by caseId; rows with no match keep
-		/// their loaded name.
+		/// Rows with no increment name keep their loaded name.
 		/// </summary>
 		private void AdjustCaseNames() {
-			var sortField = new caseIncrCaseNames();
-			var incrRows = CasesDt.Select("isIncremental = 1");
-			int childColPos = CasesDt.Columns.IndexOf("ChildCaseId");
-			int caseNameColPos = CasesDt.Columns.IndexOf("Case Name");
-			for (int j = 0; j < incrRows.Length; j++) {
-				sortField.caseId = incrRows[j].Field<int>(childColPos);
-				int index = caseincrNames.incrGraph.BinarySearch(sortField);
-				if (index >= 0)
-					incrRows[j].SetField<string>(caseNameColPos,
-						caseincrNames.incrGraph[index].caseName);
-			}
+			IncrCaseNames.updateCaseNames(CasesDt, "ChildCaseId");
 		}
 		public override void SetupLoadCases() {
 			Trace.WriteLine("Set up load cases group case (override), thread Id " + Thread.CurrentThread.ManagedThreadId.ToString());

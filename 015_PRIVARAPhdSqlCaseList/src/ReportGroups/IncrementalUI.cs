@@ -56,7 +56,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups
         /// This constructor simply gets the IncrementallyPropertiesClass instance and loads the required work lits
         /// into the base object.
         /// </summary>
-        public IncrementalUI() : base(Incr_RecomEnum.RecomputeProperties)
+        public IncrementalUI() : base(Incr_RecomEnum.Incremental)
         {
             // The properties instance is a shared singleton, so cases and settings loaded through
             // other screens are visible here too.
@@ -108,7 +108,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups
             {
                 // AllProperites clears every listed flag except TestData, whatever the value of
                 // onOff.
-                case StaticIncrementalPropertyEnum.AllProperites:
+                case StaticIncrementalPropertyEnum.None:
                     caseProps.DailyData = false;
                     caseProps.Investments = false;
                     caseProps.MonthlyHistory = false;
@@ -118,7 +118,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups
                     caseProps.GeneralInfo = false;
                     caseProps.EcoOptions = false;
                     break;
-                case StaticIncrementalPropertyEnum.NoProperites:
+                case StaticIncrementalPropertyEnum.FiscalModels:
                     break;
                 case StaticIncrementalPropertyEnum.DailyData:
                     caseProps.DailyData = onOff;
@@ -135,9 +135,9 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups
                 case StaticIncrementalPropertyEnum.ProjectionsAll:
                     caseProps.ProjectionsAll = onOff;
                     break;
-                case StaticIncrementalPropertyEnum.ProjectionsStartDate:
+                case StaticIncrementalPropertyEnum.Prices:
                     break;
-                case StaticIncrementalPropertyEnum.EconomicOptions:
+                case StaticIncrementalPropertyEnum.EcoOptions:
                     caseProps.EcoOptions = onOff;
                     break;
                 case StaticIncrementalPropertyEnum.GeneralInfo:
@@ -280,9 +280,9 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups
                 throw new Exception("Invalid data row input to the Get Case Properties call.");
             }
             IncrementalPropertiesStruc caseProps;
-            int caseId = dr.Field<int>(Case_List_Sql.CaseId);
+            int caseId = dr.Field<int>(IncrRecompConst.IRCaseIdPos);
             //Root nodes are special for navigation and have nothing to do with the incremental flag and only then are thet BaseCase=True.
-            if (dr.Field<short>(Case_List_Sql.TreeLevel) == 3)
+            if (dr.Field<short>(IncrRecompConst.IRLinkLevelPos) == 3)
             {//For root node, the rootNode corpScenarioId is bunk and the cache properites is not available.
                 // Root rows at level 3 get a fresh object marked as a base case. It is never taken
                 // from the cache, so the settings in it are not kept.
@@ -424,8 +424,8 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups
                 // Every row gets this fixed tree path.
                 incrPropRow[0] = "/1/";// Don't change the TreeViewCaseLevel
                 incrPropRow[1] = drCase[1];
-                // Every saved row is tagged with the IncrementalColumns sort value.
-                incrPropRow[2] = (int)ScragsSortEnum.IncrementalColumns;
+                // Every saved row gets the Incremental group type.
+                incrPropRow[2] = (int)Incr_RecomEnum.Incremental;
                 incrPropRow[3] = scenId;
                 incrPropRow[4] = drCase[2];
                 incrPropRow[5] = drCase[5];

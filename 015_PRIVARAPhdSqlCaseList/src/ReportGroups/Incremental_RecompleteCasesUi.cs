@@ -112,7 +112,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
       DataColumn dc;
 
       if( CasesDt == null ) {
-        CasesDt = new DataTable( Incr_RecomEnum.IncrRecompletion.ToString() );
+        CasesDt = new DataTable( Incr_RecomEnum.Incremental.ToString() );
 
         dc = new DataColumn( "newPath", Type.GetType( "System.String" ) );
         dc.DefaultValue = string.Empty;
@@ -258,14 +258,14 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
 
       // Risk trees keep the parent id in column 4 and a percentage in column 5. Other group types
       // keep the parent id in column 5.
-      if( GrpType == Incr_RecomEnum.Risk ) {
+      if( GrpType == Incr_RecomEnum.RiskTree ) {
         newRowDr.SetField( 4, psId );
         newRowDr.SetField( 5, (double)100 );
       } else {
         newRowDr.SetField( 5, psId );
       }
 
-      if( GrpType == Incr_RecomEnum.Risk ) {
+      if( GrpType == Incr_RecomEnum.RiskTree ) {
         SetPercentages( newRowDr, true );
       }
 
@@ -305,7 +305,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
       fillColumns( caseListRow, dr );
 
       CasesDt.Rows.Add( dr );
-      if( GrpType == Incr_RecomEnum.Risk ) {
+      if( GrpType == Incr_RecomEnum.RiskTree ) {
         dr.SetField( 6, (double)100 );
         SetPercentages( dr, true );
       }
@@ -342,13 +342,13 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
         if( phdAdo.Read() ) {
           var val = phdAdo.GetString( 0 ).Trim();
           switch( GrpType ) {
-            case Incr_RecomEnum.IncrRecompletion:
+            case Incr_RecomEnum.Incremental:
               dr.SetField( 4, val );
               break;
             case Incr_RecomEnum.Recompletion:
               dr.SetField( 4, val );
               break;
-            case Incr_RecomEnum.Risk:
+            case Incr_RecomEnum.RiskTree:
               dr.SetField( 8, val );
               break;
             default:
@@ -713,7 +713,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
       }
       // An incremental base case moved under another case needs a property record. It is checked
       // only after levels and parent ids are updated.
-      if( GrpType == Incr_RecomEnum.IncrRecompletion ) {
+      if( GrpType == Incr_RecomEnum.Incremental ) {
         if( row.Field<short>( 1 ) == 3 ) {
           linkedCheck = true;
         }
@@ -730,7 +730,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
       }
 
       if( acceptChanges ) CasesDt.AcceptChanges();
-      if( GrpType == Incr_RecomEnum.IncrRecompletion ) {
+      if( GrpType == Incr_RecomEnum.Incremental ) {
         if( linkedCheck ) {
           CheckForProperties( currentUser.ScenarioId, row.Field<int>( 2 ), RecordStatus.Insert );
         }
@@ -897,7 +897,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
 
       SetupLoadCases( caseId );
 
-      if( GrpType == Incr_RecomEnum.Risk ) {
+      if( GrpType == Incr_RecomEnum.RiskTree ) {
         FillTree();
       } else if( GrpType == Incr_RecomEnum.Recompletion ) {
         adapter.Fill( CasesDt );
@@ -982,13 +982,13 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
       adapter.SelectCommand.CommandType = CommandType.StoredProcedure;
 
       switch( GrpType ) {
-        case Incr_RecomEnum.IncrRecompletion:
+        case Incr_RecomEnum.Incremental:
           adapter.SelectCommand.CommandText = "links.read_IncrementalTree";
           break;
         case Incr_RecomEnum.Recompletion:
           adapter.SelectCommand.CommandText = "links.read_RecompletionTree";
           break;
-        case Incr_RecomEnum.Risk:
+        case Incr_RecomEnum.RiskTree:
           adapter.SelectCommand.CommandText = "links.read_RiskTree";
           break;
       }
@@ -1008,7 +1008,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
       // of the current scenario.  We will save all the values as needed in different places, 
       // but initially we will parent all new cases to the Linked scenario until the profile is 
       // accepted, when we will need to switch to Linked scenario.  Sets the workingScenarioId.
-      if( GrpType == Incr_RecomEnum.IncrRecompletion ) {
+      if( GrpType == Incr_RecomEnum.Incremental ) {
         workingScenarioId = IsLinkedIncrScenario();
       } else {
         workingScenarioId = IsLinkedRecompScenario();
@@ -1189,7 +1189,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
           FlaggedCases fc = new FlaggedCases();
           fc.grptype = GrpType;
           fc.caseId = CasesDt.Rows[i].Field<int>( 2 );
-          if( GrpType == Incr_RecomEnum.IncrRecompletion ) {
+          if( GrpType == Incr_RecomEnum.Incremental ) {
             fc.iconValue = 1;
           } else {
             fc.iconValue = 51;
@@ -1342,7 +1342,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
         psId = CasesDt.Rows[pndx].Field<int>( 2 );
       }
 
-      if( GrpType == Incr_RecomEnum.Risk ) {
+      if( GrpType == Incr_RecomEnum.RiskTree ) {
         row.SetField( 4, psId );
       } else {
         row.SetField( 5, psId );
@@ -1629,7 +1629,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
 
           // Risk entries change no case-list column.
           switch( cases[i].grptype ) {
-            case Incr_RecomEnum.IncrRecompletion:
+            case Incr_RecomEnum.Incremental:
               if( cases[i].iconValue == 1 ) {
                 caseListTbl.Rows[niy].SetField( 2, true ); // flag is NIY
               } else {

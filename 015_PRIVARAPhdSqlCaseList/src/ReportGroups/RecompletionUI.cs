@@ -8,7 +8,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups
     public class RecompletionUI : Incremental_RecompleteCasesUi
     {
         public DataTable RecompletionCasess { get { return CasesDt;  } }
-        public RecompletionUI() : base(Incr_RecomEnum.Recompletions)
+        public RecompletionUI() : base(Incr_RecomEnum.Recompletion)
         {   }
 
 
@@ -63,12 +63,11 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups
             {
                 DataRow row = dt.NewRow();
                 DataRow dr = CasesDt.Rows[i];
-                // In one-case mode each later row whose workflow purpose is Recompletion starts a
-                // new portion: the rows gathered so far are written and the table is emptied
-                // first.
+                // In one-case mode each later base case row (link level 3) starts a new portion:
+                // the rows gathered so far are written and the table is emptied first.
                 if (OneCase && i > 0)
                 {
-                    if (dr.Field<short>(1) == (short)WorkflowPurpose.Recompletion)
+                    if (dr.Field<short>(1) == IncrRecompConst.baseCaseLevel)
                     {
                         writePortion(scenId);
                         writeLinkedPortions(scenId);
@@ -77,7 +76,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups
                 }
                 row[0] = "/1/";
                 row[1] = dr[1];
-                row[2] = (int)Incr_RecomEnum.Recompletions;          //  Purpose
+                row[2] = (int)Incr_RecomEnum.Recompletion;          //  Purpose
                 row[3] = scenId;              // Scenario Id
                 row[4] = dr[2];
                 row[5] = dr[5];

@@ -1109,8 +1109,8 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups  {
     }
 
     public void SaveProject(DataRow dr) {
-      ProjProjectClass pp = ProjProjectClass.ProjProjectClassInstance;
-      ProjProjectStruc par = new ProjProjectStruc();
+      ProjectPropertiesClass pp = ProjectPropertiesClass.ProjectPropertiesClassInstance;
+      ProjectPropertiesStruc par = new ProjectPropertiesStruc();
       // make a temp Table and add this row and save it.
       DataTable dt = projectTable.Clone();
       DataRow drNew = dt.NewRow();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Data.SqlClient;
 using System.Diagnostics;
 using System.Linq;
 using System.Text;
@@ -8,10 +9,8 @@ using System.Threading;
 using PRIVARA.Common;
 using PRIVARA.EventManager;
 using PRIVARA.PhdSql.Framework.Dal;
-using PRIVARA.PhdSql.Sql;
 using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.PhdSql.Tables.Corp;
-using PRIVARA.PhdSql.Constants;
 using PRIVARA.PhdSql.Tables;
 
 namespace PRIVARA.PhdSql.CaseList.ReportGroups {
@@ -574,8 +573,8 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
 
         private void updateCaseNames(int scenId) {  // called from load case -only
             Trace.WriteLine("Begin Call Read Incr names Scenario Membership " + Thread.CurrentThread.ManagedThreadId.ToString());
-            caseincrNames.readIncrNames(scenId);
-            caseincrNames.updateCaseListIncrLabel(CasesDt);
+            IncrCaseNames.readIncrNames(scenId);
+            IncrCaseNames.updateCaseNames(CasesDt);
             Trace.WriteLine("End Call Read Incr names Scenario Membership " + Thread.CurrentThread.ManagedThreadId.ToString());
         }
 
@@ -637,7 +636,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
         // CreateCaseListInstance
         public void SetupLoadCases(int projId) {
             if (CreateCaseListInstance()) {
-                adapter.SelectCommand = phdAdo.Command;
+                adapter.SelectCommand = (SqlCommand)phdAdo.Command;
                 // The select command is rebuilt only when the sort order changed. Otherwise the
                 // command text from the last build is reused.
                 queryBuilder.buildCaseScenSqlStatement(adapter.SelectCommand);
@@ -652,7 +651,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
             phdAdo.AddInputParameter<int>("inProjectId", projId);
             phdAdo.AddInputParameter<int>("inScenId_1", currentUser.ScenarioId);
             if (queryBuilder.sortParamsList.Count > 0) {
-                queryBuilder.addParameters(phdAdo.Command, false);
+                queryBuilder.addParameters((SqlCommand)phdAdo.Command, false);
             }
         }
         public void Clear() {

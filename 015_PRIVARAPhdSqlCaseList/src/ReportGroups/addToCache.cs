@@ -1,6 +1,5 @@
 using System.Data;
 using EcoIface;
-using Constants = PRIVARA.Resources.Constants;
 using PRIVARA.PhdSql.Tables;
 using PRIVARA.PhdSql.Framework.Dal;
 using PRIVARA.Common;

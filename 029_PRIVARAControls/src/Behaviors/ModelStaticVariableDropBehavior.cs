@@ -28,7 +28,7 @@ namespace PRIVARA.Controls.Behaviors {
         // control.
         Interaction.GetBehaviors(dropTarget)?.Add(new ControlDropBehavior {
           AutoScroll = false,
-          DropLocation = DropLocation.ViewModel,
+          DropLocation = DropLocation.Over,
           OverDropIndicatorName = "OverDropIndicator",
           ValidateDropInViewModel = true,
           DropCommandName = "DropProductCommand"

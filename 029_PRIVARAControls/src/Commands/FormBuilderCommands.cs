@@ -105,11 +105,11 @@ namespace PRIVARA.Controls.Commands
                         case PrivaraDialogResults.Cancel:
                             return;
 
-                        case PrivaraDialogResults.Save:
+                        case PrivaraDialogResults.Yes:
                             CurrentCaseCl.Instance.Save(cancelUpdateGrid: true,suspendGraphList:true);
                             break;
 
-                        case PrivaraDialogResults.Discard:
+                        case PrivaraDialogResults.No:
                             CurrentCaseCl.Instance.Refresh();
                             break;
 
@@ -138,11 +138,11 @@ namespace PRIVARA.Controls.Commands
                         case PrivaraDialogResults.Cancel:
                             return;
 
-                        case PrivaraDialogResults.Save:
+                        case PrivaraDialogResults.Yes:
                             CurrentCaseCl.Instance.Save(cancelUpdateGrid: true,suspendGraphList:true);
                             break;
 
-                        case PrivaraDialogResults.Discard:
+                        case PrivaraDialogResults.No:
                             CurrentCaseCl.Instance.Refresh();
                             break;
                     }
@@ -172,7 +172,7 @@ namespace PRIVARA.Controls.Commands
                 FormbuilderViewModel.Instance.Form = model.As<ViewFormsCl>();
                 // Fiscal mode follows the stored form type. Editing a cash template form therefore
                 // gets the same template check and save prompt as creating one.
-                FormbuilderViewModel.Instance.IsCashTemplate = FormbuilderViewModel.Instance.Form.FormType == Common.FormTypeEnum.cashtemplate;
+                FormbuilderViewModel.Instance.IsCashTemplate = FormbuilderViewModel.Instance.Form.FormType == Common.FormTypeEnum.Tranche;
                 if (!CanOpenFiscalForm())
                     return;
 
@@ -185,11 +185,11 @@ namespace PRIVARA.Controls.Commands
                             case PrivaraDialogResults.Cancel:
                                 return;
 
-                            case PrivaraDialogResults.Save:
+                            case PrivaraDialogResults.Yes:
                                 CurrentCaseCl.Instance.Save(cancelUpdateGrid: true, suspendGraphList: true);
                                 break;
 
-                            case PrivaraDialogResults.Discard:
+                            case PrivaraDialogResults.No:
                                 CurrentCaseCl.Instance.Refresh();
                                 break;
                         }

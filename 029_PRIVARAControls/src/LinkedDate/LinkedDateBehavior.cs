@@ -34,23 +34,23 @@ namespace PRIVARA.Controls.LinkedDate
                 // Editor types not listed here leave LinkDateType unchanged.
                 switch (gridEditorDataHelper.EditorType)
                 {
-                    case GridOptions.IndRecomSettings:
+                    case GridOptions.EcoOptions:
                         AssociatedObject.LinkDateType = GetLinkDateTypeAndUpdateRecompletionCaseId(gridEditorDataHelper.EditorType);
                         break;
-                    case GridOptions.CaseDefinition:
-                        AssociatedObject.LinkDateType = LinkDateType.CaseDefinition;
+                    case GridOptions.Ownership:
+                        AssociatedObject.LinkDateType = LinkDateType.CaseStart;
                         break;
-                    case GridOptions.FrpDeclineAmount:
-                    case GridOptions.OgmmGasRate:
-                    case GridOptions.OgmmNgl:
-                    case GridOptions.OabPeriods:
-                    case GridOptions.OabResiduals:
-                        AssociatedObject.LinkDateType = LinkDateType.StaticSetting;
+                    case GridOptions.PriceDifferential:
+                    case GridOptions.Revenue:
+                    case GridOptions.Shrinkage:
+                    case GridOptions.Expenses:
+                    case GridOptions.PriceEscalation:
+                        AssociatedObject.LinkDateType = LinkDateType.Deck;
                         break;
-                    case GridOptions.StaticVariableEditor:
+                    case GridOptions.StaticVariables:
                         AssociatedObject.LinkDateType = GetCurrentStaticVariableEditorType();
                         break;
-                    case GridOptions.ScenarioList:
+                    case GridOptions.GeneralInfo:
                         AssociatedObject.LinkDateType = GetLinkDateTypeAndUpdateRecompletionCaseId(gridEditorDataHelper.EditorType);
                         break;
                 }
@@ -75,21 +75,21 @@ namespace PRIVARA.Controls.LinkedDate
                 {
                     AssociatedObject.RecompletionCaseIdOverride = caseId;
                 }
-                if (editorType == GridOptions.ScenarioList)
+                if (editorType == GridOptions.GeneralInfo)
                 {
                     // Only the scenario list separates start and kill dates by column name; other
                     // columns of that list fall through to the recompletion cutoff type.
                     switch (cell.Field.Name)
                     {
                         case "Start Date":
-                            return LinkDateType.ScenarioStartDate;
+                            return LinkDateType.CaseStart;
                         case "Kill Date":
-                            return LinkDateType.ScenarioKillDate;
+                            return LinkDateType.CaseKill;
                     }
                 }
             }
 
-            return LinkDateType.IndividualRecompletionCutoff;
+            return LinkDateType.ProjectionRecompletionStart;
         }
 
         protected override void OnDetaching()
@@ -146,11 +146,11 @@ namespace PRIVARA.Controls.LinkedDate
                 {
                     if (variableType == "Date")
                     {
-                        return LinkDateType.StaticVariableEditorDate;
+                        return LinkDateType.DateStaticVariable;
                     }
                 }
             }
-            return LinkDateType.StaticVariableEditor;
+            return LinkDateType.StaticVariable;
         }
     }
 }

@@ -39,7 +39,7 @@ namespace PRIVARA.GlobalEditor
                     DeckTypesEnum deckTypeId = (DeckTypesEnum)option.GeActionSteps[2].StepResult.ItemId;
                     switch (deckTypeId)
                     {
-                        case DeckTypesEnum.GrossRevenue:
+                        case DeckTypesEnum.Deck_Price:
                             {
                                 // Parameter names must match the stored procedure's argument names
                                 // exactly, including their casing, which differs between
@@ -59,8 +59,8 @@ namespace PRIVARA.GlobalEditor
                         // Differential and escalation decks share generic procedures with the
                         // expense editor. The qualifier-type and increment or stream labels tell
                         // the procedure which family it is working on.
-                        case DeckTypesEnum.DifferentialGrossRevenue:
-                        case DeckTypesEnum.DifferentialNetRevenue:
+                        case DeckTypesEnum.Deck_Percent_Differential:
+                        case DeckTypesEnum.Deck_Add_Differential:
                             {
                                 ado.AddInputParameter<string>("tName", glbEditor.TempTableName);
                                 ado.AddInputParameter<int>("currentQualifierId", CurrentUserClass.Instance.PricesQualiferId);
@@ -78,8 +78,8 @@ namespace PRIVARA.GlobalEditor
                                 ado.CmdText = "glbEdit.ConnectDifferentialModel";
                                 break;
                             }
-                        case DeckTypesEnum.EscalationGrossRevenue:
-                        case DeckTypesEnum.EscalationNetRevenue:
+                        case DeckTypesEnum.Deck_Percent_Escalation:
+                        case DeckTypesEnum.Deck_Add_Escalation:
                             {
                                 ado.AddInputParameter<string>("tName", glbEditor.TempTableName);
                                 ado.AddInputParameter<int>("currentQualifierId", CurrentUserClass.Instance.PricesQualiferId);
@@ -176,7 +176,7 @@ namespace PRIVARA.GlobalEditor
                     DeckTypesEnum deckTypeId = (DeckTypesEnum)option.GeActionSteps[2].StepResult.ItemId;
                     switch (deckTypeId)
                     {
-                        case DeckTypesEnum.Expenses:
+                        case DeckTypesEnum.Deck_Expense:
                             {
                                 ado.AddInputParameter<string>("tName", glbEditor.TempTableName);
                                 ado.AddInputParameter<int>("CurrentQualifierId", CurrentUserClass.Instance.ExpensesQualiferId);
@@ -189,8 +189,8 @@ namespace PRIVARA.GlobalEditor
                                 ado.CmdText = "glbEdit.ConnectExpenseModels";
                                 break;
                             }
-                        case DeckTypesEnum.DifferentialExpense:
-                        case DeckTypesEnum.DifferentialOverhead:
+                        case DeckTypesEnum.Deck_Percent_Differential:
+                        case DeckTypesEnum.Deck_Add_Differential:
                             {
                                 ado.AddInputParameter<string>("tName", glbEditor.TempTableName);
                                 ado.AddInputParameter<int>("CurrentQualifierId", CurrentUserClass.Instance.ExpensesQualiferId);
@@ -206,8 +206,8 @@ namespace PRIVARA.GlobalEditor
                                 ado.CmdText = "glbEdit.ConnectDifferentialModel";
                                 break;
                             }
-                        case DeckTypesEnum.EscalationExpense:
-                        case DeckTypesEnum.EscalationOverhead:
+                        case DeckTypesEnum.Deck_Percent_Escalation:
+                        case DeckTypesEnum.Deck_Add_Escalation:
                             {
                                 ado.AddInputParameter<string>("tName", glbEditor.TempTableName);
                                 ado.AddInputParameter<int>("CurrentQualifierId", CurrentUserClass.Instance.ExpensesQualiferId);
@@ -235,7 +235,7 @@ namespace PRIVARA.GlobalEditor
                     deckTypeId = (DeckTypesEnum)option.GeActionSteps[2].StepResult.ItemId;
                     switch (deckTypeId)
                     {
-                        case DeckTypesEnum.Expenses:
+                        case DeckTypesEnum.Deck_Expense:
                             {
                                 ado.AddInputParameter<string>("tName", glbEditor.TempTableName);
                                 // Only the expense-deck disconnect takes the scenario id.
@@ -250,8 +250,8 @@ namespace PRIVARA.GlobalEditor
                                 ado.CmdText = "glbEdit.DisconnectExpenseModel";
                                 break;
                             }
-                        case DeckTypesEnum.EscalationExpense:
-                        case DeckTypesEnum.EscalationOverhead:
+                        case DeckTypesEnum.Deck_Percent_Escalation:
+                        case DeckTypesEnum.Deck_Add_Escalation:
                             {
                                 ado.AddInputParameter<string>("tName", glbEditor.TempTableName);
                                 ado.AddInputParameter<int>("CurrentQualifierId", CurrentUserClass.Instance.ExpensesQualiferId);
@@ -275,8 +275,8 @@ namespace PRIVARA.GlobalEditor
                     // the price call, but parameters are matched by name.
                     switch (deckTypeId)
                     {
-                        case DeckTypesEnum.EscalationExpense:
-                        case DeckTypesEnum.EscalationOverhead:
+                        case DeckTypesEnum.Deck_Percent_Escalation:
+                        case DeckTypesEnum.Deck_Add_Escalation:
                             {
                                 ado.AddInputParameter<string>("tName", glbEditor.TempTableName);
                                 ado.AddInputParameter<int>("CurrentQualifierId", CurrentUserClass.Instance.ExpensesQualiferId);

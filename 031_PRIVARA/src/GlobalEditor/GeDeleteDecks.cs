@@ -32,17 +32,17 @@ namespace PRIVARA.GlobalEditor {
             ado.AddInputParameter("inAppId", TableIdCl.AppId);
             // The deck type picks the procedure. A type matching no case leaves CmdText unset.
             switch ((DeckTypesEnum)option.GeActionSteps[2].StepResult.ItemId) {
-                case DeckTypesEnum.Resources:
+                case DeckTypesEnum.Deck_Price:
                     ado.CmdText = "glbEdit.deleteCaseSpecificPrice";
                     break;
-                case DeckTypesEnum.Revenue:
+                case DeckTypesEnum.Deck_Percent_Differential:
                     //fall-through intended
-                case DeckTypesEnum.RegulatedRevenue:
+                case DeckTypesEnum.Deck_Add_Differential:
                     ado.CmdText = "glbEdit.deleteCaseSpecificPriceDiff";
                     break;
-                case DeckTypesEnum.TrnrOtherExpenses:
+                case DeckTypesEnum.Deck_Percent_Escalation:
                     //fall-through intended
-                case DeckTypesEnum.TrnrOtherRevenue:
+                case DeckTypesEnum.Deck_Add_Escalation:
                     ado.CmdText = "glbEdit.deleteCaseSpecificPriceEsc";
                     break;
             }
@@ -71,12 +71,12 @@ namespace PRIVARA.GlobalEditor {
 	        // it as an empty string.
 	        var sqlCode = string.Empty;                  
             switch ((DeckTypesEnum) option.GeActionSteps[2].StepResult.ItemId) {
-                case DeckTypesEnum.ExpenseDeck:
+                case DeckTypesEnum.Deck_Expense:
                     sqlCode = "glbEdit.deleteCaseSpecificExpense";
                     break;
-                case DeckTypesEnum.TrnrOtherExpenses:
+                case DeckTypesEnum.Deck_Percent_Escalation:
                     //fall-through intended
-                case DeckTypesEnum.TrnrOtherRevenue:
+                case DeckTypesEnum.Deck_Add_Escalation:
                     sqlCode = "glbEdit.deleteCaseSpecificExpenseEsc";
                     break;
             }

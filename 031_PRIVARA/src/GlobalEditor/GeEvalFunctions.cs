@@ -37,18 +37,16 @@ private static PRIVARA.PhdSql.Framework.Dal.IPhdAdo ado = PRIVARA.PhdSql.CreateD
         // The product type decides the first filter; continue skips the product, break keeps it
         // for the id check below.
         switch (pc.WorkList[i].TypeOf) {
-          case PRIVARA.Common.Product_TypesEnum.none:
+          case PRIVARA.Common.Product_TypesEnum.None:
             continue;
-          case PRIVARA.Common.Product_TypesEnum.oil:
-          case PRIVARA.Common.Product_TypesEnum.gas:
+          case PRIVARA.Common.Product_TypesEnum.Non_Gas:
+          case PRIVARA.Common.Product_TypesEnum.Gas:
             break;
-          case PRIVARA.Common.Product_TypesEnum.ngl:
+          case PRIVARA.Common.Product_TypesEnum.Non_Gas:
             continue;
-          case PRIVARA.Common.Product_TypesEnum.sulfur:
+          case PRIVARA.Common.Product_TypesEnum.Cumable_Scalar:
             break;
-          case PRIVARA.Common.Product_TypesEnum.other:
-          case PRIVARA.Common.Product_TypesEnum.drip:
-          case PRIVARA.Common.Product_TypesEnum.gasEquivalent:
+          case PRIVARA.Common.Product_TypesEnum.Scalar:
             continue;
         }
         // Products that passed the type filter are still skipped when their id is 0 or 10004.
@@ -88,18 +86,16 @@ private static PRIVARA.PhdSql.Framework.Dal.IPhdAdo ado = PRIVARA.PhdSql.CreateD
       pc.getAll();
       for (int i = 0; i < pc.WorkList.Count; i++) {
         switch (pc.WorkList[i].TypeOf) {
-          case PRIVARA.Common.Product_TypesEnum.none:
+          case PRIVARA.Common.Product_TypesEnum.None:
             continue;
-          case PRIVARA.Common.Product_TypesEnum.oil:
-          case PRIVARA.Common.Product_TypesEnum.gas:
+          case PRIVARA.Common.Product_TypesEnum.Non_Gas:
+          case PRIVARA.Common.Product_TypesEnum.Gas:
             break;
-          case PRIVARA.Common.Product_TypesEnum.ngl:
+          case PRIVARA.Common.Product_TypesEnum.Non_Gas:
             continue;
-          case PRIVARA.Common.Product_TypesEnum.sulfur:
+          case PRIVARA.Common.Product_TypesEnum.Cumable_Scalar:
             break;
-          case PRIVARA.Common.Product_TypesEnum.other:
-          case PRIVARA.Common.Product_TypesEnum.drip:
-          case PRIVARA.Common.Product_TypesEnum.gasEquivalent:
+          case PRIVARA.Common.Product_TypesEnum.Scalar:
             continue;
         }
         switch (pc.WorkList[i].CorpProductId) {

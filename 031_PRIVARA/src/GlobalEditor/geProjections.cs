@@ -408,7 +408,7 @@ namespace PRIVARA.GlobalEditor
                 clDate = new CorpLinkDateStruc();
                 clDate.Clear();
                 clDate.LinkDate = new DateTime(1799,12,31);
-                clDate.LinkType = Link_DatesEnum.ConstantDate;
+                clDate.LinkType = Link_DatesEnum.Link_Hard;
                 return clDate;
             }
             else

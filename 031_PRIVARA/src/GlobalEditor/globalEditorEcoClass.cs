@@ -91,7 +91,7 @@ namespace PRIVARA.GlobalEditor {
 	            ld = new CorpLinkDateStruc();
 	            ld.Clear();
 	            ld.LinkDate = new DateTime(1799, 12, 31);
-	            ld.LinkType = Link_DatesEnum.Relative;
+	            ld.LinkType = Link_DatesEnum.Link_Seg;
             }
             else {
                 // A non-null step result must carry a CorpLinkDateStruc in ItemValue, or the cast

@@ -341,7 +341,7 @@ namespace PRIVARA.GridEditor
           case GridOptions.MonthlyHist:
             break;
 
-          case GridOptions.CFCaseList:
+          case GridOptions.EcoOptions:
             break;
 
           case GridOptions.TestData:
@@ -618,13 +618,13 @@ namespace PRIVARA.GridEditor
           switch (ld.LinkType)
           {
             // We cannot at this point lend to ld_StartDate bit we can at least get the sd_<items> in there.
-            case Link_DatesEnum.ld_StartDate:
-            case Link_DatesEnum.ld_WellIntroDate:
-            case Link_DatesEnum.beforePpSales:
+            case Link_DatesEnum.Link_Start:
+            case Link_DatesEnum.Link_FProd:
+            case Link_DatesEnum.Link_Sop:
             // Ownership accepts the same types as Investments except ld_DayOne.
-            case Link_DatesEnum.ld_PlanEnd:
-            case Link_DatesEnum.ld_EconLimit:
-            case Link_DatesEnum.ld_NonProdLimit:
+            case Link_DatesEnum.Link_EndProj:
+            case Link_DatesEnum.Link_Ecl:
+            case Link_DatesEnum.Link_Eop:
               valid = true;
               break;
           }
@@ -633,13 +633,13 @@ namespace PRIVARA.GridEditor
         case GridOptions.Investments:
           switch (ld.LinkType)
           {
-            case Link_DatesEnum.ld_StartDate:
-            case Link_DatesEnum.ld_WellIntroDate:
-            case Link_DatesEnum.ld_DayOne:
-            case Link_DatesEnum.beforePpSales:
-            case Link_DatesEnum.ld_PlanEnd:
-            case Link_DatesEnum.ld_EconLimit:
-            case Link_DatesEnum.ld_NonProdLimit:
+            case Link_DatesEnum.Link_Start:
+            case Link_DatesEnum.Link_FProd:
+            case Link_DatesEnum.Link_Hard:
+            case Link_DatesEnum.Link_Sop:
+            case Link_DatesEnum.Link_EndProj:
+            case Link_DatesEnum.Link_Ecl:
+            case Link_DatesEnum.Link_Eop:
               valid = true;
               break;
           }
@@ -653,12 +653,12 @@ namespace PRIVARA.GridEditor
         case GridOptions.StaticVariables:
           switch (ld.LinkType)
           {
-            case Link_DatesEnum.ld_StartDate:
-            case Link_DatesEnum.ld_WellIntroDate:
-            case Link_DatesEnum.beforePpSales:
-            case Link_DatesEnum.ld_PlanEnd:
+            case Link_DatesEnum.Link_Start:
+            case Link_DatesEnum.Link_FProd:
+            case Link_DatesEnum.Link_Sop:
+            case Link_DatesEnum.Link_EndProj:
             // These sections also exclude ld_EconLimit, which Investments and Ownership allow.
-            case Link_DatesEnum.ld_NonProdLimit:
+            case Link_DatesEnum.Link_Eop:
               valid = true;
               break;
           }
@@ -673,7 +673,7 @@ namespace PRIVARA.GridEditor
         case GridOptions.MonthlyHist:
           break;
 
-        case GridOptions.CFCaseList:
+        case GridOptions.EcoOptions:
           break;
 
         case GridOptions.TestData:
@@ -700,7 +700,7 @@ namespace PRIVARA.GridEditor
         {
           switch (ld.LinkType)
           {
-            case Link_DatesEnum.ld_DayOne:
+            case Link_DatesEnum.Link_Hard:
               valid = true;
               break;
           }
@@ -709,7 +709,7 @@ namespace PRIVARA.GridEditor
         {
           switch (ld.LinkType)
           {
-            case Link_DatesEnum.ld_StartDate:
+            case Link_DatesEnum.Link_Start:
               valid = true;
               break;
           }
@@ -721,14 +721,14 @@ namespace PRIVARA.GridEditor
         {
           switch (ld.LinkType)
           {
-            case Link_DatesEnum.ld_None:
-            case Link_DatesEnum.ld_StartDate:
-            case Link_DatesEnum.ld_WellIntroDate:
-            case Link_DatesEnum.ld_DayOne:
-            case Link_DatesEnum.beforePpSales:
-            case Link_DatesEnum.ld_PlanEnd:
-            case Link_DatesEnum.ld_EconLimit:
-            case Link_DatesEnum.ld_NonProdLimit:
+            case Link_DatesEnum.None:
+            case Link_DatesEnum.Link_Start:
+            case Link_DatesEnum.Link_FProd:
+            case Link_DatesEnum.Link_Hard:
+            case Link_DatesEnum.Link_Sop:
+            case Link_DatesEnum.Link_EndProj:
+            case Link_DatesEnum.Link_Ecl:
+            case Link_DatesEnum.Link_Eop:
               valid = true;
               break;
           }
@@ -737,11 +737,11 @@ namespace PRIVARA.GridEditor
         {
           switch (ld.LinkType)
           {
-            case Link_DatesEnum.ld_None:
-            case Link_DatesEnum.ld_StartDate:
-            case Link_DatesEnum.ld_WellIntroDate:
-            case Link_DatesEnum.ld_DayOne:
-            case Link_DatesEnum.ld_EconLimit:
+            case Link_DatesEnum.None:
+            case Link_DatesEnum.Link_Start:
+            case Link_DatesEnum.Link_FProd:
+            case Link_DatesEnum.Link_Hard:
+            case Link_DatesEnum.Link_Ecl:
               valid = true;
               break;
           }

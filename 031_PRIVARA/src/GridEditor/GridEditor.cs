@@ -460,10 +460,10 @@ namespace PRIVARA.GridEditor
             int nameIndex = dataForEdit.DataForEdit.Columns.IndexOf("Case Id");
 
             dataForEdit.DataForEdit.Columns[nameIndex].ReadOnly = false;
-            userDisplayList.gridDisplayList[0].gridDisplayElement[nameIndex].EditStatus = GridEditStatusEnum.Required;
+            userDisplayList.gridDisplayList[0].gridDisplayElement[nameIndex].EditStatus = GridEditStatusEnum.Key;
             nameIndex = dataForEdit.DataForEdit.Columns.IndexOf("Case Name");
             dataForEdit.DataForEdit.Columns[nameIndex].ReadOnly = false;
-            userDisplayList.gridDisplayList[0].gridDisplayElement[nameIndex].EditStatus = GridEditStatusEnum.Required;
+            userDisplayList.gridDisplayList[0].gridDisplayElement[nameIndex].EditStatus = GridEditStatusEnum.Key;
 
             return dr;
         }

@@ -175,17 +175,17 @@ namespace PRIVARA.GridEditor
                         {
                             switch (dRows[i].Field<int>(recStatus))
                             {
-                                case (int)GridEditStatusEnum.Detect:
+                                case (int)RecordStatus.Clean:
                                     continue;
-                                case (int)GridEditStatusEnum.Set:
-                                    if (dRows[i].Field<int>(recStatus) == (int)GridEditStatusEnum.Set)
+                                case (int)RecordStatus.Change:
+                                    if (dRows[i].Field<int>(recStatus) == (int)RecordStatus.Change)
                                     {
                                         editOverride = true;
                                         dRows[i].SetField<int>(isOverr, 1);
                                         break;
                                     }
                                     else continue;
-                                case (int)GridEditStatusEnum.NA:
+                                case (int)RecordStatus.Reset:
                                     if (dRows[i].Field<int>(isOverr) == 0) // don't override set attributes
                                     {
                                         dRows[i].SetField<int>(recStatus, 1);

@@ -156,7 +156,7 @@ namespace BralaNor
                 return null;
 
             DateTime? myDate = null;
-            if (graph.GraphStyle == GraphStyleEnum.ForecastRate || graph.GraphStyle == GraphStyleEnum.ForecastRateRemain)
+            if (graph.GraphStyle == GraphStyleEnum.rateTime || graph.GraphStyle == GraphStyleEnum.rateTime)
             {
                 if (!graph.GraphData.GetGraphStartDate(out DateTime startDate))
                     return null;
@@ -169,9 +169,9 @@ namespace BralaNor
                 double accumTime;
                 switch (graph.GraphData.RtAxisStyle)
                 {
-                    case RTXAxisStyleEnum.Year:
+                    case RTXAxisStyleEnum.MatBalTime:
                         break;
-                    case RTXAxisStyleEnum.Months:
+                    case RTXAxisStyleEnum.MonthsOfs:
                         // Whole months are added first, then the fraction as days. For example, x
                         // = 2.5 adds 2 months and then 0.5 * DAYS_PER_MONTH - 1 days. The result
                         // is never earlier than the start date.
@@ -186,17 +186,17 @@ namespace BralaNor
                         if (myDate < startDate)
                             myDate = startDate;
                         break;
-                    case RTXAxisStyleEnum.Days:
+                    case RTXAxisStyleEnum.DaysOfs:
                         myDate = startDate.AddDays(x);
                         break;
-                    case RTXAxisStyleEnum.SqrtDays:
+                    case RTXAxisStyleEnum.SQRTDays:
                         // The axis holds the square root of days, so squaring would recover them.
                         // This line takes the square root instead, and the SquareDays case
                         // squares. Keep the pair consistent with the axis definitions.
                         accumTime = Math.Sqrt(x);
                         myDate = startDate.AddDays(accumTime);
                         break;
-                    case RTXAxisStyleEnum.SquareDays:
+                    case RTXAxisStyleEnum.DaysSquared:
                         accumTime = Math.Pow(x, 2);
                         myDate = startDate.AddDays(accumTime);
                         break;
@@ -204,7 +204,7 @@ namespace BralaNor
                         break;
                 }
             }
-            else if (graph.GraphStyle == GraphStyleEnum.Cumulative)
+            else if (graph.GraphStyle == GraphStyleEnum.rateCum)
             {
                 // For example, with GraphXUnits = 1 and x = 2.5, the lookup uses a cumulative of
                 // 2500.
@@ -229,7 +229,7 @@ namespace BralaNor
             if (graph == null || product == null || xAxisDate == null || xAxisDate <= CurrentUser.DefaultDate)
                 return null;
 
-            if (graph.GraphStyle == GraphStyleEnum.ForecastRate || graph.GraphStyle == GraphStyleEnum.ForecastRateRemain)
+            if (graph.GraphStyle == GraphStyleEnum.rateTime || graph.GraphStyle == GraphStyleEnum.rateTime)
             {
                 if (!graph.GraphData.GetGraphStartDate(out DateTime startDate))
                     return null;
@@ -538,7 +538,7 @@ namespace BralaNor
             if (graph == null || product == null || XAxisDate == null)
                 return false;
 
-            if (graph.GraphStyle == GraphStyleEnum.Cumulative)
+            if (graph.GraphStyle == GraphStyleEnum.rateCum)
             {
                 if (graph.IsXAxisLinear())
                 {
@@ -695,7 +695,7 @@ namespace BralaNor
                 if (graph == null)
                     return productDate;
 
-                if (graph.GraphStyle == GraphStyleEnum.ForecastRate || graph.GraphStyle == GraphStyleEnum.ForecastRateRemain)
+                if (graph.GraphStyle == GraphStyleEnum.rateTime || graph.GraphStyle == GraphStyleEnum.rateTime)
                 {
                     if (!graph.GraphData.GetGraphStartDate(out DateTime gstartDate))
                         return productDate;
@@ -1099,12 +1099,6 @@ namespace BralaNor
                         break;
                     case CommentAlignCodeEnum.HorizontalLeftJustified:
                         Pointer = AnnotationDataPointer.BottomRight;
-                        break;
-                    case CommentAlignCodeEnum.BottomLeftCornerAtPt:
-                        Pointer = AnnotationDataPointer.TopRight;
-                        break;
-                    case CommentAlignCodeEnum.TopRightCornerAtPt:
-                        Pointer = AnnotationDataPointer.BottomLeft;
                         break;
                     case CommentAlignCodeEnum.HorizontalRightJustified:
                         Pointer = AnnotationDataPointer.BottomLeft;

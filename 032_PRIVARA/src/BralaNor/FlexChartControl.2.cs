@@ -805,7 +805,7 @@ namespace BralaNor
                 return;
             }
 
-            var positionType = select ? SegmentDataType.SelectedProjection : SegmentDataType.Projection;
+            var positionType = select ? SegmentDataType.SelectedProjection : SegmentDataType.Projections;
             // Nothing to do when every series already has the requested type. Otherwise each
             // series is taken out and inserted again with the new type so its style changes.
             if (seriesList.All(s => _seriesMap.GetDataType(s) == positionType))
@@ -910,7 +910,7 @@ namespace BralaNor
         /// <returns><c>true</c> if a deck index is set and the selected segment type is ProspectiveDecline_Mcf.</returns>
         private bool DeckIsSelected(int dataPointCount)
         {
-            return SelectedDeckIndex != null && SelectedSegment.SegmentType == Projection_TypesEnum.ProspectiveDecline_Mcf;
+            return SelectedDeckIndex != null && SelectedSegment.SegmentType == Projection_TypesEnum.Proj_DeckProjection;
         }
 
         #region Product and axis methods

@@ -379,7 +379,7 @@ namespace BralaNor
             series.SymbolRendered += OnSeriesSymbolRendered;
 
             //this keeps the productlabels from drawing too high
-            if (OutputMode != GraphOutputMode.Normal)
+            if (OutputMode != GraphOutputMode.Default)
                 series.ItemsSource = new SeriesData() { new SegmentDataPoint(0, 0) };
 
             // InsertChartSeries places the series by its position type, so history keeps a stable
@@ -576,14 +576,14 @@ namespace BralaNor
             var PlotMethod = ChartType.Scatter;
             switch (productViewModel.PlotMethod)
             {
-                case PlotMethodEnum.SymbolLine:
+                case PlotMethodEnum.Line:
                     PlotMethod = ChartType.Line;
                     break;
-                case PlotMethodEnum.Bar:
+                case PlotMethodEnum.Points_plus_BFL:
                     PlotMethod = ChartType.Area;
                     break;
                 case PlotMethodEnum.Area:
-                case PlotMethodEnum.StackedArea:
+                case PlotMethodEnum.Points_plus_Line:
                     PlotMethod = ChartType.LineSymbols;
                     break;
             }
@@ -801,7 +801,7 @@ namespace BralaNor
                     seriesListIndex++;
                     continue;
                 }
-                if (segmentData.SegmentType == Projection_TypesEnum.FirmCompound && segmentData.Children != null)
+                if (segmentData.SegmentType == Projection_TypesEnum.Proj_DeckProjection && segmentData.Children != null)
                 {
                     foreach (var subSegmentData in segmentData.Children)
                     {

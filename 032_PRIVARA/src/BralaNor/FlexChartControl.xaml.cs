@@ -42,7 +42,7 @@ namespace BralaNor
             // This is the semi-series heading case. Without a selected deck, the product's own
             // copy of the segment is used. With a deck selected, two points or fewer is too few to
             // give three distinct handles.
-            if (segmentData.SegmentType == Projection_TypesEnum.SemiSeriesHeading)
+            if (segmentData.SegmentType == Projection_TypesEnum.Proj_DeckProjection)
             {
                 if (!SelectedDeckIndex.HasValue)
                 {
@@ -87,8 +87,8 @@ namespace BralaNor
                 // Remaining-reserve segments are clipped to the axis range even when not zoomed.
                 // Other segments are clipped from 0 up to PlotRight, with X converted through
                 // XAxisDataToDouble.
-                if (segmentData.SegmentType == Projection_TypesEnum.RemainingReserve ||
-                    segmentData.SegmentType == Projection_TypesEnum.RemainingReserveFixed)
+                if (segmentData.SegmentType == Projection_TypesEnum.Proj_Formula ||
+                    segmentData.SegmentType == Projection_TypesEnum.Proj_MatBal)
                 {
                     xMin = Chart.AxisX.Min;
                     xMax = Chart.AxisX.Max;
@@ -288,7 +288,7 @@ namespace BralaNor
             if (InBendMode)
             {
                 // In bend mode, draw a bend symbol instead of the hot point
-                if (SelectedSegment.SegmentType == Projection_TypesEnum.ExponentialBend)
+                if (SelectedSegment.SegmentType == Projection_TypesEnum.Proj_SEDM)
                     DrawStyledText(e, "n", midPoint.Value.X - 8, midPoint.Value.Y - 16, fontStyle: FontStyles.Italic, fontSize: BetaBendHotPointFontSize,
                         fontFamily: HotPointBetaSymbolFont, textColor: first.Style.Stroke);
                 else

@@ -782,7 +782,7 @@ namespace BralaNor
                     }
                 }
 
-                MouseActionPosition mousePosition = isDoubleClick ? MouseActionPosition.AdvMouseDoubleClick : MouseActionPosition.SegmentMouseDown;
+                MouseActionPosition mousePosition = isDoubleClick ? MouseActionPosition.SegmentDoubleClick : MouseActionPosition.SegmentMouseDown;
 
                 if (IsSegmentEditAction)
                 {

@@ -497,7 +497,7 @@ namespace BralaNor
                     double productDataY = Data.Y;
 
                     if (PRIVARA.Graphics.GraphManager.ActiveGraph != null &&
-                        PRIVARA.Graphics.GraphManager.ActiveGraph.GraphStyle != GraphStyleEnum.Combinations &&
+                        PRIVARA.Graphics.GraphManager.ActiveGraph.GraphStyle != GraphStyleEnum.spaghettiPlot &&
                         PRIVARA.Graphics.GraphManager.ActiveGraph is GraphSegmentViewModel)
                     {
                         // A stored XAxisDate replaces Data.X only when it is later than

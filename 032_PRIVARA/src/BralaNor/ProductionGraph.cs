@@ -107,7 +107,7 @@ namespace BralaNor
             SegmentIndex = segmentIndex;
             SegmentId = segmentId;
             IsZeroSegment = isZeroSegment;
-            if (SegmentType == Projection_TypesEnum.Remainder)      // A RemReserve segment,
+            if (SegmentType == Projection_TypesEnum.Proj_DeckProjection)      // A RemReserve segment,
             {
                 Children = new List<GraphSegmentData>();
             }
@@ -127,7 +127,7 @@ namespace BralaNor
         public Projection_TypesEnum SegmentType { get; }
         public int SegmentIndex { get; set; }
         public int SegmentId { get; }
-        public bool IsReadOnly => (SegmentType == Projection_TypesEnum.Miscellaneous) || !Product.SupportsSegmentEditing;
+        public bool IsReadOnly => (SegmentType == Projection_TypesEnum.Proj_Formula) || !Product.SupportsSegmentEditing;
 
         public GraphSegmentData ParentSegment { get; }
         public List<GraphSegmentData> Children { get; }

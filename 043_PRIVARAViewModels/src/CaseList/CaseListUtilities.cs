@@ -30,9 +30,9 @@ namespace PRIVARA.ViewModels.CaseList
         {
             switch (sortDirection)
             {
-                case PhdSortDirEnum.Ascending:
+                case PhdSortDirEnum.Asc:
                     return CaseListSortDirection.Ascending;
-                case PhdSortDirEnum.Descending:
+                case PhdSortDirEnum.Desc:
                     return CaseListSortDirection.Descending;
                 // Any value other than Ascending or Descending maps to None, leaving the grid
                 // unsorted.

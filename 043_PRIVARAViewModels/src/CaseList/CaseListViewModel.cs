@@ -24,7 +24,6 @@ using PRIVARA.Constants;
 using PRIVARA.Core;
 using PRIVARA.EventManager;
 using PRIVARA.GlobalEditor;
-using PRIVARA.Import;
 using PRIVARA.PhdSql.CaseList;
 using PRIVARA.PhdSql.Tables;
 using PRIVARA.PhdSql.Tables.IRR;

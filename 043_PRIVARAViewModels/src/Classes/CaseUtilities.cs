@@ -1,6 +1,5 @@
 using System;
 using PRIVARA.EventManager;
-using PRIVARA.PhdSql.Framework.Interface;
 using PRIVARA.Common;
 using PRIVARA.Core;
 using PRIVARA.ViewModels.Classes;

@@ -30,7 +30,7 @@ namespace PRIVARA.ViewModels.Classes {
 
         #region Constructor Methods
         public DataGridClipboardData() {
-            this.EditorType = GridOptions.NoEditor;
+            this.EditorType = GridOptions.None;
             this.RowData = new List<DataGridClipboardRowData>();
         }
 
@@ -40,7 +40,7 @@ namespace PRIVARA.ViewModels.Classes {
         /// <param name="cellDataList">Each item in the list represents a row, with the string value in the list being the data in the row broken out into individual columns
         /// NOTE:: Cell Indexes are not copied to the DataGridClipboardData objects</param>
         public DataGridClipboardData(List<string[]> cellDataList, int maxColumnCount) {
-            this.EditorType = GridOptions.NoEditor;
+            this.EditorType = GridOptions.None;
             this.RowData = new List<DataGridClipboardRowData>();
             if(cellDataList == null) {
                 return;

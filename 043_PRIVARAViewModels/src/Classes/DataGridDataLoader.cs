@@ -67,7 +67,7 @@ namespace PRIVARA.ViewModels.Classes
         {
             // Only the monthly editor keeps cached statuses; other editor types leave the cache
             // unused.
-            if (EditorType != GlobalEditor.GridOptions.InputByMonth || !CachedRowStatusItems.Any() || ModelData == null) return;
+            if (EditorType != GlobalEditor.GridOptions.MonthlyHist || !CachedRowStatusItems.Any() || ModelData == null) return;
 
             var statusColumns = GetStatusRows();
             if (statusColumns == null || !statusColumns.Any()) return;
@@ -739,7 +739,7 @@ namespace PRIVARA.ViewModels.Classes
             // In the monthly editor, status changes are not copied to the grid; any positive
             // status is stored under the row's date, replacing an earlier entry, and reapplied
             // later by UpdateCachedRowStatusItems.
-            if (EditorType == GlobalEditor.GridOptions.InputByMonth && e.Column.ColumnName.Contains("Status") && e.ProposedValue is int && e.Row != null)
+            if (EditorType == GlobalEditor.GridOptions.MonthlyHist && e.Column.ColumnName.Contains("Status") && e.ProposedValue is int && e.Row != null)
             {
                 if ((int)e.ProposedValue > 0)   // update changes on throttled loading
                 {

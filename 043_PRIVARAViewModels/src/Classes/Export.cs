@@ -1,6 +1,5 @@
 using Caliburn.Micro;
 using PRIVARA.EventManager;
-using PRIVARA.PhaseConfig.Matching.Scenarios;
 using PRIVARA.PHD.EcoEngine;
 using PRIVARA.PhdSql.Framework.Dal;
 using PRIVARA.PhdSql.ManageDatabase;
@@ -10,11 +9,8 @@ using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.PhdSql.Tables.Projects;
 using PRIVARA.PhdSql.Tables.Tbm;
 using PRIVARA.PhdSql.Tables.Users;
-using PRIVARA.Resources.Languages;
 using PRIVARA.Utilities;
 using PRIVARA.Constants;
-using PRIVARA.ViewModels.CashflowOutputs;
-using PRIVARA.ViewModels.Scenarios;
 using Console = System.Console;
 using Events = PRIVARA.Common.Events;
 using System;

@@ -236,7 +236,7 @@ namespace PRIVARA.ViewModels.Classes
 
             // Forecast dates are moved to the first of the month. For example, 17 March becomes 1
             // March.
-            if (EditorType == GridOptions.Forecast)
+            if (EditorType == GridOptions.MonthlyHist)
             {
                 if (Date.HasValue)
                 {
@@ -247,7 +247,7 @@ namespace PRIVARA.ViewModels.Classes
                     }
                 }
             }
-            else if (EditorType == GridOptions.Regular)
+            else if (EditorType == GridOptions.DailyData)
             {
                 // Daily Tables: extract and remove any production time value
                 foundIndex = -1;

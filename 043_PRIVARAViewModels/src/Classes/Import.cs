@@ -10,7 +10,6 @@ namespace PRIVARA.ViewModels.Classes
     using System.Xml;
     using System.Globalization;
     using System.IO;
-    using PRIVARA.Common.Link_Dates;
     using PRIVARA.Constants;
     using PRIVARA.Common;
     using PRIVARA.Common.Interfaces;
@@ -411,7 +410,7 @@ namespace PRIVARA.ViewModels.Classes
                     mcts.ModelCashTemplate = ModelCashTemplateClass.ModelCashTemplateClassInstance.setById(template);
                     mcts.ModelCashTemplate.FormulaList = template.FormulaList;
                     _models.Add(mcts.ModelCashTemplate);
-                    CaseEco.Instance.UpdateCashTemplate(template, ActionType.NewEntry);
+                    CaseEco.Instance.UpdateCashTemplate(template, ActionType.Add);
                 }
                 // Formulas are validated only after all templates exist, so formulas referring to
                 // other imported templates can resolve.
@@ -477,7 +476,7 @@ namespace PRIVARA.ViewModels.Classes
                 if (tr.ModelCashTemplateId != oldId) continue;
                 tr.ModelCashTemplateId = newId;
                 ModelTrancheClass.ModelTrancheClassInstance.WorkList.Add(tr);
-                CaseEco.Instance.UpdateTemplateTranches(tr, ActionType.NewEntry);
+                CaseEco.Instance.UpdateTemplateTranches(tr, ActionType.Add);
             }
 
             // The tranche list is saved once per staged table, not once per row.
@@ -611,7 +610,7 @@ namespace PRIVARA.ViewModels.Classes
                 if (bp.ModelCashTemplateId != oldId) continue;
                 bp.ModelCashTemplateId = newId;
                 ModelBalancePoolClass.ModelBalancePoolClassInstance.WorkList.Add(bp);
-                CaseEco.Instance.UpdateTemplatePools(bp, ActionType.NewEntry);
+                CaseEco.Instance.UpdateTemplatePools(bp, ActionType.Add);
             }
 
             ModelBalancePoolClass.ModelBalancePoolClassInstance.setAll();
@@ -795,7 +794,7 @@ namespace PRIVARA.ViewModels.Classes
             }
             // A deck whose link date is not among the staged rows gets a NotDefined date instead
             // of null.
-            return new CorpLinkDateStruc(){LinkType = Link_DatesEnum.NotDefined};
+            return new CorpLinkDateStruc(){LinkType = Link_DatesEnum.None};
         }
 
         private static CorpLinkDateCl LinkDatefromRow(DataRow x)
@@ -861,7 +860,7 @@ namespace PRIVARA.ViewModels.Classes
                             CorpProductId = -1,
                             Note = Empty,
                             Label = retVal.ProdcutLabel,
-                            TypeOf = Product_TypesEnum.General,
+                            TypeOf = Product_TypesEnum.Non_Gas,
                             Status = RecordStatus.Clean,
                             TypeOfLabel = Empty
                         };
@@ -916,7 +915,7 @@ namespace PRIVARA.ViewModels.Classes
                                 CorpProductId = -1,
                                 Note = Empty,
                                 Label = retVal.ProdcutLabel,
-                                TypeOf = Product_TypesEnum.General,
+                                TypeOf = Product_TypesEnum.Non_Gas,
                                 Status = RecordStatus.Clean,
                                 TypeOfLabel = Empty
                             };
@@ -992,7 +991,7 @@ namespace PRIVARA.ViewModels.Classes
                 ProductLabel = Empty,
                 DeckTypeLabel = Empty,
                 QualifierTypeLabel = Empty,
-                StartDate = new CorpLinkDateStruc(){LinkType = Link_DatesEnum.NotDefined}
+                StartDate = new CorpLinkDateStruc(){LinkType = Link_DatesEnum.None}
             };
             for (var i = 0; i < x.Table.Columns.Count; i++)
             {

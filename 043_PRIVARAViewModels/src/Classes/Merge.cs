@@ -1,11 +1,7 @@
 using System.Collections.Generic;
 using System.Windows;
-using Microsoft.WindowsAPICodePack.Dialogs;
-using PRIVARA.Collections;
 using PRIVARA.Constants;
-using PRIVARA.ExportImport;
 using PRIVARA.PHD.EcoEngine;
-using PRIVARA.PhdGlobal;
 using PRIVARA.PhdSql.Framework.Dal;
 using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.Utilities.Extensions;

@@ -8,20 +8,17 @@ using System.Windows;
 
 using PRIVARA.Common;
 using PRIVARA.Constants;
-using PRIVARA.DataLayer.DataDef;
 using PRIVARA.GlobalEditor;
-using PRIVARA.GlobalEditor.ViewModels;
 using PRIVARA.Resources;
-using PRIVARA.ViewModels.Base;
 
 namespace PRIVARA.ViewModels.Classes {
     /* ---------------------------------------------------------------------------------------------------
-    The full date/time must be unique for Header15Day's Production Data (GlobalEditor: GridOptions.Daily)
+    The full date/time must be unique for Header15Day's Production Data (GlobalEditor: GridOptions.DailyData)
     Use-Case: From the cell containing the date (either a part of the paste data or entered by the user in the grid),
               validate whether the full date/time is unique.
               If 1/1/24 12:00 AM is taken but not 1/1/24 01:00 AM, then put 1/1/24 01:00 AM value in the cell.
-    The date part of the date/time must be unique for Header1Day's Production Data (GlobalEditor: GridOptions.DailyNGI)
-    The date part of the date/time must be unique for Header1Month's Production Data (GlobalEditor: GridOptions.MonthlyNGI)
+    The date part of the date/time must be unique for Header1Day's Production Data (GlobalEditor: GridOptions.DailyData)
+    The date part of the date/time must be unique for Header1Month's Production Data (GlobalEditor: GridOptions.MonthlyHist)
     Use-Case: From the cell containing the date (either a part of the paste data or entered by the user in the grid),
               validate whether the date part of the date/time is unique.
               If jan 24, 2024 is taken but not jan 25, 2024, then put jan 25, 2024 value in the cell.
@@ -58,7 +55,7 @@ namespace PRIVARA.ViewModels.Classes {
             }
 
             // Time can't be null
-            if (EditorType == GridOptions.Daily) {
+            if (EditorType == GridOptions.DailyData) {
                 if (!Time.HasValue) {
                     Time = TimeSpan.Zero;
                 }
@@ -108,7 +105,7 @@ namespace PRIVARA.ViewModels.Classes {
             }
             // Daily with AlsoIncrementDecrementTime steps by one hour. Every other Daily case
             // steps by a whole day and leaves Time unchanged.
-            if (AlsoIncrementDecrementTime && EditorType == GridOptions.Daily) {
+            if (AlsoIncrementDecrementTime && EditorType == GridOptions.DailyData) {
                 TimeSpan timeSpan = Time ?? TimeSpan.Zero;
                 // The day rolls over through the TimeSpan's Days part. For example, 23:00 plus one
                 // hour is 1.00:00:00, Days goes from 0 to 1, and Date moves forward one day.
@@ -117,7 +114,7 @@ namespace PRIVARA.ViewModels.Classes {
                 if (Time.Value.Days > oldDateDays) {
                     Date = Date.Value.AddDays(1);
                 }
-            } else if (EditorType == GridOptions.Forecast) {
+            } else if (EditorType == GridOptions.MonthlyHist) {
                 // AddMonths clamps to the last day of the target month, so the result is snapped
                 // to the 1st. For example, 31 Jan 2024 gives 29 Feb 2024 and then 1 Feb 2024.
                 Date = Date.Value.AddMonths(1);
@@ -133,7 +130,7 @@ namespace PRIVARA.ViewModels.Classes {
             if (!Date.HasValue) {
                 return;
             }
-            if (AlsoIncrementDecrementTime && EditorType == GridOptions.Daily) {
+            if (AlsoIncrementDecrementTime && EditorType == GridOptions.DailyData) {
                 TimeSpan timeSpan = Time ?? TimeSpan.Zero;
                 // Only Hours is tested, not Days. Midnight wraps to 23:00 on the previous day, and
                 // any other hour drops by one.
@@ -143,7 +140,7 @@ namespace PRIVARA.ViewModels.Classes {
                 } else {
                     Time = timeSpan.Subtract(TimeSpan.FromHours(1));
                 }
-            } else if (EditorType == GridOptions.Forecast) {
+            } else if (EditorType == GridOptions.MonthlyHist) {
                 // Same clamp-then-snap as the increment. For example, 31 Mar 2024 gives 29 Feb
                 // 2024 and then 1 Feb 2024.
                 Date = Date.Value.AddMonths(-1);
@@ -175,7 +172,7 @@ namespace PRIVARA.ViewModels.Classes {
             if (!Date.HasValue || t == null || !t.Date.HasValue) {
                 return false;
             }
-            if (EditorType == GridOptions.Daily) {
+            if (EditorType == GridOptions.DailyData) {
                 if (!Time.HasValue || !t.Time.HasValue) {
                     return false;
                 }
@@ -243,7 +240,7 @@ namespace PRIVARA.ViewModels.Classes {
                             if (Date.Value.Day < d.Date.Value.Day) {
                                 return i;
                             }
-                            if (Date.Value.Day == d.Date.Value.Day && EditorType == GridOptions.Daily) {
+                            if (Date.Value.Day == d.Date.Value.Day && EditorType == GridOptions.DailyData) {
                                 TimeSpan tsCaller = Time ?? TimeSpan.Zero;
                                 TimeSpan tsPasteData = d.Time ?? TimeSpan.Zero;
                                 if (tsCaller <= tsPasteData) {
@@ -505,7 +502,7 @@ namespace PRIVARA.ViewModels.Classes {
             if (targetIsString && sourceIsNumber) {
                 // In Daily, a numeric value may not fill the "Well Number" string column, although
                 // other string columns accept numbers.
-                if (editorType == GridOptions.Daily && targetColumnName == "Well Number") {
+                if (editorType == GridOptions.DailyData && targetColumnName == "Well Number") {
                     return false;
                 }
                 return true;

@@ -9,7 +9,6 @@ using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.PhdSql.Tables.Users;
 using PRIVARA.ViewModels.Classes;
 using PRIVARA.ViewModels.Dialog;
-using PRIVARA.ViewModels.ManageDatabase;
 
 namespace PRIVARA.ViewModels.DatabaseManager
 {

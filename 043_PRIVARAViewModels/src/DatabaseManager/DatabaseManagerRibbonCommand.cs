@@ -33,7 +33,7 @@ namespace PRIVARA.ViewModels.DatabaseManager
         {
             // A new view model is created on every run and is not reused.
             var vm = new DatabaseManagerViewModel();
-            DialogService.Instance.Show(vm, PRIVARA.Common.HelpId.DBM_Main);
+            DialogService.Instance.Show(vm, PRIVARA.Common.HelpId.Database_Manager);
             vm.Dispose();
         }
 

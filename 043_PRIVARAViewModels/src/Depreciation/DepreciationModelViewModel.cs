@@ -55,7 +55,7 @@ namespace PRIVARA.ViewModels.Depreciation
 				{
 					segmentList = new phdBaseListCl<ModelDepreciationSegmentStruc>(),
 					ModelsDepreciationId = -5,
-					Status = Common.RecordStatus.INSERTED
+					Status = Common.RecordStatus.Insert
 				};
 			}
 			// Set the model here, then build the recovery periods

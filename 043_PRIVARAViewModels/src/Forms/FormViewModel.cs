@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using PRIVARA.DataLayer;
 using PRIVARA.ViewModels.Flyout;
 using PRIVARA.ViewModels.Interfaces;
 

@@ -131,7 +131,7 @@ namespace PRIVARA.ViewModels.GlobalEditor
             var nextEditor = Editors[editorIndex];
             // Only one BeginTransaction step is skipped; two in a row leave the second as the next
             // editor.
-            if (nextEditor.StepType == ActionStepTypeEnum.BeginTransaction)
+            if (nextEditor.StepType == ActionStepTypeEnum.StaticText)
             {
                 // Skip the 'begintransaction' step and move to the next one
                 editorIndex = Editors.IndexOf(nextEditor) + 1;

@@ -245,7 +245,7 @@ namespace PRIVARA.ViewModels.GlobalEditor
             }
 
             // A numeric FillFunction is used as the starting value.
-            if (StepType == ActionStepTypeEnum.Numeric && !string.IsNullOrEmpty(_model.FillFunction) && double.TryParse(_model.FillFunction, out var fillSigFig))
+            if (StepType == ActionStepTypeEnum.NumericEntry && !string.IsNullOrEmpty(_model.FillFunction) && double.TryParse(_model.FillFunction, out var fillSigFig))
             {
                 Value = fillSigFig.ToString();
             }
@@ -253,7 +253,7 @@ namespace PRIVARA.ViewModels.GlobalEditor
             Text = _model.StaticText;
             GenerateMask();
             WatermarkText = _model.watermarkText;
-            Lines = StepType == ActionStepTypeEnum.Multiline ? DefaultMultlineLines : 1;
+            Lines = StepType == ActionStepTypeEnum.MultiLineEntry ? DefaultMultlineLines : 1;
             // Steps that depend on the previous step stay disabled until that step supplies
             // values.
             IsEnabled = !_model.RequiresPrevious || (_model.RequiresPrevious && _model.StepValue.Count > 0);
@@ -285,9 +285,9 @@ namespace PRIVARA.ViewModels.GlobalEditor
 
             // For these step types the selected item keeps its own value; for the others the typed
             // text is stored.
-            if (_model.ActionStepType != ActionStepTypeEnum.Combo
-                && _model.ActionStepType != ActionStepTypeEnum.Decimal
-                && _model.ActionStepType != ActionStepTypeEnum.BeginTransaction)
+            if (_model.ActionStepType != ActionStepTypeEnum.DropList
+                && _model.ActionStepType != ActionStepTypeEnum.NumericSpin
+                && _model.ActionStepType != ActionStepTypeEnum.StaticText)
             {
                 _model.StepResult.ItemValue = value;
             }
@@ -309,7 +309,7 @@ namespace PRIVARA.ViewModels.GlobalEditor
 
                 Mask = NumberMask.Replace("{0}", decimals.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
-                if (StepType == ActionStepTypeEnum.Percent)
+                if (StepType == ActionStepTypeEnum.Percentage)
                     Mask += PercentMaskSuffix;
             }
         }

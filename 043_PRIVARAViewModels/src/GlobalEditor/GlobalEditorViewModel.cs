@@ -18,8 +18,6 @@ using System.Collections.Specialized;
 using PRIVARA.Common;
 using PRIVARA.Resources.Properties;
 using System.Windows.Controls;
-using PRIVARA.GlobalEditor.TypeSpecific;
-using PRIVARA.PhdSql.Framework.DAL;
 using PRIVARA.ViewModels.GridEditor;
 using PRIVARA.Constants;
 using PRIVARA.Utilities.Extensions;

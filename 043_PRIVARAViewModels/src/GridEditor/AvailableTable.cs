@@ -1,4 +1,3 @@
-using PRIVARA.ViewModels.HierarchyTree;
 
 namespace PRIVARA.ViewModels.GridEditor
 {

@@ -256,7 +256,7 @@ namespace PRIVARA.ViewModels.GridEditor
             // Math.Max keeps maxIndex at 0 when the table has no rows, so the result is never -1.
             int maxIndex = Math.Max(0, table.Rows.Count - 1);
             if (rowIndex < 0)
-                rowIndex = addRowPosition == GridAddRowPositionEnum.First ? 0 : maxIndex;
+                rowIndex = addRowPosition == GridAddRowPositionEnum.Above ? 0 : maxIndex;
             else if (rowIndex > maxIndex)
                 rowIndex = maxIndex;
             return rowIndex;
@@ -659,9 +659,9 @@ namespace PRIVARA.ViewModels.GridEditor
             compareValue = date.CompareTo(rowDate.Value);
 
             if (compareValue < 0)
-                outPosition = GridAddRowPositionEnum.First;
+                outPosition = GridAddRowPositionEnum.Above;
             else if (compareValue > 0)
-                outPosition = GridAddRowPositionEnum.Last;
+                outPosition = GridAddRowPositionEnum.Below;
 
 
             return true;
@@ -742,7 +742,7 @@ namespace PRIVARA.ViewModels.GridEditor
             }
             catch (Exception ex)
             {
-                Constants.LogCl.Instance.LogMsg(Constants.LogSubsysEnum.Gui, Constants.LogLevelEnum.DetailHigh, 0, 0, "GridEditorDataHelper.ColumnIsTrue", new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo(true));
+                Constants.LogCl.Instance.LogMsg(Constants.LogSubsysEnum.GUI, Constants.LogLevelEnum.Debug, 0, 0, "GridEditorDataHelper.ColumnIsTrue", new StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo(true));
             }
 
             return false;

@@ -278,7 +278,7 @@ public class GridEditorDataHelper {
         _gridEditor.GetData(gridOptionToEdit);
         DataToEdit = _gridEditor.DataValues;
         GridColumnsList = _gridEditor.UserDisplayList;
-        if (EditorType == GridOptions.oeAdjGrid) {
+        if (EditorType == GridOptions.Ownership) {
             // The production class attribute columns sit between "isLinked" and RecordStatus. The
             // first index is the column after "isLinked" and the last is the column before
             // RecordStatus. For example, isLinked at 4 and RecordStatus at 10 give the range 5..9.

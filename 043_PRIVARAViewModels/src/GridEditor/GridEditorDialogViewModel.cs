@@ -74,12 +74,12 @@ namespace PRIVARA.ViewModels.GridEditor {
 
         GridEditorType = _dataHelper.EditorType;
         switch (GridEditorType) {
-          case GridOptions.Production:
+          case GridOptions.DailyData:
           case GridOptions.Ownership:
           case GridOptions.Investments:
-          case GridOptions.Well:
-          case GridOptions.Partners:
-          case GridOptions.History:
+          case GridOptions.TestData:
+          case GridOptions.GeneralInfo:
+          case GridOptions.WellboreCompletions:
             DateMask = DateMask.GetCurrentCultureFormat();
             break;
           default:
@@ -173,14 +173,14 @@ namespace PRIVARA.ViewModels.GridEditor {
     public bool InsertRowsSeparatorIsVisible => InsertRowsBelow && InsertRowsAbove;
 
     public string CopyAboveString =>
-      $"{UIResources.GridEditorInsertCopiedRows} {(_dataHelper.EditorType == GridOptions.Monthly ? UIResources.GridEditorBeginOfCase : UIResources.GridEditorAbove)}";
+      $"{UIResources.GridEditorInsertCopiedRows} {(_dataHelper.EditorType == GridOptions.MonthlyHist ? UIResources.GridEditorBeginOfCase : UIResources.GridEditorAbove)}";
 
     public string CopyBelowString =>
-      IsGeneralInfoGrid ? "Paste New Case" : $"{UIResources.GridEditorInsertCopiedRows} {(_dataHelper.EditorType == GridOptions.Monthly ? UIResources.GridEditorEndOfCase : UIResources.GridEditorBelow)}";
+      IsGeneralInfoGrid ? "Paste New Case" : $"{UIResources.GridEditorInsertCopiedRows} {(_dataHelper.EditorType == GridOptions.MonthlyHist ? UIResources.GridEditorEndOfCase : UIResources.GridEditorBelow)}";
 
-    public string AddAboveString => $"{UIResources.GridEditorInsertRow} {(_dataHelper.EditorType == GridOptions.Monthly ? UIResources.GridEditorBeginOfCase : UIResources.GridEditorAbove)}";
+    public string AddAboveString => $"{UIResources.GridEditorInsertRow} {(_dataHelper.EditorType == GridOptions.MonthlyHist ? UIResources.GridEditorBeginOfCase : UIResources.GridEditorAbove)}";
 
-    public string AddBelowString => IsGeneralInfoGrid ? "Insert New Case" : $"{UIResources.GridEditorInsertRow} {(_dataHelper.EditorType == GridOptions.Monthly ? UIResources.GridEditorEndOfCase : UIResources.GridEditorBelow)}";
+    public string AddBelowString => IsGeneralInfoGrid ? "Insert New Case" : $"{UIResources.GridEditorInsertRow} {(_dataHelper.EditorType == GridOptions.MonthlyHist ? UIResources.GridEditorEndOfCase : UIResources.GridEditorBelow)}";
 
     public string SelectionCountString {
       get => _selectionCountString;
@@ -265,9 +265,9 @@ namespace PRIVARA.ViewModels.GridEditor {
     private bool IsProductionEditorPaste {
       get {
         switch (GridEditorType) {
-          case GridOptions.Production:
-          case GridOptions.Monthly:
-          case GridOptions.Well:
+          case GridOptions.DailyData:
+          case GridOptions.MonthlyHist:
+          case GridOptions.TestData:
             return true;
         }
 
@@ -278,9 +278,9 @@ namespace PRIVARA.ViewModels.GridEditor {
     private bool IsDeckEditorGrid {
       get {
         switch (GridEditorType) {
-          case GridOptions.Deck:
-          case GridOptions.NGLDeck:
-          case GridOptions.SharedNGLDeck:
+          case GridOptions.Revenue:
+          case GridOptions.Shrinkage:
+          case GridOptions.Expenses:
             return true;
         }
 
@@ -288,7 +288,7 @@ namespace PRIVARA.ViewModels.GridEditor {
       }
     }
 
-    private bool IsStaticVariablesGrid => GridEditorType == GridOptions.Variables;
+    private bool IsStaticVariablesGrid => GridEditorType == GridOptions.StaticVariables;
 
     private bool IsOwnershipGrid => GridEditorType == GridOptions.Ownership;
 
@@ -304,9 +304,9 @@ namespace PRIVARA.ViewModels.GridEditor {
       }
     }
 
-    private bool IsGeneralInfoGrid => GridEditorType == GridOptions.General;
+    private bool IsGeneralInfoGrid => GridEditorType == GridOptions.GeneralInfo;
 
-    private bool SupportsAddingDeletingRows => GridEditorType != GridOptions.Partners;
+    private bool SupportsAddingDeletingRows => GridEditorType != GridOptions.GeneralInfo;
 
     private RecordStatus CurrentCaseIsModified { get; set; }
 
@@ -422,7 +422,7 @@ namespace PRIVARA.ViewModels.GridEditor {
         }
 
         if (IsProductionEditorPaste) {
-          item.SetPasteDate(GridStaticText.COLUMN_DATE, GridEditorType == GridOptions.Well, GridStaticText.COLUMN_TIME);
+          item.SetPasteDate(GridStaticText.COLUMN_DATE, GridEditorType == GridOptions.TestData, GridStaticText.COLUMN_TIME);
           if (item.Date.HasValue) {
             dataContainsDates = true;
           }
@@ -438,7 +438,7 @@ namespace PRIVARA.ViewModels.GridEditor {
       List<FilteredPasteDataItem> newList = new List<FilteredPasteDataItem>();
       for (var x = 0; x < pasteData.DataItems.Count; x++) {
         var newItem = new FilteredPasteDataItem(GridEditorType, pasteData.DataItems[x].ColumnData, GetDataRowIndex) { DateValidator = { AlsoIncrementDecrementTime = false }, CaseId = pasteData.DataItems[x].CaseId };
-        if (addRowPosition == GridAddRowPositionEnum.Bottom || !newList.Any()) {
+        if (addRowPosition == GridAddRowPositionEnum.Below || !newList.Any()) {
           newList.Add(newItem);
         }
         else {
@@ -517,10 +517,10 @@ namespace PRIVARA.ViewModels.GridEditor {
           if (info.Date.HasValue) {
             newItem.Date = info.Date;
             switch (addRowPosition) {
-              case GridAddRowPositionEnum.Top:
+              case GridAddRowPositionEnum.Above:
               newItem.DateValidator.DecrementDate();
               break;
-              case GridAddRowPositionEnum.Bottom:
+              case GridAddRowPositionEnum.Below:
               newItem.DateValidator.IncrementDate();
               break;
             }
@@ -567,7 +567,7 @@ namespace PRIVARA.ViewModels.GridEditor {
           }
           else if (IsProductionEditorPaste) {
             DataGridHelper.SetDate(newRow, DateTime.Today, GridStaticText.COLUMN_DATE);
-            if (GridEditorType == GridOptions.Well) {
+            if (GridEditorType == GridOptions.TestData) {
               DataGridHelper.SetTime(newRow, new TimeSpan(), GridStaticText.COLUMN_TIME);
             }
           }
@@ -813,12 +813,12 @@ namespace PRIVARA.ViewModels.GridEditor {
           }
 
           GridAddRowPositionEnum? dateMatch;
-          if (!DataGridHelper.DateMatches(row.Value.Row, itemcs.Date.Value, itemcs.Time, GridEditorType == GridOptions.Monthly, out dateMatch))
+          if (!DataGridHelper.DateMatches(row.Value.Row, itemcs.Date.Value, itemcs.Time, GridEditorType == GridOptions.MonthlyHist, out dateMatch))
             continue;
 
           // Once a match falls after one row and before the next, the best place is found, so the
           // loop stops.
-          if (bestRow != null && bestRow.Position == GridAddRowPositionEnum.Bottom && dateMatch == GridAddRowPositionEnum.Top)
+          if (bestRow != null && bestRow.Position == GridAddRowPositionEnum.Below && dateMatch == GridAddRowPositionEnum.Above)
             break;
           bestRow = row.Value;
           bestRow.Position = dateMatch;
@@ -827,7 +827,7 @@ namespace PRIVARA.ViewModels.GridEditor {
           if (!bestRow.Position.HasValue)
             break;
 
-          if (bestRow.Position.Value == GridAddRowPositionEnum.Top)
+          if (bestRow.Position.Value == GridAddRowPositionEnum.Above)
             break;
         }
 
@@ -839,7 +839,7 @@ namespace PRIVARA.ViewModels.GridEditor {
           var rowIndex = bestRow.RowIndex;
           if (rowIndex < 0)
             continue;
-          var caseName = DataGridHelper.GetCaseName(bestRow.Row, GridEditorType == GridOptions.General);
+          var caseName = DataGridHelper.GetCaseName(bestRow.Row, GridEditorType == GridOptions.GeneralInfo);
           var position = bestRow.Position.Value;
           var newRow = AddNewRow(rowIndex, position);
           if (newRow == null)
@@ -878,7 +878,7 @@ namespace PRIVARA.ViewModels.GridEditor {
       if (itemcs.Date.HasValue && (isNew || !DataGridHelper.GetDate(row, GridStaticText.COLUMN_DATE).HasValue)) {
         DataGridHelper.SetDate(row, itemcs.Date.Value, GridStaticText.COLUMN_DATE);
       }
-      if (GridEditorType == GridOptions.Well) {
+      if (GridEditorType == GridOptions.TestData) {
         // production - force to be at least a zero timespan
         if (itemcs.Time.HasValue) {
           DataGridHelper.SetTime(row, itemcs.Time.Value, GridStaticText.COLUMN_TIME);
@@ -943,7 +943,7 @@ namespace PRIVARA.ViewModels.GridEditor {
             currentRow = newRow;
           }
           else {
-            newRow = AddNewRow(DataGridHelper.GetRowIndex(currentRow), GridAddRowPositionEnum.Bottom);
+            newRow = AddNewRow(DataGridHelper.GetRowIndex(currentRow), GridAddRowPositionEnum.Below);
             if (newRow == null)
               continue;
 
@@ -956,7 +956,7 @@ namespace PRIVARA.ViewModels.GridEditor {
               if (prevCaseId == null || prevCaseId <= 0)
                 break;
 
-              caseName = DataGridHelper.GetCaseName(currentRow, GridEditorType == GridOptions.General);
+              caseName = DataGridHelper.GetCaseName(currentRow, GridEditorType == GridOptions.GeneralInfo);
             }
 
             DataGridHelper.SetCaseId(newRow, prevCaseId.Value);
@@ -1142,17 +1142,17 @@ namespace PRIVARA.ViewModels.GridEditor {
             continue;
 
           switch (validator.EditorType) {
-            case GridOptions.Monthly:
+            case GridOptions.MonthlyHist:
             if (rowDate.Value.Year == currentDate.Year && rowDate.Value.Month == currentDate.Month) {
               return item.Key;
             }
             break;
-            case GridOptions.Production:
+            case GridOptions.DailyData:
             if (rowDate.Value.Year == currentDate.Year && rowDate.Value.Month == currentDate.Month && rowDate.Value.Day == currentDate.Day) {
               return item.Key;
             }
             break;
-            case GridOptions.Well:
+            case GridOptions.TestData:
             if (rowDate.Value.Year == currentDate.Year && rowDate.Value.Month == currentDate.Month && rowDate.Value.Day == currentDate.Day) {
               if (validator.Time.HasValue) {
                 var rowTime = DataGridHelper.GetTime(item.Value.Row, GridStaticText.COLUMN_TIME);
@@ -1380,13 +1380,13 @@ namespace PRIVARA.ViewModels.GridEditor {
 
           // Fire an event so that all histories are refreshed, if they have changed.
           switch (GridEditorType) {
-            case GridOptions.Production:
+            case GridOptions.DailyData:
             EventMgr.Fire("Case_DailyHistoryChanged", this, new PhdEventArgs<string>());
             break;
-            case GridOptions.Well:
+            case GridOptions.TestData:
             EventMgr.Fire("Case_TestHistoryChanged", this, new PhdEventArgs<string>());
             break;
-            case GridOptions.Monthly:
+            case GridOptions.MonthlyHist:
             EventMgr.Fire("Case_MonthlyHistoryChanged", this, new PhdEventArgs<string>());
             break;
           }
@@ -1399,12 +1399,12 @@ namespace PRIVARA.ViewModels.GridEditor {
 #pragma warning restore U2U1012 // EventHandler wrapper methods must be named after the event.
 
     private DataRow GetSelectedInsertionRow( DataPresenterBase presenter, GridAddRowPositionEnum aboveOrBelow ) {
-      if (GridEditorType == GridOptions.Monthly) {
+      if (GridEditorType == GridOptions.MonthlyHist) {
         var dataRows = GridEditorDataHelper.GetSelectedRows(presenter);
         if (dataRows is null || !dataRows.Any())
           return null;
 
-        var firstDataRow = aboveOrBelow == GridAddRowPositionEnum.Top ? dataRows.First() : dataRows.Last();
+        var firstDataRow = aboveOrBelow == GridAddRowPositionEnum.Above ? dataRows.First() : dataRows.Last();
         var caseId = DataGridHelper.GetCaseId(firstDataRow);
         if (!caseId.HasValue)
           return null;
@@ -1413,11 +1413,11 @@ namespace PRIVARA.ViewModels.GridEditor {
         if (rows is null || rows.IsEmpty())
           return null;
 
-        var rowInfo = aboveOrBelow == GridAddRowPositionEnum.Top ? rows.DataRows.First() : rows.DataRows.Last();
+        var rowInfo = aboveOrBelow == GridAddRowPositionEnum.Above ? rows.DataRows.First() : rows.DataRows.Last();
         return rowInfo.Value.Row;
       }
 
-      var index = GridEditorDataHelper.GetActiveRecordIndexFromDataTable(presenter, aboveOrBelow == GridAddRowPositionEnum.Bottom);
+      var index = GridEditorDataHelper.GetActiveRecordIndexFromDataTable(presenter, aboveOrBelow == GridAddRowPositionEnum.Below);
       return index >= 0 && TableData != null && index < TableData.Table.Rows.Count ? TableData.Table.Rows[index] : null;
     }
 
@@ -1425,7 +1425,7 @@ namespace PRIVARA.ViewModels.GridEditor {
       if (newRow == null)
         return;
 
-      if (GridEditorType == GridOptions.General) {
+      if (GridEditorType == GridOptions.GeneralInfo) {
         // General Info can use the case name edit cell for the new row, since the case name is used as the key
         ItemToEdit = new KeyValuePair<object, string>(newRow, GridStaticText.COLUMN_CASENAME);
         return;
@@ -1468,7 +1468,7 @@ namespace PRIVARA.ViewModels.GridEditor {
 
       var selectedRowIndex = DataGridHelper.GetRowIndex(selectedRow);
       // The row is read again at its table index, so the view row maps to the model row.
-      selectedRow = GetModelRowAtIndex(selectedRowIndex, GridAddRowPositionEnum.Bottom);
+      selectedRow = GetModelRowAtIndex(selectedRowIndex, GridAddRowPositionEnum.Below);
       if (selectedRow == null) {
         return false;
       }
@@ -1478,7 +1478,7 @@ namespace PRIVARA.ViewModels.GridEditor {
         return false;
       }
 
-      var newRow = OnInsertNewRow(selectedRow, GridAddRowPositionEnum.Bottom);
+      var newRow = OnInsertNewRow(selectedRow, GridAddRowPositionEnum.Below);
       if (newRow == null) {
         return false;
       }
@@ -1491,7 +1491,7 @@ namespace PRIVARA.ViewModels.GridEditor {
     }
 
     private void OnInsertRowAbove( DataPresenterBase presenter ) {
-      var selectedRow = GetSelectedInsertionRow(presenter, GridAddRowPositionEnum.Top);
+      var selectedRow = GetSelectedInsertionRow(presenter, GridAddRowPositionEnum.Above);
 
       var selectedRowIndex = DataGridHelper.GetRowIndex(selectedRow);
       // On a deck grid, inserting above means adding a segment after the row above; when that is
@@ -1517,7 +1517,7 @@ namespace PRIVARA.ViewModels.GridEditor {
     }
 
     private void OnInsertRowBelow( DataPresenterBase presenter ) {
-      var selectedRow = GetSelectedInsertionRow(presenter, GridAddRowPositionEnum.Bottom);
+      var selectedRow = GetSelectedInsertionRow(presenter, GridAddRowPositionEnum.Below);
 
       // Insert after the current row to add after the ECL row and multi-segment row. Detects Case Specific rules.
       if (InsertDeckSegment(presenter, selectedRow)) {
@@ -1581,7 +1581,7 @@ namespace PRIVARA.ViewModels.GridEditor {
     }
 
     private void InsertCopiedCellsAbove( DataPresenterBase presenter ) {
-      InsertPaste(presenter, GridAddRowPositionEnum.Top);
+      InsertPaste(presenter, GridAddRowPositionEnum.Above);
     }
 
     private bool CanInsertCopiedCellsAbove( DataPresenterBase presenter ) {
@@ -1589,7 +1589,7 @@ namespace PRIVARA.ViewModels.GridEditor {
     }
 
     private void InsertCopiedCellsBelow( DataPresenterBase presenter ) {
-      InsertPaste(presenter, GridAddRowPositionEnum.Bottom);
+      InsertPaste(presenter, GridAddRowPositionEnum.Below);
     }
 
     private bool CanInsertCopiedCellsBelow( DataPresenterBase presenter ) {
@@ -1616,12 +1616,12 @@ namespace PRIVARA.ViewModels.GridEditor {
 
     public DataRow InsertRowAboveExecuted( DataRow row ) {
       var index = DataGridHelper.GetRowIndex(row);
-      return AddNewRow(index, GridAddRowPositionEnum.Top);
+      return AddNewRow(index, GridAddRowPositionEnum.Above);
     }
 
     public DataRow InsertRowBelowExecuted( DataRow row ) {
       var index = DataGridHelper.GetRowIndex(row);
-      return AddNewRow(index, GridAddRowPositionEnum.Bottom);
+      return AddNewRow(index, GridAddRowPositionEnum.Below);
     }
 
     public bool AddRow( int rowIndex, GridAddRowPositionEnum addRowPosition ) {
@@ -1759,7 +1759,7 @@ namespace PRIVARA.ViewModels.GridEditor {
 
         {
           // Copy case name
-          var caseName = DataGridHelper.GetCaseName(sourceRow, GridEditorType == GridOptions.General);
+          var caseName = DataGridHelper.GetCaseName(sourceRow, GridEditorType == GridOptions.GeneralInfo);
           if (caseName != null) {
             DataGridHelper.SetCaseName(targetRow, caseName);
           }
@@ -1777,7 +1777,7 @@ namespace PRIVARA.ViewModels.GridEditor {
       // copy case name
       string caseName = null;
       if (sourceRow != null) {
-        caseName = DataGridHelper.GetCaseName(sourceRow, GridEditorType == GridOptions.General);
+        caseName = DataGridHelper.GetCaseName(sourceRow, GridEditorType == GridOptions.GeneralInfo);
       }
       if (string.IsNullOrEmpty(caseName)) {
         caseName = CaseListCl.Instance.NewCaseName();
@@ -2328,7 +2328,7 @@ namespace PRIVARA.ViewModels.GridEditor {
 
         if (dataGridRowIndex < 0 || dataGridRowIndex >= TableData.Table.Rows.Count) {
           // If there is no selected row then select the first or last row
-          if (dataGridRowIndex < 0 && position == GridAddRowPositionEnum.Top) {
+          if (dataGridRowIndex < 0 && position == GridAddRowPositionEnum.Above) {
             dataGridRowIndex = 0;
           }
           else {
@@ -2350,7 +2350,7 @@ namespace PRIVARA.ViewModels.GridEditor {
       // list.
       if ((selectedRows == null || !selectedRows.Any()) && TableData.Table.Rows.Count > 0) {
         // if no rows are selected, default to the top or last row
-        selectedRows.AddRowData(TableData.Table.Rows[position == GridAddRowPositionEnum.Top ? 0 : TableData.Table.Rows.Count - 1]);
+        selectedRows.AddRowData(TableData.Table.Rows[position == GridAddRowPositionEnum.Above ? 0 : TableData.Table.Rows.Count - 1]);
       }
 
       var list = new List<DataRowInfo>();
@@ -2374,13 +2374,13 @@ namespace PRIVARA.ViewModels.GridEditor {
 
         // Monthly inserts go to the start or end of the case, so the walk moves to the first or
         // last contiguous row with the same case id, and each case is handled once.
-        if (GridEditorType == GridOptions.Monthly) {
+        if (GridEditorType == GridOptions.MonthlyHist) {
           if (list.Any(r => r.CaseId == caseId))
             continue;
 
           var rowCaseId = caseId.Value;
           switch (position) {
-            case GridAddRowPositionEnum.Top:
+            case GridAddRowPositionEnum.Above:
             for (var x = rowIndex - 1; x >= 0; x--) {
               var itemRow = GetDataRow(x);
               var rowCaseId1 = DataGridHelper.GetCaseId(itemRow);
@@ -2391,7 +2391,7 @@ namespace PRIVARA.ViewModels.GridEditor {
             }
 
             break;
-            case GridAddRowPositionEnum.Bottom:
+            case GridAddRowPositionEnum.Below:
             for (var x = rowIndex + 1; x < TableData.Table.Rows.Count; x++) {
               var itemRow = GetDataRow(x);
               var rowCaseId1 = DataGridHelper.GetCaseId(itemRow);
@@ -2408,7 +2408,7 @@ namespace PRIVARA.ViewModels.GridEditor {
         if (row == null)
           continue;
         {
-          var caseName = DataGridHelper.GetCaseName(row, GridEditorType == GridOptions.General);
+          var caseName = DataGridHelper.GetCaseName(row, GridEditorType == GridOptions.GeneralInfo);
           var rowDate = includeDate ? DataGridHelper.GetDate(row, GridStaticText.COLUMN_DATE) : null;
           list.Add(new DataRowInfo(row, caseId.Value, caseName, rowDate));
         }
@@ -2419,7 +2419,7 @@ namespace PRIVARA.ViewModels.GridEditor {
       if (IsDeckEditorGrid && list.Count > 1) {
         // The deck editor only supports one row per case since deck segments
         // don't have a spot for the model name.
-        list = list.GroupBy(r => r.CaseId).Select(g => position == GridAddRowPositionEnum.Top ? g.First() : g.Last()).ToList();
+        list = list.GroupBy(r => r.CaseId).Select(g => position == GridAddRowPositionEnum.Above ? g.First() : g.Last()).ToList();
       }
       return list;
     }

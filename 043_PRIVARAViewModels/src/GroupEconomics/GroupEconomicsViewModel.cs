@@ -1256,7 +1256,7 @@ namespace PRIVARA.ViewModels.GroupEconomics
             VolumeGatheringTypes = SortOptions(_groupCasePropertyList.VolumeGatherList);
             // The end-of-eco-limit option is kept in a field, because normalized-curve groups
             // remove it from the list and the other states reinsert it.
-            _ecoLimitOption = VolumeGatheringTypes.FirstOrDefault(vgt => vgt.EnumValue == (int)GatherVolumeUntilEnum.gevEndOfEcoLimit);
+            _ecoLimitOption = VolumeGatheringTypes.FirstOrDefault(vgt => vgt.EnumValue == (int)GatherVolumeUntilEnum.EconomicLimit);
 
             VolumeInterestTypes = SortOptions(_groupCasePropertyList.VolumeInterestList);
 
@@ -1396,11 +1396,11 @@ namespace PRIVARA.ViewModels.GroupEconomics
             IsVolumeGatheringVisible = true;
             IsVolumeGatheringEnabled = false;
             SelectedVolumeInterest =
-                VolumeInterestTypes.FirstOrDefault(x => x.EnumValue == (int)VolumeInterestEnum.viEconomicMarketed);
+                VolumeInterestTypes.FirstOrDefault(x => x.EnumValue == (int)VolumeInterestEnum.Net);
             IsGatherVolumesVisible = true;
             IsGatherVolumesEnabled = false;
             SelectedVolumeGathering =
-                VolumeGatheringTypes.FirstOrDefault(x => x.EnumValue == (int)GatherVolumeUntilEnum.gevEndOfEcoLimit);
+                VolumeGatheringTypes.FirstOrDefault(x => x.EnumValue == (int)GatherVolumeUntilEnum.EconomicLimit);
 
             IsBeginNormalizationAtVisible = false;
 
@@ -1500,14 +1500,14 @@ namespace PRIVARA.ViewModels.GroupEconomics
             IsVolumeGatheringEnabled = true;
             if (Loading <= 0)
                 SelectedVolumeInterest =
-                    VolumeInterestTypes.FirstOrDefault(x => x.EnumValue == (int)VolumeInterestEnum.viEconomicMarketed);
+                    VolumeInterestTypes.FirstOrDefault(x => x.EnumValue == (int)VolumeInterestEnum.Net);
 
             IsGatherVolumesVisible = true;
             IsGatherVolumesEnabled = false;
             // Unlike several other states, this default is applied even during a load. The stored
             // gather value is then overwritten by end of producing life.
             SelectedVolumeGathering =
-                VolumeGatheringTypes.FirstOrDefault(x => x.EnumValue == (int)GatherVolumeUntilEnum.gevEndOfProducingLife);
+                VolumeGatheringTypes.FirstOrDefault(x => x.EnumValue == (int)GatherVolumeUntilEnum.EndOfProduction);
 
             IsBeginNormalizationAtVisible = false;
 
@@ -1552,13 +1552,13 @@ namespace PRIVARA.ViewModels.GroupEconomics
             IsVolumeGatheringEnabled = true;
             if (Loading <= 0)
                 SelectedVolumeInterest =
-                    VolumeInterestTypes.FirstOrDefault(x => x.EnumValue == (int)VolumeInterestEnum.viEconomicMarketed);
+                    VolumeInterestTypes.FirstOrDefault(x => x.EnumValue == (int)VolumeInterestEnum.Net);
             IsGatherVolumesVisible = true;
             IsGatherVolumesEnabled = false;
             // This default is applied even during a load, so aggregate groups always show economic
             // reserves.
             SelectedVolumeGathering =
-                VolumeGatheringTypes.FirstOrDefault(x => x.EnumValue == (int)GatherVolumeUntilEnum.gevEconomicReserves);
+                VolumeGatheringTypes.FirstOrDefault(x => x.EnumValue == (int)GatherVolumeUntilEnum.EconomicLimit);
 
             IsBeginNormalizationAtVisible = false;
 
@@ -1602,12 +1602,12 @@ namespace PRIVARA.ViewModels.GroupEconomics
             IsVolumeGatheringVisible = true;
             IsVolumeGatheringEnabled = false;
             SelectedVolumeInterest =
-                VolumeInterestTypes.FirstOrDefault(x => x.EnumValue == (int)VolumeInterestEnum.viEconomicMarketed);
+                VolumeInterestTypes.FirstOrDefault(x => x.EnumValue == (int)VolumeInterestEnum.Net);
 
             IsGatherVolumesVisible = true;
             IsGatherVolumesEnabled = false;
             SelectedVolumeGathering =
-                VolumeGatheringTypes.FirstOrDefault(x => x.EnumValue == (int)GatherVolumeUntilEnum.gevEndOfEcoLimit);
+                VolumeGatheringTypes.FirstOrDefault(x => x.EnumValue == (int)GatherVolumeUntilEnum.EconomicLimit);
 
             IsBeginNormalizationAtVisible = false;
 
@@ -1651,11 +1651,11 @@ namespace PRIVARA.ViewModels.GroupEconomics
             IsVolumeGatheringVisible = true;
             IsVolumeGatheringEnabled = false;
             SelectedVolumeInterest =
-                VolumeInterestTypes.FirstOrDefault(x => x.EnumValue == (int)VolumeInterestEnum.viEconomicMarketed);
+                VolumeInterestTypes.FirstOrDefault(x => x.EnumValue == (int)VolumeInterestEnum.Net);
             IsGatherVolumesVisible = true;
             IsGatherVolumesEnabled = false;
             SelectedVolumeGathering =
-                VolumeGatheringTypes.FirstOrDefault(x => x.EnumValue == (int)GatherVolumeUntilEnum.gevEndOfEcoLimit);
+                VolumeGatheringTypes.FirstOrDefault(x => x.EnumValue == (int)GatherVolumeUntilEnum.EconomicLimit);
 
             IsBeginNormalizationAtVisible = false;
 
@@ -1705,12 +1705,12 @@ namespace PRIVARA.ViewModels.GroupEconomics
             IsVolumeGatheringEnabled = false;
             if (Loading <= 0)
                 SelectedVolumeInterest =
-                    VolumeInterestTypes.FirstOrDefault(x => x.EnumValue == (int)VolumeInterestEnum.viEconomicMarketed);
+                    VolumeInterestTypes.FirstOrDefault(x => x.EnumValue == (int)VolumeInterestEnum.Net);
             IsGatherVolumesVisible = true;
             IsGatherVolumesEnabled = false;
             if (Loading <= 0)
                 SelectedVolumeGathering =
-                    VolumeGatheringTypes.FirstOrDefault(x => x.EnumValue == (int)GatherVolumeUntilEnum.gevEndOfEcoLimit);
+                    VolumeGatheringTypes.FirstOrDefault(x => x.EnumValue == (int)GatherVolumeUntilEnum.EconomicLimit);
 
             IsBeginNormalizationAtVisible = false;
 
@@ -1758,12 +1758,12 @@ namespace PRIVARA.ViewModels.GroupEconomics
             IsVolumeGatheringEnabled = true;
             if (Loading <= 0)
                 SelectedVolumeInterest =
-                    VolumeInterestTypes.FirstOrDefault(x => x.EnumValue == (int)VolumeInterestEnum.viEconomicMarketed);
+                    VolumeInterestTypes.FirstOrDefault(x => x.EnumValue == (int)VolumeInterestEnum.Net);
             IsGatherVolumesVisible = true;
             IsGatherVolumesEnabled = true;
             if (Loading <= 0)
                 SelectedVolumeGathering =
-                    VolumeGatheringTypes.FirstOrDefault(x => x.EnumValue == (int)GatherVolumeUntilEnum.gevEndOfEcoLimit);
+                    VolumeGatheringTypes.FirstOrDefault(x => x.EnumValue == (int)GatherVolumeUntilEnum.EconomicLimit);
 
             IsBeginNormalizationAtVisible = false;
 
@@ -1805,22 +1805,22 @@ namespace PRIVARA.ViewModels.GroupEconomics
             IsVolumeGatheringVisible = true;
             IsVolumeGatheringEnabled = false;
             SelectedVolumeInterest =
-                VolumeInterestTypes.FirstOrDefault(x => x.EnumValue == (int)VolumeInterestEnum.viEconomicMarketed);
+                VolumeInterestTypes.FirstOrDefault(x => x.EnumValue == (int)VolumeInterestEnum.Net);
             IsGatherVolumesVisible = true;
             IsGatherVolumesEnabled = true;
             if (Loading <= 0)
                 SelectedVolumeGathering =
-                    VolumeGatheringTypes.FirstOrDefault(x => x.EnumValue == (int)GatherVolumeUntilEnum.gevEconomicReserves);
+                    VolumeGatheringTypes.FirstOrDefault(x => x.EnumValue == (int)GatherVolumeUntilEnum.EconomicLimit);
 
             IsBeginNormalizationAtVisible = true;
             if (Loading <= 0)
                 SelectedBeginNormalization =
                 BeginNormalizationOptions.FirstOrDefault(
-                    x => x.EnumValue == (int)BeginNormalizationEnum.bnNormalizeAtEndOfFirstYear);
+                    x => x.EnumValue == (int)BeginNormalizationEnum.PeakProduction);
 
             IsNormalizedOnVisible = true;
             if (Loading <= 0)
-                SelectedNormalizedOn = NormalizedOnOptions.FirstOrDefault(x => x.EnumValue == (int)NormalizeOnEnum.noInitial);
+                SelectedNormalizedOn = NormalizedOnOptions.FirstOrDefault(x => x.EnumValue == (int)NormalizeOnEnum.TotalWells);
 
             IsUserBlendedOwnershipVisible = false;
 

@@ -18,12 +18,10 @@ using PRIVARA.Common;
 using PRIVARA.EventManager;
 using PRIVARA.PhdSql.Tables.IRR;
 using PRIVARA.Resources.Properties;
-using PRIVARA.Utilities.Classes;
 using PRIVARA.Utilities.Extensions;
 using PRIVARA.ViewModels.Classes;
 using PRIVARA.ViewModels.CaseList;
 using PRIVARA.PhdSql.Tables.Base;
-using PRIVARA.ViewModels.ViewData;
 
 namespace PRIVARA.ViewModels.IncRec
 {

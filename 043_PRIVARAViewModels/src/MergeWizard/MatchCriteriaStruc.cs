@@ -21,7 +21,7 @@ namespace PRIVARA.ViewModels.MergeWizard
     /// <summary>
     /// Optional arguments default to id 0, an Unknown type and an empty label.
     /// </summary>
-    public MatchCriteriaStruc(MatchCriteriaEnum mcEnum, int idCode = 0, PhdVariantType typeCode = PhdVariantType.Unknown, string sLabel = "")
+    public MatchCriteriaStruc(MatchCriteriaEnum mcEnum, int idCode = 0, PhdVariantType typeCode = PhdVariantType.None, string sLabel = "")
     {
       this.matchCriteriaEnum = mcEnum;
       this.sLabel = sLabel;

@@ -319,7 +319,7 @@ namespace PRIVARA.ViewModels.MergeWizard
                 }
                 catch (Exception ex)
                 {
-                    Constants.LogCl.Instance.LogMsg(Constants.LogSubsysEnum.PhdMiscUiAct, Constants.LogLevelEnum.Error3, 0, 0, "PhdBaseCl.RaisePropertyChanged", new System.Diagnostics.StackFrame(true).GetFileLineNumber(), ex.Message);
+                    Constants.LogCl.Instance.LogMsg(Constants.LogSubsysEnum.GUI, Constants.LogLevelEnum.Error, 0, 0, "PhdBaseCl.RaisePropertyChanged", new System.Diagnostics.StackFrame(true).GetFileLineNumber(), ex.Message);
                 }
             }
         }

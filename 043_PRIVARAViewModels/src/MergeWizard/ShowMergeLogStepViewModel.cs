@@ -5,9 +5,7 @@ using System.Linq;
 using System.Timers;
 using PRIVARA.Core;
 using PRIVARA.ViewModels.Classes;
-using PRIVARA.ViewModels.HierarchyTree;
 using System.Windows;
-using PRIVARA.ViewModels.Dialogs.DialogViewModels;
 using PRIVARA.Resources.Properties;
 
 namespace PRIVARA.ViewModels.MergeWizard

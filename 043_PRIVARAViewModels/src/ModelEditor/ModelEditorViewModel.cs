@@ -194,26 +194,26 @@ namespace PRIVARA.ViewModels.ModelEditor {
             return false;
          }
          switch (deckTypesId) {
-            case (int)DeckTypesEnum.UnitPriceEnergy:
-            case (int)DeckTypesEnum.ComplexEscalation:
-            case (int)DeckTypesEnum.Escalation:
-            case (int)DeckTypesEnum.ShrinkageRate:
-               return item.DeckTypesId == (int)DeckTypesEnum.ShrinkageRate || item.DeckTypesId == (int)DeckTypesEnum.UnitPriceEnergy;
-            case (int)DeckTypesEnum.CapTrigger:
+            case (int)DeckTypesEnum.Deck_Shrinkage_Percent:
+            case (int)DeckTypesEnum.Deck_Percent_Escalation:
+            case (int)DeckTypesEnum.Deck_Add_Escalation:
+            case (int)DeckTypesEnum.Deck_Shrinkage_Add:
+               return item.DeckTypesId == (int)DeckTypesEnum.Deck_Shrinkage_Add || item.DeckTypesId == (int)DeckTypesEnum.Deck_Shrinkage_Percent;
+            case (int)DeckTypesEnum.Deck_Price:
                // For these types an item with CanSelect false never counts as a conflict; that is
                // the item currently pending removal.
-               return item.CanSelect && (item.DeckTypesId == (int)DeckTypesEnum.ShrinkageRate || item.DeckTypesId == (int)DeckTypesEnum.UnitPriceEnergy
-                  || item.DeckTypesId == (int)DeckTypesEnum.CapTriggerFixedPrice || item.DeckTypesId == (int)DeckTypesEnum.Fuel || item.DeckTypesId == (int)DeckTypesEnum.GeneralExpense);
-            case (int)DeckTypesEnum.CapTriggerFixedPrice:
-               return item.CanSelect && (item.DeckTypesId == (int)DeckTypesEnum.ShrinkageRate || item.DeckTypesId == (int)DeckTypesEnum.UnitPriceEnergy
-                  || item.DeckTypesId == (int)DeckTypesEnum.CapTrigger || item.DeckTypesId == (int)DeckTypesEnum.GeneralExpense || item.DeckTypesId == (int)DeckTypesEnum.Fuel || item.DeckTypesId == (int)DeckTypesEnum.EnergyConversion);
-            case (int)DeckTypesEnum.EnergyConversion:
-               return item.CanSelect && (item.DeckTypesId == (int)DeckTypesEnum.ShrinkageRate || item.DeckTypesId == (int)DeckTypesEnum.UnitPriceEnergy
-                  || item.DeckTypesId == (int)DeckTypesEnum.CapTriggerFixedPrice || item.DeckTypesId == (int)DeckTypesEnum.Fuel || item.DeckTypesId == (int)DeckTypesEnum.GeneralExpense);
-            case (int)DeckTypesEnum.Fuel:
-            case (int)DeckTypesEnum.GeneralExpense:
-               return item.CanSelect && (item.DeckTypesId == (int)DeckTypesEnum.ShrinkageRate || item.DeckTypesId == (int)DeckTypesEnum.UnitPriceEnergy
-                  || item.DeckTypesId == (int)DeckTypesEnum.CapTrigger || item.DeckTypesId == (int)DeckTypesEnum.CapTriggerFixedPrice || item.DeckTypesId == (int)DeckTypesEnum.GeneralExpense || item.DeckTypesId == (int)DeckTypesEnum.Fuel || item.DeckTypesId == (int)DeckTypesEnum.EnergyConversion);
+               return item.CanSelect && (item.DeckTypesId == (int)DeckTypesEnum.Deck_Shrinkage_Add || item.DeckTypesId == (int)DeckTypesEnum.Deck_Shrinkage_Percent
+                  || item.DeckTypesId == (int)DeckTypesEnum.Deck_Add_Differential || item.DeckTypesId == (int)DeckTypesEnum.Deck_Percent_Differential || item.DeckTypesId == (int)DeckTypesEnum.Deck_Expense);
+            case (int)DeckTypesEnum.Deck_Add_Differential:
+               return item.CanSelect && (item.DeckTypesId == (int)DeckTypesEnum.Deck_Shrinkage_Add || item.DeckTypesId == (int)DeckTypesEnum.Deck_Shrinkage_Percent
+                  || item.DeckTypesId == (int)DeckTypesEnum.Deck_Price || item.DeckTypesId == (int)DeckTypesEnum.Deck_Expense || item.DeckTypesId == (int)DeckTypesEnum.Deck_Percent_Differential || item.DeckTypesId == (int)DeckTypesEnum.Deck_Energy_Factor);
+            case (int)DeckTypesEnum.Deck_Energy_Factor:
+               return item.CanSelect && (item.DeckTypesId == (int)DeckTypesEnum.Deck_Shrinkage_Add || item.DeckTypesId == (int)DeckTypesEnum.Deck_Shrinkage_Percent
+                  || item.DeckTypesId == (int)DeckTypesEnum.Deck_Add_Differential || item.DeckTypesId == (int)DeckTypesEnum.Deck_Percent_Differential || item.DeckTypesId == (int)DeckTypesEnum.Deck_Expense);
+            case (int)DeckTypesEnum.Deck_Percent_Differential:
+            case (int)DeckTypesEnum.Deck_Expense:
+               return item.CanSelect && (item.DeckTypesId == (int)DeckTypesEnum.Deck_Shrinkage_Add || item.DeckTypesId == (int)DeckTypesEnum.Deck_Shrinkage_Percent
+                  || item.DeckTypesId == (int)DeckTypesEnum.Deck_Price || item.DeckTypesId == (int)DeckTypesEnum.Deck_Add_Differential || item.DeckTypesId == (int)DeckTypesEnum.Deck_Expense || item.DeckTypesId == (int)DeckTypesEnum.Deck_Percent_Differential || item.DeckTypesId == (int)DeckTypesEnum.Deck_Energy_Factor);
             // Deck types not listed conflict with any non-null selected item of another type.
             default:
                return true;
@@ -730,15 +730,15 @@ namespace PRIVARA.ViewModels.ModelEditor {
                   modelDeckViewModel.DeckTypeLabel = deckTypeCl.ModelDeckLabel;
                   modelDeckViewModel.SourceOptions = GenerateModelOptions(modelDeckViewModel, deckTypeCl.ModelDeckLabel);
                   modelDeckViewModel.CurrencyText = ModelDeckModelsCl.GetCurrencySymbol(modelDeckViewModel.SourceOptions.SelectedCurrency.Key);
-                  modelDeckViewModel.IsPercent = modelDeckViewModel.Action == Deck_ActionsEnum.Percent;
-                  modelDeckViewModel.IsEnergyFactor = deckTypeCl.CorpDeckTypesId == (int)DeckTypesEnum.EnergyConversion || modelDeck.IsEnergy;
+                  modelDeckViewModel.IsPercent = modelDeckViewModel.Action == Deck_ActionsEnum.Deck_Pct;
+                  modelDeckViewModel.IsEnergyFactor = deckTypeCl.CorpDeckTypesId == (int)DeckTypesEnum.Deck_Energy_Factor || modelDeck.IsEnergy;
                   if (modelDeckViewModel.IsEnergyFactor) {
                      modelDeckViewModel.UnitText = modelDeckViewModel.SourceOptions.SelectedUnit.Value;
                   }
-                  modelDeckViewModel.DisplayShrinkageTextBlock = modelDeckViewModel.DeckTypesId == (int)DeckTypesEnum.ShrinkageRate;
-                  modelDeckViewModel.DisplayAddEscalationTextBlock = (modelDeckViewModel.DeckTypesId == (int)DeckTypesEnum.Escalation ||
-                                                                      modelDeckViewModel.DeckTypesId == (int)DeckTypesEnum.ComplexEscalation);
-                  modelDeckViewModel.HideUnitText = modelDeckViewModel.DeckTypesId == (int)DeckTypesEnum.Fuel;
+                  modelDeckViewModel.DisplayShrinkageTextBlock = modelDeckViewModel.DeckTypesId == (int)DeckTypesEnum.Deck_Shrinkage_Add;
+                  modelDeckViewModel.DisplayAddEscalationTextBlock = (modelDeckViewModel.DeckTypesId == (int)DeckTypesEnum.Deck_Add_Escalation ||
+                                                                      modelDeckViewModel.DeckTypesId == (int)DeckTypesEnum.Deck_Percent_Escalation);
+                  modelDeckViewModel.HideUnitText = modelDeckViewModel.DeckTypesId == (int)DeckTypesEnum.Deck_Percent_Differential;
                   // Generate all the mode deck's segments using the type specific view model
                   foreach (ModelDeckSegmentStruc modelDeckSegment in modelDeck.SegmentList) {
                      var segmentViewModel = new SegmentViewModel(modelDeckSegment, modelDeckViewModel) {
@@ -748,7 +748,7 @@ namespace PRIVARA.ViewModels.ModelEditor {
                         DisplayShrinkageTextBlock = modelDeckViewModel.DisplayShrinkageTextBlock,
                         DisplayAddEscalationTextBlock = modelDeckViewModel.DisplayAddEscalationTextBlock,
                         HideUnitText = modelDeckViewModel.HideUnitText,
-                        IsPercent = modelDeckViewModel.Action == Deck_ActionsEnum.Percent
+                        IsPercent = modelDeckViewModel.Action == Deck_ActionsEnum.Deck_Pct
                      };
                      // A later segment may not start before the month after the previous segment's
                      // start. This relies on segments arriving in sequence order.
@@ -856,7 +856,7 @@ namespace PRIVARA.ViewModels.ModelEditor {
          viewModel.Label = GetNewModelLabel(viewModel.DeckTypesId, product.CorpProductId);
          viewModel.CapValue = 0.0;
          viewModel.CurrencyId = CorpCurrencyViewModel.GetDefaultCurrencyId();
-         if (deckTypeId == (int)DeckTypesEnum.EnergyConversion) {
+         if (deckTypeId == (int)DeckTypesEnum.Deck_Energy_Factor) {
             viewModel.UnitId = ProductsFunc.UnitId(CorpConventionViewModel.GetDefaultId(), 
                ProductsFunc.ProductId("Energy_Factor"));
          } else {
@@ -878,19 +878,19 @@ namespace PRIVARA.ViewModels.ModelEditor {
             viewModel.UnitText = viewModel.SourceOptions.SelectedUnit.Value;
          }
          var productType = ProductsFunc.ProductType(viewModel.CorpProductId);
-         viewModel.IsPercent = viewModel.Action == Deck_ActionsEnum.Percent;
-         viewModel.IsEnergyFactor = deckTypeId == (int)DeckTypesEnum.EnergyConversion ||
-            (deckTypeId == (int)DeckTypesEnum.CapTrigger && productType == Product_TypesEnum.Gas && 
+         viewModel.IsPercent = viewModel.Action == Deck_ActionsEnum.Deck_Pct;
+         viewModel.IsEnergyFactor = deckTypeId == (int)DeckTypesEnum.Deck_Energy_Factor ||
+            (deckTypeId == (int)DeckTypesEnum.Deck_Price && productType == Product_TypesEnum.Gas && 
             (viewModel.UnitId == (int)UnitTypesEnum.Cents_per_Gj || viewModel.UnitId == (int)UnitTypesEnum.BTUs_per_Unit 
             || viewModel.UnitId == (int)UnitTypesEnum.Cents_per_Gj));
-         viewModel.DisplayShrinkageTextBlock = viewModel.DeckTypesId == (int)DeckTypesEnum.ShrinkageRate;
-         viewModel.DisplayAddEscalationTextBlock = (viewModel.DeckTypesId == (int)DeckTypesEnum.Escalation ||
-                                                    viewModel.DeckTypesId == (int)DeckTypesEnum.ComplexEscalation);
-         viewModel.HideUnitText = viewModel.DeckTypesId == (int)DeckTypesEnum.Fuel;
+         viewModel.DisplayShrinkageTextBlock = viewModel.DeckTypesId == (int)DeckTypesEnum.Deck_Shrinkage_Add;
+         viewModel.DisplayAddEscalationTextBlock = (viewModel.DeckTypesId == (int)DeckTypesEnum.Deck_Add_Escalation ||
+                                                    viewModel.DeckTypesId == (int)DeckTypesEnum.Deck_Percent_Escalation);
+         viewModel.HideUnitText = viewModel.DeckTypesId == (int)DeckTypesEnum.Deck_Percent_Differential;
          //resetting date to case evaluate date, because in this function it was getting changed to current date.
          viewModel.StartDate.HardDate = CurrentCaseCl.Instance.LaterDate.HardDate;
          viewModel.StartDate.LinkDateType = LinkDateType.Deck;
-         viewModel.StartDate.LinkType = Link_DatesEnum.REALITY_CHECK;
+         viewModel.StartDate.LinkType = Link_DatesEnum.Link_Hard;
          viewModel.Dirty = RecordStatus.Insert;
          viewModel.AddSegment();
          // Add model to deck type
@@ -996,14 +996,14 @@ namespace PRIVARA.ViewModels.ModelEditor {
          IEnumerable<MenuItemViewModel> collection;
          // Unit price energy and shrinkage offer only gas and oil products. Energy conversion
          // offers only gas. Every other type offers all products.
-         if (deckType.CorpDeckTypesId == (int)DeckTypesEnum.UnitPriceEnergy || deckType.CorpDeckTypesId == (int)DeckTypesEnum.ShrinkageRate) {
-            collection = products.Where(x => x.TypeOf == Product_TypesEnum.Gas || x.TypeOf == Product_TypesEnum.Oil)
+         if (deckType.CorpDeckTypesId == (int)DeckTypesEnum.Deck_Shrinkage_Percent || deckType.CorpDeckTypesId == (int)DeckTypesEnum.Deck_Shrinkage_Add) {
+            collection = products.Where(x => x.TypeOf == Product_TypesEnum.Gas || x.TypeOf == Product_TypesEnum.Non_Gas)
             .Select(product => new MenuItemViewModel() {
                Description = product.Label,
                Command = AddProductCommand,
                CommandParameter = new KeyValuePair<int, ModelDeckTypeCl>(product.CorpProductId, deckType)
             });
-         } else if (deckType.CorpDeckTypesId == (int)DeckTypesEnum.EnergyConversion) {
+         } else if (deckType.CorpDeckTypesId == (int)DeckTypesEnum.Deck_Energy_Factor) {
             collection = products.Where(x => x.TypeOf == Product_TypesEnum.Gas)
             .Select(product => new MenuItemViewModel() {
                Description = product.Label,
@@ -1134,17 +1134,17 @@ namespace PRIVARA.ViewModels.ModelEditor {
       /// <returns></returns>
       private Deck_ActionsEnum GetDefaultAction(int deckTypeId) {
          switch (deckTypeId) {
-            case (int)DeckTypesEnum.UnitPriceEnergy:
-            case (int)DeckTypesEnum.Fuel:
-            case (int)DeckTypesEnum.ComplexEscalation:
-               return Deck_ActionsEnum.Percent;
-            case (int)DeckTypesEnum.GeneralExpense:
-            case (int)DeckTypesEnum.Escalation:
-            case (int)DeckTypesEnum.ShrinkageRate:
-               return Deck_ActionsEnum.Add;
-            case (int)DeckTypesEnum.EnergyConversion:
+            case (int)DeckTypesEnum.Deck_Shrinkage_Percent:
+            case (int)DeckTypesEnum.Deck_Percent_Differential:
+            case (int)DeckTypesEnum.Deck_Percent_Escalation:
+               return Deck_ActionsEnum.Deck_Pct;
+            case (int)DeckTypesEnum.Deck_Expense:
+            case (int)DeckTypesEnum.Deck_Add_Escalation:
+            case (int)DeckTypesEnum.Deck_Shrinkage_Add:
+               return Deck_ActionsEnum.Deck_Add;
+            case (int)DeckTypesEnum.Deck_Energy_Factor:
             default:
-               return Deck_ActionsEnum.Multiply;
+               return Deck_ActionsEnum.Deck_Multi;
          }
       }
 
@@ -1162,13 +1162,13 @@ namespace PRIVARA.ViewModels.ModelEditor {
          DeckTypesEnum deckType = (DeckTypesEnum)model.DeckTypesId;
          Product_TypesEnum productType = ProductsFunc.ProductType(model.CorpProductId);
          List<ModelUnits> units;
-         if (deckType == DeckTypesEnum.EnergyConversion) {
-            units = UnitsForModels.gasUnits(DeckModelUnitTypeEnum.E).ToList();
+         if (deckType == DeckTypesEnum.Deck_Energy_Factor) {
+            units = UnitsForModels.gasUnits(DeckModelUnitTypeEnum.Energy).ToList();
          } else if (productType == Product_TypesEnum.Gas) {
-            if (deckType == DeckTypesEnum.CapTrigger) {
+            if (deckType == DeckTypesEnum.Deck_Price) {
                units = UnitsForModels.gasUnitPriceModels().ToList();
             } else {
-               units = UnitsForModels.gasUnits(DeckModelUnitTypeEnum.M).ToList();
+               units = UnitsForModels.gasUnits(DeckModelUnitTypeEnum.Volume).ToList();
             }
          } else {
             // get the values for the product type
@@ -1187,7 +1187,7 @@ namespace PRIVARA.ViewModels.ModelEditor {
          // Set default values and state of controls
          ModelOptions.DisplayCurrency = true;
          switch (deckType) {
-            case DeckTypesEnum.ComplexEscalation:
+            case DeckTypesEnum.Deck_Percent_Escalation:
                ModelOptions.DisplayAction = true;
                ModelOptions.DisplayUnits = false;
                ModelOptions.DisplayCurrency = false;
@@ -1195,7 +1195,7 @@ namespace PRIVARA.ViewModels.ModelEditor {
                ModelOptions.DisplayMajorPhaseCap = true;
                ModelOptions.EnableMajorPhaseCap = !model.IsUsed;
                break;
-            case DeckTypesEnum.Escalation:
+            case DeckTypesEnum.Deck_Add_Escalation:
                ModelOptions.DisplayUnits = false;
                ModelOptions.DisplayCurrency = false;
                ModelOptions.DisplayAction = false;
@@ -1203,45 +1203,45 @@ namespace PRIVARA.ViewModels.ModelEditor {
                ModelOptions.DisplayMajorPhaseCap = true;
                ModelOptions.EnableMajorPhaseCap = false;
                break;
-            case DeckTypesEnum.GeneralExpense:
+            case DeckTypesEnum.Deck_Expense:
                ModelOptions.DisplayFixed = false;
                ModelOptions.DisplayAction = true;
                ModelOptions.DisplayCurrency = false;
                break;
-            case DeckTypesEnum.Fuel:
+            case DeckTypesEnum.Deck_Percent_Differential:
                ModelOptions.DisplayFixed = true;
                ModelOptions.DisplayAction = true;
                ModelOptions.DisplayCurrency = false;
                break;
-            case DeckTypesEnum.ShrinkageRate:
+            case DeckTypesEnum.Deck_Shrinkage_Add:
                ModelOptions.DisplayAction = true;
                ModelOptions.DisplayCurrency = false;
                break;
-            case DeckTypesEnum.UnitPriceEnergy:
+            case DeckTypesEnum.Deck_Shrinkage_Percent:
                ModelOptions.DisplayFixed = false;
                ModelOptions.DisplayAction = false;
                ModelOptions.DisplayCurrency = false;
                break;
-            case DeckTypesEnum.EnergyConversion:
+            case DeckTypesEnum.Deck_Energy_Factor:
                ModelOptions.DisplayCurrency = false;
                break;
          }
          switch (deckType) {
-            case DeckTypesEnum.Fuel:
-            case DeckTypesEnum.GeneralExpense:
-            case DeckTypesEnum.ComplexEscalation:
-            case DeckTypesEnum.Escalation:
-               ModelOptions.Actions.Add((int)Deck_ActionsEnum.Add, UIResources.ModelActionAddLabel);
-               ModelOptions.Actions.Add((int)Deck_ActionsEnum.Percent, UIResources.ModelActionPercentLabel);
+            case DeckTypesEnum.Deck_Percent_Differential:
+            case DeckTypesEnum.Deck_Expense:
+            case DeckTypesEnum.Deck_Percent_Escalation:
+            case DeckTypesEnum.Deck_Add_Escalation:
+               ModelOptions.Actions.Add((int)Deck_ActionsEnum.Deck_Add, UIResources.ModelActionAddLabel);
+               ModelOptions.Actions.Add((int)Deck_ActionsEnum.Deck_Pct, UIResources.ModelActionPercentLabel);
                break;
-            case DeckTypesEnum.ShrinkageRate:
-               ModelOptions.Actions.Add((int)Deck_ActionsEnum.Add, UIResources.ModelActionAddLabel);
+            case DeckTypesEnum.Deck_Shrinkage_Add:
+               ModelOptions.Actions.Add((int)Deck_ActionsEnum.Deck_Add, UIResources.ModelActionAddLabel);
                break;
-            case DeckTypesEnum.UnitPriceEnergy:
-               ModelOptions.Actions.Add((int)Deck_ActionsEnum.Percent, UIResources.ModelActionPercentLabel);
+            case DeckTypesEnum.Deck_Shrinkage_Percent:
+               ModelOptions.Actions.Add((int)Deck_ActionsEnum.Deck_Pct, UIResources.ModelActionPercentLabel);
                break;
-            case DeckTypesEnum.EnergyConversion:
-               ModelOptions.Actions.Add((int)Deck_ActionsEnum.Multiply, UIResources.ModelActionMultiplyLabel);
+            case DeckTypesEnum.Deck_Energy_Factor:
+               ModelOptions.Actions.Add((int)Deck_ActionsEnum.Deck_Multi, UIResources.ModelActionMultiplyLabel);
                break;
          }
          ModelOptions.Fixed = model.FixedEscalation;
@@ -1381,7 +1381,7 @@ namespace PRIVARA.ViewModels.ModelEditor {
       }
 
       public GridOptions GridEditorType {
-         get { return GridOptions.ModelEditor; }
+         get { return GridOptions.DeckModels; }
       }
 
       public bool AddRow(int rowIndex, GridAddRowPositionEnum addRowPosition) {
@@ -1519,7 +1519,7 @@ namespace PRIVARA.ViewModels.ModelEditor {
       private void CopyModelToClipboardData(List<DataGridClipboardRowData> clipboardData, ModelDeckModelsCl model) {
          var modelCell = new DataGridClipboardRowData(clipboardData.Count);
          modelCell.AddCell(model.Label, modelCell.CellData.Count, TypeCode.String, null);
-         if (model.DeckTypesId == (int)DeckTypesEnum.CapTrigger || model.DeckTypesId == (int)DeckTypesEnum.CapTriggerFixedPrice) {
+         if (model.DeckTypesId == (int)DeckTypesEnum.Deck_Price || model.DeckTypesId == (int)DeckTypesEnum.Deck_Add_Differential) {
             string value = string.Empty;
             if (!model.IsPercent) {
                value = UIResources.ModelEditorCapLabel;

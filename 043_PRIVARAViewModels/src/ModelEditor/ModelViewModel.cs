@@ -3,12 +3,9 @@ using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Data;
-using PRIVARA.DataBase;
 using PRIVARA.PhdSql.ManageDatabase;
 using PRIVARA.ProjectsProspects;
-using PRIVARA.Resources.Project;
 using PRIVARA.Utilities;
-using PRIVARA.ViewModels.Login;
 
 namespace PRIVARA.ViewModels.ModelEditor
 {

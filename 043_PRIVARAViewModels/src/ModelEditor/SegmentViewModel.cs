@@ -294,7 +294,7 @@ namespace PRIVARA.ViewModels.ModelEditor
     {
       get
       {
-        return ((Sequence > 1) && (LinkDate.LinkType == Link_DatesEnum.Start));
+        return ((Sequence > 1) && (LinkDate.LinkType == Link_DatesEnum.Link_Start));
       }
     }
 
@@ -533,7 +533,7 @@ namespace PRIVARA.ViewModels.ModelEditor
     {
       bool result = true;
       // If the model is aligned with the DCA, the linkdate is the model's and not the segment's
-      bool isLinkAlignedDCA = ((LinkDate.LinkType == Link_DatesEnum.EconStart) || (LinkDate.LinkType == Link_DatesEnum.Start));
+      bool isLinkAlignedDCA = ((LinkDate.LinkType == Link_DatesEnum.Link_Seg) || (LinkDate.LinkType == Link_DatesEnum.Link_Start));
       IsLinkDate = !isLinkAlignedDCA;
       // Calculate the start date for this months
       if (isLinkAlignedDCA)

@@ -60,14 +60,14 @@ namespace PRIVARA.ViewModels.Non_Generated_ViewModels
             {
                 switch (type)
                 {
-                    case ImportDataTypeEnum.Cases:
-                        OptionsPerType.Add(thisOption, thisOption == ImportOptionEnum.Ignore || thisOption == ImportOptionEnum.Rename);
+                    case ImportDataTypeEnum.GeneralInfo:
+                        OptionsPerType.Add(thisOption, thisOption == ImportOptionEnum.DoNotImport || thisOption == ImportOptionEnum.OnlyAppendNew);
                         break;
-                    case ImportDataTypeEnum.PEDs:
-                        OptionsPerType.Add(thisOption, (thisOption == ImportOptionEnum.Delete || thisOption == ImportOptionEnum.Ignore || thisOption == ImportOptionEnum.Rename) ? true : false);
+                    case ImportDataTypeEnum.Projections:
+                        OptionsPerType.Add(thisOption, (thisOption == ImportOptionEnum.ClearAllData || thisOption == ImportOptionEnum.DoNotImport || thisOption == ImportOptionEnum.OnlyAppendNew) ? true : false);
                         break;
-                    case ImportDataTypeEnum.Locations:
-                        OptionsPerType.Add(thisOption, thisOption == ImportOptionEnum.Ignore || thisOption == ImportOptionEnum.Rename);
+                    case ImportDataTypeEnum.IdCodes:
+                        OptionsPerType.Add(thisOption, thisOption == ImportOptionEnum.DoNotImport || thisOption == ImportOptionEnum.OnlyAppendNew);
                         break;
                     default:
                         OptionsPerType.Add(thisOption, true);

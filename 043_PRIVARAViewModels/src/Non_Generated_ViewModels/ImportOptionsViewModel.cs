@@ -107,24 +107,24 @@ namespace PRIVARA.ViewModels.Non_Generated_ViewModels
                 ImportOptionEnum defaultOption;
                 switch (thisType)
                 {
-                    case ImportDataTypeEnum.PEDs:
-                    case ImportDataTypeEnum.PhaseGroups:
-                    case ImportDataTypeEnum.Users:
-                    case ImportDataTypeEnum.FundingSources:
-                    case ImportDataTypeEnum.TransportationModes:
-                    case ImportDataTypeEnum.TransportationCategories:
-                    case ImportDataTypeEnum.CaseGroups:
-                    case ImportDataTypeEnum.CaseAssignments:
-                    case ImportDataTypeEnum.CaseStatusChanges:
-                    case ImportDataTypeEnum.Attributes:
-                        defaultOption = ImportOptionEnum.Delete;
+                    case ImportDataTypeEnum.Projections:
+                    case ImportDataTypeEnum.Ownership:
+                    case ImportDataTypeEnum.Investments:
+                    case ImportDataTypeEnum.Prices:
+                    case ImportDataTypeEnum.Expenses:
+                    case ImportDataTypeEnum.Taxes:
+                    case ImportDataTypeEnum.MonthlyProduction:
+                    case ImportDataTypeEnum.DailyProduction:
+                    case ImportDataTypeEnum.TestData:
+                    case ImportDataTypeEnum.WellboreData:
+                        defaultOption = ImportOptionEnum.ClearAllData;
                         break;
-                    case ImportDataTypeEnum.MenusAndReports:
-                        defaultOption = ImportOptionEnum.Prompt;
+                    case ImportDataTypeEnum.Memos:
+                        defaultOption = ImportOptionEnum.ReplaceOverlappingAppendNew;
                         break;
-                    case ImportDataTypeEnum.Cases:
-                    case ImportDataTypeEnum.Locations:
-                        defaultOption = ImportOptionEnum.Ignore;
+                    case ImportDataTypeEnum.GeneralInfo:
+                    case ImportDataTypeEnum.IdCodes:
+                        defaultOption = ImportOptionEnum.DoNotImport;
                         break;
                     default:
                         continue;

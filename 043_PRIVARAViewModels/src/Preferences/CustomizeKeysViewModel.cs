@@ -891,7 +891,7 @@ namespace PRIVARA.ViewModels.Preferences
 
             Instance.CurrentViewIndex = initialView;
             Instance.CurrentError = null;
-            DialogService.Instance.Show(Instance, HelpId.KeyOptions);
+            DialogService.Instance.Show(Instance, HelpId.Keyboard_Shortcuts);
 
             // Only Yes saves and only Cancel reverts. Any other result leaves edits in place
             // before Reset.

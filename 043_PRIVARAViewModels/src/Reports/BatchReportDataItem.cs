@@ -6,7 +6,6 @@ using PRIVARA.Core;
 using PRIVARA.PhdSql.Tables.Rpt;
 using PRIVARA.PhdSql.Tables.Rpt.BatchPrint;
 using PRIVARA.ViewModels.Classes;
-using PRIVARA.ViewModels.Controls.Classes;
 
 namespace PRIVARA.ViewModels.Reports
 {
@@ -258,7 +257,7 @@ namespace PRIVARA.ViewModels.Reports
 
                 switch (parameter.Location)
                 {
-                    case DropLocation.After:
+                    case DropLocation.Below:
                     case DropLocation.Right:
                         {
                             // Compensates for the removal of the source. For example, source 1
@@ -274,7 +273,7 @@ namespace PRIVARA.ViewModels.Reports
                             }
                             break;
                         }
-                    case DropLocation.Before:
+                    case DropLocation.Above:
                         {
                             // Moving down the list with "Before": source 4 dropped before target 1
                             // gives 1+1=2. That index is after the target, not before it, as the

@@ -392,11 +392,11 @@ namespace PRIVARA.ViewModels.Reports
                         }
                         // New groups get Id -1, which SaveChanges treats as a new record, and
                         // Admin protection. They go to the top, selected and expanded.
-                        BatchReportGroups.Insert(0, new BatchReportGroup(this, -1, viewModel.EditBatchReportLabel, RunBatchReportCommand, ProtectionLevels.Admin, true) {IsExpanded = true, IsSelected = true});
+                        BatchReportGroups.Insert(0, new BatchReportGroup(this, -1, viewModel.EditBatchReportLabel, RunBatchReportCommand, ProtectionLevels.PRIVARA, true) {IsExpanded = true, IsSelected = true});
                     }
                     else
                     {
-                        BatchReportGroups.Add(new BatchReportGroup(this, -1, viewModel.EditBatchReportLabel, RunBatchReportCommand, ProtectionLevels.Admin, true) { IsExpanded = true, IsSelected = true });
+                        BatchReportGroups.Add(new BatchReportGroup(this, -1, viewModel.EditBatchReportLabel, RunBatchReportCommand, ProtectionLevels.PRIVARA, true) { IsExpanded = true, IsSelected = true });
                     }
                 }
                 else

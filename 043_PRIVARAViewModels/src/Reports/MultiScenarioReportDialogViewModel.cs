@@ -13,7 +13,6 @@ using PRIVARA.PhdSql.CaseList;
 using PRIVARA.ViewModels.Classes;
 using PRIVARA.ViewModels.DatabaseManager;
 using PRIVARA.ViewModels.Dialog;
-using PRIVARA.ViewModels.ViewModels.Base;
 using PRIVARA.ViewModels.ViewModels.Reports;
 
 
@@ -207,7 +206,7 @@ namespace PRIVARA.ViewModels.Reports
         {
             List<ScenarioRpt> qualifiedsenarios = Scenarios.Where(x => x.IsSelected == true).ToList().Select(y => y.ScenarioRpt).ToList();
 
-            if (new compareQualifierSequence().CompareQualifiersForRpt(qualifiedsenarios) == QualifierForRptEnum.Non_Commutative)
+            if (new compareQualifierSequence().CompareQualifiersForRpt(qualifiedsenarios) == QualifierForRptEnum.Different)
             {
                 IsSeparate = true;
                 _prmsWarningVisibility = Visibility.Visible;

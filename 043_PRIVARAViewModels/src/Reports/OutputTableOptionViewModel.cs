@@ -1,4 +1,3 @@
-using PRIVARA.ViewModels.ViewModels.Base;
 using PRIVARA.PhdSql.Tables.Rpt;
 
 namespace PRIVARA.ViewModels.Reports

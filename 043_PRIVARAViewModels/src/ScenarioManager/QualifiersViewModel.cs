@@ -880,9 +880,9 @@ namespace PRIVARA.ViewModels.ScenarioManager
             // unchanged.
             if (IsDirty)
                 return;
-            if (Model.Status == PRIVARA.Common.RecordStatus.Persisted)
+            if (Model.Status == PRIVARA.Common.RecordStatus.Clean)
             {
-                Model.Status = PRIVARA.Common.RecordStatus.Dirty;
+                Model.Status = PRIVARA.Common.RecordStatus.Change;
             }
             IsDirty = true;
         }

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Input;
 using PRIVARA.Core;
 using PRIVARA.PhdSql.Tables.Corp;
-using PRIVARA.ViewModels.Dialog.Callbacks;
 
 namespace PRIVARA.ViewModels.ScenarioManager
 {

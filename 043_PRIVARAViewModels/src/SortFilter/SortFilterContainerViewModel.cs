@@ -13,7 +13,6 @@ using PRIVARA.ViewModels.SortFilter.Contracts;
 using PRIVARA.ViewModels.SortFilter.Data;
 using PRIVARA.ViewModels.SortFilter.Editing;
 using PRIVARA.ViewModels.SortFilter.Shared;
-using PRIVARA.ViewModels.View;
 
 
 
@@ -291,8 +290,8 @@ namespace PRIVARA.ViewModels.SortFilter
             // their owner. Any other protection level, such as Default, cannot be deleted.
             return !viewModel.IsReadOnly &&
                    (viewModel.ProtectionLevel == ProtectionLevels.Public ||
-                    viewModel.ProtectionLevel == ProtectionLevels.ReadOnly ||
-                    (viewModel.ProtectionLevel == ProtectionLevels.PrivateToUser &&
+                    viewModel.ProtectionLevel == ProtectionLevels.All ||
+                    (viewModel.ProtectionLevel == ProtectionLevels.Private &&
                      viewModel.UserId == CurrentUser.CurrentUserId));
         }
 
@@ -381,7 +380,7 @@ namespace PRIVARA.ViewModels.SortFilter
             // Renaming an item at Default protection does not edit it in place; the active item is
             // copied under the new label instead.
             if (editor is SortFilterEditorBase &&
-                (editor as SortFilterEditorBase).ProtectionLevel == ProtectionLevels.Default &&
+                (editor as SortFilterEditorBase).ProtectionLevel == ProtectionLevels.PRIVARA &&
                 e.PropertyName == "EditedPRIVARALabel")
             {
                 var savedViewModel =

@@ -11,7 +11,7 @@ namespace PRIVARA.ViewModels.ViewModels
         public GraphTemplateCl(GraphTemplateStruc workItem, bool majorPhaseHasHist)
         {
             WorkItem = workItem;
-            var isLinearAxis = WorkItem.RTAxisStyle == RTXAxisStyleEnum.Linear;
+            var isLinearAxis = WorkItem.RTAxisStyle == RTXAxisStyleEnum.DaysOfs;
 
             //non-linear rt axis plots cannot show data from majorPhases without hist.
             if (!majorPhaseHasHist && !isLinearAxis)

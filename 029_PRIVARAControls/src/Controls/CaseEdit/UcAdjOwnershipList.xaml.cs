@@ -53,10 +53,10 @@ namespace PRIVARA.Controls.Controls.CaseEdit
             // needs one of the four listed product types.
             foreach (var qp in CurrentCaseCl.Instance.QualProducts.Where(q => q.CorpProductId != 10 && 
             q.CorpProductId != 5 && (q.CorpProductId == 10004 || 
-            q.ProductType == Product_TypesEnum.NaturalGasLiquids || 
-            q.ProductType == Product_TypesEnum.Oil || 
-            q.ProductType == Product_TypesEnum.TotalProduct || 
-            q.ProductType == Product_TypesEnum.NaturalGas)))
+            q.ProductType == Product_TypesEnum.Non_Gas || 
+            q.ProductType == Product_TypesEnum.Non_Gas || 
+            q.ProductType == Product_TypesEnum.Cumable_Scalar || 
+            q.ProductType == Product_TypesEnum.Gas)))
             {
                 Commands.Add(new MenuItem
                 {

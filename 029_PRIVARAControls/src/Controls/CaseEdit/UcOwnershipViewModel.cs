@@ -269,7 +269,7 @@ namespace PRIVARA.Controls.Controls.CaseEdit
                     CorpQualifierId = CurrentUserClass.Instance.ProjectionQualifierId,
                     LinkDate = new CorpLinkDateCl
                     {
-                        LinkType = Link_DatesEnum.NormalizedFirst,
+                        LinkType = Link_DatesEnum.Link_Start,
                         DisallowCurrentCaseDrop = true
                     },
                     Wi = 1,
@@ -287,7 +287,7 @@ namespace PRIVARA.Controls.Controls.CaseEdit
                 CaseCaseId = Instance.CaseId,
                 LinkDate = new CorpLinkDateCl
                 {
-                    LinkType = Link_DatesEnum.Hard,
+                    LinkType = Link_DatesEnum.Link_Hard,
                     HardDate = new DateTime(DateTime.Now.Year, 1, 1),
                     DisallowCurrentCaseDrop = true
                 },

@@ -207,13 +207,13 @@ namespace PRIVARA.Controls.Controls.Views
                 switch (name)
                 {
                     case "Form":
-                        type = FormTypeEnum.FORM;
+                        type = FormTypeEnum.NonGraph;
                         break;
                     case "Tranche":
-                        type = FormTypeEnum.TRANCHE;
+                        type = FormTypeEnum.Tranche;
                         break;
                     case "Graph":
-                        type = FormTypeEnum.GRAPH;
+                        type = FormTypeEnum.Graph;
                         break;
                 }
 
@@ -364,13 +364,13 @@ namespace PRIVARA.Controls.Controls.Views
                     switch (Name)
                     {
                         case "Form":
-                            type = FormTypeEnum.FORM;
+                            type = FormTypeEnum.NonGraph;
                             break;
                         case "Tranche":
-                            type = FormTypeEnum.TRANCHE;
+                            type = FormTypeEnum.Tranche;
                             break;
                         case "Graph":
-                            type = FormTypeEnum.GRAPH;
+                            type = FormTypeEnum.Graph;
                             break;
                     }
                 }
@@ -904,13 +904,13 @@ namespace PRIVARA.Controls.Controls.Views
             {
                 switch (type)
                 {
-                    case FormTypeEnum.GRAPH:
+                    case FormTypeEnum.Graph:
                         name = "Graph";
                         break;
-                    case FormTypeEnum.TRANCHE:
+                    case FormTypeEnum.Tranche:
                         name = "Tranche";
                         break;
-                    case FormTypeEnum.FORM:
+                    case FormTypeEnum.NonGraph:
                         name = "Form";
                         break;
                 }
@@ -943,7 +943,7 @@ namespace PRIVARA.Controls.Controls.Views
                     ExportDockLayoutItem item = new ExportDockLayoutItem
                     {
                         Name = userView.Label,
-                        IsPublic = userView.ProtectionLevel == ProtectionLevels.RO,
+                        IsPublic = userView.ProtectionLevel == ProtectionLevels.Public,
                         Data = userView.ViewXaml
                     };
                     exportLayout.LayoutItems.Add(item);
@@ -1377,7 +1377,7 @@ namespace PRIVARA.Controls.Controls.Views
 
             try
             {
-                TabGroupPane tabGroup = formType == FormTypeEnum.GRAPH ? _classicViewGraphsPane : _classicViewFormsPane;
+                TabGroupPane tabGroup = formType == FormTypeEnum.Graph ? _classicViewGraphsPane : _classicViewFormsPane;
                 if (tabGroup != null && tabGroup.IsInitialized && tabGroup.IsLoaded && tabGroup.IsVisible)
                     tabGroup.Items.Add(contentPane);
             }

@@ -85,7 +85,7 @@ namespace PRIVARA.Controls.Windows.ControlsFactory
           }
 
             //remember to add new custom controls here
-            if (statVar.TypeOf == StaticVarTypeEnum.MultiSeg)
+            if (statVar.TypeOf == StaticVarTypeEnum.MultiNumeric)
                 control = new UcMultiSegStatVar() ;
             // Control is null here only when the stored XAML parsed to something that is not a
             // FrameworkElement.
@@ -105,7 +105,7 @@ namespace PRIVARA.Controls.Windows.ControlsFactory
           // Other variable types keep an empty editor type and get the default text box.
           switch (statVar.TypeOf)
           {
-            case StaticVarTypeEnum.Numeric:
+            case StaticVarTypeEnum.SingleNumeric:
               editorType = "Numeric";
               break;
             case StaticVarTypeEnum.Date:

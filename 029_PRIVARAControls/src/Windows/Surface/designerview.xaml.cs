@@ -264,7 +264,7 @@ namespace PRIVARA.Controls.Windows.Surface
             Dictionary<String, Object> initalizeProperties = new Dictionary<String, Object> { { "StaticVariableClass", statVar } };
             // A multi-segment static variable gets its own control. Every other kind becomes a
             // FieldTextBox.
-            UIElement statVarField = statVar.TypeOf == StaticVarTypeEnum.MULTI_SEG ? ControlFactory.CreateControl(typeof(UcMultiSegStatVar), initalizeProperties) : ControlFactory.CreateControl(typeof(FieldTextBox), initalizeProperties);
+            UIElement statVarField = statVar.TypeOf == StaticVarTypeEnum.MultiNumeric ? ControlFactory.CreateControl(typeof(UcMultiSegStatVar), initalizeProperties) : ControlFactory.CreateControl(typeof(FieldTextBox), initalizeProperties);
             AddNewItem(_actualElement, statVarField as FrameworkElement);
           });
           return;

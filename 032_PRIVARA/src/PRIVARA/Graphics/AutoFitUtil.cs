@@ -217,11 +217,11 @@ namespace PRIVARA.Graphics
                 return errorStr;
             }
 
-            Projection_TypesEnum newTypeCurve = Projection_TypesEnum.Arps_Hyperbolic_DMin_Bfactor;
+            Projection_TypesEnum newTypeCurve = Projection_TypesEnum.Proj_ARPS;
             if (useLinTime)
-                newTypeCurve = Projection_TypesEnum.LinearTime;
+                newTypeCurve = Projection_TypesEnum.Proj_LinTim;
             else if (useSEDM)
-                newTypeCurve = Projection_TypesEnum.SEDM;
+                newTypeCurve = Projection_TypesEnum.Proj_SEDM;
 
             NewSegment content = new NewSegment();
             bool isDefaultSeg = false;
@@ -229,10 +229,10 @@ namespace PRIVARA.Graphics
 
             if (count < 1)
             {
-                if (product.ProjectionBasis == ProjectionBasisEnum.Cumulative)
+                if (product.ProjectionBasis == ProjectionBasisEnum.CumBased)
                 {
                     content.solveFor = 8;
-                    newTypeCurve = useLinCum ? Projection_TypesEnum.LinearCum : Projection_TypesEnum.CumExponential;
+                    newTypeCurve = useLinCum ? Projection_TypesEnum.Proj_LinCum : Projection_TypesEnum.Proj_LogCum;
                     defaultSegError = CreateDefaultCumSeg(currentGraph, product, null, null, true, newTypeCurve, ref isDefaultSeg, ref content);
                 }
                 else
@@ -252,7 +252,7 @@ namespace PRIVARA.Graphics
                 if(useLinCum || useLogCum)
                 {
                     content.solveFor = 8;
-                    newTypeCurve = useLinCum ? Projection_TypesEnum.LinearCum : Projection_TypesEnum.CumExponential;
+                    newTypeCurve = useLinCum ? Projection_TypesEnum.Proj_LinCum : Projection_TypesEnum.Proj_LogCum;
 
 
                     MonHistStruct eopValue = histData.Last();
@@ -354,14 +354,14 @@ namespace PRIVARA.Graphics
                         {
                             switch (GraphManager.ActiveGraph.ReferenceLineCheckState.IndicatorSource)
                             {
-                                case ReferenceLineViewModel.IndicatorSourceEnum.Dates:
+                                case ReferenceLineViewModel.IndicatorSourceEnum.DeltaDays:
                                     {
-                                        rtxAxisStyle = RTXAxisStyleEnum.qTime;
+                                        rtxAxisStyle = RTXAxisStyleEnum.MonthsOfs;
                                         break;
                                     }
                                 case ReferenceLineViewModel.IndicatorSourceEnum.MBT:
                                     {
-                                        rtxAxisStyle = RTXAxisStyleEnum.RTXValues;
+                                        rtxAxisStyle = RTXAxisStyleEnum.MatBalTime;
                                         break;
                                     }
                             }
@@ -388,7 +388,7 @@ namespace PRIVARA.Graphics
                                 var eopValue = histData?.Any() == true ? (MonHistStruct?)histData.Last() : null;
 
                                 defaultSegError = string.Empty;
-                                if (product.ProjectionBasis == ProjectionBasisEnum.Monthly)
+                                if (product.ProjectionBasis == ProjectionBasisEnum.TimeBased)
                                 {
                                     defaultSegError = CreateDefaultSeg(currentGraph, product, eopValue, newTypeCurve, ref isDefaultSeg, ref content);
                                 }
@@ -415,7 +415,7 @@ namespace PRIVARA.Graphics
                                     {
                                         var eopValue = histData?.Any() == true ? (MonHistStruct?)histData.Last() : null;
 
-                                        if (product.ProjectionBasis == ProjectionBasisEnum.Monthly)
+                                        if (product.ProjectionBasis == ProjectionBasisEnum.TimeBased)
                                         {
                                             defaultSegError = CreateDefaultSeg(currentGraph, product, eopValue, newTypeCurve, ref isDefaultSeg, ref content);
                                         }
@@ -432,7 +432,7 @@ namespace PRIVARA.Graphics
                             {
                                 var eopValue = histData?.Any() == true ? (MonHistStruct?)histData.Last() : null;
 
-                                if (product.ProjectionBasis == ProjectionBasisEnum.Monthly)
+                                if (product.ProjectionBasis == ProjectionBasisEnum.TimeBased)
                                 {
                                     defaultSegError = CreateDefaultSeg(currentGraph, product, eopValue, newTypeCurve, ref isDefaultSeg, ref content);
                                 }
@@ -457,7 +457,7 @@ namespace PRIVARA.Graphics
                             // A BDF fit needs a reference line with exactly two x values and a
                             // valid BDF start date. The start date is moved to the 15th of its
                             // month so that it lines up with the monthly history dates.
-                            var bdf = currentGraph == null ? null : GraphManager.GetReferenceLine(rtxAxisStyle, ReferenceLineType.BlackDecline);
+                            var bdf = currentGraph == null ? null : GraphManager.GetReferenceLine(rtxAxisStyle, ReferenceLineType.Unit);
 
                             if (bdf != null && bdf.XValues != null && bdf.XValues.Count == 2)
                             {
@@ -480,7 +480,7 @@ namespace PRIVARA.Graphics
                         }
                         else if (useL)
                         {
-                            var halfslope = currentGraph == null ? null : GraphManager.GetReferenceLine(rtxAxisStyle, ReferenceLineType.HalfslopeDeclineLine);
+                            var halfslope = currentGraph == null ? null : GraphManager.GetReferenceLine(rtxAxisStyle, ReferenceLineType.Half);
 
                             if (halfslope != null && halfslope.XValues != null && halfslope.XValues.Count == 2)
                             {
@@ -514,7 +514,7 @@ namespace PRIVARA.Graphics
                         }
                         else if (useB)
                         {
-                            var qtrSlope = currentGraph == null ? null : GraphManager.GetReferenceLine(rtxAxisStyle, ReferenceLineType.QuarterslopeDeclineLine);
+                            var qtrSlope = currentGraph == null ? null : GraphManager.GetReferenceLine(rtxAxisStyle, ReferenceLineType.Quarter);
 
                             if (qtrSlope != null && qtrSlope.XValues != null && qtrSlope.XValues.Count == 2)
                             {
@@ -548,11 +548,11 @@ namespace PRIVARA.Graphics
                             var sopValue = histData?.Any() == true ? (MonHistStruct?)histData.First() : null;
 
                             defaultSegError = string.Empty;
-                            if (product.ProjectionBasis == ProjectionBasisEnum.Cumulative)
+                            if (product.ProjectionBasis == ProjectionBasisEnum.CumBased)
                             {
-                                defaultSegError = CreateDefaultCumSeg(currentGraph, product, sopValue, eopValue, true, Projection_TypesEnum.CumExponential, ref isDefaultSeg, ref content);
+                                defaultSegError = CreateDefaultCumSeg(currentGraph, product, sopValue, eopValue, true, Projection_TypesEnum.Proj_LogCum, ref isDefaultSeg, ref content);
                             }
-                            else if (product.ProjectionBasis == ProjectionBasisEnum.Monthly)
+                            else if (product.ProjectionBasis == ProjectionBasisEnum.TimeBased)
                             {
                                 defaultSegError = CreateDefaultSeg(currentGraph, product, eopValue, newTypeCurve, ref isDefaultSeg, ref content);
                             }
@@ -624,7 +624,7 @@ namespace PRIVARA.Graphics
 
             if (product.ProductType == Product_TypesEnum.Scalar && product.Segments.Count == 0)
             {
-                if (segmentType == Projection_TypesEnum.SEDM)
+                if (segmentType == Projection_TypesEnum.Proj_SEDM)
                 {
                     content.decline = 0.01;
                 }
@@ -647,7 +647,7 @@ namespace PRIVARA.Graphics
                             0,
                             product.MaxHistoryDate.AddMilliseconds(-1.0),
                             CurrentUser.DefaultDate,
-                            Precedence.Actual,
+                            Precedence.History,
                             out yVal))
                     {
                         return CaseEco.Instance.LastError;
@@ -732,18 +732,18 @@ namespace PRIVARA.Graphics
             SegmentViewModel svm = new SegmentViewModel(si, product, true);
 
             // set the X-Axis Projection	
-            if (product.ProjectionBasis == ProjectionBasisEnum.Monthly)
+            if (product.ProjectionBasis == ProjectionBasisEnum.TimeBased)
             {
                 svm.SetSegmentDates(svm.SegmentDate, svm.SegmentEnd);
             }
-            else if (product.ProjectionBasis == ProjectionBasisEnum.Cumulative)
+            else if (product.ProjectionBasis == ProjectionBasisEnum.CumBased)
             {
                 svm.SetSegmentCums(svm.BegCum, svm.EndCum);
             }
 
             // SegId != 0 will set start calendar date, while
             // SegId == 0 will calc new seg.start date
-            svm.ForecastProduct.SetProjectionStartDate(svm.SegmentDate, Link_DatesEnum.Active);
+            svm.ForecastProduct.SetProjectionStartDate(svm.SegmentDate, Link_DatesEnum.Link_Hard);
 
             // add new segment to product
             product.Segments.Add(svm);
@@ -851,12 +851,12 @@ namespace PRIVARA.Graphics
             // if there is a last segment...
             // (this can still happen even if there aren't any points on a graph because the user picked/deleted all the points from a (1, second, or last) segment),
             // and we aren't  choosing(the user hasn't selected) an Exponential segment, use the values from last segment
-            if (se != null && newTypeCurve != Projection_TypesEnum.LinearTime)
+            if (se != null && newTypeCurve != Projection_TypesEnum.Proj_LinTim)
             {
                 double qi = SegmentUtils.GetTempQi(product);
                 DateTime segDate = GraphManager.CurrentCaseData.StartDate;
 
-                if (newTypeCurve == Projection_TypesEnum.LinearTime)
+                if (newTypeCurve == Projection_TypesEnum.Proj_LinTim)
                 {
                     newSegment.solveFor = 24;
                 }
@@ -906,7 +906,7 @@ namespace PRIVARA.Graphics
             }
             else
             {
-                if (newTypeCurve == Projection_TypesEnum.LinearTime)
+                if (newTypeCurve == Projection_TypesEnum.Proj_LinTim)
                 {
                     newSegment.solveFor = 24;
                     newSegment.decline = 0;
@@ -964,7 +964,7 @@ namespace PRIVARA.Graphics
 
                 // A linear-time default is a flat rate for 10 years. All other curves get their
                 // length from GetDefaultSegmentEndDate.
-                if (newTypeCurve == Projection_TypesEnum.LinearTime)
+                if (newTypeCurve == Projection_TypesEnum.Proj_LinTim)
                 {
                     newSegment.q_End = newSegment.q_Beg;
                     newSegment.segmentEnd = newSegment.segmentDate.AddYears(10);
@@ -995,7 +995,7 @@ namespace PRIVARA.Graphics
             newSegment.q_End = newSegment.q_Beg / 100;
             newSegment.bFactor = 0;
             double years = 10;
-            if (newTypeCurve == Projection_TypesEnum.SEDM)
+            if (newTypeCurve == Projection_TypesEnum.Proj_SEDM)
             {
                 newSegment.bFactor = 1;
                 newSegment.decline = 19.5;
@@ -1004,13 +1004,13 @@ namespace PRIVARA.Graphics
                                                     || years <= 0)
                     return "Error calculating GetSEDMYears. Calculated years: " + years.ToString();
             }
-            else if(newTypeCurve == Projection_TypesEnum.LinearTime)
+            else if(newTypeCurve == Projection_TypesEnum.Proj_LinTim)
             {
                 if(!ParametricFunctions.GetLinTimYears(newSegment.q_Beg, newSegment.q_End, newSegment.decline, ref years)
                                                     || years <= 0)
                     return "Error calculating GetLinTimYears. Calculated years: " + years.ToString();
             }
-            else if (newTypeCurve == Projection_TypesEnum.Arps_Hyperbolic_DMin_Bfactor)
+            else if (newTypeCurve == Projection_TypesEnum.Proj_ARPS)
             {
                 if (!ParametricFunctions.GetArpsYears(newSegment.q_Beg, newSegment.q_End, newSegment.bFactor,
                                                     newSegment.decline, newSegment.declMin, ref years)
@@ -1180,7 +1180,7 @@ namespace PRIVARA.Graphics
                         0,
                         GraphManager.MajorPhaseProductId,
                         eopValue.Value.prodDate,
-                        Precedence.EstimateOrActual,
+                        Precedence.Case,
                         out double cumVal))
                 {
                     return begCum + 100000;
@@ -1217,7 +1217,7 @@ namespace PRIVARA.Graphics
                         0,
                         GraphManager.MajorPhaseProductId,
                         thirdOfThePointsDate,
-                        Precedence.EstimateOrActual,
+                        Precedence.Case,
                         out double cumVal) || cumVal == 0)
                 {
                     return 500000;
@@ -1368,7 +1368,7 @@ namespace PRIVARA.Graphics
             }
             // Cumulative segments take no calendar dates here; they are placed by BegCum/EndCum
             // instead.
-            if (product.ProjectionBasis == ProjectionBasisEnum.Cumulative)
+            if (product.ProjectionBasis == ProjectionBasisEnum.CumBased)
             {
                 si.SegmentDate = CurrentUser.DefaultDate;
                 si.SegmentEnd = CurrentUser.DefaultDate;
@@ -1491,7 +1491,7 @@ namespace PRIVARA.Graphics
                 currentGraph.CullOrMultiPointModeOff(true, true);
             }
 
-            if (product.ProductDataType == GraphProdTypeEnum.Cumulative)
+            if (product.ProductDataType == GraphProdTypeEnum.Cum)
             {
                 _errorStr = "Auto fit failed - no autofit for cum product.";
                 return "Autofit does not support Cumulative product types.";
@@ -1579,7 +1579,7 @@ namespace PRIVARA.Graphics
                     double xMax = 0;
                     ForecastProductViewModel xProduct = null;
 
-                    if (currentGraph.GraphStyle == GraphStyleEnum.Cumulative_Format)
+                    if (currentGraph.GraphStyle == GraphStyleEnum.rateCum)
                     {
                         xProduct = GraphManager.GetMajorPhaseProduct(product, currentGraph);
                         if (xProduct == null)
@@ -1595,7 +1595,7 @@ namespace PRIVARA.Graphics
                         }
                     }
 
-                    if (_useMultiPnt && currentGraph.GraphStyle == GraphStyleEnum.Cumulative_Format)
+                    if (_useMultiPnt && currentGraph.GraphStyle == GraphStyleEnum.rateCum)
                     {
                         //remove points that are over the max cumulative value
                         for (int ndx = currentGraph.CullMultiPointData.CullDataList.Count - 1; ndx >= 0; ndx--)
@@ -1631,7 +1631,7 @@ namespace PRIVARA.Graphics
                         for (int ndx = 0; ndx < currentGraph.CullMultiPointData.CullDataList.Count; ndx++)
                         {
                             CullDataStruct s = currentGraph.CullMultiPointData.CullDataList[ndx];
-                            if (currentGraph.GraphStyle == GraphStyleEnum.Cumulative_Format)
+                            if (currentGraph.GraphStyle == GraphStyleEnum.rateCum)
                             {
                                 // In cull mode, a vertex past the cum at Eop is clamped to that
                                 // cum and dated at Eop, so the polygon stays inside the history.
@@ -1654,7 +1654,7 @@ namespace PRIVARA.Graphics
                             }
 
                             // Using true date format, IP, Forecast
-                            if (currentGraph.GraphStyle == GraphStyleEnum.Rate_vs_Date || currentGraph.GraphStyle == GraphStyleEnum.True_Date_Format)
+                            if (currentGraph.GraphStyle == GraphStyleEnum.rateTime || currentGraph.GraphStyle == GraphStyleEnum.rateTime)
                             {
                                 s.xDate = s.xCoorDate;
                             }
@@ -1730,11 +1730,11 @@ namespace PRIVARA.Graphics
         private static int GetProjSchedDataCount(DateTime startDate, SegmentViewModel sourceSegment)
         {
             int count = 0;
-            if (sourceSegment.SegmentType != Projection_TypesEnum.ManualSchedule)
+            if (sourceSegment.SegmentType != Projection_TypesEnum.Proj_ProjSched)
             {
                 return 0;
             }
-            if (sourceSegment.ForecastProduct.ProjectionBasis != ProjectionBasisEnum.Monthly)
+            if (sourceSegment.ForecastProduct.ProjectionBasis != ProjectionBasisEnum.TimeBased)
             {
                 return 0;
             }
@@ -1817,9 +1817,9 @@ namespace PRIVARA.Graphics
             HistDataCls prodDataCls = null;
             int startNdx = 0, endNdx = 0;
 
-            if (product.HistoryBasis == History_BasisEnum.Data)
+            if (product.HistoryBasis == History_BasisEnum.Hist_Sched)
             {
-                prodDataCls = new HistDataCls(product, GraphProdTypeEnum.Normal);
+                prodDataCls = new HistDataCls(product, GraphProdTypeEnum.MonthlySched);
                 startNdx = prodDataCls.FindIndexGTE(startDate);
                 if (startNdx < 0)
                 {
@@ -1835,12 +1835,12 @@ namespace PRIVARA.Graphics
                 endNdx = startNdx + GraphUtil.monthDifference(startDate, endDate);
             }
 
-            if (product.ProjectionBasis == ProjectionBasisEnum.Cumulative)
+            if (product.ProjectionBasis == ProjectionBasisEnum.CumBased)
             {
                 startDate = new DateTime(startDate.Year, startDate.Month, GlobalConst.MonthlySchedDay);
             }
 
-            if ((product.ProjectionBasis == ProjectionBasisEnum.Cumulative) && (cumXProduct != null))
+            if ((product.ProjectionBasis == ProjectionBasisEnum.CumBased) && (cumXProduct != null))
             {
                 cumXFromDateClass = new CumXFromDateClass(cumXProduct);
             }
@@ -1887,7 +1887,7 @@ namespace PRIVARA.Graphics
                     firstDate = date;
                 }
 
-                if (product.ProjectionBasis == ProjectionBasisEnum.Cumulative)
+                if (product.ProjectionBasis == ProjectionBasisEnum.CumBased)
                 {
                     // Cum is read at the first day of the following month, so it includes the
                     // whole month of this record. A record dated 15 March reads the cum at 1
@@ -1908,7 +1908,7 @@ namespace PRIVARA.Graphics
                         continue;
                     }
                 }
-                else if (product.ProjectionBasis == ProjectionBasisEnum.Monthly)
+                else if (product.ProjectionBasis == ProjectionBasisEnum.TimeBased)
                 {
                     if (firstDate == CurrentUser.DefaultDate)
                     {
@@ -1972,7 +1972,7 @@ namespace PRIVARA.Graphics
             {
                 return hits;
             }
-            if (product.ProjectionBasis != ProjectionBasisEnum.Monthly && product.ProjectionBasis != ProjectionBasisEnum.Cumulative)
+            if (product.ProjectionBasis != ProjectionBasisEnum.TimeBased && product.ProjectionBasis != ProjectionBasisEnum.CumBased)
             {
                 return hits;
             }
@@ -1983,7 +1983,7 @@ namespace PRIVARA.Graphics
             double x = 0;
             bool majorPhase = false;
 
-            if (product.ProjectionBasis == ProjectionBasisEnum.Cumulative)
+            if (product.ProjectionBasis == ProjectionBasisEnum.CumBased)
             {
                 // When the cum-X product is the major phase, the graph's cum coordinate is used as
                 // it is. Otherwise the cum is read from cumXProduct at the marker date, and the
@@ -2001,7 +2001,7 @@ namespace PRIVARA.Graphics
             for (int ndx = 0; ndx < currentGraph.CullMultiPointData.CullDataList.Count; ndx++)
             {
                 var m = new MonHistStruct();
-                if (product.ProjectionBasis == ProjectionBasisEnum.Monthly)
+                if (product.ProjectionBasis == ProjectionBasisEnum.TimeBased)
                 {
                     if (!GraphUtil.DateIsValid(firstDate))
                     {
@@ -2012,7 +2012,7 @@ namespace PRIVARA.Graphics
                         x = (currentGraph.CullMultiPointData.CullDataList[ndx].xDate - firstDate).TotalDays;
                     }
                 }
-                else if (product.ProjectionBasis == ProjectionBasisEnum.Cumulative)
+                else if (product.ProjectionBasis == ProjectionBasisEnum.CumBased)
                 {
                     if (majorPhase)
                     {
@@ -2071,7 +2071,7 @@ namespace PRIVARA.Graphics
             {
                 return hits;
             }
-            else if (product.ProjectionBasis != ProjectionBasisEnum.Monthly && product.ProjectionBasis != ProjectionBasisEnum.Cumulative)
+            else if (product.ProjectionBasis != ProjectionBasisEnum.TimeBased && product.ProjectionBasis != ProjectionBasisEnum.CumBased)
             {
                 return hits;
             }
@@ -2081,7 +2081,7 @@ namespace PRIVARA.Graphics
             DateTime date;
 
             HistDataCls prodDataCls = null;
-            if ((product.HistoryBasis == History_BasisEnum.Data) || (product.HistoryBasis == History_BasisEnum.DataWithPreCum))
+            if ((product.HistoryBasis == History_BasisEnum.Hist_Sched) || (product.HistoryBasis == History_BasisEnum.Hist_Sched))
             {
                 double pws = 0;
 
@@ -2091,11 +2091,11 @@ namespace PRIVARA.Graphics
                     pws = gp.PreCumValue;
                 }
 
-                prodDataCls = new HistDataCls(product, GraphProdTypeEnum.Normal, -1, false, pws);
+                prodDataCls = new HistDataCls(product, GraphProdTypeEnum.MonthlySched, -1, false, pws);
             }
 
             CumXFromDateClass cumXFromDateClass = null;
-            if ((product.ProjectionBasis == ProjectionBasisEnum.Cumulative) && (cumXProduct != null))
+            if ((product.ProjectionBasis == ProjectionBasisEnum.CumBased) && (cumXProduct != null))
             {
                 cumXFromDateClass = new CumXFromDateClass(cumXProduct);
             }
@@ -2155,7 +2155,7 @@ namespace PRIVARA.Graphics
                     firstDate = date;
                 }
 
-                if (product.ProjectionBasis == ProjectionBasisEnum.Cumulative)
+                if (product.ProjectionBasis == ProjectionBasisEnum.CumBased)
                 {
                     DateTime stopTime = GraphUtil.ForceDayOfMonth(date, 1).AddMonths(1);
 
@@ -2173,7 +2173,7 @@ namespace PRIVARA.Graphics
                         continue;
                     }
                 }
-                else if (product.ProjectionBasis == ProjectionBasisEnum.Monthly)
+                else if (product.ProjectionBasis == ProjectionBasisEnum.TimeBased)
                 {
                     if (firstDate == CurrentUser.DefaultDate)
                     {
@@ -2243,7 +2243,7 @@ namespace PRIVARA.Graphics
         /// </summary>
         private static double FindBackQi(PRIVARA.Common.Projection_TypesEnum newTypeCurve, double Qi, double bFact, double decl, double daysBack)
         {
-            if (newTypeCurve == Projection_TypesEnum.SEDM)
+            if (newTypeCurve == Projection_TypesEnum.Proj_SEDM)
                 return FindBackQiSEDM(Qi, bFact, decl, daysBack);
 
             double nomDec, Qt;
@@ -2969,16 +2969,16 @@ namespace PRIVARA.Graphics
         {
             Boolean ret = false;
 
-            newTypeCurve = Projection_TypesEnum.Arps_Hyperbolic_DMin_Bfactor;
+            newTypeCurve = Projection_TypesEnum.Proj_ARPS;
             // The first Arps or SEDM segment already on the product sets the curve type.
             // Cumulative products get LinearCum on a linear y axis or without a graph, and
             // CumExponential otherwise.
-            if (product.ProjectionBasis == ProjectionBasisEnum.Monthly)
+            if (product.ProjectionBasis == ProjectionBasisEnum.TimeBased)
             {
-                newTypeCurve = Projection_TypesEnum.Arps_Hyperbolic_DMin_Bfactor;
+                newTypeCurve = Projection_TypesEnum.Proj_ARPS;
                 foreach (var s in product.Segments)
                 {
-                    if ((s.SegmentType == Projection_TypesEnum.Arps_Hyperbolic_DMin_Bfactor) || (s.SegmentType == Projection_TypesEnum.SEDM))
+                    if ((s.SegmentType == Projection_TypesEnum.Proj_ARPS) || (s.SegmentType == Projection_TypesEnum.Proj_SEDM))
                     {
                         newTypeCurve = s.SegmentType;
                         break;
@@ -2986,16 +2986,16 @@ namespace PRIVARA.Graphics
                 }
                 ret = true;
             }
-            else if (product.ProjectionBasis == ProjectionBasisEnum.Cumulative)
+            else if (product.ProjectionBasis == ProjectionBasisEnum.CumBased)
             {
                 ret = true;
                 if ((currentGraph == null) || (currentGraph.IsYAxisLinear()))
                 {
-                    newTypeCurve = Projection_TypesEnum.LinearCum;
+                    newTypeCurve = Projection_TypesEnum.Proj_LinCum;
                 }
                 else
                 {
-                    newTypeCurve = Projection_TypesEnum.CumExponential;
+                    newTypeCurve = Projection_TypesEnum.Proj_LogCum;
                 }
             }
 
@@ -3133,11 +3133,11 @@ namespace PRIVARA.Graphics
             int dateOffset = -1;
             double stdDev;
 
-            if (newTypeCurve == Projection_TypesEnum.Arps_Hyperbolic_DMin_Bfactor)
+            if (newTypeCurve == Projection_TypesEnum.Proj_ARPS)
             {
                 fitFound = HypDecline(count, ref content.decline, ref content.q_Beg, ref content.bFactor, dateOffset, forceQi, false, out stdDev);
             }
-            else if (newTypeCurve == Projection_TypesEnum.SEDM)
+            else if (newTypeCurve == Projection_TypesEnum.Proj_SEDM)
             {
                 string hypDeclineErrorStr;
                 fitFound = HypDeclineSEDM2(count, ref content.decline, ref content.q_Beg, ref content.bFactor, dateOffset, forceQi, false, out hypDeclineErrorStr, out stdDev);
@@ -3150,7 +3150,7 @@ namespace PRIVARA.Graphics
 
             // A near-flat SEDM result has its end rate set to 98.901% of the start (1000 → 989.01)
             // so that tau can be solved for.
-            if (newTypeCurve == Projection_TypesEnum.SEDM && content.q_End / content.q_Beg > 0.999)
+            if (newTypeCurve == Projection_TypesEnum.Proj_SEDM && content.q_End / content.q_Beg > 0.999)
             {
                 content.q_End = content.q_Beg * 0.98901;
                 double tau = 0;
@@ -3165,10 +3165,10 @@ namespace PRIVARA.Graphics
             bool qEndFound = false;
             switch (newTypeCurve)
             {
-                case Projection_TypesEnum.Arps_Hyperbolic_DMin_Bfactor:
+                case Projection_TypesEnum.Proj_ARPS:
                     qEndFound = ParametricFunctions.GetArpsQt(content.segmentEnd, content.segmentDate, content.q_Beg, content.decline, content.bFactor, content.declMin, ref qEnd);
                     break;
-                case Projection_TypesEnum.SEDM:
+                case Projection_TypesEnum.Proj_SEDM:
                     qEndFound = ParametricFunctions.GetSEDMQt(content.q_Beg, content.segmentDate, content.segmentEnd, content.decline, content.bFactor, ref qEnd);
                     break;
             }

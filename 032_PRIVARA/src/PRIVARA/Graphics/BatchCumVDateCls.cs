@@ -74,11 +74,11 @@ namespace PRIVARA.Graphics
                 _dateArray = _dateList.ToArray();
                 _cumArray = null;
 
-                Precedence xPrec = Precedence.Forecast;
+                Precedence xPrec = Precedence.Projection;
 
                 if (_projHasPrecedence)
                 {
-                    xPrec = Precedence.Forecast;
+                    xPrec = Precedence.Projection;
                 }
                 else
                 {

@@ -80,11 +80,11 @@ namespace PRIVARA.Graphics
                 _cumArray = _cumList.ToArray();
                 _dateArray = null;
 
-                Precedence prec = Precedence.Forecast;
+                Precedence prec = Precedence.Projection;
 
                 if (_projHasPrecedence)
                 {
-                    prec = Precedence.Forecast;
+                    prec = Precedence.Projection;
                 }
                 else
                 {

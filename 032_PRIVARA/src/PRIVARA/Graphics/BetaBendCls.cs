@@ -58,7 +58,7 @@ namespace PRIVARA.Graphics
         private double _maxCum = 0.0;
         private double _qMax;
         private double _qMin;
-        private Projection_TypesEnum _betaBendTypeCurve = Projection_TypesEnum.unknown;
+        private Projection_TypesEnum _betaBendTypeCurve = Projection_TypesEnum.None;
 
         private DateTime _betaBendDate = CurrentUser.DefaultDate;
         private bool _betaBendDateValid;
@@ -94,8 +94,8 @@ namespace PRIVARA.Graphics
                 return false;
             }
 
-            if (selSeg.SegmentType != Projection_TypesEnum.Beta_Bend &&
-                selSeg.SegmentType != Projection_TypesEnum.SEDM_Bend)
+            if (selSeg.SegmentType != Projection_TypesEnum.Proj_ARPS &&
+                selSeg.SegmentType != Projection_TypesEnum.Proj_SEDM)
             {
                 return false;
             }
@@ -119,7 +119,7 @@ namespace PRIVARA.Graphics
             }
 
             ForecastProductViewModel majorPhaseProduct = null;
-            if (_graph.GraphStyle == GraphStyleEnum.Parametric)
+            if (_graph.GraphStyle == GraphStyleEnum.rateCum)
             {
                 if (_graph.MajorPhaseProductId == selProd.ProductId)
                 {
@@ -141,7 +141,7 @@ namespace PRIVARA.Graphics
             // Backs off one second so the drag bound stays strictly inside the segment end.
             _maxDate = selSeg.SegmentEnd.AddSeconds(-1);
 
-            if (_graph.GraphStyle == GraphStyleEnum.Parametric)
+            if (_graph.GraphStyle == GraphStyleEnum.rateCum)
             {
                 bool ProjHasPrecedence = GraphManager.ProjectionDrawXAxisPrecedence(selProd, majorPhaseProduct);
                 // On parametric graphs the x axis is the major phase cum, so the date bounds are
@@ -168,8 +168,8 @@ namespace PRIVARA.Graphics
 
             // Rate-time graphs record the original x extent as dates, other styles as cums; the
             // unused pair is set to defaults.
-            if (_graph.GraphStyle == GraphStyleEnum.RateTime ||
-                _graph.GraphStyle == GraphStyleEnum.RateTimeSemiLog)
+            if (_graph.GraphStyle == GraphStyleEnum.rateTime ||
+                _graph.GraphStyle == GraphStyleEnum.rateTime)
             {
                 HotSpotData.OrigStartXDate = selSeg.SegmentDate;
                 HotSpotData.OrigEndXDate = selSeg.SegmentEnd;
@@ -190,7 +190,7 @@ namespace PRIVARA.Graphics
 
             _graph.MoveProjections.Show_Coordinates(ref tempX, ref tempY, out DateTime origXCoordDate, out double origXCoordCum, out double origYCoord, ref _unitString);
 
-            if (_graph.GraphStyle == GraphStyleEnum.Parametric)
+            if (_graph.GraphStyle == GraphStyleEnum.rateCum)
             {
                 HotSpotData.OrigXCoordCum = origXCoordCum;
                 HotSpotData.OrigXCoordDate = CurrentUser.DefaultDate;
@@ -231,8 +231,8 @@ namespace PRIVARA.Graphics
 
             DateTime valDate = CurrentUser.DefaultDate;
 
-            if (_graph.GraphStyle == GraphStyleEnum.RateTime ||
-                _graph.GraphStyle == GraphStyleEnum.RateTimeSemiLog)
+            if (_graph.GraphStyle == GraphStyleEnum.rateTime ||
+                _graph.GraphStyle == GraphStyleEnum.rateTime)
             {
                 if (!_graph.GraphData.GetGraphStartDate(out DateTime graphStartDate))
                 {
@@ -252,7 +252,7 @@ namespace PRIVARA.Graphics
                     return false;
                 }
             }
-            else if (_graph.GraphStyle == GraphStyleEnum.Parametric)
+            else if (_graph.GraphStyle == GraphStyleEnum.rateCum)
             {
                 double xCum = _graph.RCXPosToXCum(xPos);
                 if (xCum <= _minCum || xCum >= _maxCum)
@@ -314,13 +314,13 @@ namespace PRIVARA.Graphics
                 }
             }
 
-            if (_betaBendTypeCurve == Projection_TypesEnum.SEDM_Bend)
+            if (_betaBendTypeCurve == Projection_TypesEnum.Proj_SEDM)
             {
                 SegmentViewModel newSegment = null;
                 return CalcSEDMBend(xDateCoord, xCumCoord, yCoord, false, ref newSegment);
             }
 
-            if (_betaBendTypeCurve == Projection_TypesEnum.Beta_Bend)
+            if (_betaBendTypeCurve == Projection_TypesEnum.Proj_ARPS)
             {
                 return CalcBetaBend(xDateCoord, xCumCoord, yCoord, false);
             }
@@ -393,7 +393,7 @@ namespace PRIVARA.Graphics
             bool projHasPrecedence = false;
 
             // Use _graph.XCumCoord if we're not using linear scale
-            if (_graph.GraphStyle == GraphStyleEnum.Parametric)
+            if (_graph.GraphStyle == GraphStyleEnum.rateCum)
             {
                 if (_graph.MajorPhaseProductId == selProd.ProductId)
                 {
@@ -604,7 +604,7 @@ namespace PRIVARA.Graphics
             }
 
             // Use _graph.XCumCoord if we're not using linear scale
-            if (_graph.GraphStyle == GraphStyleEnum.Parametric)
+            if (_graph.GraphStyle == GraphStyleEnum.rateCum)
             {
                 // Use cumCoord to iterate to find the xDate
                 // Set the XDate using the projHasPrecedence
@@ -648,7 +648,7 @@ namespace PRIVARA.Graphics
             bool ProjHasPrecedence = false;
 
             ForecastProductViewModel majorPhaseProduct = null;
-            if (_graph.GraphStyle == GraphStyleEnum.Parametric)
+            if (_graph.GraphStyle == GraphStyleEnum.rateCum)
             {
                 if (_graph.MajorPhaseProductId == selProd.ProductId)
                 {
@@ -665,7 +665,7 @@ namespace PRIVARA.Graphics
             }
 
             // Use _graph.XCumCoord if we're not using linear scale
-            if (_graph.GraphStyle == GraphStyleEnum.Parametric)
+            if (_graph.GraphStyle == GraphStyleEnum.rateCum)
             {
                 // Determine the projection precedence
                 ProjHasPrecedence = GraphManager.ProjectionDrawXAxisPrecedence(selProd, majorPhaseProduct);
@@ -742,7 +742,7 @@ namespace PRIVARA.Graphics
                 }
 
                 // Use _graph.XCumCoord if we're not using linear scale
-                if (_graph.GraphStyle == GraphStyleEnum.Parametric)
+                if (_graph.GraphStyle == GraphStyleEnum.rateCum)
                 {
                     // Use cumCoord to iterate to find the xDate
                     // Set the XDate using the projHasPrecedence

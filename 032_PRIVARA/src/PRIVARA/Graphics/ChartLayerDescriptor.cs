@@ -49,7 +49,7 @@ namespace PRIVARA.Graphics
 		/// </summary>
 		public void ToggleHotPointType(bool isReferenceLineHotPoint)
 		{
-			LayerType = isReferenceLineHotPoint ? ChartLayerType.RefLineHotPoint : ChartLayerType.ProjectionHotPoint;
+			LayerType = isReferenceLineHotPoint ? ChartLayerType.RefLineHotPoint : ChartLayerType.HotPoint;
 		}
 	}
 }

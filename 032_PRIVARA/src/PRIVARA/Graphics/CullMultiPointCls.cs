@@ -127,7 +127,7 @@ namespace PRIVARA.Graphics
       var pt = default(CullDataStruct);
       // Parametric graphs map X to a cumulative value and look up its date on the major-phase
       // product; other styles map X straight to a date and leave xCoorCum at 0.
-      if (_graph.GraphStyle == GraphStyleEnum.Parametric)
+      if (_graph.GraphStyle == GraphStyleEnum.rateCum)
       {
         pt.xCoorCum = _graph.RCXPosToXCum(newDataPoint.X);
         var majorPhaseProduct = GraphManager.GetMajorPhaseProduct(_graph.SelectedProduct, _graph);

@@ -36,9 +36,9 @@ namespace PRIVARA.Graphics
             var data = record.DataItem as SelectedGraphProduct;
             if (data == null) return;
 
-            var newTitlePosition = data.TitlePosition == TitlePositionEnum.LeftAunchored
-                ? TitlePositionEnum.RightAnchored
-                : TitlePositionEnum.LeftAunchored;
+            var newTitlePosition = data.TitlePosition == TitlePositionEnum.Left
+                ? TitlePositionEnum.Right
+                : TitlePositionEnum.Left;
 
             // The new position is not assigned here. It is passed to ReorderProduct after
             // validation runs on the current position.

@@ -21,7 +21,7 @@ namespace PRIVARA.Graphics
             int corpQualifierIdToDraw = -1;
             bool redrawAll = (productToDraw == null);
 
-            if (_graph.GraphStyle == GraphStyleEnum.Return)
+            if (_graph.GraphStyle == GraphStyleEnum.rateTime)
             {
                 if (!_graph.GraphData.GetGraphEndDate(out var date))
                 {
@@ -138,7 +138,7 @@ namespace PRIVARA.Graphics
                             continue;
 
                         _graph.Titles.UpdateAllProductTitles();
-                        if (product.ProjectionBasis == ProjectionBasisEnum.SegStart || product.ProjectionBasis == ProjectionBasisEnum.Economic)
+                        if (product.ProjectionBasis == ProjectionBasisEnum.TimeBased || product.ProjectionBasis == ProjectionBasisEnum.TimeBased)
                         {
                             if (!product.MinProjectionDate.DateIsValid() || !product.MaxProjectionDate.DateIsValid() || product.MinProjectionDate >= product.MaxProjectionDate || product.LockMajEUR)
                             {
@@ -279,7 +279,7 @@ namespace PRIVARA.Graphics
                 var minProdDate = prodDates.minProjDate;
                 var maxProdDate = prodDates.maxProjDate;
                 //ensures that we draw only up to the case start date or the ECL date
-                if (ess.ecoStatus != EcoStatus.HAS_FORECAST)
+                if (ess.ecoStatus != EcoStatus.Commercial)
                 {
                     if (!ess.caseStartDate.DateIsValid())
                         continue;
@@ -311,7 +311,7 @@ namespace PRIVARA.Graphics
                 var ratioConvFactor = GraphManager.GetRatioYConvFactor(product);
 
                 if (CaseEco.Instance.GetMonthlyValues(caseId, GraphManager.ActiveScenario, 0, product.ProductId,
-                    product.StreamId, (int) product.StreamInterest, Precedence.Cumulative, Precedence.Cumulative, 1,
+                    product.StreamId, (int) product.StreamInterest, Precedence.Projection, Precedence.Projection, 1,
                     ref GraphUtil.EmptyRefList, ref datesToPlot, out outList))
                 {
                     foreach (var monthVal in outList)
@@ -406,7 +406,7 @@ namespace PRIVARA.Graphics
 
             ForecastProductViewModel fc = _graph.MajorPhaseProduct;
 
-            if (_graph.GraphStyle == GraphStyleEnum.Return)
+            if (_graph.GraphStyle == GraphStyleEnum.rateTime)
             {
                 minProdDate = _graph.CaseData.StartDate;
                 if (!minProdDate.DateIsValid())
@@ -449,7 +449,7 @@ namespace PRIVARA.Graphics
 
             if (graphProduct.PlotCum)
             {
-                Precedence plotPrec = graphProduct.ProjHasPrecedence ? Precedence.Cumulative : Precedence.Normal;
+                Precedence plotPrec = graphProduct.ProjHasPrecedence ? Precedence.Projection : Precedence.History;
                 if (!CaseEco.Instance.GetMonthlyCumValues(caseId, GraphManager.ActiveScenario, 0, graphProduct.ProductId,
                     graphProduct.StreamId, graphProduct.StreamCategoryId, (int)graphProduct.StreamInterest,
                     minProdDate, maxProdDate, (int)plotPrec, out var plotVals))
@@ -473,10 +473,10 @@ namespace PRIVARA.Graphics
             }
             else
             {
-                var hdata = new HistDataCls((ForecastProductViewModel)graphProduct, GraphProdTypeEnum.COMBINED, -1, false, graphProduct.PreCumValue);
+                var hdata = new HistDataCls((ForecastProductViewModel)graphProduct, GraphProdTypeEnum.MonthlySched, -1, false, graphProduct.PreCumValue);
                 if (hdata.Count > 0)
                 {
-                    if (_graph.GraphStyle == GraphStyleEnum.Rointegral)
+                    if (_graph.GraphStyle == GraphStyleEnum.rateCum)
                     {
                         startPos = 0;
                         endPos = hdata.Count - 1;
@@ -497,7 +497,7 @@ namespace PRIVARA.Graphics
 
                 if (graphProduct.StreamId >= 0 || (graphProduct.StreamId < 0 && graphProduct.StreamCategoryId < 0))
                 {
-                    if (_graph.GraphStyle == GraphStyleEnum.Rointegral)
+                    if (_graph.GraphStyle == GraphStyleEnum.rateCum)
                     {
                         if (fc == null)
                             return;
@@ -549,7 +549,7 @@ namespace PRIVARA.Graphics
                         else if (data1Val < (graphProduct.MinY * graphProduct.YConversionFactor))
                             data1Val = (graphProduct.MinY * graphProduct.YConversionFactor);
 
-                        if (_graph.GraphStyle == GraphStyleEnum.Rointegral)
+                        if (_graph.GraphStyle == GraphStyleEnum.rateCum)
                         {
                             double cum = 0;
                             if (batchFailed)
@@ -638,7 +638,7 @@ namespace PRIVARA.Graphics
             var datesToPlot = GraphUtil.FillPlotDates(_graph, baseProdDates.minProjDate, baseProdDates.maxProjDate);
 
             if (CaseEco.Instance.GetMonthlyValues(product.CaseId, GraphManager.ActiveScenario, 0,
-                product.ProductId, product.StreamId, (int)product.StreamInterest, Precedence.Cumulative, Precedence.Cumulative, 1,
+                product.ProductId, product.StreamId, (int)product.StreamInterest, Precedence.Projection, Precedence.Projection, 1,
                ref GraphUtil.EmptyRefList, ref datesToPlot, out outList))
             {
                 for (var i = 0; i < outList.Count; i++)

@@ -75,7 +75,7 @@ namespace PRIVARA.Graphics
                 List<MonthValue> historyMonthlyRates;
 
                 //******** Pull data for CORPORATE case ************************************************                                
-                var retval = CaseEco.Instance.GetMonthlyValues(product.CaseId, scenarioInfoStruct.corpScenarioId, corpQualifierIdToDraw, product.ProductId, product.StreamId, (int)product.StreamInterest, Precedence.CORPORATE, Precedence.CORPORATE, 1, ref GraphUtil.EmptyRefList, ref plotDates, out  historyMonthlyRates);
+                var retval = CaseEco.Instance.GetMonthlyValues(product.CaseId, scenarioInfoStruct.corpScenarioId, corpQualifierIdToDraw, product.ProductId, product.StreamId, (int)product.StreamInterest, Precedence.Case, Precedence.Case, 1, ref GraphUtil.EmptyRefList, ref plotDates, out  historyMonthlyRates);
 
                 if (retval)
                 {
@@ -89,7 +89,7 @@ namespace PRIVARA.Graphics
                         // editable forecast.
                         var y = _graph.MonthlyRateToYPos(historyMonthlyRates[istep].rate, product, true, ProdRoleEnum.projection);
 
-                        if (product.ProductType == Product_TypesEnum.RATIO)
+                        if (product.ProductType == Product_TypesEnum.Ratio)
                         {
                             y = y * GraphManager.GetRatioYConvFactor(product);
                         }
@@ -160,7 +160,7 @@ namespace PRIVARA.Graphics
                 return false;
             }
 
-            if (product.ProjectionBasis == ProjectionBasisEnum.FORMULA)
+            if (product.ProjectionBasis == ProjectionBasisEnum.Formula)
             {
                 // A formula product without a valid projection range has its points cleared and
                 // counts as drawn.
@@ -182,10 +182,10 @@ namespace PRIVARA.Graphics
             // A segment with zero start and end rates is still drawn but flagged for deletion. A
             // scheduled segment is kept if any scheduled value is positive.
             if (product.Segments[segNdx].BegQ.NumberEqualsZero() && product.Segments[segNdx].EndQ.NumberEqualsZero()
-                && product.ProjectionBasis != ProjectionBasisEnum.FORMULA)
+                && product.ProjectionBasis != ProjectionBasisEnum.Formula)
             {
                 //**** If seg=0, zero end-rate is symptom that a pin point is needed
-                if (product.Segments[segNdx].SegmentType == Projection_TypesEnum.SchedSegment)
+                if (product.Segments[segNdx].SegmentType == Projection_TypesEnum.Proj_ProjSched)
                 {
                     isToBeDeleted = !product.Segments[segNdx].ScheduledSegmentList.Any(s => s.ProductValue > 0);
                 }
@@ -208,8 +208,8 @@ namespace PRIVARA.Graphics
             if (isMouseUp)
             {
                 isLog10Y = false;
-                if ((product.ProjectionBasis == ProjectionBasisEnum.DOLLARS ||
-                     product.ProjectionBasis == ProjectionBasisEnum.FORMULA) && isLog10Y)
+                if ((product.ProjectionBasis == ProjectionBasisEnum.Formula ||
+                     product.ProjectionBasis == ProjectionBasisEnum.Formula) && isLog10Y)
                 {
                     for (var s = 0; s < ptsFcastRates.Count; s++)
                     {
@@ -225,7 +225,7 @@ namespace PRIVARA.Graphics
                         ptsValue.Add(ratesVal);
                     }
 
-                    if (product.Segments[segNdx].SegmentType == Projection_TypesEnum.DeckProjection)
+                    if (product.Segments[segNdx].SegmentType == Projection_TypesEnum.Proj_DeckProjection)
                     {
                         // Deck projections are stored as pairs of points, two per deck entry. Each
                         // pair is checked and attached on its own.

@@ -42,7 +42,7 @@ namespace PRIVARA.Graphics
             // bounds check below are skipped for them. For every other basis, the segment type has
             // to map to the product's own basis. Otherwise the segment belongs to a different
             // projection and is reported as not drawn.
-            if (product.ProjectionBasis != ProjectionBasisEnum.Ratio)
+            if (product.ProjectionBasis != ProjectionBasisEnum.Formula)
             {
                 // product.Segments[segNdx] is read here before the bounds check below, so segNdx
                 // must already be in range when this method is called.
@@ -52,7 +52,7 @@ namespace PRIVARA.Graphics
                 }
             }
 
-            if (product.ProjectionBasis != ProjectionBasisEnum.Ratio)
+            if (product.ProjectionBasis != ProjectionBasisEnum.Formula)
             {
                 if (segNdx >= product.Segments.Count)
                 {
@@ -66,7 +66,7 @@ namespace PRIVARA.Graphics
             var fixedSegmentEnd = CurrentUser.DefaultDate;
             switch (product.ProjectionBasis)
             {
-                case ProjectionBasisEnum.Fixed:
+                case ProjectionBasisEnum.TimeBased:
                     fixedSegmentDate = product.Segments[segNdx].SegmentDate;
                     fixedSegmentEnd = product.Segments[segNdx].SegmentEnd;
 
@@ -129,8 +129,8 @@ namespace PRIVARA.Graphics
 
                         if (maxProjDate.DateIsValid())
                         {
-                            if (product.Segments[segNdx].SegmentType == Projection_TypesEnum.ScheduledFixed ||
-                                product.Segments[segNdx].SegmentType == Projection_TypesEnum.DeclinePlusNoFlow)
+                            if (product.Segments[segNdx].SegmentType == Projection_TypesEnum.Proj_ProjSched ||
+                                product.Segments[segNdx].SegmentType == Projection_TypesEnum.Proj_DeckProjection)
                             {
                                 // Scheduled and deck segments end on a month boundary. A max date
                                 // on the 1st keeps that month. Any later day rounds up to the 1st
@@ -153,7 +153,7 @@ namespace PRIVARA.Graphics
                     }
 
                     break;
-                case ProjectionBasisEnum.RateVsTime:
+                case ProjectionBasisEnum.CumBased:
                     {
                         var preCumValue = ProductsUtil.GetPreCumValue(product);
                         if (!preCumValue.HasValue)
@@ -169,7 +169,7 @@ namespace PRIVARA.Graphics
                         // volumes through the engine, not from stored production dates.
                         if (GraphManager.DraggingSegment)
                         {
-                            if (!CaseEco.Instance.GetDateAtCum(thisCase, product.ScenarioId, (int)InvestEnum.NA, _graph.MajorPhaseProductId, begCum, Precedence.fromCase, out fixedSegmentDate))
+                            if (!CaseEco.Instance.GetDateAtCum(thisCase, product.ScenarioId, (int)InvestEnum.NA, _graph.MajorPhaseProductId, begCum, Precedence.Case, out fixedSegmentDate))
                             {
                                 LogCl.Instance.GraphLogError($"DisplayProjections.DrawRTSegment GetDateAtCum error:{CaseEco.Instance.LastError}");
                                 return false;
@@ -179,12 +179,12 @@ namespace PRIVARA.Graphics
                             if (majorProduct is GraphProductViewModel graphProduct)
                             {
                                 CaseEco.Instance.GetProductValue(thisCase, graphProduct.ScenarioId, (int)InvestEnum.NA, graphProduct.ProductId, graphProduct.StreamId, (int)graphProduct.StreamInterest, CurrentUser.DefaultDate,
-                                    graphProduct.MaxFormDate, Precedence.noPrecedence, out endCum);
+                                    graphProduct.MaxFormDate, Precedence.History, out endCum);
                             }
                             else
                             {
                                 CaseEco.Instance.GetProductValue(thisCase, majorProduct.ScenarioId, (int)InvestEnum.NA, majorProduct.ProductId, 0, 0, CurrentUser.DefaultDate,
-                                    majorProduct.MaxFormDate, Precedence.noPrecedence, out endCum);
+                                    majorProduct.MaxFormDate, Precedence.History, out endCum);
                             }
 
                             // An EndCum of -1 means open-ended. Open-ended or locked-EUR segments
@@ -199,7 +199,7 @@ namespace PRIVARA.Graphics
                                 // EndCum is turned into a date. That date is then capped at
                                 // MaxFormDate.
                                 var minCum = endCum < product.Segments[segNdx].EndCum ? endCum : product.Segments[segNdx].EndCum;
-                                if (!CaseEco.Instance.GetDateAtCum(thisCase, product.ScenarioId, (int)InvestEnum.NA, _graph.MajorPhaseProductId, minCum, Precedence.fromCase, out fixedSegmentEnd))
+                                if (!CaseEco.Instance.GetDateAtCum(thisCase, product.ScenarioId, (int)InvestEnum.NA, _graph.MajorPhaseProductId, minCum, Precedence.Case, out fixedSegmentEnd))
                                 {
                                     LogCl.Instance.GraphLogError($"DisplayProjections.DrawRTSegment GetDateAtCum error:{CaseEco.Instance.LastError}");
                                     return false;
@@ -234,7 +234,7 @@ namespace PRIVARA.Graphics
                         }
                         break;
                     }
-                case ProjectionBasisEnum.Ratio:
+                case ProjectionBasisEnum.Formula:
                     {
                         var getProdDatesOk = false;
                         ProdDates prodDates;
@@ -285,7 +285,7 @@ namespace PRIVARA.Graphics
             // Unless the projection is allowed to overlay history, the segment is clipped so it
             // does not draw across the production history period.
             var drawOpeningForcast =
-                (_graph.Output != GraphOutputMode.Normal || GraphManager.GraphMode == GraphModeEnum.Normal) &&
+                (_graph.Output != GraphOutputMode.Default || GraphManager.GraphMode == GraphModeEnum.Normal) &&
                 product.GetProjOverHist() == false;
             if (drawOpeningForcast)
             {
@@ -362,7 +362,7 @@ namespace PRIVARA.Graphics
             // every point.
             var gasOrOilRT = GraphUtil.IsVolumeStream(product.ProductType, product.StreamId, product.StreamCategoryId);
             SegmentViewModel segmentViewModel = null;
-            if (product.ProjectionBasis != ProjectionBasisEnum.Ratio)
+            if (product.ProjectionBasis != ProjectionBasisEnum.Formula)
             {
                 segmentViewModel = product.Segments[segNdx];
             }
@@ -430,7 +430,7 @@ namespace PRIVARA.Graphics
 
             // Ratio products have no segment view model. That is why segmentViewModel stays null
             // on this path and must not be dereferenced for Ratio.
-            if (product.ProjectionBasis == ProjectionBasisEnum.Ratio)
+            if (product.ProjectionBasis == ProjectionBasisEnum.Formula)
             {
                 product.NeedsSurrogate = false;
             }
@@ -442,10 +442,10 @@ namespace PRIVARA.Graphics
             // Ratio, rate-versus-time and the exponential and Gompertz family are sampled on plot
             // dates. Scheduled fixed segments use their own schedule points. Every other type is
             // stepped through the date loop further down.
-            if (product.ProjectionBasis == ProjectionBasisEnum.Ratio || product.ProjectionBasis == ProjectionBasisEnum.RateVsTime ||
-                segmentViewModel.SegmentType == Projection_TypesEnum.Exponential ||
-                segmentViewModel.SegmentType == Projection_TypesEnum.InvertedGompertz ||
-                segmentViewModel.SegmentType == Projection_TypesEnum.Gompertz)
+            if (product.ProjectionBasis == ProjectionBasisEnum.Formula || product.ProjectionBasis == ProjectionBasisEnum.CumBased ||
+                segmentViewModel.SegmentType == Projection_TypesEnum.Proj_ProjSched ||
+                segmentViewModel.SegmentType == Projection_TypesEnum.Proj_Formula ||
+                segmentViewModel.SegmentType == Projection_TypesEnum.Proj_MatBal)
             {
                 List<PHD.EcoEngine.MonthValue> valsFromCaseEco;
                 var newListDates = new List<DateTime> { }; ;
@@ -495,9 +495,9 @@ namespace PRIVARA.Graphics
                     }
                     if (segmentViewModel != null)
                     {
-                        if (segmentViewModel.SegmentType == Projection_TypesEnum.Exponential ||
-                        segmentViewModel.SegmentType == Projection_TypesEnum.InvertedGompertz ||
-                        segmentViewModel.SegmentType == Projection_TypesEnum.Gompertz)
+                        if (segmentViewModel.SegmentType == Projection_TypesEnum.Proj_ProjSched ||
+                        segmentViewModel.SegmentType == Projection_TypesEnum.Proj_Formula ||
+                        segmentViewModel.SegmentType == Projection_TypesEnum.Proj_MatBal)
                         {
                             for (var index = 0; index < newListDates.Count; index++)
                             {
@@ -574,11 +574,11 @@ namespace PRIVARA.Graphics
                     }
 
                     if (CaseEco.Instance.GetMonthlyValues(thisCase, product.ScenarioId, (int)InvestEnum.NA, product.ProductId, product.StreamId,
-                        (int)product.StreamInterest, Precedence.fromAll, Precedence.fromAll, 1, ref refList, ref newListDates, out valsFromCaseEco))
+                        (int)product.StreamInterest, Precedence.Case, Precedence.Case, 1, ref refList, ref newListDates, out valsFromCaseEco))
                     {
                         // Ratio values are plotted as flat-line segments because a Ratio product
                         // has no segment type.
-                        var segType = product.ProjectionBasis == ProjectionBasisEnum.Ratio ? Projection_TypesEnum.FlatLine : segmentViewModel.SegmentType;
+                        var segType = product.ProjectionBasis == ProjectionBasisEnum.Formula ? Projection_TypesEnum.None : segmentViewModel.SegmentType;
                         foreach (var monthValue in valsFromCaseEco)
                         {
                             rates.Add(monthValue.rate);
@@ -588,7 +588,7 @@ namespace PRIVARA.Graphics
                     }
                 }
             }
-            else if (segmentViewModel.SegmentType == Projection_TypesEnum.ScheduledFixed)
+            else if (segmentViewModel.SegmentType == Projection_TypesEnum.Proj_ProjSched)
             {
                 for (var segListNdx = 0; segListNdx < segmentViewModel.ScheduledSegmentList.Count; segListNdx++)
                 {
@@ -628,7 +628,7 @@ namespace PRIVARA.Graphics
                     // Scheduled dates other than the two ends are snapped to the monthly schedule
                     // day.
                     if (dateInc != fixedSegmentDate && dateInc != fixedSegmentEnd && dateInc.Day != GlobalConst.MonthlySchedDay &&
-                        product.Segments[segNdx].SegmentType == Projection_TypesEnum.ScheduledFixed)
+                        product.Segments[segNdx].SegmentType == Projection_TypesEnum.Proj_ProjSched)
                     {
                         dateInc = GraphUtil.ForceDayOfMonth(dateInc, GlobalConst.MonthlySchedDay);
                     }
@@ -637,7 +637,7 @@ namespace PRIVARA.Graphics
                     double yValue = double.NaN;
                     if (doBreak)
                     {
-                        if (product.Segments[segNdx].SegmentType == Projection_TypesEnum.DeclinePlusNoFlow)
+                        if (product.Segments[segNdx].SegmentType == Projection_TypesEnum.Proj_DeckProjection)
                         {
                             if (product.Segments[segNdx].DeckProjectionList == null)
                             {
@@ -665,7 +665,7 @@ namespace PRIVARA.Graphics
                                 break;
                             }
                         }
-                        else if (product.Segments[segNdx].SegmentType == Projection_TypesEnum.ScheduledFixed)
+                        else if (product.Segments[segNdx].SegmentType == Projection_TypesEnum.Proj_ProjSched)
                         {
                             var arraySize = product.Segments[segNdx].ScheduledSegmentList.Count;
 
@@ -725,7 +725,7 @@ namespace PRIVARA.Graphics
                         {
                             yValues.Add(product.MinY);
                         }
-                        else if (_graph.IsYAxisLog() && ypos <= 0 && product.Segments[segNdx].SegmentType != Projection_TypesEnum.DeclinePlusNoFlow)
+                        else if (_graph.IsYAxisLog() && ypos <= 0 && product.Segments[segNdx].SegmentType != Projection_TypesEnum.Proj_DeckProjection)
                         {
                             //Add double.NaN
                             if (yValues.Count > 0 && !double.IsNaN(yValues.Last()))
@@ -740,7 +740,7 @@ namespace PRIVARA.Graphics
                             }
 
                         }
-                        else if (product.Segments[segNdx].SegmentType == Projection_TypesEnum.DeclinePlusNoFlow && ypos < 0)
+                        else if (product.Segments[segNdx].SegmentType == Projection_TypesEnum.Proj_DeckProjection && ypos < 0)
                         {
                             yValues.Add(0);
                         }
@@ -751,8 +751,8 @@ namespace PRIVARA.Graphics
                         if (!addDate)
                         {
                             double xpos;
-                            if ((_graph.GraphData.RtAxisStyle == RTXAxisStyleEnum.MonthsonYear) &&
-                                (_graph.GraphStyle == GraphStyleEnum.OilRateTime || _graph.GraphStyle == GraphStyleEnum.GasRateTime))
+                            if ((_graph.GraphData.RtAxisStyle == RTXAxisStyleEnum.MonthsOfs) &&
+                                (_graph.GraphStyle == GraphStyleEnum.rateTime || _graph.GraphStyle == GraphStyleEnum.rateTime))
                             {
                                 // A months-on-year axis places points using both the date and the
                                 // Y position.
@@ -781,7 +781,7 @@ namespace PRIVARA.Graphics
                         break;
                     }
 
-                    if (product.Segments[segNdx].SegmentType == Projection_TypesEnum.DeclinePlusNoFlow)
+                    if (product.Segments[segNdx].SegmentType == Projection_TypesEnum.Proj_DeckProjection)
                     {
                         if (product.NeedsSurrogate)
                         {
@@ -881,7 +881,7 @@ namespace PRIVARA.Graphics
 
                     // Non-scheduled segments always finish with a point exactly at the segment
                     // end. endOfSegment makes the next pass the last one.
-                    if (dateInc.Date >= fixedSegmentEnd.Date && product.Segments[segNdx].SegmentType != Projection_TypesEnum.ScheduledFixed)
+                    if (dateInc.Date >= fixedSegmentEnd.Date && product.Segments[segNdx].SegmentType != Projection_TypesEnum.Proj_ProjSched)
                     {
                         dateInc = fixedSegmentEnd;
                         endOfSegment = true;

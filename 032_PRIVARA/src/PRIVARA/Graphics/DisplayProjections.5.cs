@@ -119,7 +119,7 @@ namespace PRIVARA.Graphics
             double returnYVal = dailyY;
             if (product.DayFactor == DayFactorEnum.plotDaily)
             {
-                if (segmentType == Projection_TypesEnum.TCTypeSched)
+                if (segmentType == Projection_TypesEnum.Proj_ProjSched)
                 {
                     returnYVal = dailyY * _graph.GetDays(product, findDate);
                 }
@@ -136,7 +136,7 @@ namespace PRIVARA.Graphics
             double returnYVal = monthlyY;
             if (product.DayFactor == DayFactorEnum.plotDaily)
             {
-                if (segmentType == Projection_TypesEnum.TCTypeSched)
+                if (segmentType == Projection_TypesEnum.Proj_ProjSched)
                 {
                     returnYVal = monthlyY / _graph.GetDays(product, findDate);
                 }
@@ -159,7 +159,7 @@ namespace PRIVARA.Graphics
             double outDateMonths = 0;
             switch (segment.SegmentType)
             {
-                case Projection_TypesEnum.TCTypeHyp:
+                case Projection_TypesEnum.Proj_ARPS:
                     if (ParametricFunctions.GetArpsYears(segment.BegQ, yVal, segment.BFactor, segment.Decline, segment.MinDecline, ref outDateMonths))
                     {
                         // The Arps result is scaled as years, using 365 days of 864,000,000,000
@@ -168,9 +168,9 @@ namespace PRIVARA.Graphics
                         maxYDate = segment.SegmentDate.AddTicks((long)(outDateMonths * 365 * 864000000000L));
                     }
                     break;
-                case Projection_TypesEnum.TCTypeLinear:
+                case Projection_TypesEnum.Proj_LinTim:
                     break;
-                case Projection_TypesEnum.TCTypeSEDM:
+                case Projection_TypesEnum.Proj_SEDM:
                     break;
             }
             return GraphUtil.DateIsValid(maxYDate);
@@ -253,7 +253,7 @@ namespace PRIVARA.Graphics
         {
 
             // store max y val
-            if ((projectionType == Projection_TypesEnum.TCTypeLinear && rate >= 0) || !Utils.NumberEqualsZero(rate))
+            if ((projectionType == Projection_TypesEnum.Proj_LinTim && rate >= 0) || !Utils.NumberEqualsZero(rate))
             {
                 if (product.MaxPlotY == double.MinValue || rate > product.MaxPlotY)
                 {
@@ -277,7 +277,7 @@ namespace PRIVARA.Graphics
                 Y = rate * product.YConversionFactor;
                 if (product.DayFactor == DayFactorEnum.plotDaily)
                 {
-                    if (projectionType == Projection_TypesEnum.TCTypeSched)
+                    if (projectionType == Projection_TypesEnum.Proj_ProjSched)
                     {
                         Y /= _graph.GetDays(product, date);
                     }
@@ -288,18 +288,18 @@ namespace PRIVARA.Graphics
                 }
             }
             // for tan controls
-            if (projectionType != Projection_TypesEnum.TCTypeLinear && _graph.IsYAxisLog() && Y <= 0)
+            if (projectionType != Projection_TypesEnum.Proj_LinTim && _graph.IsYAxisLog() && Y <= 0)
             {
                 Y = double.NaN;
             }
 
-            if (product.ProductType == Product_TypesEnum.RATIO)
+            if (product.ProductType == Product_TypesEnum.Ratio)
             {
                 Y *= GraphManager.GetRatioYConvFactor(product);
             }
-            if (_graph.GraphData.RtAxisStyle == RTXAxisStyleEnum.StyleMBT)
+            if (_graph.GraphData.RtAxisStyle == RTXAxisStyleEnum.MatBalTime)
             {
-                if (_graph.GraphStyle == GraphStyleEnum.GraphTypeCartesian || _graph.GraphStyle == GraphStyleEnum.GraphTypeLogCart)
+                if (_graph.GraphStyle == GraphStyleEnum.rateTime || _graph.GraphStyle == GraphStyleEnum.rateTime)
                 {
                     // In MBT style the x position comes from the major phase cumulative divided by
                     // the rate. This happens only on cartesian and log-cartesian graphs.
@@ -355,7 +355,7 @@ namespace PRIVARA.Graphics
                 plotDate = plotDate.AddMonths(1);
                 plotDate = new DateTime(plotDate.Year, plotDate.Month, 1);
                 double outCumVal;
-                CaseEco.Instance.GetCumVDate(_graph.CaseId, GraphManager.ActiveScenario, 0, majorPhaseId, plotDate, Precedence.PrecedenceHist, out outCumVal);
+                CaseEco.Instance.GetCumVDate(_graph.CaseId, GraphManager.ActiveScenario, 0, majorPhaseId, plotDate, Precedence.History, out outCumVal);
                 valToBeReturned = Utils.NumberEqualsZero(qValue) ? double.NaN : outCumVal / (qValue / 30.4375);
             }
             return valToBeReturned;
@@ -376,9 +376,9 @@ namespace PRIVARA.Graphics
             }
             Projection_TypesEnum type = product.Segments[segNdx].SegmentType;
 
-            if (_graph.GraphStyle == GraphStyleEnum.GraphTypeCartesian || _graph.GraphStyle == GraphStyleEnum.GraphTypeLogCart)
+            if (_graph.GraphStyle == GraphStyleEnum.rateTime || _graph.GraphStyle == GraphStyleEnum.rateTime)
             {
-                if (product.ProjectionBasis == ProjectionBasisEnum.RootTime)
+                if (product.ProjectionBasis == ProjectionBasisEnum.TimeBased)
                 {
                     // Root-time projections are always sampled every 15 days.
                     plotDate = plotDate.AddDays(15);
@@ -387,7 +387,7 @@ namespace PRIVARA.Graphics
                 }
                 // Cumulative plots, and axis styles other than calendar and square-root, use the
                 // fixed month step.
-                if (plotCum || (_graph.GraphData.RtAxisStyle != RTXAxisStyleEnum.StyleCal && _graph.GraphData.RtAxisStyle != RTXAxisStyleEnum.StyleSqrt))
+                if (plotCum || (_graph.GraphData.RtAxisStyle != RTXAxisStyleEnum.MonthsOfs && _graph.GraphData.RtAxisStyle != RTXAxisStyleEnum.SQRTDays))
                 {
                     plotDate = plotDate.AddMonths(_monthlyIncrement);
                     CheckSkipListRT(ref plotDate);
@@ -396,7 +396,7 @@ namespace PRIVARA.Graphics
 
                 if (_graph.NormalizeRateHelper.AllowProjectionDrawingShortcuts(product))
                 {
-                    if (type == Projection_TypesEnum.TCTypeLinear || type == Projection_TypesEnum.TCTypeHyp)
+                    if (type == Projection_TypesEnum.Proj_LinTim || type == Projection_TypesEnum.Proj_ARPS)
                     {
                         // With zero decline the line is flat. The first call jumps to the midpoint
                         // and the next call jumps to the end, so only three points are drawn.
@@ -422,7 +422,7 @@ namespace PRIVARA.Graphics
                 //Moved from drawRTSegment for release 1.5, because this also applies to a single month segment
                 if (_graph.NormalizeRateHelper.AllowProjectionDrawingShortcuts(product))
                 {
-                    if (_graph.IsYAxisLinear() && _graph.IsXAxisLinear() && product.Segments[segNdx].SegmentType == Projection_TypesEnum.TCTypeLinear)
+                    if (_graph.IsYAxisLinear() && _graph.IsXAxisLinear() && product.Segments[segNdx].SegmentType == Projection_TypesEnum.Proj_LinTim)
                     {
                         if (plotDate == product.Segments[segNdx].SegmentDate)
                         {
@@ -448,7 +448,7 @@ namespace PRIVARA.Graphics
                         }
                     }
 
-                    if (_graph.IsYAxisLog() && _graph.IsXAxisLinear() && type == Projection_TypesEnum.TCTypeSEDM
+                    if (_graph.IsYAxisLog() && _graph.IsXAxisLinear() && type == Projection_TypesEnum.Proj_SEDM
                         && Utils.NumberEquals(product.Segments[segNdx].BFactor, 1, 1e-12))
                     {
                         if (plotDate == product.Segments[segNdx].SegmentDate)
@@ -474,7 +474,7 @@ namespace PRIVARA.Graphics
                 }
                 if (_graph.IsYAxisLog() && _graph.IsXAxisLinear())
                 {
-                    if ((type == Projection_TypesEnum.TCTypeHyp))
+                    if ((type == Projection_TypesEnum.Proj_ARPS))
                     {
                         // Now makes wider steps the smaller the decline
                         double bfactor = product.Segments[segNdx].BFactor;
@@ -726,15 +726,15 @@ namespace PRIVARA.Graphics
             }
             // Only forecast x values are shifted. The offset is then transformed to match a
             // squared or square-root days axis.
-            if (precedence == Precedence.PrecedenceForecast)
+            if (precedence == Precedence.Projection)
             {
                 xAxisOffset = HistDaysOffset;
             }
-            if (_graph.GraphData.RtAxisStyle == RTXAxisStyleEnum.StyleSquared)
+            if (_graph.GraphData.RtAxisStyle == RTXAxisStyleEnum.DaysSquared)
             {
                 xAxisOffset = Math.Pow(xAxisOffset, 2);
             }
-            else if (_graph.GraphData.RtAxisStyle == RTXAxisStyleEnum.StyleSqrtDays)
+            else if (_graph.GraphData.RtAxisStyle == RTXAxisStyleEnum.SQRTDays)
             {
                 xAxisOffset = Math.Pow(xAxisOffset, 0.5);
             }
@@ -774,7 +774,7 @@ namespace PRIVARA.Graphics
             DateTime endDate = product.MaxProjectionDate;
             DateTime minProjectionDate = startDate;
 
-            if (product.ProjectionBasis == ProjectionBasisEnum.RootTime)
+            if (product.ProjectionBasis == ProjectionBasisEnum.TimeBased)
             {
 
 
@@ -929,7 +929,7 @@ namespace PRIVARA.Graphics
                 double rateCum = -1;
                 success = true;
 
-                if (product.ProjectionBasis == ProjectionBasisEnum.QBasis)
+                if (product.ProjectionBasis == ProjectionBasisEnum.CumBased)
                 {
                     if (Utils.NumberNotEquals(cumXValue, -1, 1e-12))
                     {
@@ -937,7 +937,7 @@ namespace PRIVARA.Graphics
                     }
                     else
                     {
-                        Precedence precedence = majorProduct.ProjHasPrecedence ? Precedence.PrecedenceHist : Precedence.PrecedenceForecast;
+                        Precedence precedence = majorProduct.ProjHasPrecedence ? Precedence.History : Precedence.Projection;
                         if (!caseEco.GetCumVDate(majorProduct.CaseId, majorProduct.ScenarioId, 0, majorProduct.ProductId, plotDate, precedence, out rateCum))
                         {
                             success = false;
@@ -950,21 +950,21 @@ namespace PRIVARA.Graphics
 
                 switch (product.Segments[segNdx].SegmentType)
                 {
-                    case Projection_TypesEnum.TCTypeHyp:
+                    case Projection_TypesEnum.Proj_ARPS:
                         success = ParametricFunctions.GetArpsQt(plotDate, segment.SegmentDate, segment.BegQ, segment.Decline, segment.BFactor, segment.MinDecline, ref yPos);
                         break;
-                    case Projection_TypesEnum.TCTypeSEDM:
+                    case Projection_TypesEnum.Proj_SEDM:
                         success = ParametricFunctions.GetSEDMQt(segment.BegQ, segment.SegmentDate, plotDate, segment.Decline, segment.BFactor, ref yPos);
                         break;
-                    case Projection_TypesEnum.TCTypeLinear:
+                    case Projection_TypesEnum.Proj_LinTim:
                         success = ParametricFunctions.GetLinTimQt(plotDate, segment.SegmentDate, segment.BegQ, segment.Decline, ref yPos);
                         break;
-                    case Projection_TypesEnum.TCTypeQFile:
+                    case Projection_TypesEnum.Proj_Formula:
                         double work = 0;
                         yPos = 0;
                         success = caseEco.GetProductValue(product.CaseId, product.ScenarioId, 0,
                                                 product.ProductId, product.StreamId, (int)product.StreamInterest, plotDate,
-                                                CurrentUser.DefaultDate, Precedence.PrecedenceHist, out work);
+                                                CurrentUser.DefaultDate, Precedence.History, out work);
                         if (!success)
                         {
                             break;
@@ -972,7 +972,7 @@ namespace PRIVARA.Graphics
                         yPos = work;
                         break;
 
-                    case Projection_TypesEnum.TCTypeLogCum:
+                    case Projection_TypesEnum.Proj_LogCum:
                         if (majorPhaseProduct == null)
                         {
                             return false;
@@ -984,8 +984,8 @@ namespace PRIVARA.Graphics
                             success = ProductsUtil.GetLogCumVCum_calcLCPoint(product, rateCum, majorPhaseProduct.OrigUlt, ref yPos);
                         }
                         break;
-                    case Projection_TypesEnum.TCTypeLinCum:
-                    case Projection_TypesEnum.TCTypePerDeriv:
+                    case Projection_TypesEnum.Proj_LinCum:
+                    case Projection_TypesEnum.Proj_MatBal:
                         if (majorPhaseProduct == null)
                         {
                             return false;
@@ -995,7 +995,7 @@ namespace PRIVARA.Graphics
                             success = ProductsUtil.GetLinCumVCum_calcLCPoint(product, rateCum, majorPhaseProduct.OrigUlt, ref yPos);
                         }
                         break;
-                    case Projection_TypesEnum.TCTypeDeck:    // Deck
+                    case Projection_TypesEnum.Proj_DeckProjection:    // Deck
                         try
                         {
                             // The deckNdx argument is overwritten here. A negative index means the
@@ -1020,7 +1020,7 @@ namespace PRIVARA.Graphics
                             success = false;
                         }
                         break;
-                    case Projection_TypesEnum.TCTypeSched:    // schedule
+                    case Projection_TypesEnum.Proj_ProjSched:    // schedule
                         yPos = GraphUtil.GetSegmentProjSched(segment, plotDate, plotDate);
                         // A negative schedule value is treated as having no data.
                         if (yPos >= 0)
@@ -1083,7 +1083,7 @@ namespace PRIVARA.Graphics
             // A single point is widened into a drawable line before the data is attached.
             // Root-time data is attached without a segment.
             GraphUtil.CheckForSinglePointLine(true, ref XValues, ref YValues, yMin);
-            if (product.ProjectionBasis == ProjectionBasisEnum.RootTime)
+            if (product.ProjectionBasis == ProjectionBasisEnum.TimeBased)
             {
                 product.AddSegmentData(_graph, product, null, XValues, YValues);
             }

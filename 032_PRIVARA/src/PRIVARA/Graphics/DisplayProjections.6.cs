@@ -53,7 +53,7 @@ namespace PRIVARA.Graphics
                 RTXAxisStyleEnum axisStyle = _graph.GetIndicatorSourceAxis();
                 // Shades can only be placed on a date axis or a days-normalized axis. Any other
                 // indicator source draws nothing.
-                if (axisStyle != RTXAxisStyleEnum.DateYears && axisStyle != RTXAxisStyleEnum.DaysNormalYears)
+                if (axisStyle != RTXAxisStyleEnum.MonthsOfs && axisStyle != RTXAxisStyleEnum.DaysOfs)
                     return;
 
                 //Pick the min history date of products using the phase visibility as priority.
@@ -121,14 +121,14 @@ namespace PRIVARA.Graphics
                         {
                             switch (refline.LineType)
                             {
-                                case ReferenceLineType.BiLinear:
+                                case ReferenceLineType.Quarter:
                                     // The continue skips to the next reference line. Here it acts
                                     // on the enclosing foreach, not the switch.
                                     if (!_graph.ReferenceLineCheckState.QuarterSlopeShadeIsChecked)
                                         continue;
 
                                     List<DateTime> quarterDatesReport;
-                                    if (axisStyle == RTXAxisStyleEnum.DateYears)
+                                    if (axisStyle == RTXAxisStyleEnum.MonthsOfs)
                                     {
                                         quarterDatesReport = GetIndicatorDates(graphStartDate, refline.XValues);
                                         if (quarterDatesReport == null)
@@ -141,7 +141,7 @@ namespace PRIVARA.Graphics
                                         GraphManager.QuarterDates = quarterDatesReport;
                                         AddNewReferenceLineIndicator(refline, quarterDatesReport);
                                     }
-                                    else if (axisStyle == RTXAxisStyleEnum.DaysNormalYears)
+                                    else if (axisStyle == RTXAxisStyleEnum.DaysOfs)
                                     {
                                         if (!GetIndicatorDates(refline, out quarterDatesReport))
                                             continue;
@@ -154,12 +154,12 @@ namespace PRIVARA.Graphics
 
                                     break;
 
-                                case ReferenceLineType.Linear:
+                                case ReferenceLineType.Half:
                                     if (!_graph.ReferenceLineCheckState.HalfSlopeShadeIsChecked)
                                         continue;
 
                                     List<DateTime> halfDatesReport;
-                                    if (axisStyle == RTXAxisStyleEnum.DateYears)
+                                    if (axisStyle == RTXAxisStyleEnum.MonthsOfs)
                                     {
                                         halfDatesReport = GetIndicatorDates(graphStartDate, refline.XValues);
                                         if (halfDatesReport == null)
@@ -168,7 +168,7 @@ namespace PRIVARA.Graphics
                                         GraphManager.HalfDates = halfDatesReport;
                                         AddNewReferenceLineIndicator(refline, halfDatesReport);
                                     }
-                                    else if (axisStyle == RTXAxisStyleEnum.DaysNormalYears)
+                                    else if (axisStyle == RTXAxisStyleEnum.DaysOfs)
                                     {
                                         if (!GetIndicatorDates(refline, out halfDatesReport))
                                             continue;
@@ -181,11 +181,11 @@ namespace PRIVARA.Graphics
 
                                     break;
 
-                                case ReferenceLineType.BoundedDeclineFlow:
+                                case ReferenceLineType.Unit:
                                     if (_graph.ReferenceLineCheckState.UnitSlopeShadeIsChecked)
                                     {
                                         List<DateTime> unitDatesReport;
-                                        if (axisStyle == RTXAxisStyleEnum.DateYears)
+                                        if (axisStyle == RTXAxisStyleEnum.MonthsOfs)
                                         {
                                             unitDatesReport = GetIndicatorDates(graphStartDate, refline.XValues);
                                             if (unitDatesReport != null)
@@ -197,7 +197,7 @@ namespace PRIVARA.Graphics
                                                 AddNewReferenceLineIndicator(refline, unitDatesReport);
                                             }
                                         }
-                                        else if (axisStyle == RTXAxisStyleEnum.DaysNormalYears)
+                                        else if (axisStyle == RTXAxisStyleEnum.DaysOfs)
                                         {
                                             // On the days-normalized axis, a true result means one
                                             // date per X value was produced, so [0] exists for the
@@ -228,12 +228,12 @@ namespace PRIVARA.Graphics
                         {
                             switch (line.LineType)
                             {
-                                case ReferenceLineType.BiLinear:
+                                case ReferenceLineType.Quarter:
                                     if (!_graph.ReferenceLineCheckState.QuarterSlopeShadeIsChecked)
                                         continue;
 
                                     List<DateTime> quarterDates;
-                                    if (axisStyle == RTXAxisStyleEnum.DateYears)
+                                    if (axisStyle == RTXAxisStyleEnum.MonthsOfs)
                                     {
                                         quarterDates = GetIndicatorDates(graphStartDate, line.XValues);
                                         if (quarterDates == null)
@@ -242,7 +242,7 @@ namespace PRIVARA.Graphics
                                         GraphManager.QuarterDates = quarterDates;
                                         AddNewReferenceLineIndicator(line, quarterDates);
                                     }
-                                    else if (axisStyle == RTXAxisStyleEnum.DaysNormalYears)
+                                    else if (axisStyle == RTXAxisStyleEnum.DaysOfs)
                                     {
                                         if (!GetIndicatorDates(line, out quarterDates))
                                             continue;
@@ -255,12 +255,12 @@ namespace PRIVARA.Graphics
                                     
                                     break;
 
-                                case ReferenceLineType.Linear:
+                                case ReferenceLineType.Half:
                                     if (!_graph.ReferenceLineCheckState.HalfSlopeShadeIsChecked)
                                         continue;
 
                                     List<DateTime> halfDates;
-                                    if (axisStyle == RTXAxisStyleEnum.DateYears)
+                                    if (axisStyle == RTXAxisStyleEnum.MonthsOfs)
                                     {
                                         halfDates = GetIndicatorDates(graphStartDate, line.XValues);
                                         if (halfDates == null)
@@ -269,7 +269,7 @@ namespace PRIVARA.Graphics
                                         GraphManager.HalfDates = halfDates;
                                         AddNewReferenceLineIndicator(line, halfDates);
                                     }
-                                    else if (axisStyle == RTXAxisStyleEnum.DaysNormalYears)
+                                    else if (axisStyle == RTXAxisStyleEnum.DaysOfs)
                                     {
                                         if (!GetIndicatorDates(line, out halfDates))
                                             continue;
@@ -282,11 +282,11 @@ namespace PRIVARA.Graphics
                                     
                                     break;
 
-                                case ReferenceLineType.BoundedDeclineFlow:
+                                case ReferenceLineType.Unit:
                                     if (_graph.ReferenceLineCheckState.UnitSlopeShadeIsChecked)
                                     {
                                         List<DateTime> unitDates;
-                                        if (axisStyle == RTXAxisStyleEnum.DateYears)
+                                        if (axisStyle == RTXAxisStyleEnum.MonthsOfs)
                                         {
                                             unitDates = GetIndicatorDates(graphStartDate, line.XValues);
                                             if (unitDates != null)
@@ -295,7 +295,7 @@ namespace PRIVARA.Graphics
                                                 AddNewReferenceLineIndicator(line, unitDates);
                                             }
                                         }
-                                        else if (axisStyle == RTXAxisStyleEnum.DaysNormalYears)
+                                        else if (axisStyle == RTXAxisStyleEnum.DaysOfs)
                                         {
                                             if (!GetIndicatorDates(line, out unitDates))
                                                 continue;
@@ -334,16 +334,16 @@ namespace PRIVARA.Graphics
                 if (graphStruc.GraphId == 0 || graphStruc.ReflineCheckedState == null)
                     return;
 
-                RTXAxisStyleEnum axisStyle = RTXAxisStyleEnum.DateYears;
+                RTXAxisStyleEnum axisStyle = RTXAxisStyleEnum.MonthsOfs;
                 // The axis comes from the saved checked state rather than the live graph, so the
                 // batch run matches what was stored with the report.
                 switch(graphStruc.ReflineCheckedState.IndicatorSource)
                 {
-                    case ReferenceLineIndicatorEnum.DateYears:
-                        axisStyle = RTXAxisStyleEnum.DateYears;
+                    case ReferenceLineIndicatorEnum.DeltaDays:
+                        axisStyle = RTXAxisStyleEnum.MonthsOfs;
                         break;
-                    case ReferenceLineIndicatorEnum.DaysNormalYears:
-                        axisStyle = RTXAxisStyleEnum.DaysNormalYears;
+                    case ReferenceLineIndicatorEnum.MBT:
+                        axisStyle = RTXAxisStyleEnum.DaysOfs;
                         break;
                     default:
                         return;
@@ -351,7 +351,7 @@ namespace PRIVARA.Graphics
 
                 // The switch above already leaves only these two styles, so this guard never
                 // returns.
-                if (axisStyle != RTXAxisStyleEnum.DateYears && axisStyle != RTXAxisStyleEnum.DaysNormalYears)
+                if (axisStyle != RTXAxisStyleEnum.MonthsOfs && axisStyle != RTXAxisStyleEnum.DaysOfs)
                     return;
 
                 DateTime graphStartDate = CurrentUser.DefaultDate;
@@ -395,28 +395,28 @@ namespace PRIVARA.Graphics
                         // The defaults stand for BiLinear. The Linear and BoundedDeclineFlow cases
                         // overwrite both values.
                         string referenceLineName = UIResources.GraphReferenceLineQuarterSlope;
-                        ReferenceLineType referenceLineType = ReferenceLineType.BiLinear;
+                        ReferenceLineType referenceLineType = ReferenceLineType.Quarter;
                         switch (line.LineType)
                         {
-                            case ReferenceLineType.BiLinear:
+                            case ReferenceLineType.Quarter:
                                 if (!graphStruc.ReflineCheckedState.QuarterSlopeShadeIsChecked)
                                     continue;
                                 break;
 
-                            case ReferenceLineType.Linear:
+                            case ReferenceLineType.Half:
                                 if (!graphStruc.ReflineCheckedState.HalfSlopeShadeIsChecked)
                                     continue;
 
                                 referenceLineName = UIResources.GraphReferenceLineHalfSlope;
-                                referenceLineType = ReferenceLineType.Linear;
+                                referenceLineType = ReferenceLineType.Half;
                                 break;
 
-                            case ReferenceLineType.BoundedDeclineFlow:
+                            case ReferenceLineType.Unit:
                                 if (!graphStruc.ReflineCheckedState.UnitSlopeShadeIsChecked)
                                     continue;
 
                                 referenceLineName = UIResources.GraphReferenceLineUnitSlope;
-                                referenceLineType = ReferenceLineType.BoundedDeclineFlow;
+                                referenceLineType = ReferenceLineType.Unit;
                                 break;
 
                             default:
@@ -433,8 +433,8 @@ namespace PRIVARA.Graphics
                         {
                             switch (line.LineType)
                             {
-                                case ReferenceLineType.BiLinear:
-                                    if (axisStyle == RTXAxisStyleEnum.DateYears)
+                                case ReferenceLineType.Quarter:
+                                    if (axisStyle == RTXAxisStyleEnum.MonthsOfs)
                                     {
                                         List<DateTime> quarterDates = GetIndicatorDates(graphStartDate, line.XValues);
                                         if (quarterDates == null)
@@ -443,7 +443,7 @@ namespace PRIVARA.Graphics
                                         GraphManager.QuarterDates = quarterDates;
                                         AddNewReferenceLineIndicator(tempReferenceLine, quarterDates);
                                     }
-                                    else if (axisStyle == RTXAxisStyleEnum.DaysNormalYears)
+                                    else if (axisStyle == RTXAxisStyleEnum.DaysOfs)
                                     {
                                         List<DateTime> quarterDates;
                                         if (!GetIndicatorDates(tempReferenceLine, out quarterDates))
@@ -457,8 +457,8 @@ namespace PRIVARA.Graphics
 
                                     break;
 
-                                case ReferenceLineType.Linear:
-                                    if (axisStyle == RTXAxisStyleEnum.DateYears)
+                                case ReferenceLineType.Half:
+                                    if (axisStyle == RTXAxisStyleEnum.MonthsOfs)
                                     {
                                         List<DateTime> halfDates = GetIndicatorDates(graphStartDate, line.XValues);
                                         if (halfDates == null)
@@ -467,7 +467,7 @@ namespace PRIVARA.Graphics
                                         GraphManager.HalfDates = halfDates;
                                         AddNewReferenceLineIndicator(tempReferenceLine, halfDates);
                                     }
-                                    else if (axisStyle == RTXAxisStyleEnum.DaysNormalYears)
+                                    else if (axisStyle == RTXAxisStyleEnum.DaysOfs)
                                     {
                                         List<DateTime> halfDates;
                                         if (!GetIndicatorDates(tempReferenceLine, out halfDates))
@@ -481,8 +481,8 @@ namespace PRIVARA.Graphics
 
                                     break;
 
-                                case ReferenceLineType.BoundedDeclineFlow:
-                                    if (axisStyle == RTXAxisStyleEnum.DateYears)
+                                case ReferenceLineType.Unit:
+                                    if (axisStyle == RTXAxisStyleEnum.MonthsOfs)
                                     {
                                         List<DateTime> unitDates = GetIndicatorDates(graphStartDate, line.XValues);
                                         if (unitDates != null)
@@ -491,7 +491,7 @@ namespace PRIVARA.Graphics
                                             AddNewReferenceLineIndicator(tempReferenceLine, unitDates);
                                         }
                                     }
-                                    else if (axisStyle == RTXAxisStyleEnum.DaysNormalYears)
+                                    else if (axisStyle == RTXAxisStyleEnum.DaysOfs)
                                     {
                                         List<DateTime> unitDates;
                                         if (!GetIndicatorDates(tempReferenceLine, out unitDates))
@@ -590,7 +590,7 @@ namespace PRIVARA.Graphics
                         // A BoundedDeclineFlow line takes its second point straight from
                         // MaxHistoryDate instead of a cum lookup. That lookup could land exactly
                         // on the end of the case.
-                        if (i > 0 && line.LineType == ReferenceLineType.BoundedDeclineFlow) // for the last point of a bdf line, use maxHistoryDate so we aren't testing for time == the end of the case
+                        if (i > 0 && line.LineType == ReferenceLineType.Unit) // for the last point of a bdf line, use maxHistoryDate so we aren't testing for time == the end of the case
                             DateList.Add(prod.MaxHistoryDate);
                         else
                         {
@@ -609,7 +609,7 @@ namespace PRIVARA.Graphics
                             // The cum-to-date lookup runs against the active scenario with
                             // qualifier 0 and forecast precedence. It ignores the scenario of the
                             // graph being drawn.
-                            if (CaseEco.Instance.GetDateAtCum(_graph.CaseId, GraphManager.ActiveScenario, 0, _graph.MajorPhaseProductId, cum, Precedence.Forecast, out date))
+                            if (CaseEco.Instance.GetDateAtCum(_graph.CaseId, GraphManager.ActiveScenario, 0, _graph.MajorPhaseProductId, cum, Precedence.Projection, out date))
                             {
                                 // A date past the last history date fails the whole line. A shade
                                 // is only drawn inside history.
@@ -672,17 +672,17 @@ namespace PRIVARA.Graphics
             string tempName;
             switch (line.LineType)
             {
-                case ReferenceLineType.BiLinear:
+                case ReferenceLineType.Quarter:
                     xref = "B";
                     tempName = UIResources.GraphReferenceLineBiLinearRegion;
                     break;
 
-                case ReferenceLineType.Linear:
+                case ReferenceLineType.Half:
                     xref = "L";
                     tempName = UIResources.GraphReferenceLineLinearRegion;
                     break;
 
-                case ReferenceLineType.BoundedDeclineFlow:
+                case ReferenceLineType.Unit:
                     xref = "BDF";
                     tempName = UIResources.GraphReferenceLineBoundDomFlowRegion;
                     break;
@@ -781,7 +781,7 @@ namespace PRIVARA.Graphics
                                     ShortCutCum = false;
                                     //if CumX phase chosen, set way to get rc curve without reg iterations
                                     //1/10/2017 however, if proj basis by cumphase, the cums might not match cumx phase of graph
-                                    if (graphProduct.ProjectionBasis == ProjectionBasisEnum.Hyperbolic)
+                                    if (graphProduct.ProjectionBasis == ProjectionBasisEnum.CumBased)
                                     {
                                         // The shortcut applies only when the product's cum X phase
                                         // is the graph's major phase. Otherwise the cum values
@@ -863,7 +863,7 @@ namespace PRIVARA.Graphics
                                     ShortCutCum = false;
                                     //if CumX phase chosen, set way to get rc curve without reg iterations
                                     //1/10/2017 however, if proj basis by cumphase, the cums might not match cumx phase of graph
-                                    if (graphProduct.ProjectionBasis == ProjectionBasisEnum.Hyperbolic)
+                                    if (graphProduct.ProjectionBasis == ProjectionBasisEnum.CumBased)
                                     {
                                         if (graphProduct.CumXProd == cumPhaseProduct.ProductId)
                                         {

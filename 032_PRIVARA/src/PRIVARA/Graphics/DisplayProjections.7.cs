@@ -27,7 +27,7 @@ public partial class DisplayProjections
         // is not an inflection type.
         if (GraphManager.GraphMode == GraphModeEnum.Normal || _graph.Output != 0)
         {
-            if (!product.GetProjOverHist() && !product.ProjHasPrecedence && product.ProductDataType != GraphProdTypeEnum.Inflection && !AdjustedForProjOverHist)
+            if (!product.GetProjOverHist() && !product.ProjHasPrecedence && product.ProductDataType != GraphProdTypeEnum.Cum && !AdjustedForProjOverHist)
             {
                 return true;
             }
@@ -89,9 +89,9 @@ public partial class DisplayProjections
         bool detailModeAllZeros = false;
         DateTime lFirstDate = CurrentUser.DefaultDate;
         DateTime lLastDate = CurrentUser.DefaultDate;
-        if (product.ProjectionBasis == ProjectionBasisEnum.RateVsDfromPeakCum || product.ProjectionBasis == ProjectionBasisEnum.RateVsTFromPeak)
+        if (product.ProjectionBasis == ProjectionBasisEnum.TimeBased || product.ProjectionBasis == ProjectionBasisEnum.TimeBased)
         {
-            if (product.ProjectionBasis == ProjectionBasisEnum.RateVsDfromPeakCum)
+            if (product.ProjectionBasis == ProjectionBasisEnum.TimeBased)
             {
                 ProdDates prodDates;
                 bool prodDatesFound;
@@ -137,7 +137,7 @@ public partial class DisplayProjections
                 lLastDate = product.Segments[segNdx].SegmentEnd.AddSeconds(-1.0);
             }
             List<DateTime> plotDateList = new List<DateTime>();
-            if (product.Segments[segNdx].SegmentType == Projection_TypesEnum.Exponential)
+            if (product.Segments[segNdx].SegmentType == Projection_TypesEnum.Proj_ProjSched)
             {
                 for (DateTime lDate = lFirstDate; lDate <= lLastDate; lDate = lDate.AddMonths(1))
                 {
@@ -151,7 +151,7 @@ public partial class DisplayProjections
                     plotDateList.Add(lLastDate);
                 }
             }
-            else if (product.Segments[segNdx].SegmentType == Projection_TypesEnum.DeclineToNominal)
+            else if (product.Segments[segNdx].SegmentType == Projection_TypesEnum.Proj_DeckProjection)
             {
                 FillDeckCumPlotDates(product.Segments[segNdx].DeckProjectionList, ref plotDateList);
             }
@@ -172,7 +172,7 @@ public partial class DisplayProjections
             DateTime startCumDate = CurrentUser.DefaultDate;
             DateTime endCumDate = CurrentUser.DefaultDate;
             _ = product.ProductId;
-            if (product.ProjectionBasis == ProjectionBasisEnum.RateVsCum)
+            if (product.ProjectionBasis == ProjectionBasisEnum.CumBased)
             {
                 lStartPlotCum = product.Segments[segNdx].BegCum;
                 lEndPlotCum = product.Segments[segNdx].EndCum;
@@ -201,7 +201,7 @@ public partial class DisplayProjections
             {
                 return false;
             }
-            if (product.ProjectionBasis == ProjectionBasisEnum.RateVsCum)
+            if (product.ProjectionBasis == ProjectionBasisEnum.CumBased)
             {
                 if (xaxisData.ProductId != majorPhaseProduct2.ProductId)
                 {
@@ -228,7 +228,7 @@ public partial class DisplayProjections
             }
             while (lCharCumPoint <= lEndPlotCum);
             // lLastPointCum is never set to true here, so this block does not run.
-            if (lLastPointCum && product.ProductDataType == GraphProdTypeEnum.Inflection && product.ProductId != majorPhaseProduct2.ProductId)
+            if (lLastPointCum && product.ProductDataType == GraphProdTypeEnum.Cum && product.ProductId != majorPhaseProduct2.ProductId)
             {
                 BatchCumVDateCls batchCumVDateCls = new BatchCumVDateCls(product, forceAllCums: true);
                 batchCumVDateCls.SetDateArray(batchDateAtCum.GetDateArray());
@@ -270,14 +270,14 @@ public partial class DisplayProjections
                     // Linear and LogLinear segments get their rate directly from the
                     // cum-versus-cum functions. Other types go through the date-based projection
                     // rate.
-                    if (lSeg.SegmentType == Projection_TypesEnum.Linear)
+                    if (lSeg.SegmentType == Projection_TypesEnum.Proj_LinCum)
                     {
                         if (!ParametricFunctions.GetLinCumVCum(lSeg.BegQ, lSeg.EndQ, lCharCumPoint, lSeg.BegCum, lSeg.EndCum, ref lCumRate))
                         {
                             validRateFound = false;
                         }
                     }
-                    else if (lSeg.SegmentType == Projection_TypesEnum.LogLinear)
+                    else if (lSeg.SegmentType == Projection_TypesEnum.Proj_LogCum)
                     {
                         if (!ParametricFunctions.GetLogCumVCum(lSeg.BegQ, lSeg.EndQ, lCharCumPoint, lSeg.BegCum, lSeg.EndCum, ref lCumRate))
                         {
@@ -306,7 +306,7 @@ public partial class DisplayProjections
                         lPlotYVal = _graph.MonthlyRateToYPos(lCumRate, product, true, ProdRoleEnum.projection);
                         // Linear segments may plot at a y position of zero, while other types need
                         // a positive position.
-                        if ((segment.SegmentType == Projection_TypesEnum.Linear && lPlotYVal >= 0.0) || lPlotYVal > 0.0)
+                        if ((segment.SegmentType == Projection_TypesEnum.Proj_LinCum && lPlotYVal >= 0.0) || lPlotYVal > 0.0)
                         {
                             double lPlotXVal2 = _graph.XCumToRCXPos(lCharCumPoint);
                             // Two points on the same x pixel would be duplicates. The loop stops
@@ -334,7 +334,7 @@ public partial class DisplayProjections
                     else
                     {
                         lPlotYVal = _graph.MonthlyRateToYPos(lCumRate, product, true, ProdRoleEnum.projection);
-                        if ((segment.SegmentType == Projection_TypesEnum.Linear && lPlotYVal >= 0.0) || lPlotYVal > 0.0)
+                        if ((segment.SegmentType == Projection_TypesEnum.Proj_LinCum && lPlotYVal >= 0.0) || lPlotYVal > 0.0)
                         {
                             double lPlotXVal = _graph.XCumToRCXPos(lCharCumPoint);
                             if (xValues.Count > 0 && Utils.NumberEquals(xValues[xValues.Count - 1], lPlotXVal))
@@ -431,7 +431,7 @@ public partial class DisplayProjections
                 {
                     double averageCum = (highCum + lowCum) / 2.0;
                     SegmentViewModel lSeg = segment;
-                    if (lSeg.SegmentType == Projection_TypesEnum.Linear)
+                    if (lSeg.SegmentType == Projection_TypesEnum.Proj_LinCum)
                     {
                         // The rate is evaluated at plotCum rather than averageCum, so currentYPos
                         // is the same on every pass. The search ends only by the equality test,
@@ -443,7 +443,7 @@ public partial class DisplayProjections
                     }
                     else
                     {
-                        if (lSeg.SegmentType != Projection_TypesEnum.LogLinear || !ParametricFunctions.GetLogCumVCum(lSeg.BegQ, lSeg.EndQ, plotCum, lSeg.BegCum, lSeg.EndCum, ref currentYRateValue))
+                        if (lSeg.SegmentType != Projection_TypesEnum.Proj_LogCum || !ParametricFunctions.GetLogCumVCum(lSeg.BegQ, lSeg.EndQ, plotCum, lSeg.BegCum, lSeg.EndCum, ref currentYRateValue))
                         {
                             return false;
                         }
@@ -489,7 +489,7 @@ public partial class DisplayProjections
                 {
                     double averageCum2 = (highCum + lowCum) / 2.0;
                     SegmentViewModel lSeg2 = segment;
-                    if (lSeg2.SegmentType == Projection_TypesEnum.Linear)
+                    if (lSeg2.SegmentType == Projection_TypesEnum.Proj_LinCum)
                     {
                         if (!ParametricFunctions.GetLinCumVCum(lSeg2.BegQ, lSeg2.EndQ, plotCum, lSeg2.BegCum, lSeg2.EndCum, ref currentYRateValue))
                         {
@@ -498,7 +498,7 @@ public partial class DisplayProjections
                     }
                     else
                     {
-                        if (lSeg2.SegmentType != Projection_TypesEnum.LogLinear || !ParametricFunctions.GetLogCumVCum(lSeg2.BegQ, lSeg2.EndQ, plotCum, lSeg2.BegCum, lSeg2.EndCum, ref currentYRateValue))
+                        if (lSeg2.SegmentType != Projection_TypesEnum.Proj_LogCum || !ParametricFunctions.GetLogCumVCum(lSeg2.BegQ, lSeg2.EndQ, plotCum, lSeg2.BegCum, lSeg2.EndCum, ref currentYRateValue))
                         {
                             return false;
                         }
@@ -538,17 +538,16 @@ public partial class DisplayProjections
     {
         switch (projectionBasis)
         {
-            case ProjectionBasisEnum.RateVsTFromPeak:
-            case ProjectionBasisEnum.RateVsDfromPeakCum:
-                if (segmentType != Projection_TypesEnum.UsingPressures && segmentType != Projection_TypesEnum.Manual && segmentType != Projection_TypesEnum.Exponential && segmentType != Projection_TypesEnum.Hyperbolic && segmentType != Projection_TypesEnum.DeclineToNominal)
+            case ProjectionBasisEnum.TimeBased:
+                if (segmentType != Projection_TypesEnum.Proj_SEDM && segmentType != Projection_TypesEnum.Proj_LinTim && segmentType != Projection_TypesEnum.Proj_ProjSched && segmentType != Projection_TypesEnum.Proj_ARPS && segmentType != Projection_TypesEnum.Proj_DeckProjection)
                 {
-                    return segmentType == Projection_TypesEnum.UsingMMethod;
+                    return segmentType == Projection_TypesEnum.Proj_Formula;
                 }
                 return true;
-            case ProjectionBasisEnum.RateVsCum:
-                if (segmentType != Projection_TypesEnum.Linear)
+            case ProjectionBasisEnum.CumBased:
+                if (segmentType != Projection_TypesEnum.Proj_LinCum)
                 {
-                    return segmentType == Projection_TypesEnum.LogLinear;
+                    return segmentType == Projection_TypesEnum.Proj_LogCum;
                 }
                 return true;
             default:
@@ -598,7 +597,7 @@ public partial class DisplayProjections
             {
                 return false;
             }
-            if (!CaseEco.Instance.GetMonthlyValues(product.CaseId, scenarioId, qualifierId, _graph.CaseData.MajorPhaseId, product.StreamId, (int)product.StreamInterest, Precedence.Average, Precedence.Average, 3, ref lSegInfoListMP, ref dates, out lMonthlyValues))
+            if (!CaseEco.Instance.GetMonthlyValues(product.CaseId, scenarioId, qualifierId, _graph.CaseData.MajorPhaseId, product.StreamId, (int)product.StreamInterest, Precedence.Case, Precedence.Case, 3, ref lSegInfoListMP, ref dates, out lMonthlyValues))
             {
                 return false;
             }
@@ -647,11 +646,11 @@ public partial class DisplayProjections
         {
             // For minor products the rate comes from the product, but the cumulative comes from
             // the major phase, using the major phase's shift.
-            if (!CaseEco.Instance.GetMonthlyValues(product.CaseId, scenarioId, qualifierId, product.ProductId, product.StreamId, (int)product.StreamInterest, Precedence.Average, Precedence.Average, 1, ref lSegInfoList, ref dates, out lMonthlyValues))
+            if (!CaseEco.Instance.GetMonthlyValues(product.CaseId, scenarioId, qualifierId, product.ProductId, product.StreamId, (int)product.StreamInterest, Precedence.Case, Precedence.Case, 1, ref lSegInfoList, ref dates, out lMonthlyValues))
             {
                 return false;
             }
-            if (!CaseEco.Instance.GetMonthlyValues(product.CaseId, scenarioId, qualifierId, _graph.CaseData.MajorPhaseId, product.StreamId, (int)product.StreamInterest, Precedence.Average, Precedence.Average, 2, ref lSegInfoListMP, ref dates, out var monthlyValuesMP))
+            if (!CaseEco.Instance.GetMonthlyValues(product.CaseId, scenarioId, qualifierId, _graph.CaseData.MajorPhaseId, product.StreamId, (int)product.StreamInterest, Precedence.Case, Precedence.Case, 2, ref lSegInfoListMP, ref dates, out var monthlyValuesMP))
             {
                 return false;
             }
@@ -750,7 +749,7 @@ public partial class DisplayProjections
         {
             dateArray = new DateTime[1];
         }
-        else if (!CaseEco.Instance.GetDateAtCum(product.CaseId, product.ScenarioId, 0, product.ProductId, Precedence.Average, ref cumArray, out dateArray))
+        else if (!CaseEco.Instance.GetDateAtCum(product.CaseId, product.ScenarioId, 0, product.ProductId, Precedence.Case, ref cumArray, out dateArray))
         {
             return false;
         }
@@ -824,13 +823,13 @@ public partial class DisplayProjections
             double yValProjOverHist = 0.0;
             if (GraphManager.DraggingSegment && product.ProductId == GraphManager.ActiveProduct.ProductId)
             {
-                CaseEco.Instance.GetProductValue(product.CaseId, product.ScenarioId, 0, product.ProductId, 0, 0, histCumFirstDate, dateTime, Precedence.Average, ref segInfoList, out yValForecast);
+                CaseEco.Instance.GetProductValue(product.CaseId, product.ScenarioId, 0, product.ProductId, 0, 0, histCumFirstDate, dateTime, Precedence.Case, ref segInfoList, out yValForecast);
             }
             else
             {
-                CaseEco.Instance.GetProductValue(product.CaseId, product.ScenarioId, 0, product.ProductId, 0, 0, histCumFirstDate, dateTime, Precedence.Average, out yValForecast);
+                CaseEco.Instance.GetProductValue(product.CaseId, product.ScenarioId, 0, product.ProductId, 0, 0, histCumFirstDate, dateTime, Precedence.Case, out yValForecast);
             }
-            CaseEco.Instance.GetProductValue(product.CaseId, product.ScenarioId, 0, product.ProductId, 0, 0, histCumFirstDate, dateTime, Precedence.Historical, out yValProjOverHist);
+            CaseEco.Instance.GetProductValue(product.CaseId, product.ScenarioId, 0, product.ProductId, 0, 0, histCumFirstDate, dateTime, Precedence.History, out yValProjOverHist);
             // The shift is the forecast volume minus the historical volume over that overlap.
             // Subtracting it from forecast cumulatives lines the forecast curve up with history on
             // the x axis. For example, forecast 12,000 and history 10,000 give a shift of 2,000.

@@ -50,7 +50,7 @@ namespace PRIVARA.Graphics
                         // Either result means the cum lies outside the case's schedule, so no rate
                         // can be placed there.
                         if (!CaseEco.Instance.GetDateAtCum(product.CaseId, product.ScenarioId, 0,
-                                _graph.MajorPhaseProductId, Cum, Precedence.User, out dateVal) || (dateVal == CurrentUser.DefaultDate))
+                                _graph.MajorPhaseProductId, Cum, Precedence.Case, out dateVal) || (dateVal == CurrentUser.DefaultDate))
                         {
                             PRIVARA.Constants.LogCl.Instance.GraphLogError("DisplayProjections.DrawRCSegment Error finding date for 'diff' cum value.", true);
                             return false;
@@ -260,7 +260,7 @@ namespace PRIVARA.Graphics
 
             switch (product.ProjectionBasis)
             {
-                case ProjectionBasisEnum.Cumulative:
+                case ProjectionBasisEnum.CumBased:
                 {
                     if (cumXGraphProduct == null)
                         return false;
@@ -278,11 +278,11 @@ namespace PRIVARA.Graphics
                         ProductsUtil.GetDateAtCumParametric(cumXGraphProduct, eCum - 1, true, ref endDate);
                     break;
                 }
-                case ProjectionBasisEnum.Date:
+                case ProjectionBasisEnum.TimeBased:
                     startDate = product.Segments[segNdx].SegmentDate;
                     endDate = product.Segments[segNdx].SegmentEnd;
                     break;
-                case ProjectionBasisEnum.All:
+                case ProjectionBasisEnum.Formula:
                     startDate = product.MinProjectionDate;
                     endDate = product.MaxProjectionDate;
                     break;
@@ -292,7 +292,7 @@ namespace PRIVARA.Graphics
             startSegDate = startDate;
             endSegDate = endDate;
 
-            if (product.ProductDataType == GraphProdTypeEnum.Segment)
+            if (product.ProductDataType == GraphProdTypeEnum.MonthlySched)
             {
                 // For segment-type products without precedence, plotting starts after history when
                 // history overlaps the projection.
@@ -305,7 +305,7 @@ namespace PRIVARA.Graphics
 
             // When the X axis is the major phase's own cum, the segment's cums are used directly
             // with no date lookup.
-            if (product.ProductDataType != GraphProdTypeEnum.Segment && product.ProjectionBasis == ProjectionBasisEnum.Cumulative && cumXGraphProduct.ProductId == majPhaseProduct.ProductId)
+            if (product.ProductDataType != GraphProdTypeEnum.MonthlySched && product.ProjectionBasis == ProjectionBasisEnum.CumBased && cumXGraphProduct.ProductId == majPhaseProduct.ProductId)
             {
                 startPlotCum = product.Segments[segNdx].BegCum;
                 endPlotCum = product.Segments[segNdx].EndCum;
@@ -329,8 +329,8 @@ namespace PRIVARA.Graphics
 
                 var startCum = 0.0;
                 var endCum = 0.0;
-                CaseEco.Instance.GetCumVDate(majPhaseProduct.CaseId, majPhaseProduct.ScenarioId, 0, majPhaseProduct.ProductId, startDate, Precedence.User, out startCum);
-                CaseEco.Instance.GetCumVDate(majPhaseProduct.CaseId, majPhaseProduct.ScenarioId, 0, majPhaseProduct.ProductId, endDate, Precedence.User, out endCum);
+                CaseEco.Instance.GetCumVDate(majPhaseProduct.CaseId, majPhaseProduct.ScenarioId, 0, majPhaseProduct.ProductId, startDate, Precedence.Case, out startCum);
+                CaseEco.Instance.GetCumVDate(majPhaseProduct.CaseId, majPhaseProduct.ScenarioId, 0, majPhaseProduct.ProductId, endDate, Precedence.Case, out endCum);
             }
 
             // limit to min and max cum for graph point plotting
@@ -399,7 +399,7 @@ namespace PRIVARA.Graphics
 
             // For segment-type products the Y value is a cum, not a rate. The major phase uses the
             // X cum itself.
-            if (product.ProductDataType == GraphProdTypeEnum.Segment)
+            if (product.ProductDataType == GraphProdTypeEnum.MonthlySched)
             {
                 if (product.ProductId == majPhaseProduct.ProductId)
                     yPos = xAxisCum;
@@ -410,7 +410,7 @@ namespace PRIVARA.Graphics
 
             switch (product.Segments[segNdx].SegmentType)
             {
-                case Projection_TypesEnum.Exp:
+                case Projection_TypesEnum.Proj_SEDM:
                     // Before the segment start, an exponential segment holds its beginning rate;
                     // after the end, the date is clamped.
                     if (plotDate > endSegDate && GraphUtil.DateIsValid(endSegDate))
@@ -423,7 +423,7 @@ namespace PRIVARA.Graphics
                     else
                         retVal = ParametricFunctions.GetSEDMQt(product.Segments[segNdx].BegQ, product.Segments[segNdx].SegmentDate, plotDate, product.Segments[segNdx].Decline, product.Segments[segNdx].BFactor, ref yPos);
                     break;
-                case Projection_TypesEnum.Arps:
+                case Projection_TypesEnum.Proj_ARPS:
                     if (plotDate > endSegDate && GraphUtil.DateIsValid(endSegDate))
                         plotDate = endSegDate;
                     // The date is clamped into the segment window, so the rate at the edges stays
@@ -433,24 +433,24 @@ namespace PRIVARA.Graphics
                     retVal = GraphUtil.GetArpRateVDate(plotDate, product.Segments[segNdx], ref yPos);
 
                     break;
-                case Projection_TypesEnum.LinTime:
+                case Projection_TypesEnum.Proj_LinTim:
                     if (plotDate > endSegDate && GraphUtil.DateIsValid(endSegDate))
                         plotDate = endSegDate;
                     if (plotDate < startSegDate && GraphUtil.DateIsValid(plotDate))
                         plotDate = startSegDate;
                     retVal = GraphUtil.GetLinTimeRateVDate(plotDate, product.Segments[segNdx], ref yPos);
                     break;
-                case Projection_TypesEnum.Arma:
+                case Projection_TypesEnum.Proj_Formula:
                     double fArmaPart = 0;
                     if (plotDate > endSegDate && GraphUtil.DateIsValid(endSegDate))
                         plotDate = endSegDate;
                     if (plotDate < startSegDate && GraphUtil.DateIsValid(plotDate))
                         plotDate = startSegDate;
-                    retVal = caseEco.GetProductValue(product.CaseId, product.ScenarioId, 0, product.ProductId, product.StreamId, (int)product.StreamInterest, plotDate, CurrentUser.DefaultDate, Precedence.User, out fArmaPart);
+                    retVal = caseEco.GetProductValue(product.CaseId, product.ScenarioId, 0, product.ProductId, product.StreamId, (int)product.StreamInterest, plotDate, CurrentUser.DefaultDate, Precedence.Case, out fArmaPart);
                     if (retVal)
                         yPos = fArmaPart;
                     break;
-                case Projection_TypesEnum.LogCum:
+                case Projection_TypesEnum.Proj_LogCum:
                     if (cumXGraphProduct == null)
                         return false;
                     // Three sources for cum-based segments, in this order: the X cum when
@@ -469,8 +469,8 @@ namespace PRIVARA.Graphics
                             retVal = true;
                     }
                     break;
-                case Projection_TypesEnum.LogLin:
-                case Projection_TypesEnum.LinCum:
+                case Projection_TypesEnum.Proj_MatBal:
+                case Projection_TypesEnum.Proj_LinCum:
                     if (cumXGraphProduct == null)
                         return false;
                     if (shortCutCum)
@@ -486,7 +486,7 @@ namespace PRIVARA.Graphics
                             retVal = true;
                     }
                     break;
-                case Projection_TypesEnum.ModHyp:
+                case Projection_TypesEnum.Proj_ProjSched:
                     // This type clamps to the product's last projection date rather than the
                     // segment end.
                     if (plotDate > product.MaxProjectionDate)
@@ -589,9 +589,9 @@ namespace PRIVARA.Graphics
                 GetInitialYValue(product, majPhaseYConvFactor, out initialY);
 
                 // Get all reference line objects once, using the only their data
-                var rateLine = _graph.ReferenceLines.First(r => r.LineType == ReferenceLineType.Rate && r.XAxisType == _graph.GraphData.RtAxisStyle);
-                var decLine = _graph.ReferenceLines.First(r => r.LineType == ReferenceLineType.Dec && r.XAxisType == _graph.GraphData.RtAxisStyle);
-                var expDecLine = _graph.ReferenceLines.First(r => r.LineType == ReferenceLineType.ExpDec && r.XAxisType == _graph.GraphData.RtAxisStyle);
+                var rateLine = _graph.ReferenceLines.First(r => r.LineType == ReferenceLineType.Unit && r.XAxisType == _graph.GraphData.RtAxisStyle);
+                var decLine = _graph.ReferenceLines.First(r => r.LineType == ReferenceLineType.Quarter && r.XAxisType == _graph.GraphData.RtAxisStyle);
+                var expDecLine = _graph.ReferenceLines.First(r => r.LineType == ReferenceLineType.Half && r.XAxisType == _graph.GraphData.RtAxisStyle);
 
                 // The X upper bound is 10^cycles. For example, 3 cycles gives 1000. Linear-log
                 // graphs instead round the day count up to a power of ten; with 5 years of about
@@ -608,8 +608,8 @@ namespace PRIVARA.Graphics
 
                 switch (activeRefLine.LineType)
                 {
-                    case ReferenceLineType.Rate:
-                        if (_graph.IsRefLineActiveOnGraph(ReferenceLineType.Dec) && decLine.HasData)
+                    case ReferenceLineType.Unit:
+                        if (_graph.IsRefLineActiveOnGraph(ReferenceLineType.Quarter) && decLine.HasData)
                         {
                             // Fetch starting point for the section in the bottom-right, and
                             // then use the x and y values as the graph minimum values to get
@@ -644,8 +644,8 @@ namespace PRIVARA.Graphics
                             yValues.Add(secondY);
                         }
                         break;
-                    case ReferenceLineType.Dec:
-                        if (_graph.IsRefLineActiveOnGraph(ReferenceLineType.ExpDec) && expDecLine.HasData)
+                    case ReferenceLineType.Quarter:
+                        if (_graph.IsRefLineActiveOnGraph(ReferenceLineType.Half) && expDecLine.HasData)
                         {
                             double firstY;
                             // (10 / 100)^0.5 / 0.1 is about 3.16, so the Dec line starts one
@@ -659,7 +659,7 @@ namespace PRIVARA.Graphics
                             xValues.Add(expDecLine.XValues[0]);
                             yValues.Add(expDecLine.YValues[0]);
                         }
-                        else if (_graph.IsRefLineActiveOnGraph(ReferenceLineType.Rate) && rateLine.HasData)
+                        else if (_graph.IsRefLineActiveOnGraph(ReferenceLineType.Unit) && rateLine.HasData)
                         {
                             // The Dec line begins at the end point of the rate line.
                             xValues.Add(rateLine.XValues[1]);
@@ -686,8 +686,8 @@ namespace PRIVARA.Graphics
                             yValues.Add(secondY);
                         }
                         break;
-                    case ReferenceLineType.ExpDec:
-                        if (_graph.IsRefLineActiveOnGraph(ReferenceLineType.Dec) && decLine.HasData)
+                    case ReferenceLineType.Half:
+                        if (_graph.IsRefLineActiveOnGraph(ReferenceLineType.Quarter) && decLine.HasData)
                         {
                             xValues.Add(decLine.XValues[1]);
                             yValues.Add(decLine.YValues[1]);
@@ -906,7 +906,7 @@ namespace PRIVARA.Graphics
             double segBegQRate = ConvertMonthlyToDaily(product, segment.SegmentType, segment.SegmentDate, segment.BegQ);
             double segEndQRate = ConvertMonthlyToDaily(product, segment.SegmentType, segment.SegmentEnd, segment.EndQ);
 
-            if (_graph.GraphStyle == GraphStyleEnum.CaseComparison)
+            if (_graph.GraphStyle == GraphStyleEnum.spaghettiPlot)
             {
                 //The max/min on the x-axis are the full charting area
                 double xAxisMin = _graph.FlexChartControl.IsZoomed ? _graph.FlexChartControl.XAxisMin * Math.Pow(1000, _graph.GraphXUnits) : _graph.XAxisMin;

@@ -107,13 +107,13 @@ namespace PRIVARA.Graphics
             // per-style drawing and the hot-point redraw at the end of the method.
             if (GraphManager.RedrawEffectiveQualifiers)
             {
-                if (_graph.GraphStyle == GraphStyleEnum.RateCum)
+                if (_graph.GraphStyle == GraphStyleEnum.rateCum)
                 {
                     RedrawCumQualifiers(false);
                 }
                 else
                 {
-                    if (_graph.Output == GraphOutputMode.History)
+                    if (_graph.Output == GraphOutputMode.Report)
                     {
                         _graph.GraphData.UpdateScenarioTree();
                     }
@@ -133,22 +133,22 @@ namespace PRIVARA.Graphics
             // outputs go on into the style switch with a null product.
             if (product == null && !allProducts)
             {
-                if (_graph.Output == GraphOutputMode.History) 
+                if (_graph.Output == GraphOutputMode.Report) 
                     return false;
             }
             bool retv = false;
 
             switch (_graph.GraphStyle)
             {
-                case GraphStyleEnum.TimeRate:
+                case GraphStyleEnum.rateTime:
                     retv = DrawRTProjections(product, corpScenarioId, corpQualifierId, allScenarios, allProducts, operationTimeStamp);
                     break;
 
-                case GraphStyleEnum.RateCum:
+                case GraphStyleEnum.rateCum:
                     retv = DrawRCProjections(product, corpScenarioId, corpQualifierId, allScenarios, allProducts, operationTimeStamp);
                     break;
 
-                case GraphStyleEnum.Probability:
+                case GraphStyleEnum.spaghettiPlot:
                     // Spaghetti curves are rebuilt only when no segment is being dragged. They are
                     // drawn only for the base product that matches RCXProd, and they go in before
                     // the regular time-rate projections.
@@ -254,7 +254,7 @@ namespace PRIVARA.Graphics
                 // not checked here.
                 if (_graph != null)
                 {
-                    if ((_graph.GraphStyle == GraphStyleEnum.TimeRate) || (_graph.GraphStyle == GraphStyleEnum.Probability))
+                    if ((_graph.GraphStyle == GraphStyleEnum.rateTime) || (_graph.GraphStyle == GraphStyleEnum.spaghettiPlot))
                     {
                         _graph.GraphData.GetGraphStartDate(out var retVal);
                         return retVal;
@@ -275,7 +275,7 @@ namespace PRIVARA.Graphics
         {
             // Only time-rate and probability graphs are drawn here, because rate-cum projections
             // go through DrawRCProjections.
-            if (( _graph == null ) || ((_graph.GraphStyle != GraphStyleEnum.TimeRate) && (_graph.GraphStyle != GraphStyleEnum.Probability)))                                        
+            if (( _graph == null ) || ((_graph.GraphStyle != GraphStyleEnum.rateTime) && (_graph.GraphStyle != GraphStyleEnum.spaghettiPlot)))                                        
                 return false;
 
             if (!_graph.GraphData.GetGraphStartDate(out DateTime graphStartDate)) return false;
@@ -326,7 +326,7 @@ namespace PRIVARA.Graphics
 
             if (RefreshQualifierCheckStates || GraphManager.RedrawAllQualifiers)
             {
-                if (_graph.Output == GraphOutputMode.History)
+                if (_graph.Output == GraphOutputMode.Report)
                 {
                     _graph.GraphData.UpdateScenarioTree();
                 }
@@ -447,8 +447,8 @@ namespace PRIVARA.Graphics
 
                         _graph.Titles.UpdateAllProductTitles();
 
-                        if (p.ProjectionBasis == ProjectionBasisEnum.MajorPhase ||
-                            p.ProjectionBasis == ProjectionBasisEnum.AutoCaseCum)
+                        if (p.ProjectionBasis == ProjectionBasisEnum.TimeBased ||
+                            p.ProjectionBasis == ProjectionBasisEnum.CumBased)
                         {
                             bool minDateIsValid = GraphUtil.DateIsValid(p.MinProjectionDate);
                             bool maxDateIsValid = GraphUtil.DateIsValid(p.MaxProjectionDate);
@@ -513,7 +513,7 @@ namespace PRIVARA.Graphics
                                 var qId = qual.CorpQualifierId == GraphManager.ActiveQualifier ? 0 : qual.CorpQualifierId;
                                 // An auto case-cum product is drawn as a single segment at index
                                 // 0. Other products draw every forecast segment.
-                                if (p.ProjectionBasis == ProjectionBasisEnum.AutoCaseCum)
+                                if (p.ProjectionBasis == ProjectionBasisEnum.CumBased)
                                 {
                                     if (!DrawRTSegment(p, 0, !_graph.DraggingSegment,qId, out ignoreValue, _graph.CaseId))
                                         continue;
@@ -675,7 +675,7 @@ namespace PRIVARA.Graphics
             _graph.UpdateScenQualLabels();
             graphProduct.GraphSegmentDataPoints.Clear();
 
-            if (graphProduct.ProjectionBasis == ProjectionBasisEnum.AutoCaseCum)
+            if (graphProduct.ProjectionBasis == ProjectionBasisEnum.CumBased)
             {
                DrawProductSegment(graphProduct, thisCase, 0);
                 return;
@@ -697,13 +697,13 @@ namespace PRIVARA.Graphics
             // Nothing is drawn unless the product's projection dates can be refreshed.
             if (!_graph.UpdateProductProdDates(graphProduct)) return;
 
-            if (_graph.GraphStyle == GraphStyleEnum.TimeRate || _graph.GraphStyle == GraphStyleEnum.Probability)
+            if (_graph.GraphStyle == GraphStyleEnum.rateTime || _graph.GraphStyle == GraphStyleEnum.spaghettiPlot)
             {
                 //// Draw the segment when Time v. Rate graph
                 if (!DrawRTSegment(graphProduct, segNdx, !_graph.DraggingSegment,graphProduct.QualifierId, out segOverHist, thisCase))
                     return;
             }
-            else if (_graph.GraphStyle == GraphStyleEnum.RateCum)
+            else if (_graph.GraphStyle == GraphStyleEnum.rateCum)
             {
                 if (!DrawRCSegment(graphProduct, segNdx, graphProduct.QualifierId, GraphManager.ActiveScenario, out segOverHist))
                     return;

@@ -467,7 +467,7 @@ namespace PRIVARA.Graphics
 					{
 						string invalidFormatMsg = UIResources.FontsColors_UnknownImageFormatError;
 						invalidFormatMsg = invalidFormatMsg.Replace("%1", displayName);
-						DialogService.Instance.ShowMessage(invalidFormatMsg, "Image Error", false, null, null, PrivaraMessageBoxModes.Ok, null);
+						DialogService.Instance.ShowMessage(invalidFormatMsg, "Image Error", false, null, null, PrivaraMessageBoxModes.Information, null);
 						// Returning false leaves the dialog open, and nothing has been saved yet.
 						return false;
 					}

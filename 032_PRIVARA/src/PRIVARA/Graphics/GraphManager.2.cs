@@ -50,7 +50,7 @@ namespace PRIVARA.Graphics
                 {
                     if (prod?.ForecastData?.Segments == null || prod.Segments == null) continue;
                     // Constant-basis products carry no date chain to rebuild.
-                    if (prod.ProjectionBasis == ProjectionBasisEnum.Constant) continue;
+                    if (prod.ProjectionBasis == ProjectionBasisEnum.Formula) continue;
                     if (prod.ProjectionStartDate == null) continue;
 
                     // Segments are chained end to end from the product's projection start: each
@@ -114,7 +114,7 @@ namespace PRIVARA.Graphics
 
                 var graph = CurrentCaseData.Graphs[graphIndex];
                 var newTemplateId = -1;
-                var result = GraphTemplateManager.CopyGraphStructToTemplate(graph, graph.Label.Trim(), ProtectionLevels.Unprotected, ref newTemplateId);
+                var result = GraphTemplateManager.CopyGraphStructToTemplate(graph, graph.Label.Trim(), ProtectionLevels.All, ref newTemplateId);
                 // A failed copy is only logged; the graph still receives the template id returned
                 // through the ref argument, which starts at -1.
                 if (!result)
@@ -158,7 +158,7 @@ namespace PRIVARA.Graphics
 
                             switch (seg.SegmentType)
                             {
-                                case Projection_TypesEnum.Split:
+                                case Projection_TypesEnum.Proj_ProjSched:
                                     {
                                         // Split and deck children are only reset when they are
                                         // modified-transferred, or when they are new but already
@@ -180,7 +180,7 @@ namespace PRIVARA.Graphics
 
                                         break;
                                     }
-                                case Projection_TypesEnum.Deck:
+                                case Projection_TypesEnum.Proj_DeckProjection:
                                     {
                                         if (seg.Segment.DeckProjectionList != null)
                                             foreach (var deck in seg.Segment.DeckProjectionList)
@@ -475,7 +475,7 @@ namespace PRIVARA.Graphics
                         // Patch fix: we have to do it across products
                         if (!prod.NotInPhaseConfiguration && prod.ProjectionStartDate != null &&
                             !donePhases.Contains(prod.UniqueKey) &&
-                            prod.ProjectionStartDate.LinkType == Link_DatesEnum.Eco_First_Prod &&
+                            prod.ProjectionStartDate.LinkType == Link_DatesEnum.Link_FProd &&
                             prod.ProjectionStartDate.LinkDate != CurrentCaseData.StartDate &&
                             prod.Segments.Count > 0)
                         {
@@ -1036,7 +1036,7 @@ namespace PRIVARA.Graphics
                         return;
                     }
 
-                    if (ActiveGraph.GraphState != GraphStateEnum.None)
+                    if (ActiveGraph.GraphState != GraphStateEnum.Normal)
                     {
                         // a little sloppy amidst our sexy code.  Two conditions results in a cancellation of a filled/starting multi-point.
                         // Two conditions in three out of three states (maybe) results in 6 different behaviors.  Its moot really
@@ -1062,7 +1062,7 @@ namespace PRIVARA.Graphics
                     {
                         switch (Editor.SelectedSegmentType)
                         {
-                            case Projection_TypesEnum.Split:
+                            case Projection_TypesEnum.Proj_ProjSched:
                                 if (ActiveGraph != null)
                                 {
                                     if (!ActiveGraph.ZoomMode)
@@ -1074,7 +1074,7 @@ namespace PRIVARA.Graphics
                                 }
 
                                 break;
-                            case Projection_TypesEnum.Deck:
+                            case Projection_TypesEnum.Proj_DeckProjection:
                                 Editor.SelectedSegment.SelectedDeck = null;
                                 ActiveGraph.UpdateFlexChartSelection();
                                 DrawSegmentHotPoints();
@@ -1084,7 +1084,7 @@ namespace PRIVARA.Graphics
                     }
 
                     // no segment had hotpoints, check for zoomMode
-                    if (ActiveGraph.GraphState == GraphStateEnum.None && Editor.InZoomMode)
+                    if (ActiveGraph.GraphState == GraphStateEnum.Normal && Editor.InZoomMode)
                     {
                         Editor.ToggleZoomMode();
                         e.Handled = true;

@@ -210,8 +210,8 @@ namespace PRIVARA.Graphics
 
                         // eTech and exponential segments are moved as a whole from the middle hot
                         // point: Left and Right scale x, and Up and Down scale y.
-                        if (ActiveGraph.SelectedSegment.SegmentType == Projection_TypesEnum.eTech ||
-                            ActiveGraph.SelectedSegment.SegmentType == Projection_TypesEnum.exponential)
+                        if (ActiveGraph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_DeckProjection ||
+                            ActiveGraph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_ProjSched)
                         {
                             pos = HotPointPosition.Middle;
                             switch (key)
@@ -314,8 +314,8 @@ namespace PRIVARA.Graphics
                         case Key.Right:
                         case Key.Left:
                             performUpdate = true;
-                            if (ActiveGraph.SelectedSegment != null && (ActiveGraph.SelectedSegment.SegmentType != Projection_TypesEnum.eTech &&
-                                ActiveGraph.SelectedSegment.SegmentType != Projection_TypesEnum.exponential))
+                            if (ActiveGraph.SelectedSegment != null && (ActiveGraph.SelectedSegment.SegmentType != Projection_TypesEnum.Proj_DeckProjection &&
+                                ActiveGraph.SelectedSegment.SegmentType != Projection_TypesEnum.Proj_ProjSched))
                             {
                                 pos = HotPointPosition.Right;
                             }
@@ -398,7 +398,7 @@ namespace PRIVARA.Graphics
                 return;
             // The first segment's start is set to the major phase's first projection date. The
             // editor copy is resynced from the DAL only when the date actually changed.
-            var changed = sessionSegment.ForecastProduct.SetProjectionStartDate(majorSegment.MinProjectionDate, Link_DatesEnum.OnDateFirst, 0, 1);
+            var changed = sessionSegment.ForecastProduct.SetProjectionStartDate(majorSegment.MinProjectionDate, Link_DatesEnum.Link_Start, 0, 1);
             if (changed)
             {
                 var segmentEditor = Editor.Segments.FirstOrDefault();
@@ -451,7 +451,7 @@ namespace PRIVARA.Graphics
                     ActiveGraph.DeleteReferenceLine(refLine.LineType);
                 }
                 else
-                    if (ActiveGraph.GraphStyle == GraphStyleEnum.Spaghetti)
+                    if (ActiveGraph.GraphStyle == GraphStyleEnum.spaghettiPlot)
                 {
                     GroupEconomicsViewModel.Instance.OnDeleteSelectedCases();
                     DeleteSpaghettiPlotCases(SpaghettiPlotViewModel.Instance.SelectedCases.ToList());
@@ -473,7 +473,7 @@ namespace PRIVARA.Graphics
         /// </summary>
         private static void InsertSegment()
         {
-            if (Editor.ProjectionBasis == ProjectionBasisEnum.Rate)
+            if (Editor.ProjectionBasis == ProjectionBasisEnum.TimeBased)
             {
                 var index = Math.Max(0, Editor.SelectedSegmentIndex);
                 if (GraphMode == GraphModeEnum.Walk)
@@ -486,7 +486,7 @@ namespace PRIVARA.Graphics
                     Editor.SetGraphMode(GraphModeEnum.Forecast);
                     index = Editor.SegmentCount;
                 }
-                Editor.AddSegment(Projection_TypesEnum.telescoping, index, null, -1);
+                Editor.AddSegment(Projection_TypesEnum.Proj_ARPS, index, null, -1);
                 if (Editor.SelectedGraph != null && Editor.SelectedSegment != null)
                 {
                     Editor.SelectedGraph.DrawHotPoints(Editor.SelectedSegment);

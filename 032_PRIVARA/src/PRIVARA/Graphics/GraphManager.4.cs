@@ -597,7 +597,7 @@ namespace PRIVARA.Graphics
       // that fail, and always returns true.
       if(majorPhaseId >= 0)
       {
-        if(CaseEcoInstance.GetDependentProducts(caseData.CaseId, ActiveScenario, 0, majorPhaseId, out int[] depProductIds, DepBasis.All_Decline))  //Arps and Segmented use DepBasis.Valid_Eur
+        if(CaseEcoInstance.GetDependentProducts(caseData.CaseId, ActiveScenario, 0, majorPhaseId, out int[] depProductIds, DepBasis.Projection))  //Arps and Segmented use DepBasis.Projection
         {
           if(depProductIds != null)
           {
@@ -619,9 +619,9 @@ namespace PRIVARA.Graphics
       else
       {
         caseData.DependencyProducts.Clear();
-        foreach(RibbonForecastProduct ribbonProduct in caseData.RibbonProducts.Where(p => p.ProductType != Product_TypesEnum.Constant).ToList())
+        foreach(RibbonForecastProduct ribbonProduct in caseData.RibbonProducts.Where(p => p.ProductType != Product_TypesEnum.Scalar).ToList())
         {
-          if(CaseEcoInstance.GetDependentProducts(caseData.CaseId, ActiveScenario, 0, ribbonProduct.ProductId, out int[] depProductIds, DepBasis.All_Decline))  //Arps and Segmented use DepBasis.Valid_Eur
+          if(CaseEcoInstance.GetDependentProducts(caseData.CaseId, ActiveScenario, 0, ribbonProduct.ProductId, out int[] depProductIds, DepBasis.Projection))  //Arps and Segmented use DepBasis.Projection
           {
             if(depProductIds != null)
             {
@@ -789,7 +789,7 @@ namespace PRIVARA.Graphics
         foreach(GraphProductViewModel foreCastProduct in graph.Products)
         {
           // In normalized curve cases only the Phase product's monthly history is drawn.
-          if(!CurrentCaseData.IsNormalizedCurveCase || foreCastProduct.ProductId == (int)Product_TypesEnum.Phase)
+          if(!CurrentCaseData.IsNormalizedCurveCase || foreCastProduct.ProductId == (int)Product_TypesEnum.Ratio)
           {
             graph.PlotRenderer.DrawMonthlyHistory(foreCastProduct);
           }
@@ -875,7 +875,7 @@ namespace PRIVARA.Graphics
         UpdateGraphWalkMode(ActiveGraph);
         UpdateHotPoints(ActiveGraph);
 
-        if(ActiveGraph.GraphData.RtAxisStyle == RTXAxisStyleEnum.Time || ActiveGraph.GraphData.RtAxisStyle == RTXAxisStyleEnum.Rate)
+        if(ActiveGraph.GraphData.RtAxisStyle == RTXAxisStyleEnum.DaysOfs || ActiveGraph.GraphData.RtAxisStyle == RTXAxisStyleEnum.MonthsOfs)
         {
           FocusedGraphXAxisStyle = ActiveGraph.GraphData.RtAxisStyle;
           if(ActiveGraph.MajorPhaseProduct != null)

@@ -59,7 +59,7 @@ public static partial class GraphManager
 
         // Only rate-time and cum-time graphs are measured from the graph start date. On other
         // styles startDate stays at the user's default date and is passed on unchanged.
-        if (ActiveGraph.GraphStyle == GraphStyleEnum.RateTime || ActiveGraph.GraphStyle == GraphStyleEnum.SumTime)
+        if (ActiveGraph.GraphStyle == GraphStyleEnum.rateTime || ActiveGraph.GraphStyle == GraphStyleEnum.rateTime)
             if (!ActiveGraph.GraphData.GetGraphStartDate(out startDate))
                 return false;
 
@@ -76,9 +76,9 @@ public static partial class GraphManager
 
             switch (activeSegment.SegmentType)
             {
-                case Projection_TypesEnum.Arps:
-                case Projection_TypesEnum.LinTime:
-                case Projection_TypesEnum.StretchedExpo:
+                case Projection_TypesEnum.Proj_ARPS:
+                case Projection_TypesEnum.Proj_LinTim:
+                case Projection_TypesEnum.Proj_SEDM:
                     switch (whichHotPoint)
                     {
                         case HotPointPosition.Left:
@@ -98,7 +98,7 @@ public static partial class GraphManager
 
                             x = ActiveGraph.DateToRTXPos(midDate, startDate);
 
-                            if (activeSegment.SegmentType == Projection_TypesEnum.Arps)
+                            if (activeSegment.SegmentType == Projection_TypesEnum.Proj_ARPS)
                             {
                                 if (activeSegment.BFactor.NumberEqualsZero())
                                 {
@@ -124,7 +124,7 @@ public static partial class GraphManager
 
                                 y = midQ;
                             }
-                            else if (activeSegment.SegmentType == Projection_TypesEnum.StretchedExpo)
+                            else if (activeSegment.SegmentType == Projection_TypesEnum.Proj_SEDM)
                             {
                                 // Only the stretched exponential call passes the segment end. It
                                 // also passes -1 for the minimum decline.
@@ -141,7 +141,7 @@ public static partial class GraphManager
 
                                 y = midQ;
                             }
-                            else if (activeSegment.SegmentType == Projection_TypesEnum.LinTime)
+                            else if (activeSegment.SegmentType == Projection_TypesEnum.Proj_LinTim)
                             {
                                 // Linear time takes no b-factor or minimum decline, so -1 fills
                                 // both slots.
@@ -169,7 +169,7 @@ public static partial class GraphManager
 
                     break;
 
-                case Projection_TypesEnum.Deck:
+                case Projection_TypesEnum.Proj_DeckProjection:
                     // Only one handle is computed for a deck segment, at the middle of the
                     // selected deck or of the whole segment, whatever whichHotPoint asks for.
                     var deckDate = activeSegment.SegmentDate;
@@ -214,7 +214,7 @@ public static partial class GraphManager
 
                     break;
 
-                case Projection_TypesEnum.Level:
+                case Projection_TypesEnum.Proj_ProjSched:
                     switch (whichHotPoint)
                     {
                         case HotPointPosition.Left:
@@ -248,8 +248,8 @@ public static partial class GraphManager
 
                     break;
 
-                case Projection_TypesEnum.LinYVsCum:
-                case Projection_TypesEnum.LogYVsCum:
+                case Projection_TypesEnum.Proj_LinCum:
+                case Projection_TypesEnum.Proj_LogCum:
                     if (ActiveGraph.MajorPhaseProduct is null || ActiveProduct is null)
                         return false;
 
@@ -286,12 +286,12 @@ public static partial class GraphManager
                             if (xVal <= 0)
                                 return false;
 
-                            if (activeSegment.SegmentType == Projection_TypesEnum.LinYVsCum)
+                            if (activeSegment.SegmentType == Projection_TypesEnum.Proj_LinCum)
                             {
                                 if (!ParametricFunctions.GetLinCumVCum(activeSegment.BegQ, activeSegment.EndQ, xVal, activeSegment.BegCum, activeSegment.EndCum, ref y))
                                     return false;
                             }
-                            else if (activeSegment.SegmentType == Projection_TypesEnum.LogYVsCum)
+                            else if (activeSegment.SegmentType == Projection_TypesEnum.Proj_LogCum)
                             {
                                 if (!ParametricFunctions.GetLogCumVCum(activeSegment.BegQ, activeSegment.EndQ, xVal, activeSegment.BegCum, activeSegment.EndCum, ref y))
                                     return false;
@@ -319,8 +319,8 @@ public static partial class GraphManager
 
                     break;
 
-                case Projection_TypesEnum.Modified:
-                case Projection_TypesEnum.YVLimit:
+                case Projection_TypesEnum.Proj_MatBal:
+                case Projection_TypesEnum.Proj_Formula:
                     // Modified and Y-vs-limit segments have no handles on a log axis. Types not
                     // listed here fall through and return true with x and y at 0.
                     return false;
@@ -331,9 +331,9 @@ public static partial class GraphManager
         {
             switch (activeSegment.SegmentType)
             {
-                case Projection_TypesEnum.Arps:
-                case Projection_TypesEnum.LinTime:
-                case Projection_TypesEnum.StretchedExpo:
+                case Projection_TypesEnum.Proj_ARPS:
+                case Projection_TypesEnum.Proj_LinTim:
+                case Projection_TypesEnum.Proj_SEDM:
                     switch (whichHotPoint)
                     {
                         case HotPointPosition.Left:
@@ -379,8 +379,8 @@ public static partial class GraphManager
 
                     break;
 
-                case Projection_TypesEnum.LinYVsCum:
-                case Projection_TypesEnum.LogYVsCum:
+                case Projection_TypesEnum.Proj_LinCum:
+                case Projection_TypesEnum.Proj_LogCum:
                     switch (whichHotPoint)
                     {
                         case HotPointPosition.Left:
@@ -413,7 +413,7 @@ public static partial class GraphManager
 
                     break;
 
-                case Projection_TypesEnum.Deck:
+                case Projection_TypesEnum.Proj_DeckProjection:
                     var deckDate = activeSegment.SegmentDate;
                     var deckDeclineProj = activeSegment.SelectedDeck;
 
@@ -445,7 +445,7 @@ public static partial class GraphManager
 
                     break;
 
-                case Projection_TypesEnum.Level:
+                case Projection_TypesEnum.Proj_ProjSched:
                     switch (whichHotPoint)
                     {
                         case HotPointPosition.Left:
@@ -509,19 +509,19 @@ public static partial class GraphManager
         // leaves yVal unchanged.
         switch (segmentType)
         {
-            case Projection_TypesEnum.Arps:
+            case Projection_TypesEnum.Proj_ARPS:
                 if (!ParametricFunctions.GetArpsQt(midDate, segmentDate, begQ, decline, bFactor, minDecline, ref yVal))
                     return false;
 
                 break;
 
-            case Projection_TypesEnum.LinTime:
+            case Projection_TypesEnum.Proj_LinTim:
                 if (!ParametricFunctions.GetLinTimQt(midDate, segmentDate, begQ, decline, ref yVal))
                     return false;
 
                 break;
 
-            case Projection_TypesEnum.StretchedExpo:
+            case Projection_TypesEnum.Proj_SEDM:
                 // The stretched exponential function takes begQ first and the dates in the
                 // opposite order to the other two functions.
                 if (!ParametricFunctions.GetSEDMQt(begQ, segmentDate, midDate, decline, bFactor, ref yVal))
@@ -675,7 +675,7 @@ public static partial class GraphManager
         {
             // Cull and multi-point modes are turned off when leaving forecast mode, except while
             // zoomed in.
-            if (ActiveGraph != null && newMode != GraphModeEnum.Forecast && ActiveGraph.GraphState != GraphViewModel.GraphStateEnum.ZoomIn)
+            if (ActiveGraph != null && newMode != GraphModeEnum.Forecast && ActiveGraph.GraphState != GraphStateEnum.Normal)
                 ActiveGraph.CullOrMultiPointModeOff(true, true);
 
             // The constant-decline lock on the default segment editor is cleared whenever the mode
@@ -886,7 +886,7 @@ public static partial class GraphManager
 
         // This basis takes its dates from the engine's production dates. Every other basis uses
         // the product's own start and end dates.
-        if (product.ProjectionBasis == ProjectionBasisEnum.MandoValueWithLogRestart)
+        if (product.ProjectionBasis == ProjectionBasisEnum.Formula)
         {
             if (GetProdDates(CurrentCaseData, ActiveScenario, 0,
                              product.ProductId, false, out var prodDates, false))

@@ -111,15 +111,15 @@ namespace PRIVARA.Graphics
             DateTime d;
             switch (newGraphStyle)
             {
-                case GraphStyleEnum.RateTime:
+                case GraphStyleEnum.rateTime:
                     newGraph.Label = label;
-                    newGraph.GraphStyle = (int)GraphStyleEnum.RateTime;
+                    newGraph.GraphStyle = (int)GraphStyleEnum.rateTime;
                     newGraph.GraphType = 7;
                     newGraph.NumLogCycles = 4;
                     newGraph.RCXMax = 0.0d;
                     newGraph.RCXMin = 0.0d;
                     newGraph.RCXProd = 0;
-                    newGraph.RtAxisStyle = RTXAxisStyleEnum.Calendar;
+                    newGraph.RtAxisStyle = RTXAxisStyleEnum.MonthsOfs;
                     newGraph.RTNumberYears = 50;
                     d = CurrentCaseData.ReportDate;
                     // An invalid report date falls back to January 1 ten years before the current
@@ -142,7 +142,7 @@ namespace PRIVARA.Graphics
                         GraphStartOrEnd = GraphStartOrEndEnum.Start,
                         GraphRuleOffset = 10,
                         GraphStartEndId = -1,
-                        GraphStartEndRule = GraphStartEndRuleEnum.YearsBeforeReportDate,
+                        GraphStartEndRule = GraphStartEndRuleEnum.ReportDate,
                         ParentId = newGraph.GraphId,
                         Status = RecordStatus.Clean
                     };
@@ -152,7 +152,7 @@ namespace PRIVARA.Graphics
                         GraphStartOrEnd = GraphStartOrEndEnum.End,
                         GraphRuleOffset = 30,
                         GraphStartEndId = -1,
-                        GraphStartEndRule = GraphStartEndRuleEnum.YearsFromStart,
+                        GraphStartEndRule = GraphStartEndRuleEnum.FixedNumberOfYears,
                         ParentId = newGraph.GraphId,
                         Status = RecordStatus.Clean
                     };
@@ -160,18 +160,18 @@ namespace PRIVARA.Graphics
 
                     // Negative graph product ids mark the products as unsaved. The third argument
                     // sets display order: 0 is the top pane and 1 the bottom pane.
-                    AddRTProduct(-1, 1, 0, TitlePositionEnum.Top, ref newGraph);
-                    AddRTProduct(-2, 2, 1, TitlePositionEnum.Bottom, ref newGraph);
+                    AddRTProduct(-1, 1, 0, TitlePositionEnum.Left, ref newGraph);
+                    AddRTProduct(-2, 2, 1, TitlePositionEnum.Right, ref newGraph);
                     break;
-                case GraphStyleEnum.Reverse:
+                case GraphStyleEnum.spaghettiPlot:
                     newGraph.Label = label;
-                    newGraph.GraphStyle = (int)GraphStyleEnum.Reverse;
+                    newGraph.GraphStyle = (int)GraphStyleEnum.spaghettiPlot;
                     newGraph.GraphType = 7;
                     newGraph.NumLogCycles = 5;
                     newGraph.RCXMax = 0.0d;
                     newGraph.RCXMin = 0.0d;
                     newGraph.RCXProd = productId;
-                    newGraph.RtAxisStyle = RTXAxisStyleEnum.Calendar;
+                    newGraph.RtAxisStyle = RTXAxisStyleEnum.MonthsOfs;
                     newGraph.RTNumberYears = 31;
                     // The start year works out to 1899. The start rule stores this year number,
                     // and the end rule adds RTNumberYears (31) to it.
@@ -182,7 +182,7 @@ namespace PRIVARA.Graphics
                     gse = new GraphStartEndStruc();
                     gse.Clear();
                     gse.ParentId = newGraph.GraphId;
-                    gse.GraphStartEndRule = GraphStartEndRuleEnum.CalendarYearNumber;
+                    gse.GraphStartEndRule = GraphStartEndRuleEnum.HardDate;
                     gse.GraphRuleOffset = newGraph.RTStartYear;
                     gse.GraphStartOrEnd = GraphStartOrEndEnum.Start;
                     gse.Status = RecordStatus.Clean;
@@ -190,7 +190,7 @@ namespace PRIVARA.Graphics
                     gse = new GraphStartEndStruc();
                     gse.Clear();
                     gse.ParentId = newGraph.GraphId;
-                    gse.GraphStartEndRule = GraphStartEndRuleEnum.YearsFromStart;
+                    gse.GraphStartEndRule = GraphStartEndRuleEnum.FixedNumberOfYears;
                     gse.GraphRuleOffset = newGraph.RTNumberYears;
                     gse.GraphStartOrEnd = GraphStartOrEndEnum.End;
                     gse.Status = RecordStatus.Clean;
@@ -204,8 +204,8 @@ namespace PRIVARA.Graphics
                     AddRTProduct(-1,
                         productId,
                         0,
-                                            TitlePositionEnum.Top, ref newGraph);
-                    AddRTProduct(-2, 4, 1, TitlePositionEnum.Bottom, ref newGraph);
+                                            TitlePositionEnum.Left, ref newGraph);
+                    AddRTProduct(-2, 4, 1, TitlePositionEnum.Right, ref newGraph);
 
                     #region Update spaghetti plot info
 
@@ -235,15 +235,15 @@ namespace PRIVARA.Graphics
 
                     break;
 
-                case GraphStyleEnum.Cumulative:
+                case GraphStyleEnum.rateCum:
                     newGraph.Label = label;
-                    newGraph.GraphStyle = (int)GraphStyleEnum.Cumulative;
+                    newGraph.GraphStyle = (int)GraphStyleEnum.rateCum;
                     newGraph.GraphType = 7;
                     newGraph.NumLogCycles = 4;
                     newGraph.RCXMax = 0d;
                     newGraph.RCXMin = 0d;
                     newGraph.RCXProd = MajorPhaseProductId;
-                    newGraph.RtAxisStyle = RTXAxisStyleEnum.Calendar;
+                    newGraph.RtAxisStyle = RTXAxisStyleEnum.MonthsOfs;
                     newGraph.RTNumberYears = 0;
                     newGraph.RTStartYear = 0;
 
@@ -252,8 +252,8 @@ namespace PRIVARA.Graphics
                     AddRCProduct(-1,
                         1,
                         0,
-                        TitlePositionEnum.Top, ref newGraph);
-                    AddRCProduct(-2, 2, 1, TitlePositionEnum.Bottom, ref newGraph);
+                        TitlePositionEnum.Left, ref newGraph);
+                    AddRCProduct(-2, 2, 1, TitlePositionEnum.Right, ref newGraph);
 
                     newGraph.GraphStartEndList.Clear();
                     gse = new GraphStartEndStruc
@@ -261,7 +261,7 @@ namespace PRIVARA.Graphics
                         GraphStartOrEnd = GraphStartOrEndEnum.Start,
                         GraphRuleOffset = 0,
                         GraphStartEndId = -1,
-                        GraphStartEndRule = GraphStartEndRuleEnum.UserSetDate,
+                        GraphStartEndRule = GraphStartEndRuleEnum.HardDate,
                         ParentId = newGraph.GraphId,
                         Status = RecordStatus.Clean
                     };
@@ -271,7 +271,7 @@ namespace PRIVARA.Graphics
                         GraphStartOrEnd = GraphStartOrEndEnum.End,
                         GraphRuleOffset = 10,
                         GraphStartEndId = -1,
-                        GraphStartEndRule = GraphStartEndRuleEnum.UserSetEndDate,
+                        GraphStartEndRule = GraphStartEndRuleEnum.HardDate,
                         ParentId = newGraph.GraphId,
                         Status = RecordStatus.Clean
                     };
@@ -293,7 +293,7 @@ namespace PRIVARA.Graphics
             }
 
             // Reverse graphs should never be created from template
-            if (newGraphStyle != GraphStyleEnum.Reverse)
+            if (newGraphStyle != GraphStyleEnum.spaghettiPlot)
                 ApplyTemplate(ref newGraph, graphTemplateId);
 
             // The graph is added to the case before the searchable list is reloaded and the event
@@ -367,18 +367,18 @@ namespace PRIVARA.Graphics
         {
             newGraph.BaseUnit = 1; // default to Rate;
             newGraph.Label = UIResources.NewOneOverQGraphName;
-            newGraph.GraphType = (int)GraphTypeEnum.OneOverQ;
+            newGraph.GraphType = (int)GraphTypeEnum.cartesian;
             newGraph.NumLogCycles = 3;
-            newGraph.RtAxisStyle = RTXAxisStyleEnum.Year;
+            newGraph.RtAxisStyle = RTXAxisStyleEnum.MatBalTime;
         }
 
         private static void NewOneOverQLogGraph(ref GraphStruc newGraph)
         {
             newGraph.BaseUnit = 1; // default to Rate;
             newGraph.Label = UIResources.NewOneOverQLogGraphName;
-            newGraph.GraphType = (int)GraphTypeEnum.OneOverQLog;
+            newGraph.GraphType = (int)GraphTypeEnum.cartLog;
             newGraph.NumLogCycles = 3;
-            newGraph.RtAxisStyle = RTXAxisStyleEnum.Year;
+            newGraph.RtAxisStyle = RTXAxisStyleEnum.MatBalTime;
         }
 
 
@@ -477,8 +477,8 @@ namespace PRIVARA.Graphics
                 }
 
                 var precedence = ((CurrentCaseCl.Instance.ProjectionHasPrecedence)
-                    ? Precedence.Enabled
-                    : Precedence.Disabled);
+                    ? Precedence.Projection
+                    : Precedence.History);
 
                 // On the final mouse-up the volumes come from the stored forecast. While dragging,
                 // the live segment list is passed in so the volumes reflect the segment being
@@ -551,7 +551,7 @@ namespace PRIVARA.Graphics
                             (int)product.StreamInterest,
                             segment.SegmentDate,
                             segment.SegmentEnd,
-                            Precedence.Enabled,
+                            Precedence.Projection,
                             ref segments,
                             out segVolume);
                     }
@@ -617,7 +617,7 @@ namespace PRIVARA.Graphics
         {
             // Only ratio products with a valid id get a convention-specific factor; everything
             // else returns 1, so multiplying by it has no effect.
-            if (product == null || product.ProductId < 0 || product.ProductType != Product_TypesEnum.PT_RATIO)
+            if (product == null || product.ProductId < 0 || product.ProductType != Product_TypesEnum.Ratio)
                 return 1;
 
             return ProductsFunc.GetRatioYConvFactor(CurrentCaseCl.Instance.CorpConventionId, product.ProductId);
@@ -665,7 +665,7 @@ namespace PRIVARA.Graphics
             if (projectionBasis == ProjectionBasisEnum.TimeBased)
             {
                 maxStartDate = CurrentUser.DefaultDate;
-                if (casePhaseInfo.ModelPhaseData.PhaseAttribute == PhaseAttributesEnum.Developed && majorPhaseProduct != null)
+                if (casePhaseInfo.ModelPhaseData.PhaseAttribute == PhaseAttributesEnum.GasPlant && majorPhaseProduct != null)
                 {
                     #region Get the PreCum value manually if wells haven't been added.
 
@@ -695,19 +695,19 @@ namespace PRIVARA.Graphics
                     // to the last history date. A failure shows a fatal error and leaves
                     // maxStartCum at its default.
                     if (!CaseEcoInstance.GetProductValue(product.CaseId, product.ScenarioId, 0, GraphManager.MajorPhaseProductId,
-                        0, 0, CurrentUser.DefaultDate, majorPhaseProduct.MaxHistoryDate, Precedence.On, out maxStartCum))
+                        0, 0, CurrentUser.DefaultDate, majorPhaseProduct.MaxHistoryDate, Precedence.Case, out maxStartCum))
                     {
                         ShowFatalError($"Eco Engine GetProductValue error: {CaseEcoInstance.LastError}");
                         return;
                     }
                 }
             }
-            else if (projectionBasis == ProjectionBasisEnum.EURBased)
+            else if (projectionBasis == ProjectionBasisEnum.CumBased)
             {
                 maxStartCum = 0;
                 // EUR-based projections reset the cum to 0. Only product 18 in a developed phase
                 // with no history moves the start date.
-                if (product.ProductId == 18 && casePhaseInfo.ModelPhaseData.PhaseAttribute == PhaseAttributesEnum.Developed && product.MaxHistoryDate == CurrentUser.DefaultDate)
+                if (product.ProductId == 18 && casePhaseInfo.ModelPhaseData.PhaseAttribute == PhaseAttributesEnum.GasPlant && product.MaxHistoryDate == CurrentUser.DefaultDate)
                 {
                     #region Get the Preform value manually if wells haven't been added.
 
@@ -804,7 +804,7 @@ namespace PRIVARA.Graphics
         public static bool CanToggleBFactorMode()
         {
             // B-factor bending is only offered for exponential Arps and hyperbolic segments.
-            return ActiveGraph != null && ActiveGraph.SelectedSegment != null && (ActiveGraph.SelectedSegment.SegmentType == Projection_TypesEnum.EXP_ARPS || ActiveGraph.SelectedSegment.SegmentType == Projection_TypesEnum.HYPERBOLIC);
+            return ActiveGraph != null && ActiveGraph.SelectedSegment != null && (ActiveGraph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_SEDM || ActiveGraph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_ARPS);
         }
 
         public static void ToggleBFactorMode()

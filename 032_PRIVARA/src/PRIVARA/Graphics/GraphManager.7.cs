@@ -127,7 +127,7 @@ namespace PRIVARA.Graphics
                 // styles, so the product passes below skip the graphs already drawn.
                 if (ecoStatusStruct.products.Count > 0 && ecoStatusStruct.products[0] == MajorPhaseProductId)
                 {
-                    graphsToCheck = Graphs.Where(g => g.GraphData.GraphStyle == GraphStyleEnum.Individual).ToList();
+                    graphsToCheck = Graphs.Where(g => g.GraphData.GraphStyle == GraphStyleEnum.rateTime).ToList();
 
                     // RedrawStaticData is forced on only for this loop and then put back to the
                     // caller's value. Any later code reading it sees the value it had before.
@@ -143,14 +143,14 @@ namespace PRIVARA.Graphics
                             }
                         }
                         graph.DrawNonBaseProducts();
-                        if (graph.GraphStyle == GraphStyleEnum.Individual && !eclDrawn)
+                        if (graph.GraphStyle == GraphStyleEnum.rateTime && !eclDrawn)
                         {
                             graph.DrawReportEclLines();
                         }
                     }
                     RedrawStaticData = restoreRedrawStaticData;
 
-                    graphsToCheck = Graphs.Where(g => g.GraphData.GraphStyle != GraphStyleEnum.Individual).ToList();
+                    graphsToCheck = Graphs.Where(g => g.GraphData.GraphStyle != GraphStyleEnum.rateTime).ToList();
                 }
 
                 // mask bit 2: products changed, mask bit 8: force redraw of products
@@ -223,7 +223,7 @@ namespace PRIVARA.Graphics
                         {
                             // Dependents are gathered on the local EUR basis. Duplicates across
                             // the changed products are dropped, so each dependent appears once.
-                            if (CaseEco.Instance.GetDependentProducts(CurrentCaseId, ActiveScenario, 0, product, out var depProds, DepBasis.DepOnLclEUR))
+                            if (CaseEco.Instance.GetDependentProducts(CurrentCaseId, ActiveScenario, 0, product, out var depProds, DepBasis.Projection))
                             {
                                 if (depProds != null)
                                 {
@@ -287,7 +287,7 @@ namespace PRIVARA.Graphics
                                     }
 
                                     // similarly, apply the major's start date?
-                                    if (rpp.ProjectionStartDate.LinkType != Link_DatesEnum.Unlocked && rpp.ProjectionStartDate.LinkDate != rppMajor1.ProjectionStartDate.LinkDate)
+                                    if (rpp.ProjectionStartDate.LinkType != Link_DatesEnum.Link_Hard && rpp.ProjectionStartDate.LinkDate != rppMajor1.ProjectionStartDate.LinkDate)
                                     {
                                         UpdateDependentProductStartDate(rpp, rppMajor1.ProjectionStartDate.LinkDate);
                                     }
@@ -303,7 +303,7 @@ namespace PRIVARA.Graphics
                             foreach (GraphViewModel graph in Graphs)
                             {
                                 // always redraw graphs in Individual mode
-                                if (graph.GraphStyle == GraphStyleEnum.Individual && ecoStatusStruct.products.Contains(rppMajor1.ProductId))
+                                if (graph.GraphStyle == GraphStyleEnum.rateTime && ecoStatusStruct.products.Contains(rppMajor1.ProductId))
                                 {
                                     foreach (var product in graph.Products)
                                     {
@@ -517,7 +517,7 @@ namespace PRIVARA.Graphics
 
             switch (sliderSegment.SegmentType)
             {
-                case Projection_TypesEnum.DeclineRate:
+                case Projection_TypesEnum.Proj_DeckProjection:
                     if (sliderSegment.DeckProjectionList.Count > 0)
                     {
                         // move last monthoffset to the number of months between begdate and endDate
@@ -540,7 +540,7 @@ namespace PRIVARA.Graphics
                         }
                     }
                     break;
-                case Projection_TypesEnum.Scheduled:
+                case Projection_TypesEnum.Proj_ProjSched:
                     if (sliderSegment.ScheduledSegmentList.Count > 0)
                     {
                         // add monthofset records to pad it out to the end date
@@ -590,12 +590,12 @@ namespace PRIVARA.Graphics
                     break;
                 default:
                     // if the product is cum based, calculate and set the end cum so we get an accurate rate end
-                    if (product.ProjectionBasis == ProjectionBasisEnum.Cumulative)
+                    if (product.ProjectionBasis == ProjectionBasisEnum.CumBased)
                     {
                         // Cum-based products take their end cum from the engine at the new end
                         // date. The lookup is for the major phase product, and if it fails the
                         // existing EndCum is kept.
-                        if (CaseEco.Instance.GetCumVDate(product.CaseId, product.ScenarioId, 0, MajorPhaseProductId, endDate, Precedence.NotScheduled, out double endCum))
+                        if (CaseEco.Instance.GetCumVDate(product.CaseId, product.ScenarioId, 0, MajorPhaseProductId, endDate, Precedence.Case, out double endCum))
                         {
                             sliderSegment.EndCum = endCum;
                         }
@@ -605,13 +605,13 @@ namespace PRIVARA.Graphics
                     bool success = false;
                     switch (sliderSegment.SegmentType)
                     {
-                        case Projection_TypesEnum.Linear:
+                        case Projection_TypesEnum.Proj_LinCum:
                             success = ParametricFunctions.GetLinCumQf(sliderSegment.BegQ, sliderSegment.BegCum, sliderSegment.EndCum, sliderSegment.Decline, ref rate);
                             break;
-                        case Projection_TypesEnum.SemiLog:
+                        case Projection_TypesEnum.Proj_LogCum:
                             success = ParametricFunctions.GetLogCumQf(sliderSegment.BegQ, sliderSegment.BegCum, sliderSegment.EndCum, sliderSegment.Decline, ref rate);
                             break;
-                        case Projection_TypesEnum.TimeDecay:
+                        case Projection_TypesEnum.Proj_LinTim:
                             // Time-based types solve the rate from the dates. Linear and SemiLog
                             // solve it from the cums.
                             success = ParametricFunctions.GetLinTimQt(endDate, sliderSegment.SegmentDate, sliderSegment.BegQ, sliderSegment.Decline, ref rate);
@@ -628,7 +628,7 @@ namespace PRIVARA.Graphics
                         sliderSegment.EndQ = rate;
 
                         // now set the segment cums or dates, depending on product.projectionBasis
-                        if (product.ProjectionBasis == ProjectionBasisEnum.Cumulative)
+                        if (product.ProjectionBasis == ProjectionBasisEnum.CumBased)
                         {
                             sliderSegment.SetSegmentCums(sliderSegment.BegCum, sliderSegment.EndCum);
                         }
@@ -663,7 +663,7 @@ namespace PRIVARA.Graphics
                 return;
             }
 
-            if (product.ProjectionStartDate.LinkType == Link_DatesEnum.LinkToEndOfMajor)
+            if (product.ProjectionStartDate.LinkType == Link_DatesEnum.Link_EndProj)
             {
                 product.Segments[0].SetStartDate(startDate);
             }

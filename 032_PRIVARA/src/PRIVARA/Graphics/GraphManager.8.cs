@@ -60,42 +60,42 @@ public static partial class GraphManager
             ReferenceLineType.Quarter
         )
         {
-            XAxisType = RTXAxisStyleEnum.Timeline
+            XAxisType = RTXAxisStyleEnum.MonthsOfs
         },
         new(
             UIResources.GraphReferenceLineHalfSlope,
             ReferenceLineType.Half
         )
         {
-            XAxisType = RTXAxisStyleEnum.Timeline
+            XAxisType = RTXAxisStyleEnum.MonthsOfs
         },
         new(
             UIResources.GraphReferenceLineUnitSlope,
             ReferenceLineType.Unit
         )
         {
-            XAxisType = RTXAxisStyleEnum.Timeline
+            XAxisType = RTXAxisStyleEnum.MonthsOfs
         },
         new(
             UIResources.GraphReferenceLineQuarterSlope,
             ReferenceLineType.Quarter
         )
         {
-            XAxisType = RTXAxisStyleEnum.Cumulative
+            XAxisType = RTXAxisStyleEnum.MatBalTime
         },
         new(
             UIResources.GraphReferenceLineHalfSlope,
             ReferenceLineType.Half
         )
         {
-            XAxisType = RTXAxisStyleEnum.Cumulative
+            XAxisType = RTXAxisStyleEnum.MatBalTime
         },
         new(
             UIResources.GraphReferenceLineUnitSlope,
             ReferenceLineType.Unit
         )
         {
-            XAxisType = RTXAxisStyleEnum.Cumulative
+            XAxisType = RTXAxisStyleEnum.MatBalTime
         },
     ];
 
@@ -176,8 +176,8 @@ public static partial class GraphManager
             {
                 foreach (GraphProductData gp in CurrentCaseData.Graphs.FirstOrDefault(g => g.GraphId == graph.GraphId).productList)
                 {
-                    if (gp.Status != Common.RecordStatus.New)
-                        gp.Status = Common.RecordStatus.New;
+                    if (gp.Status != Common.RecordStatus.Insert)
+                        gp.Status = Common.RecordStatus.Insert;
                 }
             }
         }
@@ -402,7 +402,7 @@ public static partial class GraphManager
     {
         foreach (GraphViewModel graph in GraphManager.Graphs)
         {
-            if (graph.GraphStyle == GraphStyleEnum.GroupEconomics)
+            if (graph.GraphStyle == GraphStyleEnum.spaghettiPlot)
             {
                 // Cases are unmarked while SelectedCases is still filled. Clearing it first would
                 // leave the graph marks in place.
@@ -490,7 +490,7 @@ public static partial class GraphManager
             return;
         }
 
-        var prec = PRIVARA.ViewModels.CurrentCaseCl.Instance.ProjectionHasPrecedence ? Precedence.Projection : Precedence.Combined;
+        var prec = PRIVARA.ViewModels.CurrentCaseCl.Instance.ProjectionHasPrecedence ? Precedence.Projection : Precedence.History;
         if (!PRIVARA.PHD.EcoEngine.CaseEco.Instance.GetProductValue(
                     CurrentCaseId, GraphManager.ActiveScenario, 0
                                 , majorPhaseProduct.ProductId
@@ -675,7 +675,7 @@ public static partial class GraphManager
         // units. Without a convention entry the label is empty.
         if (CurrentCaseData.GetConventionUnitStruc(product.ProductId, out CorpConventionUnitStruc convTypes))
         {
-            if (product.ProductType == Product_TypesEnum.Rate)
+            if (product.ProductType == Product_TypesEnum.Ratio)
             {
                 unitId = convTypes.NUnitId;
                 dunitId = convTypes.DUnitId;

@@ -208,26 +208,26 @@ namespace PRIVARA.Graphics
             { 
                 switch (product.ProjectionBasis)
                 {
-                    case ProjectionBasisEnum.PointForecast:
-                        _validSegmentTypes.Add(Projection_TypesEnum.PointExponential);
-                        _validSegmentTypes.Add(Projection_TypesEnum.PointLeastSquares);
-                        _validSegmentTypes.Add(Projection_TypesEnum.PointNoDeclineSet);
-                        _validSegmentTypes.Add(Projection_TypesEnum.PointArpsDeclineSet);
+                    case ProjectionBasisEnum.TimeBased:
+                        _validSegmentTypes.Add(Projection_TypesEnum.Proj_SEDM);
+                        _validSegmentTypes.Add(Projection_TypesEnum.Proj_LinTim);
+                        _validSegmentTypes.Add(Projection_TypesEnum.Proj_ProjSched);
+                        _validSegmentTypes.Add(Projection_TypesEnum.Proj_ARPS);
                         // skipDeckType removes only PointOneParamHyperbolic. IsValidSegmentType
                         // still accepts that type for a point forecast.
                         if (!skipDeckType)
-                            _validSegmentTypes.Add(Projection_TypesEnum.PointOneParamHyperbolic);
+                            _validSegmentTypes.Add(Projection_TypesEnum.Proj_DeckProjection);
                         break;
-                    case ProjectionBasisEnum.TotalStreamForecast:
+                    case ProjectionBasisEnum.CumBased:
                         // Product 27 under a total-stream basis gets no entries here;
                         // IsValidSegmentType accepts only TotalScheduleForecast for it.
                         if (product.ProductId == 27) // scheduled uses separate segment type
                             break;
-                        _validSegmentTypes.Add(Projection_TypesEnum.DesignLeastSquares);
-                        _validSegmentTypes.Add(Projection_TypesEnum.DesignLogX);
+                        _validSegmentTypes.Add(Projection_TypesEnum.Proj_LinCum);
+                        _validSegmentTypes.Add(Projection_TypesEnum.Proj_LogCum);
                         break;
-                    case ProjectionBasisEnum.AverageWellForecast:
-                        _validSegmentTypes.Add(Projection_TypesEnum.AveLogX);
+                    case ProjectionBasisEnum.Formula:
+                        _validSegmentTypes.Add(Projection_TypesEnum.Proj_Formula);
                         break;
                 }
             }
@@ -245,30 +245,30 @@ namespace PRIVARA.Graphics
             {
                 switch (product.ProjectionBasis)
                 {
-                    case ProjectionBasisEnum.PointForecast:
-                        if (  segmentType == Projection_TypesEnum.PointExponential
-                           || segmentType == Projection_TypesEnum.PointLeastSquares
-                           || segmentType == Projection_TypesEnum.PointNoDeclineSet
-                           || segmentType == Projection_TypesEnum.PointOneParamHyperbolic
-                           || segmentType == Projection_TypesEnum.PointArpsDeclineSet)
+                    case ProjectionBasisEnum.TimeBased:
+                        if (  segmentType == Projection_TypesEnum.Proj_SEDM
+                           || segmentType == Projection_TypesEnum.Proj_LinTim
+                           || segmentType == Projection_TypesEnum.Proj_ProjSched
+                           || segmentType == Projection_TypesEnum.Proj_DeckProjection
+                           || segmentType == Projection_TypesEnum.Proj_ARPS)
                             retVal = true;
                         break;
-                    case ProjectionBasisEnum.TotalStreamForecast:
+                    case ProjectionBasisEnum.CumBased:
                         if (product.ProductId == 27)
                         {
                             // scheduled uses separate segment type
-                            if (segmentType == Projection_TypesEnum.TotalScheduleForecast)
+                            if (segmentType == Projection_TypesEnum.Proj_MatBal)
                                 retVal = true;
                         }
                         else
                         {
-                            if (  segmentType == Projection_TypesEnum.DesignLeastSquares
-                               || segmentType == Projection_TypesEnum.DesignLogX )
+                            if (  segmentType == Projection_TypesEnum.Proj_LinCum
+                               || segmentType == Projection_TypesEnum.Proj_LogCum )
                                 retVal = true;
                         }
                         break;
-                    case ProjectionBasisEnum.AverageWellForecast:
-                        if ( segmentType == Projection_TypesEnum.AveLogX)
+                    case ProjectionBasisEnum.Formula:
+                        if ( segmentType == Projection_TypesEnum.Proj_Formula)
                             retVal = true;
                         break;
                 }

@@ -55,7 +55,7 @@ namespace PRIVARA.Graphics
                 // For time charts, rules are created only if the saved start year is later than
                 // the default date's year and at least one year is shown. Otherwise nothing is
                 // added and the evaluation defaults apply.
-                if ((_graph.GraphStyle == GraphStyleEnum.RateTime) || (_graph.GraphStyle == GraphStyleEnum.CumTime))
+                if ((_graph.GraphStyle == GraphStyleEnum.rateTime) || (_graph.GraphStyle == GraphStyleEnum.rateCum))
                 {
                     if ((_graph.GraphData.RTStartYear > CurrentUser.DefaultDate.Year) &&
                         (_graph.GraphData.RTNumberYears >= 1))
@@ -65,7 +65,7 @@ namespace PRIVARA.Graphics
                             var tempStartEndStruc = new GraphStartEndStruc
                             {
                                 ParentId = _graph.GraphData.GraphId,
-                                GraphStartEndRule = GraphStartEndRuleEnum.SpecifiedDate,
+                                GraphStartEndRule = GraphStartEndRuleEnum.HardDate,
                                 GraphRuleOffset = _graph.GraphData.RTStartYear,
                                 GraphStartOrEnd = GraphStartOrEndEnum.Start,
                                 Status = RecordStatus.Insert,
@@ -83,7 +83,7 @@ namespace PRIVARA.Graphics
                             var tempStartEndStruc = new GraphStartEndStruc();
                             tempStartEndStruc.Clear();
                             tempStartEndStruc.ParentId = _graph.GraphData.GraphId;
-                            tempStartEndStruc.GraphStartEndRule = GraphStartEndRuleEnum.SpecifiedUnits;
+                            tempStartEndStruc.GraphStartEndRule = GraphStartEndRuleEnum.FixedNumberOfYears;
                             tempStartEndStruc.GraphRuleOffset = _graph.GraphData.RTNumberYears;
                             tempStartEndStruc.GraphStartOrEnd = GraphStartOrEndEnum.End;
                             tempStartEndStruc.Status = RecordStatus.Insert;
@@ -92,7 +92,7 @@ namespace PRIVARA.Graphics
                         }
                     }
                 }
-                else if ((_graph.GraphStyle == GraphStyleEnum.RateCum) &&
+                else if ((_graph.GraphStyle == GraphStyleEnum.rateCum) &&
                          (_graph.GraphData.RCXMin >= 0) &&
                          (_graph.GraphData.RCXMax > _graph.GraphData.RCXMin))
                 {
@@ -101,7 +101,7 @@ namespace PRIVARA.Graphics
                         var tempStartEndStruc = new GraphStartEndStruc
                         {
                             ParentId = _graph.GraphData.GraphId,
-                            GraphStartEndRule = GraphStartEndRuleEnum.SpecifiedCumUnits,
+                            GraphStartEndRule = GraphStartEndRuleEnum.FixedCumValue,
                             GraphRuleOffset = _graph.GraphData.RCXMin,
                             GraphStartOrEnd = GraphStartOrEndEnum.Start,
                             Status = RecordStatus.Insert,
@@ -116,7 +116,7 @@ namespace PRIVARA.Graphics
                         var tempStartEndStruc = new GraphStartEndStruc();
                         tempStartEndStruc.Clear();
                         tempStartEndStruc.ParentId = _graph.GraphData.GraphId;
-                        tempStartEndStruc.GraphStartEndRule = GraphStartEndRuleEnum.SpecifiedCumUnits;
+                        tempStartEndStruc.GraphStartEndRule = GraphStartEndRuleEnum.FixedCumValue;
                         tempStartEndStruc.GraphRuleOffset = _graph.GraphData.RCXMax;
                         tempStartEndStruc.GraphStartOrEnd = GraphStartOrEndEnum.End;
                         tempStartEndStruc.Status = RecordStatus.Insert;
@@ -175,7 +175,7 @@ namespace PRIVARA.Graphics
                     seenStart = true;
                     // Only SpecifiedCumUnits rules follow the new axis limits. Rules tied to dates
                     // or other anchors keep their own meaning.
-                    if ((_graph.GraphData.GraphStartEndList[i].GraphStartEndRule == GraphStartEndRuleEnum.SpecifiedCumUnits) &&
+                    if ((_graph.GraphData.GraphStartEndList[i].GraphStartEndRule == GraphStartEndRuleEnum.FixedCumValue) &&
                         Utils.NumberNotEquals(_graph.GraphData.GraphStartEndList[i].GraphRuleOffset, RCXMin))
                     {
                         var tempStartEndStruc = _graph.GraphData.GraphStartEndList[i];
@@ -202,7 +202,7 @@ namespace PRIVARA.Graphics
                 else if (_graph.GraphData.GraphStartEndList[i].GraphStartOrEnd == GraphStartOrEndEnum.End)
                 {
                     seenEnd = true;
-                    if ((_graph.GraphData.GraphStartEndList[i].GraphStartEndRule == GraphStartEndRuleEnum.SpecifiedCumUnits) &&
+                    if ((_graph.GraphData.GraphStartEndList[i].GraphStartEndRule == GraphStartEndRuleEnum.FixedCumValue) &&
                         Utils.NumberNotEquals(_graph.GraphData.GraphStartEndList[i].GraphRuleOffset, RCXMax))
                     {
                         var tempStartEndStruc = _graph.GraphData.GraphStartEndList[i];
@@ -212,7 +212,7 @@ namespace PRIVARA.Graphics
 
                     }
                     else if (deleteNonFixedRules &&
-                        (_graph.GraphData.GraphStartEndList[i].GraphStartEndRule != GraphStartEndRuleEnum.SpecifiedCumUnits)) 
+                        (_graph.GraphData.GraphStartEndList[i].GraphStartEndRule != GraphStartEndRuleEnum.FixedCumValue)) 
                     {
                         _graph.GraphData.GraphStartEndList.RemoveAt(i);
                     }
@@ -231,7 +231,7 @@ namespace PRIVARA.Graphics
                 var tempStartEndStruc = new GraphStartEndStruc();
                 tempStartEndStruc.GraphRuleOffset = RCXMin;
                 tempStartEndStruc.GraphStartEndId = 0;
-                tempStartEndStruc.GraphStartEndRule = GraphStartEndRuleEnum.SpecifiedCumUnits;
+                tempStartEndStruc.GraphStartEndRule = GraphStartEndRuleEnum.FixedCumValue;
                 tempStartEndStruc.GraphStartOrEnd = GraphStartOrEndEnum.Start;
                 tempStartEndStruc.ParentId = _graph.GraphId;
                 tempStartEndStruc.Status = RecordStatus.Insert;
@@ -244,7 +244,7 @@ namespace PRIVARA.Graphics
                 var tempStartEndStruc = new GraphStartEndStruc();
                 tempStartEndStruc.GraphRuleOffset = RCXMax;
                 tempStartEndStruc.GraphStartEndId = 0;
-                tempStartEndStruc.GraphStartEndRule = GraphStartEndRuleEnum.SpecifiedCumUnits;
+                tempStartEndStruc.GraphStartEndRule = GraphStartEndRuleEnum.FixedCumValue;
                 tempStartEndStruc.GraphStartOrEnd = GraphStartOrEndEnum.End;
                 tempStartEndStruc.ParentId = _graph.GraphId;
                 tempStartEndStruc.Status = RecordStatus.Insert;
@@ -295,7 +295,7 @@ namespace PRIVARA.Graphics
                 // Only a SpecifiedDate start and a SpecifiedUnits end (a count of years) follow
                 // the axis. Any other rule is kept, or removed when deleteNonFixedRules is true.
                 if ((_graph.GraphData.GraphStartEndList[i].GraphStartOrEnd == GraphStartOrEndEnum.Start) &&
-                    (_graph.GraphData.GraphStartEndList[i].GraphStartEndRule == GraphStartEndRuleEnum.SpecifiedDate))
+                    (_graph.GraphData.GraphStartEndList[i].GraphStartEndRule == GraphStartEndRuleEnum.HardDate))
                 {
                     seenStart = true;
                     if (Utils.NumberNotEquals(_graph.GraphData.GraphStartEndList[i].GraphRuleOffset, startYear))
@@ -307,7 +307,7 @@ namespace PRIVARA.Graphics
                     }
                 }
                 else if ((_graph.GraphData.GraphStartEndList[i].GraphStartOrEnd == GraphStartOrEndEnum.End) &&
-                         (_graph.GraphData.GraphStartEndList[i].GraphStartEndRule == GraphStartEndRuleEnum.SpecifiedUnits))
+                         (_graph.GraphData.GraphStartEndList[i].GraphStartEndRule == GraphStartEndRuleEnum.FixedNumberOfYears))
                 {
                     seenEnd = true;
                     if (Utils.NumberNotEquals(_graph.GraphData.GraphStartEndList[i].GraphRuleOffset, numOfYears))
@@ -335,7 +335,7 @@ namespace PRIVARA.Graphics
                     var tempStartEndStruc = new GraphStartEndStruc();
                     tempStartEndStruc.GraphRuleOffset = startYear;
                     tempStartEndStruc.GraphStartEndId = 0;
-                    tempStartEndStruc.GraphStartEndRule = GraphStartEndRuleEnum.SpecifiedDate;
+                    tempStartEndStruc.GraphStartEndRule = GraphStartEndRuleEnum.HardDate;
                     tempStartEndStruc.GraphStartOrEnd = GraphStartOrEndEnum.Start;
                     tempStartEndStruc.ParentId = _graph.GraphId;
                     tempStartEndStruc.Status = RecordStatus.Insert;
@@ -351,7 +351,7 @@ namespace PRIVARA.Graphics
                     var tempStartEndStruc = new GraphStartEndStruc();
                     tempStartEndStruc.GraphRuleOffset = numOfYears;
                     tempStartEndStruc.GraphStartEndId = 0;
-                    tempStartEndStruc.GraphStartEndRule = GraphStartEndRuleEnum.SpecifiedUnits;
+                    tempStartEndStruc.GraphStartEndRule = GraphStartEndRuleEnum.FixedNumberOfYears;
                     tempStartEndStruc.GraphStartOrEnd = GraphStartOrEndEnum.End;
                     tempStartEndStruc.ParentId = _graph.GraphId;
                     tempStartEndStruc.Status = RecordStatus.Insert;
@@ -371,7 +371,7 @@ namespace PRIVARA.Graphics
         /// </summary>
         public bool EvaluateRules(BuildGraphOptions buildGraphOptions)
         {
-            if (_graph.GraphStyle == GraphStyleEnum.RateTime || _graph.GraphStyle == GraphStyleEnum.CumTime)
+            if (_graph.GraphStyle == GraphStyleEnum.rateTime || _graph.GraphStyle == GraphStyleEnum.rateCum)
             {
                 int minValue, maxValue;
 
@@ -386,7 +386,7 @@ namespace PRIVARA.Graphics
                 // and an end of 2045 give 20 years.
                 buildGraphOptions.RTNumberOfYears  = maxValue - minValue;
             }
-            else if (_graph.GraphStyle == GraphStyleEnum.RateCum)
+            else if (_graph.GraphStyle == GraphStyleEnum.rateCum)
             {
                 double minValue, maxValue;
 
@@ -423,7 +423,7 @@ namespace PRIVARA.Graphics
             foreach (var t in inScale)
             {
                 var rule = t.GraphStartEndRule;
-                if (rule == GraphStartEndRuleEnum.Undefined)
+                if (rule == GraphStartEndRuleEnum.None)
                     continue;
                 if (EvaluateSingleStartRuleRT(rule, t.GraphRuleOffset, ref tempStartEndInd))
                     outList.Add(tempStartEndInd);
@@ -483,7 +483,7 @@ namespace PRIVARA.Graphics
 
             switch (theRule)
             {
-                case GraphStartEndRuleEnum.SpecifiedDate:
+                case GraphStartEndRuleEnum.HardDate:
                     // The offset holds the year itself and is rounded. For example, 2024.6 becomes
                     // 2025, and the date is January 1 of that year.
                     startEndRuleOutputStruc.RuleValueYear = (int)Math.Round(ruleOffset);
@@ -495,7 +495,7 @@ namespace PRIVARA.Graphics
                         Properties.Resources.GraphStartEndRuleError_InvalidReportDate);
                     returnValue = ValidateRuleValueYear(ref startEndRuleOutputStruc);
                     break;
-                case GraphStartEndRuleEnum.FirstPhaseSOP:
+                case GraphStartEndRuleEnum.MajorSOP:
                     var prodInfo = _graph.MajorPhaseProduct;
                     if (prodInfo == null)
                     {
@@ -545,7 +545,7 @@ namespace PRIVARA.Graphics
                         returnValue = ValidateRuleValueYear(ref startEndRuleOutputStruc);
                     }
                     break;
-                case GraphStartEndRuleEnum.SecondPhaseSOP:
+                case GraphStartEndRuleEnum.MinorSOP:
                     var secondaryPhase = _graph.GetForecastProductById(_graph.CaseData.MinorPhaseId);
                     if (secondaryPhase == null)
                     {
@@ -659,9 +659,9 @@ namespace PRIVARA.Graphics
                 }
                 catch
                 {
-                    theRule = GraphStartEndRuleEnum.Undefined;
+                    theRule = GraphStartEndRuleEnum.None;
                 }
-                if (theRule == GraphStartEndRuleEnum.Undefined)
+                if (theRule == GraphStartEndRuleEnum.None)
                 {
                     continue;
                 }
@@ -715,7 +715,7 @@ namespace PRIVARA.Graphics
 
             switch (theRule)
             {
-                case GraphStartEndRuleEnum.SpecifiedCumUnits:
+                case GraphStartEndRuleEnum.FixedCumValue:
                     // A negative fixed start is raised to zero so that the axis never starts below
                     // zero volume.
                     if (ruleOffset < 0)
@@ -749,7 +749,7 @@ namespace PRIVARA.Graphics
                         StartEndRuleOffsetTypeEnum.Percent, StartEndRuleOffsetSignEnum.SubtractOffset,
                         ref startEndRuleOutputStruc);
                     break;
-                case GraphStartEndRuleEnum.EarliestSOP:
+                case GraphStartEndRuleEnum.EaliestSOP:
                     var dt = GraphUtil.FindEarliestSOP(_graph);
                     if (!GraphUtil.DateIsValid(dt))
                     {
@@ -872,7 +872,7 @@ namespace PRIVARA.Graphics
             for (var i = 0; i < inScale.Count; i++)
             {
                 var rule = inScale[i].GraphStartEndRule;
-                if (rule == GraphStartEndRuleEnum.Undefined)
+                if (rule == GraphStartEndRuleEnum.None)
                     continue;
                 if (EvaluateSingleEndRuleRT(rule, inScale[i].GraphRuleOffset, minValue, ref tempStartEndInd))
                     outList.Add(tempStartEndInd);
@@ -882,7 +882,7 @@ namespace PRIVARA.Graphics
             // the start year.
             if (outList.Count == 0)
             {
-                var defaultRule = GraphStartEndRuleEnum.SpecifiedUnits;
+                var defaultRule = GraphStartEndRuleEnum.FixedNumberOfYears;
                 if (EvaluateSingleEndRuleRT(defaultRule, GraphConst.DefaultGraphNumberYears, minValue, ref tempStartEndInd))
                     outList.Add(tempStartEndInd);
                 else
@@ -935,7 +935,7 @@ namespace PRIVARA.Graphics
 
             switch (theRule)
             {
-                case GraphStartEndRuleEnum.SpecifiedDate:
+                case GraphStartEndRuleEnum.HardDate:
                     startEndRuleOutputStruc.RuleValueYear = (int)Math.Round(ruleOffset);
                     // The end date is the last second of the given year, that is, December 31 at
                     // 23:59:59.
@@ -955,7 +955,7 @@ namespace PRIVARA.Graphics
                         Properties.Resources.GraphStartEndRuleError_InvalidReportDate);
                     returnValue = ValidateRuleValueYear(ref startEndRuleOutputStruc);
                     break;
-                case GraphStartEndRuleEnum.EARMajor:
+                case GraphStartEndRuleEnum.MajorTechEur:
                     var majProd = _graph.MajorPhaseProduct;
                     if (majProd == null)
                     {
@@ -990,7 +990,7 @@ namespace PRIVARA.Graphics
                         returnValue = ValidateRuleValueYear(ref startEndRuleOutputStruc);
                     }
                     break;
-                case GraphStartEndRuleEnum.EARMinor:
+                case GraphStartEndRuleEnum.MinorTechEur:
                     var minProd = _graph.GetForecastProductById(_graph.CaseData.MinorPhaseId);
                     if (minProd == null)
                     {
@@ -1004,7 +1004,7 @@ namespace PRIVARA.Graphics
                         returnValue = ValidateRuleValueYear(ref startEndRuleOutputStruc);
                     }
                     break;
-                case GraphStartEndRuleEnum.SpecifiedUnits:
+                case GraphStartEndRuleEnum.FixedNumberOfYears:
                     // The offset is a number of years after the graph start year. For example, a
                     // start of 2025 with an offset of 20 gives 2045.
                     startEndRuleOutputStruc.RuleValueYear = graphStartYear + (int)Math.Round(ruleOffset);
@@ -1094,9 +1094,9 @@ namespace PRIVARA.Graphics
                 }
                 catch
                 {
-                    theRule = GraphStartEndRuleEnum.Undefined;
+                    theRule = GraphStartEndRuleEnum.None;
                 }
-                if (theRule == GraphStartEndRuleEnum.Undefined)
+                if (theRule == GraphStartEndRuleEnum.None)
                 {
                     continue;
                 }
@@ -1149,7 +1149,7 @@ namespace PRIVARA.Graphics
 
             switch (theRule)
             {
-                case GraphStartEndRuleEnum.SpecifiedCumUnits:
+                case GraphStartEndRuleEnum.FixedCumValue:
                     // The autoscale marker value is replaced by the maximum that GraphManager
                     // works out.
                     if (Utils.NumberEquals(ruleOffset, GlobalConst.AUTOSCALE_UNITS))
@@ -1182,7 +1182,7 @@ namespace PRIVARA.Graphics
                         StartEndRuleOffsetTypeEnum.Percent, StartEndRuleOffsetSignEnum.AddOffset,
                         ref startEndRuleOutputStruc);
                     break;
-                case GraphStartEndRuleEnum.ProjectedQt:
+                case GraphStartEndRuleEnum.XAxisEUR:
                     ForecastProductViewModel prodInfo;
                     bool xAxisPlottingProjPrecedence;
                     if (!GetXAxisProduct(ref startEndRuleOutputStruc, out prodInfo, out xAxisPlottingProjPrecedence))

@@ -91,7 +91,7 @@ namespace PRIVARA.Graphics
         {
             bool productIsValid = true;
 
-            if (prodType == (int)Product_TypesEnum.HuffNPuff)
+            if (prodType == (int)Product_TypesEnum.ReferenceLine)
             {
                 CurrentCaseClass currCase = GraphManager.CurrentCaseData.GetCurrentCaseClassData();
 
@@ -118,22 +118,22 @@ namespace PRIVARA.Graphics
 
             switch (protectionLevel)
             {
-                case Common.ProtectionLevels.ALL_View: 
+                case Common.ProtectionLevels.PRIVARA: 
 
                     strReturn = UIResources.PRIVARAProtectionLevelText;
                     break;
 
-                case Common.ProtectionLevels.PUB_View:
+                case Common.ProtectionLevels.All:
 
                     strReturn = UIResources.AllRadioText;
                     break;
 
-                case Common.ProtectionLevels.PUB_ONLY:
+                case Common.ProtectionLevels.Public:
                     
                     strReturn = UIResources.SortDialogPublicLabel;
                     break;
 
-                case Common.ProtectionLevels.PRIV_ONLY:
+                case Common.ProtectionLevels.Private:
 
                     strReturn = UIResources.PrivateRadioText;
                     break;
@@ -283,7 +283,7 @@ namespace PRIVARA.Graphics
         {
             graphTemplateName = string.Empty;
             graphTemplateUserId = 0;
-            graphTemplateProtectionLevel = ProtectionLevels.PUB_ONLY;
+            graphTemplateProtectionLevel = ProtectionLevels.Public;
 
             // A negative id is rejected, but id 0 still goes to the database lookup.
             if (templateToCopyToGraphId < 0)
@@ -395,7 +395,7 @@ namespace PRIVARA.Graphics
             {
                 // The condition is inverted: HuffNPuff products are collected, and every other
                 // product goes through validation and stream matching.
-                if (templateToCopyToGraph.GraphProductList[i].ProdType == (int)Product_TypesEnum.HuffNPuff)
+                if (templateToCopyToGraph.GraphProductList[i].ProdType == (int)Product_TypesEnum.ReferenceLine)
                 {
                     if (huffNPuffList.Any(p => p.CorpProductId == templateToCopyToGraph.GraphProductList[i].CorpProductId) == false)
                         huffNPuffList.Add(templateToCopyToGraph.GraphProductList[i]);
@@ -649,18 +649,18 @@ namespace PRIVARA.Graphics
                 gpd.ProductOrder = tempProductOrder;
                 tempProductOrder++;
 
-                int topPositionCounter = productList.Where(p => p.TitlePosition == TitlePositionEnum.TOP).ToList().Count;
+                int topPositionCounter = productList.Where(p => p.TitlePosition == TitlePositionEnum.Left).ToList().Count;
                 // This value is computed but not read.
                 int bottomPositionCounter = productList.Count - topPositionCounter;
 
                 //if there are greater than or equal to 3 products that belong to the TOP group...add this product to the bottom group
                 if (topPositionCounter >= 3)
                 {
-                    gpd.TitlePosition = TitlePositionEnum.BOTTOM;
+                    gpd.TitlePosition = TitlePositionEnum.Right;
                 }
                 else
                 {
-                    gpd.TitlePosition = TitlePositionEnum.TOP;
+                    gpd.TitlePosition = TitlePositionEnum.Left;
                 }
             }
 
@@ -774,7 +774,7 @@ namespace PRIVARA.Graphics
             
             // PUB_ONLY and PRIV_ONLY templates belong to the saving user. View levels are stored
             // with user 0, which GraphCanBeModified treats as open to everyone.
-            if (protectionLevel == ProtectionLevels.PUB_ONLY || protectionLevel == ProtectionLevels.PRIV_ONLY)
+            if (protectionLevel == ProtectionLevels.Public || protectionLevel == ProtectionLevels.Private)
                 newTemplateToSave.UserId = CurrentUser.CurrentUserId;
             else
                 newTemplateToSave.UserId = 0;
@@ -997,7 +997,7 @@ namespace PRIVARA.Graphics
                     foreach (GraphProductViewModel prod in currGraph.Products)
                     {
                         // HuffNPuff products are never stored in a template on this path.
-                        if (prod.ProductType == Product_TypesEnum.HuffNPuff)
+                        if (prod.ProductType == Product_TypesEnum.ReferenceLine)
                             continue;
                         
 
@@ -1168,9 +1168,9 @@ namespace PRIVARA.Graphics
         {
             //if graph has never been assigned a user, default to public view, otherwise private to the creator
             if (userId == 0)
-                return ProtectionLevels.PUB_View;
+                return ProtectionLevels.All;
             else
-                return ProtectionLevels.PRIV_ONLY;
+                return ProtectionLevels.Private;
         }
 
 
@@ -1186,22 +1186,22 @@ namespace PRIVARA.Graphics
             switch (origProtectionLevel)
             {
                 //cannot change protection in template that currently has no protection
-                case Common.ProtectionLevels.ALL_View:
+                case Common.ProtectionLevels.PRIVARA:
                     break;
 
                 //cannot change protection in template that currently has no protection
-                case Common.ProtectionLevels.PUB_View:
+                case Common.ProtectionLevels.All:
                     break;
 
                 //can open template to all if current protection is public
-                case Common.ProtectionLevels.PUB_ONLY:
-                    levels.Add(Common.ProtectionLevels.PUB_View);
+                case Common.ProtectionLevels.Public:
+                    levels.Add(Common.ProtectionLevels.All);
                     break;
 
                 //can open template to all or make it public if current protection is private
-                case Common.ProtectionLevels.PRIV_ONLY:
-                    levels.Add(Common.ProtectionLevels.PUB_View);
-                    levels.Add(Common.ProtectionLevels.PUB_ONLY);
+                case Common.ProtectionLevels.Private:
+                    levels.Add(Common.ProtectionLevels.All);
+                    levels.Add(Common.ProtectionLevels.Public);
                     break;
             }
 
@@ -1225,20 +1225,20 @@ namespace PRIVARA.Graphics
 
             switch (protectionLevel)
             {
-                case ProtectionLevels.ALL_View:
-                case ProtectionLevels.PUB_View:
-                case ProtectionLevels.PUB_ONLY:
+                case ProtectionLevels.PRIVARA:
+                case ProtectionLevels.All:
+                case ProtectionLevels.Public:
 
-                    if (graphTemplateProtectionLevel == ProtectionLevels.ALL_View ||
-                        graphTemplateProtectionLevel == ProtectionLevels.PUB_View ||
-                        graphTemplateProtectionLevel == ProtectionLevels.PUB_ONLY)
+                    if (graphTemplateProtectionLevel == ProtectionLevels.PRIVARA ||
+                        graphTemplateProtectionLevel == ProtectionLevels.All ||
+                        graphTemplateProtectionLevel == ProtectionLevels.Public)
                         return true;
                     else
                         return false;
 
-                case ProtectionLevels.PRIV_ONLY:
+                case ProtectionLevels.Private:
 
-                    if (graphTemplateProtectionLevel == ProtectionLevels.PRIV_ONLY)
+                    if (graphTemplateProtectionLevel == ProtectionLevels.Private)
                         return true;
                     else
                         return false;
@@ -1258,14 +1258,14 @@ namespace PRIVARA.Graphics
         {
             switch (graphTemplateProtectionLevel)
             {
-                case Common.ProtectionLevels.ALL_View:
+                case Common.ProtectionLevels.PRIVARA:
                     return false;
 
-                case Common.ProtectionLevels.PUB_View:
+                case Common.ProtectionLevels.All:
                     return true;
 
-                case Common.ProtectionLevels.PUB_ONLY:
-                case Common.ProtectionLevels.PRIV_ONLY:
+                case Common.ProtectionLevels.Public:
+                case Common.ProtectionLevels.Private:
 
                     if (GraphManager.CurrentUserModel.CurrentUserId == graphTemplateUserId)
                         return true;
@@ -1291,13 +1291,13 @@ namespace PRIVARA.Graphics
 
             switch (graphTemplateProtectionLevel)
             {
-                case Common.ProtectionLevels.ALL_View:
-                case Common.ProtectionLevels.PUB_View:
-                case Common.ProtectionLevels.PUB_ONLY:
+                case Common.ProtectionLevels.PRIVARA:
+                case Common.ProtectionLevels.All:
+                case Common.ProtectionLevels.Public:
 
                     return true;
 
-                case Common.ProtectionLevels.PRIV_ONLY:
+                case Common.ProtectionLevels.Private:
 
                     if (graphTemplateUserId == GraphManager.CurrentUserModel.CurrentUserId)
                         return true;

@@ -164,9 +164,12 @@ namespace PRIVARA.Graphics
         NGLRptDateCum = 121,
         WaterRptDateCum = 122,
 
-        /// <summary>
-        /// This is the current highest code; the next new title code is 124.
-        /// </summary>
         MajorPhaseVariance = 123,
+
+        /// <summary>
+        /// Shared by every case id code title, which are told apart by their id code id. This is
+        /// the current highest code; the next new title code is 125.
+        /// </summary>
+        CaseIdCode = 124,
     }
 }

@@ -109,7 +109,7 @@ namespace PRIVARA.Graphics
             }
             //DisplayForEachQualifierAndProduct
             if (titlesLocation == TitlesLocationEnum.BottomTitles &&
-                _graphLevelTitlesData.TitlesConfig != TitlesConfigEnum.None)
+                _graphLevelTitlesData.TitlesConfig != TitlesConfigEnum.Regular)
             {
                 // The qualifier list must be built first, because SetUpTitlesColumns multiplies by
                 // QualifiersList.Count.
@@ -975,8 +975,8 @@ namespace PRIVARA.Graphics
             // A B-factor has meaning only when the first segment is ARPS or SCARPS. Any other
             // case, including no product or no segments, shows the not-applicable text.
             if (product == null || !product.HasSegments ||
-                (product.Segments[0].SegmentType != PRIVARA.Common.Projection_TypesEnum.PTYPE_ARPS &&
-                product.Segments[0].SegmentType != PRIVARA.Common.Projection_TypesEnum.PTYPE_SCARPS))
+                (product.Segments[0].SegmentType != PRIVARA.Common.Projection_TypesEnum.Proj_ARPS &&
+                product.Segments[0].SegmentType != PRIVARA.Common.Projection_TypesEnum.Proj_SEDM))
             {
                 initialBFactorStr = PRIVARA.Graphics.Properties.Resources.NotApplicable;
             }
@@ -1059,7 +1059,7 @@ namespace PRIVARA.Graphics
             else
             {
                 // Getting our Ns
-                if (product.HasSegments && product.Segments[0].SegmentType == PRIVARA.Common.Projection_TypesEnum.PTYPE_SCARPS)
+                if (product.HasSegments && product.Segments[0].SegmentType == PRIVARA.Common.Projection_TypesEnum.Proj_SEDM)
                 {
                     initialBDescrStr = PRIVARA.Graphics.Properties.Resources.TitleLabelNFactor;
                 }
@@ -1092,7 +1092,7 @@ namespace PRIVARA.Graphics
             Int32 decplaces = 5;
             CommaUsageEnum commaUsage = CommaUsageEnum.ShowCommas;
 
-            if (product.ProjectionBasis == PRIVARA.Common.ProjectionBasisEnum.PROJECTION_RATE_VS_TIME)
+            if (product.ProjectionBasis == PRIVARA.Common.ProjectionBasisEnum.TimeBased)
             {
                 commaUsage = CommaUsageEnum.SuppressCommas;
                 maxlen = 7;
@@ -1181,7 +1181,7 @@ namespace PRIVARA.Graphics
                 return String.Empty;
             }
 
-            if (product.HasSegments && rptDateSegment.SegmentType == PRIVARA.Common.Projection_TypesEnum.PTYPE_SCARPS)
+            if (product.HasSegments && rptDateSegment.SegmentType == PRIVARA.Common.Projection_TypesEnum.Proj_SEDM)
             {
                 if (isRptDateDecline)
                 {
@@ -1195,8 +1195,8 @@ namespace PRIVARA.Graphics
 
             // Secant display converts the nominal decline to tangent effective, except for SCARPS,
             // whose value is a tau.
-            if (rptDateSegment.SegmentType != PRIVARA.Common.Projection_TypesEnum.PTYPE_SCARPS &&
-                rptDateSegment.DeclineType == PRIVARA.Common.DeclineDisplayFormatEnum.DECDISP_SECANT)
+            if (rptDateSegment.SegmentType != PRIVARA.Common.Projection_TypesEnum.Proj_SEDM &&
+                rptDateSegment.DeclineType == PRIVARA.Common.DeclineDisplayFormatEnum.SecantEffective)
             {
                 initialDecline = GraphUtil.ConvertNominalToTanEffectiveDecline(initialDecline);
             }
@@ -1206,9 +1206,9 @@ namespace PRIVARA.Graphics
             // A unit suffix is added only in the compact rate-vs-time format with secant display:
             // " yr" for a SCARPS tau, and "%" otherwise.
             if (commaUsage == CommaUsageEnum.SuppressCommas &&
-                rptDateSegment.DeclineType == PRIVARA.Common.DeclineDisplayFormatEnum.DECDISP_SECANT)
+                rptDateSegment.DeclineType == PRIVARA.Common.DeclineDisplayFormatEnum.SecantEffective)
             {
-                if (rptDateSegment.SegmentType == PRIVARA.Common.Projection_TypesEnum.PTYPE_SCARPS)
+                if (rptDateSegment.SegmentType == PRIVARA.Common.Projection_TypesEnum.Proj_SEDM)
                 {
                     pctStr = " yr";
                 }
@@ -1371,18 +1371,18 @@ namespace PRIVARA.Graphics
                 idCodeLabel = selCaseIdCode.CorpIdCodeLabel;
                 switch (selCaseIdCode.CorpIdCodeType)
                 {
-                    case PRIVARA.Common.PhdVariantType.PhdDate:
+                    case PRIVARA.Common.PhdVariantType.DateTime:
                         idCodeValue = selCaseIdCode.DateValue.ToShortDateString();
                         break;
-                    case PRIVARA.Common.PhdVariantType.PhdDouble:
+                    case PRIVARA.Common.PhdVariantType.Double:
                         idCodeValue = selCaseIdCode.DoubleValue.ToString();
                         break;
-                    case PRIVARA.Common.PhdVariantType.PhdInt:
+                    case PRIVARA.Common.PhdVariantType.Int:
                         // Integer ID codes are stored as doubles and cast, which truncates toward
                         // zero, so 3.9 shows as 3.
                         idCodeValue = ((Int32)selCaseIdCode.DoubleValue).ToString();
                         break;
-                    case PRIVARA.Common.PhdVariantType.PhdString:
+                    case PRIVARA.Common.PhdVariantType.String:
                         idCodeValue = selCaseIdCode.StringValue;
                         break;
                     default:
@@ -1672,7 +1672,7 @@ namespace PRIVARA.Graphics
             }
             catch (Exception e)
             {
-                PRIVARA.Constants.LogCl.Instance.LogMsg(PRIVARA.Constants.LogSubsysEnum.Graph, PRIVARA.Constants.LogLevelEnum.Error, 0, 0, "GraphTitlesCls.uildTitleQualifierList", (Int32)NAValue, e);
+                PRIVARA.Constants.LogCl.Instance.LogMsg(PRIVARA.Constants.LogSubsysEnum.Graphics, PRIVARA.Constants.LogLevelEnum.Error, 0, 0, "GraphTitlesCls.uildTitleQualifierList", (Int32)NAValue, e);
                 currentProjection = (Int32)NAValue;
             }            
 
@@ -1806,7 +1806,7 @@ namespace PRIVARA.Graphics
 
             Boolean result = false;
             Double qt = 0;
-            if (product.ProjectionBasis == PRIVARA.Common.ProjectionBasisEnum.PROJECTION_RATE_VS_TIME)
+            if (product.ProjectionBasis == PRIVARA.Common.ProjectionBasisEnum.TimeBased)
             {
                 // Rate-vs-time declines are formatted at 4 characters without commas.
                 maxLen = 4;
@@ -1838,7 +1838,7 @@ namespace PRIVARA.Graphics
                         result = true;
                         break;
                     }
-                    if (segment.SegmentType == PRIVARA.Common.Projection_TypesEnum.PTYPE_LIN_TIME)
+                    if (segment.SegmentType == PRIVARA.Common.Projection_TypesEnum.Proj_LinTim)
                     {
                         PRIVARA.PHD.EcoEngine.ParametricFunctions.GetLinTimQt(_graph.CaseData.ReportDate, segment.SegmentDate, segment.BegQ, segment.Decline, ref qt);
                         asOfDecl = segment.Decline;
@@ -1846,7 +1846,7 @@ namespace PRIVARA.Graphics
                         break;
                     }
 
-                    if (segment.SegmentType == PRIVARA.Common.Projection_TypesEnum.PTYPE_SCARPS)
+                    if (segment.SegmentType == PRIVARA.Common.Projection_TypesEnum.Proj_SEDM)
                     {
                         PRIVARA.PHD.EcoEngine.ParametricFunctions.GetSEDMQt(segment.BegQ, segment.SegmentDate, segment.SegmentEnd, segment.Decline, segment.BFactor, ref qt);
                         asOfDecl = segment.Decline;
@@ -1854,7 +1854,7 @@ namespace PRIVARA.Graphics
                         break;
                     }
 
-                    if (segment.SegmentType == PRIVARA.Common.Projection_TypesEnum.PTYPE_ARPS)
+                    if (segment.SegmentType == PRIVARA.Common.Projection_TypesEnum.Proj_ARPS)
                     {
                         // The Arps rate is taken at the day before the report date, and its
                         // instantaneous decline is then limited by the minimum decline unless the
@@ -1879,7 +1879,7 @@ namespace PRIVARA.Graphics
                     break;
                 }
             }
-            else if (product.ProjectionBasis == PRIVARA.Common.ProjectionBasisEnum.PROJECTION_CUM_VS_TIME)
+            else if (product.ProjectionBasis == PRIVARA.Common.ProjectionBasisEnum.CumBased)
             {
                 if (!product.HasSegments)
                 {
@@ -1982,7 +1982,7 @@ namespace PRIVARA.Graphics
                 }
                 catch (Exception e)
                 {
-                    PRIVARA.Constants.LogCl.Instance.LogMsg(PRIVARA.Constants.LogSubsysEnum.Graph, PRIVARA.Constants.LogLevelEnum.Error, 0, 0, "GraphTitlesCls.GetProjectionQualifierName", (Int32)NAValue, e);
+                    PRIVARA.Constants.LogCl.Instance.LogMsg(PRIVARA.Constants.LogSubsysEnum.Graphics, PRIVARA.Constants.LogLevelEnum.Error, 0, 0, "GraphTitlesCls.GetProjectionQualifierName", (Int32)NAValue, e);
                     currentProjection = (Int32)NAValue;
                 }
                 corpQualifierId = currentProjection;
@@ -2051,7 +2051,7 @@ namespace PRIVARA.Graphics
             var graphTitle = _graph.GraphData.GetGraphTitles();
             if (graphTitle.HasValue)
             {
-                return (graphTitle.Value.TitlesConfig != TitlesConfigEnum.None);
+                return (graphTitle.Value.TitlesConfig != TitlesConfigEnum.Regular);
             }
             return false;
         }
@@ -2185,7 +2185,7 @@ namespace PRIVARA.Graphics
             }
             else
             {
-                gtInfo.SegmentType = PRIVARA.Common.Projection_TypesEnum.PTYPE_ARPS;
+                gtInfo.SegmentType = PRIVARA.Common.Projection_TypesEnum.Proj_ARPS;
             }
             gtInfo.Units = product.UnitsN;
             PRIVARA.PhdSql.Tables.Corp.CorpUnitStruc unit = UnitsCls.GetUnitsByID(gtInfo.Units);
@@ -2193,8 +2193,8 @@ namespace PRIVARA.Graphics
             gtInfo.UnitsCategory = unit.CorpConvertId;
 
             gtInfo.Segments = 0;
-            if (gtInfo.ProjectionBasis == PRIVARA.Common.ProjectionBasisEnum.PROJECTION_RATE_VS_TIME ||
-                gtInfo.ProjectionBasis == PRIVARA.Common.ProjectionBasisEnum.PROJECTION_CUM_VS_TIME)
+            if (gtInfo.ProjectionBasis == PRIVARA.Common.ProjectionBasisEnum.TimeBased ||
+                gtInfo.ProjectionBasis == PRIVARA.Common.ProjectionBasisEnum.CumBased)
             {
                 gtInfo.Segments = product.Segments.Count;
             }
@@ -2210,7 +2210,7 @@ namespace PRIVARA.Graphics
 
             // Non-gross interest or a non-zero stream uses the report date through the ECL date as
             // the formula range, instead of the product's own range.
-            if (product.StreamInterest != PRIVARA.Common.Stream_InterestEnum.Gross ||
+            if (product.StreamInterest != PRIVARA.Common.Stream_InterestEnum.Int_Gross ||
                 product.StreamId != 0)
             {
                 xtype = false;
@@ -2221,7 +2221,7 @@ namespace PRIVARA.Graphics
             {
                 switch (gtInfo.ProjectionBasis)
                 {
-                    case PRIVARA.Common.ProjectionBasisEnum.PROJECTION_RATE_VS_TIME:
+                    case PRIVARA.Common.ProjectionBasisEnum.TimeBased:
                         if (product.HasSegments)
                         {
                             gtInfo.StartOfSeg1 = product.Segments[0].SegmentDate;
@@ -2236,7 +2236,7 @@ namespace PRIVARA.Graphics
                         minFormDate = product.MinFormDate;
                         maxFormDate = product.MaxFormDate;
                         break;
-                    case PRIVARA.Common.ProjectionBasisEnum.PROJECTION_CUM_VS_TIME:
+                    case PRIVARA.Common.ProjectionBasisEnum.CumBased:
                         if (product.HasSegments)
                         {
                             gtInfo.Cumi = product.Segments[0].BegCum;
@@ -2271,8 +2271,8 @@ namespace PRIVARA.Graphics
                         xtype = true;
                         break;
                     default:
-                        if (gtInfo.ProjectionBasis == PRIVARA.Common.ProjectionBasisEnum.PROJECTION_FUNCTION ||
-                            gtInfo.ProductDataType == PRIVARA.Common.GraphProdTypeEnum.CUMXPROD)
+                        if (gtInfo.ProjectionBasis == PRIVARA.Common.ProjectionBasisEnum.Formula ||
+                            gtInfo.ProductDataType == PRIVARA.Common.GraphProdTypeEnum.Cum)
                         {
                             minFormDate = product.MinFormDate;
                             maxFormDate = product.MaxFormDate;
@@ -2316,7 +2316,7 @@ namespace PRIVARA.Graphics
                 // their difference.
                 gtInfo.RemVol = gtInfo.EurVol - gtInfo.OrigCum;
             }
-            else if (gtInfo.ProductDataType == PRIVARA.Common.GraphProdTypeEnum.CUMXPROD)
+            else if (gtInfo.ProductDataType == PRIVARA.Common.GraphProdTypeEnum.Cum)
             {
                 gtInfo.CumXProd = product.CumXProd;
 
@@ -2369,7 +2369,7 @@ namespace PRIVARA.Graphics
             gtInfo.AsOfSegment = -1;
             switch (gtInfo.ProjectionBasis)
             {
-                case PRIVARA.Common.ProjectionBasisEnum.PROJECTION_RATE_VS_TIME:
+                case PRIVARA.Common.ProjectionBasisEnum.TimeBased:
                     for (Int32 i = 0; i < product.Segments.Count; i++)
                     {
                         // For rate-vs-time, the first segment whose start and end both fall on or
@@ -2383,7 +2383,7 @@ namespace PRIVARA.Graphics
                         }
                     }
                     break;
-                case PRIVARA.Common.ProjectionBasisEnum.PROJECTION_CUM_VS_TIME:
+                case PRIVARA.Common.ProjectionBasisEnum.CumBased:
 
                     // Get Cum date at the report date
                     //
@@ -2448,7 +2448,7 @@ namespace PRIVARA.Graphics
 
             // Cum-vs-time products take Qi and Qf from the first segment's begin and end rates
             // rather than looking them up by date.
-            if (gtInfo.ProjectionBasis == PRIVARA.Common.ProjectionBasisEnum.PROJECTION_CUM_VS_TIME)
+            if (gtInfo.ProjectionBasis == PRIVARA.Common.ProjectionBasisEnum.CumBased)
             {
                 if (product.Segments.Count > 0)
                 {
@@ -2515,7 +2515,7 @@ namespace PRIVARA.Graphics
             gtInfo.DeclineAsOf = 0;
             Boolean foundSegment = false;
 
-            PRIVARA.Common.Projection_TypesEnum segmentType = PRIVARA.Common.Projection_TypesEnum.PTYPE_HISTORY;
+            PRIVARA.Common.Projection_TypesEnum segmentType = PRIVARA.Common.Projection_TypesEnum.None;
             if (product.Segments.Count > 0)
             {
                 segmentType = product.Segments[0].SegmentType;
@@ -2525,9 +2525,9 @@ namespace PRIVARA.Graphics
             {
                 switch (segmentType)
                 {
-                    case PRIVARA.Common.Projection_TypesEnum.PTYPE_ARPS:
-                    case PRIVARA.Common.Projection_TypesEnum.PTYPE_LIN_TIME:
-                    case PRIVARA.Common.Projection_TypesEnum.PTYPE_SCARPS:
+                    case PRIVARA.Common.Projection_TypesEnum.Proj_ARPS:
+                    case PRIVARA.Common.Projection_TypesEnum.Proj_LinTim:
+                    case PRIVARA.Common.Projection_TypesEnum.Proj_SEDM:
                         gtInfo.Decline = product.Segments[0].Decline;
                         gtInfo.BFactor = product.Segments[0].BFactor;
                         gtInfo.DMin = product.Segments[0].MinDecline;
@@ -2536,14 +2536,14 @@ namespace PRIVARA.Graphics
                             gtInfo.BFactorAsOf = product.Segments[gtInfo.AsOfSegment].BFactor;
                         }
                         break;
-                    case PRIVARA.Common.Projection_TypesEnum.PTYPE_LOG_CUM:
+                    case PRIVARA.Common.Projection_TypesEnum.Proj_LogCum:
                         // Log-cum decline is the change in log10 rate per unit cum. For example,
                         // Qi 100 and Qf 10 over cums 0 to 1000 give (1 - 2) / 1000 = -0.001. Equal
                         // cums divide by zero.
                         gtInfo.Decline = (Math.Log10(gtInfo.Qf) - Math.Log10(gtInfo.Qi)) / (gtInfo.Cumf - gtInfo.Cumi);
                         break;
-                    case PRIVARA.Common.Projection_TypesEnum.PTYPE_LIN_CUM:
-                    case PRIVARA.Common.Projection_TypesEnum.PTYPE_RESERVES_GAS:
+                    case PRIVARA.Common.Projection_TypesEnum.Proj_LinCum:
+                    case PRIVARA.Common.Projection_TypesEnum.Proj_MatBal:
                         // Linear-cum decline is the change in rate per unit cum. For example, (10
                         // - 100) / (1000 - 0) = -0.09.
                         gtInfo.Decline = (gtInfo.Qf - gtInfo.Qi) / (gtInfo.Cumf - gtInfo.Cumi);
@@ -2555,8 +2555,8 @@ namespace PRIVARA.Graphics
             if (gtInfo.AsOfSegment >= 0 &&
                 gtInfo.AsOfSegment < product.Segments.Count)
             {
-                if (product.Segments[gtInfo.AsOfSegment].SegmentType == PRIVARA.Common.Projection_TypesEnum.PTYPE_ARPS ||
-                    product.Segments[gtInfo.AsOfSegment].SegmentType == PRIVARA.Common.Projection_TypesEnum.PTYPE_SCARPS)
+                if (product.Segments[gtInfo.AsOfSegment].SegmentType == PRIVARA.Common.Projection_TypesEnum.Proj_ARPS ||
+                    product.Segments[gtInfo.AsOfSegment].SegmentType == PRIVARA.Common.Projection_TypesEnum.Proj_SEDM)
                 {
                     gtInfo.BFactorAsOf = product.Segments[gtInfo.AsOfSegment].BFactor;
                     gtInfo.DeclineAsOf = product.Segments[gtInfo.AsOfSegment].Decline;
@@ -2567,7 +2567,7 @@ namespace PRIVARA.Graphics
                         // No need to recalculate if we are at the beginning of the segment
                         gtInfo.DeclineAsOf = product.Segments[gtInfo.AsOfSegment].Decline;
                     }
-                    else if ((product.Segments[gtInfo.AsOfSegment].SegmentType == PRIVARA.Common.Projection_TypesEnum.PTYPE_SCARPS)
+                    else if ((product.Segments[gtInfo.AsOfSegment].SegmentType == PRIVARA.Common.Projection_TypesEnum.Proj_SEDM)
                           || (GraphUtil.IsExponential(gtInfo.BFactorAsOf)))
                     {
                         // Just use segment decline
@@ -2780,7 +2780,7 @@ namespace PRIVARA.Graphics
         {
             Double scaleFactor;
 
-            if (_graph.GraphStyle == PRIVARA.Common.GraphStyleEnum.GRAPH_GASGRAPHSTYLE &&
+            if (_graph.GraphStyle == PRIVARA.Common.GraphStyleEnum.rateTime &&
                 _graph.CaseData.MajorPhaseId == cumXPCode)
             {
                 // On gas-style graphs where the plotted cum product is the major phase, cums scale
@@ -2799,15 +2799,15 @@ namespace PRIVARA.Graphics
             // when values differ from actual calculated values
             switch (graphTitlesInfoStruct.SegmentType)
             {
-                case PRIVARA.Common.Projection_TypesEnum.PTYPE_LIN_CUM:
-                case PRIVARA.Common.Projection_TypesEnum.PTYPE_RESERVES_GAS:
+                case PRIVARA.Common.Projection_TypesEnum.Proj_LinCum:
+                case PRIVARA.Common.Projection_TypesEnum.Proj_MatBal:
                     graphTitlesInfoStruct.Decline = (graphTitlesInfoStruct.Qf - graphTitlesInfoStruct.Qi) / (graphTitlesInfoStruct.Cumf - graphTitlesInfoStruct.Cumi);
                     break;
-                case PRIVARA.Common.Projection_TypesEnum.PTYPE_LOG_CUM:
+                case PRIVARA.Common.Projection_TypesEnum.Proj_LogCum:
                     graphTitlesInfoStruct.Decline = (Math.Log10(graphTitlesInfoStruct.Qf) - Math.Log10(graphTitlesInfoStruct.Qi)) / (graphTitlesInfoStruct.Cumf - graphTitlesInfoStruct.Cumi);
                     break;
             }
-            if (graphTitlesInfoStruct.SegmentType == PRIVARA.Common.Projection_TypesEnum.PTYPE_RESERVES_GAS)
+            if (graphTitlesInfoStruct.SegmentType == PRIVARA.Common.Projection_TypesEnum.Proj_MatBal)
             {
                 Double tempDecl = (graphTitlesInfoStruct.Qf - graphTitlesInfoStruct.Qi) / (graphTitlesInfoStruct.Cumf - graphTitlesInfoStruct.Cumi);
                 // OGIP is rounded to 4 places. Recovery factor is Cumf as a percent of OGIP, so
@@ -2823,7 +2823,7 @@ namespace PRIVARA.Graphics
                 }
             }
             // ARPS declines are stored nominal and shown as tangent effective.
-            if (graphTitlesInfoStruct.SegmentType == PRIVARA.Common.Projection_TypesEnum.PTYPE_ARPS)
+            if (graphTitlesInfoStruct.SegmentType == PRIVARA.Common.Projection_TypesEnum.Proj_ARPS)
             {
                 graphTitlesInfoStruct.Decline = GraphUtil.ConvertNominalToTanEffectiveDecline(graphTitlesInfoStruct.Decline);
                 graphTitlesInfoStruct.DeclineAsOf = GraphUtil.ConvertNominalToTanEffectiveDecline(graphTitlesInfoStruct.DeclineAsOf);
@@ -2859,7 +2859,7 @@ namespace PRIVARA.Graphics
 
             String segStr;
 
-            if (graphTitlesInfoStruct.ProductDataType == PRIVARA.Common.GraphProdTypeEnum.CUMXPROD)
+            if (graphTitlesInfoStruct.ProductDataType == PRIVARA.Common.GraphProdTypeEnum.Cum)
             {
                 segStr = PRIVARA.Graphics.Properties.Resources.Cum_Val_WindowTitle;
             }
@@ -2883,7 +2883,7 @@ namespace PRIVARA.Graphics
                 return;
             }
 
-            if (graphTitlesInfoStruct.ProjectionBasis == PRIVARA.Common.ProjectionBasisEnum.PROJECTION_FUNCTION)
+            if (graphTitlesInfoStruct.ProjectionBasis == PRIVARA.Common.ProjectionBasisEnum.Formula)
             {
                 titlesArray[rowIndex, columnIndex] = graphTitlesInfoStruct.FormulaStr;
                 rowIndex += 1;
@@ -2923,11 +2923,10 @@ namespace PRIVARA.Graphics
                 var segmentType = graphTitlesInfoStruct.SegmentType;
                 switch (segmentType)
                 {
-                    case Common.Projection_TypesEnum.PTYPE_ARPS:
-                    case Common.Projection_TypesEnum.PTYPE_LIN_TIME:
-                    case Common.Projection_TypesEnum.PTYPE_EXP_TIME:
-                    case Common.Projection_TypesEnum.PTYPE_RATE_TIME:
-                    case Common.Projection_TypesEnum.PTYPE_SCARPS:
+                    case Common.Projection_TypesEnum.Proj_ARPS:
+                    case Common.Projection_TypesEnum.Proj_LinTim:
+                    case Common.Projection_TypesEnum.Proj_SEDM:
+                    case Common.Projection_TypesEnum.Proj_ProjSched:
 
                         titlesArray[rowIndex, columnIndex] = jStart = graphTitlesInfoStruct.StartOfSeg1.ToShortDateString() + " - " + graphTitlesInfoStruct.EndOfSeg1.ToShortDateString();
                         FormatBottomTitle(ref titlesArray, ref rowIndex, columnIndex, "", jStart, scaleFactor, 0);
@@ -2936,11 +2935,11 @@ namespace PRIVARA.Graphics
 
                         FormatBottomTitle(ref titlesArray, ref rowIndex, columnIndex, PRIVARA.Graphics.Properties.Resources.BottomTitleLabelQf, graphTitlesInfoStruct.Qf, scaleFactor, maxLen, decPlaces, commaUsage, 0);
 
-                        if (graphTitlesInfoStruct.SegmentType == PRIVARA.Common.Projection_TypesEnum.PTYPE_ARPS ||
-                            graphTitlesInfoStruct.SegmentType == PRIVARA.Common.Projection_TypesEnum.PTYPE_LIN_TIME)
+                        if (graphTitlesInfoStruct.SegmentType == PRIVARA.Common.Projection_TypesEnum.Proj_ARPS ||
+                            graphTitlesInfoStruct.SegmentType == PRIVARA.Common.Projection_TypesEnum.Proj_LinTim)
                         {
                             jEnd = FormatNumber(graphTitlesInfoStruct.Decline, maxLen, 3, CommaUsageEnum.ShowCommas);
-                            if (graphTitlesInfoStruct.SegmentType == PRIVARA.Common.Projection_TypesEnum.PTYPE_ARPS && !GraphUtil.IsExponential(graphTitlesInfoStruct.BFactor))
+                            if (graphTitlesInfoStruct.SegmentType == PRIVARA.Common.Projection_TypesEnum.Proj_ARPS && !GraphUtil.IsExponential(graphTitlesInfoStruct.BFactor))
                             {
                                 jEnd = jEnd + DoubleSeparator + PRIVARA.Graphics.Properties.Resources.BottomTitleLabelDeclMin + LabelSeparator + FormatNumber(graphTitlesInfoStruct.DMin, 20, 3, CommaUsageEnum.ShowCommas);
                             }
@@ -2950,7 +2949,7 @@ namespace PRIVARA.Graphics
                             }
                             FormatBottomTitle(ref titlesArray, ref rowIndex, columnIndex, PRIVARA.Graphics.Properties.Resources.BottomTitleLabelDecl, jEnd, 1, 0);
                         }
-                        else if (graphTitlesInfoStruct.SegmentType == PRIVARA.Common.Projection_TypesEnum.PTYPE_SCARPS)
+                        else if (graphTitlesInfoStruct.SegmentType == PRIVARA.Common.Projection_TypesEnum.Proj_SEDM)
                         {
                             jEnd = FormatNumber(graphTitlesInfoStruct.Decline, maxLen, 3, CommaUsageEnum.ShowCommas);
                             FormatBottomTitle(ref titlesArray, ref rowIndex, columnIndex, PRIVARA.Graphics.Properties.Resources.TitleLabelTau, jEnd, 1, 0);
@@ -2960,7 +2959,7 @@ namespace PRIVARA.Graphics
                             FormatBottomTitle(ref titlesArray, ref rowIndex, columnIndex, PRIVARA.Graphics.Properties.Resources.BottomTitleLabelDecl, -1, 1, maxLen, 3, CommaUsageEnum.ShowCommas, 0);
                         }
 
-                        if (graphTitlesInfoStruct.SegmentType == PRIVARA.Common.Projection_TypesEnum.PTYPE_ARPS)
+                        if (graphTitlesInfoStruct.SegmentType == PRIVARA.Common.Projection_TypesEnum.Proj_ARPS)
                         {
                             // Products with no segments get the NA marker so the B or N factor
                             // shows as not applicable.
@@ -2970,7 +2969,7 @@ namespace PRIVARA.Graphics
                             }
                             FormatBottomTitle(ref titlesArray, ref rowIndex, columnIndex, PRIVARA.Graphics.Properties.Resources.BottomTitleLabelBFactor, graphTitlesInfoStruct.BFactor, 1, maxLen, 5, CommaUsageEnum.ShowCommas, 0);
                         }
-                        if (graphTitlesInfoStruct.SegmentType == PRIVARA.Common.Projection_TypesEnum.PTYPE_SCARPS)
+                        if (graphTitlesInfoStruct.SegmentType == PRIVARA.Common.Projection_TypesEnum.Proj_SEDM)
                         {
                             if (graphTitlesInfoStruct.Segments <= 0)
                             {
@@ -2979,7 +2978,7 @@ namespace PRIVARA.Graphics
                             FormatBottomTitle(ref titlesArray, ref rowIndex, columnIndex, PRIVARA.Graphics.Properties.Resources.TitleLabelNFactor, graphTitlesInfoStruct.BFactor, 1, maxLen, 5, CommaUsageEnum.ShowCommas, 0);
                         }
                         break;
-                    case PRIVARA.Common.Projection_TypesEnum.PTYPE_RESERVES_GAS:
+                    case PRIVARA.Common.Projection_TypesEnum.Proj_MatBal:
                         FormatBottomTitle(ref titlesArray, ref rowIndex, columnIndex, PRIVARA.Graphics.Properties.Resources.BottomTitleLabelCumi, graphTitlesInfoStruct.Cumi, scaleFactor, maxLen, decPlaces, commaUsage, 0);
 
                         //***
@@ -2998,8 +2997,8 @@ namespace PRIVARA.Graphics
 
                         FormatBottomTitle(ref titlesArray, ref rowIndex, columnIndex, PRIVARA.Graphics.Properties.Resources.BottomTitleLabelOGIP, FormatNumber(graphTitlesInfoStruct.OGIP * scaleFactor, 20, 0, CommaUsageEnum.ShowCommas) + DoubleSeparator + PRIVARA.Graphics.Properties.Resources.BottomTitleLabelRF + LabelSeparator + FormatNumber(graphTitlesInfoStruct.RF, 20, 0, CommaUsageEnum.ShowCommas), 1, 0);
                         break;
-                    case Common.Projection_TypesEnum.PTYPE_LIN_CUM:
-                    case PRIVARA.Common.Projection_TypesEnum.PTYPE_LOG_CUM:
+                    case Common.Projection_TypesEnum.Proj_LinCum:
+                    case PRIVARA.Common.Projection_TypesEnum.Proj_LogCum:
                         FormatBottomTitle(ref titlesArray, ref rowIndex, columnIndex, PRIVARA.Graphics.Properties.Resources.BottomTitleLabelCumi, graphTitlesInfoStruct.Cumi, 1, 20, 3, commaUsage, 0);
 
                         //***
@@ -3047,11 +3046,10 @@ namespace PRIVARA.Graphics
                 var segmentType = graphTitlesInfoStruct.SegmentType;
                 switch (segmentType)
                 {
-                    case Common.Projection_TypesEnum.PTYPE_ARPS:
-                    case Common.Projection_TypesEnum.PTYPE_LIN_TIME:
-                    case Common.Projection_TypesEnum.PTYPE_EXP_TIME:
-                    case Common.Projection_TypesEnum.PTYPE_RATE_TIME:
-                    case Common.Projection_TypesEnum.PTYPE_SCARPS:
+                    case Common.Projection_TypesEnum.Proj_ARPS:
+                    case Common.Projection_TypesEnum.Proj_LinTim:
+                    case Common.Projection_TypesEnum.Proj_SEDM:
+                    case Common.Projection_TypesEnum.Proj_ProjSched:
 
                         jStart = _graph.CaseData.ReportDate.ToShortDateString();
                         // In qualifier config the life is left out, because it belongs to the case
@@ -3076,14 +3074,14 @@ namespace PRIVARA.Graphics
 
                         FormatBottomTitle(ref titlesArray, ref rowIndex, columnIndex, PRIVARA.Graphics.Properties.Resources.BottomTitleLabelQEcl, graphTitlesInfoStruct.QEcl, scaleFactor, maxLen, decPlaces, commaUsage, 0);
 
-                        if (graphTitlesInfoStruct.SegmentType != PRIVARA.Common.Projection_TypesEnum.PTYPE_RATE_TIME)
+                        if (graphTitlesInfoStruct.SegmentType != PRIVARA.Common.Projection_TypesEnum.Proj_ProjSched)
                         {
                             if (graphTitlesInfoStruct.Segments <= 0)
                             {
                                 graphTitlesInfoStruct.Decline = -1;
                             }
                             jStart = FormatNumber(graphTitlesInfoStruct.Decline, maxLen, 3, CommaUsageEnum.ShowCommas);
-                            if (graphTitlesInfoStruct.SegmentType == PRIVARA.Common.Projection_TypesEnum.PTYPE_ARPS && graphTitlesInfoStruct.Segments > 0 && !GraphUtil.IsExponential(graphTitlesInfoStruct.BFactor))
+                            if (graphTitlesInfoStruct.SegmentType == PRIVARA.Common.Projection_TypesEnum.Proj_ARPS && graphTitlesInfoStruct.Segments > 0 && !GraphUtil.IsExponential(graphTitlesInfoStruct.BFactor))
                             {
                                 jStart = jStart + DoubleSeparator + PRIVARA.Graphics.Properties.Resources.BottomTitleLabelDeclMin + LabelSeparator + FormatNumber(graphTitlesInfoStruct.DMin, 20, 3, CommaUsageEnum.ShowCommas);
                             }
@@ -3091,7 +3089,7 @@ namespace PRIVARA.Graphics
                             {
                                 jStart = jStart + DoubleSeparator + PRIVARA.Graphics.Properties.Resources.BottomTitleLabelDeclMin + LabelSeparator + PRIVARA.Graphics.Properties.Resources.NotApplicable;
                             }
-                            if (graphTitlesInfoStruct.SegmentType == PRIVARA.Common.Projection_TypesEnum.PTYPE_SCARPS)
+                            if (graphTitlesInfoStruct.SegmentType == PRIVARA.Common.Projection_TypesEnum.Proj_SEDM)
                             {
                                 FormatBottomTitle(ref titlesArray, ref rowIndex, columnIndex, PRIVARA.Graphics.Properties.Resources.TitleLabelTau, jStart, 1, 0);
                             }
@@ -3101,7 +3099,7 @@ namespace PRIVARA.Graphics
                             }
                         }
 
-                        if (graphTitlesInfoStruct.SegmentType == PRIVARA.Common.Projection_TypesEnum.PTYPE_ARPS)
+                        if (graphTitlesInfoStruct.SegmentType == PRIVARA.Common.Projection_TypesEnum.Proj_ARPS)
                         {
                             if (graphTitlesInfoStruct.Segments <= 0)
                             {
@@ -3109,7 +3107,7 @@ namespace PRIVARA.Graphics
                             }
                             FormatBottomTitle(ref titlesArray, ref rowIndex, columnIndex, PRIVARA.Graphics.Properties.Resources.BottomTitleLabelBFactor, graphTitlesInfoStruct.BFactor, 1, maxLen, 5, CommaUsageEnum.ShowCommas, 0);
                         }
-                        if (graphTitlesInfoStruct.SegmentType == PRIVARA.Common.Projection_TypesEnum.PTYPE_SCARPS)
+                        if (graphTitlesInfoStruct.SegmentType == PRIVARA.Common.Projection_TypesEnum.Proj_SEDM)
                         {
                             if (graphTitlesInfoStruct.Segments <= 0)
                             {
@@ -3118,9 +3116,9 @@ namespace PRIVARA.Graphics
                             FormatBottomTitle(ref titlesArray, ref rowIndex, columnIndex, PRIVARA.Graphics.Properties.Resources.TitleLabelNFactor, graphTitlesInfoStruct.BFactor, 1, maxLen, 5, CommaUsageEnum.ShowCommas, 0);
                         }
                         break;
-                    case PRIVARA.Common.Projection_TypesEnum.PTYPE_RESERVES_GAS:
-                    case Common.Projection_TypesEnum.PTYPE_LIN_CUM:
-                    case PRIVARA.Common.Projection_TypesEnum.PTYPE_LOG_CUM:
+                    case PRIVARA.Common.Projection_TypesEnum.Proj_MatBal:
+                    case Common.Projection_TypesEnum.Proj_LinCum:
+                    case PRIVARA.Common.Projection_TypesEnum.Proj_LogCum:
 
                         jStart = _graph.CaseData.ReportDate.ToShortDateString();
                         if (_graphLevelTitlesData.TitlesConfig != TitlesConfigEnum.Qualifier)

@@ -1196,7 +1196,7 @@ namespace PRIVARA.Graphics {
                     foreach (var ici in cics) {
                         var tl = new TitleLineCl
                         {
-                            TokenId = (int)GraphTitleCodeEnum.IDCode,
+                            TokenId = (int)GraphTitleCodeEnum.CaseIdCode,
                             TokenLabel = ici.CorpIdCodeLabel,
                             GroupId = TitleGrpEnum.IdCodes,
                             IdCodeId = ici.CorpIdCodeId,
@@ -1227,37 +1227,37 @@ namespace PRIVARA.Graphics {
             if(_choiceList == null)
                 return;
 
-            TitleLineCl titleItem = _choiceList.FirstOrDefault(c => c.TokenId == ((int)GraphTitleCodeEnum.PatientName));
+            TitleLineCl titleItem = _choiceList.FirstOrDefault(c => c.TokenId == ((int)GraphTitleCodeEnum.CaseName));
             if (titleItem != null)
             {
                 _defaultItems.Add(new ValueTuple<TitleLineCl, TitlesLocationEnum, bool>(titleItem, TitlesLocationEnum.TopTitles, true));   
             }
 
-            titleItem = _choiceList.FirstOrDefault(c => c.TokenId == ((int)GraphTitleCodeEnum.CaseComment));
+            titleItem = _choiceList.FirstOrDefault(c => c.TokenId == ((int)GraphTitleCodeEnum.OperatorName));
             if (titleItem != null)
             {
                 _defaultItems.Add(new ValueTuple<TitleLineCl, TitlesLocationEnum, bool>(titleItem, TitlesLocationEnum.TopTitles, true));
             }
 
-            titleItem = _choiceList.FirstOrDefault(c => c.TokenId == ((int)GraphTitleCodeEnum.PatientId));
+            titleItem = _choiceList.FirstOrDefault(c => c.TokenId == ((int)GraphTitleCodeEnum.CountyState));
             if (titleItem != null)
             {
                 _defaultItems.Add(new ValueTuple<TitleLineCl, TitlesLocationEnum, bool>(titleItem, TitlesLocationEnum.TopTitles, true));
             }
 
-            titleItem = _choiceList.FirstOrDefault(c => c.TokenId == ((int)GraphTitleCodeEnum.PatientHeight));
+            titleItem = _choiceList.FirstOrDefault(c => c.TokenId == ((int)GraphTitleCodeEnum.CaseMajorPhaseProductName));
             if (titleItem != null)
             {
                 _defaultItems.Add(new ValueTuple<TitleLineCl, TitlesLocationEnum, bool>(titleItem, TitlesLocationEnum.TopTitles, false));
             }
 
-            titleItem = _choiceList.FirstOrDefault(c => c.TokenId == ((int)GraphTitleCodeEnum.PatientWeight));
+            titleItem = _choiceList.FirstOrDefault(c => c.TokenId == ((int)GraphTitleCodeEnum.FieldName));
             if (titleItem != null)
             {
                 _defaultItems.Add(new ValueTuple<TitleLineCl, TitlesLocationEnum, bool>(titleItem, TitlesLocationEnum.TopTitles, false));
             }
 
-            titleItem = _choiceList.FirstOrDefault(c => c.TokenId == ((int)GraphTitleCodeEnum.Gender));
+            titleItem = _choiceList.FirstOrDefault(c => c.TokenId == ((int)GraphTitleCodeEnum.ReservoirName));
             if (titleItem != null)
             {
                 _defaultItems.Add(new ValueTuple<TitleLineCl, TitlesLocationEnum, bool>(titleItem, TitlesLocationEnum.TopTitles, false));

@@ -100,7 +100,7 @@ namespace PRIVARA.Graphics
             get
             {
                 return GraphManager.Editor.SelectedSegment != null &&
-                    GraphManager.Editor.SelectedSegment.SegmentType == Projection_TypesEnum.EPOST_N_FACTOR ?
+                    GraphManager.Editor.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_SEDM ?
                         GetImageFromResource("NFactorIconImage") : GetImageFromResource("BFactorIconImage");
             }
         }
@@ -258,7 +258,7 @@ namespace PRIVARA.Graphics
                 {
                     return false;
                 }
-                else if (SelectedSegment.SegmentType == Projection_TypesEnum.GRAPH_DOUBLE_EXP && GraphManager.Editor.SegmentCount >= 1)
+                else if (SelectedSegment.SegmentType == Projection_TypesEnum.Proj_MatBal && GraphManager.Editor.SegmentCount >= 1)
                 {
                     return false;
                 }
@@ -307,8 +307,8 @@ namespace PRIVARA.Graphics
             get
             {
                 if (GraphManager.Editor.SelectedSegment != null &&
-                    (GraphManager.Editor.SelectedSegment.SegmentType == Projection_TypesEnum.EPOST ||
-                     GraphManager.Editor.SelectedSegment.SegmentType == Projection_TypesEnum.EPOST_N_FACTOR))
+                    (GraphManager.Editor.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_ARPS ||
+                     GraphManager.Editor.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_SEDM))
                 {
                     // The bend item needs a Middle hot point, at least one segment, and a segment
                     // that is not flat (BegQ ≠ EndQ).
@@ -335,7 +335,7 @@ namespace PRIVARA.Graphics
                 {
                     if (BetaBendMode == true)
                     {
-                        if (GraphManager.Editor.SelectedSegment.SegmentType == Projection_TypesEnum.EPOST_N_FACTOR)
+                        if (GraphManager.Editor.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_SEDM)
                         {
                             return Res.BetaBendOffMenuTextSEDM;
                         }
@@ -343,7 +343,7 @@ namespace PRIVARA.Graphics
                     }
                     else
                     {
-                        if (GraphManager.Editor.SelectedSegment.SegmentType == Projection_TypesEnum.EPOST_N_FACTOR)
+                        if (GraphManager.Editor.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_SEDM)
                         {
                             return Res.BetaBendOnMenuTextSEDM;
                         }
@@ -913,7 +913,7 @@ namespace PRIVARA.Graphics
             // In cumulative style, x is a volume scaled by 1000^GraphXUnits, not a date. For
             // example, GraphXUnits 1 and x 2.5 give 2500. That volume goes straight to the
             // cumulative truncate, skipping date conversion.
-            if (GraphStyle == GraphStyleEnum.CUMULATIVE)
+            if (GraphStyle == GraphStyleEnum.rateCum)
             {
                 GraphManager.Editor.TruncateSegmentStartCum(xValue * Math.Pow(1000d, this.GraphXUnits));
                 return;
@@ -921,7 +921,7 @@ namespace PRIVARA.Graphics
 
             // For a TBT segment with a selected deck, x is re-read from the clicked series so the
             // truncate uses that deck's origin. The index is the same leftIndex.
-            if (SelectedSegment.SegmentType == Projection_TypesEnum.GRAPH_TBT && SelectedSegment.SelectedDeckIndex >= 0)
+            if (SelectedSegment.SegmentType == Projection_TypesEnum.Proj_DeckProjection && SelectedSegment.SelectedDeckIndex >= 0)
             {
                 // Get the selected data deck. We can only truncate on the deck that was clicked on since it is the new origin.
                 var selectedSeries = this.FlexChartControl.GetSelectedSeries();
@@ -988,13 +988,13 @@ namespace PRIVARA.Graphics
 
             // This follows the same cumulative rule as TruncateSegmentStart: x * 1000^GraphXUnits
             // is sent as a volume.
-            if (GraphStyle == GraphStyleEnum.CUMULATIVE)
+            if (GraphStyle == GraphStyleEnum.rateCum)
             {
                 GraphManager.Editor.TruncateSegmentEndCum(xValue * Math.Pow(1000d, this.GraphXUnits));
                 return;
             }
 
-            if (SelectedSegment.SegmentType == Projection_TypesEnum.GRAPH_TBT && SelectedSegment.SelectedDeckIndex >= 0)
+            if (SelectedSegment.SegmentType == Projection_TypesEnum.Proj_DeckProjection && SelectedSegment.SelectedDeckIndex >= 0)
             {
                 // Get the selected data deck. We can only truncate on the deck that was clicked on since it is the new origin.
                 var selectedSeries = this.FlexChartControl.GetSelectedSeries();
@@ -1157,18 +1157,18 @@ namespace PRIVARA.Graphics
 
                     // Only the EUR and GRAPH projection bases get add choices. For any other basis
                     // the add submenu stays empty.
-                    if (GraphManager.Editor.ProjectionBasis == ProjectionBasisEnum.EUR)
+                    if (GraphManager.Editor.ProjectionBasis == ProjectionBasisEnum.TimeBased)
                     {
-                        AddSubMenu(item, Projection_TypesEnum.EPOST, "1", _addSegmentActionEnum1);
-                        AddSubMenu(item, Projection_TypesEnum.EUR_ECON_LIMIT, "1", _addSegmentActionEnum1);
-                        AddSubMenu(item, Projection_TypesEnum.MULTI_WELL, "1", _addSegmentActionEnum1);
-                        AddSubMenu(item, Projection_TypesEnum.EPOST_N_FACTOR, "1", _addSegmentActionEnum1);
-                        AddSubMenu(item, Projection_TypesEnum.GRAPH_TBT, "1", _addSegmentActionEnum1);
+                        AddSubMenu(item, Projection_TypesEnum.Proj_ARPS, "1", _addSegmentActionEnum1);
+                        AddSubMenu(item, Projection_TypesEnum.Proj_LinTim, "1", _addSegmentActionEnum1);
+                        AddSubMenu(item, Projection_TypesEnum.Proj_ProjSched, "1", _addSegmentActionEnum1);
+                        AddSubMenu(item, Projection_TypesEnum.Proj_SEDM, "1", _addSegmentActionEnum1);
+                        AddSubMenu(item, Projection_TypesEnum.Proj_DeckProjection, "1", _addSegmentActionEnum1);
                     }
-                    else if (GraphManager.Editor.ProjectionBasis == ProjectionBasisEnum.GRAPH)
+                    else if (GraphManager.Editor.ProjectionBasis == ProjectionBasisEnum.CumBased)
                     {
-                        AddSubMenu(item, Projection_TypesEnum.GRAPH_SINGLE_EXP, "1", _addSegmentActionEnum1);
-                        AddSubMenu(item, Projection_TypesEnum.GRAPH_HYPERBOLIC, "1", _addSegmentActionEnum1);
+                        AddSubMenu(item, Projection_TypesEnum.Proj_LinCum, "1", _addSegmentActionEnum1);
+                        AddSubMenu(item, Projection_TypesEnum.Proj_LogCum, "1", _addSegmentActionEnum1);
                     }
                 }
             }
@@ -1184,7 +1184,7 @@ namespace PRIVARA.Graphics
             MenuItem mi1 = new MenuItem
             {
                 Header = SegmentUtils.GetSegmentLabel(typeCurve,
-                                                      GraphProdTypeEnum.GRAPH_DUMMY_TYPE,
+                                                      GraphProdTypeEnum.None,
                                                       false),
                 Command = new AddSegmentCommand(typeCurve, addSegmentActionEnum),
                 CommandParameter = commandParameter

@@ -52,7 +52,7 @@ namespace PRIVARA.Graphics
                 return true;
             }
 
-            if (GraphData.GraphStyle == GraphStyleEnum.Recovery && GraphData.RtAxisStyle != RTXAxisStyleEnum.LinTime)
+            if (GraphData.GraphStyle == GraphStyleEnum.rateTime && GraphData.RtAxisStyle != RTXAxisStyleEnum.MonthsOfs)
             {
                 ClearHotPoints();
                 return true;
@@ -84,16 +84,16 @@ namespace PRIVARA.Graphics
             // cum-basis products. Any other pairing gets no handles.
             switch (GraphManager.ActiveGraph.GraphStyle)
             {
-                case GraphStyleEnum.Recovery:
-                    if (prod.ProjectionBasis != ProjectionBasisEnum.ProjectOnRate_r)
+                case GraphStyleEnum.rateTime:
+                    if (prod.ProjectionBasis != ProjectionBasisEnum.TimeBased)
                     {
                         ClearHotPoints();
                         return true;
                     }
 
                     break;
-                case GraphStyleEnum.CumByMonth:
-                    if (prod.ProjectionBasis != ProjectionBasisEnum.ProjectOnCum)
+                case GraphStyleEnum.rateCum:
+                    if (prod.ProjectionBasis != ProjectionBasisEnum.CumBased)
                     {
                         ClearHotPoints();
                         return true;
@@ -119,10 +119,10 @@ namespace PRIVARA.Graphics
             var majProdId = -1;
             bool projHasPrecedence = false;
             // if in recovery
-            if (this.GraphStyle == GraphStyleEnum.Recovery ||
-                this.GraphStyle == GraphStyleEnum.Combined)
+            if (this.GraphStyle == GraphStyleEnum.rateTime ||
+                this.GraphStyle == GraphStyleEnum.rateTime)
             {
-                if (prod.ProjectionBasis != ProjectionBasisEnum.ProjectOnRate_r)
+                if (prod.ProjectionBasis != ProjectionBasisEnum.TimeBased)
                 {
                     ClearHotPoints();
                     return false;
@@ -160,7 +160,7 @@ namespace PRIVARA.Graphics
             ProjectionBasisEnum basis = prod.ProjectionBasis;
             switch (basis)
             {
-                case ProjectionBasisEnum.ProjectOnRate_r:
+                case ProjectionBasisEnum.TimeBased:
                     // A rate segment with the default date or a negative starting rate has no
                     // anchor to place a handle on.
                     if ((segment.SegmentDate == CurrentUser.DefaultDate) || (segment.BegQ < 0))
@@ -169,11 +169,11 @@ namespace PRIVARA.Graphics
                         return false;
                     }
 
-                    if (this.GraphStyle == GraphStyleEnum.CumByMonth)
+                    if (this.GraphStyle == GraphStyleEnum.rateCum)
                     {
                         // On the cum graph, rate segments only get handles when they are
                         // non-linear and belong to the major phase product.
-                        if ((segment.SegmentType == Projection_TypesEnum.Linear_Lin) ||
+                        if ((segment.SegmentType == Projection_TypesEnum.Proj_LinTim) ||
                             (majProdId != prod.ProductId))
                         {
                             ClearHotPoints();
@@ -182,9 +182,9 @@ namespace PRIVARA.Graphics
                     }
 
                     break;
-                case ProjectionBasisEnum.ProjectOnCum:
-                    if (this.GraphStyle == GraphStyleEnum.Recovery ||
-                        this.GraphStyle == GraphStyleEnum.Combined)
+                case ProjectionBasisEnum.CumBased:
+                    if (this.GraphStyle == GraphStyleEnum.rateTime ||
+                        this.GraphStyle == GraphStyleEnum.rateTime)
                     {
                         ClearHotPoints();
                         return false;
@@ -217,11 +217,11 @@ namespace PRIVARA.Graphics
                 // BetaBendMode off.
                 if (GraphManager.ActiveGraph == this)
                 {
-                    if (segment.SegmentType is Projection_TypesEnum.Exponential_Exp or Projection_TypesEnum.SEDM_Exp)
+                    if (segment.SegmentType is Projection_TypesEnum.Proj_ARPS or Projection_TypesEnum.Proj_SEDM)
                     {
                         if (BetaBendMode && location == HotPointPosition.Middle)
                         {
-                            if (segment.SegmentType == Projection_TypesEnum.Exponential_Exp)
+                            if (segment.SegmentType == Projection_TypesEnum.Proj_ARPS)
                             {
                                 styleType = HotPointStyle.BetaBend;
                             }
@@ -244,17 +244,17 @@ namespace PRIVARA.Graphics
                 double qualifiedYPos;
                 switch (segment.SegmentType)
                 {
-                    case Projection_TypesEnum.Exponential_Exp:
-                    case Projection_TypesEnum.Linear_Lin:
-                    case Projection_TypesEnum.Flowing_Fls:
-                    case Projection_TypesEnum.SEDM_Exp:
-                    case Projection_TypesEnum.Deck_Dk:
+                    case Projection_TypesEnum.Proj_ARPS:
+                    case Projection_TypesEnum.Proj_LinTim:
+                    case Projection_TypesEnum.Proj_ProjSched:
+                    case Projection_TypesEnum.Proj_SEDM:
+                    case Projection_TypesEnum.Proj_DeckProjection:
                         // Left handle. For a deck it uses the selected deck entry or the first
                         // one. For a flowing segment it uses the first scheduled value, moved to
                         // the 15th of its month. Otherwise it uses BegQ at the segment date.
                         if (count == 1)
                         {
-                            if (segment.SegmentType == Projection_TypesEnum.Deck_Dk &&
+                            if (segment.SegmentType == Projection_TypesEnum.Proj_DeckProjection &&
                                 segment.DeckProjectionList.Count() != 0)
                             {
                                 if (segment.SelectedDeck == null)
@@ -268,7 +268,7 @@ namespace PRIVARA.Graphics
                                     date = segment.SelectedDeck.StartDate;
                                 }
                             }
-                            else if (segment.SegmentType == Projection_TypesEnum.Flowing_Fls &&
+                            else if (segment.SegmentType == Projection_TypesEnum.Proj_ProjSched &&
                                      segment.ScheduledSegmentList.Count() != 0)
                             {
                                 var sched = segment.ScheduledSegmentList.First();
@@ -314,7 +314,7 @@ namespace PRIVARA.Graphics
                             }
                             else
                             {
-                                if (GraphStyle == GraphStyleEnum.CumByMonth)
+                                if (GraphStyle == GraphStyleEnum.rateCum)
                                 {
                                     // On the cum graph, the middle handle sits at the cum
                                     // midpoint, not the time midpoint. For example, cums of 1000
@@ -358,7 +358,7 @@ namespace PRIVARA.Graphics
                                 }
                                 else
                                 {
-                                    if (segment.SegmentType == Projection_TypesEnum.Deck_Dk &&
+                                    if (segment.SegmentType == Projection_TypesEnum.Proj_DeckProjection &&
                                         segment.DeckProjectionList.Count != 0)
                                     {
                                         if (segment.SelectedDeck == null)
@@ -373,7 +373,7 @@ namespace PRIVARA.Graphics
                                             date = date + TimeSpan.FromDays((segment.SelectedDeck.EndDate - segment.SelectedDeck.StartDate).TotalDays / 2);
                                         }
                                     }
-                                    else if (segment.SegmentType == Projection_TypesEnum.Flowing_Fls &&
+                                    else if (segment.SegmentType == Projection_TypesEnum.Proj_ProjSched &&
                                              segment.ScheduledSegmentList.Count() != 0)
                                     {
                                         // Both ends are moved to the 15th so the midpoint lines up
@@ -396,23 +396,23 @@ namespace PRIVARA.Graphics
                             // the chosen date, so the handle sits on the drawn line.
                             switch (segment.SegmentType)
                             {
-                                case (Projection_TypesEnum.Exponential_Exp):
+                                case (Projection_TypesEnum.Proj_ARPS):
                                     var b = segment.BFactor;
                                     Double dec = segment.Decline;
                                     Double minDec = segment.MinDecline;
                                     ParametricFunctions.GetArpsQt(date, segment.SegmentDate, segment.BegQ, dec, b,
                                         minDec, ref yPos);
                                     break;
-                                case (Projection_TypesEnum.SEDM_Exp):
+                                case (Projection_TypesEnum.Proj_SEDM):
                                     ParametricFunctions.GetSEDMQt(segment.BegQ, segment.SegmentDate, date,
                                         segment.Decline, segment.BFactor,
                                         ref yPos);
                                     break;
-                                case (Projection_TypesEnum.Linear_Lin):
+                                case (Projection_TypesEnum.Proj_LinTim):
                                     yPos = GraphUtil.GetLinTimeVDate(date, CurrentUser.DefaultDate,
                                         segment.ForecastProduct);
                                     break;
-                                case Projection_TypesEnum.Flowing_Fls:
+                                case Projection_TypesEnum.Proj_ProjSched:
                                     // Flowing segments with two or fewer scheduled points get no
                                     // middle handle. The continue also skips the colour and ratio
                                     // steps for this pass.
@@ -446,7 +446,7 @@ namespace PRIVARA.Graphics
                                     }
 
                                     break;
-                                case (Projection_TypesEnum.Deck_Dk):
+                                case (Projection_TypesEnum.Proj_DeckProjection):
                                     if (segment.DeckProjectionList.Count() != 0)
                                     {
                                         if (segment.SelectedDeck == null)
@@ -518,7 +518,7 @@ namespace PRIVARA.Graphics
                         {
                             // Right handle. It uses the last deck value or scheduled value where
                             // there is one, and otherwise EndQ at the segment end.
-                            if (segment.SegmentType == Projection_TypesEnum.Deck_Dk &&
+                            if (segment.SegmentType == Projection_TypesEnum.Proj_DeckProjection &&
                                 segment.DeckProjectionList.Count() != 0)
                                 {
                                     if (segment.SelectedDeck == null)
@@ -532,7 +532,7 @@ namespace PRIVARA.Graphics
                                         date = segment.SelectedDeck.EndDate;
                                     }
                                 }
-                                else if (segment.SegmentType == Projection_TypesEnum.Flowing_Fls &&
+                                else if (segment.SegmentType == Projection_TypesEnum.Proj_ProjSched &&
                                          segment.ScheduledSegmentList.Count() != 0)
                                 {
                                     var date2 = segment.ScheduledSegmentList.Last().ProductDate;
@@ -546,7 +546,7 @@ namespace PRIVARA.Graphics
                                 }
                         }
 
-                        if (GraphStyle == GraphStyleEnum.CumByMonth)
+                        if (GraphStyle == GraphStyleEnum.rateCum)
                         {
                             ForecastProductViewModel prodView = MajorPhaseProduct;
                             if (prodView == null)
@@ -642,9 +642,9 @@ namespace PRIVARA.Graphics
                         }
 
                         break;
-                    case Projection_TypesEnum.Hyperbolic_Hyp:
-                    case Projection_TypesEnum.Leverett_Lev:
-                    case Projection_TypesEnum.LogLinear_LxLinNeg:
+                    case Projection_TypesEnum.Proj_LinCum:
+                    case Projection_TypesEnum.Proj_LogCum:
+                    case Projection_TypesEnum.Proj_MatBal:
                         // Cum-based segment types place their handles in cum space from BegCum and
                         // EndCum.
                         ForecastProductViewModel forecastProduct =
@@ -689,8 +689,8 @@ namespace PRIVARA.Graphics
                                 xPosCum = (cum2XPos + segment.BegCum) / 2;
                                 switch (segment.SegmentType)
                                 {
-                                    case Projection_TypesEnum.Hyperbolic_Hyp:
-                                    case Projection_TypesEnum.LogLinear_LxLinNeg:
+                                    case Projection_TypesEnum.Proj_LinCum:
+                                    case Projection_TypesEnum.Proj_MatBal:
                                         ParametricFunctions.GetLinCumVCum(
                                             segment.BegQ,
                                             segment.EndQ,
@@ -699,7 +699,7 @@ namespace PRIVARA.Graphics
                                             segment.EndCum,
                                             ref yPos);
                                         break;
-                                    case Projection_TypesEnum.Leverett_Lev:
+                                    case Projection_TypesEnum.Proj_LogCum:
                                         ParametricFunctions.GetLogCumVCum(
                                             segment.BegQ,
                                             segment.EndQ,
@@ -715,7 +715,7 @@ namespace PRIVARA.Graphics
                                 yPos = segment.EndQ;
 
                                 // If the rate is Zero, then set it to 1 to handle the case when we have an infinite slope
-                                if (segment.SegmentType == Projection_TypesEnum.LogLinear_LxLinNeg &&
+                                if (segment.SegmentType == Projection_TypesEnum.Proj_MatBal &&
                                     Utils.NumberEqualsZero(yPos))
                                 {
                                     yPos = 1;
@@ -787,11 +787,11 @@ namespace PRIVARA.Graphics
                 {
                     noEcl = true;
                 }
-                else if (GraphData.RtAxisStyle == RTXAxisStyleEnum.LogTime)
+                else if (GraphData.RtAxisStyle == RTXAxisStyleEnum.MatBalTime)
                 {
                     noEcl = true;
                 }
-                else if (Output == GraphOutputMode.Normal && GraphMode == GraphModeEnum.Normal)
+                else if (Output == GraphOutputMode.Default && GraphMode == GraphModeEnum.Normal)
                 {
                     noEcl = true;
                 }
@@ -822,7 +822,7 @@ namespace PRIVARA.Graphics
 
             var eclSpanXMax = 0.0;
             var forecastChartXMin = ChartXAxisMin;
-            if (GraphStyle == GraphStyleEnum.Recovery)
+            if (GraphStyle == GraphStyleEnum.rateTime)
             {
                 if (!GraphData.GetGraphStartDate(out var graphStartDate))
                 {
@@ -864,7 +864,7 @@ namespace PRIVARA.Graphics
                 AasOfEclLineInfo.AsEclXDist = Math.Abs(eclSpanXMax - AasOfEclLineInfo.AsofXDist);
                 ShowRptEclLines(forecastChartXMin);
             }
-            else if (GraphStyle == GraphStyleEnum.CumByMonth)
+            else if (GraphStyle == GraphStyleEnum.rateCum)
             {
                 // Starts at -1 so the ECL line stays off the chart unless a positive max cum is
                 // found.
@@ -885,7 +885,7 @@ namespace PRIVARA.Graphics
                     // The precedence is passed in reversed form, together with the product's max
                     // form date, so the engine gives the cum at the maximum date. That cum becomes
                     // the ECL marker's x position.
-                    Precedence projPrecedence = fcast.ProjHasPrecedence ? Precedence.EclProg : Precedence.ProgEcl;
+                    Precedence projPrecedence = fcast.ProjHasPrecedence ? Precedence.Projection : Precedence.History;
                     var calcCumMax = 0.0;
                     // display the cum() max date by altering the  submitted date and the precedence
                     // this will yield a cum max date from the system
@@ -910,9 +910,9 @@ namespace PRIVARA.Graphics
             if (CanDrawReferenceLineIndicators)
             {
                 ReferenceLine rl =
-                    GraphManager.GetReferenceLine(GraphData.RtAxisStyle, ReferenceLineType.UnitSlope);
+                    GraphManager.GetReferenceLine(GraphData.RtAxisStyle, ReferenceLineType.Unit);
 
-                if (rl != null && rl.HasData && IsRefLineActiveOnGraph(ReferenceLineType.UnitSlope))
+                if (rl != null && rl.HasData && IsRefLineActiveOnGraph(ReferenceLineType.Unit))
                 {
                     if (ReferenceLineCheckState.UnitSlopeShadeIsChecked)
                     {
@@ -961,7 +961,7 @@ namespace PRIVARA.Graphics
             double asofRxDist, double asEclXDist, double padLen)
         {
             //Economic Status for case = Uneconomic gives a different report date text
-            if (CaseData.EconomicStatus == EcoStatus.Uneconomic)
+            if (CaseData.EconomicStatus == EcoStatus.NonEconomic)
             {
                 // If the case type is Recompletion, we display the same as any other case type
                 string text1 = Resources.AsOfMarker_AsOfPlusDate + " " + CaseData.ReportDate.ToShortDateString();

@@ -74,7 +74,7 @@ namespace PRIVARA.Graphics
             }
             var turningLabelStr = "";
             var majorProduct = this.MajorPhaseProduct;
-            if (this.GraphData.GraphStyle == GraphStyleEnum.CumTime)
+            if (this.GraphData.GraphStyle == GraphStyleEnum.rateCum)
             {
                 if (majorProduct == null)
                 {
@@ -104,9 +104,9 @@ namespace PRIVARA.Graphics
                     {
                         turningLabelStr = Resources.CommercialLabel;
                     }
-                    else if (this.CaseData.EconomicStatus == EcoStatus.OutOfRange ||
-                             this.CaseData.EconomicStatus == EcoStatus.NonCommercial ||
-                             this.CaseData.EconomicStatus == EcoStatus.StopSlope)
+                    else if (this.CaseData.EconomicStatus == EcoStatus.NonCommercialNDCash ||
+                             this.CaseData.EconomicStatus == EcoStatus.NonCommercialDCash ||
+                             this.CaseData.EconomicStatus == EcoStatus.NonCommercialROI)
                     {
                         turningLabelStr = Resources.NonCommercialLabel;
                     }
@@ -211,13 +211,13 @@ namespace PRIVARA.Graphics
             //needed by the line to find the middle.
             var turningLabelStrDiv2 = FlexChartControl.GetTextWidth(turningLabelStr) / 2;
 
-            if (this.GraphData.GraphStyle == GraphStyleEnum.CumTime)
+            if (this.GraphData.GraphStyle == GraphStyleEnum.rateCum)
             {
                 if (majorProduct != null)
                 {
 
                     //get the cum
-                    var analysisType = majorProduct.ProjHasPrecedence ? Precedence.Ultimate : Precedence.None;
+                    var analysisType = majorProduct.ProjHasPrecedence ? Precedence.Projection : Precedence.History;
                     double cum;
 
                     // The cum value is appended only when the lookup succeeds; on failure the
@@ -252,9 +252,9 @@ namespace PRIVARA.Graphics
                 // The rate is appended only for statuses other than commercial, out of range,
                 // non-commercial and stop slope, and only in Forecast or Walk mode.
                 if (this.CaseData.EconomicStatus != EcoStatus.Commercial
-                    && this.CaseData.EconomicStatus != EcoStatus.OutOfRange
-                     && this.CaseData.EconomicStatus != EcoStatus.NonCommercial
-                    && this.CaseData.EconomicStatus != EcoStatus.StopSlope)
+                    && this.CaseData.EconomicStatus != EcoStatus.NonCommercialNDCash
+                     && this.CaseData.EconomicStatus != EcoStatus.NonCommercialDCash
+                    && this.CaseData.EconomicStatus != EcoStatus.NonCommercialROI)
                 {
                     //add rate.
                     if (this.GraphMode == GraphModeEnum.Forecast ||
@@ -281,7 +281,7 @@ namespace PRIVARA.Graphics
                             double qecln = 0;
                             // Hyperbolic-exponent products and products without segments are never
                             // queried, so isDataPeriodCalc stays false and no rate is shown.
-                            if (calcResultsProduct.ProductType != Product_TypesEnum.Hyperbolic_Exponent && calcResultsProduct.HasSegments)
+                            if (calcResultsProduct.ProductType != Product_TypesEnum.Scalar && calcResultsProduct.HasSegments)
                             {
                                 isDataPeriodCalc = ProductsUtil.GetRateVDate(calcResultsProduct, abandonDayForRateCalc, calcResultsProduct.ProjHasPrecedence, ref qecln, false);
                             }
@@ -388,11 +388,11 @@ namespace PRIVARA.Graphics
             // their values, but labels are still rebuilt.
             switch (this.GraphStyle)
             {
-                case GraphStyleEnum.RateTime:
+                case GraphStyleEnum.rateTime:
                     this.AasOfEclLineInfo.AsofIsVisible = (this.AasOfEclLineInfo.AsofXPos > minX);
                     this.AasOfEclLineInfo.EclIsVisible = ((this.AasOfEclLineInfo.EclXPos > minX));
                     break;
-                case GraphStyleEnum.CumTime:
+                case GraphStyleEnum.rateCum:
                     // A CumTime graph has no report-date line, so only the ECL line can show
                     // there.
                     this.AasOfEclLineInfo.AsofIsVisible = false;
@@ -442,7 +442,7 @@ namespace PRIVARA.Graphics
 
                 // CumTime measures the drag with the stored mouse points rather than the passed
                 // positions, the same points its linear handler uses.
-                if(GraphStyle == GraphStyleEnum.CumTime)
+                if(GraphStyle == GraphStyleEnum.rateCum)
                 {
                     if (Math.Abs(this.mouseDownPoint.X - this.mouseCurrentPoint.X) < 10)
                         return false;
@@ -512,7 +512,7 @@ namespace PRIVARA.Graphics
             var ChartXAxisMajor = (ChartXAxisMaxLog - ChartXAxisMinLog);
             var cycleWidth2 = plotAreaSize / ChartXAxisMajor;
 
-            if (this.GraphStyle == GraphStyleEnum.CumTime)
+            if (this.GraphStyle == GraphStyleEnum.rateCum)
             {
                 // Variable CumTime scale: each drag step past a region boundary adds or removes
                 // one decade at the top by multiplying or dividing RCXMax by 10. PreviousXPos
@@ -643,16 +643,16 @@ namespace PRIVARA.Graphics
 
                         // Month, quarter and half-year RateTime axes do not allow a start exponent
                         // below 0; all other cases allow -1. The upper limit is always 4.
-                        if (this.GraphStyle == GraphStyleEnum.RateTime)
+                        if (this.GraphStyle == GraphStyleEnum.rateTime)
                         {
                             RTXAxisStyleEnum rTXAxisStyle = this.GraphData.RtAxisStyle;
 
                             switch (rTXAxisStyle)
                             {
 
-                                case RTXAxisStyleEnum.Month:
-                                case RTXAxisStyleEnum.Quarter:
-                                case RTXAxisStyleEnum.HalfYear:
+                                case RTXAxisStyleEnum.DaysOfs:
+                                case RTXAxisStyleEnum.DaysSquared:
+                                case RTXAxisStyleEnum.SQRTDays:
                                     rtAxisTmFrame = 0;
                                     break;
                                 default:
@@ -673,9 +673,9 @@ namespace PRIVARA.Graphics
                         {
                             // Only the first user-specified start/end rule takes the new offset.
                             // It is marked Changed so that the save writes it.
-                            if (this.GraphData.GraphStartEndList.FirstOrDefault(r => r.GraphStartEndRule == GraphStartEndRuleEnum.UserSpecifiedValue) is GraphStartEndStruc)
+                            if (this.GraphData.GraphStartEndList.FirstOrDefault(r => r.GraphStartEndRule == GraphStartEndRuleEnum.FixedCumValue) is GraphStartEndStruc)
                             {
-                                var graphRule = this.GraphData.GraphStartEndList.FirstOrDefault(r => r.GraphStartEndRule == GraphStartEndRuleEnum.UserSpecifiedValue);
+                                var graphRule = this.GraphData.GraphStartEndList.FirstOrDefault(r => r.GraphStartEndRule == GraphStartEndRuleEnum.FixedCumValue);
                                 graphRule.GraphRuleOffset = newMinLog;
                                 graphRule.Status = RecordStatus.Change;
                             }
@@ -694,7 +694,7 @@ namespace PRIVARA.Graphics
             }
 
             //a quick fix for CR_21544
-            if (this.GraphData.RtAxisStyle != RTXAxisStyleEnum.Undefined && this.IsXAxisLog())
+            if (this.GraphData.RtAxisStyle != RTXAxisStyleEnum.MonthsOfs && this.IsXAxisLog())
             {
                 this.LogXMinValue = this.ChartXAxisMin;
                 this.LogXMaxValue = this.ChartXAxisMax;
@@ -757,16 +757,16 @@ namespace PRIVARA.Graphics
         private void SetCumXAxisLogOffset()
         {
             // Only CumTime graphs use the start-value rule; every other style leaves it untouched.
-            if (this.GraphStyle != GraphStyleEnum.CumTime)
+            if (this.GraphStyle != GraphStyleEnum.rateCum)
             {
                 return;
             }
 
             if (this.GraphData.GraphStartEndList != null && this.GraphData.GraphStartEndList.Count > 0 && this.IsXAxisLog())
             {
-                if (this.GraphData.GraphStartEndList.FirstOrDefault(r => r.GraphStartEndRule == GraphStartEndRuleEnum.CumTimeStartValue) is GraphStartEndStruc)
+                if (this.GraphData.GraphStartEndList.FirstOrDefault(r => r.GraphStartEndRule == GraphStartEndRuleEnum.FixedCumValue) is GraphStartEndStruc)
                 {
-                    var graphRule = this.GraphData.GraphStartEndList.FirstOrDefault(r => r.GraphStartEndRule == GraphStartEndRuleEnum.CumTimeStartValue);
+                    var graphRule = this.GraphData.GraphStartEndList.FirstOrDefault(r => r.GraphStartEndRule == GraphStartEndRuleEnum.FixedCumValue);
                     // RCXMin is divided by 1000 before the decade exponent is taken. For example,
                     // RCXMin 50000 gives 50, log10 gives 1.70, and the offset becomes 2.
                     var newMinLog = (double)(this.GraphData.RCXMin / Math.Pow(1000, 1));
@@ -800,7 +800,7 @@ namespace PRIVARA.Graphics
                 var mouseDownPointXDist = mouseDownXPos;
                 var mouseCurrentXDist = xPos;
 
-                if (GraphStyle == GraphStyleEnum.CumTime)
+                if (GraphStyle == GraphStyleEnum.rateCum)
                 {
                     mouseDownPointXDist = this.mouseDownPoint.X;
                     mouseCurrentXDist = this.mouseCurrentPoint.X;
@@ -829,7 +829,7 @@ namespace PRIVARA.Graphics
                 {
                     // An undefined time frame rescales by dates: the number of years is stretched
                     // by how far the dragged date moved from the start date.
-                    if (GraphData.RtAxisStyle == RTXAxisStyleEnum.Undefined)
+                    if (GraphData.RtAxisStyle == RTXAxisStyleEnum.MonthsOfs)
                     {
                         var imageHeight = Products.Count(p => p.TitlePosition == TitlePositionEnum.Left) * 21.65;
                         var plotAreaWidth = FlexChartControl.PlotWidth - (21.65 * Products.Count(p => p.TitlePosition == TitlePositionEnum.Right));
@@ -909,7 +909,7 @@ namespace PRIVARA.Graphics
                     var upto1970TmFrameOffset = GetScaleFactor(GraphData.RtAxisStyle);
 
                     //fs20521: these tmframes are scaled by tmframe scale factor
-                    if (GraphData.RtAxisStyle == RTXAxisStyleEnum.Quarter)
+                    if (GraphData.RtAxisStyle == RTXAxisStyleEnum.DaysSquared)
                     {
                         ChartXAxisMajorUnitValue = ChartXAxisMajorUnitValue / upto1970TmFrameOffset;
                         ChartXAxisMajorUnitValue = Math.Sqrt(ChartXAxisMajorUnitValue);
@@ -919,7 +919,7 @@ namespace PRIVARA.Graphics
                     if (distDiff < 0)
                     {
                         //user scroll negatively, decrease graph timeframe
-                        if (GraphData.RtAxisStyle == RTXAxisStyleEnum.HalfYear)
+                        if (GraphData.RtAxisStyle == RTXAxisStyleEnum.SQRTDays)
                         {
                             var pow = Math.Pow(this.ChartXAxisMax + ChartXAxisMajorUnitValue, 2);
                             GraphData.RTNumberYears = ((int)Math.Floor(0.00273785 * pow));
@@ -948,7 +948,7 @@ namespace PRIVARA.Graphics
                         return true;
                     }
 
-                    if (GraphData.RtAxisStyle == RTXAxisStyleEnum.HalfYear)
+                    if (GraphData.RtAxisStyle == RTXAxisStyleEnum.SQRTDays)
                     {
                         var pow = Math.Pow(ChartXAxisMax - ChartXAxisMajorUnitValue, 2);
                         GraphData.RTNumberYears = (int)Math.Floor(0.00273785 * pow);
@@ -1012,7 +1012,7 @@ namespace PRIVARA.Graphics
                 return;
             }
 
-            if (SelectedSegment.SegmentType == Projection_TypesEnum.Deck)
+            if (SelectedSegment.SegmentType == Projection_TypesEnum.Proj_DeckProjection)
             {
                 // For deck segments, the method stops when there are no decks or more than two
                 // points per deck entry. For example, 10 points over 5 decks gives a ratio of 2
@@ -1057,30 +1057,30 @@ namespace PRIVARA.Graphics
             {
                 switch (GraphData.RtAxisStyle)
                 {
-                    case RTXAxisStyleEnum.Undefined:
+                    case RTXAxisStyleEnum.MonthsOfs:
                         {
                             lastValues = GraphData.RTNumberYears * 12;
                             break;
                         }
-                    case RTXAxisStyleEnum.Month:
+                    case RTXAxisStyleEnum.DaysOfs:
                         {
                             lastValues = GraphData.RTNumberYears * GlobalConst.DAYS_PER_YEAR;
                             lastValues = Math.Ceiling(lastValues);
                             break;
                         }
-                    case RTXAxisStyleEnum.Quarter:
+                    case RTXAxisStyleEnum.DaysSquared:
                         {
                             lastValues = Math.Pow(GraphData.RTNumberYears * GlobalConst.DAYS_PER_YEAR, 2);
                             lastValues = Math.Ceiling(lastValues);
                             break;
                         }
-                    case RTXAxisStyleEnum.HalfYear:
+                    case RTXAxisStyleEnum.SQRTDays:
                         {
                             lastValues = Math.Sqrt(GraphData.RTNumberYears * GlobalConst.DAYS_PER_YEAR);
                             lastValues = Math.Ceiling(lastValues);
                             break;
                         }
-                    case RTXAxisStyleEnum.Annual:
+                    case RTXAxisStyleEnum.MatBalTime:
                         {
                             lastValues = GraphData.RTNumberYears * GlobalConst.DAYS_PER_YEAR;
                             lastValues = Math.Ceiling(lastValues);
@@ -1095,7 +1095,7 @@ namespace PRIVARA.Graphics
             {
                 switch (GraphData.RtAxisStyle)
                 {
-                    case RTXAxisStyleEnum.Undefined:
+                    case RTXAxisStyleEnum.MonthsOfs:
                         {
                             lastValues = GraphData.RTNumberYears * 12;
                             // On log axes a positive cycle count fixes the end at 10 to the power
@@ -1112,7 +1112,7 @@ namespace PRIVARA.Graphics
                             }
                             break;
                         }
-                    case RTXAxisStyleEnum.Month:
+                    case RTXAxisStyleEnum.DaysOfs:
                         {
                             lastValues = GraphData.RTNumberYears * GlobalConst.DAYS_PER_YEAR;
                             if (this.GraphData.XLogCycles > 0)
@@ -1125,7 +1125,7 @@ namespace PRIVARA.Graphics
                             }
                             break;
                         }
-                    case RTXAxisStyleEnum.Quarter:
+                    case RTXAxisStyleEnum.DaysSquared:
                         {
                             lastValues = Math.Pow(GraphData.RTNumberYears * GlobalConst.DAYS_PER_YEAR, 2);
                             if (this.GraphData.XLogCycles > 0)
@@ -1138,7 +1138,7 @@ namespace PRIVARA.Graphics
                             }
                             break;
                         }
-                    case RTXAxisStyleEnum.HalfYear:
+                    case RTXAxisStyleEnum.SQRTDays:
                         {
                             lastValues = Math.Sqrt(GraphData.RTNumberYears * GlobalConst.DAYS_PER_YEAR);
                             if (this.GraphData.XLogCycles > 0)
@@ -1151,7 +1151,7 @@ namespace PRIVARA.Graphics
                             }
                             break;
                         }
-                    case RTXAxisStyleEnum.Annual:
+                    case RTXAxisStyleEnum.MatBalTime:
                         {
                             lastValues = GraphData.RTNumberYears * GlobalConst.DAYS_PER_YEAR;
                             if (this.GraphData.XLogCycles > 0)

@@ -38,7 +38,7 @@ namespace PRIVARA.Graphics
 
 		public List<AnnotationData> AnnotationsList { get; } = new List<AnnotationData>();
 		
-		public PRIVARA.Common.ProtectionLevels GraphTemplateProtectionLevel { get; private set; } = ProtectionLevels.None;
+		public PRIVARA.Common.ProtectionLevels GraphTemplateProtectionLevel { get; private set; } = ProtectionLevels.All;
 
 		public AsOfEclLineData AasOfEclLineInfo { get; } = new AsOfEclLineData();
 		public bool FastRender { get; } = true;
@@ -377,23 +377,23 @@ namespace PRIVARA.Graphics
 
 				// Slope lines need a cartesian graph with log X and log Y axes and a
 				// production-rate or initial-production X axis.
-				return this.GraphStyle == GraphStyleEnum.Cartesian &&
+				return this.GraphStyle == GraphStyleEnum.rateTime &&
 					this.IsXAxisLog() &&
 					this.IsYAxisLog() &&
-					(this.GraphData.RtAxisStyle == RTXAxisStyleEnum.ProductionRate ||
-					this.GraphData.RtAxisStyle == RTXAxisStyleEnum.InitialProduction);
+					(this.GraphData.RtAxisStyle == RTXAxisStyleEnum.MonthsOfs ||
+					this.GraphData.RtAxisStyle == RTXAxisStyleEnum.DaysOfs);
 			}
 		}
 		#endregion
 
 		public ReferenceLine ReferenceLineQuarterSlope
-		{ get { return GraphManager.GetReferenceLine(this.GraphData.RtAxisStyle, ReferenceLineType.QuarterSlope); } }
+		{ get { return GraphManager.GetReferenceLine(this.GraphData.RtAxisStyle, ReferenceLineType.Quarter); } }
 
 		public ReferenceLine ReferenceLineHalfSlope
-		{ get { return GraphManager.GetReferenceLine(this.GraphData.RtAxisStyle, ReferenceLineType.HalfSlope); } }
+		{ get { return GraphManager.GetReferenceLine(this.GraphData.RtAxisStyle, ReferenceLineType.Half); } }
 
 		public ReferenceLine ReferenceLineUnitSlope
-		{ get { return GraphManager.GetReferenceLine(this.GraphData.RtAxisStyle, ReferenceLineType.UnitSlope); } }
+		{ get { return GraphManager.GetReferenceLine(this.GraphData.RtAxisStyle, ReferenceLineType.Unit); } }
 
 		public ReferenceLineCheckState ReferenceLineCheckState { get; private set; }
 
@@ -406,11 +406,11 @@ namespace PRIVARA.Graphics
 		{
 			switch (refLineType)
 			{
-				case ReferenceLineType.QuarterSlope:
+				case ReferenceLineType.Quarter:
 					return this.ReferenceLineCheckState.QuarterSlopeIsChecked;
-				case ReferenceLineType.HalfSlope:
+				case ReferenceLineType.Half:
 					return this.ReferenceLineCheckState.HalfSlopeIsChecked;
-				case ReferenceLineType.UnitSlope:
+				case ReferenceLineType.Unit:
 					return this.ReferenceLineCheckState.UnitSlopeIsChecked;
 				default:
 					return false;
@@ -446,10 +446,10 @@ namespace PRIVARA.Graphics
 			{
 				// Indicators are the calendar-date counterpart of slope lines: a cartesian graph
 				// with a linear X axis and a log Y axis.
-				return this.GraphStyle == GraphStyleEnum.Cartesian &&
+				return this.GraphStyle == GraphStyleEnum.rateTime &&
 					   this.IsXAxisLinear() &&
 					   this.IsYAxisLog() &&
-					   this.GraphData.RtAxisStyle == RTXAxisStyleEnum.CalendarDate;
+					   this.GraphData.RtAxisStyle == RTXAxisStyleEnum.MonthsOfs;
 			}
 		}
 
@@ -457,13 +457,13 @@ namespace PRIVARA.Graphics
 		{
 			switch (refLineType)
 			{
-				case ReferenceLineType.QuarterSlope:
+				case ReferenceLineType.Quarter:
 					ClearQRefLine();
 					break;
-				case ReferenceLineType.HalfSlope:
+				case ReferenceLineType.Half:
 					ClearHRefLine();
 					break;
-				case ReferenceLineType.UnitSlope:
+				case ReferenceLineType.Unit:
 					ClearURefLine();
 					break;
 			}
@@ -626,7 +626,7 @@ namespace PRIVARA.Graphics
 			{
 				defaultContextMenuResource = "RefLineIndicatorContextMenu";
 			}
-			else if (this.GraphStyle == GraphStyleEnum.Spaghetti)
+			else if (this.GraphStyle == GraphStyleEnum.spaghettiPlot)
 			{
 				defaultContextMenuResource = "SpaghettiPlotContextMenu";
 			}
@@ -812,30 +812,30 @@ namespace PRIVARA.Graphics
 					// The label and type default to quarter slope; the cases below overwrite both
 					// for half and unit slope lines.
 					string label = UIResources.GraphReferenceLineQuarterSlope;
-					ReferenceLineType refLineType = ReferenceLineType.QuarterSlope;
+					ReferenceLineType refLineType = ReferenceLineType.Quarter;
 					switch (refLine.LineType)
 					{
-						case ReferenceLineType.QuarterSlope:
+						case ReferenceLineType.Quarter:
 							if (!graphInfo.ReflineCheckedState.QuarterSlopeIsChecked)
 							{
 								continue;
 							}
 							break;
-						case ReferenceLineType.HalfSlope:
+						case ReferenceLineType.Half:
 							if (!graphInfo.ReflineCheckedState.HalfSlopeIsChecked)
 							{
 								continue;
 							}
 							label = UIResources.GraphReferenceLineHalfSlope;
-							refLineType = ReferenceLineType.HalfSlope;
+							refLineType = ReferenceLineType.Half;
 							break;
-						case ReferenceLineType.UnitSlope:
+						case ReferenceLineType.Unit:
 							if (!graphInfo.ReflineCheckedState.UnitSlopeIsChecked)
 							{
 								continue;
 							}
 							label = UIResources.GraphReferenceLineUnitSlope;
-							refLineType = ReferenceLineType.UnitSlope;
+							refLineType = ReferenceLineType.Unit;
 							break;
 						default:
 							continue;

@@ -43,7 +43,7 @@ public partial class GraphViewModel : NotifiableDataViewModel
 
         #region Spagetti plot
 
-        if (GraphStyle == GraphStyleEnum.Spagetti)
+        if (GraphStyle == GraphStyleEnum.spaghettiPlot)
         {
             // Uses the first product whose ProductId is not 4. When every product has id 4, or
             // there are none, nothing is registered for the spaghetti plot.
@@ -247,14 +247,14 @@ public partial class GraphViewModel : NotifiableDataViewModel
         {
             // this may happen when the selected segment does not exist in created later because primary qualifier has changed
             // then lets just show the forecast in the product
-            if (SelectedSegment.SegmentType == Projection_TypesEnum.ForcastProduction && SelectedProduct != null)
+            if (SelectedSegment.SegmentType == Projection_TypesEnum.Proj_Formula && SelectedProduct != null)
             {
                 FlexChartControl.SelectForecast(null, SelectedProduct, null);
             }
             return;
         }
         int? selectedDeckIndex = null;
-        if (SelectedSegment != null && SelectedSegment.SegmentType == Projection_TypesEnum.Deck && SelectedSegment.SelectedDeck != null)
+        if (SelectedSegment != null && SelectedSegment.SegmentType == Projection_TypesEnum.Proj_DeckProjection && SelectedSegment.SelectedDeck != null)
         {
             // Decks are passed to the chart only for Deck segments with a non-negative index.
             // Everything else sends null.
@@ -282,7 +282,7 @@ public partial class GraphViewModel : NotifiableDataViewModel
             // Applies to every template copy that follows.
             GraphTemplateManager.DalTemplate.WithChildren = true;
             
-            if (GraphData.GraphStyle == GraphStyleEnum.Normal)
+            if (GraphData.GraphStyle == GraphStyleEnum.rateCum)
             {
                 // A Normal-style graph always uses RCXProd 10006 before the template is applied.
                 if (GraphData.RCXProd != 10006)
@@ -470,7 +470,7 @@ public partial class GraphViewModel : NotifiableDataViewModel
             {
                 if (SelectedSegment != null)
                 {
-                    if (SelectedSegment.SegmentType == Projection_TypesEnum.Deck && SelectedSegment.DeckProjectionList != null)
+                    if (SelectedSegment.SegmentType == Projection_TypesEnum.Proj_DeckProjection && SelectedSegment.DeckProjectionList != null)
                     {
                         // loop thru the visible deck and make sure it updates
                         foreach (DeckSegmentViewModel deckSegment in SelectedSegment.DeckProjectionList)
@@ -479,7 +479,7 @@ public partial class GraphViewModel : NotifiableDataViewModel
                         }
                     }
 
-                    if (SelectedSegment.SegmentType == Projection_TypesEnum.SchedReqProduction)
+                    if (SelectedSegment.SegmentType == Projection_TypesEnum.Proj_ProjSched)
                     {
                         if (SelectedSegment.ScheduledSegmentList != null)
                         {
@@ -754,7 +754,7 @@ public partial class GraphViewModel : NotifiableDataViewModel
     {
         if (ReferenceLineCheckState == null)
         {
-            return RTXAxisStyleEnum.None;
+            return RTXAxisStyleEnum.MonthsOfs;
         }
 
         // 0 maps to cumulative, 1 maps to time, and any other value gives None.
@@ -762,14 +762,14 @@ public partial class GraphViewModel : NotifiableDataViewModel
         switch (rt)
         {
             case 0:     //cumulative
-                return RTXAxisStyleEnum.Cumulative;
+                return RTXAxisStyleEnum.MatBalTime;
 
             case 1:     //time
-                return RTXAxisStyleEnum.Time;
+                return RTXAxisStyleEnum.DaysOfs;
 
 
         }
-        return RTXAxisStyleEnum.None;
+        return RTXAxisStyleEnum.MonthsOfs;
     }
 
     public bool ChartXAxisIsLog

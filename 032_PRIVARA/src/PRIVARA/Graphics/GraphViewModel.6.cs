@@ -56,13 +56,13 @@ namespace PRIVARA.Graphics
                 XLogScaleIsVariable = true;
             }
 
-            if (GraphStyle == GraphStyleEnum.RateCumulativeCorner)
+            if (GraphStyle == GraphStyleEnum.rateCum)
             {
                 startXAxis = GraphData.RCXMin;
                 endXAxis = GraphData.RCXMax;
             }
-            else if (GraphStyle == GraphStyleEnum.RateTime
-                     || GraphStyle == GraphStyleEnum.CalendarYear)
+            else if (GraphStyle == GraphStyleEnum.rateTime
+                     || GraphStyle == GraphStyleEnum.rateTime)
             {
                 minProdYear = GraphData!.RTStartYear;
                 maxProdYear = GraphData.RTNumberYears;
@@ -84,7 +84,7 @@ namespace PRIVARA.Graphics
 
             int logOffset = GetLogOffset();
 
-            if (GraphStyle == GraphStyleEnum.RateTime || GraphStyle == GraphStyleEnum.CalendarYear)
+            if (GraphStyle == GraphStyleEnum.rateTime || GraphStyle == GraphStyleEnum.rateTime)
             {
                 // For three years or less the grid is monthly. Beyond that the grid is about
                 // RTNumberYears/24 years wide, rounded up to a whole year: 10 years gives 12, 30
@@ -195,7 +195,7 @@ namespace PRIVARA.Graphics
                     }
                 }
 
-                if (GraphData.RtAxisStyle == RTXAxisStyleEnum.YearAxis)
+                if (GraphData.RtAxisStyle == RTXAxisStyleEnum.MonthsOfs)
                 {
                     var xLog = this.IsXAxisLog();
 
@@ -210,25 +210,25 @@ namespace PRIVARA.Graphics
                     labelConverter = new XAxisLabelConverter(this, _labelFrequency, _lastYearsValue, numLabelsperyear,
                         xLog, GraphData.RtAxisStyle);
                 }
-                else if (GraphData.RtAxisStyle == RTXAxisStyleEnum.DayAxis)
+                else if (GraphData.RtAxisStyle == RTXAxisStyleEnum.DaysOfs)
                 {
                     var xLog = this.IsXAxisLog();
                     labelConverter = new XAxisLabelConverter(this, _labelFrequency, _lastYearsValue, 10, xLog,
                         GraphData.RtAxisStyle);
                 }
-                else if (GraphData.RtAxisStyle == RTXAxisStyleEnum.KSquaredAxis)
+                else if (GraphData.RtAxisStyle == RTXAxisStyleEnum.DaysSquared)
                 {
                     var xLog = this.IsXAxisLog();
                     labelConverter = new XAxisLabelConverter(this, _labelFrequency, _lastYearsValue, 10, xLog,
                         GraphData.RtAxisStyle);
                 }
-                else if (GraphData.RtAxisStyle == RTXAxisStyleEnum.SqRootAxis)
+                else if (GraphData.RtAxisStyle == RTXAxisStyleEnum.SQRTDays)
                 {
                     var xLog = this.IsXAxisLog();
                     labelConverter = new XAxisLabelConverter(this, _labelFrequency, _lastYearsValue, 10, xLog,
                         GraphData.RtAxisStyle);
                 }
-                else if (GraphData.RtAxisStyle == RTXAxisStyleEnum.RRCAxis)
+                else if (GraphData.RtAxisStyle == RTXAxisStyleEnum.MatBalTime)
                 {
                     var xLog = this.IsXAxisLog();
                     labelConverter = new XAxisLabelConverter(this, _labelFrequency, _lastYearsValue, 10, xLog,
@@ -245,12 +245,12 @@ namespace PRIVARA.Graphics
                     ChartXAxisMin = 0;
                     var rateRule = XAxisLimitsViewModel.Instance.MinRuleList["MajorSOP"];
                     var offsetvalue = rateRule.GraphRuleOffset;
-                    if (GraphData.RtAxisStyle == RTXAxisStyleEnum.YearAxis)
+                    if (GraphData.RtAxisStyle == RTXAxisStyleEnum.MonthsOfs)
                     {
                         ChartXAxisMajorUnit = _gridFrequency;
                         ChartXAxisMinorUnit = _tickFrequency;
                     }
-                    else if (GraphData.RtAxisStyle == RTXAxisStyleEnum.DayAxis)
+                    else if (GraphData.RtAxisStyle == RTXAxisStyleEnum.DaysOfs)
                     {
                         // Rounds the major step up to one significant digit. For 3650 days over a
                         // grid of 24, 152.08 has an exponent of 2, so the step becomes
@@ -270,7 +270,7 @@ namespace PRIVARA.Graphics
                         ChartXAxisMajorUnit = majorUnitIncrement1;
                         ChartXAxisMinorUnit = majorUnitIncrement2;
                     }
-                    else if (GraphData.RtAxisStyle == RTXAxisStyleEnum.KSquaredAxis)
+                    else if (GraphData.RtAxisStyle == RTXAxisStyleEnum.DaysSquared)
                     {
                         var addLevel = 0;
                         int amountToAdd = 2;
@@ -311,7 +311,7 @@ namespace PRIVARA.Graphics
                         ChartXAxisMajorUnit = majorUnitIncrement1;
                         ChartXAxisMinorUnit = majorUnitIncrement2;
                     }
-                    else if (GraphData.RtAxisStyle == RTXAxisStyleEnum.SqRootAxis)
+                    else if (GraphData.RtAxisStyle == RTXAxisStyleEnum.SQRTDays)
                     {
                         var majorUnitIncrement1 = _lastYearsValue / _gridFrequency;
                         var exponentTest = Math.Floor(Math.Log10(majorUnitIncrement1));
@@ -327,7 +327,7 @@ namespace PRIVARA.Graphics
                         ChartXAxisMajorUnit = majorUnitIncrement1;
                         ChartXAxisMinorUnit = majorUnitIncrement2;
                     }
-                    else if (GraphData.RtAxisStyle == RTXAxisStyleEnum.RRCAxis)
+                    else if (GraphData.RtAxisStyle == RTXAxisStyleEnum.MatBalTime)
                     {
                         var majorUnitIncrement1 = _lastYearsValue / _gridFrequency;
                         var exponentTest = Math.Floor(Math.Log10(majorUnitIncrement1));
@@ -371,10 +371,10 @@ namespace PRIVARA.Graphics
                                 : pDates.minHistDate;
                             if (minDate.DateIsValid() && GraphManager.ActiveProduct is not null)
                             {
-                                CaseEco.Instance.GetCumVDate(CaseId, GraphManager.ActiveScenario, 0, productId, maxDate, PRIVARA.PHD.EcoEngine.Precedence.AF, out var cumv);
+                                CaseEco.Instance.GetCumVDate(CaseId, GraphManager.ActiveScenario, 0, productId, maxDate, PRIVARA.PHD.EcoEngine.Precedence.Case, out var cumv);
                                 CaseEco.Instance.GetProductValue(CaseId, GraphManager.ActiveScenario, 0, productId,
                                     GraphManager.ActiveProduct.StreamId, (int)GraphManager.ActiveProduct.StreamInterest,
-                                    minDate, CurrentUser.DefaultDate, PRIVARA.PHD.EcoEngine.Precedence.AF, out var curvalue);
+                                    minDate, CurrentUser.DefaultDate, PRIVARA.PHD.EcoEngine.Precedence.Case, out var curvalue);
                                 // 30.4375 is the average number of days in a month (365.25/12),
                                 // which turns a monthly value into a daily one, so this is
                                 // cumulative divided by daily rate.
@@ -396,11 +396,11 @@ namespace PRIVARA.Graphics
                 {
                     ChartXAxisIsLog = true;
                     ChartXAxisMax = _lastYearsValue;
-                    if (GraphData.RtAxisStyle == RTXAxisStyleEnum.YearAxis)
+                    if (GraphData.RtAxisStyle == RTXAxisStyleEnum.MonthsOfs)
                     {
                         ChartXAxisMin = 1; //months
                     }
-                    else if (GraphData.RtAxisStyle == RTXAxisStyleEnum.RRCAxis)
+                    else if (GraphData.RtAxisStyle == RTXAxisStyleEnum.MatBalTime)
                     {
                         ChartXAxisMin = Math.Pow(10, logOffset + 1);
                         ChartXAxisMax = ChartXAxisMin * Math.Pow(10, GraphData.XLogCycles);
@@ -451,7 +451,7 @@ namespace PRIVARA.Graphics
                     {
                         List<MonthProductionStruc> mhData;
                         MonHxCls.GetMonHx(CaseData, prodid, GraphManager.ActiveScenario, 0, 0, 0,
-                            Stream_InterestEnum.Gas, false, Product_TypesEnum.Stress_Dep, out mhData);
+                            Stream_InterestEnum.Int_Gross, false, Product_TypesEnum.Gas, out mhData);
                         double cumValue = 0.0;
                         double maxCumValue = 0.0;
                         for (int i = 0; i < mhData.Count; i++)
@@ -613,7 +613,7 @@ namespace PRIVARA.Graphics
 
             if (labelConverter is not null)
             {
-                if (GraphStyle == GraphStyleEnum.RateCumulativeCorner)
+                if (GraphStyle == GraphStyleEnum.rateCum)
                 {
                     ChartXAxisMinorUnit = double.NaN;
                     // The major unit is truncated to an int, so an XAxisMax smaller than
@@ -626,11 +626,11 @@ namespace PRIVARA.Graphics
                     ChartXAxisMinorUnit = 1;
                 }
 
-                labelConverter.GetLabels(ChartXAxisLabels, ChartXAxisMin, ChartXAxisMax, this.IsXAxisLog() ? GraphData.XLogCycles : (GraphStyle == GraphStyleEnum.RateCumulativeCorner ? GraphConst.CumXAxisDivisions : (int)ChartXAxisMajorUnit), this.IsXAxisLog());
+                labelConverter.GetLabels(ChartXAxisLabels, ChartXAxisMin, ChartXAxisMax, this.IsXAxisLog() ? GraphData.XLogCycles : (GraphStyle == GraphStyleEnum.rateCum ? GraphConst.CumXAxisDivisions : (int)ChartXAxisMajorUnit), this.IsXAxisLog());
                 FlexChartControl.UpdateXAxisLabels();
             }
             
-            if (GraphStyle == GraphStyleEnum.RateCumulativeCorner)
+            if (GraphStyle == GraphStyleEnum.rateCum)
             {
                 // Compares against the range captured at the start, so the definition is only
                 // saved when this method changed it.
@@ -646,7 +646,7 @@ namespace PRIVARA.Graphics
                 GraphStartEndData.UpdateRCFixedUnitsRule(GraphData.RCXMin, GraphData.RCXMax, false, false);
             }
             
-            if (GraphStyle == GraphStyleEnum.RateTime || GraphStyle == GraphStyleEnum.CalendarYear)
+            if (GraphStyle == GraphStyleEnum.rateTime || GraphStyle == GraphStyleEnum.rateTime)
             {
                 GraphStartEndData.ValidateStartEndRules();
                 // minProdYear and maxProdYear hold the values from before the update, so a change
@@ -675,17 +675,17 @@ namespace PRIVARA.Graphics
             if (GraphData.GraphStartEndList != null && GraphData.GraphStartEndList.Count > 0 && this.IsXAxisLog())
             {
                 GraphStartEndStruc? min_rule = null;
-                if (GraphStyle == GraphStyleEnum.RateCumulativeCorner)
+                if (GraphStyle == GraphStyleEnum.rateCum)
                 {
                     min_rule =
                         GraphData.GraphStartEndList.FirstOrDefault(r =>
-                            r.GraphStartEndRule == GraphStartEndRuleEnum.RCStart);
+                            r.GraphStartEndRule == GraphStartEndRuleEnum.FixedCumValue);
                 }
                 else
                 {
                     min_rule =
                         GraphData.GraphStartEndList.FirstOrDefault(r =>
-                            r.GraphStartEndRule == GraphStartEndRuleEnum.SOP);
+                            r.GraphStartEndRule == GraphStartEndRuleEnum.MajorSOP);
                 }
 
                 if (min_rule != null)
@@ -721,28 +721,28 @@ namespace PRIVARA.Graphics
 
                 switch (GraphData.RtAxisStyle)
                 {
-                    case RTXAxisStyleEnum.YearAxis:
+                    case RTXAxisStyleEnum.MonthsOfs:
                         // One extra year is added as a margin. For example, 10 years gives 132
                         // months.
                         graphRange = (GraphData.RTNumberYears + 1) * 12;
                         break;
 
-                    case RTXAxisStyleEnum.DayAxis:
+                    case RTXAxisStyleEnum.DaysOfs:
                         graphRange = GraphData.RTNumberYears * GlobalConst.DAYS_PER_YEAR;
                         graphRange = Math.Ceiling(graphRange);
                         break;
 
-                    case RTXAxisStyleEnum.KSquaredAxis:
+                    case RTXAxisStyleEnum.DaysSquared:
                         graphRange = Math.Pow(GraphData.RTNumberYears * GlobalConst.DAYS_PER_YEAR, 2);
                         graphRange = Math.Ceiling(graphRange);
                         break;
 
-                    case RTXAxisStyleEnum.SqRootAxis:
+                    case RTXAxisStyleEnum.SQRTDays:
                         graphRange = Math.Sqrt(GraphData.RTNumberYears * GlobalConst.DAYS_PER_YEAR);
                         graphRange = Math.Ceiling(graphRange);
                         break;
 
-                    case RTXAxisStyleEnum.RRCAxis:
+                    case RTXAxisStyleEnum.MatBalTime:
                         graphRange = GraphData.RTNumberYears * GlobalConst.DAYS_PER_YEAR;
                         graphRange = Math.Ceiling(graphRange);
                         break;
@@ -754,7 +754,7 @@ namespace PRIVARA.Graphics
                 int logOffset = GetLogOffset();
                 switch (GraphData.RtAxisStyle)
                 {
-                    case RTXAxisStyleEnum.YearAxis:
+                    case RTXAxisStyleEnum.MonthsOfs:
                         graphRange = GraphData.RTNumberYears * 12;
                         if (GraphData.XLogCycles > 0)
                         {
@@ -769,7 +769,7 @@ namespace PRIVARA.Graphics
 
                         break;
 
-                    case RTXAxisStyleEnum.DayAxis:
+                    case RTXAxisStyleEnum.DaysOfs:
                         if (prod == null)
                         {
                             graphRange = (GraphData.RTNumberYears) * GlobalConst.DAYS_PER_YEAR;
@@ -800,7 +800,7 @@ namespace PRIVARA.Graphics
 
                         break;
 
-                    case RTXAxisStyleEnum.KSquaredAxis:
+                    case RTXAxisStyleEnum.DaysSquared:
                         if (prod == null)
                         {
                             graphRange = Math.Pow((GraphData.RTNumberYears) * GlobalConst.DAYS_PER_YEAR, 2);
@@ -824,7 +824,7 @@ namespace PRIVARA.Graphics
 
                         break;
 
-                    case RTXAxisStyleEnum.SqRootAxis:
+                    case RTXAxisStyleEnum.SQRTDays:
                         if (prod == null)
                         {
                             graphRange = Math.Sqrt((GraphData.RTNumberYears) * GlobalConst.DAYS_PER_YEAR);
@@ -845,7 +845,7 @@ namespace PRIVARA.Graphics
 
                         break;
 
-                    case RTXAxisStyleEnum.RRCAxis:
+                    case RTXAxisStyleEnum.MatBalTime:
                         graphRange = GraphData.RTNumberYears * GlobalConst.DAYS_PER_YEAR;
                         if (GraphData.XLogCycles > 0)
                         {

@@ -94,7 +94,7 @@ namespace PRIVARA.Graphics
                 }
 
                 // Get X and Y position
-                if (GraphData.RtAxisStyle == RTXAxisStyleEnum.MaterialBalance)
+                if (GraphData.RtAxisStyle == RTXAxisStyleEnum.MatBalTime)
                 {
                     // In material balance mode both coordinates come from the projection helpers,
                     // but y is overwritten below by the clamping chain, so only x from this branch
@@ -183,7 +183,7 @@ namespace PRIVARA.Graphics
             SelectedProduct = null;
             SelectedSegment = null;
 
-            if (Output == GraphOutputMode.Display)
+            if (Output == GraphOutputMode.Default)
             {
                 GraphManager.Editor?.OnGraphSelected(null, null);
             }
@@ -217,7 +217,7 @@ namespace PRIVARA.Graphics
             // In a normal forecast the x-axis is cumulative volume of the major phase. When that
             // product was not among the base products above, its value is looked up directly so
             // the axis does not start at zero by mistake.
-            if (GraphStyle == GraphStyleEnum.NormalForecast && majorProdCum == null)
+            if (GraphStyle == GraphStyleEnum.rateCum && majorProdCum == null)
             {
                 if (MajorPhaseProduct is GraphProductViewModel graphProd)
                 {
@@ -323,18 +323,18 @@ namespace PRIVARA.Graphics
             {
                 return;
             }
-            var topCount = products.Count(p => p.TitlePosition == TitlePositionEnum.Bottom);
+            var topCount = products.Count(p => p.TitlePosition == TitlePositionEnum.Right);
             var bottomCount = products.Count - topCount;
             if (topCount <= maxSamePositions && bottomCount <= maxSamePositions)
             {
                 return;
             }
 
-            var newPos = TitlePositionEnum.Bottom;
+            var newPos = TitlePositionEnum.Right;
             foreach (var product in products)
             {
                 product.TitlePosition = newPos;
-                newPos = newPos == TitlePositionEnum.Bottom ? TitlePositionEnum.Top : TitlePositionEnum.Bottom;
+                newPos = newPos == TitlePositionEnum.Right ? TitlePositionEnum.Left : TitlePositionEnum.Right;
             }
 
         }
@@ -373,7 +373,7 @@ namespace PRIVARA.Graphics
         private void HookUpEventsInConstructor()
         {
 
-            if (FlexChartControl != null && Output == GraphOutputMode.Display)
+            if (FlexChartControl != null && Output == GraphOutputMode.Default)
             {
                 FlexChartControl.MouseDown += OnFlexChartControlMouseLeftButtonDown;
                 FlexChartControl.MouseInteraction += OnFlexChartMouseInteraction;
@@ -431,7 +431,7 @@ namespace PRIVARA.Graphics
             {
                 return null;
             }
-            if (GraphStyle == GraphStyleEnum.MaterialBalance || GraphStyle == GraphStyleEnum.Normalized)
+            if (GraphStyle == GraphStyleEnum.rateCum || GraphStyle == GraphStyleEnum.spaghettiPlot)
             {
                 if (!GraphData.GetGraphStartDate(out DateTime graphStartDate))
                 {
@@ -479,7 +479,7 @@ namespace PRIVARA.Graphics
         private string GetXAxisTitle()
         {
 
-            if (GraphStyle == GraphStyleEnum.NormalForecast)
+            if (GraphStyle == GraphStyleEnum.rateCum)
             {
                 var unitsCls = MajorPhaseProduct;
                 if (unitsCls == null)
@@ -506,7 +506,7 @@ namespace PRIVARA.Graphics
                 return retVal;
             }
 
-            if (GraphStyle == GraphStyleEnum.Normalized)
+            if (GraphStyle == GraphStyleEnum.spaghettiPlot)
             {
                 return Graphics.Properties.Resources.NormalizedGraphXAxisTitle;
             }
@@ -530,7 +530,7 @@ namespace PRIVARA.Graphics
 
             switch ((RTXAxisStyleEnum)GraphData.RtAxisStyle)
             {
-                case RTXAxisStyleEnum.Linear:
+                case RTXAxisStyleEnum.DaysOfs:
                     if (GraphUtil.DateIsValid(sopDate))
                     {
                         xAxisLabel = Graphics.Properties.Resources.DaysSince + " " + CaseData.MajorPhaseLabel + sopLabel + sopDateValue;
@@ -558,7 +558,7 @@ namespace PRIVARA.Graphics
                     }
 
                     break;
-                case RTXAxisStyleEnum.Squared:
+                case RTXAxisStyleEnum.DaysSquared:
 
                     var scaleFactor = 1.0;
                     var exp = 0;
@@ -591,10 +591,10 @@ namespace PRIVARA.Graphics
                         xAxisLabel = xAxisLabel + " / " + scaleFactor.ToString("N0");
                     }
                     break;
-                case RTXAxisStyleEnum.SquareRoot:
+                case RTXAxisStyleEnum.SQRTDays:
                     xAxisLabel = Graphics.Properties.Resources.DaysSinceSQRT + " " + CaseData.MajorPhaseLabel + sopLabel + sopDateValue;
                     break;
-                case RTXAxisStyleEnum.MaterialBalance:
+                case RTXAxisStyleEnum.MatBalTime:
                     xAxisLabel = Graphics.Properties.Resources.MatBalLabel + " (" + Graphics.Properties.Resources.Days + ")";
                     break;
 
@@ -710,7 +710,7 @@ namespace PRIVARA.Graphics
                     case FlexChartControl.MouseActionPosition.DynamicEditAddPoint:
                         switch (GraphState)
                         {
-                            case GraphStateEnum.DynamicDataMode:
+                            case GraphStateEnum.MultiPointMode:
                             case GraphStateEnum.CullDataMode:
                                 // Dynamic edit points are capped at 100, and duplicates are
                                 // ignored.
@@ -743,7 +743,7 @@ namespace PRIVARA.Graphics
                     case FlexChartControl.MouseActionPosition.DynamicEditApply:
                         switch (GraphState)
                         {
-                            case GraphStateEnum.DynamicDataMode:
+                            case GraphStateEnum.MultiPointMode:
                             case GraphStateEnum.CullDataMode:
                                 // Cull mode needs at least three points and multi-point mode at
                                 // least two. With fewer points, or on a non-forecast product, the
@@ -775,8 +775,8 @@ namespace PRIVARA.Graphics
                         {
                             if (SelectedSegment != null)
                             {
-                                if (SelectedSegment.SegmentType == Projection_TypesEnum.ARPS_Curve ||
-                                    SelectedSegment.SegmentType == Projection_TypesEnum.ARPS_Curve_Cum)
+                                if (SelectedSegment.SegmentType == Projection_TypesEnum.Proj_ARPS ||
+                                    SelectedSegment.SegmentType == Projection_TypesEnum.Proj_SEDM)
                                 {
                                     GraphManager.ToggleBFactorMode();
                                 }
@@ -786,11 +786,11 @@ namespace PRIVARA.Graphics
                         {
                             if (SelectedSegment != null)
                             {
-                                if (SelectedSegment.SegmentType == Projection_TypesEnum.ARPS_Curve ||
-                                    SelectedSegment.SegmentType == Projection_TypesEnum.ARPS_Curve_Cum ||
-                                    SelectedSegment.SegmentType == Projection_TypesEnum.Exponential_Decl ||
-                                    SelectedSegment.SegmentType == Projection_TypesEnum.Exponential_Cum ||
-                                    SelectedSegment.SegmentType == Projection_TypesEnum.HYP_TO_EXP)
+                                if (SelectedSegment.SegmentType == Projection_TypesEnum.Proj_ARPS ||
+                                    SelectedSegment.SegmentType == Projection_TypesEnum.Proj_SEDM ||
+                                    SelectedSegment.SegmentType == Projection_TypesEnum.Proj_LinTim ||
+                                    SelectedSegment.SegmentType == Projection_TypesEnum.Proj_LogCum ||
+                                    SelectedSegment.SegmentType == Projection_TypesEnum.Proj_LinCum)
                                 {
                                     GraphManager.Editor.ToggleConstDeclineLockIsChecked();
                                 }
@@ -800,7 +800,7 @@ namespace PRIVARA.Graphics
                     case FlexChartControl.MouseActionPosition.SegmentMouseDown:
                     case FlexChartControl.MouseActionPosition.SegmentMouseDrag:
                     case FlexChartControl.MouseActionPosition.SegmentMouseUp:
-                        if (SelectedSegment != null && SelectedSegment.SegmentType == Projection_TypesEnum.Type_Curve)
+                        if (SelectedSegment != null && SelectedSegment.SegmentType == Projection_TypesEnum.Proj_DeckProjection)
                         {
                             if (FlexChartControl.SelectedDeckIndex.HasValue)
                             {
@@ -877,7 +877,7 @@ namespace PRIVARA.Graphics
                         if (_xAxisScrollChangesMade)
                         {
                             _xAxisScrollChangesMade = false;
-                            if (Output == GraphOutputMode.Display)
+                            if (Output == GraphOutputMode.Default)
                             {
                                 GraphManager.IsDirty = true;
                             }

@@ -83,7 +83,7 @@ namespace PRIVARA.Graphics
                         GraphData.BiggieNumberYears = -1;
                         GraphData.BiggieLogCycles = -1;
 
-                        if (GraphStyle == GraphStyleEnum.vsCumulative)
+                        if (GraphStyle == GraphStyleEnum.rateCum)
                         {
                             // Rate-cum graphs restore the cum X range and log cycles from the
                             // snapshot taken when fitting began.
@@ -111,7 +111,7 @@ namespace PRIVARA.Graphics
                 var maxLogCycles = IsYAxisLog() ? GraphData.NumLogCycles : 0;
                 var staggeredLabelProducts = new List<GraphProductViewModel>();
 
-                if (GraphStyle == GraphStyleEnum.vsCumulative)
+                if (GraphStyle == GraphStyleEnum.rateCum)
                 {
                     // A linear Y axis always uses 0 log cycles.
                     GraphData.NumLogCycles = IsYAxisLog() ? NonBiggieValues.NumLogCycles : (byte)0;
@@ -301,7 +301,7 @@ namespace PRIVARA.Graphics
 
                 // Forecast or Time-Rate //
                 double minY = 0, maxY = 0;
-                if (GraphStyle == GraphStyleEnum.vsCalendar || GraphStyle == GraphStyleEnum.vsCalBlock)
+                if (GraphStyle == GraphStyleEnum.rateTime || GraphStyle == GraphStyleEnum.rateTime)
                 {
                     // Start from the snapshot's year range, so the widening below measures against
                     // the unfitted graph.
@@ -848,7 +848,7 @@ namespace PRIVARA.Graphics
 
             foreach (var product in Products)
             {
-                if (GraphStyle == GraphStyleEnum.vsCumulative)
+                if (GraphStyle == GraphStyleEnum.rateCum)
                 {
                     product.GraphEndLabel = true; // shows the end label beyond the graph forecast scenarios
                     // Rate-cum graphs draw the qualifier against cum. Time graphs first need the

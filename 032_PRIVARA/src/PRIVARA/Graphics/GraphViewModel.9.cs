@@ -366,7 +366,7 @@ namespace PRIVARA.Graphics
             if (completionId.HasValue)
             {
                 // completion id only applies to production data products
-                if (productType == null || productType == GraphProdTypeEnum.ProductionData)
+                if (productType == null || productType == GraphProdTypeEnum.MonthlySched)
                 {
                     query = query
                         .Where(p => p.CompletionId == completionId.Value)
@@ -455,7 +455,7 @@ namespace PRIVARA.Graphics
         public System.Windows.Media.Brush GetProductColor(GraphProductViewModel product, bool isDaily)
         {
             // Every output mode other than Display uses the print colors.
-            if (Output != GraphOutputMode.Display)
+            if (Output != GraphOutputMode.Default)
             {
                 // print
                 return product.GetPrintColor(isDaily);
@@ -573,9 +573,9 @@ namespace PRIVARA.Graphics
             double theValue = 0;
             // Each axis style only produces a value for RT and TC graph styles. For any other
             // style, or an unlisted axis style, the result stays 0.
-            if (GraphData.RtAxisStyle == RTXAxisStyleEnum.RTCommonYears)
+            if (GraphData.RtAxisStyle == RTXAxisStyleEnum.MonthsOfs)
             {
-                if ((GraphStyle == GraphStyleEnum.RT) || (GraphStyle == GraphStyleEnum.TC))
+                if ((GraphStyle == GraphStyleEnum.rateTime) || (GraphStyle == GraphStyleEnum.spaghettiPlot))
                 {
                     if (IsXAxisLinear())
                     {
@@ -593,23 +593,23 @@ namespace PRIVARA.Graphics
                     }
                 }
             }
-            if (GraphData.RtAxisStyle == RTXAxisStyleEnum.RTActualDays)
+            if (GraphData.RtAxisStyle == RTXAxisStyleEnum.DaysOfs)
             {
-                if ((GraphStyle == GraphStyleEnum.RT) || (GraphStyle == GraphStyleEnum.TC))
+                if ((GraphStyle == GraphStyleEnum.rateTime) || (GraphStyle == GraphStyleEnum.spaghettiPlot))
                 {
                     theValue = (theDate.Subtract(startDate).TotalDays);
                 }
             }
-            if (GraphData.RtAxisStyle == RTXAxisStyleEnum.RTSquareDays)
+            if (GraphData.RtAxisStyle == RTXAxisStyleEnum.DaysSquared)
             {
-                if ((GraphStyle == GraphStyleEnum.RT) || (GraphStyle == GraphStyleEnum.TC))
+                if ((GraphStyle == GraphStyleEnum.rateTime) || (GraphStyle == GraphStyleEnum.spaghettiPlot))
                 {
                     theValue = Math.Pow(theDate.Subtract(startDate).TotalDays, 2);
                 }
             }
-            if (GraphData.RtAxisStyle == RTXAxisStyleEnum.RTSquareRootDays)
+            if (GraphData.RtAxisStyle == RTXAxisStyleEnum.SQRTDays)
             {
-                if ((GraphStyle == GraphStyleEnum.RT) || (GraphStyle == GraphStyleEnum.TC))
+                if ((GraphStyle == GraphStyleEnum.rateTime) || (GraphStyle == GraphStyleEnum.spaghettiPlot))
                 {
                     theValue = Math.Sqrt(theDate.Subtract(startDate).TotalDays);
                 }
@@ -637,7 +637,7 @@ namespace PRIVARA.Graphics
                 DateTime retVal = startDate;
                 switch (rtAxisStyle)
                 {
-                    case RTXAxisStyleEnum.RTCommonYears:
+                    case RTXAxisStyleEnum.MonthsOfs:
                         if (isXAxisLinear)
                         {
                             // The whole part of xPos is added as months and the fraction becomes
@@ -670,16 +670,16 @@ namespace PRIVARA.Graphics
                             retVal = startDate.AddDays((xPos - 1) * GlobalConst.DAYS_PER_YEAR);
                         }
                         break;
-                    case RTXAxisStyleEnum.RTActualDays:
+                    case RTXAxisStyleEnum.DaysOfs:
                         retVal = startDate.AddDays(xPos);
                         break;
-                    case RTXAxisStyleEnum.RTSquareDays:
+                    case RTXAxisStyleEnum.DaysSquared:
                         // The inverse of a squared-days axis is the square root of the position.
                         // For example, 100 gives 10 days.
                         double daysForSqrRoot = Math.Sqrt(xPos);
                         retVal = startDate.AddDays(daysForSqrRoot);
                         break;
-                    case RTXAxisStyleEnum.RTSquareRootDays:
+                    case RTXAxisStyleEnum.SQRTDays:
                         // The inverse of a square-root-days axis is the square. For example, 3
                         // gives 9 days.
                         double daysForSquare = Math.Pow(xPos, 2);
@@ -912,7 +912,7 @@ namespace PRIVARA.Graphics
         {
             // Units text is produced only for RC graphs with a major phase product; otherwise an
             // empty string is returned.
-            if (GraphStyle != GraphStyleEnum.RC)
+            if (GraphStyle != GraphStyleEnum.rateCum)
             {
                 return string.Empty;
             }
@@ -927,7 +927,7 @@ namespace PRIVARA.Graphics
 
         public bool IsLinearRC(GraphProductViewModel product, SegmentViewModel segment, ForecastProductViewModel xAxisProduct)
         {
-            if (GraphStyle != GraphStyleEnum.RC)
+            if (GraphStyle != GraphStyleEnum.rateCum)
             {
                 return false;
             }
@@ -936,11 +936,11 @@ namespace PRIVARA.Graphics
             var drawYAxisPrecedence = GraphManager.ProjectionDrawXAxisPrecedence(product, xAxisProduct);
             switch (product.ProjectionBasis)
             {
-                case ProjectionBasisEnum.PlotByTime:  // plot by date
+                case ProjectionBasisEnum.TimeBased:  // plot by date
                     // A plot-by-time product is drawn linear only for a specified-decline
                     // exponential segment on a cartesian-linear graph whose X-axis product is the
                     // product itself.
-                    if (IsYAxisLinear() && this.IsXAxisLinear() && (segment.SegmentType == Projection_TypesEnum.SpecifiedDecline) && GraphUtil.IsExponential(segment.BFactor) && (xAxisProductId == product.ProductId))
+                    if (IsYAxisLinear() && this.IsXAxisLinear() && (segment.SegmentType == Projection_TypesEnum.Proj_ARPS) && GraphUtil.IsExponential(segment.BFactor) && (xAxisProductId == product.ProductId))
                     {
                         // for plot by date products, the rc plotting must match the product (because we are drawing N as a function of Q and the curve INV(N) = F(Q))
                         // plot Y(Qrc)=Xcum in place of plotting Y(Q)=Qrc
@@ -951,7 +951,7 @@ namespace PRIVARA.Graphics
                         }
                     }
                     break;
-                case ProjectionBasisEnum.PlotByProd: // plot by cumulative
+                case ProjectionBasisEnum.CumBased: // plot by cumulative
                     // A plot-by-cumulative product qualifies only when its cumulative X product is
                     // the graph's X-axis product. Hyperbolic and material balance segments also
                     // need both axes linear. Exponential segments need a log Y axis with a linear
@@ -960,8 +960,8 @@ namespace PRIVARA.Graphics
                     {
                         switch (segment.SegmentType)
                         {
-                            case Projection_TypesEnum.MBEquation:             // MBE
-                            case Projection_TypesEnum.AValue:               // hyperbolic
+                            case Projection_TypesEnum.Proj_MatBal:             // MBE
+                            case Projection_TypesEnum.Proj_LinCum:               // hyperbolic
                                 if (IsYAxisLinear() && this.IsXAxisLinear() && drawYAxisPrecedence)
                                 {
                                     // plot Y(Qrc)=Y(Q) in place of plotting Q=Y(Qrc)
@@ -970,7 +970,7 @@ namespace PRIVARA.Graphics
                                     return true;
                                 }
                                 break;
-                            case Projection_TypesEnum.Exponential:             // exponential
+                            case Projection_TypesEnum.Proj_LogCum:             // exponential
 
                                 if (this.IsYAxisLog() && this.IsXAxisLinear() && drawYAxisPrecedence)
                                 {
@@ -997,11 +997,11 @@ namespace PRIVARA.Graphics
             double cumAtSelDate = 0;
             switch (product.ProjectionBasis)
             {
-                case ProjectionBasisEnum.PlotByTime:
+                case ProjectionBasisEnum.TimeBased:
                     // no need for cumulative or productId because we plot the points from least to greatest
                     return GraphUtil.FindTheSegmentByDate(product, theDate);
 
-                case ProjectionBasisEnum.PlotByProd:
+                case ProjectionBasisEnum.CumBased:
                     //two cases to handle:
                     // 1) when the xCum is a xCum: x axis is the same xCum cumulative product
                     // 2) when the xCum axis is the cumulative product and the xCum is a date (like in RC graph)
@@ -1020,7 +1020,7 @@ namespace PRIVARA.Graphics
                     }
                     return GraphUtil.FindTheSegmentByCum(product, cumAtSelDate);
 
-                case ProjectionBasisEnum.Paramteric:
+                case ProjectionBasisEnum.Formula:
                     //rt and mbe type plots
                     //parametric products only have one one segment to return
                     //in the drawing process, it always calls if (product.IsParametric)
@@ -1066,7 +1066,7 @@ namespace PRIVARA.Graphics
                         // When the days-on lookup fails it yields 0, which the range check below
                         // turns into DAYS_PER_MONTH. This keeps a later 1/days from dividing by
                         // zero.
-                        if (!GraphManager.CaseEcoInstance.GetProductValue(CaseId, GraphManager.ActiveScenario, 0, (int)ECaseDataTypes.ecdtDAYSON, 0, 0, evalDate, CurrentUser.DefaultDate, Precedence.Specified, out days))
+                        if (!GraphManager.CaseEcoInstance.GetProductValue(CaseId, GraphManager.ActiveScenario, 0, (int)ECaseDataTypes.ecdtDAYSON, 0, 0, evalDate, CurrentUser.DefaultDate, Precedence.Case, out days))
                         {
                             days = 0;
                         }
@@ -1119,7 +1119,7 @@ namespace PRIVARA.Graphics
             // Days-on is read from the case schedule at the monthly schedule day of the given
             // month, so any day within the same month gives the same value.
             var evalDate = new DateTime(theDate.Year, theDate.Month, GlobalConst.MonthlySchedDay);
-            if (!GraphManager.CaseEcoInstance.GetProductValue(CaseId, GraphManager.ActiveScenario, 0, (int)ECaseDataTypes.ecdtDAYSON, 0, 0, evalDate, CurrentUser.DefaultDate, Precedence.Specified, out days))
+            if (!GraphManager.CaseEcoInstance.GetProductValue(CaseId, GraphManager.ActiveScenario, 0, (int)ECaseDataTypes.ecdtDAYSON, 0, 0, evalDate, CurrentUser.DefaultDate, Precedence.Case, out days))
             {
                 days = 0;
             };

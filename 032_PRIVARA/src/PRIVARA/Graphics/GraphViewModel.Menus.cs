@@ -21,30 +21,30 @@ namespace PRIVARA.Graphics
         private void ShowHideQRefLine()
         {
             if (ReferenceLineCheckState == null
-                || !ValidateActiveReferences(Common.ReferenceLineType.QSlopeRefLine))
+                || !ValidateActiveReferences(Common.ReferenceLineType.Quarter))
                 return;
             ReferenceLineCheckState.QuarterSlopeIsChecked = !ReferenceLineCheckState.QuarterSlopeIsChecked;
-            SetFocus(Common.ReferenceLineType.QSlopeRefLine, ReferenceLineCheckState.QuarterSlopeIsChecked);
+            SetFocus(Common.ReferenceLineType.Quarter, ReferenceLineCheckState.QuarterSlopeIsChecked);
             RebuildGraphOnRefLineChanges();
         }
 
         private void ShowHideHRefLine()
         {
             if (ReferenceLineCheckState == null
-                || !ValidateActiveReferences(Common.ReferenceLineType.HSlopeRefLine))
+                || !ValidateActiveReferences(Common.ReferenceLineType.Half))
                 return;
             ReferenceLineCheckState.HalfSlopeIsChecked = !ReferenceLineCheckState.HalfSlopeIsChecked;
-            SetFocus(Common.ReferenceLineType.HSlopeRefLine, ReferenceLineCheckState.HalfSlopeIsChecked);
+            SetFocus(Common.ReferenceLineType.Half, ReferenceLineCheckState.HalfSlopeIsChecked);
             RebuildGraphOnRefLineChanges();
         }
 
         private void ShowHideURefLine()
         {
             if (ReferenceLineCheckState == null
-                || !ValidateActiveReferences(Common.ReferenceLineType.USlopeRefLine))
+                || !ValidateActiveReferences(Common.ReferenceLineType.Unit))
                 return;
             ReferenceLineCheckState.UnitSlopeIsChecked = !ReferenceLineCheckState.UnitSlopeIsChecked;
-            SetFocus(Common.ReferenceLineType.USlopeRefLine, ReferenceLineCheckState.UnitSlopeIsChecked);
+            SetFocus(Common.ReferenceLineType.Unit, ReferenceLineCheckState.UnitSlopeIsChecked);
             RebuildGraphOnRefLineChanges();
         }
 
@@ -61,9 +61,9 @@ namespace PRIVARA.Graphics
             // checked as it stands.
             switch (referenceLine)
             {
-                case Common.ReferenceLineType.QSlopeRefLine: q = !q; break;
-                case Common.ReferenceLineType.HSlopeRefLine: h = !h; break;
-                case Common.ReferenceLineType.USlopeRefLine: u = !u; break;
+                case Common.ReferenceLineType.Quarter: q = !q; break;
+                case Common.ReferenceLineType.Half: h = !h; break;
+                case Common.ReferenceLineType.Unit: u = !u; break;
             }
 
             // Reject only the state where quarter and unit are both on with half off, because the
@@ -115,7 +115,7 @@ namespace PRIVARA.Graphics
             {
                 if (ReferenceLineCheckState.QuarterSlopeIsChecked)
                 {
-                    var q = refLinesToUse.FirstOrDefault(l => l.LineType == Common.ReferenceLineType.QSlopeRefLine);
+                    var q = refLinesToUse.FirstOrDefault(l => l.LineType == Common.ReferenceLineType.Quarter);
                     if (q != null)
                     {
                         q.HasFocus = true;
@@ -124,7 +124,7 @@ namespace PRIVARA.Graphics
                 }
                 else if (ReferenceLineCheckState.HalfSlopeIsChecked)
                 {
-                    var h = refLinesToUse.FirstOrDefault(l => l.LineType == Common.ReferenceLineType.HSlopeRefLine);
+                    var h = refLinesToUse.FirstOrDefault(l => l.LineType == Common.ReferenceLineType.Half);
                     if (h != null)
                     {
                         h.HasFocus = true;
@@ -133,7 +133,7 @@ namespace PRIVARA.Graphics
                 }
                 else if (ReferenceLineCheckState.UnitSlopeIsChecked)
                 {
-                    var u = refLinesToUse.FirstOrDefault(l => l.LineType == Common.ReferenceLineType.USlopeRefLine);
+                    var u = refLinesToUse.FirstOrDefault(l => l.LineType == Common.ReferenceLineType.Unit);
                     if (u != null)
                     {
                         u.HasFocus = true;
@@ -145,12 +145,12 @@ namespace PRIVARA.Graphics
         private void ClearQRefLine()
         {
             if (ReferenceLineCheckState == null
-                || !ValidateActiveReferences(Common.ReferenceLineType.QSlopeRefLine))
+                || !ValidateActiveReferences(Common.ReferenceLineType.Quarter))
                 return;
 
             // Clear and save the stored points before unchecking, so the rebuild triggered below
             // sees both the empty data and the new check state.
-            ClearRefLine(Common.ReferenceLineType.QSlopeRefLine);
+            ClearRefLine(Common.ReferenceLineType.Quarter);
             ReferenceLineCheckState.QuarterSlopeIsChecked = false;
             RebuildGraphOnRefLineChanges();
         }
@@ -158,10 +158,10 @@ namespace PRIVARA.Graphics
         private void ClearHRefLine()
         {
             if (ReferenceLineCheckState == null
-                || !ValidateActiveReferences(Common.ReferenceLineType.HSlopeRefLine))
+                || !ValidateActiveReferences(Common.ReferenceLineType.Half))
                 return;
 
-            ClearRefLine(Common.ReferenceLineType.HSlopeRefLine);
+            ClearRefLine(Common.ReferenceLineType.Half);
             ReferenceLineCheckState.HalfSlopeIsChecked = false;
             RebuildGraphOnRefLineChanges();
         }
@@ -169,10 +169,10 @@ namespace PRIVARA.Graphics
         private void ClearURefLine()
         {
             if (ReferenceLineCheckState == null
-                || !ValidateActiveReferences(Common.ReferenceLineType.USlopeRefLine))
+                || !ValidateActiveReferences(Common.ReferenceLineType.Unit))
                 return;
 
-            ClearRefLine(Common.ReferenceLineType.USlopeRefLine);
+            ClearRefLine(Common.ReferenceLineType.Unit);
             ReferenceLineCheckState.UnitSlopeIsChecked = false;
             RebuildGraphOnRefLineChanges();
         }
@@ -186,7 +186,7 @@ namespace PRIVARA.Graphics
 
             // Stored points are cleared only for the two x-axis styles listed here. For any other
             // style, the clear action still unchecks the line and rebuilds, but persists nothing.
-            if (xAxisToUse != Common.RTXAxisStyleEnum.RxMinusAsOf && xAxisToUse != Common.RTXAxisStyleEnum.MonthBeforeFireTest)
+            if (xAxisToUse != Common.RTXAxisStyleEnum.DaysOfs && xAxisToUse != Common.RTXAxisStyleEnum.MatBalTime)
                 return;
 
             var refLineToUse = GraphManager.GraphReferenceLines.FirstOrDefault(r => r.LineType == refLineType && r.XAxisType == xAxisToUse);

@@ -66,18 +66,18 @@ namespace PRIVARA.Graphics
       #region plot curves - history
       public bool DrawHistory(bool onlyIfAfterXAxisEop = false)
       {
-         if (Output == GraphOutputMode.Standard)
+         if (Output == GraphOutputMode.Default)
             GraphData.UpdateGraphStartEnd(GraphStartEndData);      // this must be updated if a line is removed
 
          // Slide graphs never show history, so any history segments are removed and the call
          // reports success.
-         if (GraphStyle == GraphStyleEnum.Slide)
+         if (GraphStyle == GraphStyleEnum.spaghettiPlot)
          {
             RemoveHistorySegments();      // remove history segments if history was added (they will be re-added below)
             return true;
          }
 
-         if (GraphStyle == GraphStyleEnum.RateTime)
+         if (GraphStyle == GraphStyleEnum.rateTime)
          {
             // Incremental and recompletion cases, or a forced update, always rebuild history from
             // scratch so stale linked-case curves do not remain.
@@ -139,7 +139,7 @@ namespace PRIVARA.Graphics
                      if (!CaseEco.Instance.OpenCase(linkedData.CaseId, GraphManager.ActiveScenario, 0, false))
                         LogCl.Instance.GraphLogError("GraphViewModel.DrawHistory OpenCase failed. EcoEngine error: " + CaseEco.Instance.LastError);
 
-                     PlotRenderer.DrawIncRecompHist(linkedData.CaseId, Incr_RecomEnum.Increment, linkedData.SelectedOpacity);
+                     PlotRenderer.DrawIncRecompHist(linkedData.CaseId, Incr_RecomEnum.Incremental, linkedData.SelectedOpacity);
 
                      // Each linked case is closed right after drawing so it does not stay open in
                      // the engine.
@@ -157,7 +157,7 @@ namespace PRIVARA.Graphics
                         if (!CaseEco.Instance.OpenCase(linkedData.CaseId, GraphManager.ActiveScenario, 0, false))
                            LogCl.Instance.GraphLogError("GraphViewModel.DrawHistory OpenCase failed. EcoEngine error: " + CaseEco.Instance.LastError);
 
-                        PlotRenderer.DrawIncRecompHist(linkedData.CaseId, Incr_RecomEnum.Recomp, linkedData.SelectedOpacity);
+                        PlotRenderer.DrawIncRecompHist(linkedData.CaseId, Incr_RecomEnum.Recompletion, linkedData.SelectedOpacity);
 
                         if (!CaseEco.Instance.CloseCase(linkedData.CaseId, GraphManager.ActiveScenario, 0))
                            LogCl.Instance.GraphLogError("GraphViewModel.DrawHistory CloseCase failed. EcoEngine error: " + CaseEco.Instance.LastError);
@@ -214,7 +214,7 @@ namespace PRIVARA.Graphics
 
                var dates = GraphUtil.FillPlotDates(this, prodDates.minHistDate, prodDates.maxHistDate, null, false, true, false);
 
-               if (!CaseEco.Instance.GetMonthlyValues(segmentVM.CaseId, scenario.CorpScenarioId, 0, segmentVM.ProductId, segmentVM.StreamId, (int)segmentVM.StreamInterest, Precedence.Hist, Precedence.Hist, 1, ref GraphUtil.EmptyRefList, ref dates, out List<MonthValue> monthlyValues))
+               if (!CaseEco.Instance.GetMonthlyValues(segmentVM.CaseId, scenario.CorpScenarioId, 0, segmentVM.ProductId, segmentVM.StreamId, (int)segmentVM.StreamInterest, Precedence.History, Precedence.History, 1, ref GraphUtil.EmptyRefList, ref dates, out List<MonthValue> monthlyValues))
                   continue;
 
                var inactiveSegment = new CaseSeriesData(segmentVM, segmentVM.CaseId, false, 1, true);
@@ -317,7 +317,7 @@ namespace PRIVARA.Graphics
 
       private bool GetDaysOn(GraphProductViewModel product, DateTime date, out double daysOn)
       {
-         return CaseEco.Instance.GetProductValue(product.CaseId, product.ScenarioId, 0, 5, product.StreamId, (int)product.StreamInterest, date, CurrentUser.DefaultDate, PHD.EcoEngine.Precedence.Most_Recent_By_Date, out daysOn);
+         return CaseEco.Instance.GetProductValue(product.CaseId, product.ScenarioId, 0, 5, product.StreamId, (int)product.StreamInterest, date, CurrentUser.DefaultDate, PHD.EcoEngine.Precedence.History, out daysOn);
       }
       public void UpdateWatermark()
       {

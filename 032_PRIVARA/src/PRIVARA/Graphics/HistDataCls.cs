@@ -64,7 +64,7 @@ namespace PRIVARA.Graphics
             {
                 HiddenConstructor(caseData, product.ProductId, productDataType, product.ScenarioId, 0
                                             , 0, 0
-                                            , PRIVARA.Common.Stream_InterestEnum._Unknown, 0
+                                            , PRIVARA.Common.Stream_InterestEnum.Int_Gross, 0
                                             , product.ProductType, xAxisPCode, isSmoothed, preCumValue);
             }
         }
@@ -106,8 +106,8 @@ namespace PRIVARA.Graphics
 
             switch (prodType)
             {
-                case GraphProdTypeEnum.Monthly:
-                case GraphProdTypeEnum.MonthlyCum:
+                case GraphProdTypeEnum.MonthlySched:
+                case GraphProdTypeEnum.Cum:
                     MonHxCls.GetMonHx(caseData, pCode, corpScenarioId, corpQualifierId
                                           , corpStreamCategoryId, corpStreamId, streamInterest
                                           , isSmoothed, productType, out MonHxData);
@@ -123,7 +123,7 @@ namespace PRIVARA.Graphics
                     testHxData.Sort(testDateComparer);
                     pointCount = testHxData.Count;
                     break;
-                case GraphProdTypeEnum.Daily:
+                case GraphProdTypeEnum.DailySched:
                     dailyHxData = DailyHistoryUtil.GetDailyHistory(caseData, pCode);
                     pointCount = dailyHxData.Count;
                     break;
@@ -189,14 +189,14 @@ namespace PRIVARA.Graphics
 
             switch (prodType)
             {
-                case GraphProdTypeEnum.Monthly:
-                case GraphProdTypeEnum.MonthlyCum:
+                case GraphProdTypeEnum.MonthlySched:
+                case GraphProdTypeEnum.Cum:
                     retVal = MonHxData[pos].ProductionMonth;
                     break;
                 case GraphProdTypeEnum.Test:
                     retVal = testHxData[pos].TestDate;
                     break;
-                case GraphProdTypeEnum.Daily:
+                case GraphProdTypeEnum.DailySched:
                     retVal = dailyHxData[pos].ProductionDay;
                     break;
                 default:
@@ -215,8 +215,8 @@ namespace PRIVARA.Graphics
 
             switch (prodType)
             {
-                case GraphProdTypeEnum.Monthly:
-                case GraphProdTypeEnum.MonthlyCum:
+                case GraphProdTypeEnum.MonthlySched:
+                case GraphProdTypeEnum.Cum:
                     // The earlier cumulative is added to every monthly cumulative. For example,
                     // CumToDate 1200 with a preCum of 300 gives 1500.
                     retVal = MonHxData[pos].CumToDate + preCumValue;
@@ -242,16 +242,16 @@ namespace PRIVARA.Graphics
 
             switch (prodType)
             {
-                case GraphProdTypeEnum.Monthly:
+                case GraphProdTypeEnum.MonthlySched:
                     retVal = MonHxData[pos].ProductionAmount;
                     break;
                 case GraphProdTypeEnum.Test:
                     retVal = testHxData[pos].TestValue;
                     break;
-                case GraphProdTypeEnum.Daily:
+                case GraphProdTypeEnum.DailySched:
                     retVal = dailyHxData[pos].ProductionAmount;
                     break;
-                case GraphProdTypeEnum.MonthlyCum:
+                case GraphProdTypeEnum.Cum:
                     // The MonthlyCum graph plots the cumulative, with preCum added, as its value,
                     // not the monthly amount.
                     retVal = MonHxData[pos].CumToDate + preCumValue;
@@ -270,8 +270,8 @@ namespace PRIVARA.Graphics
 
             switch (prodType)
             {
-                case GraphProdTypeEnum.Monthly:
-                case GraphProdTypeEnum.MonthlyCum:
+                case GraphProdTypeEnum.MonthlySched:
+                case GraphProdTypeEnum.Cum:
                     tempMonHx.ProductionMonth = pDT;
                     histCount = MonHxData.Count;
                     if (histCount > 0)
@@ -287,7 +287,7 @@ namespace PRIVARA.Graphics
                         idx = testHxData.BinarySearch(tempTestHx, testDateComparer);
                     }
                     break;
-                case GraphProdTypeEnum.Daily:
+                case GraphProdTypeEnum.DailySched:
                     tempDailyHx.ProductionDay = pDT;
                     histCount = dailyHxData.Count();
                     if (histCount > 0)
@@ -367,8 +367,8 @@ namespace PRIVARA.Graphics
 
             switch (prodType)
             {
-                case GraphProdTypeEnum.Monthly:
-                case GraphProdTypeEnum.MonthlyCum:
+                case GraphProdTypeEnum.MonthlySched:
+                case GraphProdTypeEnum.Cum:
                     tempMonHx.ProductionMonth = pDT;
                     retVal = MonHxData.BinarySearch(tempMonHx, monHxDateComparer);
                     break;
@@ -376,7 +376,7 @@ namespace PRIVARA.Graphics
                     tempTestHx.TestDate = pDT;
                     retVal = testHxData.BinarySearch(tempTestHx, testDateComparer);
                     break;
-                case GraphProdTypeEnum.Daily:
+                case GraphProdTypeEnum.DailySched:
                     tempDailyHx.ProductionDay = pDT;
                     retVal = dailyHxData.BinarySearch(tempDailyHx, dailyDateComparer);
                     break;
@@ -449,8 +449,8 @@ namespace PRIVARA.Graphics
 
             switch (prodType)
             {
-                case GraphProdTypeEnum.Monthly:
-                case GraphProdTypeEnum.MonthlyCum:
+                case GraphProdTypeEnum.MonthlySched:
+                case GraphProdTypeEnum.Cum:
                     tempMonHx.ProductionMonth = pDT;
                     // The month/year comparer matches any stored date in the same month and year,
                     // unlike FindDateIndex, which needs the exact date.
@@ -460,7 +460,7 @@ namespace PRIVARA.Graphics
                     tempTestHx.TestDate = pDT;
                     retVal = testHxData.BinarySearch(tempTestHx, testDateComparer);
                     break;
-                case GraphProdTypeEnum.Daily:
+                case GraphProdTypeEnum.DailySched:
                     tempDailyHx.ProductionDay = pDT;
                     retVal = dailyHxData.BinarySearch(tempDailyHx, dailyDateComparer);
                     break;
@@ -482,8 +482,8 @@ namespace PRIVARA.Graphics
 
             switch (prodType)
             {
-                case GraphProdTypeEnum.Monthly:
-                case GraphProdTypeEnum.MonthlyCum:
+                case GraphProdTypeEnum.MonthlySched:
+                case GraphProdTypeEnum.Cum:
                     tempMonHx.ProductionMonth = pDT;
                     histCount = MonHxData.Count;
                     if (histCount > 0)
@@ -499,7 +499,7 @@ namespace PRIVARA.Graphics
                         idx = testHxData.BinarySearch(tempTestHx, testDateComparer);
                     }
                     break;
-                case GraphProdTypeEnum.Daily:
+                case GraphProdTypeEnum.DailySched:
                     tempDailyHx.ProductionDay = pDT;
                     histCount = dailyHxData.Count();
                     if (histCount > 0)

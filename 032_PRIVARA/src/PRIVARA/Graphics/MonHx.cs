@@ -94,7 +94,7 @@ namespace PRIVARA.Graphics
                 {
                     // Development products span from the case start to the date the engine
                     // reports, or the default date if it reports none.
-                    if (productType == Common.Product_TypesEnum.Development)
+                    if (productType == Common.Product_TypesEnum.Well_Count)
                     {
                         minDate = model.GetCaseStartDate(corpScenarioId);
                         PHD.EcoEngine.EcoStatusStruct ecoOutput;
@@ -162,7 +162,7 @@ namespace PRIVARA.Graphics
                         // emptied and nothing is returned to the caller.
                         if (!ret)
                         {
-                            Constants.LogCl.Instance.DbgError(Constants.LogSubsysEnum.Graph, "GetMonHx", "caseEco.SmoothDataList returned error: " + PHD.EcoEngine.CaseEco.Instance.LastError);
+                            Constants.LogCl.Instance.DbgError(Constants.LogSubsysEnum.Graphics, "GetMonHx", "caseEco.SmoothDataList returned error: " + PHD.EcoEngine.CaseEco.Instance.LastError);
                             hxLstParam.Clear();
                             return;
                         }
@@ -178,7 +178,7 @@ namespace PRIVARA.Graphics
                             monHx.CaseId = model.CaseId;
                             monHx.CorpProductId = corpProductId;
                             monHx.CorpScenarioId = corpScenarioId;
-                            monHx.Status = Common.RecordStatus.Existing;
+                            monHx.Status = Common.RecordStatus.Clean;
                             // CumToDate is a running total over the list, e.g. values 10, 20, 5
                             // give cumulatives 10, 30, 35.
                             prodSum += d;
@@ -201,7 +201,7 @@ namespace PRIVARA.Graphics
                         }
                         else
                             if (!caseEco.GetMonthlyValues(model.CaseId, model.ActiveScenario.CorpScenarioId, corpQualifierId, corpProductId, corpStreamId, (int)streamInterest,
-                            minDate, maxDate, PHD.EcoEngine.Precedence.ScenarioCase, out monHxValues))
+                            minDate, maxDate, PHD.EcoEngine.Precedence.Case, out monHxValues))
                             GraphManager.ShowFatalError(string.Format("Eco Engine GetMonthlyValues error: {0}", caseEco.LastError));
 
                         // Unsmoothed values are laid out on the same monthly dates and running
@@ -215,7 +215,7 @@ namespace PRIVARA.Graphics
                             monHx.CaseId = model.CaseId;
                             monHx.CorpProductId = corpProductId;
                             monHx.CorpScenarioId = corpScenarioId;
-                            monHx.Status = Common.RecordStatus.Existing;
+                            monHx.Status = Common.RecordStatus.Clean;
                             prodSum += d;
                             monHx.CumToDate = prodSum;
                             monHx.ProductionAmount = d;

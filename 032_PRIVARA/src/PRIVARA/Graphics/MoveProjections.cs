@@ -512,7 +512,7 @@ namespace PRIVARA.Graphics
                 return false;
 
             _segCumList = new List<SegCumInfoStruct>();
-            if (_graph.GraphStyle == GraphStyleEnum.RateCum)
+            if (_graph.GraphStyle == GraphStyleEnum.rateCum)
             {
 	            ForecastProductViewModel majorPhaseProduct;
 	            if (product.ProductId == _graph.MajorPhaseProductId)
@@ -537,7 +537,7 @@ namespace PRIVARA.Graphics
 
             HotEventTypeEnum eventTypeToMove = HotSpotData.EventType;
 
-            if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionSchedule)
+            if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_ProjSched)
             {
                 if (HotSpotData.EventType == HotEventTypeEnum.RightProjectionPt || HotSpotData.EventType == HotEventTypeEnum.LeftProjectionPt)
                 {
@@ -764,7 +764,7 @@ namespace PRIVARA.Graphics
             }
 
             // A schedule under a locked major EUR moves only by its left handle.
-            if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionSchedule && HotSpotData.EventType != HotEventTypeEnum.LeftProjectionPt && product.LockMajEUR)
+            if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_ProjSched && HotSpotData.EventType != HotEventTypeEnum.LeftProjectionPt && product.LockMajEUR)
             {
                 moveProjSchedMonths = 0;
                 moveDays = 0.0;
@@ -777,13 +777,13 @@ namespace PRIVARA.Graphics
             {
                 case HotEventTypeEnum.LeftProjectionPt:
 
-            if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionArps || _graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionSEDM|| _graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionRateDeclineDeck|| _graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionLinearTime)
+            if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_ARPS || _graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_SEDM|| _graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_DeckProjection|| _graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_LinTim)
             {
-                if (_graph.GraphStyle == GraphStyleEnum.RateTime || _graph.GraphStyle == GraphStyleEnum.LogRateTime)
+                if (_graph.GraphStyle == GraphStyleEnum.rateTime || _graph.GraphStyle == GraphStyleEnum.rateTime)
                 {
                     retValue = MoveProjectionLeftPtTimeBasedRT(ref xCoordDate, ref yCoord, GraphManager.ForecastDeclineMode, ref moveDays, ref moveQ, isSurrogate);
                 }
-                        else if (_graph.GraphStyle == GraphStyleEnum.RateCum)
+                        else if (_graph.GraphStyle == GraphStyleEnum.rateCum)
                 {
                     retValue = MoveProjectionLeftPtTimeBasedRC(ref xCoordCum, ref yCoord, out moveDays, out moveQ);
                 }
@@ -796,13 +796,13 @@ namespace PRIVARA.Graphics
 
                 case HotEventTypeEnum.MidProjectionPt:
 
-            if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionArps || _graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionLinearTime || _graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionSEDM || _graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionRateDeclineDeck || _graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionSchedule)
+            if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_ARPS || _graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_LinTim || _graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_SEDM || _graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_DeckProjection || _graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_ProjSched)
                     {
-                        if (_graph.GraphStyle == GraphStyleEnum.RateTime || _graph.GraphStyle == GraphStyleEnum.LogRateTime)
+                        if (_graph.GraphStyle == GraphStyleEnum.rateTime || _graph.GraphStyle == GraphStyleEnum.rateTime)
                         {
                             retValue = MoveProjectionMidPtTimeBasedRT(ref xCoordDate, ref yCoord, ref moveDays, ref moveQ, ref moveProjSchedMonths, isMouseUp, ignoreMinMax, isSurrogate);
                         }
-                        else if (_graph.GraphStyle == GraphStyleEnum.RateCum)
+                        else if (_graph.GraphStyle == GraphStyleEnum.rateCum)
                         {
                             retValue = MoveProjectionMidPtTimeBasedRC(ignoreMinMax, ref xCoordCum, ref yCoord, out moveDays, out moveQ);
                         }
@@ -814,13 +814,13 @@ namespace PRIVARA.Graphics
                     break;
 
                 case HotEventTypeEnum.RightProjectionPt:
-            if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionArps || _graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionSEDM || _graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionRateDeclineDeck || _graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionLinearTime)
+            if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_ARPS || _graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_SEDM || _graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_DeckProjection || _graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_LinTim)
             {
-                if (_graph.GraphStyle == GraphStyleEnum.RateTime || _graph.GraphStyle == GraphStyleEnum.LogRateTime)
+                if (_graph.GraphStyle == GraphStyleEnum.rateTime || _graph.GraphStyle == GraphStyleEnum.rateTime)
                 {
                     retValue = MoveProjectionRightPtTimeBasedRT(ref xCoordDate, ref yCoord, GraphManager.ForecastDeclineMode, ref moveDays, ref moveQ, isSurrogate);
                 }
-                        else if (_graph.GraphStyle == GraphStyleEnum.RateCum)
+                        else if (_graph.GraphStyle == GraphStyleEnum.rateCum)
                 {
                         retValue = MoveProjectionRightPtTimeBasedRC(ref xCoordCum, ref yCoord, ref moveDays, ref moveQ);
                     }
@@ -860,7 +860,7 @@ namespace PRIVARA.Graphics
                 {
                     // On release, a deck's editor gets the new start so its own start date matches
                     // the graph.
-                    if (eventTypeToMove == HotEventTypeEnum.LeftProjectionPt && _graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionRateDeclineDeck)
+                    if (eventTypeToMove == HotEventTypeEnum.LeftProjectionPt && _graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_DeckProjection)
                     {
                         DeckSegmentEditorViewModel deckEditor = GraphManager.Editor.SelectedSegmentEditor as DeckSegmentEditorViewModel;
                         if (deckEditor != null)
@@ -967,7 +967,7 @@ namespace PRIVARA.Graphics
             }
             else
             {
-                if (segment.SegmentType == Projection_TypesEnum.ProjectionRateDeclineDeck)
+                if (segment.SegmentType == Projection_TypesEnum.Proj_DeckProjection)
                 {
                     moveQ = 0.0;
                     if (GraphManager.Editor.VertMoveOnly)
@@ -989,7 +989,7 @@ namespace PRIVARA.Graphics
                         tmpMoveDate = segment.SegmentDate.AddDays(moveDays);
                     }
 
-                    if (segment.SegmentType == Projection_TypesEnum.ProjectionArps)
+                    if (segment.SegmentType == Projection_TypesEnum.Proj_ARPS)
                     {
                         if (tmpMoveDate >= segment.SegmentEnd)
                             return false;
@@ -1053,7 +1053,7 @@ namespace PRIVARA.Graphics
                             }
                         }
                     }
-                    else if (segment.SegmentType == Projection_TypesEnum.ProjectionSEDM)
+                    else if (segment.SegmentType == Projection_TypesEnum.Proj_SEDM)
                     {
                         double Qi = 0.0;
                         if (ParametricFunctions.GetSEDMQi(segment.EndQ, tmpMoveDate, segment.SegmentEnd, segment.Decline, segment.BFactor, ref Qi))
@@ -1062,7 +1062,7 @@ namespace PRIVARA.Graphics
                                 yCoord = Qi;
                         }
                     }
-                    else if (segment.SegmentType == Projection_TypesEnum.ProjectionLinearTime)
+                    else if (segment.SegmentType == Projection_TypesEnum.Proj_LinTim)
                     {
                         double Qi = 0.0;
                         ParametricFunctions.GetLinTimQi(segment.SegmentEnd, tmpMoveDate, segment.EndQ, segment.Decline, ref Qi);
@@ -1113,15 +1113,15 @@ namespace PRIVARA.Graphics
                 }
                 else
                 {
-                    if (segment.SegmentType == Projection_TypesEnum.ProjectionSchedule)
+                    if (segment.SegmentType == Projection_TypesEnum.Proj_ProjSched)
                     {
                         int forMoveProjSchedMonths = 0;
                         ForceToStartOfNearestMonth(ref xCoordDate, xCoordDate, out forMoveProjSchedMonths);
                     }
                     moveDays = (xCoordDate - HotSpotData.SurrogateHandleDate).TotalDays;
-                    if (segment.SegmentType == Projection_TypesEnum.ProjectionArps
-                        || segment.SegmentType == Projection_TypesEnum.ProjectionSEDM
-                        || segment.SegmentType == Projection_TypesEnum.ProjectionLinearTime)
+                    if (segment.SegmentType == Projection_TypesEnum.Proj_ARPS
+                        || segment.SegmentType == Projection_TypesEnum.Proj_SEDM
+                        || segment.SegmentType == Projection_TypesEnum.Proj_LinTim)
                     {
                         DateTime xCoordDateNew = segment.SegmentDate.AddDays(moveDays);
                         // The new start is applied only if more than about 30 days remain to the
@@ -1137,15 +1137,15 @@ namespace PRIVARA.Graphics
                 {
                     if (!GraphManager.Editor.VertMoveOnly)
                     {
-                        if (segment.SegmentType == Projection_TypesEnum.ProjectionSchedule)
+                        if (segment.SegmentType == Projection_TypesEnum.Proj_ProjSched)
                         {
                             int forMoveProjSchedMonths = 0;
                             ForceToStartOfNearestMonth(ref xCoordDate, xCoordDate, out forMoveProjSchedMonths);
                         }
                         moveDays = (xCoordDate - HotSpotData.OrigStartXDate).TotalDays;
-                        if (segment.SegmentType == Projection_TypesEnum.ProjectionArps
-                            || segment.SegmentType == Projection_TypesEnum.ProjectionSEDM
-                            || segment.SegmentType == Projection_TypesEnum.ProjectionLinearTime)
+                        if (segment.SegmentType == Projection_TypesEnum.Proj_ARPS
+                            || segment.SegmentType == Projection_TypesEnum.Proj_SEDM
+                            || segment.SegmentType == Projection_TypesEnum.Proj_LinTim)
                         {
                             if (segment.SegmentDate != xCoordDate)
                                 segment.SetSegmentDates(xCoordDate, segment.SegmentEnd);
@@ -1164,9 +1164,9 @@ namespace PRIVARA.Graphics
                         segment.BegQ = segment.BegQ;
                 }
 
-                else if (segment.SegmentType == Projection_TypesEnum.ProjectionArps
-                         || segment.SegmentType == Projection_TypesEnum.ProjectionSEDM
-                         || segment.SegmentType == Projection_TypesEnum.ProjectionLinearTime)
+                else if (segment.SegmentType == Projection_TypesEnum.Proj_ARPS
+                         || segment.SegmentType == Projection_TypesEnum.Proj_SEDM
+                         || segment.SegmentType == Projection_TypesEnum.Proj_LinTim)
                 {
                     if (GraphManager.Editor.HorzMoveOnly)
                         moveQ = 0.0;
@@ -1185,7 +1185,7 @@ namespace PRIVARA.Graphics
                             oldBegQ = oldBegQ * moveMult;
                         }
 
-                        if (segment.SegmentType == Projection_TypesEnum.ProjectionSEDM)
+                        if (segment.SegmentType == Projection_TypesEnum.Proj_SEDM)
                         {
                             // An SEDM begin rate is kept at or above EndQ × 0.999 in display units
                             // (conversion factors included).
@@ -1198,13 +1198,13 @@ namespace PRIVARA.Graphics
             }
             else
             {
-                if (segment.SegmentType == Projection_TypesEnum.ProjectionRateDeclineDeck || GraphManager.Editor.HorzMoveOnly)
+                if (segment.SegmentType == Projection_TypesEnum.Proj_DeckProjection || GraphManager.Editor.HorzMoveOnly)
                 {
                     moveQ = 0.0;
                 }
                 else
                 {
-                    if (_graph.SelectedProduct.ProductType != Product_TypesEnum.Stream
+                    if (_graph.SelectedProduct.ProductType != Product_TypesEnum.Ratio
                         && _graph.GraphData.BaseUnit == 1)
                     {
                         segment.BegQ = yCoord;
@@ -1213,7 +1213,7 @@ namespace PRIVARA.Graphics
                     {
                         if (Utils.NumberNotEquals(segment.BegQ, yCoord / product.YConversionFactor))
                         {
-                            if (segment.SegmentType == Projection_TypesEnum.ProjectionSEDM
+                            if (segment.SegmentType == Projection_TypesEnum.Proj_SEDM
                                 && segment.EndQ >= yCoord * 0.999)
                             {
                                 // yCoord is raised so EndQ ends up 0.1% below the begin rate.
@@ -1229,7 +1229,7 @@ namespace PRIVARA.Graphics
             if (GraphManager.Editor != null && GraphManager.Editor.LockPoints && segment.SegmentIndex > 0)
             {
                 SegmentViewModel lockSeg = product.Segments[segment.SegmentIndex - 1];
-                if (lockSeg.SegmentType == Projection_TypesEnum.ProjectionSEDM)
+                if (lockSeg.SegmentType == Projection_TypesEnum.Proj_SEDM)
                 {
                     // With locked points, the begin rate may not exceed 99.9% of the previous SEDM
                     // segment's begin rate. The drag resets to the original date and reports no
@@ -1245,7 +1245,7 @@ namespace PRIVARA.Graphics
                 }
             }
 
-            if (segment.SegmentType == Projection_TypesEnum.ProjectionArps)
+            if (segment.SegmentType == Projection_TypesEnum.Proj_ARPS)
             {
                 if (forecastDeclMode)
                 {
@@ -1259,7 +1259,7 @@ namespace PRIVARA.Graphics
                     ParametricFunctions.GetArpsDi(segment.SegmentEnd, segment.SegmentDate, segment.BegQ, segment.EndQ, segment.BFactor, segment.MinDecline, ref testMinDeclineOnDrag); // This appears to recalculate the decline
                 }
             }
-            else if (segment.SegmentType == Projection_TypesEnum.ProjectionSEDM)
+            else if (segment.SegmentType == Projection_TypesEnum.Proj_SEDM)
             {
                 if (forecastDeclMode)
                 {
@@ -1277,7 +1277,7 @@ namespace PRIVARA.Graphics
                 }
 
             }
-            else if (segment.SegmentType == Projection_TypesEnum.ProjectionLinearTime)
+            else if (segment.SegmentType == Projection_TypesEnum.Proj_LinTim)
             {
                 if (forecastDeclMode)
                     testMinDeclineOnDrag = segment.Decline;
@@ -1290,11 +1290,11 @@ namespace PRIVARA.Graphics
                 }
             }
 
-            if (segment.SegmentType == Projection_TypesEnum.ProjectionArps || segment.SegmentType == Projection_TypesEnum.ProjectionLinearTime)
+            if (segment.SegmentType == Projection_TypesEnum.Proj_ARPS || segment.SegmentType == Projection_TypesEnum.Proj_LinTim)
             {
                 // Arps declines must lie between the min and max valid values. Linear-time
                 // declines only need to reach the minimum.
-                if (testMinDeclineOnDrag >= GlobalConst.MIN_VALID_DECL && ((testMinDeclineOnDrag <= GlobalConst.MAX_VALID_DECL) || segment.SegmentType != Projection_TypesEnum.ProjectionArps))
+                if (testMinDeclineOnDrag >= GlobalConst.MIN_VALID_DECL && ((testMinDeclineOnDrag <= GlobalConst.MAX_VALID_DECL) || segment.SegmentType != Projection_TypesEnum.Proj_ARPS))
                 {
                     segment.Decline = testMinDeclineOnDrag;
                 }
@@ -1307,7 +1307,7 @@ namespace PRIVARA.Graphics
                     tempValue = false;
                 }
             }
-            if (segment.SegmentType == Projection_TypesEnum.ProjectionSEDM)
+            if (segment.SegmentType == Projection_TypesEnum.Proj_SEDM)
             {
                 // SEDM tau must lie between 0 and 45000. Outside that range the segment's rate and
                 // dates are restored.
@@ -1333,9 +1333,9 @@ namespace PRIVARA.Graphics
 
             if (GraphManager.ActiveProduct != null)
             {
-                if (GraphManager.ActiveProduct.ProjectionBasis == ProjectionBasisEnum.Rate
+                if (GraphManager.ActiveProduct.ProjectionBasis == ProjectionBasisEnum.TimeBased
                     && GraphManager.ActiveProduct.ProjectionStartDate != null
-                    && GraphManager.ActiveProduct.ProjectionStartDate.LinkType == Link_DatesEnum.MajorStart)
+                    && GraphManager.ActiveProduct.ProjectionStartDate.LinkType == Link_DatesEnum.Link_Start)
                 {
                     moveDays = 0.0;
                 }
@@ -1381,7 +1381,7 @@ namespace PRIVARA.Graphics
 	private bool GetConstDeclineQiOnDrag(SegmentViewModel segment, DateTime findDate, ref DateTime xCoordDate, ref double testQi)
         {
             // The constant-decline shift applies only to Arps segments.
-            if (segment.SegmentType != Projection_TypesEnum.ProjectionArps)
+            if (segment.SegmentType != Projection_TypesEnum.Proj_ARPS)
                 return false;
 
             DateTime mouseDownDminDate = _graph.MouseDownDminDate;
@@ -1540,7 +1540,7 @@ namespace PRIVARA.Graphics
 
                     switch (segment.SegmentType)
                     {
-                        case Projection_TypesEnum.ProjectionArps:
+                        case Projection_TypesEnum.Proj_ARPS:
 
                             if (tmpOrigYCoord <= 0.0)
                                 return false;
@@ -1554,7 +1554,7 @@ namespace PRIVARA.Graphics
 
                             break;
 
-                        case Projection_TypesEnum.ProjectionLinearTime:
+                        case Projection_TypesEnum.Proj_LinTim:
                             double yDif = yCoord - tmpOrigYCoord;
                             // Linear-time shifts are additive; the shift is clamped so neither end
                             // rate goes negative.
@@ -1585,7 +1585,7 @@ namespace PRIVARA.Graphics
                             }
                             break;
 
-                        case Projection_TypesEnum.ProjectionSchedule:
+                        case Projection_TypesEnum.Proj_ProjSched:
                             ProjSchedShiftMode moveParams;
                             if (_graph.IsYAxisLinear())
                                 moveParams = ProjSchedShiftMode.Linear;
@@ -1607,7 +1607,7 @@ namespace PRIVARA.Graphics
                             }
                             break;
 
-                        case Projection_TypesEnum.ProjectionSEDM:
+                        case Projection_TypesEnum.Proj_SEDM:
                             if (tmpOrigYCoord <= 0.0)
                                 return false;
 
@@ -1625,7 +1625,7 @@ namespace PRIVARA.Graphics
 
                 if (xCoordDate != HotSpotData.OrigXCoordDate)
                 {
-                    if (segment.SegmentType == Projection_TypesEnum.ProjectionSchedule && (!product.LockMajEUR))
+                    if (segment.SegmentType == Projection_TypesEnum.Proj_ProjSched && (!product.LockMajEUR))
                     {
                         if (isSurrogate)
                         {
@@ -1648,7 +1648,7 @@ namespace PRIVARA.Graphics
                         if (moveProjSchedMonths != 0)
                             segment.SetSegmentDates(HotSpotData.OrigStartXDate.AddMonths(moveProjSchedMonths), HotSpotData.OrigEndXDate.AddMonths(moveProjSchedMonths));
                     }
-                    else if (segment.SegmentType == Projection_TypesEnum.ProjectionRateDeclineDeck && (!product.LockMajEUR) && !GraphManager.Editor.VertMoveOnly)
+                    else if (segment.SegmentType == Projection_TypesEnum.Proj_DeckProjection && (!product.LockMajEUR) && !GraphManager.Editor.VertMoveOnly)
                     {
                         if (isSurrogate)
                         {
@@ -1733,7 +1733,7 @@ namespace PRIVARA.Graphics
             for (int x = 0; x < (_graph.SelectedProduct.Segments.Count - 1); x++)
             {
                 SegmentViewModel seg = _graph.SelectedProduct.Segments[x];
-                if (seg.SegmentType == Projection_TypesEnum.ProjectionSchedule || seg.SegmentType == Projection_TypesEnum.ProjectionRateDeclineDeck)
+                if (seg.SegmentType == Projection_TypesEnum.Proj_ProjSched || seg.SegmentType == Projection_TypesEnum.Proj_DeckProjection)
                 {
                     DateTime newSegStart = seg.RoundDate(seg.SegmentDate, forceToFirst: true);
                     seg.SetStartDate(newSegStart);
@@ -1759,26 +1759,26 @@ namespace PRIVARA.Graphics
                 case HotPointPosition.Left:
                     if (prevSeg != null)
                     {
-                        if (prevSeg.SegmentType == Projection_TypesEnum.ProjectionSchedule || prevSeg.SegmentType == Projection_TypesEnum.ProjectionRateDeclineDeck)
+                        if (prevSeg.SegmentType == Projection_TypesEnum.Proj_ProjSched || prevSeg.SegmentType == Projection_TypesEnum.Proj_DeckProjection)
                             return true;
                     }
                     break;
                 case HotPointPosition.Middle:
                     if (prevSeg != null)
                     {
-                        if (prevSeg.SegmentType == Projection_TypesEnum.ProjectionSchedule || prevSeg.SegmentType == Projection_TypesEnum.ProjectionRateDeclineDeck)
+                        if (prevSeg.SegmentType == Projection_TypesEnum.Proj_ProjSched || prevSeg.SegmentType == Projection_TypesEnum.Proj_DeckProjection)
                             return true;
                     }
                     if (nextSeg != null)
                     {
-                        if (nextSeg.SegmentType == Projection_TypesEnum.ProjectionSchedule || nextSeg.SegmentType == Projection_TypesEnum.ProjectionRateDeclineDeck)
+                        if (nextSeg.SegmentType == Projection_TypesEnum.Proj_ProjSched || nextSeg.SegmentType == Projection_TypesEnum.Proj_DeckProjection)
                             return true;
                     }
                     break;
                 case HotPointPosition.Right:
                     if (nextSeg != null)
                     {
-                        if (nextSeg.SegmentType == Projection_TypesEnum.ProjectionSchedule || nextSeg.SegmentType == Projection_TypesEnum.ProjectionRateDeclineDeck)
+                        if (nextSeg.SegmentType == Projection_TypesEnum.Proj_ProjSched || nextSeg.SegmentType == Projection_TypesEnum.Proj_DeckProjection)
                             return true;
                     }
                     break;
@@ -1811,7 +1811,7 @@ namespace PRIVARA.Graphics
             moveDays = 0.0;
             bool tempValue = true;
             double testMinDeclineOnDrag = 0.0;
-            if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionRateDeclineDeck)
+            if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_DeckProjection)
             {
                 moveQ = 0.0;
                 if (GraphManager.Editor.VertMoveOnly)
@@ -1849,7 +1849,7 @@ namespace PRIVARA.Graphics
                     tmpMoveDate = segment.SegmentEnd.AddDays(moveDays);
                 }
 
-                if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionArps)
+                if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_ARPS)
                 {
                     if (GraphManager.BetaBendModeEnabled)
                     {
@@ -1877,7 +1877,7 @@ namespace PRIVARA.Graphics
                         }
                     }
                 }
-                else if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionSEDM)
+                else if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_SEDM)
                 {
                     double testEndQ = 0.0;
                     if (ParametricFunctions.GetSEDMQt(_graph.SelectedSegment.BegQ, segment.SegmentDate, xCoordDate, segment.Decline, segment.BFactor, ref testEndQ))
@@ -1891,7 +1891,7 @@ namespace PRIVARA.Graphics
                         return tempValue;
                     }
                 }
-                else if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionLinearTime)
+                else if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_LinTim)
                 {
                     double testEnd = -1.0;
                     ParametricFunctions.GetLinTimQt(xCoordDate, segment.SegmentDate, segment.BegQ, segment.Decline, ref testEnd);
@@ -1919,7 +1919,7 @@ namespace PRIVARA.Graphics
                 }
 
             }
-            if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionSEDM)
+            if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_SEDM)
             {
                 // An SEDM end rate is held at least 0.1% below the begin rate. With BegQ = 100,
                 // the end rate cannot exceed 99.9.
@@ -1958,7 +1958,7 @@ namespace PRIVARA.Graphics
             DateTime origXCoordDate = segment.SegmentEnd;
             double origCurrentSegQf = segment.EndQ;
 
-            if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionArps || segment.SegmentType == Projection_TypesEnum.ProjectionSEDM || segment.SegmentType == Projection_TypesEnum.ProjectionLinearTime)
+            if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_ARPS || segment.SegmentType == Projection_TypesEnum.Proj_SEDM || segment.SegmentType == Projection_TypesEnum.Proj_LinTim)
             {
                 DateTime tmpRightSide = xCoordDate;
                 if (isSurrogate)
@@ -2001,7 +2001,7 @@ namespace PRIVARA.Graphics
                 {
                     moveQ = CalcMoveQ(yCoord / ratioYConvFactor, segment.EndQ);
                     if (_graph.GraphData.BaseUnit == 1
-                        && _graph.SelectedProduct.ProductType != Product_TypesEnum.Stream)
+                        && _graph.SelectedProduct.ProductType != Product_TypesEnum.Ratio)
                         segment.EndQ = yCoord;
                     else
                         segment.EndQ = yCoord / GraphManager.GetRatioYConvFactor(product);
@@ -2011,7 +2011,7 @@ namespace PRIVARA.Graphics
             if (GraphManager.Editor != null && GraphManager.Editor.LockPoints && segment.SegmentIndex + 1 < product.Segments.Count)
             {
                 SegmentViewModel lockSeg = product.Segments[segment.SegmentIndex + 1];
-                if (lockSeg.SegmentType == Projection_TypesEnum.ProjectionSEDM)
+                if (lockSeg.SegmentType == Projection_TypesEnum.Proj_SEDM)
                 {
                     // Under locked points, the end rate may not drop below the next SEDM segment's
                     // end rate divided by 0.999; the move is undone.
@@ -2034,7 +2034,7 @@ namespace PRIVARA.Graphics
             }
             else
             {
-                if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionArps)
+                if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_ARPS)
                 {
                     double seg_b = segment.BFactor;
                     double seg_dMin = segment.MinDecline;
@@ -2070,7 +2070,7 @@ namespace PRIVARA.Graphics
                     }
                 }
 
-                if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionSEDM)
+                if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_SEDM)
                 {
                     // An SEDM end rate at or above the begin rate has no valid tau, so the move
                     // fails.
@@ -2084,11 +2084,11 @@ namespace PRIVARA.Graphics
                             tempValue = false;
                     }
                 }
-                if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionLinearTime)
+                if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_LinTim)
                     tempValue = ParametricFunctions.GetLinTimDi(_graph.SelectedSegment.SegmentEnd, segment.SegmentDate, segment.BegQ, segment.EndQ, ref testMinDeclineOnDrag);
             }
 
-            if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionArps || segment.SegmentType == Projection_TypesEnum.ProjectionSEDM || segment.SegmentType == Projection_TypesEnum.ProjectionLinearTime)
+            if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_ARPS || segment.SegmentType == Projection_TypesEnum.Proj_SEDM || segment.SegmentType == Projection_TypesEnum.Proj_LinTim)
             {
                 if (!forecastDeclMode)
                 {
@@ -2149,7 +2149,7 @@ namespace PRIVARA.Graphics
 
             switch (segment.SegmentType)
             {
-                case Projection_TypesEnum.ProjectionArps:
+                case Projection_TypesEnum.Proj_ARPS:
                     if (whichHotPoint == HotEventTypeEnum.RightProjectionPt)
                     {
                         bool continueSearch = false;
@@ -2207,7 +2207,7 @@ namespace PRIVARA.Graphics
                     }
                     break;
 
-                case Projection_TypesEnum.ProjectionLinearTime:
+                case Projection_TypesEnum.Proj_LinTim:
                     if (whichHotPoint == HotEventTypeEnum.RightProjectionPt)
                     {
                         double cumBegQ = segment.BegQ;
@@ -2243,7 +2243,7 @@ namespace PRIVARA.Graphics
                     }
                     break;
 
-                case Projection_TypesEnum.ProjectionSEDM:
+                case Projection_TypesEnum.Proj_SEDM:
 
                     if (whichHotPoint == HotEventTypeEnum.RightProjectionPt)
                     {
@@ -2275,7 +2275,7 @@ namespace PRIVARA.Graphics
                     }
                     break;
 
-                case Projection_TypesEnum.ProjectionCumLin:
+                case Projection_TypesEnum.Proj_LinCum:
                     if (whichHotPoint == HotEventTypeEnum.RightProjectionPt)
                     {
                         double cumBegQ = segment.BegQ;
@@ -2312,7 +2312,7 @@ namespace PRIVARA.Graphics
                     }
                     break;
 
-                case Projection_TypesEnum.ProjectionCumLog:
+                case Projection_TypesEnum.Proj_LogCum:
                     if (whichHotPoint == HotEventTypeEnum.RightProjectionPt)
                     {
                         if (ParametricFunctions.GetLogCumDecl(segment.BegQ, yCoord, segment.BegCum, HotSpotData.SurrogateHandleCum, ref Di))
@@ -2543,7 +2543,7 @@ namespace PRIVARA.Graphics
                 deltaXCum = 0;
             }
 
-            if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionSchedule)
+            if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_ProjSched)
             {
                 moveDays = (_graph.SelectedSegment.SegmentDate - segDate).TotalDays;
                 moveQ = CalcMoveQ(yCoord, HotSpotData.OrigYCoord);
@@ -2685,13 +2685,13 @@ namespace PRIVARA.Graphics
                         }
                         switch (segment.SegmentType)
                         {
-                            case Projection_TypesEnum.ProjectionCumLin:
+                            case Projection_TypesEnum.Proj_LinCum:
 
                                 if (ParametricFunctions.GetLinCumQi(movedCum, segment.EndCum, segment.EndQ, segment.Decline, ref tmpQ))
                                     yCoord = tmpQ * _graph.SelectedProduct.YConversionFactor;
                                 break;
 
-                            case Projection_TypesEnum.ProjectionCumLog:
+                            case Projection_TypesEnum.Proj_LogCum:
 
                                 if (ParametricFunctions.GetLogCumQi(movedCum, segment.EndCum, segment.EndQ, segment.Decline, ref tmpQ))
                                     yCoord = tmpQ * _graph.SelectedProduct.YConversionFactor;
@@ -2730,7 +2730,7 @@ namespace PRIVARA.Graphics
                             double tmpQf = 0;
                             switch (segment.SegmentType)
                             {
-                                case Projection_TypesEnum.ProjectionCumLin:
+                                case Projection_TypesEnum.Proj_LinCum:
 
                                     if (!ParametricFunctions.GetLinCumBegCum(segment.BegQ, segment.EndQ, segment.Decline, segment.EndCum, ref tmpQf))
                                         return false;
@@ -2738,7 +2738,7 @@ namespace PRIVARA.Graphics
 
                                     break;
 
-                                case Projection_TypesEnum.ProjectionCumLog:
+                                case Projection_TypesEnum.Proj_LogCum:
 
                                     if (!ParametricFunctions.GetLogCumBegCum(segment.BegQ, segment.EndQ, segment.Decline, segment.EndCum, ref tmpQf))
                                         return false;
@@ -2821,7 +2821,7 @@ namespace PRIVARA.Graphics
             GraphProductViewModel product = segment.GraphProduct;
 
             ForecastProductViewModel cumXProduct = null;
-            if (_graph.GraphStyle == GraphStyleEnum.RateCum)
+            if (_graph.GraphStyle == GraphStyleEnum.rateCum)
             {
 
                 if (_graph.MajorPhaseProductId == product.ProductId)
@@ -2888,7 +2888,7 @@ namespace PRIVARA.Graphics
                 {
                     if (!GraphManager.Editor.HorzMoveOnly)
                     {
-                        if (segment.SegmentType == Projection_TypesEnum.ProjectionCumLin)
+                        if (segment.SegmentType == Projection_TypesEnum.Proj_LinCum)
                         {
                             double deltaQ = yCoord - HotSpotData.OrigYCoord;
 
@@ -2966,7 +2966,7 @@ namespace PRIVARA.Graphics
                 xCoordCum = moveCumDif + (isSurrogate ? HotSpotData.SurrogateHandleCum : HotSpotData.OrigXCoordCum);
             }
 
-            if (segment.SegmentType == Projection_TypesEnum.ProjectionCumLin)
+            if (segment.SegmentType == Projection_TypesEnum.Proj_LinCum)
             {
                 double testCumDecline = segment.Decline;
                 // Zero rates are replaced by 1e-15 so the decline solve has a positive value.
@@ -3057,14 +3057,14 @@ namespace PRIVARA.Graphics
                     }
                     switch (segment.SegmentType)
                     {
-                        case Projection_TypesEnum.ProjectionCumLin:
+                        case Projection_TypesEnum.Proj_LinCum:
 
                             if (ParametricFunctions.GetLinCumQf(segment.BegQ, segment.BegCum, movedCum, segment.Decline, ref tmpQ))
                                 yCoord = tmpQ * _graph.SelectedProduct.YConversionFactor;
 
                             break;
 
-                        case Projection_TypesEnum.ProjectionCumLog:
+                        case Projection_TypesEnum.Proj_LogCum:
 
                             if (ParametricFunctions.GetLogCumQf(segment.BegQ, segment.BegCum, movedCum, segment.Decline, ref tmpQ))
                                 yCoord = tmpQ * _graph.SelectedProduct.YConversionFactor;
@@ -3098,7 +3098,7 @@ namespace PRIVARA.Graphics
                         double tmpQf = 0;
                         switch (segment.SegmentType)
                         {
-                            case Projection_TypesEnum.ProjectionCumLin:
+                            case Projection_TypesEnum.Proj_LinCum:
 
                                 if (!ParametricFunctions.GetLinCumEndCum(segment.BegQ, segment.EndQ, segment.BegCum, segment.Decline, ref tmpQf))
                                     return false;
@@ -3106,7 +3106,7 @@ namespace PRIVARA.Graphics
 
                                 break;
 
-                            case Projection_TypesEnum.ProjectionCumLog:
+                            case Projection_TypesEnum.Proj_LogCum:
 
                                 if (!ParametricFunctions.GetLogCumEndCum(segment.BegQ, segment.EndQ, segment.BegCum, segment.Decline, ref tmpQf))
                                     return false;
@@ -3176,11 +3176,11 @@ namespace PRIVARA.Graphics
             double Qf = _graph.SelectedSegment.EndQ;
             double Cumi = _graph.SelectedSegment.BegCum;
             double Cumf = _graph.SelectedSegment.EndCum;
-            if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionCumLin)
+            if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_LinCum)
             {
                 ParametricFunctions.GetLinCumDecl(Qi, Qf, Cumi, Cumf, ref Di);
             }
-            else if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionCumLog)
+            else if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_LogCum)
             {
                 ParametricFunctions.GetLogCumDecl(Qi, Qf, Cumi, Cumf, ref Di);
             }
@@ -3286,7 +3286,7 @@ namespace PRIVARA.Graphics
                                 tempStartDate = CurrentUser.DefaultDate;
 
                             // Adjust date to start of month if it snaps to date after Lead
-                            if (currentSegment.SegmentType == Projection_TypesEnum.ProjectionSchedule && tempStartDate != CurrentUser.DefaultDate)
+                            if (currentSegment.SegmentType == Projection_TypesEnum.Proj_ProjSched && tempStartDate != CurrentUser.DefaultDate)
                             {
                                 DateTime testDate = tempStartDate;
                                 int kick = 0;
@@ -3399,7 +3399,7 @@ namespace PRIVARA.Graphics
                         }
                         else
                         {
-                            if (prevSeg.SegmentType == Projection_TypesEnum.ProjectionSchedule || currentSegment.SegmentType == Projection_TypesEnum.ProjectionSchedule)
+                            if (prevSeg.SegmentType == Projection_TypesEnum.Proj_ProjSched || currentSegment.SegmentType == Projection_TypesEnum.Proj_ProjSched)
                             {
                                 // Adjusting Date
                                 if (_graph.CaseData.IsRecompletionOrLinked)
@@ -3407,7 +3407,7 @@ namespace PRIVARA.Graphics
                                     DateTime testDate = CurrentUser.DefaultDate;
                                     bool dateResult = ProductsUtil.GetDateAtCumParametric(product, cumValue, false, ref testDate);
 
-                                    if (currentSegment.SegmentType == Projection_TypesEnum.ProjectionSchedule && dateResult)
+                                    if (currentSegment.SegmentType == Projection_TypesEnum.Proj_ProjSched && dateResult)
                                     {
                                         DateTime flsDate = testDate;
                                         int kick = 0;
@@ -3504,7 +3504,7 @@ namespace PRIVARA.Graphics
                             {
                                 bool tempChanged = false;
 
-                                if (product.ProjectionBasis == ProjectionBasisEnum.Rate)
+                                if (product.ProjectionBasis == ProjectionBasisEnum.TimeBased)
                                 {
                                     SegCumInfoStruct tempSegCum = segCumList[indexCurrent];
                                     if (tempStartDate != tempStart)
@@ -3609,7 +3609,7 @@ namespace PRIVARA.Graphics
             if (!(whichPnt == HotEventTypeEnum.LeftProjectionPt || whichPnt == HotEventTypeEnum.MidProjectionPt || whichPnt == HotEventTypeEnum.RightProjectionPt))
                 return false;
 
-            if (Utils.NumberNotEquals(moveQ, 0) && _graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionSchedule)
+            if (Utils.NumberNotEquals(moveQ, 0) && _graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_ProjSched)
             {
                 ProjSchedShiftMode moveParams;
                 if (_graph.IsYAxisLinear())
@@ -3619,7 +3619,7 @@ namespace PRIVARA.Graphics
                 GraphUtil.VertShiftProjSched(moveQ, moveParams, _graph.SelectedSegment);
             }
 
-            if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionRateDeclineDeck)
+            if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_DeckProjection)
             {
                 // Days become whole months by flooring, with 30.4375 = 365.25 / 12 days per month.
                 // 91 days gives 2 months.
@@ -3680,9 +3680,9 @@ namespace PRIVARA.Graphics
                 }
             }
 
-            if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionArps || _graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionLinearTime ||
-                _graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionSEDM ||
-                _graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionSchedule)
+            if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_ARPS || _graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_LinTim ||
+                _graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_SEDM ||
+                _graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_ProjSched)
             {
                 if (Math.Abs(moveDays) > Double.Epsilon)
                 {
@@ -3690,7 +3690,7 @@ namespace PRIVARA.Graphics
                     GraphManager.UpdateProductInfoDates(product);
                 }
             }
-            else if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionRateDeclineDeck)
+            else if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_DeckProjection)
             {
                 if (Utils.NumberNotEquals(moveDays, 0.0))
                 {
@@ -3703,7 +3703,7 @@ namespace PRIVARA.Graphics
                 SegmentUtils.LockDown(product, whichPnt, _graph.SelectedSegment.SegmentIndex);
             }
 
-            if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionArps)
+            if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_ARPS)
             {
                 double qf = 0.0;
                 GraphUtil.VerifyArpsQf(_graph.SelectedSegment.SegmentDate, _graph.SelectedSegment.SegmentEnd, _graph.SelectedSegment.BegQ,
@@ -3734,9 +3734,9 @@ namespace PRIVARA.Graphics
         {
             if (isSurrogate)
             {
-                if (_graph.GraphStyle == GraphStyleEnum.RateTime || _graph.GraphStyle == GraphStyleEnum.LogRateTime)
+                if (_graph.GraphStyle == GraphStyleEnum.rateTime || _graph.GraphStyle == GraphStyleEnum.rateTime)
                 {
-                    if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionRateDeclineDeck && _graph.SelectedSegment.SelectedDeck != null)
+                    if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_DeckProjection && _graph.SelectedSegment.SelectedDeck != null)
 
                     {
                         HotSpotData.OrigStartXDate = _graph.SelectedSegment.SelectedDeck.StartDate;
@@ -3765,9 +3765,9 @@ namespace PRIVARA.Graphics
             }
             else
             {
-                if (_graph.GraphStyle == GraphStyleEnum.RateTime || _graph.GraphStyle == GraphStyleEnum.LogRateTime)
+                if (_graph.GraphStyle == GraphStyleEnum.rateTime || _graph.GraphStyle == GraphStyleEnum.rateTime)
                 {
-                    if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.ProjectionRateDeclineDeck && _graph.SelectedSegment.SelectedDeck != null)
+                    if (_graph.SelectedSegment.SegmentType == Projection_TypesEnum.Proj_DeckProjection && _graph.SelectedSegment.SelectedDeck != null)
 
                     {
                         HotSpotData.OrigStartXDate = _graph.SelectedSegment.SelectedDeck.StartDate;
@@ -3809,11 +3809,11 @@ namespace PRIVARA.Graphics
 
             switch (currentSegment.SegmentType)
             {
-                case Projection_TypesEnum.ProjectionArps:
-                case Projection_TypesEnum.ProjectionLinearTime:
-                case Projection_TypesEnum.ProjectionSEDM:
-                case Projection_TypesEnum.ProjectionSchedule:
-                case Projection_TypesEnum.ProjectionRateDeclineDeck:
+                case Projection_TypesEnum.Proj_ARPS:
+                case Projection_TypesEnum.Proj_LinTim:
+                case Projection_TypesEnum.Proj_SEDM:
+                case Projection_TypesEnum.Proj_ProjSched:
+                case Projection_TypesEnum.Proj_DeckProjection:
                     break;
 
                 default:
@@ -3824,7 +3824,7 @@ namespace PRIVARA.Graphics
             if (Math.Abs(shiftDays) <= Double.Epsilon)
                 return false;
 
-            if (currentSegment.SegmentType == Projection_TypesEnum.ProjectionSchedule || currentSegment.SegmentType == Projection_TypesEnum.ProjectionRateDeclineDeck)
+            if (currentSegment.SegmentType == Projection_TypesEnum.Proj_ProjSched || currentSegment.SegmentType == Projection_TypesEnum.Proj_DeckProjection)
             {
                 int kick = 0;
                 DateTime testBegDate = currentSegment.SegmentDate;
@@ -3858,7 +3858,7 @@ namespace PRIVARA.Graphics
             if (nextSegNdx >= product.Segments.Count)
                 return criticalError;
 
-            if (product.Segments[nextSegNdx].SegmentType == Projection_TypesEnum.ProjectionSchedule)
+            if (product.Segments[nextSegNdx].SegmentType == Projection_TypesEnum.Proj_ProjSched)
                 return false;
 
             if (product.Segments[thisSegNdx].SegmentEnd != product.Segments[nextSegNdx].SegmentDate)
@@ -3868,7 +3868,7 @@ namespace PRIVARA.Graphics
                 double tmpResult = 0;
                 switch (nextSeg.SegmentType)
                 {
-                    case Projection_TypesEnum.ProjectionArps:
+                    case Projection_TypesEnum.Proj_ARPS:
 
                         if (!ParametricFunctions.GetArpsQi(nextSeg.SegmentDate, nextSeg.SegmentEnd, nextSeg.EndQ, nextSeg.BFactor, nextSeg.Decline, nextSeg.MinDecline, ref tmpResult) || tmpResult < 0.0)
                             criticalError = true;
@@ -3876,7 +3876,7 @@ namespace PRIVARA.Graphics
                             nextSeg.BegQ = tmpResult;
                         break;
 
-                    case Projection_TypesEnum.ProjectionSEDM:
+                    case Projection_TypesEnum.Proj_SEDM:
 
                         if (!ParametricFunctions.GetSEDMQi(nextSeg.EndQ, nextSeg.SegmentDate, nextSeg.SegmentEnd, nextSeg.Decline, nextSeg.BFactor, ref tmpResult)
                             || tmpResult < 0.0)
@@ -3885,7 +3885,7 @@ namespace PRIVARA.Graphics
                             nextSeg.BegQ = tmpResult;
                         break;
 
-                    case Projection_TypesEnum.ProjectionLinearTime:
+                    case Projection_TypesEnum.Proj_LinTim:
 
                         if (!ParametricFunctions.GetLinTimQi(nextSeg.SegmentEnd, nextSeg.SegmentDate, nextSeg.EndQ, nextSeg.Decline, ref tmpResult)
                             || tmpResult < 0.0)
@@ -3927,7 +3927,7 @@ namespace PRIVARA.Graphics
                 double tmpResult = 0;
                 switch (prevSeg.SegmentType)
                 {
-                    case Projection_TypesEnum.ProjectionArps:
+                    case Projection_TypesEnum.Proj_ARPS:
 
                         if (!ParametricFunctions.GetArpsQt(prevSeg.SegmentEnd, prevSeg.SegmentDate, prevSeg.BegQ, prevSeg.Decline, prevSeg.BFactor, prevSeg.MinDecline, ref tmpResult))
                             criticalError = true;
@@ -3935,7 +3935,7 @@ namespace PRIVARA.Graphics
                             prevSeg.EndQ = tmpResult;
                         break;
 
-                    case Projection_TypesEnum.ProjectionSEDM:
+                    case Projection_TypesEnum.Proj_SEDM:
 
                         if (!ParametricFunctions.GetSEDMQt(prevSeg.BegQ, prevSeg.SegmentDate, prevSeg.SegmentEnd, prevSeg.Decline, prevSeg.BFactor, ref tmpResult))
                             criticalError = true;
@@ -3943,7 +3943,7 @@ namespace PRIVARA.Graphics
                             prevSeg.EndQ = tmpResult;
                         break;
 
-                    case Projection_TypesEnum.ProjectionLinearTime:
+                    case Projection_TypesEnum.Proj_LinTim:
 
                         // -1 is left as-is when the linear solve writes nothing, and is then
                         // treated as a failure.
@@ -4013,7 +4013,7 @@ namespace PRIVARA.Graphics
             var majorPhaseProduct = _graph.MajorPhaseProduct;
             int majorPhaseId = _graph.MajorPhaseProductId;
 
-            if (isMouseUp && product.ProductDataType == GraphProdTypeEnum.Projection)
+            if (isMouseUp && product.ProductDataType == GraphProdTypeEnum.MonthlySched)
             {
                 depProductsList = GraphManager.GetDependencyProducts(_graph.CaseData, product.ProductId);
             }
@@ -4144,9 +4144,9 @@ namespace PRIVARA.Graphics
 				graphProduct.MaxFormDate = CurrentUser.DefaultDate;
 				graphProduct.MinFormDate = CurrentUser.DefaultDate;
 
-				if (graphProduct.ProductDataType == GraphProdTypeEnum.Combined || graphProduct.ProductDataType == GraphProdTypeEnum.Projection)
+				if (graphProduct.ProductDataType == GraphProdTypeEnum.MonthlySched || graphProduct.ProductDataType == GraphProdTypeEnum.MonthlySched)
 				{
-					if (graphProduct.HasSegments && graphProduct.ProjectionBasis == ProjectionBasisEnum.Rate)
+					if (graphProduct.HasSegments && graphProduct.ProjectionBasis == ProjectionBasisEnum.TimeBased)
 					{
 						if (graphProduct.MinProjectionDate != graphProduct.Segments[0].SegmentDate)
 						{
@@ -4180,7 +4180,7 @@ namespace PRIVARA.Graphics
 						}
 					}
 				}
-				else if (graphProduct.ProductDataType != GraphProdTypeEnum.Ignore)
+				else if (graphProduct.ProductDataType != GraphProdTypeEnum.None)
 				{
 					graphProduct.MaxHistoryDate = CurrentUser.DefaultDate;
 					graphProduct.MinHistoryDate = CurrentUser.DefaultDate;
@@ -4218,7 +4218,7 @@ namespace PRIVARA.Graphics
                                 if (!CaseEco.Instance.GetProductValue(graphProduct.CaseId, graphProduct.ScenarioId, 0, graphProduct.ProductId,
                                                                       graphProduct.StreamId, (int)graphProduct.StreamInterest, graphProduct.MinFormDate,
                                                                       _graph.CaseData.ReportDate,
-                                                                      Precedence.Eco, ref retSegList, out cumQi))
+                                                                      Precedence.Case, ref retSegList, out cumQi))
                                 {
                                     cumQi = -1.0;
                                 }
@@ -4355,7 +4355,7 @@ namespace PRIVARA.Graphics
                     xPos = _graph.XAxisMax - delta;
             }
 
-            if (_graph.GraphStyle == GraphStyleEnum.RateTime || _graph.GraphStyle == GraphStyleEnum.LogRateTime)
+            if (_graph.GraphStyle == GraphStyleEnum.rateTime || _graph.GraphStyle == GraphStyleEnum.rateTime)
             {
                 if (!ignoreMinMax)
                 {
@@ -4407,7 +4407,7 @@ namespace PRIVARA.Graphics
             }
 
             // get yCoord
-            if (_graph.GraphStyle == GraphStyleEnum.RateTime || _graph.GraphStyle == GraphStyleEnum.LogRateTime)
+            if (_graph.GraphStyle == GraphStyleEnum.rateTime || _graph.GraphStyle == GraphStyleEnum.rateTime)
             {
                 double testMax = product.MaxY * 0.99;
                 double testMin = product.MinY * 1.01;
@@ -4434,7 +4434,7 @@ namespace PRIVARA.Graphics
                     double testMin = product.MinY * 1.01;
                     if (yPos > testMax)
                         yPos = testMax;
-                    else if (HotSpotData.Product != null && HotSpotData.Product.ProductDataType == GraphProdTypeEnum.Cumulative)
+                    else if (HotSpotData.Product != null && HotSpotData.Product.ProductDataType == GraphProdTypeEnum.Cum)
                     {
                         // Cumulative products clamp negative values to 0.2 rather than to the
                         // product minimum.
@@ -4446,7 +4446,7 @@ namespace PRIVARA.Graphics
                 }
             }
 
-            if (product.ProductType == Product_TypesEnum.Reserve || product.ProductType == Product_TypesEnum.EUR || product.ProductType == Product_TypesEnum.PreCum)
+            if (product.ProductType == Product_TypesEnum.Cumable_Scalar || product.ProductType == Product_TypesEnum.Cumable_Scalar || product.ProductType == Product_TypesEnum.Cumable_Scalar)
             {
                 if (_graph.GraphData.BaseUnit == 1)
                 {
@@ -4468,7 +4468,7 @@ namespace PRIVARA.Graphics
 	public static void ForceToStartOfNearestMonth(ref DateTime newDate, DateTime originalDate, out int moveProjSchedMonths)
         {
             // No snap on rate-cum graphs, without an active graph, or when the date did not move.
-            if (newDate == originalDate || GraphManager.ActiveGraph == null || GraphManager.ActiveGraph.GraphStyle == GraphStyleEnum.RateCum)
+            if (newDate == originalDate || GraphManager.ActiveGraph == null || GraphManager.ActiveGraph.GraphStyle == GraphStyleEnum.rateCum)
             {
                 moveProjSchedMonths = 0;
                 return;
@@ -4554,7 +4554,7 @@ namespace PRIVARA.Graphics
 
             // Daily base units (non-stream products) compare raw values. Other products are
             // compared as monthly rates.
-            if (_graph.GraphData.BaseUnit == 1 && _graph.SelectedProduct.ProductType != Product_TypesEnum.Stream)
+            if (_graph.GraphData.BaseUnit == 1 && _graph.SelectedProduct.ProductType != Product_TypesEnum.Ratio)
             {
                 if (_graph.IsYAxisLinear())
                 {
@@ -4713,7 +4713,7 @@ namespace PRIVARA.Graphics
 
                 switch (tagClReferenceLine.LineType)
                 {
-                    case ReferenceLineType.HalfSlope:
+                    case ReferenceLineType.Quarter:
                         // Half-slope lines use slope -1/4 and unit-slope lines use -1/2. K is read
                         // from the old end point before XValues[0] changes, so the new Y keeps the
                         // slope.
@@ -4723,13 +4723,13 @@ namespace PRIVARA.Graphics
                         overlapCloned = false;
                         break;
 
-                    case ReferenceLineType.UnitSlope:
+                    case ReferenceLineType.Half:
                         xAdjDown = GetK(tagClReferenceLine, -(1.0 / 2.0), HotPointPosition.Left);
                         tagClReferenceLine.XValues[0] *= xRatio;
                         tagClReferenceLine.YValues[0] = GetY(tagClReferenceLine, xAdjDown, -(1.0 / 2.0), HotPointPosition.Left);
                         break;
 
-                    case ReferenceLineType.DayRate:
+                    case ReferenceLineType.Unit:
                         tagClReferenceLine.XValues[0] *= xRatio;
                         // Day-rate lines keep x · y constant: tripling X divides Y by three.
                         tagClReferenceLine.YValues[0] /= xRatio;
@@ -4759,19 +4759,19 @@ namespace PRIVARA.Graphics
 
                 switch (tagClReferenceLine.LineType)
                 {
-                    case ReferenceLineType.HalfSlope:
+                    case ReferenceLineType.Quarter:
                         xAdjDown = GetK(tagClReferenceLine, -(1.0 / 4.0), HotPointPosition.Right);
                         tagClReferenceLine.XValues[1] *= xRatio;
                         tagClReferenceLine.YValues[1] = GetY(tagClReferenceLine, xAdjDown, -(1.0 / 4.0), HotPointPosition.Right);
                         break;
 
-                    case ReferenceLineType.UnitSlope:
+                    case ReferenceLineType.Half:
                         xAdjDown = GetK(tagClReferenceLine, -1.0 / 2.0, HotPointPosition.Right);
                         tagClReferenceLine.XValues[1] *= xRatio;
                         tagClReferenceLine.YValues[1] = GetY(tagClReferenceLine, xAdjDown, -(1.0 / 2.0), HotPointPosition.Right);
                         break;
 
-                    case ReferenceLineType.DayRate:
+                    case ReferenceLineType.Unit:
                         tagClReferenceLine.XValues[1] *= xRatio;
                         tagClReferenceLine.YValues[1] /= xRatio;
                         overlapCloned = false;
@@ -4805,20 +4805,20 @@ namespace PRIVARA.Graphics
         /// <param name="skipSecondReferenceLine">Skip second reference line.</param>
         private bool ShrinkOtherReferenceLines(ReferenceLine referenceLine, double xRatio, double graphMinValue, double graphMaxValue, ReferenceLine skipSecondReferenceLine)
         {
-            var tagClHalfSlopeReferenceLine = _graph.ReferenceLines.First(r => r.LineType == ReferenceLineType.HalfSlope && r.XAxisType == _graph.GraphData.RtAxisStyle);
-            var tagClUnitSlopeReferenceLine = _graph.ReferenceLines.First(r => r.LineType == ReferenceLineType.UnitSlope && r.XAxisType == _graph.GraphData.RtAxisStyle);
-            var tagClDayRateReferenceLine = _graph.ReferenceLines.First(r => r.LineType == ReferenceLineType.DayRate && r.XAxisType == _graph.GraphData.RtAxisStyle);
+            var tagClHalfSlopeReferenceLine = _graph.ReferenceLines.First(r => r.LineType == ReferenceLineType.Quarter && r.XAxisType == _graph.GraphData.RtAxisStyle);
+            var tagClUnitSlopeReferenceLine = _graph.ReferenceLines.First(r => r.LineType == ReferenceLineType.Half && r.XAxisType == _graph.GraphData.RtAxisStyle);
+            var tagClDayRateReferenceLine = _graph.ReferenceLines.First(r => r.LineType == ReferenceLineType.Unit && r.XAxisType == _graph.GraphData.RtAxisStyle);
 
             switch (referenceLine.LineType)
             {
-                case ReferenceLineType.HalfSlope:
+                case ReferenceLineType.Quarter:
                     // Lines that already do not overlap need no shrinking; true tells the caller
                     // the shift is not needed.
                     if (tagClHalfSlopeReferenceLine.XValues[1] < tagClUnitSlopeReferenceLine.XValues[0])
                         return true;
                     break;
 
-                case ReferenceLineType.UnitSlope:
+                case ReferenceLineType.Half:
                     if (xRatio < 1.0)
                     {
                         if (tagClHalfSlopeReferenceLine.XValues[1] < tagClUnitSlopeReferenceLine.XValues[0])
@@ -4831,7 +4831,7 @@ namespace PRIVARA.Graphics
                     }
                     break;
 
-                case ReferenceLineType.DayRate:
+                case ReferenceLineType.Unit:
                     if (tagClUnitSlopeReferenceLine.XValues[1] < tagClDayRateReferenceLine.XValues[0])
                         return true;
                     break;
@@ -4852,19 +4852,19 @@ namespace PRIVARA.Graphics
 
                     switch (tagClTempReferenceLine.LineType)
                     {
-                        case ReferenceLineType.HalfSlope:
+                        case ReferenceLineType.Quarter:
                             k = GetK(tagClTempReferenceLine, -(1.0 / 4.0), HotPointPosition.Right);
                             tagClTempReferenceLine.XValues[1] *= xRatio;
                             tagClTempReferenceLine.YValues[1] = GetY(tagClTempReferenceLine, k, -(1.0 / 4.0), HotPointPosition.Right);
                             break;
 
-                        case ReferenceLineType.UnitSlope:
+                        case ReferenceLineType.Half:
                             k = GetK(tagClTempReferenceLine, -(1.0 / 2.0), HotPointPosition.Right);
                             tagClTempReferenceLine.XValues[1] *= xRatio;
                             tagClTempReferenceLine.YValues[1] = GetY(tagClTempReferenceLine, k, -(1.0 / 2.0), HotPointPosition.Right);
                             break;
 
-                        case ReferenceLineType.DayRate:
+                        case ReferenceLineType.Unit:
                             tagClTempReferenceLine.XValues[1] *= xRatio;
                             tagClTempReferenceLine.YValues[1] /= xRatio;
                             break;
@@ -4876,19 +4876,19 @@ namespace PRIVARA.Graphics
 		                return false;
 	                switch (tagClTempReferenceLine.LineType)
                     {
-                        case ReferenceLineType.HalfSlope:
+                        case ReferenceLineType.Quarter:
                             k = GetK(tagClTempReferenceLine, -(1.0 / 4.0), HotPointPosition.Left);
                             tagClTempReferenceLine.XValues[0] *= xRatio;
                             tagClTempReferenceLine.YValues[0] = GetY(tagClTempReferenceLine, k, -(1.0 / 4.0), HotPointPosition.Left);
                             break;
 
-                        case ReferenceLineType.UnitSlope:
+                        case ReferenceLineType.Half:
                             k = GetK(tagClTempReferenceLine, -(1.0 / 2.0), HotPointPosition.Left);
                             tagClTempReferenceLine.XValues[0] *= xRatio;
                             tagClTempReferenceLine.YValues[0] = GetY(tagClTempReferenceLine, k, -(1.0 / 2.0), HotPointPosition.Left);
                             break;
 
-                        case ReferenceLineType.DayRate:
+                        case ReferenceLineType.Unit:
                             tagClTempReferenceLine.XValues[0] *= xRatio;
                             tagClTempReferenceLine.YValues[0] /= xRatio;
                             break;
@@ -4915,7 +4915,7 @@ namespace PRIVARA.Graphics
             var tagClReferenceLine = referenceLine;
             switch (referenceLine.LineType)
             {
-                case ReferenceLineType.HalfSlope:
+                case ReferenceLineType.Quarter:
                     if (xRatio > 1.0)
                     {
                         if (_graph.ReferenceLineHalfSlope != null && _graph.ReferenceLineHalfSlope.HasData)
@@ -4923,7 +4923,7 @@ namespace PRIVARA.Graphics
                     }
                     break;
 
-                case ReferenceLineType.UnitSlope:
+                case ReferenceLineType.Half:
                     if (xRatio < 1.0)
                     {
                         if (_graph.ReferenceLineQuarterSlope != null && _graph.ReferenceLineQuarterSlope.HasData)
@@ -4936,7 +4936,7 @@ namespace PRIVARA.Graphics
                     }
                     break;
 
-                case ReferenceLineType.DayRate:
+                case ReferenceLineType.Unit:
                     if (xRatio < 1.0)
                     {
                         if (_graph.ReferenceLineHalfSlope != null && _graph.ReferenceLineHalfSlope.HasData)
@@ -4976,11 +4976,11 @@ namespace PRIVARA.Graphics
                 var tempReferenceLine = referenceLine;
                 switch (referenceLine.LineType)
                 {
-                    case ReferenceLineType.HalfSlope:
+                    case ReferenceLineType.Quarter:
                         tempReferenceLine = _graph.ReferenceLineHalfSlope;
                         break;
 
-                    case ReferenceLineType.UnitSlope:
+                    case ReferenceLineType.Half:
                         tempReferenceLine = _graph.ReferenceLineUnitSlope;
                         break;
                 }
@@ -5007,11 +5007,11 @@ namespace PRIVARA.Graphics
                 var tempReferenceLine = referenceLine;
                 switch (referenceLine.LineType)
                 {
-                    case ReferenceLineType.UnitSlope:
+                    case ReferenceLineType.Half:
                         tempReferenceLine = _graph.ReferenceLineQuarterSlope;
                         break;
 
-                    case ReferenceLineType.DayRate:
+                    case ReferenceLineType.Unit:
                         tempReferenceLine = _graph.ReferenceLineHalfSlope;
                         break;
                 }
@@ -5042,40 +5042,40 @@ namespace PRIVARA.Graphics
         /// <param name="skipSecondReferenceLine">Skip second reference line.</param>
         private void ShiftOtherReferenceLines(ReferenceLine referenceLine, double xRatio, double graphMinValue, double graphMaxValue, ReferenceLine skipSecondReferenceLine = null)
         {
-            var tagClHalfSlopeReferenceLine = _graph.ReferenceLines.First(r => r.LineType == ReferenceLineType.HalfSlope && r.XAxisType == _graph.GraphData.RtAxisStyle);
-            var tagClUnitSlopeReferenceLine = _graph.ReferenceLines.First(r => r.LineType == ReferenceLineType.UnitSlope && r.XAxisType == _graph.GraphData.RtAxisStyle);
-            var tagClDayRateReferenceLine = _graph.ReferenceLines.First(r => r.LineType == ReferenceLineType.DayRate && r.XAxisType == _graph.GraphData.RtAxisStyle);
+            var tagClHalfSlopeReferenceLine = _graph.ReferenceLines.First(r => r.LineType == ReferenceLineType.Quarter && r.XAxisType == _graph.GraphData.RtAxisStyle);
+            var tagClUnitSlopeReferenceLine = _graph.ReferenceLines.First(r => r.LineType == ReferenceLineType.Half && r.XAxisType == _graph.GraphData.RtAxisStyle);
+            var tagClDayRateReferenceLine = _graph.ReferenceLines.First(r => r.LineType == ReferenceLineType.Unit && r.XAxisType == _graph.GraphData.RtAxisStyle);
 
-            var skipReferenceLineType = ReferenceLineType.UnitSlope;
+            var skipReferenceLineType = ReferenceLineType.Half;
             switch (referenceLine.LineType)
             {
-                case ReferenceLineType.HalfSlope:
+                case ReferenceLineType.Quarter:
                     // Nothing is shifted when the neighbour has no data or the lines already leave
                     // a gap.
                     if (!tagClUnitSlopeReferenceLine.HasData || (tagClHalfSlopeReferenceLine.HasData && tagClHalfSlopeReferenceLine.XValues[1] < tagClUnitSlopeReferenceLine.XValues[0]))
                         return;
-                    skipReferenceLineType = ReferenceLineType.HalfSlope;
+                    skipReferenceLineType = ReferenceLineType.Quarter;
                     break;
 
-                case ReferenceLineType.UnitSlope:
+                case ReferenceLineType.Half:
                     if (xRatio < 1.0)
                     {
                         if (!tagClHalfSlopeReferenceLine.HasData || (tagClHalfSlopeReferenceLine.HasData && tagClHalfSlopeReferenceLine.XValues[1] < tagClUnitSlopeReferenceLine.XValues[0]))
                             return;
-                        skipReferenceLineType = ReferenceLineType.DayRate;
+                        skipReferenceLineType = ReferenceLineType.Unit;
                     }
                     else if (xRatio > 1.0)
                     {
                         if (!tagClDayRateReferenceLine.HasData || (tagClUnitSlopeReferenceLine.HasData && tagClUnitSlopeReferenceLine.XValues[1] < tagClDayRateReferenceLine.XValues[0]))
                             return;
-                        skipReferenceLineType = ReferenceLineType.HalfSlope;
+                        skipReferenceLineType = ReferenceLineType.Quarter;
                     }
                     break;
 
-                case ReferenceLineType.DayRate:
+                case ReferenceLineType.Unit:
                     if (!tagClDayRateReferenceLine.HasData || (tagClUnitSlopeReferenceLine.HasData && tagClUnitSlopeReferenceLine.XValues[1] < tagClDayRateReferenceLine.XValues[0]))
                         return;
-                    skipReferenceLineType = ReferenceLineType.DayRate;
+                    skipReferenceLineType = ReferenceLineType.Unit;
                     break;
             }
 

@@ -295,7 +295,7 @@ namespace PRIVARA.Graphics
                     continue;
                 }
 
-                if (product.ProductType == Product_TypesEnum.Test)
+                if (product.ProductType == Product_TypesEnum.TestProduct)
                 {
                     // If test data was drawn, the loop moves on. If not, the product falls through
                     // with nothing else drawn.
@@ -507,7 +507,7 @@ namespace PRIVARA.Graphics
                 {
                     // if we don't have enough data to pass the history binning rules
                     // (e.g. min number of wells per product), show a zero
-                    if ((product.ProductDataType == GraphProdTypeEnum.MonthlyRates) ||
+                    if ((product.ProductDataType == GraphProdTypeEnum.MonthlySched) ||
                         (product.ProductDataType == GraphProdTypeEnum.Cum))
                     {
                         if (!SysPref.AllowNullDataPoints)
@@ -535,15 +535,15 @@ namespace PRIVARA.Graphics
 
                 if (!bRejectPoint)
                 {
-                    if (_graph.GraphData.RtAxisStyle != RTXAxisStyleEnum.MBT)
+                    if (_graph.GraphData.RtAxisStyle != RTXAxisStyleEnum.MatBalTime)
                     {
                         if (prodValue > 0)
                         {
                             // Base unit 1 shows daily rates. The monthly value is divided by the
                             // days in that month and then scaled for units.
                             if (_graph.GraphData.BaseUnit == 1 &&
-                                product.ProductType != Product_TypesEnum.RatioTime &&
-                                product.ProductType != Product_TypesEnum.Test &&
+                                product.ProductType != Product_TypesEnum.Ratio &&
+                                product.ProductType != Product_TypesEnum.TestProduct &&
                                 product.PlotDaily)
                             {
                                 // graph as a daily rate. that is normalize the prodvalue
@@ -574,7 +574,7 @@ namespace PRIVARA.Graphics
                 DateTime lastRecompDate = product.MaxHistoryDate;
                 if (GraphUtil.DateIsValid(product.MaxHistoryDate) &&
                     (date_time > lastRecompDate) &&
-                    product.ProductDataType == GraphProdTypeEnum.MonthlyRates &&
+                    product.ProductDataType == GraphProdTypeEnum.MonthlySched &&
                     !_graph.IsXAxisDays())
                 {
                     prodValue = -1;   // skip
@@ -603,7 +603,7 @@ namespace PRIVARA.Graphics
                 }
                 else
                 {
-                    if (_graph.GraphData.RtAxisStyle == RTXAxisStyleEnum.MBT)
+                    if (_graph.GraphData.RtAxisStyle == RTXAxisStyleEnum.MatBalTime)
                     {
                         // On an MBT axis, x depends on the rate, so x is computed before the rate
                         // becomes a Y position.
@@ -643,7 +643,7 @@ namespace PRIVARA.Graphics
                     }
                 }
 
-                if (product.ProductType == Product_TypesEnum.Test)
+                if (product.ProductType == Product_TypesEnum.TestProduct)
                 {
                     if (seriesData != null)
                     {
@@ -679,7 +679,7 @@ namespace PRIVARA.Graphics
 
             // Axes not based on months start at the major phase's first history date instead of
             // the graph start.
-            if (_graph.GraphData.RtAxisStyle != RTXAxisStyleEnum.Months)
+            if (_graph.GraphData.RtAxisStyle != RTXAxisStyleEnum.MonthsOfs)
             {
                 var MBTresults = GraphManager.GetProdDates(_graph.CaseData, GraphManager.ActiveScenario, 0, _graph.CaseData.MajorPhaseId,
                         false, out var dates, false);
@@ -709,14 +709,14 @@ namespace PRIVARA.Graphics
                     product.PlotDaily = true;
                 }
 
-                if (!product.PlotDaily || product.ProductId <= -1 || product.StreamId != 0 || product.StreamInterest != Stream_InterestEnum.Actual)
+                if (!product.PlotDaily || product.ProductId <= -1 || product.StreamId != 0 || product.StreamInterest != Stream_InterestEnum.Int_Gross)
                 {
                     product.RemoveDailyHistorySeriesData(caseId);
                     continue;
                 }
 
                 // This graph style shows daily history only for product id 4.
-                if (_graph.GraphStyle == GraphStyleEnum.NewGraphType &&
+                if (_graph.GraphStyle == GraphStyleEnum.rateTime &&
                     product.ProductId != 4)
                 {
                     product.RemoveDailyHistorySeriesData(caseId);
@@ -739,7 +739,7 @@ namespace PRIVARA.Graphics
                 if (!showDailyHistory)
                 {
                     HistDataCls histDataCls = new HistDataCls(_graph.CaseData, product.ProductId, GraphManager.ActiveScenario, 0,
-                            GraphProdTypeEnum.RateTime, 0, 0, 0, 0, product.ProductType, -1, false,
+                            GraphProdTypeEnum.MonthlySched, 0, 0, 0, 0, product.ProductType, -1, false,
                             product.PreCumValue);
 
                     if (histDataCls.Count <= 0 && !bAnyTrendsToBePlotted)
@@ -852,8 +852,8 @@ namespace PRIVARA.Graphics
         private bool FillHistClsData(GraphProductViewModel product, DateTime startDate15, DateTime endDate15,
             out int numPoints, out int startPoint, out int endPoint, out int stepPoint, out HistDataCls histDataCls)
         {
-            var graphProdType = GraphProdTypeEnum.MonthlyRates;
-            if (product.ProductType == Product_TypesEnum.Test)
+            var graphProdType = GraphProdTypeEnum.MonthlySched;
+            if (product.ProductType == Product_TypesEnum.TestProduct)
             {
                 graphProdType = GraphProdTypeEnum.Test;
             }
@@ -905,8 +905,8 @@ namespace PRIVARA.Graphics
 
             DateTime graphStartDate = CurrentUser.DefaultDate;
 
-            if (_graph.GraphStyle == GraphStyleEnum.PhaseRateHistoryGraph ||
-                    _graph.GraphStyle == GraphStyleEnum.NewGraphType)
+            if (_graph.GraphStyle == GraphStyleEnum.rateTime ||
+                    _graph.GraphStyle == GraphStyleEnum.rateTime)
             {
                 if (!_graph.GraphData.GetGraphStartDate(out graphStartDate))
                 {
@@ -941,7 +941,7 @@ namespace PRIVARA.Graphics
                 if (PRIVARA.PHD.EcoEngine.CaseEco.Instance.GetMonthlyValues(
                         caseId, GraphManager.ActiveScenario, 0, product.ProductId,
                         product.StreamId,(int) product.StreamInterest,
-                        PRIVARA.PHD.EcoEngine.Precedence.Act, PRIVARA.PHD.EcoEngine.Precedence.Act,
+                        PRIVARA.PHD.EcoEngine.Precedence.History, PRIVARA.PHD.EcoEngine.Precedence.History,
                         1, ref GraphUtil.EmptyRefList, ref dates, out List<PRIVARA.PHD.EcoEngine.MonthValue> values))
                 {
                     foreach (PRIVARA.PHD.EcoEngine.MonthValue m in values)
@@ -1002,7 +1002,7 @@ namespace PRIVARA.Graphics
         public bool DrawLinearRegression(GraphProductViewModel product)
         {
             DateTime graphStartDate = CurrentUser.DefaultDate, graphEndDate = CurrentUser.DefaultDate;
-            if (_graph.GraphStyle == GraphStyleEnum.PhaseRateHistoryGraph || _graph.GraphStyle == GraphStyleEnum.NewGraphType)
+            if (_graph.GraphStyle == GraphStyleEnum.rateTime || _graph.GraphStyle == GraphStyleEnum.rateTime)
             {
                 if (!_graph.GraphData.GetGraphStartDate(out graphStartDate))
                 {
@@ -1024,7 +1024,7 @@ namespace PRIVARA.Graphics
                 return (false);
             }
 
-            HistDataCls histDataCls = new HistDataCls(product, GraphProdTypeEnum.MonthlyRates,
+            HistDataCls histDataCls = new HistDataCls(product, GraphProdTypeEnum.MonthlySched,
                     -1, product.SmoothEnabled, product.PreCumValue);
             // At least two history points are needed before a line can be fitted.
             if (histDataCls.Count < 2)
@@ -1050,9 +1050,9 @@ namespace PRIVARA.Graphics
 
             DateTime currentDate = CurrentUser.DefaultDate, defaultDate = CurrentUser.DefaultDate;
             RTXAxisStyleEnum rtAxisStyle;
-            if (_graph.GraphStyle == GraphStyleEnum.TypeCurveDeclineGraph)
+            if (_graph.GraphStyle == GraphStyleEnum.spaghettiPlot)
             {
-                rtAxisStyle = RTXAxisStyleEnum.Months;
+                rtAxisStyle = RTXAxisStyleEnum.MonthsOfs;
             }
             else
             {
@@ -1076,7 +1076,7 @@ namespace PRIVARA.Graphics
                 var date_time = histDataCls.ProdDate(i);
                 switch (rtAxisStyle)
                 {
-                    case RTXAxisStyleEnum.Days:
+                    case RTXAxisStyleEnum.DaysOfs:
                         x = (date_time - graphStartDate).TotalDays;
                         break;
 
@@ -1085,7 +1085,7 @@ namespace PRIVARA.Graphics
                         x *= x;
                         break;
 
-                    case RTXAxisStyleEnum.DaysRoot:
+                    case RTXAxisStyleEnum.SQRTDays:
                         x = (date_time - graphStartDate).TotalDays;
                         x = Math.Sqrt(x);
                         break;
@@ -1279,7 +1279,7 @@ namespace PRIVARA.Graphics
             double x;
             switch (xStyle)
             {
-                case RTXAxisStyleEnum.Days:
+                case RTXAxisStyleEnum.DaysOfs:
                     x = (plotDate - startDateOfGraph).TotalDays;
                     break;
 
@@ -1288,7 +1288,7 @@ namespace PRIVARA.Graphics
                     x *= x;
                     break;
 
-                case RTXAxisStyleEnum.DaysRoot:
+                case RTXAxisStyleEnum.SQRTDays:
                     x = (plotDate - startDateOfGraph).TotalDays;
                     x = Math.Sqrt(x);
                     break;
@@ -1339,7 +1339,7 @@ namespace PRIVARA.Graphics
             CashFormulaScenarioPlottedClass cashFormulaScenarioPlottedClass = new CashFormulaScenarioPlottedClass();
             SpecialStreamScenarioPlottedClass specialStreamScenarioPlottedClass = new SpecialStreamScenarioPlottedClass();
 
-            if (_graph.GraphStyle == GraphStyleEnum.PhaseRateHistoryGraph)
+            if (_graph.GraphStyle == GraphStyleEnum.rateTime)
             {
                 DateTime eclDate = _graph.CaseData.EclDate;
                 startDate = _graph.CaseData.StartDate;
@@ -1434,7 +1434,7 @@ namespace PRIVARA.Graphics
                 cumvalue = 0,
                 XPos = 0;
             ForecastProductViewModel majorPhaseProduct = null;
-            if (_graph.GraphStyle == GraphStyleEnum.TypeCurveDeclineGraph)
+            if (_graph.GraphStyle == GraphStyleEnum.spaghettiPlot)
             {
                 majorPhaseProduct = _graph.MajorPhaseProduct;
                 if (majorPhaseProduct == null)
@@ -1448,8 +1448,8 @@ namespace PRIVARA.Graphics
 
             DateTime ECLDate = _graph.CaseData.EclDate; // so, not 1-Jan-0001
 
-            if (_graph.GraphStyle == GraphStyleEnum.PhaseRateHistoryGraph ||
-                _graph.GraphStyle == GraphStyleEnum.NewGraphType)
+            if (_graph.GraphStyle == GraphStyleEnum.rateTime ||
+                _graph.GraphStyle == GraphStyleEnum.rateTime)
             {
                 if (!_graph.GraphData.GetGraphStartDate(out DateTime date))
                 {
@@ -1544,8 +1544,8 @@ namespace PRIVARA.Graphics
                         }
                         else
                         {
-                            if (product.ProductType == Product_TypesEnum.CashFormula ||
-                                product.ProductType == Product_TypesEnum.CashCategory)
+                            if (product.ProductType == Product_TypesEnum.Cash ||
+                                product.ProductType == Product_TypesEnum.Cash)
                             {
                                 // Cash formulas and categories do not depend on product. Each
                                 // unique key is drawn at most once per scenario within one
@@ -1580,11 +1580,11 @@ namespace PRIVARA.Graphics
                             if (product.StreamId >= 0 || (product.StreamId < 0 && product.StreamCategoryId < 0))
                             {
                                 histDataCls = new HistDataCls(product,
-                                    GraphProdTypeEnum.MonthlyRates, -1, false, product.PreCumValue);
+                                    GraphProdTypeEnum.MonthlySched, -1, false, product.PreCumValue);
 
                                 if (histDataCls.Count > 0)
                                 {
-                                    if (_graph.GraphStyle == GraphStyleEnum.TypeCurveDeclineGraph)
+                                    if (_graph.GraphStyle == GraphStyleEnum.spaghettiPlot)
                                     {
                                         startPoint = 0;
                                         endPoint = histDataCls.Count - 1;
@@ -1608,7 +1608,7 @@ namespace PRIVARA.Graphics
                                 }
 
                                 DateTime plotDate;
-                                if (_graph.GraphStyle == GraphStyleEnum.TypeCurveDeclineGraph)
+                                if (_graph.GraphStyle == GraphStyleEnum.spaghettiPlot)
                                 {
                                     cumVDateCls = new BatchCumVDateCls(majorPhaseProduct, false);
                                     for (var i = startPoint; i <= endPoint; i += stepPoint)
@@ -1681,7 +1681,7 @@ namespace PRIVARA.Graphics
 
                                     histDataCls.SourceCaseID(i);
 
-                                    if (_graph.GraphStyle == GraphStyleEnum.TypeCurveDeclineGraph)
+                                    if (_graph.GraphStyle == GraphStyleEnum.spaghettiPlot)
                                     {
                                         cumvalue = 0;
 
@@ -1762,7 +1762,7 @@ namespace PRIVARA.Graphics
                     }
                 }
             }
-            else if (_graph.GraphStyle == GraphStyleEnum.TypeCurveDeclineGraph)
+            else if (_graph.GraphStyle == GraphStyleEnum.spaghettiPlot)
             {
                 RibbonForecastProduct gasRibbonProduct = _graph.CaseData.GetRibbonProduct(GraphManager.MajorPhaseProductId);
                 if (gasRibbonProduct == null)
@@ -1849,14 +1849,14 @@ namespace PRIVARA.Graphics
                         {
                             if (plotCum)
                             {
-                                if (!PRIVARA.PHD.EcoEngine.CaseEco.Instance.GetMonthlyValues(product.CaseId, corpScenarioId, corpQualifierId, product.ProductId, product.StreamId, (int)product.StreamInterest, PRIVARA.PHD.EcoEngine.Precedence.Proj, PRIVARA.PHD.EcoEngine.Precedence.Proj, 2, ref infoOD, ref datesToPlot, out monthValuesOD))
+                                if (!PRIVARA.PHD.EcoEngine.CaseEco.Instance.GetMonthlyValues(product.CaseId, corpScenarioId, corpQualifierId, product.ProductId, product.StreamId, (int)product.StreamInterest, PRIVARA.PHD.EcoEngine.Precedence.Projection, PRIVARA.PHD.EcoEngine.Precedence.Projection, 2, ref infoOD, ref datesToPlot, out monthValuesOD))
                                 {
                                     return (false);
                                 }
                             }
                             else
                             {
-                                if (!PRIVARA.PHD.EcoEngine.CaseEco.Instance.GetMonthlyCumValues(product.CaseId, corpScenarioId, corpQualifierId, product.ProductId, product.StreamId, product.StreamCategoryId, (int)product.StreamInterest, minProjDate, maxProjDate, (int)PRIVARA.PHD.EcoEngine.Precedence.Proj, out double[] cumValues))
+                                if (!PRIVARA.PHD.EcoEngine.CaseEco.Instance.GetMonthlyCumValues(product.CaseId, corpScenarioId, corpQualifierId, product.ProductId, product.StreamId, product.StreamCategoryId, (int)product.StreamInterest, minProjDate, maxProjDate, (int)PRIVARA.PHD.EcoEngine.Precedence.Projection, out double[] cumValues))
                                 {
                                     return (false);
                                 }
@@ -1905,13 +1905,13 @@ namespace PRIVARA.Graphics
                                 monthValuesOD.Add(mv);
                             }
                         }
-                        else if (!PRIVARA.PHD.EcoEngine.CaseEco.Instance.GetMonthlyValues(product.CaseId, corpScenarioId, corpQualifierId, product.ProductId, product.StreamId, (int)product.StreamInterest, PRIVARA.PHD.EcoEngine.Precedence.Proj, PRIVARA.PHD.EcoEngine.Precedence.Proj, 1, ref infoOD, ref datesToPlot, out monthValuesOD))
+                        else if (!PRIVARA.PHD.EcoEngine.CaseEco.Instance.GetMonthlyValues(product.CaseId, corpScenarioId, corpQualifierId, product.ProductId, product.StreamId, (int)product.StreamInterest, PRIVARA.PHD.EcoEngine.Precedence.Projection, PRIVARA.PHD.EcoEngine.Precedence.Projection, 1, ref infoOD, ref datesToPlot, out monthValuesOD))
                         {
                             return (false);
                         }
 
                         IList<IGraphInfo> infoGD = GraphUtil.EmptyRefList;
-                        if (!PRIVARA.PHD.EcoEngine.CaseEco.Instance.GetMonthlyValues(gasRibbonProduct.CaseId, corpScenarioId, corpQualifierId, gasRibbonProduct.ProductId, gasRibbonProduct.StreamId, (int)gasRibbonProduct.StreamInterest, PRIVARA.PHD.EcoEngine.Precedence.Proj, PRIVARA.PHD.EcoEngine.Precedence.Proj, 2, ref infoGD, ref datesToPlot, out List<PRIVARA.PHD.EcoEngine.MonthValue> monthValuesGD))
+                        if (!PRIVARA.PHD.EcoEngine.CaseEco.Instance.GetMonthlyValues(gasRibbonProduct.CaseId, corpScenarioId, corpQualifierId, gasRibbonProduct.ProductId, gasRibbonProduct.StreamId, (int)gasRibbonProduct.StreamInterest, PRIVARA.PHD.EcoEngine.Precedence.Projection, PRIVARA.PHD.EcoEngine.Precedence.Projection, 2, ref infoGD, ref datesToPlot, out List<PRIVARA.PHD.EcoEngine.MonthValue> monthValuesGD))
                         {
                             return (false);
                         }
@@ -1953,7 +1953,7 @@ namespace PRIVARA.Graphics
                             var ratioYConvFactor = GraphManager.GetRatioYConvFactor(product);
 
                             // multiply the ratioYConv factor only for special product types (e.g. Gas for Water %)
-                            if (product.ProductType == Product_TypesEnum.RatioTime && ratioYConvFactor > 0)
+                            if (product.ProductType == Product_TypesEnum.Ratio && ratioYConvFactor > 0)
                             {
                                 prodValueOD *= ratioYConvFactor;
                             }
@@ -1994,7 +1994,7 @@ namespace PRIVARA.Graphics
             List<double> YValues = new List<double>();
             List<double> XValues = new List<double>();
 
-            var precedence = product.ProjHasPrecedence ? PRIVARA.PHD.EcoEngine.Precedence.Proj_If_Non_Zero : PRIVARA.PHD.EcoEngine.Precedence.Act;
+            var precedence = product.ProjHasPrecedence ? PRIVARA.PHD.EcoEngine.Precedence.Projection : PRIVARA.PHD.EcoEngine.Precedence.History;
             if (!PRIVARA.PHD.EcoEngine.CaseEco.Instance.GetMonthlyCumValues(product.CaseId, corpScenarioId, corpQualifierId,
                     product.ProductId, product.StreamId, product.StreamCategoryId, (int)product.StreamInterest,
                     minDate, maxDate, (int)precedence,
@@ -2033,7 +2033,7 @@ namespace PRIVARA.Graphics
         public List<double> GetXValues(GraphProductViewModel product, DateTime caseStartDate, DateTime ECLDate, int count)
         {
             List<double> xVals = new List<double>();
-            if (_graph.GraphStyle == GraphStyleEnum.TypeCurveDeclineGraph)
+            if (_graph.GraphStyle == GraphStyleEnum.spaghettiPlot)
             {
                 double xVal = 0;
                 double cum = 0;
@@ -2043,7 +2043,7 @@ namespace PRIVARA.Graphics
                 // the limit date is added.
                 for (var d = caseStartDate; d <= ECLDate; d = d.AddMonths(1))
                 {
-                    PRIVARA.PHD.EcoEngine.CaseEco.Instance.GetCumVDate(product.CaseId, product.ScenarioId, 0, product.ProductId, d, PRIVARA.PHD.EcoEngine.Precedence.Proj_If_Non_Zero, out cum);
+                    PRIVARA.PHD.EcoEngine.CaseEco.Instance.GetCumVDate(product.CaseId, product.ScenarioId, 0, product.ProductId, d, PRIVARA.PHD.EcoEngine.Precedence.Projection, out cum);
                     xVal = _graph.XCumToRCXPos(cum);
                     xVals.Add(xVal);
                 }
@@ -2051,7 +2051,7 @@ namespace PRIVARA.Graphics
                 // make sure the calculated x-values are equal to the count of monthlyRates
                 if (xVals.Count < count)
                 {
-                    PRIVARA.PHD.EcoEngine.CaseEco.Instance.GetCumVDate(product.CaseId, product.ScenarioId, 0, product.ProductId, ECLDate, PRIVARA.PHD.EcoEngine.Precedence.Proj_If_Non_Zero, out cum);
+                    PRIVARA.PHD.EcoEngine.CaseEco.Instance.GetCumVDate(product.CaseId, product.ScenarioId, 0, product.ProductId, ECLDate, PRIVARA.PHD.EcoEngine.Precedence.Projection, out cum);
                     xVal = _graph.XCumToRCXPos(cum);
                     xVals.Add(xVal);
                 }
@@ -2273,13 +2273,13 @@ namespace PRIVARA.Graphics
                 product.UpdateMinMaxDates(true);
                 _graph.GetProductColor(product);
 
-                if (!GraphUtil.DateIsValid(product.Sop) && product.ProductType != Product_TypesEnum.Test)
+                if (!GraphUtil.DateIsValid(product.Sop) && product.ProductType != Product_TypesEnum.TestProduct)
                 {
                     continue;
                 }
                 
-                GraphProdTypeEnum graphProdType = GraphProdTypeEnum.MonthlyRates;
-                if (product.ProductType == Product_TypesEnum.Test)
+                GraphProdTypeEnum graphProdType = GraphProdTypeEnum.MonthlySched;
+                if (product.ProductType == Product_TypesEnum.TestProduct)
                 {
                     graphProdType = GraphProdTypeEnum.Test;
                 }
@@ -2327,9 +2327,9 @@ namespace PRIVARA.Graphics
                 {
                     // Points past the forecast start are rejected only in normal mode or
                     // non-screen output, and not for recompletion-based or cum products.
-                    if ((GraphManager.GraphMode == GraphModeEnum.Normal) || (_graph.Output != GraphOutputMode.Screen))
+                    if ((GraphManager.GraphMode == GraphModeEnum.Normal) || (_graph.Output != GraphOutputMode.Default))
                     {
-                        if ((product.ProjectionBasis != ProjectionBasisEnum.RecomSchedule) &&
+                        if ((product.ProjectionBasis != ProjectionBasisEnum.TimeBased) &&
                             (product.ProductDataType != GraphProdTypeEnum.Cum))
                         {
                             bUsePriorCumForPastRcxMax = true;
@@ -2394,7 +2394,7 @@ namespace PRIVARA.Graphics
                                     prodValue = _graph.MonthlyRateToYPos(prodValue, dateToPlot, product, true, ProdRoleEnum.history);
                                 }
 
-                                if (product.ProductType == Product_TypesEnum.RatioTime && yFactor > 0)
+                                if (product.ProductType == Product_TypesEnum.Ratio && yFactor > 0)
                                 {
                                     prodValue *= yFactor;
                                 }
@@ -2476,7 +2476,7 @@ namespace PRIVARA.Graphics
             {
                 // Only actual, stream-free base products flagged for daily plotting get the
                 // daily-versus-cum pass.
-                if (product.ProductId <= -1 || !product.PlotDaily || product.StreamId != 0 || product.StreamInterest != Stream_InterestEnum.Actual)
+                if (product.ProductId <= -1 || !product.PlotDaily || product.StreamId != 0 || product.StreamInterest != Stream_InterestEnum.Int_Gross)
                 {
                     continue;
                 }
@@ -2492,7 +2492,7 @@ namespace PRIVARA.Graphics
                 bUsePriorCumForPastRcxMax = false;
                 if (product.ProjHasPrecedence && (!product.GetProjOverHist()))
                 {
-                    if ((GraphManager.GraphMode == GraphModeEnum.Normal) || (_graph.Output != GraphOutputMode.Screen))
+                    if ((GraphManager.GraphMode == GraphModeEnum.Normal) || (_graph.Output != GraphOutputMode.Default))
                     {
                         bUsePriorCumForPastRcxMax = true;
                         priorCumDate = product.MinFormDate;
@@ -2502,7 +2502,7 @@ namespace PRIVARA.Graphics
                 // color
                 _graph.GetProductColor(product, true);
 
-                HistDataCls histDataCls = new HistDataCls(product, GraphProdTypeEnum.RateTime, -1, false, product.PreCumValue);
+                HistDataCls histDataCls = new HistDataCls(product, GraphProdTypeEnum.MonthlySched, -1, false, product.PreCumValue);
 
                 if (histDataCls.Count == 0)
                 {
@@ -2678,7 +2678,7 @@ namespace PRIVARA.Graphics
 
         public void GraphAverages()
         {
-            if (_graph.GraphStyle != GraphStyleEnum.PhaseRateHistoryGraph)
+            if (_graph.GraphStyle != GraphStyleEnum.rateTime)
             {
                 return;
             }
@@ -2697,7 +2697,7 @@ namespace PRIVARA.Graphics
             {
                 DateTime startDate15, endDate15;
 
-                if (product.ProductDataType != GraphProdTypeEnum.MonthlyRates)
+                if (product.ProductDataType != GraphProdTypeEnum.MonthlySched)
                 {
                     continue;
                 }

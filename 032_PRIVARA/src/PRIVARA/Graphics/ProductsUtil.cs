@@ -64,21 +64,21 @@ namespace PRIVARA.Graphics
             double preCumValue = 0;
             // Only the base stream with net interest carries a pre-cum; any other stream or
             // interest reports zero.
-            if (product.StreamId != 0 || product.StreamInterest != Stream_InterestEnum.Net)
+            if (product.StreamId != 0 || product.StreamInterest != Stream_InterestEnum.Int_Net)
                 return preCumValue;
 
             var productType = product.ProductType;
             // Economic, revenue and cost link products have no production history before the case,
             // so they report zero.
-            if (productType == Product_TypesEnum.Economic_Product_Links ||
-                productType == Product_TypesEnum.Revenue_Product_Liks ||
-                productType == Product_TypesEnum.Cost_Product_Links)
+            if (productType == Product_TypesEnum.Cash ||
+                productType == Product_TypesEnum.Scalar ||
+                productType == Product_TypesEnum.Ratio)
                 return preCumValue;
 
             var graphProductType = product.ProductDataType;
             // A rate is not cumulative, so adding a pre-cum offset to it would be meaningless.
-            if (graphProductType == GraphProdTypeEnum.Rate ||
-                graphProductType == GraphProdTypeEnum.FlashedRate)
+            if (graphProductType == GraphProdTypeEnum.MonthlySched ||
+                graphProductType == GraphProdTypeEnum.DailySched)
                 return preCumValue;
 
 
@@ -118,7 +118,7 @@ namespace PRIVARA.Graphics
                     // change as projections are edited.
                     if (!CaseEco.Instance.GetProductValue(product.CaseId, CurrentUserClass.Instance.ScenarioId, 
                         CurrentUserClass.Instance.QualifierId, product.ProductId, product.StreamId, (int)product.StreamInterest,
-                        startDate, endDate, Precedence.NoPrecedence, out preCumValue))
+                        startDate, endDate, Precedence.History, out preCumValue))
                     {
                         // A failed lookup is not cached, so the next call tries the engine again.
                         preCumValue = 0.0;
@@ -185,11 +185,11 @@ namespace PRIVARA.Graphics
 
             // The prefixes are mutually exclusive: a cumulative product never gets a completion
             // name, and only a flashed rate with a nonzero completion does.
-            if (graphProductType == GraphProdTypeEnum.Cumulative)
+            if (graphProductType == GraphProdTypeEnum.Cum)
             {
                 intermProductLabel = Properties.Resources.CumProductPrefix + " " + modProductLabel;
             }
-            else if (graphProductType == GraphProdTypeEnum.FlashedRate && completionId != 0)
+            else if (graphProductType == GraphProdTypeEnum.DailySched && completionId != 0)
             {
                 string completionName = GetCompletionName(productId, completionId);
                 if (string.IsNullOrEmpty(completionName))
@@ -388,11 +388,11 @@ namespace PRIVARA.Graphics
 
             // Batch helpers are created only where engine lookups are needed; a vsQi product whose
             // cum axis equals the x-axis product needs none.
-            if (product.ProjectionBasis == ProjectionBasisEnum.vsDate)
+            if (product.ProjectionBasis == ProjectionBasisEnum.TimeBased)
             {
                 batchGetCumVDateForXAxis = new BatchCumVDateCls(xAxisProduct, maxXAxis);
             }
-            else if (product.ProjectionBasis == ProjectionBasisEnum.vsQi)
+            else if (product.ProjectionBasis == ProjectionBasisEnum.CumBased)
             {
                 // Each segment must be converted cum to date on the cum-x product and then date to
                 // cum on the x-axis product, which takes two batches.
@@ -405,7 +405,7 @@ namespace PRIVARA.Graphics
 
             for (int i = 0; i < product.Segments.Count; i++)
             {
-                if (product.ProjectionBasis == ProjectionBasisEnum.vsDate)
+                if (product.ProjectionBasis == ProjectionBasisEnum.TimeBased)
                 {
                     // A vsDate segment with a bad or reversed date range is recorded as invalid at
                     // once and skipped in the fetch pass.
@@ -429,7 +429,7 @@ namespace PRIVARA.Graphics
                     batchGetCumVDateForXAxis.AddDate(product.Segments[i].SegmentDate);
                     batchGetCumVDateForXAxis.AddDate(product.Segments[i].SegmentEnd);
                 }
-                else if (product.ProjectionBasis == ProjectionBasisEnum.vsQi)
+                else if (product.ProjectionBasis == ProjectionBasisEnum.CumBased)
                 {
                     // An EndCum of -1 means the segment is open-ended, and its end is taken as the
                     // cum-x product's original ultimate.
@@ -517,7 +517,7 @@ namespace PRIVARA.Graphics
 
             int cumVal = 0;
 
-            if (product.ProjectionBasis == ProjectionBasisEnum.vsDate)
+            if (product.ProjectionBasis == ProjectionBasisEnum.TimeBased)
             {
                 for (int i = 0; i < product.Segments.Count; i++)
                 {
@@ -579,7 +579,7 @@ namespace PRIVARA.Graphics
                     }
                 }
             }
-            else if (product.ProjectionBasis == ProjectionBasisEnum.vsQi)
+            else if (product.ProjectionBasis == ProjectionBasisEnum.CumBased)
             {
                 if (product.CumXProd != xAxisProduct.ProductId)
                 {
@@ -692,7 +692,7 @@ namespace PRIVARA.Graphics
 
             theVolume = -1;
 
-            if (product.ProductDataType == GraphProdTypeEnum.Volume)
+            if (product.ProductDataType == GraphProdTypeEnum.CashFormula)
             {
                 if (product is GraphProductViewModel gpvm)
                 {
@@ -704,7 +704,7 @@ namespace PRIVARA.Graphics
 
             ForecastProductViewModel cumXProduct = null;
 
-            if (product.ProductDataType == GraphProdTypeEnum.FlashedRate)
+            if (product.ProductDataType == GraphProdTypeEnum.DailySched)
             {
                 // An empty or reversed window returns true with a volume of 0.
                 if (vol2Date > desiredDate)
@@ -713,7 +713,7 @@ namespace PRIVARA.Graphics
 
                     foreach (SegmentViewModel segment in product.Segments)
                     {
-                        if (product.ProjectionBasis == ProjectionBasisEnum.vsDate)
+                        if (product.ProjectionBasis == ProjectionBasisEnum.TimeBased)
                         {
                             pointDate = segment.SegmentDate;
                             cumDate = segment.SegmentEnd;
@@ -753,28 +753,28 @@ namespace PRIVARA.Graphics
 
                         switch (segment.SegmentType)
                         {
-                            case Projection_TypesEnum.arps:
+                            case Projection_TypesEnum.Proj_ARPS:
                                 {
                                     volVal = GraphUtil.GetArpVDate(startSegDate, endSegDate, product);
                                 }
                                 break;
-                            case Projection_TypesEnum.decline:
+                            case Projection_TypesEnum.Proj_SEDM:
                                 {
                                     ParametricFunctions.GetSEDMVol(segment.BegQ, startSegDate, endSegDate, segment.Decline, segment.BFactor, ref volVal);
                                 }
                                 break;
-                            case Projection_TypesEnum.linearTime:
+                            case Projection_TypesEnum.Proj_LinTim:
                                 {
                                     volVal = GraphUtil.GetLinTimeVDate(startSegDate, endSegDate, product);
                                 }
                                 break;
-                            case Projection_TypesEnum.vsProj:
+                            case Projection_TypesEnum.Proj_ProjSched:
                                 {
                                     volVal = GraphUtil.GetProjSchVDate(product, startSegDate, endSegDate);
                                 }
                                 break;
-                            case Projection_TypesEnum.linear:
-                            case Projection_TypesEnum.hyperbolic:
+                            case Projection_TypesEnum.Proj_LinCum:
+                            case Projection_TypesEnum.Proj_MatBal:
                                 {
                                     cumXProduct = GraphManager.GetCumXForecastData(product);
                                     if (cumXProduct == null)
@@ -788,7 +788,7 @@ namespace PRIVARA.Graphics
                                     volVal = GetLinCumVDate(product, SpecialDatesEnum.SpecifiedDate, desiredDate, true, cumXProduct);
                                 }
                                 break;
-                            case Projection_TypesEnum.logarithmic:
+                            case Projection_TypesEnum.Proj_LogCum:
                                 {
                                     cumXProduct = GraphManager.GetCumXForecastData(product);
                                     if (cumXProduct == null)
@@ -843,7 +843,7 @@ namespace PRIVARA.Graphics
                         
             switch (product.ProductDataType)
             {
-                case GraphProdTypeEnum.FlashedRate:
+                case GraphProdTypeEnum.DailySched:
                     {
                         // Flashed rates are defined only inside the forecast date range.
                         if (!product.MinFormDate.DateIsValid() || rateDate < product.MinFormDate || rateDate > product.MaxFormDate)
@@ -878,7 +878,7 @@ namespace PRIVARA.Graphics
                         }
                         else if (product is GraphProductViewModel)
                         {
-                            HistDataCls graphInfoDataCls = new HistDataCls(product, GraphProdTypeEnum.FlashedRate, ndx, false, 0.0);
+                            HistDataCls graphInfoDataCls = new HistDataCls(product, GraphProdTypeEnum.DailySched, ndx, false, 0.0);
 
                             if (graphInfoDataCls.Count <= 0)
                             {
@@ -895,12 +895,12 @@ namespace PRIVARA.Graphics
                     // A flashed rate that is not a GraphProductViewModel and has no projection
                     // returns true with theRate still -1.
                     return true;
-                case GraphProdTypeEnum.Rate:
+                case GraphProdTypeEnum.MonthlySched:
                     {
                         if (product is GraphProductViewModel)
                         {
                             cumPointTestOrProjData = false;
-                            HistDataCls graphInfoDataCls = new HistDataCls(product, GraphProdTypeEnum.Rate, ndx, false, 0.0);
+                            HistDataCls graphInfoDataCls = new HistDataCls(product, GraphProdTypeEnum.MonthlySched, ndx, false, 0.0);
 
                             if (graphInfoDataCls.Count <= 0)
                             {
@@ -917,19 +917,19 @@ namespace PRIVARA.Graphics
                         }
                     }
                     return true;
-                case GraphProdTypeEnum.Cumulative:
+                case GraphProdTypeEnum.Cum:
                     {
                         Precedence cumPrec;
                         try
                         {
-                            cumPrec = Precedence.PrecedenceIsPrecedence;
+                            cumPrec = Precedence.Projection;
                             if (projHasPrecidence)
                             {
-                                cumPrec = Precedence.PrecedenceIsPrecedence;
+                                cumPrec = Precedence.Projection;
                             }
                             else
                             {
-                                cumPrec = Precedence.NoPrecedence;
+                                cumPrec = Precedence.History;
                             }
 
                             rv = CaseEco.Instance.GetCumVDate(product.CaseId, product.ScenarioId, 0, product.ProductId, rateDate, cumPrec, out theRate);
@@ -953,7 +953,7 @@ namespace PRIVARA.Graphics
                     {
                         bool getProductValue = false;
 
-                        if (projHasPrecidence && product.ProjectionBasis == ProjectionBasisEnum.vsDate)
+                        if (projHasPrecidence && product.ProjectionBasis == ProjectionBasisEnum.TimeBased)
                         {
                             if (product.Segments.Count > 0)
                             {
@@ -975,20 +975,20 @@ namespace PRIVARA.Graphics
                             startDate = rateDate;
                             endDate = CurrentUser.DefaultDate;
 
-                            precedence = Precedence.PrecedenceIsPrecedence;
+                            precedence = Precedence.Projection;
                             if (projHasPrecidence)
                             {
-                                precedence = Precedence.PrecedenceIsPrecedence;
+                                precedence = Precedence.Projection;
                             }
                             else
                             {
-                                precedence = Precedence.NoPrecedence;
+                                precedence = Precedence.History;
                             }
 
                             // At the last history date without precedence, the date is moved back
                             // one second so the history value is read instead of the first
                             // projected one.
-                            if (startDate == product.MaxHistoryDate && precedence == Precedence.NoPrecedence)
+                            if (startDate == product.MaxHistoryDate && precedence == Precedence.History)
                             {
                                 startDate = startDate.AddSeconds(-1);
                             }
@@ -1064,14 +1064,14 @@ namespace PRIVARA.Graphics
             Precedence precedence;
             try
             {
-                precedence = Precedence.PrecedenceIsPrecedence;
+                precedence = Precedence.Projection;
                 if (projHasPrecedence)
                 {
-                    precedence = Precedence.PrecedenceIsPrecedence;
+                    precedence = Precedence.Projection;
                 }
                 else
                 {
-                    precedence = Precedence.NoPrecedence;
+                    precedence = Precedence.History;
                 }
 
                 // The scenario comes from the case's active scenario, not from product.ScenarioId
@@ -1176,22 +1176,22 @@ namespace PRIVARA.Graphics
 
             switch (product.ProductDataType)
             {
-                case GraphProdTypeEnum.Rate:
-                case GraphProdTypeEnum.FlashedRate:
+                case GraphProdTypeEnum.MonthlySched:
+                case GraphProdTypeEnum.DailySched:
                     return false;
-                case GraphProdTypeEnum.Cumulative:
+                case GraphProdTypeEnum.Cum:
                     {
                         Precedence precedence;
                         try
                         {
-                            precedence = Precedence.PrecedenceIsPrecedence;
+                            precedence = Precedence.Projection;
                             if (projHasPrecedence)
                             {
-                                precedence = Precedence.PrecedenceIsPrecedence;
+                                precedence = Precedence.Projection;
                             }
                             else
                             {
-                                precedence = Precedence.NoPrecedence;
+                                precedence = Precedence.History;
                             }
 
                             // For cumulative products only the start date is used, so the result
@@ -1204,20 +1204,20 @@ namespace PRIVARA.Graphics
                         }
                     }
                     break;
-                case GraphProdTypeEnum.Volume:
+                case GraphProdTypeEnum.CashFormula:
                 default:
                     {
                         Precedence precedence;
                         try
                         {
-                            precedence = Precedence.PrecedenceIsPrecedence;
+                            precedence = Precedence.Projection;
                             if (projHasPrecedence)
                             {
-                                precedence = Precedence.PrecedenceIsPrecedence;
+                                precedence = Precedence.Projection;
                             }
                             else
                             {
-                                precedence = Precedence.NoPrecedence;
+                                precedence = Precedence.History;
                             }
 
                             rv = CaseEco.Instance.GetProductValue(product.CaseId, product.ScenarioId, 0, product.ProductId, product.StreamId, (int)product.StreamInterest,
@@ -1324,22 +1324,22 @@ namespace PRIVARA.Graphics
 
             switch (product.ProductDataType)
             {
-                case GraphProdTypeEnum.Rate:
-                case GraphProdTypeEnum.FlashedRate:
+                case GraphProdTypeEnum.MonthlySched:
+                case GraphProdTypeEnum.DailySched:
                     return false;
-                case GraphProdTypeEnum.Cumulative:
+                case GraphProdTypeEnum.Cum:
                     {
                         Precedence precedence;
                         try
                         {
-                            precedence = Precedence.PrecedenceIsPrecedence;
+                            precedence = Precedence.Projection;
                             if (projHasPrecedence)
                             {
-                                precedence = Precedence.PrecedenceIsPrecedence;
+                                precedence = Precedence.Projection;
                             }
                             else
                             {
-                                precedence = Precedence.NoPrecedence;
+                                precedence = Precedence.History;
                             }
 
                             rv = CaseEco.Instance.GetCumVDate(product.CaseId, product.ScenarioId, 0, product.ProductId, startVolDate, precedence, out desiredVol);
@@ -1350,20 +1350,20 @@ namespace PRIVARA.Graphics
                         }
                     }
                     break;
-                case GraphProdTypeEnum.Volume:
+                case GraphProdTypeEnum.CashFormula:
                 default:
                     {
                         Precedence precedence;
                         try
                         {
-                            precedence = Precedence.PrecedenceIsPrecedence;
+                            precedence = Precedence.Projection;
                             if (projHasPrecedence)
                             {
-                                precedence = Precedence.PrecedenceIsPrecedence;
+                                precedence = Precedence.Projection;
                             }
                             else
                             {
-                                precedence = Precedence.NoPrecedence;
+                                precedence = Precedence.History;
                             }
 
                             // A ForecastProductViewModel that is not a GraphProductViewModel is
@@ -1422,21 +1422,21 @@ namespace PRIVARA.Graphics
         {
             // Option-fork products cannot be mapped from cum to date, so false is returned and
             // cumDate is left unchanged.
-            if (product.ProductType == Product_TypesEnum.Product_Option_Forks)
+            if (product.ProductType == Product_TypesEnum.Pseudo)
                 return false;
 
             bool rv;
             cumDate = CurrentUser.DefaultDate;
             try
             {
-                Precedence precedence = Precedence.PrecedenceIsPrecedence;
+                Precedence precedence = Precedence.Projection;
                 if (projHasPrecedence)
                 {
-                    precedence = Precedence.PrecedenceIsPrecedence;
+                    precedence = Precedence.Projection;
                 }
                 else
                 {
-                    precedence = Precedence.NoPrecedence;
+                    precedence = Precedence.History;
                 }
                 
                 rv = CaseEco.Instance.GetDateAtCum(product.CaseId, product.ScenarioId, 0, product.ProductId, cumVolume, precedence, out cumDate, false);
@@ -1516,7 +1516,7 @@ namespace PRIVARA.Graphics
             double returnYVal = -1;
 
             // Log interpolation applies only to vsQi products; any other basis returns -1.
-            if (product.ProjectionBasis != ProjectionBasisEnum.vsQi)
+            if (product.ProjectionBasis != ProjectionBasisEnum.CumBased)
             {
                 return returnYVal;
             }
@@ -1547,7 +1547,7 @@ namespace PRIVARA.Graphics
             double endCumVal = -1;
             double returnYVal = -1;
 
-            if (product.ProjectionBasis != ProjectionBasisEnum.vsQi)
+            if (product.ProjectionBasis != ProjectionBasisEnum.CumBased)
             {
                 return returnYVal;
             }

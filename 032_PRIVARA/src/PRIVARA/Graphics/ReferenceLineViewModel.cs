@@ -354,8 +354,8 @@ namespace PRIVARA.Graphics {
             requirements = requirements + System.Environment.NewLine + " •  X and Y axes must be set to Log scale.";
           }
         }
-        if(GraphManager.ActiveGraph != null && GraphManager.ActiveGraph.GraphData.RtAxisStyle != RTXAxisStyleEnum.DeltaTime &&
-           GraphManager.ActiveGraph.GraphData.RtAxisStyle != RTXAxisStyleEnum.MBT) {
+        if(GraphManager.ActiveGraph != null && GraphManager.ActiveGraph.GraphData.RtAxisStyle != RTXAxisStyleEnum.DaysOfs &&
+           GraphManager.ActiveGraph.GraphData.RtAxisStyle != RTXAxisStyleEnum.MatBalTime) {
           requirements = requirements + System.Environment.NewLine + " •  X axis must be Delta Time or MBT(Mat Bal Time).";
         }
         if(requirements != null) {
@@ -416,7 +416,7 @@ namespace PRIVARA.Graphics {
         return GraphPropertyViewModelSaveFlag.SaveSuccessful;
       }
       RTXAxisStyleEnum xAxisToUse = GraphManager.ActiveGraph.GraphData.RtAxisStyle;
-      if(xAxisToUse != RTXAxisStyleEnum.MBT && xAxisToUse != RTXAxisStyleEnum.DeltaTime) {
+      if(xAxisToUse != RTXAxisStyleEnum.MatBalTime && xAxisToUse != RTXAxisStyleEnum.DaysOfs) {
         return GraphPropertyViewModelSaveFlag.SaveSuccessful;
       }
       ReferenceLine refLine = GraphManager.GraphReferenceLines.FirstOrDefault(r => r.LineType == ReferenceLineType.Quarter && r.XAxisType == xAxisToUse);
@@ -531,7 +531,7 @@ namespace PRIVARA.Graphics {
     private bool ValidateActiveReferences() {
       if(ActiveGraphQuarterSlopeIsChecked && !ActiveGraphHalfSlopeIsChecked && ActiveGraphUnitSlopeIsChecked) {
         DialogService.Instance.ShowMessage(UIResources.GraphReferenceLinesContiguousErrorMessage, UIResources.GraphReferenceLines, false, null, null,
-          PrivaraMessageBoxModes.Ok, null);
+          PrivaraMessageBoxModes.Information, null);
         return false;
       }
       return true;

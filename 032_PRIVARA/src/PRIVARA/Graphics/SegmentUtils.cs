@@ -34,12 +34,12 @@ namespace PRIVARA.Graphics
 
             // turn off volumes if (0) it's not an on graph parametric or economic stream
             if (segment.IsSegmentOnGraph)
-                isVol = (segment.GraphProduct.ProductDataType == GraphProdTypeEnum.DERIVED_GRAPH) &&
+                isVol = (segment.GraphProduct.ProductDataType == GraphProdTypeEnum.MonthlySched) &&
                          GraphUtil.IsVolumeStream(segment.GraphProduct.ProductType, segment.GraphProduct.StreamId, segment.GraphProduct.StreamCategoryId);
             else
-                isVol = segment.ForecastProduct.ProductType == PRIVARA.Common.Product_TypesEnum.Parametric ||
-                        segment.ForecastProduct.ProductType == PRIVARA.Common.Product_TypesEnum.Economic_Aries ||
-                        segment.ForecastProduct.ProductType == PRIVARA.Common.Product_TypesEnum.DCA;
+                isVol = segment.ForecastProduct.ProductType == PRIVARA.Common.Product_TypesEnum.Gas ||
+                        segment.ForecastProduct.ProductType == PRIVARA.Common.Product_TypesEnum.Non_Gas ||
+                        segment.ForecastProduct.ProductType == PRIVARA.Common.Product_TypesEnum.Cumable_Scalar;
 
             // Stays 0.0 unless a supported segment type produces a value, so unsupported types and
             // failed lookups both fall through to a zero volume.
@@ -56,9 +56,9 @@ namespace PRIVARA.Graphics
                 {
                     // Only time-based parametric types are integrated here; cum-based, scheduled
                     // and deck segments get a zero volume.
-                    case Projection_TypesEnum.FLAT_ArpsQi:
-                    case Projection_TypesEnum.FLAT_LinTim:
-                    case Projection_TypesEnum.FLAT_SEDM:
+                    case Projection_TypesEnum.Proj_ARPS:
+                    case Projection_TypesEnum.Proj_LinTim:
+                    case Projection_TypesEnum.Proj_SEDM:
                         // A negative SegmentIndex marks a segment not yet placed in the product
                         // list, so no range lookup is attempted for it.
                         if (!GraphUtil.DateIsValid(segment.SegmentDate) ||
@@ -75,14 +75,14 @@ namespace PRIVARA.Graphics
                                 // included in the volume.
                                 IList<IGraphInfo> segmentsList = segment.ForecastProduct.ForecastData.Segments.Cast<IGraphInfo>().ToList();
                                 res = CaseEco.Instance.GetProductValue(segment.ForecastProduct.CaseId, segment.ForecastProduct.ScenarioId, 0,
-                                            segment.ForecastProduct.ProductId, segment.ForecastProduct.StreamId, (int)segment.ForecastProduct.StreamInterest, segment.SegmentDate, segment.SegmentEnd, Precedence.PHD_PRECEDENCE, ref segmentsList, out vol2);
+                                            segment.ForecastProduct.ProductId, segment.ForecastProduct.StreamId, (int)segment.ForecastProduct.StreamInterest, segment.SegmentDate, segment.SegmentEnd, Precedence.Case, ref segmentsList, out vol2);
                             }
                             else
                             {
                                 // The non-transient path uses forecast precedence and no segment
                                 // list.
                                 res = CaseEco.Instance.GetProductValue(segment.ForecastProduct.CaseId, segment.ForecastProduct.ScenarioId, 0,
-                                            segment.ForecastProduct.ProductId, segment.ForecastProduct.StreamId, (int)segment.ForecastProduct.StreamInterest, segment.SegmentDate, segment.SegmentEnd, Precedence.FORECAST_PRECEDENCE, out vol2);
+                                            segment.ForecastProduct.ProductId, segment.ForecastProduct.StreamId, (int)segment.ForecastProduct.StreamInterest, segment.SegmentDate, segment.SegmentEnd, Precedence.Projection, out vol2);
                             }
                             // A failed lookup must not leave a partial value behind, so vol2 is
                             // forced back to zero.
@@ -223,18 +223,18 @@ namespace PRIVARA.Graphics
                 return wasChanged;
 
             // Only time- and cum-based projections can be trimmed to the major phase.
-            if (!(product.ProjectionBasis == ProjectionBasisEnum.Time ||
-                  product.ProjectionBasis == ProjectionBasisEnum.Cum))
+            if (!(product.ProjectionBasis == ProjectionBasisEnum.TimeBased ||
+                  product.ProjectionBasis == ProjectionBasisEnum.CumBased))
                 return wasChanged;
 
             // A time basis needs a valid major phase end date.
-            if (product.ProjectionBasis == ProjectionBasisEnum.Time && !GraphUtil.DateIsValid(majEurDate))
+            if (product.ProjectionBasis == ProjectionBasisEnum.TimeBased && !GraphUtil.DateIsValid(majEurDate))
                 return wasChanged;
 
             // A cum basis is skipped when the first segment is FLAT_NONE, when the cum axis is not
             // the major phase product, or when the target cumulative is not positive.
-            if (product.ProjectionBasis == ProjectionBasisEnum.Cum &&
-                (product.Segments[0].SegmentType == Projection_TypesEnum.FLAT_NONE || product.CumXProd != GraphManager.MajorPhaseProductId || majEurVal <= 0))
+            if (product.ProjectionBasis == ProjectionBasisEnum.CumBased &&
+                (product.Segments[0].SegmentType == Projection_TypesEnum.None || product.CumXProd != GraphManager.MajorPhaseProductId || majEurVal <= 0))
                 return wasChanged;
 
             // Each basis trims in two steps: it drops whole segments that start past the target,
@@ -242,7 +242,7 @@ namespace PRIVARA.Graphics
             switch (product.ProjectionBasis)
             {
                 // A scheduled segment that ends after the target cannot be cut to fit.
-                case ProjectionBasisEnum.Time:
+                case ProjectionBasisEnum.TimeBased:
                     // Scans from the end over the segments that run past majEurDate; the first one
                     // that ends on or before it stops the scan.
                     for (int i = product.Segments.Count - 1; i >= 0; i--)
@@ -255,7 +255,7 @@ namespace PRIVARA.Graphics
                         // A scheduled segment past the target stops the whole reset. The lock is
                         // only kept when its end is exactly one calendar month away from the
                         // target month.
-                        if (product.Segments[i].SegmentType == Projection_TypesEnum.SCHEDULED)
+                        if (product.Segments[i].SegmentType == Projection_TypesEnum.Proj_ProjSched)
                         {
                             // Months are counted as Year * 12 + Month. Example: an end of 2021-03
                             // against a target of 2021-02 differs by 1, so the lock is kept.
@@ -294,7 +294,7 @@ namespace PRIVARA.Graphics
                     }
                     break;
                 // Mirrors the time branch on the cumulative axis.
-                case ProjectionBasisEnum.Cum:
+                case ProjectionBasisEnum.CumBased:
                     // Segments whose starting cumulative is already past the target are dropped.
                     for (int si = product.Segments.Count - 1; si >= 0; si--)
                     {
@@ -334,7 +334,7 @@ namespace PRIVARA.Graphics
         {
             // If it is cum based, there is no way we can adjust the time segments
             //  -this is a time based only function.
-            if (product.ProjectionBasis == ProjectionBasisEnum.Cum)
+            if (product.ProjectionBasis == ProjectionBasisEnum.CumBased)
                 return false;
 
             // get the segment to adjust
@@ -355,7 +355,7 @@ namespace PRIVARA.Graphics
             {
                 // Arps: the rate at majEurDate uses the segment's start rate, initial decline, b
                 // factor and minimum decline.
-                case Projection_TypesEnum.FLAT_ArpsQi:
+                case Projection_TypesEnum.Proj_ARPS:
                     if (!ParametricFunctions.GetArpsQt(majEurDate, s.SegmentDate, s.BegQ,
                         s.Decline, s.BFactor, s.MinDecline, ref newQf) || newQf <= 0.0)
                         return false;
@@ -367,7 +367,7 @@ namespace PRIVARA.Graphics
 
                 // SEDM takes its arguments in a different order from Arps: start rate first, then
                 // the start and end dates.
-                case Projection_TypesEnum.FLAT_SEDM:
+                case Projection_TypesEnum.Proj_SEDM:
                     if (!ParametricFunctions.GetSEDMQt(s.BegQ, s.SegmentDate, majEurDate, s.Decline, s.BFactor,
                         ref newQf) || newQf <= 0.0)
                         return false;
@@ -377,7 +377,7 @@ namespace PRIVARA.Graphics
                     break;
 
                 // Linear-in-time decline also leaves Decline unchanged and recomputes only EndQ.
-                case Projection_TypesEnum.FLAT_LinTim:
+                case Projection_TypesEnum.Proj_LinTim:
                     if (!ParametricFunctions.GetLinTimQt(majEurDate, s.SegmentDate, s.BegQ, s.Decline, ref newQf) || newQf <= 0.0)
                         return false;
 
@@ -388,7 +388,7 @@ namespace PRIVARA.Graphics
 
                 // A scheduled segment is only ever shortened here; one already ending on or before
                 // the target is left as is.
-                case Projection_TypesEnum.SCHEDULED:
+                case Projection_TypesEnum.Proj_ProjSched:
                     if (s.SegmentEnd > majEurDate)
                     {
                         // If the target falls within the first month, the schedule collapses to
@@ -463,13 +463,13 @@ namespace PRIVARA.Graphics
                     break;
 
                 // Normalised types are left as they are, and res stays false.
-                case Projection_TypesEnum.FLAT_NORM0:
+                case Projection_TypesEnum.Proj_Formula:
                     break;
-                case Projection_TypesEnum.FLAT_NORM6:
+                case Projection_TypesEnum.Proj_MatBal:
                     break;
 
                 // Deck segments are always counted as changed, even when no offset moves.
-                case Projection_TypesEnum.DECK_PROJ:
+                case Projection_TypesEnum.Proj_DeckProjection:
                     res = true;
                     // dTemp is the distance from the segment start to the target in fractional
                     // months. Example: 90 days with 30.4 days per month gives about 2.96.
@@ -541,7 +541,7 @@ namespace PRIVARA.Graphics
 
                     break;
 
-                case Projection_TypesEnum.FLAT_NONE:
+                case Projection_TypesEnum.None:
                     break;
 
                 default:
@@ -582,13 +582,13 @@ namespace PRIVARA.Graphics
                 // Linear in cum: the slope is taken over the new span, so Qf comes back as the old
                 // EndQ. Example: BegQ 100, EndQ 50, BegCum 0, target 500 gives Dt = -0.1 and Qf =
                 // 50.
-                case Projection_TypesEnum.FLAT_LinCum:
+                case Projection_TypesEnum.Proj_LinCum:
                     Dt = (s.EndQ - s.BegQ) / (majEurVal - s.BegCum);
                     Qf = s.BegQ + Dt * (majEurVal - s.BegCum);
                     break;
                 // Log in cum: the same steps done on log10 of the rates. This needs BegQ and EndQ
                 // above zero.
-                case Projection_TypesEnum.FLAT_LogCum:
+                case Projection_TypesEnum.Proj_LogCum:
                     Dt = (Math.Log10(s.EndQ) - Math.Log10(s.BegQ)) / (majEurVal - s.BegCum);
                     Qf = Math.Pow(10.0, Math.Log10(s.BegQ) + Dt * (majEurVal - s.BegCum));
                     break;
@@ -677,8 +677,8 @@ namespace PRIVARA.Graphics
 
                 SegmentViewModel newSeg = product.Segments[loadedSegment];
 
-                if (product.ProjectionBasis != ProjectionBasisEnum.Cum &&
-                    product.ProjectionBasis != ProjectionBasisEnum.Time)
+                if (product.ProjectionBasis != ProjectionBasisEnum.CumBased &&
+                    product.ProjectionBasis != ProjectionBasisEnum.TimeBased)
                     return false;
 
                 // Left point: the previous segment is changed to end at the new start. Mid point:
@@ -700,7 +700,7 @@ namespace PRIVARA.Graphics
 
                             switch (seg.SegmentType)
                             {
-                                case Projection_TypesEnum.FLAT_SEDM:
+                                case Projection_TypesEnum.Proj_SEDM:
                                     // The current tau is the starting value and is kept if the
                                     // solve fails.
                                     double tau = seg.Decline;
@@ -718,7 +718,7 @@ namespace PRIVARA.Graphics
                                         seg.Decline = tau;
 
                                     break;
-                                case Projection_TypesEnum.FLAT_ArpsQi:
+                                case Projection_TypesEnum.Proj_ARPS:
                                     double testDecline = seg.Decline;
 
                                     seg.EndQ = newSeg.BegQ;
@@ -732,7 +732,7 @@ namespace PRIVARA.Graphics
                                         seg.Decline = testDecline;
 
                                     break;
-                                case Projection_TypesEnum.FLAT_LinTim:
+                                case Projection_TypesEnum.Proj_LinTim:
                                     seg.EndQ = newSeg.BegQ;
                                     testDecline = seg.Decline;
 
@@ -746,11 +746,11 @@ namespace PRIVARA.Graphics
                                 // Scheduled and deck segments are shifted vertically instead of
                                 // having a decline solved. The final true is passed in the left
                                 // and mid cases.
-                                case Projection_TypesEnum.SCHEDULED:
+                                case Projection_TypesEnum.Proj_ProjSched:
                                     seg.Decline = 0;
                                     GraphUtil.VertShiftProjSched(newSeg.BegQ, seg, true);
                                     break;
-                                case Projection_TypesEnum.DECK_PROJ:
+                                case Projection_TypesEnum.Proj_DeckProjection:
                                     GraphUtil.VertShiftDeckSeg(newSeg.BegQ, seg, true);
                                     break;
                                 default:
@@ -784,7 +784,7 @@ namespace PRIVARA.Graphics
                             {
                                 switch (prevSeg.SegmentType)
                                 {
-                                    case Projection_TypesEnum.FLAT_SEDM:
+                                    case Projection_TypesEnum.Proj_SEDM:
                                         prevSeg.EndQ = product.Segments[i].BegQ;
                                         newQi = prevSeg.BegQ;
 
@@ -795,7 +795,7 @@ namespace PRIVARA.Graphics
                                                                         prevSeg.BFactor, ref newQi))
                                             prevSeg.BegQ = newQi;
                                         break;
-                                    case Projection_TypesEnum.FLAT_ArpsQi:
+                                    case Projection_TypesEnum.Proj_ARPS:
                                         prevSeg.EndQ = product.Segments[i].BegQ;
                                         newQi = prevSeg.BegQ;
 
@@ -807,10 +807,10 @@ namespace PRIVARA.Graphics
                                                                             prevSeg.MinDecline, ref newQi))
                                             prevSeg.BegQ = newQi;
                                         break;
-                                    case Projection_TypesEnum.SCHEDULED:
+                                    case Projection_TypesEnum.Proj_ProjSched:
                                         GraphUtil.VertShiftProjSched(product.Segments[i].BegQ, prevSeg, true);
                                         break;
-                                    case Projection_TypesEnum.FLAT_LinTim:
+                                    case Projection_TypesEnum.Proj_LinTim:
                                         prevSeg.EndQ = product.Segments[i].BegQ;
                                         newQi = prevSeg.BegQ;
 
@@ -824,13 +824,13 @@ namespace PRIVARA.Graphics
                                                                             prevSeg.Decline, ref newQi))
                                             prevSeg.BegQ = newQi;
                                         break;
-                                    case Projection_TypesEnum.DECK_PROJ:
+                                    case Projection_TypesEnum.Proj_DeckProjection:
                                         GraphUtil.VertShiftDeckSeg(product.Segments[i].BegQ, prevSeg, true);
                                         break;
                                     // The cum cases compare against newSeg, the dragged segment,
                                     // not the segment after prevSeg; this only makes a difference
                                     // for segments more than one step back.
-                                    case Projection_TypesEnum.FLAT_LinCum:
+                                    case Projection_TypesEnum.Proj_LinCum:
                                         if (!Utils.NumberEqualsZero(prevSeg.EndCum) &&
                                         !Utils.NumberEquals(prevSeg.BegQ, newSeg.EndQ, 1e-12) &&
                                         !Utils.NumberEqualsZero(prevSeg.BegQ) &&
@@ -841,7 +841,7 @@ namespace PRIVARA.Graphics
                                                 prevSeg.BegQ = newQi;
                                         }
                                         break;
-                                    case Projection_TypesEnum.FLAT_LogCum:
+                                    case Projection_TypesEnum.Proj_LogCum:
                                         if (!Utils.NumberEqualsZero(prevSeg.EndCum) &&
                                         !Utils.NumberEquals(prevSeg.BegQ, newSeg.EndQ, 1e-12) &&
                                         !Utils.NumberEqualsZero(prevSeg.BegQ) &&
@@ -873,7 +873,7 @@ namespace PRIVARA.Graphics
 
                                 switch (currSeg.SegmentType)
                                 {
-                                    case Projection_TypesEnum.FLAT_SEDM:
+                                    case Projection_TypesEnum.Proj_SEDM:
                                         currSeg.BegQ = product.Segments[i].EndQ;
 
                                         if (ParametricFunctions.GetSEDMQt(currSeg.BegQ,
@@ -883,7 +883,7 @@ namespace PRIVARA.Graphics
                                                                             currSeg.BFactor, ref newQf))
                                             currSeg.EndQ = newQf;
                                         break;
-                                    case Projection_TypesEnum.FLAT_ArpsQi:
+                                    case Projection_TypesEnum.Proj_ARPS:
                                         currSeg.BegQ = product.Segments[i].EndQ;
 
                                         // The Arps result is used without checking success, so a
@@ -897,7 +897,7 @@ namespace PRIVARA.Graphics
                                         currSeg.EndQ = newQf;
 
                                         break;
-                                    case Projection_TypesEnum.FLAT_LinTim:
+                                    case Projection_TypesEnum.Proj_LinTim:
                                         currSeg.BegQ = product.Segments[i].EndQ;
                                         // The old EndQ is used as the default in case GetLinTimQt
                                         // fails.
@@ -937,13 +937,13 @@ namespace PRIVARA.Graphics
                                             }
                                         }
                                         break;
-                                    case Projection_TypesEnum.SCHEDULED:
+                                    case Projection_TypesEnum.Proj_ProjSched:
                                         GraphUtil.VertShiftProjSched(product.Segments[i].EndQ, currSeg);
                                         break;
-                                    case Projection_TypesEnum.DECK_PROJ:
+                                    case Projection_TypesEnum.Proj_DeckProjection:
                                         GraphUtil.VertShiftDeckSeg(product.Segments[i].EndQ, currSeg, false);
                                         break;
-                                    case Projection_TypesEnum.FLAT_LinCum:
+                                    case Projection_TypesEnum.Proj_LinCum:
                                         if (!Utils.NumberEqualsZero(currSeg.EndCum) &&
                                         !Utils.NumberEquals(currSeg.BegQ, product.Segments[i].EndQ, 1e-12) &&
                                         !Utils.NumberEqualsZero(currSeg.BegQ) &&
@@ -974,7 +974,7 @@ namespace PRIVARA.Graphics
                                             }
                                         }
                                         break;
-                                    case Projection_TypesEnum.FLAT_LogCum:
+                                    case Projection_TypesEnum.Proj_LogCum:
                                         if (!Utils.NumberEqualsZero(currSeg.EndCum) &&
                                         !Utils.NumberEquals(currSeg.BegQ, product.Segments[i].EndQ, 1e-12) &&
                                         !Utils.NumberEqualsZero(currSeg.BegQ) &&
@@ -1023,11 +1023,11 @@ namespace PRIVARA.Graphics
 
                             switch (product.Segments[currSeg].SegmentType)
                             {
-                                case Projection_TypesEnum.FLAT_ArpsQi:
-                                case Projection_TypesEnum.FLAT_LinTim:
-                                case Projection_TypesEnum.SCHEDULED:
-                                case Projection_TypesEnum.FLAT_SEDM:
-                                case Projection_TypesEnum.DECK_PROJ:
+                                case Projection_TypesEnum.Proj_ARPS:
+                                case Projection_TypesEnum.Proj_LinTim:
+                                case Projection_TypesEnum.Proj_ProjSched:
+                                case Projection_TypesEnum.Proj_SEDM:
+                                case Projection_TypesEnum.Proj_DeckProjection:
                                     // Default dates mark an unset segment, which is skipped.
                                     if (product.Segments[currSeg].SegmentDate != PRIVARA.Common.CurrentUser.DefaultDate
                                         && product.Segments[currSeg].SegmentEnd != PRIVARA.Common.CurrentUser.DefaultDate)
@@ -1041,7 +1041,7 @@ namespace PRIVARA.Graphics
                                             SegmentViewModel correctingSeg = product.Segments[currSeg];
                                             switch (product.Segments[currSeg].SegmentType)
                                             {
-                                                case Projection_TypesEnum.FLAT_SEDM:
+                                                case Projection_TypesEnum.Proj_SEDM:
                                                     // Like the left case, the decline is solved again
                                                     // with both end rates fixed; the names do not mean
                                                     // the value is unused.
@@ -1055,7 +1055,7 @@ namespace PRIVARA.Graphics
                                                                                     correctingSeg.BFactor, ref unusedValue))
                                                         correctingSeg.Decline = unusedValue;
                                                     break;
-                                                case Projection_TypesEnum.FLAT_ArpsQi:
+                                                case Projection_TypesEnum.Proj_ARPS:
                                                     double tempcSegDecline = correctingSeg.Decline;
 
                                                     correctingSeg.BegQ = newSeg.EndQ;
@@ -1068,7 +1068,7 @@ namespace PRIVARA.Graphics
                                                         correctingSeg.Decline = tempcSegDecline;
 
                                                     break;
-                                                case Projection_TypesEnum.FLAT_LinTim:
+                                                case Projection_TypesEnum.Proj_LinTim:
                                                     //Calculate Decline for the new segment with the changed Beginning
                                                     correctingSeg.BegQ = newSeg.EndQ;
                                                     double tempcSegDecline2 = correctingSeg.Decline;
@@ -1078,18 +1078,18 @@ namespace PRIVARA.Graphics
                                                                                         correctingSeg.EndQ, ref tempcSegDecline2))
                                                         correctingSeg.Decline = tempcSegDecline2;
                                                     break;
-                                                case Projection_TypesEnum.SCHEDULED:
+                                                case Projection_TypesEnum.Proj_ProjSched:
                                                     correctingSeg.Decline = 0;
                                                     GraphUtil.VertShiftProjSched(newSeg.EndQ, correctingSeg);
                                                     break;
-                                                case Projection_TypesEnum.DECK_PROJ:
+                                                case Projection_TypesEnum.Proj_DeckProjection:
                                                     GraphUtil.VertShiftDeckSeg(newSeg.EndQ, correctingSeg);
                                                     break;
                                                 // Cum types in this inner switch cannot be reached,
                                                 // because the outer case only lets time types in.
-                                                case Projection_TypesEnum.FLAT_LinCum:
+                                                case Projection_TypesEnum.Proj_LinCum:
                                                     break;
-                                                case Projection_TypesEnum.FLAT_LogCum:
+                                                case Projection_TypesEnum.Proj_LogCum:
                                                     break;
                                             }
 
@@ -1152,7 +1152,7 @@ namespace PRIVARA.Graphics
             // Taken before the basis check; it is updated again after deletions below.
             int lastNdx = product.Segments.Count - 1;
 
-            if (product.ProjectionBasis != ProjectionBasisEnum.Cum)
+            if (product.ProjectionBasis != ProjectionBasisEnum.CumBased)
                 return;
 
             if (endCum <= 0)
@@ -1251,7 +1251,7 @@ namespace PRIVARA.Graphics
             // Cum-production graphs always get the cum title, whatever the other arguments are.
             string label = string.Empty;
 
-            if (prodType == GraphProdTypeEnum.CUMPROD)
+            if (prodType == GraphProdTypeEnum.Cum)
             {
                 label = PRIVARA.Graphics.Properties.Resources.Cum_Val_WindowTitle;
                 return label;
@@ -1311,7 +1311,7 @@ namespace PRIVARA.Graphics
                                                                 (int)product.StreamInterest,
                                                                 product.MaxHistoryDate.AddSeconds(-1), //temporary fix
                                                                 PRIVARA.Common.CurrentUser.DefaultDate,
-                                                                Precedence.CASE_PRECEDENCE,
+                                                                Precedence.Case,
                                                                 out tempQbegin))
                 {
                     newSegment.Segment.Q_Beg = tempQbegin;
@@ -1337,7 +1337,7 @@ namespace PRIVARA.Graphics
             // Only scheduled segments with at least one entry and a valid first date are
             // validated.
             if (segment == null
-                || segment.SegmentType != Projection_TypesEnum.SCHEDULED)
+                || segment.SegmentType != Projection_TypesEnum.Proj_ProjSched)
                 return false;
 
             if (segment.ScheduledSegmentList == null
@@ -1447,7 +1447,7 @@ namespace PRIVARA.Graphics
                 return false;
 
             // Only deck segments pass; a null deck list would throw on the count check below.
-            if (!(segment.SegmentType == Projection_TypesEnum.DECK_PROJ))
+            if (!(segment.SegmentType == Projection_TypesEnum.Proj_DeckProjection))
                 return false;
 
             if (segment.DeckProjectionList.Count < 1)

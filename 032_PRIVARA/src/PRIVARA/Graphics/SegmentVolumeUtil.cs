@@ -69,7 +69,7 @@ namespace PRIVARA.Graphics
 				declMin = 0;
 				bFactor = 0;
 				solveFor = 0;
-				typeCurve = Projection_TypesEnum.ARPS;
+				typeCurve = Projection_TypesEnum.Proj_ARPS;
 			}
 		}
 
@@ -111,8 +111,8 @@ namespace PRIVARA.Graphics
 				return;
 			}
 
-			if (product.ProjectionBasis != ProjectionBasisEnum.Time ||
-				product.Segments.Any(x => x.SegmentType == Projection_TypesEnum.ProjSched))
+			if (product.ProjectionBasis != ProjectionBasisEnum.TimeBased ||
+				product.Segments.Any(x => x.SegmentType == Projection_TypesEnum.Proj_ProjSched))
 			{
 				DialogService.Instance.Error("Force volume is only available for time based projections not including a projected scheduled segment.", "Error");
 				return;
@@ -537,7 +537,7 @@ namespace PRIVARA.Graphics
 				return result;
 			}
 
-			if (product.ProjectionBasis != ProjectionBasisEnum.Time)
+			if (product.ProjectionBasis != ProjectionBasisEnum.TimeBased)
 			{
 				return result;
 			}
@@ -546,10 +546,10 @@ namespace PRIVARA.Graphics
 
 			// Only these four curve types can be solved. ProjSched is allowed here but is handled
 			// by ForceVolProjSched, not by the parametric solvers.
-			if (segType != Projection_TypesEnum.ARPS &&
-				segType != Projection_TypesEnum.LIN_TIME &&
-				segType != Projection_TypesEnum.ProjSched &&
-				segType != Projection_TypesEnum.SEDM)
+			if (segType != Projection_TypesEnum.Proj_ARPS &&
+				segType != Projection_TypesEnum.Proj_LinTim &&
+				segType != Projection_TypesEnum.Proj_ProjSched &&
+				segType != Projection_TypesEnum.Proj_SEDM)
 			{
 				return result;
 			}
@@ -780,10 +780,10 @@ namespace PRIVARA.Graphics
 
 			if (volumeType == VolumeTypeEnum.IsolatedSegmentVol)
 			{
-				if (forceTypeCurve == Projection_TypesEnum.ARPS ||
-					forceTypeCurve == Projection_TypesEnum.LIN_TIME ||
-					forceTypeCurve == Projection_TypesEnum.ProjSched ||
-					forceTypeCurve == Projection_TypesEnum.SEDM)
+				if (forceTypeCurve == Projection_TypesEnum.Proj_ARPS ||
+					forceTypeCurve == Projection_TypesEnum.Proj_LinTim ||
+					forceTypeCurve == Projection_TypesEnum.Proj_ProjSched ||
+					forceTypeCurve == Projection_TypesEnum.Proj_SEDM)
 				{
 					ult_Group.segmentStartDate = forceStartDate;
 					ult_Group.segmentEndDate = forceEndDate;
@@ -930,13 +930,13 @@ namespace PRIVARA.Graphics
 
 			Boolean solveOk = false;
 
-			if (ult_Group.typeCurve != Projection_TypesEnum.ARPS &&
-				ult_Group.typeCurve != Projection_TypesEnum.LIN_TIME &&
-				ult_Group.typeCurve != Projection_TypesEnum.SEDM)
+			if (ult_Group.typeCurve != Projection_TypesEnum.Proj_ARPS &&
+				ult_Group.typeCurve != Projection_TypesEnum.Proj_LinTim &&
+				ult_Group.typeCurve != Projection_TypesEnum.Proj_SEDM)
 			{
 				// Scheduled segments are not solved parametrically; their monthly list is trimmed
 				// to the volume instead.
-				if (ult_Group.typeCurve == Projection_TypesEnum.ProjSched)
+				if (ult_Group.typeCurve == Projection_TypesEnum.Proj_ProjSched)
 				{
 					return segment.ForceVolProjSched(useProjNStead, segVol2SolveFor);
 				}
@@ -1064,7 +1064,7 @@ namespace PRIVARA.Graphics
 		/// </summary>
 		private static Boolean SolveQiDi(this ForecastProductViewModel product, Boolean useProjNStead, Double segVol2SolveFor)
 		{
-			if (ult_Group.typeCurve == Projection_TypesEnum.SEDM)
+			if (ult_Group.typeCurve == Projection_TypesEnum.Proj_SEDM)
 			{
 				return SolveQiDiSEDM(product, useProjNStead, segVol2SolveFor, false, VolumeTypeEnum.IsolatedSegmentVol);
 			}
@@ -1084,7 +1084,7 @@ namespace PRIVARA.Graphics
 			//set up initial equations
 			switch (type)
 			{
-				case Projection_TypesEnum.ARPS:
+				case Projection_TypesEnum.Proj_ARPS:
 					if (useProjNStead)
 					{
 						ParametricFunctions.GetArpsVol(ult_Group.segmentStartDate, ult_Group.segmentEndDate, low_qi,
@@ -1098,7 +1098,7 @@ namespace PRIVARA.Graphics
 					}
 
 					break;
-				case Projection_TypesEnum.LIN_TIME:
+				case Projection_TypesEnum.Proj_LinTim:
 					ParametricFunctions.GetLinTimVol(ult_Group.segmentStartDate, ult_Group.segmentEndDate, low_qi,
 													 ult_Group.Q_end, ref solveVol);
 					break;
@@ -1130,12 +1130,12 @@ namespace PRIVARA.Graphics
 
 				switch (type)
 				{
-					case Projection_TypesEnum.ARPS:
+					case Projection_TypesEnum.Proj_ARPS:
 						ok = ParametricFunctions.GetArpsQi(ult_Group.segmentStartDate, ult_Group.segmentEndDate,
 														   ult_Group.Q_end, ult_Group.bFactor, high_di, ult_Group.declMin,
 														   ref low_qi);
 						break;
-					case Projection_TypesEnum.LIN_TIME:
+					case Projection_TypesEnum.Proj_LinTim:
 						ok = ParametricFunctions.GetLinTimQi(ult_Group.segmentEndDate, ult_Group.segmentStartDate,
 															 ult_Group.Q_end, high_di, ref low_qi);
 						break;
@@ -1158,7 +1158,7 @@ namespace PRIVARA.Graphics
 				{
 					switch (type)
 					{
-						case Projection_TypesEnum.ARPS:
+						case Projection_TypesEnum.Proj_ARPS:
 							if (useProjNStead)
 							{
 								ParametricFunctions.GetArpsVol(ult_Group.segmentStartDate,
@@ -1173,7 +1173,7 @@ namespace PRIVARA.Graphics
 													   ult_Group.declMin);
 							}
 							break;
-						case Projection_TypesEnum.LIN_TIME:
+						case Projection_TypesEnum.Proj_LinTim:
 							ParametricFunctions.GetLinTimVol(ult_Group.segmentStartDate, ult_Group.segmentEndDate, low_qi,
 															 ult_Group.Q_end, ref solveVol);
 							break;
@@ -1225,7 +1225,7 @@ namespace PRIVARA.Graphics
 		{
 			const double MIN_CTL = 1e-8;
 
-			if (ult_Group.typeCurve == Projection_TypesEnum.SEDM)
+			if (ult_Group.typeCurve == Projection_TypesEnum.Proj_SEDM)
 			{
 				return SolveQfDiSEDM(product, useProjNStead, segVol2SolveFor, showErrMsg, volumeType);
 			}
@@ -1253,7 +1253,7 @@ namespace PRIVARA.Graphics
 
 			switch (type)
 			{
-				case Projection_TypesEnum.ARPS:
+				case Projection_TypesEnum.Proj_ARPS:
 					if (useProjNStead)
 					{
 						ParametricFunctions.GetArpsVol(ult_Group.segmentStartDate, ult_Group.segmentEndDate,
@@ -1268,7 +1268,7 @@ namespace PRIVARA.Graphics
 					}
 
 					break;
-				case Projection_TypesEnum.LIN_TIME:
+				case Projection_TypesEnum.Proj_LinTim:
 					ParametricFunctions.GetLinTimVol(ult_Group.segmentStartDate, ult_Group.segmentEndDate,
 													 ult_Group.Q_beg, low_qf, ref currSegVol);
 					break;
@@ -1297,11 +1297,11 @@ namespace PRIVARA.Graphics
 
 				switch (type)
 				{
-					case Projection_TypesEnum.ARPS:
+					case Projection_TypesEnum.Proj_ARPS:
 						ok = ParametricFunctions.GetArpsQt(ult_Group.segmentEndDate, ult_Group.segmentStartDate,
 														   ult_Group.Q_beg, high_di, ult_Group.bFactor, ult_Group.declMin, ref low_qf);
 						break;
-					case Projection_TypesEnum.LIN_TIME:
+					case Projection_TypesEnum.Proj_LinTim:
 						ok = ParametricFunctions.GetLinTimQt(ult_Group.segmentEndDate, ult_Group.segmentStartDate,
 															 ult_Group.Q_beg, high_di, ref low_qf);
 						break;
@@ -1324,7 +1324,7 @@ namespace PRIVARA.Graphics
 				{
 					switch (type)
 					{
-						case Projection_TypesEnum.ARPS:
+						case Projection_TypesEnum.Proj_ARPS:
 							if (useProjNStead)
 							{
 								ParametricFunctions.GetArpsVol(ult_Group.segmentStartDate,
@@ -1339,7 +1339,7 @@ namespace PRIVARA.Graphics
 							}
 
 							break;
-						case Projection_TypesEnum.LIN_TIME:
+						case Projection_TypesEnum.Proj_LinTim:
 							ParametricFunctions.GetLinTimVol(ult_Group.segmentStartDate, ult_Group.segmentEndDate,
 															 ult_Group.Q_beg, low_qf, ref currSegVol);
 							break;
@@ -1398,13 +1398,13 @@ namespace PRIVARA.Graphics
 				{
 					switch (type)
 					{
-						case Projection_TypesEnum.ARPS:
+						case Projection_TypesEnum.Proj_ARPS:
 							ParametricFunctions.GetArpsQt(ult_Group.segmentEndDate.AddDays(1), ult_Group.segmentStartDate,
 														  ult_Group.Q_beg, high_di, ult_Group.bFactor, ult_Group.declMin, ref qfplus);
 							ParametricFunctions.GetArpsQt(ult_Group.segmentEndDate.AddDays(-1), ult_Group.segmentStartDate,
 														  ult_Group.Q_beg, high_di, ult_Group.bFactor, ult_Group.declMin, ref qfminus);
 							break;
-						case Projection_TypesEnum.LIN_TIME:
+						case Projection_TypesEnum.Proj_LinTim:
 							ParametricFunctions.GetLinTimQt(ult_Group.segmentEndDate.AddDays(1), ult_Group.segmentStartDate,
 															ult_Group.Q_beg, high_di, ref qfplus);
 							ParametricFunctions.GetLinTimQt(ult_Group.segmentEndDate.AddDays(-1), ult_Group.segmentStartDate,
@@ -1416,13 +1416,13 @@ namespace PRIVARA.Graphics
 				{
 					switch (type)
 					{
-						case Projection_TypesEnum.ARPS:
+						case Projection_TypesEnum.Proj_ARPS:
 							ParametricFunctions.GetArpsQt(ult_Group.segmentEndDate.AddDays(1), ult_Group.segmentStartDate,
 														  ult_Group.Q_beg, high_di, ult_Group.bFactor, ult_Group.declMin, ref qfminus);
 							ParametricFunctions.GetArpsQt(ult_Group.segmentEndDate.AddDays(-1), ult_Group.segmentStartDate,
 														  ult_Group.Q_beg, high_di, ult_Group.bFactor, ult_Group.declMin, ref qfplus);
 							break;
-						case Projection_TypesEnum.LIN_TIME:
+						case Projection_TypesEnum.Proj_LinTim:
 							ParametricFunctions.GetLinTimQt(ult_Group.segmentEndDate.AddDays(1), ult_Group.segmentStartDate,
 															ult_Group.Q_beg, high_di, ref qfminus);
 							ParametricFunctions.GetLinTimQt(ult_Group.segmentEndDate.AddDays(-1), ult_Group.segmentStartDate,
@@ -1440,7 +1440,7 @@ namespace PRIVARA.Graphics
 					Double temp = newQf;
 					switch (type)
 					{
-						case Projection_TypesEnum.ARPS:
+						case Projection_TypesEnum.Proj_ARPS:
 							if (useProjNStead)
 							{
 								ParametricFunctions.GetArpsVol(ult_Group.segmentStartDate,
@@ -1454,7 +1454,7 @@ namespace PRIVARA.Graphics
 														 ult_Group.segmentStartDate, ult_Group.declMin);
 							}
 							break;
-						case Projection_TypesEnum.LIN_TIME:
+						case Projection_TypesEnum.Proj_LinTim:
 							ParametricFunctions.GetLinTimVol(ult_Group.segmentStartDate,
 															 ult_Group.segmentEndDate, ult_Group.Q_beg, newQf, ref currSegVol);
 							break;
@@ -1547,7 +1547,7 @@ namespace PRIVARA.Graphics
 					CorpQualifierId = product.QualifierId,
 					CumXProductId = majorProd.ProductId,
 					Decline = tau,
-					DeclineType = DeclineDisplayFormatEnum.Decimal_based,
+					DeclineType = DeclineDisplayFormatEnum.Nominal,
 					DeclMin = 0,
 					Q_Beg = qi,
 					Q_End = qf,
@@ -1556,13 +1556,13 @@ namespace PRIVARA.Graphics
 					SegmentDate = startDate,
 					SegmentEnd = endDate,
 					CaseProjectionQualifierId = product.CaseProjectionQualifierId,
-					TypeCurve = Projection_TypesEnum.SEDM
+					TypeCurve = Projection_TypesEnum.Proj_SEDM
 
 				};
 
 				segInfo.Add(seg);
 
-				Precedence solvePrec = projPrecedence ? Precedence.Forecast : Precedence.History;
+				Precedence solvePrec = projPrecedence ? Precedence.Projection : Precedence.History;
 				try
 				{
 					IList<IGraphInfo> list = segInfo.Cast<IGraphInfo>().ToList();
@@ -1609,7 +1609,7 @@ namespace PRIVARA.Graphics
 			Double conFactor = 2;
 			Double minConvFactor = 0.5;
 
-			if (ult_Group.typeCurve != Projection_TypesEnum.SEDM)
+			if (ult_Group.typeCurve != Projection_TypesEnum.Proj_SEDM)
 			{
 				return false;
 			}
@@ -1845,7 +1845,7 @@ namespace PRIVARA.Graphics
 			Double newDi = 0;
 			Double conFactor = 2;
 
-			if (ult_Group.typeCurve != Projection_TypesEnum.SEDM)
+			if (ult_Group.typeCurve != Projection_TypesEnum.Proj_SEDM)
 			{
 				return false;
 			}
@@ -2037,7 +2037,7 @@ namespace PRIVARA.Graphics
 			Double conFactor = 2;
 			Double minConvFactor = 0.5;
 
-			if (ult_Group.typeCurve != Projection_TypesEnum.SEDM)
+			if (ult_Group.typeCurve != Projection_TypesEnum.Proj_SEDM)
 			{
 				return false;
 			}
@@ -2257,13 +2257,13 @@ namespace PRIVARA.Graphics
 				{
 					switch (ult_Group.typeCurve)
 					{
-						case Projection_TypesEnum.ARPS:
+						case Projection_TypesEnum.Proj_ARPS:
 							ok1 = ParametricFunctions.GetArpsQt(newEdate, ult_Group.segmentStartDate, ult_Group.Q_beg, ult_Group.decl, ult_Group.bFactor, ult_Group.declMin, ref qt);
 							break;
-						case Projection_TypesEnum.LIN_TIME:
+						case Projection_TypesEnum.Proj_LinTim:
 							ok1 = ParametricFunctions.GetLinTimQt(newEdate, ult_Group.segmentStartDate, ult_Group.Q_beg, ult_Group.decl, ref qt);
 							break;
-						case Projection_TypesEnum.SEDM:
+						case Projection_TypesEnum.Proj_SEDM:
 							ok1 = ParametricFunctions.GetSEDMQt(ult_Group.Q_beg, ult_Group.segmentStartDate, newEdate, ult_Group.decl, ult_Group.bFactor, ref qt);
 							break;
 					}
@@ -2284,7 +2284,7 @@ namespace PRIVARA.Graphics
 				{
 					switch (ult_Group.typeCurve)
 					{
-						case Projection_TypesEnum.ARPS:
+						case Projection_TypesEnum.Proj_ARPS:
 							if (useProjNStead)
 							{
 								ParametricFunctions.GetArpsVol(ult_Group.segmentStartDate,
@@ -2298,11 +2298,11 @@ namespace PRIVARA.Graphics
 														 ult_Group.declMin);
 							}
 							break;
-						case Projection_TypesEnum.LIN_TIME:
+						case Projection_TypesEnum.Proj_LinTim:
 							ParametricFunctions.GetLinTimVol(ult_Group.segmentStartDate, newEdate, ult_Group.Q_beg, qt,
 															 ref calcSegVol);
 							break;
-						case Projection_TypesEnum.SEDM:
+						case Projection_TypesEnum.Proj_SEDM:
 							if (!product.GetSEDMVolume(useProjNStead, ult_Group.segmentStartDate, newEdate, ult_Group.Q_beg, qt, ult_Group.decl, ult_Group.bFactor, ref calcSegVol))
 							{
 								calcSegVol = -1;
@@ -2361,13 +2361,13 @@ namespace PRIVARA.Graphics
 					Double checkQt = -1;
 					switch (ult_Group.typeCurve)
 					{
-						case Projection_TypesEnum.ARPS:
+						case Projection_TypesEnum.Proj_ARPS:
 							okQt = ParametricFunctions.GetArpsQt(newEdate, ult_Group.segmentStartDate, ult_Group.Q_beg, ult_Group.decl, ult_Group.bFactor, ult_Group.declMin, ref checkQt);
 							break;
-						case Projection_TypesEnum.LIN_TIME:
+						case Projection_TypesEnum.Proj_LinTim:
 							okQt = ParametricFunctions.GetLinTimQt(newEdate, ult_Group.segmentStartDate, ult_Group.Q_beg, ult_Group.decl, ref checkQt);
 							break;
-						case Projection_TypesEnum.SEDM:
+						case Projection_TypesEnum.Proj_SEDM:
 							okQt = ParametricFunctions.GetSEDMQt(ult_Group.Q_beg, ult_Group.segmentStartDate, newEdate, ult_Group.decl, ult_Group.bFactor, ref checkQt);
 							break;
 					}
@@ -2381,7 +2381,7 @@ namespace PRIVARA.Graphics
 					{
 						switch (ult_Group.typeCurve)
 						{
-							case Projection_TypesEnum.ARPS:
+							case Projection_TypesEnum.Proj_ARPS:
 								if (useProjNStead)
 								{
 									ParametricFunctions.GetArpsVol(ult_Group.segmentStartDate,
@@ -2395,11 +2395,11 @@ namespace PRIVARA.Graphics
 															 ult_Group.declMin);
 								}
 								break;
-							case Projection_TypesEnum.LIN_TIME:
+							case Projection_TypesEnum.Proj_LinTim:
 								ParametricFunctions.GetLinTimVol(ult_Group.segmentStartDate, newEdate, ult_Group.Q_beg, qt,
 																 ref calcSegVol);
 								break;
-							case Projection_TypesEnum.SEDM:
+							case Projection_TypesEnum.Proj_SEDM:
 								if (!product.GetSEDMVolume(useProjNStead, ult_Group.segmentStartDate, newEdate, ult_Group.Q_beg, qt, ult_Group.decl, ult_Group.bFactor, ref calcSegVol))
 								{
 									calcSegVol = -1;
@@ -2484,7 +2484,7 @@ namespace PRIVARA.Graphics
 		private static Boolean SolveDiEdate(this ForecastProductViewModel product, Boolean useProjNStead, Double segVol2SolveFor,
 			Boolean showErrMsg, VolumeTypeEnum volumeType)
 		{
-			if (ult_Group.typeCurve == Projection_TypesEnum.SEDM)
+			if (ult_Group.typeCurve == Projection_TypesEnum.Proj_SEDM)
 			{
 				return SolveDiEdateSEDM(product, useProjNStead, segVol2SolveFor, showErrMsg, volumeType);
 			}
@@ -2533,7 +2533,7 @@ namespace PRIVARA.Graphics
 				Double days = 0;
 				switch (ult_Group.typeCurve)
 				{
-					case Projection_TypesEnum.ARPS:
+					case Projection_TypesEnum.Proj_ARPS:
 
 						if (!ParametricFunctions.GetArpsYears(ult_Group.Q_beg, ult_Group.Q_end,
 		                                                      ult_Group.bFactor, di, ult_Group.declMin, ref days))
@@ -2550,7 +2550,7 @@ namespace PRIVARA.Graphics
 
 						cryTimeDate = ult_Group.segmentStartDate.AddDays(days * GlobalConst.DAYS_PER_YEAR);
 						break;
-					case Projection_TypesEnum.LIN_TIME:
+					case Projection_TypesEnum.Proj_LinTim:
 						if (!ParametricFunctions.GetLinTimYears(ult_Group.Q_beg, ult_Group.Q_end, di, ref days))
 						{
 							days = 0;
@@ -2596,7 +2596,7 @@ namespace PRIVARA.Graphics
 					Boolean ok1 = false;
 					switch (ult_Group.typeCurve)
 					{
-						case Projection_TypesEnum.ARPS:
+						case Projection_TypesEnum.Proj_ARPS:
 							if (useProjNStead)
 							{
 								ok1 = ParametricFunctions.GetArpsVol(ult_Group.segmentStartDate,
@@ -2613,7 +2613,7 @@ namespace PRIVARA.Graphics
 							}
 
 							break;
-						case Projection_TypesEnum.LIN_TIME:
+						case Projection_TypesEnum.Proj_LinTim:
 
 							ok1 = ParametricFunctions.GetLinTimVol(ult_Group.segmentStartDate,
 									cryTimeDate, ult_Group.Q_beg, ult_Group.Q_end, ref q_beg);
@@ -2725,7 +2725,7 @@ namespace PRIVARA.Graphics
 				stdDate = new_edate;
 				switch (ult_Group.typeCurve)
 				{
-					case Projection_TypesEnum.ARPS:
+					case Projection_TypesEnum.Proj_ARPS:
 
 						if (useProjNStead)
 						{
@@ -2740,7 +2740,7 @@ namespace PRIVARA.Graphics
 						}
 
 						break;
-					case Projection_TypesEnum.LIN_TIME:
+					case Projection_TypesEnum.Proj_LinTim:
 
 						ParametricFunctions.GetLinTimVol(ult_Group.segmentStartDate, new_edate, ult_Group.Q_beg,
 							ult_Group.Q_end, ref this_ee_vol);
@@ -2804,7 +2804,7 @@ namespace PRIVARA.Graphics
 
 				switch (ult_Group.typeCurve)
 				{
-					case Projection_TypesEnum.ARPS:
+					case Projection_TypesEnum.Proj_ARPS:
 
 						if (useProjNStead)
 						{
@@ -2818,7 +2818,7 @@ namespace PRIVARA.Graphics
 
 
 						break;
-					case Projection_TypesEnum.LIN_TIME:
+					case Projection_TypesEnum.Proj_LinTim:
 
 						ParametricFunctions.GetLinTimVol(ult_Group.segmentStartDate, cryTimePlus, ult_Group.Q_beg, ult_Group.Q_end, ref qfplus);
 						break;
@@ -2829,7 +2829,7 @@ namespace PRIVARA.Graphics
 				DateTime cryTimeMinus = new_edate.AddDays(-1);
 				switch (ult_Group.typeCurve)
 				{
-					case Projection_TypesEnum.ARPS:
+					case Projection_TypesEnum.Proj_ARPS:
 						if (useProjNStead)
 						{
 							ParametricFunctions.GetArpsVol(ult_Group.segmentStartDate, cryTimeMinus, ult_Group.Q_beg,
@@ -2841,7 +2841,7 @@ namespace PRIVARA.Graphics
 						}
 
 						break;
-					case Projection_TypesEnum.LIN_TIME:
+					case Projection_TypesEnum.Proj_LinTim:
 						ParametricFunctions.GetLinTimVol(ult_Group.segmentStartDate, cryTimeMinus, ult_Group.Q_beg, ult_Group.Q_end, ref qfplus);
 						break;
 				}

@@ -232,7 +232,7 @@ namespace PRIVARA.Graphics
               this.AllProducts[i].GroupLabel = ProductGroupCaseAll;
             }
             this.AllProducts[i].IsCumProduct = false;
-            this.AllProducts[i].ProductType = Common.Product_TypesEnum.Conversions;
+            this.AllProducts[i].ProductType = Common.Product_TypesEnum.Ratio;
             this.AllProducts[i].ReportStream = -1;
             this.AllProducts[i].InPhase = true;
             caseStreamPresent = true;
@@ -245,7 +245,7 @@ namespace PRIVARA.Graphics
               this.AllProducts[i].GroupLabel = ProductGroupCaseAll;
             }
             this.AllProducts[i].IsCumProduct = false;
-            this.AllProducts[i].ProductType = Common.Product_TypesEnum.Conversions;
+            this.AllProducts[i].ProductType = Common.Product_TypesEnum.Ratio;
             this.AllProducts[i].ReportStream = -1;
             allStreamPresent = true;
           }
@@ -263,7 +263,7 @@ namespace PRIVARA.Graphics
               ProductColor = new System.Windows.Media.Color { A = 255, B = 0, G = 0, R = 0 },
               ProductLabel = ProductLabelAll,
               InPhase = true,
-              ProductType = Common.Product_TypesEnum.Conversions,
+              ProductType = Common.Product_TypesEnum.Ratio,
               ReportStream = -1,
               UniqueId = 0,
               GroupLabel = ProductGroupCaseAll
@@ -279,7 +279,7 @@ namespace PRIVARA.Graphics
               IsCumProduct = false,
               ProductColor = new System.Windows.Media.Color { A = 255, B = 0, G = 0, R = 0 },
               ProductLabel = ProductLabelCase,
-              ProductType = Common.Product_TypesEnum.Conversions,
+              ProductType = Common.Product_TypesEnum.Ratio,
               ReportStream = -1,
               UniqueId = 0,
               GroupLabel = ProductGroupCaseAll
@@ -403,7 +403,7 @@ namespace PRIVARA.Graphics
           CorpProductId = prod.ProductId,
           CompletionId = prod.CompletionId,
           TypeOf = prod.ProductType,
-          CanHaveCompletions = prod.ProductDataType == GraphProdTypeEnum.OilDollars,
+          CanHaveCompletions = prod.ProductDataType == GraphProdTypeEnum.MonthlySched,
           StreamId = prod.StreamId,
           StreamInterest = prod.StreamInterest,
           GraphProductId = prod.GraphProductId,
@@ -478,7 +478,7 @@ namespace PRIVARA.Graphics
     private void SetProductAdvancedSettings(ref SelectedGraphProduct prod, bool isCaseProduct)
     {
       prod.CompletionList = this.GetCompletionsList(prod.CorpProductId);
-      if (prod.TypeOf == Common.Product_TypesEnum.OilDollars)
+      if (prod.TypeOf == Common.Product_TypesEnum.Cash)
       {
         prod.CanHaveCompletions = true;
       }
@@ -620,18 +620,18 @@ namespace PRIVARA.Graphics
         return;
       }
 
-      TitlePositionEnum positionToInsert = TitlePositionEnum.LeftAxis;
+      TitlePositionEnum positionToInsert = TitlePositionEnum.Left;
 
       // Make sure the position is set right. Can also check to see if target object belongs to the RightProducts collection.
       if (parameter.TargetObject is SelectedGraphProduct &&
         this.RightProducts.Contains(parameter.TargetObject))
       {
-        positionToInsert = TitlePositionEnum.RightAxis;
+        positionToInsert = TitlePositionEnum.Right;
       }
       else if (parameter.Arguments is System.Windows.FrameworkElement &&
         ((System.Windows.FrameworkElement)parameter.Arguments).Name.StartsWith("Right"))
       {
-        positionToInsert = TitlePositionEnum.RightAxis;
+        positionToInsert = TitlePositionEnum.Right;
       }
 
       if (parameter.Data is SelectedGraphProduct prod)
@@ -1017,9 +1017,9 @@ namespace PRIVARA.Graphics
 
     private bool ProductSupportsStreams(Common.Product_TypesEnum typeOf)
     {
-      return (typeOf != Common.Product_TypesEnum.Base_Stream &&
-        typeOf != Common.Product_TypesEnum.Conversions &&
-        typeOf != Common.Product_TypesEnum.OilDollars);
+      return (typeOf != Common.Product_TypesEnum.Scalar &&
+        typeOf != Common.Product_TypesEnum.Ratio &&
+        typeOf != Common.Product_TypesEnum.Cash);
     }
 
     public bool TabHasError(out string error)
@@ -1380,11 +1380,11 @@ namespace PRIVARA.Graphics
     public static SortableObservableCollection<InterestListStruc> GetInterestList()
     {
       return new SortableObservableCollection<InterestListStruc>
-            { new InterestListStruc { Id = Stream_InterestEnum.STREAM_INTEREST_TYPE_GROSS, Label = PRIVARA.Resources.Properties.UIResources.StreamInterest_Gross},
-              new InterestListStruc { Id = Stream_InterestEnum.STREAM_INTEREST_TYPE_WI, Label = PRIVARA.Resources.Properties.UIResources.StreamInterest_WI},
-              new InterestListStruc { Id = Stream_InterestEnum.STREAM_INTEREST_TYPE_NET, Label = PRIVARA.Resources.Properties.UIResources.StreamInterest_Net},
-              new InterestListStruc { Id = Stream_InterestEnum.STREAM_INTEREST_TYPE_ORRI, Label = PRIVARA.Resources.Properties.UIResources.StreamInterest_ORRI},
-              new InterestListStruc { Id = Stream_InterestEnum.STREAM_INTEREST_TYPE_ECL, Label = PRIVARA.Resources.Properties.UIResources.StreamInterest_ECL} };
+            { new InterestListStruc { Id = Stream_InterestEnum.Int_Gross, Label = PRIVARA.Resources.Properties.UIResources.StreamInterest_Gross},
+              new InterestListStruc { Id = Stream_InterestEnum.Int_CoWI, Label = PRIVARA.Resources.Properties.UIResources.StreamInterest_WI},
+              new InterestListStruc { Id = Stream_InterestEnum.Int_Net, Label = PRIVARA.Resources.Properties.UIResources.StreamInterest_Net},
+              new InterestListStruc { Id = Stream_InterestEnum.Int_ORRI, Label = PRIVARA.Resources.Properties.UIResources.StreamInterest_ORRI},
+              new InterestListStruc { Id = Stream_InterestEnum.Int_Ecl, Label = PRIVARA.Resources.Properties.UIResources.StreamInterest_ECL} };
     }
 
     public void LoadAllProductsList()
@@ -1447,16 +1447,16 @@ namespace PRIVARA.Graphics
     {
       // Normalization is tested with the defaults a new product starts with: no cum, gross
       // interest, stream 0 and category 0.
-      bool normProd = GraphUtil.IsNormalizedProduct(prod.CorpProductId, false, Stream_InterestEnum.STREAM_INTEREST_TYPE_GROSS, 0, 0);
+      bool normProd = GraphUtil.IsNormalizedProduct(prod.CorpProductId, false, Stream_InterestEnum.Int_Gross, 0, 0);
 
       SelectedGraphProduct selProd = new SelectedGraphProduct
       {
         CorpProductId = prod.CorpProductId,
         PlotCum = false,
         TypeOf = prod.ProductType,
-        CanHaveCompletions = prod.ProductType == Common.Product_TypesEnum.OilDollars,
+        CanHaveCompletions = prod.ProductType == Common.Product_TypesEnum.Cash,
         StreamId = 0,
-        StreamInterest = Stream_InterestEnum.STREAM_INTEREST_TYPE_GROSS,
+        StreamInterest = Stream_InterestEnum.Int_Gross,
         InPhase = prod.InPhase,
         TitlePosition = titlePosition,
         ProductOrder = this.SelectedProducts.Count,
@@ -1473,7 +1473,7 @@ namespace PRIVARA.Graphics
       {
         selProd.StreamId = 7;
         selProd.CanHaveCompletions = false;
-        selProd.TypeOf = Common.Product_TypesEnum.Conversions;
+        selProd.TypeOf = Common.Product_TypesEnum.Ratio;
         selProd.CompletionId = 0;
         isCaseProduct = true;
       }
@@ -1481,7 +1481,7 @@ namespace PRIVARA.Graphics
       {
         selProd.StreamId = 7;
         selProd.CanHaveCompletions = false;
-        selProd.TypeOf = Common.Product_TypesEnum.Conversions;
+        selProd.TypeOf = Common.Product_TypesEnum.Ratio;
         selProd.InPhase = true;
         selProd.CompletionId = 0;
       }
@@ -1499,7 +1499,7 @@ namespace PRIVARA.Graphics
       selProd.PropertyChanged += this.OnSelectedProductPropertyChanged;
 
       // Insert new product at correct position.
-      var insertCollection = titlePosition == TitlePositionEnum.RightAxis ? this.RightProducts : this.LeftProducts;
+      var insertCollection = titlePosition == TitlePositionEnum.Right ? this.RightProducts : this.LeftProducts;
 
       // If the target item is not in the list, the product is appended.
       var insertPosition = positionBeforeItem != null ? insertCollection.IndexOf(positionBeforeItem) : -1;
@@ -1535,15 +1535,15 @@ namespace PRIVARA.Graphics
     private void ValidateLoadedProductPositions()
     {
       var maxNum = 3;
-      var numLeftProducts = this.SelectedProducts.Count(p => p.TitlePosition == TitlePositionEnum.LeftAxis);
+      var numLeftProducts = this.SelectedProducts.Count(p => p.TitlePosition == TitlePositionEnum.Left);
 
       if (numLeftProducts > maxNum && numLeftProducts == this.SelectedProducts.Count)
       {
-        TitlePositionEnum position = TitlePositionEnum.LeftAxis;
+        TitlePositionEnum position = TitlePositionEnum.Left;
         foreach (var prod in this.SelectedProducts.OrderBy(p => p.ProductOrder))
         {
           prod.TitlePosition = position;
-          position = position == TitlePositionEnum.LeftAxis ? TitlePositionEnum.RightAxis : TitlePositionEnum.LeftAxis;
+          position = position == TitlePositionEnum.Left ? TitlePositionEnum.Right : TitlePositionEnum.Left;
         }
       }
 
@@ -1557,14 +1557,14 @@ namespace PRIVARA.Graphics
     private void ApplyProductPositionOrder()
     {
       this.LeftProducts.Clear();
-      foreach (var p in this.SelectedProducts.Where(p => p.TitlePosition == TitlePositionEnum.LeftAxis).OrderBy(p => p.ProductOrder))
+      foreach (var p in this.SelectedProducts.Where(p => p.TitlePosition == TitlePositionEnum.Left).OrderBy(p => p.ProductOrder))
       {
         var z = p.ProductLabel;
         this.LeftProducts.Add(p);
       }
 
       this.RightProducts.Clear();
-      foreach (var p in this.SelectedProducts.Where(p => p.TitlePosition == TitlePositionEnum.RightAxis).OrderBy(p => p.ProductOrder))
+      foreach (var p in this.SelectedProducts.Where(p => p.TitlePosition == TitlePositionEnum.Right).OrderBy(p => p.ProductOrder))
       {
         var z = p.ProductLabel;
         this.RightProducts.Add(p);
@@ -1579,8 +1579,8 @@ namespace PRIVARA.Graphics
     /// </summary>
     public void ReorderProduct(SelectedGraphProduct product, TitlePositionEnum titlePosition, SelectedGraphProduct positionBeforeItem = null)
     {
-      var removeCollection = product.TitlePosition == TitlePositionEnum.RightAxis ? this.RightProducts : this.LeftProducts;
-      var addCollection = titlePosition == TitlePositionEnum.RightAxis ? this.RightProducts : this.LeftProducts;
+      var removeCollection = product.TitlePosition == TitlePositionEnum.Right ? this.RightProducts : this.LeftProducts;
+      var addCollection = titlePosition == TitlePositionEnum.Right ? this.RightProducts : this.LeftProducts;
 
       if (!removeCollection.Contains(product))
       {
@@ -1646,18 +1646,18 @@ namespace PRIVARA.Graphics
       var maxNum = 3;
       if (this.LeftCount < maxNum)
       {
-        return TitlePositionEnum.LeftAxis;
+        return TitlePositionEnum.Left;
       }
       else if (this.LeftCount >= maxNum && this.RightCount < maxNum)
       {
-        return TitlePositionEnum.RightAxis;
+        return TitlePositionEnum.Right;
       }
       else if (this.LeftCount > this.RightCount)
       {
-        return TitlePositionEnum.RightAxis;
+        return TitlePositionEnum.Right;
       }
 
-      return TitlePositionEnum.LeftAxis;
+      return TitlePositionEnum.Left;
     }
 
     public bool HasDuplicateSelectedProducts()

@@ -166,7 +166,7 @@ namespace PRIVARA.Graphics
                 data.IsCashFormula = true;
             }
             else
-                productType = GraphProdTypeEnum.Forecast;
+                productType = GraphProdTypeEnum.MonthlySched;
 
             var forecast = dataModel.CaseData.GetForecastProduct(CorpProductId);
             GraphProduct = new GraphProductViewModel(data, forecast, dataModel, productType);
@@ -327,7 +327,7 @@ namespace PRIVARA.Graphics
                 // Turning the interest list off forces the interest back to Gross.
                 if (!_interestListEnabled)
                 {
-                    StreamInterest = Stream_InterestEnum.Gross;
+                    StreamInterest = Stream_InterestEnum.Int_Gross;
                     OnPropertyChanged(nameof(StreamInterest));
                 }
                 InterestListOpacity = value ? 1.0 : 0.5;
@@ -448,8 +448,8 @@ namespace PRIVARA.Graphics
 				OnPropertyChanged(nameof(IsTestProduct));
             }
         }
-		public bool IsTestProduct => TypeOf == Product_TypesEnum.CaseTest;
-		public bool IsCashFormula => TypeOf == Product_TypesEnum.CashFormula;
+		public bool IsTestProduct => TypeOf == Product_TypesEnum.TestProduct;
+		public bool IsCashFormula => TypeOf == Product_TypesEnum.Cash;
 
 		public string ProductLabel
 		{
@@ -543,10 +543,10 @@ namespace PRIVARA.Graphics
             CanHaveCompletions = false;
             StreamList = null;
             StreamId = 0;
-            StreamInterest = Stream_InterestEnum.Gross;
-            TypeOf = Product_TypesEnum.Unassigned;
+            StreamInterest = Stream_InterestEnum.Int_Gross;
+            TypeOf = Product_TypesEnum.None;
             PlotCum = false;
-            TitlePosition = TitlePositionEnum.LeftAunchored;
+            TitlePosition = TitlePositionEnum.Left;
             InterestList = null;
             InterestListEnabled = true;
             IsCumable = false;
@@ -662,7 +662,7 @@ namespace PRIVARA.Graphics
         /// </summary>
         public void Clear()
         {
-            _id = Stream_InterestEnum.Gross;
+            _id = Stream_InterestEnum.Int_Gross;
             _label = string.Empty;
         }
     }

@@ -356,13 +356,11 @@ namespace PRIVARA.Graphics {
 			group_Str = string.Empty;
 			groupId = TitleGrpEnum.GenInfo;
 			switch (titleCode) {
-				case (int)GraphTitleCodeEnum.None:
-					break;
-				case (int)GraphTitleCodeEnum.Name:
+				case (int)GraphTitleCodeEnum.CaseName:
 					titleStr = Resources.TitleLabelCaseName;
 					groupId = TitleGrpEnum.GenInfo;
 					break;
-				case (int)GraphTitleCodeEnum.Operator:
+				case (int)GraphTitleCodeEnum.OperatorName:
 					titleStr = Resources.TitleLabelOperator;
 					groupId = TitleGrpEnum.GenInfo;
 					break;
@@ -370,64 +368,64 @@ namespace PRIVARA.Graphics {
 					titleStr = Resources.TitleLabelCountyState;
 					groupId = TitleGrpEnum.GenInfo;
 					break;
-				case (int)GraphTitleCodeEnum.CaseMajorPhase:
+				case (int)GraphTitleCodeEnum.CaseMajorPhaseProductName:
 					titleStr = Resources.TitleLabelCaseMajorPhase;
 					groupId = TitleGrpEnum.GenInfo;
 					break;
-				case (int)GraphTitleCodeEnum.MajorPhase:
+				case (int)GraphTitleCodeEnum.MajorPhaseProduct:
 					titleStr = Resources.TitleLabelMajorPhase;
 					groupId = TitleGrpEnum.Projection;
 					break;
-				case (int)GraphTitleCodeEnum.Field:
+				case (int)GraphTitleCodeEnum.FieldName:
 					titleStr = Resources.TitleLabelField;
 					groupId = TitleGrpEnum.GenInfo;
 					break;
-				case (int)GraphTitleCodeEnum.Reservoir:
+				case (int)GraphTitleCodeEnum.ReservoirName:
 					titleStr = Resources.TitleLabelReservoir;
 					groupId = TitleGrpEnum.GenInfo;
 					break;
-				case (int)GraphTitleCodeEnum.ProjectedCumMajor:
+				case (int)GraphTitleCodeEnum.MajPhaseProjCum:
 					// "%1" in the projected cum resource is replaced by the phase label.
 					titleStr = Resources.TitleLabelProjectedCum.Replace("%1", Resources.TitleLabelMajorPhase);
 					groupId = TitleGrpEnum.Projection;
 					break;
-				case (int)GraphTitleCodeEnum.ProjectedCumMinor:
+				case (int)GraphTitleCodeEnum.MinorPhaseProjCum:
 					titleStr = Resources.TitleLabelProjectedCum.Replace("%1", Resources.TitleLabelMinorPhase);
 					groupId = TitleGrpEnum.Projection;
 					break;
-				case (int)GraphTitleCodeEnum.InitDeclineMajor:
+				case (int)GraphTitleCodeEnum.InitialDeclineMajorPhase:
 					titleStr = Resources.TitleLabelInitDeclMajor;
 					groupId = TitleGrpEnum.Projection;
 					break;
-				case (int)GraphTitleCodeEnum.InitDeclineMinor:
+				case (int)GraphTitleCodeEnum.InitialDeclineMinorPhase:
 					titleStr = Resources.TitleLabelInitDeclMinor;
 					groupId = TitleGrpEnum.Projection;
 					break;
-				case (int)GraphTitleCodeEnum.InitQiMajor:
+				case (int)GraphTitleCodeEnum.MajPhaseQi:
 					titleStr = Resources.TitleLabelQiInitMajor;
 					groupId = TitleGrpEnum.Projection;
 					break;
-				case (int)GraphTitleCodeEnum.InitQiMinor:
+				case (int)GraphTitleCodeEnum.MinorPhaseQi:
 					titleStr = Resources.TitleLabelQiInitMinor;
 					groupId = TitleGrpEnum.Projection;
 					break;
-				case (int)GraphTitleCodeEnum.UltimatesMajor:
+				case (int)GraphTitleCodeEnum.MajPhaseEcoEur:
 					titleStr = Resources.TitleLabelEurMajor;
 					groupId = TitleGrpEnum.Reserves;
 					break;
-				case (int)GraphTitleCodeEnum.UltimatesMinor:
+				case (int)GraphTitleCodeEnum.MinorPhaseEcoEur:
 					titleStr = Resources.TitleLabelEurMinor;
 					groupId = TitleGrpEnum.Reserves;
 					break;
-				case (int)GraphTitleCodeEnum.Class:
+				case (int)GraphTitleCodeEnum.RsvClass:
 					titleStr = Resources.TitleLabelClass;
 					groupId = TitleGrpEnum.GenInfo;
 					break;
-				case (int)GraphTitleCodeEnum.Category:
+				case (int)GraphTitleCodeEnum.PDPCat:
 					titleStr = Resources.TitleLabelCategory;
 					groupId = TitleGrpEnum.GenInfo;
 					break;
-				case (int)GraphTitleCodeEnum.Well:
+				case (int)GraphTitleCodeEnum.WellName:
 					titleStr = Resources.TitleLabelWell;
 					groupId = TitleGrpEnum.GenInfo;
 					break;
@@ -435,7 +433,7 @@ namespace PRIVARA.Graphics {
 					titleStr = Resources.TitleLabelPrintDate;
 					groupId = TitleGrpEnum.GenInfo;
 					break;
-				case (int)GraphTitleCodeEnum.ProjectionDescr:
+				case (int)GraphTitleCodeEnum.ProjectDescr:
 					titleStr = Resources.TitleLabelProjectDescr;
 					groupId = TitleGrpEnum.GenInfo;
 					break;
@@ -443,39 +441,39 @@ namespace PRIVARA.Graphics {
 					titleStr = Resources.TitleLabelFreeText;
 					groupId = TitleGrpEnum.GenInfo;
 					break;
-				case (int)GraphTitleCodeEnum.BFactMinor:
+				case (int)GraphTitleCodeEnum.MinorPhaseBFactor:
 					titleStr = Resources.TitleLabelBFactMinor;
 					groupId = TitleGrpEnum.Projection;
 					break;
-				case (int)GraphTitleCodeEnum.BFactMajor:
+				case (int)GraphTitleCodeEnum.MajPhaseBFactor:
 					titleStr = Resources.TitleLabelBFactMajor;
 					groupId = TitleGrpEnum.Projection;
 					break;
-				case (int)GraphTitleCodeEnum.ReserveMajor:
+				case (int)GraphTitleCodeEnum.MajPhaseReserves:
 					titleStr = Resources.TitleLabelReserveMajor;
 					groupId = TitleGrpEnum.Reserves;
 					break;
-				case (int)GraphTitleCodeEnum.ReserveMinor:
+				case (int)GraphTitleCodeEnum.MinorPhaseReserves:
 					titleStr = Resources.TitleLabelReserveMinor;
 					groupId = TitleGrpEnum.Reserves;
 					break;
-				case (int)GraphTitleCodeEnum.WorkingIntPercent:
+				case (int)GraphTitleCodeEnum.WorkingInterest:
 					titleStr = Resources.TitleLabelWorkingInterest;
 					groupId = TitleGrpEnum.GenInfo;
 					break;
-				case (int)GraphTitleCodeEnum.RevenueIntPercent:
+				case (int)GraphTitleCodeEnum.RevenueInterest:
 					titleStr = Resources.TitleLabelRevenueInterest;
 					groupId = TitleGrpEnum.GenInfo;
 					break;
-				case (int)GraphTitleCodeEnum.Qualifier:
+				case (int)GraphTitleCodeEnum.QualifierName:
 					titleStr = Resources.TitleLabelQualifier;
 					groupId = TitleGrpEnum.Projection;
 					break;
-				case (int)GraphTitleCodeEnum.DiscountedValue:
+				case (int)GraphTitleCodeEnum.DiscValue:
 					titleStr = Resources.TitleLabelDiscValue;
 					groupId = TitleGrpEnum.Economics;
 					break;
-				case (int)GraphTitleCodeEnum.NonDiscountedValue:
+				case (int)GraphTitleCodeEnum.NonDiscValue:
 					titleStr = Resources.TitleLabelNonDiscValue;
 					groupId = TitleGrpEnum.Economics;
 					break;
@@ -483,23 +481,23 @@ namespace PRIVARA.Graphics {
 					titleStr = Resources.TitleLabelDiscRate;
 					groupId = TitleGrpEnum.Economics;
 					break;
-				case (int)GraphTitleCodeEnum.HistCumWater:
+				case (int)GraphTitleCodeEnum.WaterEOPCum:
 					titleStr = Resources.TitleLabelHistCumWater;
 					groupId = TitleGrpEnum.Projection;
 					break;
-				case (int)GraphTitleCodeEnum.CumWater:
+				case (int)GraphTitleCodeEnum.WaterAsOfCum:
 					titleStr = Resources.TitleLabelProjCumWater;
 					groupId = TitleGrpEnum.Projection;
 					break;
-				case (int)GraphTitleCodeEnum.HistCumMaj:
+				case (int)GraphTitleCodeEnum.MajPhaseEOPCum:
 					titleStr = Resources.TitleLabelHistCumMaj;
 					groupId = TitleGrpEnum.Projection;
 					break;
-				case (int)GraphTitleCodeEnum.HistCumMinor:
+				case (int)GraphTitleCodeEnum.MinorPhaseEOPCum:
 					titleStr = Resources.TitleLabelHistCumMinor;
 					groupId = TitleGrpEnum.Projection;
 					break;
-				case (int)GraphTitleCodeEnum.RsvClassCat:
+				case (int)GraphTitleCodeEnum.ProductionCategory:
 					titleStr = Resources.TitleLabelRsvClassCat;
 					groupId = TitleGrpEnum.Reserves;
 					break;
@@ -515,19 +513,19 @@ namespace PRIVARA.Graphics {
 					titleStr = Resources.TitleLabelTotalDepth;
 					groupId = TitleGrpEnum.GenInfo;
 					break;
-				case (int)GraphTitleCodeEnum.DsID:
+				case (int)GraphTitleCodeEnum.CaseType:
 					titleStr = Resources.TitleLabelCaseType;
 					groupId = TitleGrpEnum.GenInfo;
 					break;
-				case (int)GraphTitleCodeEnum.IROR:
+				case (int)GraphTitleCodeEnum.InternalRateOfReturn:
 					titleStr = Resources.TitleLabelIROR;
 					groupId = TitleGrpEnum.Economics;
 					break;
-				case (int)GraphTitleCodeEnum.ROI:
+				case (int)GraphTitleCodeEnum.DiscountedROI:
 					titleStr = Resources.TitleLabelROI;
 					groupId = TitleGrpEnum.Economics;
 					break;
-				case (int)GraphTitleCodeEnum.ROI_ND:
+				case (int)GraphTitleCodeEnum.UndiscountedROI:
 					titleStr = Resources.TitleLabelROIND;
 					groupId = TitleGrpEnum.Economics;
 					break;
@@ -535,67 +533,67 @@ namespace PRIVARA.Graphics {
 					titleStr = Resources.TitleLabelYearsToPayout;
 					groupId = TitleGrpEnum.Economics;
 					break;
-				case (int)GraphTitleCodeEnum.CaseEffQiMaj:
+				case (int)GraphTitleCodeEnum.MajPhaseAsOfDateQi:
 					titleStr = Resources.TitleLabelCaseEffQiMaj;
 					groupId = TitleGrpEnum.Projection;
 					break;
-				case (int)GraphTitleCodeEnum.CaseEffDeclMaj:
+				case (int)GraphTitleCodeEnum.MajPhaseDecl:
 					titleStr = Resources.TitleLabelCaseEffDeclMaj;
 					groupId = TitleGrpEnum.Projection;
 					break;
-				case (int)GraphTitleCodeEnum.CaseEffQiMinor:
+				case (int)GraphTitleCodeEnum.MinorPhaseAsOfDateQi:
 					titleStr = Resources.TitleLabelCaseEffQiMinor;
 					groupId = TitleGrpEnum.Projection;
 					break;
-				case (int)GraphTitleCodeEnum.CaseEffDeclMinor:
+				case (int)GraphTitleCodeEnum.MinorPhaseDecl:
 					titleStr = Resources.TitleLabelCaseEffDeclMinor;
 					groupId = TitleGrpEnum.Projection;
 					break;
-				case (int)GraphTitleCodeEnum.EcoLifeRem:
+				case (int)GraphTitleCodeEnum.LifeRemYears:
 					titleStr = Resources.TitleLabelEcoLifeRem;
 					groupId = TitleGrpEnum.Economics;
 					break;
-				case (int)GraphTitleCodeEnum.SOP:
+				case (int)GraphTitleCodeEnum.MajPhaseSOP:
 					titleStr = Resources.TitleLabelSOP;
 					groupId = TitleGrpEnum.Reserves;
 					break;
-				case (int)GraphTitleCodeEnum.EOP:
+				case (int)GraphTitleCodeEnum.MajPhaseEOP:
 					titleStr = Resources.TitleLabelEOP;
 					groupId = TitleGrpEnum.Reserves;
 					break;
-				case (int)GraphTitleCodeEnum.CaseEconState:
+				case (int)GraphTitleCodeEnum.County:
 					titleStr = Resources.TitleLabelCounty;
 					groupId = TitleGrpEnum.GenInfo;
 					break;
-				case (int)GraphTitleCodeEnum.CaseState:
+				case (int)GraphTitleCodeEnum.State:
 					titleStr = Resources.TitleLabelState;
 					groupId = TitleGrpEnum.GenInfo;
 					break;
-				case (int)GraphTitleCodeEnum.CaseCountry:
+				case (int)GraphTitleCodeEnum.Country:
 					titleStr = Resources.TitleLabelCountry;
 					groupId = TitleGrpEnum.GenInfo;
 					break;
-				case (int)GraphTitleCodeEnum.CaseGeog:
+				case (int)GraphTitleCodeEnum.Location:
 					titleStr = Resources.TitleLabelLocation;
 					groupId = TitleGrpEnum.GenInfo;
 					break;
-				case (int)GraphTitleCodeEnum.CaseGas:
+				case (int)GraphTitleCodeEnum.GasGatherer:
 					titleStr = Resources.TitleLabelGasGather;
 					groupId = TitleGrpEnum.GenInfo;
 					break;
-				case (int)GraphTitleCodeEnum.CaseOil:
+				case (int)GraphTitleCodeEnum.OilGatherer:
 					titleStr = Resources.TitleLabelOilGather;
 					groupId = TitleGrpEnum.GenInfo;
 					break;
-				case (int)GraphTitleCodeEnum.CaseSource:
+				case (int)GraphTitleCodeEnum.DataSource:
 					titleStr = Resources.TitleLabelDataSource;
 					groupId = TitleGrpEnum.GenInfo;
 					break;
-				case (int)GraphTitleCodeEnum.EcoLifeTot:
+				case (int)GraphTitleCodeEnum.LifeTotalYears:
 					titleStr = Resources.TitleLabelEcoLifeTot;
 					groupId = TitleGrpEnum.Economics;
 					break;
-				case (int)GraphTitleCodeEnum.EclDate:
+				case (int)GraphTitleCodeEnum.ECLDate:
 					titleStr = Resources.TitleLabelEclDate;
 					groupId = TitleGrpEnum.Economics;
 					break;

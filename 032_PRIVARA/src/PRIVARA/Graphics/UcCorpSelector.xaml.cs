@@ -34,7 +34,7 @@ namespace PRIVARA.Graphics {
     /// set.
     /// </summary>
     public bool IsStreamValidForProduct(List<int> streamCategoryList) {
-      if(dependsOnStreamType != CorpStreamEnum.None) {
+      if(dependsOnStreamType != CorpStreamEnum.Base_Value) {
         for(int i = 0; i < streamCategoryList.Count; i++) {
           if(streamCategoryList[i] == (int)dependsOnStreamType) {
             return true;

@@ -387,10 +387,10 @@ namespace PRIVARA.Graphics
 
             // The Related Cases notice is shown for every graph style except DIAGNOSTIC, and only
             // when a graph is active.
-            if (id.Value == GraphPropertiesViewModelId.LinkedData && GraphManager.ActiveGraph != null && GraphManager.ActiveGraph.GraphStyle != GraphStyleEnum.DIAGNOSTIC)
+            if (id.Value == GraphPropertiesViewModelId.LinkedData && GraphManager.ActiveGraph != null && GraphManager.ActiveGraph.GraphStyle != GraphStyleEnum.rateTime)
             {
                 RelatedCasesInfo.Visibility = Visibility.Visible;
-                string graphStyle = (GraphManager.ActiveGraph.GraphStyle == GraphStyleEnum.NORMALIZED) ? "Normalized Curve" : "Rate Cum";
+                string graphStyle = (GraphManager.ActiveGraph.GraphStyle == GraphStyleEnum.spaghettiPlot) ? "Normalized Curve" : "Rate Cum";
                 RelatedCasesInfoTextBlock.Text = graphStyle + " graphs do not support display of Related Cases.";
             }
             else

@@ -73,7 +73,7 @@ namespace PRIVARA.Graphics
             if (_scaleFactor != 1)
                 labelValue = (labelValue / _scaleFactor);
 
-            if (_isLog && _monthsOrDaysOfs == RTXAxisStyleEnum.Years)
+            if (_isLog && _monthsOrDaysOfs == RTXAxisStyleEnum.MonthsOfs)
             {
                 if (!_graph.GraphData.GetGraphStartDate(out DateTime startDate))
                     return string.Empty;
@@ -91,7 +91,7 @@ namespace PRIVARA.Graphics
                         return string.Empty;
                 }
             }
-            else if (_monthsOrDaysOfs == RTXAxisStyleEnum.Days || _monthsOrDaysOfs == RTXAxisStyleEnum.Months || _monthsOrDaysOfs == RTXAxisStyleEnum.Cycles || _monthsOrDaysOfs == RTXAxisStyleEnum.Intervals)
+            else if (_monthsOrDaysOfs == RTXAxisStyleEnum.DaysOfs || _monthsOrDaysOfs == RTXAxisStyleEnum.MonthsOfs || _monthsOrDaysOfs == RTXAxisStyleEnum.DaysSquared || _monthsOrDaysOfs == RTXAxisStyleEnum.SQRTDays)
             {
                     var labelVal = Convert.ToInt64(Math.Round(labelValue));
                     if (_isLog)
@@ -138,7 +138,7 @@ namespace PRIVARA.Graphics
             if (addPlus)
                 return string.Empty;
 
-            if (_graph.GraphStyle != GraphStyleEnum.MonthlyCalendar && _graph.GraphStyle != GraphStyleEnum.Calendar)
+            if (_graph.GraphStyle != GraphStyleEnum.rateTime && _graph.GraphStyle != GraphStyleEnum.rateTime)
                 return labelValue.ToString();
 
             if (!GraphUtil.DateIsValid(_startDate))
@@ -147,7 +147,7 @@ namespace PRIVARA.Graphics
                     return string.Empty;
                 _startDate = new DateTime(startDate.Year, 1, GlobalConst.MonthlySchedDay);
             }
-            if (_graph.GraphStyle == GraphStyleEnum.Calendar)
+            if (_graph.GraphStyle == GraphStyleEnum.rateTime)
             {
                 var val = (int)(Math.Round(labelValue));
                 var dt = _startDate.AddMonths(val);

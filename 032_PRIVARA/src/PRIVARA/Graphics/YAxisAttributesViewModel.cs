@@ -336,7 +336,7 @@ namespace PRIVARA.Graphics
 
                                     // User-defined, phase and item products keep their limits
                                     // unscaled across a unit change.
-                                    if (gpvm.ProductType != Product_TypesEnum.UserDefined && gpvm.ProductType != Product_TypesEnum.SysPhase && gpvm.ProductType != Product_TypesEnum.SysItem)
+                                    if (gpvm.ProductType != Product_TypesEnum.Scalar && gpvm.ProductType != Product_TypesEnum.Ratio && gpvm.ProductType != Product_TypesEnum.Well_Count)
                                     {
                                         min /= localDivisor;
                                         max /= localDivisor;

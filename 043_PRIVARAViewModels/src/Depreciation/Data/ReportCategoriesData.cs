@@ -103,7 +103,7 @@ namespace PRIVARA.ViewModels.Depreciation.Data
             // model's status and the view model as dirty, it saves nothing.
             if (viewModel.ReportCategories.Contains(reportCategory))
             { 
-                reportCategory.Model.Status = Common.RecordStatus.Deleted;
+                reportCategory.Model.Status = Common.RecordStatus.Delete;
                 viewModel.ReportCategories.Remove(reportCategory);
                 reportCategory.Dispose();
                 viewModel.IsDirty = true;

@@ -65,7 +65,7 @@ namespace PRIVARA.ViewModels.SortFilter.Data
 
                 // Save the item
                 var model = filterEditor.Model;
-                _filterData.Save(model, SortFilterOperation.Update);
+                _filterData.Save(model, SortFilterOperation.Modify);
 
                 // Update the lookup for the filter names
                 model.FilterId = model.C_ListFilterId;
@@ -97,7 +97,7 @@ namespace PRIVARA.ViewModels.SortFilter.Data
                 Label = GetUniqueLabel("New Filter"),
                 GroupLabel = UIResources.SortDialogDefaultGroupLabel,
                 UserId = CurrentUserClass.Instance.CurrentUserId,
-                ProtectionLevel = ProtectionLevels.System,
+                ProtectionLevel = ProtectionLevels.Private,
                 filterGroups = new phdBaseListCl<FilterGroupStruc>(),
                 Description = string.Empty,
                 Status = RecordStatus.Clean
@@ -382,10 +382,10 @@ namespace PRIVARA.ViewModels.SortFilter.Data
             // other source stores the enum's description text.
             switch (source.SourceId)
             {
-                case FilterSourceEnum.DateTime:
+                case FilterSourceEnum.DateField:
                     filterField.ColumnType = typeof(DateTime).FullName;
                     break;
-                case FilterSourceEnum.Boolean2:
+                case FilterSourceEnum.Boolean:
                     filterField.ColumnType = typeof(bool).FullName;
                     break;
                 default:
@@ -450,10 +450,10 @@ namespace PRIVARA.ViewModels.SortFilter.Data
 
             switch (source.SourceId)
             {
-                case FilterSourceEnum.DateTime:
+                case FilterSourceEnum.DateField:
                     filterField.ColumnType = typeof(DateTime).FullName;
                     break;
-                case FilterSourceEnum.Boolean2:
+                case FilterSourceEnum.Boolean:
                     filterField.ColumnType = typeof(bool).FullName;
                     break;
                 default:
@@ -492,7 +492,7 @@ namespace PRIVARA.ViewModels.SortFilter.Data
             var parent = filter.Model;
             var model = new FilterGroupStruc
             {
-                FilterType = FilterTypeEnum.FilterAny,
+                FilterType = FilterTypeEnum.Any,
                 filterFields = new phdBaseListCl<FilterFieldsStruc>(),
                 subGroups = new phdBaseListCl<FilterGroupStruc>(),
                 Status = RecordStatus.Clean
@@ -869,7 +869,7 @@ namespace PRIVARA.ViewModels.SortFilter.Data
         /// New filters are inserted by default. After saving, the stored key becomes the filter Id
         /// and the label cache is reloaded so uniqueness checks see the change.
         /// </summary>
-        private void SaveFilter(FilterStruc filter, SortFilterOperation operation = SortFilterOperation.Insert)
+        private void SaveFilter(FilterStruc filter, SortFilterOperation operation = SortFilterOperation.Add)
         {
             if (filter == null)
             {
@@ -895,7 +895,7 @@ namespace PRIVARA.ViewModels.SortFilter.Data
             {
                 Label = newLabel == "" ? filter.Label.GetUniqueLabel(currentLabels, " Copy {0}", 60) : newLabel,
                 GroupLabel = filter.GroupLabel,
-                ProtectionLevel = (int)filter.ProtectionLevel == -1 ? ProtectionLevels.Public : ProtectionLevels.System,
+                ProtectionLevel = (int)filter.ProtectionLevel == -1 ? ProtectionLevels.Public : ProtectionLevels.Private,
                 UserId = CurrentUserClass.Instance.CurrentUserId,
                 FilterId = -1,
                 C_ListFilterId = -1,
@@ -1059,14 +1059,14 @@ namespace PRIVARA.ViewModels.SortFilter.Data
             {
                 new FilterGroupStruc
                 {
-                    FilterType = FilterTypeEnum.FilterAny,
+                    FilterType = FilterTypeEnum.Any,
                     filterFields = new phdBaseListCl<FilterFieldsStruc>(),
                     subGroups = new phdBaseListCl<FilterGroupStruc>(),
                     Status = RecordStatus.Clean
                 },
                 new FilterGroupStruc
                 {
-                    FilterType = FilterTypeEnum.FilterAny,
+                    FilterType = FilterTypeEnum.Any,
                     filterFields = new phdBaseListCl<FilterFieldsStruc>(),
                     subGroups = new phdBaseListCl<FilterGroupStruc>(),
                     Status = RecordStatus.Clean

@@ -68,7 +68,7 @@ namespace PRIVARA.ViewModels.SortFilter.Data
 
                 // save to database
                 var model = viewModel.Model;
-                _sortData.Save(model, SortFilterOperation.Update);
+                _sortData.Save(model, SortFilterOperation.Modify);
 
                 // Insert the new pair before removing the old one so the refreshed label keeps the
                 // same position in the cached list.
@@ -93,7 +93,7 @@ namespace PRIVARA.ViewModels.SortFilter.Data
                 Label = GetUniqueLabel("New Sort"),
                 GroupLabel = PRIVARA.Resources.Properties.UIResources.SortDialogDefaultGroupLabel,
                 UserId = CurrentUserClass.Instance.CurrentUserId,
-                ProtectionLevel = ProtectionLevels.Everyone,
+                ProtectionLevel = ProtectionLevels.All,
                 Description = string.Empty,
                 Status = RecordStatus.Insert
             };
@@ -561,7 +561,7 @@ namespace PRIVARA.ViewModels.SortFilter.Data
         /// Every save, including delete, reloads the label list from storage so uniqueness checks
         /// and option lists see the change.
         /// </summary>
-        void SaveSort(SortOrderStruc sort, SortFilterOperation operation = SortFilterOperation.Save)
+        void SaveSort(SortOrderStruc sort, SortFilterOperation operation = SortFilterOperation.Add)
         {
             if (sort == null)
             {
@@ -597,8 +597,8 @@ namespace PRIVARA.ViewModels.SortFilter.Data
                 UserId = sort.UserId,
                 SubTotalThreshold = sort.SubTotalThreshold,
                 TotalThreshold = sort.TotalThreshold,
-                ProtectionLevel = sort.ProtectionLevel == ProtectionLevels.Undefined
-                    ? ProtectionLevels.Personal : sort.ProtectionLevel,
+                ProtectionLevel = sort.ProtectionLevel == ProtectionLevels.PRIVARA
+                    ? ProtectionLevels.Private : sort.ProtectionLevel,
                 NoSubTotals = sort.NoSubTotals,
                 sortFields = new phdBaseListCl<SortFieldsStruc>()
             };
@@ -702,7 +702,7 @@ namespace PRIVARA.ViewModels.SortFilter.Data
                 CanGroup = column.CanGroup,
                 Totals = false,
                 Place = false,
-                SortDir = PhdSortDirEnum.Ascending,
+                SortDir = PhdSortDirEnum.Asc,
                 SubTotalFields = new phdBaseListCl<SubTotalStruc>(),
                 Status = RecordStatus.Insert
             };
@@ -723,7 +723,7 @@ namespace PRIVARA.ViewModels.SortFilter.Data
                 CanGroup = field.CanGroup,
                 Totals = false,
                 Place = false,
-                SortDir = PhdSortDirEnum.Descending,
+                SortDir = PhdSortDirEnum.Desc,
                 SubTotalFields = new phdBaseListCl<SubTotalStruc>(),
                 Status = RecordStatus.Insert
             };

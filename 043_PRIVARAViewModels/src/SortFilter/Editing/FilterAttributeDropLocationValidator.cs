@@ -53,7 +53,7 @@ namespace PRIVARA.ViewModels.SortFilter.Editing
 						&& isDraggingGroup)
 				return DropLocation.Left;
 
-			return isDraggingGroup? DropLocation.Middle : DropLocation.Right;
+			return isDraggingGroup? DropLocation.Over : DropLocation.Right;
 		}
 	}
 }

@@ -5,7 +5,6 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using PRIVARA.PhdSql.CaseList;
-using PRIVARA.PhdSql.Framework.Dal.PhdLegacy;
 
 namespace PRIVARA.ViewModels.SortFilter.Editing
 {
@@ -64,13 +63,13 @@ namespace PRIVARA.ViewModels.SortFilter.Editing
 					switch (corpIdCode.TypeLabel)
 					{
 						case ("String"):
-							FieldDataType = FilterSourceEnum.CS_STRING;
+							FieldDataType = FilterSourceEnum.TextField;
 							break;
 						case ("Date"):
-							FieldDataType = FilterSourceEnum.CS_DATE;
+							FieldDataType = FilterSourceEnum.DateField;
 							break;
 						case ("Number"):
-							FieldDataType = FilterSourceEnum.CS_NUMERIC;
+							FieldDataType = FilterSourceEnum.NumberField;
 							break;
 					}
 				}
@@ -100,7 +99,7 @@ namespace PRIVARA.ViewModels.SortFilter.Editing
 		{
 			get
 			{
-				if (FieldDataType == FilterSourceEnum.CS_DATE)
+				if (FieldDataType == FilterSourceEnum.DateField)
 				{
 					if (Model.FilterValue != null)
 					{
@@ -144,7 +143,7 @@ namespace PRIVARA.ViewModels.SortFilter.Editing
 				}
 				// Normalises any parsable date to en-US before storing, so the getter can parse it
 				// back whatever the current culture.
-				if (FieldDataType == FilterSourceEnum.CS_DATE && value != null)
+				if (FieldDataType == FilterSourceEnum.DateField && value != null)
 				{
 					DateTime inputDateTime = Common.CurrentUser.DefaultDate;
 					DateTime.TryParse(value, out inputDateTime);
@@ -341,7 +340,7 @@ namespace PRIVARA.ViewModels.SortFilter.Editing
 			{
 
 				// A bookmark without a list gets a single "True" choice, stored as "1".
-				if (FieldDataType == FilterSourceEnum.BOOKMARK)
+				if (FieldDataType == FilterSourceEnum.boolBookmarkOper)
 				{
 					var valuePair = new KeyValuePair<int, string>(1, "True");
 					SelectedValue = valuePair;
@@ -370,10 +369,10 @@ namespace PRIVARA.ViewModels.SortFilter.Editing
 		{
 			switch (FieldDataType)
 			{
-				case (FilterSourceEnum.CS_NUMERIC):
-				case (FilterSourceEnum.CS_PERCENT):
+				case (FilterSourceEnum.NumberField):
+				case (FilterSourceEnum.Percent):
 					return "0";
-				case (FilterSourceEnum.CS_DATE):
+				case (FilterSourceEnum.DateField):
 					return DateTime.Now.ToString(CultureInfo.CurrentCulture);
 				default:
 					return string.Empty;
@@ -399,9 +398,9 @@ namespace PRIVARA.ViewModels.SortFilter.Editing
 		{
 			// String columns use the unique-operator list when the column asks for it, and
 			// otherwise the standard string list; the column override does not apply to them.
-			if (FieldDataType == FilterSourceEnum.CS_STRING && SourceColumn.OperatorId != FilterOperatorEnum.CMP_DONT_SORT)
+			if (FieldDataType == FilterSourceEnum.TextField && SourceColumn.OperatorId != FilterOperatorEnum.String)
 			{
-				return SourceColumn.OperatorId == FilterOperatorEnum.CMP_UNIQUE
+				return SourceColumn.OperatorId == FilterOperatorEnum.FilterType
 							? _selectionData.getOperatorList(SourceColumn.OperatorId)
 							: _selectionData.StringOperList;
 			}
@@ -414,12 +413,12 @@ namespace PRIVARA.ViewModels.SortFilter.Editing
 			// numeric-like, boolean-like, or string.
 			if (operList == null || !operList.Any())
 			{
-				operList = FieldDataType == FilterSourceEnum.CS_NUMERIC
-							|| FieldDataType == FilterSourceEnum.CS_PERCENT
-							|| FieldDataType == FilterSourceEnum.CS_DATE
-							|| FieldDataType == FilterSourceEnum.CS_CURRENCY
+				operList = FieldDataType == FilterSourceEnum.NumberField
+							|| FieldDataType == FilterSourceEnum.Percent
+							|| FieldDataType == FilterSourceEnum.DateField
+							|| FieldDataType == FilterSourceEnum.NumberField
 										? _selectionData.NumericOperList
-										: FieldDataType == FilterSourceEnum.BOOKMARK || FieldDataType == FilterSourceEnum.CS_BIT
+										: FieldDataType == FilterSourceEnum.boolBookmarkOper || FieldDataType == FilterSourceEnum.Boolean
 												? _selectionData.BookmarkBooleanOperList
 												: _selectionData.StringOperList;
 			}

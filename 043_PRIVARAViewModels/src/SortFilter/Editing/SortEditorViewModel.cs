@@ -43,8 +43,8 @@ namespace PRIVARA.ViewModels.SortFilter.Editing
 			Model = model;
 			InitialProtection = model.ProtectionLevel;
 			_protectionLevel = Model.ProtectionLevel;
-			ProtectionLevelIsLocked = (_protectionLevel != ProtectionLevels.Workgroup || Model.UserId != CurrentUser.CurrentUserId) &&
-			                          (_protectionLevel != ProtectionLevels.Department || Model.UserId != CurrentUser.CurrentUserId);
+			ProtectionLevelIsLocked = (_protectionLevel != ProtectionLevels.Public || Model.UserId != CurrentUser.CurrentUserId) &&
+			                          (_protectionLevel != ProtectionLevels.Private || Model.UserId != CurrentUser.CurrentUserId);
 			_dragDropProvider = new SortEditorDragDropProvider(this, _data);
 			BuildViewModel();
 			InitializeCommands();

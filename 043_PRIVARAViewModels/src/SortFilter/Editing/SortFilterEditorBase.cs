@@ -51,19 +51,19 @@ namespace PRIVARA.ViewModels.SortFilter.Editing
             // them.
             switch (ProtectionLevel)
             {
-                case ProtectionLevels.Overridden:
-                    ProtectionLevel = ProtectionLevels.Locked;
+                case ProtectionLevels.Public:
+                    ProtectionLevel = ProtectionLevels.Private;
                     break;
 
-                case ProtectionLevels.Locked:
-                    ProtectionLevel = ProtectionLevels.Shared;
+                case ProtectionLevels.Private:
+                    ProtectionLevel = ProtectionLevels.All;
                     break;
 
-                case ProtectionLevels.Shared:
-                    if (InitialProtection == ProtectionLevels.Locked)
-                        ProtectionLevel = ProtectionLevels.Locked;
+                case ProtectionLevels.All:
+                    if (InitialProtection == ProtectionLevels.Private)
+                        ProtectionLevel = ProtectionLevels.Private;
                     else
-                        ProtectionLevel = ProtectionLevels.Overridden;
+                        ProtectionLevel = ProtectionLevels.Public;
                     break;
 
             }
@@ -127,14 +127,14 @@ namespace PRIVARA.ViewModels.SortFilter.Editing
             get
             {
                 // DoNotDelete or Removed blocks editing whatever the owner is.
-                if (DoNotDelete || ProtectionLevel == ProtectionLevels.Removed)
+                if (DoNotDelete || ProtectionLevel == ProtectionLevels.PRIVARA)
                     return false;
 
                 // Shared is editable by anyone; Overridden and Locked only by the user whose id
                 // matches UserId.
-                return ProtectionLevel == ProtectionLevels.Shared
-                    || ProtectionLevel == ProtectionLevels.Overridden && UserId == CurrentUser.CurrentUserId
-                    || ProtectionLevel == ProtectionLevels.Locked && UserId == CurrentUser.CurrentUserId;
+                return ProtectionLevel == ProtectionLevels.All
+                    || ProtectionLevel == ProtectionLevels.Public && UserId == CurrentUser.CurrentUserId
+                    || ProtectionLevel == ProtectionLevels.Private && UserId == CurrentUser.CurrentUserId;
             }
         }
 
@@ -174,7 +174,7 @@ namespace PRIVARA.ViewModels.SortFilter.Editing
                 {
                     // A Removed definition keeps its model label; the edit goes to
                     // EditedPRIVARALabel instead.
-                    if (ProtectionLevel == ProtectionLevels.Removed)
+                    if (ProtectionLevel == ProtectionLevels.PRIVARA)
                         EditedPRIVARALabel = value;
                     else
                         ModelLabel = value;
@@ -182,7 +182,7 @@ namespace PRIVARA.ViewModels.SortFilter.Editing
 
                 // Removed definitions return before notifying and marking dirty, so the edit alone
                 // does not make the editor dirty.
-                if (ProtectionLevel == ProtectionLevels.Removed)
+                if (ProtectionLevel == ProtectionLevels.PRIVARA)
                     return;
 
                 OnPropertyChanged(nameof(Label));

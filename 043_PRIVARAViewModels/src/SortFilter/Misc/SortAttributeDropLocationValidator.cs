@@ -59,15 +59,15 @@ namespace PRIVARA.ViewModels.SortFilter.Misc
                         return DropLocation.None;
                     }
 
-                    return DropLocation.Inside;
+                    return DropLocation.Over;
                 }
 
                 if (!exists && !isSubTotalled)
                 {
-                    DropLocation dropLocation = DropLocation.After | DropLocation.Before;
+                    DropLocation dropLocation = DropLocation.Below | DropLocation.Above;
                     if (targetAttribute.IsGrouped)
                     {
-                        dropLocation |= DropLocation.Inside;
+                        dropLocation |= DropLocation.Over;
                     }
                     return dropLocation;
                 }
@@ -77,11 +77,11 @@ namespace PRIVARA.ViewModels.SortFilter.Misc
                     {
                         return DropLocation.None;
                     }
-                    return DropLocation.Inside;
+                    return DropLocation.Over;
                 }
                 else if (!exists)
                 {
-                    return DropLocation.After | DropLocation.Before;
+                    return DropLocation.Below | DropLocation.Above;
                 }
                 else
                 {
@@ -117,7 +117,7 @@ namespace PRIVARA.ViewModels.SortFilter.Misc
                         return DropLocation.None;
                     }
 
-                    return DropLocation.Inside;
+                    return DropLocation.Over;
                 }
 
                 // If any dragged attribute is the target itself, no location is allowed, not even
@@ -127,10 +127,10 @@ namespace PRIVARA.ViewModels.SortFilter.Misc
                     return DropLocation.None;
                 }
 
-                var dropLocation = DropLocation.After | DropLocation.Before;
+                var dropLocation = DropLocation.Below | DropLocation.Above;
                 if (!allSubTotalled && targetAttribute.IsGrouped)
                 {
-                    dropLocation |= DropLocation.Inside;
+                    dropLocation |= DropLocation.Over;
                 }
                 return dropLocation;
             }
@@ -153,17 +153,17 @@ namespace PRIVARA.ViewModels.SortFilter.Misc
                         return DropLocation.None;
                     }
 
-                    return DropLocation.Inside;
+                    return DropLocation.Over;
                 }
 
                 // A subtotal on the target's own column may sit before or after it but never
                 // inside it.
                 var anyAreAttribute = subTotals.Any(subTotal => subTotal.ColumnId == targetAttribute.ColumnId);
 
-                var dropLocation = DropLocation.After | DropLocation.Before;
+                var dropLocation = DropLocation.Below | DropLocation.Above;
                 if (!allSubTotalled && !anyAreAttribute && targetAttribute.IsGrouped)
                 {
-                    dropLocation |= DropLocation.Inside;
+                    dropLocation |= DropLocation.Over;
                 }
                 return dropLocation;
             }

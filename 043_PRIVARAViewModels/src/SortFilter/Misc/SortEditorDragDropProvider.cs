@@ -269,7 +269,7 @@ namespace PRIVARA.ViewModels.SortFilter.Misc
 
             if (!existingColumn)
             {
-                return DropLocation.On;
+                return DropLocation.Over;
             }
             
             return DropLocation.None;
@@ -278,7 +278,7 @@ namespace PRIVARA.ViewModels.SortFilter.Misc
         private DropLocation GetAttributeOnSpace(DropCommandParameterNew parameter)
         {
             SortAttributeViewModel attribute = parameter.Data as SortAttributeViewModel;
-            if (attribute == null) { return DropLocation.On; }
+            if (attribute == null) { return DropLocation.Over; }
 
             bool existingColumn = false;
 
@@ -301,7 +301,7 @@ namespace PRIVARA.ViewModels.SortFilter.Misc
 
             if (!existingColumn)
             {
-                return DropLocation.On;
+                return DropLocation.Over;
             }
 
             return DropLocation.None;
@@ -337,7 +337,7 @@ namespace PRIVARA.ViewModels.SortFilter.Misc
 
             if (!existingAttributes && !existingColumn)
             {
-                return DropLocation.On;
+                return DropLocation.Over;
             }
 
             return DropLocation.None;
@@ -393,7 +393,7 @@ namespace PRIVARA.ViewModels.SortFilter.Misc
                     // usable as a subtotal column.
                     if (targetAttribute.CanGroup && field.CanGroup && field.SubTotalColumn)
                     {
-                        locations.Add(DropLocation.On);
+                        locations.Add(DropLocation.Over);
                     }
                 }
             }
@@ -435,7 +435,7 @@ namespace PRIVARA.ViewModels.SortFilter.Misc
                 if (!existingSubTotals && !isCatSubCat && !hasSubCat && targetAttribute.CanGroup &&
                     attributes.All(a => a.CanGroup) && attributes.All(a => a.SubTotalColumn))
                 {
-                    locations.Add(DropLocation.On);
+                    locations.Add(DropLocation.Over);
                 }
             }
 
@@ -462,12 +462,12 @@ namespace PRIVARA.ViewModels.SortFilter.Misc
                 // 8/9/176/290 columns.
                 if (subTotals.All(subTotal => GetParentAttribute(subTotal)?.ColumnId == targetAttribute.ColumnId) && !isCatSubCat)
                 {
-                    locations.Add(DropLocation.On);
+                    locations.Add(DropLocation.Over);
                 }
                 else if (subTotals.Any(subTotal => subTotal.ColumnId != targetAttribute.ColumnId &&
                                                    targetAttribute.SubTotals.All(sub => sub.ColumnId != subTotal.ColumnId)) && !isCatSubCat)
                 {
-                    locations.Add(DropLocation.On);
+                    locations.Add(DropLocation.Over);
                 }
             }
 
@@ -674,7 +674,7 @@ namespace PRIVARA.ViewModels.SortFilter.Misc
                             SortAttributeViewModel newAttribute = _dataHelper.AddFieldToAttributes(field, _editor, insertIndex);
                             _editor.Attributes.Insert(insertIndex, newAttribute);
                             break;
-                        case DropLocation.On:
+                        case DropLocation.Over:
                             SortSubTotalViewModel newSubTotal = _dataHelper.AddFieldToSubTotals(field, targetAttribute, -1);
                             targetAttribute.SubTotals.Add(newSubTotal);
                             ExpandAttribute(targetAttribute);
@@ -730,7 +730,7 @@ namespace PRIVARA.ViewModels.SortFilter.Misc
                                 _editor.Attributes.Insert(insertIndex, attribute);
                             }
                             break;
-                        case DropLocation.On:
+                        case DropLocation.Over:
                             // The loop runs backwards so that RemoveAt keeps the remaining indices
                             // valid.
                             for (int i = attributes.Count - 1; i >= 0; i--)
@@ -845,7 +845,7 @@ namespace PRIVARA.ViewModels.SortFilter.Misc
                                     }
                                 }
                                 break;
-                            case DropLocation.On:
+                            case DropLocation.Over:
                                 for (int i = subTotals.Count - 1; i >= 0; i--)
                                 {
                                     SortSubTotalViewModel subTotal = subTotals[i];

@@ -3,7 +3,6 @@ using System.Data.Common;
 using System.IO;
 using System.Linq;
 using PRIVARA.PhdSql.CaseList;
-using PRIVARA.PhdSql.Framework.Dal.PhdLegacy;
 
 namespace PRIVARA.ViewModels.SortFilter.Misc
 {

@@ -1,7 +1,6 @@
 using System;
 using PRIVARA.Common;
 using PRIVARA.PhdSql.Tables;
-using PRIVARA.PHD.Worksheet;
 
 namespace PRIVARA.ViewModels.ViewModels.GroupEconomics
 {

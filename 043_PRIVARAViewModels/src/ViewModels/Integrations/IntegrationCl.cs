@@ -125,19 +125,19 @@ namespace PRIVARA.ViewModels.ViewModels.Integrations
 
                     switch (token.Key)
                     {
-                        case TokenType.SqlUserName:
+                        case TokenType.UserName:
                             output = output.Replace(token.Value, defaultSqlConn.UserName);
                             break;
-                        case TokenType.SqlPassword:
+                        case TokenType.Password:
                             output = output.Replace(token.Value, defaultSqlConn.PassW);
                             break;
-                        case TokenType.SqlServerName:
+                        case TokenType.ServerName:
                             output = output.Replace(token.Value, defaultSqlConn.SrvLabel);
                             break;
-                        case TokenType.SqlDataBaseName:
+                        case TokenType.DatabaseName:
                             output = output.Replace(token.Value, defaultSqlConn.DataBaseLabel);
                             break;
-                        case TokenType.UserEmail:
+                        case TokenType.EmailAddress:
                             // A missing registry key or value gives an empty string, not null.
                             var email = Registry.GetValue(@"HKEY_LOCAL_MACHINE\Software\PRIVARA Consultants\PHDwin\Registration", "Email", string.Empty)?.ToString() ?? string.Empty;
                             output = output.Replace(token.Value, email);

@@ -6,13 +6,11 @@ using System.Runtime.CompilerServices;
 using PRIVARA.Common;
 using PRIVARA.Constants;
 using PRIVARA.Core;
-using PRIVARA.EcoGrid;
 using PRIVARA.PHD.EcoEngine;
 using PRIVARA.PhdSql.CaseList;
 using PRIVARA.PhdSql.Tables;
 using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.PhdSql.Tables.Rpt;
-using PRIVARA.PHD.Worksheet;
 using PRIVARA.Utilities.Extensions;
 
 namespace PRIVARA.ViewModels.ViewModels.Reports

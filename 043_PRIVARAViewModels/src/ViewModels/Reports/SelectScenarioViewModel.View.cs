@@ -8,7 +8,6 @@ using PRIVARA.Core;
 using PRIVARA.PhdSql.CaseList;
 using PRIVARA.PhdSql.Tables;
 using PRIVARA.PhdSql.Tables.Corp;
-using PRIVARA.PHD.Worksheet;
 using PRIVARA.Utilities.Extensions;
 using static System.String;
 

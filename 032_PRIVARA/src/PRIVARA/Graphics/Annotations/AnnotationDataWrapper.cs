@@ -188,9 +188,9 @@ namespace PRIVARA.Graphics.Annotations
         {
             // Product-linked annotations on graphs other than rate-cum give the X position as a
             // date, or as whole days from the graph start.
-            if (Data.IsLinkedToProduct && GraphManager.ActiveGraph != null && GraphManager.ActiveGraph.GraphStyle != Common.GraphStyleEnum.RateCum)
+            if (Data.IsLinkedToProduct && GraphManager.ActiveGraph != null && GraphManager.ActiveGraph.GraphStyle != Common.GraphStyleEnum.rateCum)
             {
-                if (GraphManager.ActiveGraph.GraphData.RtAxisStyle != Common.RTXAxisStyleEnum.DayOfTime)
+                if (GraphManager.ActiveGraph.GraphData.RtAxisStyle != Common.RTXAxisStyleEnum.DaysOfs)
                 {
                     if (XAxisDate != null && GraphManager.ActiveGraph.GraphData.GetGraphStartDate(out var graphStart))
                     {

@@ -64,7 +64,7 @@ namespace PRIVARA.Graphics.AutofitOptions
 
             SaveData();
 
-            DialogResult = PrivaraDialogResults.OK;
+            DialogResult = PrivaraDialogResults.Yes;
             DialogService.Instance.CloseDialogByViewModel(this);
         }
 
@@ -206,7 +206,7 @@ namespace PRIVARA.Graphics.AutofitOptions
 
                     SelectedDataToFitOption = _savedData.DataToFitMostRecentTrend
                         ? DataToFitEnum.MostRecentTrend
-                        : DataToFitEnum.AllProductionData;
+                        : DataToFitEnum.AllData;
 
                     OverlapHistory = _savedData.OverlapHistory;
                     AllowIncliningForecast = _savedData.AllowIncliningForecast;
@@ -240,7 +240,7 @@ namespace PRIVARA.Graphics.AutofitOptions
 
             SelectedDataToFitOption = _savedData.DataToFitMostRecentTrend
                 ? DataToFitEnum.MostRecentTrend
-                : DataToFitEnum.AllProductionData;
+                : DataToFitEnum.AllData;
 
             OverlapHistory = _savedData.OverlapHistory;
             AllowIncliningForecast = _savedData.AllowIncliningForecast;
@@ -354,7 +354,7 @@ namespace PRIVARA.Graphics.AutofitOptions
         {
             // Any close other than OK, including the window close button, restores the saved
             // values.
-            if (result != PrivaraDialogResults.OK)
+            if (result != PrivaraDialogResults.Yes)
                 ResetData();
         }
 

@@ -99,11 +99,11 @@ namespace PRIVARA.Graphics.DefaultGraphs
         {
             switch (graphStyle)
             {
-                case GraphStyleEnum.RateTime:
+                case GraphStyleEnum.rateTime:
                     return "Rate Time";
-                case GraphStyleEnum.RateCum:
+                case GraphStyleEnum.rateCum:
                     return "Rate Cum";
-                case GraphStyleEnum.NormalizedCurve:
+                case GraphStyleEnum.spaghettiPlot:
                     return "Normalized Curve";
                 default:
                     return string.Empty;

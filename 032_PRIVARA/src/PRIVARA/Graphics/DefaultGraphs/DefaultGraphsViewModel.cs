@@ -166,7 +166,7 @@ namespace PRIVARA.Graphics.DefaultGraphs
                 return;
 
             SaveData();
-            DialogResult = PrivaraDialogResults.OK;
+            DialogResult = PrivaraDialogResults.Yes;
             DialogService.Instance.CloseDialogByViewModel(this);
         }
 
@@ -258,7 +258,7 @@ namespace PRIVARA.Graphics.DefaultGraphs
 
                 // A drop on the grid background has no target row, so it is treated as OnItem,
                 // which appends.
-                dropLocation = DropLocation.OnItem;
+                dropLocation = DropLocation.None;
             }
             else if (parameter.TargetObject is DefaultGraphViewModel)
             {
@@ -274,14 +274,14 @@ namespace PRIVARA.Graphics.DefaultGraphs
 
             switch (dropLocation)
             {
-                case DropLocation.BeforeItem:
-                case DropLocation.AfterItem:
-                case DropLocation.OnItem:
+                case DropLocation.Above:
+                case DropLocation.Below:
+                case DropLocation.None:
                     // The original parameter.Location is passed, not dropLocation. For a
                     // background drop, targetGraph is null and InsertModel appends regardless.
                     InsertModel(sourceGraph, targetGraph, dropCollection, parameter.Location);
                     break;
-                case DropLocation.Overwrite:
+                case DropLocation.Over:
                     //these 2 lines should make sure the other stuff happens after the drag and drop done by the pointer
                     Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal,
                 new DispatcherOperationCallback(delegate { OverwriteModel(sourceGraph, targetGraph, dropCollection); return null; }), null);
@@ -333,12 +333,12 @@ namespace PRIVARA.Graphics.DefaultGraphs
                 return;
 
             int? newDefaultIndex = null;
-            if (targetGraph != null && dropLocation != DropLocation.OnItem)
+            if (targetGraph != null && dropLocation != DropLocation.None)
             {
                 int existingPosition = dropCollection.IndexOf(targetGraph);
                 if (existingPosition >= 0)
                 {
-                    if (dropLocation == DropLocation.AfterItem)
+                    if (dropLocation == DropLocation.Below)
                         existingPosition += 1;
 
                     if (existingPosition < dropCollection.Count)
@@ -754,7 +754,7 @@ namespace PRIVARA.Graphics.DefaultGraphs
                         continue;
 
                     int newetGraphTemplateId = -1;
-                    if (!GraphTemplateManager.CopyGraphStructToTemplate(dbGraph.GetUpdatedGraphStruc(true), dbGraphName, ProtectionLevels.Unprotected, ref newetGraphTemplateId,
+                    if (!GraphTemplateManager.CopyGraphStructToTemplate(dbGraph.GetUpdatedGraphStruc(true), dbGraphName, ProtectionLevels.All, ref newetGraphTemplateId,
                         dbGraph.WorkItem.productList != null && dbGraph.WorkItem.productList.Any()))
                         DialogService.Instance.ShowMessage(String.Format("There was an error saving Model '{0}'.", dbGraphName), "Model Error");
                 }
@@ -842,7 +842,7 @@ namespace PRIVARA.Graphics.DefaultGraphs
                 swGs.Label = name.Trim();
                 swGs.GraphOrder = -1;
                 swGs.GraphTemplateId = template.GraphTemplateId;
-                if (CopyResult == GraphTemplateManager.CopyTemplateResult.Success)
+                if (CopyResult == GraphTemplateManager.CopyTemplateResult.TemplateCopied)
                     _databaseGraphsList.Add(swGs);
             }
         }

@@ -52,7 +52,7 @@ namespace PRIVARA.Graphics.ProjectSettings
                 GraphId = _graphDefinitionData.GraphId;
                 // Cum-versus graphs always plot against the reference cumulative product. Any
                 // other stored X product is replaced when the record loads.
-                if (_graphDefinitionData.GraphStyle == (int)GraphStyleEnum.cumVersus && _graphDefinitionData.RCXProd != (int)KnownReferences.RefCumScenarioReference)
+                if (_graphDefinitionData.GraphStyle == (int)GraphStyleEnum.rateCum && _graphDefinitionData.RCXProd != (int)KnownReferences.RefCumScenarioReference)
                 {
                     _graphDefinitionData.RCXProd = (int)KnownReferences.RefCumScenarioReference;
                 }
@@ -926,9 +926,9 @@ namespace PRIVARA.Graphics.ProjectSettings
                 // Any stored style other than cum-versus or unified reads as versus-time.
                 return _graphDefinitionData.GraphStyle switch
                 {
-                    (int)GraphStyleEnum.cumVersus => GraphStyleEnum.cumVersus,
-                    (int)GraphStyleEnum.unified => GraphStyleEnum.unified,
-                    _ => GraphStyleEnum.versusTime
+                    (int)GraphStyleEnum.rateCum => GraphStyleEnum.rateCum,
+                    (int)GraphStyleEnum.spaghettiPlot => GraphStyleEnum.spaghettiPlot,
+                    _ => GraphStyleEnum.rateTime
                 };
             }
         }
@@ -1105,9 +1105,9 @@ namespace PRIVARA.Graphics.ProjectSettings
             // Axis styles tied to a phase start at the major phase product's earliest history
             // date. If there is no valid history date, the earliest projection date is used, and
             // failing that the case start date. RTStartYear is ignored for these styles.
-            if (RtAxisStyle == RTXAxisStyleEnum.ForecastStart 
-                || RtAxisStyle == RTXAxisStyleEnum.MirrorPrimaryPhase
-                || RtAxisStyle == RTXAxisStyleEnum.MirrorMajorPhase)
+            if (RtAxisStyle == RTXAxisStyleEnum.MonthsOfs 
+                || RtAxisStyle == RTXAxisStyleEnum.MonthsOfs
+                || RtAxisStyle == RTXAxisStyleEnum.MonthsOfs)
             {
                 var majorPhaseProdModel = GraphManager.ActiveGraph != null ? GraphManager.ActiveGraph.MajorPhaseProduct : GraphManager.CurrentCaseData.GetRibbonProduct(GraphManager.MajorPhaseProductId);
                 if (majorPhaseProdModel == null)
@@ -1493,7 +1493,7 @@ namespace PRIVARA.Graphics.ProjectSettings
             UpdateGraphStartEnd(buildGraphData);
 
             //everything has been managed, routine ends here.
-            if (GraphStyle == GraphStyleEnum.cumVersus)
+            if (GraphStyle == GraphStyleEnum.rateCum)
             {
                 // -999 in RCXMax is the "unset" marker, so a cum-versus range is usable only when
                 // max is above min and is not that marker.
@@ -1508,7 +1508,7 @@ namespace PRIVARA.Graphics.ProjectSettings
         {
             var startEndDataHasYears = false;
 
-            if (GraphStyle == GraphStyleEnum.cumVersus)
+            if (GraphStyle == GraphStyleEnum.rateCum)
             {
                 // For cum-versus graphs the new range counts only when RCXMax ends up greater than
                 // RCXMin.
@@ -1548,7 +1548,7 @@ namespace PRIVARA.Graphics.ProjectSettings
         /// <returns>True if this graph previously had no valid start year</returns>
         public bool UpdateGraphStartEnd(int startYear, int numberOfYears)
         {
-            if (GraphStyle == GraphStyleEnum.cumVersus)
+            if (GraphStyle == GraphStyleEnum.rateCum)
             {
                 return false;
             }
@@ -1578,7 +1578,7 @@ namespace PRIVARA.Graphics.ProjectSettings
 
         public bool UpdateGraphStartEndCumX(double minCumX, double maxCumX)
         {
-            if (GraphStyle != GraphStyleEnum.cumVersus)
+            if (GraphStyle != GraphStyleEnum.rateCum)
             {
                 return false;
             }

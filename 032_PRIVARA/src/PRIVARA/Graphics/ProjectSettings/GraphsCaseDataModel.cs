@@ -153,7 +153,7 @@ namespace PRIVARA.Graphics.ProjectSettings
                     }
                     // The return value is discarded. The call is made only for its effect on the
                     // print data.
-                    _batchPrintData.ReadAvailableProduct(0, GraphProdTypeEnum.Product);
+                    _batchPrintData.ReadAvailableProduct(0, GraphProdTypeEnum.MonthlySched);
                     // Titles are fetched for the batch scenario explicitly, because the default
                     // would be the scenario active on screen.
                     UpdateGlobalTitles(_batchCaseData.CaseScenario.CorpScenarioId);
@@ -456,8 +456,8 @@ namespace PRIVARA.Graphics.ProjectSettings
         public(History_BasisEnum, ProjectionBasisEnum) GetProductBasis(int productId)
         {
             // Library is returned for both bases when no matching basis record is found.
-            History_BasisEnum history = History_BasisEnum.Library;
-            ProjectionBasisEnum projection = ProjectionBasisEnum.Library;
+            History_BasisEnum history = History_BasisEnum.Hist_Sched;
+            ProjectionBasisEnum projection = ProjectionBasisEnum.None;
             if (IsBatchPrint)
             {
                 CaseBasis dalProductBasis = _batchPrintData.readCaseBasis(productId);
@@ -680,13 +680,13 @@ namespace PRIVARA.Graphics.ProjectSettings
         /// </summary>
         public Product_TypesEnum GetDalProductType(int productId)
         {
-            Product_TypesEnum productType = Product_TypesEnum.Unknown;
+            Product_TypesEnum productType = Product_TypesEnum.None;
             // Products on the graph take precedence. Available products are consulted only when
             // the id is not in AllProducts.
             var graphProd = AllProducts.FirstOrDefault(p => p.CorpProductId == productId);
             if (graphProd == null)
             {
-                var availProd = GetAvailableProduct(productId, GraphProdTypeEnum.Product);
+                var availProd = GetAvailableProduct(productId, GraphProdTypeEnum.MonthlySched);
                 if (availProd != null)
                 {
                     productType = availProd.ProductType;
@@ -1518,7 +1518,7 @@ namespace PRIVARA.Graphics.ProjectSettings
                 var modelPhaseConfig = GetModelPhaseData();
                 if (modelPhaseConfig != null)
                 {
-                    return modelPhaseConfig.PhaseAttribute == PhaseAttributesEnum.Waterflood;
+                    return modelPhaseConfig.PhaseAttribute == PhaseAttributesEnum.WaterFlood;
                 }
                 return IsWaterFlood;
             }
@@ -1863,7 +1863,7 @@ namespace PRIVARA.Graphics.ProjectSettings
                 RibbonProduct ribbonProduct = _batchPrintData.RibbonProducts()?.FirstOrDefault(r => r.ProductId == MajorPhaseId) ??
                     new RibbonProduct() { ProductId = MajorPhaseId, Label = MajorPhaseLabel };
                 ForecastProduct forecastProduct = _batchPrintData.ForecastProducts()?.FirstOrDefault(p => p.ProductId == 
-                    MajorPhaseId) ?? new ForecastProduct() { ProductId = MajorPhaseId, ProjectionBasis = ProjectionBasisEnum.Project, 
+                    MajorPhaseId) ?? new ForecastProduct() { ProductId = MajorPhaseId, ProjectionBasis = ProjectionBasisEnum.TimeBased, 
                         CaseId = CaseId };
                 var forecastP = new RibbonForecastProduct(ribbonProduct, forecastProduct);
                 // This needs a non-null ActiveScenario. UpdateMinMaxDates also reads it.
@@ -1938,7 +1938,7 @@ namespace PRIVARA.Graphics.ProjectSettings
         public GraphProductData GetNewGraphProductData(int graphId, int graphProductId,
            int corpProductId, int productOrder, TitlePositionEnum titlePosition,
            int corpStreamId = 0, int corpStreamCategoryId = -1,
-           Stream_InterestEnum interest = Stream_InterestEnum.AllLives,  int completionId = 0, bool plotCum = false, 
+           Stream_InterestEnum interest = Stream_InterestEnum.Int_Gross,  int completionId = 0, bool plotCum = false, 
            bool notInPhase = false, bool forecast = true, bool history = true)
         {
             GraphProductData prod = new GraphProductData();

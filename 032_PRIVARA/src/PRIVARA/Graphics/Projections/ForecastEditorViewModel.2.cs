@@ -191,7 +191,7 @@ namespace PRIVARA.Graphics.Projections
 
         private void OpenAutofitOptions()
         {
-            DialogService.Instance.Show(AutofitOptions, HelpId.ForecastStagesContext);
+            DialogService.Instance.Show(AutofitOptions, HelpId.Autofit_Projections);
         }
 
         /// <summary>
@@ -265,7 +265,7 @@ namespace PRIVARA.Graphics.Projections
 
                     // Volume-cum products fit against cum: linear Y axis picks LinCum, otherwise
                     // LogCum; all other bases use Arps.
-                    if (this.SelectedProduct.ProjectionBasis == ProjectionBasisEnum.VolumeCum)
+                    if (this.SelectedProduct.ProjectionBasis == ProjectionBasisEnum.CumBased)
                     {
                         // The Volume segments only have Logarithmic, so use that for the blind
                         if (GraphManager.ActiveGraph != null && GraphManager.ActiveGraph.IsYAxisLinear())
@@ -333,7 +333,7 @@ namespace PRIVARA.Graphics.Projections
                         return;
                     }
 
-                    if (this.SelectedProduct.ProjectionBasis == ProjectionBasisEnum.VolumeCum)
+                    if (this.SelectedProduct.ProjectionBasis == ProjectionBasisEnum.CumBased)
                     {
                         // The Volume segments only have Logarithmic, so use that for the blind
                         if (GraphManager.ActiveGraph != null && GraphManager.ActiveGraph.IsYAxisLinear())

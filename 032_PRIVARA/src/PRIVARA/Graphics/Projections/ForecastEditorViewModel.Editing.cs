@@ -138,17 +138,17 @@ namespace PRIVARA.Graphics.Projections
                     }
                 case ProjectionSegmentEditorType.FormulaBox:
                     {
-                        newStr = newStr + GraphUtil.TypecurveToString(Projection_TypesEnum.FormulaEcoNomics);
+                        newStr = newStr + GraphUtil.TypecurveToString(Projection_TypesEnum.Proj_Formula);
                         break;
                     }
                 case ProjectionSegmentEditorType.ProjSegment:
                     {
-                        newStr = newStr + GraphUtil.TypecurveToString(Projection_TypesEnum.Scheduled);
+                        newStr = newStr + GraphUtil.TypecurveToString(Projection_TypesEnum.Proj_ProjSched);
                         break;
                     }
                 case ProjectionSegmentEditorType.DeckSegment:
                     {
-                        newStr = newStr + GraphUtil.TypecurveToString(Projection_TypesEnum.Uploads);
+                        newStr = newStr + GraphUtil.TypecurveToString(Projection_TypesEnum.Proj_DeckProjection);
                         break;
                     }
             }
@@ -670,18 +670,18 @@ namespace PRIVARA.Graphics.Projections
             switch (segmentType)
             {
                     // Every parametric decline type shares the default editor.
-                    case Projection_TypesEnum.True:
-                    case Projection_TypesEnum.Decline:
-                    case Projection_TypesEnum.LinearCum:
-                    case Projection_TypesEnum.LogCum:
-                    case Projection_TypesEnum.Modified:
-                    case Projection_TypesEnum.Manual:
+                    case Projection_TypesEnum.Proj_ARPS:
+                    case Projection_TypesEnum.Proj_SEDM:
+                    case Projection_TypesEnum.Proj_LinCum:
+                    case Projection_TypesEnum.Proj_LogCum:
+                    case Projection_TypesEnum.Proj_MatBal:
+                    case Projection_TypesEnum.Proj_LinTim:
                         return ProjectionSegmentEditorType.Default;
-                    case Projection_TypesEnum.Scheduled:
+                    case Projection_TypesEnum.Proj_ProjSched:
                         return ProjectionSegmentEditorType.ProjSegment;
-                    case Projection_TypesEnum.Uploads:
+                    case Projection_TypesEnum.Proj_DeckProjection:
                         return ProjectionSegmentEditorType.DeckSegment;
-                    case Projection_TypesEnum.FormulaEcoNomics:
+                    case Projection_TypesEnum.Proj_Formula:
                         return ProjectionSegmentEditorType.FormulaBox;
                     default:
                         return ProjectionSegmentEditorType.None;
@@ -741,7 +741,7 @@ namespace PRIVARA.Graphics.Projections
             // is extended instead.
             switch (SelectedSegment.SegmentType)
             {
-                case Projection_TypesEnum.Scheduled:
+                case Projection_TypesEnum.Proj_ProjSched:
                     if (!SelectedSegment.ScheduledSegmentList.Any())
                     {
                         break;
@@ -802,7 +802,7 @@ namespace PRIVARA.Graphics.Projections
                     }
                             
                     break;
-                case Projection_TypesEnum.Uploads:
+                case Projection_TypesEnum.Proj_DeckProjection:
                     if (!SelectedSegment.DeckProjectionList.Any())
                     {
                         break;
@@ -830,8 +830,8 @@ namespace PRIVARA.Graphics.Projections
                     //Update the cumulative value of the segment end:
                     //Need to call getcumvdate instead of rtcumq b/c segments decline. Need
                     //end value along the decline line
-                    if (ProjectionBasis == ProjectionBasisEnum.Cums &&
-                        CaseEco.Instance.GetCumVDate(SelectedProduct.CaseId, SelectedProduct.ScenarioId, 0, CurrentCaseMajorPhaseId, prodDates.maxFormDate, Precedence.OverrideOnlyZero, out double begCumV))
+                    if (ProjectionBasis == ProjectionBasisEnum.CumBased &&
+                        CaseEco.Instance.GetCumVDate(SelectedProduct.CaseId, SelectedProduct.ScenarioId, 0, CurrentCaseMajorPhaseId, prodDates.maxFormDate, Precedence.Case, out double begCumV))
                     {
                         SelectedSegment.EndCum = begCumV;
                     }
@@ -842,11 +842,11 @@ namespace PRIVARA.Graphics.Projections
                     // the cum range, and the others use the Arps rate at the formation date.
                     switch (SelectedSegmentType)
                     {
-                        case Projection_TypesEnum.LinearCum:
+                        case Projection_TypesEnum.Proj_LinCum:
                             calcSuccess = ParametricFunctions.GetLinCumQf(SelectedSegment.BegQ, SelectedSegment.BegCum, SelectedSegment.EndCum, SelectedSegment.Decline, ref endQ);
                             break;
 
-                        case Projection_TypesEnum.LogCum:
+                        case Projection_TypesEnum.Proj_LogCum:
                             calcSuccess = ParametricFunctions.GetLogCumQf(SelectedSegment.BegQ, SelectedSegment.BegCum, SelectedSegment.EndCum, SelectedSegment.Decline, ref endQ);
                             break;
 
@@ -858,7 +858,7 @@ namespace PRIVARA.Graphics.Projections
                     if (calcSuccess)
                     {
                         SelectedSegment.EndQ = endQ;
-                        if (ProjectionBasis == ProjectionBasisEnum.Cums)
+                        if (ProjectionBasis == ProjectionBasisEnum.CumBased)
                         {
                             SelectedSegment.SetSegmentCums(SelectedSegment.BegCum, SelectedSegment.EndCum);
                         }

@@ -464,7 +464,7 @@ namespace PRIVARA.Graphics.Projections
                     CurrentCaseCl.Instance.ProjectionHasPrecedence = (value == 1);
                     GraphManager.Editor.UpdateVolumes();
                     OnPropertyChanged("PrecedenceComboSelectedIndex");
-                    Precedence precedence = (CurrentCaseCl.Instance.ProjectionHasPrecedence ? Precedence.P1 : Precedence.P2);
+                    Precedence precedence = (CurrentCaseCl.Instance.ProjectionHasPrecedence ? Precedence.Projection : Precedence.History);
                     CaseEco.Instance.UpdatePrecedence(precedence);
                 }
 
@@ -877,7 +877,7 @@ namespace PRIVARA.Graphics.Projections
                 out PhdSql.Tables.Corp.CorpConventionUnitStruc convUnits))
             {
                 // In Forecast units for phase products map differently
-                if (SelectedProduct.ProductType == Product_TypesEnum.Phase)
+                if (SelectedProduct.ProductType == Product_TypesEnum.Ratio)
                 {
                     nScaleUnitId = convUnits.NUnitId;
                     dScaleUnitId = convUnits.DUnitId;
@@ -1024,7 +1024,7 @@ namespace PRIVARA.Graphics.Projections
             // Summary graphs and read-only forecasts never count as having a model applied, even
             // if the graph's flag is set.
             return (SelectedGraph != null && !ForecastIsReadOnly
-                && (SelectedGraph.GraphStyle != GraphStyleEnum.Summary)
+                && (SelectedGraph.GraphStyle != GraphStyleEnum.spaghettiPlot)
                 && SelectedGraph.IsModelApplied);
         }
 
@@ -1037,7 +1037,7 @@ namespace PRIVARA.Graphics.Projections
             }
             else if(SelectedGraph != null)
             {
-                if(SelectedGraph.GraphStyle == GraphStyleEnum.Summary)
+                if(SelectedGraph.GraphStyle == GraphStyleEnum.spaghettiPlot)
                 {
                     return false;
                 }
@@ -1070,7 +1070,7 @@ namespace PRIVARA.Graphics.Projections
                 if (DialogService.Instance.ShowMessage(
                     "The current case needs to be saved before applying a Model. Save the case before continuing?",
                     "Save Case?",
-                    true, null, null, PrivaraMessageBoxModes.YesNo, null))
+                    true, null, null, PrivaraMessageBoxModes.Question, null))
                 {
                     CurrentCaseCl.Instance.Save(forceSave: false, reopen: false);
                     // use dispatcher.begininvoke to open dialog after the current case dialogs are completely closed
@@ -1098,7 +1098,7 @@ namespace PRIVARA.Graphics.Projections
                 if (DialogService.Instance.ShowMessage(
                     "The current case needs to be saved before applying a Model. Save the case before continuing?",
                     "Save Case?",
-                    true, null, null, PrivaraMessageBoxModes.YesNo, null))
+                    true, null, null, PrivaraMessageBoxModes.Question, null))
                 {
                     CurrentCaseCl.Instance.Save(forceSave: false, reopen: false);
 

@@ -178,7 +178,7 @@ namespace PRIVARA.Graphics.Projections
                     return;
                 }
                 
-                if (vm.ProductDataType == GraphProdTypeEnum.CUMULATIVE)
+                if (vm.ProductDataType == GraphProdTypeEnum.Cum)
                 {
                     //this is a cumulative so project like this
                     FormulaBoxText = string.Format("{0}{1}.", Properties.Resources.NonMoveableCum, vm.Label);                    
@@ -221,7 +221,7 @@ namespace PRIVARA.Graphics.Projections
             }
             else if (ForecastEditorViewModel.Instance.IsForecastProduct && ForecastEditorViewModel.Instance.SelectedProduct != null)
             {
-                if (ForecastEditorViewModel.Instance.SelectedProduct.ProductType == Product_TypesEnum.FORECAST_CUM)
+                if (ForecastEditorViewModel.Instance.SelectedProduct.ProductType == Product_TypesEnum.Cumable_Scalar)
                 {
                     //this is a cumulative so project like this
                     FormulaBoxText = string.Format("{0}{1}.", Properties.Resources.NonMoveableCum,

@@ -129,7 +129,7 @@ namespace PRIVARA.Graphics.Utility
 				foreach (var product in graph.Products)
 				{
 					//for well test history, limit to just PhdWin products...
-					if (product.ProductType != PRIVARA.Common.Product_TypesEnum.PhdWin)
+					if (product.ProductType != PRIVARA.Common.Product_TypesEnum.Non_Gas)
 						continue;
 
 					// Unlike daily data, a product may appear once per completion, so the same

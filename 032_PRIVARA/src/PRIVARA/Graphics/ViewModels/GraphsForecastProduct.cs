@@ -39,7 +39,7 @@ namespace PRIVARA.Graphics.ViewModels
         public override Product_TypesEnum ProductType { get; }
 
         protected override GraphProdTypeEnum ProductDataTypeBasedOnSettings
-                    => (ProductType == Product_TypesEnum.qf_shrink) ? GraphProdTypeEnum.Segmented : GraphProdTypeEnum.Continuous;
+                    => (ProductType == Product_TypesEnum.Scalar) ? GraphProdTypeEnum.MonthlySched : GraphProdTypeEnum.MonthlySched;
 
         /// <summary>
         /// This product carries no units of its own, so unit numerators and denominators read as

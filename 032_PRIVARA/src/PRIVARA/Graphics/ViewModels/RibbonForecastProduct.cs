@@ -76,7 +76,7 @@ namespace PRIVARA.Graphics.ViewModels
         public sealed override string Label { get; protected set; }
 
         protected override GraphProdTypeEnum ProductDataTypeBasedOnSettings
-            => (ProductType == Product_TypesEnum.qf_shrink) ? GraphProdTypeEnum.Segmented : GraphProdTypeEnum.Continuous;
+            => (ProductType == Product_TypesEnum.Scalar) ? GraphProdTypeEnum.MonthlySched : GraphProdTypeEnum.MonthlySched;
 
         /// <summary>
         /// Gets an original copy of the ribbon details
@@ -108,8 +108,8 @@ namespace PRIVARA.Graphics.ViewModels
             double productValue = 0;
             double cumValue = 0;
 
-            CaseEco.Instance.GetProductValue(CaseId, ScenarioId, 0, ProductId, 0, 0, CurrentUser.DefaultDate, MaxFormDate, Precedence.CaseEco_USE_FORECASTD, out productValue);
-            CaseEco.Instance.GetProductValue(CaseId, ScenarioId, 0, ProductId, 0, 0, CurrentUser.DefaultDate, GraphManager.GetCaseData(this).ReportDate, Precedence.CaseEco_USE_FORECASTD, out cumValue);
+            CaseEco.Instance.GetProductValue(CaseId, ScenarioId, 0, ProductId, 0, 0, CurrentUser.DefaultDate, MaxFormDate, Precedence.Projection, out productValue);
+            CaseEco.Instance.GetProductValue(CaseId, ScenarioId, 0, ProductId, 0, 0, CurrentUser.DefaultDate, GraphManager.GetCaseData(this).ReportDate, Precedence.Projection, out cumValue);
 
             OrigUlt = productValue > 0 ? productValue : 0;
             OrigCum = cumValue > 0 ? cumValue : 0;

@@ -57,7 +57,7 @@ namespace PRIVARA.Graphics.ViewModels
                 {
                     volume *= GraphManager.ActiveProduct.YConversionFactor;
                 }
-                if (ParentSegment != null && ParentSegment.ForecastProduct.ProductType == Product_TypesEnum.ratio)
+                if (ParentSegment != null && ParentSegment.ForecastProduct.ProductType == Product_TypesEnum.Ratio)
                 {
                     volume *= GraphManager.GetRatioYConvFactor(ParentSegment.ForecastProduct);
                 }
@@ -92,7 +92,7 @@ namespace PRIVARA.Graphics.ViewModels
                 }
 
                 // get value relative to the conc and ratio factors
-                if (ParentSegment != null && ParentSegment.ForecastProduct.ProductType == Product_TypesEnum.ratio)
+                if (ParentSegment != null && ParentSegment.ForecastProduct.ProductType == Product_TypesEnum.Ratio)
                 {
                     scaledValue *= GraphManager.GetRatioYConvFactor(ParentSegment.ForecastProduct);
                 }

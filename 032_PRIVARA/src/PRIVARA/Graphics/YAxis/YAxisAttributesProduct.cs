@@ -93,7 +93,7 @@ namespace PRIVARA.Graphics.YAxis
                 var nonBase = SelectedProduct.IsNonBaseProduct;
                 // A normalize id counts only for calculated volume streams. For any other product
                 // it is treated as 0, meaning not normalized.
-                var normalId = SelectedProduct.ProductDataType == GraphProdTypeEnum.Calc && GraphUtil.IsVolumeStream(SelectedProduct.ProductType, SelectedProduct.StreamId, SelectedProduct.StreamCategoryId)
+                var normalId = SelectedProduct.ProductDataType == GraphProdTypeEnum.MonthlySched && GraphUtil.IsVolumeStream(SelectedProduct.ProductType, SelectedProduct.StreamId, SelectedProduct.StreamCategoryId)
                     ? SelectedProduct.NormalizeId
                     : 0;
                 var isNormal = normalId > 0;
@@ -713,24 +713,24 @@ namespace PRIVARA.Graphics.YAxis
             _historyMethodIds = new List<Tuple<string, PlotMethodEnum>>();
             // Line is offered on process styles, and otherwise for every data type except BadS and
             // AlarmV.
-            if (GraphManager.ActiveGraph.GraphStyle == GraphStyleEnum.ProcessYtY ||
-                GraphManager.ActiveGraph.GraphStyle == GraphStyleEnum.ProcessMulti ||
-                (SelectedProduct.ProductDataType != GraphProdTypeEnum.BadS &&
-                SelectedProduct.ProductDataType != GraphProdTypeEnum.AlarmV))
+            if (GraphManager.ActiveGraph.GraphStyle == GraphStyleEnum.rateTime ||
+                GraphManager.ActiveGraph.GraphStyle == GraphStyleEnum.rateTime ||
+                (SelectedProduct.ProductDataType != GraphProdTypeEnum.Test &&
+                SelectedProduct.ProductDataType != GraphProdTypeEnum.CashFormula))
             {
                 _historyMethodIds.Add(new Tuple<string, PlotMethodEnum>(UIResources.PlotMethod_Line, PlotMethodEnum.Line));
             } 
             
             _historyMethodIds.Add(new Tuple<string, PlotMethodEnum>(UIResources.PlotMethod_Points, PlotMethodEnum.Points));
             
-            if (GraphManager.ActiveGraph.GraphStyle == GraphStyleEnum.ProcessYtY ||
-                GraphManager.ActiveGraph.GraphStyle == GraphStyleEnum.ProcessMulti
+            if (GraphManager.ActiveGraph.GraphStyle == GraphStyleEnum.rateTime ||
+                GraphManager.ActiveGraph.GraphStyle == GraphStyleEnum.rateTime
                 )
             {
-                _historyMethodIds.Add(new Tuple<string, PlotMethodEnum>(UIResources.PlotMethod_PointsplusLine, PlotMethodEnum.PointsLines));
+                _historyMethodIds.Add(new Tuple<string, PlotMethodEnum>(UIResources.PlotMethod_PointsplusLine, PlotMethodEnum.Points_plus_Line));
             }
             _historyMethodIds.Add(new Tuple<string, PlotMethodEnum>(UIResources.PlotMethod_Area, PlotMethodEnum.Area));
-            _historyMethodIds.Add(new Tuple<string, PlotMethodEnum>(UIResources.PlotMethod_PointsplusBFL, PlotMethodEnum.PointsBFLS));
+            _historyMethodIds.Add(new Tuple<string, PlotMethodEnum>(UIResources.PlotMethod_PointsplusBFL, PlotMethodEnum.Points_plus_BFL));
 
             HistoryDisplayMethodList = _historyMethodIds.Select(t => t.Item1).ToList();
             SelectHistoryPlotMethod(reset);
@@ -742,7 +742,7 @@ namespace PRIVARA.Graphics.YAxis
             HistoryMethodComboBoxIsEnabled = true; ;
             // A ProcessYtY graph with an on-line coincident x-axis always plots points and locks
             // the combo box, unless a reset is requested.
-            if (!reset && GraphManager.ActiveGraph.GraphStyle == GraphStyleEnum.ProcessYtY && XAxisLimitsViewModel.Instance.XAxisRTListSelectedValue == RTXAxisStyleEnum.OnLineCoincident)
+            if (!reset && GraphManager.ActiveGraph.GraphStyle == GraphStyleEnum.rateTime && XAxisLimitsViewModel.Instance.XAxisRTListSelectedValue == RTXAxisStyleEnum.MonthsOfs)
             {
                 initialPlotMethod = PlotMethodEnum.Points;
                 HistoryMethodComboBoxIsEnabled = false;
@@ -767,8 +767,8 @@ namespace PRIVARA.Graphics.YAxis
         {
             _unitIds.Clear();
             UnitsDisplaySupported =
-                SelectedProduct.ProductType != Product_TypesEnum.HVObj &&
-                SelectedProduct.ProductType != Product_TypesEnum.AdjCalcVObj;
+                SelectedProduct.ProductType != Product_TypesEnum.Well_Count &&
+                SelectedProduct.ProductType != Product_TypesEnum.TestProduct;
             if (!UnitsDisplaySupported)
             {
                 // These product types show only their fixed history unit, with no choice and no
