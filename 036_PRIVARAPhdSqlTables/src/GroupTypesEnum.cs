@@ -21,6 +21,10 @@ namespace PRIVARA.PhdSql.Tables
         OilAndNgl,
         OilOnly,
         WithGasBoe,
-        NglOnly
+        NglOnly,
+        EconomicHist,
+        EconomicPlots,
+        WellHeaderFluid,
+        Application
     }
 }
