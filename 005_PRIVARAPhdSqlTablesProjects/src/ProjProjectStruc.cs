@@ -66,7 +66,7 @@ namespace PRIVARA.PhdSql.Tables.Projects {
       //<CSCodeGenerator> ---------- Begin Cut Here for Struct fields ---------- Do NOT change this line!
       ProjProjectId = -1;
       Label = String.Empty;
-      CashAccural = CashAccrualEnum.End_of_Month;
+      CashAccural = CashAccrualEnum.Mid_Month;
       Discounting = DiscountingTypeEnum.n_Times_a_Year;
       // This is assigned after Discounting, so the count of 1 stands even if the default method
       // above were Continuous, whose setter zeroes it.

@@ -97,7 +97,7 @@ namespace PRIVARA.PhdSql.Tables.IRR
             {
                 ret = connection.Reader.GetInt16(0);
             }
-            connection.closeConn();
+            connection.closeConn(false);
             return ret;
         }
 
@@ -185,7 +185,7 @@ namespace PRIVARA.PhdSql.Tables.IRR
                 theCase.LinkLevel = connection.Reader.GetInt16(4);
                 finalConditions.Add(theCase);
             }
-            connection.closeConn();
+            connection.closeConn(false);
             return finalConditions;
         }
 

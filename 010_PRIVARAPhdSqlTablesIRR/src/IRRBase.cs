@@ -654,7 +654,7 @@ namespace PRIVARA.PhdSql.Tables.IRR
             {
                 // Incremental names are reread only for the incremental tree, after all the rows
                 // are processed.
-                caseincrNames.readIncrNames(PRIVARA.Common.CurrentUser.ScenarioId);
+                IncrCaseNames.readIncrNames(PRIVARA.Common.CurrentUser.ScenarioId);
             }
             return ret;
         }
@@ -703,7 +703,7 @@ namespace PRIVARA.PhdSql.Tables.IRR
             // in the current tree; i.e., Incremental Base Cases.
             if (Linktype == Incr_RecomEnum.Incremental)
             {
-                caseincrNames.readIncrNames(PRIVARA.Common.CurrentUser.ScenarioId);
+                IncrCaseNames.readIncrNames(PRIVARA.Common.CurrentUser.ScenarioId);
             }
             return ret;
 
@@ -971,7 +971,7 @@ namespace PRIVARA.PhdSql.Tables.IRR
                 LoadCases(caseIds[i]);
             }
 
-            caseincrNames.readIncrNames(PRIVARA.Common.CurrentUser.ScenarioId);
+            IncrCaseNames.readIncrNames(PRIVARA.Common.CurrentUser.ScenarioId);
         }
         public void DeleteCaseFromTable(IRRBaseStruct struc, int scenarioId)
         {
@@ -1476,7 +1476,7 @@ namespace PRIVARA.PhdSql.Tables.IRR
             connection.closeConn(false, false);
 
 
-            caseincrNames.readIncrNames(PRIVARA.Common.CurrentUser.ScenarioId);
+            IncrCaseNames.readIncrNames(PRIVARA.Common.CurrentUser.ScenarioId);
         }
 
         protected void loadAfterSave(DataRow[] rows)

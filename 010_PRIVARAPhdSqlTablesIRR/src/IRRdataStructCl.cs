@@ -108,6 +108,17 @@ namespace PRIVARA.PhdSql.Tables.IRR{
         public static Int32 HidIndex=0, LinktypeIndex=1, ScenarioIdIndex=2, CaseIdIndex=3, childCaseIdIndex=4;
     }
 
+    /// <summary>
+    /// Link level of a case in a group: -1 when the case is not linked (getCaseNodeAndLevel,
+    /// LookupCaseLevel), else the base case or first child level.
+    /// </summary>
+    public enum Linklvl
+    {
+        NotFound = -1,
+        Parent = IRRBaseConst.baseCaseLevel,
+        Child = IRRBaseConst.firstChildLevel
+    }
+
     public static class IRRTempTableConst
 	{
 		/// <summary>

@@ -316,7 +316,7 @@ namespace PRIVARA.PhdSql.Tables.IRR
                 }
             }
             // The names are refreshed once after the whole batch rather than once per row.
-            caseincrNames.readIncrNames(CurrentUser.ScenarioId);
+            IncrCaseNames.readIncrNames(CurrentUser.ScenarioId);
             caseDropped = false;
             return childrenAdded;
         }
@@ -648,7 +648,7 @@ namespace PRIVARA.PhdSql.Tables.IRR
                 case Linklvl.NotFound:
                     child = AddChildCaseDrop(struc, childCaseId);
                     refreshWorkList(null);
-                    caseincrNames.readIncrNames(CurrentUser.ScenarioId);
+                    IncrCaseNames.readIncrNames(CurrentUser.ScenarioId);
                     break;
                 case Linklvl.Parent:
                     // A parent may not be dropped into its own subtree. Doing so would create a
@@ -837,7 +837,7 @@ namespace PRIVARA.PhdSql.Tables.IRR
             addDescendants(child);
             refreshWorkList(null);
             LoadCases(child.caseId);
-            caseincrNames.readIncrNames(CurrentUser.ScenarioId);
+            IncrCaseNames.readIncrNames(CurrentUser.ScenarioId);
         }
 
         
@@ -868,7 +868,7 @@ namespace PRIVARA.PhdSql.Tables.IRR
                 upsertDescendantsIncProperties(child);
             }
             refreshWorkList(movedCaseIds);
-            caseincrNames.readIncrNames(CurrentUser.ScenarioId);
+            IncrCaseNames.readIncrNames(CurrentUser.ScenarioId);
         }
 
         /// <summary>

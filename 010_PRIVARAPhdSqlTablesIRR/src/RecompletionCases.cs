@@ -73,7 +73,7 @@ namespace PRIVARA.PhdSql.Tables.IRR
       {
         int tid = readMaxCaseId();
         tid = tid * -1;
-        sg = new PRIVARA.Common.SequenceGenerator(tid, PRIVARA.Common.SequenceOrder.Descending);
+        sg = new PRIVARA.Common.SequenceGenerator(tid, -1);
       }
 
       // Ordinals are resolved from the open reader, so they must be primed after the query runs
@@ -639,7 +639,7 @@ namespace PRIVARA.PhdSql.Tables.IRR
           child = AddChildCaseDrop(struc, childCaseId);
           refreshWorkList();
           break;
-        case IRRBaseConst.CaseLevel:
+        case IRRBaseConst.baseCaseLevel:
           {
             if (struc.hId.IsDescendantOf(childOrigStruc.hId) == true)
             {

@@ -3,6 +3,7 @@ namespace loadDataReader {
 using System.Text.RegularExpressions;
 using Clarion;
 using EcoIface;
+using PRIVARA.Common;
 public partial class ImportPhdTpsBaseCl
 {
 	[NonProcAttribute()]
@@ -164,7 +165,7 @@ public partial class ImportPhdTpsBaseCl
 		{
 		case "None":
      
-			linkType = (System.Int32) econDeckProdType.noLink;
+			linkType = (System.Int32) Link_DatesEnum.Link_Hard;
 			offset = 0;
 			productId = 0;
 			linkSegment = 0;
@@ -180,7 +181,7 @@ public partial class ImportPhdTpsBaseCl
 
 		case "":
      
-			linkType = (System.Int32) econDeckProdType.noLink;
+			linkType = (System.Int32) Link_DatesEnum.Link_Hard;
 			offset = 0;
 			productId = 0;
 			linkSegment = 0;
@@ -194,7 +195,7 @@ public partial class ImportPhdTpsBaseCl
 
 		case "lpv":
      
-			linkType = (System.Int32) econDeckProdType.noLink;
+			linkType = (System.Int32) Link_DatesEnum.Link_Hard;
 			offset = 0;
 			productId = 0;
 			linkSegment = 0;
@@ -208,7 +209,7 @@ public partial class ImportPhdTpsBaseCl
 
 		case "StartHist":
      
-			linkType = (System.Int32) econDeckProdType.startHist;
+			linkType = (System.Int32) Link_DatesEnum.Link_Sop;
 			offset = (System.Int32) linkoffset;
 			productId = 0;
 			linkSegment = 0;
@@ -217,7 +218,7 @@ public partial class ImportPhdTpsBaseCl
 
 		case "EndHist":
      
-			linkType = (System.Int32) econDeckProdType.endHist;
+			linkType = (System.Int32) Link_DatesEnum.Link_Eop;
 			offset = (System.Int32) linkoffset;
 			productId = usemaj;
 			linkSegment = 0;
@@ -226,7 +227,7 @@ public partial class ImportPhdTpsBaseCl
 
 		case "AsOf":
      
-			linkType = (System.Int32) econDeckProdType.asOf;
+			linkType = (System.Int32) Link_DatesEnum.Link_Start;
 			offset = (System.Int32) linkoffset;
 			productId = 0;
 			linkSegment = 0;
@@ -235,7 +236,7 @@ public partial class ImportPhdTpsBaseCl
 
 		case "Seg1":
      
-			linkType = (System.Int32) econDeckProdType.firstSegment;
+			linkType = (System.Int32) Link_DatesEnum.Link_Seg;
 			offset = (System.Int32) linkoffset;
 			productId = prodid;
 			linkSegment = 0;
@@ -244,7 +245,7 @@ public partial class ImportPhdTpsBaseCl
 
 		case "Seg2":
      
-			linkType = (System.Int32) econDeckProdType.firstSegment;
+			linkType = (System.Int32) Link_DatesEnum.Link_Seg;
 			offset = (System.Int32) linkoffset;
 			productId = prodid;
 			linkSegment = 1;
@@ -253,7 +254,7 @@ public partial class ImportPhdTpsBaseCl
 
 		case "Seg3":
      
-			linkType = (System.Int32) econDeckProdType.firstSegment;
+			linkType = (System.Int32) Link_DatesEnum.Link_Seg;
 			offset = (System.Int32) linkoffset;
 			productId = prodid;
 			linkSegment = 2;
@@ -262,7 +263,7 @@ public partial class ImportPhdTpsBaseCl
 
 		case "Seg4":
      
-			linkType = (System.Int32) econDeckProdType.firstSegment;
+			linkType = (System.Int32) Link_DatesEnum.Link_Seg;
 			offset = (System.Int32) linkoffset;
 			productId = prodid;
 			linkSegment = 3;
@@ -271,7 +272,7 @@ public partial class ImportPhdTpsBaseCl
 
 		case "Seg5":
      
-			linkType = (System.Int32) econDeckProdType.firstSegment;
+			linkType = (System.Int32) Link_DatesEnum.Link_Seg;
 			offset = (System.Int32) linkoffset;
 			productId = prodid;
 			linkSegment = 4;
@@ -280,7 +281,7 @@ public partial class ImportPhdTpsBaseCl
 
 		case "EndPrj":
      
-			linkType = (System.Int32) econDeckProdType.endProject;
+			linkType = (System.Int32) Link_DatesEnum.Link_EndProj;
 			offset = (System.Int32) linkoffset;
 			productId = prodid;
 			linkSegment = 0;
@@ -289,7 +290,7 @@ public partial class ImportPhdTpsBaseCl
 
 		case "Cum":
      
-			linkType = (System.Int32) econDeckProdType.cumPoint;
+			linkType = (System.Int32) Link_DatesEnum.Link_Cum;
 			offset = 0;
 			productId = prodid;
 			linkSegment = 0;
@@ -298,7 +299,7 @@ public partial class ImportPhdTpsBaseCl
 
 		case "Ecl":
      
-			linkType = (System.Int32) econDeckProdType.ecl;
+			linkType = (System.Int32) Link_DatesEnum.Link_Ecl;
 			offset = (System.Int32) linkoffset;
 			productId = usemaj;
 			linkSegment = 0;
@@ -309,7 +310,7 @@ public partial class ImportPhdTpsBaseCl
 
 		case "MajSeg1":
      
-			linkType = (System.Int32) econDeckProdType.firstSegment;
+			linkType = (System.Int32) Link_DatesEnum.Link_Seg;
 			offset = (System.Int32) linkoffset;
 			productId = usemaj;
 			linkSegment = 0;
@@ -319,7 +320,7 @@ public partial class ImportPhdTpsBaseCl
 
 		case "DeclSeg1":
      
-			linkType = (System.Int32) econDeckProdType.declFirstSegment;
+			linkType = (System.Int32) Link_DatesEnum.Link_Declseg;
 			offset = (System.Int32) linkoffset;
 			productId = prodid;
 			linkSegment = 0;
@@ -328,7 +329,7 @@ public partial class ImportPhdTpsBaseCl
 
 		case "DeclSeg2":
      
-			linkType = (System.Int32) econDeckProdType.declFirstSegment;
+			linkType = (System.Int32) Link_DatesEnum.Link_Declseg;
 			offset = (System.Int32) linkoffset;
 			productId = prodid;
 			linkSegment = 1;
@@ -337,7 +338,7 @@ public partial class ImportPhdTpsBaseCl
 
 		case "DeclSeg3":
      
-			linkType = (System.Int32) econDeckProdType.declFirstSegment;
+			linkType = (System.Int32) Link_DatesEnum.Link_Declseg;
 			offset = (System.Int32) linkoffset;
 			productId = prodid;
 			linkSegment = 2;
@@ -346,7 +347,7 @@ public partial class ImportPhdTpsBaseCl
 
 		case "DeclSeg4":
      
-			linkType = (System.Int32) econDeckProdType.declFirstSegment;
+			linkType = (System.Int32) Link_DatesEnum.Link_Declseg;
 			offset = (System.Int32) linkoffset;
 			productId = prodid;
 			linkSegment = 3;
@@ -355,7 +356,7 @@ public partial class ImportPhdTpsBaseCl
 
 		case "DeclSeg5":
      
-			linkType = (System.Int32) econDeckProdType.declFirstSegment;
+			linkType = (System.Int32) Link_DatesEnum.Link_Declseg;
 			offset = (System.Int32) linkoffset;
 			productId = prodid;
 			linkSegment = 4;
@@ -364,7 +365,7 @@ public partial class ImportPhdTpsBaseCl
 
 		case "FirstProd":
      
-			linkType = (System.Int32) econDeckProdType.firstProd;
+			linkType = (System.Int32) Link_DatesEnum.Link_FProd;
 			offset = (System.Int32) linkoffset;
 			productId = prodid;
 			linkSegment = 0;
@@ -441,7 +442,7 @@ public partial class ImportPhdTpsBaseCl
 		Value = val;
 
 		pstr = RTLProcs.CLIP((string)lstrval) ;
-		action = (System.Int32)ModelDeckAction.Forecast;
+		action = (System.Int32)Deck_ActionsEnum.Deck_Multi;
 		expcatid = 0;
 		capVal = 0;
 		
@@ -505,7 +506,7 @@ public partial class ImportPhdTpsBaseCl
 		int LinkDate = 0;
 
 		pstr = RTLProcs.CLIP((string)lstrval) ;
-		action = (System.Int32)ModelDeckAction.Forecast;
+		action = (System.Int32)Deck_ActionsEnum.Deck_Multi;
 		expcatid = 0;
 		capVal = val;
 		

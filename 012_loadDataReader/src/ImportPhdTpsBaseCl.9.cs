@@ -9,6 +9,7 @@ using PRIVARA.PhdSql.Tables;
 using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.PhdSql.Tables.Tbm;
+using PRIVARA.Common;
 
 namespace loadDataReader
 {
@@ -278,7 +279,7 @@ namespace loadDataReader
             {
                 caseidfrom = 0;
                 childid = 0;
-                scentype = ((int)phdsqlLib.enums.group_type.LGFROMSCEN);
+                scentype = ((int)LinksGroupTypeEnum.Incrementals);
                 vOffset = 0;
                 RTLProcs.GET(GlobalFileDefine.__CLA_CVar_EcoDataQ, ctr);
                 if (RTLProcs.ERRORCODE()>0)
@@ -355,7 +356,7 @@ namespace loadDataReader
                                 // parent copy.
                                 caseidfrom = GetCaseIdinScen(GlobalFileDefine.__CLA_CVar_EcoDataQ.__CLA_RECORD.IncrParent,GlobalFileDefine.__CLA_CVar_PartQ.__CLA_RECORD.Groupid);
                                 vOffset = 0;
-                                scentype = ((int)phdsqlLib.enums.group_type.LGFROMSCEN);
+                                scentype = ((int)LinksGroupTypeEnum.Incrementals);
                                 if (GlobalFileDefine.__CLA_CVar_PartQ.__CLA_RECORD.CorpScenarioId > 0 && childid > 0 && caseidfrom > 0)
                                 {
                                     iAdo.clearParameters();
@@ -390,7 +391,7 @@ namespace loadDataReader
                                 // Reciprocal decline links carry the recompletion offset;
                                 // incremental links above always use offset 0.
                                 vOffset = (int)GlobalFileDefine.__CLA_CVar_EcoDataQ.__CLA_RECORD.RcmpOffset;
-                                scentype = ((int)phdsqlLib.enums.group_type.LGRECIPDECLINE);
+                                scentype = ((int)LinksGroupTypeEnum.Recompletion);
                                 
                                 
                                     if (GlobalFileDefine.__CLA_CVar_PartQ.__CLA_RECORD.CorpScenarioId > 0 && childid > 0 && caseidfrom > 0)

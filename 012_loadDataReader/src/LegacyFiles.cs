@@ -204,21 +204,260 @@ namespace loadDataReader
         }
     }
 
-    /// <summary>Lease file of the case loader (not in this part): only the lease id is read here.</summary>
+    /// <summary>Leases (!Lease): one record per case, read by CaseClass.</summary>
     public class Act_File : CFile
     {
         public readonly __CLA_Record __CLA_CVar_Record = new __CLA_Record();
         public class __CLA_Record : CGroup
         {
             public int Lse_ID;
+            public int CurArcSeq;
+            public int MajorPhase;
+            public int ConvId;
+            public int CaseType;
+            public int IsGroup;
+            public int Waterflood;
+            public double TD;
+            public ClaString LSENAME = new ClaString(ClaString.EStringKind.String);
+            public ClaString FIELD = new ClaString(ClaString.EStringKind.String);
+            public ClaString RESERVOIR = new ClaString(ClaString.EStringKind.String);
+            public ClaString STATE = new ClaString(ClaString.EStringKind.String);
         }
     }
 
-    // Files whose loaders are not in this part: no field of theirs is read here.
-    public class Com_File : CFile { }
-    public class Rpg_File : CFile { }
-    public class Tit_File : CFile { }
-    public class InvCategory_File : CFile { }
+
+    /// <summary>Version (!Version): one record, the version number of the file set.</summary>
+    public class Ver_File : CFile
+    {
+        public readonly __CLA_Record __CLA_CVar_Record = new __CLA_Record();
+        public class __CLA_Record : CGroup { public double VersionNum; }
+    }
+
+    /// <summary>Units (!Units).</summary>
+    public class Unit_File : CFile
+    {
+        public readonly __CLA_Record __CLA_CVar_Record = new __CLA_Record();
+        public class __CLA_Record : CGroup
+        {
+            public int UnitId;
+            public int ParUnitId;
+            public double Scale;
+            public ClaString ABBR = new ClaString(ClaString.EStringKind.String);
+        }
+    }
+
+    /// <summary>Miscellaneous values by lease, product and record type (!Misc).</summary>
+    public class Msc_File : CFile
+    {
+        public readonly __CLA_Record __CLA_CVar_Record = new __CLA_Record();
+        public class __CLA_Record : CGroup
+        {
+            public int Lse_Id;
+            public int ProductCode;
+            public int Type;
+            public byte ByteValue;
+            public int LongValue;
+            public double RealValue;
+            public ClaString STRINGVALUE = new ClaString(ClaString.EStringKind.String);
+        }
+    }
+
+    /// <summary>Economic options by lease (!Econ): the record is laid out as EcoDataQ, which is declared like it.</summary>
+    internal class Eco_File : CFile
+    {
+        public readonly EcoDataQ.__CLA_QGrp_EcoDataQ __CLA_CVar_Record = new EcoDataQ.__CLA_QGrp_EcoDataQ(null);
+    }
+
+    /// <summary>Labels with a legacy id (!RsvCat, !RsvClass, !Convention, !InvCategory, !Archive, !Groups, !IdCodes).</summary>
+    public class Label_File : CFile
+    {
+        public readonly __CLA_Record __CLA_CVar_Record = new __CLA_Record();
+        public class __CLA_Record : CGroup
+        {
+            public int Id;
+            public int Flag;
+            public ClaString LABEL = new ClaString(ClaString.EStringKind.String);
+            public ClaString ABBR = new ClaString(ClaString.EStringKind.String);
+        }
+    }
+
+    /// <summary>Units of a product within a convention (!ConvUnits).</summary>
+    public class ConvUnit_File : CFile
+    {
+        public readonly __CLA_Record __CLA_CVar_Record = new __CLA_Record();
+        public class __CLA_Record : CGroup
+        {
+            public short ConvId;
+            public int ProductCode;
+            public short NUnit;
+            public short DUnit;
+        }
+    }
+
+    /// <summary>Investment categories (!InvCategory).</summary>
+    public class InvCategory_File : CFile
+    {
+        public readonly __CLA_Record __CLA_CVar_Record = new __CLA_Record();
+        public class __CLA_Record : CGroup
+        {
+            public short Seq;
+            public ClaString LABEL = new ClaString(ClaString.EStringKind.String);
+        }
+    }
+
+    /// <summary>Cash flow templates of the models file (!Template).</summary>
+    public class Template_File : CFile
+    {
+        public readonly __CLA_Record __CLA_CVar_Record = new __CLA_Record();
+        public class __CLA_Record : CGroup
+        {
+            public int TplId;
+            public int Published;
+            public ClaString LABEL = new ClaString(ClaString.EStringKind.String);
+            public ClaString NOTES = new ClaString(ClaString.EStringKind.String);
+            public ClaString ABBR = new ClaString(ClaString.EStringKind.String);
+            public ClaString FOLDER = new ClaString(ClaString.EStringKind.String);
+        }
+    }
+
+    /// <summary>Cash formulas of the templates (!TplProd).</summary>
+    public class TplProd_File : CFile
+    {
+        public readonly __CLA_Record __CLA_CVar_Record = new __CLA_Record();
+        public class __CLA_Record : CGroup
+        {
+            public int TplId;
+            public int ProductCode;
+            public int Disabled;
+            public int InterestType;
+            public int ConvCurr;
+            public int SumAcross;
+            public int AnnualSum;
+            public int RepProduct;
+            public int RepStream;
+            public int AffectEcl;
+            public ClaString FORMULA = new ClaString(ClaString.EStringKind.String);
+        }
+    }
+
+    /// <summary>Project title (!Title): one record with the as-of date and the models file.</summary>
+    public class Tit_File : CFile
+    {
+        public readonly __CLA_Record __CLA_CVar_Record = new __CLA_Record();
+        public class __CLA_Record : CGroup
+        {
+            public int AsOfDate;
+            public ClaString TITLE = new ClaString(ClaString.EStringKind.String);
+            public ClaString MODELPATH = new ClaString(ClaString.EStringKind.String);
+        }
+    }
+
+    /// <summary>Values by legacy id (template, label number or group), lease and code (a label number or a product code):
+    /// !TplIdCode, !IdValues, !GrpList, !RptList, !PreCum, !Gravity.</summary>
+    public class Value_File : CFile
+    {
+        public readonly __CLA_Record __CLA_CVar_Record = new __CLA_Record();
+        public class __CLA_Record : CGroup
+        {
+            public int Id;
+            public int Lse_Id;
+            public int Code;
+            public double Value;
+            public ClaString STRVALUE = new ClaString(ClaString.EStringKind.String);
+        }
+    }
+
+    /// <summary>Ownership (!Owner) and its adjustments by product (!AdjOwn).</summary>
+    public class Own_File : CFile
+    {
+        public readonly __CLA_Record __CLA_CVar_Record = new __CLA_Record();
+        public class __CLA_Record : CGroup
+        {
+            public int Lse_Id;
+            public int Grp_Id;
+            public int Seq;
+            public int ProductCode;
+            public int RevType;
+            public int RevDate;
+            public int InterestType;
+            public int InclInv;
+            public double WI;
+            public double RI;
+            public double NRI;
+            public double NPI;
+            public double ORRI;
+            public double InitBal;
+            public double DiscRate;
+            public double IntRate;
+            public double RevValue;
+        }
+    }
+
+    /// <summary>Report group cases and their options (!RptGroup).</summary>
+    public class Rpg_File : CFile
+    {
+        public readonly __CLA_Record __CLA_CVar_Record = new __CLA_Record();
+        public class __CLA_Record : CGroup
+        {
+            public int Rpg_Id;
+            public int Lse_Id;
+            public int SumPlot;
+            public int VolInt;
+            public int VolGath;
+            public int IncTest;
+            public int EcoLife;
+            public int CaseLife;
+            public int DebugMode;
+        }
+    }
+
+    /// <summary>Escalation types of the models (!BaseStruc).</summary>
+    public class Bas_File : CFile
+    {
+        public readonly __CLA_Record __CLA_CVar_Record = new __CLA_Record();
+        public class __CLA_Record : CGroup
+        {
+            public int Mpv_Id;
+            public int Type;
+            public int AddType;
+        }
+    }
+
+    /// <summary>Wellbores and completions of the leases (!Zones).</summary>
+    public class Zon_File : CFile
+    {
+        public readonly __CLA_Record __CLA_CVar_Record = new __CLA_Record();
+        public class __CLA_Record : CGroup
+        {
+            public int Lse_Id;
+            public int ZoneNum;
+            public int LPerf;
+            public int UPerf;
+            public double TubingDiam;
+            public ClaString WELLNAME = new ClaString(ClaString.EStringKind.String);
+            public ClaString API = new ClaString(ClaString.EStringKind.String);
+            public ClaString COMPAPI = new ClaString(ClaString.EStringKind.String);
+        }
+    }
+
+    /// <summary>Graphs of the leases (!Graphs), their titles (!GraphTitles) and comments (!Comments).</summary>
+    public class Grf_File : CFile
+    {
+        public readonly __CLA_Record __CLA_CVar_Record = new __CLA_Record();
+        public class __CLA_Record : CGroup
+        {
+            public int Lse_Id;
+            public int GraphOrder;
+            public int Style;
+            public int TitlesOn;
+            public int TitlesConfig;
+            public int CommentDate;
+            public ClaString LABEL = new ClaString(ClaString.EStringKind.String);
+            public ClaString TOPTEXT = new ClaString(ClaString.EStringKind.String);
+            public ClaString BOTTOMTEXT = new ClaString(ClaString.EStringKind.String);
+        }
+    }
+    public class Com_File : Grf_File { }
 
     [GlobalClass]
     public class GlobalCaseCl { internal static Act_File __CLA_CVar_Act_File = new Act_File(); }
@@ -247,4 +486,37 @@ namespace loadDataReader
 
     [GlobalClass]
     public class GlobalTest_FileCl { internal static Test_File __CLA_CVar_Test_File = new Test_File(); }
+
+    [GlobalClass]
+    public class GlobalVer_FileCl { internal static Ver_File __CLA_CVar_Ver_File = new Ver_File(); }
+
+    [GlobalClass]
+    public class GlobalUnit_FileCl { internal static Unit_File __CLA_CVar_Unit_File = new Unit_File(); }
+
+    [GlobalClass]
+    public class GlobalMsc_FileCl { internal static Msc_File __CLA_CVar_Msc_File = new Msc_File(); }
+
+    [GlobalClass]
+    internal class GlobalEco_FileCl { internal static Eco_File __CLA_CVar_Eco_File = new Eco_File(); }
+
+    [GlobalClass]
+    public class GlobalConvUnit_FileCl { internal static ConvUnit_File __CLA_CVar_ConvUnit_File = new ConvUnit_File(); }
+
+    [GlobalClass]
+    public class GlobalTemplate_FileCl { internal static Template_File __CLA_CVar_Template_File = new Template_File(); }
+
+    [GlobalClass]
+    public class GlobalTplProd_FileCl { internal static TplProd_File __CLA_CVar_TplProd_File = new TplProd_File(); }
+
+    [GlobalClass]
+    public class GlobalOwn_FileCl { internal static Own_File __CLA_CVar_Own_File = new Own_File(); }
+
+    [GlobalClass]
+    public class GlobalBas_FileCl { internal static Bas_File __CLA_CVar_Bas_File = new Bas_File(); }
+
+    [GlobalClass]
+    public class GlobalZon_FileCl { internal static Zon_File __CLA_CVar_Zon_File = new Zon_File(); }
+
+    [GlobalClass]
+    public class GlobalGrf_FileCl { internal static Grf_File __CLA_CVar_Grf_File = new Grf_File(); }
 }

@@ -398,7 +398,7 @@ namespace loadDataReader
                                                 + "-" + GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.ProductCode.ToString() + "-" + par.ImportTime + "-" + action.ToString();
                                             rowvals[3] = prodid;
                                             rowvals[4] = DeckType;
-                                            rowvals[5] = Deck_ActionsEnum.NEWOVERRIDE;
+                                            rowvals[5] = Deck_ActionsEnum.Deck_Multi;
                                             rowvals[6] = par.GetLinkDateWP(GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.Lse_Id, GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.STARTDATE, 0, new ClaString("lpv"), GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.ProductCode);
                                             rowvals[7] = GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.RealParam[0];
                                             rowvals[8] = GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.ProductCode * 1000 + GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.Type;
@@ -426,7 +426,7 @@ namespace loadDataReader
                                                     + "-" + GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.ProductCode.ToString() + "-" + par.ImportTime + "-" + action.ToString();  //MPV Pct Sev from MPV
                                                 rowvals[3] = prodid;
                                                 rowvals[4] = 5;
-                                                rowvals[5] = Deck_ActionsEnum.NEWADD;
+                                                rowvals[5] = Deck_ActionsEnum.Deck_Add;
                                                 rowvals[6] = par.GetLinkDateWP(GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.Lse_Id, GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.STARTDATE, 0, new ClaString("lpv"), GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.ProductCode);
                                                 rowvals[7] = 0;
                                                 rowvals[8] = 300;
@@ -463,7 +463,7 @@ namespace loadDataReader
                                                     + "-" + GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.ProductCode.ToString() + "-" + par.ImportTime + "-" + action.ToString();  //MPV Pct AdVal
                                                 rowvals[3] = prodid;
                                                 rowvals[4] = 6; //** adval
-                                                rowvals[5] = Deck_ActionsEnum.NEWREVENUE;
+                                                rowvals[5] = Deck_ActionsEnum.Deck_Pct;
 												rowvals[6] = par.GetLinkDateWP(GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.Lse_Id, GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.STARTDATE, 0, new ClaString("lpv"), GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.ProductCode);
                                                 rowvals[7] = 0;
                                                 rowvals[8] = 400;
@@ -506,9 +506,9 @@ namespace loadDataReader
                                             rowvals[4] = DeckType;
                                             //*** Wellhead Sales Price attribute - must zero out starting rev
                                             if (GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.BoolParam[0] > 0)
-                                                rowvals[5] = Deck_ActionsEnum.NEWREVENUE;
+                                                rowvals[5] = Deck_ActionsEnum.Deck_Pct;
                                             else
-                                                rowvals[5] = Deck_ActionsEnum.NEWADD;
+                                                rowvals[5] = Deck_ActionsEnum.Deck_Add;
                                             rowvals[6] = par.GetLinkDateWP(GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.Lse_Id, GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.STARTDATE, 0, new ClaString("lpv"), GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.ProductCode);
                                             rowvals[7] = 0;
                                             rowvals[8] = GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.ProductCode * 1000 + GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.Type;
@@ -539,9 +539,9 @@ namespace loadDataReader
                                             rowvals[4] = DeckType;
                                             //*** Wellhead Sales Price attribute - must zero out starting rev
                                             if (GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.BoolParam[0] > 0)
-                                                rowvals[5] = Deck_ActionsEnum.NEWREVENUE;
+                                                rowvals[5] = Deck_ActionsEnum.Deck_Pct;
                                             else
-                                                rowvals[5] = Deck_ActionsEnum.NEWADD;
+                                                rowvals[5] = Deck_ActionsEnum.Deck_Add;
                                             rowvals[6] = par.GetLinkDateWP(GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.Lse_Id, GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.STARTDATE, 0, new ClaString("lpv"), GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.ProductCode);
                                             rowvals[7] = 0;
                                             rowvals[8] = GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.ProductCode * 1000 + GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.Type;
@@ -569,9 +569,9 @@ namespace loadDataReader
                                             rowvals[4] = DeckType;
                                             //*** Wellhead Sales Price attribute - must zero out starting rev
                                             if (GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.BoolParam[0] > 0)
-                                                rowvals[5] = Deck_ActionsEnum.NEWREVENUE;
+                                                rowvals[5] = Deck_ActionsEnum.Deck_Pct;
                                             else
-                                                rowvals[5] = Deck_ActionsEnum.NEWADD;
+                                                rowvals[5] = Deck_ActionsEnum.Deck_Add;
                                             rowvals[6] = par.GetLinkDateWP(GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.Lse_Id, GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.STARTDATE, 0, new ClaString("lpv"), GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.ProductCode);
                                             rowvals[7] = 0;
                                             rowvals[8] = GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.ProductCode * 1000 + GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.Type;
@@ -599,9 +599,9 @@ namespace loadDataReader
                                             rowvals[4] = DeckType;
                                             //*** Wellhead Sales Price attribute - must zero out starting rev
                                             if (GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.BoolParam[0] > 0)
-                                                rowvals[5] = Deck_ActionsEnum.NEWREVENUE;
+                                                rowvals[5] = Deck_ActionsEnum.Deck_Pct;
                                             else
-                                                rowvals[5] = Deck_ActionsEnum.NEWADD;
+                                                rowvals[5] = Deck_ActionsEnum.Deck_Add;
                                             rowvals[6] = par.GetLinkDateWP(GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.Lse_Id, GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.STARTDATE, 0, new ClaString("lpv"), GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.ProductCode);
                                             rowvals[7] = 0;
                                             rowvals[8] = GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.ProductCode * 1000 + GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.Type;
@@ -629,9 +629,9 @@ namespace loadDataReader
                                             rowvals[4] = DeckType;
                                             //*** Wellhead Sales Price attribute - must zero out starting rev
                                             if (GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.BoolParam[0] > 0)
-                                                rowvals[5] = Deck_ActionsEnum.NEWREVENUE;
+                                                rowvals[5] = Deck_ActionsEnum.Deck_Pct;
                                             else
-                                                rowvals[5] = Deck_ActionsEnum.NEWADD;
+                                                rowvals[5] = Deck_ActionsEnum.Deck_Add;
                                             rowvals[6] = par.GetLinkDateWP(GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.Lse_Id, GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.STARTDATE, 0, new ClaString("lpv"), GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.ProductCode);
                                             rowvals[7] = 0;
                                             rowvals[8] = GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.ProductCode * 1000 + GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.Type;
@@ -659,9 +659,9 @@ namespace loadDataReader
                                             rowvals[4] = DeckType;
                                             //*** Wellhead Sales Price attribute - must zero out starting rev
                                             if (GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.BoolParam[0] > 0)
-                                                rowvals[5] = Deck_ActionsEnum.NEWREVENUE;
+                                                rowvals[5] = Deck_ActionsEnum.Deck_Pct;
                                             else
-                                                rowvals[5] = Deck_ActionsEnum.NEWADD;
+                                                rowvals[5] = Deck_ActionsEnum.Deck_Add;
                                             rowvals[6] = par.GetLinkDateWP(GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.Lse_Id, GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.STARTDATE, 0, new ClaString("lpv"), GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.ProductCode);
                                             rowvals[7] = 0;
                                             rowvals[8] = GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.ProductCode * 1000 + GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.Type;
@@ -689,9 +689,9 @@ namespace loadDataReader
                                             rowvals[4] = DeckType;
                                             //*** Wellhead Sales Price attribute - must zero out starting rev
                                             if (GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.BoolParam[0] > 0)
-                                                rowvals[5] = Deck_ActionsEnum.NEWREVENUE;
+                                                rowvals[5] = Deck_ActionsEnum.Deck_Pct;
                                             else
-                                                rowvals[5] = Deck_ActionsEnum.NEWADD;
+                                                rowvals[5] = Deck_ActionsEnum.Deck_Add;
                                             rowvals[6] = par.GetLinkDateWP(GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.Lse_Id, GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.STARTDATE, 0, new ClaString("lpv"), GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.ProductCode);
                                             rowvals[7] = 0;
                                             rowvals[8] = GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.ProductCode * 1000 + GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.Type;
@@ -717,7 +717,7 @@ namespace loadDataReader
                                             prodid = this.GetSpecialProduct(GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.ProductCode, GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.Type);
                                             rowvals[3] = prodid;
                                             rowvals[4] = DeckType;
-                                            rowvals[5] = Deck_ActionsEnum.NEWOVERRIDE;
+                                            rowvals[5] = Deck_ActionsEnum.Deck_Multi;
                                             // Volume types 3 to 8 take their start date from
                                             // NoExpBefore. That uses the group flag and the
                                             // lease's MiscQ settings instead of the plain link
@@ -743,7 +743,7 @@ namespace loadDataReader
                                             prodid = this.GetSpecialProduct(GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.ProductCode, GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.Type);
                                             rowvals[3] = prodid;
                                             rowvals[4] = DeckType;
-                                            rowvals[5] = Deck_ActionsEnum.NEWOVERRIDE;
+                                            rowvals[5] = Deck_ActionsEnum.Deck_Multi;
                                             rowvals[6] = this.NoExpBefore(IsGroup);
                                             rowvals[7] = GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.RealParam[0];
 
@@ -766,7 +766,7 @@ namespace loadDataReader
                                             prodid = this.GetSpecialProduct(GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.ProductCode, GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.Type);
                                             rowvals[3] = prodid;
                                             rowvals[4] = DeckType;
-                                            rowvals[5] = Deck_ActionsEnum.NEWOVERRIDE;
+                                            rowvals[5] = Deck_ActionsEnum.Deck_Multi;
                                             rowvals[6] = this.NoExpBefore(IsGroup);
                                             rowvals[7] = GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.RealParam[0];
                                             rowvals[8] = GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.ProductCode * 1000 + GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.Type;
@@ -788,7 +788,7 @@ namespace loadDataReader
                                             prodid = this.GetSpecialProduct(GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.ProductCode, GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.Type);
                                             rowvals[3] = prodid;
                                             rowvals[4] = DeckType;
-                                            rowvals[5] = Deck_ActionsEnum.NEWOVERRIDE;
+                                            rowvals[5] = Deck_ActionsEnum.Deck_Multi;
                                             rowvals[6] = this.NoExpBefore(IsGroup);
                                             rowvals[7] = GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.RealParam[0];
                                             rowvals[8] = GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.ProductCode * 1000 + GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.Type;
@@ -809,7 +809,7 @@ namespace loadDataReader
                                             prodid = this.GetSpecialProduct(GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.ProductCode, GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.Type);
                                             rowvals[3] = prodid;
                                             rowvals[4] = DeckType;
-                                            rowvals[5] = Deck_ActionsEnum.NEWOVERRIDE;
+                                            rowvals[5] = Deck_ActionsEnum.Deck_Multi;
                                             rowvals[6] = this.NoExpBefore(IsGroup);
                                             rowvals[7] = GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.RealParam[0];
                                             rowvals[8] = GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.ProductCode * 1000 + GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.Type;
@@ -830,7 +830,7 @@ namespace loadDataReader
                                             prodid = this.GetSpecialProduct(GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.ProductCode, GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.Type);
                                             rowvals[3] = prodid;
                                             rowvals[4] = DeckType;
-                                            rowvals[5] = Deck_ActionsEnum.NEWOVERRIDE;
+                                            rowvals[5] = Deck_ActionsEnum.Deck_Multi;
                                             rowvals[6] = this.NoExpBefore(IsGroup);
                                             rowvals[7] = GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.RealParam[0];
                                             rowvals[8] = GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.ProductCode * 1000 + GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.Type;
@@ -858,7 +858,7 @@ namespace loadDataReader
                                                 prodid = this.par.GetCorpProdId(GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.ProductCode);
                                             rowvals[3] = prodid;
                                             rowvals[4] = DeckType;
-                                            rowvals[5] = Deck_ActionsEnum.NEWOVERRIDE;
+                                            rowvals[5] = Deck_ActionsEnum.Deck_Multi;
                                             // A start date on or before 1 Jan 1900 counts as
                                             // unset, and the as-of date is used instead.
                                             if (GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.STARTDATE > RTLProcs.DATE(1, 1, 1900))
@@ -888,7 +888,7 @@ namespace loadDataReader
                                                 prodid = this.par.GetCorpProdId(GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.ProductCode);
                                             rowvals[3] = prodid;
                                             rowvals[4] = DeckType;
-                                            rowvals[5] = Deck_ActionsEnum.NEWOVERRIDE;
+                                            rowvals[5] = Deck_ActionsEnum.Deck_Multi;
                                             if (GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.STARTDATE > RTLProcs.DATE(1, 1, 1900))
                                                 rowvals[6] = par.GetLinkDate(GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.Lse_Id, GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.STARTDATE, 0, new ClaString(""));
                                             else
@@ -945,9 +945,9 @@ namespace loadDataReader
                                                     rowvals[3] = prodid;
                                                     rowvals[4] = DeckType;
                                                     if (GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.BoolParam[0] > 0)
-                                                        rowvals[5] = Deck_ActionsEnum.NEWREVENUE;
+                                                        rowvals[5] = Deck_ActionsEnum.Deck_Pct;
                                                     else
-                                                        rowvals[5] = Deck_ActionsEnum.NEWADD;
+                                                        rowvals[5] = Deck_ActionsEnum.Deck_Add;
                                                     rowvals[6] = par.GetLinkDateWP(GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.Lse_Id, GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.STARTDATE, 0, new ClaString("lpv"), GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.ProductCode);
                                                     rowvals[7] = 0;
                                                     rowvals[8] = GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.ProductCode * 1000 + GlobalLseProdVal_FileCl.__CLA_CVar_LseProdVal_File.__CLA_CVar_Record.Type;
@@ -1624,7 +1624,7 @@ namespace loadDataReader
 
 						rowvals[3] = 1;
 						rowvals[4] = 8;
-						rowvals[5] = Deck_ActionsEnum.NEWOVERRIDE;
+						rowvals[5] = Deck_ActionsEnum.Deck_Multi;
 						rowvals[6] = par.GetLinkDate(GlobalFileDefine.__CLA_CVar_EcoDataQ.__CLA_RECORD.LseId, GlobalFileDefine.AsOfDate, 0, new ClaString(""));
 						rowvals[7] = 0;
 						rowvals[8] = 900;
@@ -1801,7 +1801,7 @@ namespace loadDataReader
 			for (tmp = idx - 1; tmp >= 0; tmp += -1) 
 			{
 				rowvals = LeaseDeck.Rows[tmp];
-				if (RTLSupport.ClaOperators.ClaValueEquality(rowvals[5], Deck_ActionsEnum.NEWREVENUE))
+				if (RTLSupport.ClaOperators.ClaValueEquality(rowvals[5], Deck_ActionsEnum.Deck_Pct))
 				{
 					if (RTLSupport.ClaOperators.ClaValueEquality(rowvals[4], 4)) 
 					{

@@ -622,7 +622,7 @@ namespace PRIVARA.PhdSql.ScenarioManager
 
         private void SetMultiUser()
         {
-            PRIVARA.PhdSql.Framework.Dal.PSUMode.SetSingleUser(PRIVARA.PhdSql.CreateDal.phdSqlDalCl.GetDefaultConnStr().DataBaseLabel);
+            PRIVARA.PhdSql.Framework.Dal.PSUMode.SetMultiUser(PRIVARA.PhdSql.CreateDal.phdSqlDalCl.GetDefaultConnStr().DataBaseLabel);
         }
 
         // -------------------------------------------------

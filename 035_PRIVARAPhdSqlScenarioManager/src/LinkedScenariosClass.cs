@@ -5,6 +5,7 @@ using PRIVARA.Common;
 using PRIVARA.EventManager;
 using PRIVARA.PhdSql.Framework.Dal;
 using PRIVARA.PhdSql.Tables.Base;
+using PRIVARA.PhdSql.Tables.Corp;
 
 namespace PRIVARA.PhdSql.ScenarioManager {
     /// <summary>

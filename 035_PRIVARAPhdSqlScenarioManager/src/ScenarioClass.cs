@@ -8,6 +8,7 @@ using PRIVARA.EventManager;
 
 using PRIVARA.PhdSql.Framework.Dal;
 using PRIVARA.PhdSql.Tables.Base;
+using PRIVARA.PhdSql.Tables.Corp;
 
 namespace PRIVARA.PhdSql.ScenarioManager
 {

@@ -26,8 +26,9 @@ namespace PRIVARA.GlobalEditor {
 private static PRIVARA.PhdSql.Framework.Dal.IPhdAdo ado = PRIVARA.PhdSql.CreateDal.phdSqlDalCl.CreatePhdSqlDal(true, "");
     private static PRIVARA.PhdSql.Evaluation.FleeEvaluate eval = new PRIVARA.PhdSql.Evaluation.FleeEvaluate(typeof (GeEvalFunctions));
     /// <summary>
-    /// Builds the product list for auto-fit: only oil, gas and sulfur products pass, and product
-    /// ids 0 and 10004 are then dropped.
+    /// Builds the product list for auto-fit: only gas, non-gas (oil and NGL alike, as the product
+    /// type does not tell them apart) and cumable scalar products pass, and product ids 0 and 10004
+    /// are then dropped.
     /// </summary>
     public static List<GeStepItem> fillAutoFitProdList() {
       List<GeStepItem> items = new List<GeStepItem>();
@@ -42,8 +43,6 @@ private static PRIVARA.PhdSql.Framework.Dal.IPhdAdo ado = PRIVARA.PhdSql.CreateD
           case PRIVARA.Common.Product_TypesEnum.Non_Gas:
           case PRIVARA.Common.Product_TypesEnum.Gas:
             break;
-          case PRIVARA.Common.Product_TypesEnum.Non_Gas:
-            continue;
           case PRIVARA.Common.Product_TypesEnum.Cumable_Scalar:
             break;
           case PRIVARA.Common.Product_TypesEnum.Scalar:
@@ -91,8 +90,6 @@ private static PRIVARA.PhdSql.Framework.Dal.IPhdAdo ado = PRIVARA.PhdSql.CreateD
           case PRIVARA.Common.Product_TypesEnum.Non_Gas:
           case PRIVARA.Common.Product_TypesEnum.Gas:
             break;
-          case PRIVARA.Common.Product_TypesEnum.Non_Gas:
-            continue;
           case PRIVARA.Common.Product_TypesEnum.Cumable_Scalar:
             break;
           case PRIVARA.Common.Product_TypesEnum.Scalar:

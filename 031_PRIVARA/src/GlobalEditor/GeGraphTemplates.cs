@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using Eco = PRIVARA.PHD.EcoEngine.CaseEco;
 using PRIVARA.PhdSql.Tables.Corp;
-using PRIVARA.PhdSql.Tables.CaseList;
+using PRIVARA.PhdSql.CaseList;
 using PRIVARA.Constants;
 using PRIVARA.PhdSql.CreateDal;
 using System.Data.SqlClient;
@@ -31,7 +31,7 @@ namespace PRIVARA.GlobalEditor
             // get the graph label
 
 
-            PRIVARA.PhdSql.CreateDal.spExecute.createDataAccess(DalLabel,
+            spExecute.createDataAccess(DalLabel,
                 glbEditor.TempTableName);
 
             spExecute.ado.AddInputParameter("inProductId", option.GeActionSteps[0].StepResult.ItemId);
@@ -49,7 +49,7 @@ namespace PRIVARA.GlobalEditor
             // get the graph label
 
 
-            PRIVARA.PhdSql.CreateDal.spExecute.createDataAccess(DalLabel,
+            spExecute.createDataAccess(DalLabel,
                 glbEditor.TempTableName);
 
             // The template id is taken from ItemValue and unboxed to int, which throws unless the
@@ -62,7 +62,7 @@ namespace PRIVARA.GlobalEditor
 
         public void setGraphName(StandardEditorOption option, GlobalEditors glbEditor, BackgroundWorker bg)
         {
-            PRIVARA.PhdSql.CreateDal.spExecute.createDataAccess(DalLabel,
+            spExecute.createDataAccess(DalLabel,
                 glbEditor.TempTableName);
 
             spExecute.ado.AddInputParameter("inOrigName", option.GeActionSteps[0].StepResult.ItemLabel);
@@ -74,7 +74,7 @@ namespace PRIVARA.GlobalEditor
 
         public void SetGraphModels(StandardEditorOption option, GlobalEditors glbEditor, BackgroundWorker bg)
         {
-            PRIVARA.PhdSql.CreateDal.spExecute.createDataAccess(DalLabel,
+            spExecute.createDataAccess(DalLabel,
                 glbEditor.TempTableName);
             // this needs a template number and graph label
             // if we take out a template we don't need a name
@@ -99,7 +99,7 @@ namespace PRIVARA.GlobalEditor
 
         public void setDisplayQualifiers(StandardEditorOption option, GlobalEditors glbEditor, BackgroundWorker bg)
         {
-            PRIVARA.PhdSql.CreateDal.spExecute.createDataAccess(DalLabel, glbEditor.TempTableName);
+            spExecute.createDataAccess(DalLabel, glbEditor.TempTableName);
             // inScenarioId and inCurrentScenarioId both get the user's current scenario here,
             // while the qualifier comes from step 0.
             spExecute.ado.AddInputParameter("inScenarioId", CurrentUserClass.Instance.ScenarioId);
@@ -125,7 +125,7 @@ namespace PRIVARA.GlobalEditor
 
         public void setDisplayScenario(StandardEditorOption option, GlobalEditors glbEditor, BackgroundWorker bg)
         {
-            PRIVARA.PhdSql.CreateDal.spExecute.createDataAccess(DalLabel, glbEditor.TempTableName);
+            spExecute.createDataAccess(DalLabel, glbEditor.TempTableName);
             spExecute.ado.AddInputParameter("inScenarioId", option.GeActionSteps[0].StepResult.ItemId);
             spExecute.ado.AddInputParameter("inCurrentScenarioId", CurrentUserClass.Instance.ScenarioId);
             spExecute.ado.AddInputParameter("inLabel", option.GeActionSteps[1].StepResult.ItemLabel);
@@ -149,7 +149,7 @@ namespace PRIVARA.GlobalEditor
             if (minAllowed < 0) { return; }
 
 
-            PRIVARA.PhdSql.CreateDal.spExecute.createDataAccess(DalLabel, glbEditor.TempTableName);
+            spExecute.createDataAccess(DalLabel, glbEditor.TempTableName);
             spExecute.ado.AddInputParameter("inProductId", option.GeActionSteps[0].StepResult.ItemId);
             spExecute.ado.AddInputParameter("inNewValue", minAllowed);
             spExecute.ado.AddInputParameter("inLabel", option.GeActionSteps[3].StepResult.ItemLabel);
@@ -189,7 +189,7 @@ namespace PRIVARA.GlobalEditor
         public void setAutoScale(StandardEditorOption option, GlobalEditors glbEditor, BackgroundWorker bg)
         {
             //  Option:  0 = Product - Minimum Y , 1 = Auto Scale - True or false
-            PRIVARA.PhdSql.CreateDal.spExecute.createDataAccess(DalLabel, glbEditor.TempTableName);
+            spExecute.createDataAccess(DalLabel, glbEditor.TempTableName);
             spExecute.ado.AddInputParameter("inProductId", option.GeActionSteps[0].StepResult.ItemId);
             spExecute.ado.AddInputParameter("inLabel", option.GeActionSteps[1].StepResult.ItemLabel);
             spExecute.addDefaultParameters(CurrentUserClass.Instance.CurrentUserId);
@@ -200,7 +200,7 @@ namespace PRIVARA.GlobalEditor
         public void setVerticalScaleUnits(StandardEditorOption option, GlobalEditors glbEditor, BackgroundWorker bg)
         {
             //  Option:  0 = Convention, 1 = Product, 2 = Unit label, 3 = Graph label
-            PRIVARA.PhdSql.CreateDal.spExecute.createDataAccess(DalLabel, glbEditor.TempTableName);
+            spExecute.createDataAccess(DalLabel, glbEditor.TempTableName);
             spExecute.ado.AddInputParameter("inConventionId", option.GeActionSteps[0].StepResult.ItemId);
             spExecute.ado.AddInputParameter("inProductId", option.GeActionSteps[1].StepResult.ItemId);
             spExecute.ado.AddInputParameter("inUnitLabel", option.GeActionSteps[2].StepResult.ItemLabel);
@@ -219,7 +219,7 @@ namespace PRIVARA.GlobalEditor
         /// <param name="bg"></param>
         public void SetGraphTemplateByNumber(StandardEditorOption option, GlobalEditors glbEditor, BackgroundWorker bg)
         {
-            PRIVARA.PhdSql.CreateDal.spExecute.createDataAccess(DalLabel,
+            spExecute.createDataAccess(DalLabel,
                 glbEditor.TempTableName);
 
             spExecute.ado.AddInputParameter("inTemplateId", (int)option.GeActionSteps[0].StepResult.ItemValue);
@@ -248,7 +248,7 @@ namespace PRIVARA.GlobalEditor
         /// <param name="bg"></param>
         public void SetGraphNameBySlot(StandardEditorOption option, GlobalEditors glbEditor, BackgroundWorker bg)
         {
-            PRIVARA.PhdSql.CreateDal.spExecute.createDataAccess(DalLabel,
+            spExecute.createDataAccess(DalLabel,
                 glbEditor.TempTableName);
 
             spExecute.ado.AddInputParameter("inNewName", (string)option.GeActionSteps[1].StepResult.ItemValue);
@@ -276,7 +276,7 @@ namespace PRIVARA.GlobalEditor
         /// <param name="bg"></param>
         public void SetGraphModelsBySlot(StandardEditorOption option, GlobalEditors glbEditor, BackgroundWorker bg)
         {
-            PRIVARA.PhdSql.CreateDal.spExecute.createDataAccess(DalLabel,
+            spExecute.createDataAccess(DalLabel,
                 glbEditor.TempTableName);
             // this needs a template number and slot number
             if (option.UserFieldActions.CurrentSelectedAction == GeneralAction.ApplyGraphModel)
@@ -325,7 +325,7 @@ namespace PRIVARA.GlobalEditor
                 slot = option.GeActionSteps[1].StepResult.ItemId - 1;
             }
 
-            PRIVARA.PhdSql.CreateDal.spExecute.createDataAccess(DalLabel, glbEditor.TempTableName);
+            spExecute.createDataAccess(DalLabel, glbEditor.TempTableName);
             spExecute.ado.AddInputParameter("inProductId", option.GeActionSteps[0].StepResult.ItemId);
             spExecute.ado.AddInputParameter("inSlotNumber", slot);
             spExecute.ado.AddInputParameter("inAddOrDelete", (int)option.UserFieldActions.CurrentSelectedAction);
@@ -344,7 +344,7 @@ namespace PRIVARA.GlobalEditor
         /// <param name="bg"></param>
         public void setDisplayQualifiersBySlot(StandardEditorOption option, GlobalEditors glbEditor, BackgroundWorker bg)
         {
-            PRIVARA.PhdSql.CreateDal.spExecute.createDataAccess(DalLabel, glbEditor.TempTableName);
+            spExecute.createDataAccess(DalLabel, glbEditor.TempTableName);
             spExecute.ado.AddInputParameter("inScenarioId", CurrentUserClass.Instance.ScenarioId);
             spExecute.ado.AddInputParameter("inQualifierId", option.GeActionSteps[0].StepResult.ItemId);
             spExecute.ado.AddInputParameter("inCurrentScenarioId", CurrentUserClass.Instance.ScenarioId);
@@ -377,7 +377,7 @@ namespace PRIVARA.GlobalEditor
         /// <param name="bg"></param>
         public void setDisplayScenarioBySlot(StandardEditorOption option, GlobalEditors glbEditor, BackgroundWorker bg)
         {
-            PRIVARA.PhdSql.CreateDal.spExecute.createDataAccess(DalLabel, glbEditor.TempTableName);
+            spExecute.createDataAccess(DalLabel, glbEditor.TempTableName);
             spExecute.ado.AddInputParameter("inScenarioId", option.GeActionSteps[0].StepResult.ItemId);
             spExecute.ado.AddInputParameter("inCurrentScenarioId", CurrentUserClass.Instance.ScenarioId);
             if (option.GeActionSteps[1].StepResult.ItemLabel == anyGraphLabel)
@@ -415,7 +415,7 @@ namespace PRIVARA.GlobalEditor
             if (!isDouble) { return; }
 
 
-            PRIVARA.PhdSql.CreateDal.spExecute.createDataAccess(DalLabel, glbEditor.TempTableName);
+            spExecute.createDataAccess(DalLabel, glbEditor.TempTableName);
             spExecute.ado.AddInputParameter("inProductId", option.GeActionSteps[0].StepResult.ItemId);
             spExecute.ado.AddInputParameter("inNewValue", minAllowed);
             if (option.GeActionSteps[3].StepResult.ItemLabel == anyGraphLabel)
@@ -462,7 +462,7 @@ namespace PRIVARA.GlobalEditor
         {
             //  Option:  0 = Product, 1 = Graph slot
            
-            PRIVARA.PhdSql.CreateDal.spExecute.createDataAccess(DalLabel, glbEditor.TempTableName);
+            spExecute.createDataAccess(DalLabel, glbEditor.TempTableName);
             spExecute.ado.AddInputParameter("inProductId", option.GeActionSteps[0].StepResult.ItemId);
             if (option.GeActionSteps[1].StepResult.ItemLabel == anyGraphLabel)
             {
@@ -503,7 +503,7 @@ namespace PRIVARA.GlobalEditor
         public void setVerticalScaleUnitsBySlot(StandardEditorOption option, GlobalEditors glbEditor, BackgroundWorker bg)
         {
             //  Option:  0 = Convention, 1 = Product, 2 = Unit label, 3 = Graph slot
-            PRIVARA.PhdSql.CreateDal.spExecute.createDataAccess(DalLabel, glbEditor.TempTableName);
+            spExecute.createDataAccess(DalLabel, glbEditor.TempTableName);
             spExecute.ado.AddInputParameter("inConventionId", option.GeActionSteps[0].StepResult.ItemId);
             spExecute.ado.AddInputParameter("inProductId", option.GeActionSteps[1].StepResult.ItemId);
             spExecute.ado.AddInputParameter("inUnitLabel", option.GeActionSteps[2].StepResult.ItemLabel);

@@ -243,6 +243,46 @@ namespace PRIVARA.GlobalEditor
                 }
             }
         }
+
+        /// <summary>
+        /// The values of a list step: its FillFunction is a call to a GeEvalFunctions routine (a bare
+        /// name is called with no arguments) that may read the variables FillParam, SqlCode,
+        /// PreviousId and PreviousLabel (the previous step's result, -1 and empty when there is
+        /// none). An operator step without a FillFunction offers the case list's string or numeric
+        /// operators (id, label, SQL operator); any other step without one offers nothing.
+        /// </summary>
+        internal List<GeStepItem> FillList(GeActionStep step, GeStepItem previous)
+        {
+            List<GeStepItem> items = new List<GeStepItem>();
+            if (step.FillFunction == String.Empty)
+            {
+                List<C_ListOperStruc> opers = null;
+                if (step.ActionStepType == ActionStepTypeEnum.StringOperators)
+                {
+                    opers = baseSelections.StringOperList;
+                }
+                else if (step.ActionStepType == ActionStepTypeEnum.NumericOperators)
+                {
+                    opers = baseSelections.NumericOperList;
+                }
+                if (opers != null)
+                {
+                    foreach (C_ListOperStruc oper in opers)
+                    {
+                        items.Add(new GeStepItem { ItemId = oper.OperId, ItemLabel = oper.Label, ItemValue = oper.ActualOper });
+                    }
+                }
+                return items;
+            }
+
+            eval.Clear();
+            eval.AddVariables("FillParam", step.FillParam);
+            eval.AddVariables("SqlCode", step.SqlCode);
+            eval.AddVariables("PreviousId", previous == null ? -1 : previous.ItemId);
+            eval.AddVariables("PreviousLabel", previous == null ? String.Empty : previous.ItemLabel);
+            eval.AddExpressionAndCompile(step.FillFunction.Contains("(") ? step.FillFunction : step.FillFunction + "()");
+            return eval.Evaluate<List<GeStepItem>>();
+        }
     }
        
 }

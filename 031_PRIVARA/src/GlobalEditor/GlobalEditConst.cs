@@ -1,7 +1,3 @@
-using gEnums = PRIVARA.Common.GlobalEnums;
-using cMethods = PRIVARA.Common.CommonMethods;
-using mdMethods = PRIVARA.Common.TableMetaDataMethods;
-using phdEnums = PRIVARA.PhdSql.Tables.BaseEnums;
 
 namespace PRIVARA.GlobalEditor {
     public static class GlobalEditConst {
@@ -21,5 +17,16 @@ namespace PRIVARA.GlobalEditor {
         public static int opt_Label = 1;
         public static int opt_SourceId = 2;
         public static int opt_OptionHint = 3;
+    }
+
+    /// <summary>
+    /// Placeholders in a step's SqlCode template (as in GeEvalFunctions' case-change template) and
+    /// the physical column names of fields whose label differs from their column.
+    /// </summary>
+    public static class GeStringConst {
+        public const string ActualColumn = "ActualColumn";
+        public const string JoinTableName = "JoinTName";
+        public const string CaseNameLabel = "Label";
+        public const string TotalDepthLabel = "TotalDepth";
     }
 }

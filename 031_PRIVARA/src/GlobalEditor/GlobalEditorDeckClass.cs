@@ -7,9 +7,8 @@ using PRIVARA.Constants;
 using PRIVARA.EventManager;
 using PRIVARA.PhdSql.CreateDal;
 using PRIVARA.PhdSql.Framework.Dal;
-using GridEditUpdate;
-using ioIFace;
-using PRIVARA.PhdSql.Tables.User;
+using gridEditUpdate;
+using PRIVARA.PhdSql.Tables.Users;
 using PRIVARA.PhdSql.Tables.Base;
 
 namespace PRIVARA.GlobalEditor

@@ -1,9 +1,3 @@
-using phdGEnums = PRIVARA.Common.GlobalEnums;
-using phdEnums = PRIVARA.PhdSql.Tables.BaseEnums;
-using cMeth = PRIVARA.Common.CommonMethods;
-using cEnum = PRIVARA.Common.CommonEnums;
-using msgs = PRIVARA.Common.PhdMessages;
-using mdEnums = PRIVARA.PhdSql.Tables.MetaData.MetaDataEnums;
 
 using EcoIface;
 using pLists = PRIVARA.PhdSql.Tables;

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Linq;
 using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.Common;
-using PRIVARA.PHD.UserDataType;
 using PRIVARA.PhdSql.CreateDal;
 using System.Data;
 using PRIVARA.PhdSql.Framework.Dal;

@@ -7,8 +7,8 @@ using PRIVARA.PhdSql.Framework.Dal;
 
 using Eco = PRIVARA.PHD.EcoEngine.CaseEco;
 using PRIVARA.PhdSql.Tables.Corp;
-using PRIVARA.PhdSql.Tables.CaseList;
-using PRIVARA.PhdSql.Tables.Evaluation;
+using PRIVARA.PhdSql.CaseList;
+using PRIVARA.PhdSql.Evaluation;
 using PRIVARA.PhdSql.Tables.Users;
 using PRIVARA.Constants;
 using PRIVARA.PhdSql.CreateDal;

@@ -498,7 +498,7 @@ namespace PRIVARA.GridEditor
       bool opened = false;
       this.ado.clearParameters();
       this.ado.AddInputParameter<int>("inGroupTypeId",
-        (int)GridOptionTypesEnum.EvaluationOptionTypes);
+        (int)LinksGroupTypeEnum.Incrementals);
       this.ado.AddInputParameter<int>("inScenId", CurrentUserClass.Instance.ScenarioId);
       this.ado.AddInputParameter<string>("inTableName", this.DataForEdit.TableName);
       this.ado.AddInputParameter<string>("inColName", optionName);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using PRIVARA.PhdSql.Framework.Dal;
-using PRIVARA.Common.SqlBuilder;
 using PRIVARA.GlobalEditor;
 using PRIVARA.GlobalEditor.GridEditor;
 using PRIVARA.PhdSql.Tables.Base;
@@ -356,7 +355,7 @@ namespace PRIVARA.GridEditor
                             case GridOptions.MonthlyHist:
                                 if (dataForEdit.DataForEdit.Rows.IndexOf(dr) < dataForEdit.DataForEdit.Rows.Count)
                                 {
-                                    dr.SetField(this.RecordStatusPos, RowStatusChanged.Changed);
+                                    dr.SetField(this.RecordStatusPos, (int)RecordStatus.Change);
                                 }
                                 break;
                         }
@@ -647,13 +646,13 @@ namespace PRIVARA.GridEditor
             {
                 return;
             }            
-            dr.SetField(RecordStatusPos, RowStatusChanged.Changed);
+            dr.SetField(RecordStatusPos, (int)RecordStatus.Change);
         }
 
         public bool RowHasBeenEdited(DataRow dr)
         {
             bool edited = false;
-            if (dr.Field<int>(RecordStatusPos) == RowStatusChanged.Changed)
+            if (dr.Field<int>(RecordStatusPos) == (int)RecordStatus.Change)
             {
                 edited=true;
             }
@@ -669,7 +668,7 @@ namespace PRIVARA.GridEditor
             int intStatus = dr.Field<int>(RecordStatusPos);
             switch (intStatus)
             {
-                case RowStatusChanged.Changed:
+                case (int)RecordStatus.Change:
                 case 1:
                 case 3:
                     irrevocablyChanged = true;

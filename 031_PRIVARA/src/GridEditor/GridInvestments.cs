@@ -156,7 +156,7 @@ namespace PRIVARA.GridEditor
             {
                 // A null FillerRow is tested first, because Field<int> would throw on DBNull.
                 if (arrDr[rowPos].ItemArray[fillerRowCol] != DBNull.Value && arrDr[rowPos].Field<int>(fillerRowCol) == 1 &&
-                    arrDr[rowPos].Field<int>(recStatusCol) == (int)AdoRecordStatusEnum.AD_REC_STATUS_DELETED)
+                    arrDr[rowPos].Field<int>(recStatusCol) == (int)RecordStatus.Delete)
                 {
                     arrDr[rowPos].SetField<int>(capIdCol, -1);
                     arrDr[rowPos].AcceptChanges();
@@ -188,8 +188,8 @@ namespace PRIVARA.GridEditor
 
             for (int rowPos = 0; rowPos < rows.Length; rowPos++)
             {
-                if (rows[rowPos].Field<int>(idxErrorCol) != (int)AdoRecordStatusEnum.AD_REC_STATUS_DELETED &&
-                    rows[rowPos].Field<int>(idxErrorCol) != (int)AdoRecordStatusEnum.AD_REC_STATUS_UNMODIFIED)
+                if (rows[rowPos].Field<int>(idxErrorCol) != (int)RecordStatus.Delete &&
+                    rows[rowPos].Field<int>(idxErrorCol) != (int)RecordStatus.Clean)
                 {
                     searchInvCatStruc.Label = rows[rowPos].Field<string>(idxColumn);
                     // BinarySearch needs invCatList to be sorted in the order
@@ -214,8 +214,8 @@ namespace PRIVARA.GridEditor
 
             for (int rowPos = 0; rowPos < rows.Length; rowPos++)
             {
-                if (rows[rowPos].Field<int>(idxErrorCol) != (int)AdoRecordStatusEnum.AD_REC_STATUS_DELETED &&
-                    rows[rowPos].Field<int>(idxErrorCol) != (int)AdoRecordStatusEnum.AD_REC_STATUS_UNMODIFIED)
+                if (rows[rowPos].Field<int>(idxErrorCol) != (int)RecordStatus.Delete &&
+                    rows[rowPos].Field<int>(idxErrorCol) != (int)RecordStatus.Clean)
                 {
                     // Only an exact empty string is rejected. A label made only of spaces passes.
                     if (rows[rowPos].Field<string>(idxColumn) == string.Empty)

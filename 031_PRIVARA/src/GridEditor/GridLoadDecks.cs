@@ -109,7 +109,7 @@ namespace PRIVARA.GridEditor
                 else
                     editData.Rows[count].SetField<string>(dateCol, tmpDate.ToString("d", CultureInfo.CurrentCulture));
 
-                if (editData.Rows[count].Field<int>(recordStatusCol) != (int)AdoRecordStatusEnum.AD_REC_STATUS_UNMODIFIED)
+                if (editData.Rows[count].Field<int>(recordStatusCol) != (int)RecordStatus.Clean)
                 {
                     count++;
                     continue;
@@ -118,7 +118,7 @@ namespace PRIVARA.GridEditor
                 //***********************************************************************
                 //*** Only auto calc if the deck record start is not link defined
                 //***********************************************************************
-                if (editData.Rows[count].Field<int>(linkTypeCol) != (int)TypeCaseLinkEnum.IGLNK_ENON)
+                if (editData.Rows[count].Field<int>(linkTypeCol) != (int)Link_DatesEnum.Link_Hard)
                 {
                     count++;
                     continue;

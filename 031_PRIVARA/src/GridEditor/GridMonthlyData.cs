@@ -184,7 +184,7 @@ namespace PRIVARA.GridEditor
                     if (gridRow[colpos] == DBNull.Value)
                     {
                         dr[4] = 0;
-                        dr[5] = (int)AdoMonthProdUpdStatusEnum.AD_MONTH_PROD_UPD_DELETED;
+                        dr[5] = (int)RecordStatus.Delete;
                     }
                     else
                     {

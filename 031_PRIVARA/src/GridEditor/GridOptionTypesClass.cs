@@ -160,7 +160,6 @@ namespace PRIVARA.GridEditor {
     private void SetRow(ref GridOptionTypesStruc struc) {
       switch (struc.Status) {
         case RecordStatus.Clean:
-        case RecordStatus.Delete:
         default:
           break;
 

@@ -3,7 +3,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.ComponentModel;
 using PRIVARA.Common;
-using static PRIVARA.Common.Constants;
 using static PRIVARA.Constants.Extensions;
 using PRIVARA.PhdSql.Tables.Base;
 

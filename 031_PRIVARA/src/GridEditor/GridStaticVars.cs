@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.ComponentModel;
 using PRIVARA.Common;
-using static PRIVARA.Common.Constants;
 using static PRIVARA.Constants.Extensions;
 
 using PRIVARA.PhdSql.Tables.Base;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.ComponentModel;
 using PRIVARA.Common;
-using static PRIVARA.Common.Constants;
-using static PRIVARA.Common.jbCommon;
 using static PRIVARA.Constants.Extensions;
 using PRIVARA.GlobalEditor;
 
