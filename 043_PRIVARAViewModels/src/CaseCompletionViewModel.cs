@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Caliburn.Micro;
 using PRIVARA.Common;
 using PRIVARA.Constants;
 using PRIVARA.Core;

@@ -4,7 +4,6 @@ using PRIVARA.PhdSql.Tables;
 using PRIVARA.EventManager;
 using PRIVARA.Common;
 using Caliburn.Micro;
-using static PRIVARA.Constants.Constants;
 using PRIVARA.PhdSql.Tables.Base;
 
 namespace PRIVARA.ViewModels

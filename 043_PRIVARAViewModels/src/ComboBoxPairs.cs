@@ -8,7 +8,6 @@ using PRIVARA.ViewModels.Classes;
 using PRIVARA.ViewModels.ViewModels;
 using PRIVARA.PhdSql.Tables.CurrentCase;
 using PRIVARA.PhdSql.Tables.Corp;
-using PrivaraPhdCalendar = PRIVARA.PhdSql.Tables.Corp.Calendar;
 using Microsoft.CSharp.RuntimeBinder;
 
 namespace PRIVARA.ViewModels

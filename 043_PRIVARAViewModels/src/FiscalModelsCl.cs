@@ -21,7 +21,6 @@ using PRIVARA.Core.Extensions;
 using PRIVARA.Common.Interfaces;
 using PRIVARA.EventManager;
 using PRIVARA.Utilities.Extensions;
-using static PRIVARA.EventManager.PhdGuiEventManager;
 using static PRIVARA.PhdSql.Tables.FiscalModelsClass;
 using static PRIVARA.PhdSql.Tables.CurrentCase.CurrentCaseClass;
 using static PRIVARA.PhdSql.Tables.MCTStaticVariablesClass;

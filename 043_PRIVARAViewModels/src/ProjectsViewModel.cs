@@ -29,6 +29,7 @@ using ContextMenu = System.Windows.Controls.ContextMenu;
 using DataTableExtensions = System.Data.DataTableExtensions;
 using DataRowExtensions = System.Data.DataRowExtensions;
 using Application = System.Windows.Application;
+using PRIVARA.PhdSql.CaseList.ReportGroups;
 
 namespace PRIVARA.ViewModels
 {

@@ -28,6 +28,7 @@ using Point = System.Windows.Point;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Windows.Threading;
+using PRIVARA.PhdSql.CaseList.ReportGroups;
 
 namespace PRIVARA.ViewModels
 {

@@ -12,6 +12,7 @@ using PRIVARA.Core;
 using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.ViewModels.Classes;
 using PRIVARA.ViewModels.Dialog;
+using PRIVARA.PhdSql.Tables;
 
 namespace PRIVARA.ViewModels
 {

@@ -60,6 +60,11 @@ namespace PRIVARA.ViewModels
         {
         }
 
+        public override void Refresh()
+        {
+            LoadData();
+        }
+
         protected override void OnWorkerThreadBegin()
         {
             var tForms = new ViewFormsCl();

@@ -24,7 +24,7 @@ namespace PRIVARA.ViewModels.Classes
     public class DataGridDataLoader
     {
         // ---
-        public DataGridDataLoader(GlobalEditor.GridOptions editorType, LoadAction loadMethod, LoadCompletedAction loadCompletedMethod, GetPageSizeFunction getPageSizeMethod, IsProductColumnFunction isProductColumnMethod, DataChangedAction dataChangedMethod, HasAddRowFunction hasAddRow)
+        public DataGridDataLoader(PRIVARA.GlobalEditor.GridOptions editorType, LoadAction loadMethod, LoadCompletedAction loadCompletedMethod, GetPageSizeFunction getPageSizeMethod, IsProductColumnFunction isProductColumnMethod, DataChangedAction dataChangedMethod, HasAddRowFunction hasAddRow)
         {
             EditorType = editorType;
             _loadData = loadMethod;
@@ -67,7 +67,7 @@ namespace PRIVARA.ViewModels.Classes
         {
             // Only the monthly editor keeps cached statuses; other editor types leave the cache
             // unused.
-            if (EditorType != GlobalEditor.GridOptions.MonthlyHist || !CachedRowStatusItems.Any() || ModelData == null) return;
+            if (EditorType != PRIVARA.GlobalEditor.GridOptions.MonthlyHist || !CachedRowStatusItems.Any() || ModelData == null) return;
 
             var statusColumns = GetStatusRows();
             if (statusColumns == null || !statusColumns.Any()) return;
@@ -141,7 +141,7 @@ namespace PRIVARA.ViewModels.Classes
         }
 
         // Each editor might have different requirements that loading algorithms (e.g. sync data between different grids) must have consideration to.
-        public GlobalEditor.GridOptions EditorType { get; }
+        public PRIVARA.GlobalEditor.GridOptions EditorType { get; }
 
         // Load state refers to initial load or all loaded - we load data in blocks; initial block must be filled in as fast as possible (e.g. avoid wait cursors during sharing), whereas subsequent blocks 
         // might take longer and be less synchronized.
@@ -739,7 +739,7 @@ namespace PRIVARA.ViewModels.Classes
             // In the monthly editor, status changes are not copied to the grid; any positive
             // status is stored under the row's date, replacing an earlier entry, and reapplied
             // later by UpdateCachedRowStatusItems.
-            if (EditorType == GlobalEditor.GridOptions.MonthlyHist && e.Column.ColumnName.Contains("Status") && e.ProposedValue is int && e.Row != null)
+            if (EditorType == PRIVARA.GlobalEditor.GridOptions.MonthlyHist && e.Column.ColumnName.Contains("Status") && e.ProposedValue is int && e.Row != null)
             {
                 if ((int)e.ProposedValue > 0)   // update changes on throttled loading
                 {

@@ -6,6 +6,7 @@ using PRIVARA.GlobalEditor;
 using System.Collections.Generic;
 using PRIVARA.Common;
 using PRIVARA.Utilities;
+using PRIVARA.PhdSql.Tables;
 
 namespace PRIVARA.ViewModels.GlobalEditor
 {

@@ -6,6 +6,7 @@ using PRIVARA.Core;
 using PRIVARA.PhdSql.Tables.Rpt;
 using PRIVARA.PhdSql.Tables.Rpt.BatchPrint;
 using PRIVARA.ViewModels.Classes;
+using PRIVARA.ViewModels.ViewModels;
 
 namespace PRIVARA.ViewModels.Reports
 {

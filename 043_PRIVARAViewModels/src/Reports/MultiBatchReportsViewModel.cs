@@ -14,6 +14,7 @@ using PRIVARA.Resources.Properties;
 using PRIVARA.ViewModels.Classes;
 using PRIVARA.ViewModels.Dialog;
 using PRIVARA.ViewModels.ViewModels.Reports.BatchReports;
+using PRIVARA.ViewModels.ViewModels;
 
 #endregion
 

@@ -5,6 +5,7 @@ using System.Windows.Data;
 using PRIVARA.Common;
 using PRIVARA.Core;
 using PRIVARA.PhdSql.ScenarioManager;
+using PRIVARA.PhdSql.Tables.Corp;
 
 namespace PRIVARA.ViewModels.ScenarioManager
 {

@@ -10,6 +10,7 @@ using PRIVARA.Core;
 using PRIVARA.EventManager;
 using PRIVARA.PhdSql.ScenarioManager;
 using PRIVARA.Resources.Properties;
+using PRIVARA.PhdSql.Tables.Corp;
 
 namespace PRIVARA.ViewModels.ScenarioManager
 {

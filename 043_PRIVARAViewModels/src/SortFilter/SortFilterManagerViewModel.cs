@@ -13,6 +13,7 @@ using PRIVARA.ViewModels.Preferences;
 using PRIVARA.ViewModels.Reports;
 using PRIVARA.ViewModels.SortFilter.Contracts;
 using PRIVARA.ViewModels.SortFilter.Data;
+using PRIVARA.ViewModels.ViewModels;
 
 namespace PRIVARA.ViewModels.SortFilter
 {

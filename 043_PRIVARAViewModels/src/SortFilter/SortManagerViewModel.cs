@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using PRIVARA.ViewModels.Preferences;
 using System;
 using PRIVARA.ViewModels.SortFilter.Data;
+using PRIVARA.ViewModels.ViewModels;
 
 namespace PRIVARA.ViewModels.SortFilter
 {

@@ -82,7 +82,7 @@ namespace PRIVARA.ViewModels.SortFilter.Data
             }
             catch (Exception e)
             {
-                LogCl.Instance.GuiLogError(e, logLevel: LogLevelEnum.Error);
+                LogCl.Instance.GuiLogError(e, level: LogLevelEnum.Error);
                 return -1;
             }
         }

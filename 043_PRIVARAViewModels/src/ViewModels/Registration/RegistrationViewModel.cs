@@ -287,7 +287,7 @@ namespace PRIVARA.ViewModels.ViewModels.Registration
             // after it.
             DialogService.Instance.Show(confirmViewModel, null, false);
 
-            if (confirmViewModel.DialogResult != MessageBoxResults.Yes) return;
+            if (confirmViewModel.DialogResult != PrivaraDialogResults.Yes) return;
             var releaseCode = "";
             // The engine deletes the license and returns a release code, which is mailed so the
             // deletion can be confirmed.

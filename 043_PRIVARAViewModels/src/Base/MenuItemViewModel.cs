@@ -1,0 +1,35 @@
+using System.Collections.ObjectModel;
+using System.Windows.Input;
+using PRIVARA.Core;
+
+namespace PRIVARA.ViewModels
+{
+    /// <summary>
+    /// One entry of a bound menu: its text, the command it runs with its parameter, and
+    /// sub-entries.
+    /// </summary>
+    public class MenuItemViewModel : NotifyPropertyChangedBase
+    {
+        private bool _isEnabled = true;
+
+        public string Description { get; set; }
+
+        public object Value { get; set; }
+
+        public ICommand Command { get; set; }
+
+        public object CommandParameter { get; set; }
+
+        public bool IsEnabled
+        {
+            get { return _isEnabled; }
+            set
+            {
+                _isEnabled = value;
+                OnPropertyChanged(nameof(IsEnabled));
+            }
+        }
+
+        public ObservableCollection<MenuItemViewModel> Items { get; } = new ObservableCollection<MenuItemViewModel>();
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+using PRIVARA.Core;
+
+namespace PRIVARA.ViewModels.Classes
+{
+    public class DialogUtility
+    {
+    }
+}
