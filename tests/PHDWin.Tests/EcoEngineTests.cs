@@ -41,5 +41,17 @@ namespace PHDWin.Tests
             listener.Stop();
             Assert.False(new EcoMessage(null, CmdType.OpenCase).Send());
         }
+
+        [Fact]
+        public void BendArpsSegment_RefusesAMidPointOutsideTheSegmentBeforeCallingTheDeclineLibrary()
+        {
+            var seg = new SegStruct();
+            DateTime start = new DateTime(2020, 1, 1), mid = new DateTime(2021, 1, 1), end = new DateTime(2022, 1, 1);
+
+            Assert.False(ParametricFunctions.BendArpsSegment(100, start, 50, start, 10, end, 0.05, ref seg));
+            Assert.False(ParametricFunctions.BendArpsSegment(100, start, 50, end, 10, end, 0.05, ref seg));
+            Assert.False(ParametricFunctions.BendArpsSegment(100, start, 100, mid, 10, end, 0.05, ref seg));
+            Assert.False(ParametricFunctions.BendArpsSegment(10, start, 5, mid, 100, end, 0.05, ref seg));
+        }
     }
 }
