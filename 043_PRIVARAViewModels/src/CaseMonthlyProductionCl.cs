@@ -193,7 +193,7 @@ namespace PRIVARA.ViewModels
             catch (Exception x)
             {
                 //catch any errors
-                LogCl.Instance.GuiLogError(x, SrcFileName: "C:\\privara_vc\\PHDWin\\PRIVARA.ViewModels\\Generated ViewModels\\CaseMonthlyProductionViewModel.cs");
+                LogCl.Instance.GuiLogError(x, sourceFilePath: "C:\\privara_vc\\PHDWin\\PRIVARA.ViewModels\\Generated ViewModels\\CaseMonthlyProductionViewModel.cs");
             }
             finally
             {
@@ -255,7 +255,7 @@ namespace PRIVARA.ViewModels
             catch (Exception x)
             {
                 //catch any errors
-                LogCl.Instance.GuiLogError(x, SrcFileName: "C:\\privara_vc\\PHDWin\\PRIVARA.ViewModels\\Generated ViewModels\\CaseMonthlyProductionViewModel.cs");
+                LogCl.Instance.GuiLogError(x, sourceFilePath: "C:\\privara_vc\\PHDWin\\PRIVARA.ViewModels\\Generated ViewModels\\CaseMonthlyProductionViewModel.cs");
             }
         }
         /// <summary>
@@ -307,7 +307,7 @@ namespace PRIVARA.ViewModels
             catch (Exception x)
             {
                 //catch any errors
-                LogCl.Instance.GuiLogError(x, SrcFileName: "C:\\privara_vc\\PHDWin\\PRIVARA.ViewModels\\Generated ViewModels\\CaseMonthlyProductionViewModel.cs");
+                LogCl.Instance.GuiLogError(x, sourceFilePath: "C:\\privara_vc\\PHDWin\\PRIVARA.ViewModels\\Generated ViewModels\\CaseMonthlyProductionViewModel.cs");
             }
         }
 
@@ -401,7 +401,7 @@ namespace PRIVARA.ViewModels
             catch (Exception x)
             {
                 //catch any errors
-                LogCl.Instance.GuiLogError(x, SrcFileName: "C:\\privara_vc\\PHDWin\\PRIVARA.ViewModels\\Non-Generated ViewModels\\CaseMonthlyProductionViewModel - NG.cs");
+                LogCl.Instance.GuiLogError(x, sourceFilePath: "C:\\privara_vc\\PHDWin\\PRIVARA.ViewModels\\Non-Generated ViewModels\\CaseMonthlyProductionViewModel - NG.cs");
             }
             finally
             {
@@ -425,7 +425,7 @@ namespace PRIVARA.ViewModels
             catch (Exception x)
             {
                 //catch any errors
-                LogCl.Instance.GuiLogError(x, SrcFileName: "C:\\privara_vc\\PHDWin\\PRIVARA.ViewModels\\Non-Generated ViewModels\\CaseMonthlyProductionViewModel - NG.cs");
+                LogCl.Instance.GuiLogError(x, sourceFilePath: "C:\\privara_vc\\PHDWin\\PRIVARA.ViewModels\\Non-Generated ViewModels\\CaseMonthlyProductionViewModel - NG.cs");
             }
         }
 

@@ -198,7 +198,7 @@ namespace PRIVARA.ViewModels {
             // and changes the struct that was passed in.
             if(x.LinkType == Link_DatesEnum.None && x.LinkDate <= CurrentUser.DefaultDate){
                 x.LinkType = Link_DatesEnum.Link_Hard;
-                x.LinkDate = ViewModels.CurrentCaseCl.Instance.LaterDate.HardDate;
+                x.LinkDate = PRIVARA.ViewModels.CurrentCaseCl.Instance.LaterDate.HardDate;
             }
 
             return new CorpLinkDateCl(x);
@@ -1145,7 +1145,7 @@ namespace PRIVARA.ViewModels {
 
         bool IsRecompletionCase() {
             try {
-                var caseItem = ViewModels.CaseList.CaseListDataUtilities.Instance.GetCaseById(RecompletionCaseIdOverride.HasValue && RecompletionCaseIdOverride.Value > 0 ? RecompletionCaseIdOverride.Value : CurrentUser.CurrentCaseId);
+                var caseItem = PRIVARA.ViewModels.CaseList.CaseListDataUtilities.Instance.GetCaseById(RecompletionCaseIdOverride.HasValue && RecompletionCaseIdOverride.Value > 0 ? RecompletionCaseIdOverride.Value : CurrentUser.CurrentCaseId);
                 if(caseItem is not {RowState: not DataRowState.Deleted}) return false;
                 var val = (int)caseItem["Flags"];
                 if (val <= 0) return false;
@@ -1308,9 +1308,9 @@ namespace PRIVARA.ViewModels {
             }
 
             if (caseId != 0) {
-                var x = ViewModels.CaseList.CaseListDataUtilities.Instance.GetCaseById(caseId);
+                var x = PRIVARA.ViewModels.CaseList.CaseListDataUtilities.Instance.GetCaseById(caseId);
                 if (x == null) return string.Empty;
-                var caseName = ViewModels.CaseList.CaseListDataUtilities.Instance.GetCaseNameByRow(x);
+                var caseName = PRIVARA.ViewModels.CaseList.CaseListDataUtilities.Instance.GetCaseNameByRow(x);
                 return caseName.Trim();
             }
             

@@ -262,7 +262,7 @@ namespace PRIVARA.ViewModels
         void ReLoadCaseBackgroundCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "CurrentCaseCl.ReloadCaseBackgroundCompleted", new StackFrame(0, true).GetFileLineNumber(), "ReloadCaseBackGroundCompleted Started ");
-            MouseManager.SetCursor(isBusy: false);
+            MouseManager.SetCursor(WaitCursor: false);
             try
             {
                 LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "CurrentCaseCl.ReloadCaseBackgroundCompleted", new StackFrame(0, true).GetFileLineNumber(), "Before InvalidateRequerySuggested");
@@ -278,7 +278,7 @@ namespace PRIVARA.ViewModels
                         WaitCases.Clear();
                     }
 
-                    MouseManager.SetCursor(isBusy: true);
+                    MouseManager.SetCursor(WaitCursor: true);
 
                     LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "CurrentCaseCl.ReloadCaseBackgroundCompleted", new StackFrame(0, true).GetFileLineNumber(), "Before _reLoadCase.RunWorkerAsync");
                     // The restart returns before _loadingCaseId is cleared, so the load guard

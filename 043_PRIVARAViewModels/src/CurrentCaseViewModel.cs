@@ -78,7 +78,7 @@ namespace PRIVARA.ViewModels
             // Pending edits are saved before the forecast qualifier is copied to primary, so the
             // copy runs after them.
             if (Instance.Dirty != RecordStatus.Clean)
-                Instance.Save(onlyIfDirty: false, userPrompt: false);
+                Instance.Save();
             string catsJson = _workCl.CopyForecastHasDataQualifierToPrimary();
             // An empty or null result leaves the case list column untouched.
             if (!string.IsNullOrEmpty(catsJson))
@@ -110,14 +110,14 @@ namespace PRIVARA.ViewModels
         {
             // Payloads that are not a QualifierStatusBarCl are ignored.
             if (ea.Data == null) return;
-            var qual = ea.Data as ViewModels.ScenarioManager.QualifierStatusBarCl;
+            var qual = ea.Data as PRIVARA.ViewModels.ScenarioManager.QualifierStatusBarCl;
             if (qual == null) return;
             DisplayAlternateQualifier(qual);
         }
         private void OnReloadQualifier(object sender, PhdEventArgs<string> ea)
         {
             if (ea.Data == null) return;
-            var qual = ea.Data as ViewModels.ScenarioManager.QualifierStatusBarCl;
+            var qual = ea.Data as PRIVARA.ViewModels.ScenarioManager.QualifierStatusBarCl;
             if (qual == null) return;
             DisplayAlternateQualifier(qual, reload: true);
         }
@@ -385,7 +385,7 @@ namespace PRIVARA.ViewModels
                 switch (result)
                 {
                     case SaveActions.Save:
-                        Instance.Save(onlyIfDirty: false, userPrompt: false);
+                        Instance.Save();
                         SaveCaseSetPhase(newConfig.ModelPhaseConfigurationId);
                         break;
                     case SaveActions.No:
@@ -428,7 +428,7 @@ namespace PRIVARA.ViewModels
                 switch (userResult)
                 {
                     case PrivaraDialogResults.Yes:
-                        Save(onlyIfDirty: false, userPrompt: false);
+                        Save();
                         result = SaveActions.Save;
                         break;
                     case PrivaraDialogResults.No:

@@ -942,7 +942,7 @@ namespace PRIVARA.ViewModels
             // Gas products use the gas unit list. Every other product uses units filtered by
             // product. A match is made on unit id or on label text.
             List<ModelUnits> results = ProductsFunc.ProductType(CorpProductId) == Product_TypesEnum.Gas
-                ? UnitsForModels.gasUnits().ToList()
+                ? UnitsForModels.gasUnits(DeckModelUnitTypeEnum.Volume).Concat(UnitsForModels.gasUnits(DeckModelUnitTypeEnum.Energy)).ToList()
                 : UnitsForModels.nonGasUnits(CorpProductId);
             foreach (ModelUnits model in results)
             {

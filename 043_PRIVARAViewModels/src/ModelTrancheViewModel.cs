@@ -212,7 +212,7 @@ namespace PRIVARA.ViewModels
             newTranche.Save();
             if (!CaseEco.Instance.UpdateTemplateTranches((ModelTrancheStruc)newTranche,
                                                             ActionType.Add))
-                LogCl.Instance.GuiLogError(CaseEco.Instance.LastError, But: true);
+                LogCl.Instance.GuiLogError(CaseEco.Instance.LastError, dialog: true);
 
             EventMgr.Fire("TrancheAdded", this,
             new PhdEventArgs<string>("TrancheAdded", newTranche));
@@ -240,7 +240,7 @@ namespace PRIVARA.ViewModels
             mt.Save();
 
             if (!CaseEco.Instance.UpdateTemplateTranches((ModelTrancheStruc)mt, ActionType.Delete))
-                LogCl.Instance.GuiLogError(CaseEco.Instance.LastError, But: true);
+                LogCl.Instance.GuiLogError(CaseEco.Instance.LastError, dialog: true);
             if (SelectedTranche == null && WorkList.Any())
                 SelectedTranche = WorkList.Last();
         }
@@ -537,7 +537,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.GuiLogError(ex, But: true);
+                LogCl.Instance.GuiLogError(ex, dialog: true);
             }
             finally
             {
@@ -564,7 +564,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.GuiLogError(ex, But: true);
+                LogCl.Instance.GuiLogError(ex, dialog: true);
             }
             finally
             {
@@ -595,7 +595,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.GuiLogError(ex, But: true);
+                LogCl.Instance.GuiLogError(ex, dialog: true);
             }
         }
 
@@ -619,7 +619,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception ex)
             {
-                LogCl.Instance.GuiLogError(ex, But: true);
+                LogCl.Instance.GuiLogError(ex, dialog: true);
             }
         }
 

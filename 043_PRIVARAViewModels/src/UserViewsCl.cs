@@ -273,9 +273,9 @@ public class UserViewsCl : PhdBaseCl<UserViewsCl>, IComparer<UserViewsCl>, IEqua
     }
     catch (Exception ex) {
       LogCl.Instance.GuiLogError(ex, sourceFilePath: "C:\\privara_vc\\PHDWin\\PRIVARA.ViewModels\\Generated ViewModels\\UserViewsViewModel.cs",
-                       sourceLineNumber: 417, sourceMethodName: "Save",
-                       logShowMessageBox: true,
-                       logSubsystem: LogSubsysEnum.Database, logCategory: LogLevelEnum.Error);
+                       errLine: 417, memberName: "Save",
+                       dialog: true,
+                       subsys: LogSubsysEnum.Database, level: LogLevelEnum.Error);
     }
   }
 
@@ -320,9 +320,9 @@ public class UserViewsCl : PhdBaseCl<UserViewsCl>, IComparer<UserViewsCl>, IEqua
     }
     catch (Exception ex) {
       LogCl.Instance.GuiLogError(ex, sourceFilePath: "C:\\privara_vc\\PHDWin\\PRIVARA.ViewModels\\Generated ViewModels\\UserViewsViewModel.cs",
-                       sourceLineNumber: 470, sourceMethodName: "Save",
-                       logShowMessageBox: true,
-                       logSubsystem: LogSubsysEnum.Database, logCategory: LogLevelEnum.Error);
+                       errLine: 470, memberName: "Save",
+                       dialog: true,
+                       subsys: LogSubsysEnum.Database, level: LogLevelEnum.Error);
     }
   }
   #endregion
@@ -516,9 +516,9 @@ public class UserViewsCl : PhdBaseCl<UserViewsCl>, IComparer<UserViewsCl>, IEqua
       }
       catch (Exception ex) {
         LogCl.Instance.GuiLogError(ex, sourceFilePath: "C:\\privara_vc\\PHDWin\\PRIVARA.ViewModels\\Non-Generated ViewModels\\UserViewsViewModel - NG.cs",
-                         sourceLineNumber: 111, sourceMethodName: "LoadList",
-                         logShowMessageBox: true,
-                         logSubsystem: LogSubsysEnum.Database, logCategory: LogLevelEnum.Error);
+                         errLine: 111, memberName: "LoadList",
+                         dialog: true,
+                         subsys: LogSubsysEnum.Database, level: LogLevelEnum.Error);
       }
       finally { DecrementLoading();}
     }
@@ -557,9 +557,9 @@ public class UserViewsCl : PhdBaseCl<UserViewsCl>, IComparer<UserViewsCl>, IEqua
     }
     catch (Exception ex) {
       LogCl.Instance.GuiLogError(ex, sourceFilePath: "C:\\privara_vc\\PHDWin\\PRIVARA.ViewModels\\Non-Generated ViewModels\\UserViewsViewModel - NG.cs",
-                       sourceLineNumber: 166, sourceMethodName: "GetUniquelabel",
-                       logShowMessageBox: true,
-                       logSubsystem: LogSubsysEnum.Database, logCategory: LogLevelEnum.Error);
+                       errLine: 166, memberName: "GetUniquelabel",
+                       dialog: true,
+                       subsys: LogSubsysEnum.Database, level: LogLevelEnum.Error);
     }
     return newLabel;
   }

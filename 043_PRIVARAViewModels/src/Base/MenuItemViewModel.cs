@@ -8,13 +8,19 @@ namespace PRIVARA.ViewModels
     /// One entry of a bound menu: its text, the command it runs with its parameter, and
     /// sub-entries.
     /// </summary>
-    public class MenuItemViewModel : NotifyPropertyChangedBase
+    public class MenuItemViewModel : NotifyPropertyChangedBase, System.IDisposable
     {
         private bool _isEnabled = true;
 
         public string Description { get; set; }
 
         public object Value { get; set; }
+
+        public string ToolTip { get; set; }
+
+        public string HotKey { get; set; }
+
+        public int Sequence { get; set; }
 
         public ICommand Command { get; set; }
 
@@ -31,5 +37,16 @@ namespace PRIVARA.ViewModels
         }
 
         public ObservableCollection<MenuItemViewModel> Items { get; } = new ObservableCollection<MenuItemViewModel>();
+
+        public void Dispose()
+        {
+            Command = null;
+            CommandParameter = null;
+            foreach (var item in Items)
+            {
+                item.Dispose();
+            }
+            Items.Clear();
+        }
     }
 }

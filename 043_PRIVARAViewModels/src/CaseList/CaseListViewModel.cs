@@ -2425,7 +2425,7 @@ namespace PRIVARA.ViewModels.CaseList
         { 
             if (!PRIVARA.PHD.EcoEngine.CaseEco.Instance.CompileGroup(_caseIdsToCompile))
             {
-                LogCl.Instance.GuiLogError(PRIVARA.PHD.EcoEngine.CaseEco.Instance.LastError, true, LogSubsysEnum.DataLayer, LogLevelEnum.Debug, showMessage: false);
+                LogCl.Instance.GuiLogError(PRIVARA.PHD.EcoEngine.CaseEco.Instance.LastError, false, LogSubsysEnum.DataLayer, LogLevelEnum.Debug);
             }
         }
         void ShowLoader(bool show, string message="Processing")

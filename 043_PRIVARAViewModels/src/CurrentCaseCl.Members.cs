@@ -1,0 +1,298 @@
+using System;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Linq;
+using PRIVARA.Common;
+using PRIVARA.Core;
+using PRIVARA.EventManager;
+using PRIVARA.PHD.EcoEngine;
+using PRIVARA.PhdSql.Tables;
+using PRIVARA.PhdSql.Tables.Corp;
+using PRIVARA.PhdSql.Tables.CurrentCase;
+using PRIVARA.ViewModels.CaseList;
+
+namespace PRIVARA.ViewModels
+{
+    /// <summary>
+    /// The current case's fields and the general-information and scenario properties read from the
+    /// case record (_workStruc) and the case's row for the current scenario.
+    /// </summary>
+    public partial class CurrentCaseCl
+    {
+        #region Fields
+
+        private static CurrentCaseCl _csVm;
+        private static NextCaseCommand _nextCase, _nextAndSaveCase;
+        private static PreviousCaseCommand _prevCase, _prevAndSaveCase;
+        private static NextBookmarkCommand _nextBookmark;
+        private static PreviousBookmarkCommand _prevBookmark;
+        private static CaseSaveCommand _saveCaseCommand;
+        private static CaseRestoreCommand _restoreCaseCommand;
+
+        private readonly CurrentCaseClass _workCl = CurrentCaseClass.CurrentCaseClassInstance;
+        private CaseCasesStruc _workStruc;
+
+        private SortableObservableCollection<CaseOverStaticVarCl> _staticVariablesList, _altStaticVariablesList;
+        private CaseOwnershipViewModel _caseOwnershipList;
+        private SortableObservableCollection<CaseOwnershipCl> _altQualOwnershipList;
+        private SortableObservableCollection<ModelCashTemplateCl> _cashTemplateList;
+        private ModelTrancheViewModel _modelTrancheList;
+        private ModelBalancePoolViewModel _modelBalancePoolList;
+        private ModelDepreciationPoolViewModel _modelDepreciationPoolList;
+        private ObservableCollection<ViewFormsCl> _fiscalTerms;
+        private ObservableCollection<ClassificationCl> _classifications;
+        private ObservableCollection<CorpRsvClassCl> _categories;
+        private ObservableCollection<CorpRsvCategoryCl> _subCategories;
+        private SortableObservableCollection<QualifiedProductCl> _qualProducts;
+        private ObservableCollection<DisplayPhaseConfig> _modelPhaseConfigurationList;
+        private DisplayPhaseConfig _modelPhaseConfig;
+        private CorpWellTypeViewModel _wellTypeList;
+        private CorpWellTypeCl _selectedWellType;
+        private WellboreCompletionCl _wellboreCompletions;
+        private ProductionEditorViewModel _testProduction;
+        private EcoStatusStruct _ecoStatusStruct;
+        private CorpLinkDateCl _startDate, _killDate;
+
+        // Lists built by the case's other screens; only released here when the case changes.
+        private IDisposable _caseProductList, _caseMultipliers, _completions, _projectionQualifier,
+            _volumeMultipliers, _cuttoffProducts, _volumeMultiProducts, _cutOffs, _caseNotesList;
+
+        private readonly BackgroundWorker _reLoadCase = new BackgroundWorker { WorkerSupportsCancellation = true };
+        private int _loadingCaseId, _waitingCaseId;
+        private bool _waitingOnCaseList, _isReadOnly, _isFromPhaseConfigChange, caseNoteAdded;
+
+        private Func<object, PhdEventArgs<string>, bool> _onIdCodeUpdating, _onCaseChanging, _onCaseCleared, _onNewEcl,
+            _onScenarioListChanged, _onClassChanged, _onStaticVariableChanged, _onStaticVariableSegmentAdded,
+            _onStaticVariableSegmentDeleted, _onCasListLoaded;
+        private Action<object, PhdEventArgs<string>> _onDisplayQualifierChanged, _onReloadQualifier;
+        private Func<object, PhdEventArgs<int>, bool> _onGainedReadWrite;
+
+        #endregion
+
+        #region Case record
+
+        public int CaseId => _workStruc.CaseCaseId;
+
+        public string CaseName
+        {
+            get => _workStruc.Label;
+            set { _workStruc.Label = value; CaseEdited(nameof(CaseName)); }
+        }
+
+        public int CorpConventionId => _workStruc.CorpConventionId;
+
+        public int CurrencyId => _workStruc.CorpCurrencyId;
+
+        public string CurrencySymbol => CurrencyFunc.GetSymbol(CurrencyId);
+
+        public int CaseType => _workStruc.CaseType;
+
+        public int WellType
+        {
+            get => _workStruc.WellType;
+            set { _workStruc.WellType = value; CaseEdited(nameof(WellType)); }
+        }
+
+        public string Field
+        {
+            get => _workStruc.Field;
+            set { _workStruc.Field = value; CaseEdited(nameof(Field)); }
+        }
+
+        public string Reservoir
+        {
+            get => _workStruc.Reservoir;
+            set { _workStruc.Reservoir = value; CaseEdited(nameof(Reservoir)); }
+        }
+
+        public int ClassSortNumber
+        {
+            get => _workStruc.ClassSortNumber;
+            set { _workStruc.ClassSortNumber = value; CaseEdited(nameof(ClassSortNumber)); UpdateCategoriesList(); }
+        }
+
+        public int RsvClassSortNumber
+        {
+            get => _workStruc.RsvClassSortNumber;
+            set { _workStruc.RsvClassSortNumber = value; CaseEdited(nameof(RsvClassSortNumber)); UpdateSubCategoriesList(); }
+        }
+
+        public int RsvCatSortNumber
+        {
+            get => _workStruc.RsvCatSortNumber;
+            set { _workStruc.RsvCatSortNumber = value; CaseEdited(nameof(RsvCatSortNumber)); }
+        }
+
+        public int MajorPhase => _workStruc.MajorPhaseId;
+
+        public string MajorPhaseLabel => _workStruc.MajorPhaseLabel;
+
+        public bool IsFromCaseListDelete { get; set; }
+
+        public ObservableCollection<ClassificationCl> Classifications => _classifications ?? (_classifications = new ObservableCollection<ClassificationCl>());
+
+        public ObservableCollection<CorpRsvClassCl> Categories => _categories ?? (_categories = new ObservableCollection<CorpRsvClassCl>());
+
+        public ObservableCollection<CorpRsvCategoryCl> SubCategories => _subCategories ?? (_subCategories = new ObservableCollection<CorpRsvCategoryCl>());
+
+        public int SelectedClassificationIndex => IndexOf(Classifications, c => c.ClassSortNumber == ClassSortNumber);
+
+        public int SelectedCategoriesIndex => IndexOf(Categories, c => c.RsvClassSortNumber == RsvClassSortNumber);
+
+        public int SelectedSubCategoriesIndex => IndexOf(SubCategories, c => c.RsvCatSortNumber == RsvCatSortNumber);
+
+        public CorpWellTypeCl SelectedWellType
+        {
+            get => _selectedWellType;
+            set
+            {
+                _selectedWellType = value;
+                if (value != null && value.CorpWellTypeId != WellType)
+                {
+                    WellType = value.CorpWellTypeId;
+                }
+                RaisePropertyChanged(nameof(SelectedWellType));
+            }
+        }
+
+        /// <summary>The case's products as qualified for the current scenario.</summary>
+        public SortableObservableCollection<QualifiedProductCl> QualProducts
+        {
+            get
+            {
+                if (_qualProducts == null)
+                {
+                    _qualProducts = new SortableObservableCollection<QualifiedProductCl>();
+                    if (CaseId > 0)
+                    {
+                        foreach (QualifiedProductsStruc product in _workCl.getAllQualifiedProducts())
+                        {
+                            _qualProducts.Add((QualifiedProductCl)product);
+                        }
+                    }
+                }
+                return _qualProducts;
+            }
+        }
+
+        #endregion
+
+        #region Scenario row
+
+        /// <summary>The case's row for the current scenario (the first row when none matches).</summary>
+        public CaseScenarioStruc CaseScenarioStruc =>
+            _workCl.CaseScenarioList.FirstOrDefault(s => s.CorpScenarioId == CurrentUser.ScenarioId)
+            ?? _workCl.CaseScenarioList.FirstOrDefault();
+
+        private ExcludeVolumesEnum ExcludeVol
+        {
+            get => CaseScenarioStruc?.ExcludeVol ?? ExcludeVolumesEnum.NotExcluded;
+            set
+            {
+                var scenario = CaseScenarioStruc;
+                if (scenario == null || scenario.ExcludeVol == value) return;
+                scenario.ExcludeVol = value;
+                scenario.Status = RecordStatus.Change;
+                CaseEdited(nameof(ExcludeIndividual));
+                RaisePropertyChanged(nameof(ExcludeSummary));
+                RaisePropertyChanged(nameof(ExcludeGross));
+                RaisePropertyChanged(nameof(NotExcluded));
+            }
+        }
+
+        // The four volume choices are one setting; setting one of them true chooses it.
+        public bool ExcludeIndividual { get => ExcludeVol == ExcludeVolumesEnum.FromReports; set { if (value) ExcludeVol = ExcludeVolumesEnum.FromReports; } }
+        public bool ExcludeSummary { get => ExcludeVol == ExcludeVolumesEnum.FromSummaryReports; set { if (value) ExcludeVol = ExcludeVolumesEnum.FromSummaryReports; } }
+        public bool ExcludeGross { get => ExcludeVol == ExcludeVolumesEnum.GrossVolumeFromSummary; set { if (value) ExcludeVol = ExcludeVolumesEnum.GrossVolumeFromSummary; } }
+        public bool NotExcluded { get => ExcludeVol == ExcludeVolumesEnum.NotExcluded; set { if (value) ExcludeVol = ExcludeVolumesEnum.NotExcluded; } }
+
+        public bool ExcludeCash
+        {
+            get => CaseScenarioStruc?.ExcludeCash ?? false;
+            set
+            {
+                var scenario = CaseScenarioStruc;
+                if (scenario == null || scenario.ExcludeCash == value) return;
+                scenario.ExcludeCash = value;
+                scenario.Status = RecordStatus.Change;
+                CaseEdited(nameof(ExcludeCash));
+            }
+        }
+
+        public bool ExcludeSum
+        {
+            get => CaseScenarioStruc?.ExcludeSum ?? false;
+            set
+            {
+                var scenario = CaseScenarioStruc;
+                if (scenario == null || scenario.ExcludeSum == value) return;
+                scenario.ExcludeSum = value;
+                scenario.Status = RecordStatus.Change;
+                CaseEdited(nameof(ExcludeSum));
+            }
+        }
+
+        public CorpLinkDateCl StartDate => _startDate;
+
+        public CorpLinkDateCl KillDate => _killDate;
+
+        /// <summary>The scenario's report date (the user's default date when there is no case).</summary>
+        public DateTime RptDate => CaseScenarioStruc?.ReportDate ?? CurrentUser.DefaultDate;
+
+        public string ReportDate => RptDate.ToShortDateString();
+
+        /// <summary>The later of the case start date and the report date.</summary>
+        public CorpLinkDateCl LaterDate =>
+            StartDate != null && StartDate.HardDate > RptDate ? StartDate : (CorpLinkDateCl)RptDate;
+
+        private void LoadStartDate()
+        {
+            var struc = CaseScenarioStruc?.StartDate;
+            _startDate = struc == null ? null : (CorpLinkDateCl)struc;
+            RaisePropertyChanged(nameof(StartDate));
+            RaisePropertyChanged(nameof(LaterDate));
+        }
+
+        private void LoadKillDate()
+        {
+            var struc = CaseScenarioStruc?.KillDate;
+            _killDate = struc == null ? null : (CorpLinkDateCl)struc;
+            RaisePropertyChanged(nameof(KillDate));
+        }
+
+        #endregion
+
+        #region Economics status
+
+        public EcoStatusStruct EcoStatusValues
+        {
+            get => _ecoStatusStruct;
+            set
+            {
+                _ecoStatusStruct = value;
+                RaisePropertyChanged(nameof(EcoStatusValues));
+            }
+        }
+
+        #endregion
+
+        private void CaseEdited(string propertyName)
+        {
+            if (IsLoading <= 0)
+            {
+                _workStruc.Status = RecordStatus.Change;
+                Dirty = RecordStatus.Change;
+            }
+            RaisePropertyChanged(propertyName);
+        }
+
+        private static int IndexOf<T>(ObservableCollection<T> list, Func<T, bool> match)
+        {
+            for (int i = 0; i < list.Count; i++)
+            {
+                if (match(list[i])) return i;
+            }
+            return -1;
+        }
+    }
+}
