@@ -1,0 +1,117 @@
+using System;
+using System.Data;
+using System.Data.SqlClient;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.Runtime.Serialization;
+using PRIVARA.PhdSql.CaseList;
+using PRIVARA.PhdSql.Framework.Dal;
+using PRIVARA.PhdSql.Tables.Base;
+using Xunit;
+
+namespace PHDWin.Tests
+{
+    public class CaseListTests
+    {
+        // The builder reads its join metadata through the DAL; with no server this DAL is open and
+        // returns no rows, so the query text comes from the sort and filter alone.
+        private class NoRowsAdo : RealProxy
+        {
+            public NoRowsAdo() : base(typeof(IPhdAdo)) { }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                var returns = ((MethodInfo)call.MethodBase).ReturnType;
+                object result = call.MethodName == "get_State" ? ConnectionState.Open
+                    : call.MethodName == "getConnection" ? new SqlConnection()
+                    : returns.IsValueType && returns != typeof(void) ? Activator.CreateInstance(returns) : null;
+                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        // Sort fields and filter fields are filled from metadata tables; their internal setters are set by reflection.
+        private static T With<T>(T item, params (string name, object value)[] values)
+        {
+            foreach (var (name, value) in values)
+                typeof(T).GetProperty(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(item, value);
+            return item;
+        }
+
+        private static SortFieldsStruc Field(string column, string type, PhdSortDirEnum dir)
+        {
+            var field = new SortFieldsStruc();
+            field.Clear();
+            field.SortDir = dir;
+            return With(field, ("C_ListColumnsId", 20), ("ColumnLabel", column), ("ActualListTablesId", 1),
+                ("SelectTableAlias", "ci"), ("SortTableAlias", "ci"), ("ActualSelectColumn", column),
+                ("ActualSortColumn", column), ("ActualColumnType", type));
+        }
+
+        // The filter operators' SQL words are read from the metadata tables when the case list opens.
+        static CaseListTests()
+        {
+            var beginsWith = With(new C_ListOperStruc(), ("OperId", (int)CompareOperatorEnum.beginsWith), ("ActualOper", "like"));
+            typeof(CaseListDictionary).GetMethod("FillStringDict", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] { new System.Collections.Generic.List<C_ListOperStruc> { beginsWith } });
+        }
+
+        private static (string sql, SqlCommand cmd) Build(FilterStruc filter, params SortFieldsStruc[] fields)
+        {
+            // The sort order's constructor reads its grand-total label from the database.
+            var sort = (SortOrderStruc)FormatterServices.GetUninitializedObject(typeof(SortOrderStruc));
+            GC.SuppressFinalize(sort);
+            var grandTotal = new SortFieldsStruc();
+            grandTotal.Clear();
+            sort.sortFields = new phdBaseListCl<SortFieldsStruc> { grandTotal };
+            foreach (var f in fields) sort.sortFields.Add(f);
+
+            var builder = new C_ListQueryBuilder(5, sort, filter, (IPhdAdo)new NoRowsAdo().GetTransparentProxy());
+            var cmd = new SqlCommand();
+            builder.buildSqlStatement(cmd);
+            return (builder.getSelectStatement(), cmd);
+        }
+
+        private static FilterStruc NoFilter()
+        {
+            var filter = new FilterStruc();
+            filter.Clear();
+            return filter;
+        }
+
+        [Fact]
+        public void BuildSqlStatement_SelectsSortsAndFiltersOnTheChosenFieldsWithParameters()
+        {
+            var filter = NoFilter();
+            var group = new FilterGroupStruc { subGroups = new phdBaseListCl<FilterGroupStruc>() };
+            group.Clear();
+            group.filterFields.Add(With(new FilterFieldsStruc { ColumnType = "System.String", FilterOperator = CompareOperatorEnum.beginsWith, FilterValue = " Smi " },
+                ("ColumnAlias", "cc"), ("ColumnLabel", "Label"), ("C_ListTablesId", 1)));
+            var unused = new FilterGroupStruc();
+            unused.Clear();
+            filter.filterGroups.Add(unused);
+            filter.filterGroups.Add(group);
+
+            var (sql, cmd) = Build(filter, Field("Field", "System.String", PhdSortDirEnum.Asc), Field("SpudDate", "System.DateTime", PhdSortDirEnum.Desc));
+
+            Assert.Contains("[Case Name], rtrim(case when ((ci.Field = '') or (ci.Field is null)) then 'Unknown Field' else ci.Field end ) [Field], " +
+                "case when year(ci.SpudDate) < 1800 then null else ci.SpudDate end [SpudDate] , 1 [BlindId] from Cases.Cases cc", sql);
+            Assert.Contains("cs.CorpScenarioId = @inScenId_1", sql);
+            Assert.EndsWith(" where (cc.Label like @inLabel_4)  order by ci.Field, ci.SpudDate desc option(recompile)", sql);
+            Assert.Equal(5, cmd.Parameters["@inScenId_1"].Value);
+            Assert.Equal("Smi%", cmd.Parameters["@inLabel_4"].Value);
+            Assert.Equal(6, cmd.Parameters.Count);
+        }
+
+        [Fact]
+        public void BuildSqlStatement_WithNoChosenFieldShowsCaseIdAndNameInCaseIdOrder()
+        {
+            var (sql, _) = Build(NoFilter());
+
+            Assert.Contains("[Flags], sr.ExcludeSum , cc.CaseCaseId [Case Id],  case when(clm.lblMsg is null) then cc.label else rtrim(cc.label) + clm.lblMsg end [Case Name], 1 [BlindId] from", sql);
+            Assert.DoesNotContain(" where ", sql);
+            Assert.EndsWith(" order by cc.CaseCaseId  option(recompile)", sql);
+        }
+    }
+}

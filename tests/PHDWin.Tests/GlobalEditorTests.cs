@@ -1,0 +1,56 @@
+using System.Collections.Generic;
+using System.Reflection;
+using PRIVARA.GlobalEditor;
+using PRIVARA.PhdSql.Tables.Corp;
+using Xunit;
+
+namespace PHDWin.Tests
+{
+    public class GlobalEditorTests
+    {
+        // Steps are read from the database by the option loader; here their internal setters are set by reflection.
+        private static GeActionStep Step(ActionStepTypeEnum type, bool requiresPrevious = false, string fill = null)
+        {
+            var step = new GeActionStep();
+            foreach (var (name, value) in new (string, object)[] { ("ActionStepType", type), ("RequiresPrevious", requiresPrevious), ("FillFunction", fill) })
+                typeof(GeActionStep).GetProperty(name).SetValue(step, value);
+            step.StepResult = new GeStepItem { ItemLabel = "stale" };
+            return step;
+        }
+
+        [Fact]
+        public void LoadNextStep_OffersEachStepItsItemsOnceThePreviousStepHasAResult()
+        {
+            var editor = GlobalEditors.Instance;
+            editor.ClearSelectedOptions();
+            var group = new GeGroupOption(7, "Dates", "");
+            var field = new StandardEditorOption();
+            field.GeActionSteps = new List<GeActionStep>
+            {
+                Step(ActionStepTypeEnum.NumericEntry, fill: "12"),
+                Step(ActionStepTypeEnum.StaticText),
+                Step(ActionStepTypeEnum.TextEntry, requiresPrevious: true, fill: "abc"),
+                Step(ActionStepTypeEnum.LinkDate),
+            };
+            group.FieldList.Add(field);
+            editor.SelectedOptions.Add(group);
+            var steps = field.GeActionSteps;
+
+            editor.LoadNextStep(0, 0, 0, field);
+            editor.LoadNextStep(0, 0, 1, field);
+            Assert.Null(steps[0].StepResult);
+            Assert.Equal("12", Assert.Single(steps[0].StepValue).ItemValue);
+            Assert.Empty(steps[1].StepValue);
+
+            editor.LoadNextStep(0, 0, 2, field);
+            Assert.Empty(steps[2].StepValue);
+            steps[0].StepResult = steps[0].StepValue[0];
+            editor.LoadNextStep(0, 0, 2, field);
+            Assert.Equal("abc", Assert.Single(steps[2].StepValue).ItemValue);
+
+            editor.LoadNextStep(0, 0, 3, field);
+            Assert.IsType<CorpLinkDateStruc>(Assert.Single(steps[3].StepValue).ItemValue);
+            editor.ClearSelectedOptions();
+        }
+    }
+}
