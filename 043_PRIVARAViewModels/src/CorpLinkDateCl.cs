@@ -17,6 +17,7 @@ namespace PRIVARA.ViewModels {
     using PRIVARA.EventManager;
     using PRIVARA.PhaseConfig.Matching;
     using PRIVARA.PhdSql.ManageDatabase;
+    using PRIVARA.PhdSql.Tables;
     using PRIVARA.PhdSql.Tables.Base;
     using PRIVARA.PhdSql.Tables.Corp;
     using PRIVARA.PHD.EcoEngine;

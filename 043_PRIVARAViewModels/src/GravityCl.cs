@@ -178,12 +178,12 @@ namespace PRIVARA.ViewModels
 
 			// New entries start at a product default: 40 for oil, 10 for gas and 50 for any other
 			// product.
-			switch((CorpProductsEnum)pProduct)
+			switch((e_Prod)pProduct)
 			{
-				case CorpProductsEnum.Oil:
+				case e_Prod.Oil:
 					_workStruc.Gravity = 40.0;
 					break;
-				case CorpProductsEnum.Gas:
+				case e_Prod.Gas:
 					_workStruc.Gravity = 10.0;
 					break;
 				default:
@@ -256,12 +256,12 @@ namespace PRIVARA.ViewModels
 			// Just in case loaded / converted incorrectly.
 			if (x.Gravity == 0.0)
 			{
-				switch ((CorpProductsEnum)row.ProductId)
+				switch ((e_Prod)row.ProductId)
 				{
-					case CorpProductsEnum.Oil:
+					case e_Prod.Oil:
 						x.Gravity = 40.0;
 						break;
-					case CorpProductsEnum.Gas:
+					case e_Prod.Gas:
 						x.Gravity = 10.0;
 						break;
 					default:

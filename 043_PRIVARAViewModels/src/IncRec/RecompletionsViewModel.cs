@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using PRIVARA.PhdSql.CaseList.ReportGroups;
+using PRIVARA.PhdSql.Tables;
 using PRIVARA.Resources.Properties;
 using PRIVARA.ViewModels.CaseList;
 using PRIVARA.ViewModels.Classes;
