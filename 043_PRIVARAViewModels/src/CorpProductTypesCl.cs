@@ -279,7 +279,7 @@ namespace PRIVARA.ViewModels
       {
          newLabel = newLabel.Replace(" ", "_");
          
-         newLabel = newLabel.GetUniqueLabel(CorpProductTypesClass.CorpProductTypesClassInstance.WorkList.Select(pt => pt.Label.Replace(" ", "_")), formatStr: "_{0}", fieldLength: 60);
+         newLabel = newLabel.GetUniqueLabel(CorpProductTypesClass.CorpProductTypesClassInstance.WorkList.Select(pt => pt.Label.Replace(" ", "_")), iterationFormat: "_{0}", maxLength: 60);
 
          return newLabel;
       }

@@ -61,7 +61,7 @@ namespace PRIVARA.ViewModels
 
                         ProductDefaults productDefault = new ProductDefaults();
                         StreamTypeEnum streamType = (StreamTypeEnum)stream.StreamType;
-                        productDefault.GetDefaults(streamType: streamType);
+                        productDefault.GetDefaults(pStreamType: streamType);
 
                         if (productDefault.DefaultDecks != null && productDefault.DefaultDecks.Count > 0)
                         {
@@ -350,7 +350,7 @@ namespace PRIVARA.ViewModels
             
             // Expansion is restored only after LoadStreamList has rebuilt the stream objects the
             // saved items refer to.
-            SetExpansionState(expandedItems: savedExpanded);
+            SetExpansionState(existingItems: savedExpanded);
             ProcessReplacedDecksForExpansion(_replacedExpandedDecks);
 
             // An empty property name tells WPF bindings that every property on this view model may

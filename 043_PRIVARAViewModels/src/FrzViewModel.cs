@@ -181,7 +181,7 @@ namespace PRIVARA.ViewModels
 
 			// Unlike the product-type version, a clash here adds a space then a number, and
 			// existing labels are used unchanged.
-			newLabel = newLabel.GetUniqueLabel(WorkList.Select(w => w.Label), formatStr : " {0}", fieldLength : 60);
+			newLabel = newLabel.GetUniqueLabel(WorkList.Select(w => w.Label), iterationFormat : " {0}", maxLength : 60);
 			return newLabel;
 		}
 

@@ -225,8 +225,8 @@ namespace PRIVARA.ViewModels
                 }
 
                 var localEvent = new PhdEventArgs<string>("ReportsRunningChanged", ReportRunning);
-                EventManager.PhdEventMgrCl.EventManager.Fire(eventName: "ReportsRunningChanged", source: null,
-                    e: localEvent);
+                EventManager.PhdEventMgrCl.EventManager.Fire(eventName: "ReportsRunningChanged", sender: null,
+                    args: localEvent);
             }
         }
 

@@ -552,8 +552,8 @@ public class UserViewsCl : PhdBaseCl<UserViewsCl>, IComparer<UserViewsCl>, IEqua
     try {
       newLabel = StringExtensions.GetUniqueLabel(newLabel,
         from uv in UserViewsClass.UserViewsClassInstance.WorkList select uv.Label.Replace(" ", "_"),
-        format:"_{0}",
-        totalLength:60);
+        iterationFormat:"_{0}",
+        maxLength:60);
     }
     catch (Exception ex) {
       LogCl.Instance.GuiLogError(ex, sourceFilePath: "C:\\privara_vc\\PHDWin\\PRIVARA.ViewModels\\Non-Generated ViewModels\\UserViewsViewModel - NG.cs",
