@@ -54,6 +54,21 @@ namespace PRIVARA.ViewModels
         }
 
         /// <summary>
+        /// The wellbore completions screen of the current case, made on first use.
+        /// </summary>
+        public WellboreCompletionViewModel WellboreCompletions
+        {
+            get
+            {
+                if (Loading > 0)
+                {
+                    return null;
+                }
+                return _wellboreCompletions ?? (_wellboreCompletions = new WellboreCompletionViewModel());
+            }
+        }
+
+        /// <summary>
         /// While loading, a new empty list is returned each time and nothing is cached. Otherwise
         /// the list is built once from the work class, and only if a case is open. An alternate
         /// qualifier list, when set, takes priority.

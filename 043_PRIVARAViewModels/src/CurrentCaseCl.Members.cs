@@ -48,7 +48,7 @@ namespace PRIVARA.ViewModels
         private DisplayPhaseConfig _modelPhaseConfig;
         private CorpWellTypeViewModel _wellTypeList;
         private CorpWellTypeCl _selectedWellType;
-        private WellboreCompletionCl _wellboreCompletions;
+        private WellboreCompletionViewModel _wellboreCompletions;
         private ProductionEditorViewModel _testProduction;
         private EcoStatusStruct _ecoStatusStruct;
         private CorpLinkDateCl _startDate, _killDate;

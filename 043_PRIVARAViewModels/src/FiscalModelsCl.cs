@@ -410,7 +410,7 @@ namespace PRIVARA.ViewModels
         {
             // Changes fired while the shared view model is loading are ignored, so filling the
             // lists does not save every row.
-            if (FiscalModelsClassViewModel.Instance.Loading > 0)
+            if (FiscalModelsClassViewModel.Loading > 0)
             {
                 return;
             }
@@ -526,7 +526,7 @@ namespace PRIVARA.ViewModels
 
         private static void BalancePoolListChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            if (FiscalModelsClassViewModel.Instance.Loading > 0)
+            if (FiscalModelsClassViewModel.Loading > 0)
             {
                 return;
             }
@@ -636,7 +636,7 @@ namespace PRIVARA.ViewModels
 
         private static void TrancheListChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            if (FiscalModelsClassViewModel.Instance.Loading > 0)
+            if (FiscalModelsClassViewModel.Loading > 0)
             {
                 return;
             }

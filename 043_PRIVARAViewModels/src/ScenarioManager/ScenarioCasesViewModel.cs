@@ -632,7 +632,7 @@ namespace PRIVARA.ViewModels.ScenarioManager
 
                 Data.RemoveCase(_activeScenario, (ScenarioCase)r.DataItem);
 
-                deletes[i] = (ScenariosListData as ReportGroups.ScenarioMembership).CasesTable.NewRow();
+                deletes[i] = (ScenariosListData as PRIVARA.PhdSql.CaseList.ReportGroups.ScenarioMembership).CasesTable.NewRow();
                 // Column 0 of a cases-table row carries the case id used as the delete key.
                 deletes[i][0] = ((ScenarioCase)r.DataItem).Id;
             }
@@ -928,7 +928,7 @@ namespace PRIVARA.ViewModels.ScenarioManager
                         {
                             var c = list[i];
                             deletes[i] =
-                                (ScenariosListData as ReportGroups.ScenarioMembership).CasesTable.NewRow();
+                                (ScenariosListData as PRIVARA.PhdSql.CaseList.ReportGroups.ScenarioMembership).CasesTable.NewRow();
                             deletes[i][0] = c.Id;
                         }
 
@@ -1042,7 +1042,7 @@ namespace PRIVARA.ViewModels.ScenarioManager
                         for (var i = 0; i < deleteCases.Count; i++)
                         {
                             var c = deleteCases[i];
-                            deletes[i] = (ScenariosListData as ReportGroups.ScenarioMembership).CasesTable
+                            deletes[i] = (ScenariosListData as PRIVARA.PhdSql.CaseList.ReportGroups.ScenarioMembership).CasesTable
                                 .NewRow();
                             deletes[i][0] = c.Id;
                         }

@@ -30,6 +30,22 @@ namespace PRIVARA.ViewModels.ScenarioManager
 
         public string DeleteToolTip { get; protected set; }
 
+        private bool _isBusy;
+
+        /// <summary>
+        /// Set while the tab is reading or writing cases; the dialog stays open and its buttons off.
+        /// </summary>
+        public bool IsBusy
+        {
+            get { return _isBusy; }
+            set
+            {
+                if (_isBusy == value) return;
+                _isBusy = value;
+                OnPropertyChanged("IsBusy");
+            }
+        }
+
         public string Title
         {
             get { return _title; }

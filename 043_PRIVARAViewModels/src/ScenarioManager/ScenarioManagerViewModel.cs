@@ -253,6 +253,11 @@ namespace PRIVARA.ViewModels.ScenarioManager
         #region Non static
         public DelegateCommand ApplyCommand { get; private set; }
         public ICommand CancelCommand { get; private set; }
+        /// <summary>
+        /// True while any content tab is busy.
+        /// </summary>
+        public bool IsBusy => Content != null && Content.Any(content => content.IsBusy);
+
         public ObservableCollection<ScenarioManagerContentViewModel> Content
         {
             get
