@@ -302,7 +302,7 @@ namespace PRIVARA.ViewModels
         /// <summary>
         /// Returns the wrapped record itself, so callers that change it also change this object.
         /// </summary>
-        public static explicit operator CaseProductStreamStruc(CaseProductStreamCl x)
+        public static implicit operator CaseProductStreamStruc(CaseProductStreamCl x)
         {
             if (x == null) throw new InvalidOperationException();
             return x._workStruc;

@@ -427,7 +427,7 @@ namespace PRIVARA.ViewModels
             };
         }
 
-        public static explicit operator CorpCurrencyStruc(CorpCurrencyCl x)
+        public static implicit operator CorpCurrencyStruc(CorpCurrencyCl x)
         {
             if (x == null)
             {

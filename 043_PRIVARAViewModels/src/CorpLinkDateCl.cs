@@ -204,7 +204,7 @@ namespace PRIVARA.ViewModels {
 
             return new CorpLinkDateCl(x);
         }
-        public static explicit operator PRIVARA.PhdSql.Tables.Corp.CorpLinkDateStruc(CorpLinkDateCl x) {
+        public static implicit operator PRIVARA.PhdSql.Tables.Corp.CorpLinkDateStruc(CorpLinkDateCl x) {
             // Returns the live struct, not a copy. Edits made through the returned value show up
             // in this view model.
             return x == null ? throw new System.InvalidOperationException() : x._workStruc;

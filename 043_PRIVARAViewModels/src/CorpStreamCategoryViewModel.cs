@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using PRIVARA.PhdSql.Tables.Corp;
+using PRIVARA.Constants;
 using static PRIVARA.Constants.LogCl;
 using static PRIVARA.Constants.LogLevelEnum;
 using static PRIVARA.Constants.LogSubsysEnum;

@@ -1117,7 +1117,7 @@ namespace PRIVARA.ViewModels
             return c;
         }
 
-        public static explicit operator FiscalModelsStruc(FiscalModelsCl x)
+        public static implicit operator FiscalModelsStruc(FiscalModelsCl x)
         {
             if (x == null)
             {

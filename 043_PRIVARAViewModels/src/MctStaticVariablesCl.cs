@@ -252,7 +252,7 @@ namespace PRIVARA.ViewModels
         /// </summary>
         /// <param name="x">the MctStaticVariablesCl object.</param>
         /// <returns>A MCTemplateStaticVarStruc struc.</returns>
-        public static explicit operator MCTemplateStaticVarStruc(MctStaticVariablesCl x)
+        public static implicit operator MCTemplateStaticVarStruc(MctStaticVariablesCl x)
         {
             if (x == null)
             {

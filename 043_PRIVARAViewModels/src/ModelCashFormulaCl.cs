@@ -356,7 +356,7 @@ namespace PRIVARA.ViewModels
             return newCl;
         }
 
-        public static explicit operator ModelCashFormulaStruc(ModelCashFormulaCl x)
+        public static implicit operator ModelCashFormulaStruc(ModelCashFormulaCl x)
         {
             if(x == null)
                 throw new System.InvalidOperationException();

@@ -295,7 +295,7 @@ namespace PRIVARA.ViewModels
             return obj;
         }
 
-        public static explicit operator ModelDeckEditorStruc(ModelDeckEditorCl x)
+        public static implicit operator ModelDeckEditorStruc(ModelDeckEditorCl x)
         {
             if (x == null)
                 return new ModelDeckEditorStruc();

@@ -542,7 +542,7 @@ namespace PRIVARA.ViewModels
             };
         }
 
-        public static explicit operator ModelDeckSegmentEditorStruc(ModelDeckSegmentEditorCl x)
+        public static implicit operator ModelDeckSegmentEditorStruc(ModelDeckSegmentEditorCl x)
         {
             if (x is null)
             {

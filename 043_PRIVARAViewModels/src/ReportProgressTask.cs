@@ -376,7 +376,7 @@ namespace PRIVARA.ViewModels
         private bool OnReportProgress(object sender, PhdEventArgs<ReportProgressStruct> ea)
         {
             // PROGRESS
-            var localEa = ea.Data;
+            var localEa = (ReportProgressStruct)ea.Data;
             // Events for all reports arrive here, so anything for another report id is ignored.
             if (localEa.reportId != _rptId)
             {
@@ -431,7 +431,7 @@ namespace PRIVARA.ViewModels
         private bool OnGroupCompileReportProgress(object sender, PhdEventArgs<ReportProgressStruct> ea)
         {
             // GROUP PROGRESS
-            var localEa = ea.Data;
+            var localEa = (ReportProgressStruct)ea.Data;
             if (localEa.reportId != _rptId)
             {
                 return false;
@@ -463,7 +463,7 @@ namespace PRIVARA.ViewModels
 
         private bool OnGraphReportProgress(object sender, PhdEventArgs<GraphReportsProgressStruct> ea)
         {
-            var localEa = ea.Data;
+            var localEa = (GraphReportsProgressStruct)ea.Data;
             if (localEa.reportId != _rptId)
             {
                 return false;

@@ -14,7 +14,7 @@ namespace PRIVARA.ViewModels
 
         public string Description { get; set; }
 
-        public object Value { get; set; }
+        public int Value { get; set; }
 
         public string ToolTip { get; set; }
 

@@ -19,6 +19,7 @@ using PRIVARA.PhdSql.Tables.Projects;
 using PRIVARA.PHD.EcoEngine;
 using PRIVARA.Resources.Properties;
 using PRIVARA.Utilities;
+using PRIVARA.Utilities.Extensions;
 using PRIVARA.ViewModels.CaseList;
 using PRIVARA.ViewModels.Classes;
 using PRIVARA.ViewModels.Dialog;

@@ -1,0 +1,75 @@
+using System.Linq;
+using PRIVARA.Common;
+using PRIVARA.PhdSql.Tables.Corp;
+
+namespace PRIVARA.ViewModels
+{
+    /// <summary>
+    /// Shared list of the corp streams (CorpStreamCl), loaded once, with the lookups and the
+    /// unique label/abbreviation rule the stream rows use.
+    /// </summary>
+    public class CorpStreamViewModel : PhdBaseViewModel<CorpStreamCl>
+    {
+        private static readonly object StopLock = new object();
+        private static volatile CorpStreamViewModel _csVm;
+
+        public static CorpStreamViewModel Instance
+        {
+            get
+            {
+                if (_csVm != null) return _csVm;
+                lock (StopLock)
+                {
+                    if (_csVm != null) return _csVm;
+                    var model = new CorpStreamViewModel();
+                    model.Load();
+                    _csVm = model;
+                }
+
+                return _csVm;
+            }
+        }
+
+        public CorpStreamViewModel()
+        {
+            WorkStruct = new CorpStreamCl();
+            ViewModelName = "CorpStream";
+        }
+
+        /// <summary>
+        /// The stream with the given id read from the named database (the current one when
+        /// dalLabel is empty); an empty stream when there is none.
+        /// </summary>
+        public static CorpStreamCl GetById(int streamId, string dalLabel)
+        {
+            var table = string.IsNullOrEmpty(dalLabel)
+                ? CorpStreamClass.CorpStreamClassInstance
+                : CorpStreamClass.CorpStreamClassNewInstance(dalLabel);
+            return (CorpStreamCl)table.getByPk(new CorpStreamStruc { StreamId = streamId }).First();
+        }
+
+        /// <summary>
+        /// The stream with the given label; an empty stream (StreamId 0) when there is none.
+        /// </summary>
+        public static CorpStreamCl GetByLabel(string label)
+        {
+            return (CorpStreamCl)CorpStreamClass.CorpStreamClassInstance.getByLabel(new CorpStreamStruc { Label = label }).First();
+        }
+
+        /// <summary>
+        /// The label made unique among the other streams' labels by a "_n" suffix.
+        /// </summary>
+        public string GetUniquelabel(string label, string originalLabel)
+        {
+            return label.GetUniqueLabel(WorkList.Select(s => s.Label).Where(l => l != originalLabel), "_{0}", int.MaxValue);
+        }
+
+        /// <summary>
+        /// The abbreviation made unique among the other streams' abbreviations by a "_n" suffix.
+        /// </summary>
+        public string GetUniqueAbbr(string abbr, string originalAbbr)
+        {
+            return abbr.GetUniqueLabel(WorkList.Select(s => s.Abbr).Where(a => a != originalAbbr), "_{0}", int.MaxValue);
+        }
+    }
+}
