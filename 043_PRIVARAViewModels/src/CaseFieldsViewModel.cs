@@ -64,6 +64,11 @@ namespace PRIVARA.ViewModels
 
         public static bool IsInitialized => _csVm != null;
 
+        /// <summary>
+        /// Number of users holding the view model (InitializeViewModel less Dispose).
+        /// </summary>
+        private int Initialized;
+
         public void InitializeViewModel()
         {
             // This counter pairs with Dispose; the instance is only torn down when the last user

@@ -498,10 +498,10 @@ namespace PRIVARA.ViewModels
                 // which is null if nothing has been set yet.
                 switch (InterestType)
                 {
-                    case (int)Interest.Interest_Type.Gross:
+                    case (int)CF_Interest_TypeEnum.Gross:
                         _netGrossOptionSelected = "Gross";
                         break;
-                    case (int)Interest.Interest_Type.Net:
+                    case (int)CF_Interest_TypeEnum.Net:
                         _netGrossOptionSelected = "Net";
                         break;
                 }
@@ -513,10 +513,10 @@ namespace PRIVARA.ViewModels
                 switch (_netGrossOptionSelected)
                 {
                     case "Gross":
-                        InterestType = (int)Interest.Interest_Type.Gross;
+                        InterestType = (int)CF_Interest_TypeEnum.Gross;
                         break;
                     case "Net":
-                        InterestType = (int)Interest.Interest_Type.Net;
+                        InterestType = (int)CF_Interest_TypeEnum.Net;
                         break;
 
                 }

@@ -786,7 +786,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception e)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.Conversion, LogLevelEnum.Error, label: "CorpCurrencyViewModel.Save", lineNumber: new StackFrame(0, true).GetFileLineNumber(), vars: e.ExceptionInfo(true));
+                LogCl.Instance.LogMsg(LogSubsysEnum.Conversion, LogLevelEnum.Error, 0, 0, "CorpCurrencyViewModel.Save", new StackFrame(0, true).GetFileLineNumber(), e.ExceptionInfo(true));
             }
         }
         #endregion

@@ -260,7 +260,7 @@ namespace PRIVARA.ViewModels
         string caption = "Delete Product";
         PrivaraMessageBoxModes icon = PrivaraMessageBoxModes.Warning;
         string message = string.Format("The product '{0}' is being used in {1}. To delete the product, remove the product from {2}.", (object) product.Label, (object) text, list.Count > 1 ? (object) "all Phase Configurations" : (object) "the Configured Products list");
-        DialogService.Instance.ShowMessage(message, caption, false, (Exception) null, (string) null, icon, null);
+        DialogService.Instance.ShowMessage(message, caption, false, (string) null, (string) null, icon, null);
       }
       else
       {

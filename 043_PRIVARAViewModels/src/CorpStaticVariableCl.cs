@@ -54,7 +54,7 @@ namespace PRIVARA.ViewModels
                     }
                     catch
                     {
-                        LogCl.Instance.Error(LogSubsysEnum.GUI, nameof(CorpStaticVariablesViewModel),
+                        LogCl.Instance.Error(LogSubsysEnum.GUI, nameof(CorpStaticVariableViewModel),
                             "Could not change Override ability on the Static Variable.", true);
                     }
                     // The cursor is switched around the refresh event so that screens handling
@@ -116,7 +116,7 @@ namespace PRIVARA.ViewModels
                 }
                 catch (Exception e)
                 {
-                    LogCl.Instance.Error(LogSubsysEnum.GUI, nameof(CorpStaticVariablesViewModel),
+                    LogCl.Instance.Error(LogSubsysEnum.GUI, nameof(CorpStaticVariableViewModel),
                         "Could not rename the Static Variable, make sure the name is unique, not matching other static variables, existing products, cash formulas or tokens.",
                         true);
                 }
@@ -124,7 +124,7 @@ namespace PRIVARA.ViewModels
                 // failure is only logged.
                 if (!CaseEco.Instance.UpdateCorpStaticVariable())
                 {
-                    LogCl.Instance.Error(LogSubsysEnum.GUI, nameof(CorpStaticVariablesViewModel),
+                    LogCl.Instance.Error(LogSubsysEnum.GUI, nameof(CorpStaticVariableViewModel),
                         CaseEco.Instance.LastError, true);
                 }
                 RaisePropertyChanged(nameof(Label));

@@ -459,7 +459,7 @@ namespace PRIVARA.ViewModels
             else
                 adjInvestItm = (PRIVARA.PhdSql.Tables.CaseOwnershipStruc)(CaseOwnershipCl)sender;
             PRIVARA.Common.Interfaces.ICaseOwnership thisstruct = adjInvestItm;
-            if (!PRIVARA.PHD.EcoEngine.CaseEco.Instance.UpdateOwnership(ref thisstruct))
+            if (!PRIVARA.PHD.EcoEngine.CaseEco.Instance.UpdateOwnership(ref thisstruct, PRIVARA.PHD.EcoEngine.ActionType.Update))
                 LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "CurrentCaseCl.OwnershipListChanged", new StackFrame(0, true).GetFileLineNumber(), PRIVARA.PHD.EcoEngine.CaseEco.Instance.LastError);
             this.SortOwnership();
             this.ListChanged(sender, e);
@@ -480,7 +480,7 @@ namespace PRIVARA.ViewModels
             List<int> revList = new List<int>();
 
             this.OwnershipList.ForEach(x => x.sortOrder = this.OwnershipList.Count + 1);
-            CaseEco.Instance.GetReversionOrder(ref revList);
+            CaseEco.Instance.GetReversionOrder(out revList);
 
             for (int i = 0; i < revList.Count; i++)
             {

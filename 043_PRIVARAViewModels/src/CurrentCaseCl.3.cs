@@ -501,7 +501,7 @@ namespace PRIVARA.ViewModels
         /// Only asks the user and never saves. An invalid or read-only case returns No without
         /// showing a prompt.
         /// </summary>
-        public SaveActions RequestSavePhaseConfig(string phaseConfigLabel, bool editProducts = false)
+        public SaveActions RequestSavePhaseConfig(string phaseConfigLabel, bool editProducts = false, bool showCancel = true)
         {
             if (!Instance.IsValid)
             {
@@ -519,7 +519,7 @@ namespace PRIVARA.ViewModels
             if (editProducts)
             { message = UIResources.PhaseConfigSaveConfirmation; }
 
-            switch (DialogService.Instance.ShowConfirmationDialog(message, UIResources.DialogConfirmationTitle, PrivaraMessageBoxButtons.YesNoCancel))
+            switch (DialogService.Instance.ShowConfirmationDialog(message, UIResources.DialogConfirmationTitle, showCancel ? PrivaraMessageBoxButtons.YesNoCancel : PrivaraMessageBoxButtons.YesNo))
             {
                 case PrivaraDialogResults.Yes:
                     action = SaveActions.Save;

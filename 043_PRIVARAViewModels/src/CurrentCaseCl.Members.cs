@@ -29,7 +29,7 @@ namespace PRIVARA.ViewModels
         private static CaseSaveCommand _saveCaseCommand;
         private static CaseRestoreCommand _restoreCaseCommand;
 
-        private readonly CurrentCaseClass _workCl = CurrentCaseClass.CurrentCaseClassInstance;
+        private CurrentCaseClass _workCl = CurrentCaseClass.CurrentCaseClassInstance;
         private CaseCasesStruc _workStruc;
 
         private SortableObservableCollection<CaseOverStaticVarCl> _staticVariablesList, _altStaticVariablesList;
@@ -71,7 +71,11 @@ namespace PRIVARA.ViewModels
 
         #region Case record
 
-        public int CaseId => _workStruc.CaseCaseId;
+        public int CaseId
+        {
+            get => _workStruc.CaseCaseId;
+            set { _workStruc.CaseCaseId = value; RaisePropertyChanged(nameof(CaseId)); }
+        }
 
         public string CaseName
         {
@@ -79,13 +83,21 @@ namespace PRIVARA.ViewModels
             set { _workStruc.Label = value; CaseEdited(nameof(CaseName)); }
         }
 
-        public int CorpConventionId => _workStruc.CorpConventionId;
+        public int CorpConventionId
+        {
+            get => _workStruc.CorpConventionId;
+            set { _workStruc.CorpConventionId = value; CaseEdited(nameof(CorpConventionId)); }
+        }
 
         public int CurrencyId => _workStruc.CorpCurrencyId;
 
         public string CurrencySymbol => CurrencyFunc.GetSymbol(CurrencyId);
 
-        public int CaseType => _workStruc.CaseType;
+        public int CaseType
+        {
+            get => _workStruc.CaseType;
+            set { _workStruc.CaseType = value; CaseEdited(nameof(CaseType)); }
+        }
 
         public int WellType
         {

@@ -410,7 +410,7 @@ namespace PRIVARA.ViewModels
             // The flag is set before Load so the reload knows it was caused by a phase
             // configuration change.
             _isFromPhaseConfigChange = true;
-            Load(CaseId, isFromModelPhaseConfigChange: true);
+            Load(CaseId);
 
             return true;
         }

@@ -13,6 +13,7 @@ using PRIVARA.EventManager;
 using PRIVARA.PhdSql.Tables;
 using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.PhdSql.Tables.CurrentCase;
+using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.PhdSql.Tables.Rpt;
 using PRIVARA.ViewModels.DeckEditor;
 using PRIVARA.ViewModels.Interfaces;
@@ -320,7 +321,7 @@ namespace PRIVARA.ViewModels
         {
             // Only changes to Dirty are passed on; other property changes on a stream are ignored
             // here.
-            if (e.PropertyName != PropMgr.GetPropName(() => Dirty))
+            if (e.PropertyName != GetPropertyName(() => Dirty))
                 return;
 
             NotifyChanges(e.PropertyName);
@@ -600,8 +601,8 @@ namespace PRIVARA.ViewModels
 
             UpdateProductListEnabled();
             UpdateCurrentProducts();
-            RaisePropertyChanged(PropMgr.GetPropName(() => CaseProductStreamList));
-            RaisePropertyChanged(PropMgr.GetPropName(() => CaseProductStreamListIsEmpty));
+            RaisePropertyChanged(GetPropertyName(() => CaseProductStreamList));
+            RaisePropertyChanged(GetPropertyName(() => CaseProductStreamListIsEmpty));
             DeckExpansionState = true;
         }
 
@@ -739,8 +740,8 @@ namespace PRIVARA.ViewModels
             CompleteDeckEditorLoading();
             UpdateProductListEnabled();
             UpdateCurrentProducts();
-            RaisePropertyChanged(PropMgr.GetPropName(() => CaseProductStreamList));
-            RaisePropertyChanged(PropMgr.GetPropName(() => CaseProductStreamListIsEmpty));
+            RaisePropertyChanged(GetPropertyName(() => CaseProductStreamList));
+            RaisePropertyChanged(GetPropertyName(() => CaseProductStreamListIsEmpty));
             DeckExpansionState = true;
         }
 
@@ -838,7 +839,7 @@ namespace PRIVARA.ViewModels
             }
             finally
             {
-                RaisePropertyChanged(PropMgr.GetPropName(() => ProductList));
+                RaisePropertyChanged(GetPropertyName(() => ProductList));
             }
         }
     }

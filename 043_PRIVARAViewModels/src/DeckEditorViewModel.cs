@@ -427,15 +427,15 @@ namespace PRIVARA.ViewModels {
 		private bool EditorIsReadOnly() {
 			switch (StreamType) {
 				case StreamTypeEnum.Exp:
-					if (CurrentCase.CurrentCaseClass.CurrentCaseClassInstance.ExpenseIsIncremental) { return true; }
+					if (PRIVARA.PhdSql.Tables.CurrentCase.CurrentCaseClass.CurrentCaseClassInstance.ExpenseIsIncremental) { return true; }
 
 					break;
 				case StreamTypeEnum.Rev:
-					if (CurrentCase.CurrentCaseClass.CurrentCaseClassInstance.PriceIsIncremental) { return true; }
+					if (PRIVARA.PhdSql.Tables.CurrentCase.CurrentCaseClass.CurrentCaseClassInstance.PriceIsIncremental) { return true; }
 
 					break;
 				case StreamTypeEnum.Shr:
-					if (CurrentCase.CurrentCaseClass.CurrentCaseClassInstance.ShrinkageIsIncremental) { return true; }
+					if (PRIVARA.PhdSql.Tables.CurrentCase.CurrentCaseClass.CurrentCaseClassInstance.ShrinkageIsIncremental) { return true; }
 
 					break;
 			}
@@ -540,7 +540,7 @@ namespace PRIVARA.ViewModels {
 			object addDeckInfo;
 			// When a price stream already has as many decks as menu entries, indexing by deck
 			// count would run past the end of the list. The first entry is used instead.
-			if (productStream.StreamType == (byte)CorpStreamTypeEnum.Price && productStream.ProdStreamDeckList.Count == productStream.AddDeckMenuItems.Count) {
+			if (productStream.StreamType == (int)StreamTypeEnum.Rev && productStream.ProdStreamDeckList.Count == productStream.AddDeckMenuItems.Count) {
 				// Price decks can seem to be out of order in coords, so use the first since we know it's a basic deck
 				addDeckInfo = productStream.AddDeckMenuItems[0].CommandParameter;
 			} else {
@@ -554,7 +554,7 @@ namespace PRIVARA.ViewModels {
 			if (param == null) {
 				return;
 			}
-			if (param.Item2.DeckTypeId == (int)DeckTypeEnum.EnergyFactor) {
+			if (param.Item2.DeckTypeId == (int)ModelDeckTypesEnum.EnergyFactor) {
 				// An energy-factor deck is not added once the stream already holds three decks.
 				if (productStream.ProdStreamDeckList.Count == 3) {
 					return;
@@ -705,7 +705,7 @@ namespace PRIVARA.ViewModels {
 				}
 
 				CaseProductStreamList.Remove(removeProduct);
-				((phdBaseListCl<CaseProductStreamStruc>)CurrentCase.CurrentCaseClass.CurrentCaseClassInstance.CaseProductStreamList).Remove(removeProduct);
+				((phdBaseListCl<CaseProductStreamStruc>)PRIVARA.PhdSql.Tables.CurrentCase.CurrentCaseClass.CurrentCaseClassInstance.CaseProductStreamList).Remove(removeProduct);
 				ProductMenuItems.Remove(productLabel);
 				CollapseItem(new string[] { productLabel });
 

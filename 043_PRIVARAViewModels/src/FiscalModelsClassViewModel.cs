@@ -3006,7 +3006,7 @@ namespace PRIVARA.ViewModels
             ExpandModel(targetModel);
             SafeRefresh(targetModel.FormulaListView);
             // Listeners of the cash-template list are told which template gained a formula.
-            CurrentUserClass.Instance.EvMgr.Fire("CashTemplates_ListChanged", this, new PhdEventArgs<string>("Added", sourceCashFormula.ModelCashTemplateId));
+            PhdEventMgrCl.EventManager.Fire("CashTemplates_ListChanged", this, new PhdEventArgs<string>("Added", sourceCashFormula.ModelCashTemplateId));
         }
 
         private void ExpandModel(FiscalModelsCl model)

@@ -336,7 +336,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception e)
             {
-                PRIVARA.Constants.LogCl.Instance.GuiLogError(LogSubsysEnum.GUI, e);
+                PRIVARA.Constants.LogCl.Instance.GuiLogError(e, subsys: LogSubsysEnum.GUI);
             }
             finally
             {
@@ -377,7 +377,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception e)
             {
-                PRIVARA.Constants.LogCl.Instance.GuiLogError(LogSubsysEnum.GUI, e);
+                PRIVARA.Constants.LogCl.Instance.GuiLogError(e, subsys: LogSubsysEnum.GUI);
             }
         }
 
@@ -407,7 +407,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception e)
             {
-                PRIVARA.Constants.LogCl.Instance.GuiLogError(LogSubsysEnum.GUI, e);
+                PRIVARA.Constants.LogCl.Instance.GuiLogError(e, subsys: LogSubsysEnum.GUI);
             }
         }
 

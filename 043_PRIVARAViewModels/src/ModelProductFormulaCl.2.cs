@@ -1,6 +1,7 @@
 namespace PRIVARA.ViewModels {
 	using PRIVARA.Utilities.Extensions;
 	using System;
+	using PRIVARA.Constants;
 	using System.Linq;
 	using PRIVARA.Common.Interfaces;
 	using PRIVARA.ViewModels.Classes;
@@ -128,7 +129,7 @@ namespace PRIVARA.ViewModels {
 
 			// Other screens get the product formula update event after every validation, passed or
 			// failed.
-			CurrentUserClass.Instance.EvMgr.Fire("EvtUpdateProductFormula", this, new PhdDbEventArgs<ModelProductFormulaStruc>(_workStruc, "Prodformula"));
+			PhdEventMgrCl.EventManager.Fire("EvtUpdateProductFormula", this, new PhdDbEventArgs<ModelProductFormulaStruc>(_workStruc, "Prodformula"));
 			return pos;
 		}
 		public override Byte[] BinForm {

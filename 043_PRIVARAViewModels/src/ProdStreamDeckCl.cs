@@ -26,10 +26,62 @@ namespace PRIVARA.ViewModels
         {
             ModelDeck = modelDeck ?? throw new ArgumentNullException(nameof(modelDeck));
             StreamType = streamType;
-            ModelDeck.PropertyChanged += OnModelDeckPropertyChanged;
         }
 
-        public ModelDeckCl ModelDeck { get; private set; }
+        /// <summary>
+        /// A deck read from its ProdStreamDeckStruc gets its model deck later, when the deck
+        /// editor has found the valid model deck for it.
+        /// </summary>
+        private ProdStreamDeckCl(ProdStreamDeckStruc struc)
+        {
+            _workStruc = struc;
+            ProdStreamDeckId = struc.ProdStreamDeckId;
+            CorpQualifierId = struc.CorpQualifierId;
+        }
+
+        private readonly ProdStreamDeckStruc _workStruc = new ProdStreamDeckStruc();
+
+        private ModelDeckCl _modelDeck;
+
+        public ModelDeckCl ModelDeck
+        {
+            get => _modelDeck;
+            set
+            {
+                if (_modelDeck != null)
+                    _modelDeck.PropertyChanged -= OnModelDeckPropertyChanged;
+                _modelDeck = value;
+                if (_modelDeck != null)
+                    _modelDeck.PropertyChanged += OnModelDeckPropertyChanged;
+            }
+        }
+
+        public static explicit operator ProdStreamDeckCl(ProdStreamDeckStruc x)
+        {
+            if (x == null) throw new InvalidOperationException();
+            return new ProdStreamDeckCl(x);
+        }
+
+        /// <summary>
+        /// The struct form of this deck, brought up to date from the view-model values.
+        /// </summary>
+        public static implicit operator ProdStreamDeckStruc(ProdStreamDeckCl x)
+        {
+            if (x == null) throw new InvalidOperationException();
+            ProdStreamDeckStruc struc = x._workStruc;
+            struc.ProdStreamDeckId = x.ProdStreamDeckId;
+            struc.CorpQualifierId = x.CorpQualifierId;
+            if (x.ModelDeck != null)
+            {
+                struc.Sequence = x.Sequence;
+                struc.CaseProductStreamId = x.CaseProductStreamId;
+                struc.CorpDeckTypesId = x.CorpDeckTypesId;
+                struc.CorpStreamId = x.CorpStreamId;
+                struc.CorpProductId = x.CorpProductId;
+                struc.Status = x.Dirty;
+            }
+            return struc;
+        }
 
         public ModelDeckStruc ModelDeckStruc => (ModelDeckStruc)ModelDeck;
 
@@ -65,7 +117,7 @@ namespace PRIVARA.ViewModels
 
         public int Sequence
         {
-            get => ModelDeck.Sequence;
+            get => ModelDeck?.Sequence ?? _workStruc.Sequence;
             set
             {
                 ModelDeck.Sequence = value;

@@ -30,6 +30,7 @@ using DataTableExtensions = System.Data.DataTableExtensions;
 using DataRowExtensions = System.Data.DataRowExtensions;
 using Application = System.Windows.Application;
 using PRIVARA.PhdSql.CaseList.ReportGroups;
+using PRIVARA.PhdSql.CaseList;
 
 namespace PRIVARA.ViewModels
 {

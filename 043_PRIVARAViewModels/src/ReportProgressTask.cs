@@ -195,7 +195,7 @@ namespace PRIVARA.ViewModels
         /// </summary>
         public static void RemoveReports()
         {
-            _tasks?.RemoveAll(x => PRIVARA.Core.Extensions.ObjectExtensions.IsTypeOf<ReportProgressTask>(x));
+            _tasks?.RemoveAll(x => x is ReportProgressTask);
             ProgressManager.RemoveReports();
             ReportRunning = false;
         }

@@ -44,6 +44,21 @@ namespace PRIVARA.ViewModels
             }
         }
 
+        private PRIVARA.Common.RecordStatus _dirty = PRIVARA.Common.RecordStatus.Clean;
+
+        /// <summary>
+        /// Record state of the screen as a whole; any state but Clean makes it dirty.
+        /// </summary>
+        public PRIVARA.Common.RecordStatus Dirty
+        {
+            get { return _dirty; }
+            set
+            {
+                _dirty = value;
+                IsDirty = value != PRIVARA.Common.RecordStatus.Clean;
+            }
+        }
+
         protected virtual void SetDirty()
         {
             IsDirty = true;

@@ -2,6 +2,7 @@ namespace PRIVARA.ViewModels.Classes
 {
     using System.Data;
     using System;
+    using PRIVARA.EventManager;
     using System.Collections.Generic;
     using System.Linq;
     using System.ComponentModel;
@@ -82,7 +83,7 @@ namespace PRIVARA.ViewModels.Classes
             {
                 // Ids.FirstOrDefault() yields a default pair when nothing was imported, so the
                 // event then carries Value 0.
-                CurrentUserClass.Instance.EvMgr.Fire(EventList.CashTemplates.ImportCompleted, CurrentUserClass.Instance,
+                PhdEventMgrCl.EventManager.Fire(EventList.CashTemplates.ImportCompleted, CurrentUserClass.Instance,
                     new PhdEventArgs<string>("ImportCompleted", Ids.FirstOrDefault().Value));
                 FiscalModelsClassViewModel.Instance.Refresh();
                 CurrentCaseCl.Instance.EventMgr.Fire(EventList.ModelImport.Completed, CurrentCaseCl.Instance,

@@ -43,6 +43,11 @@ namespace PRIVARA.ViewModels.Dialog
 
         public bool SaveResponse { get; set; }
 
+        /// <summary>
+        /// The "do not show again" box: the saved response.
+        /// </summary>
+        public bool DoNotShowAgain => SaveResponse;
+
         public ICommand AnswerCommand { get; }
 
         private void Answer(PrivaraDialogResults result)

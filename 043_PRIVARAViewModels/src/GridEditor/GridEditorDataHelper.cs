@@ -340,7 +340,7 @@ public class GridEditorDataHelper {
             _gridEditor.LoadCases(false);
         }
         catch (Exception e) {
-            GuiLogError(LogCl.Instance, e, true);
+            LogCl.Instance.GuiLogError(e, true);
         }
     }
 
@@ -539,7 +539,7 @@ public class GridEditorDataHelper {
             }
         }
         catch (Exception e) {
-            GuiLogError(LogCl.Instance, e, true);
+            LogCl.Instance.GuiLogError(e, true);
         }
     }
 

@@ -1203,7 +1203,7 @@ namespace PRIVARA.ViewModels.GridEditor {
         }
       }
       catch (Exception ex) {
-        LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, "GridEditorDataHelper.GetCellData", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
+        LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "GridEditorDataHelper.GetCellData", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
       }
 
       return false;
@@ -1393,7 +1393,7 @@ namespace PRIVARA.ViewModels.GridEditor {
         }
       }
       catch (Exception ex) {
-        LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, "GridEditorCompleted", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
+        LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "GridEditorCompleted", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
       }
     }
 #pragma warning restore U2U1012 // EventHandler wrapper methods must be named after the event.
@@ -1769,7 +1769,7 @@ namespace PRIVARA.ViewModels.GridEditor {
         CopyInvestmentsData(targetRow, sourceRow);
       }
       catch (Exception ex) {
-        LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, "GridEditorDataHelper.CopyEssentialDataToNewRow", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
+        LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "GridEditorDataHelper.CopyEssentialDataToNewRow", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), ex.ExceptionInfo());
       }
     }
 

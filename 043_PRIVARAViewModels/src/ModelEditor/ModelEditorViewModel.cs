@@ -835,7 +835,7 @@ namespace PRIVARA.ViewModels.ModelEditor {
          var rptDate = CurrentCaseCl.Instance.RptDate;
          // The link date is the earlier of the case start date and the report date. A missing
          // start date falls back to the report date.
-         var linkDate = startDate.HasValue && startDate.Value < rptDate ? CurrentCaseCl.Instance.StartDate : CurrentCaseCl.Instance.RptDate;
+         var linkDate = startDate.HasValue && startDate.Value < rptDate ? CurrentCaseCl.Instance.StartDate : (CorpLinkDateCl)CurrentCaseCl.Instance.RptDate;
          // Find the product view model, or create one
          var productViewModel = deckType._products.FirstOrDefault(prod => prod.ProductId == product.CorpProductId);
          if (productViewModel == null) {

@@ -129,7 +129,7 @@ namespace PRIVARA.ViewModels.ViewModels.GroupEconomics
                 // Only CHANGED is passed on to the current case; other states leave the case as it
                 // is.
                 if(base.Dirty == RecordStatus.Change)
-                    CaseList.CurrentCaseCl.Instance.Dirty = RecordStatus.Change;
+                    CurrentCaseCl.Instance.Dirty = RecordStatus.Change;
             }
         }
 
