@@ -167,12 +167,6 @@ namespace PRIVARA.ViewModels.ScenarioManager
                 RemoveCase(scenario, scenarioCase);
         }
 
-        /// <summary>Asks the case tab to copy the cases of one scenario into another.</summary>
-        public void CopyScenarioCases(int sourceScenarioId, int targetScenarioId)
-        {
-            CopyScenarioCasesEvent?.Invoke(this, new CopyScenarioCasesEventArgs(sourceScenarioId, targetScenarioId));
-        }
-
         #endregion
 
         #region Qualifiers
