@@ -71,11 +71,11 @@ namespace PRIVARA.Merge
             targetTable.WithChildren = false;
 
             var mpc = new MergeCorporateTableCls<ReportCategoryStruc>(
-                parentMergeCls: parentMergeCls,
+                mergeCls: parentMergeCls,
                 sourceTable: sourceTable,
-                targetlTable: targetTable,
-                iCompare: new CorpReportCategoryMergeComparer(),
-                iMatchKeys: matchKeysObject);
+                targetTable: targetTable,
+                comparer: new CorpReportCategoryMergeComparer(),
+                matchKeys: matchKeysObject);
 
             return mpc;
         }

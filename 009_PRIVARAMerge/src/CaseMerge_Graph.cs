@@ -5,7 +5,6 @@ using System.Globalization;
 using PRIVARA.PhaseConfig.Matching;
 using PRIVARA.PhdSql.Framework.Dal;
 using PRIVARA.Resources.Properties;
-using PRIVARA.UiCore;
 
 namespace PRIVARA.Merge
 {

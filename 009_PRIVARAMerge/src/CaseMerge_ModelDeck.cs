@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Data;
 using PRIVARA.PhdSql.Framework.Dal;
 using PRIVARA.PhdSql.ManageDatabase;
-using PRIVARA.Merge.UI.ViewModels;
 using PRIVARA.ViewModels.Classes;
 using System.Linq;
-using PRIVARA.Constants.ConstantInterface.LabelAndAttribs;
 using PRIVARA.Resources.Properties;
 
 namespace PRIVARA.Merge

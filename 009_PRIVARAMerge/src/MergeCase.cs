@@ -12,13 +12,9 @@ namespace PRIVARA.Merge
 	{
 		#region SPECIFY Case KEY STRUCTURE
 
-		public class CaseMatchKeysClass : IMatchKeys<CaseMatchStruc>
+		public class CaseMatchKeysClass : PRIVARA.Merge.CaseMatchKeysClass
 		{
-			private MergeCls _mergeCls;
-			public object GetMatchList() { return matchList; }
-			private List<CaseMatchStruc> matchList = new List<CaseMatchStruc>();
-
-			public CaseMatchKeysClass(MergeCls mergeCls) { _mergeCls = mergeCls; }
+			public CaseMatchKeysClass(MergeCls mergeCls) : base(mergeCls) { }
 		}
 		#endregion
 
@@ -72,9 +68,9 @@ namespace PRIVARA.Merge
 				// non-numeric text.
 				if (Convert.ToInt32(s2DArr_AllCaseCases[0, 0]) > 0) //if TempMerge_CorpModelCashTemplate exists
 				{
-					string lsSrcQualifier = MergeCls.ListToString(MergeCls.GetScenQualifiersByType(phdAdoSource, (int)PRIVARA.Constants.QualifierType.ModelFiscalDataQualifier, sSourceScenarioId));
+					string lsSrcQualifier = MergeCls.ListToString(MergeCls.GetScenQualifiersByType(phdAdoSource, (int)PRIVARA.Common.CorpQualifierTypeEnum.HasStaticVariables, sSourceScenarioId));
 					//convert list<string> to SQL List
-					List<String> lsTrgQualifier = MergeCls.QueryToList(phdAdoTarget, "select TrgQualifierId from PhdMerge.TempMerge_CorpQualifier where SrcQualifierId in " + lsSrcQualifier);
+					List<int> lsTrgQualifier = MergeCls.QueryToList(phdAdoTarget, "select TrgQualifierId from PhdMerge.TempMerge_CorpQualifier where SrcQualifierId in " + lsSrcQualifier);
 					string trgQual = MergeCls.ListToString(lsTrgQualifier);
 
 					dtCaseFiscal.Columns.Add("CaseId", typeof(int));
@@ -248,5 +244,62 @@ namespace PRIVARA.Merge
 		private List<CaseMatchStruc> matchList = new List<CaseMatchStruc>();
 
 		public CaseMatchKeysClass(MergeCls mergeCls) { _mergeCls = mergeCls; }
+
+		public bool LoadToDataTable(ref DataTable dt)
+		{
+			dt.Columns.Add("TableId", typeof(int)).AllowDBNull = false;
+			dt.Columns.Add("TargetId", typeof(int)).AllowDBNull = false;
+			dt.Columns.Add("SourceId", typeof(int)).AllowDBNull = false;
+			foreach (var match in matchList)
+			{
+				dt.Rows.Add(new object[] { MergeTableEnum.CaseCases, match.TargetCaseId, match.SourceCaseId });
+			}
+			return true;
+		}
+
+		public void Add(CaseMatchStruc sourceStruc, CaseMatchStruc targetStruc, MatchCrudAction crudAction = MatchCrudAction.Overwrite)
+		{
+			matchList.Add(new CaseMatchStruc { SourceCaseId = sourceStruc.SourceCaseId, TargetCaseId = targetStruc.TargetCaseId });
+		}
+
+		public bool GetSourceKey(CaseMatchStruc targetStruc, out CaseMatchStruc sourceStruc)
+		{
+			int idx = matchList.FindIndex(x => x.TargetCaseId == targetStruc.TargetCaseId);
+			sourceStruc = idx >= 0 ? matchList[idx] : new CaseMatchStruc();
+			return idx >= 0;
+		}
+
+		public bool GetTargetKey(CaseMatchStruc sourceStruc, out CaseMatchStruc targetStruc)
+		{
+			int idx = matchList.FindIndex(x => x.SourceCaseId == sourceStruc.SourceCaseId);
+			targetStruc = idx >= 0 ? matchList[idx] : new CaseMatchStruc();
+			return idx >= 0;
+		}
+
+		public void SetInsertFields(ref CaseMatchStruc sourceStruc, out SkipInsertOptions skipInsert)
+		{
+			skipInsert = SkipInsertOptions.insertRecord;
+		}
+
+		public bool IsDatabaseUniqueConflict(CaseMatchStruc struc, out string tableFieldName, out string uniqueConflict)
+		{
+			tableFieldName = string.Empty;
+			uniqueConflict = string.Empty;
+			return false;
+		}
+
+		public bool MakeUnique(ref List<CaseMatchStruc> targetList, ref CaseMatchStruc struc, out string errorMsg, int targetListUpdateIdx = -1)
+		{
+			errorMsg = string.Empty;
+			return true;
+		}
+
+		public bool TranslateForeignKeys(ref CaseMatchStruc sourceStruc, out string errorMsg)
+		{
+			errorMsg = string.Empty;
+			return true;
+		}
+
+		public bool AfterInsert(ref CaseMatchStruc insertedStruc, CaseMatchStruc origStruc) { return false; }
 	}
 }//End of namespace

@@ -7,7 +7,6 @@ using PRIVARA.Resources.Properties;
 using PRIVARA.Utilities;
 using PRIVARA.PhaseConfig.Matching;
 using PRIVARA.Core;
-using EcoBaseNet;
 using PRIVARA.PhdSql.Framework.Dal;
 using System.Reflection.Emit;
 using System.Data.Common;

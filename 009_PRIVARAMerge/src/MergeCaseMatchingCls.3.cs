@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using PRIVARA.PhaseConfig.Matching.Cases;
 using PRIVARA.PhdSql.Framework.Dal;
 using PRIVARA.Resources.Properties;
 

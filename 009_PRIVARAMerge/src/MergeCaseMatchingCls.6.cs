@@ -7,10 +7,8 @@ using System;
 using System.Collections.Generic;
 using PRIVARA.PhdSql.Framework.Dal;
 using PRIVARA.Resources.Properties;
-using EconInputs;
 using System.IO;
 using System.Linq;
-using static PRIVARA.PhdSql.Framework.Dal.PhdAdo;
 using System.ComponentModel;
 using System.Text.RegularExpressions;
 

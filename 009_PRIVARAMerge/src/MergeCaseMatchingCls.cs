@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using PRIVARA.Core.Dms;
-using PRIVARA.DataBase;
 using PRIVARA.Utilities;
 using PRIVARA.Constants;
 using PRIVARA.ViewModels.MergeWizard;

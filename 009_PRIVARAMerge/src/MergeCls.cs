@@ -1542,6 +1542,41 @@ namespace PRIVARA.Merge
             }
         }  // GetOverwriteFlag
 
+        /// <summary>
+        /// Makes theString unique among the target records (skipping the one at
+        /// uniqueTargetUpdateIndex) and free of a database unique-label conflict, adding "_1",
+        /// "_2", ... and cutting the text so it fits theCompare.MaxStringLength(). False when no
+        /// such value is found.
+        /// </summary>
+        public bool MakeUnique<T>(IMatchKeys<T> parentMergeMatchClsObj, List<T> targetList, ICompareStrucString<T> theCompare,
+                                  ref string theString, T struc, int uniqueTargetUpdateIndex = -1)
+        {
+            string baseString = (theString ?? string.Empty).Trim();
+            int maxLength = theCompare.MaxStringLength();
+            string candidate = baseString.Length > maxLength ? baseString.Substring(0, maxLength) : baseString;
+
+            for (int n = 1; n <= 10000; n++)
+            {
+                bool inTarget = false;
+                for (int i = 0; targetList != null && i < targetList.Count && !inTarget; i++)
+                {
+                    inTarget = i != uniqueTargetUpdateIndex && theCompare.CompareStrucString(targetList[i], candidate) == 0;
+                }
+
+                T test = struc;
+                theCompare.UpdateStruc(ref test, candidate);
+                if (!inTarget && !parentMergeMatchClsObj.IsDatabaseUniqueConflict(test, out _, out _))
+                {
+                    theString = candidate;
+                    return true;
+                }
+
+                string suffix = "_" + n.ToString();
+                candidate = (baseString.Length + suffix.Length > maxLength ? baseString.Substring(0, Math.Max(0, maxLength - suffix.Length)) : baseString) + suffix;
+            }
+            return false;
+        }
+
         #endregion unique labels
 
         #region Static methods

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using PRIVARA.Common;
 using PRIVARA.Core;
 using PRIVARA.PhdSql.CreateDal;
 using PRIVARA.PhdSql.Tables.Base;

@@ -5,8 +5,6 @@ using PRIVARA.PhdSql.Framework.Dal;
 using PRIVARA.Common;
 using PRIVARA.Constants;
 using PRIVARA.ViewModels;
-using PRIVARA.Core.Common.Messaging;
-using PRIVARA.Core.DataService;
 using PRIVARA.PhdSql.Tables.Users;
 using PRIVARA.PhdSql.Tables.Corp;
 

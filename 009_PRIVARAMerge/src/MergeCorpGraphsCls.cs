@@ -137,7 +137,7 @@ namespace PRIVARA.Merge
                     }
 
                     // Using this fun get the source data and check with start end 2d array, and get the retun values in string format
-                    sSourceIds = MergeCorporateDataCls.SeparateValueswithComma(Ids, dt1.Rows.Count, searchindex: 1);//insdex for the column data
+                    sSourceIds = MergeCorporateDataCls.SeparateValueswithComma(Ids, dt1.Rows.Count, iColPosition: 1);//insdex for the column data
 
                     DataTable dt = new DataTable();
 
@@ -274,7 +274,7 @@ namespace PRIVARA.Merge
                     }
 
                     // Using this fun get the source data and check with start end 2d array, and get the retun values in string format
-                    sSourceIds = MergeCorporateDataCls.SeparateValueswithComma(Ids, dt1.Rows.Count, searchindex: 1);//insdex for the column data
+                    sSourceIds = MergeCorporateDataCls.SeparateValueswithComma(Ids, dt1.Rows.Count, iColPosition: 1);//insdex for the column data
 
                     DataTable dt = new DataTable();
 
@@ -372,7 +372,7 @@ namespace PRIVARA.Merge
                     }
 
                     // Using this fun get the source data and check with start end 2d array, and get the retun values in string format
-                    sSourceIds = MergeCorporateDataCls.SeparateValueswithComma(Ids, dt1.Rows.Count, searchindex: 1);//insdex for the column data
+                    sSourceIds = MergeCorporateDataCls.SeparateValueswithComma(Ids, dt1.Rows.Count, iColPosition: 1);//insdex for the column data
 
                     strSQLQuery = "SELECT GraphTemplateTitleId,GraphTemplateId,TitlesConfig,TitleType,TitlesTopFreeText,TitlesBottomFreeText,FontFamily,FontSize,FontColor " +
                         "FROM " + sSourceServerDBName + "phdGrp.GraphTemplateTitle where GraphTemplateId in (" + sSourceIds + ")";
@@ -518,7 +518,7 @@ namespace PRIVARA.Merge
                         }
 
                         // Using this fun get the source data and check with start end 2d array, and get the retun values in string format
-                        sSourceIds = MergeCorporateDataCls.SeparateValueswithComma(Ids, dt2.Rows.Count, searchindex: 1);//insdex for the column data
+                        sSourceIds = MergeCorporateDataCls.SeparateValueswithComma(Ids, dt2.Rows.Count, iColPosition: 1);//insdex for the column data
 
                         strSQLQuery = "SELECT GraphTemplateTitleLinesId,GraphTemplateTitleId,TitleLocation,TitleOrder,TitleLabelFlag,CorpIdCodeId,TitleId,TitleCategory " +
                             "FROM " + sSourceServerDBName + "phdGrp.GraphTemplateTitleLines where GraphTemplateTitleId in (" + sSourceIds + ")";

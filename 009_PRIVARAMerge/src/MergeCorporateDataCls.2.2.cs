@@ -4,7 +4,6 @@ using System.Data;
 using System.Linq;
 using PRIVARA.PhdSql.Framework.Dal;
 using PRIVARA.PhdSql.Tables.Corp;
-using PRIVARA.PhdSql.Tables.Model;
 
 
 // It has common functions like Get Bool Value from string, Get single value from string etc.
@@ -18,7 +17,7 @@ namespace PRIVARA.Merge
         /// </summary>
         /// <param name="sValYesNo">Source String Value</param>
         /// <returns></returns>
-        public static int Get_BoolValuefromString(string sValYesNo)
+        public static bool Get_BoolValuefromString(string sValYesNo)
         {
             try
             {
@@ -34,7 +33,7 @@ namespace PRIVARA.Merge
                         iIsValueSet = 0;
                     }
                 }
-                return iIsValueSet;
+                return iIsValueSet == 1;
             }
             catch (Exception ex)
             {
@@ -360,7 +359,7 @@ namespace PRIVARA.Merge
         /// <param name="sWhereFieldVal">Where Field Values</param>
         /// <param name="sVal">Value Retrieved From Table</param>
         /// <returns></returns>
-        public static string Get_ValuefromTable(IPhdAdo phdAdoSource, IPhdAdo objPhdAdoTarget, string sSelFieldName, string sTblName, string sWhereFieldName, string sWhereFieldVal, string sVal)
+        public static string Get_ValuefromTable(IPhdAdo phdAdoSource, IPhdAdo objPhdAdoTarget, string sSelFieldName, string sTblName, string sWhereFieldName, string sWhereFieldVal, string sVal = "")
         {
             try
             {

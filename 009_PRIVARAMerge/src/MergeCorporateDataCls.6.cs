@@ -252,7 +252,7 @@ namespace PRIVARA.Merge
                         // source XML and binary forms are copied as they are.
                         if (bReplaceOK == true)
                         {
-                            status = CaseEco.Instance.SearchReplaceFormulaProducts(dict_OldCorpProdtoNewCorpProd, ref sXMLForm, ref Byte_Bin);
+                            status = CaseEco.Instance.SearchReplaceFormulaProducts(dict_OldCorpProdtoNewCorpProd, ref sXMLForm, out Byte_Bin);
                         }
 
                         phdAdoTarget.clearParameters();

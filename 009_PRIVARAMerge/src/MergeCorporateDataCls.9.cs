@@ -4,7 +4,6 @@ using EcoIface;
 using System.Data.SqlClient;
 
 using PRIVARA.PhdSql.Framework.Dal;
-using PhdMain = PRIVARA.Core.Model.Model_Class;
 using PRIVARA.PhdSql.Tables;
 using PRIVARA.PhdSql.Tables.Corp;
 
@@ -16,7 +15,6 @@ using System.Windows;
 using System.Windows.Controls;
 
 using PRIVARA.Common;
-using PRIVARA.Common.Match_Common;
 
 
 namespace PRIVARA.Merge

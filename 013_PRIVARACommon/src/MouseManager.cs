@@ -51,7 +51,7 @@ namespace PRIVARA.Common
         /// Ignored while a transaction is open; the flag is read when the queued action runs, not
         /// at call time.
         /// </summary>
-        public static void SetCursor(bool WaitCursor)
+        public static void SetCursor(bool WaitCursor = true)
         {
             Application.Current?.Dispatcher.BeginInvoke(new Action(() =>
                                                                    {

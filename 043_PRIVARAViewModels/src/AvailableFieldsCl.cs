@@ -335,6 +335,15 @@ namespace PRIVARA.ViewModels
         /// Both integer and e_CaseAttrib overloads pass SortBy 0 and end in the integer version
         /// above.
         /// </summary>
+        /// <summary>
+        /// The text shown for a coded field value. No label list is held for the codes of
+        /// "Production Type", so the code itself is shown.
+        /// </summary>
+        private static string ReformatValue(string fieldName, int code)
+        {
+            return code.ToString(System.Globalization.CultureInfo.InvariantCulture);
+        }
+
         private void AddAvailFixedValue(SortableObservableCollection<AvailableFieldsCl> pList, int iCode, string iValue)
         {
             AddAvailFixedValue(pList, iCode, iValue, 0);
@@ -517,10 +526,10 @@ namespace PRIVARA.ViewModels
             AddAvailQueue(pList, "Lower Perf", Condition.Numerical, 2, "General Info");
             AddAvailQueue(pList, "Production Type", Condition.Is, 2, "General Info");
             // Codes 1 through 9 inclusive become pick-list entries, and each label comes from
-            // Common.ReformatValue for "Production Type".
+            // ReformatValue for "Production Type".
             for (int j = 1; j <= 9; j++)
             {
-                AddAvailFixedValue(pList, j, Common.ReformatValue("Production Type", j));
+                AddAvailFixedValue(pList, j, ReformatValue("Production Type", j));
             }
             
             AddAvailQueue(pList, "Spacing", Condition.Numerical, 2, "General Info");
@@ -538,8 +547,8 @@ namespace PRIVARA.ViewModels
             AddAvailQueue(pList, "Major Phase", Condition.Is, 2, "General Info");
             // Major phase codes are 1 for gas and 2 for oil, and the labels come from the
             // product-name lookup.
-            AddAvailFixedValue(pList, 1, Common.GetProductName( e_Prod.Gas));
-            AddAvailFixedValue(pList, 2, Common.GetProductName(e_Prod.Oil));
+            AddAvailFixedValue(pList, 1, ProductsFunc.ProductLabel((int)e_Prod.Gas));
+            AddAvailFixedValue(pList, 2, ProductsFunc.ProductLabel((int)e_Prod.Oil));
             AddAvailQueue(pList, "Latitude", Condition.Numerical, 2, "General Info");
             AddAvailQueue(pList, "Longitude", Condition.Numerical, 2, "General Info");
             // In this field code 1 shows "Onshore" and code 0 shows "Offshore".
@@ -568,7 +577,7 @@ namespace PRIVARA.ViewModels
             }
             catch (Exception exc)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0L, 0L, "AvailableFieldsCl.fillGeneralInfo", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), exc.ExceptionInfo(true));
+                LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "AvailableFieldsCl.fillGeneralInfo", new System.Diagnostics.StackFrame(0, true).GetFileLineNumber(), exc.ExceptionInfo(true));
             }
 
         }

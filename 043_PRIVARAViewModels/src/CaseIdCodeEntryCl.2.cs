@@ -189,7 +189,7 @@ namespace PRIVARA.ViewModels
             set { _workStruc.HasValue = value; }
         }
 
-        public DataType Type { get { return _workStruc.CorpIdCodeType; } }
+        public DataType Type { get { return (DataType)_workStruc.CorpIdCodeType; } }
 
         public bool IsReadOnly { get; set; } = false;
 

@@ -203,7 +203,7 @@ namespace PRIVARA.ViewModels
         /// <summary>
         /// A null row throws instead of yielding a null wrapper.
         /// </summary>
-        public static explicit operator CaseIdCodeEntryCl(CaseIdCodeEntryStruc x)
+        public static explicit operator CaseIdCodeEntryCl(CaseIdCodeEntryStruc? x)
         {
             if (x is null)
                 throw new System.InvalidOperationException();
@@ -211,7 +211,7 @@ namespace PRIVARA.ViewModels
             {
                 var t = new CaseIdCodeEntryCl();
 
-                t._workStruc = x;
+                t._workStruc = x.Value;
                 return t;
             }
 

@@ -597,8 +597,8 @@ namespace PRIVARA.ViewModels
 
                 switch (ReversionType)
                 {
-                    case ReversionTypeEnum.Payout:
-                        // For payout reversions the unit and product label may still be blank when
+                    case ReversionTypeEnum.Cum:
+                        // For cum reversions the unit and product label may still be blank when
                         // the header is first displayed. They are filled in from the product id
                         // here, inside a loading scope, so the setters do not mark the record
                         // edited.
@@ -628,7 +628,7 @@ namespace PRIVARA.ViewModels
                             }
                         }
                         return $"{ReversionTypeLabel} Reversion {_workStruc.ProductLabel} {NetGrossOptionSelected} {_workStruc.ReversionValue} {CumProductUom}  WI: {_workStruc.Wi:0.00000000}     RI: {_workStruc.Ri:0.00000000}     Roy: {_workStruc.ORRI:0.00000000}";
-                    case ReversionTypeEnum.Date:
+                    case ReversionTypeEnum.Payout:
                         return $"{ReversionTypeLabel} Reversion {_workStruc.ReversionValue} {CurrencySymbol} {NetGrossOptionSelected} WI: {_workStruc.Wi:0.00000000}     RI: {Ri:0.00000000}     Roy: {Orri:0.00000000}";
                     case ReversionTypeEnum.Date:
                         // A LinkDate reversion assumes _workStruc.LinkDate is set. Reading the

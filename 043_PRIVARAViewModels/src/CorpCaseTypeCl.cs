@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using PRIVARA.Core;
 using PRIVARA.PhdSql.Tables.Corp;
 
@@ -7,7 +8,7 @@ namespace PRIVARA.ViewModels
     /// <summary>
     /// One corporate case sub type (Corp.CorpCaseType row).
     /// </summary>
-    public class CorpCaseTypeCl : PhdBaseCl<CorpCaseTypeCl>
+    public class CorpCaseTypeCl : PhdBaseCl<CorpCaseTypeCl>, IComparer<CorpCaseTypeCl>
     {
         private readonly CorpCaseTypeStruc _workStruc;
 
@@ -23,6 +24,11 @@ namespace PRIVARA.ViewModels
         public string Label => _workStruc.Label;
 
         public bool IsDefault => _workStruc.IsDefault;
+
+        public int Compare(CorpCaseTypeCl x, CorpCaseTypeCl y)
+        {
+            return string.Compare(x?.Label, y?.Label, StringComparison.Ordinal);
+        }
 
         public override void LoadList(SortableObservableCollection<CorpCaseTypeCl> pList)
         {

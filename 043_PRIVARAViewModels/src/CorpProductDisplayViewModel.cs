@@ -214,7 +214,7 @@ namespace PRIVARA.ViewModels
                 RaisePropertyChanged(nameof(HasStreams));
                 RaisePropertyChanged(nameof(IsNotReference));
                 RaisePropertyChanged(nameof(ShowForecastChecks));
-                RaisePropertyChanged(nameof(HistorySymbolString));
+                RaisePropertyChanged("HistorySymbolString");
             }
         }
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using PRIVARA.Common;
+using Events = PRIVARA.Common.Events;
 using PRIVARA.EventManager;
 using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.PhdSql.Tables.Corp;

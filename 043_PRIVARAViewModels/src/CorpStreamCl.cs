@@ -4,6 +4,7 @@ using System.Linq;
 using PRIVARA.EventManager;
 using Caliburn.Micro;
 using PRIVARA.Common;
+using Events = PRIVARA.Common.Events;
 using PRIVARA.Utilities.Extensions;
 using System.Data.SqlClient;
 using System.Windows;

@@ -433,7 +433,7 @@ namespace PRIVARA.ViewModels
                 // Case_Saving fires and the data is written.
                 if (pMain != null && CaseEco.Instance.InteractiveCase > 0)
                 {
-                    pMain.ReloadCaseId(CurrentUserClass.Instance.CurrentCaseId, CurrentUserClass.Instance.ScenarioId);
+                    pMain.ReloadCaseId(CurrentUserClass.Instance.CurrentCaseId, CurrentUserClass.Instance.ScenarioId, false);
                 }
                 Instance.EventMgr.Fire("Case_Saving", this, new PhdEventArgs<string>("Case Saving", CurrentUserClass.Instance.CurrentCaseId));
 
@@ -585,7 +585,8 @@ namespace PRIVARA.ViewModels
                         {
                             workClass.Dirty = RecordStatus.Insert;
                         }
-                        _workCl.CaseIdCodesList[workClass] = workClass;
+                        var idCode = (CaseIdCodeEntryStruc)workClass;
+                        _workCl.CaseIdCodesList[idCode] = idCode;
                     }
                 }
 

@@ -528,7 +528,7 @@ namespace PRIVARA.ViewModels
                                     {
                                         foreach (var item in energyDeck.ChangeUnitTypeItems)
                                         {
-                                            if (((Tuple<CaseProductStreamCl, enrgryFactorLabels>)item.CommandParameter).Item2.UnitType == (int)DeckModelUnitTypeEnum.Energy)
+                                            if (((Tuple<CaseProductStreamCl, enrgryFactorLabels>)item.CommandParameter).Item2.UnitType == DeckModelUnitTypeEnum.Energy)
                                             {
                                                 energyDeck.SelectedChangeUnitTypeItem = item;
                                             }

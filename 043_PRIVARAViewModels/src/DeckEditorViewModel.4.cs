@@ -24,7 +24,7 @@ namespace PRIVARA.ViewModels
 
         private void InitializeCommands()
         {
-            AddProductCommand = new DelegateCommand<PhdSql.Tables.Corp.ProductDefaults>(AddProductExecute);
+            AddProductCommand = new DelegateCommand<ProductDefaults>(AddProductExecute);
             AddFirstStreamCommand = new DelegateCommand<string>(AddFirstStreamExecute, CanAddFirstStreamExecute);
             AddFirstDeckCommand = new DelegateCommand<CaseProductStreamCl>(AddFirstDeckExecute);
             AddSegmentCommand = new DelegateCommand<ProdStreamDeckCl>(AddSegment);
@@ -306,7 +306,7 @@ namespace PRIVARA.ViewModels
             // The old deck is removed before the segments are updated and the replacement is
             // added. The final argument is false here, while ResetDeck passes true.
             DeleteDeckFromStream(deck, false);
-            newModelDeck.UpdateSegments(overrideDirty: false);
+            newModelDeck.UpdateSegments(updatePrices: false);
 
             ProdStreamDeckCl newStreamDeck = new ProdStreamDeckCl(newModelDeck, StreamType)
             {

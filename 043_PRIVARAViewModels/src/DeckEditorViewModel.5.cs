@@ -565,9 +565,9 @@ namespace PRIVARA.ViewModels
             foreach (var product in CaseProductStreamList.Select(stream => new { stream.ProductLabel, stream.CorpProductId }).Distinct())
             {
                 string label = product.ProductLabel;
-                // Product labels are converted with BdbCharToDb before they are compared with the
+                // Product labels are converted to their database form before they are compared with the
                 // stream labels.
-                ProductDefaults productDefaults = ProductList.Where(p => BdbCharToDb(p.ProductLabel).Equals(label)).FirstOrDefault();
+                ProductDefaults productDefaults = ProductList.Where(p => ProductsFunc.ProductDatabaseLabel(p.ProductLabel).Equals(label)).FirstOrDefault();
                 if (productDefaults != null)
                 {
                     var menuItems = new ObservableCollection<MenuItemViewModel>(

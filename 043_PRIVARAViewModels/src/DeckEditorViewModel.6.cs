@@ -214,7 +214,7 @@ namespace PRIVARA.ViewModels
 
             if (deck != null)
             {
-                IList<IModelDeck> decks = new List<IModelDeck>();
+                List<IModelDeck> decks = new List<IModelDeck>();
                 // A shallow clone of the new deck's structure carries the model's segments to the
                 // engine. Its sequence is clamped to at least 1.
                 ModelDeckStruc struc = deck.ModelDeckStruc.ShallowClone();

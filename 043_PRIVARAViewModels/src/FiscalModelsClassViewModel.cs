@@ -1016,7 +1016,7 @@ namespace PRIVARA.ViewModels
                         // The calculation engine keeps its own copy of each formula, so every
                         // saved edit is pushed there as well; a failure is only logged and the
                         // stored edit stands.
-                        if (!CaseEco.Instance.UpdateCashFormula(formChanged, ActionType.Update))
+                        if (!CaseEco.Instance.UpdateCashFormula((ModelCashFormulaStruc)formChanged, ActionType.Update))
                             LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "FiscalModelsClassViewModel.OnModelPropertyChanged", new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
                         // Turning on SumAcrossCases is copied to the formula's antecedents in the
                         // same model so that a summed result never depends on an unsummed input.
@@ -1027,7 +1027,7 @@ namespace PRIVARA.ViewModels
                             {
                                 f.SumAcrossCases = formChanged.SumAcrossCases;
                                 f.UpdateStruc(ModelCashFormulaClass.ModelCashFormulaClassInstance.setById(f));
-                                if (!CaseEco.Instance.UpdateCashFormula(formChanged, ActionType.Update))
+                                if (!CaseEco.Instance.UpdateCashFormula((ModelCashFormulaStruc)f, ActionType.Update))
                                     LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "FiscalModelsClassViewModel.OnModelPropertyChanged", new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
                             }
                         }

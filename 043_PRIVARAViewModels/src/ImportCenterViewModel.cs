@@ -2341,7 +2341,7 @@ namespace PRIVARA.ViewModels
         {
             var projList = new ObservableCollection<Project>();
 
-            foreach (var item in ProjProjectClass.ProjProjectClassInstance.getAll())
+            foreach (var item in ProjectPropertiesClass.ProjectPropertiesClassInstance.getAll())
             {
                 projList.Add(new Project() { ProjectId = item.ProjProjectId, ProjectLabel = item.Label });
             }

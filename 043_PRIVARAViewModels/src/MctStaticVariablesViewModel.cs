@@ -130,7 +130,7 @@ namespace PRIVARA.ViewModels
                     var modelDeck = objects[0] as ModelDeckModelsCl;
                     if (modelDeck != null)
                     {
-                        v.ModelDeck = modelDeck;
+                        v.ModelDeck = (ModelDeckEditorCl)modelDeck;
                         ((StaticVarDeckStruc)v).CorpStaticVariable.Status = RecordStatus.Change;
                         t.Dirty = RecordStatus.Change;
                         t.SetStruc(MCTStaticVariablesClassInstance.setById(t));
@@ -416,7 +416,7 @@ namespace PRIVARA.ViewModels
             }
             else
             {
-                StaticVariableDeckCl deck = (StaticVariableDeckCl)MCTStaticVariablesClassInstance.AddCaseSpecific(listVariable, s);
+                StaticVariableDeckCl deck = (StaticVariableDeckCl)MCTStaticVariablesClassInstance.AddCaseSpecific(listVariable, (StaticVarDeckStruc)s);
                 deck.Parent = listVariable;
                 // The override is inserted at the index of the template row, which puts it just
                 // before that row; the row itself moves down one place.

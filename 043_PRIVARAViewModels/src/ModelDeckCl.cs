@@ -1445,6 +1445,9 @@ namespace PRIVARA.ViewModels
             _startDate.EndLoading();
         }
 
+        /// <summary>A member-wise copy of the deck's struc.</summary>
+        public ModelDeckStruc ShallowClone() => _workStruc.ShallowClone();
+
         // Explicit cast from Model object to Table object
         public static explicit operator ModelDeckStruc(ModelDeckCl x)
         {

@@ -131,6 +131,18 @@ namespace PRIVARA.ViewModels
             _initialized = true;
         }
 
+        /// <summary>True while the model editor applies a batch of cell edits.</summary>
+        public static bool MultipleEditsAction { get; set; }
+
+        /// <summary>
+        /// Whole months from the earlier date's month to the later date's month; negative when
+        /// the later date comes first.
+        /// </summary>
+        public static int GetMonthDifference(DateTime laterDate, DateTime earlierDate)
+        {
+            return (laterDate.Year - earlierDate.Year) * 12 + laterDate.Month - earlierDate.Month;
+        }
+
         public static string GetCurrencySymbol(int currencyId)
         {
             return CorpCurrencyClass.CorpCurrencyClassInstance

@@ -438,7 +438,7 @@ namespace PRIVARA.ViewModels
          var prodList = new List<int>();
          // The engine fills prodList with the CorpProductIds it reports as circular. Those ids are
          // matched back to products so their flags can be set.
-         valid = CaseEco.Instance.ValidatePhaseConfig(Label, ref ecoProds, (int)PhaseAttribute, ref prodList);
+         valid = CaseEco.Instance.ValidatePhaseConfig(Label, ref ecoProds, (int)PhaseAttribute, out prodList);
          if (!valid)
          {
             IsValid = false;

@@ -1,4 +1,5 @@
 using System.Linq;
+using PRIVARA.Common;
 using PRIVARA.Core.Extensions;
 using PRIVARA.PhdSql.Tables;
 
@@ -10,7 +11,7 @@ namespace PRIVARA.ViewModels
         /// True when at least one entry in the work list is not in the clean state; an empty list
         /// reports no unsaved changes.
         /// </summary>
-        public bool ListDirty => WorkList.Where(o => o.Dirty != DirtyState.Clean).Any();
+        public bool ListDirty => WorkList.Where(o => o.Dirty != RecordStatus.Clean).Any();
 
         public ModelProductFormulaViewModel()
         {

@@ -8,6 +8,7 @@ using System.Windows.Input;
 
 using PRIVARA.Common;
 using PRIVARA.Constants;
+using PRIVARA.ViewModels.Classes;
 using PRIVARA.Core;
 using PRIVARA.EventManager;
 using PRIVARA.PHD.EcoEngine;

@@ -63,15 +63,15 @@ namespace PRIVARA.ViewModels
 
         /// <summary>
         /// A product already in the list is refused, which keeps one entry per product. Null,
-        /// disabled, water, gas and shrinkable products are refused too.
+        /// disabled and water products are refused too, as is any product that is not a liquid
+        /// volume (Non_Gas) product, such as gas.
         /// </summary>
         public bool CanAddProduct(CorpProductCl product)
         {
             return  product != null
                     && product.IsEnabled
-                    && product.TypeOf != ProductTypeEnum.Water
-                    && product.TypeOf != ProductTypeEnum.Gas
-                    && product.TypeOf != ProductTypeEnum.ShrinkableProduct
+                    && product.CorpProductId != (int)e_Prod.Water
+                    && product.TypeOf == (int)Product_TypesEnum.Non_Gas
                     && !WorkList.Any(p => p.ProductId == product.CorpProductId);
         }
 

@@ -1888,7 +1888,7 @@ namespace PRIVARA.ViewModels
             foreach (var dropCase in droppedItems)
             {
                 var caseId = dropCase.GetCaseId();
-                var caseName = dropCase.GetCaseName();
+                var caseName = dropCase.GetCaseName(false);
 
                 // Check if we have already found this case to be a duplicate
                 if (string.IsNullOrEmpty(caseName) || !caseId.HasValue || duplicates.Any(r => r.caseId == caseId.Value))

@@ -469,7 +469,7 @@ namespace PRIVARA.ViewModels
                 {
                     pRow = _projectManager.addProject(NewProjectLabel, ProjectStartDate);
 
-                    ProspectsStruc pPro = new ProspectsStruc() { ProjectId = SelectedProject.ProjectId, Status = RecordStatus.Insert, Label = NewProjectLabel, StartDate = ProjectStartDate };
+                    var pPro = new PRIVARA.ProjectsProspects.ProspectsStruc() { ProjectId = SelectedProject.ProjectId, Status = RecordStatus.Insert, Label = NewProjectLabel, StartDate = ProjectStartDate };
                     SelectedProject.ProjectId = _prospectsClass.setById(pPro).ProjectId;
 
                     ProjectsViewModel.Instance.InitializeProjects(pRow, false);

@@ -540,12 +540,11 @@ namespace PRIVARA.ViewModels
                     // use the shared case list with id 0.
                     if (_batchReportNamesId != null && _batchReportsCaseList != null)
                     {
-                        _batchReportsCaseList.WriteReportSummariesBatch(_batchReportNamesId.Value, reportId, theme,
-                            showHtml: false);
+                        _batchReportsCaseList.WriteReportSummariesBatch(_batchReportNamesId.Value, reportId, theme);
                     }
                     else
                     {
-                        CaseListCl.Instance.WriteReportSummaries(0, reportId, theme, showHtml: false);
+                        CaseListCl.Instance.WriteReportSummaries(0, reportId, theme);
                     }
 
                     ProgressManager.UpdateProgressLabel(ProgressId, "Launching Report: " + ProgressName);

@@ -74,7 +74,7 @@ namespace PRIVARA.ViewModels
             // Sorting by group and then label keeps each group's forms together, which the
             // lastGroupName check below depends on.
             var FormsByGroup = list.OrderBy(item => item.GroupLabel)
-                .ThenBy(item => item.Label).Select(item => new ag<string, ViewFormsCl>(item.GroupLabel, item))
+                .ThenBy(item => item.Label).Select(item => new { item.GroupLabel, item })
                 .ToList();
             var grpList = new Dictionary<object, List<object>>();
             List<object> formList = new List<object>();

@@ -503,6 +503,130 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups
             }
         }
 
+        /// <summary>
+        /// True when any of the case rows (Cases layout: case id at 1) is a unit case.
+        /// </summary>
+        public bool dropContainsUnitCases(DataRow[] rows)
+        {
+            return getUnitCaseIds(rows).Count > 0;
+        }
+
+        /// <summary>
+        /// Adds to the project the child cases of its unit cases that it does not hold yet, each
+        /// as a new row linked to the project start like its unit case.
+        /// </summary>
+        public void addChildCasesToProject(DataRow projectRow)
+        {
+            int projectId = GetProjectId(projectRow);
+            int statusIdx = CasesDt.Columns.IndexOf("Status");
+            int linkIdx = CasesDt.Columns.IndexOf("Linked_to_Project_Start");
+            List<DataRow> projectRows = new List<DataRow>();
+            HashSet<int> present = new HashSet<int>();
+            foreach (DataRow row in CasesDt.Rows)
+            {
+                if (row.Field<int>(0) != projectId || row.Field<int>(statusIdx) == (int)RecordStatus.Delete)
+                    continue;
+                projectRows.Add(row);
+                present.Add(row.Field<int>(1));
+            }
+
+            List<int> unitIds = getUnitCaseIds(projectRows.ToArray());
+            foreach (DataRow unitRow in projectRows)
+            {
+                if (!unitIds.Contains(unitRow.Field<int>(1)))
+                    continue;
+                foreach (KeyValuePair<int, string> child in readChildCases(unitRow.Field<int>(1)))
+                {
+                    if (!present.Add(child.Key))
+                        continue;
+                    DataRow dr = CasesDt.NewRow();
+                    dr[0] = projectId;
+                    dr[1] = child.Key;
+                    dr[2] = child.Value;
+                    dr[linkIdx] = unitRow[linkIdx];
+                    dr[statusIdx] = RecordStatus.Insert;
+                    CasesDt.Rows.Add(dr);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The ids of the unit cases (case type 1) among the case rows.
+        /// </summary>
+        private List<int> getUnitCaseIds(DataRow[] rows)
+        {
+            List<int> output = new List<int>();
+            if (rows == null || rows.Length == 0)
+                return output;
+
+            phdAdo.clearParameters();
+            System.Text.StringBuilder ids = new System.Text.StringBuilder();
+            for (int i = 0; i < rows.Length; i++)
+            {
+                ids.Append(i == 0 ? "@inCaseId" : ", @inCaseId").Append(i);
+                phdAdo.AddInputParameter<int>("inCaseId" + i, rows[i].Field<int>(1));
+            }
+            phdAdo.CmdType = CommandType.Text;
+            phdAdo.CmdText = "select cc.CaseCaseId from Cases.Cases cc where cc.CaseType = 1 and cc.CaseCaseId in (" + ids + ");";
+            try
+            {
+                phdAdo.openConnection();
+                phdAdo.ExecuteReader();
+                while (phdAdo.Read())
+                    output.Add(phdAdo.GetInt32(0));
+            }
+            catch (Exception ex)
+            {
+                throw new Exception("Unable to read the case types of the selected cases.", ex);
+            }
+            finally
+            {
+                if (phdAdo.State > 0)
+                    phdAdo.closeConnection();
+            }
+            return output;
+        }
+
+        /// <summary>
+        /// The child cases, id and name, one level below the unit case in the current scenario.
+        /// </summary>
+        private List<KeyValuePair<int, string>> readChildCases(int unitCaseId)
+        {
+            List<int> childIds = new List<int>();
+            List<KeyValuePair<int, string>> output = new List<KeyValuePair<int, string>>();
+            try
+            {
+                phdAdo.clearParameters();
+                phdAdo.AddInputParameter<int>("inScenId", CurrentUserClass.Instance.ScenarioId);
+                phdAdo.AddInputParameter<int>("inCaseId", unitCaseId);
+                phdAdo.CmdType = CommandType.StoredProcedure;
+                phdAdo.CmdText = "Groups.GetChildOneLevel";
+                phdAdo.openConnection();
+                phdAdo.ExecuteReader();
+                while (phdAdo.Read())
+                    childIds.Add(phdAdo.GetInt32(0));
+                phdAdo.CloseReader();
+
+                foreach (int childId in childIds)
+                {
+                    phdAdo.clearParameters();
+                    phdAdo.AddInputParameter<int>("inCaseId", childId);
+                    string name = phdAdo.ExecuterScalar<string>("select rTrim(cc.Label) from Cases.Cases cc where cc.CaseCaseId = @inCaseId;", CommandType.Text);
+                    output.Add(new KeyValuePair<int, string>(childId, name));
+                }
+            }
+            catch (Exception ex)
+            {
+                throw new Exception("Unable to read the child cases of the unit case.", ex);
+            }
+            finally
+            {
+                if (phdAdo.State > 0)
+                    phdAdo.closeConnection();
+            }
+            return output;
+        }
+
         #region save/delete
         private void DeleteProject(int projectId)
         {

@@ -10,7 +10,7 @@ namespace PRIVARA.Utilities
     /// Helpers of the WPF screens: resource images, keyboard state, screen bounds, and date masks
     /// and formats put in the order of the current culture.
     /// </summary>
-    public static class PHDWinWPFHelper
+    public static partial class PHDWinWPFHelper
     {
         public static bool ShiftKeyIsDown => Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift);
 

@@ -20,6 +20,14 @@ namespace PRIVARA.ViewModels
             RaisePropertyChanged(propertyName);
         }
 
+        /// <summary>
+        /// Raises PropertyChanged for the property now, from outside the record.
+        /// </summary>
+        public void RaisePropertyChangedEventImmediately(string propertyName)
+        {
+            RaisePropertyChanged(propertyName);
+        }
+
         public virtual int CompareTo(t other)
         {
             return 0;

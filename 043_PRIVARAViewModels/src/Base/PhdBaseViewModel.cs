@@ -74,6 +74,11 @@ namespace PRIVARA.ViewModels
         /// </summary>
         public static long Loading => Interlocked.Read(ref _loading);
 
+        /// <summary>
+        /// The loading depth, as IDirty records report it.
+        /// </summary>
+        public long IsLoading => Loading;
+
         public static long IncrementLoading()
         {
             return Interlocked.Increment(ref _loading);
@@ -175,6 +180,14 @@ namespace PRIVARA.ViewModels
                 int position = _workList.IndexOf(index);
                 if (position >= 0) _workList[position] = value;
             }
+        }
+
+        /// <summary>
+        /// The record of WorkList that the comparer finds equal to index; null when there is none.
+        /// </summary>
+        public virtual t this[t index, System.Collections.Generic.IComparer<t> comparer]
+        {
+            get { return _workList.FirstOrDefault(w => comparer.Compare(w, index) == 0); }
         }
 
         protected override void Dispose(bool native)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Windows;
@@ -17,7 +18,7 @@ namespace PRIVARA.ViewModels.Classes
     /// and the message, confirmation and file dialogs. Without a ControlFactory a message is shown
     /// in a plain message box.
     /// </summary>
-    public class DialogService
+    public partial class DialogService
     {
         private readonly List<KeyValuePair<object, IDialogHostControl>> _openDialogs = new List<KeyValuePair<object, IDialogHostControl>>();
 
@@ -31,6 +32,12 @@ namespace PRIVARA.ViewModels.Classes
         public event EventHandler LightBoxStackPopulated;
         public event EventHandler LightBoxStackEmpty;
 
+        /// <summary>
+        /// Raised with the view model before a view model's dialog opens (confirmations aside);
+        /// a handler that cancels it keeps the dialog from opening.
+        /// </summary>
+        public event CancelEventHandler LightBoxDialogOpening;
+
         public bool DialogOpen()
         {
             return _openDialogs.Count > 0;
@@ -38,11 +45,18 @@ namespace PRIVARA.ViewModels.Classes
 
         /// <summary>
         /// Shows the view model's dialog and waits until it closes; the view model's DialogResult
-        /// holds the answer.
+        /// holds the answer. With showProgressCircle the wait cursor shows until the dialog has
+        /// loaded.
         /// </summary>
-        public bool? Show(IDialogViewModel viewModel, HelpId? helpId = null, bool allowPersistence = true)
+        public bool? Show(IDialogViewModel viewModel, HelpId? helpId = null, bool allowPersistence = true, bool showProgressCircle = true)
         {
             if (viewModel == null) throw new ArgumentNullException(nameof(viewModel));
+            if (!(viewModel is ConfirmViewModel))
+            {
+                var opening = new CancelEventArgs();
+                LightBoxDialogOpening?.Invoke(viewModel, opening);
+                if (opening.Cancel) return null;
+            }
             if (ControlFactory == null)
             {
                 if (viewModel is ConfirmViewModel confirm) ShowInMessageBox(confirm);
@@ -67,6 +81,12 @@ namespace PRIVARA.ViewModels.Classes
                 viewModel.OnDialogClosed?.Invoke(viewModel.DialogResult);
             };
 
+            if (showProgressCircle)
+            {
+                MouseManager.SetCursor(true);
+                host.Loaded += (sender, e) => MouseManager.SetCursor(false);
+            }
+
             _openDialogs.Add(new KeyValuePair<object, IDialogHostControl>(viewModel, host));
             if (_openDialogs.Count == 1) LightBoxStackPopulated?.Invoke(this, EventArgs.Empty);
             return host.ShowDialog();
@@ -88,21 +108,21 @@ namespace PRIVARA.ViewModels.Classes
         }
 
         /// <summary>
-        /// A message with an OK button, and a Cancel button when showCancel is set; true when the
-        /// user answers OK.
+        /// A message with an OK button, and a Cancel button when showCancel is set (Yes and No
+        /// buttons when isYesNo is set); true when the user answers OK or Yes.
         /// </summary>
         public bool ShowMessage(string message, string caption, bool showCancel = false, string okText = null, string cancelText = null,
-                                PrivaraMessageBoxModes mode = PrivaraMessageBoxModes.Information, Window owner = null)
+                                PrivaraMessageBoxModes mode = PrivaraMessageBoxModes.Information, Window owner = null, bool isYesNo = false)
         {
             var result = ShowConfirm(new ConfirmViewModel
             {
                 Message = message,
                 DialogTitle = caption,
-                MessageBoxButtons = showCancel ? PrivaraMessageBoxButtons.OkCancel : PrivaraMessageBoxButtons.Ok,
+                MessageBoxButtons = isYesNo ? PrivaraMessageBoxButtons.YesNo : showCancel ? PrivaraMessageBoxButtons.OkCancel : PrivaraMessageBoxButtons.Ok,
                 Mode = mode,
                 YesButtonText = okText,
                 NoButtonText = cancelText,
-                DialogResult = showCancel ? PrivaraDialogResults.Cancel : PrivaraDialogResults.Yes
+                DialogResult = showCancel || isYesNo ? PrivaraDialogResults.Cancel : PrivaraDialogResults.Yes
             });
             return result == PrivaraDialogResults.Yes;
         }
@@ -114,7 +134,7 @@ namespace PRIVARA.ViewModels.Classes
 
         public void ShowExceptionError(Exception exception, string caption = "Error")
         {
-            LogCl.Instance.GuiLogError(exception);
+            LogCl.Instance.GuiLogError(exception, false, LogSubsysEnum.GUI, LogLevelEnum.Info, isFatal: false);
             ShowMessage(exception.ExceptionInfo(), caption, false, null, null, PrivaraMessageBoxModes.Error);
         }
 
@@ -127,7 +147,7 @@ namespace PRIVARA.ViewModels.Classes
                         isWarning ? PrivaraMessageBoxModes.Warning : PrivaraMessageBoxModes.Error);
         }
 
-        public PrivaraDialogResults ShowConfirmationDialog(string message, string caption, PrivaraMessageBoxButtons buttons,
+        public PrivaraDialogResults ShowConfirmationDialog(string message, string caption, PrivaraMessageBoxButtons buttons = PrivaraMessageBoxButtons.YesNo,
                                                           PrivaraMessageBoxModes mode = PrivaraMessageBoxModes.Question)
         {
             return ShowConfirm(new ConfirmViewModel { Message = message, DialogTitle = caption, MessageBoxButtons = buttons, Mode = mode });

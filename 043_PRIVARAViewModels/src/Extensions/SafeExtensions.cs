@@ -12,6 +12,19 @@ namespace PRIVARA.Common
         {
             return value?.Trim();
         }
+
+        /// <summary>
+        /// Splits a trailing number off a name: "New Rate Time 3" gives ("New Rate Time", 3); a
+        /// name without one gives (the name, 0).
+        /// </summary>
+        public static (string name, int number) GetNameNumber(this string value)
+        {
+            if (value == null) return (null, 0);
+            var space = value.LastIndexOf(' ');
+            if (space > 0 && int.TryParse(value.Substring(space + 1), out var number) && number >= 0)
+                return (value.Substring(0, space).TrimEnd(), number);
+            return (value, 0);
+        }
     }
 }
 

@@ -979,7 +979,7 @@ namespace PRIVARA.ViewModels.Flyout
 
         private bool OnSortChangedInternal(object sender, PhdEventArgs<SortFieldViewModelCollection> e)
         {
-            OnSortChanged(e.Data);
+            OnSortChanged(e.Data as SortFieldViewModelCollection);
             // Returning false appears to leave the event for other listeners as well.
             return false;
         }

@@ -171,16 +171,16 @@ namespace PRIVARA.ViewModels.GlobalEditor
                                     // judged by their Text and link date editors by LinkDateValue,
                                     // so those two kinds are excluded here and checked separately
                                     // below.
-                                    if (action.Editors.Any(ed => string.IsNullOrEmpty(ed.Value) && ed.StepType != StandardEditorOption.StepTypeEnum.COMBOBOX && ed.StepType != StandardEditorOption.StepTypeEnum.LINKDATE))
+                                    if (action.Editors.Any(ed => string.IsNullOrEmpty(ed.Value) && ed.StepType != ActionStepTypeEnum.DropList && ed.StepType != ActionStepTypeEnum.LinkDate))
                                     {
                                         allFilled = false;
                                     }
-                                    var comboBoxEditors = action.Editors.Where(ed => ed.StepType == StandardEditorOption.StepTypeEnum.COMBOBOX);
+                                    var comboBoxEditors = action.Editors.Where(ed => ed.StepType == ActionStepTypeEnum.DropList);
                                     if (comboBoxEditors.Any(ed => string.IsNullOrEmpty(ed.Text)))
                                     {
                                         allFilled = false;
                                     }
-                                    var linkDateEditors = action.Editors.Where(ed => ed.StepType == StandardEditorOption.StepTypeEnum.LINKDATE);
+                                    var linkDateEditors = action.Editors.Where(ed => ed.StepType == ActionStepTypeEnum.LinkDate);
                                     if (linkDateEditors.Any(ed => ed.LinkDateValue == null))
                                     {
                                         allFilled = false;

@@ -851,7 +851,7 @@ namespace PRIVARA.ViewModels.GridEditor
 
             var names = row.GetNames(columnName, limitToOneCase);
 
-            return copyName.GetUniqueLabel(names);
+            return copyName.GetUniqueLabel(names, "_{0}", int.MaxValue);
         }
 
         /// <summary>

@@ -2311,7 +2311,7 @@ namespace PRIVARA.ViewModels.GridEditor {
     }
 
     private static bool ClipboardHasRelevantData() {
-      return Clipboard.ContainsData(DataFormatsStatic.DataGridClipboardData)
+      return Clipboard.ContainsData(DataGridClipboardData.DataGridClipboardDataType)
              || Clipboard.ContainsData(DataFormats.Text)
              || Clipboard.ContainsData(DataFormats.CommaSeparatedValue);
     }

@@ -177,7 +177,7 @@ namespace PRIVARA.ViewModels.GridEditor
 				{
 					case PrivaraDialogResults.Yes:
 						// Save the current case first
-                        CurrentCaseCl.Instance.Save( doApplyCkng: false, showUI: false, doValidate: true );
+                        CurrentCaseCl.Instance.Save();
 						break;
 					case PrivaraDialogResults.Cancel:
 						// Leave with no change

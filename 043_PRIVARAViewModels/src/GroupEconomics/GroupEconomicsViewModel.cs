@@ -2011,7 +2011,7 @@ namespace PRIVARA.ViewModels.GroupEconomics
             if (_selectedGroupEconomicsType == value) return;
 
             // Pervent switching to a group type of a case in a Recom or LECOM folder
-            if (value != null && CaseListDataUtilities.IsGroupCase(value.Data.EnumValue) && CurrentCaseCl.Instance.CaseType == (int)CaseTypesEnum.ctRecompletion)
+            if (value != null && CaseListDataUtilities.IsGroupCase(value.Data.EnumValue) && CurrentCaseCl.Instance.CaseType == (int)PRIVARA.Common.CaseType.Recompletion)
             {
                 // A recompletion case cannot take any type that CaseListDataUtilities.IsGroupCase
                 // accepts. The selection is not stored, so the combo has to be pushed back to the
@@ -2229,7 +2229,7 @@ namespace PRIVARA.ViewModels.GroupEconomics
 
         protected override SortFieldViewModelCollection ProcessSortFields(SortFieldViewModelCollection sortFields)
         {
-            return sortFields.Reduce(CaseListSortFields.BatchId);
+            return sortFields.Reduce(3);
         }
 
         /// <summary>

@@ -1478,7 +1478,7 @@ namespace PRIVARA.ViewModels.IncRec
             ShowLoader(true, "Processing");
             var caseRow = CaseListDataUtilities.Instance.GetCaseById(incremental.CaseId);
 
-            await Task.Run(() => _incrementalsDAL.CreateIncrementalCases(caseRow));
+            await Task.Run(() => _incrementalsDAL.CreateIncrementalCases(new[] { caseRow }));
             ShowLoader(false, "Processing");
 
             var incCaseId = new List<int>() { incremental.CaseId };

@@ -881,8 +881,8 @@ namespace PRIVARA.ViewModels.ModelEditor {
          viewModel.IsPercent = viewModel.Action == Deck_ActionsEnum.Deck_Pct;
          viewModel.IsEnergyFactor = deckTypeId == (int)DeckTypesEnum.Deck_Energy_Factor ||
             (deckTypeId == (int)DeckTypesEnum.Deck_Price && productType == Product_TypesEnum.Gas && 
-            (viewModel.UnitId == (int)UnitTypesEnum.Cents_per_Gj || viewModel.UnitId == (int)UnitTypesEnum.BTUs_per_Unit 
-            || viewModel.UnitId == (int)UnitTypesEnum.Cents_per_Gj));
+            (viewModel.UnitId == (int)CorpUnitsEnum.GJ || viewModel.UnitId == (int)CorpUnitsEnum.MMBtu 
+            || viewModel.UnitId == (int)CorpUnitsEnum.GJ));
          viewModel.DisplayShrinkageTextBlock = viewModel.DeckTypesId == (int)DeckTypesEnum.Deck_Shrinkage_Add;
          viewModel.DisplayAddEscalationTextBlock = (viewModel.DeckTypesId == (int)DeckTypesEnum.Deck_Add_Escalation ||
                                                     viewModel.DeckTypesId == (int)DeckTypesEnum.Deck_Percent_Escalation);
@@ -1342,7 +1342,7 @@ namespace PRIVARA.ViewModels.ModelEditor {
          try {
             // it takes a while
             MouseManager.StartTransaction();
-            deckType.SetStruc(ModelDeckTypesClass.ModelDeckTypesClassInstance.setById(deckType));
+            deckType.SetStruc(ModelDeckTypesClass.ModelDeckTypesClassInstance.setById((ModelDeckTypesStruc)deckType));
          } catch (Exception e) {
             ShowDataError(e.ExceptionInfo(true));
          } finally {

@@ -428,7 +428,7 @@ namespace PRIVARA.ViewModels.Reports
             var result = DialogService.Instance.ShowConfirmationDialog(
                 $"Are you sure you want to delete Batch Report '{group.Label}'?", "Delete Batch Report?",
                 PrivaraMessageBoxButtons.YesNo, PrivaraMessageBoxModes.Question);
-            if (result != PrivaraMessageBoxResult.Yes)
+            if (result != PrivaraDialogResults.Yes)
             {
                 return;
             }

@@ -376,7 +376,7 @@ namespace PRIVARA.ViewModels.Reports
         public ViewModels.OptionViewModel GetGroupOption(DataRowView view)
         {
             if (view == null)
-                return new OptionViewModel();
+                return new ViewModels.OptionViewModel();
             // A fresh instance is used here; GetGroupId and GetGroupLabel on a group row read only
             // the row itself. On a case row, the fresh instance has no loaded views, so the label
             // lookup gets null.

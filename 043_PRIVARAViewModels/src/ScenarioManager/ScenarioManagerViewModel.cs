@@ -66,7 +66,7 @@ namespace PRIVARA.ViewModels.ScenarioManager
         /// </summary>
         public void ShowLoader(bool show, string message = null)
         {
-            IDialogHostControl activeDialog = DialogService.Instance.GetDialogByViewModel(this);
+            IDialogHostControl activeDialog = DialogService.Instance.GetDialogByViewModel(this) as IDialogHostControl;
             if (show)
             {
                 if (activeDialog != null)

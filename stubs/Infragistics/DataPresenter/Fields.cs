@@ -176,6 +176,7 @@ namespace Infragistics.Windows.DataPresenter
         public static readonly DependencyProperty MaxSelectedRecordsProperty = DependencyProperty.Register("MaxSelectedRecords", typeof(int), typeof(FieldLayoutSettings));
         public static readonly DependencyProperty AllowRecordFixingProperty = DependencyProperty.Register("AllowRecordFixing", typeof(AllowRecordFixing), typeof(FieldLayoutSettings));
         public static readonly DependencyProperty HighlightPrimaryFieldProperty = DependencyProperty.Register("HighlightPrimaryField", typeof(HighlightPrimaryField), typeof(FieldLayoutSettings));
+        public static readonly DependencyProperty RecordSelectorExtentProperty = DependencyProperty.Register("RecordSelectorExtent", typeof(double), typeof(FieldLayoutSettings), new PropertyMetadata(double.NaN));
 
         public bool? AllowAddNew { get => (bool?)GetValue(AllowAddNewProperty); set => SetValue(AllowAddNewProperty, value); }
         public bool? AllowDelete { get => (bool?)GetValue(AllowDeleteProperty); set => SetValue(AllowDeleteProperty, value); }
@@ -200,6 +201,7 @@ namespace Infragistics.Windows.DataPresenter
         public int MaxSelectedRecords { get => (int)GetValue(MaxSelectedRecordsProperty); set => SetValue(MaxSelectedRecordsProperty, value); }
         public AllowRecordFixing AllowRecordFixing { get => (AllowRecordFixing)GetValue(AllowRecordFixingProperty); set => SetValue(AllowRecordFixingProperty, value); }
         public HighlightPrimaryField HighlightPrimaryField { get => (HighlightPrimaryField)GetValue(HighlightPrimaryFieldProperty); set => SetValue(HighlightPrimaryFieldProperty, value); }
+        public double RecordSelectorExtent { get => (double)GetValue(RecordSelectorExtentProperty); set => SetValue(RecordSelectorExtentProperty, value); }
     }
 
     /// <summary>What fields and field groups share: a name, a label and a visibility.</summary>

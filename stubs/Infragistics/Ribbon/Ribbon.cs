@@ -272,7 +272,7 @@ namespace Infragistics.Windows.Ribbon.Internal
         public virtual string GetKeyTip(FrameworkElement tool) => RibbonToolHelper.GetKeyTip(tool);
     }
 
-    public abstract class RibbonToolProxy<T> : RibbonToolProxy where T : FrameworkElement, IRibbonTool
+    public abstract class RibbonToolProxy<T> : RibbonToolProxy where T : FrameworkElement
     {
         public virtual T Clone(T sourceTool) => (T)base.Clone(sourceTool);
     }
