@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Interactivity;
+using TriggerBase = System.Windows.Interactivity.TriggerBase;
 
 namespace PRIVARA.Behaviors
 {

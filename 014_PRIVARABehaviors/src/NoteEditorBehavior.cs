@@ -39,7 +39,7 @@ namespace PRIVARA.Behaviors
             var visPar = xte != null ? xte as Visual : base.AssociatedObject;
             // The owner comes from the enclosing editor when there is one, else from the button.
             // It falls back to the main window when no Window ancestor is found.
-            var owner = PHDWinWPFHelper.GetVisualParent<Window>(visPar);
+            var owner = PHDWinWPFHelper.GetVisualParent<System.Windows.Window>(visPar);
             if ( owner is null ) 
                 owner = Application.Current.MainWindow;
             NoteEditor dlg = new NoteEditor()
@@ -64,7 +64,7 @@ namespace PRIVARA.Behaviors
             // This runs on both confirm and cancel, so the next click raises Checked again.
             this.AssociatedObject.IsChecked = false;
         }
-        public  void PositionWindowOverControl ( Window newWindow , Window parentWindow )
+        public  void PositionWindowOverControl ( System.Windows.Window newWindow , System.Windows.Window parentWindow )
         {
             //  Find the screen coordinates of the associated object
             if ( !( VisualTreeHelper.GetParent ( this.AssociatedObject ) is FrameworkElement parent ) )

@@ -206,7 +206,7 @@ namespace PRIVARA.Behaviors
                             dateValidEditStyle.Setters.Add(validDateSetter);
 
                             // Add Enabled Setter
-                            dateValidEditStyle.Setters.Add(new Setter(IsEnabledProperty, IsLinkedSetterBinding));
+                            dateValidEditStyle.Setters.Add(new Setter(UIElement.IsEnabledProperty, IsLinkedSetterBinding));
 
                             dateValidEditStyle.TargetType = typeof(XamDateTimeEditor);
                             tempField.EditorStyle = dateValidEditStyle;
@@ -244,7 +244,7 @@ namespace PRIVARA.Behaviors
 
                             Setter greaterZeroSetter = new Setter(ValueEditor.ValueConstraintProperty, greaterZeroConstraint);
                             positiveIntEditStyle.Setters.Add(greaterZeroSetter);
-                            positiveIntEditStyle.Setters.Add(new Setter(IsEnabledProperty, IsLinkedSetterBinding));
+                            positiveIntEditStyle.Setters.Add(new Setter(UIElement.IsEnabledProperty, IsLinkedSetterBinding));
 
                             positiveIntEditStyle.TargetType = typeof(XamNumericEditor);
                             tempField.EditorStyle = positiveIntEditStyle;
@@ -273,7 +273,7 @@ namespace PRIVARA.Behaviors
 
                             };
 
-                            checkEnabledStyle.Setters.Add(new Setter(IsEnabledProperty, IsRecompletionSetterBinding));
+                            checkEnabledStyle.Setters.Add(new Setter(UIElement.IsEnabledProperty, IsRecompletionSetterBinding));
                             tempField.EditorStyle = checkEnabledStyle;
                         }
                         break;
@@ -352,7 +352,7 @@ namespace PRIVARA.Behaviors
                     if (presenter?.Editor != null)
                     {
                         //Force revalidation
-                        BindingExpression b = presenter.Editor.GetBindingExpression(IsEnabledProperty);
+                        BindingExpression b = presenter.Editor.GetBindingExpression(UIElement.IsEnabledProperty);
                         if (b is not null)
                         {
                             b.UpdateTarget();

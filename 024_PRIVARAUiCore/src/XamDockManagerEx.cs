@@ -56,7 +56,7 @@ namespace PRIVARA.UiCore
 
             // The indicator window is a separate tree. It follows this manager's flow direction
             // and merges its resources, so styles defined here reach the indicator.
-            _dragDockWindow.SetBinding(ToolWindow.FlowDirectionProperty, Utilities.CreateBindingObject(ToolWindow.FlowDirectionProperty, System.Windows.Data.BindingMode.OneWay, this));
+            _dragDockWindow.SetBinding(ToolWindow.FlowDirectionProperty, Infragistics.Windows.Utilities.CreateBindingObject(ToolWindow.FlowDirectionProperty, System.Windows.Data.BindingMode.OneWay, this));
             _dragDockWindow.Resources.MergedDictionaries.Add(Resources);
 
             // Registered so the drag manager reports this window as DropTarget, which

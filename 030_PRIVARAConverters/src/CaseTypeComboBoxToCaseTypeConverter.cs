@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Windows.Data;
 using System.Windows.Markup;
 using PRIVARA.Common;
-using PRIVARA.Common.Dictionaries;
+using static PRIVARA.Common.Dictionaries;
 
 namespace PRIVARA.Converters
 {

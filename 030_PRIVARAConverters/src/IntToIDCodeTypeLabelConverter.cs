@@ -32,23 +32,23 @@ namespace PRIVARA.Converters
             {
                 switch ((int)value)
                 {
-                    case (int)PRIVARA.DataAccess.DBIDFieldType.Alphanumeric:
+                    case (int)PRIVARA.ViewModels.e_IdType.Str:
                         return "Alphanumeric";
-                    case (int)PRIVARA.DataAccess.DBIDFieldType.Numeric:
+                    case (int)PRIVARA.ViewModels.e_IdType.Num:
                         return "Numeric";
 
-                    case (int)PRIVARA.DataAccess.DBIDFieldType.StatVar:
+                    case (int)PRIVARA.ViewModels.e_IdType.StatVar:
                         return "StatVar";
 
-                    case (int)PRIVARA.DataAccess.DBIDFieldType.GlobStatVar:
+                    case (int)PRIVARA.ViewModels.e_IdType.GlobStatVar:
                         return "GlobStatVar";
-                    case (int)PRIVARA.DataAccess.DBIDFieldType.Date:
+                    case (int)PRIVARA.ViewModels.e_IdType.Date:
                         return "Date";
 
-                    case (int)PRIVARA.DataAccess.DBIDFieldType.StatVarDate:
+                    case (int)PRIVARA.ViewModels.e_IdType.StatVarDate:
                         return "StatVarDate";
 
-                    case (int)PRIVARA.DataAccess.DBIDFieldType.GlobStatVarDate:
+                    case (int)PRIVARA.ViewModels.e_IdType.GlobStatVarDate:
                         return "GlobStatVarDate";
 
                     // An unlisted code shows as "Alphanumeric", so it reads the same as a real
@@ -73,28 +73,28 @@ namespace PRIVARA.Converters
                 switch ((string)value)
                 {
                     case "Alphanumeric":
-                        return (int)PRIVARA.DataAccess.DBIDFieldType.Alphanumeric;
+                        return (int)PRIVARA.ViewModels.e_IdType.Str;
                     case "Numeric":
-                        return (int)PRIVARA.DataAccess.DBIDFieldType.Numeric;
+                        return (int)PRIVARA.ViewModels.e_IdType.Num;
 
                     case "StatVar":
-                        return (int)PRIVARA.DataAccess.DBIDFieldType.StatVar;
+                        return (int)PRIVARA.ViewModels.e_IdType.StatVar;
 
                     case "GlobStatVar":
-                        return (int)PRIVARA.DataAccess.DBIDFieldType.GlobStatVar;
+                        return (int)PRIVARA.ViewModels.e_IdType.GlobStatVar;
                     case "Date":
-                        return (int)PRIVARA.DataAccess.DBIDFieldType.Date;
+                        return (int)PRIVARA.ViewModels.e_IdType.Date;
 
                     case "StatVarDate":
-                        return (int)PRIVARA.DataAccess.DBIDFieldType.StatVarDate;
+                        return (int)PRIVARA.ViewModels.e_IdType.StatVarDate;
 
                     case "GlobStatVarDate":
-                        return (int)PRIVARA.DataAccess.DBIDFieldType.GlobStatVarDate;
+                        return (int)PRIVARA.ViewModels.e_IdType.GlobStatVarDate;
 
                     // An unknown name writes back Numeric, not Alphanumeric as Convert's default
                     // would suggest, so a round trip can change the stored code.
                     default:
-                        return (int)PRIVARA.DataAccess.DBIDFieldType.Numeric;
+                        return (int)PRIVARA.ViewModels.e_IdType.Num;
 
                 }
             }

@@ -34,6 +34,13 @@ namespace PRIVARA.Converters {
             return result;
         }
 
+        /// <summary>
+        /// A graph id that the current case's graph list holds shows bold; anything else normal.
+        /// </summary>
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture) {
+            return value is int graphId && ControlIdFromGraphId(graphId) >= 0 ? FontWeights.Bold : FontWeights.Normal;
+        }
+
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) {
             throw new NotImplementedException();
         }

@@ -145,18 +145,12 @@ namespace Infragistics.Controls.Interactions
     }
 
     /// <summary>Text box holding a formula for a calculation target, with a dialog to build it.</summary>
-    public class XamFormulaEditor : Control
+    public class XamFormulaEditor : FormulaEditorBase
     {
-        public static readonly DependencyProperty FormulaProperty = DependencyProperty.Register("Formula", typeof(string), typeof(XamFormulaEditor), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnFormulaChanged));
         public static readonly DependencyProperty TargetProperty = DependencyProperty.Register("Target", typeof(object), typeof(XamFormulaEditor));
-        private static readonly DependencyPropertyKey SyntaxErrorPropertyKey = DependencyProperty.RegisterReadOnly("SyntaxError", typeof(string), typeof(XamFormulaEditor), new FrameworkPropertyMetadata(null));
-        public static readonly DependencyProperty SyntaxErrorProperty = SyntaxErrorPropertyKey.DependencyProperty;
         public static readonly RoutedEvent FormulaEditorDialogDisplayingEvent = EventManager.RegisterRoutedEvent("FormulaEditorDialogDisplaying", RoutingStrategy.Bubble, typeof(EventHandler<FormulaEditorDialogDisplayingEventArgs>), typeof(XamFormulaEditor));
 
-        public string Formula { get => (string)GetValue(FormulaProperty); set => SetValue(FormulaProperty, value); }
         public object Target { get => GetValue(TargetProperty); set => SetValue(TargetProperty, value); }
-        public string SyntaxError => (string)GetValue(SyntaxErrorProperty);
-        public bool HasSyntaxError => !string.IsNullOrEmpty(SyntaxError);
 
         public event EventHandler<FormulaEditorDialogDisplayingEventArgs> FormulaEditorDialogDisplaying { add => AddHandler(FormulaEditorDialogDisplayingEvent, value); remove => RemoveHandler(FormulaEditorDialogDisplayingEvent, value); }
 
@@ -170,10 +164,6 @@ namespace Infragistics.Controls.Interactions
             var window = new Window { Content = dialog, Owner = Window.GetWindow(this), SizeToContent = SizeToContent.WidthAndHeight, Title = "Formula" };
             if (window.ShowDialog() == true) Formula = dialog.Formula;
         }
-
-        /// <summary>Checks that parentheses, brackets and quotes in the formula are balanced.</summary>
-        private static void OnFormulaChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-            => d.SetValue(SyntaxErrorPropertyKey, FormulaSyntax.Check((string)e.NewValue));
     }
 
     internal static class FormulaSyntax

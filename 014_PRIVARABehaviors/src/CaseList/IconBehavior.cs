@@ -8,6 +8,7 @@ using System.Windows.Controls;
 using System.Windows.Interactivity;
 using System.Windows.Media;
 using PRIVARA.Common;
+using PRIVARA.PhdSql.Tables;
 using PRIVARA.Utilities;
 using PRIVARA.Utilities.Extensions;
 

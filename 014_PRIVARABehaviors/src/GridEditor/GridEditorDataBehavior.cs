@@ -24,6 +24,10 @@ using PRIVARA.Common;
 using PRIVARA.Constants;
 using PRIVARA.Utilities;
 using PRIVARA.Utilities.Extensions;
+using EditModeStartingEventArgs = Infragistics.Windows.Editors.Events.EditModeStartingEventArgs;
+using EditModeStartedEventArgs = Infragistics.Windows.Editors.Events.EditModeStartedEventArgs;
+using EditModeEndingEventArgs = Infragistics.Windows.Editors.Events.EditModeEndingEventArgs;
+using EditModeEndedEventArgs = Infragistics.Windows.Editors.Events.EditModeEndedEventArgs;
 
 namespace PRIVARA.Behaviors.GridEditor {
     public class GridEditorDataBehavior : IGGrid.DataGridDynamicColumnsBehavior {
@@ -698,7 +702,7 @@ namespace PRIVARA.Behaviors.GridEditor {
                 var parent = DataGrid?.DataContext as GridEditorDialogViewModel;
                 if (parent == null) { return true; }
                 // monthly table can't have duplicate months
-                if (parent.TableHasDate(rowData.Row, date)) {
+                if (parent.TableHasDate(rowData.Row, date, false)) {
                     DialogService.Instance.ShowMessage(string.Format("The Date {0} is already in use. Please select another date.", displayString), "Duplicate Date Found");
                     return false;
                 }
@@ -1401,7 +1405,7 @@ namespace PRIVARA.Behaviors.GridEditor {
             var window = sender as Infragistics.Windows.Controls.ToolWindow;
             if (window == null) { return; }
             window.Loaded -= OnFieldChooserWindowLoaded; // not the first time loading - we only need to do this the first time
-            var parent = window.Parent as Window;
+            var parent = window.Parent as System.Windows.Window;
             if (parent == null) return;
             // The tool window follows its host window's actual size unless a binding already
             // exists.

@@ -9,6 +9,7 @@ using System.Windows;
 using System.Windows.Interactivity;
 using PRIVARA.Constants;
 using PRIVARA.Utilities.Extensions;
+using EditModeEndingEventArgs = Infragistics.Windows.DataPresenter.Events.EditModeEndingEventArgs;
 
 namespace PRIVARA.Behaviors.IGGrid
 {

@@ -214,7 +214,7 @@ namespace PRIVARA.Behaviors.IGGrid
 			{
 				if (_lastFixedFieldIndex < 0)
 				{
-					var v = AssociatedObject.DefaultFieldLayout.Fields.LastOrDefault(f => f.VisibilityResolved == FieldVisibility.Visible && f.IsFixed);
+					var v = AssociatedObject.DefaultFieldLayout.Fields.LastOrDefault(f => f.VisibilityResolved == Visibility.Visible && f.IsFixed);
 					if (v != null)
 					{
 						_lastFixedFieldIndex = v.Index;
@@ -1955,7 +1955,7 @@ namespace PRIVARA.Behaviors.IGGrid
 			Adorner[] adorners = layer.GetAdorners(AssociatedObject);
 			if ((adorners != null) && (adorners.Any()))
 			{
-				foreach (var a in adorners.Reverse().ToList())
+				foreach (var a in Enumerable.Reverse(adorners).ToList())
 				{
 					if (a is T)
 					{
@@ -1985,7 +1985,7 @@ namespace PRIVARA.Behaviors.IGGrid
 			{
 				return false;
 			}
-			if (cell.Field.VisibilityResolved != FieldVisibility.Visible)
+			if (cell.Field.VisibilityResolved != Visibility.Visible)
 			{
 				return false;
 			}
@@ -2041,7 +2041,7 @@ namespace PRIVARA.Behaviors.IGGrid
 			SelectedColumns.Clear();
 			foreach (var c in GetVisibleRecordCells(record))
 			{
-				if (c.Field.VisibilityResolved == FieldVisibility.Visible)
+				if (c.Field.VisibilityResolved == Visibility.Visible)
 				{
 					SelectedColumns.Add(c.Field.Index);
 				}

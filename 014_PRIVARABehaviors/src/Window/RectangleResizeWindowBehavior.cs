@@ -181,7 +181,7 @@ namespace PRIVARA.Behaviors.Window
         {
             switch (msg)
             {
-                case WM_WINDOWPOSCHANGING:
+                case (int)WM.WINDOWPOSCHANGING:
                     // Marshal the pointer to a more useable WINDOWPOS structure
                     WINDOWPOS wp = (WINDOWPOS)Marshal.PtrToStructure(lParam, typeof(WINDOWPOS));
 

@@ -18,6 +18,7 @@ namespace PRIVARA.Behaviors.Window
         protected const int START_POINTER = 0xF000;
 
         protected const int SwpNoMove = 2;
+        protected const int SWP_NO_SIZE = 1;
 
         internal enum WM
         {

@@ -35,6 +35,22 @@ namespace PRIVARA.ViewModels.ScenarioManager
             }
         }
 
+        public string Abbreviation
+        {
+            get => Model.Abbr;
+            set
+            {
+                if (Model.Abbr == value) return;
+                Model.Abbr = value;
+                SetDirty();
+                OnPropertyChanged("Abbreviation");
+                OnPropertyChanged("DisplayLabel");
+            }
+        }
+
+        /// <summary>Name and abbreviation as shown in lists: Name (Abbr).</summary>
+        public string DisplayLabel => Label + " (" + Abbreviation + ")";
+
         /// <summary>The scenario named Default.</summary>
         public bool IsDefault => Label == UIResources.Default;
 

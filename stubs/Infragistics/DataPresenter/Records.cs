@@ -448,10 +448,10 @@ namespace Infragistics.Windows.DataPresenter
 
         IEnumerator IEnumerable.GetEnumerator() => records.GetEnumerator();
 
-        /// <summary>Expands every record (and with <paramref name="recursive"/> every descendant).</summary>
-        public void ExpandAll(bool recursive) => SetExpanded(true, recursive);
+        /// <summary>Expands every record (and with <paramref name="expandChildrenRecursively"/> every descendant).</summary>
+        public void ExpandAll(bool expandChildrenRecursively) => SetExpanded(true, expandChildrenRecursively);
 
-        public void CollapseAll(bool recursive) => SetExpanded(false, recursive);
+        public void CollapseAll(bool collapseChildrenRecursively) => SetExpanded(false, collapseChildrenRecursively);
 
         private void SetExpanded(bool expanded, bool recursive)
         {

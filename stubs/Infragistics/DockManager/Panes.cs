@@ -64,6 +64,8 @@ namespace Infragistics.Windows.DockManager
         public bool AllowInDocumentHost { get => (bool)GetValue(AllowInDocumentHostProperty); set => SetValue(AllowInDocumentHostProperty, value); }
         public object TabHeader { get => GetValue(TabHeaderProperty); set => SetValue(TabHeaderProperty, value); }
         public bool IsActivePane => (bool)GetValue(IsActivePaneProperty);
+        /// <summary>True for the document pane activated last, while focus may be in a docked pane.</summary>
+        public bool IsActiveDocument => XamDockManager.GetDockManager(this)?.ActiveDocument == this;
 
         /// <summary>True when the pane and every container holding it are visible.</summary>
         public bool IsVisibleResolved

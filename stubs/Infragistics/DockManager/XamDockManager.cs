@@ -82,6 +82,9 @@ namespace Infragistics.Windows.DockManager
             }
         }
 
+        /// <summary>The document pane activated last.</summary>
+        public ContentPane ActiveDocument => activationOrder.FirstOrDefault(p => GetPaneLocation(p) == PaneLocation.Document);
+
         public event RoutedPropertyChangedEventHandler<ContentPane> ActivePaneChanged { add => AddHandler(ActivePaneChangedEvent, value); remove => RemoveHandler(ActivePaneChangedEvent, value); }
         public event EventHandler<InitializePaneContentEventArgs> InitializePaneContent { add => AddHandler(InitializePaneContentEvent, value); remove => RemoveHandler(InitializePaneContentEvent, value); }
         public event EventHandler<PaneDragStartingEventArgs> PaneDragStarting { add => AddHandler(PaneDragStartingEvent, value); remove => RemoveHandler(PaneDragStartingEvent, value); }
@@ -296,6 +299,9 @@ namespace Infragistics.Windows.DockManager
                 pane.Visibility = ((bool?)state.Attribute("visible") ?? true) ? Visibility.Visible : Visibility.Collapsed;
             }
         }
+
+        /// <summary>Loads a layout; panes it names that do not exist are created (the stand-in always does so).</summary>
+        public void LoadLayout(string layout, bool createMissingPanes) => LoadLayout(layout);
 
         public void LoadLayout(Stream stream)
         {

@@ -1,0 +1,17 @@
+// Stands in for the Infragistics WPF TemplateEditor: an editor whose display and edit content come from templates.
+using System.Windows;
+using System.Windows.Media;
+
+namespace Infragistics.Windows.Editors
+{
+    /// <summary>Value editor showing its value through the DataTemplate of its template; Host is the element the template made.</summary>
+    public class TemplateEditor : ValueEditor
+    {
+        /// <summary>The templates show any value.</summary>
+        public override bool CanEditType(System.Type type) => true;
+
+        public override bool CanRenderType(System.Type type) => true;
+
+        public FrameworkElement Host => VisualTreeHelper.GetChildrenCount(this) > 0 ? VisualTreeHelper.GetChild(this, 0) as FrameworkElement : null;
+    }
+}
