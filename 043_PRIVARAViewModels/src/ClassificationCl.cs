@@ -53,6 +53,13 @@ namespace PRIVARA.ViewModels
 
         public static ClassificationViewModel Instance => _instance ?? (_instance = new ClassificationViewModel());
 
+        /// <summary>Drops the shared list, so the next use reads it again.</summary>
+        public static void Clear()
+        {
+            _instance?.Dispose(true);
+            _instance = null;
+        }
+
         public ClassificationViewModel()
         {
             WorkStruct = new ClassificationCl(null);

@@ -6,7 +6,7 @@ using PRIVARA.Core;
 
 namespace PRIVARA.ViewModels
 {
-    public class CorpClassificationsEditViewModel : PhdBaseViewModel
+    public partial class CorpClassificationsEditViewModel : PhdBaseViewModel
     {
         /// <summary>
         /// The classification grids being edited, each with its rows as Children.

@@ -31,6 +31,13 @@ namespace PRIVARA.ViewModels
             }
         }
 
+        /// <summary>Drops the shared list, so the next use reads it again.</summary>
+        public static void Clear()
+        {
+            _vm?.Dispose(true);
+            _vm = null;
+        }
+
         public CorpIdCodesViewModel()
         {
             WorkStruct = new CorpIdCodesCl();

@@ -21,6 +21,7 @@ namespace PRIVARA.ViewModels
         private CorpProductStruc _workStruc;
         private bool _isEnabled = true;
         private bool _expanded;
+        private SortableObservableCollection<CorpProductDisplayCl> _displayAttributes;
 
         public CorpProductCl() : this(new CorpProductStruc()) { }
 
@@ -52,7 +53,35 @@ namespace PRIVARA.ViewModels
         public string Label
         {
             get => ProductsFunc.ProductDisplayLabel(_workStruc.Label);
-            set { _workStruc.Label = ProductsFunc.ProductDatabaseLabel(value ?? ""); Changed("Label"); }
+            set
+            {
+                // A blank label is refused; the editor reads the flag before it closes.
+                if (string.IsNullOrWhiteSpace(value))
+                {
+                    CheckProductsAreValidOnClose = false;
+                    RaisePropertyChanged("Label");
+                    return;
+                }
+                _workStruc.Label = ProductsFunc.ProductDatabaseLabel(value); Changed("Label");
+            }
+        }
+
+        /// <summary>Set by the product editor before closing; cleared when a label edit is refused.</summary>
+        public static bool CheckProductsAreValidOnClose { get; set; }
+
+        /// <summary>The display attribute rows of this product (shared with the display attribute list).</summary>
+        public SortableObservableCollection<CorpProductDisplayCl> DisplayAttributes
+        {
+            get
+            {
+                if (_displayAttributes == null)
+                {
+                    _displayAttributes = new SortableObservableCollection<CorpProductDisplayCl>();
+                    foreach (var row in CorpProductDisplayViewModel.Instance.WorkList.Where(d => d.CorpProductId == CorpProductId))
+                        _displayAttributes.Add(row);
+                }
+                return _displayAttributes;
+            }
         }
 
         /// <summary>The label in the form the database and the engine hold it.</summary>
@@ -149,6 +178,8 @@ namespace PRIVARA.ViewModels
         /// </summary>
         public bool SaveChanges(bool showError)
         {
+            if (_displayAttributes != null && _displayAttributes.Any(d => d.Dirty != RecordStatus.Clean))
+                new CorpProductDisplayCl().Save(_displayAttributes);
             if (Dirty == RecordStatus.Clean) return true;
             try
             {

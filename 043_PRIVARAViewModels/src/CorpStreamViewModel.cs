@@ -30,6 +30,13 @@ namespace PRIVARA.ViewModels
             }
         }
 
+        /// <summary>Drops the shared list, so the next use reads it again.</summary>
+        public static void Clear()
+        {
+            _csVm?.Dispose(true);
+            _csVm = null;
+        }
+
         public CorpStreamViewModel()
         {
             WorkStruct = new CorpStreamCl();
@@ -54,6 +61,42 @@ namespace PRIVARA.ViewModels
         public static CorpStreamCl GetByLabel(string label)
         {
             return (CorpStreamCl)CorpStreamClass.CorpStreamClassInstance.getByLabel(new CorpStreamStruc { Label = label }).First();
+        }
+
+        /// <summary>Set by the editor before closing; cleared when an edit fails the checks.</summary>
+        public bool CheckProductsAreValidOnClose { get; set; }
+
+        /// <summary>The interests a stream's net interest can take.</summary>
+        public static SortableObservableCollection<InterestCl> GetInterestList()
+        {
+            return new SortableObservableCollection<InterestCl>
+            {
+                new InterestCl { Description = "8/8", InterestId = (int)Ownership_InterestEnum.OWN_8_8 },
+                new InterestCl { Description = "WI", InterestId = (int)Ownership_InterestEnum.Own_WI },
+                new InterestCl { Description = "Net", InterestId = (int)Ownership_InterestEnum.Own_Ri }
+            };
+        }
+
+        /// <summary>Stores a new stream with a unique label and abbreviation and adds it to the list.</summary>
+        public void AddStream()
+        {
+            var stream = new CorpStreamCl(0, GetUniquelabel("New Stream", null), GetUniqueAbbr("NEW", null))
+            {
+                NetInterest = Ownership_InterestEnum.Own_WI
+            };
+            stream.Dirty = RecordStatus.Insert;
+            stream.Save();
+            WorkList.Add(stream);
+            EventMgr.Fire(PRIVARA.Common.Events.EventList.Streams.Added, this, new EventManager.PhdEventArgs<string>("Stream Added", stream.StreamId));
+        }
+
+        /// <summary>Deletes the stream from the store and the list.</summary>
+        public void DeleteStream(CorpStreamCl stream)
+        {
+            if (stream == null || stream.DoNotDelete != 0) return;
+            stream.Dirty = RecordStatus.Delete;
+            stream.Save();
+            WorkList.Remove(stream);
         }
 
         /// <summary>

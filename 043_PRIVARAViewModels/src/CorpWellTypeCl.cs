@@ -70,6 +70,13 @@ namespace PRIVARA.ViewModels
             }
         }
 
+        /// <summary>Drops the shared list, so the next use reads it again.</summary>
+        public static void Clear()
+        {
+            _instance?.Dispose(true);
+            _instance = null;
+        }
+
         public CorpWellTypeViewModel()
         {
             WorkStruct = new CorpWellTypeCl(new CorpWellTypeStruc());

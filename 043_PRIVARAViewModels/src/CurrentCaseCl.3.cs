@@ -397,10 +397,17 @@ namespace PRIVARA.ViewModels
 
         /// <summary>
         /// Returns true only when _saveCase finishes. It returns false if validation fails, no case
-        /// is open (id 0 or less), or a load is still running.
+        /// is open (id 0 or less), or a load is still running. reopen reads the case again like
+        /// pReloadCase; forceSave writes an unchanged case too; cancelUpdateGrid leaves the open
+        /// monthly history as it is; suspendGraphList (like any save without a reload) leaves the
+        /// graph list unread.
         /// </summary>
-        public bool Save(bool pReloadCase = false, bool pWithoutThread = false, bool pReloadMonthly = true)
+        public bool Save(bool pReloadCase = false, bool pWithoutThread = false, bool pReloadMonthly = true,
+            bool forceSave = false, bool reopen = false, bool cancelUpdateGrid = false, bool suspendGraphList = false)
         {
+            pReloadCase |= reopen;
+            if (cancelUpdateGrid) pReloadMonthly = false;
+            if (forceSave && Dirty == RecordStatus.Clean) Dirty = RecordStatus.Change;
             bool caseSavedSuccessfully = false;
             if (!IsValid)
             {

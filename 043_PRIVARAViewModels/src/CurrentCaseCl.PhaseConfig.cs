@@ -10,11 +10,18 @@ namespace PRIVARA.ViewModels
     public partial class CurrentCaseCl
     {
         /// <summary>
-        /// Built from the corporate phase configurations on first read; cleared to be rebuilt.
+        /// Built from the corporate phase configurations on first read; set to null to have it rebuilt.
         /// </summary>
-        public ObservableCollection<DisplayPhaseConfig> ModelPhaseConfigurationList =>
-            _modelPhaseConfigurationList ?? (_modelPhaseConfigurationList = new ObservableCollection<DisplayPhaseConfig>(
+        public ObservableCollection<DisplayPhaseConfig> ModelPhaseConfigurationList
+        {
+            get => _modelPhaseConfigurationList ?? (_modelPhaseConfigurationList = new ObservableCollection<DisplayPhaseConfig>(
                 ModelPhaseConfigurationViewModel.Instance.WorkList.Select(c => new DisplayPhaseConfig(c.Label, c.ModelPhaseConfigurationId, c.MajorPhaseId))));
+            set
+            {
+                _modelPhaseConfigurationList = value;
+                RaisePropertyChanged(nameof(ModelPhaseConfigurationList));
+            }
+        }
 
         /// <summary>
         /// The case's configuration; choosing another one goes through SetPhaseConfig, which asks

@@ -55,6 +55,49 @@ namespace PRIVARA.ViewModels
 
         public bool InUse => _workStruc.InUse;
 
+        public bool DefaultField => _workStruc.DefaultField;
+
+        /// <summary>Adds a stored reservoir under this field, its label made unique among the field's reservoirs.</summary>
+        public ReservoirCl AddReservoir(string label)
+        {
+            var reservoir = (ReservoirCl)new ReservoirsStruc
+            {
+                FieldId = FieldId,
+                Label = (label ?? string.Empty).GetUniqueLabel(_reservoirs.Select(r => r.Label), "_{0}", 60),
+                Description = string.Empty
+            };
+            reservoir.Parent = this;
+            reservoir.Dirty = RecordStatus.Insert;
+            reservoir.Save();
+            _reservoirs.Add(reservoir);
+            return reservoir;
+        }
+
+        /// <summary>Deletes the field from the store and the fields list, after the user confirms when asked to.</summary>
+        public void Delete()
+        {
+            var fieldsVm = FieldsViewModel.Instance;
+            var delete = true;
+            if (fieldsVm.ShowDeleteConfirmation)
+            {
+                var message = string.Format(System.Globalization.CultureInfo.CurrentCulture, "This action will delete the {0} Field.", Label);
+                fieldsVm.ShowConfirmationDialog(FieldsViewModel.DeleteFieldInteractionKey, message, dialog =>
+                {
+                    if (dialog.Result.GetValueOrDefault())
+                        fieldsVm.ShowDeleteConfirmation = !dialog.DoNotShowAgain;
+                    if (!dialog.Result.GetValueOrDefault())
+                        delete = false;
+                });
+            }
+            if (!delete)
+                return;
+
+            fieldsVm.WorkList.Remove(this);
+            Dirty = RecordStatus.Delete;
+            Save();
+            FieldsClass.FieldsClassInstance.WorkList.Remove(_workStruc);
+        }
+
         /// <summary>The reservoirs under this field, filtered like the fields tree.</summary>
         public ListCollectionView Reservoirs
         {

@@ -246,8 +246,11 @@ namespace PRIVARA.ViewModels
         private void LoadCompletions()
         {
             Completions.Clear();
-            foreach (var completion in CurrentCaseCl.Instance.WellboreCompletions.WorkList)
-                Completions.Add(completion);
+            // The completions screen is not available while the case loads.
+            var completions = CurrentCaseCl.Instance.WellboreCompletions?.WorkList;
+            if (completions != null)
+                foreach (var completion in completions)
+                    Completions.Add(completion);
 
             // With no completion chosen yet every completion is shown.
             var settings = (ProductionEditorTestSettings)_settings;

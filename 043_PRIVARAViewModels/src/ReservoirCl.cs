@@ -180,6 +180,45 @@ namespace PRIVARA.ViewModels
             _zones.Remove(zone);
         }
 
+        public bool DefaultReservoir => _workStruc.DefaultReservoir;
+
+        /// <summary>Adds a stored zone under this reservoir, labelled "New Zone" made unique among its zones.</summary>
+        public ZonesCl AddZone()
+        {
+            var zone = new ZonesCl { Parent = this };
+            zone.ReservoirId = ReservoirId;
+            zone.Label = GetUniquelabel("New Zone", null, false);
+            zone.Dirty = RecordStatus.Insert;
+            zone.Save();
+            _zones.Add(zone);
+            return zone;
+        }
+
+        /// <summary>Deletes the reservoir from the store and its field, after the user confirms when asked to.</summary>
+        public void Delete()
+        {
+            var fieldsVm = FieldsViewModel.Instance;
+            var delete = true;
+            if (fieldsVm.ShowDeleteConfirmation)
+            {
+                var message = string.Format(System.Globalization.CultureInfo.CurrentCulture, "This action will delete the {0} Reservoir.", Label);
+                fieldsVm.ShowConfirmationDialog(FieldsViewModel.DeleteReservoirInteractionKey, message, dialog =>
+                {
+                    if (dialog.Result.GetValueOrDefault())
+                        fieldsVm.ShowDeleteConfirmation = !dialog.DoNotShowAgain;
+                    if (!dialog.Result.GetValueOrDefault())
+                        delete = false;
+                });
+            }
+            if (!delete)
+                return;
+
+            (Parent as FieldsCl)?._reservoirs.Remove(this);
+            Dirty = RecordStatus.Delete;
+            Save();
+            ReservoirsClass.ReservoirsClassInstance.WorkList.Remove(_workStruc);
+        }
+
         public override void Save()
         {
             try

@@ -18,7 +18,7 @@ namespace PRIVARA.ViewModels.Classes
         }
 
         /// <summary>True when a is zero (within tolerance).</summary>
-        public static bool NumberEqualsZero(double a, double tolerance = double.Epsilon)
+        public static bool NumberEqualsZero(this double a, double tolerance = double.Epsilon)
         {
             return NumberEquals(a, 0.0, tolerance);
         }

@@ -183,6 +183,16 @@ namespace PRIVARA.ViewModels
             return 0;
         }
 
+        /// <summary>
+        /// A fiscal term (tranche) pane's control id is the id of its cash template model; this
+        /// gives the id of the current case's fiscal term form for that model, -1 when none.
+        /// </summary>
+        public static int FiscalTermIdFromControlId(int controlId)
+        {
+            var fiscalTerm = CurrentCaseCl.Instance.FiscalTerms.FirstOrDefault(f => f.ModelId == controlId);
+            return fiscalTerm?.FormsXamlId ?? -1;
+        }
+
         private static string PaneName(FormTypeEnum formType, int controlId)
         {
             var prefix = formType == FormTypeEnum.Graph ? "Graph" : formType == FormTypeEnum.Tranche ? "Tranche" : "Form";

@@ -122,7 +122,7 @@ namespace PRIVARA.Utilities
         /// The place of the window when shown normally: while it is maximized or minimized, the
         /// place it returns to.
         /// </summary>
-        public static Point GetWindowLocation(Window window)
+        public static Point GetWindowLocation(this Window window)
         {
             if (window.WindowState != WindowState.Normal && !window.RestoreBounds.IsEmpty)
             {

@@ -17,7 +17,7 @@ using PRIVARA.ViewModels.Dialog;
 
 namespace PRIVARA.ViewModels.Preferences
 {
-    public class CustomizeKeysViewModel : DialogViewModel
+    public partial class CustomizeKeysViewModel : DialogViewModel
     {
         public const int HotKeysView = 0;
         public const int KeyTipsView = 1;

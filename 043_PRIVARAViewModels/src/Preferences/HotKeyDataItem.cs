@@ -589,7 +589,7 @@ namespace PRIVARA.ViewModels.Preferences
         /// <summary>
         /// Revert any changes in the current keyset and edit values
         /// </summary>
-        public void Revert(bool clearOverride)
+        public void Revert(bool clearOverride = false)
         {
             // Revert with no unsaved change, or with clearOverride set, empties the edit fields.
             // Otherwise the edit is reset to the saved override, or emptied when there is none.

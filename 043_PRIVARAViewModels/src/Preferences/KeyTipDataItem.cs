@@ -212,7 +212,7 @@ namespace PRIVARA.ViewModels.Preferences
         /// <summary>
         /// Revert any changes in the current keyset and edit values
         /// </summary>
-        public void Revert(bool clearOverride)
+        public void Revert(bool clearOverride = false)
         {
             if (clearOverride || IsEditModified == false)
             {
