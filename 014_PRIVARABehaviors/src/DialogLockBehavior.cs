@@ -11,7 +11,7 @@ namespace PRIVARA.Behaviors
     /// </summary>
     public class DialogLockBehavior : ElementLockBehavior
     {
-        public static void AttachToElement(FrameworkElement element, string bindingPath, object bindingSource, bool reverseLogic)
+        public static void AttachToElement(FrameworkElement element, string bindingPath, object bindingSource, bool reverseLogic = false)
         {
             var behaviors = Interaction.GetBehaviors(element);
             if (behaviors == null) { return; }

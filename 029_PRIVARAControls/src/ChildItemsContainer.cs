@@ -7,8 +7,6 @@ using PRIVARA.Constants;
 using PRIVARA.Converters;
 using PRIVARA.Core;
 using PRIVARA.Controls.Custom_Controls;
-using PRIVARA.Controls.Controls.Action;
-using PRIVARA.Controls.Controls.Assessments;
 using PRIVARA.ViewModels;
 
 namespace PRIVARA.Controls

@@ -135,7 +135,7 @@ namespace PRIVARA.Controls
                 if (record != null)
                 {
                     
-                    DataGridClipboardData recordData = allData.AddRow(record);
+                    DataGridClipboardRowData recordData = allData.AddRow(record);
                     foreach (DataGridClipboardCellData ccData in recordData.CellData)
                     {
                         // Only the first DataRecord supplies labels. For example, labels "Name"

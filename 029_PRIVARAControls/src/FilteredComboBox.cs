@@ -35,7 +35,7 @@ namespace PRIVARA.Controls
 		}
 
 		public static readonly RoutedEvent EditableTextBoxAssignedEvent =
-			EventManager.RegisterRoutedEvent("EditableTextBoxAssigned",
+			System.Windows.EventManager.RegisterRoutedEvent("EditableTextBoxAssigned",
 				RoutingStrategy.Bubble,
 				typeof(RoutedEventHandler),
 				   typeof(FilteredComboBox));

@@ -1,5 +1,5 @@
 using Infragistics.Windows.DataPresenter;
-using Infragistics.Windows.Utilities;
+using static Infragistics.Windows.Utilities;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -224,13 +224,13 @@ namespace PRIVARA.Controls
             {
                 // For grid items, the container is the DataRecord of the nearest record presenter.
                 // If none is found, both container and host stay null.
-                DataRecordPresenter drp = Utilities.GetAncestorFromType(element, typeof(Infragistics.Windows.DataPresenter.DataRecordPresenter), false) as DataRecordPresenter;
+                DataRecordPresenter drp = GetAncestorFromType(element, typeof(Infragistics.Windows.DataPresenter.DataRecordPresenter), false) as DataRecordPresenter;
 
                 if (drp != null)
                 {
 
                     hiwii.ItemContainer = drp.DataRecord;
-                    XamDataGrid xdg = Utilities.GetAncestorFromType(drp, typeof(XamDataGrid), false) as XamDataGrid;
+                    XamDataGrid xdg = GetAncestorFromType(drp, typeof(XamDataGrid), false) as XamDataGrid;
                     hiwii.ItemItemsHost = xdg;
                 }
             }
@@ -238,12 +238,12 @@ namespace PRIVARA.Controls
             if (props.ItemItemsHostType == HowItWorksItemsHostTypes.TreeView)
             {
                 // "Element" variable is the UI element that's got the attached properties
-                TreeViewItem tvi = Utilities.GetAncestorFromType(element, typeof(TreeViewItem), false) as TreeViewItem;
+                TreeViewItem tvi = GetAncestorFromType(element, typeof(TreeViewItem), false) as TreeViewItem;
                 if (tvi != null)
                 {
                     // The host of a tree item is the nearest StackPanel above the TreeViewItem,
                     // not the TreeView itself.
-                    StackPanel pnl = Utilities.GetAncestorFromType(tvi, typeof(StackPanel), false) as StackPanel;
+                    StackPanel pnl = GetAncestorFromType(tvi, typeof(StackPanel), false) as StackPanel;
 
                     hiwii.ItemItemsHost = pnl;
                     hiwii.ItemContainer = tvi;
@@ -308,7 +308,7 @@ namespace PRIVARA.Controls
 
             // Groups are static and shared across grids, so an element is adorned only when its
             // nearest HowItWorksGrid has the requested name.
-            var hiwHost = Utilities.GetAncestorFromType(dobToBeAdorned, typeof(HowItWorksGrid), false) as HowItWorksGrid;
+            var hiwHost = GetAncestorFromType(dobToBeAdorned, typeof(HowItWorksGrid), false) as HowItWorksGrid;
             // the HIW attached properties have been registered for any element
             if (hiwHost != null && hiwHost.HiwName == hiwName)
                 // but if someone else has registered a different kind of hiw, we don't want to touch that

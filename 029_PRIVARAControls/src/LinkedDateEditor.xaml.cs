@@ -128,7 +128,7 @@ namespace PRIVARA.Controls
                 case Key.Enter:
                     if (AcceptCommand != null)
                     {
-                        AcceptCommand.Execute();
+                        AcceptCommand.Execute(null);
                         e.Handled = true;
                     }
                     break;
@@ -149,7 +149,7 @@ namespace PRIVARA.Controls
                                 // wrapped past the last field and the edit is accepted.
                                 if (currentFocus == LinkTypeCombo)
                                 {
-                                    AcceptCommand.Execute();
+                                    AcceptCommand.Execute(null);
                                 }
                                 // Handled only when focus actually moved, otherwise WPF handles
                                 // the Tab itself.
@@ -161,7 +161,7 @@ namespace PRIVARA.Controls
                 case Key.Escape:
                     if (CancelCommand != null)
                     {
-                        CancelCommand.Execute();
+                        CancelCommand.Execute(null);
                         e.Handled = true;
                     }
                     break;

@@ -455,7 +455,7 @@ namespace PRIVARA.Controls
             }
             catch (Exception exception)
             {
-                LogCl.Instance.GuiLogError(exception, logSubsys: LogSubsysEnum.GUI);
+                LogCl.Instance.GuiLogError(exception, subsys: LogSubsysEnum.GUI);
             }
         }
 

@@ -6,7 +6,6 @@ using PRIVARA.Behaviors;
 using PRIVARA.Common;
 using PRIVARA.ViewModels;
 using PRIVARA.ViewModels.Classes;
-using PrivaraGlobalEditor;
 using Infragistics.Windows.DataPresenter;
 using Infragistics.Windows.DataPresenter.Events;
 using PRIVARA.Controls.Custom_Controls;

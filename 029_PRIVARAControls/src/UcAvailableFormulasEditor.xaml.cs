@@ -9,9 +9,7 @@ using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 
 using PRIVARA.Common;
-using PRIVARA.Common.PhdAttributes;
 using PRIVARA.Common.Events;
-using PRIVARA.Common.Enums;
 using PRIVARA.Controls.Custom_Controls;
 using PRIVARA.Core;
 using PRIVARA.EventManager;

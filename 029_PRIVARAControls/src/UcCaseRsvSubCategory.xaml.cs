@@ -14,8 +14,8 @@ namespace PRIVARA.Controls {
       if (DesignerProperties.GetIsInDesignMode(this))
         return;
       DataContext = CurrentCaseCl.Instance;
-      // Same obligor qualifier type as the classifications panel.
-      SetValue(FiscalFormEx.QualifierTypeIdProperty, (int)PRIVARA.PhdSql.Tables.Qualifiers.EntityType.Obligor);
+      // Same reserves qualifier type as the classifications panel.
+      SetValue(FiscalFormEx.QualifierTypeIdProperty, (int)CorpQualifierTypeEnum.HasReserves);
     }
     #region IFormBuilderComponent Members
 

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using Infragistics.Windows.DataPresenter;
 using PRIVARA.Common;
 using PRIVARA.ViewModels;
-using StandardUserInterface;
 
 namespace PRIVARA.Controls
 {

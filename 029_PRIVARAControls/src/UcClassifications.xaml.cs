@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.Windows.Controls;
+using PRIVARA.Common;
 using PRIVARA.ViewModels;
 
 namespace PRIVARA.Controls {
@@ -11,9 +12,8 @@ namespace PRIVARA.Controls {
       if (DesignerProperties.GetIsInDesignMode(this))
         return;
       this.DataContext = CurrentCaseCl.Instance;
-      // Fixes the qualifier type to the obligor entity so the attached FiscalFormEx logic offers
-      // obligor classifications.
-      SetValue(FiscalFormEx.QualifierTypeIdProperty, (int) PRIVARA.PhdSql.Tables.Qualifiers.EntityType.Obligor);
+      // Fixes the qualifier type to reserves, like the category and subcategory panels.
+      SetValue(FiscalFormEx.QualifierTypeIdProperty, (int) CorpQualifierTypeEnum.HasReserves);
     }
     public override void Dispose() {
       DataContext = null;

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using PRIVARA.PhdSql.Tables;
-using PRIVARA.PhdSql.Tables.Classes;
 using PRIVARA.Utilities;
 using PRIVARA.ViewModels;
 

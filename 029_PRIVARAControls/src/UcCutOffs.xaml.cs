@@ -22,18 +22,18 @@ namespace PRIVARA.Controls
 				return;
 			DataContext = CurrentCaseCl.Instance;
 			// Rate checkboxes use CutOff_ProductRate; the others use CutOff_Product.
-			GasCheckBox.Content = string.Format(UIResources.CutOff_ProductRate, ProductsFunc.ProductLabel((Int32)Products.ID.Gas), 
-				ProductsFunc.BaseUnitLabel(CurrentCaseCl.Instance.CorpConventionId, (Int32)Products.ID.Gas));
-			WaterCheckBox.Content = string.Format(UIResources.CutOff_ProductRate, ProductsFunc.ProductLabel((Int32)Products.ID.Water),
-				ProductsFunc.BaseUnitLabel(CurrentCaseCl.Instance.CorpConventionId, (Int32)Products.ID.Water));
-			BhpCheckBox.Content = string.Format(UIResources.CutOff_Product, ProductsFunc.ProductLabel((Int32)Products.ID.MassCo2),
-				ProductsFunc.BaseUnitLabel(CurrentCaseCl.Instance.CorpConventionId, (Int32)Products.ID.MassCo2));
-			FtpCheckBox.Content = string.Format(UIResources.CutOff_Product, ProductsFunc.ProductLabel((Int32)Products.ID.NbhprdQd),
-				ProductsFunc.BaseUnitLabel(CurrentCaseCl.Instance.CorpConventionId, (Int32)Products.ID.NbhprdQd));
-			OilRateCheckBox.Content = string.Format(UIResources.CutOff_ProductRate, ProductsFunc.ProductLabel((Int32)Products.ID.Oil),
-				ProductsFunc.BaseUnitLabel(CurrentCaseCl.Instance.CorpConventionId, (Int32)Products.ID.Oil));
-			OilCutCheckBox.Content = string.Format(UIResources.CutOff_Product, ProductsFunc.ProductLabel((Int32)Products.ID.Sand),
-				ProductsFunc.BaseUnitLabel(CurrentCaseCl.Instance.CorpConventionId, (Int32)Products.ID.Sand));
+			GasCheckBox.Content = string.Format(UIResources.CutOff_ProductRate, ProductsFunc.ProductLabel((Int32)e_Prod.Gas), 
+				ProductsFunc.BaseUnitLabel(CurrentCaseCl.Instance.CorpConventionId, (Int32)e_Prod.Gas));
+			WaterCheckBox.Content = string.Format(UIResources.CutOff_ProductRate, ProductsFunc.ProductLabel((Int32)e_Prod.Water),
+				ProductsFunc.BaseUnitLabel(CurrentCaseCl.Instance.CorpConventionId, (Int32)e_Prod.Water));
+			BhpCheckBox.Content = string.Format(UIResources.CutOff_Product, ProductsFunc.ProductLabel((Int32)e_Prod.BHP_Z),
+				ProductsFunc.BaseUnitLabel(CurrentCaseCl.Instance.CorpConventionId, (Int32)e_Prod.BHP_Z));
+			FtpCheckBox.Content = string.Format(UIResources.CutOff_Product, ProductsFunc.ProductLabel((Int32)e_Prod.FTP),
+				ProductsFunc.BaseUnitLabel(CurrentCaseCl.Instance.CorpConventionId, (Int32)e_Prod.FTP));
+			OilRateCheckBox.Content = string.Format(UIResources.CutOff_ProductRate, ProductsFunc.ProductLabel((Int32)e_Prod.Oil),
+				ProductsFunc.BaseUnitLabel(CurrentCaseCl.Instance.CorpConventionId, (Int32)e_Prod.Oil));
+			OilCutCheckBox.Content = string.Format(UIResources.CutOff_Product, ProductsFunc.ProductLabel((Int32)e_Prod.OilCut),
+				ProductsFunc.BaseUnitLabel(CurrentCaseCl.Instance.CorpConventionId, (Int32)e_Prod.OilCut));
 		}
 
 		/// <summary>

@@ -427,7 +427,7 @@ namespace PRIVARA.Controls
         }
 
 #pragma warning disable IDE1006 // Naming Styles
-        private void IdList_OnEditModeEnding(object sender, EditModeEndingEventArgs e)
+        private void IdList_OnEditModeEnding(object sender, Infragistics.Windows.DataPresenter.Events.EditModeEndingEventArgs e)
 #pragma warning restore IDE1006 // Naming Styles
         {
             // This guard stops the recursion when setting e.Editor.Value or running the clear

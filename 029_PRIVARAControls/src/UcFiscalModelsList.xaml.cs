@@ -17,6 +17,7 @@ using PRIVARA.PhdSql.Tables;
 using PRIVARA.Controls.Custom_Controls;
 using PRIVARA.ViewModels.ScenarioManager;
 using PRIVARA.PhdSql.Tables.CurrentCase;
+using PRIVARA.Behaviors;
 using PRIVARA.Utilities;
 using Point = System.Windows.Point;
 
@@ -236,7 +237,7 @@ namespace PRIVARA.Controls
                 // If this can disable, then we set the tooltip, otherwise we don't
                 // change the tooltip. (In this event, the case is locked and this
                 // form is allowed to update because of the value set to CanDisable. (Model Files).
-                if ((bool)GetValue(Behaviors.CaseLock.CanDisableProperty))
+                if ((bool)GetValue(CaseLock.CanDisableProperty))
                     ToolTip = "The form is disabled because the active case is locked.";
 
                 return true;

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using PRIVARA.PhdSql.Tables.Classes;
 
 namespace PRIVARA.Controls
 {

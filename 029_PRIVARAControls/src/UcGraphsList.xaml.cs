@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using PRIVARA.Common;
 using PRIVARA.Utilities;
 using PRIVARA.ViewModels;
 
@@ -15,9 +16,8 @@ namespace PRIVARA.Controls
       InitializeComponent();
 
       DataContext = GraphsListViewModel.Instance;
-      // Tags this control with the graph qualifier type so attached fiscal-form logic treats its
-      // contents as graphs.
-      SetValue(FiscalFormEx.QualifierTypeIdProperty, (int)QualifierTypes.Graph);
+      // Tags this control with the projection qualifier type (1), the one the graph views use.
+      SetValue(FiscalFormEx.QualifierTypeIdProperty, (int)CorpQualifierTypeEnum.Primary);
     }
 
     public UcSearchableView SearchableView => SearchableViewControl;

@@ -313,7 +313,7 @@ namespace PRIVARA.Controls
                 }
                 catch (Exception ex)
                 {
-                    LogCl.Instance.GuiLogMsg(Extensions.ExceptionInfo(ex, true), false, Constants.LogSubsysEnum.GUI, Constants.LogLevelEnum.Info);
+                    LogCl.Instance.GuiLogMsg(Constants.Extensions.ExceptionInfo(ex, true), false, Constants.LogSubsysEnum.GUI, Constants.LogLevelEnum.Info);
                 }
             }
         }

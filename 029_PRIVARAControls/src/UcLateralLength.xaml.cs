@@ -6,7 +6,6 @@ using PRIVARA.ViewModels;
 using PRIVARA.Constants;
 using Infragistics.Windows.Editors.Events;
 using PRIVARA.PhdSql.Tables;
-using PRIVARA.PhdSql.Tables.Classes;
 using PRIVARA.UiCore;
 
 namespace PRIVARA.Controls

@@ -13,14 +13,11 @@ using System.Windows.Input;
 using System.Windows.Data;
 
 using PRIVARA.Common;
-using PRIVARA.Common.Enums;
 using PRIVARA.Controls.Custom_Controls;
-using PRIVARA.Controls.Resources;
 using PRIVARA.Core;
 using PRIVARA.ViewModels;
 using PRIVARA.EventManager;
 using PRIVARA.Common.Events;
-using PRIVARA.Control;
 using PRIVARA.Resources;
 
 #endregion

@@ -48,7 +48,7 @@ namespace PRIVARA.Controls
             {
                 // The connection data is built before InitializeComponent, with this control
                 // passed as its IAttemptLogin handler.
-                ConnectionData = new(true, ConnectionType.MsSql)
+                ConnectionData = new(true, ConnectionType.Merge)
                 {
                     AttemptLogin = this
                 };
@@ -58,7 +58,7 @@ namespace PRIVARA.Controls
                 // holds the step view model that ViewModel reads.
                 LayoutRoot.DataContext = ConnectionData;
 
-                ConnectionComponent.Initialize(ConnectionData, ConnectionType.MsSql);
+                ConnectionComponent.Initialize(ConnectionData, ConnectionType.Merge);
 
                 // Changes to the login command's availability are passed on to the wizard's Next
                 // command so that its enabled state follows.
@@ -349,12 +349,12 @@ namespace PRIVARA.Controls
         {
             if (ConnectionData == null)
             {
-                ConnectionData = new(true, ConnectionType.MsSql)
+                ConnectionData = new(true, ConnectionType.Merge)
                 {
                     AttemptLogin = this
                 };
                 ConnectionData.LoginCommand.CanExecuteChanged += OnLoginCommandCanExecuteChanged;
-                ConnectionComponent.Initialize(ConnectionData, ConnectionType.MsSql);
+                ConnectionComponent.Initialize(ConnectionData, ConnectionType.Merge);
             }
 
             if (!_firstTime)

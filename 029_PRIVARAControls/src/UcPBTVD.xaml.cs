@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using PRIVARA.PhdSql.Tables.Classes;
 using PRIVARA.Utilities;
 using PRIVARA.ViewModels;
 using PRIVARA.Constants;

@@ -32,6 +32,7 @@ namespace PRIVARA.Controls
     using ViewModels.Dialog;
     using Custom_Controls;
     using Behaviors;
+    using PRIVARA.Behaviors;
     using Utilities;
 
     public partial class UcProductConfiguration : UserControl, IDisposableComponent
@@ -416,7 +417,7 @@ namespace PRIVARA.Controls
 
         public void Dispose()
         {
-            Behaviors.DialogLockBehavior.DetachFromElement(this);
+            DialogLockBehavior.DetachFromElement(this);
 
             if (LclEvent != null)
             {
@@ -1643,16 +1644,16 @@ namespace PRIVARA.Controls
 
         private void UcProductConfiguration_OnUnloaded(object sender, RoutedEventArgs e)
         {
-            Behaviors.DialogLockBehavior.DetachFromElement(this);
-            Behaviors.DialogLockBehavior.DetachFromElement(SidePanelGrid);
-            Behaviors.DialogLockBehavior.DetachFromElement(GridPanel);
-            Behaviors.DialogLockBehavior.DetachFromElement(AttributesGrid);
-            Behaviors.DialogLockBehavior.DetachFromElement(FirstTabHeaderGrid);
-            Behaviors.DialogLockBehavior.DetachFromElement(PhaseDataGrid);
-            Behaviors.DialogLockBehavior.DetachFromElement(FormulaEditorGrid);
-            Behaviors.DialogLockBehavior.DetachFromElement(MainView);
-            Behaviors.DialogLockBehavior.DetachFromElement(OERGrid);
-            Behaviors.DialogLockBehavior.DetachFromElement(ProductTabGrid);
+            DialogLockBehavior.DetachFromElement(this);
+            DialogLockBehavior.DetachFromElement(SidePanelGrid);
+            DialogLockBehavior.DetachFromElement(GridPanel);
+            DialogLockBehavior.DetachFromElement(AttributesGrid);
+            DialogLockBehavior.DetachFromElement(FirstTabHeaderGrid);
+            DialogLockBehavior.DetachFromElement(PhaseDataGrid);
+            DialogLockBehavior.DetachFromElement(FormulaEditorGrid);
+            DialogLockBehavior.DetachFromElement(MainView);
+            DialogLockBehavior.DetachFromElement(OERGrid);
+            DialogLockBehavior.DetachFromElement(ProductTabGrid);
         }
 
         /// <summary>

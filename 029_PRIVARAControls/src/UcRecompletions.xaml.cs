@@ -8,7 +8,6 @@ using Infragistics.Windows.DataPresenter.Events;
 using Infragistics.Windows.Editors;
 using PRIVARA.Common;
 using PRIVARA.ViewModels.Classes;
-using PRIVARA.ViewModels.DataHandling;
 using PRIVARA.ViewModels.GridEditor;
 using PRIVARA.ViewModels.IncRec;
 using Key = System.Windows.Input.Key;

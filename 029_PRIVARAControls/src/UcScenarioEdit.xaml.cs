@@ -8,8 +8,6 @@ using System.Windows.Controls;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 using PRIVARA.Behaviors;
-using PRIVARA.DataBase;
-using PRIVARA.Analyzer.ViewModels;
 using PRIVARA.ViewModels;
 using FilterTextBox = PRIVARA.Controls.FilterTextBox;
 using PRIVARA.PhdSql.Tables.Base;

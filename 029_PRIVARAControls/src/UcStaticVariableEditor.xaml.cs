@@ -10,9 +10,7 @@ using System.Windows.Data;
 using System.Linq;
 using PRIVARA.Common;
 using PRIVARA.Controls.Custom_Controls;
-using PRIVARA.Util;
 using PRIVARA.ViewModels;
-using StandardUserInterface;
 
 namespace PRIVARA.Controls
 {

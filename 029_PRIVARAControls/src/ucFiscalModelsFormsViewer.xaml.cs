@@ -39,7 +39,7 @@ namespace PRIVARA.Controls
             _onReloadForms = OnReloadForms;
             LclEvent.addEventItem( "Case_ReloadForms", _onReloadForms );
             LclEvent.addEventItem( "Case_Changed", _onReloadForms );
-            SetValue(FiscalFormEx.QualifierTypeIdProperty, (int)FRF.FiscalModels);
+            SetValue(FiscalFormEx.QualifierTypeIdProperty, (int)CorpQualifierTypeEnum.MODEL_COLLECTION);
         }
 
         /// <summary>
@@ -71,7 +71,7 @@ namespace PRIVARA.Controls
                         var tab = OpenDocumentView(form);
                         if (tab != null)
                         {
-                            tab.SetValue(FiscalFormEx.QualifierTypeIdProperty, (int)FRF.FiscalModels);
+                            tab.SetValue(FiscalFormEx.QualifierTypeIdProperty, (int)CorpQualifierTypeEnum.MODEL_COLLECTION);
                             tabs.Add(tab);
                         }
                     }
@@ -311,7 +311,7 @@ namespace PRIVARA.Controls
                 {
                     uc = ViewManager.GetEmptyFormControl(viewInfo.Label);
                 }
-                uc.SetValue(FiscalFormEx.QualifierTypeIdProperty, (int)FRF.FiscalModels);
+                uc.SetValue(FiscalFormEx.QualifierTypeIdProperty, (int)CorpQualifierTypeEnum.MODEL_COLLECTION);
 
                 if (newTab == null)
                 {
@@ -332,7 +332,7 @@ namespace PRIVARA.Controls
                     newTab.Header = viewInfo.Label;
                     newTab.Tag = ((ViewFormsCl) viewInfo).ModelId;
                 }
-                newTab.SetValue(FiscalFormEx.QualifierTypeIdProperty, (int)FRF.FiscalModels);
+                newTab.SetValue(FiscalFormEx.QualifierTypeIdProperty, (int)CorpQualifierTypeEnum.MODEL_COLLECTION);
             }
             catch
             {

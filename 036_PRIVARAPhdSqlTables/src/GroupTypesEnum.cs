@@ -37,6 +37,8 @@ namespace PRIVARA.PhdSql.Tables
         Payout,
         Sidetrack,
         GlobalEditorCurve,
+        LegoReserve,
+        Cases_QualifierVal,
 
         // Values the case list stores in SumPlot/Flags, and the names other screens read them by.
         None = Empty,

@@ -27,4 +27,13 @@ namespace PRIVARA.ViewModels
         {
         }
     }
+
+    /// <summary>
+    /// A matrix row shown behind a leading label column: Objects holds the row's values, one
+    /// column behind the display.
+    /// </summary>
+    public class MatrixDetail
+    {
+        public object Objects { get; set; }
+    }
 }

@@ -418,7 +418,7 @@ namespace PRIVARA.ViewModels
 
         public SortableObservableCollection<FiscalModelsCl> ChildModels { get => _altChildModels ?? _workList; private set => _workList = value; }
 
-        public ICollectionView ChildModelsView => _altChildModels != null ? CollectionViewSource.GetDefaultView(_altChildModels) : CollectionViewSource.GetDefaultView(ChildModels);
+        public ListCollectionView ChildModelsView => (ListCollectionView)(_altChildModels != null ? CollectionViewSource.GetDefaultView(_altChildModels) : CollectionViewSource.GetDefaultView(ChildModels));
 
         public IEnumerable<ModelCashFormulaCl> FormulaList { get; private set; }
 

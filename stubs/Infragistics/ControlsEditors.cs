@@ -277,9 +277,9 @@ namespace Infragistics.Windows.DataPresenter.ExcelExporter
 
     public class ExportEndedEventArgs : EventArgs
     {
-        public ExportEndedEventArgs(bool canceled, object cancelInfo) { Canceled = canceled; CancelInfo = cancelInfo; }
+        public ExportEndedEventArgs(bool canceled, object cancelInfo) { Canceled = canceled; CancelInfo = cancelInfo == null ? null : new RecordExportCancellationInfo(cancelInfo as System.Exception); }
         public bool Canceled { get; }
-        public object CancelInfo { get; }
+        public RecordExportCancellationInfo CancelInfo { get; }
     }
 
     /// <summary>

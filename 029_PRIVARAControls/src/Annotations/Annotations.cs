@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
+using JetBrains.Annotations;
 
 // ReSharper disable once CheckNamespace
 #pragma warning disable 1591

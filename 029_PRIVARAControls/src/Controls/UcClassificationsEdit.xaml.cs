@@ -5,6 +5,7 @@ namespace PRIVARA.Controls.Controls
     using System.Windows.Controls;
     using System.Windows.Input;
     using Behaviors;
+    using PRIVARA.Behaviors;
     using Common;
     using Custom_Controls;
     using Infragistics.Windows.DataPresenter;

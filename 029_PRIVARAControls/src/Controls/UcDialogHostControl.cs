@@ -83,13 +83,15 @@ namespace PRIVARA.Controls.Controls
 			internal set { _dialogViewModel = value; }
 		}
 
-		public void SetSecondaryTitleBinding(string pathName, object sourceData)
+		public void SetSecondaryTitleBinding(string pathName, object sourceData = null)
 		{
-			SecondaryTitle.SetBinding(TextBlock.TextProperty, new Binding(pathName)
-				{
-					Source = sourceData,
-				}
-			);
+			// Without a source the path is read from the dialog's DataContext.
+			var binding = new Binding(pathName);
+			if (sourceData != null)
+			{
+				binding.Source = sourceData;
+			}
+			SecondaryTitle.SetBinding(TextBlock.TextProperty, binding);
 		}
 
 		protected override void OnClosed(EventArgs e)

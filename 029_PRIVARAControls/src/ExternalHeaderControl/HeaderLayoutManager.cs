@@ -8,6 +8,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Infragistics.Windows.DataPresenter;
 using PRIVARA.Common;
+using PRIVARA.Utilities;
 
 namespace PRIVARA.Controls.ExternalHeaderControl
 {

@@ -90,7 +90,7 @@ namespace PRIVARA.Controls.Persistence
 			{
 				// ea.Data decides whether SortId reports the previous sort, so the settings being
 				// left are saved under the old sort order's key.
-				UsePreviousSortId = ea.Data;
+				UsePreviousSortId = ea.Data is true;
 				// Cleared so the save builds a container for the key now in effect instead of
 				// reusing the cached one.
 				PersistenceContainer = null;

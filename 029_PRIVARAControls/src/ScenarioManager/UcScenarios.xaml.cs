@@ -52,7 +52,7 @@ namespace PRIVARA.Controls.ScenarioManager
 			if( DialogLockBehavior.HasBehavior(this))
 				{return;}
 			else if(!CurrentUserClass.Instance.IsPowerUser || !PSUMode.InSingleUserMode(CurrentUser.DatabaseName))
-			{DialogLockBehavior.AttachToElement(this, "InSingleUser", CurrentUserClass.Instance, value: true);}
+			{DialogLockBehavior.AttachToElement(this, "InSingleUser", CurrentUserClass.Instance, true);}
 		}
 
         private void OnAddScenarioMenuLoaded(object sender, RoutedEventArgs e)

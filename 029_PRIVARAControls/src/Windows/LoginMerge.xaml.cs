@@ -65,7 +65,7 @@ namespace PRIVARA.Controls.Windows
         {
             // Set before InitializeComponent so the DataContext and the seed items below use this
             // same instance.
-            ConnectionData = new MsConnectData(_useEco, ConnectionType.SQLAUTHENT) { AttemptLogin = this };
+            ConnectionData = new MsConnectData(_useEco, ConnectionType.Merge) { AttemptLogin = this };
 
             InitializeComponent();
             LayoutRoot.DataContext = ConnectionData;
@@ -426,8 +426,8 @@ namespace PRIVARA.Controls.Windows
                 foreach (ManagementBaseObject baseObject in searcher.Get())
                 {
                     // Reports the start mode, not whether the service is running. Only "Disabled"
-                    // maps to Stopped.
-                    result = ((ManagementObject)baseObject)["StartMode"].ToString() == "Disabled" ? StartupState.Stopped : StartupState.Started;
+                    // maps to Disabled.
+                    result = ((ManagementObject)baseObject)["StartMode"].ToString() == "Disabled" ? StartupState.Disabled : StartupState.Enabled;
                 }
                 return result;
             }

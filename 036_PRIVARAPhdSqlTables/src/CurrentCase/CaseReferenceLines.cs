@@ -42,11 +42,19 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         /// </summary>
         public void readReferenceLines()
         {
+            readReferenceLines(0);
+        }
+
+        /// <summary>
+        /// Reads the reference lines of the given case, or of the current case when caseId is 0.
+        /// </summary>
+        public void readReferenceLines(int caseId)
+        {
             Boolean weOpened = false;
             CaseReferenceLine struc;
 
             ado.clearParameters();
-            ado.AddInputParameter<int>("inCaseId", PRIVARA.Common.CurrentUserClass.Instance.CurrentCaseId);
+            ado.AddInputParameter<int>("inCaseId", caseId > 0 ? caseId : PRIVARA.Common.CurrentUserClass.Instance.CurrentCaseId);
             ado.CmdType = System.Data.CommandType.StoredProcedure;
             ado.CmdText = "cases.loadRefLines";
 

@@ -166,6 +166,36 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         }
 
         /// <summary>
+        /// Graphs of one case, read on a data access object of their own and not tied to the case
+        /// open on screen, for batch graph printing.
+        /// </summary>
+        public static CurrentGraphClass ReadCaseGraphs(int caseId)
+        {
+            var graphs = new CurrentGraphClass("GraphPrint");
+            graphs.caseCaseId = caseId;
+            graphs.addParameters(graphs.phdAdo);
+            graphs.phdAdo.CmdText = "phdGrp.Load_Graph";
+            graphs.phdAdo.CmdType = CommandType.StoredProcedure;
+            try
+            {
+                graphs.phdAdo.openConnection();
+                graphs.phdAdo.ExecuteReader();
+                graphs.graphList = graphs.readRows(graphs.phdAdo);
+                graphs.graphList.ListDirty = false;
+            }
+            finally
+            {
+                graphs.phdAdo.closeConnection();
+            }
+            return graphs;
+        }
+
+        /// <summary>
+        /// Default title lines read with the graphs.
+        /// </summary>
+        public phdBaseListCl<GraphTitleStruc> DefaultTitles { get { return defaultTitles; } }
+
+        /// <summary>
         /// Deletes the Graph record for the GraphId of the passed in struc.
         /// </summary>
         /// <param name="struc">The current GraphStruc that is to be deleted.</param>

@@ -58,6 +58,20 @@ namespace PRIVARA.PhdSql.Tables.GraphProducts
             ado = CreateDal.phdSqlDalCl.CreatePhdSqlDal(true, "AvailableProductsList");
         }
 
+        /// <summary>
+        /// Batch print list for a case other than the open one: labels come from the given case
+        /// convention, display settings from the corporate display list of cc.
+        /// </summary>
+        public AvailableProductsList(CurrentCaseClass cc, int corpConventionId, phdBaseListCl<CorpConventionUnitStruc> conventionUnits)
+            : this(cc)
+        {
+            this.corpConventionId = corpConventionId;
+            this.conventionUnits = conventionUnits;
+        }
+
+        private int? corpConventionId;
+        private phdBaseListCl<CorpConventionUnitStruc> conventionUnits;
+
         ~AvailableProductsList()
         {
             TableIdCl.removeFromList(ado);
@@ -226,13 +240,13 @@ namespace PRIVARA.PhdSql.Tables.GraphProducts
             tempConvUnit.CorpProductId = workStruc.keyFields.ProductId;
             // Only the first case general info row supplies the convention, so the case must have
             // at least one row.
-            tempConvUnit.CorpConventionId = currentCase.CaseGenInfo.WorkList[0].CorpConventionId;
+            tempConvUnit.CorpConventionId = corpConventionId ?? currentCase.CaseGenInfo.WorkList[0].CorpConventionId;
 
             try
             {
                 // The indexer throwing on a missing entry is what signals that the product is not
                 // in the conventions.
-                tempConvUnit = currentCase.conventionUnitsList[tempConvUnit];
+                tempConvUnit = (conventionUnits ?? currentCase.conventionUnitsList)[tempConvUnit];
                 workStruc.ProductLabel = tempConvUnit.ProductLabel;
             }
             catch (Exception)

@@ -25,12 +25,12 @@ namespace PRIVARA.Core
 
         private event EventHandler _canExecuteChanged;
 
-        public bool CanExecute(object parameter)
+        public bool CanExecute(object parameter = null)
         {
             return _canExecute == null || _canExecute();
         }
 
-        public void Execute(object parameter)
+        public void Execute(object parameter = null)
         {
             _execute?.Invoke();
         }

@@ -38,8 +38,8 @@ namespace PRIVARA.ViewModels.ScenarioManager
 
         private static CorpScenarioUIClass Ui => CorpScenarioUIClass.CorpScenarioUIClassInstance;
 
-        public bool Initialized { get; private set; }
-        public ObservableCollection<ScenarioViewModel> Scenarios { get; } = new ObservableCollection<ScenarioViewModel>();
+        public bool Initialized { get; set; }
+        public ObservableCollection<ScenarioViewModel> Scenarios { get; set; } = new ObservableCollection<ScenarioViewModel>();
         public ObservableCollection<QualifierViewModel> Qualifiers { get; } = new ObservableCollection<QualifierViewModel>();
         public ObservableCollection<ScenarioQualifierViewModel> ScenarioQualifiers { get; } = new ObservableCollection<ScenarioQualifierViewModel>();
         public ObservableCollection<LinkViewModel> Links { get; } = new ObservableCollection<LinkViewModel>();
@@ -75,7 +75,7 @@ namespace PRIVARA.ViewModels.ScenarioManager
             DeletedRows.Clear();
             RemovedLinks.Clear();
 
-            Scenarios.Clear();
+            (Scenarios ??= new ObservableCollection<ScenarioViewModel>()).Clear();
             foreach (var scenario in Ui.ScenariosList)
                 Scenarios.Add(new ScenarioViewModel(scenario));
 

@@ -286,7 +286,7 @@ namespace Infragistics.Windows.DataPresenter
     }
 
     /// <summary>What is selected in a grid: records, cells and fields (a holder without a grid is a plain list, as in SelectedItemsChanging).</summary>
-    public class SelectedItemHolder : IEnumerable
+    public class SelectedItemHolder : IEnumerable<object>
     {
         internal SelectedItemHolder(DataPresenterBase owner)
         {
@@ -313,7 +313,9 @@ namespace Infragistics.Windows.DataPresenter
         }
 
         /// <summary>The selected records, then cells, then fields.</summary>
-        public IEnumerator GetEnumerator() => Records.Cast<object>().Concat(Cells).Concat(Fields).GetEnumerator();
+        public IEnumerator<object> GetEnumerator() => Records.Cast<object>().Concat(Cells).Concat(Fields).GetEnumerator();
+
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     /// <summary>The fields and records a grid shows for one field layout.</summary>

@@ -6,7 +6,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using PRIVARA.Controls.Form_Builder.ControlsFactory.Adorners;
-using PRIVARA.Controls.Windows.FormsManager;
 using PRIVARA.Controls.Windows.Surface;
 using PRIVARA.Core.Extensions;
 

@@ -7,7 +7,6 @@ using PRIVARA.Common;
 using PRIVARA.Controls.Windows.Surface;
 using PRIVARA.Core.Extensions;
 using PRIVARA.ViewModels;
-using PRIVARA.ManageDatabase;
 
 namespace PRIVARA.Controls.Windows.ControlsFactory
 {

@@ -6,7 +6,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using PRIVARA.Controls.Windows.Surface;
 using PRIVARA.Core.Extensions;
-using PRIVARA.Elements.Print;
 using PRIVARA.ViewModels;
 using Image = System.Windows.Controls.Image;
 

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using PRIVARA.ViewModels;
 using System.Globalization;
 using PRIVARA.Common;
-using PRIVARA.Element;
 using System.Windows.Markup;
 
 namespace PRIVARA.Controls.Windows.ControlsFactory

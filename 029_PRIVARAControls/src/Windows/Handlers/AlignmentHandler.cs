@@ -10,7 +10,6 @@ using System.Windows.Input;
 
 using PRIVARA.Controls.Windows.Interfaces;
 using System.Windows.Controls;
-using PRIVARA.Controls.Windows.ViewModels;
 using PRIVARA.Controls.Assets.DesignTime;
 using PRIVARA.Core.Extensions;
 using PRIVARA.Constants;

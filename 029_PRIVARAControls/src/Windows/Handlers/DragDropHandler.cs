@@ -4,7 +4,7 @@ using GongSolutions.Wpf.DragDrop;
 
 using Infragistics.Windows.DataPresenter;
 
-using Resources.Properties;
+using PRIVARA.Resources.Properties;
 
 using System;
 using System.IO.MemoryMappedFiles;
@@ -55,7 +55,7 @@ namespace PRIVARA.Controls.Windows.Handlers
         }
         catch (Exception ex)
         {
-          LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, t: "DragDropHandler.Drop", xInfo: ex.ExceptionInfo());
+          LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "DragDropHandler.Drop", 0, ex.ExceptionInfo());
         }
       }
       else
@@ -65,7 +65,7 @@ namespace PRIVARA.Controls.Windows.Handlers
         // A drag that is not a ComponentsCl is taken to come from a XamDataGrid. Its active row
         // becomes the IdCodeClass of a new FieldTextBox.
         var idCodeEntry = dropInfo.DragInfo.VisualSource.As<XamDataGrid>().ActiveDataItem.As<CaseIdCodeEntryCl>();
-        var creationParameters = new Dictionary<string, object> { { nameof(FieldTextBox.IdCodeClass), idCodeEntry } };
+        var creationParameters = new Dictionary<string, object> { { "IdCodeClass", idCodeEntry } };
         valuesControl = ControlFactory.CreateControl(typeof(FieldTextBox), creationParameters);
 
         #endregion

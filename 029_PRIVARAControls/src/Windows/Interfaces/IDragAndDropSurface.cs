@@ -13,7 +13,7 @@ namespace PRIVARA.Controls.Windows.Interfaces
 		/// <summary>
 		/// isSelectAll lets selection checks tell a select-all apart from a single pick.
 		/// </summary>
-		void CheckObjectState(DependencyObject objectToSelect, bool addToExistingSelection, bool isSelectAll);
+		void CheckObjectState(DependencyObject objectToSelect, bool addToExistingSelection = false, bool isSelectAll = false);
 		Point GetSurfacePosition();
 
 		ItemsControl Surface { get; }

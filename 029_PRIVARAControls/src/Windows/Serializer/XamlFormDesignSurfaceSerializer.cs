@@ -866,7 +866,7 @@ namespace PRIVARA.Controls.Windows.Serializer
             // back through the case instance.
             syncedVar.Xmal = svsb.ToString();
 
-            CurrentCaseClass.CurrentCaseClassInstance.setXamlById(syncedVar);
+            CurrentCaseClass.CurrentCaseClassInstance.setXamlById((CaseOverStaticVarStruc)syncedVar);
         }
 
         private void SerializeFiscalFormComponent()

@@ -83,8 +83,8 @@ namespace PRIVARA.Controls.Windows.Surface
 
         private static void FillCashTemplates(SortableObservableCollection<ComponentsCl> pList)
         {
-            AddAvailQueue(pList, "Balance Pool", "Fiscal Terms", typeof(UcBalancePool));
-            AddAvailQueue(pList, "Tranche/Sliding Scale", "Fiscal Terms", typeof(UcTranche));
+            AddAvailQueue(pList, "Balance Pool", "Fiscal Terms", typeof(UcBalancePoolEditor));
+            AddAvailQueue(pList, "Tranche/Sliding Scale", "Fiscal Terms", typeof(UcTrancheEditor));
         }
 
         private static void FillCaseInfo(SortableObservableCollection<ComponentsCl> pList)

@@ -8,7 +8,6 @@ using PRIVARA.Controls.Windows;
 using PRIVARA.Controls.Windows.Adorners;
 using PRIVARA.Controls.Windows.Handlers;
 using PRIVARA.Converters;
-using PRIVARA.Core.Diagram;
 using PRIVARA.Utilities;
 using PRIVARA.ViewModels;
 using System;
@@ -22,7 +21,6 @@ using System.Windows.Interactivity;
 using System.Windows.Media;
 using PRIVARA.Controls.Windows.ControlsFactory;
 using PRIVARA.Constants;
-using PRIVARA.Core.ShapeDiagram.ViewModels;
 using PRIVARA.Core.Extensions;
 
 namespace PRIVARA.Controls.Windows.Surface

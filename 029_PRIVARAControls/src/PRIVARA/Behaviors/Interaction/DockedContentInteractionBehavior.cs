@@ -36,7 +36,7 @@ namespace PRIVARA.Behaviors.Interaction
 
             if (pane != null && (pane.PaneLocation == PaneLocation.FloatingOnly || pane.PaneLocation == PaneLocation.Floating))
             {
-                Window paneWindow = pane.GetAncestorByType<Window>();
+                System.Windows.Window paneWindow = pane.GetAncestorByType<System.Windows.Window>();
                 // If the floating pane has no Window ancestor, the main window is used as owner
                 // instead.
                 Dialog.Owner = paneWindow ?? Application.Current.MainWindow;
