@@ -10,13 +10,14 @@ using PRIVARA.Utilities.Extensions;
 using PRIVARA.Utilities;
 using PRIVARA.Constants;
 using PRIVARA.PHD.EcoEngine;
-using PRIVARA.Graphics.Properties;
 using PRIVARA.ViewModels.Classes;
 using PRIVARA.PhdSql.Tables.CurrentCase;
 
 namespace
 PRIVARA.Graphics
 {
+    using PRIVARA.Graphics.Properties;
+
     public class YAxisLabels
     {
         
@@ -234,7 +235,7 @@ PRIVARA.Graphics
                 {
                     foreach (var referenceLine in GraphManager.GraphReferenceLines)
                     {
-                        GraphManager.DrawReferenceLine(referenceLine, addToChart: false, readjustmentOnDrag: true);
+                        GraphManager.DrawReferenceLine(referenceLine, initializing: false, drawHotPoints: true);
                     }
                 }
             }
@@ -1412,7 +1413,7 @@ PRIVARA.Graphics
             {
                 var histDataDaily = new HistDataCls(GraphManager.GetCaseData(product), product.ProductId, GraphManager.ActiveScenario, 0, 
                     GraphProdTypeEnum.MonthlySched, product.StreamCategoryId, product.StreamId, product.StreamInterest, 
-                    product.CompletionId, product.ProductType);// use datamodel.eco data
+                    product.CompletionId, product.ProductType, -1, false, product.PreCumValue);// use datamodel.eco data
 
                 for (int i = 0; i < histDataDaily.Count; i++)
                 {
@@ -1484,8 +1485,8 @@ PRIVARA.Graphics
         {
             string retval = string.Empty;
 
-            var hxUnits = UnitsCls.GetUnitStdName(UnitConst.BASE_DAYS_UNIT);
-            var fxUnits = UnitsCls.GetUnitStdName(UnitConst.BASE_MONTHS_UNIT);
+            var hxUnits = UnitsCls.GetUnitStdName((int)CorpUnitsEnum.day);
+            var fxUnits = UnitsCls.GetUnitStdName((int)CorpUnitsEnum.mo);
             var title = product.Label;
 
             int unitsN = -1, unitsD = -1;
@@ -1930,7 +1931,7 @@ PRIVARA.Graphics
         {
             string retval = string.Empty;
 
-            var hxUnits = UnitsCls.GetUnitStdName(UnitConst.BASE_DAYS_UNIT);
+            var hxUnits = UnitsCls.GetUnitStdName((int)CorpUnitsEnum.day);
 
             if (product.ProductDataType == GraphProdTypeEnum.CashFormula)
             {

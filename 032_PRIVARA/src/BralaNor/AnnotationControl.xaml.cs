@@ -1,13 +1,11 @@
 #nullable enable
 
-using C1.WPF;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Media.Effects;
 using PRIVARA.Common;
 using PRIVARA.Constants;
 using PRIVARA.Core;
-using PRIVARA.Core.Services;
 using PRIVARA.PhdSql.Tables.Users;
 using PRIVARA.Resources;
 using PRIVARA.Utilities;

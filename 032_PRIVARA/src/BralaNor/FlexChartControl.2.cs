@@ -6,28 +6,14 @@ using System.Windows;
 using C1.WPF.Chart;
 using C1.WPF.Chart.Annotation;
 using PRIVARA.ViewModels;
-using PRIVARA.Graphics.NotesEditor;
 using System.Windows.Threading;
-using CL = PRIVARA.Graphics.ChartLocalization;
 using PRIVARA.Common;
-using C1.WPF.ImageExport;
-using C1.WPF.Chart.Interaction;
 using PRIVARA.ViewModels.Classes;
-using PRIVARA.Graphics.GraphData;
-using PRIVARA.Geometry;
-using PRIVARA.Graphics.MsChartWrapper;
 using PRIVARA.ViewModels.Enums;
-using PRIVARA.Common.Behavior;
-using PRIVARA.ViewModels.PlotPoints;
 using Font = System.Drawing.Font;
-using PRIVARA.ViewModels.Classes.HighlightedAreas;
 using PRIVARA.ViewModels.Interfaces;
-using Table = PRIVARA.PhdSql.Tables.Rpt.Table;
-using GR = PRIVARA.UiCore.Glyphs.Glyphs;
 using System.Windows.Controls;
-using PRIVARA.Graphics.Printing;
 using C1.Chart.Annotation;
-using PRIVARA.ViewModels.SubViews;
 
 namespace BralaNor
 {

@@ -17,7 +17,6 @@ using System.Windows.Annotations.Storage;
 using C1.Chart;
 using C1.WPF.Chart;
 using C1.WPF.Chart.Annotation;
-using RoutedHitTestEventArgs = C1.WPF.Chart.RoutedHitTestEventArgs;
 
 using PRIVARA.Utilities;
 
@@ -28,7 +27,6 @@ using Win32SmoothingMode = System.Drawing.Drawing2D.SmoothingMode;
 using Win32Rect = System.Drawing.Rectangle;
 
 using PRIVARA.ViewModels;
-using PRIVARA.DataBase;
 using PRIVARA.Graphics;
 
 namespace BralaNor
@@ -909,11 +907,11 @@ namespace BralaNor
                 LabelMax = true;
                 MajorGrid = true;
                 TickLength = 3;
-                MajorTickMarks = TickMark.In;
+                MajorTickMarks = TickMark.Inside;
                 MajorGridStyle = new ChartStyle() { StrokeThickness = gridLineThickness, Stroke = chartControl.GridLineBrush };
 
                 MinorGrid = false;
-                MinorTickMarks = TickMark.Out;
+                MinorTickMarks = TickMark.Outside;
                 MinorGridStyle = new ChartStyle() { StrokeThickness = gridLineThickness, Stroke = chartControl.GridLineBrush };
 
                 Position = Position.Bottom;

@@ -498,7 +498,7 @@ namespace BralaNor
 
                     if (PRIVARA.Graphics.GraphManager.ActiveGraph != null &&
                         PRIVARA.Graphics.GraphManager.ActiveGraph.GraphStyle != GraphStyleEnum.spaghettiPlot &&
-                        PRIVARA.Graphics.GraphManager.ActiveGraph is GraphSegmentViewModel)
+                        PRIVARA.Graphics.GraphManager.ActiveGraph is GraphViewModel)
                     {
                         // A stored XAxisDate replaces Data.X only when it is later than
                         // CurrentUser.DefaultDate and maps to a position on the active segment

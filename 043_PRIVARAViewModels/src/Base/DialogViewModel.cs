@@ -7,7 +7,7 @@ namespace PRIVARA.ViewModels.Dialog
     /// Base of the view models shown as dialogs: title, sizes and result that the dialog host
     /// reads.
     /// </summary>
-    public abstract class DialogViewModel : PhdBaseViewModel, IDialogViewModel
+    public class DialogViewModel : PhdBaseViewModel, IDialogViewModel
     {
         private string _dialogTitle;
         private string _dialogRightTitle;

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using PRIVARA.UiCore;
 using PRIVARA.Controls.Windows.Special;
-using PRIVARA.Utilities.Gui.Wpf.Helpers;
 
 namespace BralaNor.Annotations
 {

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows.Controls;
 using PRIVARA.Graphics.AutofitOptions;
 using PRIVARA.Graphics.ViewModels;
-using PRIVARA.Graphics.Graph;
 using PRIVARA.Graphics.Projections;
 using PRIVARA.PhdSql.Tables;
 using PRIVARA.PHD;
@@ -17,14 +16,14 @@ using PRIVARA.PHD.EcoEngine;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using PRIVARA.PhdSql.Tables.Users;
-using PRIVARA.PhdSql.Tables.Graph;
 using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.ViewModels.Classes;
-using PRIVARA.Graphics.Properties;
 using PRIVARA.Utilities;
 
 namespace PRIVARA.Graphics
 {
+    using PRIVARA.Graphics.Properties;
+
     public static class AutoFitUtil
     {
         /// <summary>
@@ -344,7 +343,7 @@ namespace PRIVARA.Graphics
                             corpProductId = product.ProductId
                         };
 
-                        CaseDataStruct cData = GraphManager.GetCaseData(product);
+                        var cData = GraphManager.GetCaseData(product);
                         if (cData.IsNormalizedCurveCase == true)
                         {
                             autofitOptions.fitAllData = (cData.IsNormalizedCurveCase == true);
@@ -354,12 +353,12 @@ namespace PRIVARA.Graphics
                         {
                             switch (GraphManager.ActiveGraph.ReferenceLineCheckState.IndicatorSource)
                             {
-                                case ReferenceLineViewModel.IndicatorSourceEnum.DeltaDays:
+                                case (int)ReferenceLineViewModel.IndicatorSourceEnum.DeltaDays:
                                     {
                                         rtxAxisStyle = RTXAxisStyleEnum.MonthsOfs;
                                         break;
                                     }
-                                case ReferenceLineViewModel.IndicatorSourceEnum.MBT:
+                                case (int)ReferenceLineViewModel.IndicatorSourceEnum.MBT:
                                     {
                                         rtxAxisStyle = RTXAxisStyleEnum.MatBalTime;
                                         break;
@@ -1819,7 +1818,7 @@ namespace PRIVARA.Graphics
 
             if (product.HistoryBasis == History_BasisEnum.Hist_Sched)
             {
-                prodDataCls = new HistDataCls(product, GraphProdTypeEnum.MonthlySched);
+                prodDataCls = new HistDataCls(product, GraphProdTypeEnum.MonthlySched, -1, false);
                 startNdx = prodDataCls.FindIndexGTE(startDate);
                 if (startNdx < 0)
                 {

@@ -1,10 +1,11 @@
 using System;
 using System.Windows.Controls;
 using System.Globalization;
-using PRIVARA.Graphics.Properties;
 
 namespace PRIVARA.Graphics
 {
+    using PRIVARA.Graphics.Properties;
+
   /// <summary>
   /// Rejects empty text and anything DateTime.TryParse cannot read in the current thread culture.
   /// </summary>

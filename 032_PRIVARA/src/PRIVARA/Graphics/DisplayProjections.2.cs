@@ -99,7 +99,7 @@ namespace PRIVARA.Graphics
                         IsBaseCase = true;
                         corpQualifierIdToDraw = 0;
 
-                        if (!CaseEco.Instance.OpenCase(_graph.BaseCaseId, corpScenarioIdToDraw, corpQualifierIdToDraw))
+                        if (!CaseEco.Instance.OpenCase(_graph.BaseCaseId, corpScenarioIdToDraw, corpQualifierIdToDraw, false))
                         {
                             LogCl.Instance.GraphLogError(
                                 "DisplayProjections.DrawRTProjections OpenCase failed. EcoEngine error: " +
@@ -112,7 +112,7 @@ namespace PRIVARA.Graphics
                         IsBaseCase = false;
                         if (corpQualifierIdToDraw != 0 || corpScenarioIdToDraw != GraphManager.ActiveScenario)
                         {
-                            if (!CaseEco.Instance.OpenCase(_graph.CaseId, corpScenarioIdToDraw, corpQualifierIdToDraw))
+                            if (!CaseEco.Instance.OpenCase(_graph.CaseId, corpScenarioIdToDraw, corpQualifierIdToDraw, false))
                             {
                                 LogCl.Instance.GraphLogError(
                                     "DisplayProjections.DrawRTProjections OpenCase failed. EcoEngine error: " +
@@ -192,7 +192,7 @@ namespace PRIVARA.Graphics
                             {
                                 for (var j = 0; j < product.Segments.Count; j++)
                                 {
-                                    if (product.Segments[j].SegmentType <= SegmentTypeEnum.EURDisplay)
+                                    if (product.Segments[j].SegmentType <= Projection_TypesEnum.None)
                                         continue;
 
                                     var lastSegment = false;
@@ -264,8 +264,8 @@ namespace PRIVARA.Graphics
                         continue;
                 }
 
-                var caseData = new BralaNor.CaseSeriesData(product, caseId, true, opacity == 1.0 || opacity == 0.0 ? opacity : opacity * GraphConst.OpacityFactor, IsSelectedLineDisplayed: false, IncludeInLegend: false, lastSegment: false,
-                    qualId: null, changeLineColor: false, isNonBaseProduct: false);
+                var caseData = new BralaNor.CaseSeriesData(product, caseId, true, opacity == 1.0 || opacity == 0.0 ? opacity : opacity * GraphConst.OpacityFactor, isHistory: false, isDailyData: false, isTestData: false,
+                    completionId: null, isCum: false, isStreamCat: false);
 
                 if (product.IsNonBaseProduct)
                 {
@@ -376,8 +376,8 @@ namespace PRIVARA.Graphics
 
         private void DrawIncRecompNonBaseProduct(int caseId, GraphProductViewModel graphProduct, ProdDates prodDates, double opacity, Incr_RecomEnum incrRecom)
         {
-            var caseData = new BralaNor.CaseSeriesData(graphProduct, caseId, true, opacity, IsSelectedLineDisplayed: false, IncludeInLegend: false, lastSegment: false,
-                qualId: null, changeLineColor: false, isNonBaseProduct: true);
+            var caseData = new BralaNor.CaseSeriesData(graphProduct, caseId, true, opacity, isHistory: false, isDailyData: false, isTestData: false,
+                completionId: null, isCum: false, isStreamCat: true);
             SetEndPointLabelText(ref caseData, graphProduct, incrRecom, caseId);
             List<double> yValues = new List<double>();
             List<double> xValues = new List<double>();
@@ -502,7 +502,7 @@ namespace PRIVARA.Graphics
                         if (fc == null)
                             return;
 
-                        batchCumVDates = new BatchCumVDateCls(fc);
+                        batchCumVDates = new BatchCumVDateCls(fc, false);
                         for (var i = startPos; i <= endPos; i += posStep)
                         {
                             curDate = hdata.ProdDate(i);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using C1.WPF.FlexChart;
 using System.Windows;
 using PRIVARA.Behaviors;
 using Infragistics.Windows.DockManager;
@@ -14,12 +13,10 @@ using PRIVARA.Controls;
 using PRIVARA.Graphics.ProjectSettings;
 using PRIVARA.Graphics.Utility;
 using PRIVARA.Graphics.ViewModels;
-using PRIVARA.Logic;
 using PRIVARA.PhdSql.Tables;
 using PRIVARA.PhdSql.Tables.CurrentCase;
 using PRIVARA.Resources.Properties;
 using PRIVARA.PHD.EcoEngine;
-using PRIVARA.ToolboxLogic;
 using PRIVARA.UiCore;
 using PRIVARA.Utilities.Extensions;
 using PRIVARA.ViewModels;
@@ -891,7 +888,7 @@ namespace PRIVARA.Graphics
             return true;
         }
 
-        public void DrawQualifiersRCSegment(GraphProductViewModel product,int qualifierId,int scenarioId,ScenarioInfoStruct scenarioInfoStruct)
+        public void DrawQualifiersRCSegment(GraphProductViewModel product,int qualifierId,int scenarioId,ScenarioInfoStruct? scenarioInfoStruct)
         {
             // The series is built non-editable. Its scenario and qualifier ids are set right
             // after, so removing segments can match them later.
@@ -905,7 +902,7 @@ namespace PRIVARA.Graphics
             {
                 // The end label shows the scenario and qualifier abbreviations in braces, to tell
                 // apart curves from different scenarios.
-                seriesData.EndPointLabel = product.Label.Trim() + " {" + scenarioInfoStruct.scenarioAbbr + "/" + scenarioInfoStruct.qualifierAbbr + "}";
+                seriesData.EndPointLabel = product.Label.Trim() + " {" + scenarioInfoStruct.Value.scenarioAbbr + "/" + scenarioInfoStruct.Value.qualifierAbbr + "}";
             }
             ProdDates prodDates;
             // Dates come from the given scenario and qualifier, not from the active one. Without

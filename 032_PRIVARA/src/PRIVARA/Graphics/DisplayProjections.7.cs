@@ -99,20 +99,20 @@ public partial class DisplayProjections
                 {
                     if (iCaseId == CurrentCaseCl.Instance.CaseId)
                     {
-                        prodDatesFound = GraphManager.GetProdDates(_graph.CaseData, _graph.CaseData.ActiveScenario.CorpScenarioId, qualifierId, product.ProductId, projDatesOnly: false, out prodDates, false);
+                        prodDatesFound = GraphManager.GetProdDates(_graph.CaseData, _graph.CaseData.ActiveScenario.CorpScenarioId, qualifierId, product.ProductId, ignoreHist: false, out prodDates, false);
                     }
                     else
                     {
-                        prodDatesFound = CaseEco.Instance.GetProdDates(iCaseId, _graph.CaseData.ActiveScenario.CorpScenarioId, qualifierId, product.ProductId, projDatesOnly: false, out prodDates);
+                        prodDatesFound = CaseEco.Instance.GetProdDates(iCaseId, _graph.CaseData.ActiveScenario.CorpScenarioId, qualifierId, product.ProductId, ignoreHist: false, out prodDates);
                     }
                 }
                 else if (iCaseId == CurrentCaseCl.Instance.CaseId)
                 {
-                    prodDatesFound = GraphManager.GetProdDates(_graph.CaseData, scenarioId, qualifierId, product.ProductId, projDatesOnly: false, out prodDates, false);
+                    prodDatesFound = GraphManager.GetProdDates(_graph.CaseData, scenarioId, qualifierId, product.ProductId, ignoreHist: false, out prodDates, false);
                 }
                 else
                 {
-                    prodDatesFound = CaseEco.Instance.GetProdDates(iCaseId, scenarioId, qualifierId, product.ProductId, projDatesOnly: false, out prodDates);
+                    prodDatesFound = CaseEco.Instance.GetProdDates(iCaseId, scenarioId, qualifierId, product.ProductId, ignoreHist: false, out prodDates);
                 }
                 // Without valid projection dates the cached points are cleared, so stale points
                 // from an earlier draw are not shown.
@@ -159,7 +159,7 @@ public partial class DisplayProjections
             {
                 FillCumPlotDates(lFirstDate, lLastDate, ref plotDateList);
             }
-            BralaNor.CaseSeriesData caseSeriesData = new BralaNor.CaseSeriesData(product, iCaseId, portOverlap: false, 1.0, shiftedToActual: false, marginalRemaining: false, asMonthlyVals: false, default(int?), ratioFlag: false, adjustProjOverHist: false);
+            BralaNor.CaseSeriesData caseSeriesData = new BralaNor.CaseSeriesData(product, iCaseId, isIncRecomp: false, 1.0, isHistory: false, isDailyData: false, isTestData: false, default(int?), isCum: false, isStreamCat: false);
             if (!GetCumXAndYValues(product, qualifierId, scenarioId, plotDateList, ref xValues, ref yValues, ref caseSeriesData))
             {
                 return false;
@@ -207,7 +207,7 @@ public partial class DisplayProjections
                 {
                     // The cum-to-date batch is only needed when the x-axis cum comes from a
                     // product other than the major phase.
-                    batchCumVDate = new BatchCumVDateCls(xaxisData, forceAllCums: true);
+                    batchCumVDate = new BatchCumVDateCls(xaxisData, projHasPrecedence: true);
                 }
             }
             bool lDrawXAxisPrecedence = GraphManager.ProjectionDrawXAxisPrecedence(product, xaxisData);
@@ -230,7 +230,7 @@ public partial class DisplayProjections
             // lLastPointCum is never set to true here, so this block does not run.
             if (lLastPointCum && product.ProductDataType == GraphProdTypeEnum.Cum && product.ProductId != majorPhaseProduct2.ProductId)
             {
-                BatchCumVDateCls batchCumVDateCls = new BatchCumVDateCls(product, forceAllCums: true);
+                BatchCumVDateCls batchCumVDateCls = new BatchCumVDateCls(product, projHasPrecedence: true);
                 batchCumVDateCls.SetDateArray(batchDateAtCum.GetDateArray());
                 batchCumVDateCls.FetchCums();
             }
@@ -375,7 +375,7 @@ public partial class DisplayProjections
             while (lCharCumPoint <= lEndPlotCum);
         }
         // Invalid point lists abort the draw before anything is cached or attached.
-        if (!VerifyXYValues(ref xValues, ref yValues, allZeros: false))
+        if (!VerifyXYValues(ref xValues, ref yValues, isZeroSegment: false))
         {
             return false;
         }
@@ -797,7 +797,7 @@ public partial class DisplayProjections
         }
         else
         {
-            if (!GraphManager.GetProdDates(_graph.CaseData, _graph.CaseData.ActiveScenario.CorpScenarioId, 0, product.ProductId, projDatesOnly: false, out var prodDates))
+            if (!GraphManager.GetProdDates(_graph.CaseData, _graph.CaseData.ActiveScenario.CorpScenarioId, 0, product.ProductId, ignoreHist: false, out var prodDates))
             {
                 LogCl.Instance.GraphLogError("DisplayProjections.GetCumShift GetProdDates error.");
                 return false;

@@ -4,13 +4,7 @@ using System.Linq;
 using PRIVARA.Common;
 using PRIVARA.Constants;
 using PRIVARA.Controls;
-using PRIVARA.Controls.Wpf.Input.Popups;
-using PRIVARA.Core.Classes;
-using PRIVARA.Events;
-using PRIVARA.Graphics.ResxFiles;
 using PRIVARA.Graphics.ViewModels;
-using PRIVARA.PHD.Configuration;
-using PRIVARA.PHD.ConfigurationProvider;
 using PRIVARA.PHD.EcoEngine;
 using PRIVARA.PhdSql.Tables;
 using PRIVARA.PhdSql.Tables.Base;
@@ -550,7 +544,7 @@ namespace PRIVARA.Graphics
             ReferenceLine activeRefLine = referenceLine;
 
             // cross plot reference lines only use the Rate reference line values
-            if (_graph.Output == OutputTypeEnum.CrossPlot)
+            if (_graph.Output == GraphOutputMode.CrossPlot)
             {
                 // Cross plots share the reference line for the current rate axis style. Only that
                 // entry draws; others return false.

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DataViewer.Shared.PRIVARA.Resources;
 using BralaNor;
-using ViewModels.GraphPrint.GraphPrint40;
 using PRIVARA.ViewModels;
 
 using PRIVARA.Common;
@@ -11,13 +9,9 @@ using PRIVARA.Constants;
 using PRIVARA.Controls;
 
 using PRIVARA.Core;
-using PRIVARA.Graphics.GraphPrint;
 using PRIVARA.Graphics.ViewModels;
-using PRIVARA.Graphics.General;
 using PRIVARA.Graphics.ProjectSettings;
 
-using PRIVARA.Graphics.Export;
-using PRIVARA.Graphics.General.Legend;
 
 
 using PRIVARA.Utilities.Extensions;
@@ -28,8 +22,6 @@ using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.PhdSql.Tables.Users;
 using PRIVARA.UiCore;
-using PRIVARA.Graphics.General.Probability;
-using PRIVARA.UiCore.Controls.Graph;
 using Environment = System.Environment;
 
 namespace PRIVARA.Graphics
@@ -288,7 +280,7 @@ namespace PRIVARA.Graphics
             {
                 for (int i = 0; i < product.Segments.Count; i++)
                 {
-                    if (product.Segments[i].SegmentType > SegmentTypeEnum.Historical)
+                    if (product.Segments[i].SegmentType > Projection_TypesEnum.None)
                     {
                         bool ignore;
                         DrawRTSegment(product, i, false,product.QualifierId, out ignore, _graph.CaseId);
@@ -523,7 +515,7 @@ namespace PRIVARA.Graphics
                                     // draw forecast segments
                                     for (int j = 0; j < p.Segments.Count; j++)
                                     {
-                                        if (p.Segments[j].SegmentType > SegmentTypeEnum.Historical)
+                                        if (p.Segments[j].SegmentType > Projection_TypesEnum.None)
                                         {
                                             DrawRTSegment(p, j, !_graph.DraggingSegment,qId, out ignoreValue, _graph.CaseId);
                                         }
@@ -684,7 +676,7 @@ namespace PRIVARA.Graphics
             // loop thru the forecast segments only
             for (int i = 0; i < graphProduct.Segments.Count; i++)
             {
-                if (graphProduct.Segments[i].SegmentType > SegmentTypeEnum.Historical)
+                if (graphProduct.Segments[i].SegmentType > Projection_TypesEnum.None)
                 {
                     DrawProductSegment(graphProduct, thisCase, i);
                 }

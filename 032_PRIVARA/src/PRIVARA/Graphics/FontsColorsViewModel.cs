@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Controls.Primitives;
-using C1.WPF.FlexChart;
 using Infragistics.Controls.Editors;
 using PRIVARA.Constants;
 using PRIVARA.Core;

@@ -40,6 +40,14 @@ namespace PRIVARA.Graphics
 
 		public static double  MaxDecline { get; } = 36.0;
 
+		/// <summary>
+		/// Axis maxima used when a product has nothing to scale by: percent products span 0-100,
+		/// and a product with neither history nor a first rate starts at 1000.
+		/// </summary>
+		public const double   NetPSaleExtreme = 100.0;
+		public const double   DefaultMaxQ = 1000.0;
+		public const double   DefaultMaxGRate = 1000.0;
+
 		public static double  HistoryBaseThickness { get; set; } = 1.0;
 		public static double  ProjectionBaseThickness { get; set; } = 2.0;
 

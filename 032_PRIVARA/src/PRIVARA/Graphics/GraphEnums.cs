@@ -184,7 +184,8 @@ namespace PRIVARA.Graphics
         Default,
         Printer,
         Image,
-        Report
+        Report,
+        CrossPlot
     }
 
     internal enum DailyHxFld

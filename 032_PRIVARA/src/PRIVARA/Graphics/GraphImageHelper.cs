@@ -7,13 +7,14 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using PRIVARA.Common;
 using PRIVARA.Constants;
-using PRIVARA.Graphics.Properties;
 using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.Utilities.Extensions;
 using PRIVARA.ViewModels.Classes;
 
 namespace PRIVARA.Graphics
 {
+    using PRIVARA.Graphics.Properties;
+
     public static class GraphImageHelper
     {
         #region public methods

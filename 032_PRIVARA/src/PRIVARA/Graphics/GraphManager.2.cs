@@ -3,9 +3,7 @@ using PRIVARA.Behaviors;
 using PRIVARA.Common;
 using PRIVARA.Constants;
 using PRIVARA.EventManager;
-using PRIVARA.Graphics.Forms.Graphs;
 using PRIVARA.Graphics.Projections;
-using PRIVARA.Graphics.Reports;
 using PRIVARA.Graphics.ViewModels;
 using PRIVARA.PHD.EcoEngine;
 using PRIVARA.PhdSql.CaseList;
@@ -969,9 +967,9 @@ namespace PRIVARA.Graphics
                     ToggleWalkMode();
                     return true;
                 case "SelectPreviousSegmentAction":
-                    if (Editor.SelectPrecedingSegmentCommand.CanExecute())
+                    if (Editor.SelectPrecedingSegmentCommand.CanExecute(null))
                     {
-                        Editor.SelectPrecedingSegmentCommand.Execute();
+                        Editor.SelectPrecedingSegmentCommand.Execute(null);
                         return true;
                     }
 
@@ -979,9 +977,9 @@ namespace PRIVARA.Graphics
                     // handlers.
                     return false;
                 case "SelectNextSegmentAction":
-                    if (Editor.SelectNextSegmentCommand.CanExecute())
+                    if (Editor.SelectNextSegmentCommand.CanExecute(null))
                     {
-                        Editor.SelectNextSegmentCommand.Execute();
+                        Editor.SelectNextSegmentCommand.Execute(null);
                         return true;
                     }
 

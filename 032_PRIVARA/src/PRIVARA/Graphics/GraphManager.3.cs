@@ -4,7 +4,6 @@ using System.Data.SqlTypes;
 using System.Linq;
 using System.Printing;
 using System.Windows.Media;
-using PRIVARA.Graphics.Utilities;
 using System.Windows;
 using System.Windows.Automation;
 using System.Windows.Controls;
@@ -23,18 +22,14 @@ using PRIVARA.EventManager;
 using PRIVARA.Graphics;
 using PRIVARA.Graphics.Projections;
 using PRIVARA.Graphics.ViewModels;
-using PRIVARA.PhdSql.Core;
 using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.PhdSql.Tables.Rpt;
-using PRIVARA.PhdSql.Tables.Unit;
 using PRIVARA.PhdSql.Tables.Users;
 using PRIVARA.Resources;
 using PRIVARA.UiCore.Interfaces;
 using PRIVARA.Utilities;
-using FileIoUtil = PRIVARA.Graphics.Utilities.FileIoUtil;
 using Infragistics.Drawing;
 using System.Windows.Threading;
-using C1.WPF.FlexChart;
 using PRIVARA.ViewModels;
 using PRIVARA.PhdSql.GraphPrint;
 using PRIVARA.PhdSql.CaseList;
@@ -551,7 +546,7 @@ namespace PRIVARA.Graphics
             if (ActiveGraph.GraphData.NumLogCycles != YAxisAttributesViewModel.Instance.YLogCycleListSelectedValue)
             {
                 ActiveGraph.GraphData.NumLogCycles = (byte) YAxisAttributesViewModel.Instance.YLogCycleListSelectedValue;
-                if (ActiveGraph.Output == GraphOutputEnum.Chart)
+                if (ActiveGraph.Output == GraphOutputMode.Default)
                 {
                     ActiveGraph.GraphData.SaveGraphDefinitionData();
                     CacheSegmentValues.ClearCachedSegmentValues(null);
@@ -800,17 +795,17 @@ namespace PRIVARA.Graphics
 
         private static void PrintGraph()
         {
-            if (Editor.PrintGraphCommand.CanExecute())
+            if (Editor.PrintGraphCommand.CanExecute(null))
             {
-                Editor.PrintGraphCommand.Execute();
+                Editor.PrintGraphCommand.Execute(null);
             }
         }
 
         private static void PrintGraphToClipboard()
         {
-            if (Editor.PrintGraphToClipboardCommand.CanExecute())
+            if (Editor.PrintGraphToClipboardCommand.CanExecute(null))
             {
-                Editor.PrintGraphToClipboardCommand.Execute();
+                Editor.PrintGraphToClipboardCommand.Execute(null);
             }
         }
 

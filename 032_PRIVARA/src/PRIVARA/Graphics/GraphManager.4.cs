@@ -90,7 +90,7 @@ namespace PRIVARA.Graphics
       try
       {
         // Instantiate new GraphViewModel using FlexChartControl and adding to Graphs collection.
-        var graphModel = new GraphViewModel(graphId, GraphOutputMode.Default, newFlexChartControl, CurrentCaseData, label: label);
+        var graphModel = new GraphViewModel(graphId, GraphOutputMode.Default, newFlexChartControl, CurrentCaseData, graphLabel: label);
         graphUserControl.Tag = graphModel.Label;
         Graphs.Add(graphModel);
       }

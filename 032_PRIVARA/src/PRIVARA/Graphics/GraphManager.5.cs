@@ -1,5 +1,3 @@
-using C1.WPF;
-using C1.WPF.FlexChart;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -10,25 +8,15 @@ using System.Windows;
 using System.Windows.Media;
 using PRIVARA.Behaviors;
 using PRIVARA.Common;
-using PRIVARA.Common.Global;
 using PRIVARA.Common.Interfaces;
-using PRIVARA.Common.Utilities.Utils;
-using PRIVARA.Graphics.Collections;
 using PRIVARA.Graphics.Projections;
 using PRIVARA.Graphics.ProjectSettings;
 using PRIVARA.Graphics.ViewModels;
-using PRIVARA.Graphics.Views.Colors;
-using PRIVARA.Graphics.Views.Graphics;
 using PRIVARA.PHD.EcoEngine;
-using PRIVARA.PHD.GraphPrint;
 using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.ViewModels.Classes;
-using static PRIVARA.Common.Global.GlobalsProcDefDebug;
-using static PRIVARA.Common.XmlUtility;
-using static PRIVARA.Constants.GlobalConst;
-using static PRIVARA.Graphics.Views.Graphics.GraphFillFormViewModel;
+using static PRIVARA.Graphics.GlobalConst;
 using static PRIVARA.PHD.EcoEngine.CaseEco;
-using static PRIVARA.Resources.Strings;
 using Color = System.Windows.Media.Color;
 
 namespace PRIVARA.Graphics;
@@ -233,7 +221,7 @@ public static partial class GraphManager
                             y = mid.Value.Y / ActiveProduct.YConversionFactor;
                             // A per-day base unit is turned into a monthly value by multiplying by
                             // DAYS_PER_MONTH.
-                            if (ActiveGraph.GraphData.BaseUnit == Unit_TypeEnum.PerDay) // daily to monthly is days per month
+                            if (ActiveGraph.GraphData.BaseUnit == (byte)GraphBaseUnitEnum.VolPerDay) // daily to monthly is days per month
                                 y *= DAYS_PER_MONTH;
                             break;
 
@@ -543,7 +531,7 @@ public static partial class GraphManager
 
         // The active graph gets the accent border. All other graphs get the normal background
         // brush.
-        graph.FlexChartControl.SetGraphBorder(activate ? nameof(AppColors.MainAccentBrush) : nameof(AppColors.GraphMainInputBackgroundBrushSolid));
+        graph.FlexChartControl.SetGraphBorder(activate ? "MainAccentBrush" : "GraphMainInputBackgroundBrushSolid");
     }
 
     private static void ResetGraphBorderVisualHighlights()

@@ -723,7 +723,7 @@ namespace PRIVARA.Graphics
             {
                 if (Graphs.Any(g => g.IsVisible))
                 {
-                    DrawActiveGraphPoints();
+                    DrawActiveGraphPoints(null);
                 }
             }
         }

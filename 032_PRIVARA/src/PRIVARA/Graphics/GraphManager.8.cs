@@ -2,7 +2,6 @@ namespace PRIVARA.Graphics;
 
 using Microsoft.Win32;
 using Projections;
-using Services.Base;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -20,7 +19,6 @@ using PRIVARA.Common.Utilities;
 using PRIVARA.Controls;
 using PRIVARA.Core;
 using PRIVARA.EventManager;
-using PRIVARA.Graphics.ProductionProfile;
 using PRIVARA.Graphics.ProjectSettings;
 using PRIVARA.PHD.EcoEngine;
 using PRIVARA.PhdSql.CaseList;

@@ -450,7 +450,7 @@ namespace PRIVARA.Graphics
         /// Lookup order is the product's own graph, then the supplied graph, then the current
         /// case's ribbon product.
         /// </summary>
-        public static ForecastProductViewModel GetMajorPhaseProduct(this ForecastProductViewModel product, GraphViewModel graph)
+        public static ForecastProductViewModel GetMajorPhaseProduct(this ForecastProductViewModel product, GraphViewModel graph = null)
         {
             var graphProduct = product as GraphProductViewModel;
             if (graphProduct != null)
@@ -812,7 +812,7 @@ namespace PRIVARA.Graphics
         /// Uses the cached economics ECL date when it is valid, and otherwise the current case's
         /// ECL date.
         /// </summary>
-        public static DateTime ECL { get { return (cachedEcoStatusStruct == null || !GraphUtil.DateIsValid(cachedEcoStatusStruct.eclDate)) ? CurrentCaseData.EclDate : cachedEcoStatusStruct.eclDate; } }
+        public static DateTime ECL { get { return (!GraphUtil.DateIsValid(cachedEcoStatusStruct.eclDate)) ? CurrentCaseData.EclDate : cachedEcoStatusStruct.eclDate; } }
 
         #endregion
     }

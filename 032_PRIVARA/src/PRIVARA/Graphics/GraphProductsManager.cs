@@ -7,10 +7,7 @@ using PRIVARA.Constants;
 using PRIVARA.PhdSql.CaseList;
 using PRIVARA.PhdSql.Tables;
 using PRIVARA.PhdSql.Tables.GraphProducts;
-using PRIVARA.ResourceUses;
-using PRIVARA.ScreenResolution;
 using PRIVARA.Utilities.Extensions;
-using PRIVARA.Utilities.LoggerUtils;
 
 
 #endregion

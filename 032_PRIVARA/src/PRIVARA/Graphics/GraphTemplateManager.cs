@@ -21,6 +21,7 @@ using PRIVARA.Graphics.ViewModels;
 using PRIVARA.Utilities;
 using PRIVARA.Utilities.Extensions;
 using PRIVARA.Constants;
+using GraphProducts = PRIVARA.PhdSql.Tables.GraphProducts;
 using System.Windows.Documents;
 
 

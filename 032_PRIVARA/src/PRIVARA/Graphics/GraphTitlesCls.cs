@@ -6,10 +6,6 @@ using System.Text;
 using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.EventManager;
 using PRIVARA.Graphics;
-using PRIVARA.VSP;
-using PRIVARA.VSP.Graphing;
-using PRIVARA.VSP.Graphing.Wrapper;
-using BralaNor = PRIVARA.VSP.Graphing;
 
 
 using PRIVARA.ViewModels.Reports;
@@ -960,10 +956,10 @@ namespace PRIVARA.Graphics
 
             if (isRptDateQi)
             {
-                return GenLabel(lblSwitch, PRIVARA.Graphics.Properties.Resources.TitleLabelAsOfQi.Replace("%1", productLabel), FormatNumber(initialQi, 16, 3, CommaUsageEnum.ShowCommas) + " " + UnitsCls.GetScaledUnits(0, _graph.CaseData.GetConventionBaseUnit(productId), (Int32)NAValue, false) + "/" + UnitsCls.GetUnitName((Int32)PRIVARA.VSP.UnitsTypesEnum.Time, 0));
+                return GenLabel(lblSwitch, PRIVARA.Graphics.Properties.Resources.TitleLabelAsOfQi.Replace("%1", productLabel), FormatNumber(initialQi, 16, 3, CommaUsageEnum.ShowCommas) + " " + UnitsCls.GetScaledUnits(0, _graph.CaseData.GetConventionBaseUnit(productId), (Int32)NAValue, false) + "/" + UnitsCls.GetUnitName((Int32)PRIVARA.Common.CorpUnitsEnum.day, 0));
             }
 
-            return GenLabel(lblSwitch, PRIVARA.Graphics.Properties.Resources.TitleLabelInitialQi.Replace("%1", productLabel), FormatNumber(initialQi, 16, 3, CommaUsageEnum.ShowCommas) + " " + UnitsCls.GetScaledUnits(0, _graph.CaseData.GetConventionBaseUnit(productId), (Int32)NAValue, false) + "/" + UnitsCls.GetUnitName((Int32)PRIVARA.VSP.UnitsTypesEnum.Time, 0));
+            return GenLabel(lblSwitch, PRIVARA.Graphics.Properties.Resources.TitleLabelInitialQi.Replace("%1", productLabel), FormatNumber(initialQi, 16, 3, CommaUsageEnum.ShowCommas) + " " + UnitsCls.GetScaledUnits(0, _graph.CaseData.GetConventionBaseUnit(productId), (Int32)NAValue, false) + "/" + UnitsCls.GetUnitName((Int32)PRIVARA.Common.CorpUnitsEnum.day, 0));
         }
 
         private String GetBFactor(Boolean lblSwitch, PRIVARA.Common.CorpProductsEnum productEnum, Boolean isRptDateBFactor)
@@ -2051,7 +2047,7 @@ namespace PRIVARA.Graphics
             var graphTitle = _graph.GraphData.GetGraphTitles();
             if (graphTitle.HasValue)
             {
-                return (graphTitle.Value.TitlesConfig != TitlesConfigEnum.Regular);
+                return (graphTitle.Value.TitlesConfig != (int)TitlesConfigEnum.Regular);
             }
             return false;
         }
@@ -2721,7 +2717,7 @@ namespace PRIVARA.Graphics
                         Double dayMonthRateConversion;
                         // Daily products use the Y conversion as is. Monthly products multiply it
                         // by the days per month so rates are shown per month.
-                        if ((Int32) product.DayFactor == (Int32) PRIVARA.Common.ProductDayFactorEnum.PDFE_DAY)
+                        if ((Int32) product.DayFactor == (Int32) DayFactorEnum.plotDaily)
                         {
                             dayMonthRateConversion = product.YConversionFactor;
                         }

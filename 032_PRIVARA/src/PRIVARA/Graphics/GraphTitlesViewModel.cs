@@ -437,7 +437,7 @@ namespace PRIVARA.Graphics {
                 FontFamily = "Arial",
                 GraphId = graphId,
                 GraphTitleId = -1,
-                Status = Inserted,
+                Status = Insert,
                 TitleType = 0,
                 TitlesConfig = 0,
                 TitlesTopFreeText = string.Empty,
@@ -474,7 +474,7 @@ namespace PRIVARA.Graphics {
                 }
 
                 foreach (var titleLine in gts.titleLines) {
-                    if (titleLine.Status == Deleted) { continue; }
+                    if (titleLine.Status == Delete) { continue; }
                     var tl = (GraphTitleLinesCl)titleLine;
                     if (string.IsNullOrEmpty(tl.TitleLabel)) { continue; }
 
@@ -554,7 +554,7 @@ namespace PRIVARA.Graphics {
                 CorpIdCodeId = 0,
                 GraphTitleId = graphTitleId,
                 GraphTitleLinesId = nextLineId,
-                Status = Inserted,
+                Status = Insert,
                 TitleCategory = 0,
                 TitleId = 0,
                 TitleLabelFlag = false,
@@ -904,8 +904,8 @@ namespace PRIVARA.Graphics {
                 //we are going to delete one. If we didnt have it then
                 //a deletion would look like an insertion
 
-                if (tl.Status != Inserted) {
-                    tl.Status = Changed;
+                if (tl.Status != Insert) {
+                    tl.Status = Change;
                 }
                 
                 // Remove any blank lines
@@ -1000,7 +1000,7 @@ namespace PRIVARA.Graphics {
                 } else {
                     //user deleted it
                     var title = dalTitles[idx];
-                    title.Status = Deleted;
+                    title.Status = Delete;
                     dalTitles[idx] = title;
                     dalTitles.RemoveAt(idx);
                     changed = true;
@@ -1035,7 +1035,7 @@ namespace PRIVARA.Graphics {
                     TitleLocation = (byte)TitlesLocationEnum.TopTitles,
                     TitleOrder = 0,
                     TitleId = ShowNoTitlesIdentifier,//identifier for 'no titles'
-                    Status = Inserted
+                    Status = Insert
                 });
             }
             
@@ -1104,7 +1104,7 @@ namespace PRIVARA.Graphics {
         /// </summary>
         private GraphTitleLinesStruc? CopyTitle(GraphTitleLinesCl title, GraphTitleLinesStruc? dalStruct, int parentId, int newId = -1) {
 
-            var destStruc = dalStruct ?? new GraphTitleLinesStruc {GraphTitleLinesId = newId, Status = Inserted};
+            var destStruc = dalStruct ?? new GraphTitleLinesStruc {GraphTitleLinesId = newId, Status = Insert};
             if (dalStruct != null) {  // Did copy into self, set status trigger
                 if (destStruc.GraphTitleLinesId == title.GraphTitleLinesId 
                     && destStruc.GraphTitleId == parentId 
@@ -1117,7 +1117,7 @@ namespace PRIVARA.Graphics {
                 {
                     return null;  // no change
                 }
-                destStruc.Status = Changed;
+                destStruc.Status = Change;
                 destStruc.GraphTitleLinesId = title.GraphTitleLinesId;
             }
             destStruc.GraphTitleId = parentId;

@@ -2,25 +2,16 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
-using C1.WPF.FlexChart;
 using PRIVARA.Common;
 using PRIVARA.Constants;
-using PRIVARA.Controls.Graphs;
 using PRIVARA.Core;
-using PRIVARA.Graphics.Commands;
-using PRIVARA.Graphics.Printing;
 using PRIVARA.Graphics.ProjectSettings;
-using PRIVARA.Graphics.Properties;
-using PRIVARA.Graphics.UserControls;
 using PRIVARA.Graphics.ViewModels;
-using PRIVARA.ModelLib;
-using PRIVARA.ModelLib.Util;
 using PRIVARA.PhdSql.CaseList;
 using PRIVARA.PhdSql.Tables;
 using PRIVARA.PhdSql.Tables.Rpt;
 using PRIVARA.PHD.EcoEngine;
 using PRIVARA.UiCore;
-using PRIVARA.Models.PriceSensitivity;
 using PRIVARA.ViewModels;
 using PRIVARA.ViewModels.Classes;
 using GraphDataModel = PRIVARA.Graphics.ProjectSettings.GraphDataModel;
@@ -28,6 +19,8 @@ using Utils = PRIVARA.ViewModels.Classes.Utils;
 
 namespace PRIVARA.Graphics
 {
+    using PRIVARA.Graphics.Properties;
+
     public partial class GraphViewModel : NotifiableDataViewModel
     {
         /// <summary>

@@ -4,8 +4,6 @@ using System.Linq;
 using Microsoft.Win32;
 using PRIVARA.ViewModels;
 using BralaNor;
-using PRIVARA.Commands;
-using C1.WPF.Chart.Interaction;
 using C1.WPF.Chart;
 using System.Windows;
 using PRIVARA.PhdSql.Tables;
@@ -14,45 +12,20 @@ using PRIVARA.PHD.EcoEngine;
 using PRIVARA.PhdSql.GraphPrint;
 using PRIVARA.Common;
 using PRIVARA.Core;
-using PRIVARA.Configuration;
 using PRIVARA.Behaviors;
 using PRIVARA.ViewModels.Classes;
-using PRIVARA.ViewModels.Progress;
 using System.Windows.Controls;
 using System.Drawing;
-using PRIVARA.Exceptions;
 using PRIVARA.ViewModels.Interfaces;
-using PRIVARA.PhdSql.DBServices;
-using PRIVARA.Controls.SurrogateProjection.ViewModels;
 using System.Windows.Media.Animation;
-using Nito.AsyncEx;
 using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.Constants;
-using PRIVARA.Exceptions.UIExceptions;
 using PRIVARA.Graphics.ProjectSettings;
 using PRIVARA.Graphics.ViewModels;
-using PRIVARA.PHD.EcoEngine.Rules_Objects;
 using PRIVARA.PhdSql.CaseList;
-using PRIVARA.Enums;
-using PRIVARA.Processing.Energy;
-using PRIVARA.Processing.ERL;
-using PRIVARA.Graphics.Models;
-using PRIVARA.Graphics.SpecialForecasts;
-using PRIVARA.Graphics.SpecialForecasts.ViewModels;
 using PRIVARA.EventManager;
-using PRIVARA.PhdSql.FcastReporting;
-using PRIVARA.UI.Graphics.EventHandlers;
-using PRIVARA.Graphics.Editors;
-using PRIVARA.Graphics.ViewAppearance;
-using static PRIVARA.Graphics.Editors.PrintPreviewDynSize;
-using C1.C1Preview;
-using C1.C1Report;
-using PRIVARA.Graphics.Providers;
-using DeclineCurve = PRIVARA.Graphics.Models.DeclineCurve;
 using System.Security.Cryptography;
-using C1.WPF.FlexChart;
 using Infragistics.Windows.Editors;
-using PRIVARA.ViewModels.Collections;
 
 namespace PRIVARA.Graphics
 {
@@ -222,7 +195,7 @@ namespace PRIVARA.Graphics
 
                     // The cum value is appended only when the lookup succeeds; on failure the
                     // label keeps just the product label and the units.
-                    if (CaseEco.Instance.GetCumVDate(CaseId, GraphManager.ActiveScenario, (int)Products_Operators._Add, GraphManager.MajorPhaseProductId, majorProduct.MaxFormDate, analysisType, out cum))
+                    if (CaseEco.Instance.GetCumVDate(CaseId, GraphManager.ActiveScenario, 0, GraphManager.MajorPhaseProductId, majorProduct.MaxFormDate, analysisType, out cum))
                     {
                         // The cum is converted to the chart's x-axis units and shown with two
                         // decimals, for example ": 1,234.57". The group separator depends on the

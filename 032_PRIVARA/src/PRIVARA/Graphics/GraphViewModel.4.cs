@@ -1,4 +1,3 @@
-using C1.WPF.FlexChart;
 using Infragistics.Windows.DockManager;
 using Infragistics.Windows.DockManager.Events;
 using System;
@@ -14,13 +13,10 @@ using System.Windows.Media;
 using PRIVARA.Behaviors;
 using PRIVARA.Common;
 using PRIVARA.Constants;
-using PRIVARA.DataAccessPhdSql;
 using PRIVARA.EventManager;
 using PRIVARA.Graphics.ProjectSettings;
-using PRIVARA.Graphics.QuickSegs;
 using PRIVARA.Graphics.Projections;
 using PRIVARA.Graphics.Properties;
-using PRIVARA.Graphics.Rates;
 using PRIVARA.Graphics.ViewModels;
 using PRIVARA.PhdSql.GraphPrint;
 using PRIVARA.PhdSql.Tables;
@@ -188,7 +184,7 @@ namespace PRIVARA.Graphics
 			this.WindowContentPane = null;
 			// Products must load before the helpers below are built, since each one receives this
 			// view model and may read Products.
-			this.LoadProducts(isReport: (Output == GraphOutputMode.Report));
+			this.LoadProducts(reloadProducts: (Output == GraphOutputMode.Report));
 
 			this.Titles = new GraphTitles(this);
 			this.DisplayProjections = new DisplayProjections(this);
@@ -905,7 +901,7 @@ namespace PRIVARA.Graphics
 			this.FlexChartControl?.UpdateXAxisLogBase(IsXAxisLog());
 			this.X_Labels(graphOptions);
 
-			if (!this.YAxisLabelsData.SetScales(refreshXAxis: null, initialLoad: false))
+			if (!this.YAxisLabelsData.SetScales(updateOneProduct: null, evaluateStartEndData: false))
 				return false;
 
 			// int.MinValue marks the history day offset as not yet computed for this build.

@@ -9,7 +9,7 @@ using PRIVARA.Constants;
 using PRIVARA.Graphics.ViewModels;
 using PRIVARA.PhdSql.Tables;
 using PRIVARA.ViewModels;
-using BralaNor = PRIVARA.Graphics;
+using BralaNor;
 
 namespace PRIVARA.Graphics;
 
@@ -777,7 +777,7 @@ public partial class GraphViewModel : NotifiableDataViewModel
         get { return FlexChartControl.IsXAxisLog; }
         set
         {
-            FlexChartControl.IsXAxisLog = value;
+            FlexChartControl.UpdateXAxisLogBase(value);
         }
     }
 

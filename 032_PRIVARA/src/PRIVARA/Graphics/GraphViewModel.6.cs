@@ -3,25 +3,19 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using BralaNor;
-using C1.WPF.FlexChart;
 using PRIVARA.ViewModels;
 using PRIVARA.PhdSql.Tables;
 using PRIVARA.Common;
-using Utilities;
 using PRIVARA.Constants;
 using System.Windows.Controls;
 using PRIVARA.Graphics.Properties;
 using PRIVARA.UiCore;
 using PRIVARA.Controls;
-using BralaNorControl;
-using C1.WPF.FlexChart.DataAnnotations;
 using PRIVARA.Graphics.ProjectSettings;
 using PRIVARA.PhdSql.CaseList;
 using PRIVARA.PHD.EcoEngine;
-using PRIVARA.Graphics.Models;
 using PRIVARA.Graphics.ViewModels;
 using PRIVARA.PhdSql.Tables.CurrentCase;
-using C1.WPF.FlexChart.Navigation;
 using PRIVARA.ViewModels.Classes;
 using PRIVARA.PhdSql.GraphPrint;
 
@@ -916,7 +910,7 @@ namespace PRIVARA.Graphics
                 if (prod != null)
                 {
                     var caseSeriesData = prod.GetNewTestHistorySeriesData(CaseId);
-                    FillXYValues(prod, testProductData.ProductionValues, plotDaily: false, caseSeriesData);
+                    FillXYValues(prod, testProductData.ProductionValues, isDaily: false, caseSeriesData);
                     prod.AddHistoryCaseSeriesData(caseSeriesData);
                 }
             }
@@ -933,7 +927,7 @@ namespace PRIVARA.Graphics
                 if (prod != null)
                 {
                     var caseSeriesData = prod.GetNewDailyHistorySeriesData(CaseId);
-                    FillXYValues(prod, dailyProductData.ProductionValues, plotDaily: true, caseSeriesData);
+                    FillXYValues(prod, dailyProductData.ProductionValues, isDaily: true, caseSeriesData);
                     prod.AddHistoryCaseSeriesData(caseSeriesData);
                 }
             }

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using C1.WPF.FlexChart;
 using PRIVARA.Common;
 using PRIVARA.Graphics.ViewModels;
 using PRIVARA.Graphics.ProjectSettings;
@@ -12,18 +11,11 @@ using PRIVARA.PHD.EcoEngine;
 using PRIVARA.ViewModels;
 using PRIVARA.Utilities.Extensions;
 using PRIVARA.Constants;
-using PRIVARA.Controls.DataPresenter;
-using PRIVARA.Graphics.Interfaces;
 using BralaNor;
-using C1.WPF.FlexChart.Animation;
 using PRIVARA.PhdSql.Tables.Users;
-using PRIVARA.Graphics.Scrolling;
 using PRIVARA.PhdSql.GraphPrint;
 using System.Windows.Media;
-using ArpsPeakDeclineLimit = BralaNor.SegmentMarkerData.ArpsPeakDeclineLimit;
 using SegmentViewModel = PRIVARA.Graphics.ViewModels.SegmentViewModel;
-using ExtraInfoData = BralaNor.SegmentMarkerData.ExtraInfoData;
-using ToolTipData = BralaNor.SegmentMarkerData.ToolTipData;
 
 
 namespace PRIVARA.Graphics
@@ -114,7 +106,7 @@ namespace PRIVARA.Graphics
                 // multiplied by the same factor.
                 rate *= matchingProduct.YConversionFactor;
 
-                if (isDaily && (BaseUnitEnum)GraphData.BaseUnit == BaseUnitEnum.BaseUnit_BPM)
+                if (isDaily && (GraphBaseUnitEnum)GraphData.BaseUnit == GraphBaseUnitEnum.VolPerMonth)
                 {
                     // A daily value on a barrels-per-month base unit is multiplied by the days
                     // returned for that month, turning a per-day rate into a monthly total.
@@ -275,7 +267,7 @@ namespace PRIVARA.Graphics
             YAxisLabelsData.ClearTitles();
             foreach (var product in Products)
             {
-                if (YAxisLabelsData.SetScales(product, resetRanges: true))
+                if (YAxisLabelsData.SetScales(product, evaluateStartEndData: true))
                 {
                     FlexChartControl.AddProduct(product);
                 }
@@ -465,7 +457,7 @@ namespace PRIVARA.Graphics
             Y = NormalizeRateHelper.NormalizedRate(graphProduct, Y, dMinDate, out maxEnum);
             Y *= graphProduct.YConversionFactor;
 
-            if (GraphData.BaseUnit == (int)BaseUnitEnum.BaseUnit_BPD)
+            if (GraphData.BaseUnit == (int)GraphBaseUnitEnum.VolPerDay)
             {
                 // Per-day units divide the monthly rate by the day count of the segment end month,
                 // not the month of the minimum decline date.
@@ -891,9 +883,11 @@ namespace PRIVARA.Graphics
                         break;
                     case FlexChartControl.MouseActionPosition.YAxisMouseDrag:
                         GraphManager.DraggingAxis = true;
+                        DraggingYAxis = true;
                         break;
                     case FlexChartControl.MouseActionPosition.YAxisMouseUp:
                         GraphManager.DraggingAxis = false;
+                        DraggingYAxis = false;
                         break;
 
                     case FlexChartControl.MouseActionPosition.WalkPointMouseDown:

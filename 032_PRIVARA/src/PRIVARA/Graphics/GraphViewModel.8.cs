@@ -4,9 +4,6 @@ using System.Linq;
 using PRIVARA.Common;
 using PRIVARA.ViewModels;
 using PRIVARA.ViewModels.Classes;
-using PRIVARA.ENUM_VALS;
-using PRIVARA.Graphics.Cache;
-using PRIVARA.Graphics.Controls;
 using PRIVARA.Graphics.ViewModels;
 using PRIVARA.PHD.EcoEngine;
 using PRIVARA.Constants;
@@ -333,7 +330,7 @@ namespace PRIVARA.Graphics
                 var updatedMaxDate = graphMaxDate;
 
                 // Starts at the graph's count. GetProductBiggieYVals only ever raises it.
-                var biggieLogCycles = GraphData.NumLogCycles; // we need this if there are any regressed forecast segments whose Y-range is bigger than the currrent value
+                int biggieLogCycles = GraphData.NumLogCycles; // we need this if there are any regressed forecast segments whose Y-range is bigger than the currrent value
 
                 var needToUpdateBiggieStartEndYears = false;
                 foreach (var product in Products)
@@ -780,7 +777,7 @@ namespace PRIVARA.Graphics
                 DisplayProjections.DrawProjections(
                     SelectedProduct.ScenarioId, 0,
                     true, SelectedProduct, !GraphManager.DraggingSegment,
-                    calendarTime);
+                    calendarTime, GraphManager.DraggingSegment);
             }
 
             if (updateHistory)

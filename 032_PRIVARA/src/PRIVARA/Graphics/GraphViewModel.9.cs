@@ -7,13 +7,11 @@ using System.Windows.Interop;
 using System.Data;
 using System.Windows.Media;
 using System.Windows.Input;
-using C1.WPF.FlexChart;
 using PRIVARA.Core;
 using PRIVARA.Common;
 using PRIVARA.Graphics.ViewModels;
 using PRIVARA.ViewModels;
 using PRIVARA.ViewModels.Classes;
-using PRIVARA.PHD.UnitConversion;
 using PRIVARA.PHD.EcoEngine;
 using PRIVARA.Graphics.Projections;
 using PRIVARA.PhdSql;
@@ -23,7 +21,6 @@ using PRIVARA.PhdSql.Tables.Users;
 using PRIVARA.PhdSql.Tables.Rpt;
 using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.PhdSql.GraphPrint;
-using Time = PRIVARA.Utilities.RunTime;
 using F = System.Windows.Controls;
 using PRIVARA.Resources.Properties;
 
@@ -120,7 +117,7 @@ namespace PRIVARA.Graphics
             {
                 // Each delete menu item is collapsed rather than disabled when its editor command
                 // cannot execute.
-                if (!DeleteCurrentToLastSegmentsCommand.CanExecute())
+                if (!DeleteCurrentToLastSegmentsCommand.CanExecute(null))
                 {
                     return System.Windows.Visibility.Collapsed;
                 }
@@ -138,7 +135,7 @@ namespace PRIVARA.Graphics
         {
             get
             {
-                if (!DeleteStartToCurrentSegmentCommand.CanExecute())
+                if (!DeleteStartToCurrentSegmentCommand.CanExecute(null))
                 {
                     return System.Windows.Visibility.Collapsed;
                 }
@@ -156,7 +153,7 @@ namespace PRIVARA.Graphics
         {
             get
             {
-                if (!DeleteAllSegmentsOnProductCommand.CanExecute())
+                if (!DeleteAllSegmentsOnProductCommand.CanExecute(null))
                 {
                     return System.Windows.Visibility.Collapsed;
                 }
@@ -174,7 +171,7 @@ namespace PRIVARA.Graphics
         {
             get
             {
-                if (!DeleteSegmentsOnAllProductsCommand.CanExecute())
+                if (!DeleteSegmentsOnAllProductsCommand.CanExecute(null))
                 {
                     return System.Windows.Visibility.Collapsed;
                 }
@@ -452,7 +449,7 @@ namespace PRIVARA.Graphics
             return retVal;
         }
 
-        public System.Windows.Media.Brush GetProductColor(GraphProductViewModel product, bool isDaily)
+        public System.Windows.Media.Brush GetProductColor(GraphProductViewModel product, bool isDaily = false)
         {
             // Every output mode other than Display uses the print colors.
             if (Output != GraphOutputMode.Default)
@@ -775,7 +772,7 @@ namespace PRIVARA.Graphics
         /// <param name="product"></param>
         /// <param name="isNormalized"></param>
         /// <returns></returns>
-        public static double YPosToMonthlyRate(double yPos, GraphProductViewModel product, bool isNormalized)
+        public static double YPosToMonthlyRate(double yPos, GraphProductViewModel product, bool isNormalized = true)
         {
             // The inverse flag is only honoured for normalized rates; otherwise the rate is
             // treated as a normal one.
@@ -842,7 +839,7 @@ namespace PRIVARA.Graphics
         /// <param name="product"></param>
         /// <param name="isNormalized"></param>
         /// <returns></returns>
-        public double MonthlyRateToYPos(double theRate, GraphProductViewModel product, bool isNormalized, ProdRoleEnum prodRole)
+        public double MonthlyRateToYPos(double theRate, GraphProductViewModel product, bool isNormalized = true, ProdRoleEnum prodRole = ProdRoleEnum.projection)
         {
             var dayFactor = product.DayFactor;
             var inverted = false;
@@ -1066,7 +1063,7 @@ namespace PRIVARA.Graphics
                         // When the days-on lookup fails it yields 0, which the range check below
                         // turns into DAYS_PER_MONTH. This keeps a later 1/days from dividing by
                         // zero.
-                        if (!GraphManager.CaseEcoInstance.GetProductValue(CaseId, GraphManager.ActiveScenario, 0, (int)ECaseDataTypes.ecdtDAYSON, 0, 0, evalDate, CurrentUser.DefaultDate, Precedence.Case, out days))
+                        if (!GraphManager.CaseEcoInstance.GetProductValue(CaseId, GraphManager.ActiveScenario, 0, (int)e_Prod.Days, 0, 0, evalDate, CurrentUser.DefaultDate, Precedence.Case, out days))
                         {
                             days = 0;
                         }
@@ -1119,7 +1116,7 @@ namespace PRIVARA.Graphics
             // Days-on is read from the case schedule at the monthly schedule day of the given
             // month, so any day within the same month gives the same value.
             var evalDate = new DateTime(theDate.Year, theDate.Month, GlobalConst.MonthlySchedDay);
-            if (!GraphManager.CaseEcoInstance.GetProductValue(CaseId, GraphManager.ActiveScenario, 0, (int)ECaseDataTypes.ecdtDAYSON, 0, 0, evalDate, CurrentUser.DefaultDate, Precedence.Case, out days))
+            if (!GraphManager.CaseEcoInstance.GetProductValue(CaseId, GraphManager.ActiveScenario, 0, (int)e_Prod.Days, 0, 0, evalDate, CurrentUser.DefaultDate, Precedence.Case, out days))
             {
                 days = 0;
             };

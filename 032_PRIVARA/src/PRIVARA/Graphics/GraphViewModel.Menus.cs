@@ -5,11 +5,8 @@ using PRIVARA.Common;
 using PRIVARA.Constants;
 using PRIVARA.Graphics.ProjectSettings;
 using PRIVARA.Resources.Properties;
-using PRIVARA.Utilities.Models;
 using PRIVARA.ViewModels;
 using PRIVARA.ViewModels.Classes;
-using PRIVARA.ViewModels.Dialogs;
-using static PRIVARA.Common.Extensions.CommonExtensions;
 using static PRIVARA.Utilities.Extensions.LogClExtension;
 
 namespace PRIVARA.Graphics
@@ -250,12 +247,12 @@ namespace PRIVARA.Graphics
             if (ReferenceLineCheckState == null) return;
             switch (ReferenceLineCheckState.IndicatorSource)
             {
-                case (int)IndicatorSources.DeltaDays:
+                case (int)ReferenceLineViewModel.IndicatorSourceEnum.DeltaDays:
                     MBTIsChecked = false;
                     DeltaDaysIsChecked = true;
                     NoneIsChecked = false;
                     break;
-                case (int)IndicatorSources.ShotsLog:
+                case (int)ReferenceLineViewModel.IndicatorSourceEnum.MBT:
                     MBTIsChecked = true;
                     DeltaDaysIsChecked = false;
                     NoneIsChecked = false;
@@ -293,7 +290,7 @@ namespace PRIVARA.Graphics
                 // Mark each graph dirty first, because RebuildIfDirty does nothing for a graph
                 // that is not dirty.
                 graph.MakeDirty();
-                graph.RebuildIfDirty(rebuildProjections: false, fromRefresh: false);
+                graph.RebuildIfDirty(forceDataReload: false, ignoreDirtyflag: false);
             }
         }
 

@@ -9,7 +9,6 @@ using PRIVARA.Graphics.Properties;
 using PRIVARA.Graphics.ProjectSettings;
 using PRIVARA.Graphics.ViewModels;
 using PRIVARA.PHD.EcoEngine;
-using PRIVARA.Plot;
 using PRIVARA.PhdSql.Tables;
 using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.Utilities.Extensions;

@@ -133,7 +133,7 @@ namespace PRIVARA.Graphics
         public void DimProjectionsAndHistory(bool dim)
         {
             if (!GraphManager.DimmingAllowed) return;
-            if (GraphManager.CurrentCaseData.CaseType == GroupTypesEnum.Cases_QualifierVal) return;
+            if (GraphManager.CurrentCaseData.CaseType == PRIVARA.PhdSql.Tables.GroupTypesEnum.Cases_QualifierVal) return;
 
             foreach (GraphViewModel graph in GraphManager.Graphs)
             {
@@ -633,7 +633,7 @@ namespace PRIVARA.Graphics
                                 {
                                     // Dragging the left edge outward pads with copies of the first
                                     // value. The stretched curve later overwrites these values.
-                                    schedSegment.AddScheduledSegment(ssegments.First().ProductValue);
+                                    schedSegment.AddScheduledSegment(new PRIVARA.PhdSql.Tables.GraphSchedSegmentInfoStruc { ProductValue = ssegments.First().ProductValue, Status = RecordStatus.Insert });
                                     moveProjSchedMonths--;
                                     resizePointGraphAtEnd = true;
                                 }
@@ -658,7 +658,7 @@ namespace PRIVARA.Graphics
                             {
                                 while (moveProjSchedMonths > 0)
                                 {
-                                    schedSegment.AddScheduledSegment(ssegments.Last().ProductValue);
+                                    schedSegment.AddScheduledSegment(new PRIVARA.PhdSql.Tables.GraphSchedSegmentInfoStruc { ProductValue = ssegments.Last().ProductValue, Status = RecordStatus.Insert });
                                     moveProjSchedMonths--;
                                     resizePointGraphAtEnd = true;
                                 }
@@ -3361,7 +3361,7 @@ namespace PRIVARA.Graphics
                                                           currentSegment.SegmentEnd,
                                                           QValue,
                                                           retQ,
-                                                          currentSegment.Decline, currentSegment.MinDecline, currentSegment.BFactor, tmpSetPiecewise)
+                                                          currentSegment.Decline, currentSegment.MinDecline, currentSegment.BFactor, tmpSetPiecewise, currentSegment.ForecastProduct.ProjHasPrecedence)
                             == SegmentVolumeUtil.ForceVolResults.Success)
                         {
                             bool tempChanged = false;
@@ -3476,7 +3476,7 @@ namespace PRIVARA.Graphics
                                                           prevSeg.SegmentEnd,
                                                           prevSeg.BegQ,
                                                           tempQf,
-                                                          prevSeg.Decline, prevSeg.MinDecline, prevSeg.BFactor)
+                                                          prevSeg.Decline, prevSeg.MinDecline, prevSeg.BFactor, false, prevSeg.ForecastProduct.ProjHasPrecedence)
                             == SegmentVolumeUtil.ForceVolResults.Success)
                         {
                             // The previous segment's new end must stay before its original end
@@ -3499,7 +3499,7 @@ namespace PRIVARA.Graphics
                                                               currentSegment.SegmentEnd,
                                                               QValue,
                                                               retQ,
-                                                              currentSegment.Decline, currentSegment.MinDecline, currentSegment.BFactor)
+                                                              currentSegment.Decline, currentSegment.MinDecline, currentSegment.BFactor, false, currentSegment.ForecastProduct.ProjHasPrecedence)
  == SegmentVolumeUtil.ForceVolResults.Success)
                             {
                                 bool tempChanged = false;
@@ -3551,7 +3551,7 @@ namespace PRIVARA.Graphics
                                                       tempStart, currentSegment.SegmentEnd,
                                                       currentSegment.BegQ,
                                                       QValue,
-                                                      currentSegment.Decline, currentSegment.MinDecline, currentSegment.BFactor)
+                                                      currentSegment.Decline, currentSegment.MinDecline, currentSegment.BFactor, false, currentSegment.ForecastProduct.ProjHasPrecedence)
                         == SegmentVolumeUtil.ForceVolResults.Success)
                     {
                         SegCumInfoStruct tempSegCum = segCumList[indexCurrent];
@@ -4073,7 +4073,7 @@ namespace PRIVARA.Graphics
 
             if (redraw)
             {
-                if (_graph.Output == WindowUtils.OutputEnum.Full_Screen)
+                if (_graph.Output == GraphOutputMode.Default)
                 {
                     GraphManager.IsDirty = true;
                 }
@@ -4792,7 +4792,7 @@ namespace PRIVARA.Graphics
             }
 
             tagClReferenceLine.Status = RecordStatus.Change;
-            _graph.DisplayProjections.MouseActionDrawReferenceLine(tagClReferenceLine);
+            _graph.DisplayProjections.MouseActionDrawReferenceLine(tagClReferenceLine, true);
         }
 
         /// <summary>

@@ -1,10 +1,11 @@
 using System;
 using System.Windows.Controls;
 using System.Globalization;
-using PRIVARA.Graphics.Properties;
 
 namespace PRIVARA.Graphics
 {
+    using PRIVARA.Graphics.Properties;
+
   /// <summary>
   /// Accepts text that parses as a number in the binding culture, or failing that in the thread
   /// culture.

@@ -1,4 +1,3 @@
-using C1.WPF.FlexChart;
 using Infragistics.Windows.DataPresenter;
 using Infragistics.Windows.DataPresenter.Events;
 using Infragistics.Windows.DockManager;
@@ -18,25 +17,17 @@ using System.Security.Principal;
 using PRIVARA.Common;
 using PRIVARA.Common.Interfaces;
 using PRIVARA.Constants;
-using PRIVARA.Graphics.Interfaces;
 using PRIVARA.Graphics.Utility;
 using PRIVARA.Graphics.ViewModels;
 using PRIVARA.PhdSql.Tables;
 using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.PhdSql.Tables.CurrentCase;
-using PRIVARA.PhdSql.Tables.CurrentReportLayout;
-using PRIVARA.PhdSql.Tables.Project;
-using PRIVARA.PhdSql.Tables.Report;
-using PRIVARA.PhdSql.Tables.SpecialData;
 using PRIVARA.PhdSql.Tables.Users;
 using PRIVARA.Utilities;
 using PRIVARA.ViewModels;
 using PRIVARA.ViewModels.Classes;
-using PRIVARA.ViewModels.Initializers;
-using PRIVARA.Widgets;
 using BralaNor;
-using static PRIVARA.Constants.MsgBoxCl;
 
 namespace PRIVARA.Graphics
 {
@@ -937,7 +928,7 @@ namespace PRIVARA.Graphics
                 var yvalues = new List<double>();
 
                 List<DateTime> dates = GraphUtil.FillPlotDates(_graph, minHistoryDate, maxHistoryDate, null, false);
-                var caseSeriesData = new CaseSeriesData(product, caseId, todayHist: true, opacity: incRecOpacity, isRecomHistory: true);
+                var caseSeriesData = new CaseSeriesData(product, caseId, isIncRecomp: true, opacity: incRecOpacity, isHistory: true);
                 if (PRIVARA.PHD.EcoEngine.CaseEco.Instance.GetMonthlyValues(
                         caseId, GraphManager.ActiveScenario, 0, product.ProductId,
                         product.StreamId,(int) product.StreamInterest,

@@ -11,7 +11,6 @@ using System.Linq;
 using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.PhdSql.Tables;
 using Infragistics.Windows.DockManager;
-using PRIVARA.PhdSql.Tables.Reserves;
 using PRIVARA.Graphics.ProjectSettings;
 using PRIVARA.ViewModels.Classes;
 using System.Runtime.CompilerServices;
@@ -222,7 +221,7 @@ namespace PRIVARA.Graphics
                         {
                             // The expenses category is always shown as "Exp" rather than its own
                             // abbreviation.
-                            var abbr = cat.StreamCategoryId == (int)Corp_StreamCategoriesEnum.schExpenses ? "Exp" : cat.Abbr.SafeTrim();
+                            var abbr = cat.StreamCategoryId == (int)StreamTypeEnum.Exp ? "Exp" : cat.Abbr.SafeTrim();
                             intermProductLabel = String.Format("{0} {1}", intermProductLabel.SafeTrim(), abbr);
                             intermProductLabel = intermProductLabel.SafeTrim() + " Cat.";
                         }
@@ -244,7 +243,7 @@ namespace PRIVARA.Graphics
                         if (GraphUtil.GetCorpStreamRecord(streamId, out str))
                         {
                             // Streams in the all-phase category get no suffix.
-                            if (str.StreamCategoryId != (int)Corp_StreamCategoriesEnum.phaAll)
+                            if (str.StreamCategoryId != (int)StreamTypeEnum.Base)
                             {
                                 intermProductLabel = String.Format("{0} {1}", intermProductLabel, str.Label);
 

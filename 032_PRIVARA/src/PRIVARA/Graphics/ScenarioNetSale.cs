@@ -4,8 +4,6 @@ using System.Diagnostics.CodeAnalysis;
 using PRIVARA.Common;
 using PRIVARA.PhdSql.CaseList;
 using PRIVARA.PhdSql.Tables.Base;
-using PRIVARA.PhdSql.Tables.EconResults;
-using PRIVARA.PhdSql.Tables.Interfaces;
 using PRIVARA.PhdSql.Tables.Rpt;
 using PRIVARA.Resources;
 

@@ -1,4 +1,3 @@
-using C1.WPF.FlexChart;
 using PRIVARA.Common;
 using PRIVARA.Constants;
 using PRIVARA.PhdSql.Tables;

@@ -196,7 +196,7 @@ namespace PRIVARA.Graphics
 
                 // Scenarios absent from the input or with an id of zero or less are fully cleared
                 // below.
-                if (matchingScenario != null && matchingScenario.corpScenarioId > 0)
+                if (matchingScenario.corpScenarioId > 0)
                 {
                     scenarioTreeList[iScenario].IsSelectedScenario = true;
                     // IsDefault is read against this instance's ScenarioTreeList at the same

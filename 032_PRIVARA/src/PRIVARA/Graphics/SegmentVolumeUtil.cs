@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using PRIVARA.Common;
 using PRIVARA.Common.Interfaces;
-using PRIVARA.Graphics.Properties;
 using PRIVARA.Graphics.ViewModels;
 using PRIVARA.PHD.EcoEngine;
 using PRIVARA.PhdSql.GraphPrint;
@@ -15,6 +14,8 @@ using PRIVARA.ViewModels;
 
 namespace PRIVARA.Graphics
 {
+    using PRIVARA.Graphics.Properties;
+
 	public static class SegmentVolumeUtil
 	{
 		public enum ToolbarButtonVolumes

@@ -5,11 +5,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using PRIVARA.Common;
-using PRIVARA.Core.Wrappers;
 using PRIVARA.Graphics.ProjectSettings;
 using PRIVARA.Graphics.ViewModels;
-using PRIVARA.Graphics.ViewModels.Graphing;
-using PRIVARA.PhdSql.Stat;
 using PRIVARA.PhdSql.Tables.GraphProducts;
 using PRIVARA.ViewModels;
 

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PRIVARA.Common.Logging;
-using PRIVARA.Graphics.ViewModels.CaseGraphing;
 using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.PhdSql.Tables.Users;
 using PRIVARA.PhdSql.Tables.CurrentCase;
-using PRIVARA.Core.Notifications;
 using PRIVARA.Graphics.ViewModels;
 
 namespace PRIVARA.Graphics

@@ -150,7 +150,7 @@ namespace PRIVARA.Graphics
             }
             catch (Exception ex)
             {
-                LogCl.Instance.LogMsg(LogSubsysEnum.Graphics, LogLevelEnum.Debug, 0, 0, $"{nameof(TitlesDialogUC)}.{nameof(Field_Drop)}", exceptionEx: ex);
+                LogCl.Instance.LogMsg(LogSubsysEnum.Graphics, LogLevelEnum.Debug, 0, 0, $"{nameof(TitlesDialogUC)}.{nameof(Field_Drop)}", 0, ex);
             }
             e.Handled = true;
         }

@@ -7,12 +7,12 @@ using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Infragistics.Windows.DataPresenter;
-using PRIVARA.Graphics.Properties;
 using PRIVARA.PhdSql.Tables.Base;
-using PRIVARA.PhdSql.Tables.Interfaces;
 using PRIVARA.Utilities;
 
 namespace PRIVARA.Graphics {
+    using PRIVARA.Graphics.Properties;
+
 	[SuppressMessage("Microsoft.Performance", "CA1001:TypesThatOwnDisposableFieldsShouldBeDisposable")]
 	public class TitlesDialogVM : PRIVARA.ViewModels.NotifiableDataViewModel, IDataErrorInfo {
 
@@ -20,7 +20,7 @@ namespace PRIVARA.Graphics {
 		private TitlesDialogUC _parentUserControl;
 		private TitlesLocationEnum _titlesLocation;
 		private GraphLevelTitlesDataCls _graphLevelTitlesDataCls;
-		private ViewModels.SortableObservableCollection<TitleLineCl> _choiceList;
+		private PRIVARA.ViewModels.SortableObservableCollection<TitleLineCl> _choiceList;
 		/// <summary>
 		/// Case id the choice list was last built for. BuildChoiceList rebuilds when this differs
 		/// from GraphManager.CurrentCaseId, when the list is empty, or when no list exists yet.
@@ -230,7 +230,7 @@ namespace PRIVARA.Graphics {
 		/// </summary>
 		private bool BuildChoiceList() {
 			if (_choiceList == null || _choiceList.Count == 0 || _choiceListBuiltforCaseId != GraphManager.CurrentCaseId) {
-				_choiceList = new ViewModels.SortableObservableCollection<TitleLineCl>();
+				_choiceList = new PRIVARA.ViewModels.SortableObservableCollection<TitleLineCl>();
 				TitleLineCl titleLineCl;
 				string titleLabel = string.Empty;
 				string grp_Label = string.Empty;

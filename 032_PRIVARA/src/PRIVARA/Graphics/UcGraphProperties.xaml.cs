@@ -5,10 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using PRIVARA.Common;
 using PRIVARA.Controls;
-using PRIVARA.Controls.UI;
-using PRIVARA.Core.Helpers;
-using PRIVARA.Graphics.Enums;
-using PRIVARA.Graphics.Interfaces;
 using PRIVARA.Graphics.ViewModels;
 using PRIVARA.ViewModels;
 using PRIVARA.ViewModels.Classes;
@@ -17,7 +13,6 @@ using PRIVARA.ViewModels.Interfaces;
 using PRIVARA.PhdSql.Tables;
 using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.Resources.Properties;
-using PRIVARA.ViewModels.GlobalViewModels;
 
 namespace PRIVARA.Graphics
 {

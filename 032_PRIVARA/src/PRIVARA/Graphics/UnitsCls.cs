@@ -25,7 +25,7 @@ namespace PRIVARA.Graphics
             {
                 var result = CorpUnitViewModel.Instance.WorkList.FirstOrDefault(n => n.CorpUnitId == CorpUnitId);
                 if (result != null)
-                    return result;
+                    return (CorpUnitStruc)result;
             }
 
             CorpUnitStruc returnVal = new CorpUnitStruc();
@@ -55,7 +55,7 @@ namespace PRIVARA.Graphics
                 // the cache and fall through to the database.
                 var result = CorpUnitViewModel.Instance.WorkList.FirstOrDefault(n => n.CorpBaseUnitId == CorpBaseUnitId && Math.Abs(n.Scale - Scale) < double.Epsilon);
                 if (result != null)
-                    return result;
+                    return (CorpUnitStruc)result;
             }
 
             CorpUnitStruc returnVal = new CorpUnitStruc()

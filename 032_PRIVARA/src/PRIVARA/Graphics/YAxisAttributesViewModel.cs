@@ -128,7 +128,7 @@ namespace PRIVARA.Graphics
             }
             catch (Exception ex)
             {
-                LogCl.Instance.GraphLogError(Extensions.ExceptionInfo(ex, true), true, LogSubsysEnum.Graphics, LogLevelEnum.Error);
+                LogCl.Instance.GraphLogError(PRIVARA.Constants.Extensions.ExceptionInfo(ex, true), true, LogSubsysEnum.Graphics, LogLevelEnum.Error);
             }
             finally
             {
@@ -197,7 +197,7 @@ namespace PRIVARA.Graphics
             {
                 // The graph definition is persisted only for screen output. The graph is marked
                 // dirty only when it is not fit-to-window.
-                if (graph.Output == OutputEnum.SCREEN)
+                if (graph.Output == GraphOutputMode.Default)
                 {
                     graph.GraphData.SaveGraphDefinitionData(false);
                     if (!graph.GraphData.FitToWindow)
@@ -357,7 +357,7 @@ namespace PRIVARA.Graphics
             }
             catch (Exception ex)
             {
-                LogCl.Instance.GraphLogError(Extensions.ExceptionInfo(ex, true), true, LogSubsysEnum.Graphics, LogLevelEnum.Error);
+                LogCl.Instance.GraphLogError(PRIVARA.Constants.Extensions.ExceptionInfo(ex, true), true, LogSubsysEnum.Graphics, LogLevelEnum.Error);
             }
             finally
             {

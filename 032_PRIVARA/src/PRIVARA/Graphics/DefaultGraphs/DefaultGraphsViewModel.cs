@@ -1,4 +1,3 @@
-using C1.WPF.FlexChart;
 using Infragistics.Windows.DataPresenter;
 using System;
 using System.Collections.Generic;
@@ -838,7 +837,7 @@ namespace PRIVARA.Graphics.DefaultGraphs
                 int defaultProbeIndex;
                 ProtectionLevels protectionLevel;
                 GraphStruc swGs;
-                var CopyResult = GraphTemplateManager.CopyTemplateToGraphStruct(new GraphStruc(), template.GraphTemplateId, out name, out defaultProbeIndex, out protectionLevel, forUiUpdate: true, loadData: false, graphStruc: out swGs, plotSlotChartData: false);
+                var CopyResult = GraphTemplateManager.CopyTemplateToGraphStruct(new GraphStruc(), template.GraphTemplateId, out name, out defaultProbeIndex, out protectionLevel, calledFromApplyTemplateButton: true, printingMode: false, updatedGraph: out swGs, assingAsModel: false);
                 swGs.Label = name.Trim();
                 swGs.GraphOrder = -1;
                 swGs.GraphTemplateId = template.GraphTemplateId;

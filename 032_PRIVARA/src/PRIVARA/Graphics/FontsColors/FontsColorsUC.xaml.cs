@@ -33,7 +33,7 @@ namespace PRIVARA.Graphics.FontsColors
             UcDialogHostControl uc = this.GetVisualParent<UcDialogHostControl>();
             if (uc != null)
             {
-                uc.SetSecondaryTitleBinding(PropertyHelper.GetPropertyName(() => _viewModel.GraphName), _viewModel);
+                uc.SetSecondaryTitleBinding(nameof(_viewModel.GraphName), _viewModel);
             }
             // Registered again on every load because unloading clears the registration and the
             // same control may be shown again.

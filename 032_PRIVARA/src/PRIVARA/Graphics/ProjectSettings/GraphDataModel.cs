@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows.Media;
 using PRIVARA.Common;
 using PRIVARA.Constants;
-using PRIVARA.Core.Server;
 using PRIVARA.Graphics.ViewModels;
 using PRIVARA.PhdSql.Tables;
 using PRIVARA.PhdSql.Tables.Base;

@@ -224,7 +224,7 @@ namespace PRIVARA.Graphics.ProjectSettings
                 return false;
             }
             // The result is stored so CloseEcoCase only closes a case this instance opened.
-            _ecoCaseOpened = CaseEco.Instance.OpenCase(CaseId, _batchCaseData.CaseScenario.CorpScenarioId);
+            _ecoCaseOpened = CaseEco.Instance.OpenCase(CaseId, _batchCaseData.CaseScenario.CorpScenarioId, 0, false);
             if (!_ecoCaseOpened && !string.IsNullOrEmpty(CaseEco.Instance.LastError))
             {
                 LogCl.Instance.GraphLogError("GraphsCaseDataModel.OpenEcoCase OpenCase failed. EcoEngine error: " + CaseEco.Instance.LastError, true);
@@ -245,7 +245,7 @@ namespace PRIVARA.Graphics.ProjectSettings
             }
             // The close uses the same case and scenario ids as the open. _batchCaseData must
             // therefore still be set when this runs.
-            if (!CaseEco.Instance.CloseCase(CaseId, _batchCaseData.CaseScenario.CorpScenarioId) &&
+            if (!CaseEco.Instance.CloseCase(CaseId, _batchCaseData.CaseScenario.CorpScenarioId, 0) &&
                 !string.IsNullOrEmpty(CaseEco.Instance.LastError))
             {
                 LogCl.Instance.GraphLogError("GraphsCaseDataModel.CloseEcoCase CloseCase failed. EcoEngine error: " + CaseEco.Instance.LastError, true);
@@ -1051,7 +1051,7 @@ namespace PRIVARA.Graphics.ProjectSettings
                 // The minor phase is only known for the case on screen. Batch mode always gets -1.
                 if (IsCurrentCase)
                 {
-                    return CurrentCaseCl.Instance.MinorPhase;
+                    return CurrentCaseClass.CurrentCaseClassInstance.MinorPhaseId;
                 }
                 return -1;
             }
@@ -1161,7 +1161,7 @@ namespace PRIVARA.Graphics.ProjectSettings
                 // In batch mode the status comes from the global titles.
                 if (IsCurrentCase)
                 {
-                    return CurrentCaseCl.Instance.EcoStatus;
+                    return CurrentCaseCl.Instance.EcoStatusValues.ecoStatus;
                 }
                 return GlobalTitles.EconomicStatus;
             }
@@ -1444,13 +1444,13 @@ namespace PRIVARA.Graphics.ProjectSettings
             globalTitles.GasInitBFact = initialProduction.BFactor;
             globalTitles.GasInitDecl = initialProduction.InitDecline;
             globalTitles.GasInitQi = initialProduction.Qi;
-            globalTitles.GasInitForecastMethod = GetForecastMethod(CorpProductsEnum.ProductsEnum_Gas, initialProduction.InitialForecastMethod);
+            globalTitles.GasInitForecastMethod = GetForecastMethod(CorpProductsEnum.Gas, initialProduction.InitialForecastMethod);
 
             initialProduction = CurrentCaseClass.CurrentCaseClassInstance.readProjectionValuesOilGt(scenarioId, caseId);
             globalTitles.OilInitBFact = initialProduction.BFactor;
             globalTitles.OilInitDecl = initialProduction.InitDecline;
             globalTitles.OilInitQi = initialProduction.Qi;
-            globalTitles.OilInitForecastMethod = GetForecastMethod(CorpProductsEnum.ProductsEnum_Oil, initialProduction.InitialForecastMethod);
+            globalTitles.OilInitForecastMethod = GetForecastMethod(CorpProductsEnum.Oil, initialProduction.InitialForecastMethod);
             return true;
         }
 
@@ -2024,17 +2024,14 @@ namespace PRIVARA.Graphics.ProjectSettings
             }
         }
         /// <summary>
-        /// Lists every case type that counts as a group case. NormalizedCurve and Optimization are
-        /// included.
+        /// A group case is one whose case type the case list counts as a group type (NormalizedCurve
+        /// included).
         /// </summary>
         public bool IsGroupCase()
         {
             if (CaseType == null)
                 return false;
-            return CaseType == GroupTypesEnum.STANDARDGROUP || CaseType == GroupTypesEnum.STACKEDGROUP
-                 || CaseType == GroupTypesEnum.STACKEDGROUP_NEW || CaseType == GroupTypesEnum.DECLINEGROUP || CaseType == GroupTypesEnum.DECLINEGROUP_NEW
-                 || CaseType == GroupTypesEnum.STANDARDGROUP_NEW || CaseType == GroupTypesEnum.NormalizedCurve || CaseType == GroupTypesEnum.AgingReserves
-                 || CaseType == GroupTypesEnum.AgingReserves_NEW || CaseType == GroupTypesEnum.Optimization;
+            return PRIVARA.ViewModels.CaseList.CaseListDataUtilities.IsGroupCase((int)CaseType);
         }
     }
 }

@@ -7,8 +7,6 @@ using System.Linq;
 using Infragistics.Windows.Editors;
 using PRIVARA.Common;
 using PRIVARA.Core;
-using PRIVARA.Core.Graphs;
-using PRIVARA.Graphics.Models;
 using PRIVARA.Graphics.ViewModels;
 using PRIVARA.PHD.EcoEngine;
 using PRIVARA.ViewModels;
@@ -294,7 +292,7 @@ namespace PRIVARA.Graphics.Projections
                 for (int i = 0; i < equivs.Count; i++)
                 {
                     var eq = equivs[i];
-                    if (eq.ProductId == (int)ProductIdEnum.Oil)
+                    if (eq.ProductId == (int)e_Prod.Oil)
                         continue;
 
                     // A break goes before the entry at index 4, 8, 12 and so on of the sorted

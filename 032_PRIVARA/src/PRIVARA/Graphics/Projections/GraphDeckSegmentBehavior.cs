@@ -37,9 +37,9 @@ namespace PRIVARA.Graphics.Projections
                 return;
             }
 
-            if (editor.InsertDeckItemCommand.CanExecute())
+            if (editor.InsertDeckItemCommand.CanExecute(null))
             {
-                editor.InsertDeckItemCommand.Execute();
+                editor.InsertDeckItemCommand.Execute(null);
             }
         }
 
@@ -76,9 +76,9 @@ namespace PRIVARA.Graphics.Projections
 
             // The view model deletes; the grid's own delete is then cancelled so rows are removed
             // once.
-            if (editor.DeleteDeckItemCommand.CanExecute())
+            if (editor.DeleteDeckItemCommand.CanExecute(null))
             {
-                editor.DeleteDeckItemCommand.Execute();
+                editor.DeleteDeckItemCommand.Execute(null);
             }
 
             e.Cancel = true;

@@ -5,7 +5,6 @@ using Infragistics.Windows.DataPresenter;
 using Infragistics.Windows.DataPresenter.Events;
 using System.Windows;
 using PRIVARA.Core;
-using PRIVARA.Graphics.Util;
 using PRIVARA.Utilities;
 
 namespace PRIVARA.Graphics.Projections
@@ -37,9 +36,9 @@ namespace PRIVARA.Graphics.Projections
                 return;
             }
 
-            if (editor.ProjSchedInsertCommand.CanExecute())
+            if (editor.ProjSchedInsertCommand.CanExecute(null))
             {
-                editor.ProjSchedInsertCommand.Execute();
+                editor.ProjSchedInsertCommand.Execute(null);
             }
         }
 
@@ -93,9 +92,9 @@ namespace PRIVARA.Graphics.Projections
 
             // Deletes through the view model, then cancels the grid's own delete so it is not done
             // twice.
-            if (editor.ProjSchedDeleteCommand.CanExecute())
+            if (editor.ProjSchedDeleteCommand.CanExecute(null))
             {
-                editor.ProjSchedDeleteCommand.Execute();
+                editor.ProjSchedDeleteCommand.Execute(null);
             }
 
             e.Cancel = true;

@@ -1,8 +1,6 @@
 using PRIVARA.Constants;
 using PRIVARA.PhdSql.CaseList;
-using PRIVARA.PhdSql.Methodology;
 using PRIVARA.Resources;
-using PRIVARA.ToolTips;
 using PRIVARA.ViewModels;
 
 namespace PRIVARA.Graphics.Projections

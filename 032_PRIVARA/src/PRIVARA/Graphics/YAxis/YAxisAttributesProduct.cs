@@ -1014,5 +1014,13 @@ namespace PRIVARA.Graphics.YAxis
         {
             return !string.IsNullOrEmpty(propertyName) && _initialSettings.ContainsKey(propertyName);
         }
+
+        /// <summary>
+        /// True when the property passed differs from its baseline value.
+        /// </summary>
+        private bool SettingHasChanged(object value, [CallerArgumentExpression("value")] string propertyName = null)
+        {
+            return SettingIsInitialized(propertyName) && !Equals(_initialSettings[propertyName], value);
+        }
     }
 }
