@@ -10,6 +10,13 @@ namespace PRIVARA.ViewModels
 
         public static CorpScenarioQualifierLinkViewModel Instance => _instance ?? (_instance = new CorpScenarioQualifierLinkViewModel());
 
+        /// <summary>Drops the shared list, so the next use reads it again.</summary>
+        public static void Clear()
+        {
+            _instance?.Dispose(true);
+            _instance = null;
+        }
+
         private CorpScenarioQualifierLinkViewModel()
         {
             WorkStruct = new CorpScenarioQualifierLinkCl();

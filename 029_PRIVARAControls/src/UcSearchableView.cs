@@ -58,7 +58,19 @@ namespace PRIVARA.Controls
         }
 
         /// <summary>
-        /// Marks the form or graph with the control id as used by the current case.
+        /// Marks every item of the list used or not, by whether it is open in the view.
+        /// </summary>
+        public void RefreshUsed()
+        {
+            foreach (TreenodeViewModel node in AllNodes())
+            {
+                node.IsUsed = ViewManager.IsUsed(node);
+            }
+        }
+
+        /// <summary>
+        /// Marks the form or graph with the control id used or not, by whether it is open in the
+        /// view (it was just added to or removed from the view).
         /// </summary>
         public void RefreshUsed(FormTypeEnum formType, int controlId)
         {
@@ -66,7 +78,7 @@ namespace PRIVARA.Controls
             {
                 if (node.Model is IDocumentViewInfo info && info.ControlId == controlId)
                 {
-                    node.IsUsed = true;
+                    node.IsUsed = ViewManager.IsUsed(node);
                 }
             }
         }

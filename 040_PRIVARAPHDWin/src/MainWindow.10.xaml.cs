@@ -38,9 +38,7 @@ namespace PRIVARA.PHDWin
     using PRIVARA.ViewModels;
     using PRIVARA.ViewModels.CaseList;
     using PRIVARA.ViewModels.Classes;
-    using PRIVARA.ViewModels.Downhole;
     using PRIVARA.ViewModels.Dialog;
-    using PRIVARA.ViewModels.ICaseList;
     using PRIVARA.ViewModels.Interfaces;
     using PRIVARA.ViewModels.MergeWizard;
     using PRIVARA.ViewModels.Preferences;

@@ -13,10 +13,10 @@ using Infragistics.Controls.Menus;
 using Infragistics.Windows.Ribbon;
 using System.Windows.Interop;
 using PRIVARA.Common;
+using HelpProvider = PRIVARA.Common.HelpProvider;
 using PRIVARA.ViewModels.Classes;
 using PRIVARA.ViewModels;
-using PRIVARA.ViewModels.Utilities;
-using PRIVARA.ViewModels.BaseClasses;
+using PRIVARA.ViewModels.ViewModels;
 using System.Diagnostics;
 using Infragistics.Windows.Editors;
 using System.Windows.Automation.Peers;
@@ -31,14 +31,9 @@ using PRIVARA.Controls.Windows;
 using PRIVARA.Graphics.Projections;
 using PRIVARA.Graphics;
 using PRIVARA.Utilities;
-using PRIVARA.Utilities.Classes;
 using PRIVARA.ViewModels.CaseList;
 using PRIVARA.ViewModels.Reports;
-using PRIVARA.PhdSql.Tables.Administration;
-using PRIVARA.Utilities.Extensions.Log;
-using PRIVARA.ViewModels.Sql;
 using PRIVARA.Constants;
-using PRIVARA.ViewModels.Dashboard;
 
 #endregion
 

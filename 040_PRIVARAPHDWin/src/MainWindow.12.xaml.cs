@@ -11,25 +11,19 @@ using Infragistics.Windows.Ribbon;
 using Infragistics.Windows.Ribbon.Events;
 using Infragistics.Windows.Ribbon.Internal;
 using Infragistics.Windows.DockManager;
-using PRIVARA.ariInterop;
 using PRIVARA.Behaviors;
 using PRIVARA.Common;
 using PRIVARA.Controls;
 using PRIVARA.Controls.Controls.Views;
-using PRIVARA.Models.Classes;
-using PRIVARA.Controls.Controls.WindowsForms;
-using PRIVARA.Controls.Controls.EqWindows;
 using PRIVARA.Graphics;
 using PRIVARA.PhdSql;
 using PRIVARA.PhdSql.Framework.Dal;
-using PRIVARA.PhdSql.Framework.Dal.ColumnExpr;
 using PRIVARA.Resources;
 using PRIVARA.UiCore;
 using PRIVARA.ViewModels;
 using PRIVARA.ViewModels.Classes;
 using PRIVARA.ViewModels.Enums;
 using PRIVARA.ViewModels.Interfaces;
-using PRIVARA.ViewModels.Projects;
 using PRIVARA.Controls.Controls.ImportCenter;
 using System.Windows.Input;
 using PRIVARA.ViewModels.ScenarioManager;
@@ -74,7 +68,7 @@ namespace PRIVARA.PHDWin
         {
             // Opens the processing-cursor transaction; it is closed below, after views are
             // reloaded and the chosen pane is activated.
-            MouseManager.StartTransaction(MouseManager.CursorStyles.Processing);
+            MouseManager.StartTransaction();
 
             var stringMessage = "";
 

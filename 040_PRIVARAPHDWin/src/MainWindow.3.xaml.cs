@@ -5,15 +5,12 @@ using PRIVARA.Common;
 using PRIVARA.EventManager;
 using PRIVARA.Graphics;
 using PRIVARA.PhdSql.Tables;
-using PRIVARA.UiCore.Helpers;
 using PRIVARA.UiCore.Interfaces;
 using PRIVARA.Utilities;
 using PRIVARA.Utilities.Extensions;
 using PRIVARA.UiCore.Extensions;
 using PRIVARA.ViewModels;
-using PRIVARA.ViewModels.Attributes;
 using PRIVARA.Controls;
-using PRIVARA.ViewModels.DataModels;
 using PRIVARA.ViewModels.Enums;
 using PRIVARA.ViewModels.Interfaces;
 using PRIVARA.ViewModels.Preferences;
@@ -22,10 +19,7 @@ using PRIVARA.ViewModels.ViewModels;
 using PRIVARA.Resources.Properties;
 using System.Collections.ObjectModel;
 using System.Windows;
-using PRIVARA.ViewModels.Base;
-using PRIVARA.ViewModels.Events;
 using LogCl = PRIVARA.Constants.LogCl;
-using DataGrid = PRIVARA.Controls.DataGrid;
 using Binding = System.Windows.Data.Binding;
 using Application = System.Windows.Application;
 using ListBox = System.Windows.Controls.ListBox;
@@ -38,39 +32,9 @@ namespace PRIVARA.PHDWin
     public partial class MainWindow : XamRibbonWindow, IMainWindow, IReloadCase, IGraphLoader, IDockParent, IDialogMainWindow, IMainWindowCaseList
     {
 
-        /// <summary>
-        /// Initializes a new instance of the <see cref="MainWindow" /> class.
-        /// </summary>
-        public MainWindow()
-        {
-            // DataContext is set to the window before InitializeComponent, so XAML bindings to
-            // window properties resolve on first load.
-            DataContext = this;
-
-            //Assign instances
-            DocumentManager = DockPanesManager.Initialize(this);
-
-            // The dock manager is initialized before InitializeComponent because docked panes
-            // created by the XAML need it.
-            InitializeComponent();
-
-            Projects = TemplateManager.Instance.ProjectsCollection;
-
-            //set title to valid LOGIN, if not, quit.
-            if (!EnterValidLogin("MAIN INTERFACE"))
-            {
-                // After a failed login the user is asked whether to quit. Answering No lets the
-                // constructor finish and the window carries on.
-                var result = MessageBox.Show(UIResources.QuitApplicationTitle, UIResources.QuitApplicationCaption,
-                    MessageBoxButton.YesNo, MessageBoxImage.Question);
-
-                if (result == MessageBoxResult.Yes)
-                {
-                    Application.Current.Shutdown();
-                }
-            }
-
-        }
+        // The window is built by the one constructor in MainWindow.7.xaml.cs, which also sets
+        // the DataContext to the window before InitializeComponent, so XAML bindings to window
+        // properties resolve on first load. Projects is filled by UpdateProjectBox.
 
         private void FilterBox_OnSelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {

@@ -18,19 +18,11 @@ using PRIVARA.Common;
 using PRIVARA.Constants;
 using PRIVARA.Controls;
 using PRIVARA.Controls.Behaviors;
-using PRIVARA.Controls.Forms;
 using PRIVARA.EventManager;
 using PRIVARA.Graphics;
-using PRIVARA.Graphics.ProductionGraph;
 using PRIVARA.Graphics.Utility;
 using PRIVARA.Merge;
 using PRIVARA.PHD.EcoEngine;
-using PRIVARA.PHDWin.Controls.DraggableTabs;
-using PRIVARA.PHDWin.Resources.DataTemplates.Ribbon;
-using PRIVARA.PHDWin.Resources.DataTemplates.Views.Forms;
-using PRIVARA.PHDWin.Resources.DataTemplates.Views.GraphLists;
-using PRIVARA.PHDWin.Resources.DataTemplates.Views.Printing;
-using PRIVARA.PHDWin.Resources.Operators;
 using PRIVARA.PhdSql.CaseList;
 using PRIVARA.PhdSql.Tables;
 using PRIVARA.PhdSql.Tables.CurrentCase;
@@ -84,14 +76,14 @@ namespace PRIVARA.PHDWin
 
 			//open the original scenario
 			if (CaseEco.Instance.InteractiveScen != CurrentUser.ScenarioId &&
-			    !CaseEco.Instance.OpenScenario(CurrentUser.ScenarioId)) {
+			    !CaseEco.Instance.OpenScenario(CurrentUser.ScenarioId, true)) {
 				LogClExtension.GuiLogMsg(LogCl.Instance,
 					"Error opening Scenario in ecoengine. " + Environment.NewLine + CaseEco.Instance.LastError);
 			}
 
 			//reopen the original case
 			if (CaseEco.Instance.InteractiveCase != CurrentUser.CurrentCaseId) {
-				if (!CaseEco.Instance.OpenCase(CurrentUser.CurrentCaseId, CurrentUser.ScenarioId, 0)) {
+				if (!CaseEco.Instance.OpenCase(CurrentUser.CurrentCaseId, CurrentUser.ScenarioId, 0, true)) {
 					LogClExtension.GuiLogMsg(LogCl.Instance,
 						"Error opening case in ecoengine. " + Environment.NewLine + CaseEco.Instance.LastError,
 						true);
@@ -107,7 +99,7 @@ namespace PRIVARA.PHDWin
 				newEa);
 			CurrentCaseClass.CurrentCaseClassInstance.resetQualifiers(CurrentUser.ScenarioId);
 
-			CurrentCaseCl.Instance.UpdateCurrentCasePhaseConfigurationList();
+			CurrentCaseCl.Instance.UpdateCurrentCasePhaseConfigurationList(0);
 
 			FiscalModelsClassViewModel.Instance.ResetLists();
 
@@ -253,7 +245,7 @@ namespace PRIVARA.PHDWin
 			// EcoOpen is set as soon as the engine connection succeeds, before the scenario opens.
 			// A scenario failure after this still closes the window.
 			UserUserCl.EcoOpen = true;
-			blnOpened = CaseEco.Instance.OpenScenario(CurrentUserClass.Instance.ScenarioId);
+			blnOpened = CaseEco.Instance.OpenScenario(CurrentUserClass.Instance.ScenarioId, true);
 			if (!blnOpened) {
 				LogClExtension.GuiLogError(LogCl.Instance,
 					"Error opening Scenario in ecoengine. " + Environment.NewLine + CaseEco.Instance.LastError,

@@ -56,6 +56,9 @@ namespace PRIVARA.PHDWin {
 		private List<int> _selectedCases = new List<int>();
 
 		public MainWindow() {
+			// DataContext is set to the window before InitializeComponent, so XAML bindings to
+			// window properties resolve on first load.
+			DataContext = this;
 			this.ChangeTabToHomeCommand = new RoutedCommand("ChangeTabToHomeCommand", typeof(Button));
 			base.CommandBindings.Add(
 				new CommandBinding(this.ChangeTabToHomeCommand, this.SelectHomeTabExecuted));
@@ -100,9 +103,13 @@ namespace PRIVARA.PHDWin {
 			}
 
 			LclEvent = new localEventCl();
+			// The named ribbon, dock and status bar elements are created before the markup is
+			// loaded, so everything below can reach them.
+			this.BuildLayout();
 			this.InitializeComponent();
 			base.LocationChanged += this.MainWindowLocationChanged;
-			base.Closing += new CancelEventHandler(this.MainWindowClosing);
+			// Closing is wired to MainWindowClosing in MainWindow.xaml; wiring it here as well
+			// would run the close-down twice.
 			this._onEnterSingleUser = this.OnEnterSingleUser;
 			LclEvent.addEventItem("EnterSingleUser", _onEnterSingleUser);
 			this._onExitSingleUser = this.OnExitSingleUser;
@@ -137,7 +144,7 @@ namespace PRIVARA.PHDWin {
 			LclEvent.addEventItem(EventList.CashModel.Import, _onImportModel);
 			this._onGridEditorChangesCompleted = this.OnGridEditorChangesCompleted;
 			LclEvent.addEventItem("GridEditComplete", _onGridEditorChangesCompleted);
-			this._onLoginAttempt = this.OnLoginAttempt;
+			this._onLoginAttempt = OnLoginAttempt;
 			this._onLoginCancelled = this.OnLoginCancelled;
 			this._onLoginFailed = this.OnLoginFailed;
 			this._onLoginSuccess = this.OnLoginSuccess;

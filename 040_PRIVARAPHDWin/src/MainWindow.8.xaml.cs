@@ -22,34 +22,23 @@ using PRIVARA.Common;
 using PRIVARA.Constants;
 using PRIVARA.Controls;
 using PRIVARA.Controls.Controls;
-using PRIVARA.Controls.Controls.Charts;
 using PRIVARA.Controls.Controls.ImportCenter;
-using PRIVARA.Controls.Controls.Reports;
 using PRIVARA.Controls.Controls.Views;
-using PRIVARA.Controls.Styles.Buttons;
-using PRIVARA.Controls.UserControls;
 using PRIVARA.Controls.Windows;
 using PRIVARA.Converters;
 using PRIVARA.Graphics;
 using PRIVARA.PhdSql.CreateDal;
 using PRIVARA.PhdSql.Framework.Dal;
 using PRIVARA.PhdSql.Tables;
-using PRIVARA.PhdSql.Tables.Envr;
 using PRIVARA.Resources.Properties;
-using PRIVARA.UiCore.Commands;
 using PRIVARA.UiCore.Interfaces;
-using PRIVARA.UiCore.UiBase;
 using PRIVARA.Utilities;
 using PRIVARA.Utilities.Extensions;
 using PRIVARA.ViewModels;
 using PRIVARA.ViewModels.Classes;
 using PRIVARA.ViewModels.Dialog;
-using PRIVARA.ViewModels.DockingPanes.Interfaces;
 using PRIVARA.ViewModels.Interfaces;
-using PRIVARA.ViewModels.Merge;
 using PRIVARA.ViewModels.Preferences;
-using PRIVARA.ViewModels.Reporting;
-using UiBase = PRIVARA.UiCore.UiBase;
 
 namespace PRIVARA.PHDWin
 {
@@ -207,7 +196,7 @@ namespace PRIVARA.PHDWin
         private void EndEditModeOnActiveForm(ContentPane activeFormPane)
         {
             // Panes that hold no form have nothing to end.
-            var pane = ViewManager.GetFormFromContentPane(activeFormPane);
+            var pane = ViewManager.GetFormFromContentPane(activeFormPane) as IPhdComponent;
 
             if (pane == null)
             {

@@ -232,7 +232,7 @@ namespace PRIVARA.PHDWin
 			// The case is closed before its scenario. A case is only closed when both ids are
 			// positive.
 			if (CaseEco.Instance.InteractiveCase > 0 && CaseEco.Instance.InteractiveScen > 0)
-				CaseEco.Instance.CloseCase(CaseEco.Instance.InteractiveCase, CaseEco.Instance.InteractiveScen);
+				CaseEco.Instance.CloseCase(CaseEco.Instance.InteractiveCase, CaseEco.Instance.InteractiveScen, 0);
 			if (CaseEco.Instance.InteractiveScen > 0)
 				CaseEco.Instance.CloseScenario(CaseEco.Instance.InteractiveScen);
 
@@ -261,7 +261,7 @@ namespace PRIVARA.PHDWin
 
 				// The engine is reopened only when it holds a different scenario. Failure is
 				// logged, not thrown.
-				if ((CaseEco.Instance.InteractiveScen != CurrentUser.ScenarioId) && (!CaseEco.Instance.OpenScenario(CurrentUser.ScenarioId)))
+				if ((CaseEco.Instance.InteractiveScen != CurrentUser.ScenarioId) && (!CaseEco.Instance.OpenScenario(CurrentUser.ScenarioId, true)))
 				{
 					LogCl.Instance.GuiLogError("Error opening Scenario in ecoengine. " + Environment.NewLine + CaseEco.Instance.LastError, true);
 				}
@@ -283,7 +283,7 @@ namespace PRIVARA.PHDWin
 					CurrentUser.EventsOff = false;
 				}
 
-				if ((CaseEco.Instance.InteractiveCase != CurrentUser.CurrentCaseId) && (!CaseEco.Instance.OpenCase(CurrentUser.CurrentCaseId, CurrentUser.ScenarioId, 0)))
+				if ((CaseEco.Instance.InteractiveCase != CurrentUser.CurrentCaseId) && (!CaseEco.Instance.OpenCase(CurrentUser.CurrentCaseId, CurrentUser.ScenarioId, 0, true)))
 				{
 					LogCl.Instance.GuiLogMsg("Error opening case in ecoengine. " + Environment.NewLine + CaseEco.Instance.LastError, true);
 				}
@@ -478,7 +478,7 @@ namespace PRIVARA.PHDWin
 			// Closes the case, then the scenario, then the engine. Clearing EcoOpen keeps a second
 			// call from closing the engine again.
 			if (CaseEco.Instance.InteractiveCase > 0 && CaseEco.Instance.InteractiveScen > 0)
-				CaseEco.Instance.CloseCase(CaseEco.Instance.InteractiveCase, CaseEco.Instance.InteractiveScen);
+				CaseEco.Instance.CloseCase(CaseEco.Instance.InteractiveCase, CaseEco.Instance.InteractiveScen, 0);
 			if (CaseEco.Instance.InteractiveScen > 0)
 				CaseEco.Instance.CloseScenario(CaseEco.Instance.InteractiveScen);
 			if (UserUserCl.EcoOpen)

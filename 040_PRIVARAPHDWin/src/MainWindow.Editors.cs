@@ -4,7 +4,6 @@ using PRIVARA.ViewModels;
 using PRIVARA.ViewModels.Classes;
 using PRIVARA.ViewModels.Preferences;
 using PRIVARA.ViewModels.ViewModels;
-using PRIVARA.ViewModels.Attributes;
 using System.Windows;
 using System.Windows.Input;
 

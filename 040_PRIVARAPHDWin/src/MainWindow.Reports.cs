@@ -15,9 +15,9 @@ using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.PhdSql.Tables.Rpt;
 using PRIVARA.Resources;
 using PRIVARA.ViewModels;
+using PRIVARA.ViewModels.ViewModels;
 using PRIVARA.ViewModels.CaseList;
 using PRIVARA.ViewModels.Classes;
-using PRIVARA.ViewModels.Menu;
 using PRIVARA.ViewModels.Reports;
 
 namespace PRIVARA.PHDWin

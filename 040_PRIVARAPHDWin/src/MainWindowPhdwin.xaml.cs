@@ -521,7 +521,7 @@ namespace PRIVARA.PHDWin
             ExpTemplateButton.Click += ExpTemplateButtonClick;
 
             // Dock manager
-            XamDockManager1 = new XamDockManager();
+            XamDockManager1 = new PRIVARA.UiCore.XamDockManagerEx();
             XamDockManager1.Loaded += OnDockManagerLoaded;
             // InitializePaneContent is raised when the dock manager restores or creates panes, so
             // pane contents are supplied there instead of being fixed here.

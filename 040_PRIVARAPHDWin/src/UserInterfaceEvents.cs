@@ -30,6 +30,8 @@ using PRIVARA.UiCore.Interfaces;
 using PRIVARA.Utilities;
 using PRIVARA.Utilities.Extensions;
 using PRIVARA.ViewModels;
+using PRIVARA.ViewModels.ViewModels;
+using PRIVARA.PhdSql.Tables;
 using PRIVARA.ViewModels.CaseList;
 using PRIVARA.ViewModels.GridEditor;
 using PRIVARA.ViewModels.Preferences;

@@ -584,6 +584,16 @@ namespace PRIVARA.Controls.Controls.Views
                 DockLayouts.Remove(name);
         }
 
+        /// <summary>
+        /// Loads the views again for the current case: the cached layouts are dropped, so each
+        /// view is built again from its definition, and the main window loads its selected view.
+        /// </summary>
+        public static void LoadProjectViews()
+        {
+            DockLayouts.Clear();
+            (Application.Current?.MainWindow as IMainWindow)?.LoadSelectedViewLayout();
+        }
+
         public static void ClearUnpinnedPanesLayouts()
         {
             UnpinnedPanes.Clear();

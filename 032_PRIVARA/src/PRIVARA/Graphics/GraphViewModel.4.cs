@@ -489,6 +489,13 @@ namespace PRIVARA.Graphics
 		public GraphTypeEnum GraphType { get { return GraphData.GraphType; } set { GraphData.GraphType = value; } }
 
 		public FlexChartControl FlexChartControl { get; private set; }
+
+		/// <summary>Gives the keyboard focus to the graph's chart.</summary>
+		public void SetChartFocus()
+		{
+			FlexChartControl?.Chart.Focus();
+		}
+
 		public GraphDataModel GraphData { get; }
 		public GraphsCaseDataModel CaseData { get { return GraphData.CaseData; } }
 		public int CaseId { get { return CaseData.CaseId; } }
