@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
 using PRIVARA.Common;
 using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.ViewModels;
@@ -24,6 +26,24 @@ namespace PHDWin.Tests
 
             Assert.Equal(new object[] { null, start, early, late }, list.ToArray());
             Assert.Equal(0, new CorpLinkDateSmartComparer().Compare(start, Link(Link_DatesEnum.Link_Start, 1999)));
+        }
+
+        private static CorpScenarioQualifierLinkCl QualifierLink(int scenario, int type, int sequence) =>
+            new CorpScenarioQualifierLinkCl(new CorpScenarioQualifierLinkStruc { CorpScenarioId = scenario, CorpQualifierTypeId = type, QualifierSequence = sequence });
+
+        [Fact]
+        public void QualifierTypeSortComparer_OrdersByScenarioThenTypeThenHighestSequenceFirst()
+        {
+            var links = new List<CorpScenarioQualifierLinkCl>
+            {
+                QualifierLink(2, 1, 1), QualifierLink(1, 2, 1), QualifierLink(1, 1, 1), QualifierLink(1, 1, 3), null,
+            };
+
+            links.Sort(new CorpQualifierTypeSortComparer());
+
+            Assert.Null(links[0]);
+            Assert.Equal(new[] { (1, 1, 3), (1, 1, 1), (1, 2, 1), (2, 1, 1) },
+                links.Skip(1).Select(l => (l.CorpScenarioId, l.CorpQualifierTypeId, l.QualifierSequence)));
         }
     }
 }
