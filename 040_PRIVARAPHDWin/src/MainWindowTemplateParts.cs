@@ -36,17 +36,6 @@ namespace PRIVARA.Resources
     }
 }
 
-namespace PRIVARA.UiCore
-{
-    /// <summary>
-    /// Command that brings a docked page (a side pane of the main window) into view.
-    /// </summary>
-    public static class DockerWindow
-    {
-        public static RoutedCommand OpenDockerPageCommand { get; } = new RoutedCommand("OpenDockerPage", typeof(DockerWindow));
-    }
-}
-
 namespace PRIVARA.Controls.Custom_Controls
 {
     /// <summary>

@@ -32,14 +32,7 @@ namespace PRIVARA.ViewModels.Classes
         /// <summary>The first element of type T below parent in the visual tree, depth first; null when none.</summary>
         public static T FindVisualChild<T>(DependencyObject parent) where T : DependencyObject
         {
-            if (parent == null) return null;
-            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
-            {
-                var child = VisualTreeHelper.GetChild(parent, i);
-                var found = child as T ?? FindVisualChild<T>(child);
-                if (found != null) return found;
-            }
-            return null;
+            return PRIVARA.Utilities.VisualTreeHelperExtensions.GetVisualChild<T>(parent);
         }
 
         /// <summary>The nearest element of type T above child (child itself included); null when none.</summary>

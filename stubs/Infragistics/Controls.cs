@@ -19,13 +19,8 @@ namespace Infragistics
         public static readonly object TrueBox = true;
         public static readonly object FalseBox = false;
         public static readonly object HorizontalAlignmentStretchBox = HorizontalAlignment.Stretch;
-        public static readonly object HorizontalAlignmentLeftBox = HorizontalAlignment.Left;
         public static readonly object VerticalAlignmentStretchBox = VerticalAlignment.Stretch;
-        public static readonly object VerticalAlignmentTopBox = VerticalAlignment.Top;
-        public static readonly object VisibilityVisibleBox = Visibility.Visible;
-        public static readonly object VisibilityCollapsedBox = Visibility.Collapsed;
 
-        public static object FromValue(bool value) => value ? TrueBox : FalseBox;
     }
 }
 

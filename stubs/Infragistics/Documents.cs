@@ -76,7 +76,6 @@ namespace Infragistics.Documents
 
         public TextDocument Document { get; }
         public int Length => text.Length;
-        public int LineCount => lineStarts.Length;
 
         public string GetText() => text;
 
@@ -181,7 +180,6 @@ namespace Infragistics.Documents
 
         public bool Replace(int offset, int length, string text) => Change(offset, length, text ?? string.Empty);
 
-        public bool AppendText(string text) => Change(CurrentSnapshot.Length, 0, text ?? string.Empty);
 
         private bool Change(int offset, int length, string insert)
         {
@@ -342,6 +340,5 @@ namespace Infragistics.Controls.Editors.Primitives
     /// <summary>The element of a syntax editor's template that shows one document view.</summary>
     public class EditorDocumentViewPresenter : Control
     {
-        public Infragistics.Controls.Editors.EditorDocumentView DocumentView { get; internal set; }
     }
 }

@@ -112,7 +112,6 @@ namespace Infragistics.Windows.Documents
     /// <summary>Size and number of a page produced when a control is printed or exported.</summary>
     public class DocumentPageInfo
     {
-        public int PageNumber { get; set; }
         public Size PageSize { get; set; }
     }
 }
@@ -148,7 +147,6 @@ namespace Infragistics.Windows.DragDrop.Events
 {
     public class DragDropScopeEventArgs : EventArgs
     {
-        public Infragistics.Windows.DragDrop.DragDropScope Scope { get; set; }
     }
 }
 

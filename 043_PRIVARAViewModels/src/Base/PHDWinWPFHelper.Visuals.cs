@@ -37,12 +37,7 @@ namespace PRIVARA.Utilities
         /// </summary>
         public static T GetVisualParent<T>(this DependencyObject child) where T : DependencyObject
         {
-            var parent = child is Visual || child is System.Windows.Media.Media3D.Visual3D ? VisualTreeHelper.GetParent(child) : null;
-            while (parent != null && !(parent is T))
-            {
-                parent = VisualTreeHelper.GetParent(parent);
-            }
-            return parent as T;
+            return PRIVARA.Utilities.VisualTreeHelperExtensions.GetAncestorByType<T>(child);
         }
 
         /// <summary>

@@ -35,7 +35,6 @@ namespace Infragistics.Windows.DataPresenter
             set => Record.SetCellValue(Field, value);
         }
 
-        public object ConvertedValue => Record.GetCellValue(Field, true);
 
         public bool IsDataChanged => Record.IsDataChanged;
 

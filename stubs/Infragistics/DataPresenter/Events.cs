@@ -316,7 +316,6 @@ namespace Infragistics.Windows.DataPresenter.Events
         public int RecordCount => records.Count;
         public int FieldCount => fields.Count;
         public DataRecord GetSourceRecord(int index) => records[index] as DataRecord;
-        public Field GetSourceField(int index) => fields[index];
         public int GetSourceFieldIndex(Field field) => fields.IndexOf(field);
     }
 

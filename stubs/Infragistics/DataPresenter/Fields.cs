@@ -28,8 +28,6 @@ namespace Infragistics.Windows.DataPresenter
         public double Value { get; }
         public FieldLengthUnitType UnitType { get; }
         public bool IsAuto => UnitType == FieldLengthUnitType.Auto;
-        public bool IsInitialAuto => UnitType == FieldLengthUnitType.InitialAuto;
-        public bool IsAnyAuto => IsAuto || IsInitialAuto;
         public bool IsStar => UnitType == FieldLengthUnitType.Star;
         public bool IsPixel => UnitType == FieldLengthUnitType.Pixel;
         public bool IsAbsolute => UnitType == FieldLengthUnitType.Pixel;
@@ -400,7 +398,6 @@ namespace Infragistics.Windows.DataPresenter
         }
 
         public BindingBase Binding { get; set; }
-        public string BindingPath { get; set; }
     }
 
     public class FieldCollection : ObservableCollection<Field>
@@ -468,7 +465,6 @@ namespace Infragistics.Windows.DataPresenter
     {
         public bool HasGroups => this.Any(s => s.IsGroupBy);
 
-        public int CountOfGroupByFields => this.Count(s => s.IsGroupBy);
 
         public FieldSortDescription this[string fieldName] => this.FirstOrDefault(s => s.ResolvedName == fieldName);
     }
@@ -571,7 +567,6 @@ namespace Infragistics.Windows.DataPresenter
 
         public bool AutoGenerateFieldsResolved => Settings.AutoGenerateFields ?? DataPresenter?.FieldLayoutSettings.AutoGenerateFields ?? true;
 
-        public bool AllowAddNewResolved => Settings.AllowAddNew ?? DataPresenter?.FieldLayoutSettings.AllowAddNew ?? false;
 
         public bool AllowDeleteResolved => Settings.AllowDelete ?? DataPresenter?.FieldLayoutSettings.AllowDelete ?? true;
 

@@ -167,7 +167,6 @@ namespace Infragistics.Windows.DataPresenter
         /// <summary>The presenter showing <paramref name="cell"/>, or null when none is shown.</summary>
         public static CellValuePresenter FromCell(Cell cell) => cell?.DataPresenter?.GetCellPresenter(cell);
 
-        public static CellValuePresenter FromRecordAndField(DataRecord record, Field field) => record == null || field == null ? null : FromCell(record.Cells[field]);
     }
 
     /// <summary>Element showing the label of a field.</summary>

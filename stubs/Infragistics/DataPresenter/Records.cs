@@ -72,7 +72,6 @@ namespace Infragistics.Windows.DataPresenter
             }
         }
 
-        public bool IsDataRecord => this is DataRecord;
 
         public virtual bool HasChildren => false;
 
@@ -279,20 +278,6 @@ namespace Infragistics.Windows.DataPresenter
             return true;
         }
 
-        public void CancelUpdate()
-        {
-            if (DataItem is IEditableObject editable && isDataChanged)
-                editable.CancelEdit();
-            IsDataChanged = false;
-        }
-
-        public void RefreshCellValues()
-        {
-            if (cells != null)
-                foreach (Cell cell in cells.AllocatedCells)
-                    cell.RaiseValueChanged();
-        }
-
         internal static object ReadProperty(object item, string name)
         {
             if (item == null || string.IsNullOrEmpty(name)) return null;
@@ -331,7 +316,6 @@ namespace Infragistics.Windows.DataPresenter
 
         public Field Field { get; }
 
-        public DataRecord ParentDataRecordOfField => ParentRecord as DataRecord;
 
         public IEnumerable ChildItems => DataRecord.ReadProperty((ParentRecord as DataRecord)?.DataItem, Field.Name) as IEnumerable;
 
@@ -523,7 +507,6 @@ namespace Infragistics.Windows.DataPresenter
 
         internal RecordCollection(DataPresenterBase dataPresenter, Record parentRecord) : base(dataPresenter, parentRecord) { }
 
-        public Field ParentField => parentField;
 
         /// <summary>Builds one DataRecord per item (grouping when the layout has group-by fields), keeping the records of items already shown.</summary>
         internal void Bind(IEnumerable items, Field ownerField)

@@ -136,13 +136,6 @@ namespace Infragistics.Windows.DockManager
             return done;
         }
 
-        /// <summary>Raises OptionsMenuOpening with the menu items, letting handlers change them.</summary>
-        public PaneOptionsMenuOpeningEventArgs RaiseOptionsMenuOpening(ItemCollection items)
-        {
-            var args = new PaneOptionsMenuOpeningEventArgs(items) { RoutedEvent = OptionsMenuOpeningEvent, Source = this };
-            RaiseEvent(args);
-            return args;
-        }
     }
 
     /// <summary>Placeholder left where a pane was before it moved elsewhere.</summary>

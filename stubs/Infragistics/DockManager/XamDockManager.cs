@@ -345,29 +345,6 @@ namespace Infragistics.Windows.DockManager
 
         #endregion
 
-        #region Pane dragging
-
-        /// <summary>Starts dragging panes: PaneDragStarting may cancel.</summary>
-        public bool StartPaneDrag(IList<ContentPane> panes)
-        {
-            var starting = new PaneDragStartingEventArgs(panes) { RoutedEvent = PaneDragStartingEvent, Source = this };
-            RaiseEvent(starting);
-            return !starting.Cancel;
-        }
-
-        /// <summary>Asks the PaneDragOver handlers whether a drag action is allowed.</summary>
-        public bool QueryPaneDragAction(PaneDragAction action, out Cursor cursor)
-        {
-            var over = new PaneDragOverEventArgs(action) { RoutedEvent = PaneDragOverEvent, Source = this };
-            RaiseEvent(over);
-            cursor = over.Cursor;
-            return over.IsValidDragAction;
-        }
-
-        public void EndPaneDrag(IList<ContentPane> panes)
-            => RaiseEvent(new PaneDragEndedEventArgs(panes) { RoutedEvent = PaneDragEndedEvent, Source = this });
-
-        #endregion
     }
 
     /// <summary>Floating window of a dock manager holding one split pane.</summary>

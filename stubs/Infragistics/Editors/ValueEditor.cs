@@ -159,7 +159,6 @@ namespace Infragistics.Windows.Editors
         /// <summary>The value the editor had when edit mode started.</summary>
         public object OriginalValue { get; private set; }
 
-        public bool HasValueChanged => IsInEditMode && !Equals(OriginalValue, Value);
 
         public bool IsFocusWithin => isFocusWithin;
 

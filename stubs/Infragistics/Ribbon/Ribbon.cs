@@ -98,12 +98,6 @@ namespace Infragistics.Windows.Ribbon
 
         public event EventHandler<ToolOpeningEventArgs> QuickCustomizeMenuOpening { add => AddHandler(QuickCustomizeMenuOpeningEvent, value); remove => RemoveHandler(QuickCustomizeMenuOpeningEvent, value); }
 
-        /// <summary>Raises QuickCustomizeMenuOpening for the customize menu about to open.</summary>
-        public void OpenQuickCustomizeMenu(MenuToolBase menu)
-        {
-            RaiseEvent(new ToolOpeningEventArgs(menu) { RoutedEvent = QuickCustomizeMenuOpeningEvent, Source = this });
-            menu.IsSubmenuOpen = true;
-        }
     }
 
     /// <summary>Stands in the quick access toolbar for the ribbon tool whose Id is TargetId.</summary>
