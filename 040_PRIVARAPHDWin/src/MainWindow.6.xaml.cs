@@ -167,7 +167,7 @@ namespace PRIVARA.PHDWin
 			ClassificationCategoriesButton.Command = CorpClassificationsViewModel.Instance.EditClassificationsCommand;
 
 			LclEvent.addEventItem("Form_RefreshSV", _onStatVarListRemoved);
-			LclEvent.addEventItem("Report.RunningChanged", _onReportRunningChanged);
+			LclEvent.addEventItem("ReportsRunningChanged", _onReportRunningChanged);
 			LclEvent.addEventItem("RefreshAfterImport", _onRefreshAfterImport);
 
 			CaseListViewModel.Instance.AnyUnitCaseCreated += AnyUnitCaseCreated;

@@ -720,7 +720,7 @@ namespace PRIVARA.ViewModels.CaseList
 
             if (_selectionProvider.SelectedCases.Any())
             {
-                ScrollTo = _selectionProvider.SelectedCases.First();
+                ScrollTo = _selectionProvider.SelectedCases.First().Value;
             }
 
             if (caseIds.Count == 1 && CurrentUser.CurrentCaseId == 0)
@@ -1160,7 +1160,7 @@ namespace PRIVARA.ViewModels.CaseList
             {
                 return;
             }
-            var cases = SelectedCaseIds;
+            var cases = SelectedCaseIds.ToList();
             EventMgr.Fire("Report.Requested", this, new PhdEventArgs<string>("Report.Requested", cases));
         }
 
