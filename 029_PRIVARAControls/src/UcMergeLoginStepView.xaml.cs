@@ -30,7 +30,7 @@ namespace PRIVARA.Controls
         public static readonly DependencyProperty ConnectionDataProperty = DependencyProperty.Register(
            "ConnectionData",
            typeof(MsConnectData),
-           typeof(PRIVARA.Controls.Windows.LoginMerge),
+           typeof(UcMergeLoginStepView),
            new PropertyMetadata(null));
 
         #endregion // data items
