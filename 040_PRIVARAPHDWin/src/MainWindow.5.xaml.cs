@@ -50,6 +50,7 @@ namespace PRIVARA.PHDWin
                 LogCl.Instance.GuiLogMsg("Before LayoutsEditor.DataContext");
                 LayoutsEditor.DataContext = _lvm;
                 LogCl.Instance.GuiLogMsg("Before LayoutsEditor.ItemsSource");
+                LayoutsEditor.DisplayMemberPath = "Label";
                 LayoutsEditor.ItemsSource = _lvm.WorkList;
             }
 
