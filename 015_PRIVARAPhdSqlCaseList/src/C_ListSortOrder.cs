@@ -399,14 +399,14 @@ namespace PRIVARA.PhdSql.CaseList
         }
 
         /// <summary>
-        /// Skips layouts with protection level None. It also skips saved layouts owned by another
-        /// user unless they are Community. A transaction is opened here only when no connection is
+        /// Skips built-in layouts (protection level PRIVARA). It also skips saved layouts owned by
+        /// another user unless they are shared with all (All). A transaction is opened here only when no connection is
         /// already open, so calls made from setSortOrders join the caller's transaction.
         /// </summary>
         private void UpdateSortOrder(SortOrderStruc so)
         {
             Boolean lOpened = false;
-            if (so.ProtectionLevel == ProtectionLevels.All)
+            if (so.ProtectionLevel == ProtectionLevels.PRIVARA)
             {
                 return;
             }

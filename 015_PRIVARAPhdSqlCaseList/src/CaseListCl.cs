@@ -283,7 +283,7 @@ namespace PRIVARA.PhdSql.CaseList
             }
         }//  end WriteReportSummariesBatch
 
-        private List<int> loadReportGroupCaseIds(int rptGroupId)
+        public List<int> loadReportGroupCaseIds(int rptGroupId)
         {
             List<int> caseIds = new List<int>();
 

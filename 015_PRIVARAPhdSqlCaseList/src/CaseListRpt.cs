@@ -256,11 +256,11 @@ namespace PRIVARA.PhdSql.CaseList {
                 case "Excel":
                     // CSV and Excel reports only produce output for file or csvOut destinations.
                     // For any other destination nothing is started.
-                    if (l.reportDestination != ReportDetinations.Rosetta && l.reportDestination != ReportDetinations.Data_Only) return;
+                    if (l.reportDestination != ReportDetinations.Preview && l.reportDestination != ReportDetinations.Data_Only) return;
                     // Both destinations take the same call. The destination decides inside
                     // ProcessCVSOutput whether the report data is deleted afterwards.
                     if (struc.EcoOutput & caseList.WithCaseList) {
-                        if (l.reportDestination == ReportDetinations.Rosetta) {
+                        if (l.reportDestination == ReportDetinations.Preview) {
                             makeCsvTables(struc, l.reportDestination);
                         } else {
                             makeCsvTables(struc, l.reportDestination);
@@ -576,7 +576,7 @@ namespace PRIVARA.PhdSql.CaseList {
             nmList = readOutTableName(rptStruc.ReportNamesId);
             
             for (int i = 0; i < nmList.Count; i++) {
-                if (dest == ReportDetinations.Rosetta) {
+                if (dest == ReportDetinations.Preview) {
                     if (rptStruc.NumberYears == 0) {
                         hit = cv.CVSExport("PhdRpt", nmList[i] + "Tot_" + reportId.ToString(), outPath, nmList[i] + "_" + reportId.ToString(), reportId);
                     }
@@ -602,7 +602,7 @@ namespace PRIVARA.PhdSql.CaseList {
             }
             // Report data is only deleted for the file destination. The export table is dropped in
             // both cases.
-            if (dest == ReportDetinations.Rosetta) deleteCVSReportData();
+            if (dest == ReportDetinations.Preview) deleteCVSReportData();
             csvOut.DropTable();
         }
 
@@ -620,7 +620,7 @@ namespace PRIVARA.PhdSql.CaseList {
             nmList = readOutTableName(rptStruc.ReportNamesId);
 
             for (int i = 0; i < nmList.Count; i++) {
-                if (dest == ReportDetinations.Rosetta) {
+                if (dest == ReportDetinations.Preview) {
                     hit = cv.CVSExport("PhdRpt", nmList[i] + "_" + reportId.ToString(), outPath, nmList[i] + "_" + reportId.ToString(),reportId);
                 }
                 else {

@@ -376,7 +376,7 @@ namespace PRIVARA.PHDWin
             UserViewsCl vm = new UserViewsCl(_lvm.SelectedItem == null ? string.Empty : _lvm.SelectedItem.Label, true, SaveViewXml)
             {
                 ViewXaml = string.Empty,
-                ProtectionLevel = ProtectionLevels.All
+                ProtectionLevel = ProtectionLevels.Public
             };
             vm.Dirty = RecordStatus.Insert;
 

@@ -81,7 +81,8 @@ namespace PRIVARA.ViewModels
                     _dirty = RecordStatus.Clean;
                 }
 
-                if (value == RecordStatus.Change)
+                // Reset is the request to return the record to Clean, whatever its status.
+                if (value == RecordStatus.Reset)
                 {
                     _dirty = RecordStatus.Clean;
                 }

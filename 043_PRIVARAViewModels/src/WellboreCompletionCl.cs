@@ -269,6 +269,10 @@ namespace PRIVARA.ViewModels
             if (Loading == 0 && Dirty == RecordStatus.Clean)
             {
                 Dirty = RecordStatus.Change;
+                // The screen and the current case are told, so the close prompt shows and the case
+                // saves the edit.
+                Parent.Dirty = RecordStatus.Change;
+                CurrentCaseCl.Instance.ListChanged(this, new PropertyChangedEventArgs(propertyName));
             }
             RaisePropertyChanged(propertyName);
         }
