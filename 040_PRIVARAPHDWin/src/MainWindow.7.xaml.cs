@@ -179,7 +179,7 @@ namespace PRIVARA.PHDWin {
 			this._onReportRunningChanged = this.OnReportsRunningChanged;
 			this._onRefreshAfterImport = this.OnRefreshAfterImport;
 			LclEvent.addEventItem("Project_Changed", _onProjectChanged);
-			LclEvent.addEventItem(GlobalEventEnum.ScenarioUpdated, _onScenarioChanged);
+			LclEvent.addEventItem("Scenario_Changed", _onScenarioChanged);
 			LclEvent.addEventItem("Scenario_Changing", _onScenarioChanging);
 			LclEvent.addEventItem("ProjectListChanged", _onProjectListChanged);
 			LclEvent.addEventItem("ScenarioListChanged", _onScenarioListChanged);
@@ -438,7 +438,7 @@ namespace PRIVARA.PHDWin {
 			return result;
 		}
 
-		private bool OnScenarioChanged(object sender, PhdEventArgs<int> ea) {
+		private bool OnScenarioChanged(object sender, PhdEventArgs<string> ea) {
 			if (!(ea.Data is int)) {
 				return false;
 			}

@@ -470,6 +470,8 @@ namespace PRIVARA.PHDWin
 
 			EndEditModeOnActiveForm(Dm.ActivePane);
 			ViewManager.ClosePanesOnShutDown();
+			// Where the user stands is kept for the next login.
+			UserUserCl.SaveCurrentUser(CurrentUserClass.Instance, true);
 			CloseEcoConnection();
 		}
 

@@ -222,7 +222,7 @@ namespace PRIVARA.PHDWin
         readonly Action<object, PhdEventArgs<string>> _onRefreshUsed;
         readonly Func<object, PhdEventArgs<string>, bool> _onProjectChanged;
         readonly Func<object, PhdEventArgs<string>, bool> _onScenarioChanging;
-        readonly Func<object, PhdEventArgs<int>, bool> _onScenarioChanged;
+        readonly Func<object, PhdEventArgs<string>, bool> _onScenarioChanged;
         readonly Func<object, PhdEventArgs<string>, bool> _onScenarioListChanged;
         readonly Func<object, PhdEventArgs<string>, bool> _onProjectListChanged;
         readonly Func<object, PhdEventArgs<string>, bool> _onGraphOrderChanged;
