@@ -165,6 +165,14 @@ namespace PRIVARA.PHDWin
 
 			CaseRestoreToolBarButton.Command = CurrentCaseCl.RestoreCase;
 			ClassificationCategoriesButton.Command = CorpClassificationsViewModel.Instance.EditClassificationsCommand;
+			AddNewCaseButton.Command = CaseListViewModel.Instance.AddNewCaseCommand;
+			AddNewCaseButton.CommandParameter = GroupTypesEnum.General;
+			AddBookmarkButton.Command = CaseListViewModel.Instance.AddBookmarkCommand;
+			RemoveBookmarkButton.Command = CaseListViewModel.Instance.RemoveBookmarkCommand;
+			SortCasesButton.Command = SortManagerViewModel.Instance.AddNewSortFilterCommand;
+			FilterCasesButton.Command = FilterManagerViewModel.Instance.AddNewSortFilterCommand;
+			InitializeSortBox(SortBox);
+			InitializeFilterBox(FilterBox);
 
 			LclEvent.addEventItem("Form_RefreshSV", _onStatVarListRemoved);
 			LclEvent.addEventItem("Report.RunningChanged", _onReportRunningChanged);

@@ -84,13 +84,15 @@ namespace PRIVARA.PHDWin
                         {
                             Source = new Uri("pack://siteoforigin:,,,/Themes/" + Path.GetFileName(file), UriKind.RelativeOrAbsolute)
                         };
-                        new RadioButtonTool
+                        var themeButton = new RadioButtonTool
                         {
                             Content = name,
                             Margin = new Thickness(0, 4, 0, 0),
                             Command = ThemeViewModel.Instance.SetThemeCommand,
                             CommandParameter = index
-                        }.SetBinding(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty, new Binding("ThemeInt") { Mode = BindingMode.OneWay, Converter = new IntToBoolWithParameterConverter() });
+                        };
+                        themeButton.SetBinding(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty, new Binding("ThemeInt") { Mode = BindingMode.OneWay, Converter = new IntToBoolWithParameterConverter() });
+                        ThemeMenuSettings.Items.Add(themeButton);
                         ThemeViewModel.Instance.Themes.Add(index, rd);
                     }
                 }

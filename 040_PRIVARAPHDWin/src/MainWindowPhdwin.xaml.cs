@@ -1,10 +1,24 @@
+using System.Reflection;
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Data;
+using System.Windows.Input;
 using Infragistics.Windows.DockManager;
+using Infragistics.Windows.Editors;
 using Infragistics.Windows.Ribbon;
+using PRIVARA.Common;
 using PRIVARA.Controls;
 using PRIVARA.Controls.StatusBar;
+using PRIVARA.Converters;
+using PRIVARA.Graphics;
 using PRIVARA.Graphics.Projections;
+using PRIVARA.Resources;
+using PRIVARA.Resources.Properties;
+using PRIVARA.ViewModels;
+using PRIVARA.ViewModels.DatabaseManager;
+using PRIVARA.ViewModels.ScenarioManager;
+using PRIVARA.ViewModels.ViewModels.Depreciation;
 
 namespace PRIVARA.PHDWin
 {
@@ -600,6 +614,335 @@ namespace PRIVARA.PHDWin
             // loading starts is undone when it completes.
             Loader.LoaderStarted += OnMainLoaderStarted;
             Loader.LoaderCompleted += OnMainLoaderCompleted;
+
+            JoinLayout(testingRibbonGroup, debugMemoryButton, firstTutorialButton, secondTutorialButton, thirdTutorialButton);
+        }
+
+        /// <summary>
+        /// Puts the elements BuildLayout created into the window: the ribbon's tabs, groups and
+        /// tools, the dock manager's panes and the status bar, joins each tool to its command or
+        /// handler, and names every element after its field, as the code compares those names.
+        /// </summary>
+        private void JoinLayout(RibbonGroup testingRibbonGroup, ButtonTool debugMemoryButton,
+            ButtonTool firstTutorialButton, ButtonTool secondTutorialButton, ButtonTool thirdTutorialButton)
+        {
+            var editor = GraphManager.Editor;
+
+            // Window content: the template shows the host's ribbon, status bar and content.
+            mainGridcontentHost.Ribbon = RibbonControl;
+            mainGridcontentHost.StatusBar = AppStatusBar;
+            mainGridcontentHost.Content = mainGrid;
+            Content = mainGridcontentHost;
+            mainGrid.Children.Add(XamDockManager1);
+            mainGrid.Children.Add(Loader);
+            Fill(AppStatusBar, QualifierStatusBarSection, StatusNote);
+
+            // Ribbon
+            RibbonControl.ApplicationMenu = ApplicationMenu;
+            RibbonControl.QuickAccessToolbar = Fill(QuickAccess, PreviousCaseQat, NextCaseQat, SaveCaseQat, RestoreCaseQat);
+            PreviousCaseQat.TargetId = nameof(PreviousCaseButton);
+            NextCaseQat.TargetId = nameof(NextCaseButton);
+            SaveCaseQat.TargetId = nameof(CaseSaveToolBarButton);
+            RestoreCaseQat.TargetId = nameof(CaseRestoreToolBarButton);
+
+            // Cases tab
+            Fill(AddImportMenu, AddNewCaseButton, EconomicGroupCaseMenu, NonEconomicGroupCaseMenu, ImportButton, MergeCasesButton, TransferButton);
+            Fill(ToolGroup, ChangeDatabasesButton, AddImportMenu, ProspectsButton);
+            Fill(ScenarioGroup, ScenarioBox, PreviousCaseButton, NextCaseButton, CaseSaveToolBarButton, CaseRestoreToolBarButton);
+            Arrange(SortFilterGrid, SortBox, SortCasesButton, FilterBox, FilterCasesButton);
+            Fill(BookMarkMenuTool, AddBookmarkButton, RemoveBookmarkButton, ManageBookmarksButton);
+            Arrange(CaseListGroupGrid, SortFilterGrid, SearchButton, RefreshButton, SelectActiveButton, InvertSelectionButton,
+                PreviousBookmarkButton, BookMarkMenuTool, NextBookmarkButton);
+            Fill(CaseListRibbonGroup, CaseListGroupGrid);
+            Fill(SaveViewButton, SaveAsButton);
+            Fill(FavoriteButton, SaveFavoriteButton);
+            var viewsGroup = Fill(new RibbonGroup(), LayoutsEditor, RefreshCurrentViewButton, ManageViewsButton, SaveViewButton, FavoriteButton);
+            AddTab(CasesTab, UIResources.Cases, ToolGroup, ScenarioGroup, CaseListRibbonGroup, viewsGroup);
+            // The views box shows the user's views once PrepareViews gives it their view model.
+            LayoutsEditor.DisplayMemberPath = "Label";
+            LayoutsEditor.SetBinding(Selector.SelectedItemProperty, new Binding("SelectedItem") { Mode = BindingMode.TwoWay });
+            ChangeDatabasesButton.Command = ChangeDatabaseCommand;
+            ImportButton.Command = ImportCommand;
+            TransferButton.Command = TransferCommand;
+
+            // Forecast tab: the segment entry groups show for the type of the selected segment.
+            Arrange(ProdSegTypeGrid, ArpsSegType_Label, GraphProductsComboBox, AddProductToggle, SegSpinLabel, SegmentComboBox,
+                AddSegButton, DelSegButton, EurCheckToggle, SegmentTypeComboBox, RefLineModeToggle, ShowHideProjectionsView);
+            Fill(ProdSegTypeGroup, ProdSegTypeGrid);
+            Arrange(EndDateEditor, EndDateXamEditor, EndCumTextBox, YearsTextBox);
+            Arrange(EntryDataGrid, BegEditLabel, BegCumTextBox, BegDateXamEditor, BegLinkDateEditor, QiEditLabel, QiTextBox,
+                DeEditLabel, SEDMEditLabel, DeclineComboBox, ConstDeclineLock, DeTextBox, DeclinePercent, CumfEditLabel, EndDateEditor,
+                QfEditLabel, QfTextBox, BFactorToggleButton, BFactTextBox, VolEditLabel, VolTextBox, DeclineMinEditLabel,
+                DeclineMinTextBox, DeclineMinPercent, DeclineMinDateTextBox);
+            Arrange(FormulaGrid, FormulaBox);
+            Arrange(SchedGrid, ScheduledSegmentControl);
+            var entryDataGroup = SegmentGroup("EntryDataGroup", ProjectionSegmentEditorType.Default, EntryDataGrid);
+            var formulaGroup = SegmentGroup("FormulaGroup", ProjectionSegmentEditorType.FormulaBox, FormulaGrid);
+            var scheduledGroup = SegmentGroup("ScheduledGroup", ProjectionSegmentEditorType.ProjSegment, SchedGrid);
+            var deckGroup = SegmentGroup("DeckProjectionGroup", ProjectionSegmentEditorType.DeckSegment, DeckSegmentControl);
+            Arrange(QualifierProdSegTypeGrid, QualifierArpsSegType_Label, QualifierGraphProductsComboBox, QualifierAddProductToggle,
+                QualifierSegSpinLabel, QualifierSegmentComboBox, QualifierAddSegButton, QualifierDelSegButton,
+                QualifierRefLineModeToggle, QualifierShowHideProjectionsView);
+            Arrange(QualifierEndDateEditor, QualifierEndDateXamEditor, QualifierEndCumTextBox, QualifierYearsTextBox);
+            Arrange(QualifierEntryDataGrid, QualifierBegEditLabel, QualifierBegCumTextBox, QualifierBegDateXamEditor,
+                QualifierBegLinkDateEditor, QualifierQiEditLabel, QualifierQualifierQiTextBox, QualifierDeEditLabel,
+                QualifierSEDMEditLabel, QualifierDeclineComboBox, QualifierConstDeclineLock, QualifierDeTextBox,
+                QualifierDeclinePercent, QualifierCumfEditLabel, QualifierEndDateEditor, QualifierQfEditLabel, QualifierQfTextBox,
+                QualifierBFactTextBox, QualifierVolEditLabel, QualifierVolTextBox, QualifierDeclineMinEditLabel,
+                QualifierDeclineMinTextBox, QualifierDeclineMinPercent, QualifierDeclineMinDateTextBox);
+            Arrange(QualifierFormulaGrid, QualifierFormulaBox);
+            Arrange(QualifierSchedGrid, QualifierScheduledSegmentControl);
+            // The qualifier copies show, in one group, while a qualifier other than the primary one is selected.
+            Fill(QualifierProdSegTypeGroup, QualifierProdSegTypeGrid, ShowFor(QualifierEntryDataGrid, ProjectionSegmentEditorType.Default),
+                ShowFor(QualifierFormulaGrid, ProjectionSegmentEditorType.FormulaBox), ShowFor(QualifierSchedGrid, ProjectionSegmentEditorType.ProjSegment),
+                ShowFor(QualifierDeckSegmentControl, ProjectionSegmentEditorType.DeckSegment));
+            Bind(QualifierProdSegTypeGroup, VisibilityProperty, editor, nameof(ForecastEditorViewModel.PrimaryQualifierSelected), BindingMode.OneWay,
+                new BoolToCollapsedVisibilityConverter(), "ReverseLogic");
+            Fill(VolumeGroup, AsOfCumLabel, AsOfCumValue, REMTool, EURTool, UnitLabel11, UnitLabel21, UnitLabel31);
+            Arrange(BiggieSizeGrid, QActLabelButton, QActEntryBox, QPrjLabel, QPrjBox, DPrjLabel, DPrjBox, WalkDateLabel,
+                WalkProductDateSpinner, PrecLabel, WalkPrecedenceComboBox, WalkAsOfCumValue, UnitLabel1, WalkREMButton,
+                WalkREMValue, UnitLabel2, WalkEURButton, WalkEURValue, UnitLabel3);
+            Fill(HandleRibbonGroup, BiggieSizeGrid);
+            Fill(AutoFitGroup, AutofitButtonBlind, AutofitButtonExp, AutofitButtonCull, AutofitCullMultiPntButton,
+                AutofitDialogButton, HorizontalMouseButton, VerticalMouseButton, LockSegmentButton, WalkToggleBtn, NewNoteTool,
+                BiggieSizeButton, SettingsButton);
+            Fill(PrintButton, PrintGraphButton, PrintGraphToFileButton, PrintGraphToClipboardButton, PrintAllGraphsButton);
+            Fill(TitlesMenu, TitlesButton);
+            var outputGroup = Fill(new RibbonGroup(), PrintButton, TitlesMenu, GraphTemplateRemoveButton, GraphTemplateSaveAsButton,
+                GraphTemplateApplyButton, GraphManageModelsButton, GraphTemplateAccessLabel1, GraphTemplateAccessLevel1);
+            Arrange(PhaseGrid, PhaseConfigComboBox, PrecedenceLabel, PrecedenceComboBox);
+            Fill(PhaseGroup, PhaseGrid);
+            Fill(SegmentMoveGroup, Cum2DateMajorEdit, Cum2DateMinorEdit);
+            AddTab(ForecastHeader, UIResources.Forecast, ProdSegTypeGroup, entryDataGroup, formulaGroup, scheduledGroup, deckGroup,
+                QualifierProdSegTypeGroup, VolumeGroup, HandleRibbonGroup, AutoFitGroup, outputGroup, PhaseGroup, SegmentMoveGroup);
+
+            // The segment editors edit the selected segment when it is of their type.
+            foreach (var (segmentEditor, editorType) in new (FrameworkElement, ProjectionSegmentEditorType)[]
+            {
+                (FormulaBox, ProjectionSegmentEditorType.FormulaBox), (QualifierFormulaBox, ProjectionSegmentEditorType.FormulaBox),
+                (ScheduledSegmentControl, ProjectionSegmentEditorType.ProjSegment), (QualifierScheduledSegmentControl, ProjectionSegmentEditorType.ProjSegment),
+                (DeckSegmentControl, ProjectionSegmentEditorType.DeckSegment), (QualifierDeckSegmentControl, ProjectionSegmentEditorType.DeckSegment)
+            })
+            {
+                Bind(segmentEditor, DataContextProperty, editor, nameof(ForecastEditorViewModel.SelectedSegmentEditor), BindingMode.OneWay,
+                    new ForecastEditorContentConverter(), editorType.ToString());
+            }
+
+            Bind(GraphProductsComboBox, ItemsControl.ItemsSourceProperty, editor, nameof(ForecastEditorViewModel.Products));
+            Bind(GraphProductsComboBox, Selector.SelectedItemProperty, editor, nameof(ForecastEditorViewModel.SelectedProduct), BindingMode.TwoWay);
+            GraphProductsComboBox.SelectionChanged += GraphProductsComboBox_SelectionChanged;
+            Bind(SegmentComboBox, ItemsControl.ItemsSourceProperty, editor, nameof(ForecastEditorViewModel.Segments));
+            Bind(SegmentComboBox, Selector.SelectedIndexProperty, editor, nameof(ForecastEditorViewModel.SelectedSegmentIndex), BindingMode.TwoWay);
+            Bind(SegmentTypeComboBox, ItemsControl.ItemsSourceProperty, editor, nameof(ForecastEditorViewModel.ChangeSegmentTypes));
+            Bind(SegmentTypeComboBox, Selector.SelectedItemProperty, editor, nameof(ForecastEditorViewModel.SelectedSegmentTypeValue), BindingMode.TwoWay);
+            AddProductToggle.Command = editor.AddRemoveGraphProductCommand;
+            Bind(EurCheckToggle, ToggleButton.IsCheckedProperty, editor, nameof(ForecastEditorViewModel.EurFlagIsChecked), BindingMode.TwoWay);
+            Bind(RefLineModeToggle, ToggleButton.IsCheckedProperty, editor, nameof(ForecastEditorViewModel.ReferenceLineModeIsActive), BindingMode.TwoWay);
+            Bind(ShowHideProjectionsView, ToggleButton.IsCheckedProperty, editor, nameof(ForecastEditorViewModel.MultiEditorViewState), BindingMode.TwoWay);
+            // The entry editors edit the selected segment, as their quick access copies do.
+            foreach (var (entryEditor, property, path) in new (FrameworkElement, DependencyProperty, string)[]
+            {
+                (BegDateXamEditor, ValueEditor.ValueProperty, nameof(SegmentEditorViewModel.BegDate)),
+                (EndDateXamEditor, ValueEditor.ValueProperty, nameof(SegmentEditorViewModel.EndDate)),
+                (QiTextBox, ValueEditor.ValueProperty, nameof(SegmentEditorViewModel.QiValue)),
+                (QfTextBox, ValueEditor.ValueProperty, nameof(SegmentEditorViewModel.QfValue)),
+                (BFactTextBox, ValueEditor.ValueProperty, nameof(SegmentEditorViewModel.BFactorValue)),
+                (ConstDeclineLock, ToggleButton.IsCheckedProperty, nameof(SegmentEditorViewModel.ConstDeclineLockIsChecked))
+            })
+            {
+                Bind(entryEditor, property, editor, nameof(ForecastEditorViewModel.SelectedSegmentEditor) + "." + path, BindingMode.TwoWay);
+            }
+            Bind(WalkProductDateSpinner, ValueEditor.ValueProperty, editor, nameof(ForecastEditorViewModel.WalkDate), BindingMode.TwoWay);
+            BFactorToggleButton.Click += (s, e) => GraphManager.ToggleBFactorMode();
+            REMTool.Command = WalkREMButton.Command = editor.ForceVolumesCommand;
+            REMTool.CommandParameter = WalkREMButton.CommandParameter = "rem";
+            EURTool.Command = WalkEURButton.Command = editor.ForceVolumesCommand;
+            EURTool.CommandParameter = WalkEURButton.CommandParameter = "eur";
+            AutofitButtonBlind.Command = editor.AutofitCommand;
+            AutofitButtonBlind.CommandParameter = "blind";
+            AutofitButtonExp.Command = editor.AutofitCommand;
+            AutofitButtonExp.CommandParameter = "forceExp";
+            AutofitButtonCull.Command = editor.CullDataAutofitCommand;
+            AutofitButtonCull.CommandParameter = "blind";
+            AutofitCullMultiPntButton.Command = editor.MultiPointAutofitCommand;
+            AutofitCullMultiPntButton.CommandParameter = "blind";
+            AutofitDialogButton.Command = editor.OpenAutofitOptionsCommand;
+            Bind(HorizontalMouseButton, ToggleButton.IsCheckedProperty, editor, nameof(ForecastEditorViewModel.HorzMoveOnly), BindingMode.TwoWay);
+            Bind(VerticalMouseButton, ToggleButton.IsCheckedProperty, editor, nameof(ForecastEditorViewModel.VertMoveOnly), BindingMode.TwoWay);
+            Bind(LockSegmentButton, ToggleButton.IsCheckedProperty, editor, nameof(ForecastEditorViewModel.LockPoints), BindingMode.TwoWay);
+            WalkToggleBtn.Command = editor.ToggleWalkModeCommand;
+            NewNoteTool.Command = editor.AddNewNoteCommand;
+            BiggieSizeButton.Command = editor.ToggleZoomModeCommand;
+            SettingsButton.Click += (s, e) => GraphManager.OpenGraphPropertiesDialog(GraphPropertiesViewModelId.SelectProducts);
+            PrintGraphButton.Command = editor.PrintGraphCommand;
+            PrintGraphToFileButton.Command = editor.PrintGraphToFileCommand;
+            PrintGraphToClipboardButton.Command = editor.PrintGraphToClipboardCommand;
+            PrintAllGraphsButton.Command = editor.PrintAllGraphsForCaseCommand;
+            TitlesMenu.Command = editor.ToggleTitlesCommand;
+            TitlesButton.Command = editor.EditTitlesCommand;
+            GraphTemplateRemoveButton.Command = editor.RemoveGraphTemplateCommand;
+            GraphTemplateSaveAsButton.Command = editor.SaveGraphTemplateCommand;
+            GraphTemplateApplyButton.Command = editor.ApplyGraphTemplateCommand;
+            GraphManageModelsButton.Command = editor.ManageModelsCommand;
+
+            // Reports tab (its tools are bound to the report view model in LoadReports)
+            Fill(ReportsRibbonGroup, ReportDefLabel, ReportDefinitionComboBox, EditDefinitionButton, RptGroupLabel, ReportGroupComboBox,
+                EditGroupButton, RptSumLabel, SummarizationComboBox, RptDestLabel, DestinationComboBox, EditTablesButton, ReportManagerButton);
+            Fill(MultiBatchRunReportMenu, MultiBatchRunReportButton);
+            Fill(RunGroup, RunReportButton, MultiScenarioRunReportButton, MultiBatchRunReportMenu, RptRevenueLabel, RevenueComboBox,
+                RptUnitLabel, UnitComboBox, RptCurrencyLabel, CurrencyComboBox);
+            Fill(PetroVisualGroup, PetroVisualButton);
+            Fill(IntegrationGroup, IntegrationTool);
+            AddTab(ReportsTabHeader, RibbonTool.ReportsTabToolTipHeader, ReportsRibbonGroup, RunGroup, PetroVisualGroup, IntegrationGroup);
+
+            // Database tab
+            var databaseGroup = Fill(new RibbonGroup(), CurrencyButton, PhaseConfigButton, ConvRibbonButton, IDCodesButton,
+                ClassificationCategoriesButton, ZonesButton, StreamsButton, PWButton, DepreciationButton, ScenarioDialogButton,
+                DBBackupDialogButton, DefaultGraphsButton, SingleUserModeButton,
+                ClickTool(UIResources.Products, ProductsButtonClick), ClickTool("Units", UnitsButtonClick),
+                ClickTool("Reserve Category", RsvCategoryButtonClick), ClickTool("Reserve Class", RsvClassButtonClick));
+            Fill(SingleUserGroup, SingleUserModeCancelButton);
+            Fill(testingRibbonGroup, debugMemoryButton);
+            AddTab(DatabaseTabHeader, DataBaseLocalizedStrings.Database, databaseGroup, SingleUserGroup, testingRibbonGroup);
+            DepreciationButton.Command = DepreciationManager.Instance.ShowDepreciationCommand;
+            ScenarioDialogButton.Command = ScenarioManagerCommands.ShowScenarioManagerCommand;
+            DBBackupDialogButton.Command = DatabaseManagerRibbonCommand.ShowDatabaseManagerCommand;
+
+            // User preferences tab
+            Fill(ThemeMenuSettings, DefaultThemeButtonSettings, BlueThemeButtonSettings, DayTraderThemeButtonSettings,
+                HighContrastThemeButtonSettings, CustonThemeButtonSettings);
+            var settingsGroup = Fill(new RibbonGroup(), ThemeMenuSettings, ShowOptionsButton, RptECLDisplayLabel, TruncateForecastsLabel,
+                GridLineTextBox, GrphDailyDaysLabel, DailyDaysComboBox, GrphSettingsTestDaysLabel, TestDaysComboBox);
+            var helpGroup = Fill(new RibbonGroup(), RegistrationSettingsButton, OpenHelpViewerSettingsMenu, LoggingSettingsButton,
+                firstTutorialButton, secondTutorialButton, thirdTutorialButton, ClickTool("Tech Support Email", OpenTechSupportEmailClick));
+            var toolsGroup = Fill(new RibbonGroup(), ImportRibbonButton, MergeButton, EventSpyButton, CompileGroupButton,
+                ImpTemplateButton, ExpTemplateButton);
+            AddTab(UserPreferencesHeader, UIResources.Tools, settingsGroup, helpGroup, toolsGroup);
+            ThemeMenuSettings.DataContext = ThemeViewModel.Instance;
+            foreach (var (themeButton, theme) in new[]
+            {
+                (DefaultThemeButtonSettings, Theme.Default), (BlueThemeButtonSettings, Theme.Blue), (DayTraderThemeButtonSettings, Theme.Gamer),
+                (HighContrastThemeButtonSettings, Theme.HighContrast), (CustonThemeButtonSettings, Theme.Custom)
+            })
+            {
+                themeButton.Command = ThemeViewModel.Instance.SetThemeCommand;
+                themeButton.CommandParameter = theme;
+            }
+            var graphSettings = GraphSettingsViewModel.Instance;
+            Bind(RptECLDisplayLabel, ToggleButton.IsCheckedProperty, graphSettings, nameof(GraphSettingsViewModel.DispRptECLIsChecked), BindingMode.TwoWay);
+            Bind(TruncateForecastsLabel, ToggleButton.IsCheckedProperty, graphSettings, nameof(GraphSettingsViewModel.TruncateAtECLIsChecked), BindingMode.TwoWay);
+            Bind(GridLineTextBox, ValueEditor.ValueProperty, graphSettings, nameof(GraphSettingsViewModel.GridLineDarknessPercentage), BindingMode.TwoWay);
+            OpenHelpViewerSettingsMenu.Command = ApplicationCommands.Help;
+            ImportRibbonButton.Click += ImportRibbonButtonClick;
+
+            // Dock manager: the side panes dock left, forms open in the side split panes or in the
+            // document area's four tab groups.
+            CaseListDock.Content = ucCaseList;
+            FormsDock.Content = FormsList;
+            GraphsDock.Content = GraphList;
+            GraphManager.InitializeForecastPane(ForecastPaneDock);
+            CaseListDock.Header = UIResources.Cases;
+            FormsDock.Header = UIResources.Forms;
+            GraphsDock.Header = UIResources.Graphs;
+            ForecastPaneDock.Header = UIResources.Forecast;
+            Fill(CaseListPane, CaseListDock);
+            Fill(FormsPane, FormsDock);
+            Fill(GraphsPane, GraphsDock);
+            Fill(ForecastPane, ForecastPaneDock);
+            XamDockManager.SetInitialLocation(SplitPaneTop, InitialPaneLocation.DockedTop);
+            XamDockManager.SetInitialLocation(SplitPaneRight, InitialPaneLocation.DockedRight);
+            XamDockManager.SetInitialLocation(SplitPaneBottom, InitialPaneLocation.DockedBottom);
+            foreach (var splitPane in new[] { CaseListPane, FormsPane, GraphsPane, ForecastPane, SplitPaneLeft, SplitPaneTop, SplitPaneRight, SplitPaneBottom })
+                XamDockManager1.Panes.Add(splitPane);
+            Fill(MainDocumentSubSplitPane1, MainTabGroup, SecondTabGroup);
+            Fill(MainDocumentSubSplitPane2, ThirdTabGroup, FourthTabGroup);
+            Fill(MainDocumentSplitPane, MainDocumentSubSplitPane1, MainDocumentSubSplitPane2);
+            MainContentHost.Panes.Add(MainDocumentSplitPane);
+            XamDockManager1.Content = MainContentHost;
+
+            // Each element takes its field's name (tabs, groups, panes and tools are found by
+            // name, quick access tools by Id); tools without a caption show that name.
+            foreach (var field in typeof(MainWindow).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+            {
+                if (!field.IsAssembly || !(field.GetValue(this) is FrameworkElement element) || ReferenceEquals(element, this))
+                    continue;
+                element.Name = field.Name;
+                if (!(element is IRibbonTool))
+                    continue;
+                RibbonToolHelper.SetId(element, field.Name);
+                if (string.IsNullOrEmpty(RibbonToolHelper.GetCaption(element)))
+                    RibbonToolHelper.SetCaption(element, field.Name);
+            }
+            // The quick access toolbar's database mode placeholder stands for this button.
+            RibbonToolHelper.SetId(SingleUserModeButton, "DATABASEMODE_BUTTON");
+        }
+
+        private static T Fill<T>(T itemsControl, params object[] items) where T : ItemsControl
+        {
+            foreach (var item in items)
+                itemsControl.Items.Add(item);
+            return itemsControl;
+        }
+
+        private static SplitPane Fill(SplitPane splitPane, params FrameworkElement[] panes)
+        {
+            foreach (var pane in panes)
+                splitPane.Panes.Add(pane);
+            return splitPane;
+        }
+
+        /// <summary>
+        /// Lays the elements out three to a column, the way a ribbon group stacks its small tools.
+        /// </summary>
+        private static void Arrange(Grid grid, params UIElement[] elements)
+        {
+            for (var i = 0; i < elements.Length; i++)
+            {
+                if (i < 3)
+                    grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+                if (i % 3 == 0)
+                    grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+                Grid.SetRow(elements[i], i % 3);
+                Grid.SetColumn(elements[i], i / 3);
+                grid.Children.Add(elements[i]);
+            }
+        }
+
+        private void AddTab(RibbonTabItem tab, string header, params RibbonGroup[] groups)
+        {
+            tab.Header = header;
+            foreach (var group in groups)
+                tab.RibbonGroups.Add(group);
+            RibbonControl.Tabs.Add(tab);
+        }
+
+        /// <summary>
+        /// A forecast group holding a segment editor, shown while the selected segment is of the
+        /// editor's type.
+        /// </summary>
+        private static RibbonGroup SegmentGroup(string name, ProjectionSegmentEditorType editorType, UIElement content)
+        {
+            return ShowFor(Fill(new RibbonGroup { Name = name }, content), editorType);
+        }
+
+        private static T ShowFor<T>(T element, ProjectionSegmentEditorType editorType) where T : FrameworkElement
+        {
+            Bind(element, VisibilityProperty, GraphManager.Editor, nameof(ForecastEditorViewModel.SelectedSegmentEditorType), BindingMode.OneWay,
+                new ForecastEditorVisibilityConverter(), editorType.ToString());
+            return element;
+        }
+
+        private static ButtonTool ClickTool(string caption, RoutedEventHandler click)
+        {
+            var tool = new ButtonTool { Caption = caption };
+            tool.Click += click;
+            return tool;
+        }
+
+        private static void Bind(FrameworkElement target, DependencyProperty property, object source, string path,
+            BindingMode mode = BindingMode.Default, IValueConverter converter = null, object converterParameter = null)
+        {
+            target.SetBinding(property, new Binding(path) { Source = source, Mode = mode, Converter = converter, ConverterParameter = converterParameter });
         }
     }
 }

@@ -10,7 +10,6 @@ namespace PRIVARA.ViewModels
 {
 	/// <summary>
 	/// Single shared instance that swaps the active theme dictionary inside GlobalResources.
-	/// GlobalResources must be set before any theme change.
 	/// </summary>
 	public class ThemeViewModel : PhdBaseViewModel
 	{
@@ -70,7 +69,10 @@ namespace PRIVARA.ViewModels
 		}
 		#endregion
 
-		public ResourceDictionary GlobalResources { get; set; }
+		/// <summary>
+		/// The application's resources, where the theme dictionaries are merged.
+		/// </summary>
+		public ResourceDictionary GlobalResources { get; set; } = Application.Current?.Resources;
 
 		public Dictionary<int, ResourceDictionary> Themes { get; set; }
 
