@@ -448,7 +448,7 @@ namespace PRIVARA.PhdSql.ScenarioManager
                 {
                     var matchingScenerio = ScenariosList.FirstOrDefault(s => s.CorpScenarioId == id);
                     if (matchingScenerio != null)
-                        _copiedScenLabels.Add(id, matchingScenerio.label);
+                        _copiedScenLabels[id] = matchingScenerio.label;
                 }
             }
         }
@@ -590,6 +590,17 @@ namespace PRIVARA.PhdSql.ScenarioManager
                         ch.Status = RecordStatus.Change;
                     }
                 }
+            }
+            // Hurdles are saved by scenario label.
+            foreach (HurdleScenarioStruc hurdle in HurdlesList.Where(h => String.Compare(h.Label, oldLabel, true) == 0))
+            {
+                hurdle.Label = newLabel;
+            }
+            // A copy not yet saved is keyed by its label.
+            if (_copiedScenarios.TryGetValue(oldLabel, out int sourceId))
+            {
+                _copiedScenarios.Remove(oldLabel);
+                _copiedScenarios[newLabel] = sourceId;
             }
         }
 

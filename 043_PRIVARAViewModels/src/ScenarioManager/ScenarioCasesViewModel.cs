@@ -222,6 +222,9 @@ namespace PRIVARA.ViewModels.ScenarioManager
 
             // Remove the item
             ScenariosView.Remove(scenario);
+
+            // Drop the adapter's pending case rows of the removed scenario
+            ScenariosListData.ScenarioRemoved(tmp.Label);
             return;
         }
 
@@ -670,9 +673,12 @@ namespace PRIVARA.ViewModels.ScenarioManager
             // Demand load the cases for this scenario, if needed
             DemandLoadCases(source);
 
-            // If there are no cases in this scenario, break; this shouldn't happen as this
-            // functionality is only called if the scenario has cases
-            if (source.Cases.Count <= 0) return;
+            // A scenario with no cases has none to copy
+            if (source.Cases.Count <= 0)
+            {
+                Mouse.OverrideCursor = null;
+                return;
+            }
 
 
             // Create a list to store added ScenarioCases rows
@@ -986,10 +992,10 @@ namespace PRIVARA.ViewModels.ScenarioManager
             // The work item only hands back the list. All removal and the database delete happen
             // in the completed handler on the UI thread.
             bw.RunWorkerCompleted += DeleteCasesBackGroundCompleted;
-            // The cast needs Cases to be a List<ScenarioCase>, so the worker gets the same list
-            // object that the completed handler later empties.
+            // The worker gets a copy of the cases, which the completed handler deletes after
+            // emptying the scenario's own list.
             bw.RunWorkerAsync(new Tuple<ScenarioListViewModel, List<ScenarioCase>>(_activeScenario,
-                (List<ScenarioCase>)_activeScenario.Cases));
+                _activeScenario.Cases.ToList()));
         }
 
         /// <summary>
@@ -1030,7 +1036,7 @@ namespace PRIVARA.ViewModels.ScenarioManager
             {
                 var deleteCases = e.Result as List<ScenarioCase>;
                 // Empties the scenario's case list before the delete rows are built from
-                // deleteCases. If deleteCases is that same list, nothing is left to delete.
+                // deleteCases, a copy of it.
                 _activeScenario.Cases.RemoveAll();
 
                 if (deleteCases != null && deleteCases.Any())

@@ -5,6 +5,7 @@ using System.Data;
 using System.Linq;
 using PRIVARA.Common;
 using PRIVARA.Core;
+using PRIVARA.EventManager;
 using PRIVARA.PhdSql.ScenarioManager;
 using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.PhdSql.Tables.Corp;
@@ -128,6 +129,77 @@ namespace PRIVARA.ViewModels.ScenarioManager
         {
             return DepreciationDataUtility.ValidateNameString(names, oldValue, newValue, emptyError, existsError);
         }
+
+        #region Scenarios
+
+        /// <summary>Adds a scenario, saved by SetAll as an Insert under a negative id.</summary>
+        public ScenarioViewModel AddScenario(string label)
+        {
+            var struc = new ScenarioStruc();
+            struc.Clear();
+            struc.CorpScenarioId = -Ui.ScenariosList.NextInsertedId;
+            struc.Label = GetUniqueScenarioLabel(label);
+            struc.settings = new ScenarioSettingsStruc();
+            struc.settings.Clear();
+            struc.settings.CorpScenarioId = struc.CorpScenarioId;
+            struc.Status = RecordStatus.Insert;
+            Ui.ScenariosList.Add(struc);
+            var scenario = new ScenarioViewModel(struc);
+            Scenarios.Add(scenario);
+            PhdEventMgrCl.EventManager.Fire("NewScenarioAdded", this, new PhdEventArgs<string>("NewScenarioAdded", scenario));
+            return scenario;
+        }
+
+        /// <summary>
+        /// Adds a copy of the scenario: SetAll copies the source (recorded in CopiedScenarios under
+        /// the copy's label) and the cases tab copies its cases.
+        /// </summary>
+        public ScenarioViewModel CopyScenario(ScenarioViewModel source)
+        {
+            if (source == null) return null;
+            var copy = AddScenario(source.Label + " Copy");
+            Ui.CopiedScenarios[copy.Label] = source.Id;
+            CopyScenarioCasesEvent?.Invoke(this, new CopyScenarioCasesEventArgs(source.Id, copy.Id));
+            return copy;
+        }
+
+        /// <summary>
+        /// Deletes the scenario with its links and qualifiers; SetAll deletes a saved scenario marked
+        /// Delete and drops one never saved.
+        /// </summary>
+        public void DeleteScenario(ScenarioViewModel scenario)
+        {
+            if (scenario == null) return;
+            var parentLink = Links.FirstOrDefault(l => FindScenario(l.Label) == scenario);
+            if (parentLink != null)
+                DeleteParentLink(parentLink, true);
+            foreach (var link in Links)
+                foreach (var child in link.ChildLinks.Where(c => FindScenario(c.Label) == scenario).ToList())
+                    DeleteChildLink(child, link, true);
+            foreach (var row in ScenarioQualifiers.Where(r => r.ScenarioId == scenario.Id).ToList())
+            {
+                foreach (var qualifier in row.Qualifiers.ToList())
+                    DeleteQualifierFromScenario(qualifier);
+                ScenarioQualifiers.Remove(row);
+            }
+            Ui.CopiedScenarios.Remove(scenario.Label);
+            if (scenario.Model.Status == RecordStatus.Insert)
+                Ui.ScenariosList.deleteElement(scenario.Model);
+            else
+                scenario.Model.Status = RecordStatus.Delete;
+            Scenarios.Remove(scenario);
+            PhdEventMgrCl.EventManager.Fire("ScenarioRemoved", this, new PhdEventArgs<string>("ScenarioRemoved", scenario));
+        }
+
+        private string GetUniqueScenarioLabel(string label)
+        {
+            var unique = label;
+            for (int i = 2; FindScenario(unique) != null; i++)
+                unique = label + " " + i;
+            return unique;
+        }
+
+        #endregion
 
         #region Cases
 

@@ -254,9 +254,10 @@ namespace PRIVARA.ViewModels.ScenarioManager
         public DelegateCommand ApplyCommand { get; private set; }
         public ICommand CancelCommand { get; private set; }
         /// <summary>
-        /// True while any content tab is busy.
+        /// True while any content tab is busy; the cases tab sets the flag on its active scenario.
         /// </summary>
-        public bool IsBusy => Content != null && Content.Any(content => content.IsBusy);
+        public bool IsBusy => Content != null && Content.Any(content => content.IsBusy
+            || (content as ScenarioCasesViewModel)?.ActiveScenario?.IsBusy == true);
 
         public ObservableCollection<ScenarioManagerContentViewModel> Content
         {

@@ -1,5 +1,6 @@
 using System;
 using PRIVARA.Core;
+using PRIVARA.EventManager;
 using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.Resources.Properties;
 
@@ -29,9 +30,14 @@ namespace PRIVARA.ViewModels.ScenarioManager
             set
             {
                 if (Model.Label == value) return;
+                var oldLabel = Model.Label;
                 Model.Label = value;
                 SetDirty();
                 OnPropertyChanged("Label");
+                // CorpScenarioUIClass renames the label-keyed links; the cases tab renames the
+                // pending case rows.
+                PhdEventMgrCl.EventManager.Fire("ScenarioLabelChanged", this, new PhdDbEventArgs<ScenarioStruc>(Model, "ScenarioLabelChanged"));
+                PhdEventMgrCl.EventManager.Fire("ScenarioRenamed", this, new PhdEventArgs<string>("ScenarioRenamed", new[] { oldLabel, value }));
             }
         }
 
