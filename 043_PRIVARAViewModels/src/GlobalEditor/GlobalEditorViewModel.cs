@@ -582,6 +582,7 @@ namespace PRIVARA.ViewModels.GlobalEditor
             AvailableFields = _utilities.CreateTreeItemsViewModel(allOptions);
             _items = _utilities.CreateItemsViewModel(allOptions);
             Items.Filter = ItemsFilter;
+            OnPropertyChanged("Items");
         }
 
         /// <summary>
