@@ -39,10 +39,9 @@ namespace PRIVARA.Controls
             // transfer completion and database-name reads.
             TransferViewModel.TransferComplete = OnTransferCompleted;
             TransferViewModel.ReadDatabaseNames = OnReadDatabaseNames;
-            // The text boxes are handed over before InitializeComponent, so the view model
-            // receives their values at that moment, which may be null.
-            ViewModel = new TransferViewModel { IsTransferOut = true, FolderTextbox = FolderTextbox, FileTextBox = FileTextBox, DatabaseTextBox = DatabaseTextBox };
+            // The text boxes exist only after InitializeComponent, so they are handed over after it.
             InitializeComponent();
+            ViewModel = new TransferViewModel { IsTransferOut = true, FolderTextbox = FolderTextbox, FileTextBox = FileTextBox, DatabaseTextBox = DatabaseTextBox };
             ViewModel.LoadDatabasesInBackground();
             // Set focus on the first editable textbox
             Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => { FolderTextbox.Focus(); }));
@@ -55,6 +54,7 @@ namespace PRIVARA.Controls
             EvMgr = PhdEventMgrCl.EventManager;
             TransferViewModel.TransferComplete = OnTransferCompleted;
             TransferViewModel.ReadDatabaseNames = OnReadDatabaseNames;
+            InitializeComponent();
             ViewModel = new TransferViewModel(integratedSecurity, serverName, userName, password)
             {
                 IsTransferOut = false,
@@ -63,7 +63,6 @@ namespace PRIVARA.Controls
                 DatabaseTextBox = DatabaseTextBox,
                 Showdialog = showDialog
             };
-            InitializeComponent();
             // Set focus on the first editable textbox
             Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => { FolderTextbox.Focus(); }));
         }

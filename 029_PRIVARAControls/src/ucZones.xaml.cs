@@ -52,6 +52,7 @@ namespace PRIVARA.Controls
 			FieldsViewModel.Instance.Load();
 			FieldsViewModel.Instance.FilterString = string.Empty;
 			FieldsViewModel.Instance.SelectedNote = FieldsViewModel.Instance.WorkList.FirstOrDefault();
+			DataContext = FieldsViewModel.Instance;
 
 
 			//
