@@ -265,6 +265,7 @@ namespace PRIVARA.Controls
             LclEvent.addEventItem("PhaseConfig_Adding", _onPhaseAdding);
 
             AddProductCommand = new DelegateCommand(AddProductCommandExecuted);
+            AddProductButton.Command = AddProductCommand;
 
             DropProductCommand = new DelegateCommand<DropCommandParameterNew>(OnProductDragDrop, CanProductDragDrop);
 
