@@ -1,7 +1,9 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using PRIVARA.Common;
+using PRIVARA.ViewModels;
 
 namespace PRIVARA.Controls {
   /// <summary>
@@ -42,7 +44,17 @@ namespace PRIVARA.Controls {
       }
     }
 
-    
+    /// <summary>
+    /// For boxes bound straight to the current case's scenario row (NotifyOnSourceUpdated): an
+    /// edit marks the row and the case changed, so the next save writes the row.
+    /// </summary>
+    protected void OnScenarioValueUpdated(object sender, DataTransferEventArgs e) {
+      var scenario = CurrentCaseCl.Instance.CaseScenarioStruc;
+      if (scenario == null) return;
+      scenario.Status = RecordStatus.Change;
+      CurrentCaseCl.Instance.ListChanged(sender, null);
+    }
+
     #region IFormBuilderComponent Members
 
     /// <summary>

@@ -33,9 +33,10 @@ namespace PRIVARA.Controls
         {
             LclEvent = new localEventCl();
 
-            InitializeComponent();
-
+            // Made before InitializeComponent so the delete button's binding finds it.
             DeleteBalancePoolCommand = new PRIVARA.Core.DelegateCommand<ModelBalancePoolCl>(DeleteBalancePoolExecuted);
+
+            InitializeComponent();
         }
         public void ExpandAll()
         {

@@ -40,6 +40,8 @@ namespace PRIVARA.Controls
             _lclEvent.addEventItem( "Case_Changed", _onCaseChanging );
 
             DataContext = CurrentCaseCl.Instance;
+            // An accepted date edit marks the case changed; the scenario row writes the date.
+            DateButton.UpdateHandler = linkDate => CurrentCaseCl.Instance.ListChanged(linkDate, null);
 
             // Runs once at construction so the initial case's lock state applies before any case
             // change arrives.

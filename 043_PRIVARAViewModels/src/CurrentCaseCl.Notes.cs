@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Linq;
 using System.Windows.Input;
 using PRIVARA.Common;
@@ -86,8 +87,18 @@ namespace PRIVARA.ViewModels
                 foreach (var struc in notes.Where(n => n.Status != RecordStatus.Delete))
                     list.Add((CaseNotesCl)struc);
             }
+            list.AddHandler(NoteChanged);
             _caseNotes = list;
             RaisePropertyChanged(nameof(CaseNotes));
+        }
+
+        /// <summary>
+        /// An edited memo marks the memo list and the case changed, so the next save writes it.
+        /// </summary>
+        private void NoteChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (_workCl.CaseNotesList != null) _workCl.CaseNotesList.ListDirty = true;
+            ListChanged(sender, e);
         }
 
         /// <summary>

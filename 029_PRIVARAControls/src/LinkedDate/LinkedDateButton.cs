@@ -119,7 +119,8 @@ namespace PRIVARA.Controls
 
             editor.AcceptCommand = new DelegateCommand(() =>
             {
-                LinkDate = linkDate;
+                // SetCurrentValue keeps a binding on LinkDate in place.
+                SetCurrentValue(LinkDateProperty, linkDate);
                 UpdateText = linkDate.LinkText;
                 UpdateHandler?.Invoke(linkDate);
                 window.DialogResult = true;
