@@ -36,6 +36,8 @@ namespace PRIVARA.Controls
         public UcWellboreForm()
         {
             this.InitializeComponent();
+            // The XAML gives the fields no places, so the wide layout is set here.
+            UpdateFormLayout();
         }
 
         #region "Overrides"

@@ -24,6 +24,23 @@ namespace PRIVARA.Converters
     }
 
     /// <summary>
+    /// An enum value shown as its number, e.g. for a combo box whose items carry the number as
+    /// Id; the number chosen is written back as the bound enum.
+    /// </summary>
+    public class EnumToIntConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return value is Enum ? System.Convert.ToInt32(value, culture) : value;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return value != null && targetType.IsEnum ? Enum.ToObject(targetType, value) : Binding.DoNothing;
+        }
+    }
+
+    /// <summary>
     /// The validate button's text color: green once the formula is validated, otherwise the
     /// normal text color.
     /// </summary>
