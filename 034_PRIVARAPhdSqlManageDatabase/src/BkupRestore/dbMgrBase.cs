@@ -335,15 +335,18 @@ namespace PRIVARA.PhdSql.ManageDatabase.BkupRestore
         }
 
         /// <summary>
-        /// Connects to master so the target database is not in use by this connection. Setting
-        /// single user with rollback immediate ends other sessions first; any failure returns
-        /// false.
+        /// Connects to master with this manager's login, so the target database is not in use by
+        /// this connection. Setting single user with rollback immediate ends other sessions first;
+        /// any failure returns false.
         /// </summary>
         public bool DropDatabase(string dbName)
         {
             bool status = true;
             IPhdAdo localado;
             PhdSqlConnStrCl localCs = new PhdSqlConnStrCl(connStr.SrvLabel, "master", true);
+            localCs.IntegratedSecurity = connStr.IntegratedSecurity;
+            localCs.UserName = connStr.UserName;
+            localCs.PassW = connStr.PassW;
             localado = phdSqlDalCl.CreatePhdSqlDal("dropDb", localCs);
             localado.clearParameters();
             localado.CmdType = CommandType.Text;
@@ -499,11 +502,14 @@ namespace PRIVARA.PhdSql.ManageDatabase.BkupRestore
                 // The handle name includes the app id, so backups and restores of the same
                 // application share one lock.
                 hWait = new PhdWaitHandle("BackupRestoreNaae" + appId, false, out hWaitWasCreated);
-                if (hWaitWasCreated)
+                if (!hWaitWasCreated)
                 {
+                    // Another backup or restore holds the handle; this one lets go of it so the
+                    // lock ends when that operation ends.
+                    hWait.closeWaitHandle();
                     errors.Add("A backup or restore is already in progress, please wait until that process completes.");
                     retStatus = true;
-                }       // wait handle was created
+                }       // wait handle already existed
             }   //try
             catch (System.Exception ex)
             {
