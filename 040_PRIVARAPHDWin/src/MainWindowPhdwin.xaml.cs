@@ -470,7 +470,6 @@ namespace PRIVARA.PHDWin
             DepreciationButton = new ButtonTool();
             ScenarioDialogButton = new ButtonTool();
             DBBackupDialogButton = new ButtonTool();
-            DBBackupDialogButton.Command = PRIVARA.ViewModels.DatabaseManager.DatabaseManagerRibbonCommand.ShowDatabaseManagerCommand;
             DefaultGraphsButton = new ButtonTool();
             DefaultGraphsButton.Click += OnShowDefaultGraphsClick;
 
