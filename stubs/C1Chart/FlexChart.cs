@@ -1,10 +1,13 @@
 // Stand-in for the ComponentOne WPF FlexChart control (namespace C1.WPF.Chart): the chart control,
-// its series, axes and styles hold the values the program sets; there is no rendering engine, so
-// Rendering/Rendered are raised only by whoever renders. Axis conversion is plain linear (or
-// logarithmic, when LogBase is set) arithmetic over the chart's plot rectangle.
+// its series, axes and styles hold the values the program sets. It draws no series of its own:
+// when arranged it sets its plot rectangle (the area less its axes' room), and when rendered it
+// raises Rendering/Rendered with an engine that draws onto its drawing context. Axis conversion is
+// plain linear (or logarithmic, when LogBase is set) arithmetic over the chart's plot rectangle.
 using System;
 using System.Collections;
 using System.Collections.ObjectModel;
+using System.Globalization;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -119,7 +122,7 @@ namespace C1.WPF.Chart
         }
 
         /// <summary>The room the axis takes across its direction; the chart's layout reads it.</summary>
-        protected virtual double GetHeight(IRenderEngine engine, double maxWidth) => 0;
+        protected internal virtual double GetHeight(IRenderEngine engine, double maxWidth) => 0;
     }
 
     public class FlexChart : Control
@@ -158,6 +161,92 @@ namespace C1.WPF.Chart
         public event EventHandler<RenderEventArgs> Rendered;
         protected internal void OnRendering(RenderEventArgs e) => Rendering?.Invoke(this, e);
         protected internal void OnRendered(RenderEventArgs e) => Rendered?.Invoke(this, e);
+
+        protected override Size ArrangeOverride(Size arrangeBounds)
+        {
+            var size = base.ArrangeOverride(arrangeBounds);
+            var yAxes = new[] { AxisY }.Concat(Series.Select(s => s.AxisY)).Where(a => a != null).Distinct().ToList();
+            double left = yAxes.Where(a => a.Position != Position.Right).Sum(a => a.GetHeight(null, size.Height));
+            double right = yAxes.Where(a => a.Position == Position.Right).Sum(a => a.GetHeight(null, size.Height));
+            double bottom = AxisX?.GetHeight(null, size.Width) ?? 0;
+            PlotRect = new Rect(left, 0, Math.Max(0, size.Width - left - right), Math.Max(0, size.Height - bottom));
+            return size;
+        }
+
+        protected override void OnRender(DrawingContext drawingContext)
+        {
+            // The chart's surface takes the mouse even where nothing is drawn.
+            drawingContext.DrawRectangle(Background ?? Brushes.Transparent, null, new Rect(RenderSize));
+            var args = new RenderEventArgs(new DrawingContextEngine(drawingContext, VisualTreeHelper.GetDpi(this).PixelsPerDip), RenderSize.Width, RenderSize.Height);
+            OnRendering(args);
+            OnRendered(args);
+        }
+
+        /// <summary>The render engine of the stand-in: draws straight onto the chart's drawing context.</summary>
+        private class DrawingContextEngine : IRenderEngine
+        {
+            private readonly DrawingContext _dc;
+            private readonly double _pixelsPerDip;
+            private Brush _fill;
+            private Brush _stroke;
+            private double _thickness = 1;
+            private DoubleCollection _pattern;
+            private FontFamily _fontFamily = new FontFamily("Segoe UI");
+            private double _fontSize = 12;
+            private FontWeight _fontWeight = FontWeights.Normal;
+            private FontStyle _fontStyle = FontStyles.Normal;
+
+            public DrawingContextEngine(DrawingContext dc, double pixelsPerDip)
+            {
+                _dc = dc;
+                _pixelsPerDip = pixelsPerDip;
+            }
+
+            public void SetFill(object brush) => _fill = brush as Brush;
+            public void SetStroke(object brush) => _stroke = brush as Brush;
+            public void SetStrokeThickness(double thickness) => _thickness = thickness;
+            public void SetStrokePattern(double[] pattern) => _pattern = pattern == null ? null : new DoubleCollection(pattern);
+
+            public void SetFont(object font)
+            {
+                if (font is XamlFont f)
+                {
+                    _fontFamily = f.FontFamily ?? _fontFamily;
+                    _fontSize = f.FontSize > 0 ? f.FontSize : _fontSize;
+                    _fontWeight = f.FontWeight;
+                    _fontStyle = f.FontStyle;
+                }
+            }
+
+            private Pen Pen => _stroke == null || _thickness <= 0 ? null : new Pen(_stroke, _thickness) { DashStyle = _pattern == null ? DashStyles.Solid : new DashStyle(_pattern, 0) };
+
+            public void DrawLine(double x1, double y1, double x2, double y2)
+            {
+                if (Pen is Pen pen)
+                    _dc.DrawLine(pen, new Point(x1, y1), new Point(x2, y2));
+            }
+
+            public void DrawRect(double x, double y, double w, double h) => _dc.DrawRectangle(_fill, Pen, new Rect(x, y, Math.Max(0, w), Math.Max(0, h)));
+
+            public void DrawPolygon(double[] x, double[] y)
+            {
+                var figure = new PathFigure { StartPoint = new Point(x[0], y[0]), IsClosed = true };
+                for (int i = 1; i < x.Length; i++)
+                    figure.Segments.Add(new LineSegment(new Point(x[i], y[i]), true));
+                _dc.DrawGeometry(_fill, Pen, new PathGeometry(new[] { figure }));
+            }
+
+            public void DrawString(string s, _Point pt) => _dc.DrawText(Format(s), new Point(pt.X, pt.Y));
+
+            public _Size MeasureString(string s)
+            {
+                var text = Format(s);
+                return new _Size(text.WidthIncludingTrailingWhitespace, text.Height);
+            }
+
+            private FormattedText Format(string s) => new FormattedText(s ?? string.Empty, CultureInfo.CurrentCulture, FlowDirection.LeftToRight,
+                new Typeface(_fontFamily, _fontStyle, _fontWeight, FontStretches.Normal), _fontSize, _fill ?? Brushes.Black, _pixelsPerDip);
+        }
     }
 
     public enum RenderMode { Default, Direct2D }

@@ -21,6 +21,10 @@ namespace BralaNor
             Chart.AxisX = new ChartXAxis(outputMode == GraphOutputMode.Image, this);
             Chart.Rendering += OnChartControlRendering;
             Chart.Rendered += OnChartControlRendered;
+            Chart.MouseDown += OnChartControlMouseDown;
+            Chart.MouseMove += OnChartControlMouseMove;
+            Chart.MouseUp += OnChartControlMouseUp;
+            Chart.MouseWheel += OnChartControlMouseWheel;
         }
 
         /// <summary>The chart control this model draws on.</summary>

@@ -421,6 +421,80 @@ namespace BralaNor
             ZoomGraphOnMouseWheelAction(e.Delta, mousePoint);
         }
 
+        /// <summary>
+        /// Tells the graph of every press, then lets a left press start on a note or on the chart.
+        /// </summary>
+        private void OnChartControlMouseDown(object sender, MouseButtonEventArgs e)
+        {
+            MouseDown?.Invoke(this, e);
+            if (e.ChangedButton != MouseButton.Left)
+            {
+                return;
+            }
+
+            Point mousePoint = e.GetPosition(Chart);
+            bool isDoubleClick = e.ClickCount == 2;
+            if (!HandleMouseDownOnAnnotation(e, mousePoint, isDoubleClick))
+            {
+                OnGraphMouseDown(mousePoint, isDoubleClick);
+            }
+        }
+
+        private void OnChartControlMouseMove(object sender, MouseEventArgs e)
+        {
+            IsMouseMove = true;
+            try
+            {
+                OnGraphMouseMove(e, e.GetPosition(Chart));
+            }
+            finally
+            {
+                IsMouseMove = false;
+            }
+        }
+
+        /// <summary>
+        /// A left release ends the press; a right release applies a dynamic edit, or opens the
+        /// hot point menu on a hot point of the selected segment and the graph's menu elsewhere.
+        /// </summary>
+        private void OnChartControlMouseUp(object sender, MouseButtonEventArgs e)
+        {
+            if (e.ChangedButton == MouseButton.Left)
+            {
+                OnGraphMouseUp(e);
+                return;
+            }
+            if (e.ChangedButton != MouseButton.Right)
+            {
+                return;
+            }
+
+            if (InDynamicEditMode)
+            {
+                HandleDynamicInteractionOnRightClick(e);
+                e.Handled = true;
+                return;
+            }
+
+            ChartHitTestData hotPoint = PrimaryQualifierSelected ? MouseIsOnSelectedSeriesHotPoint(e.GetPosition(Chart)) : null;
+            System.Windows.Controls.ContextMenu menu = null;
+            if (hotPoint != null && GraphManager.CanOpenHotPointContextMenu(HotPointContextMenu, hotPoint.HotPoint))
+            {
+                menu = HotPointContextMenu;
+            }
+            else if (GraphManager.CanOpenGraphDefaultContextMenu(DefaultContextMenu))
+            {
+                menu = DefaultContextMenu;
+            }
+
+            if (menu != null)
+            {
+                menu.PlacementTarget = Chart;
+                menu.IsOpen = true;
+                e.Handled = true;
+            }
+        }
+
         public void AddMarker(string name, double x, string label)
         {
             // A vertical line from the current top of the Y axis down to 1e-05, a small positive

@@ -355,7 +355,7 @@ namespace PRIVARA.Graphics
                             {
                                 case (int)ReferenceLineViewModel.IndicatorSourceEnum.DeltaDays:
                                     {
-                                        rtxAxisStyle = RTXAxisStyleEnum.MonthsOfs;
+                                        rtxAxisStyle = RTXAxisStyleEnum.DaysOfs;
                                         break;
                                     }
                                 case (int)ReferenceLineViewModel.IndicatorSourceEnum.MBT:

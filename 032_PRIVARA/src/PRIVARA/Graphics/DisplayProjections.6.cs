@@ -48,9 +48,9 @@ namespace PRIVARA.Graphics
 
                 //Determine which xAxis type to draw the indicators
                 RTXAxisStyleEnum axisStyle = _graph.GetIndicatorSourceAxis();
-                // Shades can only be placed on a date axis or a days-normalized axis. Any other
-                // indicator source draws nothing.
-                if (axisStyle != RTXAxisStyleEnum.MonthsOfs && axisStyle != RTXAxisStyleEnum.DaysOfs)
+                // Shades come only from the delta-time or the material-balance-time lines. Any
+                // other indicator source draws nothing.
+                if (axisStyle != RTXAxisStyleEnum.DaysOfs && axisStyle != RTXAxisStyleEnum.MatBalTime)
                     return;
 
                 //Pick the min history date of products using the phase visibility as priority.
@@ -125,7 +125,7 @@ namespace PRIVARA.Graphics
                                         continue;
 
                                     List<DateTime> quarterDatesReport;
-                                    if (axisStyle == RTXAxisStyleEnum.MonthsOfs)
+                                    if (axisStyle == RTXAxisStyleEnum.DaysOfs)
                                     {
                                         quarterDatesReport = GetIndicatorDates(graphStartDate, refline.XValues);
                                         if (quarterDatesReport == null)
@@ -138,7 +138,7 @@ namespace PRIVARA.Graphics
                                         GraphManager.QuarterDates = quarterDatesReport;
                                         AddNewReferenceLineIndicator(refline, quarterDatesReport);
                                     }
-                                    else if (axisStyle == RTXAxisStyleEnum.DaysOfs)
+                                    else if (axisStyle == RTXAxisStyleEnum.MatBalTime)
                                     {
                                         if (!GetIndicatorDates(refline, out quarterDatesReport))
                                             continue;
@@ -156,7 +156,7 @@ namespace PRIVARA.Graphics
                                         continue;
 
                                     List<DateTime> halfDatesReport;
-                                    if (axisStyle == RTXAxisStyleEnum.MonthsOfs)
+                                    if (axisStyle == RTXAxisStyleEnum.DaysOfs)
                                     {
                                         halfDatesReport = GetIndicatorDates(graphStartDate, refline.XValues);
                                         if (halfDatesReport == null)
@@ -165,7 +165,7 @@ namespace PRIVARA.Graphics
                                         GraphManager.HalfDates = halfDatesReport;
                                         AddNewReferenceLineIndicator(refline, halfDatesReport);
                                     }
-                                    else if (axisStyle == RTXAxisStyleEnum.DaysOfs)
+                                    else if (axisStyle == RTXAxisStyleEnum.MatBalTime)
                                     {
                                         if (!GetIndicatorDates(refline, out halfDatesReport))
                                             continue;
@@ -182,7 +182,7 @@ namespace PRIVARA.Graphics
                                     if (_graph.ReferenceLineCheckState.UnitSlopeShadeIsChecked)
                                     {
                                         List<DateTime> unitDatesReport;
-                                        if (axisStyle == RTXAxisStyleEnum.MonthsOfs)
+                                        if (axisStyle == RTXAxisStyleEnum.DaysOfs)
                                         {
                                             unitDatesReport = GetIndicatorDates(graphStartDate, refline.XValues);
                                             if (unitDatesReport != null)
@@ -194,7 +194,7 @@ namespace PRIVARA.Graphics
                                                 AddNewReferenceLineIndicator(refline, unitDatesReport);
                                             }
                                         }
-                                        else if (axisStyle == RTXAxisStyleEnum.DaysOfs)
+                                        else if (axisStyle == RTXAxisStyleEnum.MatBalTime)
                                         {
                                             // On the days-normalized axis, a true result means one
                                             // date per X value was produced, so [0] exists for the
@@ -230,7 +230,7 @@ namespace PRIVARA.Graphics
                                         continue;
 
                                     List<DateTime> quarterDates;
-                                    if (axisStyle == RTXAxisStyleEnum.MonthsOfs)
+                                    if (axisStyle == RTXAxisStyleEnum.DaysOfs)
                                     {
                                         quarterDates = GetIndicatorDates(graphStartDate, line.XValues);
                                         if (quarterDates == null)
@@ -239,7 +239,7 @@ namespace PRIVARA.Graphics
                                         GraphManager.QuarterDates = quarterDates;
                                         AddNewReferenceLineIndicator(line, quarterDates);
                                     }
-                                    else if (axisStyle == RTXAxisStyleEnum.DaysOfs)
+                                    else if (axisStyle == RTXAxisStyleEnum.MatBalTime)
                                     {
                                         if (!GetIndicatorDates(line, out quarterDates))
                                             continue;
@@ -257,7 +257,7 @@ namespace PRIVARA.Graphics
                                         continue;
 
                                     List<DateTime> halfDates;
-                                    if (axisStyle == RTXAxisStyleEnum.MonthsOfs)
+                                    if (axisStyle == RTXAxisStyleEnum.DaysOfs)
                                     {
                                         halfDates = GetIndicatorDates(graphStartDate, line.XValues);
                                         if (halfDates == null)
@@ -266,7 +266,7 @@ namespace PRIVARA.Graphics
                                         GraphManager.HalfDates = halfDates;
                                         AddNewReferenceLineIndicator(line, halfDates);
                                     }
-                                    else if (axisStyle == RTXAxisStyleEnum.DaysOfs)
+                                    else if (axisStyle == RTXAxisStyleEnum.MatBalTime)
                                     {
                                         if (!GetIndicatorDates(line, out halfDates))
                                             continue;
@@ -283,7 +283,7 @@ namespace PRIVARA.Graphics
                                     if (_graph.ReferenceLineCheckState.UnitSlopeShadeIsChecked)
                                     {
                                         List<DateTime> unitDates;
-                                        if (axisStyle == RTXAxisStyleEnum.MonthsOfs)
+                                        if (axisStyle == RTXAxisStyleEnum.DaysOfs)
                                         {
                                             unitDates = GetIndicatorDates(graphStartDate, line.XValues);
                                             if (unitDates != null)
@@ -292,7 +292,7 @@ namespace PRIVARA.Graphics
                                                 AddNewReferenceLineIndicator(line, unitDates);
                                             }
                                         }
-                                        else if (axisStyle == RTXAxisStyleEnum.DaysOfs)
+                                        else if (axisStyle == RTXAxisStyleEnum.MatBalTime)
                                         {
                                             if (!GetIndicatorDates(line, out unitDates))
                                                 continue;
@@ -331,16 +331,16 @@ namespace PRIVARA.Graphics
                 if (graphStruc.GraphId == 0 || graphStruc.ReflineCheckedState == null)
                     return;
 
-                RTXAxisStyleEnum axisStyle = RTXAxisStyleEnum.MonthsOfs;
+                RTXAxisStyleEnum axisStyle = RTXAxisStyleEnum.DaysOfs;
                 // The axis comes from the saved checked state rather than the live graph, so the
                 // batch run matches what was stored with the report.
                 switch(graphStruc.ReflineCheckedState.IndicatorSource)
                 {
                     case ReferenceLineIndicatorEnum.DeltaDays:
-                        axisStyle = RTXAxisStyleEnum.MonthsOfs;
+                        axisStyle = RTXAxisStyleEnum.DaysOfs;
                         break;
                     case ReferenceLineIndicatorEnum.MBT:
-                        axisStyle = RTXAxisStyleEnum.DaysOfs;
+                        axisStyle = RTXAxisStyleEnum.MatBalTime;
                         break;
                     default:
                         return;
@@ -348,7 +348,7 @@ namespace PRIVARA.Graphics
 
                 // The switch above already leaves only these two styles, so this guard never
                 // returns.
-                if (axisStyle != RTXAxisStyleEnum.MonthsOfs && axisStyle != RTXAxisStyleEnum.DaysOfs)
+                if (axisStyle != RTXAxisStyleEnum.DaysOfs && axisStyle != RTXAxisStyleEnum.MatBalTime)
                     return;
 
                 DateTime graphStartDate = CurrentUser.DefaultDate;
@@ -431,7 +431,7 @@ namespace PRIVARA.Graphics
                             switch (line.LineType)
                             {
                                 case ReferenceLineType.Quarter:
-                                    if (axisStyle == RTXAxisStyleEnum.MonthsOfs)
+                                    if (axisStyle == RTXAxisStyleEnum.DaysOfs)
                                     {
                                         List<DateTime> quarterDates = GetIndicatorDates(graphStartDate, line.XValues);
                                         if (quarterDates == null)
@@ -440,7 +440,7 @@ namespace PRIVARA.Graphics
                                         GraphManager.QuarterDates = quarterDates;
                                         AddNewReferenceLineIndicator(tempReferenceLine, quarterDates);
                                     }
-                                    else if (axisStyle == RTXAxisStyleEnum.DaysOfs)
+                                    else if (axisStyle == RTXAxisStyleEnum.MatBalTime)
                                     {
                                         List<DateTime> quarterDates;
                                         if (!GetIndicatorDates(tempReferenceLine, out quarterDates))
@@ -455,7 +455,7 @@ namespace PRIVARA.Graphics
                                     break;
 
                                 case ReferenceLineType.Half:
-                                    if (axisStyle == RTXAxisStyleEnum.MonthsOfs)
+                                    if (axisStyle == RTXAxisStyleEnum.DaysOfs)
                                     {
                                         List<DateTime> halfDates = GetIndicatorDates(graphStartDate, line.XValues);
                                         if (halfDates == null)
@@ -464,7 +464,7 @@ namespace PRIVARA.Graphics
                                         GraphManager.HalfDates = halfDates;
                                         AddNewReferenceLineIndicator(tempReferenceLine, halfDates);
                                     }
-                                    else if (axisStyle == RTXAxisStyleEnum.DaysOfs)
+                                    else if (axisStyle == RTXAxisStyleEnum.MatBalTime)
                                     {
                                         List<DateTime> halfDates;
                                         if (!GetIndicatorDates(tempReferenceLine, out halfDates))
@@ -479,7 +479,7 @@ namespace PRIVARA.Graphics
                                     break;
 
                                 case ReferenceLineType.Unit:
-                                    if (axisStyle == RTXAxisStyleEnum.MonthsOfs)
+                                    if (axisStyle == RTXAxisStyleEnum.DaysOfs)
                                     {
                                         List<DateTime> unitDates = GetIndicatorDates(graphStartDate, line.XValues);
                                         if (unitDates != null)
@@ -488,7 +488,7 @@ namespace PRIVARA.Graphics
                                             AddNewReferenceLineIndicator(tempReferenceLine, unitDates);
                                         }
                                     }
-                                    else if (axisStyle == RTXAxisStyleEnum.DaysOfs)
+                                    else if (axisStyle == RTXAxisStyleEnum.MatBalTime)
                                     {
                                         List<DateTime> unitDates;
                                         if (!GetIndicatorDates(tempReferenceLine, out unitDates))
@@ -512,7 +512,7 @@ namespace PRIVARA.Graphics
 
         /// <summary>
         /// Calculates dates corresponding to each value.
-        /// Only called when indicators are rendered and axis == PhysicalDate.
+        /// Only called when indicators are rendered and axis == DaysOfs (delta time).
         /// The list is added to and subtracted from the minHistoryDate. 
         /// If values are out of range, then the graphStartDate and graphEndDate will be used.
         /// </summary>
@@ -567,7 +567,7 @@ namespace PRIVARA.Graphics
 
         /// <summary>
         /// Calculates dates corresponding to each value.
-        /// Only called when indicators are rendered and axis == DaysNormalizedToYears
+        /// Only called when indicators are rendered and axis == MatBalTime
         /// </summary>
         public bool GetIndicatorDates(ReferenceLine line, out List<DateTime> DateList)
         {

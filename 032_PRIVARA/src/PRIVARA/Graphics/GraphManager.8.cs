@@ -58,21 +58,21 @@ public static partial class GraphManager
             ReferenceLineType.Quarter
         )
         {
-            XAxisType = RTXAxisStyleEnum.MonthsOfs
+            XAxisType = RTXAxisStyleEnum.DaysOfs
         },
         new(
             UIResources.GraphReferenceLineHalfSlope,
             ReferenceLineType.Half
         )
         {
-            XAxisType = RTXAxisStyleEnum.MonthsOfs
+            XAxisType = RTXAxisStyleEnum.DaysOfs
         },
         new(
             UIResources.GraphReferenceLineUnitSlope,
             ReferenceLineType.Unit
         )
         {
-            XAxisType = RTXAxisStyleEnum.MonthsOfs
+            XAxisType = RTXAxisStyleEnum.DaysOfs
         },
         new(
             UIResources.GraphReferenceLineQuarterSlope,

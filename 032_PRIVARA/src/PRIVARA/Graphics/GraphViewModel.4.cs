@@ -371,13 +371,13 @@ namespace PRIVARA.Graphics
 				if (GraphManager.CaseChangingToNewCase)
 					return false;
 
-				// Slope lines need a cartesian graph with log X and log Y axes and a
-				// production-rate or initial-production X axis.
+				// Slope lines need a rate-time graph with log X and log Y axes and a delta-time
+				// or material-balance-time X axis.
 				return this.GraphStyle == GraphStyleEnum.rateTime &&
 					this.IsXAxisLog() &&
 					this.IsYAxisLog() &&
-					(this.GraphData.RtAxisStyle == RTXAxisStyleEnum.MonthsOfs ||
-					this.GraphData.RtAxisStyle == RTXAxisStyleEnum.DaysOfs);
+					(this.GraphData.RtAxisStyle == RTXAxisStyleEnum.DaysOfs ||
+					this.GraphData.RtAxisStyle == RTXAxisStyleEnum.MatBalTime);
 			}
 		}
 		#endregion

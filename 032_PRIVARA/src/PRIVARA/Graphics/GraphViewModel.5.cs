@@ -757,15 +757,15 @@ public partial class GraphViewModel : NotifiableDataViewModel
             return RTXAxisStyleEnum.MonthsOfs;
         }
 
-        // 0 maps to cumulative, 1 maps to time, and any other value gives None.
+        // 0 (delta days) maps to time, 1 (MBT) maps to cumulative, and any other value gives None.
         var rt = ReferenceLineCheckState.IndicatorSource;
         switch (rt)
         {
-            case 0:     //cumulative
-                return RTXAxisStyleEnum.MatBalTime;
-
-            case 1:     //time
+            case 0:     //time
                 return RTXAxisStyleEnum.DaysOfs;
+
+            case 1:     //cumulative
+                return RTXAxisStyleEnum.MatBalTime;
 
 
         }

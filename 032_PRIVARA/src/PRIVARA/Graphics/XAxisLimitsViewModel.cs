@@ -20,6 +20,11 @@ namespace PRIVARA.Graphics
 
         public static XAxisLimitsViewModel Instance => _instance ?? (_instance = new XAxisLimitsViewModel());
 
+        public XAxisLimitsViewModel()
+        {
+            FillMinRuleList([]);
+        }
+
         /// <summary>
         /// The graph's start rules by rule name (one entry for every rule kind; kinds the graph has
         /// no rule for hold an empty rule).
@@ -75,15 +80,29 @@ namespace PRIVARA.Graphics
         /// </summary>
         public void ResetXAxisTypeOnCancel()
         {
-            MinRuleList.Clear();
             var graph = GraphManager.ActiveGraph;
             if (graph == null)
+            {
+                FillMinRuleList([]);
                 return;
+            }
 
             XAxisRTListSelectedValue = graph.GraphData.RtAxisStyle;
             XAxisIsLinear = graph.IsXAxisLinear();
 
             var startRules = graph.GraphData.GraphStartEndList.Where(r => r.GraphStartOrEnd == GraphStartOrEndEnum.Start).ToList();
+            FillMinRuleList(startRules);
+
+            var logRule = startRules.FirstOrDefault(r => r.GraphStartEndRule == GraphStartEndRuleEnum.FixedCumValue);
+            LogOffsetSelectedValue = logRule == null ? 0 : (int)logRule.GraphRuleOffset;
+        }
+
+        /// <summary>
+        /// One entry for every rule kind: the graph's start rule of that kind, or an empty rule.
+        /// </summary>
+        private void FillMinRuleList(List<GraphStartEndStruc> startRules)
+        {
+            MinRuleList.Clear();
             foreach (GraphStartEndRuleEnum rule in Enum.GetValues(typeof(GraphStartEndRuleEnum)))
             {
                 var startRule = startRules.FirstOrDefault(r => r.GraphStartEndRule == rule);
@@ -96,9 +115,6 @@ namespace PRIVARA.Graphics
 
                 MinRuleList[rule.ToString()] = startRule;
             }
-
-            var logRule = startRules.FirstOrDefault(r => r.GraphStartEndRule == GraphStartEndRuleEnum.FixedCumValue);
-            LogOffsetSelectedValue = logRule == null ? 0 : (int)logRule.GraphRuleOffset;
         }
 
         public GraphPropertyViewModelSaveFlag SaveChanges()
