@@ -488,8 +488,9 @@ namespace PRIVARA.PhdSql.ManageDatabase.BkupRestore
         }
 
         /// <summary>
-        /// Returns true when the restore must not proceed. Needs errors to be non-null; only
-        /// dbMgrRestore sets it.
+        /// Returns true when the backup or restore must not proceed: another one holds the handle,
+        /// or the handle could not be set. Needs errors to be non-null; dbMgrBackup and
+        /// dbMgrRestore set it.
         /// </summary>
         protected bool setupWaitHandle()
         {

@@ -187,7 +187,7 @@ namespace PRIVARA.Graphics
                                             unitDatesReport = GetIndicatorDates(graphStartDate, refline.XValues);
                                             if (unitDatesReport != null)
                                             {
-                                                // The date branch indexes [0] only after the null
+                                                // The delta-time branch indexes [0] only after the null
                                                 // check. GetIndicatorDates returns a two-item list
                                                 // whenever it is not null.
                                                 GraphManager.BdfStartDate = unitDatesReport[0];
@@ -196,7 +196,7 @@ namespace PRIVARA.Graphics
                                         }
                                         else if (axisStyle == RTXAxisStyleEnum.MatBalTime)
                                         {
-                                            // On the days-normalized axis, a true result means one
+                                            // On the material-balance-time axis, a true result means one
                                             // date per X value was produced, so [0] exists for the
                                             // two-point lines reaching here.
                                             if (!GetIndicatorDates(refline, out unitDatesReport))

@@ -757,7 +757,8 @@ public partial class GraphViewModel : NotifiableDataViewModel
             return RTXAxisStyleEnum.MonthsOfs;
         }
 
-        // 0 (delta days) maps to time, 1 (MBT) maps to cumulative, and any other value gives None.
+        // 0 (delta days) maps to time, 1 (MBT) maps to cumulative; any other value gives MonthsOfs,
+        // on which no indicators are drawn.
         var rt = ReferenceLineCheckState.IndicatorSource;
         switch (rt)
         {
