@@ -50,7 +50,6 @@ namespace PRIVARA.PHDWin
                 LogCl.Instance.GuiLogMsg("Before LayoutsEditor.DataContext");
                 LayoutsEditor.DataContext = _lvm;
                 LogCl.Instance.GuiLogMsg("Before LayoutsEditor.ItemsSource");
-                LayoutsEditor.DisplayMemberPath = "Label";
                 LayoutsEditor.ItemsSource = _lvm.WorkList;
             }
 
