@@ -138,7 +138,7 @@ namespace PRIVARA.ViewModels.ScenarioManager
             var struc = new ScenarioStruc();
             struc.Clear();
             struc.CorpScenarioId = -Ui.ScenariosList.NextInsertedId;
-            struc.Label = GetUniqueScenarioLabel(label);
+            struc.Label = label.GetUniqueLabel(Scenarios.Select(s => s.Label), " {0}", int.MaxValue);
             struc.settings = new ScenarioSettingsStruc();
             struc.settings.Clear();
             struc.settings.CorpScenarioId = struc.CorpScenarioId;
@@ -189,14 +189,6 @@ namespace PRIVARA.ViewModels.ScenarioManager
                 scenario.Model.Status = RecordStatus.Delete;
             Scenarios.Remove(scenario);
             PhdEventMgrCl.EventManager.Fire("ScenarioRemoved", this, new PhdEventArgs<string>("ScenarioRemoved", scenario));
-        }
-
-        private string GetUniqueScenarioLabel(string label)
-        {
-            var unique = label;
-            for (int i = 2; FindScenario(unique) != null; i++)
-                unique = label + " " + i;
-            return unique;
         }
 
         #endregion
