@@ -214,7 +214,7 @@ namespace Infragistics.Windows.Controls
     {
     }
 
-    /// <summary>A floating window hosted by an owner element.</summary>
+    /// <summary>A floating window hosted by an owner element: shown in a popup over it.</summary>
     [System.Windows.Markup.ContentProperty("Content")]
     public class ToolWindow : ContentControl
     {
@@ -231,6 +231,7 @@ namespace Infragistics.Windows.Controls
         public static readonly DependencyProperty VerticalAlignmentModeProperty = DependencyProperty.Register("VerticalAlignmentMode", typeof(ToolWindowAlignmentMode), typeof(ToolWindow));
 
         private bool isOpen;
+        private Popup host;
 
         public string Title { get => (string)GetValue(TitleProperty); set => SetValue(TitleProperty, value); }
         public double Left { get => (double)GetValue(LeftProperty); set => SetValue(LeftProperty, value); }
@@ -258,7 +259,10 @@ namespace Infragistics.Windows.Controls
 
         public void Show(FrameworkElement owner, bool activate) => Show(owner, activate, false);
 
-        /// <summary>Shows the window for <paramref name="owner"/>; a modal window disables the owner until closed.</summary>
+        /// <summary>
+        /// Shows the window in a popup for <paramref name="owner"/>: at Left and Top (screen) when both are
+        /// set, else centred on the owner. A modal window disables the owner until closed.
+        /// </summary>
         public void Show(FrameworkElement owner, bool activate, bool isModal)
         {
             Owner = owner;
@@ -266,6 +270,13 @@ namespace Infragistics.Windows.Controls
             if (isModal && owner != null) owner.IsEnabled = false;
             isOpen = true;
             Visibility = Visibility.Visible;
+            if (host == null) host = new Popup { Child = this, StaysOpen = true, AllowsTransparency = !UseOSNonClientArea };
+            bool placed = !double.IsNaN(Left) && !double.IsNaN(Top);
+            host.PlacementTarget = owner;
+            host.Placement = placed ? PlacementMode.AbsolutePoint : PlacementMode.Center;
+            host.HorizontalOffset = placed ? Left : 0;
+            host.VerticalOffset = placed ? Top : 0;
+            host.IsOpen = true;
             if (activate) Focus();
         }
 
@@ -276,6 +287,7 @@ namespace Infragistics.Windows.Controls
             Closing?.Invoke(this, args);
             if (args.Cancel) return;
             isOpen = false;
+            host.IsOpen = false;
             if (IsModal && Owner != null) Owner.IsEnabled = true;
             IsModal = false;
             Owner = null;

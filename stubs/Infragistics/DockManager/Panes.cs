@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Media;
@@ -45,8 +46,26 @@ namespace Infragistics.Windows.DockManager
         public static readonly RoutedEvent ClosedEvent = EventManager.RegisterRoutedEvent("Closed", RoutingStrategy.Bubble, typeof(EventHandler<PaneClosedEventArgs>), typeof(ContentPane));
         public static readonly RoutedEvent OptionsMenuOpeningEvent = EventManager.RegisterRoutedEvent("OptionsMenuOpening", RoutingStrategy.Bubble, typeof(EventHandler<PaneOptionsMenuOpeningEventArgs>), typeof(ContentPane));
 
+        /// <summary>The header above the content, which fills the rest of the pane.</summary>
+        private static readonly ControlTemplate PaneTemplate = CreateTemplate();
+
+        private static ControlTemplate CreateTemplate()
+        {
+            var header = new FrameworkElementFactory(typeof(ContentPresenter));
+            header.SetValue(ContentPresenter.ContentSourceProperty, "Header");
+            header.SetValue(DockPanel.DockProperty, Dock.Top);
+            header.SetBinding(VisibilityProperty, new Binding(nameof(HeaderVisibility)) { RelativeSource = RelativeSource.TemplatedParent });
+            var panel = new FrameworkElementFactory(typeof(DockPanel));
+            panel.AppendChild(header);
+            panel.AppendChild(new FrameworkElementFactory(typeof(ContentPresenter)));
+            var template = new ControlTemplate(typeof(ContentPane)) { VisualTree = panel };
+            template.Seal();
+            return template;
+        }
+
         public ContentPane()
         {
+            Template = PaneTemplate;
             foreach (RoutedCommand command in ContentPaneCommands.All)
                 CommandBindings.Add(new CommandBinding(command, (s, e) => ExecuteCommand((RoutedCommand)e.Command)));
         }
@@ -86,6 +105,13 @@ namespace Infragistics.Windows.DockManager
         public event EventHandler<PaneClosingEventArgs> Closing { add => AddHandler(ClosingEvent, value); remove => RemoveHandler(ClosingEvent, value); }
         public event EventHandler<PaneClosedEventArgs> Closed { add => AddHandler(ClosedEvent, value); remove => RemoveHandler(ClosedEvent, value); }
         public event EventHandler<PaneOptionsMenuOpeningEventArgs> OptionsMenuOpening { add => AddHandler(OptionsMenuOpeningEvent, value); remove => RemoveHandler(OptionsMenuOpeningEvent, value); }
+
+        protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
+        {
+            base.OnPropertyChanged(e);
+            // Showing or hiding a pane changes what its split pane or tab group shows.
+            if (e.Property == VisibilityProperty) DockManagerTree.Remeasure(this);
+        }
 
         internal void SetIsActivePane(bool value) => SetValue(IsActivePanePropertyKey, value);
 
@@ -151,22 +177,38 @@ namespace Infragistics.Windows.DockManager
         public ContentPane Pane { get; internal set; }
     }
 
-    /// <summary>Panes laid out side by side (or one above the other) with splitters.</summary>
+    /// <summary>
+    /// Panes laid out side by side (vertical splitters) or one above the other (horizontal splitters),
+    /// in proportion to their RelativeSize.
+    /// </summary>
     [ContentProperty("Panes")]
     public class SplitPane : FrameworkElement
     {
-        public static readonly DependencyProperty SplitterOrientationProperty = DependencyProperty.Register("SplitterOrientation", typeof(Orientation), typeof(SplitPane), new FrameworkPropertyMetadata(Orientation.Vertical));
-        public static readonly DependencyProperty RelativeSizeProperty = DependencyProperty.RegisterAttached("RelativeSize", typeof(Size), typeof(SplitPane), new FrameworkPropertyMetadata(new Size(100, 100)));
+        public static readonly DependencyProperty SplitterOrientationProperty = DependencyProperty.Register("SplitterOrientation", typeof(Orientation), typeof(SplitPane), new FrameworkPropertyMetadata(Orientation.Vertical, FrameworkPropertyMetadataOptions.AffectsMeasure));
+        public static readonly DependencyProperty RelativeSizeProperty = DependencyProperty.RegisterAttached("RelativeSize", typeof(Size), typeof(SplitPane), new FrameworkPropertyMetadata(new Size(100, 100), FrameworkPropertyMetadataOptions.AffectsParentMeasure));
+
+        private readonly VisualCollection children;
 
         public SplitPane()
         {
+            children = new VisualCollection(this);
             Panes = new ObservableCollection<FrameworkElement>();
             Panes.CollectionChanged += (s, e) =>
             {
                 if (e.OldItems != null) foreach (FrameworkElement old in e.OldItems) RemoveLogicalChild(old);
                 if (e.NewItems != null) foreach (FrameworkElement added in e.NewItems) AddLogicalChild(added);
+                DockManagerTree.Sync(children, Panes);
+                DockManagerTree.Remeasure(this);
             };
         }
+
+        protected override int VisualChildrenCount => children.Count;
+
+        protected override Visual GetVisualChild(int index) => children[index];
+
+        protected override Size MeasureOverride(Size availableSize) => DockManagerTree.Split(Panes, availableSize, SplitterOrientation == Orientation.Vertical, false);
+
+        protected override Size ArrangeOverride(Size finalSize) => DockManagerTree.Split(Panes, finalSize, SplitterOrientation == Orientation.Vertical, true);
 
         public Orientation SplitterOrientation { get => (Orientation)GetValue(SplitterOrientationProperty); set => SetValue(SplitterOrientationProperty, value); }
 
@@ -179,16 +221,32 @@ namespace Infragistics.Windows.DockManager
         public static void SetRelativeSize(DependencyObject d, Size value) => d.SetValue(RelativeSizeProperty, value);
     }
 
-    /// <summary>Content panes shown as tabs.</summary>
+    /// <summary>Content panes shown as tabs: each pane gets a PaneTabItem showing its header; the selected pane fills the group.</summary>
     public class TabGroupPane : TabControl
     {
         public static readonly DependencyProperty IsTabItemAreaVisibleProperty = DependencyProperty.Register("IsTabItemAreaVisible", typeof(bool), typeof(TabGroupPane), new FrameworkPropertyMetadata(true));
 
         public bool IsTabItemAreaVisible { get => (bool)GetValue(IsTabItemAreaVisibleProperty); set => SetValue(IsTabItemAreaVisibleProperty, value); }
 
-        protected override bool IsItemItsOwnContainerOverride(object item) => item is PaneTabItem || item is ContentPane;
+        protected override bool IsItemItsOwnContainerOverride(object item) => item is PaneTabItem;
 
         protected override DependencyObject GetContainerForItemOverride() => new PaneTabItem();
+
+        protected override void PrepareContainerForItemOverride(DependencyObject element, object item)
+        {
+            base.PrepareContainerForItemOverride(element, item);
+            if (element is PaneTabItem tab && item is ContentPane pane)
+            {
+                tab.SetBinding(HeaderedContentControl.HeaderProperty, new Binding(nameof(ContentPane.Header)) { Source = pane });
+                tab.SetBinding(VisibilityProperty, new Binding(nameof(Visibility)) { Source = pane });
+            }
+        }
+
+        protected override void OnItemsChanged(System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+        {
+            base.OnItemsChanged(e);
+            DockManagerTree.Remeasure(this);
+        }
     }
 
     /// <summary>The tab of a content pane in a TabGroupPane.</summary>
@@ -197,21 +255,34 @@ namespace Infragistics.Windows.DockManager
         public ContentPane Pane => Content as ContentPane ?? DataContext as ContentPane;
     }
 
-    /// <summary>The document area of a dock manager.</summary>
+    /// <summary>The document area of a dock manager: its split panes side by side, filling the area.</summary>
     [ContentProperty("Panes")]
     public class DocumentContentHost : FrameworkElement
     {
+        private readonly VisualCollection children;
+
         public DocumentContentHost()
         {
+            children = new VisualCollection(this);
             Panes = new ObservableCollection<SplitPane>();
             Panes.CollectionChanged += (s, e) =>
             {
                 if (e.OldItems != null) foreach (SplitPane old in e.OldItems) RemoveLogicalChild(old);
                 if (e.NewItems != null) foreach (SplitPane added in e.NewItems) AddLogicalChild(added);
+                DockManagerTree.Sync(children, Panes);
+                InvalidateMeasure();
             };
         }
 
         public ObservableCollection<SplitPane> Panes { get; }
+
+        protected override int VisualChildrenCount => children.Count;
+
+        protected override Visual GetVisualChild(int index) => children[index];
+
+        protected override Size MeasureOverride(Size availableSize) => DockManagerTree.Split(Panes, availableSize, true, false);
+
+        protected override Size ArrangeOverride(Size finalSize) => DockManagerTree.Split(Panes, finalSize, true, true);
 
         protected override System.Collections.IEnumerator LogicalChildren => Panes.ToList().GetEnumerator();
     }

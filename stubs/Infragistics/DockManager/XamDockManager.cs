@@ -8,6 +8,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Markup;
+using System.Windows.Media;
 using System.Xml.Linq;
 using Infragistics.Windows.Controls;
 using Infragistics.Windows.DockManager.Dragging;
@@ -21,7 +22,7 @@ namespace Infragistics.Windows.DockManager
     /// </summary>
     public class XamDockManager : ContentControl
     {
-        public static readonly DependencyProperty InitialLocationProperty = DependencyProperty.RegisterAttached("InitialLocation", typeof(InitialPaneLocation), typeof(XamDockManager), new FrameworkPropertyMetadata(InitialPaneLocation.DockedLeft));
+        public static readonly DependencyProperty InitialLocationProperty = DependencyProperty.RegisterAttached("InitialLocation", typeof(InitialPaneLocation), typeof(XamDockManager), new FrameworkPropertyMetadata(InitialPaneLocation.DockedLeft, (d, e) => (LogicalTreeHelper.GetParent(d) as XamDockManager)?.SyncPanes()));
         public static readonly DependencyProperty FloatingLocationProperty = DependencyProperty.RegisterAttached("FloatingLocation", typeof(Point?), typeof(XamDockManager));
         public static readonly DependencyProperty FloatingSizeProperty = DependencyProperty.RegisterAttached("FloatingSize", typeof(Size), typeof(XamDockManager), new FrameworkPropertyMetadata(Size.Empty));
         public static readonly DependencyProperty AllowMaximizeFloatingWindowsProperty = DependencyProperty.Register("AllowMaximizeFloatingWindows", typeof(bool), typeof(XamDockManager));
@@ -40,15 +41,27 @@ namespace Infragistics.Windows.DockManager
 
         private readonly List<ContentPane> activationOrder = new List<ContentPane>();
         private ContentPane activePane;
+        private readonly VisualCollection docked;
+        private readonly List<PaneToolWindow> floating = new List<PaneToolWindow>();
+
+        static XamDockManager()
+        {
+            // No theme template: the docked split panes and the content are the manager's own visual children.
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(XamDockManager), new FrameworkPropertyMetadata(typeof(XamDockManager)));
+        }
 
         public XamDockManager()
         {
+            docked = new VisualCollection(this);
             Panes = new ObservableCollection<SplitPane>();
             Panes.CollectionChanged += (s, e) =>
             {
                 if (e.OldItems != null) foreach (SplitPane old in e.OldItems) RemoveLogicalChild(old);
                 if (e.NewItems != null) foreach (SplitPane added in e.NewItems) AddLogicalChild(added);
+                SyncPanes();
             };
+            Loaded += (s, e) => SyncPanes();
+            Unloaded += (s, e) => SyncPanes();
         }
 
         /// <summary>The docked and floating split panes (the document area is the Content).</summary>
@@ -105,9 +118,99 @@ namespace Infragistics.Windows.DockManager
             var window = new PaneToolWindow(splitPane);
             Point? location = GetFloatingLocation(splitPane);
             if (location.HasValue) { window.Left = location.Value.X; window.Top = location.Value.Y; }
+            Size size = GetFloatingSize(splitPane);
+            if (!size.IsEmpty) { window.Width = size.Width; window.Height = size.Height; }
+            floating.Add(window);
             window.Show(this, false);
             OnToolWindowLoaded(new PaneToolWindowEventArgs(window));
         }
+
+        private static bool IsFloating(SplitPane split)
+            => GetInitialLocation(split) == InitialPaneLocation.DockableFloating || GetInitialLocation(split) == InitialPaneLocation.FloatingOnly;
+
+        /// <summary>
+        /// Makes the docked split panes and the content the visual children, and shows each floating
+        /// split pane in a window of its own while the manager is loaded.
+        /// </summary>
+        private void SyncPanes()
+        {
+            foreach (PaneToolWindow window in floating.Where(w => !IsLoaded || !Panes.Contains(w.Pane) || !IsFloating(w.Pane)).ToList())
+            {
+                floating.Remove(window);
+                window.Close();
+            }
+            DockManagerTree.Sync(docked, Panes.Where(p => !IsFloating(p)).Cast<UIElement>().Concat(new[] { Content as UIElement }).Where(e => e != null));
+            if (IsLoaded)
+                foreach (SplitPane split in Panes.Where(p => IsFloating(p) && floating.All(w => w.Pane != p)).ToList())
+                    ShowFloating(split);
+            InvalidateMeasure();
+        }
+
+        protected override void OnContentChanged(object oldContent, object newContent)
+        {
+            base.OnContentChanged(oldContent, newContent);
+            SyncPanes();
+        }
+
+        protected override int VisualChildrenCount => docked.Count;
+
+        protected override Visual GetVisualChild(int index) => docked[index];
+
+        /// <summary>
+        /// Docks the shown split panes at their sides in Panes order; one without a set width (or height)
+        /// shares the room left with the panes after it and the content (if any), which fills the rest.
+        /// </summary>
+        protected override Size MeasureOverride(Size constraint)
+        {
+            List<SplitPane> shown = Panes.Where(p => !IsFloating(p) && DockManagerTree.Shows(p)).ToList();
+            double usedWidth = 0, usedHeight = 0, width = 0, height = 0, contentShare = Content is UIElement ? 1 : 0;
+            foreach (SplitPane split in Panes.Where(p => !IsFloating(p) && !shown.Contains(p))) split.Measure(new Size());
+            for (int i = 0; i < shown.Count; i++)
+            {
+                SplitPane split = shown[i];
+                double roomWidth = Math.Max(0, constraint.Width - usedWidth), roomHeight = Math.Max(0, constraint.Height - usedHeight);
+                if (IsSide(split))
+                {
+                    split.Measure(new Size(double.IsNaN(split.Width) ? roomWidth / (shown.Count - i + contentShare) : roomWidth, roomHeight));
+                    height = Math.Max(height, usedHeight + split.DesiredSize.Height);
+                    usedWidth += split.DesiredSize.Width;
+                }
+                else
+                {
+                    split.Measure(new Size(roomWidth, double.IsNaN(split.Height) ? roomHeight / (shown.Count - i + contentShare) : roomHeight));
+                    width = Math.Max(width, usedWidth + split.DesiredSize.Width);
+                    usedHeight += split.DesiredSize.Height;
+                }
+            }
+            if (Content is UIElement content)
+            {
+                content.Measure(new Size(Math.Max(0, constraint.Width - usedWidth), Math.Max(0, constraint.Height - usedHeight)));
+                usedWidth += content.DesiredSize.Width;
+                usedHeight += content.DesiredSize.Height;
+            }
+            return new Size(Math.Max(width, usedWidth), Math.Max(height, usedHeight));
+        }
+
+        protected override Size ArrangeOverride(Size arrangeSize)
+        {
+            Rect room = new Rect(arrangeSize);
+            foreach (SplitPane split in Panes.Where(p => !IsFloating(p)))
+            {
+                if (!DockManagerTree.Shows(split)) { split.Arrange(new Rect()); continue; }
+                double width = Math.Min(split.DesiredSize.Width, room.Width), height = Math.Min(split.DesiredSize.Height, room.Height);
+                switch (GetInitialLocation(split))
+                {
+                    case InitialPaneLocation.DockedLeft: split.Arrange(new Rect(room.X, room.Y, width, room.Height)); room.X += width; room.Width -= width; break;
+                    case InitialPaneLocation.DockedRight: split.Arrange(new Rect(room.Right - width, room.Y, width, room.Height)); room.Width -= width; break;
+                    case InitialPaneLocation.DockedTop: split.Arrange(new Rect(room.X, room.Y, room.Width, height)); room.Y += height; room.Height -= height; break;
+                    default: split.Arrange(new Rect(room.X, room.Bottom - height, room.Width, height)); room.Height -= height; break;
+                }
+            }
+            (Content as UIElement)?.Arrange(room);
+            return arrangeSize;
+        }
+
+        private static bool IsSide(SplitPane split) => GetInitialLocation(split) == InitialPaneLocation.DockedLeft || GetInitialLocation(split) == InitialPaneLocation.DockedRight;
 
         #region Attached properties
 
@@ -206,7 +309,6 @@ namespace Infragistics.Windows.DockManager
                 SetInitialLocation(split, location == PaneLocation.FloatingOnly ? InitialPaneLocation.FloatingOnly : InitialPaneLocation.DockedLeft);
                 split.Panes.Add(pane);
                 Panes.Add(split);
-                if (location == PaneLocation.FloatingOnly) ShowFloating(split);
             }
             return true;
         }
@@ -350,17 +452,103 @@ namespace Infragistics.Windows.DockManager
     /// <summary>Floating window of a dock manager holding one split pane.</summary>
     public class PaneToolWindow : ToolWindow
     {
+        static PaneToolWindow()
+        {
+            // No theme template: the split pane (a logical child of the dock manager) is the only visual child.
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(PaneToolWindow), new FrameworkPropertyMetadata(typeof(PaneToolWindow)));
+        }
+
         internal PaneToolWindow(SplitPane pane)
         {
             Pane = pane;
+            AddVisualChild(pane);
         }
 
         public SplitPane Pane { get; }
+
+        protected override int VisualChildrenCount => VisualTreeHelper.GetParent(Pane) == this ? 1 : 0;
+
+        protected override Visual GetVisualChild(int index) => Pane;
+
+        protected override Size MeasureOverride(Size constraint)
+        {
+            Pane.Measure(constraint);
+            return Pane.DesiredSize;
+        }
+
+        protected override Size ArrangeOverride(Size arrangeBounds)
+        {
+            Pane.Arrange(new Rect(arrangeBounds));
+            return arrangeBounds;
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            RemoveVisualChild(Pane);
+            base.OnClosed(e);
+        }
     }
 
     /// <summary>Walks the logical structure of panes (split panes, tab groups, document host).</summary>
     internal static class DockManagerTree
     {
+        /// <summary>True for a visible pane, or a visible split pane or tab group holding one.</summary>
+        public static bool Shows(UIElement element)
+            => element.Visibility != Visibility.Collapsed
+               && (element is SplitPane split ? split.Panes.Any(Shows) : !(element is TabGroupPane group) || group.Items.OfType<UIElement>().Any(Shows));
+
+        /// <summary>Makes the wanted elements, and only them, the visual children held in <paramref name="children"/>.</summary>
+        public static void Sync(VisualCollection children, IEnumerable<UIElement> wanted)
+        {
+            List<UIElement> list = wanted.ToList();
+            foreach (Visual old in children.Cast<Visual>().Where(v => !list.Contains(v)).ToList()) children.Remove(old);
+            foreach (UIElement added in list.Where(e => !children.Contains(e))) children.Add(added);
+        }
+
+        /// <summary>Has the containers of a changed pane, up to its dock manager, measure again: what they show may have changed.</summary>
+        public static void Remeasure(DependencyObject d)
+        {
+            for (DependencyObject current = d; current != null; current = GetParent(current))
+            {
+                (current as UIElement)?.InvalidateMeasure();
+                if (current is XamDockManager) break;
+            }
+        }
+
+        /// <summary>
+        /// Measures (or arranges) the shown panes side by side (across) or one above the other, each
+        /// taking room in proportion to its RelativeSize; the panes fill the room they are given.
+        /// </summary>
+        public static Size Split(IEnumerable<FrameworkElement> panes, Size size, bool across, bool arrange)
+        {
+            List<FrameworkElement> all = panes.ToList(), shown = all.Where(Shows).ToList();
+            double total = shown.Sum(p => Weight(p, across)), length = across ? size.Width : size.Height, offset = 0, breadth = 0;
+            foreach (FrameworkElement pane in all)
+            {
+                if (!shown.Contains(pane))
+                {
+                    if (arrange) pane.Arrange(new Rect()); else pane.Measure(new Size());
+                    continue;
+                }
+                double share = length * Weight(pane, across) / total;
+                Size room = across ? new Size(share, size.Height) : new Size(size.Width, share);
+                if (arrange)
+                {
+                    pane.Arrange(new Rect(across ? new Point(offset, 0) : new Point(0, offset), room));
+                    offset += share;
+                    continue;
+                }
+                pane.Measure(room);
+                offset += across ? pane.DesiredSize.Width : pane.DesiredSize.Height;
+                breadth = Math.Max(breadth, across ? pane.DesiredSize.Height : pane.DesiredSize.Width);
+            }
+            if (arrange) return size;
+            Size natural = across ? new Size(offset, breadth) : new Size(breadth, offset);
+            return new Size(double.IsInfinity(size.Width) ? natural.Width : size.Width, double.IsInfinity(size.Height) ? natural.Height : size.Height);
+        }
+
+        private static double Weight(FrameworkElement pane, bool across) => across ? SplitPane.GetRelativeSize(pane).Width : SplitPane.GetRelativeSize(pane).Height;
+
         public static DependencyObject GetParent(DependencyObject d)
             => LogicalTreeHelper.GetParent(d) ?? (d is System.Windows.Media.Visual ? System.Windows.Media.VisualTreeHelper.GetParent(d) : null);
 

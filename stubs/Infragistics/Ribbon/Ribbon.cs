@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using System.Windows.Markup;
 using System.Windows.Media;
 using Infragistics.Windows.Ribbon.Events;
@@ -48,9 +49,25 @@ namespace Infragistics.Windows.Ribbon
             => d.SetValue(HasCaptionPropertyKey, !string.IsNullOrEmpty((string)e.NewValue));
     }
 
-    /// <summary>A group of tools on a ribbon tab.</summary>
+    /// <summary>A group of tools on a ribbon tab, laid out in columns.</summary>
     public class RibbonGroup : ItemsControl
     {
+        private static readonly ItemsPanelTemplate ColumnsPanel = CreatePanel();
+
+        public RibbonGroup()
+        {
+            ItemsPanel = ColumnsPanel;
+        }
+
+        private static ItemsPanelTemplate CreatePanel()
+        {
+            var panel = new FrameworkElementFactory(typeof(WrapPanel));
+            panel.SetValue(WrapPanel.OrientationProperty, Orientation.Vertical);
+            var template = new ItemsPanelTemplate(panel);
+            template.Seal();
+            return template;
+        }
+
         public static readonly DependencyProperty CaptionProperty = DependencyProperty.Register("Caption", typeof(string), typeof(RibbonGroup));
         public static readonly DependencyProperty IdProperty = RibbonToolHelper.IdProperty.AddOwner(typeof(RibbonGroup));
         public static readonly DependencyProperty KeyTipProperty = RibbonToolHelper.KeyTipProperty.AddOwner(typeof(RibbonGroup));
@@ -91,25 +108,61 @@ namespace Infragistics.Windows.Ribbon
         public XamRibbon Ribbon => XamRibbon.FindRibbon(this);
     }
 
-    /// <summary>The tools pinned above (or below) the ribbon.</summary>
+    /// <summary>The tools pinned above (or below) the ribbon, in a row.</summary>
     public class QuickAccessToolbar : ItemsControl
     {
+        private static readonly ItemsPanelTemplate RowPanel = CreatePanel();
+
+        public QuickAccessToolbar()
+        {
+            ItemsPanel = RowPanel;
+        }
+
+        private static ItemsPanelTemplate CreatePanel()
+        {
+            var panel = new FrameworkElementFactory(typeof(StackPanel));
+            panel.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal);
+            var template = new ItemsPanelTemplate(panel);
+            template.Seal();
+            return template;
+        }
+
         public static readonly RoutedEvent QuickCustomizeMenuOpeningEvent = EventManager.RegisterRoutedEvent("QuickCustomizeMenuOpening", RoutingStrategy.Bubble, typeof(EventHandler<ToolOpeningEventArgs>), typeof(QuickAccessToolbar));
 
         public event EventHandler<ToolOpeningEventArgs> QuickCustomizeMenuOpening { add => AddHandler(QuickCustomizeMenuOpeningEvent, value); remove => RemoveHandler(QuickCustomizeMenuOpeningEvent, value); }
 
     }
 
-    /// <summary>Stands in the quick access toolbar for the ribbon tool whose Id is TargetId.</summary>
+    /// <summary>
+    /// Stands in the quick access toolbar for the ribbon tool whose Id is TargetId, showing a clone of it
+    /// that runs the tool's command and raises its Click.
+    /// </summary>
     public class QatPlaceholderTool : ContentControl
     {
         public static readonly DependencyProperty TargetIdProperty = DependencyProperty.Register("TargetId", typeof(string), typeof(QatPlaceholderTool));
 
-        public QatPlaceholderTool() { }
+        public QatPlaceholderTool()
+        {
+            Loaded += (s, e) => ShowTarget();
+        }
 
-        public QatPlaceholderTool(string targetId)
+        public QatPlaceholderTool(string targetId) : this()
         {
             TargetId = targetId;
+        }
+
+        private void ShowTarget()
+        {
+            FrameworkElement target = Target;
+            if (Content != null || target == null) return;
+            FrameworkElement clone = ((IRibbonTool)target).ToolProxy.Clone(target);
+            if (target is ButtonBase && clone is ButtonBase button)
+            {
+                foreach (DependencyProperty property in new[] { ContentProperty, ButtonBase.CommandProperty, ButtonBase.CommandParameterProperty })
+                    button.SetBinding(property, new Binding(property.Name) { Source = target });
+                button.Click += (s, e) => target.RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent, target));
+            }
+            Content = clone;
         }
 
         public string TargetId { get => (string)GetValue(TargetIdProperty); set => SetValue(TargetIdProperty, value); }
@@ -128,8 +181,29 @@ namespace Infragistics.Windows.Ribbon
         public static readonly DependencyProperty IsMinimizedProperty = DependencyProperty.Register("IsMinimized", typeof(bool), typeof(XamRibbon));
         public static readonly RoutedEvent RibbonTabItemSelectedEvent = EventManager.RegisterRoutedEvent("RibbonTabItemSelected", RoutingStrategy.Bubble, typeof(EventHandler<RibbonTabItemSelectedEventArgs>), typeof(XamRibbon));
 
+        /// <summary>The quick access toolbar above the tabs; the selected tab shows its groups.</summary>
+        private static readonly ControlTemplate RibbonTemplate = CreateTemplate();
+
+        private static ControlTemplate CreateTemplate()
+        {
+            var toolbar = new FrameworkElementFactory(typeof(ContentPresenter));
+            toolbar.SetValue(DockPanel.DockProperty, Dock.Top);
+            toolbar.SetBinding(ContentPresenter.ContentProperty, new Binding(nameof(QuickAccessToolbar)) { RelativeSource = RelativeSource.TemplatedParent });
+            var tabs = new FrameworkElementFactory(typeof(TabControl));
+            tabs.SetBinding(ItemsControl.ItemsSourceProperty, new Binding(nameof(Tabs)) { RelativeSource = RelativeSource.TemplatedParent });
+            tabs.SetBinding(Selector.SelectedItemProperty, new Binding(nameof(SelectedTab)) { RelativeSource = RelativeSource.TemplatedParent, Mode = BindingMode.TwoWay });
+            var panel = new FrameworkElementFactory(typeof(DockPanel));
+            panel.SetValue(ClipToBoundsProperty, true);
+            panel.AppendChild(toolbar);
+            panel.AppendChild(tabs);
+            var template = new ControlTemplate(typeof(XamRibbon)) { VisualTree = panel };
+            template.Seal();
+            return template;
+        }
+
         public XamRibbon()
         {
+            Template = RibbonTemplate;
             Tabs = new ObservableCollection<RibbonTabItem>();
             Tabs.CollectionChanged += (s, e) =>
             {
