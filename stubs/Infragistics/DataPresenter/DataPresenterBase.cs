@@ -32,6 +32,8 @@ namespace Infragistics.Windows.DataPresenter
         public static readonly DependencyProperty CalculationAdapterProperty = DependencyProperty.Register("CalculationAdapter", typeof(object), typeof(DataPresenterBase));
 
         private readonly GridViewPanelFlat panel = new GridViewPanelFlat();
+        private readonly ScrollViewer scrollViewer;
+        private bool fillPending;
         private readonly Dictionary<Cell, CellValuePresenter> cellPresenters = new Dictionary<Cell, CellValuePresenter>();
         private readonly Dictionary<Record, RecordPresenter> recordPresenters = new Dictionary<Record, RecordPresenter>();
         private readonly Dictionary<(DataRecord, Field), List<DataValueInfo>> valueHistory = new Dictionary<(DataRecord, Field), List<DataValueInfo>>();
@@ -49,6 +51,10 @@ namespace Infragistics.Windows.DataPresenter
             Records = new RecordCollection(this, null);
             SelectedItems = new SelectedItemHolder(this);
             panel.Owner = this;
+            Grid.SetIsSharedSizeScope(panel, true);
+            scrollViewer = new ScrollViewer { Content = panel, CanContentScroll = true, HorizontalScrollBarVisibility = ScrollBarVisibility.Auto, Focusable = false };
+            AddVisualChild(scrollViewer);
+            AddHandler(MouseLeftButtonDownEvent, new MouseButtonEventHandler(OnRowMouseLeftButtonDown), true);
             foreach (RoutedCommand command in DataPresenterCommands.All)
                 CommandBindings.Add(new CommandBinding(command, (s, e) => ExecuteCommand((RoutedCommand)e.Command, e.Parameter), (s, e) => e.CanExecute = CanExecuteCommand((RoutedCommand)e.Command)));
         }
@@ -215,9 +221,10 @@ namespace Infragistics.Windows.DataPresenter
                     Records.Bind(DataSource, null);
             }
             finally { rebuilding = false; }
+            RequestFill();
         }
 
-        /// <summary>Picks the layout for an item: the one already used for its type, the default one, or a new one; the AssigningFieldLayoutToItem handlers may choose another.</summary>
+        /// <summary>Picks the layout for an item: the one keyed by its type (a DataRowView's by its table's name), the one already used for its type, the default one, or a new one; the AssigningFieldLayoutToItem handlers may choose another.</summary>
         internal FieldLayout ResolveFieldLayout(object item, RecordCollection owner)
         {
             ExpandableFieldRecord parentRecord = owner.ParentRecord as ExpandableFieldRecord;
@@ -225,7 +232,7 @@ namespace Infragistics.Windows.DataPresenter
             Type itemType = item.GetType();
             var properties = System.ComponentModel.TypeDescriptor.GetProperties(item);
             bool FieldsMatch(FieldLayout l) => l.Fields.Count > 0 && l.Fields.Where(f => f.BindingType != BindingType.Unbound && f.BindingType != BindingType.UnboundDataValue).All(f => properties[f.Name] != null);
-            bool KeyMatches(FieldLayout l) => l.Key is Type t ? t.IsInstanceOfType(item) : l.Key is string k && (k == itemType.Name || k == itemType.FullName);
+            bool KeyMatches(FieldLayout l) => l.Key is Type t ? t.IsInstanceOfType(item) : l.Key is string k && (k == itemType.Name || k == itemType.FullName || (item as System.Data.DataRowView)?.Row.Table.TableName == k);
             FieldLayout layout = FieldLayouts.FirstOrDefault(KeyMatches)
                 ?? FieldLayouts.FirstOrDefault(l => l.ItemType == itemType && l.ParentFieldName == parentFieldName)
                 ?? FieldLayouts.FirstOrDefault(l => l.ItemType == null && parentFieldName != null && l.ParentFieldName == parentFieldName)
@@ -274,6 +281,7 @@ namespace Infragistics.Windows.DataPresenter
             if (activeRecord != null && activeRecord.ParentCollection != null && !activeRecord.ParentCollection.Contains(activeRecord))
                 ActiveRecord = null;
             Raise(new RecordsInViewChangedEventArgs(), RecordsInViewChangedEvent);
+            RequestFill();
         }
 
         internal bool OnRecordExpansionChanging(Record record, bool expanding)
@@ -288,6 +296,7 @@ namespace Infragistics.Windows.DataPresenter
             if (expanded) Raise(new RecordExpandedEventArgs(record), RecordExpandedEvent);
             else Raise(new RecordCollapsedEventArgs(record), RecordCollapsedEvent);
             Raise(new RecordsInViewChangedEventArgs(), RecordsInViewChangedEvent);
+            RequestFill();
         }
 
         internal void OnCellValueChanged(DataRecord record, Field field, object oldValue, object newValue)
@@ -511,6 +520,161 @@ namespace Infragistics.Windows.DataPresenter
         internal void UnregisterRecordPresenter(Record record, RecordPresenter presenter)
         {
             if (record != null && recordPresenters.TryGetValue(record, out RecordPresenter p) && p == presenter) recordPresenters.Remove(record);
+        }
+
+        protected override int VisualChildrenCount => 1;
+
+        protected override System.Windows.Media.Visual GetVisualChild(int index) => scrollViewer;
+
+        protected override Size MeasureOverride(Size constraint)
+        {
+            scrollViewer.Measure(constraint);
+            return scrollViewer.DesiredSize;
+        }
+
+        protected override Size ArrangeOverride(Size arrangeBounds)
+        {
+            scrollViewer.Arrange(new Rect(arrangeBounds));
+            return arrangeBounds;
+        }
+
+        /// <summary>Refills the panel once the current changes to the records are done.</summary>
+        private void RequestFill()
+        {
+            if (fillPending) return;
+            fillPending = true;
+            Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.DataBind, new Action(FillPanel));
+        }
+
+        /// <summary>Shows a label row for the fields of the records' most used layout, then a presenter per record in view.</summary>
+        private void FillPanel()
+        {
+            fillPending = false;
+            if (IsInEditMode) EndEditMode(true, true);
+            foreach (CellValuePresenter old in cellPresenters.Values.ToList()) old.Cell = null;
+            foreach (RecordPresenter old in recordPresenters.Values.ToList()) old.Record = null;
+            panel.Children.Clear();
+            Record[] view = GetRecordsInView(true);
+            FieldLayout labelLayout = view.OfType<DataRecord>().GroupBy(r => r.FieldLayout).OrderByDescending(g => g.Count()).FirstOrDefault()?.Key;
+            bool labelsShown = labelLayout != null && labelLayout.Settings.LabelLocation != LabelLocation.Hidden;
+            panel.Children.Add(MakeRow(labelsShown ? VisibleFields(labelLayout) : new List<Field>(), null, field =>
+            {
+                var label = new LabelPresenter();
+                Style style = field.Settings.LabelPresenterStyle ?? field.Owner?.FieldSettings.LabelPresenterStyle ?? FieldSettings.LabelPresenterStyle;
+                if (style != null) label.Style = style;
+                label.SetField(field);
+                return label;
+            }));
+            foreach (Record record in view)
+                panel.Children.Add(MakeRecordPresenter(record));
+            panel.SetVerticalOffset(panel.VerticalOffset);
+            panel.ScrollOwner?.InvalidateScrollInfo();
+        }
+
+        /// <summary>A data record shows its cells in a DataRecordCellArea; other records show their description.</summary>
+        private RecordPresenter MakeRecordPresenter(Record record)
+        {
+            if (!(record is DataRecord dataRecord))
+            {
+                RecordPresenter other = record is GroupByRecord ? new GroupByRecordPresenter() : (RecordPresenter)new ExpandableFieldRecordPresenter();
+                other.Record = record;
+                var header = new StackPanel { Orientation = Orientation.Horizontal };
+                header.Children.Add(MakeExpansionIndicator(record));
+                header.Children.Add(new TextBlock { Text = record.Description });
+                other.Content = header;
+                return other;
+            }
+            var presenter = new DataRecordPresenter();
+            Style presenterStyle = dataRecord.FieldLayout?.Settings.DataRecordPresenterStyle ?? FieldLayoutSettings.DataRecordPresenterStyle;
+            if (presenterStyle != null) presenter.Style = presenterStyle;
+            presenter.Record = dataRecord;
+            var cellArea = new DataRecordCellArea { Record = dataRecord };
+            Style cellAreaStyle = dataRecord.FieldLayout?.Settings.DataRecordCellAreaStyle ?? FieldLayoutSettings.DataRecordCellAreaStyle;
+            if (cellAreaStyle != null) cellArea.Style = cellAreaStyle;
+            cellArea.Content = MakeRow(VisibleFields(dataRecord), dataRecord, field =>
+            {
+                var cell = new CellValuePresenter();
+                Style style = field.Settings.CellValuePresenterStyle ?? field.Owner?.FieldSettings.CellValuePresenterStyle ?? FieldSettings.CellValuePresenterStyle;
+                if (style != null) cell.Style = style;
+                cell.Cell = dataRecord.Cells[field];
+                return cell;
+            });
+            presenter.Content = cellArea;
+            return presenter;
+        }
+
+        private static ExpansionIndicator MakeExpansionIndicator(Record record)
+        {
+            var indicator = new ExpansionIndicator { Content = "+", Visibility = record.HasChildren ? Visibility.Visible : Visibility.Hidden };
+            indicator.SetBinding(ToggleButton.IsCheckedProperty, new System.Windows.Data.Binding(nameof(Record.IsExpanded)) { Source = record, Mode = System.Windows.Data.BindingMode.TwoWay });
+            return indicator;
+        }
+
+        /// <summary>A row of one element per field, in columns shared with the other rows showing the same fields; a record's row starts with its expansion indicator.</summary>
+        private static Grid MakeRow(List<Field> fields, Record record, Func<Field, UIElement> makeElement)
+        {
+            var row = new Grid();
+            row.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto, SharedSizeGroup = "ExpansionIndicator" });
+            if (record != null) row.Children.Add(MakeExpansionIndicator(record));
+            foreach (Field field in fields)
+            {
+                row.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto, MinWidth = field.CellWidthResolved, SharedSizeGroup = "Field" + System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(field) });
+                UIElement element = makeElement(field);
+                Grid.SetColumn(element, row.ColumnDefinitions.Count - 1);
+                row.Children.Add(element);
+            }
+            return row;
+        }
+
+        /// <summary>A left mouse down on a row makes its cell (or record) active and selects the record; a double-click starts edit mode.</summary>
+        private void OnRowMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            CellValuePresenter cellPresenter = FindPresenter<CellValuePresenter>(e.OriginalSource as DependencyObject);
+            Record record = FindPresenter<RecordPresenter>(e.OriginalSource as DependencyObject)?.Record;
+            if (record == null) return;
+            Record anchor = activeRecord;
+            if (cellPresenter?.Cell != null) ActiveCell = cellPresenter.Cell;
+            else ActiveRecord = record;
+            if (!IsKeyboardFocusWithin) Focus();
+            SelectionType selection = record.FieldLayout?.Settings.SelectionTypeRecord ?? SelectionType.Default;
+            if (selection == SelectionType.Default) selection = FieldLayoutSettings.SelectionTypeRecord;
+            if (record is DataRecord && selection != SelectionType.None)
+            {
+                bool multiple = selection != SelectionType.Single;
+                Record[] view = GetRecordsInView(true);
+                int from = Array.IndexOf(view, anchor), to = Array.IndexOf(view, record);
+                if (multiple && (Keyboard.Modifiers & ModifierKeys.Control) != 0)
+                    record.IsSelected = !record.IsSelected;
+                else if (multiple && (Keyboard.Modifiers & ModifierKeys.Shift) != 0 && from >= 0)
+                {
+                    SelectedItems.Records.Clear();
+                    for (int i = Math.Min(from, to); i <= Math.Max(from, to); i++)
+                        if (view[i] is DataRecord dr && dr.FieldLayout == record.FieldLayout) dr.IsSelected = true;
+                }
+                else if (!(record.IsSelected && SelectedItems.Records.Count == 1))
+                {
+                    SelectedItems.Records.Clear();
+                    record.IsSelected = true;
+                }
+            }
+            if (e.ClickCount == 2 && cellPresenter?.Cell != null && !IsInEditMode)
+                ExecuteCommand(DataPresenterCommands.StartEditMode, cellPresenter.Cell);
+        }
+
+        /// <summary>F2 puts the active cell in edit mode; other keys go on to the program's handlers.</summary>
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            base.OnKeyDown(e);
+            if (!e.Handled && e.Key == Key.F2 && activeCell != null && !IsInEditMode)
+                e.Handled = ExecuteCommand(DataPresenterCommands.StartEditMode);
+        }
+
+        /// <summary>The nearest <typeparamref name="T"/> above <paramref name="element"/> inside this grid.</summary>
+        private T FindPresenter<T>(DependencyObject element) where T : DependencyObject
+        {
+            while (element != null && element != this && !(element is T))
+                element = element is System.Windows.Media.Visual ? System.Windows.Media.VisualTreeHelper.GetParent(element) : LogicalTreeHelper.GetParent(element);
+            return element as T;
         }
 
         #endregion

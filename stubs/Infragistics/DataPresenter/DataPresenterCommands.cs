@@ -149,7 +149,10 @@ namespace Infragistics.Windows.DataPresenter
             return false;
         }
 
-        private static List<Field> VisibleFields(DataRecord record) => record.FieldLayout?.Fields.Where(f => f.Visibility == Visibility.Visible).ToList() ?? new List<Field>();
+        private static List<Field> VisibleFields(DataRecord record) => VisibleFields(record.FieldLayout);
+
+        /// <summary>The fields shown as cells: visible ones that are not expandable (those show as child records).</summary>
+        private static List<Field> VisibleFields(FieldLayout layout) => layout?.Fields.Where(f => f.Visibility == Visibility.Visible && !f.IsExpandableResolved).ToList() ?? new List<Field>();
 
         private bool SetExpanded(Record record, bool expanded)
         {

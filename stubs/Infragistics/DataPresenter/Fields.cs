@@ -290,7 +290,8 @@ namespace Infragistics.Windows.DataPresenter
         public bool AllowResize { get => AllowResizeResolved; set => Settings.AllowResize = value; }
         public bool? AlwaysValidate { get => Settings.AlwaysValidate; set => Settings.AlwaysValidate = value; }
         public bool IsExpandable { get; set; }
-        public bool IsExpandableResolved => IsExpandable;
+        /// <summary>Expandable when set so, or when its data type is a collection (other than text).</summary>
+        public bool IsExpandableResolved => IsExpandable || (DataType != null && DataType != typeof(string) && typeof(System.Collections.IEnumerable).IsAssignableFrom(DataType));
 
         public FieldSettings Settings
         {
@@ -570,7 +571,7 @@ namespace Infragistics.Windows.DataPresenter
 
         public bool AllowDeleteResolved => Settings.AllowDelete ?? DataPresenter?.FieldLayoutSettings.AllowDelete ?? true;
 
-        /// <summary>Adds a field for every public property of <paramref name="itemType"/> that has no field yet.</summary>
+        /// <summary>Adds a field for every public property of <paramref name="itemType"/> that has no field yet; a field already there takes the property's type when it has none.</summary>
         internal void GenerateFields(object sampleItem)
         {
             PropertyDescriptorCollection properties = sampleItem != null ? TypeDescriptor.GetProperties(sampleItem) : (ItemType != null ? TypeDescriptor.GetProperties(ItemType) : null);
@@ -578,8 +579,14 @@ namespace Infragistics.Windows.DataPresenter
                 return;
             foreach (PropertyDescriptor property in properties)
             {
-                if (!property.IsBrowsable || Fields.Exists(property.Name))
+                if (!property.IsBrowsable)
                     continue;
+                Field existing = Fields[property.Name];
+                if (existing != null)
+                {
+                    if (existing.DataType == null) existing.DataType = property.PropertyType;
+                    continue;
+                }
                 Fields.Add(new Field(property.Name, property.DisplayName)
                 {
                     DataType = property.PropertyType,

@@ -36,10 +36,7 @@ namespace Infragistics.Windows.DataPresenter
             var presenter = (RecordPresenter)d;
             if (e.OldValue is Record old) old.DataPresenter?.UnregisterRecordPresenter(old, presenter);
             if (e.NewValue is Record record)
-            {
                 record.DataPresenter?.RegisterRecordPresenter(record, presenter);
-                presenter.Content = (record as DataRecord)?.DataItem ?? record.Description;
-            }
         }
     }
 
@@ -58,7 +55,7 @@ namespace Infragistics.Windows.DataPresenter
     }
 
     /// <summary>The area of a data record presenter that holds its cells.</summary>
-    public class DataRecordCellArea : Control
+    public class DataRecordCellArea : ContentControl
     {
         public static readonly DependencyProperty RecordProperty = DependencyProperty.Register("Record", typeof(DataRecord), typeof(DataRecordCellArea));
 
@@ -96,6 +93,8 @@ namespace Infragistics.Windows.DataPresenter
                 {
                     Value = cell.Value;
                     if (editor != null) editor.Value = cell.Value;
+                    else if (cell.EditorStyle != null || (cell.Field.Settings.EditorType ?? cell.Field.Owner?.FieldSettings.EditorType) != null) Content = Editor;
+                    else Content = DisplayValue(cell);
                     cell.DataPresenter?.RegisterCellPresenter(cell, this);
                 }
             }
@@ -136,6 +135,13 @@ namespace Infragistics.Windows.DataPresenter
                 }
                 return editor;
             }
+        }
+
+        /// <summary>The value shown outside edit mode: through the field's converter, in its format.</summary>
+        private static object DisplayValue(Cell cell)
+        {
+            object value = cell.Record.GetCellValue(cell.Field, true);
+            return value is IFormattable formattable && !string.IsNullOrEmpty(cell.Field.Format) ? formattable.ToString(cell.Field.Format, System.Globalization.CultureInfo.CurrentCulture) : value;
         }
 
         private static ValueEditor CreateEditor(Cell cell)
@@ -215,11 +221,16 @@ namespace Infragistics.Windows.DataPresenter
         }
     }
 
-    /// <summary>The scrolling panel of a grid; offsets count records (vertically) and pixels (horizontally).</summary>
+    /// <summary>
+    /// The scrolling panel of a grid: its first child is the label row, kept on top, then one row per record in view.
+    /// Offsets count records (vertically) and pixels (horizontally).
+    /// </summary>
     public class GridViewPanelFlat : Infragistics.Windows.Virtualization.RecyclingItemsPanel, IScrollInfo
     {
         private double verticalOffset;
         private double horizontalOffset;
+        private double extentWidth;
+        private int recordsShown;
 
         internal DataPresenterBase Owner { get; set; }
 
@@ -227,10 +238,11 @@ namespace Infragistics.Windows.DataPresenter
 
         public bool CanVerticallyScroll { get; set; } = true;
         public bool CanHorizontallyScroll { get; set; } = true;
-        public double ExtentWidth => ActualWidth;
+        public double ExtentWidth => extentWidth;
         public double ExtentHeight => RecordCount;
         public double ViewportWidth => ActualWidth;
-        public double ViewportHeight => InternalChildren.Count > 0 ? InternalChildren.Count : RecordCount;
+        /// <summary>The records that fit whole below the label row at the last layout.</summary>
+        public double ViewportHeight => recordsShown > 0 ? recordsShown : RecordCount;
         public double HorizontalOffset => horizontalOffset;
         public double VerticalOffset => verticalOffset;
         public ScrollViewer ScrollOwner { get; set; }
@@ -267,8 +279,8 @@ namespace Infragistics.Windows.DataPresenter
 
         public Rect MakeVisible(Visual visual, Rect rectangle)
         {
-            int index = InternalChildren.IndexOf(visual as UIElement);
-            if (index >= 0) SetVerticalOffset(index);
+            int index = InternalChildren.IndexOf(visual as UIElement) - 1;
+            if (index >= 0 && (index < verticalOffset || index >= verticalOffset + ViewportHeight)) SetVerticalOffset(index);
             return rectangle;
         }
 
@@ -277,9 +289,14 @@ namespace Infragistics.Windows.DataPresenter
             double width = 0, height = 0;
             foreach (UIElement child in InternalChildren)
             {
-                child.Measure(new Size(availableSize.Width, double.PositiveInfinity));
+                child.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
                 width = Math.Max(width, child.DesiredSize.Width);
                 height += child.DesiredSize.Height;
+            }
+            if (width != extentWidth)
+            {
+                extentWidth = width;
+                ScrollOwner?.InvalidateScrollInfo();
             }
             return new Size(double.IsInfinity(availableSize.Width) ? width : availableSize.Width, double.IsInfinity(availableSize.Height) ? height : availableSize.Height);
         }
@@ -287,16 +304,23 @@ namespace Infragistics.Windows.DataPresenter
         protected override Size ArrangeOverride(Size finalSize)
         {
             double y = 0;
+            int shown = 0;
             for (int i = 0; i < InternalChildren.Count; i++)
             {
                 UIElement child = InternalChildren[i];
-                if (i < verticalOffset)
+                if (i > 0 && i - 1 < verticalOffset)
                 {
                     child.Arrange(new Rect(0, 0, 0, 0));
                     continue;
                 }
                 child.Arrange(new Rect(-horizontalOffset, y, Math.Max(finalSize.Width, child.DesiredSize.Width), child.DesiredSize.Height));
                 y += child.DesiredSize.Height;
+                if (i > 0 && y <= finalSize.Height) shown++;
+            }
+            if (shown != recordsShown)
+            {
+                recordsShown = shown;
+                ScrollOwner?.InvalidateScrollInfo();
             }
             return finalSize;
         }
