@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using PRIVARA.Common;
 using PRIVARA.Constants;
 using PRIVARA.Core;
 using PRIVARA.EventManager;
@@ -28,11 +29,19 @@ namespace PRIVARA.Controls
         private MsConnectData _connectData;
 
         /// <summary>
-        /// Transfer of the database of the last login.
+        /// Transfer of the logged-in user's database.
         /// </summary>
         public TransferViewModel()
         {
-            _connectData = new MsConnectData(false, ConnectionType.Transfer);
+            var user = CurrentUserClass.Instance;
+            _connectData = new MsConnectData(false, ConnectionType.Transfer)
+            {
+                SrvLabel = user.ServerName,
+                DataBaseLabel = user.DatabaseName,
+                IntegratedSecurity = user.TrustedConnection,
+                UserName = user.DdUserName,
+                PassW = user.DdPassword
+            };
             TransferCommand = new DelegateCommand(StartTransfer, () => !TransferActionInProcess);
         }
 

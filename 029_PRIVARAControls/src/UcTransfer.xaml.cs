@@ -1,10 +1,12 @@
 using System;
+using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 using PRIVARA.Controls.Custom_Controls;
+using PRIVARA.Controls.Windows;
 using PRIVARA.EventManager;
 using PRIVARA.PhdSql.ManageDatabase;
 using PRIVARA.ViewModels;
@@ -84,6 +86,7 @@ namespace PRIVARA.Controls
         private void OnCancelClick(object sender, RoutedEventArgs e)
         {
             Dispose();
+            DialogService.Instance.CloseDialogView(this);
         }
 
         private void OnTransferCompleted(object sender, PhdEventArgs<string> e)
@@ -115,19 +118,12 @@ namespace PRIVARA.Controls
             });
         }
 
-        private static void OnReadDatabaseNames(MsConnectData connectionData)
+        private void OnReadDatabaseNames(MsConnectData connectionData)
         {
             // A null connection skips the database-name read.
             if (connectionData == null) return;
-            var arr = new srvNameVersion();
-            if (connectionData.IntegratedSecurity)
-            {
-                arr.readDatabaseNames(connectionData.SelectedServer, true);
-            }
-            else
-            {
-                arr.readDatabaseNames(connectionData.SelectedServer, connectionData.UserName.Trim(), connectionData.PassW.Trim(), true);
-            }
+            var server = UcConnectionComponent.ReadDatabaseNames(connectionData);
+            Dispatcher.Invoke(() => DataBaseComboBox.ItemsSource = server.Databases.Select(d => d.Label).ToList());
         }
 
         // Updates the view model password when the password in the PasswordBox is changed

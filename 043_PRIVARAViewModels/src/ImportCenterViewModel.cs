@@ -333,7 +333,7 @@ namespace PRIVARA.ViewModels
                 // completion handlers clear it.
                 _importInProgress = true;
 
-                DialogService.Instance.CloseDialogByViewModel(this);
+                DialogService.Instance.CloseDialogByTitle(ImportCenterTitle);
             }
             else
                 DialogService.Instance.ShowMessage("Invalid Scenario name.", "Error");

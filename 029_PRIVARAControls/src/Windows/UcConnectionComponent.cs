@@ -1,9 +1,13 @@
+using System;
 using System.Collections;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
+using PRIVARA.Common;
 using PRIVARA.Constants;
+using PRIVARA.PhdSql.ManageDatabase;
 using PRIVARA.ViewModels.Classes;
 
 namespace PRIVARA.Controls.Windows
@@ -48,8 +52,17 @@ namespace PRIVARA.Controls.Windows
             grid.ColumnDefinitions.Add(new ColumnDefinition());
 
             AddRow(grid, "Server:", BoundTextBox(nameof(MsConnectData.SrvLabel)));
-            _databaseCombo = new ComboBox { IsEditable = true };
+            _databaseCombo = new ComboBox { IsEditable = true, DisplayMemberPath = "Name" };
             _databaseCombo.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("DataBases"));
+            _databaseCombo.DropDownOpened += (s, e) =>
+            {
+                var combo = _databaseCombo;
+                Task.Run(() =>
+                {
+                    ReadDatabaseNames(connectData);
+                    combo.Dispatcher.BeginInvoke(new Action(() => combo.GetBindingExpression(ItemsControl.ItemsSourceProperty)?.UpdateTarget()));
+                });
+            };
             _databaseCombo.SetBinding(ComboBox.TextProperty, new Binding(nameof(MsConnectData.DataBaseLabel)) { UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
             AddRow(grid, "Database:", _databaseCombo);
 
@@ -73,6 +86,25 @@ namespace PRIVARA.Controls.Windows
             AddRow(grid, "Password:", password);
 
             Content = grid;
+        }
+
+        /// <summary>
+        /// Reads the names of the program's databases on the connection's server, with its sign-in,
+        /// into the connection's SelectedServer, and returns that server.
+        /// </summary>
+        public static PhdServerCl ReadDatabaseNames(MsConnectData connectData)
+        {
+            var server = connectData.SelectedServer;
+            var names = new srvNameVersion();
+            if (connectData.IntegratedSecurity)
+            {
+                names.readDatabaseNames(server, true);
+            }
+            else
+            {
+                names.readDatabaseNames(server, connectData.UserName.Trim(), connectData.PassW.Trim(), true);
+            }
+            return server;
         }
 
         private static TextBox BoundTextBox(string path)
