@@ -279,6 +279,7 @@ namespace PRIVARA.PHDWin {
 
 				CurrentCaseCl.Instance.EventMgr.Fire("CaseList_SortOrderPersistsCurrent", this,
 					new PhdEventArgs<string>("CaseList_SortOrderPersistsCurrent"));
+				UserUserCl.SaveCurrentUser(CurrentUserClass.Instance);
 				this.Login(true, false, true);
 			}, true);
 		}

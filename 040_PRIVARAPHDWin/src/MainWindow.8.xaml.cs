@@ -415,6 +415,16 @@ namespace PRIVARA.PHDWin
             LoadSelectedViewLayout(true);
         }
 
+        private void ManageViewsButtonClick(object sender, RoutedEventArgs e)
+        {
+            UserViewsViewModel.Instance.InitializeNames();
+            var dialog = ViewDialogViewModel.Instance;
+            dialog.DialogTitle = UIResources.ManageViewsTitle;
+            dialog.DefaultHeight = double.NaN;
+            dialog.DefaultWidth = double.NaN;
+            DialogService.Instance.Show(dialog);
+        }
+
         #endregion
 
         #region Helpers

@@ -132,6 +132,7 @@ namespace PRIVARA.PHDWin
             RefreshCurrentViewButton = new ButtonTool();
             RefreshCurrentViewButton.Click += RefreshViewButtonClick;
             ManageViewsButton = new ButtonTool();
+            ManageViewsButton.Click += ManageViewsButtonClick;
             SaveViewButton = new MenuTool();
             // SaveViewButton and FavoriteButton are MenuTools with a Click handler, so the
             // top-level click runs an action while the drop-down still offers the menu items.
@@ -512,13 +513,13 @@ namespace PRIVARA.PHDWin
             OpenHelpViewerSettingsMenu = new ButtonTool();
             LoggingSettingsButton = new ButtonTool();
             LoggingSettingsButton.Click += LoggingBtn_Click;
-            var firstTutorialButton = new ButtonTool();
-            // The three tutorial buttons share OpenTutorialClick, which must tell them apart by
-            // sender.
+            var firstTutorialButton = new ButtonTool { Tag = UIResources.OnlineTutorials1Url };
+            // The three tutorial buttons share OpenTutorialClick, which opens the link in the
+            // sender's Tag.
             firstTutorialButton.Click += OpenTutorialClick;
-            var secondTutorialButton = new ButtonTool();
+            var secondTutorialButton = new ButtonTool { Tag = UIResources.OnlineTutorials2Url };
             secondTutorialButton.Click += OpenTutorialClick;
-            var thirdTutorialButton = new ButtonTool();
+            var thirdTutorialButton = new ButtonTool { Tag = UIResources.OnlineTutorials3Url };
             thirdTutorialButton.Click += OpenTutorialClick;
 
             ImportRibbonButton = new ButtonTool();

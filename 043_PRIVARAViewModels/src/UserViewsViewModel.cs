@@ -335,7 +335,8 @@ namespace PRIVARA.ViewModels
 
       /// <summary>
       /// Only the label is remembered, because the View_Deleted broadcast sent on accept identifies
-      /// views by name.
+      /// views by name. The view's row is marked deleted, so the save on accept deletes it through
+      /// UserViewsClass; the reload on cancel drops the mark.
       /// </summary>
       public void RemoveView(UserViewsCl view)
       {
@@ -344,6 +345,7 @@ namespace PRIVARA.ViewModels
             _deletedViews = new List<string>();
          }
          _deletedViews.Add(view.Label);
+         view.Dirty = RecordStatus.Delete;
          WorkList.Remove(view);
       }
 
