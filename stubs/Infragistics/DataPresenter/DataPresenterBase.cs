@@ -52,7 +52,7 @@ namespace Infragistics.Windows.DataPresenter
             SelectedItems = new SelectedItemHolder(this);
             panel.Owner = this;
             Grid.SetIsSharedSizeScope(panel, true);
-            scrollViewer = new ScrollViewer { Content = panel, CanContentScroll = true, HorizontalScrollBarVisibility = ScrollBarVisibility.Auto, Focusable = false };
+            scrollViewer = new ScrollViewer { Name = "PART_PrimaryScrollViewer", Content = panel, CanContentScroll = true, HorizontalScrollBarVisibility = ScrollBarVisibility.Auto, Focusable = false };
             AddVisualChild(scrollViewer);
             AddHandler(MouseLeftButtonDownEvent, new MouseButtonEventHandler(OnRowMouseLeftButtonDown), true);
             foreach (RoutedCommand command in DataPresenterCommands.All)
