@@ -99,8 +99,8 @@ namespace PRIVARA.PHDWin
                     FilterCasesButton.SetValue(RibbonOverride.ScreenToolTipProperty, ReportProgressTask.ReportRunning ? UIResources.ReportRunningDisabled : UIResources.FilterCasesTitleDesc);
                 }
 
-                // The scenario box and the report buttons only get the running-report tooltip.
-                // They are not disabled here.
+                // The scenario box and the report buttons only get the running-report tooltip here;
+                // their IsEnabled is bound to this property (BuildLayout).
                 if (ScenarioBox != null)
                 {
                     ScenarioBox.SetValue(RibbonOverride.ScreenToolTipProperty, ReportProgressTask.ReportRunning ? UIResources.ReportRunningDisabled : UIResources.ScenarioBoxDesc);

@@ -484,6 +484,7 @@ namespace PRIVARA.PHDWin {
 				}
 			}
 
+			EventMgr.Fire("RefreshCaselist", this, new PhdEventArgs<string>("Scenario Changed", CurrentUserClass.Instance.ScenarioId));
 			return false;
 		}
 

@@ -95,6 +95,8 @@ namespace PRIVARA.PHDWin
             // item lists are filled when the drop-down opens rather than here.
             ScenarioBox.DropDownOpened += ScenarioBox_DropDownOpened;
             ScenarioBox.SelectionChanged += OnScenarioBoxSelectionChanged;
+            // The scenario box and the run report tools are disabled while reports run.
+            Bind(ScenarioBox, IsEnabledProperty, this, nameof(ScenariosEnabled), BindingMode.OneWay);
             PreviousCaseButton = new ButtonTool();
             NextCaseButton = new ButtonTool();
             CaseSaveToolBarButton = new ButtonTool();
@@ -427,6 +429,8 @@ namespace PRIVARA.PHDWin
             RunGroup = new RibbonGroup();
             RunReportButton = new ButtonTool();
             MultiScenarioRunReportButton = new ButtonTool();
+            Bind(RunReportButton, IsEnabledProperty, this, nameof(ScenariosEnabled), BindingMode.OneWay);
+            Bind(MultiScenarioRunReportButton, IsEnabledProperty, this, nameof(ScenariosEnabled), BindingMode.OneWay);
             MultiBatchRunReportMenu = new MenuTool();
             // Batch report and integration menus are filled in Opening, so their items reflect
             // state at the moment the menu opens.
