@@ -1,5 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.Reflection;
+using PRIVARA.Common.Events;
+using PRIVARA.EventManager;
 using PRIVARA.GlobalEditor;
 using PRIVARA.PhdSql.Tables.Corp;
 using Xunit;
@@ -51,6 +54,29 @@ namespace PHDWin.Tests
             editor.LoadNextStep(0, 0, 3, field);
             Assert.IsType<CorpLinkDateStruc>(Assert.Single(steps[3].StepValue).ItemValue);
             editor.ClearSelectedOptions();
+        }
+
+        [Fact]
+        public void ProcessAllOptions_FiresGlobalEditCompleteWithTheErrorOfAFailedRoutine()
+        {
+            var editor = GlobalEditors.Instance;
+            editor.ClearSelectedOptions();
+            var group = new GeGroupOption(7, "Dates", "");
+            group.FieldList.Add(new StandardEditorOption { ProcessNamespace = "PRIVARA.GlobalEditor", ProcessClass = "NoSuchRoutines", ProcessFunction = "Run" });
+            editor.SelectedOptions.Add(group);
+            string fired = null;
+            Action<object, PhdEventArgs<string>> listener = (s, e) => fired = (string)e.Data;
+            PhdEventMgrCl.EventManager.addEventListner(GlobalEditorEvents.GlobalEditComplete, listener);
+            try
+            {
+                editor.ProcessAllOptions();
+            }
+            finally
+            {
+                PhdEventMgrCl.EventManager.removeEventListener(GlobalEditorEvents.GlobalEditComplete, listener);
+                editor.ClearSelectedOptions();
+            }
+            Assert.Contains("NoSuchRoutines", fired);
         }
     }
 }

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Reflection;
+using PRIVARA.Common.Events;
+using PRIVARA.EventManager;
 using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.PhdSql.Tables.Corp;
 
@@ -282,34 +284,45 @@ namespace PRIVARA.GlobalEditor
         /// <summary>
         /// Runs each chosen field's routine (ProcessNamespace.ProcessClass.ProcessFunction) over the
         /// editor's cases in the order chosen. A routine that takes the whole group runs once for
-        /// its group; the others run once per field.
+        /// its group; the others run once per field. At the end "GlobalEditorComplete" is fired with
+        /// the error text of a routine that failed, or an empty text.
         /// </summary>
         public void ProcessAllOptions()
         {
-            foreach (GeGroupOption group in SelectedOptions)
+            string errorText = string.Empty;
+            try
             {
-                List<MethodInfo> groupRoutines = new List<MethodInfo>();
-                foreach (StandardEditorOption option in group.FieldList)
+                foreach (GeGroupOption group in SelectedOptions)
                 {
-                    Type routineClass = typeof(GlobalEditors).Assembly.GetType(option.ProcessNamespace + "." + option.ProcessClass, true, true);
-                    MethodInfo routine = routineClass.GetMethod(option.ProcessFunction,
-                        BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
-                    object target = Activator.CreateInstance(routineClass);
-                    if (routine.GetParameters()[0].ParameterType == typeof(GeGroupOption))
+                    List<MethodInfo> groupRoutines = new List<MethodInfo>();
+                    foreach (StandardEditorOption option in group.FieldList)
                     {
-                        if (groupRoutines.Contains(routine))
+                        Type routineClass = typeof(GlobalEditors).Assembly.GetType(option.ProcessNamespace + "." + option.ProcessClass, true, true);
+                        MethodInfo routine = routineClass.GetMethod(option.ProcessFunction,
+                            BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+                        object target = Activator.CreateInstance(routineClass);
+                        if (routine.GetParameters()[0].ParameterType == typeof(GeGroupOption))
                         {
-                            continue;
+                            if (groupRoutines.Contains(routine))
+                            {
+                                continue;
+                            }
+                            groupRoutines.Add(routine);
+                            routine.Invoke(target, new object[] { group, this, null });
                         }
-                        groupRoutines.Add(routine);
-                        routine.Invoke(target, new object[] { group, this, null });
-                    }
-                    else
-                    {
-                        routine.Invoke(target, new object[] { option, this, null });
+                        else
+                        {
+                            routine.Invoke(target, new object[] { option, this, null });
+                        }
                     }
                 }
             }
+            catch (Exception ex)
+            {
+                errorText = (ex.InnerException ?? ex).Message;
+            }
+            PhdEventMgrCl.EventManager.Fire<PhdEventArgs<string>>(GlobalEditorEvents.GlobalEditComplete, PhdEventMgrCl.EventManager,
+                new PhdEventArgs<string>("GlobalEdit", errorText));
         }
     }
 }
