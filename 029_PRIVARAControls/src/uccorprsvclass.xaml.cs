@@ -29,5 +29,13 @@ namespace PRIVARA.Controls
         public void OnFormDeactivated()
         {
         }
+
+        /// <summary>
+        /// Saves the whole shared reserve class list.
+        /// </summary>
+        private void SaveClick(object sender, RoutedEventArgs e)
+        {
+            CorpRsvClassViewModel.Instance.Save();
+        }
     }
 }

@@ -478,7 +478,8 @@ namespace PRIVARA.PHDWin
             {
                 HorizontalAlignment = HorizontalAlignment.Stretch,
                 VerticalAlignment = VerticalAlignment.Stretch
-            }, "Products", double.NaN, double.NaN, true, 250, 200);
+            }, "Products", double.NaN, double.NaN, true, 250, 200,
+                windowClosedHandler: (s, a) => CorpProductViewModel.Instance.Save());
         }
 
         private void RsvCategoryButtonClick(object sender, RoutedEventArgs e)

@@ -736,11 +736,10 @@ namespace PRIVARA.ViewModels
                 ExpandedItems.Remove(currency);
             }
 
-            // The Dirty change is ignored by the property handler. The record is then removed from
-            // WorkList before Save, so Save's delete branch does not see it.
+            // The Dirty change is ignored by the property handler. Save's delete branch deletes the
+            // record through setById and removes it from WorkList.
             currency.Dirty = RecordStatus.Delete;
 
-            WorkList.Remove(currency);
             CorpCurrencyClass.CorpCurrencyClassInstance.WorkList.Remove(currency);
 
             Save();

@@ -64,6 +64,8 @@ namespace PRIVARA.ViewModels
 
     private void OnAddProduct()
     {
+      this.FilterString = string.Empty;
+      DialogService.Instance.Show(new ProductsDialogViewModel());
     }
 
     public CorpProductCl SelectedDetailProduct
