@@ -2,6 +2,9 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
+using System.Windows.Interactivity;
+using Infragistics.DragDrop;
+using PRIVARA.Behaviors.Form;
 using PRIVARA.Common;
 using PRIVARA.ViewModels;
 using PRIVARA.ViewModels.Interfaces;
@@ -23,10 +26,19 @@ namespace PRIVARA.Controls
             TreeView = new TreeView();
             TreeView.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("ToplevelNodes"));
             TreeView.SetBinding(VisibilityProperty, new Binding("InSearchMode") { Converter = new InverseBooleanToVisibility() });
+            var nodeText = new FrameworkElementFactory(typeof(TextBlock));
+            nodeText.SetBinding(TextBlock.TextProperty, new Binding("Text"));
+            TreeView.ItemTemplate = new HierarchicalDataTemplate { ItemsSource = new Binding("Children"), VisualTree = nodeText };
+            var treeItemStyle = new Style(typeof(TreeViewItem));
+            treeItemStyle.Setters.Add(new EventSetter(LoadedEvent, new RoutedEventHandler(OnItemLoaded)));
+            TreeView.Resources.Add(typeof(TreeViewItem), treeItemStyle);
 
             FlatListBox = new ListBox();
             FlatListBox.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("FlattenedNodes"));
             FlatListBox.SetBinding(VisibilityProperty, new Binding("InSearchMode") { Converter = new BooleanToVisibilityConverter() });
+            FlatListBox.DisplayMemberPath = "Text";
+            FlatListBox.ItemContainerStyle = new Style(typeof(ListBoxItem));
+            FlatListBox.ItemContainerStyle.Setters.Add(new EventSetter(LoadedEvent, new RoutedEventHandler(OnItemLoaded)));
 
             var panel = new DockPanel();
             panel.Children.Add(SearchBox);
@@ -80,6 +92,28 @@ namespace PRIVARA.Controls
                 {
                     node.IsUsed = ViewManager.IsUsed(node);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Attaches to a tree or list item, once, the behaviours that open its form or graph: a
+        /// double-click or Enter, or a drag into the view (group nodes are not dragged).
+        /// </summary>
+        private static void OnItemLoaded(object sender, RoutedEventArgs e)
+        {
+            var item = (FrameworkElement)sender;
+            BehaviorCollection behaviors = Interaction.GetBehaviors(item);
+            if (behaviors.Count > 0)
+            {
+                return;
+            }
+
+            behaviors.Add(item is TreeViewItem ? (Behavior)new AddNewFormTreeNodeBehavior() : new AddNewFormListBoxBehavior());
+            if (!(item.DataContext is TreenodeGroupsViewModel))
+            {
+                var dragSource = new DragSource();
+                Interaction.GetBehaviors(dragSource).Add(new DropFromDragSourceBehavior());
+                DragDropManager.SetDragSource(item, dragSource);
             }
         }
 
