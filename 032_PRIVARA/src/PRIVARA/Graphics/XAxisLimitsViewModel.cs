@@ -123,9 +123,13 @@ namespace PRIVARA.Graphics
             if (graph == null)
                 return GraphPropertyViewModelSaveFlag.SaveFailed;
 
-            if (graph.GraphData.RtAxisStyle == XAxisRTListSelectedValue)
+            GraphViewModel.GraphTypeToAxisTypeEnums(graph.GraphType, out var curXAxisType, out var curYAxisType);
+            var xAxisType = XAxisIsLinear ? AxisTypeEnum.Linear : AxisTypeEnum.Log;
+            if (graph.GraphData.RtAxisStyle == XAxisRTListSelectedValue && xAxisType == curXAxisType)
                 return GraphPropertyViewModelSaveFlag.SaveSuccessful;
 
+            // Keeps the current Y-axis type and replaces only the X part of the combined graph type.
+            graph.GraphType = GraphViewModel.XandYAxisTypeToGraphType(xAxisType, curYAxisType);
             graph.GraphData.RtAxisStyle = XAxisRTListSelectedValue;
             GraphManager.IsDirty = true;
             return GraphPropertyViewModelSaveFlag.RebuildGraph;
