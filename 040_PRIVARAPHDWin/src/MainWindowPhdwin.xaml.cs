@@ -747,10 +747,42 @@ namespace PRIVARA.PHDWin
                 (QiTextBox, ValueEditor.ValueProperty, nameof(SegmentEditorViewModel.QiValue)),
                 (QfTextBox, ValueEditor.ValueProperty, nameof(SegmentEditorViewModel.QfValue)),
                 (BFactTextBox, ValueEditor.ValueProperty, nameof(SegmentEditorViewModel.BFactorValue)),
+                (DeTextBox, ValueEditor.ValueProperty, nameof(SegmentEditorViewModel.DeclineValue)),
+                (BegCumTextBox, ValueEditor.ValueProperty, nameof(SegmentEditorViewModel.Segment) + ".BegCum"),
+                (EndCumTextBox, ValueEditor.ValueProperty, nameof(SegmentEditorViewModel.Segment) + ".EndCum"),
+                (DeclineMinTextBox, ValueEditor.ValueProperty, nameof(SegmentEditorViewModel.Segment) + ".MinDecline"),
                 (ConstDeclineLock, ToggleButton.IsCheckedProperty, nameof(SegmentEditorViewModel.ConstDeclineLockIsChecked))
             })
             {
                 Bind(entryEditor, property, editor, nameof(ForecastEditorViewModel.SelectedSegmentEditor) + "." + path, BindingMode.TwoWay);
+            }
+            Bind(VolTextBox, ValueEditor.ValueProperty, editor, nameof(ForecastEditorViewModel.SelectedSegmentEditor) + "." + nameof(SegmentEditorViewModel.ScaledVolume), BindingMode.OneWay);
+            // The add and delete segment drop downs offer what the forecast editor's own buttons do;
+            // picking an entry runs its command.
+            Bind(AddSegButton, ItemsControl.ItemsSourceProperty, editor, nameof(ForecastEditorViewModel.AddSegmentTypes));
+            Bind(AddSegButton, IsEnabledProperty, editor, nameof(ForecastEditorViewModel.CanAddSegment));
+            Bind(AddSegButton, VisibilityProperty, editor, nameof(ForecastEditorViewModel.AddSegmentButtonIsVisible), BindingMode.OneWay,
+                new BoolToCollapsedVisibilityConverter());
+            DelSegButton.ItemsSource = new[]
+            {
+                new MenuItemViewModel { Description = UIResources.DeleteProjectionSegmentCurrent, Command = editor.DeleteCurrentSegmentCommand },
+                new MenuItemViewModel { Description = UIResources.DeleteProjectionSegmentCurrentToLast, Command = editor.DeleteCurrentToLastSegmentsCommand },
+                new MenuItemViewModel { Description = UIResources.DeleteProjectionSegmentCurrentToStart, Command = editor.DeleteStartToCurrentSegmentCommand },
+                new MenuItemViewModel { Description = UIResources.DeleteProjectionSegmentsAllOnProduct, Command = editor.DeleteAllSegmentsOnProductCommand },
+                new MenuItemViewModel { Description = UIResources.DeleteProjectionSegmentsOnAllProducts, Command = editor.DeleteSegmentsOnAllProductsCommand }
+            };
+            Bind(DelSegButton, IsEnabledProperty, editor, nameof(ForecastEditorViewModel.CanDeleteSegment));
+            foreach (var segmentButton in new ComboBox[] { AddSegButton, DelSegButton })
+            {
+                segmentButton.DisplayMemberPath = nameof(MenuItemViewModel.Description);
+                segmentButton.SelectionChanged += (s, e) =>
+                {
+                    var button = (ComboBox)s;
+                    if (button.SelectedItem is MenuItemViewModel item && item.Command.CanExecute(item.CommandParameter))
+                        item.Command.Execute(item.CommandParameter);
+                    if (button.SelectedItem != null)
+                        button.SelectedIndex = -1;
+                };
             }
             Bind(WalkProductDateSpinner, ValueEditor.ValueProperty, editor, nameof(ForecastEditorViewModel.WalkDate), BindingMode.TwoWay);
             BFactorToggleButton.Click += (s, e) => GraphManager.ToggleBFactorMode();
