@@ -1,9 +1,11 @@
 // Stands in for the Infragistics WPF v21.2 controls: color picker, numeric slider, formula editor and calculation manager.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using System.Windows.Media;
 
 namespace Infragistics.Controls.Editors
@@ -36,6 +38,18 @@ namespace Infragistics.Controls.Editors
         public event EventHandler DropDownClosed;
         public event EventHandler<SelectedColorChangedEventArgs> SelectedColorChanged;
 
+        /// <summary>The template: a combo box of the named colours choosing SelectedColor.</summary>
+        static XamColorPicker()
+        {
+            var box = new FrameworkElementFactory(typeof(ComboBox));
+            box.SetValue(ItemsControl.ItemsSourceProperty, typeof(Colors).GetProperties().Select(p => new KeyValuePair<string, Color>(p.Name, (Color)p.GetValue(null))).ToList());
+            box.SetValue(ItemsControl.DisplayMemberPathProperty, "Key");
+            box.SetValue(Selector.SelectedValuePathProperty, "Value");
+            box.SetBinding(Selector.SelectedValueProperty, new Binding("SelectedColor") { RelativeSource = RelativeSource.TemplatedParent, Mode = BindingMode.TwoWay });
+            box.SetBinding(ComboBox.IsDropDownOpenProperty, new Binding("IsDropDownOpen") { RelativeSource = RelativeSource.TemplatedParent, Mode = BindingMode.TwoWay });
+            TemplateProperty.OverrideMetadata(typeof(XamColorPicker), new FrameworkPropertyMetadata(new ControlTemplate(typeof(XamColorPicker)) { VisualTree = box }));
+        }
+
         private static void OnSelectedColorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var picker = (XamColorPicker)d;
@@ -65,6 +79,15 @@ namespace Infragistics.Controls.Editors
     /// <summary>Slider over a numeric range.</summary>
     public class XamNumericSlider : RangeBase
     {
+        /// <summary>The template: a slider over the same range and value.</summary>
+        static XamNumericSlider()
+        {
+            var slider = new FrameworkElementFactory(typeof(Slider));
+            slider.SetBinding(MinimumProperty, new Binding("Minimum") { RelativeSource = RelativeSource.TemplatedParent });
+            slider.SetBinding(MaximumProperty, new Binding("Maximum") { RelativeSource = RelativeSource.TemplatedParent });
+            slider.SetBinding(ValueProperty, new Binding("Value") { RelativeSource = RelativeSource.TemplatedParent, Mode = BindingMode.TwoWay });
+            TemplateProperty.OverrideMetadata(typeof(XamNumericSlider), new FrameworkPropertyMetadata(new ControlTemplate(typeof(XamNumericSlider)) { VisualTree = slider }));
+        }
     }
 }
 
@@ -198,6 +221,14 @@ namespace Infragistics.Controls.Interactions
 
         public string Formula { get => (string)GetValue(FormulaProperty); set => SetValue(FormulaProperty, value); }
         public object Target { get => GetValue(TargetProperty); set => SetValue(TargetProperty, value); }
+
+        /// <summary>The template: the formula text box editing Formula.</summary>
+        static FormulaEditorDialog()
+        {
+            var box = new FrameworkElementFactory(typeof(Primitives.FormulaEditorTextBox));
+            box.SetBinding(TextBox.TextProperty, new Binding("Formula") { RelativeSource = RelativeSource.TemplatedParent, Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
+            TemplateProperty.OverrideMetadata(typeof(FormulaEditorDialog), new FrameworkPropertyMetadata(new ControlTemplate(typeof(FormulaEditorDialog)) { VisualTree = box }));
+        }
     }
 
     public class FormulaEditorDialogDisplayingEventArgs : Infragistics.Windows.Controls.Events.CancelableRoutedEventArgs

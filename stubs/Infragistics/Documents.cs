@@ -166,7 +166,12 @@ namespace Infragistics.Documents
 
         public Infragistics.Documents.Parsing.LanguageBase Language { get; set; }
 
-        public TextSnapshot CurrentSnapshot { get; private set; }
+        private TextSnapshot currentSnapshot;
+
+        public TextSnapshot CurrentSnapshot { get => currentSnapshot; private set { currentSnapshot = value; SnapshotReplaced?.Invoke(this, EventArgs.Empty); } }
+
+        /// <summary>Raised for every new snapshot, InitializeText's too, so an editor shows the current text.</summary>
+        internal event EventHandler SnapshotReplaced;
 
         public event EventHandler<TextChangingEventArgs> TextChanging;
         public event EventHandler<TextChangedEventArgs> TextChanged;
@@ -322,16 +327,64 @@ namespace Infragistics.Controls.Editors
     /// <summary>Code editor over a TextDocument.</summary>
     public class XamSyntaxEditor : Control
     {
-        public static readonly DependencyProperty DocumentProperty = DependencyProperty.Register("Document", typeof(TextDocument), typeof(XamSyntaxEditor), new FrameworkPropertyMetadata(null, (d, e) => ((XamSyntaxEditor)d).activeView = null));
+        public static readonly DependencyProperty DocumentProperty = DependencyProperty.Register("Document", typeof(TextDocument), typeof(XamSyntaxEditor), new FrameworkPropertyMetadata(null, OnDocumentChanged));
         public static readonly DependencyProperty ClassificationAppearanceMapProperty = DependencyProperty.Register("ClassificationAppearanceMap", typeof(ClassificationAppearanceMap), typeof(XamSyntaxEditor));
 
         private EditorDocumentView activeView;
+        private TextBox box;
+
+        /// <summary>The template: a text box (PART_Text) showing the document's text; typing replaces it.</summary>
+        static XamSyntaxEditor()
+        {
+            var text = new FrameworkElementFactory(typeof(TextBox), "PART_Text");
+            text.SetValue(TextBox.AcceptsReturnProperty, true);
+            text.SetValue(TextBox.AcceptsTabProperty, true);
+            TemplateProperty.OverrideMetadata(typeof(XamSyntaxEditor), new FrameworkPropertyMetadata(new ControlTemplate(typeof(XamSyntaxEditor)) { VisualTree = text }));
+        }
 
         public TextDocument Document { get => (TextDocument)GetValue(DocumentProperty); set => SetValue(DocumentProperty, value); }
         public ClassificationAppearanceMap ClassificationAppearanceMap { get => (ClassificationAppearanceMap)GetValue(ClassificationAppearanceMapProperty); set => SetValue(ClassificationAppearanceMapProperty, value); }
 
         /// <summary>The view of the document with the focus; null while there is no document.</summary>
         public EditorDocumentView ActiveDocumentView => Document == null ? null : activeView ?? (activeView = new EditorDocumentView(this));
+
+        public override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+            box = GetTemplateChild("PART_Text") as TextBox;
+            if (box == null) return;
+            box.TextChanged += (s, e) =>
+            {
+                if (Document == null || box.Text == Document.CurrentSnapshot.GetText()) return;
+                Document.Replace(0, Document.CurrentSnapshot.Length, box.Text);
+                ShowDocument();
+            };
+            box.SelectionChanged += (s, e) =>
+            {
+                if (ActiveDocumentView == null) return;
+                ActiveDocumentView.SelectionManager.SelectionStart = new SnapshotPoint(Document.CurrentSnapshot, box.SelectionStart);
+                ActiveDocumentView.SelectionManager.SelectionEnd = new SnapshotPoint(Document.CurrentSnapshot, box.SelectionStart + box.SelectionLength);
+            };
+            ShowDocument();
+        }
+
+        /// <summary>Puts the document's text in the text box (a cancelled change is put back this way).</summary>
+        private void ShowDocument()
+        {
+            string text = Document?.CurrentSnapshot.GetText() ?? string.Empty;
+            if (box != null && box.Text != text) box.Text = text;
+        }
+
+        private void OnSnapshotReplaced(object sender, EventArgs e) => ShowDocument();
+
+        private static void OnDocumentChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var editor = (XamSyntaxEditor)d;
+            editor.activeView = null;
+            if (e.OldValue is TextDocument old) old.SnapshotReplaced -= editor.OnSnapshotReplaced;
+            if (e.NewValue is TextDocument document) document.SnapshotReplaced += editor.OnSnapshotReplaced;
+            editor.ShowDocument();
+        }
     }
 }
 

@@ -1,6 +1,7 @@
 // Stands in for the Infragistics WPF formula editor base: the formula text and whether it has a syntax error.
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 
 namespace Infragistics.Controls.Interactions
 {
@@ -12,6 +13,14 @@ namespace Infragistics.Controls.Interactions
         public static readonly DependencyProperty SyntaxErrorProperty = SyntaxErrorPropertyKey.DependencyProperty;
         private static readonly DependencyPropertyKey HasSyntaxErrorPropertyKey = DependencyProperty.RegisterReadOnly("HasSyntaxError", typeof(bool), typeof(FormulaEditorBase), new FrameworkPropertyMetadata(false));
         public static readonly DependencyProperty HasSyntaxErrorProperty = HasSyntaxErrorPropertyKey.DependencyProperty;
+
+        /// <summary>The template: the formula text box editing Formula.</summary>
+        static FormulaEditorBase()
+        {
+            var box = new FrameworkElementFactory(typeof(Primitives.FormulaEditorTextBox));
+            box.SetBinding(TextBox.TextProperty, new Binding("Formula") { RelativeSource = RelativeSource.TemplatedParent, Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
+            TemplateProperty.OverrideMetadata(typeof(FormulaEditorBase), new FrameworkPropertyMetadata(new ControlTemplate(typeof(FormulaEditorBase)) { VisualTree = box }));
+        }
 
         public string Formula { get => (string)GetValue(FormulaProperty); set => SetValue(FormulaProperty, value); }
         public string SyntaxError => (string)GetValue(SyntaxErrorProperty);

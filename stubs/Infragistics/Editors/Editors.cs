@@ -7,6 +7,8 @@ using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using System.Windows.Input;
 
 namespace Infragistics.Windows.Editors
@@ -19,6 +21,15 @@ namespace Infragistics.Windows.Editors
 
         private int selectionStart;
         private int selectionLength;
+
+        /// <summary>The template: a text box (PART_FocusSite) editing Text on each keystroke.</summary>
+        static TextEditorBase()
+        {
+            var box = new FrameworkElementFactory(typeof(TextBox), "PART_FocusSite");
+            box.SetBinding(TextBox.TextProperty, new Binding("Text") { RelativeSource = RelativeSource.TemplatedParent, Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
+            box.SetBinding(TextBoxBase.IsReadOnlyProperty, new Binding("IsReadOnly") { RelativeSource = RelativeSource.TemplatedParent });
+            TemplateProperty.OverrideMetadata(typeof(TextEditorBase), new FrameworkPropertyMetadata(new ControlTemplate(typeof(TextEditorBase)) { VisualTree = box }));
+        }
 
         public string NullText { get => (string)GetValue(NullTextProperty); set => SetValue(NullTextProperty, value); }
         public TextAlignment TextAlignment { get => (TextAlignment)GetValue(TextAlignmentProperty); set => SetValue(TextAlignmentProperty, value); }
@@ -218,6 +229,9 @@ namespace Infragistics.Windows.Editors
         static XamCheckEditor()
         {
             ValueTypeProperty.OverrideMetadata(typeof(XamCheckEditor), new FrameworkPropertyMetadata(typeof(bool)));
+            var box = new FrameworkElementFactory(typeof(ValueEditorCheckBox), "PART_FocusSite");
+            box.SetBinding(ToggleButton.IsCheckedProperty, new Binding("Value") { RelativeSource = RelativeSource.TemplatedParent, Mode = BindingMode.TwoWay });
+            TemplateProperty.OverrideMetadata(typeof(XamCheckEditor), new FrameworkPropertyMetadata(new ControlTemplate(typeof(XamCheckEditor)) { VisualTree = box }));
         }
 
         public bool? IsChecked
@@ -272,6 +286,15 @@ namespace Infragistics.Windows.Editors
         public static readonly RoutedEvent SelectedItemChangedEvent = EventManager.RegisterRoutedEvent("SelectedItemChanged", RoutingStrategy.Bubble, typeof(RoutedPropertyChangedEventHandler<object>), typeof(XamComboEditor));
 
         private bool syncingSelection;
+
+        /// <summary>The template: a combo box over Items (set by ShowItems), its selection bound both ways to SelectedItem.</summary>
+        static XamComboEditor()
+        {
+            var box = new FrameworkElementFactory(typeof(ComboBox), "PART_FocusSite");
+            box.SetBinding(ItemsControl.DisplayMemberPathProperty, new Binding("DisplayMemberPath") { RelativeSource = RelativeSource.TemplatedParent });
+            box.SetBinding(Selector.SelectedItemProperty, new Binding("SelectedItem") { RelativeSource = RelativeSource.TemplatedParent, Mode = BindingMode.TwoWay });
+            TemplateProperty.OverrideMetadata(typeof(XamComboEditor), new FrameworkPropertyMetadata(new ControlTemplate(typeof(XamComboEditor)) { VisualTree = box }));
+        }
 
         public IEnumerable ItemsSource { get => (IEnumerable)GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
         public ComboBoxItemsProvider ItemsProvider { get => (ComboBoxItemsProvider)GetValue(ItemsProviderProperty); set => SetValue(ItemsProviderProperty, value); }
@@ -345,9 +368,21 @@ namespace Infragistics.Windows.Editors
             finally { syncingSelection = false; }
         }
 
+        protected override void OnFocusSiteChanged()
+        {
+            base.OnFocusSiteChanged();
+            ShowItems();
+        }
+
+        private void ShowItems()
+        {
+            if (FocusSite is ComboBox box) box.ItemsSource = Items;
+        }
+
         private static void OnItemsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var combo = (XamComboEditor)d;
+            combo.ShowItems();
             combo.SyncSelection(combo.Items.Cast<object>().FirstOrDefault(i => Equals(combo.ValueOf(i), combo.Value)));
         }
 

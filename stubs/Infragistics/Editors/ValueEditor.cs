@@ -196,7 +196,13 @@ namespace Infragistics.Windows.Editors
 
         protected virtual void OnFocusSiteChanged() { }
 
-        protected virtual void OnIsFocusWithinChanged(bool gotFocus) { }
+        /// <summary>A standalone editor edits while the focus is within it; a grid starts and ends the edit of its cell editors.</summary>
+        protected virtual void OnIsFocusWithinChanged(bool gotFocus)
+        {
+            if (IsEmbedded) return;
+            if (gotFocus) StartEditMode();
+            else EndEditMode(true, false);
+        }
 
         /// <summary>Enters edit mode unless read-only or a handler of EditModeStarting cancels.</summary>
         public bool StartEditMode()
