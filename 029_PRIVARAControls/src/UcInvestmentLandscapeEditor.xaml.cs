@@ -371,6 +371,7 @@ namespace PRIVARA.Controls
                 InvestmentsGrid.Records.CollectionChanged -= OnDataGridRecordsChanged;
 			}
             DeinitializeContextualMenuItems();
+            ViewModel?.Investments.Dispose();
 
 			DataContext = null;
 		}

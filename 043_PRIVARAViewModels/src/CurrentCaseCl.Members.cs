@@ -89,7 +89,11 @@ namespace PRIVARA.ViewModels
             set { _workStruc.CorpConventionId = value; CaseEdited(nameof(CorpConventionId)); }
         }
 
-        public int CurrencyId => _workStruc.CorpCurrencyId;
+        public int CurrencyId
+        {
+            get => _workStruc.CorpCurrencyId;
+            set { _workStruc.CorpCurrencyId = value; CaseEdited(nameof(CurrencyId)); RaisePropertyChanged(nameof(CurrencySymbol)); }
+        }
 
         public string CurrencySymbol => CurrencyFunc.GetSymbol(CurrencyId);
 
@@ -116,6 +120,92 @@ namespace PRIVARA.ViewModels
             get => _workStruc.Reservoir;
             set { _workStruc.Reservoir = value; CaseEdited(nameof(Reservoir)); }
         }
+
+        public double TotalDepth
+        {
+            get => _workStruc.TotalDepth;
+            set { _workStruc.TotalDepth = value; CaseEdited(nameof(TotalDepth)); }
+        }
+
+        public bool OnShore
+        {
+            get => _workStruc.OnShore;
+            set { _workStruc.OnShore = value; CaseEdited(nameof(OnShore)); }
+        }
+
+        public bool DeepWater
+        {
+            get => _workStruc.DeepWater;
+            set { _workStruc.DeepWater = value; CaseEdited(nameof(DeepWater)); }
+        }
+
+        public string Location
+        {
+            get => _workStruc.Location;
+            set { _workStruc.Location = value; CaseEdited(nameof(Location)); }
+        }
+
+        public string OperatorName
+        {
+            get => _workStruc.OperatorName;
+            set { _workStruc.OperatorName = value; CaseEdited(nameof(OperatorName)); }
+        }
+
+        public string Well
+        {
+            get => _workStruc.Well;
+            set { _workStruc.Well = value; CaseEdited(nameof(Well)); }
+        }
+
+        public string Country
+        {
+            get => _workStruc.Country;
+            set { _workStruc.Country = value; CaseEdited(nameof(Country)); }
+        }
+
+        public string County
+        {
+            get => _workStruc.County;
+            set { _workStruc.County = value; CaseEdited(nameof(County)); }
+        }
+
+        public string State
+        {
+            get => _workStruc.State;
+            set { _workStruc.State = value; CaseEdited(nameof(State)); }
+        }
+
+        public double Area
+        {
+            get => _workStruc.Area;
+            set { _workStruc.Area = value; CaseEdited(nameof(Area)); }
+        }
+
+        public string GasGather
+        {
+            get => _workStruc.GasGather;
+            set { _workStruc.GasGather = value; CaseEdited(nameof(GasGather)); }
+        }
+
+        public string OilGather
+        {
+            get => _workStruc.OilGather;
+            set { _workStruc.OilGather = value; CaseEdited(nameof(OilGather)); }
+        }
+
+        public double Latitude
+        {
+            get => _workStruc.Latitude;
+            set { _workStruc.Latitude = value; CaseEdited(nameof(Latitude)); }
+        }
+
+        public double Longitude
+        {
+            get => _workStruc.Longitude;
+            set { _workStruc.Longitude = value; CaseEdited(nameof(Longitude)); }
+        }
+
+        public string ConventionLabel => _workStruc.ConventionLabel;
 
         public int ClassSortNumber
         {

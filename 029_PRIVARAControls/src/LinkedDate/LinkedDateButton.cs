@@ -88,7 +88,8 @@ namespace PRIVARA.Controls
         }
 
         /// <summary>
-        /// Opens the link date editor on the button's link date; accepting writes it back.
+        /// Opens the link date editor on a copy of the button's link date; accepting copies the
+        /// edit back, cancelling leaves the link date as it was.
         /// </summary>
         public void Open()
         {
@@ -100,8 +101,11 @@ namespace PRIVARA.Controls
             {
                 linkDate.RecompletionCaseIdOverride = RecompletionCaseIdOverride;
             }
+            CorpLinkDateCl edited = CorpLinkDateCl.CopyLinkDate(linkDate);
+            edited.RecompletionCaseIdOverride = linkDate.RecompletionCaseIdOverride;
+            edited.LinkDateType = LinkDateType;
 
-            var editor = new LinkedDateEditor { ViewModel = linkDate, HostIsModalDialog = true };
+            var editor = new LinkedDateEditor { ViewModel = edited, HostIsModalDialog = true };
             var window = new Window
             {
                 Content = editor,
@@ -119,6 +123,7 @@ namespace PRIVARA.Controls
 
             editor.AcceptCommand = new DelegateCommand(() =>
             {
+                CorpLinkDateCl.CopyLinkDateData(edited, linkDate);
                 // SetCurrentValue keeps a binding on LinkDate in place.
                 SetCurrentValue(LinkDateProperty, linkDate);
                 UpdateText = linkDate.LinkText;
