@@ -41,18 +41,33 @@ namespace Infragistics.Windows.DockManager
 
         private readonly List<ContentPane> activationOrder = new List<ContentPane>();
         private ContentPane activePane;
-        private readonly VisualCollection docked;
+        internal DockManagerPanel layoutPanel;
         private readonly List<PaneToolWindow> floating = new List<PaneToolWindow>();
+
+        /// <summary>The left unpinned tab area, and a DockManagerPanel laying out the docked split panes and the content in the rest.</summary>
+        private static readonly ControlTemplate ManagerTemplate = CreateTemplate();
+
+        private static ControlTemplate CreateTemplate()
+        {
+            var unpinned = new FrameworkElementFactory(typeof(UnpinnedTabArea)) { Name = "PART_UnpinnedTabAreaLeft" };
+            unpinned.SetValue(DockPanel.DockProperty, Dock.Left);
+            var panel = new FrameworkElementFactory(typeof(DockPanel));
+            panel.AppendChild(unpinned);
+            panel.AppendChild(new FrameworkElementFactory(typeof(DockManagerPanel)) { Name = "PART_Panel" });
+            var template = new ControlTemplate(typeof(XamDockManager)) { VisualTree = panel };
+            template.Seal();
+            return template;
+        }
 
         static XamDockManager()
         {
-            // No theme template: the docked split panes and the content are the manager's own visual children.
+            // No theme template: the template is set in the constructor.
             DefaultStyleKeyProperty.OverrideMetadata(typeof(XamDockManager), new FrameworkPropertyMetadata(typeof(XamDockManager)));
         }
 
         public XamDockManager()
         {
-            docked = new VisualCollection(this);
+            Template = ManagerTemplate;
             Panes = new ObservableCollection<SplitPane>();
             Panes.CollectionChanged += (s, e) =>
             {
@@ -125,11 +140,11 @@ namespace Infragistics.Windows.DockManager
             OnToolWindowLoaded(new PaneToolWindowEventArgs(window));
         }
 
-        private static bool IsFloating(SplitPane split)
+        internal static bool IsFloating(SplitPane split)
             => GetInitialLocation(split) == InitialPaneLocation.DockableFloating || GetInitialLocation(split) == InitialPaneLocation.FloatingOnly;
 
         /// <summary>
-        /// Makes the docked split panes and the content the visual children, and shows each floating
+        /// Makes the docked split panes and the content the visual children of the template's panel, and shows each floating
         /// split pane in a window of its own while the manager is loaded.
         /// </summary>
         private void SyncPanes()
@@ -139,11 +154,17 @@ namespace Infragistics.Windows.DockManager
                 floating.Remove(window);
                 window.Close();
             }
-            DockManagerTree.Sync(docked, Panes.Where(p => !IsFloating(p)).Cast<UIElement>().Concat(new[] { Content as UIElement }).Where(e => e != null));
+            layoutPanel?.Sync(Panes.Where(p => !IsFloating(p)).Cast<UIElement>().Concat(new[] { Content as UIElement }).Where(e => e != null));
             if (IsLoaded)
                 foreach (SplitPane split in Panes.Where(p => IsFloating(p) && floating.All(w => w.Pane != p)).ToList())
                     ShowFloating(split);
-            InvalidateMeasure();
+        }
+
+        public override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+            layoutPanel = GetTemplateChild("PART_Panel") as DockManagerPanel;
+            SyncPanes();
         }
 
         protected override void OnContentChanged(object oldContent, object newContent)
@@ -151,66 +172,6 @@ namespace Infragistics.Windows.DockManager
             base.OnContentChanged(oldContent, newContent);
             SyncPanes();
         }
-
-        protected override int VisualChildrenCount => docked.Count;
-
-        protected override Visual GetVisualChild(int index) => docked[index];
-
-        /// <summary>
-        /// Docks the shown split panes at their sides in Panes order; one without a set width (or height)
-        /// shares the room left with the panes after it and the content (if any), which fills the rest.
-        /// </summary>
-        protected override Size MeasureOverride(Size constraint)
-        {
-            List<SplitPane> shown = Panes.Where(p => !IsFloating(p) && DockManagerTree.Shows(p)).ToList();
-            double usedWidth = 0, usedHeight = 0, width = 0, height = 0, contentShare = Content is UIElement ? 1 : 0;
-            foreach (SplitPane split in Panes.Where(p => !IsFloating(p) && !shown.Contains(p))) split.Measure(new Size());
-            for (int i = 0; i < shown.Count; i++)
-            {
-                SplitPane split = shown[i];
-                double roomWidth = Math.Max(0, constraint.Width - usedWidth), roomHeight = Math.Max(0, constraint.Height - usedHeight);
-                if (IsSide(split))
-                {
-                    split.Measure(new Size(double.IsNaN(split.Width) ? roomWidth / (shown.Count - i + contentShare) : roomWidth, roomHeight));
-                    height = Math.Max(height, usedHeight + split.DesiredSize.Height);
-                    usedWidth += split.DesiredSize.Width;
-                }
-                else
-                {
-                    split.Measure(new Size(roomWidth, double.IsNaN(split.Height) ? roomHeight / (shown.Count - i + contentShare) : roomHeight));
-                    width = Math.Max(width, usedWidth + split.DesiredSize.Width);
-                    usedHeight += split.DesiredSize.Height;
-                }
-            }
-            if (Content is UIElement content)
-            {
-                content.Measure(new Size(Math.Max(0, constraint.Width - usedWidth), Math.Max(0, constraint.Height - usedHeight)));
-                usedWidth += content.DesiredSize.Width;
-                usedHeight += content.DesiredSize.Height;
-            }
-            return new Size(Math.Max(width, usedWidth), Math.Max(height, usedHeight));
-        }
-
-        protected override Size ArrangeOverride(Size arrangeSize)
-        {
-            Rect room = new Rect(arrangeSize);
-            foreach (SplitPane split in Panes.Where(p => !IsFloating(p)))
-            {
-                if (!DockManagerTree.Shows(split)) { split.Arrange(new Rect()); continue; }
-                double width = Math.Min(split.DesiredSize.Width, room.Width), height = Math.Min(split.DesiredSize.Height, room.Height);
-                switch (GetInitialLocation(split))
-                {
-                    case InitialPaneLocation.DockedLeft: split.Arrange(new Rect(room.X, room.Y, width, room.Height)); room.X += width; room.Width -= width; break;
-                    case InitialPaneLocation.DockedRight: split.Arrange(new Rect(room.Right - width, room.Y, width, room.Height)); room.Width -= width; break;
-                    case InitialPaneLocation.DockedTop: split.Arrange(new Rect(room.X, room.Y, room.Width, height)); room.Y += height; room.Height -= height; break;
-                    default: split.Arrange(new Rect(room.X, room.Bottom - height, room.Width, height)); room.Height -= height; break;
-                }
-            }
-            (Content as UIElement)?.Arrange(room);
-            return arrangeSize;
-        }
-
-        private static bool IsSide(SplitPane split) => GetInitialLocation(split) == InitialPaneLocation.DockedLeft || GetInitialLocation(split) == InitialPaneLocation.DockedRight;
 
         #region Attached properties
 
@@ -449,6 +410,88 @@ namespace Infragistics.Windows.DockManager
 
     }
 
+    /// <summary>The panel in the dock manager's template holding its docked split panes and its content.</summary>
+    public class DockManagerPanel : FrameworkElement
+    {
+        private readonly VisualCollection docked;
+
+        public DockManagerPanel()
+        {
+            docked = new VisualCollection(this);
+        }
+
+        private XamDockManager Manager => (XamDockManager)TemplatedParent;
+
+        /// <summary>Makes the wanted elements, and only them, the visual children.</summary>
+        internal void Sync(IEnumerable<UIElement> wanted)
+        {
+            DockManagerTree.Sync(docked, wanted);
+            InvalidateMeasure();
+        }
+
+        protected override int VisualChildrenCount => docked.Count;
+
+        protected override Visual GetVisualChild(int index) => docked[index];
+
+        /// <summary>
+        /// Docks the shown split panes at their sides in Panes order; one without a set width (or height)
+        /// shares the room left with the panes after it and the content (if any), which fills the rest.
+        /// </summary>
+        protected override Size MeasureOverride(Size constraint)
+        {
+            XamDockManager manager = Manager;
+            List<SplitPane> shown = manager.Panes.Where(p => !XamDockManager.IsFloating(p) && DockManagerTree.Shows(p)).ToList();
+            double usedWidth = 0, usedHeight = 0, width = 0, height = 0, contentShare = manager.Content is UIElement ? 1 : 0;
+            foreach (SplitPane split in manager.Panes.Where(p => !XamDockManager.IsFloating(p) && !shown.Contains(p))) split.Measure(new Size());
+            for (int i = 0; i < shown.Count; i++)
+            {
+                SplitPane split = shown[i];
+                double roomWidth = Math.Max(0, constraint.Width - usedWidth), roomHeight = Math.Max(0, constraint.Height - usedHeight);
+                if (IsSide(split))
+                {
+                    split.Measure(new Size(double.IsNaN(split.Width) ? roomWidth / (shown.Count - i + contentShare) : roomWidth, roomHeight));
+                    height = Math.Max(height, usedHeight + split.DesiredSize.Height);
+                    usedWidth += split.DesiredSize.Width;
+                }
+                else
+                {
+                    split.Measure(new Size(roomWidth, double.IsNaN(split.Height) ? roomHeight / (shown.Count - i + contentShare) : roomHeight));
+                    width = Math.Max(width, usedWidth + split.DesiredSize.Width);
+                    usedHeight += split.DesiredSize.Height;
+                }
+            }
+            if (manager.Content is UIElement content)
+            {
+                content.Measure(new Size(Math.Max(0, constraint.Width - usedWidth), Math.Max(0, constraint.Height - usedHeight)));
+                usedWidth += content.DesiredSize.Width;
+                usedHeight += content.DesiredSize.Height;
+            }
+            return new Size(Math.Max(width, usedWidth), Math.Max(height, usedHeight));
+        }
+
+        protected override Size ArrangeOverride(Size arrangeSize)
+        {
+            XamDockManager manager = Manager;
+            Rect room = new Rect(arrangeSize);
+            foreach (SplitPane split in manager.Panes.Where(p => !XamDockManager.IsFloating(p)))
+            {
+                if (!DockManagerTree.Shows(split)) { split.Arrange(new Rect()); continue; }
+                double width = Math.Min(split.DesiredSize.Width, room.Width), height = Math.Min(split.DesiredSize.Height, room.Height);
+                switch (XamDockManager.GetInitialLocation(split))
+                {
+                    case InitialPaneLocation.DockedLeft: split.Arrange(new Rect(room.X, room.Y, width, room.Height)); room.X += width; room.Width -= width; break;
+                    case InitialPaneLocation.DockedRight: split.Arrange(new Rect(room.Right - width, room.Y, width, room.Height)); room.Width -= width; break;
+                    case InitialPaneLocation.DockedTop: split.Arrange(new Rect(room.X, room.Y, room.Width, height)); room.Y += height; room.Height -= height; break;
+                    default: split.Arrange(new Rect(room.X, room.Bottom - height, room.Width, height)); room.Height -= height; break;
+                }
+            }
+            (manager.Content as UIElement)?.Arrange(room);
+            return arrangeSize;
+        }
+
+        private static bool IsSide(SplitPane split) => XamDockManager.GetInitialLocation(split) == InitialPaneLocation.DockedLeft || XamDockManager.GetInitialLocation(split) == InitialPaneLocation.DockedRight;
+    }
+
     /// <summary>Floating window of a dock manager holding one split pane.</summary>
     public class PaneToolWindow : ToolWindow
     {
@@ -511,7 +554,7 @@ namespace Infragistics.Windows.DockManager
             for (DependencyObject current = d; current != null; current = GetParent(current))
             {
                 (current as UIElement)?.InvalidateMeasure();
-                if (current is XamDockManager) break;
+                if (current is XamDockManager manager) { manager.layoutPanel?.InvalidateMeasure(); break; }
             }
         }
 
