@@ -441,7 +441,7 @@ namespace Infragistics.Windows.DockManager
         {
             XamDockManager manager = Manager;
             List<SplitPane> shown = manager.Panes.Where(p => !XamDockManager.IsFloating(p) && DockManagerTree.Shows(p)).ToList();
-            double usedWidth = 0, usedHeight = 0, width = 0, height = 0, contentShare = manager.Content is UIElement ? 1 : 0;
+            double usedWidth = 0, usedHeight = 0, width = 0, height = 0, contentShare = manager.Content is UIElement c && c.Visibility != Visibility.Collapsed ? 1 : 0;
             foreach (SplitPane split in manager.Panes.Where(p => !XamDockManager.IsFloating(p) && !shown.Contains(p))) split.Measure(new Size());
             for (int i = 0; i < shown.Count; i++)
             {
