@@ -917,6 +917,28 @@ namespace BralaNor
             {
                 DrawWalkMarker(e);
             }
+
+            // The selected segment's handles (its end and mid hot points, its DMin marker) and the
+            // selected reference line's mid hot point are drawn over everything else.
+            var selectedSeries = GetSelectedSeries();
+            if (selectedSeries != null)
+            {
+                bool drawMiddleHotPoint = false;
+                if (GetHotPointIndices(SelectedSegment, out int leftIndex, out _, out int rightIndex, ref drawMiddleHotPoint)
+                    && !SavingImage && !IsReadOnly && rightIndex < SelectedSegment.Count)
+                {
+                    DrawSeriesHotPoint(e.Engine, selectedSeries.First(), DataToPoint(SelectedSegment[leftIndex].GetPoint(), selectedSeries.First()));
+                    DrawSeriesHotPoint(e.Engine, selectedSeries.First(), DataToPoint(SelectedSegment[rightIndex].GetPoint(), selectedSeries.First()));
+                }
+
+                if (drawMiddleHotPoint)
+                    DrawSelectedSeriesMidHotPoint(e.Engine, selectedSeries);
+                DrawDMinMarker(e.Engine);
+            }
+
+            var referenceLineMidPoint = _selectedReferenceLine == null ? null : GetSeriesMidPoint(new List<Series> { _selectedReferenceLine }, false);
+            if (referenceLineMidPoint.HasValue)
+                DrawSelectedReferenceLineMidHotPoint(e.Engine, referenceLineMidPoint.Value);
         }
 
         void DrawBorder(RenderEventArgs e)

@@ -19,6 +19,7 @@ namespace BralaNor
             OutputMode = outputMode;
             Chart = new FlexChart();
             Chart.AxisX = new ChartXAxis(outputMode == GraphOutputMode.Image, this);
+            Chart.Layers.Add(NotesLayer);
             Chart.Rendering += OnChartControlRendering;
             Chart.Rendered += OnChartControlRendered;
             Chart.MouseDown += OnChartControlMouseDown;

@@ -142,16 +142,11 @@ namespace BralaNor
         private static List<YAxisLabel> CloneAxisLabelCollection(ObservableCollection<YAxisLabel> labels) =>
             labels?.Select(l => new YAxisLabel { Value = l.Value, DisplayText = l.DisplayText }).ToList() ?? new List<YAxisLabel>();
 
-        /// <summary>History points of products that show history symbols get the product's symbol.</summary>
+        /// <summary>The product's history, daily or projection symbols, at its symbol points, as the series renders.</summary>
         private void OnSeriesSymbolRendered(object sender, RenderSymbolEventArgs e)
         {
-            if (!(sender is Series series) || !(series.AxisY is YAxisProduct axis) || axis.Product == null)
-                return;
-
-            var product = axis.Product;
-            bool isDaily = IsDailySeries(series);
-            if ((IsHistorySeries(series) && product.ShowHistorySymbols) || (isDaily && product.ShowDailySymbols))
-                DrawProductSymbol(e.Engine, product.GetProductSymbol(isDaily), product.GetYAxisColor(IsPrintGraph, isDaily), e.Point.X, e.Point.Y);
+            if (sender is Series series)
+                DrawSymbols(series, e);
         }
 
         /// <summary>

@@ -215,11 +215,15 @@ namespace BralaNor
             Chart.AxisX.Title = GetXAxisTitle?.Invoke() ?? string.Empty;
         }
 
-        /// <summary>Room for the x axis title below the plot.</summary>
+        /// <summary>
+        /// Room above the plot for the header and the marker labels and y-axis titles, and below it
+        /// for the x axis (with its title) and the footer; the chart lays its plot out inside it.
+        /// </summary>
         private void UpdatePlotMargin()
         {
-            double bottom = string.IsNullOrEmpty(Chart.AxisX.Title) ? XAxisDefaultHeight : XAxisMarginHeight;
-            PlotMargin = new Thickness(double.NaN, double.NaN, double.NaN, bottom);
+            double bottom = (string.IsNullOrEmpty(Chart.AxisX.Title) ? XAxisDefaultHeight : XAxisMarginHeight) + FooterHeight;
+            PlotMargin = new Thickness(double.NaN, HeaderHeight + MarkerAreaHeight, double.NaN, bottom);
+            Chart.PlotMargin = PlotMargin;
         }
 
         #endregion

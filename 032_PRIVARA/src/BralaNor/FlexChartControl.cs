@@ -932,8 +932,8 @@ namespace BralaNor
                 IGraphProductViewModel product = GetProductById(data.ProductId.Value);
                 if (product != null)
                 {
-                    // If the product resolves, the note is attached to that product's monthly
-                    // history series. Otherwise it uses plain data coordinates.
+                    // If the product resolves, the note records that product's monthly history
+                    // series; its view model places it in chart pixels either way.
                     seriesIndex = GetSeriesIndexByName(product.GetProductSeriesName(SegmentDataType.MonthlyHistory));
                 }
             }
@@ -952,7 +952,7 @@ namespace BralaNor
             {
                 Position = AnnotationPosition.Center,
                 Location = new Point(0.5, 0.5),
-                Attachment = AnnotationAttachment.DataCoordinate,
+                Attachment = AnnotationAttachment.Absolute,
                 AnnoTemplate = dataTemplate,
                 Style = new ChartStyle()
                 {

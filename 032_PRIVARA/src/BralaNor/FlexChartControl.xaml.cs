@@ -246,9 +246,7 @@ namespace BralaNor
                     continue;
 
                 int symbolId = axis.Product.GetProductSymbol(semiQuarterlyTimePeriod);
-                // The +5 offset is passed with the point. How it is placed depends on
-                // DrawProductSymbol.
-                DrawProductSymbol(e.Engine, symbolId, axis.Product.GetYAxisColor(IsPrintGraph, false), p.X + 5, p.Y + 5);
+                DrawProductSymbol(e.Engine, symbolId, axis.Product.GetYAxisColor(IsPrintGraph, false), p.X, p.Y);
             }
         }
 
@@ -535,6 +533,7 @@ namespace BralaNor
             }
 
             SetXAxisTitle();
+            UpdateHeaderFooterDimensions();
             UpdatePlotMargin();
             Refresh(false);
         }
