@@ -584,7 +584,8 @@ namespace Infragistics.Windows.DataPresenter
                 other.Content = header;
                 return other;
             }
-            var presenter = new DataRecordPresenter();
+            // A row and its cells take the record as their data context, so cell styles bind DataItem.* paths.
+            var presenter = new DataRecordPresenter { DataContext = dataRecord };
             Style presenterStyle = dataRecord.FieldLayout?.Settings.DataRecordPresenterStyle ?? FieldLayoutSettings.DataRecordPresenterStyle;
             if (presenterStyle != null) presenter.Style = presenterStyle;
             presenter.Record = dataRecord;
