@@ -123,7 +123,11 @@ namespace PRIVARA.Controls
             // A null connection skips the database-name read.
             if (connectionData == null) return;
             var server = UcConnectionComponent.ReadDatabaseNames(connectionData);
-            Dispatcher.Invoke(() => DataBaseComboBox.ItemsSource = server.Databases.Select(d => d.Label).ToList());
+            Dispatcher.Invoke(() =>
+            {
+                DataBaseComboBox.ItemsSource = server.Databases.Select(d => d.Label).ToList();
+                DataBaseComboBox.SelectedItem = connectionData.DataBaseLabel;
+            });
         }
 
         // Updates the view model password when the password in the PasswordBox is changed
