@@ -172,6 +172,13 @@ namespace PRIVARA.ViewModels
             SaveChanges(false);
         }
 
+        /// <summary>Writes every row of the list that is not clean.</summary>
+        public override void Save(SortableObservableCollection<CorpProductCl> pList)
+        {
+            foreach (var product in pList)
+                product.SaveChanges(false);
+        }
+
         /// <summary>
         /// Writes the row when it is not clean; returns false when the write fails (logged, and
         /// shown when <paramref name="showError"/> is set).
