@@ -34,6 +34,7 @@ namespace Infragistics.Windows.DataPresenter
         private readonly GridViewPanelFlat panel = new GridViewPanelFlat();
         private readonly ScrollViewer scrollViewer;
         private bool fillPending;
+        private Record narrowSelectionTo;
         private readonly Dictionary<Cell, CellValuePresenter> cellPresenters = new Dictionary<Cell, CellValuePresenter>();
         private readonly Dictionary<Record, RecordPresenter> recordPresenters = new Dictionary<Record, RecordPresenter>();
         private readonly Dictionary<(DataRecord, Field), List<DataValueInfo>> valueHistory = new Dictionary<(DataRecord, Field), List<DataValueInfo>>();
@@ -632,6 +633,7 @@ namespace Infragistics.Windows.DataPresenter
         {
             CellValuePresenter cellPresenter = FindPresenter<CellValuePresenter>(e.OriginalSource as DependencyObject);
             Record record = FindPresenter<RecordPresenter>(e.OriginalSource as DependencyObject)?.Record;
+            narrowSelectionTo = null;
             if (record == null) return;
             Record anchor = activeRecord;
             if (cellPresenter?.Cell != null) ActiveCell = cellPresenter.Cell;
@@ -652,14 +654,28 @@ namespace Infragistics.Windows.DataPresenter
                     for (int i = Math.Min(from, to); i <= Math.Max(from, to); i++)
                         if (view[i] is DataRecord dr && dr.FieldLayout == record.FieldLayout) dr.IsSelected = true;
                 }
-                else if (!(record.IsSelected && SelectedItems.Records.Count == 1))
+                else if (!record.IsSelected)
                 {
                     SelectedItems.Records.Clear();
                     record.IsSelected = true;
                 }
+                else if (SelectedItems.Records.Count > 1)
+                    narrowSelectionTo = record;
             }
             if (e.ClickCount == 2 && cellPresenter?.Cell != null && !IsInEditMode)
                 ExecuteCommand(DataPresenterCommands.StartEditMode, cellPresenter.Cell);
+        }
+
+        /// <summary>A click on a row of a multiple selection keeps the selection while it may be dragged; released without a drag, it selects that row only.</summary>
+        protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
+        {
+            base.OnMouseLeftButtonUp(e);
+            if (narrowSelectionTo != null && narrowSelectionTo.IsSelected)
+            {
+                SelectedItems.Records.Clear();
+                narrowSelectionTo.IsSelected = true;
+            }
+            narrowSelectionTo = null;
         }
 
         /// <summary>F2 puts the active cell in edit mode; other keys go on to the program's handlers.</summary>

@@ -12,7 +12,7 @@ namespace Infragistics.Windows.DataPresenter
     /// <summary>One row of the grid: a data record, a group-by row, an expandable field row...</summary>
     public abstract class Record : PropertyChangeNotifier, Infragistics.Windows.Selection.ISelectableItem
     {
-        private bool isExpanded;
+        private protected bool isExpanded;
         private bool isSelected;
         private Visibility visibility = Visibility.Visible;
         private object tag;
@@ -307,9 +307,11 @@ namespace Infragistics.Windows.DataPresenter
     {
         private RecordCollection childRecords;
 
+        /// <summary>Starts expanded, so a data record's child records show when it is expanded.</summary>
         internal ExpandableFieldRecord(FieldLayout fieldLayout, RecordCollectionBase parentCollection, Field field) : base(fieldLayout, parentCollection)
         {
             Field = field;
+            isExpanded = true;
         }
 
         public override RecordType RecordType => RecordType.ExpandableFieldRecord;
