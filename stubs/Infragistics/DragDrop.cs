@@ -305,17 +305,24 @@ namespace Infragistics.DragDrop
             }
         }
 
-        /// <summary>The innermost element under the point that carries an accepting DropTarget.</summary>
+        /// <summary>The innermost element under the point that carries an accepting DropTarget, in the topmost of the application's windows (newest first, then the source's own root) under the point.</summary>
         private static UIElement FindTargetAt(Point screenPoint)
         {
-            if (!(PresentationSource.FromVisual(activeElement)?.RootVisual is Visual root) || !(root is UIElement rootElement)) return null;
-            Point local;
-            try { local = rootElement.PointFromScreen(screenPoint); }
-            catch (InvalidOperationException) { return null; }
-            for (DependencyObject hit = rootElement.InputHitTest(local) as DependencyObject; hit != null; hit = VisualTreeHelper.GetParent(hit))
+            var roots = Application.Current?.Windows.OfType<Window>().Where(w => w.IsVisible).Reverse().Cast<UIElement>().ToList() ?? new List<UIElement>();
+            if (PresentationSource.FromVisual(activeElement)?.RootVisual is UIElement sourceRoot && !roots.Contains(sourceRoot)) roots.Add(sourceRoot);
+            foreach (UIElement rootElement in roots)
             {
-                if (hit is UIElement element && GetDropTarget(element) is DropTarget target && target.IsDropTarget && ChannelsMatch(activeSource, target))
-                    return element;
+                Point local;
+                try { local = rootElement.PointFromScreen(screenPoint); }
+                catch (InvalidOperationException) { continue; }
+                DependencyObject hit = rootElement.InputHitTest(local) as DependencyObject;
+                if (hit == null) continue;
+                for (; hit != null; hit = VisualTreeHelper.GetParent(hit))
+                {
+                    if (hit is UIElement element && GetDropTarget(element) is DropTarget target && target.IsDropTarget && ChannelsMatch(activeSource, target))
+                        return element;
+                }
+                return null;
             }
             return null;
         }

@@ -89,7 +89,8 @@ namespace PRIVARA.Controls
 
         /// <summary>
         /// Opens the link date editor on a copy of the button's link date; accepting copies the
-        /// edit back, cancelling leaves the link date as it was.
+        /// edit back, cancelling leaves the link date as it was. The editor's window is not modal,
+        /// so a case can be dragged from the case list onto its case box.
         /// </summary>
         public void Open()
         {
@@ -105,7 +106,7 @@ namespace PRIVARA.Controls
             edited.RecompletionCaseIdOverride = linkDate.RecompletionCaseIdOverride;
             edited.LinkDateType = LinkDateType;
 
-            var editor = new LinkedDateEditor { ViewModel = edited, HostIsModalDialog = true };
+            var editor = new LinkedDateEditor { ViewModel = edited };
             var window = new Window
             {
                 Content = editor,
@@ -128,12 +129,12 @@ namespace PRIVARA.Controls
                 SetCurrentValue(LinkDateProperty, linkDate);
                 UpdateText = linkDate.LinkText;
                 UpdateHandler?.Invoke(linkDate);
-                window.DialogResult = true;
+                window.Close();
             });
-            editor.CancelCommand = new DelegateCommand(() => window.DialogResult = false);
+            editor.CancelCommand = new DelegateCommand(window.Close);
+            window.Closed += (s, e) => editor.Clear();
 
-            window.ShowDialog();
-            editor.Clear();
+            window.Show();
         }
     }
 }
