@@ -254,6 +254,8 @@ namespace Infragistics.DragDrop
             DragSource source = GetDragSource(element);
             pressedElement = null;
             if (source == null || !source.IsDraggable) return;
+            // A source set through a style is shared by many elements: it is the dragged one's now.
+            source.AssociatedObject = element;
             Point point = CurrentScreenPointOf(element);
             var start = new DragDropStartEventArgs(element, source.DataObject, point) { DragTemplate = source.DragTemplate, CopyCursorTemplate = source.CopyCursorTemplate, MoveCursorTemplate = source.MoveCursorTemplate, DropNotAllowedCursorTemplate = source.DropNotAllowedCursorTemplate };
             source.OnDragStart(start);
