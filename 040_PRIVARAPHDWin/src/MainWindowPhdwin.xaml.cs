@@ -762,6 +762,17 @@ namespace PRIVARA.PHDWin
                 Bind(entryEditor, property, editor, nameof(ForecastEditorViewModel.SelectedSegmentEditor) + "." + path, BindingMode.TwoWay);
             }
             Bind(VolTextBox, ValueEditor.ValueProperty, editor, nameof(ForecastEditorViewModel.SelectedSegmentEditor) + "." + nameof(SegmentEditorViewModel.ScaledVolume), BindingMode.OneWay);
+            Bind(DeclineMinDateTextBox, TextBox.TextProperty, editor, nameof(ForecastEditorViewModel.SelectedSegmentEditor) + "." + nameof(SegmentEditorViewModel.DeclineMinDate), BindingMode.OneWay);
+            DeclineComboBox.ItemsSource = new[] { DeclineCurveType.TangentEffective, DeclineCurveType.Nominal, DeclineCurveType.SecantEffective };
+            Bind(DeclineComboBox, Selector.SelectedItemProperty, editor, nameof(ForecastEditorViewModel.SelectedSegmentEditor) + "." + nameof(SegmentEditorViewModel.DeclineType), BindingMode.TwoWay);
+            // Both precedence choices: index 0 history, index 1 forecast.
+            PrecedenceComboBox.ItemsSource = WalkPrecedenceComboBox.ItemsSource = new[] { UIResources.ForecastTabHistory, UIResources.ForecastTabForecast };
+            Bind(PrecedenceComboBox, Selector.SelectedIndexProperty, editor, nameof(ForecastEditorViewModel.PrecedenceComboSelectedIndex), BindingMode.TwoWay);
+            Bind(WalkPrecedenceComboBox, Selector.SelectedIndexProperty, editor, nameof(ForecastEditorViewModel.WalkPrecedenceSelectedIndex), BindingMode.TwoWay);
+            // The phase configuration combo's data context is the current case (OnPhaseConfigComboBoxLoaded).
+            PhaseConfigComboBox.DisplayMemberPath = nameof(DisplayPhaseConfig.Label);
+            PhaseConfigComboBox.SetBinding(ItemsControl.ItemsSourceProperty, new Binding(nameof(CurrentCaseCl.ModelPhaseConfigurationList)));
+            PhaseConfigComboBox.SetBinding(Selector.SelectedItemProperty, new Binding(nameof(CurrentCaseCl.ModelPhaseConfig)) { Mode = BindingMode.TwoWay });
             // The add and delete segment drop downs offer what the forecast editor's own buttons do;
             // picking an entry runs its command.
             Bind(AddSegButton, ItemsControl.ItemsSourceProperty, editor, nameof(ForecastEditorViewModel.AddSegmentTypes));
