@@ -111,7 +111,7 @@ namespace PRIVARA.Controls
             behaviors.Add(item is TreeViewItem ? (Behavior)new AddNewFormTreeNodeBehavior() : new AddNewFormListBoxBehavior());
             if (!(item.DataContext is TreenodeGroupsViewModel))
             {
-                var dragSource = new DragSource();
+                var dragSource = new DragSource { IsDraggable = true };
                 Interaction.GetBehaviors(dragSource).Add(new DropFromDragSourceBehavior());
                 DragDropManager.SetDragSource(item, dragSource);
             }
