@@ -150,12 +150,15 @@ namespace BralaNor
         }
 
         /// <summary>
-        /// Draws symbol 1 square, 2 circle, 3 triangle, 4 diamond, 5 plus, 6 cross centred at x, y;
-        /// 0 and others draw nothing.
+        /// Draws symbol 1 square, 2 circle, 3 triangle, 4 diamond, 5 plus, 6 cross centred in the symbol box
+        /// (GraphConst.SymbolSizeWidth by SymbolSizeHeight) whose bottom-right corner is x, y: the caller passes
+        /// its point plus half the box. 0 and others draw nothing.
         /// </summary>
         private void DrawProductSymbol(IRenderEngine engine, int symbolId, Brush brush, double x, double y)
         {
             double h = ProductSymbolSize / 2;
+            x -= GraphConst.SymbolSizeWidth / 2;
+            y -= GraphConst.SymbolSizeHeight / 2;
             engine.SetStroke(brush);
             engine.SetFill(brush);
             engine.SetStrokeThickness(1);

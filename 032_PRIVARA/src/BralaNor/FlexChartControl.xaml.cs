@@ -246,7 +246,9 @@ namespace BralaNor
                     continue;
 
                 int symbolId = axis.Product.GetProductSymbol(semiQuarterlyTimePeriod);
-                DrawProductSymbol(e.Engine, symbolId, axis.Product.GetYAxisColor(IsPrintGraph, false), p.X, p.Y);
+                // The +5 offset is passed with the point. How it is placed depends on
+                // DrawProductSymbol.
+                DrawProductSymbol(e.Engine, symbolId, axis.Product.GetYAxisColor(IsPrintGraph, false), p.X + 5, p.Y + 5);
             }
         }
 
