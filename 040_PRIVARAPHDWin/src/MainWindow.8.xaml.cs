@@ -91,7 +91,7 @@ namespace PRIVARA.PHDWin
                             Command = ThemeViewModel.Instance.SetThemeCommand,
                             CommandParameter = index
                         };
-                        themeButton.SetBinding(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty, new Binding("ThemeInt") { Mode = BindingMode.OneWay, Converter = new IntToBoolWithParameterConverter() });
+                        themeButton.SetBinding(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty, new Binding("ThemeInt") { Mode = BindingMode.OneWay, Converter = new IntToBoolWithParameterConverter(), ConverterParameter = index.ToString() });
                         ThemeMenuSettings.Items.Add(themeButton);
                         ThemeViewModel.Instance.Themes.Add(index, rd);
                     }

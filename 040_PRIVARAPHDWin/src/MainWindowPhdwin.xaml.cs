@@ -875,6 +875,8 @@ namespace PRIVARA.PHDWin
             {
                 themeButton.Command = ThemeViewModel.Instance.SetThemeCommand;
                 themeButton.CommandParameter = theme;
+                Bind(themeButton, ToggleButton.IsCheckedProperty, ThemeViewModel.Instance, nameof(ThemeViewModel.ThemeInt), BindingMode.OneWay,
+                    new IntToBoolWithParameterConverter(), ((int)theme).ToString());
             }
             var graphSettings = GraphSettingsViewModel.Instance;
             Bind(RptECLDisplayLabel, ToggleButton.IsCheckedProperty, graphSettings, nameof(GraphSettingsViewModel.DispRptECLIsChecked), BindingMode.TwoWay);
