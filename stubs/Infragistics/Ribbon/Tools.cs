@@ -3,6 +3,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Input;
 using System.Windows.Media;
 using Infragistics.Windows.Ribbon.Events;
 using Infragistics.Windows.Ribbon.Internal;
@@ -130,12 +131,24 @@ namespace Infragistics.Windows.Ribbon
     public class MenuTool : MenuToolBase
     {
         public override RibbonToolProxy ToolProxy => ToolProxy<MenuTool>.Instance;
+
+        /// <summary>A click on the tool itself raises Click, as for a tool without a drop-down; its submenu still opens.</summary>
+        protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
+        {
+            base.OnMouseLeftButtonUp(e);
+            if (HasItems && e.Source == this) OnClick();
+        }
     }
 
     /// <summary>The application (file) menu, with a toolbar of tools at its foot.</summary>
     public class ApplicationMenu : MenuToolBase
     {
         public static readonly DependencyProperty FooterToolbarProperty = DependencyProperty.Register("FooterToolbar", typeof(ItemsControl), typeof(ApplicationMenu));
+
+        public ApplicationMenu()
+        {
+            FooterToolbar = new ItemsControl();
+        }
 
         public ItemsControl FooterToolbar { get => (ItemsControl)GetValue(FooterToolbarProperty); set => SetValue(FooterToolbarProperty, value); }
 
