@@ -115,6 +115,14 @@ namespace Infragistics.Windows.DockManager
 
         internal void SetIsActivePane(bool value) => SetValue(IsActivePanePropertyKey, value);
 
+        /// <summary>A click in the pane makes it the active pane.</summary>
+        protected override void OnPreviewMouseDown(MouseButtonEventArgs e)
+        {
+            base.OnPreviewMouseDown(e);
+            XamDockManager manager = XamDockManager.GetDockManager(this);
+            if (manager != null) manager.ActivePane = this;
+        }
+
         /// <summary>Makes this the active pane of its dock manager and gives it the focus.</summary>
         public bool Activate()
         {
@@ -253,6 +261,13 @@ namespace Infragistics.Windows.DockManager
     public class PaneTabItem : TabItem
     {
         public ContentPane Pane => Content as ContentPane ?? DataContext as ContentPane;
+
+        /// <summary>A click on the tab makes its pane the active pane.</summary>
+        protected override void OnPreviewMouseDown(MouseButtonEventArgs e)
+        {
+            base.OnPreviewMouseDown(e);
+            Pane?.Activate();
+        }
     }
 
     /// <summary>The document area of a dock manager: its split panes side by side, filling the area.</summary>

@@ -336,7 +336,8 @@ namespace Infragistics.Windows.DockManager
                 if (key.Length > 0 && !existing.ContainsKey(key)) existing[key] = pane;
                 DockManagerTree.Detach(pane);
             }
-            Panes.Clear();
+            // Removed one by one (not Clear, whose notification names no old items), so each leaves the logical tree.
+            foreach (SplitPane old in Panes.ToList()) Panes.Remove(old);
             foreach (XElement split in root.Element("panes")?.Elements("splitPane") ?? Enumerable.Empty<XElement>())
             {
                 var pane = (SplitPane)Load(split, existing);
@@ -349,7 +350,7 @@ namespace Infragistics.Windows.DockManager
             if (documents != null)
             {
                 var host = Content as DocumentContentHost ?? new DocumentContentHost();
-                host.Panes.Clear();
+                foreach (SplitPane old in host.Panes.ToList()) host.Panes.Remove(old);
                 foreach (XElement split in documents.Elements("splitPane"))
                     host.Panes.Add((SplitPane)Load(split, existing));
                 Content = host;
