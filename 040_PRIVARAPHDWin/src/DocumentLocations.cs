@@ -35,16 +35,22 @@ namespace PRIVARA.Extensions
     public static class DockManagerExtensions
     {
         /// <summary>
-        /// Places a new document pane where a form was dropped; a drop the dock manager cannot
-        /// place goes to the main tab group. Null without a drop.
+        /// Places a new document pane, showing the placeholder until its view loads, where a form
+        /// was dropped; a drop the dock manager cannot place goes to the main tab group. Null
+        /// without a drop. The pane gets no name here (the view names it once it loads).
         /// </summary>
-        public static ContentPane CreateDocumentFromDrag(this XamDockManager dockManager, string header, string name, DragDropEventArgs e, DefaultDocumentLocations locations)
+        public static ContentPane CreateDocumentFromDrag(this XamDockManager dockManager, string header, string placeholder, DragDropEventArgs e, DefaultDocumentLocations locations)
         {
             if (e is not DropEventArgs drop || dockManager is not XamDockManagerEx dockManagerEx) return null;
-            if (dockManagerEx.CreateDocumentFromDrag(header, name, null, drop, out var pane) && pane != null) return pane;
-            if (locations?.MainTabGroup == null) return null;
-            pane = new ContentPane { Header = header, Name = name, CloseAction = PaneCloseAction.RemovePane };
-            locations.MainTabGroup.Items.Add(pane);
+            // A drop off the docking indicators floats a new pane, which is activated but not handed back.
+            if (dockManagerEx.CreateDocumentFromDrag(header, string.Empty, null, drop, out var pane)) pane ??= dockManagerEx.ActivePane;
+            if (pane == null)
+            {
+                if (locations?.MainTabGroup == null) return null;
+                pane = new ContentPane { Header = header, CloseAction = PaneCloseAction.RemovePane };
+                locations.MainTabGroup.Items.Add(pane);
+            }
+            pane.Content = placeholder;
             return pane;
         }
     }
