@@ -274,16 +274,16 @@ namespace PRIVARA.PHDWin
             switch (sourceTextBox.Name)
             {
                 case "BegCumTextBox":
-                    AddProjectionTextBoxBinding(BegCumTextBox, targetTextBox, "Segment.BegCum", true);
+                    AddProjectionTextBoxBinding(BegCumTextBox, targetTextBox, "BegCum", true);
                     break;
                 case "QiTextBox":
                     AddProjectionTextBoxBinding(QiTextBox, targetTextBox, "QiValue", true);
                     break;
                 case "DeTextBox":
-                    AddProjectionTextBoxBinding(DeTextBox, targetTextBox, "DeclineValue", true);
+                    AddProjectionTextBoxBinding(DeTextBox, targetTextBox, "DeclineString", false);
                     break;
                 case "EndCumTextBox":
-                    AddProjectionTextBoxBinding(EndCumTextBox, targetTextBox, "Segment.EndCum", true);
+                    AddProjectionTextBoxBinding(EndCumTextBox, targetTextBox, "EndCum", true);
                     break;
                 case "YearsTextBox":
                     AddProjectionTextBoxBinding(YearsTextBox, targetTextBox, "NumberOfYears", true);
@@ -298,7 +298,7 @@ namespace PRIVARA.PHDWin
                     AddProjectionTextBoxBinding(VolTextBox, targetTextBox, "VolumeValue", true);
                     break;
                 case "DeclineMinTextBox":
-                    AddProjectionTextBoxBinding(DeclineMinTextBox, targetTextBox, "Segment.MinDecline", true);
+                    AddProjectionTextBoxBinding(DeclineMinTextBox, targetTextBox, "DeclineMinString", false);
                     break;
             }
             // These sizes fit the clone into the quick-access toolbar. They are applied even when
@@ -337,13 +337,13 @@ namespace PRIVARA.PHDWin
             target.SetBinding(IsEnabledProperty, new Binding("IsEnabled") { Source = source });
             target.SetBinding(VisibilityProperty, new Binding("Visibility") { Source = source });
 
-            // isValue picks the numeric Value property. Otherwise a string path goes
-            // through Text, so its formatted text is kept.
+            // isValue picks the numeric Value property. Otherwise string paths such as
+            // DeclineString go through Text, so their formatted text is kept.
             if (isValue)
             {
-                var b = new Binding(path)
+                var b = new Binding(nameof(ForecastEditorViewModel.SelectedSegmentEditor) + "." + path)
                 {
-                    Source = GraphManager.Editor.SelectedSegmentEditor,
+                    Source = GraphManager.Editor,
                     Mode = BindingMode.TwoWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.LostFocus,
                     NotifyOnSourceUpdated = true,
@@ -354,9 +354,9 @@ namespace PRIVARA.PHDWin
             }
             else
             {
-                var b = new Binding(path)
+                var b = new Binding(nameof(ForecastEditorViewModel.SelectedSegmentEditor) + "." + path)
                 {
-                    Source = GraphManager.Editor.SelectedSegmentEditor,
+                    Source = GraphManager.Editor,
                     Mode = BindingMode.TwoWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.LostFocus,
                     NotifyOnSourceUpdated = true,

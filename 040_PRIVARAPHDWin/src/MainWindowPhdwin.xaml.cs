@@ -752,10 +752,11 @@ namespace PRIVARA.PHDWin
                 (QiTextBox, ValueEditor.ValueProperty, nameof(SegmentEditorViewModel.QiValue)),
                 (QfTextBox, ValueEditor.ValueProperty, nameof(SegmentEditorViewModel.QfValue)),
                 (BFactTextBox, ValueEditor.ValueProperty, nameof(SegmentEditorViewModel.BFactorValue)),
-                (DeTextBox, ValueEditor.ValueProperty, nameof(SegmentEditorViewModel.DeclineValue)),
-                (BegCumTextBox, ValueEditor.ValueProperty, nameof(SegmentEditorViewModel.Segment) + ".BegCum"),
-                (EndCumTextBox, ValueEditor.ValueProperty, nameof(SegmentEditorViewModel.Segment) + ".EndCum"),
-                (DeclineMinTextBox, ValueEditor.ValueProperty, nameof(SegmentEditorViewModel.Segment) + ".MinDecline"),
+                (DeTextBox, ValueEditor.TextProperty, nameof(SegmentEditorViewModel.DeclineString)),
+                (BegCumTextBox, ValueEditor.ValueProperty, nameof(SegmentEditorViewModel.BegCum)),
+                (EndCumTextBox, ValueEditor.ValueProperty, nameof(SegmentEditorViewModel.EndCum)),
+                (YearsTextBox, ValueEditor.ValueProperty, nameof(SegmentEditorViewModel.NumberOfYears)),
+                (DeclineMinTextBox, ValueEditor.TextProperty, nameof(SegmentEditorViewModel.DeclineMinString)),
                 (ConstDeclineLock, ToggleButton.IsCheckedProperty, nameof(SegmentEditorViewModel.ConstDeclineLockIsChecked))
             })
             {
@@ -801,6 +802,20 @@ namespace PRIVARA.PHDWin
                 };
             }
             Bind(WalkProductDateSpinner, ValueEditor.ValueProperty, editor, nameof(ForecastEditorViewModel.WalkDate), BindingMode.TwoWay);
+            foreach (var (label, path) in new (LabelTool, string)[]
+            {
+                (AsOfCumLabel, nameof(ForecastEditorViewModel.CumDateLabel)),
+                (AsOfCumValue, nameof(ForecastEditorViewModel.CumDateValueString)),
+                (WalkAsOfCumValue, nameof(ForecastEditorViewModel.CumDateValueString)),
+                (WalkREMValue, nameof(ForecastEditorViewModel.RemValueString)),
+                (WalkEURValue, nameof(ForecastEditorViewModel.EurValueString)),
+                (QActEntryBox, nameof(ForecastEditorViewModel.WalkQAct)),
+                (QPrjBox, nameof(ForecastEditorViewModel.WalkQProj)),
+                (DPrjBox, nameof(ForecastEditorViewModel.WalkDProj))
+            })
+            {
+                Bind(label, LabelTool.CaptionProperty, editor, path, BindingMode.OneWay);
+            }
             BFactorToggleButton.Click += (s, e) => GraphManager.ToggleBFactorMode();
             REMTool.Command = WalkREMButton.Command = editor.ForceVolumesCommand;
             REMTool.CommandParameter = WalkREMButton.CommandParameter = "rem";

@@ -61,6 +61,72 @@ namespace PRIVARA.Graphics.Projections
             set => Edit(() => Segment.BFactor = value, nameof(BFactorValue));
         }
 
+        /// <summary>
+        /// The decline in the DeclineType shown; an entry is turned back into the nominal decline.
+        /// </summary>
+        public string DeclineString
+        {
+            get
+            {
+                if (Segment == null)
+                    return string.Empty;
+                var decline = Segment.Decline;
+                switch (DeclineType)
+                {
+                    case DeclineCurveType.TangentEffective:
+                        decline = GraphUtil.ConvertNominalToTanEffectiveDecline(decline);
+                        break;
+                    case DeclineCurveType.SecantEffective:
+                        decline = GraphUtil.ConvertNominalToSecantDecline(decline, Segment.BFactor);
+                        break;
+                }
+                return decline.ToString("g8");
+            }
+            set
+            {
+                var decline = ParseDouble(value);
+                if (decline == null)
+                    return;
+                Edit(() =>
+                {
+                    var nominal = decline.Value;
+                    switch (DeclineType)
+                    {
+                        case DeclineCurveType.TangentEffective:
+                            nominal = GraphUtil.ConvertTanEffectiveToNominalDecline(nominal);
+                            break;
+                        case DeclineCurveType.SecantEffective:
+                            ParametricFunctions.SecEffToNom(decline.Value, Segment.BFactor, ref nominal);
+                            break;
+                    }
+                    Segment.Decline = nominal;
+                }, nameof(DeclineString));
+            }
+        }
+
+        public string DeclineMinString
+        {
+            get => Segment?.MinDecline.ToString("g8") ?? string.Empty;
+            set
+            {
+                var minDecline = ParseDouble(value);
+                if (minDecline != null)
+                    Edit(() => Segment.MinDecline = minDecline.Value, nameof(DeclineMinString));
+            }
+        }
+
+        public double BegCum
+        {
+            get => Segment?.BegCum ?? 0.0;
+            set => Edit(() => Segment.SetSegmentCums(value, Segment.EndCum), nameof(BegCum));
+        }
+
+        public double EndCum
+        {
+            get => Segment?.EndCum ?? 0.0;
+            set => Edit(() => Segment.SetSegmentCums(Segment.BegCum, value), nameof(EndCum));
+        }
+
         public DateTime BegDate
         {
             get => Segment?.SegmentDate ?? CurrentUser.DefaultDate;
@@ -79,6 +145,20 @@ namespace PRIVARA.Graphics.Projections
         public DateTime DeclineMinDate => Segment?.DMinDate ?? CurrentUser.DefaultDate;
 
         /// <summary>
+        /// The segment's length in years; an entry moves its end date.
+        /// </summary>
+        public double NumberOfYears
+        {
+            get
+            {
+                if (Segment == null || !GraphUtil.DateIsValid(Segment.SegmentEnd) || !GraphUtil.DateIsValid(Segment.SegmentDate))
+                    return 0.0;
+                return Segment.SegmentEnd.Subtract(Segment.SegmentDate).TotalDays / 365.25;
+            }
+            set => Edit(() => Segment.SetSegmentDates(Segment.SegmentDate, Segment.SegmentDate.AddDays(value * 365.25)), nameof(NumberOfYears));
+        }
+
+        /// <summary>
         /// The segment's volume in the active product's plotted units.
         /// </summary>
         public double ScaledVolume
@@ -87,9 +167,25 @@ namespace PRIVARA.Graphics.Projections
             {
                 if (Segment == null)
                     return 0.0;
+                return Segment.Volume * VolumeFactor;
+            }
+        }
+
+        /// <summary>
+        /// The editor's volume (ScaledVolume); an entry is kept, unscaled, as the segment's volume.
+        /// </summary>
+        public double VolumeValue
+        {
+            get => ScaledVolume;
+            set => Edit(() => UpdateSegmentVolume(value / VolumeFactor), nameof(VolumeValue));
+        }
+
+        private double VolumeFactor
+        {
+            get
+            {
                 var product = Segment.GraphProduct ?? GraphManager.ActiveProduct;
-                var factor = product == null || Utils.NumberEqualsZero(product.YConversionFactor) ? 1.0 : product.YConversionFactor;
-                return Segment.Volume * factor;
+                return product == null || Utils.NumberEqualsZero(product.YConversionFactor) ? 1.0 : product.YConversionFactor;
             }
         }
 
@@ -120,6 +216,7 @@ namespace PRIVARA.Graphics.Projections
                 }
                 OnPropertyChanged(nameof(DeclineType));
                 OnPropertyChanged(nameof(DeclineValue));
+                OnPropertyChanged(nameof(DeclineString));
             }
         }
 
@@ -165,13 +262,21 @@ namespace PRIVARA.Graphics.Projections
 
         public void OnBetaBendLabelChanged() => OnPropertyChanged(nameof(BetaBendLabel));
 
-        public void OnDeclineValueChanged() => OnPropertyChanged(nameof(DeclineValue));
+        public void OnDeclineValueChanged()
+        {
+            OnPropertyChanged(nameof(DeclineValue));
+            OnPropertyChanged(nameof(DeclineString));
+        }
 
         public void UpdateDeclineListVisibility() => OnPropertyChanged(nameof(DeclineListIsVisible));
 
         public void UpdateDeclineMinDate() => OnPropertyChanged(nameof(DeclineMinDate));
 
-        public void UpdateVolumeScale() => OnPropertyChanged(nameof(ScaledVolume));
+        public void UpdateVolumeScale()
+        {
+            OnPropertyChanged(nameof(ScaledVolume));
+            OnPropertyChanged(nameof(VolumeValue));
+        }
 
         /// <summary>
         /// Works out the segment's volume again and shows it.
@@ -182,12 +287,14 @@ namespace PRIVARA.Graphics.Projections
                 return;
             Segment.CalculateTimeSegmentVolume(true, out _);
             OnPropertyChanged(nameof(ScaledVolume));
+            OnPropertyChanged(nameof(VolumeValue));
         }
 
         public override void UpdateSegmentVolume(double volume)
         {
             base.UpdateSegmentVolume(volume);
             OnPropertyChanged(nameof(ScaledVolume));
+            OnPropertyChanged(nameof(VolumeValue));
         }
 
         public override void UpdateScaledValues()
@@ -199,6 +306,12 @@ namespace PRIVARA.Graphics.Projections
             OnPropertyChanged(nameof(BegDate));
             OnPropertyChanged(nameof(EndDate));
             OnPropertyChanged(nameof(ScaledVolume));
+            OnPropertyChanged(nameof(DeclineString));
+            OnPropertyChanged(nameof(DeclineMinString));
+            OnPropertyChanged(nameof(BegCum));
+            OnPropertyChanged(nameof(EndCum));
+            OnPropertyChanged(nameof(NumberOfYears));
+            OnPropertyChanged(nameof(VolumeValue));
         }
 
         #endregion
