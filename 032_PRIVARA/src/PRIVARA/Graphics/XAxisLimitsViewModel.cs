@@ -125,7 +125,18 @@ namespace PRIVARA.Graphics
 
             GraphViewModel.GraphTypeToAxisTypeEnums(graph.GraphType, out var curXAxisType, out var curYAxisType);
             var xAxisType = XAxisIsLinear ? AxisTypeEnum.Linear : AxisTypeEnum.Log;
-            if (graph.GraphData.RtAxisStyle == XAxisRTListSelectedValue && xAxisType == curXAxisType)
+
+            // The log offset goes to the graph's fixed cum value rule, as the graph's own log-offset change does.
+            var logRule = graph.GraphData.GraphStartEndList?.FirstOrDefault(r => r.GraphStartEndRule == GraphStartEndRuleEnum.FixedCumValue);
+            var logOffsetChanged = logRule != null && (int)logRule.GraphRuleOffset != LogOffsetSelectedValue;
+            if (logOffsetChanged)
+            {
+                logRule.GraphRuleOffset = LogOffsetSelectedValue;
+                logRule.Status = RecordStatus.Change;
+                graph.GraphData.SaveGraphDefinitionData(false);
+            }
+
+            if (graph.GraphData.RtAxisStyle == XAxisRTListSelectedValue && xAxisType == curXAxisType && !logOffsetChanged)
                 return GraphPropertyViewModelSaveFlag.SaveSuccessful;
 
             // Keeps the current Y-axis type and replaces only the X part of the combined graph type.
