@@ -62,7 +62,7 @@ namespace PRIVARA.Behaviors.Form
             //Check if there is an open case
             if (CurrentCaseCl.Instance.CaseId <= 0)
             {
-                if (((ViewFormsCl)treenode.Model).ControlId != 28)
+                if (treenode.Model is ViewFormsCl viewForm && viewForm.ControlId != 28)
                 {
                     return;
                 }
