@@ -231,6 +231,13 @@ namespace PRIVARA.ViewModels
                 throw new ArgumentOutOfRangeException("Index, Value " + ndx.ToString(System.Globalization.CultureInfo.InvariantCulture), " RemoveAt");
             }
 
+            if (PropertyChanged != null)
+            {
+                var notifyPropertyChanged = item as INotifyPropertyChanged;
+                if (notifyPropertyChanged != null)
+                    notifyPropertyChanged.PropertyChanged += PropertyChanged;
+            }
+
             OnAddEvent(ndx);
         }
 
