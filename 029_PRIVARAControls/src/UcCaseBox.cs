@@ -57,10 +57,6 @@ namespace PRIVARA.Controls
         /// </summary>
         public ICommand DropCaseCommand { get; }
 
-        /// <summary>
-        /// Set when the box sits in a modal dialog: the case filter then stays open until closed by
-        /// code, so clicks in the dialog don't close it.
-        /// </summary>
         public bool HostIsModalDialog
         {
             get { return _caseFilterPopup.StaysOpen; }

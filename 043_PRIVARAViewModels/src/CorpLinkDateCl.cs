@@ -1395,6 +1395,7 @@ namespace PRIVARA.ViewModels {
                 LinkSegment = linkDate.LinkSegment,
                 LinkText = linkDate.LinkText,
                 LinkType = linkDate.LinkType,
+                DisallowCurrentCaseDrop = linkDate.DisallowCurrentCaseDrop,
                 Dirty = RecordStatus.Insert
             };
             
