@@ -45,5 +45,28 @@ namespace PHDWin.Tests
             Assert.Equal(new[] { (1, 1, 3), (1, 1, 1), (1, 2, 1), (2, 1, 1) },
                 links.Skip(1).Select(l => (l.CorpScenarioId, l.CorpQualifierTypeId, l.QualifierSequence)));
         }
+
+        [Fact]
+        public void CopyLinkDate_KeepsTheCurrentCaseDropRestriction()
+        {
+            var ownershipLink = new CorpLinkDateCl { DisallowCurrentCaseDrop = true };
+
+            Assert.True(CorpLinkDateCl.CopyLinkDate(ownershipLink).DisallowCurrentCaseDrop);
+        }
+
+        [Fact]
+        public void SortableObservableCollection_InsertedRowReportsItsLaterEditsToTheListsPropertyHandler()
+        {
+            // As a case list (CaseInvestmentViewModel(CurrentCaseCl.ListChanged)) attaches the case's handler.
+            var changed = new List<string>();
+            var rows = new SortableObservableCollection<CorpLinkDateCl>();
+            rows.AddPropertyHandler((sender, e) => changed.Add(e.PropertyName));
+            var inserted = new CorpLinkDateCl();
+            rows.Insert(0, inserted);
+
+            inserted.DisallowCurrentCaseDrop = true;
+
+            Assert.Contains("DisallowCurrentCaseDrop", changed);
+        }
     }
 }
