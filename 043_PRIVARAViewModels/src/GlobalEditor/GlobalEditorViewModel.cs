@@ -284,6 +284,7 @@ namespace PRIVARA.ViewModels.GlobalEditor
                 return;
             }
             _dataUtilities.DeleteCase(view.Row);
+            ReloadCases();
             // IsDirty is true only when there is at least one case and at least one attribute,
             // which is the same condition CanRun uses for a runnable edit. Every edit method
             // recomputes it this way.
@@ -293,6 +294,7 @@ namespace PRIVARA.ViewModels.GlobalEditor
         private void DeleteAllCases()
         {
             _dataUtilities.DeleteAllCases();
+            ReloadCases();
             IsDirty = false;
         }
 
@@ -406,6 +408,7 @@ namespace PRIVARA.ViewModels.GlobalEditor
                 // from the de-duplicated list add.
                 _dataUtilities.AddCasesFromBlind(row);
             }
+            ReloadCases();
 
             OnPropertyChanged("ActiveCaseId");
 
@@ -560,6 +563,7 @@ namespace PRIVARA.ViewModels.GlobalEditor
 		private bool OnScenarioChanged(object sender, PhdEventArgs<string> ea)
         {
             _dataUtilities.DeleteAllCases();
+            ReloadCases();
             return false;
         }
 
@@ -713,6 +717,7 @@ namespace PRIVARA.ViewModels.GlobalEditor
                 return true;
             }
             _dataUtilities.DeleteAllCases();
+            ReloadCases();
             return true;
         }
 
@@ -751,13 +756,14 @@ namespace PRIVARA.ViewModels.GlobalEditor
             var oldData = oldDataArray[0];
             var index = CaseData.Table.Rows.IndexOf(oldData);
             var view = CaseData.Table.DefaultView[index];
-            // The old row is removed through DeleteCase and the fresh row is added back, so the
-            // edited case shows current data without reloading the whole list.
+            // The old row is removed through DeleteCase and the fresh row is added back; the list
+            // is read again so the edited case shows current data.
             DeleteCase(view);
 
             var cases = new List<DataRow>();
             cases.Add(newData);
             _dataUtilities.AddCases(cases);
+            ReloadCases();
         }
 
         protected override int GetCaseId(object dataItem)
@@ -780,6 +786,7 @@ namespace PRIVARA.ViewModels.GlobalEditor
         public void RemoveSelectedCases(List<DataRow> casesToRemove)
         {
             _dataUtilities.DeleteCases(casesToRemove);
+            ReloadCases();
         }
 
         /// <summary>
