@@ -143,7 +143,7 @@ namespace PRIVARA.PhdSql.CaseList
             AddColumn(dt, "CaseCaseId", typeof(int));
             AddColumn(dt, "BookMark", typeof(bool));
             AddColumn(dt, "MajorPhaseId", typeof(int));
-            AddColumn(dt, "IsIncremental", typeof(int));
+            AddColumn(dt, "IsIncremental", typeof(bool));
             AddColumn(dt, "Flags", typeof(int));
             AddColumn(dt, "ExcludeSum", typeof(int));
             dt.Columns.Add("IsSelected", typeof(bool)).DefaultValue = false;

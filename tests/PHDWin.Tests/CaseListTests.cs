@@ -57,7 +57,7 @@ namespace PHDWin.Tests
                 .Invoke(null, new object[] { new System.Collections.Generic.List<C_ListOperStruc> { beginsWith } });
         }
 
-        private static (string sql, SqlCommand cmd) Build(FilterStruc filter, params SortFieldsStruc[] fields)
+        private static SortOrderStruc Sort(params SortFieldsStruc[] fields)
         {
             // The sort order's constructor reads its grand-total label from the database.
             var sort = (SortOrderStruc)FormatterServices.GetUninitializedObject(typeof(SortOrderStruc));
@@ -66,8 +66,12 @@ namespace PHDWin.Tests
             grandTotal.Clear();
             sort.sortFields = new phdBaseListCl<SortFieldsStruc> { grandTotal };
             foreach (var f in fields) sort.sortFields.Add(f);
+            return sort;
+        }
 
-            var builder = new C_ListQueryBuilder(5, sort, filter, (IPhdAdo)new NoRowsAdo().GetTransparentProxy());
+        private static (string sql, SqlCommand cmd) Build(FilterStruc filter, params SortFieldsStruc[] fields)
+        {
+            var builder = new C_ListQueryBuilder(5, Sort(fields), filter, (IPhdAdo)new NoRowsAdo().GetTransparentProxy());
             var cmd = new SqlCommand();
             builder.buildSqlStatement(cmd);
             return (builder.getSelectStatement(), cmd);
@@ -112,6 +116,23 @@ namespace PHDWin.Tests
             Assert.Contains("[Flags], sr.ExcludeSum , cc.CaseCaseId [Case Id],  case when(clm.lblMsg is null) then cc.label else rtrim(cc.label) + clm.lblMsg end [Case Name], 1 [BlindId] from", sql);
             Assert.DoesNotContain(" where ", sql);
             Assert.EndsWith(" order by cc.CaseCaseId  option(recompile)", sql);
+        }
+
+        [Fact]
+        public void CaseListTable_HoldsIsIncrementalAsTheBoolTheIncrementalsTreeReads()
+        {
+            var ado = (IPhdAdo)new NoRowsAdo().GetTransparentProxy();
+            var list = new C_ListDataTable(ado, false, 5);
+            // The current-case accessor comes from the default DAL, which is made at login.
+            typeof(C_ListDataTable).GetField("currentCaseAdo", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(list, ado);
+            list.setSortFilter(Sort(), NoFilter());
+            list.AddColumnsToTable(5);
+
+            // The case list marks a new incremental case as CaseListViewModel does, and a linked
+            // incrementals tree reads the flag as IncrementalCreationFormVM does.
+            var row = list.CaseListTable.NewRow();
+            row["isIncremental"] = true;
+            Assert.True((bool)row["isIncremental"]);
         }
     }
 }
