@@ -1312,7 +1312,7 @@ namespace PRIVARA.ViewModels.GridEditor {
         if (!rowState.HasValue || rowState.Value == RecordStatus.Clean)
           continue;
 
-        CurrentCaseIsModified = RecordStatus.Clean;
+        CurrentCaseIsModified = RecordStatus.Change;
         break;
       }
     }
