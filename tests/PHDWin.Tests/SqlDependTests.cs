@@ -10,7 +10,7 @@ namespace PHDWin.Tests
         [Fact]
         public void Started_WithTheWrongNumberOfArguments_EndsWithoutReachingADatabase()
         {
-            var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sqldepend.exe");
+            var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sql_depend.exe");
             var mono = System.Type.GetType("Mono.Runtime") != null;
             var start = new ProcessStartInfo(mono ? "mono" : exe, (mono ? "\"" + exe + "\" " : "") + "/server:nowhere /database:none")
             { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
