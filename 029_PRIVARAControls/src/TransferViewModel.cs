@@ -64,6 +64,9 @@ namespace PRIVARA.Controls
 
         public TextBox DatabaseTextBox { get; set; }
 
+        /// <summary>The work folder typed on the dialog; the system's temporary folder when empty.</summary>
+        public TextBox TempFolderTextbox { get; set; }
+
         public bool Showdialog { get; set; }
 
         /// <summary>The password the transfer file is encrypted with.</summary>
@@ -98,6 +101,7 @@ namespace PRIVARA.Controls
             FolderTextbox = null;
             FileTextBox = null;
             DatabaseTextBox = null;
+            TempFolderTextbox = null;
             _connectData = null;
         }
 
@@ -106,6 +110,7 @@ namespace PRIVARA.Controls
             string folder = FolderTextbox?.Text?.Trim() ?? string.Empty;
             string file = FileTextBox?.Text?.Trim() ?? string.Empty;
             string database = DatabaseTextBox?.Text?.Trim();
+            string tempFolder = TempFolderTextbox?.Text?.Trim();
             MsConnectData connectData = _connectData;
             if (connectData == null || string.IsNullOrEmpty(file))
             {
@@ -127,7 +132,7 @@ namespace PRIVARA.Controls
                 bool success = false;
                 try
                 {
-                    string workDir = Path.Combine(Path.GetTempPath(), "transfer");
+                    string workDir = string.IsNullOrEmpty(tempFolder) ? Path.Combine(Path.GetTempPath(), "transfer") : tempFolder;
                     if (isOut)
                     {
                         var transferOut = connectData.IntegratedSecurity

@@ -43,7 +43,7 @@ namespace PRIVARA.Controls
             TransferViewModel.ReadDatabaseNames = OnReadDatabaseNames;
             // The text boxes exist only after InitializeComponent, so they are handed over after it.
             InitializeComponent();
-            ViewModel = new TransferViewModel { IsTransferOut = true, FolderTextbox = FolderTextbox, FileTextBox = FileTextBox, DatabaseTextBox = DatabaseTextBox };
+            ViewModel = new TransferViewModel { IsTransferOut = true, FolderTextbox = FolderTextbox, FileTextBox = FileTextBox, DatabaseTextBox = DatabaseTextBox, TempFolderTextbox = TempFolderTextbox };
             ViewModel.LoadDatabasesInBackground();
             // Set focus on the first editable textbox
             Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => { FolderTextbox.Focus(); }));
@@ -63,6 +63,7 @@ namespace PRIVARA.Controls
                 FolderTextbox = FolderTextbox,
                 FileTextBox = FileTextBox,
                 DatabaseTextBox = DatabaseTextBox,
+                TempFolderTextbox = TempFolderTextbox,
                 Showdialog = showDialog
             };
             // Set focus on the first editable textbox
