@@ -80,14 +80,14 @@ namespace PRIVARA.ViewModels
         /// <summary>Stores a new stream with a unique label and abbreviation and adds it to the list.</summary>
         public void AddStream()
         {
-            var stream = new CorpStreamCl(0, GetUniquelabel("New Stream", null), GetUniqueAbbr("NEW", null))
+            var stream = new CorpStreamCl(CorpStreamClass.CorpStreamClassInstance.seqGenerator.NextValue, GetUniquelabel("New Stream", null), GetUniqueAbbr("NEW", null))
             {
                 NetInterest = Ownership_InterestEnum.Own_WI
             };
             stream.Dirty = RecordStatus.Insert;
             stream.Save();
             WorkList.Add(stream);
-            EventMgr.Fire(PRIVARA.Common.Events.EventList.Streams.Added, this, new EventManager.PhdEventArgs<string>("Stream Added", stream.StreamId));
+            EventMgr.Fire(PRIVARA.Common.Events.EventList.Streams.Added, this, new EventManager.PhdEventArgs<string>("Stream Added", stream));
         }
 
         /// <summary>Deletes the stream from the store and the list.</summary>
