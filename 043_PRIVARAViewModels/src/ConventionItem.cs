@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Linq;
 using System.Windows.Data;
 using PRIVARA.Common;
@@ -32,11 +33,15 @@ namespace PRIVARA.ViewModels
 
         public CorpConventionCl Data { get; }
 
+        [Browsable(false)]
         public SortableObservableCollection<ConventionUnitItem> UnitList { get; }
 
         public ListCollectionView UnitListView => UnitList.CollectionView;
 
         public DelegateCommand RemoveCommand { get; }
+
+        /// <summary>True while the convention holds changes not yet written.</summary>
+        public override bool IsDirty => Data.Dirty != RecordStatus.Clean;
 
         public string Label
         {

@@ -1,10 +1,13 @@
 using System;
 using System.Data.SqlClient;
 using System.Reflection;
+using System.Runtime.Serialization;
+using PRIVARA.Common;
 using PRIVARA.Constants;
 using PRIVARA.PhdSql.CreateDal;
 using PRIVARA.PhdSql.Tables.Base;
 using PRIVARA.PhdSql.Tables.Corp;
+using PRIVARA.ViewModels;
 using Xunit;
 
 namespace PHDWin.Tests
@@ -36,6 +39,24 @@ namespace PHDWin.Tests
             Assert.Equal(0, oil.CompareTo(gas));
             Assert.False(oil.Equals(gas));
             Assert.True(oil.Equals(new CorpProductStruc { CorpProductId = 3, Label = "Oil" }));
+        }
+
+        [Fact]
+        public void ConventionItem_IsDirtyOnceAUnitOfItsConventionIsPicked()
+        {
+            // A unit row's constructor asks WPF whether it runs in the designer, which Mono lacks.
+            var unit = (CorpConventionUnitCl)FormatterServices.GetUninitializedObject(typeof(CorpConventionUnitCl));
+            GC.SuppressFinalize(unit);
+            typeof(CorpConventionUnitCl).GetField("_workStruc", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(unit, new CorpConventionUnitStruc { NUnitId = 1 });
+            var convention = new CorpConventionCl();
+            unit.Parent = convention;
+            var item = new ConventionItem(convention, false, null);
+            Assert.False(item.IsDirty);
+
+            // What the grid's unit pick (ConventionUnitItem.NUnit) sets.
+            unit.NUnitId = 2;
+
+            Assert.True(item.IsDirty);
         }
     }
 }
