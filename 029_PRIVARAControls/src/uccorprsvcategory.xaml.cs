@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Infragistics.Windows.DataPresenter.Events;
 using PRIVARA.Common;
+using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.ViewModels;
 
 namespace PRIVARA.Controls
@@ -24,6 +25,8 @@ namespace PRIVARA.Controls
             MinHeight = 250;
 
             InitializeComponent();
+            CommandBindings.Add(new CommandBinding(InsertItems, InsertExecuted));
+            CommandBindings.Add(new CommandBinding(DeleteItems, DeleteExecuted));
 
             // Shares one view model instance, so edits made in any open copy of this control go to
             // the same list.
@@ -38,12 +41,33 @@ namespace PRIVARA.Controls
         {
         }
 
+        /// <summary>
+        /// Adds a new category to the shared list; the Add button's save writes it.
+        /// </summary>
         private void InsertExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            var table = CorpRsvCategoryClass.CorpRsvCategoryClassInstance;
+            CorpRsvCategoryViewModel.Instance.WorkList.Add((CorpRsvCategoryCl)new CorpRsvCategoryStruc
+            {
+                RsvCategoryId = table.seqGenerator.NextValue,
+                Label = string.Empty,
+                Abbr = string.Empty,
+                RsvCatSortNumber = table.getNextSortNumber(),
+                Status = RecordStatus.Insert
+            });
         }
 
+        /// <summary>
+        /// Marks the selected category for deletion, which the Add button's save writes; a category
+        /// not yet saved only leaves the list.
+        /// </summary>
         private void DeleteExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            if (!(CurrencyList.SelectedDataItem is CorpRsvCategoryCl category)) return;
+            if (category.Dirty == RecordStatus.Insert)
+                CorpRsvCategoryViewModel.Instance.WorkList.Remove(category);
+            else
+                category.Dirty = RecordStatus.Delete;
         }
 
         /// <summary>

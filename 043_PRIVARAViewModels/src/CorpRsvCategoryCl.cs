@@ -42,7 +42,7 @@ namespace PRIVARA.ViewModels
 				if (_workStruc.RsvCategoryId == value) return;
 				_workStruc.RsvCategoryId = value;
 				RaisePropertyChanged(nameof(RsvCategoryId));
-				// Any real change marks the row Modified, even if it was Insert or Delete before.
+				// Any real change marks the row Modified; a row still to be inserted stays Insert.
 				Dirty = RecordStatus.Change;
 			}
 		}
@@ -101,6 +101,8 @@ namespace PRIVARA.ViewModels
 			get { return _workStruc.Status; }
 			set
 			{
+				// An edit of a new row keeps it Insert, so the save still inserts it.
+				if (value == RecordStatus.Change && _workStruc.Status == RecordStatus.Insert) return;
 				_workStruc.Status = value;
 			}
 		}
@@ -221,6 +223,7 @@ namespace PRIVARA.ViewModels
 		/// <param name="pList"></param>
 		public override void Save(SortableObservableCollection<CorpRsvCategoryCl> pList)
 		{
+			var written = false;
 			try
 			{
 				// Walks from the end because Delete rows are removed from pList inside the loop;
@@ -257,15 +260,19 @@ namespace PRIVARA.ViewModels
 							break;
 					}
 
-
-                    // write it
-                    CorpRsvCategoryClass.CorpRsvCategoryClassInstance.setAll();
+					written = true;
 				}
+
+                // write them all at once, then read back the ids the server gave the new rows
+                if (written)
+                {
+                    CorpRsvCategoryClass.CorpRsvCategoryClassInstance.setAll();
+                    LoadList(pList);
+                }
 			}
 			catch (Exception ex)
 			{
-			    // A failure stops the remaining rows and is logged; rows already written stay
-			    // written.
+			    // A failure is logged and the list is not read back.
 			    LogCl.Instance.GuiLogError(ex);
 			}
 		}

@@ -58,5 +58,18 @@ namespace PHDWin.Tests
 
             Assert.True(item.IsDirty);
         }
+
+        [Fact]
+        public void RsvCategory_InsertedAndEditedBeforeTheSave_IsStillInserted()
+        {
+            var added = (CorpRsvCategoryCl)new CorpRsvCategoryStruc { RsvCategoryId = -1, Label = string.Empty, Abbr = string.Empty, RsvCatSortNumber = 4, Status = RecordStatus.Insert };
+
+            added.Label = "Probable";
+
+            Assert.Equal(RecordStatus.Insert, added.Dirty);
+            added.Dirty = RecordStatus.Clean;
+            added.Abbr = "PB";
+            Assert.Equal(RecordStatus.Change, added.Dirty);
+        }
     }
 }
