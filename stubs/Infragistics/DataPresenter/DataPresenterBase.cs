@@ -31,10 +31,12 @@ namespace Infragistics.Windows.DataPresenter
         public static readonly DependencyProperty SelectedDataItemProperty = DependencyProperty.Register("SelectedDataItem", typeof(object), typeof(DataPresenterBase), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnSelectedDataItemChanged));
         public static readonly DependencyProperty CalculationAdapterProperty = DependencyProperty.Register("CalculationAdapter", typeof(object), typeof(DataPresenterBase));
 
-        private readonly GridViewPanelFlat panel = new GridViewPanelFlat();
+        private readonly GridViewPanelFlat panel = new GridViewPanelFlat { Background = System.Windows.Media.Brushes.Transparent };
         private readonly ScrollViewer scrollViewer;
         private bool fillPending;
         private Record narrowSelectionTo;
+        private Record toggleSelectionOf;
+        private bool toggledFromSelected;
         private readonly Dictionary<Cell, CellValuePresenter> cellPresenters = new Dictionary<Cell, CellValuePresenter>();
         private readonly Dictionary<Record, RecordPresenter> recordPresenters = new Dictionary<Record, RecordPresenter>();
         private readonly Dictionary<(DataRecord, Field), List<DataValueInfo>> valueHistory = new Dictionary<(DataRecord, Field), List<DataValueInfo>>();
@@ -53,7 +55,7 @@ namespace Infragistics.Windows.DataPresenter
             SelectedItems = new SelectedItemHolder(this);
             panel.Owner = this;
             Grid.SetIsSharedSizeScope(panel, true);
-            scrollViewer = new ScrollViewer { Name = "PART_PrimaryScrollViewer", Content = panel, CanContentScroll = true, HorizontalScrollBarVisibility = ScrollBarVisibility.Auto, Focusable = false };
+            scrollViewer = new ScrollViewer { Name = "PART_PrimaryScrollViewer", Content = panel, CanContentScroll = true, HorizontalScrollBarVisibility = ScrollBarVisibility.Auto, Focusable = false, Background = System.Windows.Media.Brushes.Transparent };
             AddVisualChild(scrollViewer);
             AddHandler(MouseLeftButtonDownEvent, new MouseButtonEventHandler(OnRowMouseLeftButtonDown), true);
             foreach (RoutedCommand command in DataPresenterCommands.All)
@@ -205,7 +207,7 @@ namespace Infragistics.Windows.DataPresenter
             {
                 ActiveRecord = null;
                 SelectedItems.Clear();
-                Records.ResetRecords(Enumerable.Empty<Record>());
+                Records.Unbind();
             }
             RebuildRecords();
         }
@@ -342,11 +344,15 @@ namespace Infragistics.Windows.DataPresenter
             return null;
         }
 
-        /// <summary>The records shown: top-level visible records, with the children of expanded ones when <paramref name="includeNestedRecords"/>.</summary>
+        /// <summary>The records in the viewport: the rows from the scroll offset on that fit, with child records when <paramref name="includeNestedRecords"/>, else top-level ones only.</summary>
         public Record[] GetRecordsInView(bool includeNestedRecords)
+            => GetRecordsShown().Skip((int)panel.VerticalOffset).Take(Math.Max(1, (int)panel.ViewportHeight)).Where(r => includeNestedRecords || r.ParentCollection == Records).ToArray();
+
+        /// <summary>The records the panel shows as rows, in or out of the viewport: top-level visible records with the children of expanded ones.</summary>
+        internal Record[] GetRecordsShown()
         {
             List<Record> result = new List<Record>();
-            Collect(Records.ViewableRecords, includeNestedRecords, result);
+            Collect(Records.ViewableRecords, true, result);
             return result.ToArray();
         }
 
@@ -375,7 +381,7 @@ namespace Infragistics.Windows.DataPresenter
             if (record == null || record.DataPresenter != this) return false;
             for (Record parent = record.ParentRecord; parent != null; parent = parent.ParentRecord)
                 parent.IsExpanded = true;
-            int index = Array.IndexOf(GetRecordsInView(true), record);
+            int index = Array.IndexOf(GetRecordsShown(), record);
             if (index >= 0 && (index < panel.VerticalOffset || index >= panel.VerticalOffset + Math.Max(1, panel.ViewportHeight)))
                 panel.SetVerticalOffset(index);
             return index >= 0;
@@ -389,7 +395,7 @@ namespace Infragistics.Windows.DataPresenter
         {
             DataRecord record = GetRecordFromDataItem(dataItem, true);
             if (record == null || !BringRecordIntoView(record)) return false;
-            if (bringOnTop) panel.SetVerticalOffset(Array.IndexOf(GetRecordsInView(true), record));
+            if (bringOnTop) panel.SetVerticalOffset(Array.IndexOf(GetRecordsShown(), record));
             return true;
         }
 
@@ -540,7 +546,7 @@ namespace Infragistics.Windows.DataPresenter
         }
 
         /// <summary>Refills the panel once the current changes to the records are done.</summary>
-        private void RequestFill()
+        internal void RequestFill()
         {
             if (fillPending) return;
             fillPending = true;
@@ -555,7 +561,7 @@ namespace Infragistics.Windows.DataPresenter
             foreach (CellValuePresenter old in cellPresenters.Values.ToList()) old.Cell = null;
             foreach (RecordPresenter old in recordPresenters.Values.ToList()) old.Record = null;
             panel.Children.Clear();
-            Record[] view = GetRecordsInView(true);
+            Record[] view = GetRecordsShown();
             FieldLayout labelLayout = view.OfType<DataRecord>().GroupBy(r => r.FieldLayout).OrderByDescending(g => g.Count()).FirstOrDefault()?.Key;
             bool labelsShown = labelLayout != null && labelLayout.Settings.LabelLocation != LabelLocation.Hidden;
             panel.Children.Add(MakeRow(labelsShown ? VisibleFields(labelLayout) : new List<Field>(), null, field =>
@@ -634,6 +640,7 @@ namespace Infragistics.Windows.DataPresenter
             CellValuePresenter cellPresenter = FindPresenter<CellValuePresenter>(e.OriginalSource as DependencyObject);
             Record record = FindPresenter<RecordPresenter>(e.OriginalSource as DependencyObject)?.Record;
             narrowSelectionTo = null;
+            toggleSelectionOf = null;
             if (record == null) return;
             Record anchor = activeRecord;
             if (cellPresenter?.Cell != null) ActiveCell = cellPresenter.Cell;
@@ -644,10 +651,13 @@ namespace Infragistics.Windows.DataPresenter
             if (record is DataRecord && selection != SelectionType.None)
             {
                 bool multiple = selection != SelectionType.Single;
-                Record[] view = GetRecordsInView(true);
+                Record[] view = GetRecordsShown();
                 int from = Array.IndexOf(view, anchor), to = Array.IndexOf(view, record);
                 if (multiple && (Keyboard.Modifiers & ModifierKeys.Control) != 0)
-                    record.IsSelected = !record.IsSelected;
+                {
+                    toggleSelectionOf = record;
+                    toggledFromSelected = record.IsSelected;
+                }
                 else if (multiple && (Keyboard.Modifiers & ModifierKeys.Shift) != 0 && from >= 0)
                 {
                     SelectedItems.Records.Clear();
@@ -666,7 +676,7 @@ namespace Infragistics.Windows.DataPresenter
                 ExecuteCommand(DataPresenterCommands.StartEditMode, cellPresenter.Cell);
         }
 
-        /// <summary>A click on a row of a multiple selection keeps the selection while it may be dragged; released without a drag, it selects that row only.</summary>
+        /// <summary>A click on a row of a multiple selection keeps the selection while it may be dragged; released without a drag, it selects that row only. A Ctrl+click toggles its row on release.</summary>
         protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
         {
             base.OnMouseLeftButtonUp(e);
@@ -675,15 +685,22 @@ namespace Infragistics.Windows.DataPresenter
                 SelectedItems.Records.Clear();
                 narrowSelectionTo.IsSelected = true;
             }
+            if (toggleSelectionOf != null)
+                toggleSelectionOf.IsSelected = !toggledFromSelected;
             narrowSelectionTo = null;
+            toggleSelectionOf = null;
         }
 
-        /// <summary>F2 puts the active cell in edit mode; other keys go on to the program's handlers.</summary>
+        /// <summary>F2 puts the active cell in edit mode, Delete deletes the selected records where the layout allows, Up and Down move the active cell or record; other keys go on to the program's handlers.</summary>
         protected override void OnKeyDown(KeyEventArgs e)
         {
             base.OnKeyDown(e);
             if (!e.Handled && e.Key == Key.F2 && activeCell != null && !IsInEditMode)
                 e.Handled = ExecuteCommand(DataPresenterCommands.StartEditMode);
+            else if (!e.Handled && e.Key == Key.Delete && !IsInEditMode && SelectedItems.Records.OfType<DataRecord>().Any(r => r.FieldLayout == null || r.FieldLayout.AllowDeleteResolved))
+                e.Handled = ExecuteCommand(DataPresenterCommands.DeleteSelectedDataRecords);
+            else if (!e.Handled && (e.Key == Key.Up || e.Key == Key.Down))
+                e.Handled = ExecuteCommand(e.Key == Key.Up ? DataPresenterCommands.CellAbove : DataPresenterCommands.CellBelow);
         }
 
         /// <summary>The nearest <typeparamref name="T"/> above <paramref name="element"/> inside this grid.</summary>

@@ -19,7 +19,7 @@ namespace Infragistics.Windows.DataPresenter
     {
         #region Editing
 
-        /// <summary>Puts the active cell in edit mode through its presenter's editor (the presenter is made when none is shown).</summary>
+        /// <summary>Puts the active cell in edit mode through its presenter's editor (the presenter is made when none is shown); once laid out, the editor's focus site takes the keyboard.</summary>
         private bool StartEditMode(Cell cell)
         {
             if (cell == null) return false;
@@ -38,6 +38,10 @@ namespace Infragistics.Windows.DataPresenter
                 return false;
             }
             IsInEditMode = true;
+            Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Loaded, new Action(() =>
+            {
+                if (editor.IsInEditMode) (editor.Template?.FindName("PART_FocusSite", editor) as UIElement)?.Focus();
+            }));
             Raise(new EditModeStartedEventArgs(cell, editor), EditModeStartedEvent);
             return true;
         }
@@ -62,8 +66,8 @@ namespace Infragistics.Windows.DataPresenter
             {
                 editor.ValueChanged -= OnActiveEditorValueChanged;
                 editor.EndEditMode(accept, true);
-                if (accept && editor.IsValueValid && !Equals(cell.Value, editor.Value))
-                    cell.Record.SetCellValue(cell.Field, editor.Value);
+                if (accept && editor.IsValueValid && !Equals(cell.Value, editor.Value) && !cell.Record.SetCellValue(cell.Field, editor.Value))
+                    editor.Value = cell.Value;
             }
             IsInEditMode = false;
             if (presenter != null && presenter.Parent == null && presenter.IsTransient)
@@ -98,7 +102,7 @@ namespace Infragistics.Windows.DataPresenter
 
         private bool ExecuteCommandCore(RoutedCommand command, object parameter)
         {
-            Record[] view = GetRecordsInView(true);
+            Record[] view = GetRecordsShown();
             Record current = activeRecord;
             int index = current == null ? -1 : Array.IndexOf(view, current);
 
@@ -278,7 +282,7 @@ namespace Infragistics.Windows.DataPresenter
         private bool Paste()
         {
             if (activeCell == null || !Clipboard.ContainsText()) return false;
-            Record[] view = GetRecordsInView(true);
+            Record[] view = GetRecordsShown();
             int rowIndex = Array.IndexOf(view, activeCell.Record);
             List<Field> fields = VisibleFields(activeCell.Record);
             int firstField = fields.IndexOf(activeCell.Field);

@@ -522,6 +522,7 @@ namespace Infragistics.Windows.DataPresenter
         public FieldLayout()
         {
             Fields = new FieldCollection(this);
+            Fields.CollectionChanged += (s, e) => DataPresenter?.RequestFill();
             SortedFields.CollectionChanged += (s, e) => DataPresenter?.OnSortedFieldsChanged(this, e);
             RecordFilters.CollectionChanged += (s, e) => DataPresenter?.OnRecordsChanged(DataPresenter.Records);
         }

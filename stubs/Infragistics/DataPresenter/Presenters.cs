@@ -1,6 +1,7 @@
 // Stands in for the Infragistics WPF v21.2 DataPresenter library: the elements that show records, cells and labels.
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -34,9 +35,29 @@ namespace Infragistics.Windows.DataPresenter
         private static void OnRecordChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var presenter = (RecordPresenter)d;
-            if (e.OldValue is Record old) old.DataPresenter?.UnregisterRecordPresenter(old, presenter);
+            if (e.OldValue is Record old)
+            {
+                old.DataPresenter?.UnregisterRecordPresenter(old, presenter);
+                old.PropertyChanged -= presenter.OnRecordPropertyChanged;
+            }
             if (e.NewValue is Record record)
+            {
                 record.DataPresenter?.RegisterRecordPresenter(record, presenter);
+                record.PropertyChanged += presenter.OnRecordPropertyChanged;
+            }
+            presenter.InvalidateVisual();
+        }
+
+        private void OnRecordPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(Record.IsSelected) || e.PropertyName == nameof(Record.IsActive)) InvalidateVisual();
+        }
+
+        /// <summary>Fills the row, so its blank parts take the mouse; a selected or active record is highlighted.</summary>
+        protected override void OnRender(DrawingContext drawingContext)
+        {
+            base.OnRender(drawingContext);
+            drawingContext.DrawRectangle(IsSelected || IsActive ? Brushes.LightBlue : Brushes.Transparent, null, new Rect(RenderSize));
         }
     }
 
@@ -80,24 +101,61 @@ namespace Infragistics.Windows.DataPresenter
 
         public object Value { get => GetValue(ValueProperty); set => SetValue(ValueProperty, value); }
 
-        /// <summary>The cell shown; setting it registers this presenter with the grid.</summary>
+        /// <summary>The cell shown; setting it registers this presenter with the grid and follows the cell's data item.</summary>
         public Cell Cell
         {
             get => cell;
             set
             {
                 if (cell == value) return;
-                if (cell != null) cell.DataPresenter?.UnregisterCellPresenter(cell, this);
+                if (cell != null)
+                {
+                    cell.DataPresenter?.UnregisterCellPresenter(cell, this);
+                    if (cell.Record.DataItem is INotifyPropertyChanged oldItem) oldItem.PropertyChanged -= OnDataItemPropertyChanged;
+                }
                 cell = value;
                 if (cell != null)
                 {
-                    Value = cell.Value;
-                    if (editor != null) editor.Value = cell.Value;
-                    else if (cell.EditorStyle != null || (cell.Field.Settings.EditorType ?? cell.Field.Owner?.FieldSettings.EditorType) != null) Content = Editor;
-                    else Content = DisplayValue(cell);
+                    ShowValue();
                     cell.DataPresenter?.RegisterCellPresenter(cell, this);
+                    if (cell.Record.DataItem is INotifyPropertyChanged item) item.PropertyChanged += OnDataItemPropertyChanged;
                 }
             }
+        }
+
+        private void ShowValue()
+        {
+            Value = cell.Value;
+            if (editor != null) editor.Value = cell.Value;
+            else if (cell.EditorStyle != null || (cell.Field.Settings.EditorType ?? cell.Field.Owner?.FieldSettings.EditorType) != null) Content = Editor;
+            else Content = DisplayValue(cell);
+        }
+
+        /// <summary>A change of the data item shows in the cell, as in a bound cell (changes raised on another thread show on this one); an edit in progress is kept.</summary>
+        private void OnDataItemPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (!Dispatcher.CheckAccess())
+            {
+                Dispatcher.BeginInvoke(new Action(() => OnDataItemPropertyChanged(sender, e)));
+                return;
+            }
+            if (cell == null || cell.Record.DataItem != sender || IsInEditMode) return;
+            if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == cell.Field.Name || cell.Field.BindingType == BindingType.PassThru)
+                ShowValue();
+        }
+
+        /// <summary>A value the user picks in an editor shown outside edit mode (a combo, a check box) is written to the cell.</summary>
+        private void OnEditorValueChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            if (cell != null && IsEditingAllowed && !IsInEditMode && editor.IsKeyboardFocusWithin && editor.IsValueValid && !Equals(cell.Value, editor.Value))
+                cell.Record.SetCellValue(cell.Field, editor.Value);
+        }
+
+        /// <summary>Fills the cell, so its blank parts take the mouse.</summary>
+        protected override void OnRender(DrawingContext drawingContext)
+        {
+            base.OnRender(drawingContext);
+            drawingContext.DrawRectangle(Brushes.Transparent, null, new Rect(RenderSize));
         }
 
         public override Field Field => cell?.Field;
@@ -131,6 +189,7 @@ namespace Infragistics.Windows.DataPresenter
                     editor = CreateEditor(cell);
                     editor.Host = this;
                     editor.Value = cell.Value;
+                    editor.ValueChanged += OnEditorValueChanged;
                     Content = editor;
                 }
                 return editor;
@@ -234,7 +293,7 @@ namespace Infragistics.Windows.DataPresenter
 
         internal DataPresenterBase Owner { get; set; }
 
-        private int RecordCount => Owner?.GetRecordsInView(true).Length ?? InternalChildren.Count;
+        private int RecordCount => Owner?.GetRecordsShown().Length ?? InternalChildren.Count;
 
         public bool CanVerticallyScroll { get; set; } = true;
         public bool CanHorizontallyScroll { get; set; } = true;

@@ -225,6 +225,13 @@ namespace Infragistics.Windows.DataPresenter
 
         public override ViewableRecordCollection ViewableChildRecords => ChildRecords.ViewableRecords;
 
+        /// <summary>Stops the record's child collections following their data once the record is dropped.</summary>
+        internal void Unhook()
+        {
+            if (childRecords != null)
+                foreach (ExpandableFieldRecord child in childRecords.OfType<ExpandableFieldRecord>()) child.Unhook();
+        }
+
         /// <summary>Reads the value shown in the cell of <paramref name="field"/>.</summary>
         public object GetCellValue(Field field) => GetCellValue(field, false);
 
@@ -293,7 +300,8 @@ namespace Infragistics.Windows.DataPresenter
             if (value != null && !property.PropertyType.IsInstanceOfType(value))
             {
                 Type target = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
-                value = value is string s && s.Length == 0 && target != typeof(string) ? null : Convert.ChangeType(value, target, System.Globalization.CultureInfo.CurrentCulture);
+                try { value = value is string s && s.Length == 0 && target != typeof(string) ? null : Convert.ChangeType(value, target, System.Globalization.CultureInfo.CurrentCulture); }
+                catch (Exception ex) when (ex is InvalidCastException || ex is FormatException || ex is OverflowException) { return false; }
             }
             property.SetValue(item, value);
             return true;
@@ -337,6 +345,8 @@ namespace Infragistics.Windows.DataPresenter
         public override bool HasChildren => ChildRecords.Count > 0;
 
         public override ViewableRecordCollection ViewableChildRecords => ChildRecords.ViewableRecords;
+
+        internal void Unhook() => childRecords?.Unbind();
 
         public override string Description { get => base.Description ?? Field.Label?.ToString() ?? Field.Name; set => base.Description = value; }
     }
@@ -506,6 +516,7 @@ namespace Infragistics.Windows.DataPresenter
         private INotifyCollectionChanged observedSource;
         private IBindingList observedList;
         private Field parentField;
+        private volatile bool rebuildPending;
 
         internal RecordCollection(DataPresenterBase dataPresenter, Record parentRecord) : base(dataPresenter, parentRecord) { }
 
@@ -535,16 +546,31 @@ namespace Infragistics.Windows.DataPresenter
 
         internal void Unbind()
         {
+            foreach (DataRecord record in AllDataRecords(this).ToList()) record.Unhook();
             Unobserve();
             SourceItems = null;
             ResetRecords(Enumerable.Empty<Record>());
         }
 
-        private void OnSourceChanged(object sender, NotifyCollectionChangedEventArgs e) => Rebuild();
+        private void OnSourceChanged(object sender, NotifyCollectionChangedEventArgs e) => RebuildOnDispatcher();
 
         private void OnSourceListChanged(object sender, ListChangedEventArgs e)
         {
-            if (e.ListChangedType != ListChangedType.ItemChanged) Rebuild();
+            if (e.ListChangedType != ListChangedType.ItemChanged) RebuildOnDispatcher();
+        }
+
+        /// <summary>Rebuilds at once on the grid's thread; changes raised on another thread rebuild once on the grid's Dispatcher.</summary>
+        private void RebuildOnDispatcher()
+        {
+            System.Windows.Threading.Dispatcher dispatcher = DataPresenter?.Dispatcher;
+            if (dispatcher == null || dispatcher.CheckAccess()) { Rebuild(); return; }
+            if (rebuildPending) return;
+            rebuildPending = true;
+            dispatcher.BeginInvoke(new Action(() =>
+            {
+                rebuildPending = false;
+                if (SourceItems != null) Rebuild();
+            }));
         }
 
         internal void Rebuild()
@@ -570,6 +596,9 @@ namespace Infragistics.Windows.DataPresenter
                     dataRecords.Add(record);
                 }
             }
+
+            foreach (DataRecord dropped in AllDataRecords(this).Except(dataRecords).ToList())
+                dropped.Unhook();
 
             FieldLayout firstLayout = dataRecords.FirstOrDefault()?.FieldLayout;
             IEnumerable<DataRecord> ordered = Sort(dataRecords, firstLayout);
