@@ -165,10 +165,10 @@ namespace Infragistics.Windows.DataPresenter
 
         protected object GetItem(int index) => items[index];
 
-        protected bool InsertCore(int index, object item)
+        protected bool InsertCore(int index, object item, bool raiseChanging = true)
         {
             if (item == null || items.Contains(item)) return false;
-            if (Owner != null && !Owner.OnSelectionChanging(ItemType, items.Concat(new[] { item }).ToArray())) return false;
+            if (raiseChanging && Owner != null && !Owner.OnSelectionChanging(ItemType, items.Concat(new[] { item }).ToArray())) return false;
             items.Insert(index, item);
             if (Owner != null) SetSelected(item, true);
             Changed(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, item, index));
@@ -233,10 +233,11 @@ namespace Infragistics.Windows.DataPresenter
 
         public void Add(T item) => InsertCore(Count, item);
 
+        /// <summary>Adds the items the program selects at once; SelectedItemsChanging is not raised for them.</summary>
         public void AddRange(IEnumerable<T> items)
         {
             foreach (T item in items.ToList())
-                Add(item);
+                InsertCore(Count, item, false);
         }
 
         public void Insert(int index, T item) => InsertCore(index, item);
