@@ -71,7 +71,7 @@ namespace Infragistics.Windows.DataPresenter
             }
             IsInEditMode = false;
             if (presenter != null && presenter.Parent == null && presenter.IsTransient)
-                UnregisterCellPresenter(cell, presenter);
+                presenter.Cell = null;
             Raise(new EditModeEndedEventArgs(cell, editor, accept), EditModeEndedEvent);
             return true;
         }
