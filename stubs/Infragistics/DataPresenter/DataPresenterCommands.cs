@@ -46,6 +46,20 @@ namespace Infragistics.Windows.DataPresenter
             return true;
         }
 
+        /// <summary>Commits a value picked in a cell's editor outside edit mode as an edit of the cell: edit mode starts at the cell's value (EditModeStarting may refuse), takes the pick and ends accepting it; a refused edit shows the cell's value again.</summary>
+        internal void CommitPick(Cell cell, ValueEditor editor)
+        {
+            object picked = editor.Value;
+            if (Equals(cell.Value, picked)) return;
+            if (!StartEditMode(cell))
+            {
+                editor.Value = cell.Value;
+                return;
+            }
+            editor.Value = picked;
+            EndEditMode(true, false);
+        }
+
         private void OnActiveEditorValueChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
             if (IsInEditMode && activeCell != null)

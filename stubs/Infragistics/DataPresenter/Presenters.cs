@@ -144,11 +144,14 @@ namespace Infragistics.Windows.DataPresenter
                 ShowValue();
         }
 
-        /// <summary>A value the user picks in an editor shown outside edit mode (a combo, a check box) is written to the cell.</summary>
+        /// <summary>A value the user picks in a combo or check editor shown outside edit mode is committed, once the pick is done, as an edit of the cell.</summary>
         private void OnEditorValueChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
-            if (cell != null && IsEditingAllowed && !IsInEditMode && editor.IsKeyboardFocusWithin && editor.IsValueValid && !Equals(cell.Value, editor.Value))
-                cell.Record.SetCellValue(cell.Field, editor.Value);
+            if (cell != null && (editor is XamComboEditor || editor is XamCheckEditor) && IsEditingAllowed && !IsInEditMode && editor.IsKeyboardFocusWithin && editor.IsValueValid && !Equals(cell.Value, editor.Value))
+            {
+                Cell picked = cell;
+                Dispatcher.BeginInvoke(new Action(() => { if (cell == picked && !IsInEditMode) cell.DataPresenter?.CommitPick(cell, editor); }));
+            }
         }
 
         /// <summary>Fills the cell, so its blank parts take the mouse.</summary>
