@@ -101,7 +101,7 @@ namespace Infragistics.Windows.DataPresenter
 
         public object Value { get => GetValue(ValueProperty); set => SetValue(ValueProperty, value); }
 
-        /// <summary>The cell shown; setting it registers this presenter with the grid and follows the cell's data item.</summary>
+        /// <summary>The cell shown; setting it registers this presenter with the grid and follows the cell's data item (weakly, as a bound cell does, so a data item that outlives the grid does not hold it).</summary>
         public Cell Cell
         {
             get => cell;
@@ -111,14 +111,14 @@ namespace Infragistics.Windows.DataPresenter
                 if (cell != null)
                 {
                     cell.DataPresenter?.UnregisterCellPresenter(cell, this);
-                    if (cell.Record.DataItem is INotifyPropertyChanged oldItem) oldItem.PropertyChanged -= OnDataItemPropertyChanged;
+                    if (cell.Record.DataItem is INotifyPropertyChanged oldItem) PropertyChangedEventManager.RemoveHandler(oldItem, OnDataItemPropertyChanged, string.Empty);
                 }
                 cell = value;
                 if (cell != null)
                 {
                     ShowValue();
                     cell.DataPresenter?.RegisterCellPresenter(cell, this);
-                    if (cell.Record.DataItem is INotifyPropertyChanged item) item.PropertyChanged += OnDataItemPropertyChanged;
+                    if (cell.Record.DataItem is INotifyPropertyChanged item) PropertyChangedEventManager.AddHandler(item, OnDataItemPropertyChanged, string.Empty);
                 }
             }
         }
