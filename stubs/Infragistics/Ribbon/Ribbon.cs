@@ -61,11 +61,43 @@ namespace Infragistics.Windows.Ribbon
 
         private static ItemsPanelTemplate CreatePanel()
         {
-            var panel = new FrameworkElementFactory(typeof(WrapPanel));
+            var panel = new FrameworkElementFactory(typeof(ToolColumns));
             panel.SetValue(WrapPanel.OrientationProperty, Orientation.Vertical);
             var template = new ItemsPanelTemplate(panel);
             template.Seal();
             return template;
+        }
+
+        /// <summary>
+        /// The group's tools top to bottom in columns. Given no height to fill (the window's ribbon row sizes
+        /// to the ribbon), a column is three tools high, or as high as the group's tallest other item.
+        /// </summary>
+        internal sealed class ToolColumns : WrapPanel
+        {
+            private double columnHeight = double.PositiveInfinity;
+
+            protected override Size MeasureOverride(Size constraint)
+            {
+                columnHeight = constraint.Height;
+                if (double.IsPositiveInfinity(columnHeight))
+                {
+                    base.MeasureOverride(constraint);
+                    double tool = 0, other = 0;
+                    foreach (UIElement child in InternalChildren)
+                    {
+                        if (child is IRibbonTool) tool = Math.Max(tool, child.DesiredSize.Height);
+                        else other = Math.Max(other, child.DesiredSize.Height);
+                    }
+                    columnHeight = Math.Max(3 * tool, other);
+                }
+                return base.MeasureOverride(new Size(constraint.Width, columnHeight));
+            }
+
+            protected override Size ArrangeOverride(Size finalSize)
+            {
+                base.ArrangeOverride(new Size(finalSize.Width, Math.Min(finalSize.Height, columnHeight)));
+                return finalSize;
+            }
         }
 
         public static readonly DependencyProperty CaptionProperty = DependencyProperty.Register("Caption", typeof(string), typeof(RibbonGroup));
