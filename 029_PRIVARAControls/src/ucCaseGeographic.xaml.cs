@@ -23,6 +23,11 @@ namespace PRIVARA.Controls
 		public ucCaseGeographic() : base()
 		{
             InitializeComponent();
+            // The radios' groups are this panel's own: a group name spans the window, so the radios of
+            // another open location panel would uncheck (and write) these.
+            string group = Guid.NewGuid().ToString("N");
+            CaseOnShoreRB.GroupName += group;
+            CaseOffShoreRB.GroupName += group;
 
             // this line required to prevent designer crash on this control
             if (DesignerProperties.GetIsInDesignMode(this))
