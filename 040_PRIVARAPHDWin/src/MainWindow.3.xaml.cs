@@ -57,6 +57,11 @@ namespace PRIVARA.PHDWin
         public XamDockManager Dm { get { return XamDockManager1; } }
 
         /// <summary>
+        /// Height of the template's second row, which the ribbon spans with the first: it grows to fit the ribbon.
+        /// </summary>
+        public GridLength RibbonHeight => GridLength.Auto;
+
+        /// <summary>
         /// Gets or sets the flag indicating whether Scenario is enabled
         /// </summary>
         public bool ScenariosEnabled
