@@ -752,15 +752,19 @@ namespace PRIVARA.PHDWin
                 (QiTextBox, ValueEditor.ValueProperty, nameof(SegmentEditorViewModel.QiValue)),
                 (QfTextBox, ValueEditor.ValueProperty, nameof(SegmentEditorViewModel.QfValue)),
                 (BFactTextBox, ValueEditor.ValueProperty, nameof(SegmentEditorViewModel.BFactorValue)),
-                (DeTextBox, ValueEditor.TextProperty, nameof(SegmentEditorViewModel.DeclineString)),
                 (BegCumTextBox, ValueEditor.ValueProperty, nameof(SegmentEditorViewModel.BegCum)),
                 (EndCumTextBox, ValueEditor.ValueProperty, nameof(SegmentEditorViewModel.EndCum)),
                 (YearsTextBox, ValueEditor.ValueProperty, nameof(SegmentEditorViewModel.NumberOfYears)),
-                (DeclineMinTextBox, ValueEditor.TextProperty, nameof(SegmentEditorViewModel.DeclineMinString)),
                 (ConstDeclineLock, ToggleButton.IsCheckedProperty, nameof(SegmentEditorViewModel.ConstDeclineLockIsChecked))
             })
             {
                 Bind(entryEditor, property, editor, nameof(ForecastEditorViewModel.SelectedSegmentEditor) + "." + path, BindingMode.TwoWay);
+            }
+            // The decline texts reach the segment when the box is left, as their quick access copies do, not at each keystroke.
+            foreach (var (declineBox, path) in new[] { (DeTextBox, nameof(SegmentEditorViewModel.DeclineString)), (DeclineMinTextBox, nameof(SegmentEditorViewModel.DeclineMinString)) })
+            {
+                declineBox.SetBinding(ValueEditor.TextProperty, new Binding(nameof(ForecastEditorViewModel.SelectedSegmentEditor) + "." + path)
+                    { Source = editor, Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.LostFocus });
             }
             Bind(VolTextBox, ValueEditor.ValueProperty, editor, nameof(ForecastEditorViewModel.SelectedSegmentEditor) + "." + nameof(SegmentEditorViewModel.ScaledVolume), BindingMode.OneWay);
             Bind(DeclineMinDateTextBox, TextBox.TextProperty, editor, nameof(ForecastEditorViewModel.SelectedSegmentEditor) + "." + nameof(SegmentEditorViewModel.DeclineMinDate), BindingMode.OneWay);
