@@ -104,6 +104,8 @@ namespace PRIVARA.GlobalEditor
         }
 
         #region cases
+        // Each add or delete reads the editor's cases again into EditorCaseList, so the views over
+        // it (the editor's CaseData) show them.
         public void LoadCases(bool currSortFilterAttChanged)
         {
             GeCaseListCl.LoadCases(currSortFilterAttChanged);
@@ -112,31 +114,37 @@ namespace PRIVARA.GlobalEditor
         public void AddCases(DataRow[] rows)
         {
             GeCaseListCl.AddCases(rows);
+            GeCaseListCl.LoadCases(false);
         }
 
         public void AddCasesFromRptGroup(DataRow[] rows)
         {
             GeCaseListCl.AddCasesFromRptGroup(rows);
+            GeCaseListCl.LoadCases(false);
         }
 
         public void AddCaseFromRptGroup(int reportGroupId)
         {
             GeCaseListCl.AddCaseFromRptGroup(reportGroupId);
+            GeCaseListCl.LoadCases(false);
         }
 
         public void AddCasesFromBlind(DataRow row)
         {
             GeCaseListCl.AddCasesFromBlind(row);
+            GeCaseListCl.LoadCases(false);
         }
 
         public void DeleteCase(DataRow row)
         {
             GeCaseListCl.DeleteCase(row);
+            GeCaseListCl.LoadCases(false);
         }
 
         public void DeleteCases(DataRow[] rows)
         {
             GeCaseListCl.DeleteCases(rows);
+            GeCaseListCl.LoadCases(false);
         }
 
         /// <summary>

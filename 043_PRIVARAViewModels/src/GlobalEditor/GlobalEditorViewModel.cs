@@ -284,7 +284,6 @@ namespace PRIVARA.ViewModels.GlobalEditor
                 return;
             }
             _dataUtilities.DeleteCase(view.Row);
-            ReloadCases();
             // IsDirty is true only when there is at least one case and at least one attribute,
             // which is the same condition CanRun uses for a runnable edit. Every edit method
             // recomputes it this way.
@@ -294,7 +293,6 @@ namespace PRIVARA.ViewModels.GlobalEditor
         private void DeleteAllCases()
         {
             _dataUtilities.DeleteAllCases();
-            ReloadCases();
             IsDirty = false;
         }
 
@@ -408,7 +406,6 @@ namespace PRIVARA.ViewModels.GlobalEditor
                 // from the de-duplicated list add.
                 _dataUtilities.AddCasesFromBlind(row);
             }
-            ReloadCases();
 
             OnPropertyChanged("ActiveCaseId");
 
@@ -563,7 +560,6 @@ namespace PRIVARA.ViewModels.GlobalEditor
 		private bool OnScenarioChanged(object sender, PhdEventArgs<string> ea)
         {
             _dataUtilities.DeleteAllCases();
-            ReloadCases();
             return false;
         }
 
@@ -717,7 +713,6 @@ namespace PRIVARA.ViewModels.GlobalEditor
                 return true;
             }
             _dataUtilities.DeleteAllCases();
-            ReloadCases();
             return true;
         }
 
@@ -756,14 +751,13 @@ namespace PRIVARA.ViewModels.GlobalEditor
             var oldData = oldDataArray[0];
             var index = CaseData.Table.Rows.IndexOf(oldData);
             var view = CaseData.Table.DefaultView[index];
-            // The old row is removed through DeleteCase and the fresh row is added back; the list
-            // is read again so the edited case shows current data.
+            // The old row is removed through DeleteCase and the fresh row is added back, so the
+            // edited case shows current data without reloading the whole list.
             DeleteCase(view);
 
             var cases = new List<DataRow>();
             cases.Add(newData);
             _dataUtilities.AddCases(cases);
-            ReloadCases();
         }
 
         protected override int GetCaseId(object dataItem)
@@ -786,7 +780,6 @@ namespace PRIVARA.ViewModels.GlobalEditor
         public void RemoveSelectedCases(List<DataRow> casesToRemove)
         {
             _dataUtilities.DeleteCases(casesToRemove);
-            ReloadCases();
         }
 
         /// <summary>
