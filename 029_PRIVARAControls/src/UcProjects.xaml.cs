@@ -134,7 +134,7 @@ namespace PRIVARA.Controls
         }
 
         /// <summary>
-        /// Deletes the selected cases through the view model instead of the grid's own prompt.
+        /// Deletes the selected cases through the projects view model instead of the grid's own prompt.
         /// Non-data records and items not backed by a DataRow are skipped. Nothing happens when no
         /// row qualifies.
         /// </summary>
@@ -147,6 +147,7 @@ namespace PRIVARA.Controls
             }
 
             List<DataRow> rows = new List<DataRow>();
+            List<DataRowView> caseViews = new List<DataRowView>();
             e.DisplayPromptMessage = false;
             foreach (Record item in xaml.SelectedItems.Records)
             {
@@ -160,6 +161,7 @@ namespace PRIVARA.Controls
                         if (row is not null)
                         {
                             rows.Add(row);
+                            caseViews.Add(rowView);
                         }
                     }
                 }
@@ -170,7 +172,11 @@ namespace PRIVARA.Controls
                 return;
             }
 
-            GroupEconomicsViewModel.Instance.DeleteCases(rows.ToArray());
+            // Project-case rows are marked deleted by the projects view model's own case delete.
+            foreach (DataRowView caseView in caseViews)
+            {
+                ProjectsViewModel.Instance.DeleteCaseCommand.Execute(caseView);
+            }
 
             // The link controls are refreshed after pending data binding so that they read the
             // records left after the delete.

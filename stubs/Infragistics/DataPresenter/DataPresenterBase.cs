@@ -315,7 +315,7 @@ namespace Infragistics.Windows.DataPresenter
             Raise(new DataValueChangedEventArgs(record, field, history.AsReadOnly()), DataValueChangedEvent);
         }
 
-        /// <summary>Finds the record showing <paramref name="dataItem"/>, looking into child records when <paramref name="recursive"/>.</summary>
+        /// <summary>Finds the record showing <paramref name="dataItem"/>, looking into child records already made when <paramref name="recursive"/>.</summary>
         public DataRecord GetRecordFromDataItem(object dataItem, bool recursive)
         {
             if (dataItem == null) return null;
@@ -332,7 +332,7 @@ namespace Infragistics.Windows.DataPresenter
                     DataRecord found = Find(group.ChildRecords, dataItem, recursive);
                     if (found != null) return found;
                 }
-                else if (recursive && record is DataRecord parent)
+                else if (recursive && record is DataRecord parent && parent.HasChildRecordsAllocated)
                 {
                     foreach (ExpandableFieldRecord child in parent.ChildRecords.OfType<ExpandableFieldRecord>())
                     {

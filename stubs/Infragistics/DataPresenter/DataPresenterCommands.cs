@@ -235,7 +235,7 @@ namespace Infragistics.Windows.DataPresenter
             return false;
         }
 
-        /// <summary>Removes the selected data records' items from the data source (an IList), after RecordsDeleting.</summary>
+        /// <summary>Removes the selected data records' items from the data source (an IList), after RecordsDeleting; items no longer in the source (a handler reloaded it) are skipped.</summary>
         private bool DeleteSelectedDataRecords()
         {
             List<DataRecord> records = SelectedItems.Records.OfType<DataRecord>().Where(r => r.FieldLayout == null || r.FieldLayout.AllowDeleteResolved).ToList();
@@ -247,7 +247,7 @@ namespace Infragistics.Windows.DataPresenter
             SelectedItems.Records.Clear();
             foreach (DataRecord record in records)
             {
-                if (record.ParentCollection?.SourceItems is IList list && !list.IsReadOnly && !list.IsFixedSize)
+                if (record.ParentCollection?.SourceItems is IList list && !list.IsReadOnly && !list.IsFixedSize && list.Contains(record.DataItem))
                     list.Remove(record.DataItem);
             }
             foreach (RecordCollection collection in records.Select(r => r.ParentCollection).OfType<RecordCollection>().Distinct())
