@@ -3,6 +3,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using Infragistics.Windows.Ribbon.Events;
@@ -128,15 +129,93 @@ namespace Infragistics.Windows.Ribbon
         }
     }
 
+    /// <summary>
+    /// Outside a menu, WPF opens no submenu of a MenuItem, so a tool in the ribbon shows its items in a drop-down
+    /// of its own: a click on the tool, or on the arrow beside it, opens it; a pick or a click outside closes it.
+    /// </summary>
     public class MenuTool : MenuToolBase
     {
+        private static readonly ControlTemplate DropDownTemplate = CreateTemplate();
+        private bool hasClickHandler, pressed;
+
+        public MenuTool()
+        {
+            AddHandler(ButtonBase.ClickEvent, new RoutedEventHandler((s, e) =>
+            {
+                if (!(e.OriginalSource is Visual part && IsAncestorOf(part))) SetCurrentValue(IsSubmenuOpenProperty, false);
+            }));
+        }
+
         public override RibbonToolProxy ToolProxy => ToolProxy<MenuTool>.Instance;
 
-        /// <summary>A click on the tool itself raises Click, as for a tool without a drop-down; its submenu still opens.</summary>
+        /// <summary>A tool whose Click the program handles runs it when clicked; its arrow opens the drop-down.</summary>
+        public new event RoutedEventHandler Click { add { hasClickHandler = true; base.Click += value; } remove => base.Click -= value; }
+
+        private static ControlTemplate CreateTemplate()
+        {
+            var caption = new FrameworkElementFactory(typeof(ContentPresenter));
+            caption.SetBinding(ContentPresenter.ContentProperty, new Binding(nameof(Header)) { RelativeSource = RelativeSource.TemplatedParent });
+            var arrow = new FrameworkElementFactory(typeof(Infragistics.Windows.Controls.DropDownToggle), "dropDownBtn");
+            arrow.SetValue(DockPanel.DockProperty, Dock.Right);
+            arrow.SetValue(ContentControl.ContentProperty, "\u25BE");
+            arrow.SetBinding(ToggleButton.IsCheckedProperty, new Binding(nameof(IsSubmenuOpen)) { RelativeSource = RelativeSource.TemplatedParent, Mode = BindingMode.TwoWay });
+            var header = new FrameworkElementFactory(typeof(DockPanel), "header");
+            header.SetValue(Panel.BackgroundProperty, Brushes.Transparent);
+            header.AppendChild(arrow);
+            header.AppendChild(caption);
+            var items = new FrameworkElementFactory(typeof(Border));
+            items.SetValue(Border.BackgroundProperty, SystemColors.MenuBrush);
+            items.SetValue(Border.BorderBrushProperty, SystemColors.ActiveBorderBrush);
+            items.SetValue(Border.BorderThicknessProperty, new Thickness(1));
+            items.AppendChild(new FrameworkElementFactory(typeof(ItemsPresenter)));
+            var popup = new FrameworkElementFactory(typeof(Popup));
+            popup.SetValue(Popup.PlacementProperty, PlacementMode.Bottom);
+            popup.SetValue(Popup.StaysOpenProperty, false);
+            popup.SetBinding(Popup.IsOpenProperty, new Binding(nameof(IsSubmenuOpen)) { RelativeSource = RelativeSource.TemplatedParent, Mode = BindingMode.TwoWay });
+            popup.AppendChild(items);
+            var root = new FrameworkElementFactory(typeof(Grid));
+            root.AppendChild(header);
+            root.AppendChild(popup);
+            var template = new ControlTemplate(typeof(MenuTool)) { VisualTree = root };
+            // While open, the click outside that closes the drop-down does not reach the tool to open it again.
+            var open = new Trigger { Property = IsSubmenuOpenProperty, Value = true };
+            open.Setters.Add(new Setter(IsHitTestVisibleProperty, false, "header"));
+            var empty = new Trigger { Property = HasItemsProperty, Value = false };
+            empty.Setters.Add(new Setter(VisibilityProperty, Visibility.Collapsed, "dropDownBtn"));
+            template.Triggers.Add(open);
+            template.Triggers.Add(empty);
+            template.Seal();
+            return template;
+        }
+
+        /// <summary>In a menu the tool is a submenu as WPF shows it; elsewhere (the ribbon) it shows its own drop-down.</summary>
+        protected override void OnVisualParentChanged(DependencyObject oldParent)
+        {
+            base.OnVisualParentChanged(oldParent);
+            if (ItemsControl.ItemsControlFromItemContainer(this) is MenuItem) ClearValue(TemplateProperty);
+            else Template = DropDownTemplate;
+        }
+
+        /// <summary>Notes a press on the tool itself, not one routed from its drop-down (such as the press outside it that closes it).</summary>
+        protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
+        {
+            base.OnMouseLeftButtonDown(e);
+            pressed = !(e.OriginalSource is Visual part && !IsAncestorOf(part));
+        }
+
+        /// <summary>
+        /// A click on a tool with items opens its drop-down, but a tool with its own Click or Command raises Click
+        /// (and runs the command), as for a tool without a drop-down, and opens it from its arrow.
+        /// </summary>
         protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
         {
             base.OnMouseLeftButtonUp(e);
-            if (HasItems && e.Source == this) OnClick();
+            if (HasItems && e.Source == this && pressed)
+            {
+                if (hasClickHandler || Command != null) OnClick();
+                else SetCurrentValue(IsSubmenuOpenProperty, true);
+            }
+            pressed = false;
         }
     }
 
