@@ -766,7 +766,7 @@ namespace PRIVARA.PHDWin
                 declineBox.SetBinding(ValueEditor.TextProperty, new Binding(nameof(ForecastEditorViewModel.SelectedSegmentEditor) + "." + path)
                     { Source = editor, Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.LostFocus });
             }
-            Bind(VolTextBox, ValueEditor.ValueProperty, editor, nameof(ForecastEditorViewModel.SelectedSegmentEditor) + "." + nameof(SegmentEditorViewModel.ScaledVolume), BindingMode.OneWay);
+            Bind(VolTextBox, ValueEditor.ValueProperty, editor, nameof(ForecastEditorViewModel.SelectedSegmentEditor) + "." + nameof(SegmentEditorViewModel.VolumeValue), BindingMode.TwoWay);
             Bind(DeclineMinDateTextBox, TextBox.TextProperty, editor, nameof(ForecastEditorViewModel.SelectedSegmentEditor) + "." + nameof(SegmentEditorViewModel.DeclineMinDate), BindingMode.OneWay);
             DeclineComboBox.ItemsSource = new[] { DeclineCurveType.TangentEffective, DeclineCurveType.Nominal, DeclineCurveType.SecantEffective };
             Bind(DeclineComboBox, Selector.SelectedItemProperty, editor, nameof(ForecastEditorViewModel.SelectedSegmentEditor) + "." + nameof(SegmentEditorViewModel.DeclineType), BindingMode.TwoWay);
@@ -930,7 +930,7 @@ namespace PRIVARA.PHDWin
             XamDockManager1.Content = MainContentHost;
 
             // Each element takes its field's name (tabs, groups, panes and tools are found by
-            // name, quick access tools by Id); tools without a caption show that name.
+            // name, quick access tools by Id); tools with no caption, set or bound, show that name.
             foreach (var field in typeof(MainWindow).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
             {
                 if (!field.IsAssembly || !(field.GetValue(this) is FrameworkElement element) || ReferenceEquals(element, this))
@@ -939,7 +939,7 @@ namespace PRIVARA.PHDWin
                 if (!(element is IRibbonTool))
                     continue;
                 RibbonToolHelper.SetId(element, field.Name);
-                if (string.IsNullOrEmpty(RibbonToolHelper.GetCaption(element)))
+                if (string.IsNullOrEmpty(RibbonToolHelper.GetCaption(element)) && !BindingOperations.IsDataBound(element, RibbonToolHelper.CaptionProperty))
                     RibbonToolHelper.SetCaption(element, field.Name);
             }
             // The quick access toolbar's database mode placeholder stands for this button.

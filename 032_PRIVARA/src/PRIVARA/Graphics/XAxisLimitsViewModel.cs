@@ -126,8 +126,8 @@ namespace PRIVARA.Graphics
             GraphViewModel.GraphTypeToAxisTypeEnums(graph.GraphType, out var curXAxisType, out var curYAxisType);
             var xAxisType = XAxisIsLinear ? AxisTypeEnum.Linear : AxisTypeEnum.Log;
 
-            // The log offset goes to the graph's fixed cum value rule, as the graph's own log-offset change does.
-            var logRule = graph.GraphData.GraphStartEndList?.FirstOrDefault(r => r.GraphStartEndRule == GraphStartEndRuleEnum.FixedCumValue);
+            // The log offset goes to the graph's fixed cum value start rule, the rule it was read from.
+            var logRule = graph.GraphData.GraphStartEndList?.FirstOrDefault(r => r.GraphStartOrEnd == GraphStartOrEndEnum.Start && r.GraphStartEndRule == GraphStartEndRuleEnum.FixedCumValue);
             var logOffsetChanged = logRule != null && (int)logRule.GraphRuleOffset != LogOffsetSelectedValue;
             if (logOffsetChanged)
             {

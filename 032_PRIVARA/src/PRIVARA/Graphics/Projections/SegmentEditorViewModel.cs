@@ -153,9 +153,9 @@ namespace PRIVARA.Graphics.Projections
             {
                 if (Segment == null || !GraphUtil.DateIsValid(Segment.SegmentEnd) || !GraphUtil.DateIsValid(Segment.SegmentDate))
                     return 0.0;
-                return Segment.SegmentEnd.Subtract(Segment.SegmentDate).TotalDays / 365.25;
+                return Segment.SegmentEnd.Subtract(Segment.SegmentDate).TotalDays / GlobalConst.DAYS_PER_YEAR;
             }
-            set => Edit(() => Segment.SetSegmentDates(Segment.SegmentDate, Segment.SegmentDate.AddDays(value * 365.25)), nameof(NumberOfYears));
+            set => Edit(() => Segment.SetSegmentDates(Segment.SegmentDate, Segment.SegmentDate.AddDays(value * GlobalConst.DAYS_PER_YEAR)), nameof(NumberOfYears));
         }
 
         /// <summary>
