@@ -2,6 +2,9 @@ using System;
 using System.Windows;
 using Infragistics.Windows.DockManager;
 
+// The indicator's default template (the five PART_ elements) is in Themes/Generic.xaml.
+[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
+
 namespace PRIVARA.UiCore
 {
     /// <summary>

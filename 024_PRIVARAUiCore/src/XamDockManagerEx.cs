@@ -69,6 +69,11 @@ namespace PRIVARA.UiCore
                 });
         }
 
+        /// <summary>
+        /// The window holding the docking indicator, shown over the pane under the pointer while dragging.
+        /// </summary>
+        public ToolWindow DragDockWindow => _dragDockWindow;
+
         #region [+] OnInitialized(EventArgs e)
         protected override void OnInitialized(EventArgs e)
         {
@@ -249,7 +254,16 @@ namespace PRIVARA.UiCore
         #region [+] DragWithinDockManager(DragDropMoveEventArgs e)
         public void DragWithinDockManager(DragDropMoveEventArgs e)
         {
-            if (e.DropTarget == _dragDockWindow)
+            DragWithinDockManager(e, e.DropTarget);
+        }
+
+        /// <summary>
+        /// As above, for the target the caller found under the pointer (the indicator window when the
+        /// pointer is over it).
+        /// </summary>
+        public void DragWithinDockManager(DragDropMoveEventArgs e, UIElement target)
+        {
+            if (target == _dragDockWindow)
             {
                 _dockingIndicator.SetHighlightPosition(e.GetPosition(_dockingIndicator));
                 DragHighlight();
@@ -260,9 +274,9 @@ namespace PRIVARA.UiCore
 
                 ContentPane paneFound = null;
 
-                if (e.DropTarget == this || e.DropTarget is ToolWindow)
+                if (target == this || target is ToolWindow)
                 {
-                    ToolWindow window = e.DropTarget as ToolWindow;
+                    ToolWindow window = target as ToolWindow;
                     // Takes the first visible pane in activation order that contains the pointer.
                     // Over a floating window, only that window's panes count.
                     foreach (ContentPane cp in GetPanes(PaneNavigationOrder.ActivationOrder))

@@ -22,6 +22,7 @@ namespace PRIVARA.Controls
     {
         #region Fields
         private System.Func<object, PhdEventArgs<string>, bool> _onStatVarAdded = null;
+        private System.Func<object, PhdEventArgs<string>, bool> _onCaseChanged = null;
         private localEventCl _lclEvent = null;
         private bool _inEdit;
         #endregion
@@ -38,6 +39,12 @@ namespace PRIVARA.Controls
 
             _onStatVarAdded = OnStatVarAdded;
             _lclEvent.addEventItem(PRIVARA.Common.Events.EventList.StaticVariables.Added, _onStatVarAdded);
+
+            // The templates and their static variables are listed when the form opens, and again
+            // for each case loaded while it is open.
+            _onCaseChanged = OnCaseChanged;
+            _lclEvent.addEventItem("Case_Changed", _onCaseChanged);
+            MctStaticVariablesViewModel.Instance.Load();
 
             // A drop-down from the markup wins, and the early return skips building the default
             // menu.
@@ -80,9 +87,11 @@ namespace PRIVARA.Controls
             if (_lclEvent != null)
             {
                 _lclEvent.removeEventHandler(_onStatVarAdded);
+                _lclEvent.removeEventHandler(_onCaseChanged);
                 _lclEvent.Dispose();
                 _lclEvent = null;
                 _onStatVarAdded = null;
+                _onCaseChanged = null;
             }
 
             Custom_Controls.DialogWindow.DetachBehaviors(AllStatVarDataGrid);
@@ -333,6 +342,12 @@ namespace PRIVARA.Controls
                 AllStatVarDataGrid.ExecuteCommand(DataPresenterCommands.StartEditMode);
             }));
         }
+        private bool OnCaseChanged(object sender, PhdEventArgs<string> ea)
+        {
+            MctStaticVariablesViewModel.Instance.Load();
+            return false;
+        }
+
         /// <summary>
         /// Returns false in every case, whether or not the new item gets selected.
         /// </summary>

@@ -551,6 +551,8 @@ namespace PRIVARA.PHDWin
             // on the ended handler to finish it.
             XamDockManager1.PaneDragStarting += OnDockManagerPaneDragStarting;
             XamDockManager1.PaneDragEnded += OnDockManagerPaneDragEnded;
+            // Forms and graphs dragged from their panes dock where they are dropped.
+            System.Windows.Interactivity.Interaction.GetBehaviors(XamDockManager1).Add(new PRIVARA.Behaviors.XamDockManagerDragFormBehavior());
 
             CaseListPane = new SplitPane();
             CaseListDock = new ContentPane();

@@ -28,6 +28,14 @@ namespace PRIVARA.Extensions
 
         public static void InitializeExtension(this XamDockManager dockManager)
         {
+            // A XamDockManagerEx shows its own indicator window and keeps the drop position where its
+            // CreateDocumentFromDrag reads it, so the drag is handed to it.
+            if (dockManager is XamDockManagerEx dockManagerEx)
+            {
+                DragDockIndicators = dockManagerEx.DragDockWindow;
+                return;
+            }
+
             _dockingIndicator = new DragDockIndicator
             {
                 Position = DockingIndicatorPosition.Center,
@@ -86,6 +94,12 @@ namespace PRIVARA.Extensions
             if (DragDockIndicators == null)
                 return;
 
+            if (dockManager is XamDockManagerEx dockManagerEx)
+            {
+                dockManagerEx.DragWithinDockManager(e, target);
+                return;
+            }
+
             if (target == DragDockIndicators)
             {
                 _dockingIndicator.SetHighlightPosition(e.GetPosition(_dockingIndicator));
@@ -118,6 +132,12 @@ namespace PRIVARA.Extensions
 
         public static void ClearDockIndicators(this XamDockManager dockManager)
         {
+            if (dockManager is XamDockManagerEx dockManagerEx)
+            {
+                dockManagerEx.ClearDockIndicators();
+                return;
+            }
+
             ClearDragHighlight();
             _currentDragIndicatorParent = null;
             DragDockIndicators?.Close();
