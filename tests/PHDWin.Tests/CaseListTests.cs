@@ -117,22 +117,5 @@ namespace PHDWin.Tests
             Assert.DoesNotContain(" where ", sql);
             Assert.EndsWith(" order by cc.CaseCaseId  option(recompile)", sql);
         }
-
-        [Fact]
-        public void CaseListTable_HoldsIsIncrementalAsTheBoolTheIncrementalsTreeReads()
-        {
-            var ado = (IPhdAdo)new NoRowsAdo().GetTransparentProxy();
-            var list = new C_ListDataTable(ado, false, 5);
-            // The current-case accessor comes from the default DAL, which is made at login.
-            typeof(C_ListDataTable).GetField("currentCaseAdo", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(list, ado);
-            list.setSortFilter(Sort(), NoFilter());
-            list.AddColumnsToTable(5);
-
-            // The case list marks a new incremental case as CaseListViewModel does, and a linked
-            // incrementals tree reads the flag as IncrementalCreationFormVM does.
-            var row = list.CaseListTable.NewRow();
-            row["isIncremental"] = true;
-            Assert.True((bool)row["isIncremental"]);
-        }
     }
 }

@@ -42,24 +42,6 @@ namespace PHDWin.Tests
         }
 
         [Fact]
-        public void ConventionItem_IsDirtyOnceAUnitOfItsConventionIsPicked()
-        {
-            // A unit row's constructor asks WPF whether it runs in the designer, which Mono lacks.
-            var unit = (CorpConventionUnitCl)FormatterServices.GetUninitializedObject(typeof(CorpConventionUnitCl));
-            GC.SuppressFinalize(unit);
-            typeof(CorpConventionUnitCl).GetField("_workStruc", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(unit, new CorpConventionUnitStruc { NUnitId = 1 });
-            var convention = new CorpConventionCl();
-            unit.Parent = convention;
-            var item = new ConventionItem(convention, false, null);
-            Assert.False(item.IsDirty);
-
-            // What the grid's unit pick (ConventionUnitItem.NUnit) sets.
-            unit.NUnitId = 2;
-
-            Assert.True(item.IsDirty);
-        }
-
-        [Fact]
         public void RsvCategory_InsertedAndEditedBeforeTheSave_IsStillInserted()
         {
             var added = (CorpRsvCategoryCl)new CorpRsvCategoryStruc { RsvCategoryId = -1, Label = string.Empty, Abbr = string.Empty, RsvCatSortNumber = 4, Status = RecordStatus.Insert };

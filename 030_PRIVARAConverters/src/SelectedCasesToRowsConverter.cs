@@ -6,7 +6,7 @@ using System.Linq;
 using System.Windows.Data;
 using System.Windows.Markup;
 
-namespace PRIVARA.Controls
+namespace PRIVARA.Converters
 {
     /// <summary>
     /// Hands the case list view model's selected cases (rows keyed by case id) to
@@ -14,12 +14,19 @@ namespace PRIVARA.Controls
     /// </summary>
     public class SelectedCasesToRowsConverter : MarkupExtension, IValueConverter
     {
-        public override object ProvideValue(IServiceProvider serviceProvider) => this;
+        static SelectedCasesToRowsConverter _converter;
+
+        public override object ProvideValue(IServiceProvider serviceProvider)
+        {
+            return _converter ?? (_converter = new SelectedCasesToRowsConverter());
+        }
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
             => (value as Dictionary<int, DataRow>)?.Values.ToList();
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
-            => throw new NotSupportedException();
+        {
+            throw new NotImplementedException("The selected cases converter is just meant to be used one way");
+        }
     }
 }
