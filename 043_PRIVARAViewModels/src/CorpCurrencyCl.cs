@@ -306,7 +306,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.CorpCurrencyId != value)
                 {
                     _workStruc.CorpCurrencyId = value;
-                    Dirty = RecordStatus.Clean;
+                    Dirty = RecordStatus.Change;
                     RaisePropertyChanged("CorpCurrencyId");
                 }
             }
@@ -320,7 +320,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.Prefix != value)
                 {
                     _workStruc.Prefix = value;
-                    Dirty = RecordStatus.Clean;
+                    Dirty = RecordStatus.Change;
                     RaisePropertyChanged("Prefix");
                 }
             }
@@ -336,7 +336,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.Label != value)
                 {
                     _workStruc.Label = value;
-                    Dirty = RecordStatus.Clean;
+                    Dirty = RecordStatus.Change;
                     RaisePropertyChanged(LabelPropertyName);
                 }
             }
@@ -350,7 +350,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.StartDate != value)
                 {
                     _workStruc.StartDate = value;
-                    Dirty = RecordStatus.Clean;
+                    Dirty = RecordStatus.Change;
                     RaisePropertyChanged("StartDate");
                 }
             }
@@ -364,7 +364,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.CorpDefault != value)
                 {
                     _workStruc.CorpDefault = value;
-                    Dirty = RecordStatus.Clean;
+                    Dirty = RecordStatus.Change;
                     RaisePropertyChanged("CorpDefault");
                 }
             }
@@ -378,7 +378,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.CurrencyCode != value)
                 {
                     _workStruc.CurrencyCode = value;
-                    Dirty = RecordStatus.Clean;
+                    Dirty = RecordStatus.Change;
                     RaisePropertyChanged("CurrencyCode");
                 }
             }
@@ -392,7 +392,7 @@ namespace PRIVARA.ViewModels
                 if (_workStruc.Symbol != value)
                 {
                     _workStruc.Symbol = value;
-                    Dirty = RecordStatus.Clean;
+                    Dirty = RecordStatus.Change;
                     RaisePropertyChanged("Symbol");
                 }
             }

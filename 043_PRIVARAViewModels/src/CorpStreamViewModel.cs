@@ -84,6 +84,9 @@ namespace PRIVARA.ViewModels
             {
                 NetInterest = Ownership_InterestEnum.Own_WI
             };
+            // A new stream starts with an empty TypeLabel, as a stream read from the store does, so
+            // that its later edits (the name typed into the new row) are saved.
+            ((CorpStreamStruc)stream).TypeLabel = string.Empty;
             stream.Dirty = RecordStatus.Insert;
             stream.Save();
             WorkList.Add(stream);

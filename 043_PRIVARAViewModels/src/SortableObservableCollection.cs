@@ -358,6 +358,31 @@ namespace PRIVARA.ViewModels
             OnAddEvent(index);
         }
 
+        /// <summary>
+        /// Replacing an item (this[index] = item) moves the handlers from the replaced item to the
+        /// new one.
+        /// </summary>
+        protected override void SetItem(int index, T item)
+        {
+            if (Items[index] is INotifyPropertyChanged oldItem)
+            {
+                foreach (var handler in _handlers.Where(handler => handler != null))
+                    oldItem.PropertyChanged -= handler;
+                if (PropertyChanged != null)
+                    oldItem.PropertyChanged -= PropertyChanged;
+            }
+
+            if (item is INotifyPropertyChanged newItem)
+            {
+                foreach (var handler in _handlers.Where(handler => handler != null))
+                    newItem.PropertyChanged += handler;
+                if (PropertyChanged != null)
+                    newItem.PropertyChanged += PropertyChanged;
+            }
+
+            base.SetItem(index, item);
+        }
+
         public SortableObservableCollection(SortableObservableCollection<T> list) : base(list)
         {
             _handlers = new ObservableCollection<PropertyChangedEventHandler>();

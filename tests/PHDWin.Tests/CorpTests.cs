@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Reflection;
 using System.Runtime.Serialization;
@@ -70,6 +71,37 @@ namespace PHDWin.Tests
             added.Dirty = RecordStatus.Clean;
             added.Abbr = "PB";
             Assert.Equal(RecordStatus.Change, added.Dirty);
+        }
+
+        // A currency row's constructor asks WPF whether it runs in the designer, which Mono lacks.
+        private static CorpCurrencyCl Currency(string label)
+        {
+            var row = (CorpCurrencyCl)FormatterServices.GetUninitializedObject(typeof(CorpCurrencyCl));
+            GC.SuppressFinalize(row);
+            row.IsNotifying = true;
+            typeof(CorpCurrencyCl).GetField("_workStruc", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(row, new CorpCurrencyStruc { CorpCurrencyId = 4, Label = label });
+            return row;
+        }
+
+        [Fact]
+        public void CurrencyEdit_IsAChangeAndTheSavedRowThatReplacesItTakesOverItsHandler()
+        {
+            var edits = new List<string>();
+            var list = new SortableObservableCollection<CorpCurrencyCl>();
+            // As CorpCurrencyViewModel.Load hooks its save handler.
+            list.AddHandler((s, e) => { if (e.PropertyName != "Dirty") edits.Add(e.PropertyName); });
+            var euro = Currency("Euro");
+            list.Add(euro);
+
+            euro.Label = "Euros";
+            Assert.Equal(RecordStatus.Change, euro.Dirty);
+
+            // As CorpCurrencyViewModel.Save puts the row setById returns in place of the edited one.
+            list[0] = Currency("Euros");
+            euro.Prefix = "K";
+            list[0].Symbol = "E";
+
+            Assert.Equal(new[] { "Label", "Symbol" }, edits);
         }
     }
 }

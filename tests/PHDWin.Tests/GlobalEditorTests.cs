@@ -12,10 +12,10 @@ namespace PHDWin.Tests
     public class GlobalEditorTests
     {
         // Steps are read from the database by the option loader; here their internal setters are set by reflection.
-        private static GeActionStep Step(ActionStepTypeEnum type, bool requiresPrevious = false, string fill = null)
+        private static GeActionStep Step(ActionStepTypeEnum type, bool requiresPrevious = false, string fill = null, string text = null)
         {
             var step = new GeActionStep();
-            foreach (var (name, value) in new (string, object)[] { ("ActionStepType", type), ("RequiresPrevious", requiresPrevious), ("FillFunction", fill) })
+            foreach (var (name, value) in new (string, object)[] { ("ActionStepType", type), ("RequiresPrevious", requiresPrevious), ("FillFunction", fill), ("StaticText", text) })
                 typeof(GeActionStep).GetProperty(name).SetValue(step, value);
             step.StepResult = new GeStepItem { ItemLabel = "stale" };
             return step;
@@ -31,7 +31,7 @@ namespace PHDWin.Tests
             field.GeActionSteps = new List<GeActionStep>
             {
                 Step(ActionStepTypeEnum.NumericEntry, fill: "12"),
-                Step(ActionStepTypeEnum.StaticText),
+                Step(ActionStepTypeEnum.StaticText, text: "Set to"),
                 Step(ActionStepTypeEnum.TextEntry, requiresPrevious: true, fill: "abc"),
                 Step(ActionStepTypeEnum.LinkDate),
             };
@@ -43,7 +43,7 @@ namespace PHDWin.Tests
             editor.LoadNextStep(0, 0, 1, field);
             Assert.Null(steps[0].StepResult);
             Assert.Equal("12", Assert.Single(steps[0].StepValue).ItemValue);
-            Assert.Empty(steps[1].StepValue);
+            Assert.Equal("Set to", Assert.Single(steps[1].StepValue).ItemLabel);
 
             editor.LoadNextStep(0, 0, 2, field);
             Assert.Empty(steps[2].StepValue);

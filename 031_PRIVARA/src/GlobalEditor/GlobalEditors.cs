@@ -233,10 +233,11 @@ namespace PRIVARA.GlobalEditor
 
         /// <summary>
         /// Step rules: a step that requires the previous one offers nothing until that step has a
-        /// result; static text offers nothing; a link date step offers one blank link date; list
-        /// steps offer what their fill function (or, for operator steps without one, the case list
-        /// operators) gives; every other step is an entry step with one item that takes what the
-        /// user types, starting from the FillFunction text as its default. The result is cleared.
+        /// result; static text offers its text as its one value; a link date step offers one blank
+        /// link date; list steps offer what their fill function (or, for operator steps without
+        /// one, the case list operators) gives; every other step is an entry step with one item
+        /// that takes what the user types, starting from the FillFunction text as its default. The
+        /// result is cleared.
         /// </summary>
         private void LoadStep(StandardEditorOption option, int stepIndex)
         {
@@ -256,7 +257,7 @@ namespace PRIVARA.GlobalEditor
             switch (step.ActionStepType)
             {
                 case ActionStepTypeEnum.StaticText:
-                    step.StepValue = new List<GeStepItem>();
+                    step.StepValue = new List<GeStepItem> { new GeStepItem { ItemLabel = step.StaticText, ItemValue = step.StaticText } };
                     break;
                 case ActionStepTypeEnum.LinkDate:
                     step.StepValue = new List<GeStepItem> { new GeStepItem { ItemLabel = string.Empty, ItemValue = new CorpLinkDateStruc() } };
