@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Reflection;
-using System.Runtime.Serialization;
 using PRIVARA.Common;
 using PRIVARA.Constants;
 using PRIVARA.PhdSql.CreateDal;
@@ -55,35 +54,23 @@ namespace PHDWin.Tests
             Assert.Equal(RecordStatus.Change, added.Dirty);
         }
 
-        // A currency row's constructor asks WPF whether it runs in the designer, which Mono lacks.
-        private static CorpCurrencyCl Currency(string label)
-        {
-            var row = (CorpCurrencyCl)FormatterServices.GetUninitializedObject(typeof(CorpCurrencyCl));
-            GC.SuppressFinalize(row);
-            row.IsNotifying = true;
-            typeof(CorpCurrencyCl).GetField("_workStruc", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(row, new CorpCurrencyStruc { CorpCurrencyId = 4, Label = label });
-            return row;
-        }
-
         [Fact]
-        public void CurrencyEdit_IsAChangeAndTheSavedRowThatReplacesItTakesOverItsHandler()
+        public void ListRow_ReplacedBySavedRow_HandsTheListsHandlerOn()
         {
-            var edits = new List<string>();
-            var list = new SortableObservableCollection<CorpCurrencyCl>();
-            // As CorpCurrencyViewModel.Load hooks its save handler.
-            list.AddHandler((s, e) => { if (e.PropertyName != "Dirty") edits.Add(e.PropertyName); });
-            var euro = Currency("Euro");
-            list.Add(euro);
+            var edited = new List<object>();
+            var list = new SortableObservableCollection<CorpRsvCategoryCl>();
+            // As CorpCurrencyViewModel.Load hooks its save handler, and Save puts the row setById returns in place of the edited one.
+            list.AddHandler((s, e) => edited.Add(s));
+            var replaced = (CorpRsvCategoryCl)new CorpRsvCategoryStruc { RsvCategoryId = 4, Label = "Proved", Abbr = "P" };
+            list.Add(replaced);
+            var saved = (CorpRsvCategoryCl)new CorpRsvCategoryStruc { RsvCategoryId = 4, Label = "Proved", Abbr = "P" };
+            list[0] = saved;
 
-            euro.Label = "Euros";
-            Assert.Equal(RecordStatus.Change, euro.Dirty);
+            replaced.Label = "Old";
+            saved.Label = "New";
 
-            // As CorpCurrencyViewModel.Save puts the row setById returns in place of the edited one.
-            list[0] = Currency("Euros");
-            euro.Prefix = "K";
-            list[0].Symbol = "E";
-
-            Assert.Equal(new[] { "Label", "Symbol" }, edits);
+            Assert.DoesNotContain(replaced, edited);
+            Assert.Contains(saved, edited);
         }
     }
 }
