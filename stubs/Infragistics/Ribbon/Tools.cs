@@ -131,7 +131,8 @@ namespace Infragistics.Windows.Ribbon
 
     /// <summary>
     /// Outside a menu, WPF opens no submenu of a MenuItem, so a tool in the ribbon shows its items in a drop-down
-    /// of its own: a click on the tool, or on the arrow beside it, opens it; a pick or a click outside closes it.
+    /// of its own: a click on the tool (on the arrow beside it, for a tool with its own Click or Command) opens it;
+    /// a pick or a click outside closes it.
     /// </summary>
     public class MenuTool : MenuToolBase
     {
