@@ -342,9 +342,13 @@ namespace PRIVARA.Controls
                 AllStatVarDataGrid.ExecuteCommand(DataPresenterCommands.StartEditMode);
             }));
         }
+        /// <summary>
+        /// Loads after the fiscal models have selected the new case's applied model (queued at
+        /// Normal priority by their own Case_Changed handler), so the list follows that selection.
+        /// </summary>
         private bool OnCaseChanged(object sender, PhdEventArgs<string> ea)
         {
-            MctStaticVariablesViewModel.Instance.Load();
+            Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() => MctStaticVariablesViewModel.Instance.Load()));
             return false;
         }
 
