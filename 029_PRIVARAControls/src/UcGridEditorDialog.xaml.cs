@@ -216,8 +216,8 @@ namespace PRIVARA.Controls
             InsertCopiedCellsBelowMenuItem.DataContext = ViewModel;
             InsertCopiedCellsBelowMenuItem.CommandParameter = GridEditorDataGrid;
 
-            InsertRowAboveMenu.DataContext = ViewModel;
             InsertRowAboveMenu.CommandParameter = GridEditorDataGrid;
+            InsertRowAboveMenu.DataContext = ViewModel;
 
             InsertRowBelowKeyMenu.DataContext = ViewModel;
             InsertRowBelowKeyMenu.CommandParameter = GridEditorDataGrid;
