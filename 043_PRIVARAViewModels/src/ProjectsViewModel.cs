@@ -132,7 +132,7 @@ namespace PRIVARA.ViewModels
             _lclEvent.addEventItem("CaseList_Delete", new Action<object, PhdEventArgs<string>>(OnCaseListDeleted));
             _lclEvent.addEventItem("Scenario_Changed", new Func<object, PhdEventArgs<string>, bool>(OnScenarioChanged));
             _lclEvent.addEventItem("Case_Changed", new Func<object, PhdEventArgs<string>, bool>(OnCaseChanged));
-            _lclEvent.addEventItem("RefreshCases", new Func<object, PhdEventArgs<string>, bool>(OnRefreshProjectCases));
+            _lclEvent.addEventItem("RefreshProjects", new Func<object, PhdEventArgs<string>, bool>(OnRefreshProjectCases));
             _lclEvent.addEventItem("CaseList_SortOrderLoaded", new Func<object, PhdEventArgs<SortFieldViewModelCollection>, bool>(OnSortChanged));
         }
 
