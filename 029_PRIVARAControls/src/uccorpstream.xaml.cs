@@ -195,6 +195,7 @@ namespace PRIVARA.Controls
             if (_notifyOnCompletion)
             {
                 _notifyOnCompletion = false;
+                UpdateCaseStreams();
                 PhdEventMgrCl.EventManager.Fire(EventList.Streams.EditorClosing, this, new PhdEventArgs<CorpStreamCl>("Streams Editor Closing"));
             }
         }
