@@ -289,6 +289,7 @@ namespace PRIVARA.Controls
                                                                     DeleteSelectedPhaseConfigCanExecute);
 
             DeletePhaseDataRowMenuItem.Command = DeleteSelectedPhaseConfigCommand;
+            RemovePhaseConfigButton.Command = DeleteSelectedPhaseConfigCommand;
 
             SelectAllPhaseConfigCommand = new DelegateCommand(
                                                                    SelectAllPhaseConfigExecuted,
