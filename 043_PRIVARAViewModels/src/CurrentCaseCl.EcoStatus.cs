@@ -1,5 +1,6 @@
 using System;
 using PRIVARA.EventManager;
+using PRIVARA.PHD.EcoEngine;
 
 namespace PRIVARA.ViewModels
 {
@@ -31,7 +32,7 @@ namespace PRIVARA.ViewModels
         /// <summary>
         /// The engine reported a new economic limit: the results are read again on the UI thread.
         /// </summary>
-        private bool OnNewEcl(object sender, PhdEventArgs<string> ea)
+        private bool OnNewEcl(object sender, PhdEventArgs<EcoStatusStruct> ea)
         {
             if (OnMainThread())
                 UpdateEcoStatus();

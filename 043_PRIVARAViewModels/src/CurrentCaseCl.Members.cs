@@ -61,11 +61,12 @@ namespace PRIVARA.ViewModels
         private int _loadingCaseId, _waitingCaseId;
         private bool _waitingOnCaseList, _isReadOnly, _isFromPhaseConfigChange, caseNoteAdded;
 
-        private Func<object, PhdEventArgs<string>, bool> _onIdCodeUpdating, _onCaseChanging, _onCaseCleared, _onNewEcl,
+        private Func<object, PhdEventArgs<string>, bool> _onIdCodeUpdating, _onCaseChanging, _onCaseCleared,
             _onScenarioListChanged, _onClassChanged, _onStaticVariableChanged, _onStaticVariableSegmentAdded,
             _onStaticVariableSegmentDeleted, _onCasListLoaded;
         private Action<object, PhdEventArgs<string>> _onDisplayQualifierChanged, _onReloadQualifier;
         private Func<object, PhdEventArgs<int>, bool> _onGainedReadWrite;
+        private Func<object, PhdEventArgs<EcoStatusStruct>, bool> _onNewEcl;
 
         #endregion
 

@@ -2,7 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using PRIVARA.Common;
+using PRIVARA.EventManager;
+using PRIVARA.PHD.EcoEngine;
 using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.ViewModels;
 using Xunit;
@@ -67,6 +70,23 @@ namespace PHDWin.Tests
             inserted.DisallowCurrentCaseDrop = true;
 
             Assert.Contains("DisallowCurrentCaseDrop", changed);
+        }
+
+        [Fact]
+        public void NewEcl_CurrentCaseHandlerTypeJoinsTheGraphsHandlerAndTakesTheEnginesStatus()
+        {
+            // CurrentCaseCl can't be built under Mono: its _onNewEcl delegate type is read, as its Instance getter registers it.
+            var caseType = typeof(CurrentCaseCl).GetField("_onNewEcl", BindingFlags.NonPublic | BindingFlags.Instance).FieldType;
+            var reached = new List<string>();
+            Func<object, EventArgs, bool> caseHandler = (s, e) => { reached.Add("case"); return true; };
+            Func<object, PhdEventArgs<EcoStatusStruct>, bool> graphHandler = (s, e) => { reached.Add("graph " + ((EcoStatusStruct)e.Data).IROR); return true; };
+            using (var lcl = new localEventCl())
+            {
+                lcl.addEventItem("NewECL", Delegate.CreateDelegate(caseType, caseHandler.Target, caseHandler.Method));
+                lcl.addEventItem("NewECL", graphHandler);
+                PhdEventMgrCl.EventManager.Fire("NewECL", this, new PhdEventArgs<EcoStatusStruct>("From EcoEngine", new EcoStatusStruct { IROR = 12 }));
+            }
+            Assert.Equal(new[] { "case", "graph 12" }, reached);
         }
     }
 }
