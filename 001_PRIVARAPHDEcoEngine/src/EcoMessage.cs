@@ -88,7 +88,7 @@ namespace PRIVARA.PHD.EcoEngine
                 try
                 {
                     // read for size;
-                    bytes = m_sock.Receive(m_data, 32, System.Net.Sockets.SocketFlags.None);
+                    bytes = m_sock.Receive(m_data, 8, System.Net.Sockets.SocketFlags.None);
                     if (bytes <= 0)
                         return false;
 
@@ -170,7 +170,7 @@ namespace PRIVARA.PHD.EcoEngine
                         m_index = 4;
 
                         int iSize, read;
-                        bytes = m_sock.Receive(m_data, 32, System.Net.Sockets.SocketFlags.None);
+                        bytes = m_sock.Receive(m_data, 8, System.Net.Sockets.SocketFlags.None);
                         if (bytes <= 0)
                             return false;
 

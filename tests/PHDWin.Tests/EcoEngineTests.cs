@@ -43,6 +43,35 @@ namespace PHDWin.Tests
         }
 
         [Fact]
+        public void EcoMessage_AShortMessageFollowedAtOnceByAnother_LeavesTheSecondIntact()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            using (var client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp))
+            {
+                client.Connect((IPEndPoint)listener.LocalEndpoint);
+                using (var server = listener.AcceptSocket())
+                {
+                    var first = new EcoMessage(client, CmdType.OpenCase);
+                    first.AddInt(1);
+                    Assert.True(first.Send(false));
+                    var second = new EcoMessage(client, CmdType.OpenCase);
+                    second.AddString("second message");
+                    Assert.True(second.Send(false));
+
+                    server.ReceiveTimeout = 5000;
+                    var received = new EcoMessage(server);
+                    Assert.True(received.Receive());
+                    Assert.Equal(1, received.GetInt());
+                    Assert.True(received.Receive());
+                    Assert.Equal(CmdType.OpenCase, received.Cmd);
+                    Assert.Equal("second message", received.GetString());
+                }
+            }
+            listener.Stop();
+        }
+
+        [Fact]
         public void BendArpsSegment_RefusesAMidPointOutsideTheSegmentBeforeCallingTheDeclineLibrary()
         {
             var seg = new SegStruct();
