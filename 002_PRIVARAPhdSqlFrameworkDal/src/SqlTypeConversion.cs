@@ -256,14 +256,14 @@ namespace PRIVARA.PhdSql.Framework.Dal
             oleTypeOfToDbType = new Dictionary<string, System.Data.OleDb.OleDbType>();
 
             // Int32 maps to Numeric here, while the SQL table maps it to Int. TimeSpan maps to
-            // DBDate.
+            // DBTime.
             oleTypeOfToDbType.Add("System.Int32", System.Data.OleDb.OleDbType.Numeric);
             oleTypeOfToDbType.Add("System.Int64", System.Data.OleDb.OleDbType.BigInt);
             oleTypeOfToDbType.Add("System.Double", System.Data.OleDb.OleDbType.Double);
             oleTypeOfToDbType.Add("System.String", System.Data.OleDb.OleDbType.VarChar);
             oleTypeOfToDbType.Add("System.Char", System.Data.OleDb.OleDbType.Char);
             oleTypeOfToDbType.Add("System.DateTime", System.Data.OleDb.OleDbType.Date);
-            oleTypeOfToDbType.Add("System.TimeSpan", System.Data.OleDb.OleDbType.DBDate);
+            oleTypeOfToDbType.Add("System.TimeSpan", System.Data.OleDb.OleDbType.DBTime);
             oleTypeOfToDbType.Add("System.Decimal", System.Data.OleDb.OleDbType.Decimal);
             oleTypeOfToDbType.Add("System.Byte[]", System.Data.OleDb.OleDbType.VarBinary);
             oleTypeOfToDbType.Add("System.Byte", System.Data.OleDb.OleDbType.TinyInt);
