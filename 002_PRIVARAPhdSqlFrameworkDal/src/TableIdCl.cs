@@ -92,6 +92,7 @@ public static class TableIdCl {
                             "', 'U') is not null) begin drop table " + phdAdoCl.GetString(0).Trim() + "; end;");
             }
 
+            phdAdoCl.CloseReader();
             // With no rows, nothing is dropped and the records are left as they are.
             if (cmdTxt.Length > 0)
             {
@@ -229,6 +230,8 @@ public static class TableIdCl {
                 cmdTxt.Append("if (object_id('" + dr.GetString(0).Trim() + "', 'U') is not null) begin drop table " +
                               dr.GetString(0).Trim() + "; end;");
             }
+
+            dr.Close();
 
             if (cmdTxt.Length > 0)
             {
