@@ -197,8 +197,9 @@ namespace PRIVARA.PhdSql.SmoAccess.BkupRestore
         {
             logBackup = new Backup();
 
-            // Sets BackupDirectory even when dbDestination is null or empty.
-            server.BackupDirectory = dbDestination;
+            // Sets BackupDirectory only when dbDestination is given.
+            if (!string.IsNullOrEmpty(dbDestination))
+                server.BackupDirectory = dbDestination;
 
             logBackup.Action = BackupActionType.Log;
             logBackup.BackupSetDescription = "Log Backup from " + connStrBuild.InitialCatalog;
