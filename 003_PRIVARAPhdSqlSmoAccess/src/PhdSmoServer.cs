@@ -87,8 +87,8 @@ namespace PRIVARA.PhdSql.SmoAccess
 
             // Each script runs with session context key "Import" set to '1', so server code can
             // tell import runs apart. Because of this prefix the string is never empty, so the
-            // check below never returns early; an unreadable file still runs just the prefix.
-            sqlToRun = "exec sys.sp_set_session_context N'Import', '1'; " + ReadFile(filePath);
+            // check below never returns early; an unreadable file throws from ReadFile.
+            sqlToRun = "exec sys.sp_set_session_context N'Import', '1';" + Environment.NewLine + "GO" + Environment.NewLine + ReadFile(filePath);
 
             if (sqlToRun == null || sqlToRun == String.Empty)
             {
@@ -147,7 +147,7 @@ namespace PRIVARA.PhdSql.SmoAccess
         }
 
         /// <summary>
-        /// Any read error yields an empty string instead of an exception.
+        /// Any read error marks the transaction for rollback and throws.
         /// </summary>
         private string ReadFile(string filePath)
         {
@@ -159,9 +159,10 @@ namespace PRIVARA.PhdSql.SmoAccess
                 sqlCode = sr.ReadToEnd();
                 sr.Close();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                sqlCode = string.Empty;
+                transactionError = true;
+                throw new Exception("Reading the script file " + Path.GetFileName(filePath).Trim() + " failed", ex);
             }
 
             return sqlCode;
