@@ -250,7 +250,7 @@ namespace PRIVARA.PhdSql.SmoAccess
             // Script returns DDL only. EnumScript is needed when ScriptData is on, because data
             // rows are produced only through enumeration.
             if (scripter.Options.ScriptData)
-                scripter.EnumScript(smoObjs);
+                foreach (string line in scripter.EnumScript(smoObjs)) { }
             else
                 scripter.Script(smoObjs);
         }
@@ -296,12 +296,12 @@ namespace PRIVARA.PhdSql.SmoAccess
 
             if (objType == "U")
             {
-                ScriptOptions.DriPrimaryKey = true;
                 ScriptOptions.Indexes = true;
                 // Constraints are switched off as a group while primary keys, checks and defaults
                 // are switched back on. This leaves foreign keys out, and the "FK" pass scripts
                 // them separately.
                 ScriptOptions.DriAllConstraints = false;
+                ScriptOptions.DriPrimaryKey = true;
                 ScriptOptions.NoCollation = true;
                 ScriptOptions.DriChecks = true;
                 ScriptOptions.DriDefaults = true;
