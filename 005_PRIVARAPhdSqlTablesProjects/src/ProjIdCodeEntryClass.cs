@@ -200,11 +200,15 @@ namespace PRIVARA.PhdSql.Tables.Projects {
 		internal virtual phdBaseListCl<ProjIdCodeEntryStruc> getByCluster(IPhdAdo ado, ProjIdCodeEntryStruc struc) {
 			// The caller's ado is swapped in so the read runs on its connection and transaction,
 			// and the previous ado is put back afterwards.
-			IPhdAdo temp = PhdAdoClass;
-			PhdAdoClass = ado;
-			phdBaseListCl<ProjIdCodeEntryStruc> retList = getByCluster(struc);
-			PhdAdoClass = temp;
-			return retList;
+			lock (lockObj) {
+				IPhdAdo temp = PhdAdoClass;
+				PhdAdoClass = ado;
+				try {
+					return getByCluster(struc);
+				} finally {
+					PhdAdoClass = temp;
+				}
+			}
 
 		}
 
