@@ -38,7 +38,7 @@ namespace PRIVARA.PhdSql.Tables.Projects
        "               proj.PWF, proj.PWG, proj.PWH, proj.PWI, proj.PWJ,                  \r\n" +
        "               isnull(ss.ScenarioNotes, '') [ProjectNote], isnull(ss.ReportNotes,'') [ReportNote],         \r\n" +
        "               ps.ProjectScenarioId [ps_ProjectScenarioId], \r\n" +
-       "               ss.ReportDate [ps_ReportDate],                  \r\n" +
+       "               ps.ReportDate [ps_ReportDate],                  \r\n" +
        "               cs.Label [cs_Label], cs.Abbr [cs_Abbr], cs.CorpScenarioId [cs_ScenarioId] \r\n" +
        "        from dbo.ProjProject proj            \r\n" +
        "        left outer join dbo.ProjectScenario ps on              \r\n" +
@@ -74,21 +74,24 @@ namespace PRIVARA.PhdSql.Tables.Projects
     public override phdBaseListCl<ProjectPropertiesStruc> getAll()
     {
       bool local = false;
-      PrepRead();
-      Clear();
+      lock ( lockObj )
+      {
+        PrepRead();
+        Clear();
 
-      try
-      {
-        local = OpenConn( false );
-        ReadRows();
-      }
-      catch ( Exception ex )
-      {
-        throw new Exception( "Unable to read the Project Properties.", ex );
-      }
-      finally
-      {
-        CloseConn( local, false );
+        try
+        {
+          local = OpenConn( false );
+          ReadRows();
+        }
+        catch ( Exception ex )
+        {
+          throw new Exception( "Unable to read the Project Properties.", ex );
+        }
+        finally
+        {
+          CloseConn( local, false );
+        }
       }
 
       return workList;
@@ -163,27 +166,30 @@ namespace PRIVARA.PhdSql.Tables.Projects
     {
       bool local = false;
 
-      PhdAdoClass.clearParameters();
-      PhdAdoClass.AddInputParameter<int>( "inId", id );
+      lock ( lockObj )
+      {
+        PhdAdoClass.clearParameters();
+        PhdAdoClass.AddInputParameter<int>( "inId", id );
 
-      PhdAdoClass.CmdType = System.Data.CommandType.Text;
-      // Builds the same select as getAll but filters on the key, so a project with several
-      // scenarios still returns several rows that ReadRows folds into one record.
-      PhdAdoClass.CmdText = defaultSelect + " where proj.ProjProjectId = @inId";
+        PhdAdoClass.CmdType = System.Data.CommandType.Text;
+        // Builds the same select as getAll but filters on the key, so a project with several
+        // scenarios still returns several rows that ReadRows folds into one record.
+        PhdAdoClass.CmdText = defaultSelect + " where proj.ProjProjectId = @inId";
 
-      Clear();
-      try
-      {
-        local = OpenConn( false );
-        ReadRows();
-      }
-      catch ( Exception ex )
-      {
-        throw new Exception( "Unable to read the Project Properties by Primary Key.", ex );
-      }
-      finally
-      {
-        CloseConn( local, false );
+        Clear();
+        try
+        {
+          local = OpenConn( false );
+          ReadRows();
+        }
+        catch ( Exception ex )
+        {
+          throw new Exception( "Unable to read the Project Properties by Primary Key.", ex );
+        }
+        finally
+        {
+          CloseConn( local, false );
+        }
       }
 
       return workList;
@@ -581,6 +587,8 @@ namespace PRIVARA.PhdSql.Tables.Projects
       workStruct.Pwh = PhdAdoClass.GetDouble( ProjectConst.PWHPos );
       workStruct.Pwi = PhdAdoClass.GetDouble( ProjectConst.PWIPos );
       workStruct.Pwj = PhdAdoClass.GetDouble( ProjectConst.PWJPos );
+      workStruct.ProjectNote = PhdAdoClass.GetString( ProjectConst.ProjectNotePos );
+      workStruct.ProjectReportNote = PhdAdoClass.GetString( ProjectConst.ReportNotePos );
 
       // Projects list tables
       workStruct.ScenariosList = new phdBaseListCl<ProjPropScenClass>();
