@@ -278,18 +278,8 @@ namespace PRIVARA.PhdSql.Tables.Projects
           switch (struc.Status)
           {
             case RecordStatus.Insert:
-              int kludgeoutparam = 0;
-              this.SetupUpdate(struc, this.PhdAdoClass);
-              kludgeoutparam = 0;
-              string kludgeCmd = "Insert  into  ProjectScenario(ProjProjectId, " +
-                "CorpScenarioId, ReportDate, AllCases) " +
-                "Values(" +
-                    struc.ProjProjectId.ToString() + ",'" +
-                    struc.CorpScenarioId.ToString() + "','" +
-                    struc.ReportDate.ToString() + "'," +
-                    kludgeoutparam.ToString() + ")";
               struc.ProjectScenarioId =
-                    PhdAdoClass.ExecuteNonQuery(kludgeCmd);
+                    this.UpsertTable(ref struc, this.PhdAdoClass);
               break;
             case RecordStatus.Change:
               this.UpsertTable(ref struc, this.PhdAdoClass);
