@@ -169,9 +169,9 @@ namespace PRIVARA.Constants
 
             
             
-            // LogMsg at Error level rethrows ex before anything is shown, so the dialog and chain
-            // building below do not run when the call succeeds.
-            LogMsg(subsys, LogLevelEnum.Error, 0, 0, caller, 0, ex);
+            // The native log is written directly, so the dialog and chain building below run
+            // before ex is rethrown.
+            _LogMsg(Convert.ToInt32(subsys), Convert.ToInt32(LogLevelEnum.Error), 0, "", caller, 0, ex.ExceptionInfo());
             var innerExceptionString = "<No Inner Exception>";
             if (ex.InnerException != null)
             {
@@ -202,7 +202,7 @@ namespace PRIVARA.Constants
             if (System.Windows.Application.Current == null)  //if statement added to bypass calls MergePackageUpload.exe as it does not depend on PHDGUI.dll
                return;
             
-            LogMsg(subsys, LogLevelEnum.Error, 0, 0, caller, 0, ex);
+            _LogMsg(Convert.ToInt32(subsys), Convert.ToInt32(LogLevelEnum.Error), 0, "", caller, 0, ex.ExceptionInfo());
             string message = string.IsNullOrEmpty(ex.Message) ? "<No Message Provided>" : ex.Message;
             string innerMessage = "<No Inner Exception>";
             if(ex.InnerException != null)
