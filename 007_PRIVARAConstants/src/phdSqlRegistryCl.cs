@@ -23,10 +23,10 @@ namespace PRIVARA.Constants
         {
             get
             {
-                // GetValue returns null when the key is missing, in which case no default is
-                // written. Only an existing empty value is replaced with "MS".
+                // GetValue returns null when the key is missing. A missing key or an empty
+                // value is replaced with "MS".
                 Label = (string)Registry.GetValue(keyName, DbValue, "");
-                if (Label == string.Empty)
+                if (string.IsNullOrEmpty(Label))
                 {
                     Label = "MS";
                     // Writes the default back, so the getter changes the registry.
