@@ -278,6 +278,12 @@ namespace PRIVARA.EventManager
         /// <param name="d">Delegate of type dynamic containing the listener info</param>
         public void RemoveListener(System.Delegate d)
         {
+            // Static handlers and null delegates have no target and are never tracked as listeners.
+            if (d?.Target == null)
+            {
+                return;
+            }
+
             // The listener name is the target's ToString, the same key that AddListener uses.
             string listenerName = d.Target.ToString();
             RegisteredListener listenerListing =
