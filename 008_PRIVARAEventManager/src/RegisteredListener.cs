@@ -71,7 +71,7 @@ namespace PRIVARA.EventManager
         /// </summary>
         public int GetHashCode(RegisteredListener obj)
         {
-            return ListenerName.GetHashCode();
+            return obj.ListenerName.GetHashCode();
         }
 
         /// <summary>
@@ -156,7 +156,7 @@ namespace PRIVARA.EventManager
         /// </summary>
         public int GetHashCode(RegisteredEvent obj)
         {
-            return EventName.GetHashCode();
+            return obj.EventName.GetHashCode();
         }
 
         /// <summary>
@@ -241,7 +241,7 @@ namespace PRIVARA.EventManager
         /// </summary>
         public int GetHashCode(FiredEvent obj)
         {
-            return EventName.GetHashCode();
+            return obj.EventName.GetHashCode();
         }
 
         /// <summary>
