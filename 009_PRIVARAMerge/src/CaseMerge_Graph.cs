@@ -20,8 +20,9 @@ namespace PRIVARA.Merge
         private static string SqlLiteral(string sValue)
         {
             decimal dValue;
-            if (string.IsNullOrEmpty(sValue) ||
-                decimal.TryParse(sValue, NumberStyles.Float, CultureInfo.InvariantCulture, out dValue))
+            if (string.IsNullOrEmpty(sValue))
+                return "NULL";
+            if (decimal.TryParse(sValue, NumberStyles.Float, CultureInfo.InvariantCulture, out dValue))
                 return sValue;
             return "N'" + sValue.Replace("'", "''") + "'";
         }
@@ -343,7 +344,7 @@ namespace PRIVARA.Merge
                             strSql = "Select GraphId from phdGrp.Graph where label =  '" + sLabel + "' and CaseCaseId = " + SqlLiteral(sCaseCaseId);
                             if (!String.IsNullOrEmpty(MergeCorporateDataCls.Get_ValueStrfromTable(phdAdoTarget, strSql)))
                             {
-                                strSql = "Delete phdGrp.Graph where CaseCaseId in(" + SqlLiteral(sCaseCaseId) + ")";
+                                strSql = "Delete phdGrp.Graph where label =  '" + sLabel + "' and CaseCaseId in(" + SqlLiteral(sCaseCaseId) + ")";
                                 phdAdoTarget.ExecuteNonQuery(strSql);
                             }
 
@@ -524,21 +525,23 @@ namespace PRIVARA.Merge
                 {
                     strSql = "SELECT GraphCommentId, CasGrp.GraphIdSrc, CasGrp.GraphIdTrg," +
                         "CPrd.CorpProdIdTrg, IsTableComment, IsProductLinked, ProductType, ZoneId, IsHorizontal, GridYPos," +
-                        "GridXPos, XAxisDate, AlignCode,TableStyle, TableWidth, TableHeight, PointerSym, Comment, ScenarioId, QualifierId, CorpStreamId, SomeInterest, Opacity " +
+                        "GridXPos, XAxisDate, AlignCode,TableStyle, TableWidth, TableHeight, PointerSym, Comment, ScenarioId, QualifierId, ISNULL(CSt.CorpStreamIdTrg, GrpComm.CorpStreamId), SomeInterest, Opacity " +
                         "FROM " + sSourceServerDBName + "phdGrp.Comment GrpComm " +
                         "Inner Join PhdMerge.TempMergeCase_GraphId CasGrp ON CasGrp.GraphIdSrc = GrpComm.GraphId  AND CasGrp.IsNewGraphIdAdded = 1 " +
                         "INNER JOIN PhdMerge.TempMergeCorp_CorpProd CPrd ON CPrd.CorpProdIdSrc = GrpComm.CorpProductId " +
-                        "INNER JOIN PhdMerge.TempMerge_CaseProdStream PSt ON PSt.SrcCaseProdStreamId = GrpComm.CorpStreamId";
+                        "INNER JOIN PhdMerge.TempMerge_CaseProdStream PSt ON PSt.SrcCaseProdStreamId = GrpComm.CorpStreamId " +
+                        "LEFT JOIN PhdMerge.TempMergeCorp_Stream CSt ON CSt.CorpStreamIdSrc = GrpComm.CorpStreamId";
                 }
                 else
                 {
                     strSql = "SELECT GraphCommentId, CasGrp.GraphIdSrc, CasGrp.GraphIdTrg," +
                         "CPrd.CorpProdIdTrg,IsTableComment, IsProductLinked, ProductType, ZoneId, IsHorizontal, GridYPos," +
-                        "GridXPos, XAxisDate, AlignCode,TableStyle, TableWidth, TableHeight, PointerSym, Comment, ScenarioId, QualifierId, CorpStreamId, SomeInterest, Opacity " +
+                        "GridXPos, XAxisDate, AlignCode,TableStyle, TableWidth, TableHeight, PointerSym, Comment, ScenarioId, QualifierId, ISNULL(CSt.CorpStreamIdTrg, GrpComm.CorpStreamId), SomeInterest, Opacity " +
                             "FROM " + sSourceServerDBName + "phdGrp.Comment GrpComm " +
                             "Inner Join PhdMerge.TempMergeCase_GraphId CasGrp ON CasGrp.GraphIdSrc = GrpComm.GraphId  AND CasGrp.IsNewGraphIdAdded = 0 " +
                             "INNER JOIN PhdMerge.TempMergeCorp_CorpProd CPrd ON CPrd.CorpProdIdSrc = GrpComm.CorpProductId " +
-                            "INNER JOIN PhdMerge.TempMerge_CaseProdStream PSt ON PSt.SrcCaseProdStreamId = GrpComm.CorpStreamId";
+                            "INNER JOIN PhdMerge.TempMerge_CaseProdStream PSt ON PSt.SrcCaseProdStreamId = GrpComm.CorpStreamId " +
+                            "LEFT JOIN PhdMerge.TempMergeCorp_Stream CSt ON CSt.CorpStreamIdSrc = GrpComm.CorpStreamId";
                 }
                 dtGrpComment1 = phdAdoTarget.LoadDataTable(strSql, "phdGrp.GraphComment");
 
@@ -578,8 +581,13 @@ namespace PRIVARA.Merge
                             sGridYPos = dtGrpComment1.Rows[iCntr][9].ToString().TrimEnd();
                             sGridXPos = dtGrpComment1.Rows[iCntr][10].ToString().TrimEnd();
                             sXAxisDate = dtGrpComment1.Rows[iCntr][11].ToString().TrimEnd();
-                            DateTime dt = Convert.ToDateTime(sXAxisDate);
-                            sXAxisDate = string.Format("{0:yyyy-MM-dd}", dt);
+                            if (!String.IsNullOrEmpty(sXAxisDate))
+                            {
+                                DateTime dt = Convert.ToDateTime(sXAxisDate);
+                                sXAxisDate = string.Format("{0:yyyy-MM-dd}", dt);
+                            }
+                            else
+                                sXAxisDate = null;
                             sAlignCode = dtGrpComment1.Rows[iCntr][12].ToString().TrimEnd();
                             sTableStyle = dtGrpComment1.Rows[iCntr][13].ToString().TrimEnd();
                             sTableWidth = dtGrpComment1.Rows[iCntr][14].ToString().TrimEnd();
@@ -727,8 +735,8 @@ namespace PRIVARA.Merge
                     {
                         sCaseCaseId = dtGrpScenario1.Rows[iCntr][0].ToString().TrimEnd();
                         sGraphScenarioId = dtGrpScenario1.Rows[iCntr][1].ToString().TrimEnd();
-                        sGraphId = MergeCorporateDataCls.GetStr_SearchedValFrom2DArr(dtGrpScenario1.Rows[iCntr][2].ToString().TrimEnd(), arrD);
-                        string sCorpScenarioIdOld = dtGrpScenario1.Rows[iCntr][3].ToString().TrimEnd();
+                        sGraphId = MergeCorporateDataCls.GetStr_SearchedValFrom2DArr(dtGrpScenario1.Rows[iCntr][3].ToString().TrimEnd(), arrD);
+                        string sCorpScenarioIdOld = dtGrpScenario1.Rows[iCntr][4].ToString().TrimEnd();
 
                         strSql = "Select Label from " + sSourceServerDBName + "Corp.Scenario where CorpScenarioId  = " + SqlLiteral(sCorpScenarioIdOld);
                         string sLbl = MergeCorporateDataCls.Get_ValueStrfromTable(phdAdo, strSql);
@@ -736,7 +744,7 @@ namespace PRIVARA.Merge
                         strSql = "Select CorpScenarioId from Corp.Scenario where Label  = " + sLbl.TrimEnd();
                         sCorpScenarioId = MergeCorporateDataCls.Get_ValueStrfromTable(phdAdo, strSql);
 
-                        string sCorpQualifierIdOld = dtGrpScenario1.Rows[iCntr][4].ToString().TrimEnd();
+                        string sCorpQualifierIdOld = dtGrpScenario1.Rows[iCntr][5].ToString().TrimEnd();
                         strSql = "Select Label from " + sSourceServerDBName + "Corp.Qualifier where CorpQualifierId  = " + SqlLiteral(sCorpQualifierIdOld);
                         sLbl = MergeCorporateDataCls.Get_ValueStrfromTable(phdAdo, strSql);
                         sLbl = "N'" + sLbl.TrimEnd().Replace("'", "''") + "'";
@@ -746,7 +754,7 @@ namespace PRIVARA.Merge
                         {
                             sCorpQualifierId = "0";
                         }
-                        sIsBaseCaseProjection = dtGrpScenario1.Rows[iCntr][5].ToString().TrimEnd();
+                        sIsBaseCaseProjection = dtGrpScenario1.Rows[iCntr][6].ToString().TrimEnd();
 
                         if (!string.IsNullOrEmpty(sGraphId))
                         {
@@ -933,7 +941,8 @@ namespace PRIVARA.Merge
                             if (!String.IsNullOrEmpty(MergeCorporateDataCls.Get_ValueStrfromTable(phdAdo, strSql)))
                             {
                                 //No need to add the record. Please skip it.
-                                break;
+                                iCntr++;
+                                continue;
                             }
                         }
 
@@ -1058,7 +1067,8 @@ namespace PRIVARA.Merge
                                 if (!String.IsNullOrEmpty(MergeCorporateDataCls.Get_ValueStrfromTable(phdAdo, strSql)))
                                 {
                                     //No need to add the record. Please skip it. 
-                                    break;
+                                    iCntr++;
+                                    continue;
                                 }
                             }
 
@@ -1224,7 +1234,7 @@ namespace PRIVARA.Merge
                     phdAdo.bulkInsert("phdGrp.Title", dtGrpTitle, false);
                 }
 
-                strSql = "Delete PhdMerge.TempMergeCase_GraphTitleId TmpGrpTtlId Inner Join PhdGrp.Title GrpTitle ON GrpTitle.GraphTitleId = TmpGrpTtlId.GraphTitleIdTrg";
+                strSql = "Delete TmpGrpTtlId From PhdMerge.TempMergeCase_GraphTitleId TmpGrpTtlId Inner Join PhdGrp.Title GrpTitle ON GrpTitle.GraphTitleId = TmpGrpTtlId.GraphTitleIdTrg";
                 phdAdo.ExecuteNonQuery(strSql);
 
                 iCntr = 0;
@@ -1386,7 +1396,7 @@ namespace PRIVARA.Merge
                         sIdCodeLevel = dtGrpTitle1.Rows[iCntr][5].ToString().TrimEnd();
                         if (string.Equals(sIdCodeLevel, "0") == false)
                         {
-                            strSql = "SELECT Label FROM Corp.IdCodes where IdCodeLevel = " + SqlLiteral(sIdCodeLevel);
+                            strSql = "SELECT Label FROM " + sSourceServerDBName + "Corp.IdCodes where CorpIdCodeId = " + SqlLiteral(sIdCodeLevel);
                             string _str = MergeCorporateDataCls.Get_ValueStrfromTable(phdAdo, strSql);
                             _str = "N'" + _str.TrimEnd().Replace("'", "''") + "'";
                             strSql = "SELECT CorpIdCodeId FROM Corp.IdCodes where Label = " + _str;

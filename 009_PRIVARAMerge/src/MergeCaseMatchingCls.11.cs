@@ -256,13 +256,13 @@ namespace PRIVARA.Merge
                         sTitleLabelFlag = dt_DataReader.Rows[i][4].ToString().TrimEnd();
                         sCorpIdCodeId = dt_DataReader.Rows[i][5].ToString().TrimEnd();
                         // A CorpIdCodeId of "0" means no code and is copied as 0. Any other value
-                        // is resolved in two steps against the target Corp.IdCodes: first the
-                        // label whose IdCodeLevel equals the value, then the CorpIdCodeId carrying
+                        // is resolved in two steps: first the label of that CorpIdCodeId in the
+                        // source Corp.IdCodes, then the target CorpIdCodeId carrying
                         // that label. Lines therefore follow labels, not raw ids, and a missing or
                         // duplicated label decides what id is stored.
                         if (sCorpIdCodeId != "0")
                         {
-                            sSql_SelCommand = "SELECT Label FROM Corp.IdCodes where IdCodeLevel = '" + sCorpIdCodeId.Replace("'", "''") + "'";
+                            sSql_SelCommand = "SELECT Label FROM " + sSourceServerDBName + "Corp.IdCodes where CorpIdCodeId = '" + sCorpIdCodeId.Replace("'", "''") + "'";
                             sCorpIdCodeNm = MergeCorporateDataCls.Get_ValueStrfromTable(phdAdo, sSql_SelCommand);
                             // The N prefix keeps the label as a Unicode literal, and embedded
                             // quotes are doubled.
