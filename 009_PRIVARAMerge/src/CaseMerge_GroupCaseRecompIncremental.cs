@@ -468,8 +468,8 @@ namespace PRIVARA.Merge
                                             {
                                                 // When the child is already linked, its existing
                                                 // children are left as they are, and it is attached
-                                                // again to the previous row's child.
-                                                sSourceCaseId = arrayTemp[icnt_Temp - 1, 2]; //OffSchild CaseId
+                                                // again to the previous row's child, or to the parent for row 0.
+                                                sSourceCaseId = icnt_Temp == 0 ? arrayTemp[icnt_Temp, 1] : arrayTemp[icnt_Temp - 1, 2]; //OffSchild CaseId
                                                 sCaseId = MergeCorporateDataCls.GetStr_SearchedValFrom2DArr(sSourceCaseId, s2DArr_CaseIDsAll);
                                                 if (!string.IsNullOrEmpty(sCaseId))
                                                 {
@@ -585,7 +585,10 @@ namespace PRIVARA.Merge
                             if (sExpenses.ToLower() == "true") { sExpenses = "1"; } else { sExpenses = "0"; }
                             sShrinkage = tblIncrementalProperties_Sel.Rows[i][14].ToString().TrimEnd();
                             if (sShrinkage.ToLower() == "true") { sShrinkage = "1"; } else { sShrinkage = "0"; }
-                            dtTarget.Rows.Add(sTrgGroupType, sCorpTrgScenId, sChildCaseId, sFiscalModels, sDailyData, sInvestments, sMonthlyHistory, sOwnership, sProjectionsAll, sEcoOptions, sGeneralInfo, sTestData, sRevenue, sExpenses, sShrinkage);
+                            if (!string.IsNullOrEmpty(sChildCaseId))
+                            {
+                                dtTarget.Rows.Add(sTrgGroupType, sCorpTrgScenId, sChildCaseId, sFiscalModels, sDailyData, sInvestments, sMonthlyHistory, sOwnership, sProjectionsAll, sEcoOptions, sGeneralInfo, sTestData, sRevenue, sExpenses, sShrinkage);
+                            }
                             // i tracks the foreach row and must move forward once per row.
                             i = i + 1;
                         }
@@ -789,9 +792,9 @@ namespace PRIVARA.Merge
                                             else
                                             {
                                                 // When the child is already linked, it is attached
-                                                // again to the previous row's child, with the copied
+                                                // again to the previous row's child (the parent for row 0), with the copied
                                                 // offset, and its own children are left in place.
-                                                sSourceCaseId = arrayTemp[icnt_Temp - 1, 2]; //OffSchild CaseId
+                                                sSourceCaseId = icnt_Temp == 0 ? arrayTemp[icnt_Temp, 1] : arrayTemp[icnt_Temp - 1, 2]; //OffSchild CaseId
                                                 sCaseId = MergeCorporateDataCls.GetStr_SearchedValFrom2DArr(sSourceCaseId, s2DArr_CaseIDsAll);
                                                 if (!string.IsNullOrEmpty(sCaseId))
                                                 {
