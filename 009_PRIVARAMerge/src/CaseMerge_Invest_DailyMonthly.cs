@@ -25,23 +25,24 @@ namespace PRIVARA.Merge
         /// </summary>      
         public bool Add_TRG_CaseInvestment(IPhdAdo phdAdoSource, IPhdAdo phdAdoTarget, string sSourceServerDBName, string sSRCScenarioId, string sTRGScenarioId, bool bAddorSkipNewCases, Dictionary<string, bool> dictSelectedUserCaseAttbs, string[,] s2DArr_NEWTmpCaseIDs, string[,] s2DArr_EXISTTmpCaseIDs)
         {
-            // This value is passed to ExecCaseInvestments, which does not read it. The
-            // existing-case delete runs on every call.
+            // Passed to ExecCaseInvestments. When it is 0, existing cases keep their target
+            // investments and only new cases are copied.
             int isDel_ExistInvest = 1;
             try
             {
                 MergeCls.sMsg_CaseMerge = "";
                 if (bAddorSkipNewCases == true)
                 {
+                    bool bInvestSel;
+                    isDel_ExistInvest = (dictSelectedUserCaseAttbs.TryGetValue(UIResources.Investments, out bInvestSel) && bInvestSel) ? 1 : 0;
                     // Element [0, 0] of each case-ID array is read as a count. For example, "0"
                     // means no cases of that kind. A non-numeric value throws FormatException, and
                     // the outer catch turns it into a false return.
                     if (Convert.ToInt32(s2DArr_NEWTmpCaseIDs[0, 0]) > 0)
                     {
                         // With new cases enabled, the investments block runs once if either count
-                        // is positive. The branch for existing cases does not check the
-                        // Investments selection, so their investments are replaced even when that
-                        // attribute is not selected.
+                        // is positive. Existing cases' investments are replaced only when the
+                        // Investments attribute is selected.
                         this.ExecCaseInvestments(phdAdoTarget, sSourceServerDBName, sSRCScenarioId, sTRGScenarioId, isDel_ExistInvest);
                     }
                     else if (Convert.ToInt32(s2DArr_EXISTTmpCaseIDs[0, 0]) > 0)
@@ -87,19 +88,20 @@ namespace PRIVARA.Merge
                 // in the source scenario. The cursor then copies each source investment one at a
                 // time. It inserts that investment's LinkDate first, so SCOPE_IDENTITY() gives the
                 // new CorpLinkDateId for the investment row. If the LinkDate insert matches no
-                // row, the previous id is reused. The cursor joins only the case map, with no
-                // IsNewCaseAdded filter, so both new and existing cases receive rows.
+                // row, the id is left NULL. When isDel_ExistInvest is 0, the delete is skipped
+                // and the cursor takes only new cases; otherwise both new and existing cases
+                // receive rows.
                 sSQL = @"DECLARE @srcCsInvestId int DECLARE @trgCorpLnkDtId int 
 DECLARE @srcCorpScenId int DECLARE @trgCorpScenId int Set @srcCorpScenId = " + Convert.ToInt32(sSRCScenarioId) + " Set @trgCorpScenId = " + Convert.ToInt32(sTRGScenarioId) + @" 
-Delete trgCasInvest FROM Cases.Investment trgCasInvest inner join phdmerge.TempMerge_CaseSrcTrgId tmpCaseIDs ON trgCasInvest.CaseCaseId = tmpCaseIDs.CaseCaseIdTrg  AND tmpCaseIDs.IsNewCaseAdded = 0 inner join " + sSRCServerDBName + @"Cases.Investment srcCaseInvest ON srcCaseInvest.CaseCaseId = tmpCaseIDs.CaseCaseIdSrc inner join " + sSRCServerDBName + @"Corp.ScenarioQualifierLink srcCorpScenQualLnk ON srcCaseInvest.CorpQualifierId = srcCorpScenQualLnk.CorpQualifierId AND srcCorpScenQualLnk.CorpScenarioId = @srcCorpScenId inner join " + sSRCServerDBName + @"Corp.QualifierType srcCorpQualType ON srcCorpScenQualLnk.CorpQualifierTypeId = srcCorpQualType.CorpQualifierTypeId AND srcCorpQualType.Label = 'Investments' 
-DECLARE db_cursor CURSOR FOR SELECT srcCasInvest.CaseInvestmentId FROM " + sSRCServerDBName + @"Cases.Investment srcCasInvest inner join phdmerge.TempMerge_CaseSrcTrgId tmpCaseIDs ON srcCasInvest.CaseCaseId = tmpCaseIDs.CaseCaseIdSrc inner join " + sSRCServerDBName + @"Corp.ScenarioQualifierLink srcCorpScenQualLnk ON srcCasInvest.CorpQualifierId = srcCorpScenQualLnk.CorpQualifierId inner join " + sSRCServerDBName + @"Corp.QualifierType srcCorpQualType ON srcCorpScenQualLnk.CorpQualifierTypeId = srcCorpQualType.CorpQualifierTypeId where srcCorpQualType.Label = 'Investments' AND srcCorpScenQualLnk.CorpScenarioId = @srcCorpScenId OPEN db_cursor 
+Delete trgCasInvest FROM Cases.Investment trgCasInvest inner join phdmerge.TempMerge_CaseSrcTrgId tmpCaseIDs ON trgCasInvest.CaseCaseId = tmpCaseIDs.CaseCaseIdTrg  AND tmpCaseIDs.IsNewCaseAdded = 0 AND " + isDel_ExistInvest + @" = 1 inner join " + sSRCServerDBName + @"Cases.Investment srcCaseInvest ON srcCaseInvest.CaseCaseId = tmpCaseIDs.CaseCaseIdSrc inner join " + sSRCServerDBName + @"Corp.ScenarioQualifierLink srcCorpScenQualLnk ON srcCaseInvest.CorpQualifierId = srcCorpScenQualLnk.CorpQualifierId AND srcCorpScenQualLnk.CorpScenarioId = @srcCorpScenId inner join " + sSRCServerDBName + @"Corp.QualifierType srcCorpQualType ON srcCorpScenQualLnk.CorpQualifierTypeId = srcCorpQualType.CorpQualifierTypeId AND srcCorpQualType.Label = 'Investments' 
+DECLARE db_cursor CURSOR FOR SELECT srcCasInvest.CaseInvestmentId FROM " + sSRCServerDBName + @"Cases.Investment srcCasInvest inner join phdmerge.TempMerge_CaseSrcTrgId tmpCaseIDs ON srcCasInvest.CaseCaseId = tmpCaseIDs.CaseCaseIdSrc AND (tmpCaseIDs.IsNewCaseAdded = 1 OR " + isDel_ExistInvest + @" = 1) inner join " + sSRCServerDBName + @"Corp.ScenarioQualifierLink srcCorpScenQualLnk ON srcCasInvest.CorpQualifierId = srcCorpScenQualLnk.CorpQualifierId inner join " + sSRCServerDBName + @"Corp.QualifierType srcCorpQualType ON srcCorpScenQualLnk.CorpQualifierTypeId = srcCorpQualType.CorpQualifierTypeId where srcCorpQualType.Label = 'Investments' AND srcCorpScenQualLnk.CorpScenarioId = @srcCorpScenId OPEN db_cursor 
 FETCH NEXT FROM db_cursor INTO @srcCsInvestId 
 WHILE @@FETCH_STATUS = 0 
 BEGIN 
 Insert into Corp.LinkDate(CaseCaseId, LinkDate, LinkTime, LinkType, Offset, ProductId, LinkSegment, CumVal, TypeOf) Select tmpCaseIDs.CaseCaseIdTrg, srcCorpLnkDt.LinkDate, srcCorpLnkDt.LinkTime, srcCorpLnkDt.LinkType,srcCorpLnkDt.Offset, tmpCorpProdIDs.CorpProdIdTrg, srcCorpLnkDt.LinkSegment, srcCorpLnkDt.CumVal, srcCorpLnkDt.TypeOf FROM " + sSRCServerDBName + @"Corp.LinkDate srcCorpLnkDt 
 Inner Join " + sSRCServerDBName + @"Cases.Investment srcCasInvest ON srcCorpLnkDt.LinkDateId = srcCasInvest.CorplinkdateId AND srcCasInvest.CaseInvestmentId = @srcCsInvestId 
 Inner Join PhdMerge.TempMergeCorp_CorpProd tmpCorpProdIDs ON srcCorpLnkDt.ProductId = tmpCorpProdIDs.CorpProdIdSrc 
-inner join phdmerge.TempMerge_CaseSrcTrgId tmpCaseIDs ON srcCorpLnkDt.CaseCaseId = tmpCaseIDs.CaseCaseIdSrc set @trgCorpLnkDtId = SCOPE_IDENTITY() 
+inner join phdmerge.TempMerge_CaseSrcTrgId tmpCaseIDs ON srcCorpLnkDt.CaseCaseId = tmpCaseIDs.CaseCaseIdSrc set @trgCorpLnkDtId = CASE WHEN @@ROWCOUNT > 0 THEN SCOPE_IDENTITY() ELSE NULL END 
 INSERT INTO Cases.Investment(CaseCaseId, CorpQualifierId, DepreciationCatId, CorpLinkDateId, Label,EcoIndicators, InService, InTangibleValue, TangibleValue, Sequence, InvestmentMultiplier) Select tmpCaseIDs.CaseCaseIdTrg,tmpCorpQualIDs.TrgQualifierId,srcCasInvest.DepreciationCatId,@trgCorpLnkDtId,srcCasInvest.Label,srcCasInvest.EcoIndicators,srcCasInvest.InService,srcCasInvest.InTangibleValue, srcCasInvest.TangibleValue,srcCasInvest.Sequence, srcCasInvest.InvestmentMultiplier 
 FROM " + sSRCServerDBName + @"Cases.Investment srcCasInvest 
 inner join phdmerge.TempMerge_CaseSrcTrgId tmpCaseIDs ON srcCasInvest.CaseCaseId = tmpCaseIDs.CaseCaseIdSrc AND srcCasInvest.CaseInvestmentId = @srcCsInvestId 

@@ -612,11 +612,11 @@ namespace PRIVARA.Merge
                 if (bAddorSkipNewCases)
                 {
                     // Cell [0, 0] of each case-id array holds its row count. New cases are copied
-                    // whenever there are any. Otherwise, existing cases decide, using 1 or 0
-                    // depending on the Investments choice.
+                    // whenever there are any. Existing cases are replaced only when Investments
+                    // is chosen, using 1 or 0 depending on that choice.
                     if (Convert.ToInt32(s2DArr_NEWTmpCaseIDs[0, 0]) > 0)
                     {
-                        ExecCaseInvestments(phdAdoTarget, sSourceServerDBName, sSRCScenarioId, sTRGScenarioId, 1);
+                        ExecCaseInvestments(phdAdoTarget, sSourceServerDBName, sSRCScenarioId, sTRGScenarioId, dictSelectedUserCaseAttbs[UIResources.Investments] ? 1 : 0);
                     }
                     else if (Convert.ToInt32(s2DArr_EXISTTmpCaseIDs[0, 0]) > 0)
                     {

@@ -24,7 +24,8 @@ namespace PRIVARA.Merge
         /// <summary>
         /// Copies the source scenario's investments, with their link dates and custom interest
         /// rows, onto the target cases mapped in PhdMerge.TempMerge_CaseSrcTrgId. When
-        /// isDel_ExistInvest is 1, investment rows on existing target cases are removed first. All
+        /// isDel_ExistInvest is 1, investment rows on existing target cases are removed first and
+        /// replaced; when it is 0, only new cases receive rows. All
         /// statements go to the server as one batch.
         /// </summary>
         public void ExecCaseInvestments(IPhdAdo phdAdoTarget, string sSRCServerDBName, string sSRCScenarioId, string sTRGScenarioId, int isDel_ExistInvest)
@@ -85,7 +86,7 @@ namespace PRIVARA.Merge
                 inner join " + sSRCServerDBName + @"Corp.ScenarioQualifierLink scql ON scinv.CorpQualifierId = scql.CorpQualifierId AND scql.CorpScenarioId = @srcCorpScenId
                 inner join " + sSRCServerDBName + @"Corp.QualifierType srcCorpQualType ON scql.CorpQualifierTypeId = srcCorpQualType.CorpQualifierTypeId AND srcCorpQualType.Label = 'Investments'
 	            inner join PhdMerge.TempMerge_CorpQualifier cq ON cq.SrcQualifierId = scql.CorpQualifierId
-	            INNER JOIN PhdMerge.TempMerge_CaseSrcTrgId cit ON cit.CaseCaseIdSrc = scinv.CaseCaseId
+	            INNER JOIN PhdMerge.TempMerge_CaseSrcTrgId cit ON cit.CaseCaseIdSrc = scinv.CaseCaseId AND (cit.IsNewCaseAdded = 1 OR @overwriteExisting = 1)
 	            INNER JOIN @LDMapTable ldm on ldm.SrcLinkDateId = scinv.CorpLinkDateId)
 	            AS SOURCE (InvId, CaseId, QualifierId, DeprCatId, LinkDateId, Label, EcoInd, InService, InTanValue, TanValue, Seq, InvMult)
 	            ON 1 = 0
