@@ -103,7 +103,7 @@ namespace PRIVARA.Merge
 	                    INNER JOIN PhdMerge.TempMerge_CorpQualifier tqt ON scps.CorpQualifierId = tqt.SrcQualifierId
 	                    INNER JOIN " + sSourceServerDBName + @"Corp.ScenarioQualifierLink scsql ON scps.CorpQualifierId = scsql.CorpQualifierId AND scsql.CorpScenarioId = @inScenId
 	                    INNER JOIN Corp.QualifierType cqt ON scsql.CorpQualifierTypeId = cqt.CorpQualifierTypeId 
-		                    AND ((@newCases = 1 AND cqt.Label in ('Prices','Expenses','Shrinkage')) OR cqt.Label in (" + qualifierTypes + @"))
+		                    AND ((@newCases = 1 AND t.IsNewCaseAdded = 1 AND cqt.Label in ('Prices','Expenses','Shrinkage')) OR cqt.Label in (" + qualifierTypes + @"))
                     END
                     ELSE
                     BEGIN
@@ -125,8 +125,9 @@ namespace PRIVARA.Merge
 	                    AND ((t.IsNewCaseAdded = 1 AND @newCases = 1) OR (t.IsNewCaseAdded = 0 AND @overwriteExisting = 1))
                     INNER JOIN PhdMerge.TempMergeCorp_CorpProd tp ON scps.CorpProductId = tp.CorpProdIdSrc
                     INNER JOIN PhdMerge.TempMerge_CorpQualifier tqt ON scps.CorpQualifierId = tqt.SrcQualifierId
+                    INNER JOIN PhdMerge.TempMergeCorp_Stream tcs ON scps.CorpStreamId = tcs.CorpStreamIdSrc
                     INNER JOIN Cases.ProductStream cps ON cps.CaseId = t.CaseCaseIdTrg AND cps.CorpQualifierId = tqt.TrgQualifierId 
-	                    AND cps.CorpProductId = tp.CorpProdIdTrg AND cps.CorpStreamId = scps.CorpStreamId
+	                    AND cps.CorpProductId = tp.CorpProdIdTrg AND cps.CorpStreamId = tcs.CorpStreamIdTrg
 
                     INSERT INTO Model.ProdStreamDeck (CaseProductStreamId, CorpQualifierId, Sequence, CorpDeckTypesId)
                     SELECT tcps.TrgCaseProdStreamId, tqt.TrgQualifierId, spsd.Sequence, spsd.CorpDeckTypesId
@@ -160,7 +161,7 @@ namespace PRIVARA.Merge
 	                    FROM  " + sSourceServerDBName + @"Corp.LinkDate slk 
                         INNER JOIN  " + sSourceServerDBName + @"Model.Deck smd ON smd.LinkDateId = slk.LinkDateId AND smd.ModelDeckId = @srcModelDeckId
 	                    INNER JOIN PhdMerge.TempMerge_CaseSrcTrgId t ON slk.CaseCaseId = t.CaseCaseIdSrc
-	                    INNER JOIN PhdMerge.TempMergeCorp_CorpProd tp ON slk.ProductId = tp.CorpProdIdTrg
+	                    INNER JOIN PhdMerge.TempMergeCorp_CorpProd tp ON slk.ProductId = tp.CorpProdIdSrc
 
 	                    SET @trgLinkDateId = SCOPE_IDENTITY();
 
@@ -311,13 +312,13 @@ namespace PRIVARA.Merge
                 if (Convert.ToInt32(s2DArr_TmpCaseIDs[0, 0]) > 0)
                 {
                   strCaseIdTrg = MergeCorporateDataCls.Get_StrwithCommafrom2DArr(s2DArr_TmpCaseIDs, 1);
-                  // For existing cases, the overrides whose ModelDeckId appears in column 2 of the
-                  // case array are deleted first. This makes the copy replace them rather than add
-                  // to them.
+                  // For existing cases, the overrides of the target cases in column 2 of the case
+                  // array, in the matching target scenario, are deleted first. This makes the copy
+                  // replace them rather than add to them.
                   if (sSelValNewExist == "Existing")
                   {
                     nextMergeId = MergeCorporateDataCls.Get_StrwithCommafrom2DArr(s2DArr_TmpCaseIDs, 2);
-                    strSql = "Delete Cases.OverrideStaticVar where ModelDeckId in(" + nextMergeId + ")";
+                    strSql = "Delete Cases.OverrideStaticVar where CaseId in(" + nextMergeId + ") AND ScenarioId in (Select CorpScenarioId from Corp.Scenario where Label in (Select Label from " + sSourceServerDBName + "Corp.Scenario where CorpScenarioId = " + Convert.ToInt32(sSourceScenarioId) + "))";
                     phdAdoTarget.ExecuteNonQuery(strSql);
                   }
                   strSql = "SELECT ScenarioId,CaseId,ModelCashTemplateId,ModelDeckId,CorpStaticVariableId FROM " + sSourceServerDBName + "Cases.OverrideStaticVar" + " WHERE ScenarioId = " + Convert.ToInt32(sSourceScenarioId) + " AND CaseId in(" + strCaseIdTrg + ")";
