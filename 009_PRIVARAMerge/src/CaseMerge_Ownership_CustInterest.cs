@@ -49,8 +49,8 @@ namespace PRIVARA.Merge
             // link date, inserts the ownership row that points at that link date, copies its
             // adjusted ownership and records the source-to-target id pair. The steps must stay in
             // this order, because each SET reads SCOPE_IDENTITY() from the INSERT just before it.
-            // If an INSERT adds no row, the variable keeps the last identity produced earlier in
-            // the batch, or NULL if there was none.
+            // If an INSERT adds no row, the variable is set to NULL, and no adjusted row or map
+            // pair is written for a NULL ownership id.
             string strSql =
                 "DECLARE @trgOwnId int; DECLARE @srcOwnId int; DECLARE @trgLinkDateId int; SET CONTEXT_INFO 0x01010101; " +
 
@@ -63,13 +63,13 @@ namespace PRIVARA.Merge
                                             "INNER JOIN " + sSourceServerDBName + "Corp.ScenarioQualifierLink scsql " +
                                                 "ON scsql.CorpQualifierId = tcq.SrcQualifierId and scsql.CorpScenarioId in " +
                                                     " (" + sSourceScenarioIds + ") " +
-                                                "INNER JOIN Corp.QualifierType cqt " +
+                                                "INNER JOIN " + sSourceServerDBName + "Corp.QualifierType cqt " +
                                                     "ON scsql.CorpQualifierTypeId = cqt.CorpQualifierTypeId " +
                                                         "AND cqt.Label = N'Ownership' " +
 
                          "DECLARE ownCursor CURSOR FOR " +
 
-                            "SELECT sco.CaseOwnershipId FROM " + sSourceServerDBName + "Cases.Ownership sco " +
+                            "SELECT DISTINCT sco.CaseOwnershipId FROM " + sSourceServerDBName + "Cases.Ownership sco " +
 
                                 "INNER JOIN PhdMerge.TempMerge_CaseSrcTrgId t ON sco.CaseCaseId = t.CaseCaseIdSrc " +
                                      "AND t.IsNewCaseAdded = " + newCasesAdded + " " +
@@ -78,7 +78,7 @@ namespace PRIVARA.Merge
                                     "ON scsql.CorpQualifierId = sco.CorpQualifierId and scsql.CorpScenarioId in " +
                                    "(" + sSourceScenarioIds + ") " +
 
-                                "INNER JOIN Corp.QualifierType cqt " +
+                                "INNER JOIN " + sSourceServerDBName + "Corp.QualifierType cqt " +
                                     "ON scsql.CorpQualifierTypeId = cqt.CorpQualifierTypeId " +
                                     "AND cqt.Label = N'Ownership' " +
                          "OPEN ownCursor " +
@@ -101,7 +101,7 @@ namespace PRIVARA.Merge
 
                                         "INNER JOIN PhdMerge.TempMergeCorp_CorpProd tp ON slk.ProductId = tp.CorpProdIdSrc;" +
 
-                              "SET @trgLinkDateId = SCOPE_IDENTITY();" +
+                              "SET @trgLinkDateId = CASE WHEN @@ROWCOUNT > 0 THEN SCOPE_IDENTITY() END;" +
 
                               "INSERT INTO Cases.Ownership(CaseCaseId, CorpQualifierId, Sequence, ReversionType, InitialBalance, WI, " +
                                 "RI, NRI, NPI, DiscountRate, InterestRate, IncludeInvestments, ReversionValue, InterestType, " +
@@ -120,16 +120,17 @@ namespace PRIVARA.Merge
 
                                         "INNER JOIN PhdMerge.TempMerge_CorpQualifier tcq ON sco.CorpQualifierId = tcq.SrcQualifierId;" +
 
-                              "SET @trgOwnId = SCOPE_IDENTITY();" +
+                              "SET @trgOwnId = CASE WHEN @@ROWCOUNT > 0 THEN SCOPE_IDENTITY() END;" +
 
                               "INSERT INTO Cases.AdjOwnership(CaseOwnershipId, CorpProductId, RI, ORRI, NRI, WI) " +
                               "SELECT @trgOwnId, tcp.CorpProdIdTrg, scoa.RI, scoa.ORRI, scoa.NRI, scoa.WI " +
 
                                    "FROM " + sSourceServerDBName + "Cases.AdjOwnership scoa " +
                                     "INNER JOIN PhdMerge.TempMergeCorp_CorpProd tcp " +
-                                        "ON scoa.CorpProductId = tcp.CorpProdIdSrc and scoa.CaseOwnershipId = @srcOwnId;" +
+                                        "ON scoa.CorpProductId = tcp.CorpProdIdSrc and scoa.CaseOwnershipId = @srcOwnId " +
+                                        "WHERE @trgOwnId IS NOT NULL;" +
 
-                              "INSERT INTO PhdMerge.TempMergeCorp_Ownership(OwnershipIdSrc, OwnershipIdTrg, IsNewOwnershipAdded) " +
+                              "IF @trgOwnId IS NOT NULL INSERT INTO PhdMerge.TempMergeCorp_Ownership(OwnershipIdSrc, OwnershipIdTrg, IsNewOwnershipAdded) " +
                                   "VALUES(@srcOwnId, @trgOwnId, 1);" +
 
                               "FETCH NEXT FROM ownCursor " +
@@ -251,10 +252,9 @@ namespace PRIVARA.Merge
             sSQL = "SELECT LinkDateId, CaseCaseId FROM " + sSourceServerDBName + "Corp.LinkDate";
 
             System.Data.DataTable dtLinkDateCases = phdAdoSource.LoadDataTable(sSQL, "Corp.LinkDate");
-            // There is one slot per source link date, with the count kept in [0,0]. If the source
-            // Corp.LinkDate is empty, the array has no rows, and the write below throws before the
-            // try block starts.
-            string[,] arrLinkDateCaseId = new string[dtLinkDateCases.Rows.Count, 3];
+            // There is one slot per source link date, with the count kept in [0,0]. The array keeps
+            // at least one row, so the count can be written when the source Corp.LinkDate is empty.
+            string[,] arrLinkDateCaseId = new string[Math.Max(dtLinkDateCases.Rows.Count, 1), 3];
             arrLinkDateCaseId[0, 0] = "0";
 
             try
@@ -316,11 +316,12 @@ namespace PRIVARA.Merge
                                 stralterFK_stmt = MergeCorporateDataCls.Get_StrwithCommafrom2DArr(arrCasesId, 2);
                                 if (!string.IsNullOrEmpty(stralterFK_stmt))
                                 {
-                                    // This delete is not limited by IsNewCaseAdded. It removes
-                                    // target ownership for every case in the map table, not just
-                                    // the selected group. Setting stralterFK_stmt is what later
-                                    // allows the copy at the end to run.
-                                    sSQL = "Delete co from Cases.Ownership co INNER JOIN PhdMerge.TempMerge_CaseSrcTrgId t ON co.CaseCaseId = t.CaseCaseIdTrg";
+                                    // This delete is limited by IsNewCaseAdded, so it removes
+                                    // target ownership only for the selected group of cases.
+                                    // Setting stralterFK_stmt is what later allows the copy at the
+                                    // end to run.
+                                    sSQL = "Delete co from Cases.Ownership co INNER JOIN PhdMerge.TempMerge_CaseSrcTrgId t ON co.CaseCaseId = t.CaseCaseIdTrg" +
+                                           " AND t.IsNewCaseAdded = 1";
                                     phdAdo.ExecuteNonQuery(sSQL);
                                 }
                             }
@@ -341,7 +342,8 @@ namespace PRIVARA.Merge
                                 stralterFK_stmt = MergeCorporateDataCls.Get_StrwithCommafrom2DArr(arrCasesId, 2);
                                 if (!string.IsNullOrEmpty(stralterFK_stmt))
                                 {
-                                    sSQL = "Delete co from Cases.Ownership co INNER JOIN PhdMerge.TempMerge_CaseSrcTrgId t ON co.CaseCaseId = t.CaseCaseIdTrg";
+                                    sSQL = "Delete co from Cases.Ownership co INNER JOIN PhdMerge.TempMerge_CaseSrcTrgId t ON co.CaseCaseId = t.CaseCaseIdTrg" +
+                                           " AND t.IsNewCaseAdded = 0";
                                     phdAdo.ExecuteNonQuery(sSQL);
                                 }
                             }
@@ -393,27 +395,33 @@ namespace PRIVARA.Merge
                                             sUWICaseTypeId = MergeCorporateDataCls.SeparateValueswithCommaFromaList(sValueList_Src_temp);
                                         }
 
+                                        if (sValueList_Src_temp.Count == 0)
+                                        {
+                                            continue;
+                                        }
                                         sSQL = "SELECT Distinct CaseCaseId FROM Cases.Ownership where CorpQualifierId in(" + sUWICaseTypeId + ")";
                                         DataTable dtCaseIds = new DataTable();
                                         dtCaseIds = phdAdoSource.LoadDataTable(sSQL, "Cases.Ownership");
                                         int iRowCountCaseIds = 0;
+                                        int iCaseListStart = sCaseIdsList.Count;
                                         if (dtCaseIds.Rows.Count > 0)
                                         {
                                             foreach (DataRow drCaseId in dtCaseIds.Rows)
                                             {
                                                 sCaseCaseIdSrc = dtCaseIds.Rows[iRowCountCaseIds][0].ToString().TrimEnd();
-                                                // sCaseIdsList is never cleared, so each later
-                                                // scenario also rescans the cases collected for
-                                                // earlier ones.
-                                                sCaseIdsList.Add(sCaseCaseIdSrc);
+                                                // sCaseIdsList keeps the cases of earlier
+                                                // scenarios, so each case is added once and each
+                                                // scenario scans only the cases it added.
+                                                if (!sCaseIdsList.Contains(sCaseCaseIdSrc))
+                                                    sCaseIdsList.Add(sCaseCaseIdSrc);
                                                 iRowCountCaseIds = iRowCountCaseIds + 1;
                                             }
                                         }
 
-                                        iRowCountSelect = 0;
+                                        iRowCountSelect = Convert.ToInt32(arrLinkDateCaseId[0, 0]);
                                         for (iRowCountCases = 0; iRowCountCases < Convert.ToInt32(arrCasesId[0, 0]); iRowCountCases++)
                                         {
-                                            for (int iRowCountCaseList = 0; iRowCountCaseList < sCaseIdsList.Count; iRowCountCaseList++)
+                                            for (int iRowCountCaseList = iCaseListStart; iRowCountCaseList < sCaseIdsList.Count; iRowCountCaseList++)
                                             {
                                                 // Column 1 of the case array is the source case id.
                                                 // Only source cases present in the map are copied.
@@ -449,11 +457,11 @@ namespace PRIVARA.Merge
                                                                "Corp.Qualifier", "Label", sUWICaseTypeLabelSrc, "");
 
                                                             // If the qualifier label has no match in the target,
-                                                            // the rest of this case's ownership rows are
-                                                            // skipped.
+                                                            // this ownership row is skipped.
                                                             if (string.IsNullOrEmpty(sQualifierIdTrg))
                                                             {
-                                                                break;
+                                                                iRowCountOwnership = iRowCountOwnership + 1;
+                                                                continue;
                                                             }
 
                                                             sSequence = dtCasesOwnership.Rows[iRowCountOwnership][3].ToString().TrimEnd();
@@ -554,7 +562,8 @@ namespace PRIVARA.Merge
                 {
                     // After deleting cases, check if old ownership exists in the target.
                     sSQL = "SELECT co.CaseOwnershipId FROM Cases.Ownership co INNER JOIN " +
-                                " PhdMerge.TempMerge_CaseSrcTrgId t ON co.CaseCaseId = t.CaseCaseIdTrg";
+                                " PhdMerge.TempMerge_CaseSrcTrgId t ON co.CaseCaseId = t.CaseCaseIdTrg" +
+                                " AND t.IsNewCaseAdded = " + (sSelValNewExist == "New" ? "1" : "0");
                     // The insert happens only when no target ownership remains for the mapped
                     // cases. An empty result string means none remain.
                     if (string.IsNullOrEmpty(MergeCorporateDataCls.Get_ValueStrfromTable(phdAdo, sSQL)) == true)
@@ -790,6 +799,7 @@ namespace PRIVARA.Merge
                 dtforCustomInterest.Columns.Add("OwnershipQualifierId", typeof(string));
                 dtforCustomInterest.Columns.Add("CustomInterest", typeof(string));
                 dtforCustomInterest.Columns.Add("CustomInterestEnabled", typeof(int));
+                HashSet<string> setStagedCustomInterest = new HashSet<string>();
 
                 if (dictSelectedUserCaseAttbs[UserManagementRes.Investments] == true)
                 {
@@ -834,8 +844,12 @@ namespace PRIVARA.Merge
                                     }
                                 }
                                 // Comma list of investment qualifier ids for the IN clause below.
-                                // An empty list would make that clause invalid SQL.
+                                // An empty list becomes NULL, which matches no row.
                                 InvestmentQualifierId = MergeCorporateDataCls.SeparateValueswithCommaFromaList(sValueList_Src_temp);
+                                if (sValueList_Src_temp.Count == 0)
+                                {
+                                    InvestmentQualifierId = "NULL";
+                                }
 
                                 UWICaseTypeLabel = "Ownership";
                                 sSQL = "SELECT CorpQualifierTypeId FROM Corp.QualifierType where Label = '" +
@@ -863,6 +877,10 @@ namespace PRIVARA.Merge
                                 arrOwnershipMergeDetails = new string[1, 3];
                                 arrOwnershipMergeDetails[0, 0] = "0";
                                 Ownershiplabel = MergeCorporateDataCls.SeparateValueswithCommaFromaList(sValueList_Src_tempOwn);
+                                if (sValueList_Src_tempOwn.Count == 0)
+                                {
+                                    Ownershiplabel = "NULL";
+                                }
 
                                 sSQL = "SELECT Distinct CaseInvestIdSrc,CaseInvestIdTrg, IsNewCaseInvestAdded FROM PhdMerge.TempMergeCorp_CaseInvestment";
                                 if (phdAdo.LoadDataTable(sSQL, "PhdMerge.TempMergeCorp_CaseInvestment")
@@ -895,6 +913,7 @@ namespace PRIVARA.Merge
                                     foreach (DataRow drcustom in dtCasesCustomInterest.Rows)
                                     {
                                         sCorpInvestmentId = dtCasesCustomInterest.Rows[iRowCountForSegmentTarget][0].ToString().TrimEnd();
+                                        sCaseInvestmentIdTrg = "";
 
                                         // Column 1 is the source case investment id and column 2
                                         // the target id. The first match wins.
@@ -908,6 +927,12 @@ namespace PRIVARA.Merge
                                                     break;
                                                 }
                                             }
+                                        }
+
+                                        if (string.IsNullOrEmpty(sCaseInvestmentIdTrg))
+                                        {
+                                            iRowCountForSegmentTarget = iRowCountForSegmentTarget + 1;
+                                            continue;
                                         }
 
                                         sInvestmentQualifierId_Src = dtCasesCustomInterest.Rows[iRowCountForSegmentTarget][1].ToString().TrimEnd();
@@ -962,7 +987,10 @@ namespace PRIVARA.Merge
                                             }
                                         }
 
-                                        dtforCustomInterest.Rows.Add(sCaseInvestmentIdTrg, sInvestmentQualifierId_Trg, sOwnershipQualifierId_Trg, sCustomInterest, sCustomInterestEnabled);
+                                        if (setStagedCustomInterest.Add(sCaseInvestmentIdTrg + "|" + sInvestmentQualifierId_Trg + "|" + sOwnershipQualifierId_Trg))
+                                        {
+                                            dtforCustomInterest.Rows.Add(sCaseInvestmentIdTrg, sInvestmentQualifierId_Trg, sOwnershipQualifierId_Trg, sCustomInterest, sCustomInterestEnabled);
+                                        }
 
                                         iRowCountForSegmentTarget = iRowCountForSegmentTarget + 1;
                                     }
@@ -976,7 +1004,7 @@ namespace PRIVARA.Merge
                     }
 
                     // One bulk insert covers all scenarios. Rows staged from overlapping scenarios
-                    // are inserted once per scenario.
+                    // are staged and inserted only once.
                     if (dtforCustomInterest.Rows.Count > 0)
                     {
                         phdAdo.bulkInsert("Cases.CustomInterest", dtforCustomInterest, false);
