@@ -425,6 +425,7 @@ namespace PRIVARA.Merge
                                                             "IsNewCorpProdIdAdded");
 
                 sQry = "SELECT count(*) as IsExists FROM dbo.sysobjects where id = object_id('PhdMerge.TempMerge_CorpProdNewLabels')";
+                iTotalResult = objPhdAdoTarget.ExecuterScalar<int>(sQry, CommandType.Text);
 
                 if (iTotalResult > 0)
                 {
@@ -766,6 +767,7 @@ namespace PRIVARA.Merge
                 oDtPurpMod = phdAdoSource.LoadDataTable(sQry, "Corp.PurposeModel");
 
                 DataTable oDtPurpMod2 = new DataTable();
+                sQry = "SELECT PurposeModelId,Label FROM Corp.PurposeModel;";
                 oDtPurpMod2 = phdAdoTarget.LoadDataTable(sQry, "Corp.PurposeModel");
 
                 DataTable oDtModDep = new DataTable();
@@ -773,6 +775,7 @@ namespace PRIVARA.Merge
                 oDtModDep = phdAdoSource.LoadDataTable(sQry, "Model.Depreciation");
 
                 DataTable oDtModDep2 = new DataTable();
+                sQry = "SELECT ModelDepreciationId,Label FROM Model.Depreciation;";
                 oDtModDep2 = phdAdoTarget.LoadDataTable(sQry, "Model.Depreciation");
                 string sJoinedPurpInvstIds = "";
                 if (olstInVestIdSrc.Count > 0)
@@ -1023,7 +1026,7 @@ namespace PRIVARA.Merge
                         phdAdoTarget.ExecuteNonQuery(sQry);
 
                         iMaxId = 0;
-                        iMaxId = MergeCorporateDataCls.Get_MaxIDfromTable("PurposeInvestmentId", "Corp.PurposeInvestment", phdAdoTarget);
+                        iMaxId = Convert.ToInt32(Get_RepValuefromTable("InvestmentCatId", "Corp.InvestmentCat", "Label", sLabel, phdAdoTarget));
                         sQry = "Insert into Corp.MergeCorp_PurposeInvestmentId(SourceInvestmentId, TargetInvestmentId) Values('"
                               + sSrcInvCatId.Replace("'", "''") + "',  " + iMaxId.ToString() + ");";
                         phdAdoTarget.ExecuteNonQuery(sQry);
