@@ -303,7 +303,9 @@ namespace PRIVARA.Merge
                             sSQLstr = "SELECT GraphProductId FROM phdGrp.Product where GraphId = " + sGraphId_new + " and ProductOrder = " + sProductOrder+"";
                             if (!string.IsNullOrEmpty(MergeCorporateDataCls.Get_ValueStrfromTable(phdAdo, sSQLstr)))
                             {
-                                break;
+                                itempid -= 1;
+                                isrccnt += 1;
+                                continue;
                             }
                             else
                             {
@@ -474,7 +476,9 @@ namespace PRIVARA.Merge
                                 sSQLstr = "SELECT GraphStartEndId FROM phdGrp.StartEnd where GraphId = " + sGraphId_new + "";
                                 if (!string.IsNullOrEmpty(MergeCorporateDataCls.Get_ValueStrfromTable(phdAdo, sSQLstr)))
                                 {
-                                    break;
+                                    itempid -= 1;
+                                    isrccnt += 1;
+                                    continue;
                                 }
                                 else
                                 {
