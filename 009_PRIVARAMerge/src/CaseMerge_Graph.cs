@@ -1416,7 +1416,8 @@ namespace PRIVARA.Merge
                             if (!String.IsNullOrEmpty(MergeCorporateDataCls.Get_ValueStrfromTable(phdAdo, strSql)))
                             {
                                 //No need to add the record. Please skip it.
-                                break;
+                                iCntr++;
+                                continue;
                             }
                         }
 

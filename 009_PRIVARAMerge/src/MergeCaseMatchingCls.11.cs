@@ -84,20 +84,16 @@ namespace PRIVARA.Merge
                         sTitlesTopFreeText = dt_DataReader.Rows[i][4].ToString().TrimEnd();
                         if (string.IsNullOrEmpty(sTitlesTopFreeText))
                         {
-                            // An empty value becomes the two-character text of two single quotes.
-                            // The bulk insert stores DataTable values as they are, so those quote
-                            // characters are written into the column.
-                            sTitlesTopFreeText = "''";
+                            // An empty value stays an empty string. The bulk insert stores
+                            // DataTable values as they are.
+                            sTitlesTopFreeText = "";
                         }
                         sTitlesBottomFreeText = dt_DataReader.Rows[i][5].ToString().TrimEnd();
                         if (string.IsNullOrEmpty(sTitlesBottomFreeText))
                         {
-                            sTitlesBottomFreeText = "''";
+                            sTitlesBottomFreeText = "";
                         }
                         sFontFamily = dt_DataReader.Rows[i][6].ToString().TrimEnd();
-                        // The font family is stored wrapped in single quotes, for the same reason:
-                        // the bulk insert writes the quotes as data.
-                        sFontFamily = "'" + sFontFamily + "'";
                         sFonstSize = dt_DataReader.Rows[i][7].ToString().TrimEnd();
                         sFontColor = dt_DataReader.Rows[i][8].ToString().TrimEnd();
 
@@ -228,8 +224,8 @@ namespace PRIVARA.Merge
 
                 // load source and target Graph Title IDs
                 sSql_SelCommand = "SELECT Distinct GraphTitleIdSrc, GraphTitleIdTrg, IsNewGraphTitleIdAdded FROM PhdMerge.TempMerge_CaseGraphTitleId";
-                // The select order fixes the array columns: 0 is GraphTitleIdSrc, 1 is
-                // GraphTitleIdTrg, 2 is IsNewGraphTitleIdAdded.
+                // The select order fixes the array columns: [0,0] holds the row count, 1 is
+                // GraphTitleIdSrc, 2 is GraphTitleIdTrg.
                 s2DArr_TmpGraphIDs = MergeCorporateDataCls.Load2DArr_FromSQLQuery(sSql_SelCommand, phdAdo, "PhdMerge.TempMerge_CaseGraphTitleId");
 
                 System.Data.DataTable dt_DataReader = new System.Data.DataTable();
@@ -279,11 +275,12 @@ namespace PRIVARA.Merge
                         if (sNeworExisting == "New")
                         {
                             // In New mode, a line already present for the same title, location and
-                            // order ends the loop.
+                            // order is skipped.
                             sSql_SelCommand = "SELECT GraphTitleLinesId FROM phdGrp.GraphTemplateTitleLines where  GraphTitleId = '" + sGraphTitleIdNew.Replace("'", "''") + "' AND  TitleLocation = '" + sTitlesLocation.Replace("'", "''") + "' AND  TitleOrder = '" + sTitleOrder.Replace("'", "''") + "'";
                             if (!string.IsNullOrEmpty(MergeCorporateDataCls.Get_ValueStrfromTable(phdAdo, sSql_SelCommand)))
                             {
-                                break;
+                                i++;
+                                continue;
                             }
                         }
 
@@ -320,8 +317,9 @@ namespace PRIVARA.Merge
         /// Copies wellbores and completions for the cases in PhdMerge.TempMerge_CaseSrcTrgId whose
         /// IsNewCaseAdded equals addNew (1 for newly added cases, 0 for existing ones). Target
         /// wellbores tied to those target cases are deleted first, so each run replaces rather than
-        /// appends. The mapping table PhdMerge.TempMerge_CompletionSrcTrg is rebuilt here, and the
-        /// test history copy reads it, so this must run before
+        /// appends. The mapping table PhdMerge.TempMerge_CompletionSrcTrg is created here if missing
+        /// and its rows for these cases are replaced, and the test history copy reads it, so this
+        /// must run before
         /// AddUpdateTRG_Cases_WBCompletion_TestHistory.
         /// </summary>
         public static void ExecWellboreCompletion(IPhdAdo phdAdoTRG, string sSourceServerDBName, int addNew)
@@ -341,8 +339,12 @@ namespace PRIVARA.Merge
                 INNER JOIN cases.Completion cc ON cw.WellboreId = cc.WellboreId
                 INNER JOIN phdmerge.TempMerge_CaseSrcTrgId t ON cc.CaseId = t.CaseCaseIdTrg AND t.IsNewCaseAdded = " + addNew + @"
 
-                DROP TABLE IF EXISTS PhdMerge.TempMerge_CompletionSrcTrg;
+                IF OBJECT_ID('PhdMerge.TempMerge_CompletionSrcTrg') IS NULL
                 CREATE TABLE PhdMerge.TempMerge_CompletionSrcTrg (CompletionIdTrg int not null, CompletionIdSrc int not null primary key(CompletionIdSrc));
+
+                DELETE cst FROM PhdMerge.TempMerge_CompletionSrcTrg cst
+                INNER JOIN " + sSourceServerDBName + @"cases.Completion scc ON cst.CompletionIdSrc = scc.CompletionId
+                INNER JOIN PhdMerge.TempMerge_CaseSrcTrgId t ON scc.CaseId = t.CaseCaseIdSrc AND t.IsNewCaseAdded = " + addNew + @"
 
                 DECLARE wellbore_cursor CURSOR FOR
 	                SELECT DISTINCT scw.WellboreId
@@ -404,8 +406,8 @@ namespace PRIVARA.Merge
         }
         #endregion
         /// <summary>
-        /// New cases are copied when bAddorSkipNewCases is set. Otherwise, existing cases are
-        /// copied only when TestData is selected. The dictionary indexer throws
+        /// New cases are copied when bAddorSkipNewCases is set, and existing cases are copied
+        /// when TestData is selected; both can run in one call. The dictionary indexer throws
         /// KeyNotFoundException if TestData is not a key.
         /// </summary>
         public static bool AddUpdateTRG_CasesWellboreCompletion_Values(IPhdAdo phdAdoSRC, IPhdAdo phdAdoTRG, string sSourceServerDBName, bool bAddorSkipNewCases,
@@ -417,7 +419,7 @@ namespace PRIVARA.Merge
                 {
                     ExecWellboreCompletion(phdAdoTRG, sSourceServerDBName, 1);
                 }
-                else if (dictSelectedUserCaseAttbs[UIResources.TestData])
+                if (dictSelectedUserCaseAttbs[UIResources.TestData])
                 {
                     ExecWellboreCompletion(phdAdoTRG, sSourceServerDBName, 0);
                 }
@@ -433,7 +435,8 @@ namespace PRIVARA.Merge
         }
         /// <summary>
         /// Copies one source wellbore by id into the target through a literal INSERT. Every value
-        /// is sent as a quoted string, so SQL Server must convert each one to its column type. A
+        /// except a blank date is sent as a quoted string, so SQL Server must convert each one to
+        /// its column type; a blank date is sent as NULL. A
         /// null or blank id is sent as an empty string.
         /// </summary>
         public static bool Add_NewWellboreValues(IPhdAdo phdAdoSRC, IPhdAdo phdAdoTRG, string sSourceServerDBName,string sSRCWellboreId)
@@ -457,7 +460,7 @@ namespace PRIVARA.Merge
 
                         sWellnumber = dt1.Rows[i][1].ToString().TrimEnd();
                         // Blank numeric and text fields become "0". The two dates further down
-                        // become an empty string instead.
+                        // are inserted as NULL instead.
                         sOriginalPermit = dt1.Rows[i][2].ToString().TrimEnd(); if (string.IsNullOrEmpty(sOriginalPermit)) { sOriginalPermit = "0"; }
                         sWellboreApi = dt1.Rows[i][3].ToString().TrimEnd(); if (string.IsNullOrEmpty(sWellboreApi)) { sWellboreApi = "0"; }
                         sMTD = dt1.Rows[i][4].ToString().TrimEnd(); if (string.IsNullOrEmpty(sMTD)) { sMTD = "0"; }
@@ -497,8 +500,8 @@ namespace PRIVARA.Merge
                                 "'" + sKBElevation.Replace("'", "''") + "'," +
                                 "'" + sGroundElevation.Replace("'", "''") + "'," +
                                 "'" + sWellStatus.Replace("'", "''") + "'," +
-                                "'" + sSpudDate.Replace("'", "''") + "'," +
-                                "'" + sPluggedDate.Replace("'", "''") + "'," +
+                                (string.IsNullOrEmpty(sSpudDate) ? "NULL," : "'" + sSpudDate.Replace("'", "''") + "',") +
+                                (string.IsNullOrEmpty(sPluggedDate) ? "NULL," : "'" + sPluggedDate.Replace("'", "''") + "',") +
                                 "'" + sSurfaceHoleLatitude.Replace("'", "''") + "'," +
                                 "'" + sSurfaceHoleLongitude.Replace("'", "''") + "'," +
                                 "'" + sBottomHoleLatitude.Replace("'", "''") + "'," +

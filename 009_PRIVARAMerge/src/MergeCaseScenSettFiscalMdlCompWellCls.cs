@@ -23,8 +23,12 @@ namespace PRIVARA.Merge
                 INNER JOIN cases.Completion cc ON cw.WellboreId = cc.WellboreId
                 INNER JOIN phdmerge.TempMerge_CaseSrcTrgId t ON cc.CaseId = t.CaseCaseIdTrg AND t.IsNewCaseAdded = " + addNew + @"
 
-                DROP TABLE IF EXISTS PhdMerge.TempMerge_CompletionSrcTrg;
+                IF OBJECT_ID('PhdMerge.TempMerge_CompletionSrcTrg') IS NULL
                 CREATE TABLE PhdMerge.TempMerge_CompletionSrcTrg (CompletionIdTrg int not null, CompletionIdSrc int not null primary key(CompletionIdSrc));
+
+                DELETE cst FROM PhdMerge.TempMerge_CompletionSrcTrg cst
+                INNER JOIN " + sSourceServerDBName + @"cases.Completion scc ON cst.CompletionIdSrc = scc.CompletionId
+                INNER JOIN PhdMerge.TempMerge_CaseSrcTrgId t ON scc.CaseId = t.CaseCaseIdSrc AND t.IsNewCaseAdded = " + addNew + @"
 
                 DECLARE wellbore_cursor CURSOR FOR
 	                SELECT DISTINCT scw.WellboreId
@@ -240,7 +244,7 @@ namespace PRIVARA.Merge
                         {
                             s_HoleDirection = "0";
                         }
-                        s_Query = "Insert into Cases.Wellbore(Wellnumber,OriginalPermit,WellboreApi,MTD,MTD_Datum,TVD,TVD_Datum,PBMTD,PBMTD_Datum,PBTVD,PBTVD_Datum,LateralLength,KBElevation,GroundElevation,WellStatus,SpudDate,PluggedDate,SurfaceHoleLatitude,SurfaceHoleLongitude,BottomHoleLatitude,BottomHoleLongitude,Long_Lat_Datum,HoleDirection) Values('" + s_WellNumber.Replace("'", "''") + "','" + s_OriginalPermit.Replace("'", "''") + "','" + s_WellboreAPI.Replace("'", "''") + "'," + s_MTD + "," + s_MTD_Datum + "," + s_TVD + "," + s_TVD_Datum + ", " + s_PBMTD + "," + s_PBMTD_Datum + "," + s_PBTVD + "," + s_PBTVD_Datum + "," + s_LatLength + "," + s_KBelev + "," + s_GrndElev + ",'" + s_WellStatus.Replace("'", "''") + "','" + s_SpudDate.Replace("'", "''") + "','" + s_PluggedDate.Replace("'", "''") + "','" + s_SurHoleLatitude.Replace("'", "''") + "','" + s_SurHoleLongitude.Replace("'", "''") + "','" + s_BotHolLatitude.Replace("'", "''") + "','" + s_BotHolLongitude.Replace("'", "''") + "','" + s_LatLongDatum.Replace("'", "''") + "','" + s_HoleDirection.Replace("'", "''") + "')";
+                        s_Query = "Insert into Cases.Wellbore(Wellnumber,OriginalPermit,WellboreApi,MTD,MTD_Datum,TVD,TVD_Datum,PBMTD,PBMTD_Datum,PBTVD,PBTVD_Datum,LateralLength,KBElevation,GroundElevation,WellStatus,SpudDate,PluggedDate,SurfaceHoleLatitude,SurfaceHoleLongitude,BottomHoleLatitude,BottomHoleLongitude,Long_Lat_Datum,HoleDirection) Values('" + s_WellNumber.Replace("'", "''") + "','" + s_OriginalPermit.Replace("'", "''") + "','" + s_WellboreAPI.Replace("'", "''") + "'," + s_MTD + "," + s_MTD_Datum + "," + s_TVD + "," + s_TVD_Datum + ", " + s_PBMTD + "," + s_PBMTD_Datum + "," + s_PBTVD + "," + s_PBTVD_Datum + "," + s_LatLength + "," + s_KBelev + "," + s_GrndElev + ",'" + s_WellStatus.Replace("'", "''") + "'," + (string.IsNullOrEmpty(s_SpudDate) ? "NULL" : "'" + s_SpudDate.Replace("'", "''") + "'") + "," + (string.IsNullOrEmpty(s_PluggedDate) ? "NULL" : "'" + s_PluggedDate.Replace("'", "''") + "'") + ",'" + s_SurHoleLatitude.Replace("'", "''") + "','" + s_SurHoleLongitude.Replace("'", "''") + "','" + s_BotHolLatitude.Replace("'", "''") + "','" + s_BotHolLongitude.Replace("'", "''") + "','" + s_LatLongDatum.Replace("'", "''") + "','" + s_HoleDirection.Replace("'", "''") + "')";
                         phdAdoTRG.ExecuteNonQuery(s_Query);
                     }
                     i_dtrows = i_dtrows + 1;
