@@ -208,7 +208,7 @@ namespace PRIVARA.Merge
 	                    MERGE Cases.Scenario AS target USING
 		                    (SELECT 1, cit.TrgCaseId, scs.Deleted 
 		                    FROM  {sSourceServerDBName}Cases.Scenario scs
-		                    INNER JOIN PhdMerge.TempMerge_CorpScenario ts ON scs.CorpScenarioId = 1
+		                    INNER JOIN PhdMerge.TempMerge_CorpScenario ts ON ts.CorpScenIdSrc = @inScenId AND scs.CorpScenarioId = 1
 		                    INNER JOIN @CaseIdMapTable cit ON cit.SrcCaseId = scs.CaseCaseId) AS
 		                    source (TrgScenId, TrgCaseId, Deleted)
 		                    ON source.TrgCaseId = target.CaseCaseId
