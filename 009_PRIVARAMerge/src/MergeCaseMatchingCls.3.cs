@@ -62,7 +62,7 @@ namespace PRIVARA.Merge
                                     WHEN MATCHED AND @overwriteExisting = 1 THEN
                                            UPDATE SET classSortNumber = source.ClassificationSortNumber,
                                                   RsvClassSortNumber = source.RsvClassSortNumber, RsvCatSortNumber = source.RsvCatSortNumber
-                                    WHEN NOT MATCHED AND @addNewCases = 1 THEN
+                                    WHEN NOT MATCHED AND @addNewCases = 1 AND source.TrgCaseId <> 0 THEN
                                     INSERT (CaseId, QualifierId, ClassSortNumber, RsvClassSortNumber, RsvcatSortNumber)
                                     VALUES (source.TrgCaseId, source.QualifierId, source.ClassificationSortNumber, source.RsvClassSortNumber, source.RsvcatSortNumber);");
 
@@ -161,14 +161,15 @@ namespace PRIVARA.Merge
             {
                 #region Merge With SP From EcoPhd
                 // This is the single-batch form of the group rebuild. It walks every link-level-2
-                // parent group of the source scenario with ProjectId 1. For each parent it deletes
+                // parent group of the source scenario with ProjectId 1 that has a mapped target
+                // case id. For each parent it deletes
                 // the target group, upserts its case properties, inserts the base case, and then
                 // adds each mapped child. The delete has to run before the inserts so that
                 // children from an earlier run are not added twice. If
-                // corp.getLinkedGroupsScenarioId returns a positive id, @inSRCCorpScenId is
-                // overwritten. The new value stays in effect for every later parent in the loop,
-                // including the CaseProperty lookup. Because the parent cursor is already open by
-                // then, the parent list itself is not affected. @inTRGChildCaseId is reset to 0
+                // corp.getLinkedGroupsScenarioId returns a positive id, that id is used only to
+                // find the current parent's children; @inSRCCorpScenId itself is not changed, so
+                // the CaseProperty lookup and later parents still use the source scenario.
+                // @inTRGChildCaseId is reset to 0
                 // before each lookup, because a SELECT that finds no row leaves the variable
                 // holding the previous child's id. With the reset, an unmapped child is skipped
                 // instead of being inserted as the previous child again.
@@ -207,6 +208,7 @@ namespace PRIVARA.Merge
                         --SP Groups.ReadParentCases 
                         declare Cursor_ParentID CURSOR FOR 
                         select lg.CaseId from " + sSourceServerDBName + @"groups.LinksGroups lg 
+                        inner join PhdMerge.TempMerge_CaseSrcTrgId pm ON pm.CaseCaseIdSrc = lg.CaseId 
                         where lg.LinkLevel = 2 and lg.ProjectId = 1 and lg.CorpScenarioId = @inSRCCorpScenId
                         OPEN Cursor_ParentID
                         FETCH NEXT FROM Cursor_ParentID INTO @SRCParentGrpCaseID 
@@ -223,25 +225,26 @@ namespace PRIVARA.Merge
                                 @inUseBlendedOwnership = UseBlendedOwnership,@inCasesCanDieBeforeTheGEL = CasesCanDieBeforeTheGEL, 
                                 @inSumDaily = SumDaily,@inBOEAllocations = BOEAllocations, @inFromMerge = 1, @inoutAutoId = -1 
                                 FROM " + sSourceServerDBName + @"Groups.CaseProperty GCP 
-                                Inner Join Cases.Cases CC ON CC.CaseCaseId = GCP.CaseId 
+                                Inner Join " + sSourceServerDBName + @"Cases.Cases CC ON CC.CaseCaseId = GCP.CaseId 
                                 Inner Join PhdMerge.TempMerge_CaseSrcTrgId TmpCC ON TmpCC.CaseCaseIdSrc = GCP.CaseId 
                                 where GCP.CorpScenarioId = @inSRCCorpScenId AND GCP.CaseId = @SRCParentGrpCaseID 
                                 Order By GCP.CorpScenarioId, GCP.CaseId 
+                                IF @@ROWCOUNT > 0 
                                 EXEC Groups.Upsert_CaseProperty @inTRGCorpScenId, @TRGParentGrpCaseID, @inSumPlot, @inVolumeInterest, 
                                 @inVolumeGather, @inIncludeTestData, @inEconomicLife, @inCaseLife, @inDebugMode, 
                                 @inNormalizeOn, @inBeginNormalization, @inUseBlendedOwnership, @inCasesCanDieBeforeTheGEL, 
-                                @inSumDaily, @inSumDaily,@inBOEAllocations, @inFromMerge 
+                                @inSumDaily, @inBOEAllocations, @inFromMerge, @inoutAutoId 
                                 --Groups.Ins_BaseCase 
                                 EXEC Groups.Ins_BaseCase 1,@inTRGCorpScenId, @TRGParentGrpCaseID 
                                 --Groups.GetChildOneLevel 
                                 select @replaceScenarioId =   " + sSourceServerDBName + @"corp.getLinkedGroupsScenarioId(@inSRCCorpScenId); 
-                                if ((@replaceScenarioId is not null) and(@replaceScenarioId > 0)) begin 
-                                set @inSRCCorpScenId = @replaceScenarioId; 
+                                if ((@replaceScenarioId is null) or (@replaceScenarioId <= 0)) begin 
+                                set @replaceScenarioId = @inSRCCorpScenId; 
                                 end 
                                 -- find the row for the scenario and the case 
                                 select @idNode = cgl.LinkNode 
                                 from     " + sSourceServerDBName + @"groups.LinksGroups cgl 
-                                where (cgl.CorpScenarioId = @inSRCCorpScenId) and 
+                                where (cgl.CorpScenarioId = @replaceScenarioId) and 
                                 (cgl.caseid = @SRCParentGrpCaseID and 
                                 cgl.linkLevel = @inParentLevel); 
                                 DECLARE Cursor_SRCChildID  CURSOR FOR 
