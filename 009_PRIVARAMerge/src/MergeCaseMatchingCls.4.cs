@@ -330,7 +330,7 @@ namespace PRIVARA.Merge
 	                                    "FETCH NEXT FROM Cursor_SRCLnkCsGrp INTO @SRCLnkCsGrpId\r\n"+ 
 	                                    "WHILE @@FETCH_STATUS = 0\r\n"+ 
 	                                    "BEGIN \r\n\t\t"+
-		                                "--SET @TRGLnkCsGrpId = 0\r\n\t\t"+
+		                                "SET @TRGLnkCsGrpId = 0\r\n\t\t"+
 		                                "Select @TRGLnkCsGrpId = CaseCaseIdTrg from PhdMerge.TempMerge_CaseSrcTrgId Where CaseCaseIdSrc = @SRCLnkCsGrpId\r\n"+                               
 		                                "if (@TRGLnkCsGrpId != 0) \r\n\t\t"+
 		                                "Begin \r\n\t\t"+
@@ -438,7 +438,7 @@ namespace PRIVARA.Merge
                     "GeneralInfo = SOURCE.GeneralInfo, TestData = SOURCE.TestData, Revenue = SOURCE.Revenue, \r\n"+
                     "Expenses = SOURCE.Expenses, Shrinkage = SOURCE.Shrinkage\r\n"+
 	                "  \r\n"+
-                    "WHEN NOT MATCHED AND @addNewCases = 1 THEN      \r\n"+
+                    "WHEN NOT MATCHED AND @addNewCases = 1 AND SOURCE.CaseIdTrg <> 0 THEN      \r\n"+
                     "INSERT (GroupType, CorpScenarioId, CaseId, FiscalModels, DailyData, Investments,\r\n"+
                     "MonthlyHistory, Ownership, ProjectionsAll,EcoOptions, GeneralInfo, TestData, Revenue, Expenses, Shrinkage)\r\n"+
                     "VALUES (SOURCE.GroupType, SOURCE.CorpScenarioId, SOURCE.CaseIdTrg, SOURCE.FiscalModels, SOURCE.DailyData, SOURCE.Investments,\r\n"+
