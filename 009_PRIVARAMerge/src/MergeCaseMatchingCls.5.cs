@@ -153,10 +153,10 @@ namespace PRIVARA.Merge
                             // Each PairClass holds id1 = parent case id and id2 = child case id,
                             // both source ids.
                             List<PairClass> l = MergeCls.QueryToPairList(phdAdoSource, sQry);
-                            // Rows are allocated from the count held in s2DArr_CaseIDsAll[0, 0],
-                            // not from the number of pairs. That count has to be at least the
-                            // number of returned pairs.
-                            s2DArr_Source = new string[Convert.ToInt32(s2DArr_CaseIDsAll[0, 0]), 3];
+                            // Rows are allocated from the larger of the count held in
+                            // s2DArr_CaseIDsAll[0, 0] and the number of returned pairs, so every
+                            // pair has a row.
+                            s2DArr_Source = new string[Math.Max(l.Count, Convert.ToInt32(s2DArr_CaseIDsAll[0, 0])), 3];
                             #endregion
                             foreach (PairClass item in l)
                             {
@@ -205,8 +205,9 @@ namespace PRIVARA.Merge
                                         phdAdo.ExecuteNonQuery();
 
                                         // Uses the previous pair's parent, which is correct
-                                        // because rows are in depth-first order.
-                                        sSourceCaseId = s2DArr_Source[(j - 1), 1];
+                                        // because rows are in depth-first order. The first row
+                                        // uses its own parent.
+                                        sSourceCaseId = s2DArr_Source[Math.Max(j - 1, 0), 1];
                                         sTargetCaseId = MergeCorporateDataCls.GetStr_SearchedValFrom2DArr(sSourceCaseId, s2DArr_CaseIDsAll);
 
                                         phdAdo.clearParameters();
@@ -509,8 +510,9 @@ namespace PRIVARA.Merge
             // SCOPE_IDENTITY from the insert just before it, so reordering the steps or adding
             // inserts between them would link rows to the wrong ids. The delete first removes
             // target ownership only for qualifiers that are linked as Ownership qualifiers to the
-            // chosen source scenarios. If the LinkDate or ownership insert matches no rows,
-            // SCOPE_IDENTITY keeps its earlier value. sSourceScenarioIds goes straight into an IN
+            // chosen source scenarios. If the LinkDate or ownership insert matches no rows, its id
+            // is set to NULL, and no adjunct or map row is written for a NULL ownership id.
+            // sSourceScenarioIds goes straight into an IN
             // list, so it has to be a comma-separated list of ids.
             sSqlText = "DECLARE @trgOwnId int; " +
                 "DECLARE @srcOwnId int; " +
@@ -526,14 +528,14 @@ namespace PRIVARA.Merge
                 "BEGIN " +
                 // Copy the Ownership's LinkDate to the target scenario
                 "INSERT INTO Corp.LinkDate(CaseCaseId, LinkDate, LinkTime, LinkType, Offset, ProductId, LinkSegment, CumVal, TypeOf) SELECT 0, LinkDate, LinkTime, LinkType, Offset, tp.CorpProdIdTrg, LinkSegment, CumVal, TypeOf FROM " + sSourceServerDBName + "Corp.LinkDate slk INNER JOIN " + sSourceServerDBName + "Cases.Ownership sco ON sco.CorpLinkDateId = slk.LinkDateId AND sco.CaseOwnershipId = @srcOwnId INNER JOIN PhdMerge.TempMerge_CaseSrcTrgId t ON sco.CaseCaseId = t.CaseCaseIdSrc AND t.IsNewCaseAdded = " + newCasesAdded + " INNER JOIN PhdMerge.TempMerge_CorpProd tp ON slk.ProductId = tp.CorpProdIdSrc; " +
-                "SET @trgLinkDateId = SCOPE_IDENTITY(); " +
+                "SET @trgLinkDateId = CASE WHEN @@ROWCOUNT > 0 THEN SCOPE_IDENTITY() END; " +
                 /* Insert the cases ownership */
                 "INSERT INTO Cases.Ownership(CaseCaseId, CorpQualifierId, Sequence, ReversionType, InitialBalance, WI, RI, NRI, NPI, DiscountRate, InterestRate, IncludeInvestments, ReversionValue, InterestType, CorpProductId, ORRI, NPIAdjNetVolume, Action, CorpLinkDateId) SELECT t.CaseCaseIdTrg, tcq.TrgQualifierId, Sequence, ReversionType, InitialBalance, WI, RI, NRI, NPI, DiscountRate, InterestRate, IncludeInvestments, ReversionValue, InterestType, tcp.CorpProdIdTrg, ORRI, NPIAdjNetVolume, Action, @trgLinkDateId FROM " + sSourceServerDBName + "Cases.Ownership sco INNER JOIN PhdMerge.TempMerge_CaseSrcTrgId t ON sco.CaseCaseId = t.CaseCaseIdSrc AND sco.CaseOwnershipId = @srcOwnId AND t.IsNewCaseAdded = " + newCasesAdded + " INNER JOIN PhdMerge.TempMerge_CorpProd tcp ON sco.CorpProductId = tcp.CorpProdIdSrc INNER JOIN PhdMerge.TempMerge_CorpQualifier tcq ON sco.CorpQualifierId = tcq.SrcQualifierId; " +
-                "SET @trgOwnId = SCOPE_IDENTITY(); " +
+                "SET @trgOwnId = CASE WHEN @@ROWCOUNT > 0 THEN SCOPE_IDENTITY() END; " +
                 // Copy the adjunct to the target scenario
-                "INSERT INTO Cases.AdjOwnership(CaseOwnershipId, CorpProductId, RI, ORRI, NRI, WI) SELECT @trgOwnId, tcp.CorpProdIdTrg, scoa.RI, scoa.ORRI, scoa.NRI, scoa.WI FROM " + sSourceServerDBName + "Cases.AdjOwnership scoa INNER JOIN PhdMerge.TempMerge_CorpProd tcp ON scoa.CorpProductId = tcp.CorpProdIdSrc AND scoa.CaseOwnershipId = @srcOwnId; " +
+                "IF @trgOwnId IS NOT NULL BEGIN INSERT INTO Cases.AdjOwnership(CaseOwnershipId, CorpProductId, RI, ORRI, NRI, WI) SELECT @trgOwnId, tcp.CorpProdIdTrg, scoa.RI, scoa.ORRI, scoa.NRI, scoa.WI FROM " + sSourceServerDBName + "Cases.AdjOwnership scoa INNER JOIN PhdMerge.TempMerge_CorpProd tcp ON scoa.CorpProductId = tcp.CorpProdIdSrc AND scoa.CaseOwnershipId = @srcOwnId; " +
                 // We also need to add the source ownership/target ownership ids to a temp table for the revenue UA patterns to reestablish links in the target.
-                "INSERT INTO PhdMerge.TempMerge_CorpOwnership(OwnershipIdSrc, OwnershipIdTrg, IsNewOwnershipAdded) VALUES(@srcOwnId, @trgOwnId, 1); " +
+                "INSERT INTO PhdMerge.TempMerge_CorpOwnership(OwnershipIdSrc, OwnershipIdTrg, IsNewOwnershipAdded) VALUES(@srcOwnId, @trgOwnId, 1); END " +
                 // Next Ownership
                 "FETCH NEXT FROM ownCursor INTO @srcOwnId END CLOSE ownCursor; " +
                 "DEALLOCATE ownCursor; ";
