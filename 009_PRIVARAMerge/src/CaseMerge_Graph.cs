@@ -525,23 +525,25 @@ namespace PRIVARA.Merge
                 {
                     strSql = "SELECT GraphCommentId, CasGrp.GraphIdSrc, CasGrp.GraphIdTrg," +
                         "CPrd.CorpProdIdTrg, IsTableComment, IsProductLinked, ProductType, ZoneId, IsHorizontal, GridYPos," +
-                        "GridXPos, XAxisDate, AlignCode,TableStyle, TableWidth, TableHeight, PointerSym, Comment, ScenarioId, QualifierId, ISNULL(CSt.CorpStreamIdTrg, GrpComm.CorpStreamId), SomeInterest, Opacity " +
+                        "GridXPos, XAxisDate, AlignCode,TableStyle, TableWidth, TableHeight, PointerSym, Comment, ISNULL(CSn.CorpScenIdTrg, GrpComm.ScenarioId), QualifierId, ISNULL(CSt.CorpStreamIdTrg, GrpComm.CorpStreamId), SomeInterest, Opacity " +
                         "FROM " + sSourceServerDBName + "phdGrp.Comment GrpComm " +
                         "Inner Join PhdMerge.TempMergeCase_GraphId CasGrp ON CasGrp.GraphIdSrc = GrpComm.GraphId  AND CasGrp.IsNewGraphIdAdded = 1 " +
                         "INNER JOIN PhdMerge.TempMergeCorp_CorpProd CPrd ON CPrd.CorpProdIdSrc = GrpComm.CorpProductId " +
                         "INNER JOIN PhdMerge.TempMerge_CaseProdStream PSt ON PSt.SrcCaseProdStreamId = GrpComm.CorpStreamId " +
-                        "LEFT JOIN PhdMerge.TempMergeCorp_Stream CSt ON CSt.CorpStreamIdSrc = GrpComm.CorpStreamId";
+                        "LEFT JOIN PhdMerge.TempMergeCorp_Stream CSt ON CSt.CorpStreamIdSrc = GrpComm.CorpStreamId " +
+                        "LEFT JOIN PhdMerge.TempMergeCorp_Scenario CSn ON CSn.CorpScenIdSrc = GrpComm.ScenarioId";
                 }
                 else
                 {
                     strSql = "SELECT GraphCommentId, CasGrp.GraphIdSrc, CasGrp.GraphIdTrg," +
                         "CPrd.CorpProdIdTrg,IsTableComment, IsProductLinked, ProductType, ZoneId, IsHorizontal, GridYPos," +
-                        "GridXPos, XAxisDate, AlignCode,TableStyle, TableWidth, TableHeight, PointerSym, Comment, ScenarioId, QualifierId, ISNULL(CSt.CorpStreamIdTrg, GrpComm.CorpStreamId), SomeInterest, Opacity " +
+                        "GridXPos, XAxisDate, AlignCode,TableStyle, TableWidth, TableHeight, PointerSym, Comment, ISNULL(CSn.CorpScenIdTrg, GrpComm.ScenarioId), QualifierId, ISNULL(CSt.CorpStreamIdTrg, GrpComm.CorpStreamId), SomeInterest, Opacity " +
                             "FROM " + sSourceServerDBName + "phdGrp.Comment GrpComm " +
                             "Inner Join PhdMerge.TempMergeCase_GraphId CasGrp ON CasGrp.GraphIdSrc = GrpComm.GraphId  AND CasGrp.IsNewGraphIdAdded = 0 " +
                             "INNER JOIN PhdMerge.TempMergeCorp_CorpProd CPrd ON CPrd.CorpProdIdSrc = GrpComm.CorpProductId " +
                             "INNER JOIN PhdMerge.TempMerge_CaseProdStream PSt ON PSt.SrcCaseProdStreamId = GrpComm.CorpStreamId " +
-                            "LEFT JOIN PhdMerge.TempMergeCorp_Stream CSt ON CSt.CorpStreamIdSrc = GrpComm.CorpStreamId";
+                            "LEFT JOIN PhdMerge.TempMergeCorp_Stream CSt ON CSt.CorpStreamIdSrc = GrpComm.CorpStreamId " +
+                            "LEFT JOIN PhdMerge.TempMergeCorp_Scenario CSn ON CSn.CorpScenIdSrc = GrpComm.ScenarioId";
                 }
                 dtGrpComment1 = phdAdoTarget.LoadDataTable(strSql, "phdGrp.GraphComment");
 

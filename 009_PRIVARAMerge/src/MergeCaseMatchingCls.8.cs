@@ -97,13 +97,14 @@ namespace PRIVARA.Merge
                 -- ScenarioId is used now for flex chart comments and QualifierId and CaseId are not used
                 MERGE PhdGrp.Comment AS TARGET USING
                 (SELECT tc.CaseCaseIdTrg, cgm.GraphIdTrg, tcp.CorpProdIdTrg, IsTableComment, IsProductLinked, ProductType, ZoneId, IsHorizontal, 
-	                GridYPos, GridXPos, XAxisDate, AlignCode, TableStyle, TableWidth, TableHeight, PointerSym, Comment, ScenarioId, 
+	                GridYPos, GridXPos, XAxisDate, AlignCode, TableStyle, TableWidth, TableHeight, PointerSym, Comment, ISNULL(tcsn.CorpScenIdTrg, sgc.ScenarioId), 
 	                QualifierId, tcs.CorpStreamIdTrg, SomeInterest, Opacity
                 FROM {sSourceServerDBName}phdGrp.Comment sgc
                 INNER JOIN @CaseGraphMap cgm on cgm.GraphIdSrc = sgc.GraphId
                 INNER JOIN PhdMerge.TempMerge_CaseSrcTrgId tc on tc.CaseCaseIdSrc = sgc.CaseId
                 INNER JOIN PhdMerge.TempMerge_CorpProd tcp on tcp.CorpProdIdSrc = sgc.CorpProductId
-                INNER JOIN PhdMerge.TempMerge_CorpStream tcs on tcs.CorpStreamIdSrc = sgc.CorpStreamId)
+                INNER JOIN PhdMerge.TempMerge_CorpStream tcs on tcs.CorpStreamIdSrc = sgc.CorpStreamId
+                LEFT JOIN PhdMerge.TempMerge_CorpScenario tcsn on tcsn.CorpScenIdSrc = sgc.ScenarioId)
                 AS SOURCE (CaseId, GraphId, CorpProductId, IsTableComment, IsProductLinked, ProductType, ZoneId, IsHorizontal, 
 	                GridYPos, GridXPos, XAxisDate, AlignCode, TableStyle, TableWidth, TableHeight, PointerSym, Comment, 
 	                ScenarioId, QualifierId, CorpStreamId, SomeInterest, Opacity)
