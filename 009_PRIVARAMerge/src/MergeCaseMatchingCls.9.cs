@@ -240,7 +240,7 @@ namespace PRIVARA.Merge
                             strQuery = "Select GraphId from phdGrp.Graph where label =  '" + sLabel + "' and CaseCaseId = " + nCaseCaseId;
                             if (!string.IsNullOrEmpty(MergeCorporateDataCls.Get_ValueStrfromTable(phdAdoTarget, strQuery)))
                             {
-                                strQuery = "Delete phdGrp.Graph where CaseCaseId = " + nCaseCaseId;
+                                strQuery = "Delete phdGrp.Graph where label =  '" + sLabel + "' and CaseCaseId = " + nCaseCaseId;
                                 phdAdoTarget.ExecuteNonQuery(strQuery);
                             }
 
@@ -479,8 +479,15 @@ namespace PRIVARA.Merge
                             sGridXPos = dt.Rows[j][10].ToString().TrimEnd();
                             sXAxisDate = dt.Rows[j][11].ToString().TrimEnd();
 
-                            DateTime aDate = Convert.ToDateTime(sXAxisDate);
-                            sXAxisDate = string.Format("{0:yyyy-MM-dd}", aDate);
+                            if (!string.IsNullOrEmpty(sXAxisDate))
+                            {
+                                DateTime aDate = Convert.ToDateTime(sXAxisDate);
+                                sXAxisDate = string.Format("{0:yyyy-MM-dd}", aDate);
+                            }
+                            else
+                            {
+                                sXAxisDate = null;
+                            }
 
                             sAlignCode = dt.Rows[j][12].ToString().TrimEnd();
                             sTableStyle = dt.Rows[j][13].ToString().TrimEnd();
