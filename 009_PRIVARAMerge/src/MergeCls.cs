@@ -178,7 +178,7 @@ namespace PRIVARA.Merge
 
             // Counters and messages must be settled before the UI summary is built, so the merge
             // runs first and UpdateMergeVMUI runs after it.
-            MainMerge(SourceScenarioIds, TargetProjProjectId, SourceProjProjectId, mergeSourcePhdSqlConnStrCl, mergeTargetPhdSqlConnStrCl, showMergeLogStepViewModel);
+            _mergeSuccess = MainMerge(SourceScenarioIds, TargetProjProjectId, SourceProjProjectId, mergeSourcePhdSqlConnStrCl, mergeTargetPhdSqlConnStrCl, showMergeLogStepViewModel);
             UpdateMergeVMUI();
         }
 
@@ -384,16 +384,21 @@ namespace PRIVARA.Merge
                                                             objCaseEco, sourceCurrentScenarioId, srcDBLabel, trgDBLabel))
                         {
                             // QuerySingleValue returns -1 when there is no row or the query fails,
-                            // so newTargetScenaro is positive only when a mapped target scenario
-                            // was found.
-                            selConventionCmd = "select CorpScenIdTrg from PhdMerge.TempMerge_CorpScenario where CorpScenIdSrc = " + SourceScenarioIds;
-                            int newTargetScenaro = QuerySingleValue(objPhdAdoTarget, selConventionCmd);
+                            // so a target scenario id is positive only when a mapped target
+                            // scenario was found. One id is read for each source scenario.
+                            List<int> newTargetScenaros = new List<int>();
+                            foreach (string sSrcScenId in SourceScenarioIds.Split(','))
+                            {
+                                selConventionCmd = "select CorpScenIdTrg from PhdMerge.TempMerge_CorpScenario where CorpScenIdSrc = " + Convert.ToInt32(sSrcScenId);
+                                newTargetScenaros.Add(QuerySingleValue(objPhdAdoTarget, selConventionCmd));
+                            }
                             #region Case Merge Processing
 
                             AddProcessMessage("Case Data Merge started.");
                             if (MergeCaseData(objPhdAdoSource, objPhdAdoTarget, objPhdSqlConSource, objPhdSqlConTarget, McorpDaCls, Mc,
                                           SourceScenarioIds, TargetProjProjectId, SourceProjProjectId, objCaseEco, showMergeLogStepViewModel, srcDBLabel))
                             {
+                                mergeSucceeded = true;
                                 // Delete unused new conventions//
                                 selConventionCmd = "delete co\r\n" +
                                                     "\t\t\t                        from corp.Convention co \r\n" +
@@ -404,9 +409,12 @@ namespace PRIVARA.Merge
 
                                 // but DON'T delete unused Corp.Wells, Corp.Properties, Properties.StreamMember, etc
                                 // reset dependent linked fields from SPFields tables to be safe
-                                if (newTargetScenaro > 0)
+                                foreach (int newTargetScenaro in newTargetScenaros)
                                 {
-                                    RunStoredProcedure(objPhdAdoTarget, "PhdMerge.resetLdDepend", newTargetScenaro.ToString());
+                                    if (newTargetScenaro > 0)
+                                    {
+                                        RunStoredProcedure(objPhdAdoTarget, "PhdMerge.resetLdDepend", newTargetScenaro.ToString());
+                                    }
                                 }
                                 
                             } 
