@@ -357,10 +357,10 @@ namespace PRIVARA.Merge
                 bool bTaskMatch = false;
                 string strTarg_Classification = "";
 
-                // Row [0,0] of the labels array holds the row count, not a label; this sizes the
-                // result to one slot per source pairing and only the first iCntNew slots are
-                // filled.
-                sArrStrResult = new string[Convert.ToInt32(s2DArrStr_MMClassCatSrcLabels[0, 0]), 2];
+                // Row [0,0] of the labels array holds the row count, not a label; the result has one
+                // extra row, keeps its own count in [0,0] and the ids in columns 1 and 2, and only
+                // the first iCntNew rows are filled.
+                sArrStrResult = new string[Convert.ToInt32(s2DArrStr_MMClassCatSrcLabels[0, 0]) + 1, 3];
 
                 for (iCnt = 0; iCnt < (Convert.ToInt32(s2DArrStr_MMClassCatSrcLabels[0, 0])); iCnt++)
                 {
@@ -369,27 +369,25 @@ namespace PRIVARA.Merge
                     strSrc_Classification = s2DArrStr_MMClassCatSrcLabels[iCnt, 1];//First check the Classification
                     strSrc_RsvClass = s2DArrStr_MMClassCatSrcLabels[iCnt, 2];
                     bTaskMatch = true;
-                    // When the target has no pairings, [0,0] is 0 or null, converts to 0, and no
-                    // row is added for any source pairing.
+                    // When the target has no pairings, [0,0] is 0 or null, converts to 0, and the
+                    // search is skipped, so every source pairing is added.
                     if (Convert.ToInt32(s2DArrStr_MMClassCatTargLabels[0, 0]) > 0)//Existing Data for MM_ClassToCategory 
                     {
                         if (!string.IsNullOrEmpty(strSrc_RsvClass))
                         {
                             for (iTargIndex = 0; iTargIndex < Convert.ToInt32(s2DArrStr_MMClassCatTargLabels[0, 0]); iTargIndex++)
                             {
-                                // A match found in the previous pass resets the flag to true and
-                                // leaves the outer loop, so the pairing is still added below.
+                                // A match found in the previous pass leaves the flag false and
+                                // leaves the outer loop, so the pairing is not added below.
                                 if (!bTaskMatch)
                                 {
-                                    bTaskMatch = true;
                                     break;
                                 }
                                 if ((string.Compare(s2DArrStr_MMClassCatTargLabels[iTargIndex, 1], strSrc_Classification) == 0))
                                 {
                                     // Once the classification label matches, this inner loop tests
-                                    // the reserve-class label against every target row, not just
-                                    // the row that matched.
-                                    for (int icnt1 = 0; icnt1 < Convert.ToInt32(s2DArrStr_MMClassCatTargLabels[0, 0]); icnt1++)
+                                    // the reserve-class label against the row that matched.
+                                    for (int icnt1 = iTargIndex; icnt1 <= iTargIndex; icnt1++)
                                     {
                                         if ((string.Compare(s2DArrStr_MMClassCatTargLabels[icnt1, 2], strSrc_RsvClass) == 0))
                                         {
@@ -400,6 +398,7 @@ namespace PRIVARA.Merge
                                 }
                             }
                         }
+                    }
                         // Target ids are looked up by label, so the labels must already exist in
                         // the target; Add_CorpClassificationCls and Add_CorpRsvClass copy them in.
                         if ((bTaskMatch))//add to the new Array
@@ -412,11 +411,11 @@ namespace PRIVARA.Merge
                             strTarget_ClassificationId = MergeCorporateDataCls.Get_ValuefromTable(phdAdo, phdAdo, "ClassificationId", "Corp.Classification", "Label", stlabelSrc_Classification, "Target");
                             strTarget_RsvClassId = MergeCorporateDataCls.Get_ValuefromTable(phdAdo, phdAdo, "RsvClassId", "Corp.RsvClass", "Label", strlabelSrc_RsvClass, "Target");
 
-                            sArrStrResult[iCntNew, 0] = strTarget_ClassificationId;
-                            sArrStrResult[iCntNew, 1] = strTarget_RsvClassId;
+                            sArrStrResult[0, 0] = (iCntNew + 1).ToString();
+                            sArrStrResult[iCntNew, 1] = strTarget_ClassificationId;
+                            sArrStrResult[iCntNew, 2] = strTarget_RsvClassId;
                             iCntNew++;
                         }
-                    }
                 }
 
                 return sArrStrResult;
@@ -482,21 +481,20 @@ namespace PRIVARA.Merge
         public static string[,] Get_Labels2DArr_MMClasstoCat_Labels(string[,] s2DArrStr_MMClassCat, int iRowCountMM, string[,] s2DArrStr_Classification_LabelsIDs, string[,] s2DArrStr_Rsv_LabelsIDs, IPhdAdo phdAdo)
         {
             int iRowCounter;
-            string[,] sArrStrClassIDLabel = new string[iRowCountMM, 3];
+            string[,] sArrStrClassIDLabel = new string[iRowCountMM + 1, 3];
 
             try
             {
                 for (iRowCounter = 0; iRowCounter < iRowCountMM; iRowCounter++)
                 {
-                    // The lookup walks iRowCountMM + 1 rows of the label array, so that array must
-                    // have at least that many rows or an index error is raised.
-                    string strClassificationID = Get_LabelfromID(s2DArrStr_MMClassCat[iRowCounter, 0], s2DArrStr_Classification_LabelsIDs, iRowCountMM);
+                    // The lookup walks every row of the label array, whatever its size.
+                    string strClassificationID = Get_LabelfromID(s2DArrStr_MMClassCat[iRowCounter, 1], s2DArrStr_Classification_LabelsIDs, iRowCountMM);
                     // Slot [0,0] is the row count and ends equal to iRowCountMM, matching the
                     // layout that Get_Str2DArrfromDataTable produces.
                     sArrStrClassIDLabel[0, 0] = (iRowCounter + 1).ToString();
                     sArrStrClassIDLabel[iRowCounter, 1] = strClassificationID;
 
-                    string sRsvClassID = Get_LabelfromID(s2DArrStr_MMClassCat[iRowCounter, 1], s2DArrStr_Rsv_LabelsIDs, iRowCountMM);
+                    string sRsvClassID = Get_LabelfromID(s2DArrStr_MMClassCat[iRowCounter, 2], s2DArrStr_Rsv_LabelsIDs, iRowCountMM);
                     sArrStrClassIDLabel[iRowCounter, 2] = sRsvClassID;
                 }
 
@@ -514,13 +512,13 @@ namespace PRIVARA.Merge
             string strLabelValue = "";
             try
             {
-                // The loop runs to iCount inclusive because the label arrays carry one extra row;
-                // rows with an empty id slot are skipped.
-                for (iCnt = 0; iCnt < iCount + 1; iCnt++)
+                // The loop runs over every row of the label array, ids in column 1 and labels in
+                // column 2; rows with an empty id slot are skipped.
+                for (iCnt = 0; iCnt < s2DArrStr_IDLabels.GetLength(0); iCnt++)
                 {
-                    if ((!string.IsNullOrEmpty(s2DArrStr_IDLabels[iCnt, 0])) && (sID == s2DArrStr_IDLabels[iCnt, 0]))
+                    if ((!string.IsNullOrEmpty(s2DArrStr_IDLabels[iCnt, 1])) && (sID == s2DArrStr_IDLabels[iCnt, 1]))
                     {
-                        strLabelValue = s2DArrStr_IDLabels[iCnt, 1];
+                        strLabelValue = s2DArrStr_IDLabels[iCnt, 2];
                         return strLabelValue.TrimEnd();
                     }
                 }
