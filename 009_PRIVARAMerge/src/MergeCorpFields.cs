@@ -70,11 +70,11 @@ namespace PRIVARA.Merge
                     bool bSrcTargArrValFrmStrArrDifferent = false;
 
                     iReservoirDefault = 0;  
-		    for(int j = 0; j < iRowCountReservoirsTarg; j++)
+		    for(int j = 0; j < Math.Max(iRowCountReservoirsTarg, 1); j++)
 		    {
                         // Check whether the label we are about to compare is the same.
                         sReservoirReSeStr = s2DSArrReservoirsSrc[i, 1].TrimEnd();
-                        sReservoirInTargTblReSeStr = s2DSArrReservoirsTarg[j, 1].TrimEnd();
+                        sReservoirInTargTblReSeStr = iRowCountReservoirsTarg > 0 ? s2DSArrReservoirsTarg[j, 1].TrimEnd() : null;
                         if (sReservoirReSeStr == sReservoirInTargTblReSeStr)
                         {  
                             sSrcFldId = s2DSArrReservoirsSrc[i, 0];
@@ -100,7 +100,7 @@ namespace PRIVARA.Merge
                                 bSrcTargArrValFrmStrArrDifferent = true;
                             }  
                         }
-                        if ((j + 1) == iRowCountReservoirsTarg & bSrcTargArrValFrmStrArrDifferent == true)
+                        if ((j + 1) >= iRowCountReservoirsTarg & bSrcTargArrValFrmStrArrDifferent == true)
                         {
                             sReservoirReSeStr = s2DSArrReservoirsSrc[i, 1];
                             sReservoirReSeStr = sReservoirReSeStr.TrimEnd();
@@ -258,11 +258,11 @@ namespace PRIVARA.Merge
                     string sZoneReSeStr = "";
                     bool bSrcTargArrValFrmStrArrDifferent = false;
 
-                    for (int j = 0; j < iRowCountZonesTarg; j++)
+                    for (int j = 0; j < Math.Max(iRowCountZonesTarg, 1); j++)
                     {
                         // Check whether the label we are about to compare is the same.
                         sZoneReSeStr = s2DSArrZonesSrc[i, 1].TrimEnd();
-                        sZoneInTargTblReSeStr = s2DSArrZonesTarg[j, 1].TrimEnd();
+                        sZoneInTargTblReSeStr = iRowCountZonesTarg > 0 ? s2DSArrZonesTarg[j, 1].TrimEnd() : null;
  
                         if (sZoneReSeStr == sZoneInTargTblReSeStr)
                         {
@@ -289,7 +289,7 @@ namespace PRIVARA.Merge
                                 bSrcTargArrValFrmStrArrDifferent = true;
                             }
                         }
-                        if ((j + 1) == iRowCountZonesTarg & bSrcTargArrValFrmStrArrDifferent == true)
+                        if ((j + 1) >= iRowCountZonesTarg & bSrcTargArrValFrmStrArrDifferent == true)
                         {
                             sZoneReSeStr = s2DSArrZonesSrc[i, 1];
                             sZoneReSeStr = sZoneReSeStr.TrimEnd();
