@@ -160,8 +160,15 @@ namespace PRIVARA.Merge
 
                             sCorpProdId = dt.Rows[j][3].ToString().TrimEnd();
 
-                            strSQLQuery = "SELECT CorpProdIdTrg FROM PhdMerge.TempMergeCorp_CorpProd where CorpProdIdSrc  = " + sCorpProdId;
-                            sCorpProdId = MergeCorporateDataCls.Get_ValueStrfromTable(phdAdo, strSQLQuery);
+                            if (!string.IsNullOrEmpty(sCorpProdId))
+                            {
+                                strSQLQuery = "SELECT CorpProdIdTrg FROM PhdMerge.TempMergeCorp_CorpProd where CorpProdIdSrc  = " + sCorpProdId;
+                                sCorpProdId = MergeCorporateDataCls.Get_ValueStrfromTable(phdAdo, strSQLQuery);
+                            }
+                            else
+                            {
+                                sCorpProdId = null; // stored as NULL; an empty string cannot be bulk copied into the id column
+                            }
 
 
                             sGraphHistory = dt.Rows[j][4].ToString().TrimEnd();
@@ -408,12 +415,18 @@ namespace PRIVARA.Merge
                             k = k - 1; j++;
                         }
 
+                        strSQLQuery = "SELECT ISNULL(MAX(GraphTemplateTitleId), 0) FROM phdGrp.GraphTemplateTitle";
+                        int iMaxTitleId = phdAdo.ExecuterScalar<int>(strSQLQuery, CommandType.Text);
+
                         if (dt3.Rows.Count > 0)
                         {
                             phdAdo.bulkInsert("phdGrp.GraphTemplateTitle", dt3, false);
                             MergeCls.sMsg_CaseMerge = "Corp phdGrp.GraphTemplateTitle Data Merged.";
 
                         }
+
+                        strSQLQuery = "SELECT GraphTemplateTitleId FROM phdGrp.GraphTemplateTitle where GraphTemplateTitleId > " + iMaxTitleId + " ORDER BY GraphTemplateTitleId";
+                        DataTable dtNewTitles = phdAdo.LoadDataTable(strSQLQuery, "phdGrp.GraphTemplateTitle");
 
                         //for Read the table Data and insert it to temp table phdMerge.TempMergeCorp_GraphTemplateTitle
                         if (dt2.Rows.Count > 0)
@@ -441,8 +454,7 @@ namespace PRIVARA.Merge
 
                                 sGraphTemplateTitleIdTarg = "";
 
-                                strSQLQuery = "SELECT GraphTemplateTitleId FROM phdGrp.GraphTemplateTitle where GraphTemplateId = " + sGraphTemplateId;
-                                sGraphTemplateTitleIdTarg = MergeCorporateDataCls.Get_ValueStrfromTable(phdAdo, strSQLQuery);
+                                sGraphTemplateTitleIdTarg = dtNewTitles.Rows[j][0].ToString().TrimEnd();
 
                                 strSQLQuery = "Insert into PhdMerge.TempMergeCorp_GraphTemplateTitle(GraphTemplateTitleIdSrc, GraphTemplateTitleIdTrg, IsNewGraphTempTitleIdAdded) " +
                                               "Values(" + sGraphTemplateTitleIdSrc + "," + sGraphTemplateTitleIdTarg + "," + 1 + ")";
