@@ -66,11 +66,9 @@ namespace PRIVARA.Merge {
                         phdAdoTarget.ExecuteNonQuery(sSqlString);
 
                         var nInvestmentId = 0;
-                        // The id recorded here is one above the highest PurposeInvestmentId, read
-                        // through a separately created connection, not phdAdoTarget; it does not
-                        // come from the InvestmentCat row inserted above. Example: a max of 41
-                        // gives 42, an empty table gives 2.
-                        nInvestmentId = Get_MaxIDfromTable("PurposeInvestmentId", "Corp.PurposeInvestment");
+                        // The id recorded here is the InvestmentCatId of the row inserted above,
+                        // found by its label through phdAdoTarget.
+                        nInvestmentId = Convert.ToInt32(Get_ValuefromTable("InvestmentCatId", "Corp.InvestmentCat", "Label", sInvCatLblS, phdAdoTarget));
 
                         //Insert into MergeCorp_PurposeInvestmentId
                         sSqlString = "Insert into Corp.MergeCorp_PurposeInvestmentId (SourceInvestmentId, TargetInvestmentId) " +
