@@ -58,9 +58,9 @@ namespace PRIVARA.Merge
                 string sNewLabel = "";
                 string sValLen = "";
                 sLabel = sLabel.TrimEnd();
-                // If Label has [ then put 2 times [[ otherwise it gives error in Select Query.
-                sLabel = sLabel.Replace("[", "[[");
-                sLblRemovedVal = Get_LabelValuewithRemoveNumber_NewMethod(sLabel, sTblName);
+                // If Label has [ then put it as [[] in the Select Query, otherwise it is read as a pattern.
+                string sLikeLabel = sLabel.Replace("[", "[[]");
+                sLblRemovedVal = Get_LabelValuewithRemoveNumber_NewMethod(sLikeLabel, sTblName);
                 sLblRemovedVal = sLblRemovedVal.Replace("'", "''") + "%";
                 sSql = "SELECT MAX(LEN(" + sFieldName + ")) FROM " + sTblName + " Where " + sFieldName + " Like '" + sLblRemovedVal + "' ";
                 sValLen = Get_ValueStrfromTableNew(objPhdAdoTRG, sSql, sTblName);
@@ -98,9 +98,9 @@ namespace PRIVARA.Merge
                 string sNewLabel = "";
                 string sValLen = "";
                 sLabel = sLabel.TrimEnd();
-                // If Label has [ then put 2 times [[ otherwise it gives error in Select Query.
-                sLabel = sLabel.Replace("[", "[[");
-                sLblRemovedVal = Get_LabelValuewithRemoveNumber(sLabel, sTblName);
+                // If Label has [ then put it as [[] in the Select Query, otherwise it is read as a pattern.
+                string sLikeLabel = sLabel.Replace("[", "[[]");
+                sLblRemovedVal = Get_LabelValuewithRemoveNumber(sLikeLabel, sTblName);
                 sLblRemovedVal = sLblRemovedVal.Replace("'", "''") + "%";
                 sSql = "SELECT MAX(LEN(" + sFieldName + ")) FROM " + sTblName + " Where " + sFieldName + " Like '" + sLblRemovedVal + "' ";
                 sValLen = Get_ValueStrfromTableNew(objPhdAdoTRG, sSql, sTblName);
@@ -157,7 +157,7 @@ namespace PRIVARA.Merge
                 if (int.TryParse(sLabel.Substring(iLen - 2), out iNum))
                 {
                     iLen = sLabel.Length;
-                    if (int.TryParse(sLabel.Substring(iLen - 4), out iNum))
+                    if (iLen >= 4 && int.TryParse(sLabel.Substring(iLen - 4), out iNum))
                     {
                         sNewLabel = sLabel.Remove(iLen - 4);
                     }
@@ -196,7 +196,7 @@ namespace PRIVARA.Merge
                 if (int.TryParse(sLabel.Substring(iLen - 2), out iNum))
                 {
                     iLen = sLabel.Length;
-                    if (!int.TryParse(sLabel.Substring(iLen - 4), out iNum))
+                    if (iLen < 4 || !int.TryParse(sLabel.Substring(iLen - 4), out iNum))
                     {
                         sNewLabel = sLabel.Remove(iLen - 2);
                     }

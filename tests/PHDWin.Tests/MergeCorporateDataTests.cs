@@ -49,5 +49,11 @@ namespace PHDWin.Tests
             Assert.Single(recorder.Executed, s => s.StartsWith("Insert into Corp.Zones"));
         }
 
+        [Fact]
+        public void LabelNumberHelpers_TakeAThreeCharacterLabelEndingInTwoDigits()
+        {
+            Assert.Equal("A", MergeCorporateDataCls.Get_LabelValuewithAddNumber_NewMethod("A12", "Model.Attributes"));
+            Assert.Equal("A", MergeCorporateDataCls.Get_LabelValuewithRemoveNumber_NewMethod("A12", "Model.Attributes"));
+        }
     }
 }
