@@ -58,13 +58,14 @@ namespace PRIVARA.Merge
                 MergeCorpProductsCls.Add_RemainingCorpProdId_InTempTable(sSourceServerDBName, objPhdAdoSource, objPhdAdoTarget);
 
                 // Only products listed in TempMerge_CorpProd get display rows. The three Add_
-                // calls above must run first to fill that map. CorpProductId is rewritten to the
-                // target id, while CorpStreamId is copied unchanged.
+                // calls above must run first to fill that map. CorpProductId and CorpStreamId are
+                // rewritten to the target ids; a stream id with no map entry (0, no stream) is kept.
                 sSql = @"MERGE Corp.ProductDisplay AS TARGET USING
                         (SELECT tscp.CorpProdIdTrg, CaseProjectionQualifierId, DisplayAttr, ProdType, ProductColor, ProductLine, 
-	                        PrintColor, ProductSymbol, ProductPLine, HistSym, ProjSym, ProjOverHist, CorpStreamId, StreamInterest
+	                        PrintColor, ProductSymbol, ProductPLine, HistSym, ProjSym, ProjOverHist, ISNULL(tscs.CorpStreamIdTrg, scpd.CorpStreamId), StreamInterest
                         FROM " + sSourceServerDBName +  @"Corp.ProductDisplay scpd
-                        INNER JOIN PhdMerge.TempMerge_CorpProd tscp ON tscp.CorpProdIdSrc = scpd.CorpProductId)
+                        INNER JOIN PhdMerge.TempMerge_CorpProd tscp ON tscp.CorpProdIdSrc = scpd.CorpProductId
+                        LEFT JOIN PhdMerge.TempMerge_CorpStream tscs ON tscs.CorpStreamIdSrc = scpd.CorpStreamId)
                         AS SOURCE (CorpProductId, CaseProjectionQualifierId, DisplayAttr, ProdType, ProductColor, ProductLine, 
 	                        PrintColor, ProductSymbol, ProductPLine, HistSym, ProjSym, ProjOverHist, CorpStreamId, StreamInterest)
                         ON target.CorpProductId = source.CorpProductId
@@ -88,8 +89,8 @@ namespace PRIVARA.Merge
         private Boolean MergeCorpStream(IPhdAdo objPhdAdoTRG, string sSourceServerDBName)
         {
             // The trigger is disabled around the merge because, per the inline note, it prevents
-            // the values from being added. If the batch fails between DISABLE and ENABLE, the
-            // trigger can stay disabled.
+            // the values from being added. If the batch fails, the trigger is enabled again
+            // before the error is thrown.
             string sSql = @"
                 DROP TABLE IF EXISTS PhdMerge.TempMerge_CorpStream;
                 CREATE TABLE PhdMerge.TempMerge_CorpStream (CorpStreamIdSrc int, CorpStreamIdTrg int, PRIMARY KEY(CorpStreamIdSrc));
@@ -123,6 +124,14 @@ namespace PRIVARA.Merge
             {
                 // Unlike the other merge steps, a failure here is thrown to the caller rather than
                 // logged and returned as false. The true/false return is only ever true.
+                try
+                {
+                    objPhdAdoTRG.clearParameters();
+                    objPhdAdoTRG.ExecuteNonQuery("ENABLE TRIGGER Corp.StreamDefault_ti ON  Corp.Stream;");
+                }
+                catch (Exception)
+                {
+                }
                 throw new Exception("Error in SP Add_CorpStream().", ex);
             }
         }//end MergeCorpStream
@@ -199,8 +208,8 @@ namespace PRIVARA.Merge
 
             // Sort numbers for new rows continue from the target's current maximum, one per
             // missing label, in cursor order. For example, with a max of 7 and three missing
-            // labels, the new rows get 8, 9 and 10. If the target table is empty, max returns
-            // null, so every new sort number is null too.
+            // labels, the new rows get 8, 9 and 10. If the target table is empty, numbering
+            // starts at 1.
             sSql = @"declare	@nextItem int
                 declare @nextId int;
 
@@ -214,7 +223,7 @@ namespace PRIVARA.Merge
                 CREATE TABLE PhdMerge.TempMerge_Subcategory(SrcSubCategoryId int, SrcSubCatSortNum int, TrgSubCategoryId int, TrgSubCatSortNum int PRIMARY KEY(SrcSubCategoryId, TrgSubCategoryId));
 
                 -- Corp.Classification (PRMS Classification)
-                set @nextItem = (select max(ClassSortNumber) from Corp.Classification);
+                set @nextItem = (select isnull(max(ClassSortNumber), 0) from Corp.Classification);
 
                 declare SortNumCur cursor for
 	                select scc.ClassificationId
@@ -245,7 +254,7 @@ namespace PRIVARA.Merge
                 inner join Corp.Classification tcl on scl.Label = tcl.Label;
 
                 -- Corp.RsvClass (PRMS Category)
-                set @nextItem = (select max(RsvClassSortNumber) from Corp.RsvClass);
+                set @nextItem = (select isnull(max(RsvClassSortNumber), 0) from Corp.RsvClass);
 
                 declare SortNumCur cursor for
 	                select scc.RsvClassId
@@ -287,7 +296,7 @@ namespace PRIVARA.Merge
                 values (source.TrgClassId, source.TrgCatId);
 
                 -- Corp.RsvCategory (PRMS Subcategory)
-                set @nextItem = (select max(RsvCatSortNumber) from Corp.RsvCategory);
+                set @nextItem = (select isnull(max(RsvCatSortNumber), 0) from Corp.RsvCategory);
 
                 declare SortNumCur cursor for
 	                select scc.RsvCategoryId

@@ -27,6 +27,14 @@ namespace PRIVARA.Merge
             {
                 scenIds = Get_IntListFromString(sSourceScenarioIds);
 
+                //2)Corp Stream, first: the product display rows of 1) are mapped through its stream map
+                if (!MergeCorpStream(objPhdAdoTarget, sSRCServerName))
+                {
+                    MergeCls.MergeLogger("MergeCorpStream: Error merging Corp Stream.", null);
+                    MergeCls.sMsg_CaseMerge = "Error in MergeCorpStream()";
+                    return false;
+                }
+
                 //1)Corp Product
                 if (!MergeCorpProduct(objPhdAdoSource, objPhdAdoTarget, objPhdSqlConnStrSource, sSRCServerName))
                 {
@@ -43,14 +51,6 @@ namespace PRIVARA.Merge
                     return false;
                 }
                 #endregion
-
-                //2)Corp Stream
-                if (!MergeCorpStream(objPhdAdoTarget, sSRCServerName))
-                {
-                    MergeCls.MergeLogger("MergeCorpStream: Error merging Corp Stream.", null);
-                    MergeCls.sMsg_CaseMerge = "Error in MergeCorpStream()";
-                    return false;
-                }
 
                 //3)Corp IdCodes
                 if (!MergeCorpIdCodes(objPhdAdoTarget, sSRCServerName)) //use Contains Lookup
