@@ -180,7 +180,7 @@ namespace PRIVARA.Merge
                     from matchModel
                     inner join " + sSourceServerDBName + @"Model.Attributes a on
                     a.Label = matchModel.Label and
-                    a.ProductId = matchModel.CorpProdIdTrg and
+                    a.ProductId in (select tpc.CorpProdIdSrc from PhdMerge.TempMerge_CorpProd tpc where tpc.CorpProdIdTrg = matchModel.CorpProdIdTrg) and
                     a.DeckTypeId = matchModel.DeckTypeId
                     group by a.ModelDeckId;
 
@@ -225,7 +225,7 @@ namespace PRIVARA.Merge
                     from @matchedModelIds mi
                     inner join " + sSourceServerDBName + @"Model.Attributes a on a.ModelDeckId = mi.ModelDeckId 
                     inner join mismatchedModel mmi on a.Label = mmi.Label and
-	                    a.ProductId = mmi.CorpProdIdTrg and a.DeckTypeId = mmi.DeckTypeId;
+	                    a.ProductId in (select tpc.CorpProdIdSrc from PhdMerge.TempMerge_CorpProd tpc where tpc.CorpProdIdTrg = mmi.CorpProdIdTrg) and a.DeckTypeId = mmi.DeckTypeId;
 
 
                     /* insert the matched models into the temp model mapping table */
@@ -276,18 +276,18 @@ namespace PRIVARA.Merge
                     /* merge the link date table and store the new model deck id and the new link date id 
                     the link dates could be done first the order does not matter as long as the deck table is updated */
                     merge corp.LinkDate as target using
-                        (select ld.CaseCaseId, ld.LinkDate, ld.LinkTime, ld.LinkType, ld.Offset, ld.ProductId, ld.LinkSegment, ld.CumVal,
+                        (select ld.CaseCaseId, ld.LinkDate, ld.LinkTime, ld.LinkType, ld.Offset, ld.ProductId, ld.LinkSegment, ld.CumVal, ld.TypeOf,
                         do.SrcModelDeckId, do.TrgModelDeckId
                         from @deckOutput do
                         inner join " + sSourceServerDBName + @"Model.Deck d on
                         d.ModelDeckId = do.SrcModelDeckId
                         inner join " + sSourceServerDBName + @"corp.LinkDate ld on
                         ld.LinkDateId = d.LinkDateId) as
-                        source(CaseCaseId, LinkDate, LinkTime, LinkType, Offset, ProductId, LinkSegment, CumVal, SrcModelDeckId, newModleDeckId) 
+                        source(CaseCaseId, LinkDate, LinkTime, LinkType, Offset, ProductId, LinkSegment, CumVal, TypeOf, SrcModelDeckId, newModleDeckId) 
                     on 1 = 0
                     when not matched then
-                        insert(CaseCaseId, LinkDate, LinkType, Offset, ProductId, LinkSegment, CumVal)
-                        values(source.CaseCaseId, source.LinkDate, source.LinkType, source.Offset, source.ProductId, source.LinkSegment, source.CumVal)
+                        insert(CaseCaseId, LinkDate, LinkType, Offset, ProductId, LinkSegment, CumVal, TypeOf)
+                        values(source.CaseCaseId, source.LinkDate, source.LinkType, source.Offset, source.ProductId, source.LinkSegment, source.CumVal, source.TypeOf)
                     output source.newModleDeckId, Inserted.LinkDateId into @linkDateOutput(TrgModelDeckId, TrgLinkDateId);
 
                     /* --------------------------------------------------------------------- */
@@ -301,14 +301,14 @@ namespace PRIVARA.Merge
                     /* ------------------------------------------------------------------------ */
                     /* merge the attributes table */
                     merge model.Attributes as target using
-                        (select do.TrgModelDeckId, nmn.NewLabel, a.CurrencyId, tpc.CorpProdIdTrg, a.DeckTypeId, a.NUnitId, a.DUnitId
+                        (select do.TrgModelDeckId, coalesce(nmn.NewLabel, a.Label), a.CurrencyId, tpc.CorpProdIdTrg, a.DeckTypeId, a.NUnitId, a.DUnitId
                         from " + sSourceServerDBName + @"model.Attributes a
                         inner join @MatchedByLabel mbl on mbl.Label = a.Label and mbl.ProductId = a.ProductId and mbl.DeckTypeId = a.DeckTypeId
-	                    inner join @newModelNames nmn on nmn.OrigLabel = a.Label and nmn.ProductId = a.ProductId and nmn.DeckTypeId = a.DeckTypeId
+	                    left join @newModelNames nmn on nmn.OrigLabel = a.Label and nmn.ProductId in (select CorpProdIdTrg from PhdMerge.TempMerge_CorpProd where CorpProdIdSrc = a.ProductId) and nmn.DeckTypeId = a.DeckTypeId
                         inner join " + sSourceServerDBName + @"corp.DeckSet ds on
                         ds.DeckTypeId = a.DeckTypeId
                         inner join @deckOutput do on
-                        do.SrcModelDeckId = a.ModelDeckId
+                        do.SrcModelDeckId = a.ModelDeckId and do.deckSeq = mbl.deckSeq
 						inner join PhdMerge.TempMerge_CorpProd tpc on
                         tpc.CorpProdIdSrc = a.ProductId
                         where ds.DeckSequence = mbl.deckSeq) as
@@ -332,6 +332,11 @@ namespace PRIVARA.Merge
                         values(source.ModelDeckId, source.Sequence, source.Length, source.SegmentValue);
 
                     /* empty the table for the second block */
+                    INSERT INTO PhdMerge.TempMerge_CorpModelDeckId
+                    SELECT SrcModelDeckId, TrgModelDeckId, 1
+                    FROM @deckOutput;
+
+                    delete from @deckOutput;
 
                     /* =============================================================================== */
                     /* end of the models that matched by label but were different in other tables      */
