@@ -36,7 +36,7 @@ namespace PRIVARA.Merge
                 SpecialtyGraphId, NumberDaysDaily, NumberDaysTest, XLogCycles, GraphOpacity, BackOpacity, IsModel)
                 VALUES (Source.Label, Source.GraphLabel, Source.BaseUnit, Source.NumberLogCycles, Source.GraphType, Source.XProd, Source.TitleBlock, Source.ComPSize, 
                     Source.ComVSize, Source.PointSize, Source.Legends, Source.BackStartColor, Source.BackEndColor, Source.GraphStartColor, Source.GraphEndColor, Source.GridColor, 
-                    Source.TopTitleQualifierId, Source.BottomTitleQualifierId, Source.BackBitMapId, Source.GraphBitMapId, Source.IsIpPlot, BackAlign, Source.GraphAlign, Source.RTAxisStyle, 
+                    Source.TopTitleQualifierId, Source.BottomTitleQualifierId, Source.BackBitMapId, Source.GraphBitMapId, Source.IsIpPlot, Source.BackAlign, Source.GraphAlign, Source.RTAxisStyle, 
                     Source.GraphStyle, Source.TemplateVersion, Source.SpecialtyGraphId, Source.NumberDaysDaily, Source.NumberDaysTest, Source.XLogCycles, Source.GraphOpacity, 
                     Source.BackOpacity, Source.IsModel)		
                 OUTPUT Source.GraphTemplateId, Inserted.GraphTemplateId into @GraphTemplateMap;
