@@ -122,12 +122,11 @@ namespace PRIVARA.Merge
                         if (sCaseCaseId != "0")
                         {
                             sSourceIDVal = "SELECT count(*) as IsExists FROM dbo.sysobjects where id = object_id('PhdMerge.TempMergeCorp_CaseCaseId')";
-                            if (objPhdAdoTarget.ExecuterScalar<Int32>(sSourceIDVal, CommandType.Text) <= 0)
+                            if (objPhdAdoTarget.ExecuterScalar<Int32>(sSourceIDVal, CommandType.Text) > 0)
                             {
-                                break;
+                                sSourceIDVal = "SELECT CaseCaseIdSrc,CaseCaseIdTrg FROM PhdMerge.TempMergeCorp_CaseCaseId where CaseCaseIdSrc = " + sCaseCaseId;
+                                sCaseCaseIdVal = Get_ValueStrfromTable(objPhdAdoTarget, sSourceIDVal);
                             }
-                            sSourceIDVal = "SELECT CaseCaseIdSrc,CaseCaseIdTrg FROM PhdMerge.TempMergeCorp_CaseCaseId where CaseCaseIdSrc = " + sCaseCaseId;
-                            sCaseCaseIdVal = Get_ValueStrfromTable(objPhdAdoTarget, sSourceIDVal);
                         }
 
                         sLinkDate = dtLinkDate.Rows[iLinkDateIndx][2].ToString().TrimEnd();
@@ -140,12 +139,11 @@ namespace PRIVARA.Merge
                         if (sProductId != "0")
                         {
                             sSourceIDVal = "SELECT count(*) as IsExists FROM dbo.sysobjects where id = object_id('PhdMerge.TempMerge_CorpProd')";
-                            if (objPhdAdoTarget.ExecuterScalar<Int32>(sSourceIDVal, CommandType.Text) <= 0)
+                            if (objPhdAdoTarget.ExecuterScalar<Int32>(sSourceIDVal, CommandType.Text) > 0)
                             {
-                                break;
+                                sSourceIDVal = "SELECT CorpProdIdSrc,CorpProdIdTrg FROM PhdMerge.TempMerge_CorpProd where CorpProdIdSrc = " + sProductId;
+                                sProductIdVal = Get_ValueStrfromTable(objPhdAdoTarget, sSourceIDVal);
                             }
-                            sSourceIDVal = "SELECT CorpProdIdSrc,CorpProdIdTrg FROM PhdMerge.TempMerge_CorpProd where CorpProdIdSrc = " + sProductId;
-                            sProductIdVal = Get_ValueStrfromTable(objPhdAdoTarget, sSourceIDVal);
                         }
 
                         sLinkSegment = dtLinkDate.Rows[iLinkDateIndx][7].ToString().TrimEnd();
@@ -846,6 +844,10 @@ namespace PRIVARA.Merge
                             break;
                         }
                         boolRetval = false;
+                    }
+                    if (boolRetval == false)
+                    {
+                        break;
                     }
                 }
                 return boolRetval;
