@@ -24,7 +24,7 @@ namespace PRIVARA.Merge
             int iOut = 0, icountV = 0;
             int IsDefaultV1 = 0, DoNotDeleteV2 = 0;
             int iindx = 0;
-            string[,] sExistingLabel = new string[100, 3];
+            string[,] sExistingLabel = new string[Math.Max(100, dtTempMergeCorp_CorpProdExistingLabels?.Rows.Count ?? 0), 3];
             DataTable dt_TRGPhsConfig, dt_TRGCorpProd, dt_SRCCorpProd, dt_TRGPhsConfigProd;
             int[,] i2DArrMdlPhasConfigProdIDSRCTRG;
             int[,] i2DArrCorpProdIDSRCTRG;
@@ -110,8 +110,7 @@ namespace PRIVARA.Merge
                                 sExistingLabel[iindx, 1] = dtTempMergeCorp_CorpProdExistingLabels.Rows[iindx][2].ToString();
                                 // Only cell [0,2] holds the count of loaded labels, rewritten on
                                 // each row, so that count bounds the lookup loop below. The array
-                                // has 100 rows, so a label table with more rows throws
-                                // IndexOutOfRangeException.
+                                // has at least as many rows as the label table.
                                 sExistingLabel[0, 2] = (iindx + 1).ToString();
                                 iindx += 1;
                             }
