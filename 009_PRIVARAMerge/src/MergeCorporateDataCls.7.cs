@@ -278,7 +278,7 @@ namespace PRIVARA.Merge
 													sProd_SRC_Str = "N'" + sProd_SRC_Str.TrimEnd() + "'";
 
 													sQuery = "Select Label from Corp.Product where CorpProductId = " + sLinkDate_ProductId_TRG;
-													string sProd_TRG_Str = Get_ValueStrfromTable(phdAdoSource, sQuery);
+													string sProd_TRG_Str = Get_ValueStrfromTable(phdAdoTarget, sQuery);
 													sProd_TRG_Str = "N'" + sProd_TRG_Str.TrimEnd() + "'";
 
 													if (sProd_SRC_Str != sProd_TRG_Str)
@@ -379,7 +379,7 @@ namespace PRIVARA.Merge
 									}
 								}
 
-								bIsMdlDk_Attr_valuesAdded = false;
+								bIsMdlDk_Attr_valuesAdded = (sUntilMajorCap_Src != sUntilMajorCap_Trg) || (sDUnitId_Src != sDUnitId_Trg);
 
 								if (sSegVal_Src_Lst.Count != sSegVal_Trg_Lst.Count)
 								{
@@ -454,7 +454,7 @@ namespace PRIVARA.Merge
 							"SELECT 0, LinkDate, LinkTime, LinkType, Offset, tp.CorpProdIdTrg, LinkSegment, CumVal, TypeOf " +
 							"FROM  " + sSourceServerDBName + "Corp.LinkDate slk " +
 							"INNER JOIN  " + sSourceServerDBName + "Model.Deck smd ON smd.LinkDateId = slk.LinkDateId AND smd.ModelDeckId = @srcModelDeckId " +
-							"INNER JOIN PhdMerge.TempMerge_CorpProd tp ON slk.ProductId = tp.CorpProdIdTrg " +
+							"INNER JOIN PhdMerge.TempMerge_CorpProd tp ON slk.ProductId = tp.CorpProdIdSrc " +
 
 							"SET @trgLinkDateId = SCOPE_IDENTITY();" +
 
@@ -586,7 +586,7 @@ namespace PRIVARA.Merge
 							sCorpProdSRCStr = "N'" + sCorpProdSRCStr.TrimEnd().Replace("'", "''") + "'";
 
 							sQuery = "Select CorpProductId from Corp.Product where Label = " + sCorpProdSRCStr;
-							sProductId = Get_ValueStrfromTable(phdAdoSource, sQuery);
+							sProductId = Get_ValueStrfromTable(phdAdoTarget, sQuery);
 						}
 
 						sLinkSegment = ds_PhdDataset.Rows[iLoopIndex][6].ToString().TrimEnd();
