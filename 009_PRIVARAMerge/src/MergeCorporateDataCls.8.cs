@@ -378,6 +378,7 @@ namespace PRIVARA.Merge
                             "Values(" + sTRGMdlDkID + "," + sTRGCorpCurrencyId + ",'" + sLabel + "','" + sTRGCorpProdId + "','" + sTRGDeckTypeId + "')";
 
                         phdAdoTarget.ExecuteNonQuery(sSql);
+                        i = i + 1;
 
                     }
                 }
