@@ -68,6 +68,7 @@ namespace PRIVARA.Merge
                             sIsCashFormula = dataTable_CorpStaticVar.Rows[i][3].ToString().TrimEnd();
                             Int32 iIsCashFormula = System.Convert.ToInt32(sIsCashFormula);
                             sModelDeckId = dataTable_CorpStaticVar.Rows[i][4].ToString().TrimEnd();
+                            sModelDeckId = Get_ValueStrfromTable(phdAdoTarget, "SELECT ModelDeckIdTrg FROM PhdMerge.TempMerge_CorpModelDeckId where ModelDeckIdSrc = " + sModelDeckId);
                             sxmal = dataTable_CorpStaticVar.Rows[i][5].ToString().TrimEnd();
                             sCanOverride = dataTable_CorpStaticVar.Rows[i][6].ToString().TrimEnd();
                             Int32 iCanOverride = System.Convert.ToInt32(sCanOverride);
@@ -242,7 +243,7 @@ namespace PRIVARA.Merge
                     DataTable dataTable_MUdlDk = new DataTable();
 
                     sSqlStmt = "SELECT MdlDk.ModelDeckId, MdlDk.IsPublished, MdlDk.Action, MdlDk.CapValue, MdlDk.DoNotApplyCap,MdlDk.CorpQualifierTypeId,MdlDk.LinkDateId,MdlDk.FixedEscalation,MdlDk.UntilMajorCap,MdlDk.IsEnergy "
-                                    + " FROM " + sSourceServerDBName + "Model.Deck MdlDk INNER JOIN PhdMerge.TempMerge_CorpModelDeckId TmpMdlDkID ON MdlDk.ModelDeckId = TmpMdlDkID.ModelDeckIdSrc";
+                                    + " FROM " + sSourceServerDBName + "Model.Deck MdlDk INNER JOIN PhdMerge.TempMerge_CorpModelDeckId TmpMdlDkID ON MdlDk.ModelDeckId = TmpMdlDkID.ModelDeckIdSrc Where MdlDk.ModelDeckId = " + sSRCMdlDkID;
                     dataTable_MUdlDk = phdAdoSource.LoadDataTable(sSqlStmt, "Model.Deck");
                     i = 0;
                     if (dataTable_MUdlDk.Rows.Count > 0)
@@ -326,6 +327,8 @@ namespace PRIVARA.Merge
                             sSqlStmt = "Insert into PhdMerge.TempMerge_CorpModelDeckId(ModelDeckIdSrc, ModelDeckIdTrg, IsNewModelDeckIdAdded) "
                                                     + "Values(" + sModelDeckId + "," + sMdlDkIDNew + ",01)";
                             phdAdoTarget.ExecuteNonQuery(sSqlStmt);
+                            iMaxID++;
+                            i++;
 
                         }
                     }
