@@ -124,8 +124,8 @@ namespace PRIVARA.Merge
 
                 #region Premerge results
 
-                // If the premerge throws, it returns an empty list, and the fiscal merge still
-                // runs with nothing to skip.
+                // If the premerge throws, the exception is passed on and the fiscal merge does
+                // not run.
                 List<int> targetNotUsed = PremergeFiscalModels(objPhdAdoSource, objPhdAdoTarget, sSRCServerName, objPhdSqlConnStrSource, sSourceScenarioIds, caseEcoDynInstanceSRC);
 
                 #endregion
@@ -374,14 +374,18 @@ namespace PRIVARA.Merge
         #endregion
 
         #region Premerge Fiscal Model Checks
+        // An empty list gives "(-1)", which matches no template id, so the in / not in queries
+        // below stay valid when no template is left.
+        private static string IdListOrNone(List<int> ids) => ids.Count > 0 ? MergeCls.ListToString(ids) : "(-1)";
+
         private List<int> PremergeFiscalModels(IPhdAdo phdAdoSource, IPhdAdo phdAdoTrg, string sSourceServerDBName, PhdSqlConnStrCl objPhdSqlConSource, string sSourceScenarioIds, CaseEco ecoSrc)
         {
             List<int> result = new List<int>();
             try
             {
                 // No drop comes before this create, so if PhdMerge.TempMerge_ModelFiscal is still
-                // there from an earlier run, the create throws. The catch below then returns an
-                // empty list. The primary key on the source id allows one target per source
+                // there from an earlier run, the create throws. The catch below logs and rethrows
+                // it. The primary key on the source id allows one target per source
                 // template, which is why the insert below groups by source id and takes min().
                 string sql = "create table PhdMerge.TempMerge_ModelFiscal(trgModelCashTemplateId int not null, srcModelCashTemplateId int not null primary key(srcModelCashTemplateId));";
                 MergeCls.NonQuery(phdAdoTrg, sql);
@@ -389,7 +393,7 @@ namespace PRIVARA.Merge
                 //Get list of Templates
                 sql = "SELECT ModelCashTemplateId from " + sSourceServerDBName + "Model.CashTemplate where ParentId > 0";
                 List<int> templateIds = MergeCls.QueryToList(phdAdoSource, sql);
-                string idList = MergeCls.ListToString(templateIds);
+                string idList = IdListOrNone(templateIds);
 
                 //Get Target TemplateIds
                 sql = "insert into PhdMerge.TempMerge_ModelFiscal " +                
@@ -479,7 +483,7 @@ namespace PRIVARA.Merge
                 }
 
                 //Get new list
-                idList = MergeCls.ListToString(templateIds);
+                idList = IdListOrNone(templateIds);
 
                 //Remove temp ids from mapping list
                 sql = "delete from PhdMerge.TempMerge_ModelFiscal where srcModelCashTemplateId not in " + idList;
@@ -493,7 +497,7 @@ namespace PRIVARA.Merge
                 }
 
                 //Cleanup list & mapping from target based on comparison
-                idList = MergeCls.ListToString(templateIds);
+                idList = IdListOrNone(templateIds);
                 // This query runs against the source connection but reads the unprefixed
                 // Model.CashTemplate. It keeps a template only if its parent also survived or is a
                 // root (ParentId < 1). For example, with ids {7, 9} where 9 is a child of 7,
@@ -502,7 +506,7 @@ namespace PRIVARA.Merge
                 templateIds = MergeCls.QueryToList(phdAdoSource, sql);
 
                 //Remove temp ids from mapping list
-                idList = MergeCls.ListToString(templateIds);
+                idList = IdListOrNone(templateIds);
                 // The mapping table ends up holding exactly the returned list. The caller passes
                 // that list on to MergeFiscalModel as the templates to skip.
                 sql = "delete from PhdMerge.TempMerge_ModelFiscal where srcModelCashTemplateId not in " + idList;
@@ -514,6 +518,7 @@ namespace PRIVARA.Merge
             catch (Exception ex)
             {
                 MergeCls.LogError("Error in PremergeFiscalModels: " + ex.Message);
+                throw;
             }
 
             return result;
