@@ -323,7 +323,7 @@ namespace PRIVARA.Merge
                 dtMdlCashTemplate = new DataTable();
                 // LinkNode is read as text through ToString(), so the value moves as a string.
                 sQy = "SELECT ModelCashTemplateId,ParentId,Label,DoNotDelete,Notes," +
-                    "LinkNode.ToString(),LinkLevel FROM " + sSourceServerDBName + "Model.CashTemplate";
+                    "LinkNode.ToString(),LinkLevel FROM " + sSourceServerDBName + "Model.CashTemplate ORDER BY LinkLevel";
                 dtMdlCashTemplate = phdAdoSource.LoadDataTable(sQy, "Model.CashTemplate");
                 s2DArr_ModelCashTemplateIDSrc_ModelCashTemplateIDTrg = new string[dtMdlCashTemplate.Rows.Count, 3];
                 if (dtMdlCashTemplate.Rows.Count > 0)
@@ -349,7 +349,13 @@ namespace PRIVARA.Merge
                         phdAdoTrg.AddInputParameter("@inMctId", Convert.ToInt32(-1));
                         phdAdoTrg.AddInputParameter("@notes", sNotes);
                         phdAdoTrg.AddInputParameter("@outAutoId", Convert.ToInt32(0));
-                        phdAdoTrg.AddInputParameter("@inParentId", Convert.ToInt32(sSrcParentID));
+                        object oParentId = sSrcParentID == "" ? DBNull.Value : (object)Convert.ToInt32(sSrcParentID); // a root keeps its own value
+                        for (int j = 0; j < dIndx && sSrcParentID != ""; j++)
+                        {
+                            if (s2DArr_ModelCashTemplateIDSrc_ModelCashTemplateIDTrg[j, 1] == sSrcParentID)
+                                oParentId = Convert.ToInt32(s2DArr_ModelCashTemplateIDSrc_ModelCashTemplateIDTrg[j, 2]);
+                        }
+                        phdAdoTrg.AddInputParameter("@inParentId", oParentId);
                         phdAdoTrg.CmdText = "FiscalModels.UpsertFiscalModel";
                         phdAdoTrg.CmdType = CommandType.StoredProcedure;
                         phdAdoTrg.ExecuteNonQuery();

@@ -43,7 +43,7 @@ namespace PRIVARA.Merge
                 }
 
                 DataTable dtSource = new DataTable();
-                sql = "SELECT ModelCashTemplateId,ParentId,Label,DoNotDelete,Notes,LinkNode.ToString(),LinkLevel FROM " + sSourceServerDBName + "Model.CashTemplate";
+                sql = "SELECT ModelCashTemplateId,ParentId,Label,DoNotDelete,Notes,LinkNode.ToString(),LinkLevel FROM " + sSourceServerDBName + "Model.CashTemplate ORDER BY LinkLevel";
                 dtSource = phdAdoSource.LoadDataTable(sql, "Model.CashTemplate");
 
                 string[,] arrIdMapping = new string[dtSource.Rows.Count, 3];
@@ -80,7 +80,13 @@ namespace PRIVARA.Merge
                         phdAdoTrg.AddInputParameter("@inMctId", Convert.ToInt32("-1"));
                         phdAdoTrg.AddInputParameter("@notes", strNotes);
                         phdAdoTrg.AddInputParameter("@outAutoId", Convert.ToInt32("0"));
-                        phdAdoTrg.AddInputParameter("@inParentId", Convert.ToInt32(iParentId));
+                        object oParentId = iParentId == "" ? DBNull.Value : (object)Convert.ToInt32(iParentId); // a root keeps its own value
+                        for (int j = 0; j < i && iParentId != ""; j++)
+                        {
+                            if (arrIdMapping[j, 1] == iParentId)
+                                oParentId = Convert.ToInt32(arrIdMapping[j, 2]);
+                        }
+                        phdAdoTrg.AddInputParameter("@inParentId", oParentId);
                         phdAdoTrg.CmdText = "FiscalModels.UpsertFiscalModel";
                         phdAdoTrg.CmdType = CommandType.StoredProcedure;
                         phdAdoTrg.ExecuteNonQuery();
