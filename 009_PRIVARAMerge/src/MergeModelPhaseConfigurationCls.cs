@@ -408,8 +408,8 @@ namespace PRIVARA.Merge
                             iArrTempMdlPhsConfigProdIDsSRCTRG[i, 1] = iModelPhaseConfigProdMaxID;
                             iArrTempMdlPhsConfigProdIDsSRCTRG[0, 2] = i + 1;
 
-                            iArrTempCorpProdIDsSRCTRG[0, 0] = Convert.ToInt32(sCorpProdIDSRC);
-                            iArrTempCorpProdIDsSRCTRG[0, 1] = Convert.ToInt32(sCorpProdIDTRGFrmLblSRC);
+                            iArrTempCorpProdIDsSRCTRG[i, 0] = Convert.ToInt32(sCorpProdIDSRC);
+                            iArrTempCorpProdIDsSRCTRG[i, 1] = Convert.ToInt32(sCorpProdIDTRGFrmLblSRC);
                             iRowCounter = i + 1;
 
                             iArrTempCorpProdIDsSRCTRG[0, 2] = iRowCounter;
@@ -477,15 +477,17 @@ namespace PRIVARA.Merge
                 sSqlCmd = "Select ModelPhaseConfigurationId,Label from " + sSourceServerDBName + "Model.PhaseConfiguration order by ModelPhaseConfigurationId;";
                 dtModelPhaseConfigSRC = phdAdoSource.LoadDataTable(sSqlCmd, "Model.PhaseConfiguration");
 
-                s2DArrModelPhaseConfigProdID_Lbl_Output = new string[dtModelPhaseConfigSRC.Rows.Count, 3];
+
 
                 DataTable dtModelPhaseConfigTRG = new DataTable();
+                sSqlCmd = "Select ModelPhaseConfigurationId,Label from Model.PhaseConfiguration order by ModelPhaseConfigurationId;";
                 dtModelPhaseConfigTRG = phdAdoTarget.LoadDataTable(sSqlCmd, "Model.PhaseConfiguration");
 
                 DataTable dtModelPhaseConfigProdsSRC = new DataTable();
                 sSqlCmd = "Select ModelPhaseConfigProductsId, ModelPhaseConfigurationId, CorpProductId from " + sSourceServerDBName + "Model.PhaseConfigProducts where " +
                     "ModelPhaseConfigurationId = '" + sPhsConfigIDSRC + "' order by CorpProductId;";
                 dtModelPhaseConfigProdsSRC = phdAdoSource.LoadDataTable(sSqlCmd, "Model.PhaseConfigProducts");
+                s2DArrModelPhaseConfigProdID_Lbl_Output = new string[Math.Max(1, dtModelPhaseConfigProdsSRC.Rows.Count), 3];
 
                 DataTable dtModelPhaseConfigProdsTRG = new DataTable();
                 sSqlCmd = "Select ModelPhaseConfigProductsId, ModelPhaseConfigurationId, CorpProductId from " + "Model.PhaseConfigProducts where " +
@@ -619,6 +621,7 @@ namespace PRIVARA.Merge
                 sSql = "SELECT CorpProductId, Label FROM " + sSourceServerDBName + "Corp.Product";
                 dtCorpProdSRC = phdAdoSource.LoadDataTable(sSql, "Corp.Product");
                 DataTable dtCorpProdTRG = new DataTable();
+                sSql = "SELECT CorpProductId, Label FROM Corp.Product";
                 dtCorpProdTRG = phdAdoTarget.LoadDataTable(sSql, "Corp.Product");
 
                 DataTable dtMdlPhsConfigSRC = new DataTable();
@@ -947,8 +950,8 @@ namespace PRIVARA.Merge
 
                                     iModelPhaseConfigProdMaxID = iModelPhaseConfigProdMaxID + 1;
 
-                                    iLoopCounter  = iLoopCounter + 1;
                                 }
+                                iLoopCounter  = iLoopCounter + 1;
                             }
 
 
@@ -1382,7 +1385,7 @@ namespace PRIVARA.Merge
                 sTextFormatTRG = MergeCorporateDataCls.Get_FormulainTextFormat(CaseEco.Instance, iMdlPhsConfigProdIDTRG);
 
 
-                if (string.Compare(sTextFormatSRC, sTextFormatTRG) == 0)
+                if (string.Compare(sTextFormatSRC, sTextFormatTRG) != 0)
                 {
                     return true;
                 }
@@ -1463,7 +1466,10 @@ namespace PRIVARA.Merge
 
 
 
-                        dtMdlPhsConfigProdclNew.Rows.Add(iModelPhaseConfigProdMaxID, sModelPhaseConfigIdTRG, sCorpProdIDTRG, 0, 0, sProjectionBasis, sHistoryBasis);
+                        if (!string.IsNullOrEmpty(sCorpProdIDTRG))
+                        {
+                            dtMdlPhsConfigProdclNew.Rows.Add(iModelPhaseConfigProdMaxID, sModelPhaseConfigIdTRG, sCorpProdIDTRG, 0, 0, sProjectionBasis, sHistoryBasis);
+                        }
 
 
 
