@@ -487,10 +487,10 @@ namespace PRIVARA.Merge
                                 sDoNotApplyCapTrg = dtModelDeckTrg.Rows[0][4].ToString().TrimEnd();
                                 sCorpQualifierTypeId = dtModelDeckSrc.Rows[0][5].ToString().TrimEnd();
                                 sCorpQualifierTypeIdTrg = dtModelDeckTrg.Rows[0][5].ToString().TrimEnd();
-                                sLinkDateId = dtModelDeckSrc.Rows[0][7].ToString().TrimEnd();
-                                sLinkDateIdTrg = dtModelDeckTrg.Rows[0][7].ToString().TrimEnd();
-                                sFixedEscalation = dtModelDeckSrc.Rows[0][8].ToString().TrimEnd();
-                                sFixedEscalationTrg = dtModelDeckTrg.Rows[0][8].ToString().TrimEnd();
+                                sLinkDateId = dtModelDeckSrc.Rows[0][6].ToString().TrimEnd();
+                                sLinkDateIdTrg = dtModelDeckTrg.Rows[0][6].ToString().TrimEnd();
+                                sFixedEscalation = dtModelDeckSrc.Rows[0][7].ToString().TrimEnd();
+                                sFixedEscalationTrg = dtModelDeckTrg.Rows[0][7].ToString().TrimEnd();
                                 sUnitId = dtModelDeckSrc.Rows[0][9].ToString().TrimEnd();
                                 sUnitIdTrg = dtModelDeckTrg.Rows[0][9].ToString().TrimEnd();
                                 sDunitId = dtModelDeckSrc.Rows[0][10].ToString().TrimEnd();
@@ -888,9 +888,10 @@ namespace PRIVARA.Merge
                                 sMdlDkTrgDUId = dtMdlAttb_DK_DS_Target.Rows[iloopCount][7].ToString().TrimEnd();
                             }
                         }
-                        if (sMdlDkSrcCV != sMdlDkTrgCV && sMdlDkSrcDNAC != sMdlDkTrgDNAC && sMdlDkSrcCTI != sMdlDkTrgCTI && sFixedEscalationSrc != sFixedEscalationtTrg && sLinkDateSrc != sLinkDateTrg && sMdlDkSrcUMC != sMdlDkTrgUMC && sMdlDkSrcUId != sMdlDkTrgUId && sMdlDkSrcDUId != sMdlDkTrgDUId)
+                        bool bDeckDiffers = false;
+                        if (sMdlDkSrcCV != sMdlDkTrgCV || sMdlDkSrcDNAC != sMdlDkTrgDNAC || sMdlDkSrcCTI != sMdlDkTrgCTI || sFixedEscalationSrc != sFixedEscalationtTrg || sLinkDateSrc != sLinkDateTrg || sMdlDkSrcUMC != sMdlDkTrgUMC || sMdlDkSrcUId != sMdlDkTrgUId || sMdlDkSrcDUId != sMdlDkTrgDUId)
                         {
-                            bliSmatched = true;
+                            bDeckDiffers = true;
                         }
 
                         if (!bliSmatched)
@@ -961,7 +962,7 @@ namespace PRIVARA.Merge
                             }
 
 
-                            if (bliSmatched)
+                            if (bliSmatched || bDeckDiffers)
                             {
                                 sSRCMdlDkID = "";
                                 sSRCMdlDkID = Add_Corp_Exist_ModelDeckVals(phdAdoSource, phdAdoTarget, sSourceServerDBName,
