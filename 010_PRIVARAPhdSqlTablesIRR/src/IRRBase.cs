@@ -801,9 +801,8 @@ namespace PRIVARA.PhdSql.Tables.IRR
 
                 workList.Clear();
 
-                // caseIds is indexed with the row count, so rows cannot outnumber the trees that
-                // were loaded before the clear.
-                for (int i = 0; i < rows.Length; i++)
+                // Every tree that was loaded before the clear is reloaded.
+                for (int i = 0; i < caseIds.Count; i++)
                 {
                     LoadCases(caseIds[i]);
                 }
@@ -1260,6 +1259,7 @@ namespace PRIVARA.PhdSql.Tables.IRR
             }
             catch (Exception e)
             {
+                trans = true;
                 throw new Exception(
                                 "Unable to copy the data to the working tables.",   // Message text.
                                 e);                                                 // Underlying exception.
@@ -1934,6 +1934,7 @@ namespace PRIVARA.PhdSql.Tables.IRR
             {
                 struc.caseId = caseid;
                 struc.LinkNode  = connection.Reader.GetString(0).Trim();
+                struc.hId = SqlHierarchyId.Parse(struc.LinkNode);
                 struc.LinkLevel = connection.Reader.GetInt16(1);
             }
             else
