@@ -223,9 +223,11 @@ namespace PRIVARA.PhdSql.Tables.IRR
             idx = tempUpdateTable.Columns.IndexOf("CorpScenarioId");
             for (int i = 0; i < linkedScenarios.Count; i++)
             {
-                // Only the first row gets the linked scenario id. Any other rows keep the id they
-                // were filled with.
-                tempUpdateTable.Rows[0].SetField(idx, linkedScenarios[i]);
+                // Every row gets the linked scenario id before the table is sent.
+                foreach (DataRow row in tempUpdateTable.Rows)
+                {
+                    row.SetField(idx, linkedScenarios[i]);
+                }
                 connection.Cmd.ExecuteNonQuery();
             }
         }
@@ -688,7 +690,10 @@ namespace PRIVARA.PhdSql.Tables.IRR
             {
                 addNewChildCase(child, (IncrementalStruct)child.Descendants[i]);
             }
-            addDescendants((IncrementalStruct)child_L_1[0]);
+            for (int i = 0; i < child_L_1.Count; i++)
+            {
+                addDescendants((IncrementalStruct)child_L_1[i]);
+            }
         }
 
         /// <summary>
