@@ -360,7 +360,7 @@ namespace PRIVARA.PhdSql.Tables.IRR
             SqlHierarchyId newHid = newChildCaseHId(struc);
             child.hId = newHid;
             child.caseId = childCaseId;
-            struc.parentCaseId = struc.caseId;
+            child.parentCaseId = struc.caseId;
             // The child sits exactly one level below the parent. For example, a parent at level 1
             // gives a child at level 2.
             child.LinkLevel = struc.LinkLevel;

@@ -390,7 +390,7 @@ namespace PRIVARA.PhdSql.Tables.IRR
       SqlHierarchyId tid = newChildCaseHId(struc);
       child.hId = tid;
       child.caseId = childCaseId;
-      struc.parentCaseId = struc.caseId;
+      child.parentCaseId = struc.caseId;
 
       child.LinkLevel = struc.LinkLevel;
       child.LinkLevel += 1;
@@ -668,7 +668,7 @@ namespace PRIVARA.PhdSql.Tables.IRR
 
     }
     /// <summary>
-    /// Re-inserts each child under its parent, then recurses only into the first child's subtree.
+    /// Re-inserts each child under its parent, then recurses into each child's subtree.
     /// </summary>
     private void addDescendants(RecompletionStruct child)
     {
@@ -682,7 +682,8 @@ namespace PRIVARA.PhdSql.Tables.IRR
         addNewChildCase(child, (RecompletionStruct)child.Descendants[i]);
       }
 
-      addDescendants((RecompletionStruct)prevChild[0]);
+      for (int i = 0; i < prevChild.Count; i++)
+        addDescendants((RecompletionStruct)prevChild[i]);
 
 
     }
