@@ -149,8 +149,8 @@ namespace PhdAdhoc
             }
 
         /// <summary>
-        /// Index is a position in the last loaded table, so LoadQueries must run first. Only the
-        /// first four columns are copied; original group and label stay unset.
+        /// Index is a position in the last loaded table, so LoadQueries must run first. All six
+        /// columns are copied, and the record is marked Modified.
         /// </summary>
         public void SaveQuery (int index)
             {
@@ -162,6 +162,9 @@ namespace PhdAdhoc
             sqlRow.CodeLabel = sqlTable.Field<string> (1);
             sqlRow.Description = sqlTable.Field<string> (2);
             sqlRow.SqlStatement = sqlTable.Field<string> (3);
+            sqlRow.OrigCodeGroup = sqlTable.Field<string> (4);
+            sqlRow.OrigCodeLabel = sqlTable.Field<string> (5);
+            sqlRow.Status = PRIVARA.Common.RecordStatus.Change;
             sqlScript.setById (sqlRow);
             }
 
@@ -184,9 +187,8 @@ namespace PhdAdhoc
         public void PrintToXml ()
             {
             DataSet ds = new DataSet ();
-            // A DataTable can belong to only one DataSet, so a second call with the same table
-            // throws.
-            ds.Tables.Add (queryTable);
+            // A DataTable can belong to only one DataSet, so a copy of the table is added.
+            ds.Tables.Add (queryTable.Copy ());
             ds.WriteXml ("d:\\books\\test.xml");
             }
         }
