@@ -15,7 +15,7 @@ namespace loadDataReader
     /// Queue of per-lease cash switch settings whose record packs into a fixed block of 36 bytes;
     /// ClaGroupSize must stay equal to __CLA___GetSize.
     /// </summary>
-    [ClassType(EClassType.Class)]
+    [ClassType(EClassType.Queue)]
     [ClaGroupSize(36)]
     [NotTypeOnly]
     [ClaGroupOffset(0)]
