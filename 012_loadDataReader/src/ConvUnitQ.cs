@@ -19,7 +19,7 @@ namespace loadDataReader
     /// Queue of unit conversion rows; each record is 36 bytes in its stored form.
     /// </summary>
     [ClaGroupOffset(0)]
-    [ClaGroupSize(34)]
+    [ClaGroupSize(36)]
     [ClassType(EClassType.Normal)]
     [NotTypeOnly()]
     internal class ConvUnitQ : CQueue, IClaClass, IEnumerable<ConvUnitQ.__CLA_QGrp_ConvUnitQ>
@@ -78,7 +78,7 @@ namespace loadDataReader
         /// </summary>
         [ClassType(EClassType.Group)]
         [ClaGroupOffset(0)]
-        [ClaGroupSize(16)]
+        [ClaGroupSize(36)]
         public class __CLA_QGrp_ConvUnitQ : CGroup, IClaClass, IQRecord
         {
 
