@@ -39,8 +39,8 @@ namespace loadDataReader
             int scaleType = 0;
             ClaString tmpGetFormula = new ClaString((int) 0);
             GetFormula.AssignString("NONE");
-            // Permanent formulas only go ahead for product codes below 11901 or for records whose
-            // curve or history type is 6. Temporary formulas skip this check.
+            // Permanent formulas go ahead for product codes 11901 and up, or for records whose
+            // curve or history type is 6 (formula). Temporary formulas skip this check.
             if (!tempform)
             {
                 if (GlobalFor_FileCl.__CLA_CVar_For_File.__CLA_CVar_Record.ProductCode < 11901 &&
@@ -173,6 +173,8 @@ namespace loadDataReader
                                 row.AssignString(strin.Substring((int) 0, len - 1));
 
                                 GetValFromStr(row);
+                                pos1 = strin.Length;
+                                strin.AssignString(strin.Substring(len, pos1 - len));
                             }
 
                             // The last argument ends at either a comma or the closing parenthesis.
@@ -230,7 +232,7 @@ namespace loadDataReader
                             if ((int) floor < len)
                             {
                                 pos1 = strin.Length;
-                                floor = len + strin.Substring(len, pos1 - len).StringPos(")",(false)) - 1;
+                                floor = len + strin.Substring(len, pos1 - len).StringPos(")",(false));
                                 pos1 = strin.Length;
                             }
 
