@@ -520,7 +520,7 @@ public partial class For_FileCl : claTableClass
                     break;
                 }
         }
-        if (__CLA_CVar_scaleq.__CLA_RECORD.corpprodid > 0 && scaleCode > 0)
+        if (__CLA_CVar_scaleq.__CLA_RECORD.corpprodid > 0 && scaleCode > 0 && __CLA_CVar_scaleq.__CLA_RECORD.val != 0d)
         {
             RTLProcs.ADD(__CLA_CVar_scaleq);
             // As in SetFlatDeckProjection, the current archive gets a second entry under -999, so
