@@ -11,7 +11,7 @@ namespace loadDataReader
         /// <summary>
         /// Compiles model formulas, rewrites and compiles cash formulas per lease, then cash
         /// templates, and links used templates to cases. Failures inside the main block are
-        /// swallowed unless GlobAbortImport is set, in which case they are rethrown as a new
+        /// logged, and when GlobAbortImport is set they are also rethrown as a new
         /// exception carrying only the message.
         /// </summary>
         [Clarion.NonProcAttribute]
@@ -152,7 +152,7 @@ namespace loadDataReader
                                 // IndexOf is case-sensitive, so only the exact casing of the pool
                                 // function names is matched.
                                 found = text.IndexOf("AddBalPool(", pos);
-                                if (found >= 0)
+                                if (found >= 0 && found == FirstPoolCall(text, pos))
                                 {
                                     // found + 1 turns the 0-based .NET index into a 1-based start,
                                     // and 11 is the length of "AddBalPool(". For example, a match
@@ -166,7 +166,7 @@ namespace loadDataReader
                                 }
                                 text = (string)__CLA_CVar_CashFormQ.__CLA_RECORD.formstr;
                                 found = text.IndexOf("DeductBalPool(", pos);
-                                if (found >= 0)
+                                if (found >= 0 && found == FirstPoolCall(text, pos))
                                 {
                                     __CLA_CVar_CashFormQ.__CLA_RECORD.formstr.AssignString(RTLProcs.CLIP((string)ReplacePoolId(__CLA_CVar_CashFormQ.__CLA_RECORD.formstr, found + 1, 14, __CLA_CVar_CashFormQ.__CLA_RECORD.lseid, new ClaString("DeductBalPool", ClaString.EStringKind.String))));
                                     RTLProcs.PUT(__CLA_CVar_CashFormQ);
@@ -175,7 +175,7 @@ namespace loadDataReader
                                 }
                                 text = (string)__CLA_CVar_CashFormQ.__CLA_RECORD.formstr;
                                 found = text.IndexOf("GetBalPool(", pos);
-                                if (found >= 0)
+                                if (found >= 0 && found == FirstPoolCall(text, pos))
                                 {
                                     __CLA_CVar_CashFormQ.__CLA_RECORD.formstr.AssignString(RTLProcs.CLIP((string)ReplacePoolId(__CLA_CVar_CashFormQ.__CLA_RECORD.formstr, found + 1, 11, __CLA_CVar_CashFormQ.__CLA_RECORD.lseid, new ClaString("GetBalPool", ClaString.EStringKind.String))));
                                     RTLProcs.PUT(__CLA_CVar_CashFormQ);
@@ -299,7 +299,7 @@ namespace loadDataReader
                             found = 0;
                             text = (string)formula;
                             found = text.IndexOf("AddBalPool(", pos);
-                            if (found >= 0)
+                            if (found >= 0 && found == FirstPoolCall(text, pos))
                             {
                                 // The pool rewrite uses the template's CurLease key, so pool ids
                                 // resolve against the template and not a lease.
@@ -310,7 +310,7 @@ namespace loadDataReader
                             }
                             text = (string)formula;
                             found = text.IndexOf("DeductBalPool(", pos);
-                            if (found >= 0)
+                            if (found >= 0 && found == FirstPoolCall(text, pos))
                             {
                                 formula.AssignString(RTLProcs.CLIP((string)ReplacePoolId(formula, found + 1, 14, CurLease, new ClaString("DeductBalPool", ClaString.EStringKind.String))));
                                 RTLProcs.PUT(__CLA_CVar_CashFormQ);
@@ -319,7 +319,7 @@ namespace loadDataReader
                             }
                             text = (string)formula;
                             found = text.IndexOf("GetBalPool(", pos);
-                            if (found >= 0)
+                            if (found >= 0 && found == FirstPoolCall(text, pos))
                             {
                                 formula.AssignString(RTLProcs.CLIP((string)ReplacePoolId(formula, found + 1, 11, CurLease, new ClaString("GetBalPool", ClaString.EStringKind.String))));
                                 RTLProcs.PUT(__CLA_CVar_CashFormQ);
@@ -357,8 +357,8 @@ namespace loadDataReader
             catch (Exception ex)
             {
                 ok = false;
-                // Without the abort flag, any exception in this block is dropped silently, with no
-                // log entry.
+                // Any exception in this block is logged; with the abort flag it is also rethrown.
+                par.LogError(0, new ClaString("Error in ImportFormulas: " + ex.Message, ClaString.EStringKind.String));
                 if (GlobalFileDefine.GlobAbortImport)
                 {
                     throw new Exception("Fatal error in ImportFormulas: " + ex.Message);
@@ -583,6 +583,23 @@ namespace loadDataReader
                 __CLA_CVar_CashFormQ.__CLA_RECORD.formstr.AssignString(ReplaceSchedExpStrings(formula));
                 RTLProcs.PUT(__CLA_CVar_CashFormQ);
             }
+        }
+
+        /// <summary>
+        /// Returns the 0-based index of the earliest pool call at or after pos, or -1 if none.
+        /// </summary>
+        private static int FirstPoolCall(string text, int pos)
+        {
+            int first = -1;
+            foreach (string name in new string[] { "AddBalPool(", "DeductBalPool(", "GetBalPool(" })
+            {
+                int at = text.IndexOf(name, pos);
+                if (at >= 0 && (first < 0 || at < first))
+                {
+                    first = at;
+                }
+            }
+            return first;
         }
 
     }
