@@ -31,9 +31,9 @@ namespace loadDataReader
             prodvaltype = ProdValTypeNum;
             newpos = Startpos;
             ipos = RTLProcs.INSTRING("{", RTLProcs.CLIP(EquationStr), 1, newpos);
-            if (ipos >= 0) {
+            if (ipos > 0) {
                 epos = RTLProcs.INSTRING("}", RTLProcs.CLIP(EquationStr), 1, (int)(ipos + 1));
-                if (epos >= 0) {
+                if (epos > 0) {
                     newpos = (int)(epos + 1);
                     epos2 = RTLProcs.INSTRING(")", RTLProcs.CLIP(EquationStr), 1, (int)(ipos + 1));
                     // A ')' that comes after the closing brace belongs to later text, so it must
@@ -434,12 +434,12 @@ namespace loadDataReader
                 subst.AssignString(RTLProcs.SUB(wstr, 0, j - 1));
                 val1 = par.GetIdVal(subst, CurLease);
                 i = RTLProcs.LEN(wstr);
-                wstr.AssignString(RTLProcs.SUB(wstr, j, i - j));
+                wstr.AssignString(RTLProcs.SUB(wstr, j + 1, i - j));
                 j = RTLProcs.STRPOS(wstr, " ", false);
                 subst.AssignString(RTLProcs.SUB(wstr, 0, j - 1));
                 oper.AssignString(subst);
                 i = RTLProcs.LEN(wstr);
-                wstr.AssignString(RTLProcs.SUB(wstr, j, i - j));
+                wstr.AssignString(RTLProcs.SUB(wstr, j + 1, i - j));
                 val2 = par.GetIdVal(wstr, CurLease);
                 ClaString operStr = new ClaString(RTLProcs.CLIP(oper));
 
@@ -451,6 +451,8 @@ namespace loadDataReader
                     cval = val1 + val2;
                 } else if (RTLSupport.StringEqual(operStr, "-")) {
                     cval = val1 - val2;
+                } else if (RTLSupport.StringEqual(operStr, "/")) {
+                    cval = val1 / val2;
                 } else {
                     cval = par.GetIdVal(teststr, CurLease);
                 }
@@ -478,8 +480,8 @@ namespace loadDataReader
 
             okflag = false;
             ret = false;
-            // The case phase record is fetched again only when the lease or arc changes. Otherwise
-            // the buffer from the previous call is reused.
+            // The case phase keys are set again only when the lease or arc changes. Otherwise
+            // the keys from the previous call are reused and the record is fetched again.
             if (__CLA_CVar_casephaseq.__CLA_RECORD.lse_id != lse_id || __CLA_CVar_casephaseq.__CLA_RECORD.arcid != arcid) {
                 __CLA_CVar_casephaseq.__CLA_RECORD.lse_id = lse_id;
                 __CLA_CVar_casephaseq.__CLA_RECORD.arcid = arcid;
@@ -490,7 +492,8 @@ namespace loadDataReader
                     okflag = true;
                 }
             } else {
-                okflag = true;
+                RTLProcs.GET(__CLA_CVar_casephaseq, new int[] { 1, 2 });
+                okflag = !RTLSupport.CastNumToBool(RTLProcs.ERRORCODE());
             }
 
             if (okflag) {
