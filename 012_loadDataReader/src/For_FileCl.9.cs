@@ -559,9 +559,9 @@ namespace loadDataReader
                 {
                     break;
                 }
-                // Archive ids below -2 are skipped. The id -999 is included because it passes this
+                // Archive ids below -2 are skipped, except -999. The id -999 is included because it passes this
                 // test, and it then stands for the current archive sequence.
-                if (GlobalFileDefine.__CLA_CVar_ArcQueue.__CLA_RECORD.ArcId >= -2)
+                if (GlobalFileDefine.__CLA_CVar_ArcQueue.__CLA_RECORD.ArcId >= -2 || GlobalFileDefine.__CLA_CVar_ArcQueue.__CLA_RECORD.ArcId == -999)
                 {
                     A2 = GlobalFileDefine.__CLA_CVar_ArcQueue.__CLA_RECORD.ArcId;
                     if (GlobalFileDefine.__CLA_CVar_ArcQueue.__CLA_RECORD.ArcId == -999)
