@@ -353,6 +353,7 @@ namespace loadDataReader {
                   }
                   else
                   {
+                    RTLProcs.CLEAR(__CLA_CVar_ProdFormQ); 
                     if ((GlobalFor_FileCl. For_File . Record.NumCount > 0))
                     {
                       CurLease = GlobalFor_FileCl. For_File . Record.LSE_ID;
