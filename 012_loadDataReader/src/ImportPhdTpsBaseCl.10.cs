@@ -347,7 +347,16 @@ namespace loadDataReader
                 }
                 else
                 {
-                    Looking = false;
+                    cmdstr = "select count(*) from Corp.UniqueLabel where UniqueLabel = @label";
+                    unrecords = QuerySingleValueParam(cmdstr, "@label", RTLProcs.CLIP(NewLabel));
+                    if (unrecords > 0)
+                    {
+                        NewLabel = RTLProcs.CLIP(NewLabel) + "1";
+                    }
+                    else
+                    {
+                        Looking = false;
+                    }
                 }
                 // This is the same 58-character stop as in CheckUnLabel.
                 if (RTLProcs.LEN(NewLabel) > 58)
@@ -752,8 +761,12 @@ namespace loadDataReader
             {
                 GlobalFileDefine.ConvQ.__CLA_RECORD.Cvtid = (short)ocid;
                 RTLProcs.GET(GlobalFileDefine.ConvQ, new int[] { 1 });
+                if (RTLSupport.CastNumToBool(RTLProcs.ERRORCODE()) == true)
+                {
+                    RTLProcs.CLEAR(GlobalFileDefine.ConvQ.__CLA_RECORD);
+                }
             }
-            // If the GET failed, the id left in the record decides whether anything is added.
+            // If the GET failed, the record is cleared, so nothing is added.
             if (GlobalFileDefine.ConvQ.__CLA_RECORD.CorpConventionID > 0)
             {
                 prodid = GetCorpProdId(pcode);
