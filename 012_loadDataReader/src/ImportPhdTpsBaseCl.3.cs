@@ -13,7 +13,7 @@ namespace loadDataReader {
         [NonProc()]
         public int GetReservoirByName([ClaType(EClaType.CString),ParamType(EParamType.Reference)] ClaString __CLA_OldLabel__CLA_ID_68,int FieldId) {
             ClaString OldLabel = (ClaString)__CLA_OldLabel__CLA_ID_68;
-            int pGetReservoirByName = 1;
+            int pGetReservoirByName = 0;
             string sql;
             ClaString Label = new ClaString(ClaString.EStringKind.CString);
             int reservoirid = 0;
@@ -78,16 +78,15 @@ namespace loadDataReader {
                 GlobalFileDefine.__CLA_CVar_UserErrorQ.__CLA_RECORD.errstr.AssignString("Error in GetReservoirByName: " + e.Message);
                 RTLProcs.ADD(GlobalFileDefine.__CLA_CVar_UserErrorQ);
             }
-            // Returns 1, not 0, when the cache lookup, the database lookup and the insert all fail
-            // or an exception is caught, so callers cannot tell a failure from a real reservoir
-            // with id 1.
+            // Returns 0 when the cache lookup, the database lookup and the insert all fail
+            // or an exception is caught, so callers can tell a failure from a real reservoir.
             return (int)(pGetReservoirByName);
         }
         [NonProc()]
         public int GetWelboreByName(int caseid,[ClaType(EClaType.CString),ParamType(EParamType.Reference)] ClaString __CLA_OldLabel__CLA_ID_69,[ClaType(EClaType.CString),ParamType(EParamType.Reference)] ClaString __CLA_apistr__CLA_ID_70) {
             ClaString OldLabel = (ClaString)__CLA_OldLabel__CLA_ID_69;
             ClaString apistr = (ClaString)__CLA_apistr__CLA_ID_70;
-            int pGetWelboreByName = 1;
+            int pGetWelboreByName = 0;
             ClaString Label = new ClaString(ClaString.EStringKind.CString);
             int zoneid = 0;
             ClaString TL = new ClaString(ClaString.EStringKind.CString);
@@ -167,8 +166,8 @@ namespace loadDataReader {
             } catch (Exception e) {
                 LogError(0, new ClaString("Error in GetWelboreByName: " + RTLProcs.CLIP(Label) + " : " + e.Message, ClaString.EStringKind.CString));
             }
-            // Defaults to 1 on any failure path, the same as GetReservoirByName; failures are only
-            // visible through the error log.
+            // Defaults to 0 on any failure path, the same as GetReservoirByName; failures are also
+            // recorded in the error log.
             return (int)(pGetWelboreByName);
         }
         [NonProc()]

@@ -43,5 +43,13 @@ namespace PHDWin.Tests
             Assert.Equal(18.0, (double)getValFromStr.Invoke(forFile, new object[] { new ClaString("6 * 3") }));
             Assert.Equal(7.0, (double)getValFromStr.Invoke(forFile, new object[] { new ClaString("7") }));
         }
+
+        [Fact]
+        public void GetWelboreByName_WhenTheLookupFails_ReturnsNoWellboreId()
+        {
+            var par = (ImportPhdTpsBaseCl)FormatterServices.GetUninitializedObject(typeof(ImportPhdTpsBaseCl));
+
+            Assert.Equal(0, par.GetWelboreByName(7, new ClaString("W1"), new ClaString("4200100001")));
+        }
     }
 }
