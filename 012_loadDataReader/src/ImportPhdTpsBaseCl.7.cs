@@ -516,7 +516,7 @@ public partial class ImportPhdTpsBaseCl
 		if ( datstart > 0 )
 		{
 			LinkDate = GetLinkDate( 0, datstart, 0, "" );
-			capVal = 0;
+			capVal = val;
 		}
 		else
 		{
