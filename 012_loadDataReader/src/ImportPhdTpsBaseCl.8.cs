@@ -496,7 +496,7 @@ namespace loadDataReader
             int leng = 0;
             Clarion.ClaString tempstr = "";
             leng = Clarion.RTLProcs.LEN(Clarion.RTLProcs.CLIP((string)oldstr));
-            tempstr = Clarion.RTLProcs.SUB(Clarion.RTLProcs.CLIP((string)oldstr), startspot, leng - startspot);
+            tempstr = Clarion.RTLProcs.SUB(Clarion.RTLProcs.CLIP((string)oldstr), startspot, leng - startspot + 1);
             return (string)tempstr;
         }
         [NonProc]
