@@ -82,12 +82,12 @@ namespace loadDataReader
       // written and the SQL steps are skipped too.
       if (this.Open()!=0)
         return;
-      this.loadTable();
       // The scenario id goes into the session context before the bulk insert so that server-side
       // logic on this connection can see it; the order matters because the rows are inserted just
       // after.
       string delStr = "exec sys.sp_set_session_context N'Case Investment', " + this.par.ScenID.ToString();
       this.par.NonQuery(delStr);
+      this.loadTable();
       this.ImportTables();
       // The first statement builds one CustomInterest row per imported investment from the case's
       // first ownership row (Sequence 1, CorpProductId 0), copying InService into both the
@@ -139,6 +139,7 @@ namespace loadDataReader
       int invColC = 0;
       int caseInvColC = 0;
       double LFactor = 0;
+      bool eof = false;
 
       Clarion.RTLProcs.FREE( __CLA_CVar_DefInvQ ) ;
 
@@ -152,10 +153,14 @@ namespace loadDataReader
                 Clarion.RTLProcs.SET(GlobalInv_FileCl.__CLA_CVar_Inv_File.ID, GlobalInv_FileCl.__CLA_CVar_Inv_File.ID);
                 while (true)
                 {
-                    // At end of file the loop returns straight away, so the default investments of
-                    // the last lease are not expanded onto its other groups.
+                    // At end of file the last lease is flushed below before the loop returns, so
+                    // its default investments are expanded onto its other groups.
                     if (next() != 0)
-                        return;
+                    {
+                        if (lfRowC == -999)
+                            return;
+                        eof = true;
+                    }
                     // A RiskFactor of 0 is read as "no factor" and becomes a multiplier of 1.0, so
                     // a zero in the file never zeroes the investment.
                     LFactor = GlobalInv_FileCl.__CLA_CVar_Inv_File.__CLA_CVar_Record.RiskFactor;
@@ -167,7 +172,7 @@ namespace loadDataReader
                     // investment is expanded onto each ownership group of that lease before the
                     // current record is handled. The -999 sentinel keeps the very first record
                     // from triggering a flush for a lease that was never read.
-                    if (lfRowC != GlobalInv_FileCl.__CLA_CVar_Inv_File.__CLA_CVar_Record.Lse_Id && (
+                    if ((eof || lfRowC != GlobalInv_FileCl.__CLA_CVar_Inv_File.__CLA_CVar_Record.Lse_Id) && (
                         lfRowC != -999))
                     {
                         index = 0;
@@ -277,6 +282,8 @@ namespace loadDataReader
                         // investments gathered for one lease are never applied to the next one.
                         Clarion.RTLProcs.FREE( __CLA_CVar_DefInvQ ) ;
                     }
+                    if (eof)
+                        return;
                     // Only records with AllocInv at or below zero are imported; any other record
                     // is skipped apart from its part in the lease-change check above.
                     if (GlobalInv_FileCl.__CLA_CVar_Inv_File.__CLA_CVar_Record.AllocInv <= 0)
