@@ -119,8 +119,12 @@ namespace loadDataReader
                             if ((RTLSupport.NumEqual(RTLSupport.ConvertToBigNumber(GlobalTest_FileCl.__CLA_CVar_Test_File.__CLA_CVar_Record.SourceLseId), RTLSupport.ConvertToBigNumber(GlobalTest_FileCl.__CLA_CVar_Test_File.__CLA_CVar_Record.LSE_ID)) == true)) {
                                 SourceCaseId = Caseid;
                             }
-                            else if (this.par.GetLseData(GlobalTest_FileCl.__CLA_CVar_Test_File.__CLA_CVar_Record.LSE_ID) == false) {
-                                SourceCaseId = GlobalFileDefine.__CLA_CVar_lsedata.__CLA_RECORD.CaseCaseId;
+                            else {
+                                if (this.par.GetLseData(GlobalTest_FileCl.__CLA_CVar_Test_File.__CLA_CVar_Record.SourceLseId) == false) {
+                                    SourceCaseId = GlobalFileDefine.__CLA_CVar_lsedata.__CLA_RECORD.CaseCaseId;
+                                }
+                                // The current LSE is loaded again so later code reads its own lsedata record.
+                                this.par.GetLseData(GlobalTest_FileCl.__CLA_CVar_Test_File.__CLA_CVar_Record.LSE_ID);
                             }
 
                         }
@@ -217,14 +221,13 @@ namespace loadDataReader
                 }
                 catch (Exception e) {
                     itworked = false;
-                    // The error is queued only when GetLseData returns true for the current file
-                    // record's LSE_ID, so some bulk insert failures add no error entry at all.
-                    if (this.par.GetLseData(GlobalTest_FileCl.__CLA_CVar_Test_File.__CLA_CVar_Record.LSE_ID) == true) {
+                    // The lsedata record is loaded for the current file record's LSE_ID and an
+                    // error entry is queued for every bulk insert failure.
+                    this.par.GetLseData(GlobalTest_FileCl.__CLA_CVar_Test_File.__CLA_CVar_Record.LSE_ID);
                         // casecaseid is given the lse_id from lsedata, not a case id.
                         GlobalFileDefine.__CLA_CVar_UserErrorQ.__CLA_RECORD.casecaseid = GlobalFileDefine.__CLA_CVar_lsedata.__CLA_RECORD.lse_id;
                         GlobalFileDefine.__CLA_CVar_UserErrorQ.__CLA_RECORD.errstr.AssignString(("Error in " + "Cases.TestHistory" + " rows : " + ct.ToString() + " : " + e.Message));
                         RTLProcs.ADD(GlobalFileDefine.__CLA_CVar_UserErrorQ);
-                    }
                     str.AssignString(e.Message);
                 }
 
