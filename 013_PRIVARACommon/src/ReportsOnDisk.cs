@@ -186,9 +186,8 @@ namespace PRIVARA.Common
         {
             rptHashCodes hc = new rptHashCodes();
             bool rtn = false;
-            // This uses the name without its extension, while the list holds names with ".exe", so
-            // it matches only entries stored without one.
-            hc.reportName = Path.GetFileNameWithoutExtension(fPath);
+            // This uses the name with its extension, as the list holds names with ".exe".
+            hc.reportName = Path.GetFileName(fPath);
             if (rptCodes.BinarySearch(hc) >= 0)
             {
                 rtn = true;
