@@ -36,7 +36,8 @@ namespace PRIVARA.Behaviors.Bookmarks
 			{
 				(e.NewValue as ObservableCollection<DataRow>).CollectionChanged += self.SelectedItemsCollectionChanged;
 			}
-			self.UpdateSelectionFromSelectedItems();
+			if (self.AssociatedObject != null)
+				self.UpdateSelectionFromSelectedItems();
 		}
 
 		public ObservableCollection<DataRow> SelectedItems
@@ -89,6 +90,8 @@ namespace PRIVARA.Behaviors.Bookmarks
 
 		private void UpdateSelectedItems(SelectedRecordCollection records)
 		{
+			if (SelectedItems == null)
+				return;
 			_updatingProperty = true;
 			// The list is rebuilt from the full grid selection on every change. Only data records
 			// whose item is a DataRow are copied.
@@ -111,9 +114,13 @@ namespace PRIVARA.Behaviors.Bookmarks
 		private void UpdateSelectionFromSelectedItems()
 		{
 			// Grid selection is cleared even when the new list is null or empty.
+			_updatingView = true;
 			AssociatedObject.SelectedItems.Records.Clear();
 			if ((SelectedItems == null) || (SelectedItems.Count == 0))
+			{
+				_updatingView = false;
 				return;
+			}
 
 			foreach (var row in SelectedItems)
 			{
@@ -124,6 +131,7 @@ namespace PRIVARA.Behaviors.Bookmarks
 					AssociatedObject.SelectedItems.Records.Add(record);
 				}
 			}
+			_updatingView = false;
 		}
 	}
 }
