@@ -74,7 +74,7 @@ namespace PRIVARA.Behaviors.CaseList
 
         private void UpdateIndentationColumn()
         {
-            if (AssociatedObject.ColumnDefinitions.Any() == false)
+            if (AssociatedObject == null || AssociatedObject.ColumnDefinitions.Any() == false)
             {
                 return;
             }
