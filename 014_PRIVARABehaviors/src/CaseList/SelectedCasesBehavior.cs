@@ -149,7 +149,9 @@ namespace PRIVARA.Behaviors.CaseList
             var grid = this.AssociatedObject;
 
             // A null list clears the grid's selection.
-            object[] selectedCases = this.SelectedCases?.ToArray() ?? new object[0];
+            object[] selectedCases = this.SelectedCases == null
+                ? new object[0]
+                : (grid.DataSource?.OfType<DataRowView>() ?? Enumerable.Empty<DataRowView>()).Where(drv => this.SelectedCases.Contains(drv.Row)).Cast<object>().ToArray();
             grid.SelectedDataItems = selectedCases;
             
             this._disableExpansion = false;
