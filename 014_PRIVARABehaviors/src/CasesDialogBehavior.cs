@@ -21,8 +21,41 @@ namespace PRIVARA.Behaviors
         {
             base.OnAttached();
 
+            SubscribeDialogService();
+            AssociatedObject.Loaded += OnAssociatedObjectLoaded;
+            AssociatedObject.Unloaded += OnAssociatedObjectUnloaded;
+        }
+
+        protected override void OnDetaching()
+        {
+            UnsubscribeDialogService();
+            AssociatedObject.Loaded -= OnAssociatedObjectLoaded;
+            AssociatedObject.Unloaded -= OnAssociatedObjectUnloaded;
+
+            base.OnDetaching();
+        }
+
+        private void OnAssociatedObjectLoaded(object sender, System.Windows.RoutedEventArgs e)
+        {
+            SubscribeDialogService();
+        }
+
+        private void OnAssociatedObjectUnloaded(object sender, System.Windows.RoutedEventArgs e)
+        {
+            UnsubscribeDialogService();
+        }
+
+        private void SubscribeDialogService()
+        {
+            UnsubscribeDialogService();
             DialogService.Instance.LightBoxDialogOpening += OnLightBoxDialogOpening;
             DialogService.Instance.LightBoxStackEmpty += OnLightBoxDialogClosed;
+        }
+
+        private void UnsubscribeDialogService()
+        {
+            DialogService.Instance.LightBoxDialogOpening -= OnLightBoxDialogOpening;
+            DialogService.Instance.LightBoxStackEmpty -= OnLightBoxDialogClosed;
         }
 
         private void OnLightBoxDialogOpening(object sender, CancelEventArgs e)
