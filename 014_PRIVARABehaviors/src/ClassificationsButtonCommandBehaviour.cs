@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -37,6 +38,18 @@ namespace PRIVARA.Behaviors
 
         private static void OnCommandChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
+            if (d is ClassificationsButtonCommandBehaviour owner && owner.AssociatedObject != null)
+            {
+                if (e.OldValue is ICommand oldCommand)
+                {
+                    oldCommand.CanExecuteChanged -= owner.CommandCanExecuteChanged;
+                }
+
+                if (e.NewValue is ICommand newCommand)
+                {
+                    newCommand.CanExecuteChanged += owner.CommandCanExecuteChanged;
+                }
+            }
             // Setting Command to null leaves IsEnabled as it was.
             if (!(d is ClassificationsButtonCommandBehaviour behavior) || e.NewValue == null)
             {
@@ -56,6 +69,10 @@ namespace PRIVARA.Behaviors
         {
             base.OnAttached();
             AssociatedObject.Click += AssociatedObjectClick;
+            if (Command != null)
+            {
+                Command.CanExecuteChanged += CommandCanExecuteChanged;
+            }
             // Bindings may not have resolved at attach time; the change callbacks update IsEnabled
             // later.
             if (!(DataItem is GridItem lItem) || Command == null)
@@ -70,6 +87,15 @@ namespace PRIVARA.Behaviors
         {
             base.OnDetaching();
             AssociatedObject.Click -= AssociatedObjectClick;
+            if (Command != null)
+            {
+                Command.CanExecuteChanged -= CommandCanExecuteChanged;
+            }
+        }
+
+        private void CommandCanExecuteChanged(object sender, EventArgs e)
+        {
+            UpdateIsEnabled();
         }
 
         private void AssociatedObjectClick(object sender, RoutedEventArgs e)
@@ -91,7 +117,7 @@ namespace PRIVARA.Behaviors
 
         private void UpdateIsEnabled()
         {
-            // Enabled state is recalculated only when DataItem or Command change, not on
+            // Enabled state is recalculated when DataItem or Command change and on
             // CanExecuteChanged.
             if (AssociatedObject == null || Command == null)
             {
