@@ -170,7 +170,7 @@ namespace PRIVARA.Behaviors
 
                 // Revert the SelectedItem if possible because the SelectedValue may not
                 // be specified for the related ComboBoxItem or DataGridItem.
-                AssociatedObject.SelectedItem = e.RemovedItems[0];
+                AssociatedObject.SelectedItem = e.RemovedItems.Count > 0 ? e.RemovedItems[0] : null;
 
                 // Prevent the selection change from triggering another confirmation when reverting the selection.
                 _isFromRevert = false;
