@@ -56,6 +56,7 @@ namespace PRIVARA.Behaviors.DeckEditor
         protected override void OnAttached()
         {
             base.OnAttached();
+            AssociatedObject.FieldLayoutInitializing += AssociatedObjectFieldLayoutInitializing;
         }
         
         protected override void ItemsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
