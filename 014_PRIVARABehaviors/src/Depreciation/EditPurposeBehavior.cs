@@ -246,6 +246,9 @@ namespace PRIVARA.Behaviors.Depreciation
                 return;
             }
 
+            if (_inEditMode)
+                return;
+
             EnterEditMode();
         }
 
@@ -325,13 +328,13 @@ namespace PRIVARA.Behaviors.Depreciation
             if (applyValueCallback != null)
                 ApplyValue(applyValueCallback);
 
+            _editor.Text = _originalText;
             _inEditMode = false;
             // Clears PurposeToEdit so that setting the same purpose again later raises a change
             // and re-enters edit mode.
             PurposeToEdit = string.Empty;
 
             _editor.Visibility = Visibility.Collapsed;
-            _editor.Text = _originalText;
 
             _labelContent.Visibility = Visibility.Visible;
         }
