@@ -230,7 +230,7 @@ namespace PRIVARA.Behaviors.Depreciation
         {
             // Before loading, nothing is built; OnAssociatedObjectLoaded calls this again with the
             // current value.
-            if (!this.AssociatedObject.IsLoaded)
+            if ((this.AssociatedObject == null) || !this.AssociatedObject.IsLoaded)
             {
                 return;
             }
