@@ -234,8 +234,8 @@ namespace PRIVARA.Behaviors.DragDrop
         protected bool VerifyChannel(DragDropEventArgs e)
         {
             // A target with no matching channel entry, or a null target, fails the check; with
-            // DragChannel null this matches only targets whose channel list contains null.
-            return e.DropTarget != null && DragDropManager.GetDropTarget(e.DropTarget).DropChannels.Contains(DragChannel);
+            // DragChannel null any non-null target passes.
+            return e.DropTarget != null && (DragChannel == null || DragDropManager.GetDropTarget(e.DropTarget).DropChannels.Contains(DragChannel));
         }
 
         /// <summary>

@@ -389,7 +389,7 @@ namespace PRIVARA.Behaviors.DragDrop
             SetCurrentRecordPresenter(null);
 
             DragDropSettings dropTargetSettings = DragDropManager.GetDropTarget(e.DropTarget);
-            if (!dropTargetSettings.DropChannels.Contains(DragChannel))
+            if (DragChannel != null && !dropTargetSettings.DropChannels.Contains(DragChannel))
                 return;
 
             DataRecordPresenter recordPresenter = null;
@@ -417,7 +417,7 @@ namespace PRIVARA.Behaviors.DragDrop
             DragDropSettings dropTargetSettings = DragDropManager.GetDropTarget(e.DropTarget);
             // DragOver re-resolves the row only when the target is the grid itself, because the
             // row under the pointer changes while the target stays the same.
-            if (e.DropTarget is XamDataGrid && dropTargetSettings.DropChannels.Contains(DragChannel))
+            if (e.DropTarget is XamDataGrid && (DragChannel == null || dropTargetSettings.DropChannels.Contains(DragChannel)))
             {
                 InitializeDrag(GetRecordFromPoint(e.DropTarget, e.GetPosition(e.DropTarget)), e);
             }
