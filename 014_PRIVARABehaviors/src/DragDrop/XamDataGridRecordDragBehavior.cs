@@ -103,11 +103,11 @@ namespace PRIVARA.Behaviors.DragDrop
             if (isDropTarget)
             {
                 DataRecord dr = _currentRecordPresenter.Record as DataRecord;
-                if (dr != null)
+                if (dr != null || _currentRecordPresenter.IsHeaderRecord)
                 {
                     // Inserting after the target row: dropping onto the row with DataItemIndex 4
                     // gives InsertIndex 5.
-                    int index = dr.DataItemIndex + 1;
+                    int index = (dr != null) ? dr.DataItemIndex + 1 : 0;
 
                     // Special case for dragging onto the header record
                     if (_currentRecordPresenter.IsHeaderRecord)

@@ -279,11 +279,11 @@ namespace PRIVARA.Behaviors.DragDrop
             if (recordPresenter.Record.RecordType == RecordType.DataRecord || recordPresenter.IsHeaderRecord)
             {
                 DataRecord dropRecord = recordPresenter.Record as DataRecord;
-                if (dropRecord != null)
+                if (dropRecord != null || recordPresenter.IsHeaderRecord)
                 {
                     // Dropping on a data row inserts after it, so row item index 4 gives
                     // InsertIndex 5.
-                    int index = dropRecord.DataItemIndex + 1;
+                    int index = (dropRecord != null) ? dropRecord.DataItemIndex + 1 : 0;
                     if (recordPresenter.IsHeaderRecord)
                     {
                         param.OnHeader = true;
