@@ -222,6 +222,7 @@ namespace PRIVARA.Behaviors.DragDrop
             if (e.DropTarget is XamDataGrid && AllowDropOnEmptyArea)
             {
                 XamDataGrid grid = (XamDataGrid) e.DropTarget;
+                SetCurrentRecordPresenter(null);
                 SetContext(grid.DataContext);
                 IList<object> droppedItems = e.Data as IList<object>;
                 if (droppedItems != null && DragDropCommand != null)
