@@ -301,21 +301,30 @@ namespace PRIVARA.Behaviors.DragDropNew
                 // Drop above
                 visibleIndicator = AboveIndicator;
                 // Moves the indicator up 2 px so it sits on the element's top edge.
-                Canvas.SetTop(visibleIndicator, elementTransform.Y - 2);
+                if (visibleIndicator != null)
+                {
+                    Canvas.SetTop(visibleIndicator, elementTransform.Y - 2);
+                }
                 CurrentIndicatorPosition = DropLocation.Above;
             }
             else if (bottomDrop && belowPossible)
             {
                 visibleIndicator = BelowIndicator;
-                Canvas.SetTop(visibleIndicator, elementTransform.Y + element.ActualHeight - 2);
+                if (visibleIndicator != null)
+                {
+                    Canvas.SetTop(visibleIndicator, elementTransform.Y + element.ActualHeight - 2);
+                }
                 CurrentIndicatorPosition = DropLocation.Below;
             }
             else if (overPossible)
             {
                 visibleIndicator = OverIndicator;
                 // The over indicator covers the whole element.
-                visibleIndicator.Height = element.ActualHeight;
-                Canvas.SetTop(visibleIndicator, elementTransform.Y);
+                if (visibleIndicator != null)
+                {
+                    visibleIndicator.Height = element.ActualHeight;
+                    Canvas.SetTop(visibleIndicator, elementTransform.Y);
+                }
                 CurrentIndicatorPosition = DropLocation.Over;
             }
 
