@@ -104,8 +104,8 @@ public class XamGridsAllowDragBehavior : Behavior<DataPresenterBase>
 
         sourceControl._excludedFieldLayouts.Clear();
         // The value is a comma separated list of field layout keys; blank entries are dropped and
-        // the rest trimmed, so "A, ,B" gives A and B. A null value here throws.
-        var allExcluded = e.NewValue.ToString().Split(',');
+        // the rest trimmed, so "A, ,B" gives A and B. A null value leaves the list empty.
+        var allExcluded = (e.NewValue?.ToString() ?? string.Empty).Split(',');
 
         foreach (var exclude in allExcluded)
         {
@@ -180,7 +180,7 @@ public class XamGridsAllowDragBehavior : Behavior<DataPresenterBase>
                 if (DataGridHelper.HasColumn(dataRecord.Row, "IsSelected"))
                 {
                     var isSelected = (record.DataRecord.DataItem as DataRowView)?.Row["IsSelected"];
-                    if (isSelected != null && (bool)isSelected)
+                    if (isSelected is bool selected && selected)
                     {
                         if (PHDWinWPFHelper.ControlKeyIsDown)
                         {
