@@ -6,8 +6,8 @@ namespace PRIVARA.Behaviors
     public class DragIncrement : Field
     {
         /// <summary>
-        /// The attached property is registered as "AllowIncrement", but its accessors are named
-        /// GetDragIncrement and SetDragIncrement.
+        /// The attached property is registered as "AllowIncrement", with accessors GetAllowIncrement and
+        /// SetAllowIncrement; GetDragIncrement and SetDragIncrement access the same property.
         /// </summary>
         public static readonly DependencyProperty AllowIncrementProperty = DependencyProperty.RegisterAttached("AllowIncrement", typeof(bool), typeof(DragIncrement), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.AffectsRender));
 
@@ -17,6 +17,16 @@ namespace PRIVARA.Behaviors
         }
 
         public static void SetDragIncrement(Field target, bool value)
+        {
+            target.SetValue(AllowIncrementProperty, value);
+        }
+
+        public static bool GetAllowIncrement(Field target)
+        {
+            return (bool)target.GetValue(AllowIncrementProperty);
+        }
+
+        public static void SetAllowIncrement(Field target, bool value)
         {
             target.SetValue(AllowIncrementProperty, value);
         }
