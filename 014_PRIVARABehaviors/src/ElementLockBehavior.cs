@@ -178,15 +178,19 @@ namespace PRIVARA.Behaviors
             OnBehaviorLoaded();
 
             //The associated object is not allowed to be disabled.  Make this false, meaning editing is allowed
-            if (AssociatedObject != null && !CaseLock.GetCanDisable(AssociatedObject))
+            var cannotDisable = AssociatedObject != null && !CaseLock.GetCanDisable(AssociatedObject);
+            if (cannotDisable)
                 DisableFlag = false;
+            // Under ReverseLogic, forcing the flag runs OnDisableFlagChanged, which locks the element.
+            var unlockForced = cannotDisable && !EditingAllowed;
 
-            // This recomputes the same formula as OnDisableFlagChanged, because that callback does
-            // not fire while DisableFlag still holds its default value.
-            EditingAllowed = ReverseLogic ? DisableFlag : !DisableFlag;
+            // This recomputes the formula of OnDisableFlagChanged, except that an element that cannot be
+            // disabled stays editable, because that callback does not fire while DisableFlag still holds
+            // its default value.
+            EditingAllowed = cannotDisable || (ReverseLogic ? DisableFlag : !DisableFlag);
 
-            //Lock the element.  This occurs when the window opens.
-            if (!EditingAllowed)
+            //Lock the element.  This occurs when the window opens.  A lock from forcing the flag is undone.
+            if (!EditingAllowed || unlockForced)
                 SetElementLock(AssociatedObject);
         }
 
