@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Interactivity;
+using TriggerAction = System.Windows.Interactivity.TriggerAction;
 using TriggerBase = System.Windows.Interactivity.TriggerBase;
 
 namespace PRIVARA.Behaviors
@@ -47,9 +48,10 @@ namespace PRIVARA.Behaviors
             {
                 foreach (Behavior b in lNewBehaviors)
                 {
-                    // The same Behavior instance cannot be attached to two elements, so a list
-                    // shared by a style used on several elements fails on the second.
-                    bc.Add(b);
+                    // The same Behavior instance cannot be attached to two elements, so later
+                    // elements sharing a style's list get a copy (Clone keeps only dependency
+                    // property values).
+                    bc.Add(((IAttachedObject)b).AssociatedObject == null ? b : (Behavior)b.Clone());
                 }
             }
         }
@@ -62,7 +64,15 @@ namespace PRIVARA.Behaviors
             {
                 foreach (TriggerBase t in lNewTriggers)
                 {
-                    tc.Add(t);
+                    var trigger = t;
+                    if (((IAttachedObject)t).AssociatedObject != null)
+                    {
+                        // Clone skips the read-only Actions, so the actions are copied as well.
+                        trigger = (TriggerBase)t.Clone();
+                        foreach (TriggerAction a in t.Actions)
+                            trigger.Actions.Add((TriggerAction)a.Clone());
+                    }
+                    tc.Add(trigger);
                 }
             }
         }
