@@ -156,13 +156,15 @@ namespace PRIVARA.Behaviors.Form
             if (CurrentCaseCl.Instance?.CaseId <= 0)
             {
                 e.Cancel = true;
+                return;
             }
 
-            // A drag started without the left button held down is cancelled. The code below still
-            // runs, though, and still sets up capture and window hooks.
+            // A drag started without the left button held down is cancelled before capture and
+            // window hooks are set up.
             if (Mouse.LeftButton != MouseButtonState.Pressed)
             {
                 e.Cancel = true;
+                return;
             }
 
             var element = e.DragSource as FrameworkElement;
