@@ -31,7 +31,7 @@ namespace PRIVARA.Behaviors.Formula
                 return;
             }
 
-            if ((string.IsNullOrEmpty(behavior.Error)) && behavior.ErrorPosition <= 0)
+            if (behavior.ErrorPosition <= 0)
             {
                 return; // No Error available yet.
             }
@@ -47,7 +47,7 @@ namespace PRIVARA.Behaviors.Formula
             var snapshot = syntaxEditor.ActiveDocumentView.CurrentSnapshot;
             // ErrorPosition is 1-based, while snapshot offsets are 0-based.
             var textLocationStart = snapshot.LocationFromOffset(behavior.ErrorPosition - 1);
-            var textLocationEnd = snapshot.LocationFromOffset(FindSelectionEndPosition(behavior.Error, behavior.ErrorPosition));
+            var textLocationEnd = snapshot.LocationFromOffset(Math.Min(FindSelectionEndPosition(behavior.Error, behavior.ErrorPosition), wholeText.Length));
             var pointFrom = SnapshotPoint.FromTextLocation(textLocationStart, snapshot);
             var pointTo = SnapshotPoint.FromTextLocation(textLocationEnd, snapshot);
 
