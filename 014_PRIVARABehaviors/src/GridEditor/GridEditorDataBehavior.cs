@@ -920,7 +920,7 @@ namespace PRIVARA.Behaviors.GridEditor {
             var oldCaseId = rowData["OrigCaseName"].ToString().Trim();
             // The new id is put in place of the old id inside the saved display text. If the old
             // id is not in that text, the display stays as it was.
-            var newCaseName = _origCaseDisplay.Replace(oldCaseId, newCaseId);
+            var newCaseName = string.IsNullOrEmpty(oldCaseId) ? newCaseId : _origCaseDisplay.Replace(oldCaseId, newCaseId);
             // update new values
             rowData["Case Name"] = newCaseName;
             rowData["OrigCaseName"] = newCaseId;
@@ -1485,7 +1485,7 @@ namespace PRIVARA.Behaviors.GridEditor {
                     isRI = false;
                 }
                 //UDF columns with the RI, Royalty types
-                else if (columnName.EndsWith("RI")){
+                else if (columnName.EndsWith("RI") && !columnName.EndsWith("NRI")){
                     // isRoy is set even when no prefix is found. In that case isRI stays null and
                     // the caller ignores the column.
                     isRoy = true;
