@@ -20,7 +20,7 @@ namespace PRIVARA.Behaviors
             DependencyProperty.Register("MinimumPercentage", typeof (double), typeof (GridPanelSplitBehavior), new PropertyMetadata(0d));
 
         public static readonly DependencyProperty DirectionProperty =
-           DependencyProperty.Register("StemDirection", typeof(ResizeDirection), typeof(GridPanelSplitBehavior), new PropertyMetadata(ResizeDirection.Both));
+           DependencyProperty.Register("Direction", typeof(ResizeDirection), typeof(GridPanelSplitBehavior), new PropertyMetadata(ResizeDirection.Both));
 
         public static readonly DependencyProperty ExcludedNamesProperty = 
             DependencyProperty.Register("ExcludedNames", typeof (string), typeof (GridPanelSplitBehavior), new PropertyMetadata(OnExcludedNamesChanged));
