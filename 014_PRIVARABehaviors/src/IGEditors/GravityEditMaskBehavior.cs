@@ -24,8 +24,11 @@ namespace PRIVARA.Behaviors.IGEditors
                 return;
             }
 
-            // Runs for every change, including changes made before the behavior is attached.
-            panel.UpdateMask();
+            // Runs only once the behavior is attached; earlier changes are applied on load.
+            if (panel.AssociatedObject != null)
+            {
+                panel.UpdateMask();
+            }
         }
 
         /// <summary>
