@@ -47,5 +47,14 @@ namespace PRIVARA.Behaviors.IGEditors
             // editor are discarded; a null minimum leaves no lower bound.
             AssociatedObject.ValueConstraint = new ValueConstraint { MinInclusive = MinInclusive };
         }
+
+        /// <summary>
+        /// Applies the constraint once the editor is available
+        /// </summary>
+        protected override void OnAttached()
+        {
+            base.OnAttached();
+            UpdateValueConstraint();
+        }
     }
 }
