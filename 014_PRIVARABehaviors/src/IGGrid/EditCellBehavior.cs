@@ -93,7 +93,13 @@ namespace PRIVARA.Behaviors.IGGrid
                 return;
 
             // disable editing
-            record.FieldLayout.Fields[fieldName].Settings.AllowEdit = false;
+            try
+            {
+                record.FieldLayout.Fields[fieldName].Settings.AllowEdit = false;
+            }
+            catch
+            {
+            }
         }
         private void GoToEditMode()
         {
