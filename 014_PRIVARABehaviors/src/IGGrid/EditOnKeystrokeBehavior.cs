@@ -75,9 +75,9 @@ namespace PRIVARA.Behaviors.IGGrid
             // Handled is set only for F2, so every other key still reaches the grid and the editor
             // once edit mode is on.
             e.Handled = (e.Key == Key.F2);
-            // When F2 editing is disabled, F2 is swallowed and no other key starts editing either,
-            // because this return comes before the command for every key.
-            if (DisableF2ToEdit)
+            // When F2 editing is disabled, F2 is swallowed without starting edit mode; every other
+            // key still starts editing.
+            if (DisableF2ToEdit && e.Key == Key.F2)
                 return;
 
             AssociatedObject.ExecuteCommand(DataPresenterCommands.StartEditMode);
