@@ -64,7 +64,8 @@ namespace PRIVARA.Behaviors.IGGrid
         {
             base.OnDetaching();
 
-            _grid.KeyUp -= AssociatedObjectKeyUp;
+            if (_grid != null)
+                _grid.KeyUp -= AssociatedObjectKeyUp;
         }
 
         private void AssociatedObjectKeyUp(object sender, KeyEventArgs e)
@@ -73,9 +74,10 @@ namespace PRIVARA.Behaviors.IGGrid
                 return;
             // Only selected records that belong to this layout are put into edit mode; records of
             // other layouts in the same grid are left to their own behaviour.
-            foreach (DataRecord record in _grid.SelectedItems.Records)
+            foreach (Record selected in _grid.SelectedItems.Records)
             {
-                if (record.FieldLayout == AssociatedObject)
+                var record = selected as DataRecord;
+                if (record != null && record.FieldLayout == AssociatedObject)
                 {
                     record.Cells[_field.Name].IsActive = true;
                     _grid.ExecuteCommand(DataPresenterCommands.StartEditMode);
