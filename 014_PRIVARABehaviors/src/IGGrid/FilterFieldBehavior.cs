@@ -51,7 +51,7 @@ namespace PRIVARA.Behaviors.IGGrid
 
 		#region FieldName
 		public static readonly DependencyProperty FieldNamesProperty =
-			DependencyProperty.Register("FieldName", typeof(string), typeof(FilterFieldBehavior),
+			DependencyProperty.Register("FieldNames", typeof(string), typeof(FilterFieldBehavior),
 				new PropertyMetadata(null));
 
 		public string FieldNames
