@@ -1262,24 +1262,23 @@ namespace PRIVARA.Behaviors.IGGrid
 							dragIncrement = 1;
 						}
 					}
-					List<Record> sortedDragSelection = DragRecords.ToList();
-					// DragRecords is ordered top to bottom, so a fill upward numbers rows away
-					// from the first selected row in reverse order and passes a negative
-					// increment.
+					List<Record> sortedDragSelection = DragRecords.Where(r => RecordIsAfter(firstLocationXY, r)).Reverse().Concat(DragRecords.Where(r => !RecordIsAfter(firstLocationXY, r))).ToList();
+					// DragRecords is ordered top to bottom, so rows above the selection are
+					// taken in reverse, nearest first, and pass a negative increment.
 					foreach (Record r in sortedDragSelection)
 					{
 						if (RecordIsAfter(firstLocationXY, r))
 						{
 							isPositiveFill = false;
 							// pivotIndex cycles through the selected rows so copied values repeat
-							// the selection pattern. Example: 3 selected rows copy as rows 0, 1,
-							// 2, 0, 1, ...
+							// the selection pattern. Example: going up, 3 selected rows copy as
+							// rows 2, 1, 0, 2, 1, ...
 							pivotIndex++;
 							if (pivotIndex < 0 || pivotIndex >= SelectedRecords.Count)
 							{
 								pivotIndex = 0;
 							}
-							if (r is DataRecord dr && DragFillNumbers(dr, firstLocationXY, SelectedRecords[pivotIndex], -dragIncrement, forceCopy))
+							if (r is DataRecord dr && DragFillNumbers(dr, firstLocationXY, SelectedRecords[SelectedRecords.Count - 1 - pivotIndex], -dragIncrement, forceCopy))
 							{
 								int idx = dragIncrement - 1;
 								if (AssociatedObject.ActiveCell != null)
@@ -1288,11 +1287,11 @@ namespace PRIVARA.Behaviors.IGGrid
 									{
 										if (idx >= copiedRecords.Count)
 										{
-											copiedRecords.Add(dr);
+											copiedRecords.Insert(0, dr);
 										}
 										else
 										{
-											copiedRecords.Add(dr);
+											copiedRecords.Insert(0, dr);
 										}
 										// The increment only grows when the active cell's field
 										// allows increments, giving steps 1, 2, 3... away from the
@@ -1302,7 +1301,7 @@ namespace PRIVARA.Behaviors.IGGrid
 										continue;
 									}
 								}
-								copiedRecords.Add(dr);
+								copiedRecords.Insert(0, dr);
 							}
 						}
 						else if (RecordIsAfter(r, lastLocationXY))
