@@ -173,13 +173,13 @@ namespace PRIVARA.Behaviors.IGGrid
                 throw new ArgumentNullException("groupRecord");
 
             var path = new List<string>();
-            path.Add(groupRecord.Value.ToString());
+            path.Add(Convert.ToString(groupRecord.Value));
 
             var parentGroupRecord = groupRecord.ParentRecord as GroupByRecord;
             while (parentGroupRecord != null)
             {
-                // The ";" suffix is part of the stored path, and GetGroupRecordByValue compares
-                // exact strings.
+                // The ";" suffix is part of the stored path, and GetGroupRecordByValue accepts a
+                // value with or without it.
                 path.Add(parentGroupRecord.Value + ";");
                 parentGroupRecord = parentGroupRecord.ParentRecord as GroupByRecord;
             }
@@ -222,7 +222,8 @@ namespace PRIVARA.Behaviors.IGGrid
                 var groupRecord = item as GroupByRecord;
                 if (groupRecord == null)
                     return false;
-                return groupRecord.Value.ToString() == value;
+                var text = Convert.ToString(groupRecord.Value);
+                return text == value || text + ";" == value;
             }) as GroupByRecord;
         }
     }
