@@ -67,6 +67,7 @@ namespace PRIVARA.Behaviors.IGGrid
         {
             base.OnChanged();
 
+            if (_grid == null) return;
             _grid.RecordCollapsing -= GridRecordCollapsing;
             _grid.RecordExpanding -= GridRecordExpanding;
 
@@ -135,7 +136,7 @@ namespace PRIVARA.Behaviors.IGGrid
 
             // If the command cannot run, the record expands at once with whatever children it
             // already has.
-            if (LoadDataCommand.CanExecute(commandParam))
+            if (LoadDataCommand != null && LoadDataCommand.CanExecute(commandParam))
             {
                 LoadDataCommand.Execute(commandParam);
             }
