@@ -57,7 +57,7 @@ public class ScenarioSingleExpansionBehavior : BehaviorBase<FieldLayout>
         if (_expandedRecord != null)
         {
             //only applies to portfolio records
-            if (e.Record.ParentDataRecord.Cells["Text"].Value.ToString() != "PORTFOLIOS")
+            if (e.Record.ParentDataRecord?.Cells["Text"].Value.ToString() != "PORTFOLIOS")
             {
                 return;
             }
