@@ -83,7 +83,8 @@ namespace PRIVARA.Behaviors.IGGrid
             var keyValueItem = (KeyValuePair<string, object>)item;
             // Looks up the record by data item and the cell by field name, so keys must match
             // Field.Name.
-            return AssociatedObject.GetRecordFromDataItem(keyValueItem.Value, true).Cells[keyValueItem.Key];
+            var record = AssociatedObject.GetRecordFromDataItem(keyValueItem.Value, true);
+            return record == null ? null : record.Cells[keyValueItem.Key];
         }
     }
 }
