@@ -139,9 +139,9 @@ public class ValidateReportTableNameBehavior : Behavior<XamTextEditor>
         }
 
         _isValid = true;
-        // The trimmed starting text is passed to the callback as the original value. Text must not
-        // be null here.
-        _originalText = Text.Trim();
+        // The trimmed starting text is passed to the callback as the original value. Text may be
+        // null for an empty cell.
+        _originalText = Text?.Trim();
         _entryTextBox = AssociatedObject.Template.FindName(EntryTextBoxName, AssociatedObject) as TextBox;
 
         if (_entryTextBox == null)
