@@ -42,6 +42,7 @@ namespace PRIVARA.Behaviors
         private Style _textEditorStyle;
         private Style _noteEditorStyle;
         private bool _loadingFieldLayout;
+        private readonly Dictionary<Field, bool> _productFieldAllowEdit = new Dictionary<Field, bool>();
 
         public static readonly DependencyProperty SelectedProductsProperty =
             DependencyProperty.Register("SelectedProducts", typeof(ObservableCollection<Tuple<int, string>>), typeof(ProductionEditorDataBehavior), new PropertyMetadata(null, OnSelectedProductsChanged));
@@ -217,16 +218,23 @@ namespace PRIVARA.Behaviors
                         // value rather than the forced false.
                         field.Tag = field.AllowEditResolved;
                     }
+                    else if (field.Tag is int && !_productFieldAllowEdit.ContainsKey(field)) {
+                        _productFieldAllowEdit[field] = field.AllowEditResolved;
+                    }
 
                     field.AllowEdit = false;
                 }
                 else {
-                    // A bool Tag means this field was locked by read-only mode; other fields,
-                    // including product fields whose Tag is an int product id, are simply made
-                    // editable again.
+                    // A bool Tag means this field was locked by read-only mode; product fields
+                    // whose Tag is an int product id get their saved edit state back; other
+                    // fields are simply made editable again.
                     if (field.Tag is bool) {
                         field.AllowEdit = (bool)field.Tag;
                         field.Tag = null;
+                    }
+                    else if (field.Tag is int && _productFieldAllowEdit.ContainsKey(field)) {
+                        field.AllowEdit = _productFieldAllowEdit[field];
+                        _productFieldAllowEdit.Remove(field);
                     }
                     else {
                         field.AllowEdit = true;
