@@ -21,7 +21,7 @@ namespace PRIVARA.Behaviors.Reports
 
                 if (v != null && v != System.DBNull.Value && command != null)
                 {
-                    return command.CanExecute(v) ? DropDownButtonDisplayMode.Always : DropDownButtonDisplayMode.OnlyInEditMode;
+                    return command.CanExecute(v) ? DropDownButtonDisplayMode.OnlyInEditMode : DropDownButtonDisplayMode.Always;
                 }
             }
             // Missing, null or DBNull values and a missing command all fall back to always showing
