@@ -22,6 +22,10 @@ public class ReportTableProtectionBehavior : Behavior<Button>
 	private static void OnDataItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 	{
 		if (d is not ReportTableProtectionBehavior behavior) return;
+		if (e.OldValue is DataRowView oldItem)
+			oldItem.Row.Table.RowChanged -= behavior.TableRowChanged;
+		if (e.NewValue is DataRowView newItem && behavior.AssociatedObject != null)
+			newItem.Row.Table.RowChanged += behavior.TableRowChanged;
 
 		behavior.UpdateProtection();
 	}
@@ -53,8 +57,8 @@ public class ReportTableProtectionBehavior : Behavior<Button>
 	protected override void OnAttached()
 	{
 		base.OnAttached();
-		if (DataItem == null) return;
-		DataItem.Row.Table.RowChanged += TableRowChanged;
+		if (DataItem != null)
+			DataItem.Row.Table.RowChanged += TableRowChanged;
 		AssociatedObject.Loaded += AssociatedObjectLoaded;
 	}
 
@@ -93,7 +97,7 @@ public class ReportTableProtectionBehavior : Behavior<Button>
 	private void UpdateProtection()
 	{
 		//AssociatedObject is the protection cell
-		if (AssociatedObject is null || DataItem is null) return;
+		if (AssociatedObject is null || DataItem is null || _all is null) return;
 		// Column 4 must hold a boxed int. A code outside 0 to 3 leaves the current visibility
 		// unchanged.
 		switch ((int)DataItem.Row[4])
