@@ -56,6 +56,12 @@ namespace PRIVARA.Behaviors.ScenarioManager
             behavior.UpdateDynamicFields();
         }
 
+        protected override void OnAttached()
+        {
+            base.OnAttached();
+            UpdateDynamicFields();
+        }
+
         public int DynamicFieldCount
         {
             get => (int)GetValue(DynamicFieldCountProperty);
