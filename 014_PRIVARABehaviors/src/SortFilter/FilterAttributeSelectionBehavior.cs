@@ -203,14 +203,15 @@ namespace PRIVARA.Behaviors.SortFilter
             }
 
             var items = AssociatedObject.Items.SourceCollection.OfType<FilterAttributeViewModel>().ToList();
-            // Needs at least two items; with none active, the third item anchors the range.
+            // Needs at least two items; with none active, the third item (or the last one, if
+            // fewer) anchors the range.
             if (items.Count <= 1)
             {
                 return null;
             }
 
             //Get the last item clicked or the 3rd item by default
-            var rangefinder = items.FirstOrDefault(item => item.IsActive) ?? items[2];
+            var rangefinder = items.FirstOrDefault(item => item.IsActive) ?? items[Math.Min(2, items.Count - 1)];
             var lst = new List<FilterAttributeViewModel>();
             var index = items.IndexOf(rangefinder);
             var index2 = items.IndexOf(attribute);
