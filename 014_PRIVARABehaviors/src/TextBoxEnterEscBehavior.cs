@@ -82,9 +82,9 @@ namespace PRIVARA.Behaviors
                     if (temporaryTextBox == null)
                         return;
 
-                    // Calls Undo up to UndoLimit times; calls past the recorded edits have nothing
-                    // left to undo.
-                    for (var i = temporaryTextBox.UndoLimit; i > 0; i--)
+                    // Calls Undo up to UndoLimit times (without a bound when UndoLimit is -1),
+                    // stopping once nothing is left to undo.
+                    for (var i = temporaryTextBox.UndoLimit; i != 0 && temporaryTextBox.CanUndo; i--)
                     {
                         temporaryTextBox.Undo();
                     }
