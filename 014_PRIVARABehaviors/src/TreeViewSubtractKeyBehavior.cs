@@ -25,8 +25,8 @@ namespace PRIVARA.Behaviors
         }
         private void AssociatedObject_Loaded(object sender, RoutedEventArgs e)
         {
-            // Key handling is hooked only after the first Loaded. The handler unhooks itself, so a
-            // reload doesn't subscribe again.
+            // Key handling is hooked on Loaded. The handler unhooks itself, and Unloaded hooks it
+            // again, so a reload subscribes once more.
             AssociatedObject.Loaded -= AssociatedObject_Loaded;
             AssociatedObject.PreviewKeyDown += AssociatedObject_PreviewKeyDown;
             AssociatedObject.Unloaded += AssociatedObject_Unloaded;
@@ -38,6 +38,7 @@ namespace PRIVARA.Behaviors
                 return;
             AssociatedObject.PreviewKeyDown -= AssociatedObject_PreviewKeyDown;
             AssociatedObject.Unloaded -= AssociatedObject_Unloaded;
+            AssociatedObject.Loaded += AssociatedObject_Loaded;
         }
         private void AssociatedObject_PreviewKeyDown(object sender, KeyEventArgs e)
         {
