@@ -137,14 +137,9 @@ namespace PRIVARA.Behaviors.Window
             var windowWidth = AssociatedWindow.Width;
             var windowHeight = AssociatedWindow.Height;
             var p = new Point((screenWidth - windowWidth) / 2, (screenHeight - windowHeight) / 2);
-            var screenPosition = AssociatedWindow.PointToScreen(p);
+            var screenPosition = new Point(screen.WorkingArea.Left + p.X, screen.WorkingArea.Top + p.Y);
             AssociatedWindow.Left = screenPosition.X;
             AssociatedWindow.Top = screenPosition.Y;
-            if (AssociatedWindow.WindowState != System.Windows.WindowState.Normal)
-            {
-                AssociatedWindow.Left += (screenWidth - windowWidth) / 2;
-                AssociatedWindow.Top += (screenHeight - windowHeight) / 2;
-            }
 
         }
 
