@@ -217,15 +217,15 @@ namespace PRIVARA.Behaviors.Window
             // For example, a 1920x1040 working area and an 800x600 window give an offset of (560,
             // 220).
             var p = new Point((screenWidth - windowWidth) / 2, (screenHeight - windowHeight) / 2);
-            // PointToScreen treats the offset as window-relative, so the result is the window's
-            // current screen origin plus the offset.
-            var screenPosition = AssociatedWindow.PointToScreen(p);
+            // The offset is applied from the working area's origin, so the result is centred on
+            // that screen.
+            var screenPosition = new Point(screen.WorkingArea.Left + p.X, screen.WorkingArea.Top + p.Y);
             AssociatedWindow.Left = screenPosition.X;
             AssociatedWindow.Top = screenPosition.Y;
             if (AssociatedWindow.WindowState != System.Windows.WindowState.Normal)
             {
-                AssociatedWindow.Left += (screenWidth - windowWidth) / 2;
-                AssociatedWindow.Top += (screenHeight - windowHeight) / 2;
+                AssociatedWindow.Left = screen.WorkingArea.Left + (screenWidth - windowWidth) / 2;
+                AssociatedWindow.Top = screen.WorkingArea.Top + (screenHeight - windowHeight) / 2;
             }
 
         }
