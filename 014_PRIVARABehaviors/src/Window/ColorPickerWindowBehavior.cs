@@ -130,8 +130,8 @@ namespace PRIVARA.Behaviors.Window
                 return;
             }
 
-            // Opening any picker's drop-down closes the tracked dialog, which may be this same
-            // dialog if it is the one being tracked.
+            // Opening any picker's drop-down closes the tracked dialog, unless it is this same
+            // dialog, and records this dialog as the tracked one.
             AssociatedObject.ColorPicker.DropDownOpened += OnColorPickerDropDownOpened;
         }
 
@@ -152,7 +152,11 @@ namespace PRIVARA.Behaviors.Window
         /// <param name="e">Event Arguments.</param>
         private void OnColorPickerDropDownOpened(object sender, EventArgs e)
         {
-            CloseCurrentColorPickerDialog();
+            if (CurrentColorPickerDialog != AssociatedObject)
+            {
+                CloseCurrentColorPickerDialog();
+            }
+            CurrentColorPickerDialog = AssociatedObject;
             
         }
 
