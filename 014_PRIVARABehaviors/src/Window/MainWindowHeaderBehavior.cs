@@ -255,6 +255,10 @@ namespace PRIVARA.Behaviors.Window
                     }
                 }
             }
+            catch (InvalidOperationException)
+            {
+                // The header slot is not inside the main window, so the margin stays at zero.
+            }
             finally
             {
                 // This is in a finally block so the margin is always reset, to zero when the
