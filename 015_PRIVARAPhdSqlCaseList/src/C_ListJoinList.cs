@@ -167,10 +167,10 @@ namespace PRIVARA.PhdSql.CaseList
             if (id <= 0)
                 return;
 
-            // Add appends at the end, so mixing ids in a different order leaves the list unsorted
-            // and later BinarySearch results unreliable.
-            if (tabeIdList.BinarySearch(id) < 0)
-                tabeIdList.Add(id);
+            // Inserting at the search position keeps the list sorted for later BinarySearch calls.
+            int idx = tabeIdList.BinarySearch(id);
+            if (idx < 0)
+                tabeIdList.Insert(~idx, id);
         }
 
         public void LoadJoinStatements(IPhdAdo ado)
