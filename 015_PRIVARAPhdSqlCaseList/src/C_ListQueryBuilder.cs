@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
+using System.Globalization;
 using System.Text;
 using PRIVARA.Common;
 using PRIVARA.PhdSql.Tables.Base;
@@ -638,8 +639,8 @@ namespace PRIVARA.PhdSql.CaseList
         {
             FilterGroupStruc sub = null;
             int subIndex = 0;
-            // Only the first sub-group is processed; subIndex is raised but never read again, so
-            // any later sub-groups are not added to the filter.
+            // Every sub-group is added after the group's own fields, each joined by the group's
+            // conjunction.
             if (fltGroup.subGroups.Count > 0)
             {
                 sb.Append("(");
@@ -647,11 +648,13 @@ namespace PRIVARA.PhdSql.CaseList
             ProcessFields(ref fltGroup, ref sb);
             if (fltGroup.subGroups.Count > 0)
             {
-                sb.Append(CaseListDictionary.getFilterTypeConj(fltGroup.FilterType));
-                sub = fltGroup.subGroups[subIndex];
-                processGroups(ref sub, ref sb);
+                for (subIndex = 0; subIndex < fltGroup.subGroups.Count; subIndex++)
+                {
+                    sb.Append(CaseListDictionary.getFilterTypeConj(fltGroup.FilterType));
+                    sub = fltGroup.subGroups[subIndex];
+                    processGroups(ref sub, ref sb);
+                }
                 sb.Append(") ");
-                subIndex++;
             }
         }
 
@@ -939,11 +942,10 @@ namespace PRIVARA.PhdSql.CaseList
                 }
                 else
                 {
-                    // In literal mode the date is written with the current culture's short date
-                    // format, so the text SQL Server reads depends on the machine's regional
-                    // settings.
+                    // In literal mode the date is written in the yyyyMMdd form, which SQL Server
+                    // reads the same whatever the machine's regional settings.
                     DateTime dt = Convert.ToDateTime(flds.FilterValue.ToString());
-                    sb.Append(CaseListDictionary.getOperator(flds.FilterOperator) + " '" + dt.ToShortDateString() + "'");
+                    sb.Append(CaseListDictionary.getOperator(flds.FilterOperator) + " '" + dt.ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "'");
                 }
             }
         }
@@ -1003,15 +1005,15 @@ namespace PRIVARA.PhdSql.CaseList
                         //  just the false in an empty string '' 
                         if (flds.IdCodeId > 0)
                         {
-                            sb.Append("(");
+                            sb.Append("((");
                             StringEmpty(ref flds, ref sb, paramLabel);
-                            sb.Append(") or (" + flds.ColumnAlias + "." + flds.ColumnLabel + " is null) ");
+                            sb.Append(") or (" + flds.ColumnAlias + "." + flds.ColumnLabel + " is null)) ");
                         }
                         else
                         {
-                            sb.Append("(");
+                            sb.Append("((");
                             StringEmpty(ref flds, ref sb, paramLabel);
-                            sb.Append(") or (" + flds.ColumnAlias + "." + flds.ColumnLabel + " is null) ");
+                            sb.Append(") or (" + flds.ColumnAlias + "." + flds.ColumnLabel + " is null)) ");
                         }
                         break;
                     }
@@ -1485,7 +1487,7 @@ namespace PRIVARA.PhdSql.CaseList
                         if (sort.sortFields[ot].SpecialCase == CaseListSpecial.AllTypes)
                         {
                             rankStr[i].Append(sort.sortFields[ot].SortTableAlias + "." +
-                                sort.sortFields[ot].ActualSortColumn.Replace("Number", "Number desc"));
+                                sort.sortFields[ot].ActualSortColumn.Replace("Number", "Number desc "));
                         }
                         else
                         {
@@ -1553,7 +1555,7 @@ namespace PRIVARA.PhdSql.CaseList
                 {
                     // The pqNumber special case counts a fixed column and strips "desc" without
                     // surrounding spaces, because its sort column text is rewritten by
-                    // Replace("Number", "Number desc") rather than suffixed.
+                    // Replace("Number", "Number desc ") rather than suffixed.
                     countQuery.Append("count(pqwlDual.RsvCatSortNumber)" +
                         " over (partition by " + rankStr[i].ToString().Replace("desc", "") +
                         ") [count" + i.ToString() + "]");
@@ -1701,7 +1703,8 @@ namespace PRIVARA.PhdSql.CaseList
                             lblParamL = "stCidc_" + paramCount.ToString();
                             idCodeJoinStr.Append("left outer join Cases.IdCodeEntry " +
                                 lblParamL + " on " + lblParamL + ".CaseCaseId = cc.CaseCaseId and " +
-                                lblParamL + ".CorpIdCodeId = " + sort.sortFields[idCodeIdDex].IdCodeId.ToString());
+                                lblParamL + ".CorpIdCodeId = " + sort.sortFields[idCodeIdDex].SubTotalFields[i].IdCodeId.ToString());
+                            paramCount++;
                         }
                     }
                 }

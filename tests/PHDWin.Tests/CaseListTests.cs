@@ -53,8 +53,9 @@ namespace PHDWin.Tests
         static CaseListTests()
         {
             var beginsWith = With(new C_ListOperStruc(), ("OperId", (int)CompareOperatorEnum.beginsWith), ("ActualOper", "like"));
+            var equal = With(new C_ListOperStruc(), ("OperId", (int)CompareOperatorEnum.Equal), ("ActualOper", "="));
             typeof(CaseListDictionary).GetMethod("FillStringDict", BindingFlags.NonPublic | BindingFlags.Static)
-                .Invoke(null, new object[] { new System.Collections.Generic.List<C_ListOperStruc> { beginsWith } });
+                .Invoke(null, new object[] { new System.Collections.Generic.List<C_ListOperStruc> { beginsWith, equal } });
         }
 
         private static SortOrderStruc Sort(params SortFieldsStruc[] fields)
@@ -106,6 +107,35 @@ namespace PHDWin.Tests
             Assert.Equal(5, cmd.Parameters["@inScenId_1"].Value);
             Assert.Equal("Smi%", cmd.Parameters["@inLabel_4"].Value);
             Assert.Equal(6, cmd.Parameters.Count);
+        }
+
+        private static FilterGroupStruc Group(FilterTypeEnum type, params FilterFieldsStruc[] fields)
+        {
+            var group = new FilterGroupStruc { subGroups = new phdBaseListCl<FilterGroupStruc>() };
+            group.Clear();
+            group.FilterType = type;
+            foreach (var f in fields) group.filterFields.Add(f);
+            return group;
+        }
+
+        private static FilterFieldsStruc StringFilter(string column, CompareOperatorEnum oper, string value) =>
+            With(new FilterFieldsStruc { ColumnType = "System.String", FilterOperator = oper, FilterValue = value },
+                ("ColumnAlias", "ci"), ("ColumnLabel", column), ("C_ListTablesId", 1));
+
+        [Fact]
+        public void BuildSqlStatement_KeepsAnEmptyTestTogetherAndAppliesEverySubGroup()
+        {
+            var group = Group(FilterTypeEnum.All, StringFilter("Field", CompareOperatorEnum.isEmpty, ""),
+                StringFilter("Zone", CompareOperatorEnum.beginsWith, "A"));
+            group.subGroups.Add(Group(FilterTypeEnum.All, StringFilter("Lease", CompareOperatorEnum.beginsWith, "B")));
+            group.subGroups.Add(Group(FilterTypeEnum.All, StringFilter("Operator", CompareOperatorEnum.beginsWith, "C")));
+            var filter = NoFilter();
+            filter.filterGroups.Add(Group(FilterTypeEnum.Any));
+            filter.filterGroups.Add(group);
+
+            var (sql, _) = Build(filter);
+
+            Assert.EndsWith(" where ((((ci.Field = @inField_4) or (ci.Field is null))  and ci.Zone like @inZone_5)  and (ci.Lease like @inLease_6)  and (ci.Operator like @inOperator_7) )  order by cc.CaseCaseId  option(recompile)", sql);
         }
 
         [Fact]
