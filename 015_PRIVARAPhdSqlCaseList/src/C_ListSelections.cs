@@ -474,6 +474,7 @@ namespace PRIVARA.PhdSql.CaseList
       if (priceQualifiers != null) priceQualifiers.Clear();
       if (investmentQualifiers != null) investmentQualifiers.Clear();
       if (shrinkageQualifiers != null) shrinkageQualifiers.Clear();
+      if (fiscalModelQualifiers != null) fiscalModelQualifiers.Clear();
     }
     #endregion
 
@@ -803,7 +804,7 @@ namespace PRIVARA.PhdSql.CaseList
           temp = IdCodeStringOperList;
           break;
         case FilterSourceEnum.CaseGroupType:
-          temp = groupType;
+          temp = GroupType;
           break;
         case FilterSourceEnum.ExcludeVolumns:
           temp = ExcludedVolumesList;
