@@ -444,6 +444,7 @@ namespace PRIVARA.PhdSql.CaseList
 
                         // An id of zero or less (for example -1 from the sequence generator or
                         // from ModifyAndRename) forces an insert.
+                        Boolean lNewLayout = so.C_ListSortOrderId <= 0;
                         if (so.C_ListSortOrderId <= 0)
                         {
                             so.Status = RecordStatus.Insert;
@@ -465,6 +466,10 @@ namespace PRIVARA.PhdSql.CaseList
                                 SortFieldsStruc sf = so.sortFields[i];
                                 sf.Sequence = i;
                                 sf.C_ListSortOrderId = so.C_ListSortOrderId;
+                                if (lNewLayout)
+                                {
+                                    sf.C_ListSortFieldsId = -1;
+                                }
                                 // The id written back lets subtotal rows point at the newly saved
                                 // field row.
                                 sf.C_ListSortFieldsId = UpsertC_ListSortFields(sf);
@@ -475,6 +480,10 @@ namespace PRIVARA.PhdSql.CaseList
                                     {
                                         SubTotalStruc ss = sf.SubTotalFields[k];
                                         ss.C_ListSortFieldsId = sf.C_ListSortFieldsId;
+                                        if (lNewLayout)
+                                        {
+                                            ss.C_ListSubTotalId = -1;
+                                        }
                                         // Convert.ToByte throws OverflowException when a field has
                                         // more than 256 subtotals.
                                         ss.Sequence = Convert.ToByte(k);
@@ -917,7 +926,9 @@ namespace PRIVARA.PhdSql.CaseList
                 SpLabel = ado.GetString(4).Trim(),
                 TotalThreshold = ado.GetByte(5)     ,
                 SubTotalThreshold = ado.GetByte(6)  ,
+                AllowSortChange = ado.GetBoolean(7) ,
                 DoNotDelete = ado.GetBoolean(8)   ,
+                HeadersOn = ado.GetBoolean(9)     ,
                 UserId = ado.GetInt32(10)         ,
                 NoSubTotals = ado.GetBoolean(11),
                 ProtectionLevel = (ProtectionLevels)ado.GetInt16(12),
