@@ -163,12 +163,11 @@ namespace PRIVARA.PhdSql.CaseList
         }
 
         /// <summary>
-        /// Routes through the Status setter, so it cannot move a group out of isNew despite its
-        /// name.
+        /// Writes the status field directly, so it can move a group out of isNew.
         /// </summary>
         internal void forceStatus(RecordStatus newStat)
         {
-            this.Status = newStat;
+            this.status = newStat;
         }
 
         public void Clear()
@@ -296,7 +295,9 @@ namespace PRIVARA.PhdSql.CaseList
 
         internal void forceStatus(RecordStatus newStat)
         {
-            this.Status = newStat;
+            this.status = newStat;
+            if (newStat == RecordStatus.Insert)
+                this.FilterId = -1;
         }
 
         public void Clear()
