@@ -60,7 +60,7 @@ namespace PRIVARA.PhdSql.CaseList
             if (idx >= 0)
                 result = filterTemplateLabels[idx].label;
             else
-                result = filterTemplateLabels[0].label;
+                result = filterTemplateLabels.Count > 0 ? filterTemplateLabels[0].label : string.Empty;
 
             return result;
         }
@@ -80,7 +80,7 @@ namespace PRIVARA.PhdSql.CaseList
 @"select distinct clc.SourceId, clc.OptionHint
           from metaData.Columns clc
           where clc.FilterFields = 1 and clc.IdCodeId <= @dummy
-          order by clc.SourceIdId; ";
+          order by clc.SourceId; ";
 
             try
             {
