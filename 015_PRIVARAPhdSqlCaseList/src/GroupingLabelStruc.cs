@@ -28,12 +28,14 @@ namespace PRIVARA.PhdSql.CaseList {
     }
 
     public static bool operator ==(GroupingLabelStruc leftSide, GroupingLabelStruc rightSide) {
-      // A null left side throws here, and a null right side throws in Equals.
+      // Two null sides are equal; a single null side is not.
+      if (ReferenceEquals(leftSide, null)) return ReferenceEquals(rightSide, null);
+      if (ReferenceEquals(rightSide, null)) return false;
       return leftSide.Equals(rightSide);
     }
 
     public static bool operator !=(GroupingLabelStruc leftSide, GroupingLabelStruc rightSide) {
-      return !leftSide.Equals(rightSide);
+      return !(leftSide == rightSide);
     }
 
     public override string ToString() {
