@@ -290,7 +290,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups
             try
             {
                 //avoids multiple connection to test whether the selectStatment is built already.
-                if (CreateCaseListInstance())
+                if (CreateCaseListInstance() || adapt.SelectCommand == null)
                 {
                     // A new command is created here, so this adapter does not share the header
                     // adapter's command and both can be set up independently.
