@@ -242,9 +242,9 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
 
       int pIndex = CasesDt.Rows.IndexOf( parentRow );
 
-      // The new child goes after the parent's existing direct children. This is computed as the
-      // parent index plus the count of rows one level deeper within its block.
-      int ndx = CountChildren( parentRow ) + pIndex + 1;
+      // The new child goes after the parent's existing descendants. This is computed as the
+      // parent index plus the count of deeper rows within its block.
+      int ndx = CountDescendants( parentRow ) + pIndex + 1;
 
       if( ndx >= CasesDt.Rows.Count ) {
         // Add to end of the view.
@@ -301,12 +301,12 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
       dr[1] = (short)3;
       dr[2] = caseListRow.Field<int>( 0 );
 
-      dr[5] = -1;
+      dr[GrpType == Incr_RecomEnum.RiskTree ? 4 : 5] = -1;
       fillColumns( caseListRow, dr );
 
       CasesDt.Rows.Add( dr );
       if( GrpType == Incr_RecomEnum.RiskTree ) {
-        dr.SetField( 6, (double)100 );
+        dr.SetField( 5, (double)100 );
         SetPercentages( dr, true );
       }
       CasesDt.AcceptChanges();
@@ -411,6 +411,10 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
       if( row == null ) {
         throw new Exception( "Attempt to delete a row with an invalid data row input." );
       }
+      // A row already removed with an ancestor deleted before it is skipped.
+      if( row.RowState == DataRowState.Detached ) {
+        return;
+      }
       int ndx = CasesDt.Rows.IndexOf( row );
       // Descendants go first, because their position is found by scanning from this row's index.
       if( HasChildren( row ) ) {
@@ -432,7 +436,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
       // Rows are deleted from last to first, and rows already deleted as descendants of an earlier
       // entry are skipped.
       for( int i = rows.Length - 1; i >= 0; i-- ) {
-        if( rows[i].RowState != DataRowState.Deleted ) {
+        if( rows[i].RowState != DataRowState.Deleted && rows[i].RowState != DataRowState.Detached ) {
           DeleteCase( rows[i] );
         }
       }
@@ -1264,16 +1268,15 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
     }
 
     /// <summary>
-    /// True when the row has a parent and is not the row directly after it.
+    /// True when the row has a parent and is the row directly after it.
     /// </summary>
     protected bool IsFirstChild( int childIndex ) {
-      bool first = true;
+      bool first = false;
       int parentIndex = FindParentIndex( childIndex );
       if( parentIndex < 0 ) {
         first = false;
-      }
-      if( childIndex - 1 == parentIndex ) {
-        first = false;
+      } else if( childIndex - 1 == parentIndex ) {
+        first = true;
       }
       return first;
     }
@@ -1464,9 +1467,9 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
         }
         startParent++;
         parentndx = startParent;
-        // Descendant rows are captured before the copy is inserted so their original levels can be
-        // re-based by AdjustChildLevels. The same list also supplies the levels used by
-        // InsertChildCase.
+        // Descendant rows are captured before the copy is inserted. The same list supplies the
+        // original levels used by InsertChildCase, and the inserted copies are then re-based by
+        // AdjustChildLevels.
         childeren = FindDescendentRows( CasesDt.Rows.IndexOf( droppedRow ) );
         MakeChildDropCase( droppedRow, parentLevel, startParent );
 
@@ -1474,7 +1477,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
         // below adds a running correction to them. This matters because the new row was inserted
         // above the dropped row, which shifts the whole subtree down.
         droppedChildIndexes = FindDescendents( CasesDt.Rows.IndexOf( droppedRow ), move );
-        AdjustChildLevels( parentndx, parentLevel, childeren );
+        List<DataRow> newChilderen = new List<DataRow>();
         if( childeren.Count > 0 ) {
           // Add the children.
           for( int i = 0; i < droppedChildIndexes.Count; i++ ) {
@@ -1484,8 +1487,10 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
               droppedChildIndexes[i] = droppedChildIndexes[i] + correction;
             }
             InsertChildCase( droppedChildIndexes[i], startParent, childeren[i] );
+            newChilderen.Add( CasesDt.Rows[startParent] );
           }
         }
+        AdjustChildLevels( parentndx, parentLevel, newChilderen );
       }
       // Delete the dropped case.
       DeleteCase( droppedRow );
@@ -1496,8 +1501,8 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
 
     /// <summary>
     /// Re-bases a copied subtree under a new parent. The first row goes to parentLevel + 1. Later
-    /// rows at the first row's original level take the current level, and any other row steps one
-    /// deeper. For example, levels 4,5,4 under a new parent at level 5 become 6,7,7.
+    /// rows keep their depth relative to the first row's original level. For example, levels 4,5,4
+    /// under a new parent at level 5 become 6,7,6.
     /// </summary>
     private void AdjustChildLevels( int parentIndex, short parentLevel, List<DataRow> rows ) {
       short childLevel = 0;
@@ -1514,12 +1519,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
           childLevel++;
           rows[0].SetField( 1, childLevel );
         } else {
-          if( rows[i].Field<short>( 1 ) == rowLevel ) {
-            rows[i].SetField( 1, childLevel );
-          } else {
-            childLevel++;
-            rows[i].SetField( 1, childLevel );
-          }
+          rows[i].SetField( 1, (short)( childLevel + rows[i].Field<short>( 1 ) - rowLevel ) );
         }
       }
     }
@@ -1534,6 +1534,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
       for( int i = 3; i < CasesDt.Columns.Count; i++ ) {
         newRow[i] = row[i];
       }
+      newRow[GrpType == Incr_RecomEnum.RiskTree ? 4 : 5] = -1;
       CasesDt.Rows.Add( newRow );
 
     }
