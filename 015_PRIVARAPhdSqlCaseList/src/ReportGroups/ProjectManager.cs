@@ -691,11 +691,21 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups
                 phdAdo.clearParameters();
                 phdAdo.AddInputParameter<string>("inLabel", projLabel);
                 // After the save, looks up the server id by label to replace a temporary negative
-                // id. This assumes labels are unique, and a result of 0 or less leaves the row
+                // id. This assumes labels are unique, and a result of 0 or less leaves the id
                 // unchanged.
+                int oldPid = projectRow.Field<int>(projectIdPos);
                 pid = phdAdo.ExecuterScalar<int>(projlableSQL, CommandType.Text);
                 if (pid > 0)
                     projectRow.SetField<int>(projectIdPos, pid);
+                projectRow.SetField<int>(projectStatusPos, (int)RecordStatus.Clean);
+                int caseStatusPos = CasesDt.Columns.IndexOf("Status");
+                foreach (DataRow caseRow in ProjectCases.Select("ProjectId = " + oldPid.ToString()))
+                {
+                    if (pid > 0)
+                        caseRow.SetField<int>(0, pid);
+                    if (caseRow.Field<int>(caseStatusPos) == (int)RecordStatus.Insert)
+                        caseRow.SetField<int>(caseStatusPos, (int)RecordStatus.Clean);
+                }
             }
             catch (Exception ex)
             {
