@@ -161,7 +161,8 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups
                if (outKey > 0)
                 {
                     dr[0] = outKey;
-                    RptGroupBlindTable.Rows.Add(dr);
+                    if (dr.RowState == DataRowState.Detached)
+                        RptGroupBlindTable.Rows.Add(dr);
                     RptGroupBlindTable.AcceptChanges();
                 } 
             }
@@ -757,6 +758,8 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups
                 // and row edits in the save methods do not call it again.
                 AddEvents(true);
 
+                try
+                {
                 DataRow row = args.Row;
 
                 switch (args.Action)
@@ -777,9 +780,12 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups
                         break;
 
                 }
-                // Reattached after a normal return only; an exception from a save leaves the
-                // handler detached.
-                AddEvents();
+                }
+                finally
+                {
+                    // Reattached on every exit, including when a save throws.
+                    AddEvents();
+                }
             }
         }
 
