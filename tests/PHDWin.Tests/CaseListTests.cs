@@ -147,5 +147,21 @@ namespace PHDWin.Tests
             Assert.DoesNotContain(" where ", sql);
             Assert.EndsWith(" order by cc.CaseCaseId  option(recompile)", sql);
         }
+
+        [Fact]
+        public void RiskTree_SetPercentagesFromDisplayReadsASmallRiskAsAPercent()
+        {
+            // The constructor opens the DAL; the percentages use only the case table.
+            var tree = (PRIVARA.PhdSql.CaseList.ReportGroups.RiskTreeUI)FormatterServices.GetUninitializedObject(typeof(PRIVARA.PhdSql.CaseList.ReportGroups.RiskTreeUI));
+            GC.SuppressFinalize(tree);
+            tree.GetType().GetMethod("MakeCaseTable", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(int) }, null).Invoke(tree, new object[] { 0 });
+            var dt = tree.RiskTreeCases;
+            dt.Rows.Add("", (short)3, 1, "Base", -1, 100.0);
+            var child = dt.Rows.Add("", (short)4, 2, "Child", 1, 0.5);
+
+            tree.SetPercentages(dt.Rows[0], true);
+
+            Assert.Equal(0.5, child.Field<double>(7));
+        }
     }
 }

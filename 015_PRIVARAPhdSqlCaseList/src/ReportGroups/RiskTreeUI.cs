@@ -33,7 +33,7 @@ public class RiskTreeUI : Incremental_RecompleteCasesUi
 		int parentRowNdx = 0;
 		int rowCount = 0;
 		// Rows already in the table are kept, so the first group read starts after them.
-		if (CasesDt.Rows.Count > 1)
+		if (CasesDt.Rows.Count > 0)
 			parentRowNdx = CasesDt.Rows.Count;
 
         phdAdo.openConnection();
@@ -71,7 +71,7 @@ public class RiskTreeUI : Incremental_RecompleteCasesUi
 	public override void SetPercentages(int index, bool fromDisplay)
 	{
 		DataRow parentRow = CasesDt.Rows[index];
-		SetPercentages(parentRow,false);
+		SetPercentages(parentRow,fromDisplay);
 	}
 	
 	// dr Points to a Case Group
@@ -88,9 +88,9 @@ public class RiskTreeUI : Incremental_RecompleteCasesUi
 		do
 		{
 			riskOfCase = (double)CasesDt.Rows[ndx][5];
-			// Values above 1.0 are taken as percentages, so 1.0 itself is read as a fraction
-			// (100%), and a stored 0.5% would be read as 50%.
-			if (riskOfCase > 1.0)
+			// Display values are always percentages; otherwise values above 1.0 are taken as
+			// percentages, so 1.0 itself is read as a fraction (100%).
+			if (fromDisplay || riskOfCase > 1.0)
 				//Here riskOfCase is in % (i.e. 10), not in 0-1 range (0.1).
 				//We are converting from % to 0-1 range as below.
 				riskOfCase /= 100.0; //divide by 100 to switch from % (i.e. 10) to 0-1 range (0.1).
@@ -188,8 +188,8 @@ public class RiskTreeUI : Incremental_RecompleteCasesUi
                 dr[5] = cDr[4];
             x = (double)cDr[5];
             // Column 5 holds a percentage for display; it is written as a 0-1 fraction, so 12.34
-            // becomes 0.12.
-            dr[6] = Math.Round(x/100.0,2);
+            // becomes 0.1234.
+            dr[6] = Math.Round(x/100.0,4);
             dt.Rows.Add(dr);
         }
         writePortion(scenId); 
