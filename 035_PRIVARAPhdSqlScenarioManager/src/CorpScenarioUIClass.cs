@@ -191,8 +191,7 @@ namespace PRIVARA.PhdSql.ScenarioManager
         /// <returns></returns>
         public DataTable LoadCase(int projId, int scenId)
         {
-            // projId is ignored, and the project id passed on is always 1.
-            return scenarioCases.LoadCase(1, scenId);
+            return scenarioCases.LoadCase(projId, scenId);
         }
 
         /// <summary>

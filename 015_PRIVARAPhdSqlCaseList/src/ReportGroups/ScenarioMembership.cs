@@ -61,6 +61,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
         // keeps track of Sort Order columns and ids for cases added by the user
         private int[] sortCols;
         private int currentScenarioId;
+        private int currentProjectId;
         /// <summary>
         /// This is a per-scenario cache keyed by scenario id. LoadCase reuses an entry instead of
         /// querying again, so a scenario's rows reflect its first load until Clear empties the
@@ -69,6 +70,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
         private SortedList<int, DataTable> caseDataTables;       // secnario ids with cases from that scenario
         public DataTable LoadCase(int projId, int scenId) {
             int index = 0;
+            currentProjectId = projId;
             if (caseDataTables == null) {
                 caseDataTables = new SortedList<int, DataTable>();
             }
@@ -89,10 +91,13 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
         // read the database
         private void loadScenarioCases(int scenId) {
             // set up CasesDt for each
+            if (caseDataTables.ContainsValue(CasesDt)) {
+                CasesDt = CasesDt.Clone();
+            }
             MakeCaseTable();
-            // The argument passed here is 1, not a project id. AddParametersCases also binds
+            // The argument passed here is the project id given to LoadCase. AddParametersCases also binds
             // inScenId_1 from currentUser.ScenarioId, and the next line sets it again to scenId.
-            SetupLoadCases(1);
+            SetupLoadCases(currentProjectId);
             phdAdo.SetInputParameter<int>("inScenId_1", scenId);
             fillDataTable();
 			updateCaseNames(scenId);
@@ -332,7 +337,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
             for (int i = 0; i < sortColCount; i++) {
                 // A case id column in the destination shifts the loop forward one column and
                 // extends the count, so the case id itself is never copied as a sort value.
-                if (destRow.Table.Columns[i].ColumnName.ToUpper().Contains("CASEID") || destRow.Table.Columns[i].ColumnName.ToUpper().Contains("CASE ID")) {
+                if (destRow.Table.Columns[3 + i].ColumnName.ToUpper().Contains("CASEID") || destRow.Table.Columns[3 + i].ColumnName.ToUpper().Contains("CASE ID")) {
                     sortColCount++; 
                     i++;
                 }
