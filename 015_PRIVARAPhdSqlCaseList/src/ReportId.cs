@@ -104,8 +104,8 @@ namespace PRIVARA.PhdSql.CaseList
             ReportIdClass idElem;
             int ndx;
 
-            // With a single entry it is rewritten without checking oldId. Changing reportId does
-            // not re-sort the list, so later binary searches may miss.
+            // With a single entry it is rewritten without checking oldId. Otherwise the list is
+            // re-sorted after reportId changes so later binary searches stay valid.
             if (idList.Count == 1)
             {
                 idList[0].reportId = reportId;
@@ -120,6 +120,7 @@ namespace PRIVARA.PhdSql.CaseList
                 ndx = idList.BinarySearch(idElem);
                 idList[ndx].reportId = reportId;
                 idList[ndx].reportNamesId = rptNamesId;
+                idList.Sort();
             }
 
             return ndx;
