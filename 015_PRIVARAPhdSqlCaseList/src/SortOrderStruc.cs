@@ -170,6 +170,7 @@ namespace PRIVARA.PhdSql.CaseList
         // get copy of existing sort order
         public SortOrderStruc(SortOrderStruc struc)
         {
+            this.ado = phdSqlDalCl.CreatePhdSqlDal(true, "sort order structure");
             this.C_ListSortOrderId = -1;
             this.AllowSortChange = true;          
             this.Description = struc.Description;            
@@ -182,11 +183,11 @@ namespace PRIVARA.PhdSql.CaseList
             this.sortFields = new phdBaseListCl<SortFieldsStruc>();
 
             // A column id above 0 at index 0 means the source has no grand-total field, so a fresh
-            // one is built and the source's index 0 is skipped.
+            // one is built ahead of all the source's fields.
             if (struc.sortFields[0].C_ListColumnsId > 0)
             {
                 AddDefaultField(this); 
-                for (int i = 1; i < struc.sortFields.Count; i++)
+                for (int i = 0; i < struc.sortFields.Count; i++)
                 {
                     this.sortFields.Add(struc.sortFields[i]);
                 }
