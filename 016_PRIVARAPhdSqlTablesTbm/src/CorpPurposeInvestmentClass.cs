@@ -92,6 +92,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm {
                for (int i = 0; i < workList.Count; i++) {
                   row = workList[i];
                   SetRow(ref row);
+                  workList[i] = row;
                }
             }
             catch (Exception exc) {
