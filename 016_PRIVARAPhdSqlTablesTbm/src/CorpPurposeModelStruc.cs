@@ -27,8 +27,8 @@ namespace PRIVARA.PhdSql.Tables.Tbm
     //===============================================================
     public override bool Equals(object struc)
     {
-      // The unboxing cast throws on null or another type instead of returning false.
-      return Equals((CorpPurposeModelStruc)struc);
+      // Null or an object of another type is not equal.
+      return struc is CorpPurposeModelStruc && Equals((CorpPurposeModelStruc)struc);
     }
 
     //===============================================================
