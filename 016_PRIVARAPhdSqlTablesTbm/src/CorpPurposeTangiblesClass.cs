@@ -66,12 +66,13 @@ namespace PRIVARA.PhdSql.Tables.Tbm
 		}
 
 		/// <summary>
-		/// The struc argument is ignored, and no PrepRead is done. The read runs whatever command
-		/// text and parameters were last set.
+		/// Reads the rows for the PurposeInvestmentId and PurposeModelId of the struc argument.
 		/// </summary>
 		public override phdBaseListCl<CorpPurposeTangiblesStruc> getByPk(CorpPurposeTangiblesStruc struc)
 		{
+			PrepRead(struc.PurposeInvestmentId);
 			doTheRead();
+			workList.RemoveAll(x => x.PurposeInvestmentId != struc.PurposeInvestmentId || x.PurposeModelId != struc.PurposeModelId);
 
 			return workList;
 		}
