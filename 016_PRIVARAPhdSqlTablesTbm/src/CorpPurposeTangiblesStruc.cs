@@ -63,7 +63,15 @@ namespace PRIVARA.PhdSql.Tables.Tbm
     //===============================================================
     public override int GetHashCode()
     {
-      return base.GetHashCode();
+      unchecked
+      {
+        int hash = 17;
+        hash = hash * 31 + PurposeInvestmentId;
+        hash = hash * 31 + PurposeModelId;
+        hash = hash * 31 + TangModelDepreciationId;
+        hash = hash * 31 + InTangModelDepreciationId;
+        return hash;
+      }
     }
 
     //===============================================================
