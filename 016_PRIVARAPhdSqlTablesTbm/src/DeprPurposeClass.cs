@@ -404,7 +404,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
         initialLabel = label;
 
         // get all purposeModel labels like this
-        openedCon = OpenConn();
+        openedCon = OpenConn(true);
         ado.ExecuteReader();
         while (ado.Read())
         { labelList.Add(ado.GetString(0).Trim()); }
