@@ -55,7 +55,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
     //===============================================================
     public override int GetHashCode()
     {
-      return base.GetHashCode();
+      return unchecked((PurposeModelId * 397) ^ PurposeInvetmentId);
     }
 
     //===============================================================
