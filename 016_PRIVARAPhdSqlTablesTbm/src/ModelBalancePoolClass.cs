@@ -123,8 +123,8 @@ namespace PRIVARA.PhdSql.Tables.Tbm {
 
 
       /// <summary>
-      /// Replaces the cache with the rows for one cash template. These rows come back without an
-      /// order by, so a later getByLabel depends on its own Sort.
+      /// Replaces the cache with the rows for one cash template. These rows are sorted after the
+      /// read, so getByLabel can search them.
       /// </summary>
       public virtual phdBaseListCl<ModelBalancePoolStruc> getAll(int modelCashTemplateId) {
          bool result = false;
@@ -134,6 +134,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm {
          try {
             result = OpenConn();
             ReadRows();
+            workList.Sort();
          }
          catch (PhdDbException dbe) {
             throw (new Exception("Unable to read the Model.BalancePool table.", dbe));
