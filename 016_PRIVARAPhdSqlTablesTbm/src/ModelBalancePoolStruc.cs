@@ -74,9 +74,16 @@ namespace PRIVARA.PhdSql.Tables.Tbm {
 
       // GetHashCode must be overriden if Equals is overriden
       public override int GetHashCode() {
-         // Uses base hashing even though Equals compares by value, so equal records can hash
-         // differently.
-         return (base.GetHashCode());
+         // Combines the same fields that Equals compares, so equal records hash the same.
+         unchecked {
+            int hash = 17;
+            hash = hash * 31 + ModelBalancePoolId;
+            hash = hash * 31 + (Label == null ? 0 : Label.GetHashCode());
+            hash = hash * 31 + MonthsPerPeriod;
+            hash = hash * 31 + NumberOfPeriods;
+            hash = hash * 31 + ModelCashTemplateId;
+            return (hash);
+         }
       }
 
 
