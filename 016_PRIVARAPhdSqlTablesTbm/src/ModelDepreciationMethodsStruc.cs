@@ -72,9 +72,8 @@ namespace PRIVARA.PhdSql.Tables.Tbm
     //-(Over)--------------------------Method
     public override int GetHashCode()
       {
-      // The hash is the base object hash, not derived from the compared fields, so equal structs
-      // can hash differently.
-      return (base.GetHashCode());
+      // The hash is derived from the compared fields, so equal structs hash the same.
+      return (ModelDepreciationMethodsId.GetHashCode() ^ (Label == null ? 0 : Label.GetHashCode()));
       }
     //-(O)---------------Tests if all fields are equal returns bool -------------------
     //ModelDepreciationMethodsStruc
