@@ -306,7 +306,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
         PhdAdoClass.AddInputParameter<String>("idStr", ids.ToString());
         // The id list is split in SQL by dbo.DelimitedSplit on commas and joined to the table,
         // deleting every listed pool in one go.
-        PhdAdoClass.CmdText = @"delete from Model.DepreciationPool
+        PhdAdoClass.CmdText = @"delete t
           from Model.DepreciationPool t 
           inner join dbo.DelimitedSplit(@idStr, ',') ds on 
             ds.Item = t.ModelDepreciationPoolId; ";
