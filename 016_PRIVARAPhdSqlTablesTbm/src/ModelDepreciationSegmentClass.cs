@@ -115,21 +115,29 @@ namespace PRIVARA.PhdSql.Tables.Tbm
       IPhdAdo ado = null)
       {
       IPhdAdo phdAdo = null;
-      Base.phdBaseListCl<ModelDepreciationSegmentStruc> holdList = this.workList;
+      lock (lockObj)
+        {
+        Base.phdBaseListCl<ModelDepreciationSegmentStruc> holdList = this.workList;
 
-      this.workList = segList;
-      if (ado != null)
-        {
-        phdAdo = PhdAdoClass;
-        PhdAdoClass = ado;
-        }
-      // If setAll throws, the swapped workList and connection are not restored, so this instance
-      // keeps the caller's list and ado.
-      setAll();
-      this.workList = holdList;
-      if (ado != null)
-        {
-        PhdAdoClass = phdAdo;
+        this.workList = segList;
+        if (ado != null)
+          {
+          phdAdo = PhdAdoClass;
+          PhdAdoClass = ado;
+          }
+        // The swapped workList and connection are restored even if setAll throws.
+        try
+          {
+          setAll();
+          }
+        finally
+          {
+          this.workList = holdList;
+          if (ado != null)
+            {
+            PhdAdoClass = phdAdo;
+            }
+          }
         }
       }
 
