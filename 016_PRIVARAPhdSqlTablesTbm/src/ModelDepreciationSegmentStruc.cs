@@ -112,9 +112,16 @@ namespace PRIVARA.PhdSql.Tables.Tbm
       /// <returns> hash code </returns>
       public override int GetHashCode()
       {
-         // The hash stays per reference while Equals compares fields, so two equal rows can hash
-         // differently and dictionary or hash-set lookups by value will miss.
-         return base.GetHashCode();
+         // The hash is built from the same fields Equals compares, so equal rows hash alike.
+         unchecked
+         {
+            int hash = 17;
+            hash = hash * 31 + ModelDepreciationSegmentId;
+            hash = hash * 31 + ModelDepreciationId;
+            hash = hash * 31 + Year;
+            hash = hash * 31 + (Value == 0.0 ? 0.0 : Value).GetHashCode();
+            return hash;
+         }
       }
 
       public bool Equals(ModelDepreciationSegmentStruc struc)
