@@ -639,13 +639,13 @@ namespace PRIVARA.PhdSql.Tables.Tbm
          // An empty label selects the read for all templates and ignores templateId.
          if (inLabel != string.Empty)
          {
-            // The inner join leaves out tranches with no segments, so those never load; the isnull
-            // guard on the segment id therefore never applies.
+            // The left join keeps tranches with no segments; for those the isnull guard gives a
+            // segment id of 0.
             PhdAdoClass.CmdText = @"select mt.ModelTrancheId, mt.Label, mt.ModelCashTemplateId,
-                   isnull(mts.ModelTrancheSegmentId, 0), mts.ModelTrancheId, 
-                   mts.Threshold, mts.Value, mts.Sequence
+                   isnull(mts.ModelTrancheSegmentId, 0), isnull(mts.ModelTrancheId, 0), 
+                   isnull(mts.Threshold, 0), isnull(mts.Value, 0), mts.Sequence
             from Model.Tranche mt 
-              inner join Model.TrancheSegment mts on 
+              left join Model.TrancheSegment mts on 
                 mts.ModelTrancheId = mt.ModelTrancheId
             where (mt.ModelCashTemplateId = @inTemplateId and 
                    mt.Label = @inLabel) 
@@ -656,10 +656,10 @@ namespace PRIVARA.PhdSql.Tables.Tbm
          else
          {
             PhdAdoClass.CmdText = @"select mt.ModelTrancheId, mt.Label, mt.ModelCashTemplateId,
-                   isnull(mts.ModelTrancheSegmentId, 0), mts.ModelTrancheId, 
-                   mts.Threshold, mts.Value, mts.Sequence
+                   isnull(mts.ModelTrancheSegmentId, 0), isnull(mts.ModelTrancheId, 0), 
+                   isnull(mts.Threshold, 0), isnull(mts.Value, 0), mts.Sequence
             from Model.Tranche mt 
-              inner join Model.TrancheSegment mts on 
+              left join Model.TrancheSegment mts on 
                 mts.ModelTrancheId = mt.ModelTrancheId
             order by mt.ModelCashTemplateId, mt.Label, mts.Sequence;";
          }
@@ -676,10 +676,10 @@ namespace PRIVARA.PhdSql.Tables.Tbm
          PhdAdoClass.CmdType = CommandType.Text;
 
          PhdAdoClass.CmdText = @"select mt.ModelTrancheId, mt.Label, mt.ModelCashTemplateId,
-                 isnull(mts.ModelTrancheSegmentId, 0), mts.ModelTrancheId, 
-                 mts.Threshold, mts.Value, mts.Sequence
+                 isnull(mts.ModelTrancheSegmentId, 0), isnull(mts.ModelTrancheId, 0), 
+                 isnull(mts.Threshold, 0), isnull(mts.Value, 0), mts.Sequence
           from Model.Tranche mt 
-            inner join Model.TrancheSegment mts on 
+            left join Model.TrancheSegment mts on 
               mts.ModelTrancheId = mt.ModelTrancheId
           where (mt.ModelCashTemplateId = @inMcId) 
           order by mt.ModelCashTemplateId, mt.Label, mts.Sequence;";
