@@ -284,7 +284,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
     private void PrepRead()
     {
       base.PhdAdoClass.clearParameters();
-      base.PhdAdoClass.CmdType = CommandType.StoredProcedure;
+      base.PhdAdoClass.CmdType = CommandType.Text;
       base.PhdAdoClass.CmdText =
         @"select mts.ModelTrancheSegmentId, mts.ModelTrancheId,
                  mts.Sequence, mts.Threshold, mts.Value
@@ -315,9 +315,9 @@ namespace PRIVARA.PhdSql.Tables.Tbm
 
       workStruct.ModelTrancheSegmentId = base.PhdAdoClass.GetInt32(0);
       workStruct.ModelTrancheId = base.PhdAdoClass.GetInt32(1);
-      workStruct.Threshold = base.PhdAdoClass.GetDouble(2);
-      workStruct.Value = base.PhdAdoClass.GetDouble(3);
-      workStruct.Sequence = base.PhdAdoClass.GetInt32(4);
+      workStruct.Threshold = base.PhdAdoClass.GetDouble(3);
+      workStruct.Value = base.PhdAdoClass.GetDouble(4);
+      workStruct.Sequence = base.PhdAdoClass.GetInt32(2);
     }
     #region helpers
     /// <summary>
