@@ -65,11 +65,11 @@ namespace PRIVARA.PhdSql.Tables.Tbm
       return "";
     }
     /// <summary>
-    /// Object identity hash, so two rows that are Equals can still hash differently.
+    /// Hash of the two ids, so two rows that are Equals hash the same.
     /// </summary>
     public override int GetHashCode()
     {
-      return base.GetHashCode();
+      return unchecked(ModelTrancheSegmentId * 397) ^ ModelTrancheId;
     }
 
     /// <summary>
