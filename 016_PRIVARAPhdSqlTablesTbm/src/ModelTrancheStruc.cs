@@ -83,7 +83,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
     }
     public override int GetHashCode()
     {
-      return base.GetHashCode();
+      return ModelTrancheId.GetHashCode() ^ (Label == null ? 0 : Label.GetHashCode());
     }
 
     /// <summary>
