@@ -88,9 +88,8 @@ namespace PRIVARA.PhdSql.Tables.Tbm
 
 		public override phdBaseListCl<CorpPurposeModelStruc> getByLabel(CorpPurposeModelStruc struc)
 		{
-			// Appends the single match to WorkList. On a miss the appended struct is the cleared
-			// one from the lookup, not nothing.
-			WorkList.Add(getByLabel(struc.Label));
+			// The lookup leaves the single match in WorkList. On a miss nothing is added.
+			getByLabel(struc.Label);
 			return WorkList;
 		}
 
