@@ -85,7 +85,7 @@ namespace PRIVARA.PhdSql.Tables.ReportOutTables
                                   "                                           EconomicEUR, TechnicalEUR, RptDateQi, RptDateDecl, RptDateHyp, ECLQf)\r\n" +
                                   "           select rs.SumCaseId, #rptId#, rpt.CorpProductId, 0, max(rpt.Scenario),\r\n" +
                                   "                  sum(rpt.RptDateCum), sum(rpt.ActCum), max(rpt.sop), max(rpt.eop), sum(rpt.EconomicEUR), sum(rpt.TechnicalEUR),\r\n" +
-                                  "           \t   sum(rpt.RptDateQi), sum(rpt.RptDateDecl), sum(rpt.RptDateDecl), sum(rpt.ECLQf)\r\n" +
+                                  "           \t   sum(rpt.RptDateQi), sum(rpt.RptDateDecl), sum(rpt.RptDateHyp), sum(rpt.ECLQf)\r\n" +
                                   "           from PhdReports.PhdRpt.ReportSummaries_#rptId# rs\r\n" +
                                   "           inner join phdreports.phdrpt.RptProductTech_#rptId# rpt on \r\n" +
                                   "             rpt.RptCaseId = rs.CaseId\r\n" +
@@ -271,7 +271,10 @@ namespace PRIVARA.PhdSql.Tables.ReportOutTables
         if (checkScenCol == true)
         {
           workTable.AddRptColumn("Scenario", "nchar", 60, false, false);
-          workTable.AddPkColumn("Scenario", " asc ");
+          if (buldIndexes == false)
+          {
+            workTable.AddPkColumn("Scenario", " asc ");
+          }
         }
       }
 
