@@ -37,6 +37,8 @@ namespace PRIVARA.PhdSql.Tables.ReportOutTables
             this.ado = phdSqlDalCl.CreatePhdSqlDal("PhdReports", "reports");
             readEconOutputTables = new ReadEconOutputTables(ado);
             this.runAsync = runAsync;
+            reportId = rptId;
+            reportNameId = rptNameId;
             // Starts with empty statement lists and the alias counter at 0.
             ClearWorkers();
         }
@@ -394,10 +396,10 @@ namespace PRIVARA.PhdSql.Tables.ReportOutTables
                     if (excludeTables[ind].colNames.Count > 0)
                     {
                         sb = new StringBuilder();
-                        // Only the statement for table index 0 carries the creation of #caseIds.
+                        // Only the first queued statement carries the creation of #caseIds.
                         // The later statements reuse that temp table, which works because
                         // SetExculdes sends them all in one batch.
-                        if (ind == 0)
+                        if (excludesQueryList.Count == 0)
                         {
                             BuildSummaryMerge(sb, excludeTables[ind], reportControlId, true);
                         }
@@ -558,7 +560,7 @@ namespace PRIVARA.PhdSql.Tables.ReportOutTables
             connStr = phdSqlDalCl.GetDefaultConnStr();
 
             ado.CmdType = CommandType.Text;
-            ado.CmdText = @"select cs.CaseCaseId
+            ado.CmdText = @"select rcl.ReportRunCaseId
           from #dbName#.Cases.ScenarioSettings cs
           inner join #dbName#.Cases.ScenarioReport sr on
             sr.ScenarioId = cs.CorpScenarioId and
