@@ -97,17 +97,17 @@ namespace PRIVARA.PhdSql.Tables.ReportOutTables
 
             if (TotalTable)
             {
-                // Replace runs over the whole builder, so every "rce" in the statement, including
-                // inside column labels, becomes the table prefix.
+                // Replace runs only over the from/group by text, so the "rce" alias there becomes
+                // the table prefix while table names and column labels are left as they are.
                 mergeSelectStmt.Append(" from phdReports.phdRpt." + outTable.tableName +
-                "Tot_" + reportControlId.ToString() + " rce group by rce.ReportRunCaseId, rce.BaseIncr) as ")
-                .Replace("rce", tabPrefix);
+                "Tot_" + reportControlId.ToString() + " rce group by rce.ReportRunCaseId, rce.BaseIncr) as "
+                .Replace("rce", tabPrefix));
             }
             else
             {
                 mergeSelectStmt.Append(" from phdReports.phdRpt." + outTable.tableName +
-                    "_" + reportControlId.ToString() + " rce group by rce.ReportRunCaseId, rce.BaseIncr) as ")
-                .Replace("rce", tabPrefix);
+                    "_" + reportControlId.ToString() + " rce group by rce.ReportRunCaseId, rce.BaseIncr) as "
+                .Replace("rce", tabPrefix));
             }
             return mergeSelectStmt;
         }
