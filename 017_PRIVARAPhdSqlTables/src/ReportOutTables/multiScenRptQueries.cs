@@ -60,11 +60,10 @@ namespace PRIVARA.PhdSql.Tables.ReportOutTables
                 }
                 sumMaxName.Label = outTable.columns[indx].ColLabel;
 
-                // Relies on sumMaxColumns holding every column label of this table; a label with
-                // no rule gives a negative index and the indexer throws.
+                // A label with no rule gives a negative index and is added like a summed column.
                 index = sumMaxColumns.BinarySearch(sumMaxName);
 
-                if (sumMaxColumns[index].columnAgg == "max")
+                if (index >= 0 && sumMaxColumns[index].columnAgg == "max")
                 {
                     mergeMatchedStmt.Append("target." + outTable.columns[indx].ColLabel + 
                         " = case when source." + outTable.columns[indx].ColLabel + " > target." + 
@@ -216,7 +215,7 @@ macroProductTable.Append("if (object_id('tempdb..#monthly') is null) begin \r\n 
             }
             // ApplyMultiplier = 1 scales the value before aggregating, e.g. sum(rce.Oil * 0.5);
             // any other value leaves it unscaled.
-            if (sumMaxColumns[index].ApplyMultiplier == 1)
+            if (index >= 0 && sumMaxColumns[index].ApplyMultiplier == 1)
             {
                 // multiplier.ToString() uses the current culture, so a culture with a comma
                 // decimal separator would change the SQL text.
@@ -321,9 +320,9 @@ macroProductTable.Append("if (object_id('tempdb..#monthly') is null) begin \r\n 
         public StringBuilder BuildMergeSelectColumnsAnnual(EconOutTables outTable, string tName, int scenId,
             int multiScenRptId, int reportControlId, bool TotalTable, int numberMonths, double multiplier)
         {
-            // Uses > rather than >=, so a row dated exactly at maxEcoDate falls in neither the
-            // monthly nor the annual merge.
-            string subQJoinClause = " inner join #monthly m on \r\n         m.caseId = #p#.reportruncaseId and \r\n         #p#.ecoDate > m.maxEcoDate\r\n         group by #p#.ReportRunCaseId, #p#.ecoDate, #p#.BaseIncr) as ";
+            // Uses >= so a row dated exactly at maxEcoDate, which the monthly merge excludes,
+            // is rolled in here.
+            string subQJoinClause = " inner join #monthly m on \r\n         m.caseId = #p#.reportruncaseId and \r\n         #p#.ecoDate >= m.maxEcoDate\r\n         group by #p#.ReportRunCaseId, #p#.BaseIncr) as ";
             string tabPrefix = simplePrefix(outTable.tableName).ToLower();
             StringBuilder mergeSelectStmt = commaDelimitedAggregateColumnList(outTable, tabPrefix, multiplier);
             subQJoinClause = subQJoinClause.Replace("#p#", tabPrefix);
