@@ -20,7 +20,7 @@ namespace PRIVARA.PhdSql.Tables.ReportOutTables
             // returns the cached list.
             if (recentTableName != tableName)
             {
-                recentTableName = tableName;
+                recentTableName = null;
             PhdSqlConnStrCl phdConn = phdSqlDalCl.GetDefaultConnStr();
                 var ado = phdSqlDalCl.CreatePhdSqlDal("rptProducts", phdConn);
             list = new List<sumMaxByType>();
@@ -49,6 +49,7 @@ namespace PRIVARA.PhdSql.Tables.ReportOutTables
             // Sorted case-insensitively by label so BinarySearch in the query builders finds
             // entries.
             list.Sort();
+            recentTableName = tableName;
                 phdSqlDalCl.DestroyPhdSqlDal("rptProducts");
             }
             return list;
