@@ -308,11 +308,13 @@ namespace PRIVARA.PhdSql.Tables.Rpt
 
             switch (columnType)
             {
+                case "varchar":
                 case "char":
                     // Padding to the name's own length leaves it unchanged; ColumnSize is not used
                     // in this step.
                     sb.Append(column.PadRight(column.Length));
                     break;
+                case "nvarchar":
                 case "nchar":
                     sb.Append(column.PadRight(column.Length));
                     break;
@@ -329,9 +331,8 @@ namespace PRIVARA.PhdSql.Tables.Rpt
                 case "bit":
                     sb.Append(column.PadRight(column.Length));
                     break;
-                // Column types outside this list add no name but still add a delimiter, while
-                // FormatDataColumn uses a different type list, so header and data columns can fall
-                // out of line.
+                // Column types outside this list add no name but still add a delimiter, matching
+                // the empty field FormatDataColumn writes for them.
                 default:
                     break;
             }
@@ -388,8 +389,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
                     dataLine.Append(ado.GetBoolean(index).ToString());
                     break;
 
-                // Types not listed here, varchar among them for the header, add a delimiter and
-                // then an empty field.
+                // Types not listed here add a delimiter and then an empty field.
                 default:
                     break;
 
