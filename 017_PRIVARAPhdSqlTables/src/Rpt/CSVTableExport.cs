@@ -238,6 +238,8 @@ namespace PRIVARA.PhdSql.Tables.Rpt
             // Rosetta. This will need to be replaced with the [Unique ID] column
             if (metaData.TableColumns[0].ColumnName == "ReportRunCaseId")
                 queryString.Append("isnull(" + caseEcoAlias + metaData.TableColumns[0].ColumnName + ", " + csvAlias + "[case id])");
+            else
+                queryString.Append(caseEcoAlias + metaData.TableColumns[0].ColumnName);
             // The addition of the addiditonal columns provided in the csvSelect structure
             if (csvSelect != null)
             {
@@ -282,7 +284,8 @@ namespace PRIVARA.PhdSql.Tables.Rpt
                 }
             }
             // The sort key uses the alias rcl, which has to be defined in the csvJoin text.
-            orderByClause.Append(" order by rcl.sortId");
+            if (csvJoin != null)
+                orderByClause.Append(" order by rcl.sortId");
 
             // Schema and table names are quoted, while column names and csvJoin text go into the
             // query as they are.
