@@ -61,9 +61,8 @@ namespace PRIVARA.PhdSql.Tables.Rpt
             retSt = OpenOutputFile();
             if (retSt)
             {
-                // The result of ReadQuery is discarded, so a failed query still returns true and
-                // the viewer still opens on a file that may be empty.
-                ReadQuery(query);
+                // A failed query returns false, so the viewer is not opened on the file.
+                retSt = ReadQuery(query);
                 CloseOutputFile();
             }
 
