@@ -51,8 +51,14 @@ namespace PRIVARA.PhdSql.Tables.Rpt
 
     public override int GetHashCode()
     {
-      // Uses the reference hash, so equal records may hash differently.
-      return base.GetHashCode();
+      // Combines the same fields that Equals compares.
+      unchecked
+      {
+        int hash = InterestTypeId;
+        hash = hash * 31 + (Label == null ? 0 : Label.GetHashCode());
+        hash = hash * 31 + (Description == null ? 0 : Description.GetHashCode());
+        return hash;
+      }
     }
 
     // IEquatable<LabelStreamInterestTypeStruc> Member
