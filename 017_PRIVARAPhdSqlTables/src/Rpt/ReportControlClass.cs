@@ -168,9 +168,8 @@ namespace PRIVARA.PhdSql.Tables.Rpt
                 workList[inx] = tmpInst;
                 break;
               case RecordStatus.Change:
-                // Modified rows go through the same insert procedure as new ones, and the id it
-                // returns is dropped.
-                AddReport(tmpInst);
+                // Modified rows go through the update procedure, and the id it returns is dropped.
+                UpsertTable(ref tmpInst, PhdAdoClass);
                 workList[inx] = tmpInst;
                 break;
               case RecordStatus.Delete:
@@ -196,18 +195,24 @@ namespace PRIVARA.PhdSql.Tables.Rpt
     }
 
     /// <summary>
-    /// Runs in a transaction of its own that ends in finally, whether or not the delete worked.
+    /// Opens and ends its own transaction only when no connection is open yet; inside setAll it
+    /// joins the caller's connection.
     /// </summary>
     public void DeleteReport(int reportId)
     {
+      bool doIt = false;
       PhdAdoClass.clearParameters();
       PhdAdoClass.AddInputParameter<int>("inReportControlId", reportId);
       PhdAdoClass.CmdType = CommandType.StoredProcedure;
       PhdAdoClass.CmdText = "PhdReports.phdRpt.DeleteReportContorl";
       try
       {
-        PhdAdoClass.openConnection();
-        PhdAdoClass.BeginTransaction();
+        if (PhdAdoClass.State != ConnectionState.Open)
+        {
+          PhdAdoClass.openConnection();
+          PhdAdoClass.BeginTransaction();
+          doIt = true;
+        }
         PhdAdoClass.ExecuteNonQuery();
       }
       catch (Exception ex)
@@ -217,7 +222,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
       }
       finally
       {
-        if (PhdAdoClass.State != ConnectionState.Closed)
+        if (doIt && PhdAdoClass.State != ConnectionState.Closed)
         {
           if (PhdAdoClass.TransactionActive) PhdAdoClass.EndTransaction();
           PhdAdoClass.closeConnection();
