@@ -41,8 +41,8 @@ namespace PRIVARA.PhdSql.Tables.Rpt
 
     public override bool Equals(object struc)
     {
-      // Throws InvalidCastException when given an object of another type.
-      return Equals((ReportControlStruc)struc);
+      // Returns false when given null or an object of another type.
+      return struc is ReportControlStruc && Equals((ReportControlStruc)struc);
     }
 
     public static bool operator ==(ReportControlStruc leftSide, ReportControlStruc rightSide)
@@ -64,9 +64,16 @@ namespace PRIVARA.PhdSql.Tables.Rpt
 
     public override int GetHashCode()
     {
-      // Uses the reference hash, so two equal records can hash differently; do not use them as
-      // dictionary keys by value.
-      return base.GetHashCode();
+      // Uses the same fields as Equals, so equal records hash alike.
+      unchecked
+      {
+        int hash = 17;
+        hash = hash * 31 + ReportControlId;
+        hash = hash * 31 + ReportNamesId;
+        hash = hash * 31 + UserId;
+        hash = hash * 31 + (ReportName == null ? 0 : ReportName.GetHashCode());
+        return hash;
+      }
     }
 
     // IEquatable<ReportControlStruc> Member
