@@ -317,10 +317,10 @@ namespace PRIVARA.PhdSql.Tables.Rpt
         private int UpsertTable(ref ReportGroupStruc struc, IPhdAdo phdAdo)
         {
             SetupUpdate(struc, phdAdo);
-            // The 3 passed here is taken as the position of outAutoId, the fifth parameter,
+            // The 4 passed here is taken as the position of outAutoId, the fifth parameter,
             // counted from zero at inReportGroupId.
             int retVal = phdAdo.ExecuteNonQueryOut("phdRpt.Upsert_ReportGroupGrp",
-                CommandType.StoredProcedure, 3);
+                CommandType.StoredProcedure, 4);
             
             // Marks the row as saved so that a later setAll skips it.
             struc.Status = RecordStatus.Clean;
