@@ -68,7 +68,10 @@ public class ReportGroupStruc : IEquatable<ReportGroupStruc>,
 
 	public override int GetHashCode()
 	{
-		return base.GetHashCode();
+		unchecked
+		{
+			return (ReportGroupId * 397) ^ (Label == null ? 0 : Label.GetHashCode());
+		}
 	}
 
 	public bool Equals(ReportGroupStruc struc)
