@@ -71,7 +71,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
             Status = Common.RecordStatus.Insert;
         }
 
-        public override bool Equals(object struc) { return Equals((ReportNamesStruc)struc); }
+        public override bool Equals(object struc) { ReportNamesStruc other = struc as ReportNamesStruc; return (object)other != null && Equals(other); }
 
         public static bool operator ==(ReportNamesStruc leftSide, ReportNamesStruc rightSide)
         {
