@@ -50,7 +50,17 @@ namespace PRIVARA.PhdSql.Tables.Rpt
         {
             return "";
         }
-        public override int GetHashCode() { return base.GetHashCode(); }
+        public override int GetHashCode()
+        {
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + ReportSpecialTablesId;
+                hash = hash * 31 + ReportNamesId;
+                hash = hash * 31 + (Label == null ? 0 : Label.GetHashCode());
+                return hash;
+            }
+        }
 
         /// <summary>
         /// Status and the two flags are left out, so an edited copy still matches its source while
