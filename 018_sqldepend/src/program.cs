@@ -107,8 +107,7 @@ namespace sql_depend
                 myself.SetupObjects();
 
                 // DeletingCompleted is reset and deleteRunning is set before the startup
-                // deletions, so the UI sees deletion as busy during them. Nothing in this method
-                // clears deleteRunning afterwards.
+                // deletions, so the UI sees deletion as busy during them.
                 myself.DeletingCompleted.Reset();
                 myself.deleteRunning.Set();
 
@@ -116,6 +115,10 @@ namespace sql_depend
                 myself.deleteCases = new DeleteCaseScenClass(myself.sqlConnStr, myself.traceSw.Enabled, myself.importPause, myself.importPause_2);
                 // delete all the cases needing deletion at startup.
                 myself.deleteCasesStartup();
+
+                // startup deletions are done, signal the UI
+                myself.deleteRunning.Reset();
+                myself.DeletingCompleted.Set();
                 
                 // Setup our mutex
                 bool mutexSuccess = myself.SetupMutex();
@@ -376,9 +379,10 @@ namespace sql_depend
 
                 case SqlNotificationType.Subscribe:
                     // Subscribe notifications report a failed subscription. This prints and then
-                    // re-subscribes like any other type.
+                    // returns without re-subscribing.
                     Console.WriteLine("Table was Changed"); 
-                    break;
+                    Trace.WriteLineIf(this.traceSw.Enabled, "Subscription failed, not re-subscribing. " + notif.Info.ToString());
+                    return;
                 default:
                     break;
             }
@@ -504,6 +508,7 @@ namespace sql_depend
                 Trace.WriteLineIf(this.traceSw.Enabled, "parseCommandLine, Count of arguments is wrong, check for typo in the label.");
 
                 retVal = false;
+                return retVal;
             }
             else
             {
