@@ -239,7 +239,7 @@ namespace PRIVARA.PhdSql.Tables.Base
         "\r\n        inner join cases.Investment i on " +
         "\r\n          i.CaseCaseId = c.CaseCaseId" +
         "\r\n        inner join cases.Qualifier q on " +
-        "\r\n          q.CorpScenarioId = 1 and " +
+        "\r\n          q.CorpScenarioId = @inScenId and " +
         "\r\n          q.CaseCaseId = c.CaseCaseId and " +
         "\r\n          q.CorpQualifierTypeId = 6 and " +       // investment
         "\r\n          q.QualifierHasData = i.CorpQualifierId" +
