@@ -75,9 +75,15 @@ namespace PRIVARA.ProjectsProspects
 
     public override int GetHashCode()
     {
-      // The hash is by reference, so instances that compare equal can still hash differently in
-      // dictionaries and sets.
-      return base.GetHashCode();
+      // The hash uses the same fields as Equals, so instances that compare equal hash alike.
+      unchecked
+      {
+        int hash = 17;
+        hash = (hash * 31) + this.ProjectId.GetHashCode();
+        hash = (hash * 31) + (this.Label == null ? 0 : this.Label.GetHashCode());
+        hash = (hash * 31) + this.StartDate.GetHashCode();
+        return hash;
+      }
     }
 
 
