@@ -104,9 +104,8 @@ namespace PRIVARA.PhdSql.CreateDal
                 else
                 {
                     // decrement the usage count
-                    DalList.Remove(dalLabel);
-                    // The entry object is decremented after it has been taken out of the
-                    // dictionary. Only a caller that still holds this object sees the new count.
+                    // The entry object stays in the dictionary and is decremented in place, so
+                    // later lookups of this label see the new count.
                     key.count--;
                 }
             }
