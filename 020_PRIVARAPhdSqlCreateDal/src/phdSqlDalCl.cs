@@ -79,8 +79,8 @@ namespace PRIVARA.PhdSql.CreateDal
                 }
                 else
                 {
-                    // The label is taken out first so that the Add below does not throw on a
-                    // duplicate key. DestroyPhdSqlDal also changes count, so the net count after
+                    // The label is released first and then stored again below.
+                    // DestroyPhdSqlDal also changes count, so the net count after
                     // this branch depends on its value before. From 1, the entry is removed
                     // without a decrement and then goes to 2. From 3, it goes to 2 and back to 3.
                     DestroyPhdSqlDal(dalLabel);
@@ -88,7 +88,7 @@ namespace PRIVARA.PhdSql.CreateDal
                     // The newest connection string for a label replaces the stored one. Accessors
                     // built earlier keep whatever they were built with.
                     count.connStr = phdConnStr;
-                    DalList.Add(dalLabel, count);
+                    DalList[dalLabel] = count;
                     result = new sqlDbCl(phdConnStr);
                 }
             }
@@ -326,6 +326,12 @@ namespace PRIVARA.PhdSql.CreateDal
             // only add/remove/search this list in a locked thread
             lock (_lockObj)
             {
+                connectionCount defaultCount;
+                if (DalList.TryGetValue(DefaultDal, out defaultCount))
+                {
+                    defaultCount.connStr = phdConnStr;
+                }
+
                 // refresh the instances in the list, dropping the empty ones
                 for (int dx = TableIdCl.adoList.Count - 1; 0 <= dx; dx--)
                 {
@@ -405,23 +411,24 @@ namespace PRIVARA.PhdSql.CreateDal
             // create a dummy connectionCount object to do the search
             connectionCount key = null;
 
-            // see if the dal has been constructed
-            if (DalList.TryGetValue(dalLabel, out key))
+            lock (_lockObj)
             {
-                // we just removed the last instance
-                if (key.count == 1)
+                // see if the dal has been constructed
+                if (DalList.TryGetValue(dalLabel, out key))
                 {
-                    // Once the last user is gone, the label is no longer known to
-                    // HasDalBeenCreated or to the label-only CreatePhdSqlDal.
-                    DalList.Remove(dalLabel);
-                }
-                else
-                {
-                    // decrement the usage count
-                    DalList.Remove(dalLabel);
-                    // The entry is out of the dictionary when it is decremented. Only callers
-                    // holding the object, such as CreatePhdSqlDal re-adding it, see the new count.
-                    key.count--;
+                    // we just removed the last instance
+                    if (key.count == 1)
+                    {
+                        // Once the last user is gone, the label is no longer known to
+                        // HasDalBeenCreated or to the label-only CreatePhdSqlDal.
+                        DalList.Remove(dalLabel);
+                    }
+                    else
+                    {
+                        // decrement the usage count
+                        // The entry stays in the dictionary with the lower count.
+                        key.count--;
+                    }
                 }
             }
         }

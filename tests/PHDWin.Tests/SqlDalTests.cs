@@ -41,5 +41,15 @@ namespace PHDWin.Tests
             Assert.Same(rows, cmd.Parameters["inTable"].Value);
             Assert.False(cmd.Parameters.Contains("outAutoId"));
         }
+
+        [Fact]
+        public void DestroyPhdSqlDal_WhileAnotherUserHoldsTheLabel_KeepsTheLabel()
+        {
+            phdSqlDalCl.CreatePhdSqlDal("tests-shared", new PhdSqlConnStrCl("srv", "db"));
+            phdSqlDalCl.CreatePhdSqlDal("tests-shared", new PhdSqlConnStrCl("srv", "db"));
+            phdSqlDalCl.DestroyPhdSqlDal("tests-shared");
+            Assert.True(phdSqlDalCl.HasDalBeenCreated("tests-shared"));
+            Assert.NotNull(phdSqlDalCl.CreatePhdSqlDal("tests-shared", ""));
+        }
     }
 }
