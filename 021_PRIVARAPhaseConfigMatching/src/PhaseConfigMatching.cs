@@ -175,6 +175,7 @@ namespace PRIVARA.PhaseConfig.Matching
         /// </summary>
         public void ExecutePhaseConfigMatch()
         {
+            nonmerge = false;
             // Temp mapping table
             // The temp table referred to by _tempTableName, and containing the columns defined by _srcPhaseConfigIdCol and _trgPhaseConfigIdCol
             PhaseConfigMathingDataCl.Create_Drop_TempTable(_targetDal.PhdAdoClass, _tempTableName, _srcPhaseConfigIdCol, _trgPhaseConfigIdCol);
@@ -441,9 +442,9 @@ namespace PRIVARA.PhaseConfig.Matching
                 var t = targetList[i];
 
                 PhaseConfigEquality _csre;
-                // nonmerge is set only by ExecutePhaseConfigMatchSingle and is never reset, so
-                // after one single match this instance keeps using CompareSingle and raw product
-                // ids for every later call, ExecutePhaseConfigMatch included.
+                // nonmerge is set by ExecutePhaseConfigMatchSingle and cleared by
+                // ExecutePhaseConfigMatch, so CompareSingle and raw product ids are used
+                // only for single matches.
                 if (nonmerge)
                 { 
                      _csre = CompareSingle(sourceInstance as PhaseConfigModel, t as PhaseConfigModel, PhaseConfigCompareOn.All);
