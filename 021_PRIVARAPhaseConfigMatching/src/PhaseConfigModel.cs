@@ -71,7 +71,7 @@ namespace PRIVARA.PhaseConfig.Matching
         public static explicit operator ModelPhaseConfigurationStruc(PhaseConfigModel model)
         {
             var struc = new ModelPhaseConfigurationStruc();
-            if (model == null)
+            if ((Object)model == null)
             {
                 return struc;
             }
