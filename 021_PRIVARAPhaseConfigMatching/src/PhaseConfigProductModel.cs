@@ -64,7 +64,7 @@ namespace PRIVARA.PhaseConfig.Matching
         public static explicit operator ModelPhaseConfigProductsStruc(PhaseConfigProductModel model)
         {
             var struc = new ModelPhaseConfigProductsStruc();
-            if(model == null)
+            if((Object)model == null)
             {
                 return struc;
             }
@@ -78,9 +78,9 @@ namespace PRIVARA.PhaseConfig.Matching
             struc.XMLForm = model.XMLForm;
             struc.Status = model.Status;
             var productFormulaStrucs = new phdBaseListCl<ModelProductFormulaStruc>();
-            // A formula row is written only when BinForm has bytes. A null BinForm throws here,
+            // A formula row is written only when BinForm has bytes. A null BinForm writes no row,
             // which can happen if it was assigned directly rather than set by the conversion.
-            if(model.BinForm.Length != 0)
+            if(model.BinForm != null && model.BinForm.Length != 0)
             {
                 productFormulaStrucs.Add(new ModelProductFormulaStruc()
                 {
@@ -147,9 +147,18 @@ namespace PRIVARA.PhaseConfig.Matching
 
         public override int GetHashCode()
         {
-            // This returns reference identity, so two products that are equal by settings usually
-            // get different hash codes and will not match as keys in hashed collections.
-            return base.GetHashCode();
+            // Combines the same settings that Equals compares, so products equal by settings
+            // get the same hash code.
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + (Label ?? "").Trim().ToLower().GetHashCode();
+                hash = hash * 31 + ProductType.GetHashCode();
+                hash = hash * 31 + HistoryBasis.GetHashCode();
+                hash = hash * 31 + ProjectionBasis.GetHashCode();
+                hash = hash * 31 + (CanonicalFormula == null ? 0 : CanonicalFormula.GetHashCode());
+                return hash;
+            }
         }
         #endregion
     }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using PRIVARA.Common;
 using PRIVARA.PhaseConfig.Matching;
+using PRIVARA.PhdSql.Tables.Corp;
 using Xunit;
 
 namespace PHDWin.Tests
@@ -29,6 +30,14 @@ namespace PHDWin.Tests
             Assert.Equal(PhaseConfigEquality.SubSet, matching.CompareSingle(target, source, PhaseConfigCompareOn.All));
             target.MajorPhaseId = 2;
             Assert.Equal(PhaseConfigEquality.None, matching.Compare(source, target, PhaseConfigCompareOn.All));
+        }
+
+        [Fact]
+        public void ProductWithNoFormulaSet_ConvertsToARecordWithoutFormulaRows()
+        {
+            var struc = (ModelPhaseConfigProductsStruc)new PhaseConfigProductModel { Label = "Oil" };
+            Assert.Equal("Oil", struc.ProductLabel);
+            Assert.Empty(struc.Formulas);
         }
     }
 }
