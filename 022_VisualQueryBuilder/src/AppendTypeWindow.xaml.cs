@@ -363,7 +363,7 @@ namespace VisualQueryBuilder
                 {
                     // Drops the source query's own WHERE and everything after it, so only grid
                     // criteria filter the rows.
-                    parseToJoin = parseToJoin.Substring(0, parseToJoin.IndexOf(" WHERE "));
+                    parseToJoin = parseToJoin.Substring(0, parseToJoin.ToUpper().IndexOf(" WHERE "));
                 }
 
                 for (var l = 0; l < this.DT.Rows.Count; l++)
@@ -409,17 +409,17 @@ namespace VisualQueryBuilder
                             && this.DT.Rows[k]["Or1"].ToString() != "-"
                             && this.DT.Rows[k]["Or2"].ToString() == "-")
                         {
-                            Where += "\n AND " + this.DT.Rows[k]["Where"]?.ToString() + " = '" + this.DT.Rows[k]["Criteria"]?.ToString().Replace("'", "''") + "'" +
-                                                  "\n OR " + this.DT.Rows[k]["Where"]?.ToString() + " = '" + this.DT.Rows[k]["Or1"]?.ToString().Replace("'", "''") + "'";
+                            Where += "\n AND (" + this.DT.Rows[k]["Where"]?.ToString() + " = '" + this.DT.Rows[k]["Criteria"]?.ToString().Replace("'", "''") + "'" +
+                                                  "\n OR " + this.DT.Rows[k]["Where"]?.ToString() + " = '" + this.DT.Rows[k]["Or1"]?.ToString().Replace("'", "''") + "')";
                         }
 
                         if (!string.IsNullOrEmpty(this.DT.Rows[k]["Criteria"].ToString())
                             && this.DT.Rows[k]["Or1"].ToString() != "-"
                             && this.DT.Rows[k]["Or2"].ToString() != "-")
                         {
-                            Where += "\n AND " + this.DT.Rows[k]["Where"]?.ToString() + " = '" + this.DT.Rows[k]["Criteria"]?.ToString().Replace("'", "''") + "'" +
+                            Where += "\n AND (" + this.DT.Rows[k]["Where"]?.ToString() + " = '" + this.DT.Rows[k]["Criteria"]?.ToString().Replace("'", "''") + "'" +
                                                   "\n OR " + this.DT.Rows[k]["Where"]?.ToString() + " = '" + this.DT.Rows[k]["Or1"]?.ToString().Replace("'", "''") + "'" +
-                                                  "\n OR " + this.DT.Rows[k]["Where"]?.ToString() + " = '" + this.DT.Rows[k]["Or2"]?.ToString().Replace("'", "''") + "'";
+                                                  "\n OR " + this.DT.Rows[k]["Where"]?.ToString() + " = '" + this.DT.Rows[k]["Or2"]?.ToString().Replace("'", "''") + "')";
                         }
                     }
 

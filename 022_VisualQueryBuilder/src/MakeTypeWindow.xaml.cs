@@ -357,9 +357,9 @@ namespace VisualQueryBuilder
                 // Newlines are removed and then put back before each join, so each join sits on
                 // its own line.
                 string SQL = subSQL.Replace("\n", "").Replace(" INNER JOIN ", "\n INNER JOIN ").Replace(" FULL JOIN ", "\n FULL JOIN ").Replace(" LEFT JOIN ", "\n LEFT JOIN ").Replace(" RIGHT JOIN ", "\n RIGHT JOIN ");
-                // The match is case-insensitive but IndexOf is not, so a lowercase " where " gives
-                // -1 and Substring throws.
-                if (SQL.ToUpper().Contains(" WHERE ")) SQL = SQL.Substring(0, SQL.IndexOf(" WHERE "));
+                // The match and the cut are both case-insensitive, so a lowercase " where " is
+                // cut as well.
+                if (SQL.ToUpper().Contains(" WHERE ")) SQL = SQL.Substring(0, SQL.ToUpper().IndexOf(" WHERE "));
                 for (int i = 0; i < DT.Rows.Count; i++)
                     if (!string.IsNullOrEmpty(DT.Rows[i]["TableName"].ToString()))
                         if (string.IsNullOrEmpty(DT.Rows[i]["Show"].ToString()) || DT.Rows[i]["Show"].ToString().Contains("True"))

@@ -331,14 +331,14 @@ namespace VisualQueryBuilder
                         }
                         if (!string.IsNullOrEmpty(DT.Rows[a]["Criteria"].ToString()) && !DT.Rows[a]["Criteria"].ToString().Contains("[enter parameter]") && !(DT.Rows[a]["Or1"].ToString() == "-") && (DT.Rows[a]["Or2"].ToString() == "-"))
                         {
-                            SQLWhere = SQLWhere + "\n  AND " + DT.Rows[a]["FieldListID"] + " = '[" + DT.Rows[a]["Criteria"].ToString().Replace(" ", "_") + "]'" +
-                                                        "\n  OR " + DT.Rows[a]["FieldListID"] + " = '[" + DT.Rows[a]["Or1"].ToString().Replace(" ", "_") + "]'";
+                            SQLWhere = SQLWhere + "\n  AND (" + DT.Rows[a]["FieldListID"] + " = '[" + DT.Rows[a]["Criteria"].ToString().Replace(" ", "_") + "]'" +
+                                                        "\n  OR " + DT.Rows[a]["FieldListID"] + " = '[" + DT.Rows[a]["Or1"].ToString().Replace(" ", "_") + "]')";
                         }
                         if (!string.IsNullOrEmpty(DT.Rows[a]["Criteria"].ToString()) && !DT.Rows[a]["Criteria"].ToString().Contains("[enter parameter]") && !(DT.Rows[a]["Or1"].ToString() == "-") && !(DT.Rows[a]["Or2"].ToString() == "-"))
                         {
-                            SQLWhere = SQLWhere + "\n  AND " + DT.Rows[a]["FieldListID"] + " = '[" + DT.Rows[a]["Criteria"].ToString().Replace(" ", "_") + "]'" +
+                            SQLWhere = SQLWhere + "\n  AND (" + DT.Rows[a]["FieldListID"] + " = '[" + DT.Rows[a]["Criteria"].ToString().Replace(" ", "_") + "]'" +
                                                         "\n  OR " + DT.Rows[a]["FieldListID"] + " = '[" + DT.Rows[a]["Or1"].ToString().Replace(" ", "_") + "]'" +
-                                                        "\n  OR " + DT.Rows[a]["FieldListID"] + " = '[" + DT.Rows[a]["Or2"].ToString().Replace(" ", "_") + "]'";
+                                                        "\n  OR " + DT.Rows[a]["FieldListID"] + " = '[" + DT.Rows[a]["Or2"].ToString().Replace(" ", "_") + "]')";
                         }
                     }
 
