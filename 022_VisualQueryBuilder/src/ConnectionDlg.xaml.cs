@@ -255,7 +255,9 @@ namespace VisualQueryBuilder
         ConnectionModel.DSN            = tbConnString_DSN.Text;
 
         // Type Server Name and other
-        string token = tbConnString_DSN.Text.Substring(4, tbConnString_DSN.Text.IndexOf(";") - 4).Trim();
+        string dsnText = tbConnString_DSN.Text;
+        int tokenEnd = dsnText.Length > 4 ? dsnText.IndexOf(";", 4) : -1;
+        string token = dsnText.Length > 4 ? dsnText.Substring(4, (tokenEnd < 0 ? dsnText.Length : tokenEnd) - 4).Trim() : string.Empty;
         ConnectionModel.DataSource      = token.ToUpper();
         ConnectionModel.InitialCatalog  = token.ToUpper();
         ConnectionModel.Login           = token.ToUpper();
