@@ -232,14 +232,11 @@ namespace VisualQueryBuilder.Controls
 
 
 
-                        // The relation is stored in both directions. Both are added before the
-                        // connector lookup, so a failure further on is swallowed by the catch
-                        // below and leaves them in place.
+                        // The relation is stored in both directions. Both are added only once the
+                        // item for the dragged column's table has been found.
                         Relation rel = new Relation(ceClone, masterColumnClone);
-                        GlobalAccess.MainUserInterface.DSManager[index].Relations.Add(rel);
 
                         Relation revrel = new Relation(masterColumnClone, ceClone);
-                        GlobalAccess.MainUserInterface.DSManager[index].Relations.Add(revrel);
 
                         foreach (var des in _designerCanvas.Children)
                         {
@@ -257,6 +254,12 @@ namespace VisualQueryBuilder.Controls
                             }
                         }
 
+
+                        if (slave == null)
+                            return;
+
+                        GlobalAccess.MainUserInterface.DSManager[index].Relations.Add(rel);
+                        GlobalAccess.MainUserInterface.DSManager[index].Relations.Add(revrel);
 
                         Connector connectorMaster, connectorSlave;
                         // Each connector is placed on the side of its item that faces the other
