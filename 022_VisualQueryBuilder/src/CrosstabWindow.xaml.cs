@@ -155,6 +155,7 @@ namespace VisualQueryBuilder
         private void btnRun_Click(object sender, RoutedEventArgs e)
         {
             string sMsg = string.Empty;
+            bSuccess = true;
             int CountValue = 0;
             int CountRowHeader = 0;
             int CountColumnHeader = 0;
@@ -261,7 +262,7 @@ namespace VisualQueryBuilder
                     DT.Rows[i]["Or"] = "-";
                 }
 
-                if (DT.Rows[i]["Crosstab"].ToString().Length == 1 && !string.IsNullOrEmpty(DT.Rows[i]["TableName"].ToString()) && Convert.ToChar(DT.Rows[i]["UpdateTo"].ToString()) == 8)
+                if (DT.Rows[i]["Crosstab"].ToString().Length == 1 && !string.IsNullOrEmpty(DT.Rows[i]["TableName"].ToString()) && Convert.ToChar(DT.Rows[i]["Crosstab"].ToString()) == 8)
                     DT.Rows[i]["Crosstab"] = string.Empty;
 
                 // Criteria
@@ -427,11 +428,11 @@ namespace VisualQueryBuilder
             }
 
             // Everything from the first " FROM " of the source query onward becomes the inner FROM
-            // clause, with newlines removed. With "SELECT a\nFROM \"T\"\nWHERE b=1" that yields "
-            // FROM \"T\"WHERE b=1". If the source has no " FROM ", IndexOf returns -1 and
+            // clause, with newlines turned into spaces. With "SELECT a\nFROM \"T\"\nWHERE b=1" that yields "
+            // FROM \"T\" WHERE b=1". If the source has no " FROM ", IndexOf returns -1 and
             // Substring throws. The IN list is left as the literal "[-pivot marker-]" placeholder.
-            if (DT.Rows.Count>0)
-                SQLbuilder = SQLbuilder + strPivot + _SQL.Substring(_SQL.IndexOf(" FROM ")).Replace("\n", "") + ") AS _A\nPIVOT (" +  strAggr.Replace(",", "") + " FOR "+ strPivot.Split('.')[1] + " IN ([-pivot marker-])) AS _B\n";
+            if (DT.Rows.Count>0 && !string.IsNullOrEmpty(strPivot))
+                SQLbuilder = SQLbuilder + strPivot + _SQL.Replace("\n", " ").Substring(_SQL.Replace("\n", " ").IndexOf(" FROM ")).Replace("\n", "") + ") AS _A\nPIVOT (" +  strAggr.Replace(",", "") + " FOR "+ strPivot.Split('.')[1] + " IN ([-pivot marker-])) AS _B\n";
 
             string strWhere = string.Empty;
             string strOrder = string.Empty;
@@ -457,7 +458,7 @@ namespace VisualQueryBuilder
                     if (!string.IsNullOrEmpty(DT.Rows[i]["Criteria"].ToString()) && !DT.Rows[i]["Criteria"].ToString().Contains("Enter criteria here...") && !string.IsNullOrEmpty(DT.Rows[i]["OR"].ToString()) && !(DT.Rows[i]["Or"].ToString() == "-"))
                     {
                         if (DT.Rows[i]["Crosstab"].ToString().Contains("Row Header"))
-                            strWhere = strWhere + " AND " + DT.Rows[i]["FieldListID"].ToString().Split('.')[1] + " = '" + DT.Rows[i]["Criteria"].ToString().Replace("'", "''") + "'\nOR " + DT.Rows[i]["FieldListID"].ToString().Split('.')[1] + " = '" + DT.Rows[i]["Or"].ToString().Replace("'", "''") + "'\n";
+                            strWhere = strWhere + " AND (" + DT.Rows[i]["FieldListID"].ToString().Split('.')[1] + " = '" + DT.Rows[i]["Criteria"].ToString().Replace("'", "''") + "'\nOR " + DT.Rows[i]["FieldListID"].ToString().Split('.')[1] + " = '" + DT.Rows[i]["Or"].ToString().Replace("'", "''") + "')\n";
                         else
                         {
                             MessagesManager.Create(MessageType.Warning, "Please note that filter conditions only apply to Row Headers, this condition will be discarded:\n\n" + DT.Rows[i]["FieldListID"].ToString().Split('.')[1] + " = '" + DT.Rows[i]["Criteria"] + "'\nOR " + DT.Rows[i]["FieldListID"].ToString().Split('.')[1] + " = '" + DT.Rows[i]["Or"] + "'");
