@@ -42,6 +42,13 @@ namespace PHDWin.Tests
         }
 
         [Fact]
+        public void ColName_WrapsAnAggregateAroundTheQuotedColumn()
+        {
+            var record = new BuilderFieldRecord { ColName = "Qty", TableAlias = "p", ClauseType = ClauseType.Sum };
+            Assert.Equal("SUM(\"p\".\"Qty\")", record.ColName);
+        }
+
+        [Fact]
         public void ParseSql_RefusesWhatTheDesignerCannotShow()
         {
             Assert.Throws<QueryBuilderException>(() => QueryParser.ParseSql("UPDATE Wells SET Name = 'x'", ConnectionType.SqlServer, new DataSourcesManager(), Database()));

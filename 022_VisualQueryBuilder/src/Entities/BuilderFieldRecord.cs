@@ -14,22 +14,22 @@ namespace VisualQueryBuilder.Entities
 
         /// <summary>
         /// Any ClauseType other than Where or Having needs an entry here, or ColName and
-        /// FieldExpression throw KeyNotFoundException. Each format starts with a double quote
-        /// before the function name.
+        /// FieldExpression throw KeyNotFoundException. Each format starts with the
+        /// function name.
         /// </summary>
         private static Dictionary<ClauseType, string> _aggrFuncs = new Dictionary<ClauseType, string>
         {
-            {ClauseType.Avg, "\"AVG({0})" },
-            {ClauseType.Count, "\"COUNT({0})" },
-            {ClauseType.Max, "\"MAX({0})" },
-            {ClauseType.Min, "\"MIN({0})" },
-            {ClauseType.Sum, "\"SUM({0})" },
-            {ClauseType.DistinctAvg, "\"AVG(DISTINCT {0})" },
-            {ClauseType.DistinctCount, "\"COUNT(DISTINCT {0})" },
-            {ClauseType.DistinctMax, "\"MAX(DISTINCT {0})" },
-            {ClauseType.DistinctMin, "\"MIN(DISTINCT {0})" },
-            {ClauseType.DistinctSum, "\"SUM(DISTINCT {0})" },
-            {ClauseType.Rank, "\"RANK({0})" },
+            {ClauseType.Avg, "AVG({0})" },
+            {ClauseType.Count, "COUNT({0})" },
+            {ClauseType.Max, "MAX({0})" },
+            {ClauseType.Min, "MIN({0})" },
+            {ClauseType.Sum, "SUM({0})" },
+            {ClauseType.DistinctAvg, "AVG(DISTINCT {0})" },
+            {ClauseType.DistinctCount, "COUNT(DISTINCT {0})" },
+            {ClauseType.DistinctMax, "MAX(DISTINCT {0})" },
+            {ClauseType.DistinctMin, "MIN(DISTINCT {0})" },
+            {ClauseType.DistinctSum, "SUM(DISTINCT {0})" },
+            {ClauseType.Rank, "RANK({0})" },
         };
 
         public BuilderFieldRecord()
@@ -52,7 +52,7 @@ namespace VisualQueryBuilder.Entities
                 }
 
                 // Example: TableAlias o and column Id give "o"."Id". With Count the result is
-                // "COUNT("o"."Id").
+                // COUNT("o"."Id").
                 return "\"" + TableAlias + "\".\"" + _colName + "\"";
             }
 
@@ -68,6 +68,7 @@ namespace VisualQueryBuilder.Entities
                     return string.Format(_aggrFuncs[ClauseType], "\"" + _fieldName + "\"");
                 }
 
+                // Only the closing quote: callers split on '.' and add the opening quotes.
                 return _fieldName + "\"";
             }
 
