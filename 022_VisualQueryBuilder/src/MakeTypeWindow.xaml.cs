@@ -124,7 +124,8 @@ namespace VisualQueryBuilder
             {
                 // The old table is dropped so SELECT INTO can create it again; failure is ignored
                 // because the table often does not exist yet.
-                GlobalAccess.MainUserInterface._dataManager.ExecuteQuery("DROP TABLE " + _selTable);
+                if (DT.Rows.Count > 0 && !string.IsNullOrWhiteSpace(singleSQLQueryToExecute))
+                    GlobalAccess.MainUserInterface._dataManager.ExecuteQuery("DROP TABLE " + _selTable);
             }
             catch (Exception) { }
             if (DT.Rows.Count > 0)
@@ -384,18 +385,18 @@ namespace VisualQueryBuilder
                             !DT.Rows[i]["Criteria"].ToString().Contains("Enter criteria here...") &&
                             DT.Rows[i]["Or1"].ToString() != "-" && DT.Rows[i]["Or2"].ToString() == "-")
                         {
-                            // The OR terms are not grouped with the AND before them, so SQL
-                            // precedence applies across rows.
-                            strWhere += "\n  AND " + DT.Rows[i]["FieldListID"] + " = '" + DT.Rows[i]["Criteria"].ToString().Replace("'", "''") + "'";
-                            strWhere += "\n  OR " + DT.Rows[i]["FieldListID"] + " = '" + DT.Rows[i]["Or1"].ToString().Replace("'", "''") + "'";
+                            // The OR terms are grouped in parentheses with the criterion of the
+                            // same row, so they do not mix with other rows.
+                            strWhere += "\n  AND (" + DT.Rows[i]["FieldListID"] + " = '" + DT.Rows[i]["Criteria"].ToString().Replace("'", "''") + "'";
+                            strWhere += "\n  OR " + DT.Rows[i]["FieldListID"] + " = '" + DT.Rows[i]["Or1"].ToString().Replace("'", "''") + "')";
                         }
                         if (!string.IsNullOrEmpty(DT.Rows[i]["Criteria"].ToString()) &&
                             !DT.Rows[i]["Criteria"].ToString().Contains("Enter criteria here...") &&
                             DT.Rows[i]["Or1"].ToString() != "-" && DT.Rows[i]["Or2"].ToString() != "-")
                         {
-                            strWhere += "\n  AND " + DT.Rows[i]["FieldListID"] + " = '" + DT.Rows[i]["Criteria"].ToString().Replace("'", "''") + "'";
+                            strWhere += "\n  AND (" + DT.Rows[i]["FieldListID"] + " = '" + DT.Rows[i]["Criteria"].ToString().Replace("'", "''") + "'";
                             strWhere += "\n  OR " + DT.Rows[i]["FieldListID"] + " = '" + DT.Rows[i]["Or1"].ToString().Replace("'", "''") + "'";
-                            strWhere += "\n  OR " + DT.Rows[i]["FieldListID"] + " = '" + DT.Rows[i]["Or2"].ToString().Replace("'", "''") + "'";
+                            strWhere += "\n  OR " + DT.Rows[i]["FieldListID"] + " = '" + DT.Rows[i]["Or2"].ToString().Replace("'", "''") + "')";
                         }
                     }
                     // skrivanie sortovania
