@@ -260,9 +260,12 @@ namespace VisualQueryBuilder.Managers
                                    .Where(x => x.Name.Equals(column.Name, StringComparison.InvariantCultureIgnoreCase))
                                    .FirstOrDefault();
 
-                                column.Table = table;
-                                table.Columns.Add(column);
-                                columns.Add(column);
+                                if (duplicateColumn == null)
+                                {
+                                    column.Table = table;
+                                    table.Columns.Add(column);
+                                    columns.Add(column);
+                                }
                             }
                         }
                         catch(Exception ex)
@@ -291,9 +294,12 @@ namespace VisualQueryBuilder.Managers
                                    .Where(x => x.Name.Equals(column.Name, StringComparison.InvariantCultureIgnoreCase))
                                    .FirstOrDefault();
 
-                                column.Table = table;
-                                table.Columns.Add(column);
-                                columns.Add(column);
+                                if (duplicateColumn == null)
+                                {
+                                    column.Table = table;
+                                    table.Columns.Add(column);
+                                    columns.Add(column);
+                                }
                             }
                         }
                     }
