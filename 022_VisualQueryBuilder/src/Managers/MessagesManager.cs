@@ -67,8 +67,7 @@ namespace VisualQueryBuilder.Managers
             }
             catch (Exception newEx)
             {
-                Create(MessageType.Warning, "It seems there was an error running the query\n\n" + newEx.Message);
-                return Message.ShowDialog().GetValueOrDefault();
+                return Create(MessageType.Warning, "It seems there was an error running the query\n\n" + newEx.Message);
             }
         }
 
