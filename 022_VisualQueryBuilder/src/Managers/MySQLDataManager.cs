@@ -25,6 +25,8 @@ namespace VisualQueryBuilder.Managers
 
     private IMetadataManager _metaDataManager;
 
+    private string _schemaName;
+
     #endregion
 
     /// <summary>
@@ -165,6 +167,7 @@ namespace VisualQueryBuilder.Managers
 
       /* Load the DataBase */
       DataBaseEntity dataBase = new DataBaseEntity() { Name = dataBaseName.ToUpper() };
+      _schemaName = dataBaseName;
 
       /* Load all tables */
       dataBase.Tables = GetTables(dataBase).OrderBy(x => x.Name).ToList<TableEntity>();
@@ -179,8 +182,8 @@ namespace VisualQueryBuilder.Managers
       _metaDataManager.LoadMetadata(dataBase);
 
       // The order matters: columns attach to tables that already exist, and constraints look up
-      // those columns. The schema queried is always
-      // UcVisualQueryBuilder.Connection.InitialCatalog, while dataBaseName only names the entity.
+      // those columns. The schema queried is dataBaseName as passed, while the entity name is
+      // upper-cased.
       return dataBase;
     }
 
@@ -210,11 +213,11 @@ namespace VisualQueryBuilder.Managers
       OdbcCommand setSchema = new OdbcCommand(SELECT_TABLES, Connection as OdbcConnection);
       // ODBC binds "?" placeholders by position. The "@schema" name is not matched against the
       // SQL, so parameters must be added in placeholder order.
-      setSchema.Parameters.AddWithValue("@schema", UcVisualQueryBuilder.Connection.InitialCatalog ?? string.Empty);
+      setSchema.Parameters.AddWithValue("@schema", _schemaName ?? string.Empty);
       setSchema.ExecuteNonQuery();
 
       OdbcCommand command = new OdbcCommand(SELECT_TABLES, Connection as OdbcConnection);
-      command.Parameters.AddWithValue("@schema", UcVisualQueryBuilder.Connection.InitialCatalog ?? string.Empty);
+      command.Parameters.AddWithValue("@schema", _schemaName ?? string.Empty);
 
       /* Get the datareader from the connection. */
       using (OdbcDataReader reader = command.ExecuteReader())
@@ -266,7 +269,7 @@ namespace VisualQueryBuilder.Managers
       }
 
       OdbcCommand command = new OdbcCommand(SELECT_COLUMNS, Connection as OdbcConnection);
-      command.Parameters.AddWithValue("@schema", UcVisualQueryBuilder.Connection.InitialCatalog ?? string.Empty);
+      command.Parameters.AddWithValue("@schema", _schemaName ?? string.Empty);
 
       /* Get the datareader from the connection. */
       using (OdbcDataReader reader = command.ExecuteReader())
@@ -357,7 +360,7 @@ namespace VisualQueryBuilder.Managers
       }
 
       OdbcCommand command = new OdbcCommand(CONSTRAINTS_LIST, Connection as OdbcConnection);
-      command.Parameters.AddWithValue("@schema", UcVisualQueryBuilder.Connection.InitialCatalog ?? string.Empty);
+      command.Parameters.AddWithValue("@schema", _schemaName ?? string.Empty);
 
       using (OdbcDataReader reader = command.ExecuteReader())
       {
