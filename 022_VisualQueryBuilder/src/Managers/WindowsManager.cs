@@ -17,7 +17,7 @@ namespace VisualQueryBuilder.Managers
 
         public static Window CurrentWindow
         {
-            get { return WindowsManager.Windows[0]; }
+            get { return WindowsManager._currentWindow ?? (WindowsManager.Windows.Count > 0 ? WindowsManager.Windows[0] : null); }
             set { WindowsManager._currentWindow = value; }
         }
     }
