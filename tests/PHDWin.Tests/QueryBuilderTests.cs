@@ -49,6 +49,13 @@ namespace PHDWin.Tests
         }
 
         [Fact]
+        public void ConnectionString_KeepsAPasswordWithEqualsSignAndAcceptsATrailingSemicolon()
+        {
+            var model = new VisualQueryBuilder.Model.ConnectionModel { ConnectionString = "Data Source=srv;User ID=u;Password=a=b;" };
+            Assert.Equal(("srv", "a=b"), (model.DataSource, model.Password));
+        }
+
+        [Fact]
         public void ParseSql_RefusesWhatTheDesignerCannotShow()
         {
             Assert.Throws<QueryBuilderException>(() => QueryParser.ParseSql("UPDATE Wells SET Name = 'x'", ConnectionType.SqlServer, new DataSourcesManager(), Database()));

@@ -325,8 +325,13 @@ namespace VisualQueryBuilder.Model
             // Server or Uid end up in SpecificParameters and are appended again when the string is
             // rebuilt.
             string[] parameterLine = connectionString.Split(';');
-            foreach (string[] message in parameterLine.Select(s => s.Split('=')))
+            foreach (string[] message in parameterLine.Select(s => s.Split(new[] { '=' }, 2)))
             {
+                if (message.Length < 2)
+                {
+                    continue;
+                }
+
                 switch (message[0])
                 {
                     case "Data Source":
@@ -439,9 +444,15 @@ namespace VisualQueryBuilder.Model
                 return -1;
             }
 
+            if (targetModel.SpecificParameters.Count != this.SpecificParameters.Count)
+            {
+                return 1;
+            }
+
             foreach (var sKey in this.SpecificParameters.Keys)
             {
-                if (targetModel.SpecificParameters[sKey] != this.SpecificParameters[sKey])
+                if (!targetModel.SpecificParameters.ContainsKey(sKey)
+                    || targetModel.SpecificParameters[sKey] != this.SpecificParameters[sKey])
                 {
                     return 1;
                 }
