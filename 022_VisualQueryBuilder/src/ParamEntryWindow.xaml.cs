@@ -1,5 +1,6 @@
 namespace VisualQueryBuilder
 {
+    using System.Globalization;
     using System.Windows;
     using System.Windows.Controls;
     using VisualQueryBuilder.Enums;
@@ -54,7 +55,14 @@ namespace VisualQueryBuilder
                 {
                     if (this.rBNumber.IsChecked == true)
                     {
-                        this._paramSelection = this.tbParam.Text;
+                        decimal number;
+                        if (!decimal.TryParse(this.tbParam.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
+                        {
+                            MessagesManager.Create(MessageType.Warning, "Please enter a number");
+                            return;
+                        }
+
+                        this._paramSelection = number.ToString(CultureInfo.InvariantCulture);
                     }
                     else if (this.rBText.IsChecked == true)
                     {
