@@ -132,7 +132,7 @@ namespace VisualQueryBuilder
             BuildTableIn = BuildQuerySelect(mgr, fieldRecords, true);
             // Reuses the FROM, joins and WHERE from the select builder. ORDER BY is cut because it
             // sits inside the __A subquery.
-            BuildTableIn = BuildTableIn.Substring(BuildTableIn.IndexOf("\n FROM "));
+            BuildTableIn = BuildTableIn.IndexOf("\n FROM ") < 0 ? string.Empty : BuildTableIn.Substring(BuildTableIn.IndexOf("\n FROM "));
             if (BuildTableIn.ToUpper().Contains(" ORDER BY "))
             {
                 BuildTableIn = BuildTableIn.Substring(0, BuildTableIn.IndexOf(" ORDER BY ")).Trim();
@@ -204,8 +204,8 @@ namespace VisualQueryBuilder
             // First get the table in
             string TableIn = BuildQuerySelect(mgr, fieldRecords, true);
             // Takes the text from " FROM " on, flattens it to one line, and puts each JOIN on its
-            // own line. IndexOf returns -1 and Substring throws if the select text has no FROM.
-            TableIn = TableIn.Substring(TableIn.IndexOf(" FROM "))
+            // own line. Select text with no FROM gives an empty string.
+            TableIn = (TableIn.IndexOf(" FROM ") < 0 ? string.Empty : TableIn.Substring(TableIn.IndexOf(" FROM ")))
                 .Replace("\n", "")
                 .Replace(" INNER JOIN ", "\n  INNER JOIN ")
                 .Replace(" FULL JOIN ", "\n  FULL JOIN ")
@@ -260,7 +260,10 @@ namespace VisualQueryBuilder
                 {
                     Name = "\"" + fieldRecord.TableAlias + "\"";
                 }
-                colNames = colNames + Name + ".\"" + fieldRecord.ColumnName + "\", ";
+                if (ColAlias == "\"" || !string.IsNullOrEmpty(fieldRecord.AppendToEnumeration))
+                {
+                    colNames = colNames + Name + ".\"" + fieldRecord.ColumnName + "\", ";
+                }
 
                 // Clause values 
                 if (!string.IsNullOrEmpty(fieldRecord.ClauseValue))
@@ -380,7 +383,7 @@ namespace VisualQueryBuilder
 
             // First get the table in
             string TableIn = BuildQuerySelect(mgr, fieldRecords, true);
-            TableIn = TableIn.Substring(TableIn.IndexOf(" FROM "))
+            TableIn = (TableIn.IndexOf(" FROM ") < 0 ? string.Empty : TableIn.Substring(TableIn.IndexOf(" FROM ")))
                 .Replace("\n", "")
                 .Replace(" INNER JOIN ", "\n  INNER JOIN ")
                 .Replace(" FULL JOIN ", "\n  FULL JOIN ")
@@ -577,7 +580,7 @@ namespace VisualQueryBuilder
                     if (string.IsNullOrEmpty(fieldRecord.ClauseValue))
                     {
                         // An update value that is the backspace character produces no statement.
-                        if (Convert.ToChar(UpdateTo[0]) == 8)
+                        if (Convert.ToChar(fieldRecord.UpdateToValue[0]) == 8)
                         {
                             UpdateTo = string.Empty;
                         }
@@ -666,11 +669,12 @@ namespace VisualQueryBuilder
                                 Clause = fieldRecord.ClauseValue;
                             }
                         }
-                        // Without a WhereEnumeration the UPDATE has no WHERE and affects every
-                        // row; SQLStatement is always empty here.
+                        // Without a WhereEnumeration the WHERE compares the record's own column; a
+                        // cleared (backspace) clause gives no WHERE. SQLStatement is always empty here.
                         if (string.IsNullOrEmpty(fieldRecord.WhereEnumeration))
                         {                            updateStatement = updateStatement +
-                            "UPDATE " + tabAlias + " SET \"" + fieldRecord.ColumnName + "\" = " + UpdateTo + SQLStatement + ";\n";
+                            "UPDATE " + tabAlias + " SET \"" + fieldRecord.ColumnName + "\" = " + UpdateTo + SQLStatement
+                            + (string.IsNullOrEmpty(fieldRecord.ClauseValue) ? string.Empty : " WHERE \"" + fieldRecord.ColumnName + "\" = " + Clause) + ";\n";
                         }
                         else
                         {
@@ -801,7 +805,7 @@ namespace VisualQueryBuilder
                             }
                             else
                             {
-                                clauseStatement = clauseStatement + "AND \"" + fieldRecord.ColumnName + "\" = " + Clause + or + "\n";
+                                clauseStatement = clauseStatement + "AND (\"" + fieldRecord.ColumnName + "\" = " + Clause + or + ")\n";
                             }
                         }
                     }
@@ -844,7 +848,7 @@ namespace VisualQueryBuilder
             Error = string.Empty;
             string modifiedQuery = string.Empty;
             // Returns an empty string when the designer has no tables; the callers that cut this
-            // text at " FROM " depend on that text existing.
+            // text at " FROM " then use an empty string.
             if(mgr.Tables.Count < 1 )
             {
                 return modifiedQuery;
@@ -1171,9 +1175,12 @@ namespace VisualQueryBuilder
             tablesActual = tables.OrderBy(v => v.Name).ToList();
             foreach (Relation d in relations.OrderBy(j => j.Source.Table.Name).ToList())
             {
-                // Relations whose source is the main table are skipped in this loop, because the
-                // main table is already the first FROM entry written by BuildFromClause.
-                if (d.Source.Table.Name + d.Source.Table.TableAlias != mainTable.Name + mainTable.TableAlias)
+                // Relations whose source is the main table are only used while their destination
+                // has not been joined yet, because the main table is already the first FROM entry
+                // written by BuildFromClause.
+                if (d.Source.Table.Name + d.Source.Table.TableAlias != mainTable.Name + mainTable.TableAlias
+                    || (d.Destination.Table.Name + d.Destination.Table.TableAlias != mainTable.Name + mainTable.TableAlias
+                        && !modifiedQuery.Contains("\"" + d.Destination.Table.Name + "\"" + (String.IsNullOrEmpty(d.Destination.Table.TableAlias) ? "" : " AS \"" + d.Destination.Table.TableAlias + "\"") + " ON ")))
                 {
                     for (int indexJ = 0; indexJ < tablesActual.Count; indexJ++)
                     {
@@ -1312,18 +1319,16 @@ namespace VisualQueryBuilder
                     }
                 }
             }
-            // Tables that no relation brought in are prepended as comma-separated entries, so they
-            // sit straight after the first table and before all JOINs. Example: unjoined tables C
-            // and D, scanned in name order, each prepended, give ", D, C" in front of the join
-            // lines.
+            // Tables that no relation brought in are appended as comma-separated entries, so they
+            // sit after all JOINs. Example: unjoined tables C and D, scanned in name order, each
+            // appended, give ", C, D" after the join lines.
             for (int indexJ = 0; indexJ < tablesActual.Count; indexJ++)
             {
                 if (string.IsNullOrEmpty(tablesActual[indexJ].TableAlias))
                 {
-                    // This is a plain substring test on the bare name, so a table whose name
-                    // occurs inside another joined name or condition is treated as already
-                    // present.
-                    if (!(modifiedQuery.Contains(tablesActual[indexJ].Name)) && (tablesActual[indexJ].Name + tablesActual[indexJ].TableAlias != mainTable.Name + mainTable.TableAlias))
+                    // A table counts as present when its quoted name is followed by " ON ", which
+                    // is how the join lines write a joined table.
+                    if (!(modifiedQuery.Contains("\"" + tablesActual[indexJ].Name + "\" ON ")) && (tablesActual[indexJ].Name + tablesActual[indexJ].TableAlias != mainTable.Name + mainTable.TableAlias))
                     {
                         string scheme;
                         if (string.IsNullOrEmpty(tablesActual[indexJ].TableSchema))
@@ -1334,7 +1339,7 @@ namespace VisualQueryBuilder
                         {
                             scheme = "\"" + tablesActual[indexJ].TableSchema + "\".";
                         }
-                        modifiedQuery = ", " + scheme + "\"" + tablesActual[indexJ].Name + "\"" + modifiedQuery;
+                        modifiedQuery = modifiedQuery + ", " + scheme + "\"" + tablesActual[indexJ].Name + "\"";
                     }
                 }
                 else
@@ -1355,7 +1360,7 @@ namespace VisualQueryBuilder
                     {
                         // Here the alias is written without quotes, unlike the aliases in the join
                         // fragments.
-                        modifiedQuery = ", " + scheme + "\"" + tablesActual[indexJ].Name + "\" AS " + tablesActual[indexJ].TableAlias + modifiedQuery;
+                        modifiedQuery = modifiedQuery + ", " + scheme + "\"" + tablesActual[indexJ].Name + "\" AS " + tablesActual[indexJ].TableAlias;
                     }
                 }
             }
