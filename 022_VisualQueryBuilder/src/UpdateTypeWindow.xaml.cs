@@ -256,23 +256,23 @@ namespace VisualQueryBuilder
                 if (DT.Rows[counter]["FieldListID"].ToString().Contains("*"))
                 {
                    // A wildcard field yields a bare UPDATE of the table with no SET clause.
-                   SQLbuilder += "UPDATE " + DT.Rows[counter]["TableName"].ToString().ToUpper() + ";\n";
+                   SQLbuilder += "UPDATE " + DT.Rows[counter]["TableName"].ToString() + ";\n";
                 }
                 else
                 {
                     if (!string.IsNullOrEmpty(DT.Rows[counter]["TableName"].ToString()))
                     { 
                         if (string.IsNullOrEmpty(DT.Rows[counter]["Criteria"].ToString()) && DT.Rows[counter]["Or1"].ToString() == "-" && DT.Rows[counter]["Or2"].ToString() == "-")
-                            SQLbuilder +=  "UPDATE " + DT.Rows[counter]["TableName"].ToString().ToUpper() + " SET " + DT.Rows[counter]["FieldListID"]?.ToString()  + " = '" + DT.Rows[counter]["UpdateTo"]?.ToString().Replace("'", "''") + "';\n";
+                            SQLbuilder +=  "UPDATE " + DT.Rows[counter]["TableName"].ToString() + " SET " + DT.Rows[counter]["FieldListID"]?.ToString()  + " = '" + DT.Rows[counter]["UpdateTo"]?.ToString().Replace("'", "''") + "';\n";
                         if (!string.IsNullOrEmpty(DT.Rows[counter]["Criteria"].ToString()) && DT.Rows[counter]["Or1"].ToString() == "-" && DT.Rows[counter]["Or2"].ToString() == "-")
-                            SQLbuilder +=  "UPDATE " + DT.Rows[counter]["TableName"].ToString().ToUpper() + " SET " + DT.Rows[counter]["FieldListID"]?.ToString() + " = '" + DT.Rows[counter]["UpdateTo"]?.ToString().Replace("'", "''") + "'" +
+                            SQLbuilder +=  "UPDATE " + DT.Rows[counter]["TableName"].ToString() + " SET " + DT.Rows[counter]["FieldListID"]?.ToString() + " = '" + DT.Rows[counter]["UpdateTo"]?.ToString().Replace("'", "''") + "'" +
                                         "\n WHERE " +  DT.Rows[counter]["Where"]?.ToString() + " = '" + DT.Rows[counter]["Criteria"]?.ToString().Replace("'", "''") + "';\n" ;
                         if (!string.IsNullOrEmpty(DT.Rows[counter]["Criteria"].ToString()) && DT.Rows[counter]["Or1"].ToString() != "-" && DT.Rows[counter]["Or2"].ToString() == "-")
-                            SQLbuilder +=  "UPDATE " + DT.Rows[counter]["TableName"].ToString().ToUpper() + " SET " + DT.Rows[counter]["FieldListID"]?.ToString()  + " = '" + DT.Rows[counter]["UpdateTo"]?.ToString().Replace("'", "''") + "'" +
+                            SQLbuilder +=  "UPDATE " + DT.Rows[counter]["TableName"].ToString() + " SET " + DT.Rows[counter]["FieldListID"]?.ToString()  + " = '" + DT.Rows[counter]["UpdateTo"]?.ToString().Replace("'", "''") + "'" +
                                         "\n WHERE " +  DT.Rows[counter]["Where"]?.ToString() + " = '" + DT.Rows[counter]["Criteria"]?.ToString().Replace("'", "''") + "'" + 
                                         "\n OR " +     DT.Rows[counter]["Where"]?.ToString() + " = '" + DT.Rows[counter]["Or1"]?.ToString().Replace("'", "''") + "';\n";
                         if (!string.IsNullOrEmpty(DT.Rows[counter]["Criteria"].ToString()) && DT.Rows[counter]["Or1"].ToString() != "-" && DT.Rows[counter]["Or2"].ToString() != "-")
-                            SQLbuilder +=  "UPDATE " + DT.Rows[counter]["TableName"].ToString().ToUpper() + " SET " + DT.Rows[counter]["FieldListID"]?.ToString() + " = '" + DT.Rows[counter]["UpdateTo"]?.ToString().Replace("'", "''") + "'" +
+                            SQLbuilder +=  "UPDATE " + DT.Rows[counter]["TableName"].ToString() + " SET " + DT.Rows[counter]["FieldListID"]?.ToString() + " = '" + DT.Rows[counter]["UpdateTo"]?.ToString().Replace("'", "''") + "'" +
                                         "\n WHERE " + DT.Rows[counter]["Where"]?.ToString() + " = '" + DT.Rows[counter]["Criteria"]?.ToString().Replace("'", "''") + "'" + 
                                         "\n OR " + DT.Rows[counter]["Where"]?.ToString() + " = '" + DT.Rows[counter]["Or1"]?.ToString().Replace("'", "''") + "'" + 
                                         "\n OR " + DT.Rows[counter]["Where"]?.ToString() + " = '" + DT.Rows[counter]["Or2"]?.ToString().Replace("'", "''") + "';\n";   
@@ -280,7 +280,7 @@ namespace VisualQueryBuilder
                 }
             }
             QueryTypeTexBox.Text = SQLbuilder;
-            // Oracle and MySQL output drops every double quote, so "ORDERS" becomes ORDERS.
+            // Oracle and MySQL output drops every double quote, so "Orders" becomes Orders.
             if (UcVisualQueryBuilder.Connection.ConnectionType == ConnectionType.Oracle || UcVisualQueryBuilder.Connection.ConnectionType == ConnectionType.MySQL)
             {
                 QueryTypeTexBox.Text = QueryTypeTexBox.Text.Replace("\"", "").Replace(" .", " ");
