@@ -248,11 +248,11 @@ namespace VisualQueryBuilder.Windows
                         SwitchOutput_Executed(null, null);
                     }
                 }
-                // The thread only marshals the work back onto the UI thread through Invoke, so the
-                // load itself runs on the dispatcher thread.
+                // The load runs on a background thread, and LoadingWorker marshals its UI work
+                // back onto the dispatcher thread through Invoke.
                 new Thread(() =>
                 {
-                    this.Dispatcher.Invoke(() => LoadingWorker(outputGrid, query));
+                    LoadingWorker(outputGrid, query);
                 }) { IsBackground = true }.Start();
             }
         }
