@@ -411,6 +411,7 @@ namespace VisualQueryBuilder.Windows
                         // rebuilt root is then expanded so the tables stay visible.
                         this.dataBaseExplorer.ItemsSource = new DataBaseEntity[] { _currentDataBase };
                         
+                        this.dataBaseExplorer.UpdateLayout();
                         TreeViewItem tvi = this.dataBaseExplorer.ItemContainerGenerator.ContainerFromItem(this.dataBaseExplorer.Items[0]) as TreeViewItem;
                         tvi.IsExpanded = true;
 
@@ -431,6 +432,7 @@ namespace VisualQueryBuilder.Windows
 
                         this.dataBaseExplorer.ItemsSource = new DataBaseEntity[] { _currentDataBase };
 
+                        this.dataBaseExplorer.UpdateLayout();
                         TreeViewItem tvi = this.dataBaseExplorer.ItemContainerGenerator.ContainerFromItem(this.dataBaseExplorer.Items[0]) as TreeViewItem;
                         tvi.IsExpanded = true;
 
@@ -446,11 +448,11 @@ namespace VisualQueryBuilder.Windows
             }
             catch (Exception ex)
             {
-
+                MessagesManager.Create(MessageType.Warning, "The changes could not be saved: " + ex.Message);
             }
 
 
-            // This runs even when the update above throws, because the catch block swallows every
+            // This runs even when the update above throws, because the catch block handles every
             // exception.
             e.Row.HeaderTemplate = null;
         }
