@@ -68,6 +68,8 @@ namespace VisualQueryBuilder.Windows
             // If ItemsSource was set directly rather than bound, this returns null and nothing is
             // bound on the element.
             var itemsSourceBinding = BindingOperations.GetBinding(this, ItemsSourceProperty);
+            if (itemsSourceBinding == null)
+                return;
             BindingOperations.SetBinding(element, ItemsControl.ItemsSourceProperty, itemsSourceBinding);
         }
     }
