@@ -208,7 +208,7 @@ namespace VisualQueryBuilder.Windows
                             dt += "(255)";
                         }
                         value = column.IsNullable ? string.Empty : " NOT NULL";
-                        strColumns += "\"" + EscapeIdentifier(column.Name) + "\" " + dt + value;
+                        strColumns += (strColumns == null ? "" : ",") + "\"" + EscapeIdentifier(column.Name) + "\" " + dt + value;
                         if (column.IsPrimaryKey)
                         {
                             strConstraint += "\"" + EscapeIdentifier(column.Name) + "\",";
@@ -222,9 +222,9 @@ namespace VisualQueryBuilder.Windows
                     {
                         // The constraint is named after the first key column, and the extra ")"
                         // also closes the CREATE TABLE list. For example, with key columns Id and
-                        // Code, strConstraint "\"Id\",\"Code\"," becomes CONSTRAINT PK_"Id"
+                        // Code, strConstraint "\"Id\",\"Code\"," becomes CONSTRAINT "PK_Id"
                         // PRIMARY KEY ("Id","Code")).
-                        strConstraint = "CONSTRAINT PK_" + strConstraint.Split(',')[0] + " PRIMARY KEY (" + (strConstraint + ")").Replace(",)", "))");
+                        strConstraint = "CONSTRAINT \"PK_" + strConstraint.Split(',')[0].Substring(1) + " PRIMARY KEY (" + (strConstraint + ")").Replace(",)", "))");
                     }
                     else
                     {
@@ -336,9 +336,8 @@ namespace VisualQueryBuilder.Windows
                 catch (Exception e)
                 {
                     MessagesManager.Create(MessageType.Error, "Dropping the existing column on table '" + column.Table.Name + "' failed. The change on this particular item will be reverted\n\n\n" + e.Message, String.Empty);
-                    // Every column in ListDeletedColumns is added back to its table, not only the
-                    // one whose drop failed.
-                    foreach (var delCol in ListDeletedColumns)
+                    // Only the column whose drop failed is added back to its table.
+                    foreach (var delCol in ListDeletedColumns.Where(dc => dc == column))
                         _currentDataBase.Tables.Where(t => t.Name == delCol.Table.Name).ToList().ForEach(t => t.Columns.Add(delCol));
                     dataBaseExplorer.ItemsSource = new[] { _currentDataBase };
                     TreeViewItem item = (TreeViewItem)dataBaseExplorer.ItemContainerGenerator.ContainerFromItem(dataBaseExplorer.Items[0]);
@@ -376,16 +375,15 @@ namespace VisualQueryBuilder.Windows
                 catch (Exception e)
                 {
                     MessagesManager.Create(MessageType.Error, "Adding a new column on table '" + addedCol.Table.Name + "' failed. The change on this particular item will be reverted\n\n\n" + e.Message, String.Empty);
-                    // Every column in ListAddedColumns is removed from the model, not only the one
-                    // that failed.
-                    foreach (var addedCol1 in ListAddedColumns)
+                    // Only the column that failed is removed from the model.
+                    foreach (var addedCol1 in ListAddedColumns.Where(ac => ac == addedCol))
                         _currentDataBase.Tables.Where(t => t.Name == addedCol1.Table.Name).ToList().ForEach(t => t.Columns.Remove(addedCol1));
                 }
                 // The tree is refreshed after every added column, whether the ALTER succeeded or
                 // not.
                 dataBaseExplorer.ItemsSource = new[] { _currentDataBase };
                 TreeViewItem expandedItem = (TreeViewItem)dataBaseExplorer.ItemContainerGenerator.ContainerFromItem(dataBaseExplorer.Items[0]);
-                expandedItem.IsExpanded = true;
+                if (expandedItem != null) expandedItem.IsExpanded = true;
                 this.CharLength = null;
             }
 
@@ -422,7 +420,7 @@ namespace VisualQueryBuilder.Windows
                                                 ListBoxItem item = (ListBoxItem)(((DesignerItem)t).Content as TableVisual).row_list.ItemContainerGenerator.ContainerFromItem((((DesignerItem)t).Content as TableVisual).row_list.Items[index]);
                                                 System.Windows.Controls.ContentPresenter myContentPresenter = FindVisualChild<System.Windows.Controls.ContentPresenter>(item);
                                                 DataTemplate myDataTemplate = myContentPresenter.ContentTemplate;
-                                                if (((TextBlock)myDataTemplate.FindName("FieldName", myContentPresenter)).Text == colg[1])
+                                                if (((TextBlock)myDataTemplate.FindName("FieldName", myContentPresenter)).Text == colg[1] && ((((DesignerItem)t).Content as TableVisual).DataContext as TableEntity).Name == col.Value.Table.Name)
                                                 {
                                                     ((TextBlock)myDataTemplate.FindName("FieldName", myContentPresenter)).Text = col.Value.Name;
                                                 }
@@ -444,7 +442,7 @@ namespace VisualQueryBuilder.Windows
                     }
                     dataBaseExplorer.ItemsSource = new[] { _currentDataBase };
                     TreeViewItem expandedItem = (TreeViewItem)dataBaseExplorer.ItemContainerGenerator.ContainerFromItem(dataBaseExplorer.Items[0]);
-                    expandedItem.IsExpanded = true;
+                    if (expandedItem != null) expandedItem.IsExpanded = true;
                 }
 
                 // Columns named "*" are never retyped.
@@ -480,6 +478,7 @@ namespace VisualQueryBuilder.Windows
                 {
                     string cnstQuery = null;
                     string cnstQueryAdd = null;
+                    string cnstQueryRestore = null;
                     try
                     {
                         //Primarykey string decoded from Columns marked in the view(concattenated string with comas)
@@ -514,7 +513,7 @@ namespace VisualQueryBuilder.Windows
                                 {
                                     foreach (string chng in strPk.Split(','))
                                     {
-                                        if (col1.Value.Name == chng.Replace("\"", "") && !string.IsNullOrEmpty(col1.Value.Constraint_Name))
+                                        if (col1.Value.Table.Name == col.Value.Table.Name && col1.Value.Name == chng.Replace("\"", "") && !string.IsNullOrEmpty(col1.Value.Constraint_Name))
                                         {
                                             Combinedconstname = col1.Value.Constraint_Name;
                                         }
@@ -526,6 +525,7 @@ namespace VisualQueryBuilder.Windows
                             {
                                 cnstQuery = "ALTER TABLE \"" + EscapeIdentifier(col.Value.Table.Name) + "\" DROP CONSTRAINT \"" + EscapeIdentifier(Combinedconstname) + "\""; 
                                 _dataManager.ExecuteQuery(cnstQuery);
+                                cnstQueryRestore = "ALTER TABLE \"" + EscapeIdentifier(col.Value.Table.Name) + "\" ADD CONSTRAINT \"" + EscapeIdentifier(Combinedconstname) + "\" PRIMARY KEY (" + string.Join(",", _originalColumns.Where(o => o.Value.Table.Name == col.Value.Table.Name && o.Key.Split('|')[3] == "True").Select(o => "\"" + EscapeIdentifier(o.Value.Name) + "\"")) + ")";
                             }
                         }
                         catch (Exception e)
@@ -539,7 +539,7 @@ namespace VisualQueryBuilder.Windows
                                 {
                                     foreach (string chng in strPk.Split(','))
                                     {
-                                        if (col1.Value.Name == chng.Replace("\"", "")) col1.Value.IsPrimaryKey = true;
+                                        if (col1.Value.Table.Name == col.Value.Table.Name && col1.Value.Name == chng.Replace("\"", "")) col1.Value.IsPrimaryKey = true;
                                     }
                                 }
                             }
@@ -560,7 +560,7 @@ namespace VisualQueryBuilder.Windows
                             {
                                 foreach (string chng in strPk.Split(','))
                                 {
-                                    if (col1.Value.Name == chng.Replace("\"", ""))
+                                    if (col1.Value.Table.Name == col.Value.Table.Name && col1.Value.Name == chng.Replace("\"", ""))
                                     {
                                         // The model records the new constraint name, so the next
                                         // sync can drop it by name.
@@ -578,6 +578,17 @@ namespace VisualQueryBuilder.Windows
                         if (!(e.Message.ToString().Contains("Object reference not set to an instance of an object")))
                         {
                             MessagesManager.Create(MessageType.Error, cnstQueryAdd + "     "+"Updating the field " + colg[1] + "'s primary key to '" + col.Value.IsPrimaryKey.ToString() + "' failed. The change on this particular item will be reverted\n\n\n" + e.Message, String.Empty);
+                        }
+                        if (cnstQueryRestore != null)
+                        {
+                            try
+                            {
+                                _dataManager.ExecuteQuery(cnstQueryRestore);
+                            }
+                            catch (Exception restoreError)
+                            {
+                                MessagesManager.Create(MessageType.Error, "Restoring the previous primary key on table '" + col.Value.Table.Name + "' failed\n\n\n" + restoreError.Message, String.Empty);
+                            }
                         }
                         // Every snapshotted column gets back its original primary-key flag from
                         // key position 3.
