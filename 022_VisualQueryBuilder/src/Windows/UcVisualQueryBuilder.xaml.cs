@@ -336,6 +336,15 @@ namespace VisualQueryBuilder.Windows
 
         private void DbMetadataBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                LogManager.Write(e.Error, TraceEventType.Error);
+                this.Cursor = Cursors.Arrow;
+                this.busy_indicator.Visibility = Visibility.Collapsed;
+                MessageBox.Show("Could not load the database metadata... \n\n" + e.Error.Message, "Failed to Load", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
+
             _currentDataBase = (DataBaseEntity)e.Result;
 
             dataBaseExplorer.ItemsSource = new DataBaseEntity[] { _currentDataBase };
@@ -591,7 +600,7 @@ namespace VisualQueryBuilder.Windows
             else
                 connectionModel = ShowConnectionDialog();
 
-            if (connectionModel != null)
+            if (connectionModel != null && !DbMetadataBackgroundWorker.IsBusy)
             {
                 Connection = connectionModel;
 
