@@ -121,10 +121,10 @@ namespace VisualQueryBuilder
 
             if (DT.Rows.Count > 0)
             {
-                // Statements are split on ';', stripped of newlines and run one by one. Text after
-                // the last ';' is also a piece, and an empty piece raises the "nothing to delete"
+                // Statements are split on ';', stripped of newlines and run one by one. Trailing
+                // whitespace and ';' are trimmed first, and an empty piece raises the "nothing to delete"
                 // warning and blocks the success message.
-                _SQLs = QueryTypeTexBox.Text.Split(';');
+                _SQLs = QueryTypeTexBox.Text.TrimEnd().TrimEnd(';').Split(';');
 
                 foreach (string _SQL in _SQLs)
                 {
@@ -287,7 +287,7 @@ namespace VisualQueryBuilder
                 {
                     // A star row gives DELETE FROM with no WHERE clause, so every row in that
                     // table is removed.
-                    SQLbuilder = SQLbuilder + "DELETE FROM " + DT.Rows[a]["TableName"].ToString().ToUpper() + ";\n";
+                    SQLbuilder = SQLbuilder + "DELETE FROM " + DT.Rows[a]["TableName"].ToString() + ";\n";
                 }
                 else if (!string.IsNullOrEmpty(DT.Rows[a]["TableName"].ToString()))
                 {
@@ -295,16 +295,16 @@ namespace VisualQueryBuilder
                     // doubled, so O'Brien becomes 'O''Brien'.
                     if (!string.IsNullOrEmpty(DT.Rows[a]["Criteria"].ToString()) && (DT.Rows[a]["Or1"].ToString() == "-") && (DT.Rows[a]["Or2"].ToString() == "-"))
                     {
-                        SQLbuilder = SQLbuilder + "DELETE FROM " + DT.Rows[a]["TableName"].ToString().ToUpper() + " WHERE " + DT.Rows[a]["FieldListID"] + " = '" + DT.Rows[a]["Criteria"].ToString().Replace("'", "''") + "';\n";
+                        SQLbuilder = SQLbuilder + "DELETE FROM " + DT.Rows[a]["TableName"].ToString() + " WHERE " + DT.Rows[a]["FieldListID"] + " = '" + DT.Rows[a]["Criteria"].ToString().Replace("'", "''") + "';\n";
                     }
                     if (!string.IsNullOrEmpty(DT.Rows[a]["Criteria"].ToString()) && !(DT.Rows[a]["Or1"].ToString() == "-") && (DT.Rows[a]["Or2"].ToString() == "-"))
                     {
-                        SQLbuilder = SQLbuilder + "DELETE FROM " + DT.Rows[a]["TableName"].ToString().ToUpper() + " WHERE " + DT.Rows[a]["FieldListID"] + " = '" + DT.Rows[a]["Criteria"].ToString().Replace("'", "''") + "'\n OR " +
+                        SQLbuilder = SQLbuilder + "DELETE FROM " + DT.Rows[a]["TableName"].ToString() + " WHERE " + DT.Rows[a]["FieldListID"] + " = '" + DT.Rows[a]["Criteria"].ToString().Replace("'", "''") + "'\n OR " +
                                                                 DT.Rows[a]["FieldListID"] + " = '" + DT.Rows[a]["Or1"].ToString().Replace("'", "''") + "';\n";
                     }
                     if (!string.IsNullOrEmpty(DT.Rows[a]["Criteria"].ToString()) && !(DT.Rows[a]["Or1"].ToString() == "-") && !(DT.Rows[a]["Or2"].ToString() == "-"))
                     {
-                        SQLbuilder = SQLbuilder + "DELETE FROM " + DT.Rows[a]["TableName"].ToString().ToUpper() + " WHERE " + DT.Rows[a]["FieldListID"] + " = '" + DT.Rows[a]["Criteria"].ToString().Replace("'", "''") + "'\n OR " +
+                        SQLbuilder = SQLbuilder + "DELETE FROM " + DT.Rows[a]["TableName"].ToString() + " WHERE " + DT.Rows[a]["FieldListID"] + " = '" + DT.Rows[a]["Criteria"].ToString().Replace("'", "''") + "'\n OR " +
                                                                 DT.Rows[a]["FieldListID"] + " = '" + DT.Rows[a]["Or1"].ToString().Replace("'", "''") + "'\n OR " +
                                                                 DT.Rows[a]["FieldListID"] + " = '" + DT.Rows[a]["Or2"].ToString().Replace("'", "''") + "';\n";
                     }
