@@ -140,7 +140,7 @@ namespace VisualQueryBuilder
                     writer.Write(this.QueryTypeTexBox.Text);
                     writer.Close();
                 }
-                catch (IOException i)
+                catch (Exception i) when (i is IOException || i is UnauthorizedAccessException)
                 {
                     if (writer != null)
                     {

@@ -143,7 +143,7 @@ namespace VisualQueryBuilder
                     streamWriter.Write(crosstabTexBox.Text);
                     streamWriter.Close();
                 }
-                catch (IOException ex)
+                catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
                 {
                     if (streamWriter != null)
                         streamWriter.Close();

@@ -104,7 +104,7 @@ namespace VisualQueryBuilder
                     // exceptions leave the file handle open.
                     textWriter.Close();
                 }
-                catch (IOException IOex)
+                catch (Exception IOex) when (IOex is IOException || IOex is UnauthorizedAccessException)
                 {
 
                     if (textWriter != null) textWriter.Close();

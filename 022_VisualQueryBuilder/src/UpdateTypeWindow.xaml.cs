@@ -87,7 +87,7 @@ namespace VisualQueryBuilder
                     sw.Write(QueryTypeTexBox.Text);
                     sw.Close();
                 }
-                catch (IOException ex)
+                catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
                 {
                     if (sw != null)
                     {

@@ -99,7 +99,7 @@ namespace VisualQueryBuilder
                     streamWriter.Write(QueryTypeTexBox.Text);
                     streamWriter.Close();
                 }
-                catch (IOException ex)
+                catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
                 {
                     if (streamWriter != null)
                     {

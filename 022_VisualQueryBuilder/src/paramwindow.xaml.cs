@@ -129,6 +129,10 @@ namespace VisualQueryBuilder
 
 					MessagesManager.Create(MessageType.Warning, ex.Message.ToString());
 				}
+				catch (UnauthorizedAccessException ex)
+				{
+					MessagesManager.Create(MessageType.Warning, ex.Message.ToString());
+				}
 			}
 		}
 
@@ -297,7 +301,7 @@ namespace VisualQueryBuilder
                 {
                     // Any existing WHERE and everything after it is dropped. Only the grid's
                     // criteria filter the result.
-                    _SQL2 = _SQL2.Substring(0, _SQL2.IndexOf(" WHERE "));
+                    _SQL2 = _SQL2.Substring(0, _SQL2.IndexOf(" WHERE ", StringComparison.OrdinalIgnoreCase));
                 }
 
                 for (int a = 0; a < DT.Rows.Count; a++)
@@ -342,13 +346,13 @@ namespace VisualQueryBuilder
                         }
                     }
 
-                    // This sits outside the TableName check, so any row whose Sort text contains
-                    // ASC or DESC adds an ORDER BY entry.
-                    if (DT.Rows[a]["Sort"].ToString().Contains("ASC"))
+                    // This sits outside the TableName check; any row with a field whose Sort text
+                    // contains ASC or DESC adds an ORDER BY entry.
+                    if (!string.IsNullOrEmpty(DT.Rows[a]["FieldListID"].ToString()) && DT.Rows[a]["Sort"].ToString().Contains("ASC"))
                     {
                         SQLOrderBy = SQLOrderBy + DT.Rows[a]["FieldListID"] + " ASC, ";
                     }
-                    else if (DT.Rows[a]["Sort"].ToString().Contains("DESC"))
+                    else if (!string.IsNullOrEmpty(DT.Rows[a]["FieldListID"].ToString()) && DT.Rows[a]["Sort"].ToString().Contains("DESC"))
                     {
                         SQLOrderBy = SQLOrderBy + DT.Rows[a]["FieldListID"] + " DESC, ";
                     }

@@ -743,7 +743,7 @@ namespace VisualQueryBuilder.Windows
                     this.Cursor = Cursors.Arrow;
                     MessagesManager.Create(MessageType.Informal, "Export finished successfully.");
                 }
-                catch (IOException ex)
+                catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
                 {
                     MessagesManager.Create(MessageType.Error, "File opening error", ex);
                 }
@@ -833,7 +833,7 @@ namespace VisualQueryBuilder.Windows
                     this.Cursor = Cursors.Arrow;
                     MessagesManager.Create(MessageType.Informal, "Export finished successfully.");
                 }
-                catch (IOException ex)
+                catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
                 {
                     if (sw != null) sw.Close();
                     MessagesManager.Create(MessageType.Error, "File opening error", ex);
@@ -881,7 +881,7 @@ namespace VisualQueryBuilder.Windows
                     //add the script to the current query
                     queryText.Text = sr.ReadToEnd();
                 }
-                catch (IOException ex)
+                catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
                 {
                     MessagesManager.Create(MessageType.Error, "File opening error", ex);
                 }
@@ -938,7 +938,7 @@ namespace VisualQueryBuilder.Windows
                     //close the file
                     sw.Close();
                 }
-                catch (IOException ex)
+                catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
                 {
                     if (sw != null) sw.Close();
                     MessagesManager.Create(MessageType.Error, "File opening error", ex);
