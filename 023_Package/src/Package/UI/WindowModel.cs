@@ -184,8 +184,11 @@ namespace Package.UI
             // and Run can be enabled again.
             m_DeployTask.ContinueWith(task =>
             {
-                m_DeployTaskCancel = null;
-                m_DeployTask = null;
+                if (m_DeployTask == task)
+                {
+                    m_DeployTaskCancel = null;
+                    m_DeployTask = null;
+                }
                 ForceRefreshOfCanExecuteStates();
                 OnPropertyChanged("DeploymentRunning");
             },
@@ -248,7 +251,16 @@ namespace Package.UI
             // If the token is cancelled, this continuation is cancelled and does not run.
             m_DatabaseNameListTask.ContinueWith(task =>
             {
-                DatabaseNameList = task.Result;
+                if (task.Status == TaskStatus.RanToCompletion)
+                {
+                    DatabaseNameList = task.Result;
+                }
+                else
+                {
+                    if (task.Exception != null)
+                        DatabasePackage.Package.DebugLogger.Log("Exception while fetching database names", task.Exception.InnerException);
+                    DatabaseNameList = new List<string>();
+                }
                 m_DatabaseNameListTask = null;
             },
                     m_DatabaseNameListTaskCancel.Token, TaskContinuationOptions.ExecuteSynchronously,
