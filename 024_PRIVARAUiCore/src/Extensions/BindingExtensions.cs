@@ -31,8 +31,8 @@ namespace PRIVARA.UiCore.Extensions
         public static void SetSelectedDataBinding(this Selector selector, string selectedPath, string bindingPath, object bindingSource)
         {
             Binding bindItem = new Binding(bindingPath) { Source = bindingSource };
-            selector.SetBinding(Selector.SelectedItemProperty, bindItem);
             selector.SelectedValuePath = selectedPath;
+            selector.SetBinding(Selector.SelectedValueProperty, bindItem);
         }
 
         public static void SetCommandBinding(this ButtonBase button, string bindingPath, object bindingSource)
