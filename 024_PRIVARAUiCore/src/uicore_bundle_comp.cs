@@ -707,7 +707,8 @@ namespace PRIVARA.UiCore
         /// <returns>Returns the String value</returns>
         public static string GetHoverBrush(UIElement element)
         {
-            return (string)element.GetValue(HoverBrushProperty);
+            var brush = element.GetValue(HoverBrushProperty);
+            return brush == null ? null : brush.ToString();
         }
 
         /// <summary>
@@ -717,7 +718,7 @@ namespace PRIVARA.UiCore
         /// <param name="value">Value to be passed in</param>
         public static void SetHoverBrush(UIElement element, string value)
         {
-            element.SetValue(HoverBrushProperty, value);
+            element.SetValue(HoverBrushProperty, value == null ? null : new BrushConverter().ConvertFromString(value));
         }
 
         /// <summary>
@@ -1157,7 +1158,7 @@ namespace PRIVARA.UiCore
                 }
                 else if (containerPane is TabGroupPane)
                 {
-                    items.Add(containerPane.Name, containerPane);
+                    if (!items.ContainsKey(containerPane.Name)) items.Add(containerPane.Name, containerPane);
                 }
             }
         }
