@@ -6,32 +6,35 @@ using System.Linq;
 namespace PRIVARA.Core.Extensions
 {
     /// <summary>
-    /// GetEnumerator always returns the same lazily built enumerator, so this sequence can be
-    /// walked only once.
+    /// GetEnumerator builds a new enumerator on each call, so this sequence can be
+    /// walked more than once.
     /// </summary>
     public class NearestPreviousEnumerable<T> : IEnumerable<T>
     {
         public NearestPreviousEnumerable(IEnumerable<T> innerEnumeration, T splitPoint)
         {
-            _enumerator = new Lazy<IEnumerator<T>>(() => new Enumerator(innerEnumeration.GetEnumerator(), splitPoint));
+            _createEnumerator = () => new Enumerator(innerEnumeration.GetEnumerator(), splitPoint);
+            _enumerator = new Lazy<IEnumerator<T>>(_createEnumerator);
         }
 
         public NearestPreviousEnumerable(IEnumerable<T> innerEnumeration, Func<T,bool> splitPointPredicate)
         {
-            _enumerator = new Lazy<IEnumerator<T>>(() => new Enumerator(innerEnumeration.GetEnumerator(), splitPointPredicate));
+            _createEnumerator = () => new Enumerator(innerEnumeration.GetEnumerator(), splitPointPredicate);
+            _enumerator = new Lazy<IEnumerator<T>>(_createEnumerator);
         }
 
         public IEnumerator<T> GetEnumerator()
         {
-            return _enumerator.Value;
+            return _createEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return _enumerator.Value;
+            return _createEnumerator();
         }
 
         private readonly Lazy<IEnumerator<T>> _enumerator;
+        private readonly Func<IEnumerator<T>> _createEnumerator;
 
         public class Enumerator : IEnumerator<T>
         {

@@ -5,27 +5,29 @@ using System.Collections.Generic;
 namespace PRIVARA.Core.Extensions
 {
     /// <summary>
-    /// Like NearestPreviousEnumerable, this hands out one shared lazily built enumerator, so it can
-    /// be walked only once.
+    /// Like NearestPreviousEnumerable, this builds a new enumerator on each call, so it can be
+    /// walked more than once.
     /// </summary>
     public class TakeUntilEnumerable<T> : IEnumerable<T>
     {
         public TakeUntilEnumerable(IEnumerable<T> innerEnumeration, Func<T,bool> predicate, bool includeMatchingElement = false)
         {
-            _enumerator = new Lazy<IEnumerator<T>>(() => new Enumerator(innerEnumeration.GetEnumerator(), predicate, includeMatchingElement));
+            _createEnumerator = () => new Enumerator(innerEnumeration.GetEnumerator(), predicate, includeMatchingElement);
+            _enumerator = new Lazy<IEnumerator<T>>(_createEnumerator);
         }
 
         public IEnumerator<T> GetEnumerator()
         {
-            return _enumerator.Value;
+            return _createEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return _enumerator.Value;
+            return _createEnumerator();
         }
 
         private readonly Lazy<IEnumerator<T>> _enumerator;
+        private readonly Func<IEnumerator<T>> _createEnumerator;
 
         public class Enumerator : IEnumerator<T>
         {
