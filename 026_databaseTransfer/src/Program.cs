@@ -143,8 +143,9 @@ namespace databaseTransfer
                 Trace.WriteLine("Write Error Log. Number of error log files " + XferOut.Errors.Count.ToString());
                 if (XferOut.Errors.Count > 0)
                 {
-                    // Unlike TransferIn, the directory is not created first, so a missing
-                    // temp\transfer folder makes this throw.
+                    // As in TransferIn, the directory is created first, since a missing
+                    // temp\transfer folder would make the writer throw.
+                    checkErrorLogDir(XferErrFile);
                     logfile = new StreamWriter(XferErrFile);
 
                     for (int x = 0; x < XferOut.Errors.Count; x++)
@@ -187,6 +188,7 @@ namespace databaseTransfer
             {
                 if (XferOut.Errors.Count > 0)
                 {
+                    checkErrorLogDir(XferErrFile);
                     logfile = new StreamWriter(XferErrFile);
 
                     for (int x = 0; x < XferOut.Errors.Count; x++)
@@ -327,7 +329,7 @@ namespace databaseTransfer
             string testCase = string.Empty;
             PhdWaitHandle transWait;
 
-            // Signalled only after a recognised direction finishes, so a waiter on this handle can
+            // Signalled after the direction switch finishes, so a waiter on this handle can
             // tell the run has ended.
             transWait = new PhdWaitHandle("TransferComplete");
             Trace.WriteLine("Create TransferActive wait handle");
@@ -409,9 +411,9 @@ namespace databaseTransfer
                     prog.TransferSchemaOut();
                     break;
                 default:
-                    // An unknown direction returns without resetting TransferActive, signalling
-                    // TransferComplete or releasing the mutex.
-                    return;
+                    // An unknown direction does no transfer but still resets TransferActive,
+                    // signals TransferComplete and releases the mutex.
+                    break;
             }
 
             // Active is cleared before the completion event is set, so a woken waiter already sees
