@@ -98,24 +98,33 @@ namespace gridEditUpdate
         openedConnection = true;
       }
 
-      reader = cmd.ExecuteReader();
-      if (reader.Read())
+      try
       {
-        nUnit = reader.GetString(0).Trim();
-        // A missing denominator arrives as an empty string through isnull in the query, so
-        // GetString does not meet a null.
-        dUnit = reader.GetString(1).Trim();
+        reader = cmd.ExecuteReader();
+        if (reader.Read())
+        {
+          nUnit = reader.GetString(0).Trim();
+          // A missing denominator arrives as an empty string through isnull in the query, so
+          // GetString does not meet a null.
+          dUnit = reader.GetString(1).Trim();
+        }
+        else
+        {
+          nUnit = "";
+          dUnit = "";
+        }
       }
-      else
+      finally
       {
-        nUnit = "";
-        dUnit = "";
-      }
-      reader.Close();
+        if (reader != null)
+        {
+          reader.Close();
+        }
 
-      if (openedConnection && (conn.State != ConnectionState.Closed))
-      {
-        conn.Close();
+        if (openedConnection && (conn.State != ConnectionState.Closed))
+        {
+          conn.Close();
+        }
       }
 
       return;
