@@ -105,11 +105,11 @@ namespace gridEditUpdate
                 // rather than the row's own one.
                 efCaseId = deckStruc.CaseId;
                 efQualifierId = deckStruc.CorpQualifierId;
-                ReadDeckRows(deckLabel);
+                bool rowsRead = ReadDeckRows(deckLabel);
                 // Validation runs first, so the lock check only costs a round trip for cases that
                 // have edits and valid inputs. isCaseLocked reads deckList[0], and the
                 // short-circuit keeps it from running on an empty list.
-                if (caseForUpdate() && !isCaseLocked())
+                if (rowsRead && caseForUpdate() && !isCaseLocked())
                 {
                     if (deckLabel == "Prices")
                     {
@@ -373,9 +373,9 @@ namespace gridEditUpdate
             catch (Exception ex)
             {
                 CaseRollBack = true;
-                // deckList may already have had its model rows removed by ProcessNoCaseChange. If
-                // the list is empty here, this index throws out of finally-guarded code.
-                errorList.AddError(deckList[0].CaseId, 
+                // deckList may already have had its model rows removed by ProcessNoCaseChange, so
+                // the case id is taken from deckStruc rather than from the list.
+                errorList.AddError(deckStruc.CaseId, 
                     "Processing the case failed, the entire case will be ignored." + ex.ExceptionInfo());
             }
             finally
@@ -715,7 +715,7 @@ namespace gridEditUpdate
         /// <summary>
         /// Splits deckList into runs of equal Product, Stream and DeckType, compared
         /// case-insensitively after trimming, and recomputes the lengths for each run. The last run
-        /// is never passed to AdjustLengthValues, because the loop ends without a break at the end.
+        /// is passed to AdjustLengthValues after the loop ends.
         /// </summary>
         protected bool setSegmentLength()
         {
@@ -745,6 +745,7 @@ namespace gridEditUpdate
                 SublistDecks.Add(deckList[index]);
                 index++;
             }
+            AdjustLengthValues(SublistDecks);
             return success;
         }
 
@@ -1221,7 +1222,7 @@ namespace gridEditUpdate
         /// <summary>
         /// Runs checks in order and stops at the first failure, each adding one error. Rows with
         /// RecordStatus 3 are exempt. A row that is unchanged (status 0) with a bad model type
-        /// stops the last check without making the case invalid.
+        /// is skipped by the last check without making the case invalid.
         /// </summary>
         protected virtual bool validInputs()
         {
@@ -1357,7 +1358,7 @@ namespace gridEditUpdate
                         {
                             if ( deckList[ixrow].RecordStatus == 0)
                             {
-                                break;
+                                continue;
                             }
                             errorList.AddError(deckList[ixrow].CaseId, "The Model Type entered, that is made up from the Model, the Deck Type and the Product is not valid. The edits for this case will be ignored");
                             valid = false;
