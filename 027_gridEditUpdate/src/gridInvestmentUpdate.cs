@@ -223,7 +223,7 @@ namespace gridEditUpdate
             InvestmentCategory = reader.GetString(investmentConst.InvestmentCategoryPos).Trim(),
             ci_linkDateId = reader.GetInt32(investmentConst.ci_linkDateIdPos),
             InvestmentName = reader.GetString(investmentConst.InvestmentNamePos).Trim(),
-            EcoIndicators = reader.GetInt32(investmentConst.CaseIdPos),
+            EcoIndicators = reader.GetInt32(investmentConst.EcoIndicatorsPos),
             InService = reader.GetInt32(investmentConst.InServicePos),
             IntangibleAmount = reader.GetDouble(investmentConst.IntangibleAmountPos),
             TangibleAmount = reader.GetDouble(investmentConst.TangibleAmountPos),
@@ -410,8 +410,8 @@ namespace gridEditUpdate
             {
                caseIds = new OrigCaseIds();
                caseIds.origCaseId = this.invStruc.origCaseId;
-               // BinarySearch needs origCaseIds sorted, but Add appends. With more than one
-               // original case, ids must arrive in ascending order or duplicate groups appear.
+               // BinarySearch needs origCaseIds sorted, so new groups are inserted at the
+               // position it returns.
                pos = this.origCaseIds.BinarySearch(caseIds);
                if (pos < 0)
                {
@@ -421,7 +421,7 @@ namespace gridEditUpdate
                   caseIds.origInvestQualId = this.invStruc.CorpQualifierId;
                   caseIds.primaryIndex = i;
 
-                  origCaseIds.Add(caseIds);
+                  origCaseIds.Insert(~pos, caseIds);
                }
                else
                {
