@@ -67,9 +67,9 @@ namespace gridEditUpdate
 
                 if (deckModelLabels.isModel(deckList[x].Model))          //if model
                 {
-                    // Only the first row seeds the last product and model. Later rows compare
-                    // against that seed, which this loop never advances.
-                    if (x == 0)
+                    // Each model row that differs from the last one becomes the new last product
+                    // and model. A row matching the last one is a duplicate.
+                    if (lastProduct != deckList[x].Product || lastModel != deckList[x].Model)
                     {
                         lastProduct = deckList[x].Product;
                         lastModel = deckList[x].Model;
