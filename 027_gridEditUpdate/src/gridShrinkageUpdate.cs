@@ -192,9 +192,8 @@ namespace gridEditUpdate
 
             for (int x = 0; x < deckList.Count; x++)
             {
-                // The delete test reads the current deckStruc, not row x. Either every row is
-                // counted or none are.
-                if (deckStruc.RecordStatus != 3)
+                // Deleted rows are not counted.
+                if (deckList[x].RecordStatus != 3)
                 {
                     if (deckList[x].Sequence == 1)
                     {
@@ -235,7 +234,7 @@ namespace gridEditUpdate
 
             for (int y = 0; y < deckList.Count; y++)
             {
-                if (deckStruc.RecordStatus != 3)
+                if (deckList[y].RecordStatus != 3)
                 {
                     if (deckList[y].Sequence == 1)
                     {
@@ -296,7 +295,7 @@ namespace gridEditUpdate
             deckListTable.getAll();
             for (int k = 0; k < deckList.Count; k++)
             {
-                if (deckStruc.RecordStatus != 3)
+                if (deckList[k].RecordStatus != 3)
                     deckList[k].psd_sequence = deckListTable.findSequenceByLabel(deckList[k].DeckType);
             }
 
@@ -558,11 +557,10 @@ namespace gridEditUpdate
             int p = deckStruc.Unit.IndexOf("\\");
             if (p >= 0)
             {
-                // The split is one character before the backslash. For "bbl\d", the numerator is
-                // "b" and the denominator is "b\d". A backslash at position 0 makes the length -1
-                // and throws.
-                numerator = deckStruc.Unit.Substring(0, p - 1);
-                denominator = deckStruc.Unit.Substring(p - 1);
+                // The split is at the backslash. For "bbl\d", the numerator is "bbl" and the
+                // denominator is "d".
+                numerator = deckStruc.Unit.Substring(0, p);
+                denominator = deckStruc.Unit.Substring(p + 1);
 
             }
             else

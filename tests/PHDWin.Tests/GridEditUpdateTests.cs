@@ -52,5 +52,17 @@ namespace PHDWin.Tests
                 "4: The Date entered, 31/31/2020, is not valid. The edits for this case will be ignored",
             }, result.errors);
         }
+
+        [Fact]
+        public void ShrinkageModelDeck_SplitsTheUnitAtTheBackslash()
+        {
+            var update = new gridShrinkageUpdate("#edits", 1, 1, Guid.NewGuid(), "127.0.0.1,1", "db", "u", "p", false);
+            typeof(gridDeckUpdate).GetField("deckStruc", Hidden).SetValue(update, new DeckStruc { CaseId = 4, Unit = "bbl\\d" });
+            var insert = typeof(gridShrinkageUpdate).GetMethod("insertModelDeck", Hidden, null, new[] { typeof(int), typeof(int), typeof(string), typeof(int).MakeByRefType() }, null);
+            insert.Invoke(update, new object[] { 1, 1, "Oil", 0 });   // the closed connection fails the call after the parameters are set
+            var cmd = (System.Data.SqlClient.SqlCommand)typeof(gridDeckUpdate).GetField("cmd", Hidden).GetValue(update);
+            Assert.Equal("bbl", cmd.Parameters["@inNUnit"].Value);
+            Assert.Equal("d", cmd.Parameters["@inDUnit"].Value);
+        }
     }
 }
