@@ -25,9 +25,9 @@ namespace SnapShots
             this.databaseName = databaseName;
             this.snapShotPath = snapShotPath;
             this.snapShotName = snapShotName;
-            // The default logical file name is fixed, so a null logical file name only comes from
-            // the five-argument constructor.
-            this.logicalDbName = "phd_sortandfilterTest";
+            // No logical file name is given here, so it stays null and the database name is used
+            // in its place.
+            this.logicalDbName = null;
         }
 
         public snapShot(string srvName, 
