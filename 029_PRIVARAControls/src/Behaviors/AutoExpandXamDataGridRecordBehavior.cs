@@ -9,6 +9,8 @@ namespace PRIVARA.Controls.Behaviors {
   /// changes.
   /// </summary>
   public class AutoExpandXamDataGridRecordBehavior : System.Windows.Interactivity.Behavior<XamDataGrid> {
+    private INotifyPropertyChanged subscribedModel;
+
     protected override void OnAttached() {
       var grid = AssociatedObject;
       if (grid is not null) {
@@ -17,6 +19,7 @@ namespace PRIVARA.Controls.Behaviors {
         // watched.
         if (grid.DataContext is INotifyPropertyChanged npc) {
           npc.PropertyChanged += ModelsChanged;
+          subscribedModel = npc;
         }
       }
     }
@@ -25,8 +28,9 @@ namespace PRIVARA.Controls.Behaviors {
       var grid = AssociatedObject;
       if (grid is not null) {
         grid.InitializeRecord -= OnInitializeRecord;
-        if (grid.DataContext is INotifyPropertyChanged npc) {
-          npc.PropertyChanged -= ModelsChanged;
+        if (subscribedModel is not null) {
+          subscribedModel.PropertyChanged -= ModelsChanged;
+          subscribedModel = null;
         }
       }
     }
