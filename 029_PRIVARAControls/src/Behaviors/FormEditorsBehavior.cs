@@ -67,7 +67,10 @@ namespace PRIVARA.Controls.Behaviors {
 
     private void LoadEditors() {
       // Clears first so repeated Loaded events do not add an editor twice; handlers from the
-      // earlier load are not removed here.
+      // earlier load are removed before clearing.
+      foreach (var editor in Editors) {
+        RemoveEditorHandlers(editor);
+      }
       Editors.Clear();
       AddControl(AssociatedObject, Editors);
 
