@@ -343,9 +343,9 @@ namespace PRIVARA.Controls
             {
                 // Stops grid_SelectedItemsChanged from treating the selection made by
                 // MakeSelection as a user action. MakeSelection resets it.
-                cl._selectionChangedProgramatically = true;
                 if (cl._primaryGrid == null)
                     return;
+                cl._selectionChangedProgramatically = true;
 
                 cl.MakeSelection(rows);
             }
