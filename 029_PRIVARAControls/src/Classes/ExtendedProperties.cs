@@ -127,7 +127,7 @@ namespace PRIVARA.Controls.Classes
             var element = d as FrameworkElement;
             if (element != null)
             {
-                var rws = element.GetValue(RelationalWidthProperty) as RelationalWidthSetting;
+                var rws = basevalue as RelationalWidthSetting;
                 if (rws != null)
                     rws.Sender = element;
             }
