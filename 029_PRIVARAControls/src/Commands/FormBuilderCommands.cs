@@ -162,7 +162,7 @@ namespace PRIVARA.Controls.Commands
             var model = GetModelFromParameter(group);
 
             // If the node model is a Graph node, show the graph editing form.
-            if (model is GraphnodeViewModel)
+            if (model is GraphStruc)
             {
                 var args = new PhdEventArgs<string>("Edit Graph Changing", model);
                 EventManager.Fire("Graph_Editing", null, args);
