@@ -361,7 +361,7 @@ namespace PRIVARA.Controls
 			if (e.NewFocus == _focusSite)
 			{
 				// Shift key down complicates -- Keyboard.Modifiers does not work because the focus moving is happening inside of the Keyboard.IsKeyDown method for Shift.
-				var direction = (Keyboard.IsKeyDown(Key.Tab) && Keyboard.Modifiers == ModifierKeys.Shift) ? FocusNavigationDirection.Last : FocusNavigationDirection.First;
+				var direction = (Keyboard.IsKeyDown(Key.Tab) && (Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift))) ? FocusNavigationDirection.Last : FocusNavigationDirection.First;
 
 				MoveFocus(_focusSite, direction);
 			}
