@@ -22,9 +22,9 @@ namespace PRIVARA.Controls.Controls
             FindButton.Command = UcCaseList.FindNext;
             BookmarkButton.Command = UcCaseList.BookmarkCase;
 
-            // Subscribing to the singleton ties this control's lifetime to it. While the event is
-            // attached, the finaliser that unsubscribes is never reached.
-            CaseListViewModel.Instance.PropertyChanged += CaseListViewModel_PropertyChanged;
+            // A weak subscription, so the singleton does not keep this control alive after it is
+            // discarded, and count changes are still seen while the control is unloaded.
+            PropertyChangedEventManager.AddHandler(CaseListViewModel.Instance, CaseListViewModel_PropertyChanged, "SearchCount");
         }
 
         ~UcCaseFind()
