@@ -294,7 +294,7 @@ namespace PRIVARA.Controls.Controls
             if (ViewModel == null)
                 return;
 
-            var rec = (DataRecord)e.Record;
+            var rec = e.Record as DataRecord;
             if (rec == null)
                 return;
 
