@@ -734,6 +734,8 @@ namespace PRIVARA.Controls.Controls.Views
                         Name = item.NameType,
                         SelectedIndex = (item.SelectedIndex == null ? 0 : item.SelectedIndex.Value)
                     };
+                    if (item.PositionLeft != null && item.PositionTop != null)
+                        paneInfo.Position = new Point((double)item.PositionLeft, (double)item.PositionTop);
                     pane = paneInfo;
                     nodes.Add(pane);
                 }
