@@ -205,7 +205,7 @@ namespace PRIVARA.Controls
             // processed once for each match.
             if (container is Panel)
                 SetRuntimeValues(container.As<Panel>());
-            if (container.GetType() == typeof(IFiscalFormComponent))
+            if (container is IFiscalFormComponent)
                 SetFiscalFormValues(container.As<IFiscalFormComponent>());
             if (container.GetType() == typeof(FieldTextBox))
                 SetFieldTextBoxValues(container.As<FieldTextBox>());
@@ -251,7 +251,7 @@ namespace PRIVARA.Controls
 
             if (container.Content is Panel)
                 SetRuntimeValues(container.Content.As<Panel>());
-            if (container.Content.GetType() == typeof(IFiscalFormComponent))
+            if (container.Content is IFiscalFormComponent)
                 SetFiscalFormValues(container.Content.As<IFiscalFormComponent>());
             if (container.Content.GetType() == typeof(FieldTextBox))
                 SetFieldTextBoxValues(container.Content.As<FieldTextBox>());
@@ -274,7 +274,7 @@ namespace PRIVARA.Controls
 
             if (container.Child is Panel)
                 SetRuntimeValues(container.Child.As<Panel>());
-            if (container.Child.GetType() == typeof(IFiscalFormComponent))
+            if (container.Child is IFiscalFormComponent)
                 SetFiscalFormValues(container.Child.As<IFiscalFormComponent>());
             if (container.Child.GetType() == typeof(FieldTextBox))
                 SetFieldTextBoxValues(container.Child.As<FieldTextBox>());
@@ -755,6 +755,7 @@ namespace PRIVARA.Controls
                 {
                     IsHitTestVisible = !isReadOnly
                 };
+                fieldBinding.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
                 fieldBinding.Converter = new StringToBooleanConverter
                 {
                     IsNumeric = defaultDataType == typeof(double)
