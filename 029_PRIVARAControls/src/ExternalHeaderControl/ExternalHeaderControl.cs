@@ -265,7 +265,7 @@ namespace PRIVARA.Controls.ExternalHeaderControl
             // key's string form with FieldLayoutKey.
             _workingConfiguration.FieldLayout = string.IsNullOrWhiteSpace(FieldLayoutKey)
                 ? _workingConfiguration.DataPresenter.FieldLayouts[0]
-                : _workingConfiguration.DataPresenter.FieldLayouts.FirstOrDefault(layout => layout.Key.ToString() == layoutKey);
+                : _workingConfiguration.DataPresenter.FieldLayouts.FirstOrDefault(layout => layout.Key != null && layout.Key.ToString() == layoutKey);
             if (_workingConfiguration.FieldLayout == null) throw new InvalidOperationException(LayoutDoesNotExistError);
             // The manager must be chosen before GetVariableField and ValidateLayout run, because
             // both branch on whether it is an ExtendedLayoutManager.
