@@ -375,11 +375,10 @@ namespace PRIVARA.Controls.ExternalHeaderControl
                 ? _resizeInfo.Field.CellMinWidthResolved
                 : WorkingConfiguration.MinimumHeaderWidth;
 
-            // Without an explicit width, the drag starts from the minimum width rather than the
-            // rendered width.
+            // Without an explicit width, the drag starts from the header's rendered width.
             _resizeInfo.OriginalFieldWidth = _resizeInfo.Field.Width.HasValue
                 ? _resizeInfo.Field.Width.Value.Value
-                : _resizeInfo.MinimumFieldWidth;
+                : _resizeInfo.Presenter.ActualWidth;
 
             Resizing = true;
 
