@@ -59,6 +59,24 @@ namespace PRIVARA.Controls
 		{
 			DependencyPropertyDescriptor.FromProperty(TextProperty, typeof(FilteredComboBox))
 				.AddValueChanged(this, OnTextChanged);
+			// The descriptors hold this control strongly, so both subscriptions are dropped on
+			// unload and taken again on load.
+			Loaded += (s, e) =>
+			{
+				var textDescriptor = DependencyPropertyDescriptor.FromProperty(TextProperty, typeof(FilteredComboBox));
+				textDescriptor.RemoveValueChanged(this, OnTextChanged);
+				textDescriptor.AddValueChanged(this, OnTextChanged);
+				var caseDescriptor = DependencyPropertyDescriptor.FromProperty(IsCaseSensitiveProperty, typeof(FilteredComboBox));
+				caseDescriptor.RemoveValueChanged(this, OnIsCaseSensitiveChanged);
+				caseDescriptor.AddValueChanged(this, OnIsCaseSensitiveChanged);
+			};
+			Unloaded += (s, e) =>
+			{
+				DependencyPropertyDescriptor.FromProperty(TextProperty, typeof(FilteredComboBox))
+					.RemoveValueChanged(this, OnTextChanged);
+				DependencyPropertyDescriptor.FromProperty(IsCaseSensitiveProperty, typeof(FilteredComboBox))
+					.RemoveValueChanged(this, OnIsCaseSensitiveChanged);
+			};
 			RegisterIsCaseSensitiveChangeNotification();
 		}
 
