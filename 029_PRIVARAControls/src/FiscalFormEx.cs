@@ -28,7 +28,7 @@ namespace PRIVARA.Controls
         }
         public static string ModelTemplateId(this DependencyObject obj)
         {
-            return obj.GetValue(ModelTemplateIdProperty).ToString();
+            return obj.GetValue(ModelTemplateIdProperty)?.ToString();
         }
 
         public static void SetQualifierTypeId(this DependencyObject obj, int value)
