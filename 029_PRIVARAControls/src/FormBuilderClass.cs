@@ -33,7 +33,7 @@ namespace PRIVARA.Controls {
     /// Resolved once when the type is first used, so the resource must already be in application
     /// resources; if it is missing this stays null.
     /// </summary>
-    public static Style DefaultComboBoxStyle = Application.Current.FindResource("MainComboBoxStyle") as Style;
+    public static Style DefaultComboBoxStyle = Application.Current != null ? Application.Current.TryFindResource("MainComboBoxStyle") as Style : null;
     public static readonly DependencyProperty ComboBoxStyleProperty = DependencyProperty.Register("ComboBoxStyle", typeof(Style), typeof(FormBuilderClass), new UIPropertyMetadata(DefaultComboBoxStyle));
     public Style ComboBoxStyle {
       get {
