@@ -333,7 +333,7 @@ namespace PRIVARA.Controls.Form_Builder.ControlsFactory.Adorners
                 // The drag offset lives in the thumb's RenderTransform, which the move handler
                 // sets. It is read before being cleared and then applied as the resize delta.
                 var translateTransform = _columnThumbs[_columnDragIndex].RenderTransform.As<TranslateTransform>();
-                var translateAmt = translateTransform.X;
+                var translateAmt = translateTransform != null ? translateTransform.X : 0.0;
 
                 _columnThumbs[_columnDragIndex].RenderTransform = null;
                 SurfaceViewModel.Designer.GridHandler.ResizeColumn(_adornedGrid, _columnDragIndex, translateAmt);
@@ -492,7 +492,7 @@ namespace PRIVARA.Controls.Form_Builder.ControlsFactory.Adorners
             if (_rowDragIndex != -1)
             {
                 var translateTransform = _rowThumbs[_rowDragIndex].RenderTransform.As<TranslateTransform>();
-                var translateAmt = translateTransform.Y;
+                var translateAmt = translateTransform != null ? translateTransform.Y : 0.0;
 
                 _rowThumbs[_rowDragIndex].RenderTransform = null;
                 SurfaceViewModel.Designer.GridHandler.ResizeRow(_adornedGrid, _rowDragIndex, translateAmt);
