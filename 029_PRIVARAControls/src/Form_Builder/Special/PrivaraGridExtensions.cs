@@ -33,7 +33,7 @@ namespace PRIVARA.Controls.Form_Builder.Special
             foreach (string col in e.NewValue.ToString().Split(','))
             {
                 // Lower-casing lets "Auto" match "auto" below.
-                string value = col.ToLower();
+                string value = col.Trim().ToLower();
 
                 //Catch Nulls and convert to *
                 if (string.IsNullOrEmpty(value))
@@ -59,7 +59,7 @@ namespace PRIVARA.Controls.Form_Builder.Special
                 }
 
                 // Any other entry must parse as a number, or double.Parse throws FormatException.
-                // An entry like " auto" with a leading space ends up here.
+                // Surrounding spaces are trimmed first, so an entry like " auto" matches above.
                 var pixel = double.Parse(value);
                 grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(pixel, GridUnitType.Pixel) });
 
@@ -102,7 +102,7 @@ namespace PRIVARA.Controls.Form_Builder.Special
 
             foreach (string col in e.NewValue.ToString().Split(','))
             {
-                string value = col.ToLower();
+                string value = col.Trim().ToLower();
 
                 //Catch Nulls and convert to *
                 if (string.IsNullOrEmpty(value))
