@@ -61,6 +61,11 @@ namespace PRIVARA.Controls
                     _hiwOverlayGrid.Visibility = Visibility.Collapsed;
                 }
             }
+            INotifyPropertyChanged inpc = DataContext as INotifyPropertyChanged;
+            if (inpc != null)
+            {
+                inpc.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(HowItWorksGrid_PropertyChanged);
+            }
         }
         private void HowItWorksGrid_Loaded(object sender, RoutedEventArgs e)
         {
@@ -71,8 +76,8 @@ namespace PRIVARA.Controls
             INotifyPropertyChanged inpc = DataContext as INotifyPropertyChanged;
             if (inpc != null)
             {
-                // The handler is added on every Loaded with no matching removal, so after a reload
-                // it can run more than once per change.
+                // The handler is removed before it is added, so a reload keeps a single subscription.
+                inpc.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(HowItWorksGrid_PropertyChanged);
                 inpc.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(HowItWorksGrid_PropertyChanged);
             }
             if (_hiwOverlayGrid == null)
@@ -191,8 +196,7 @@ namespace PRIVARA.Controls
             // A later call for the same element replaces its properties but keeps its place in the
             // group list.
             _hiwProperties[element] = props;
-            // Item info is looked up without a check in ShowHowItWorksHandler, so an element whose
-            // selector is Self stays unregistered and throws KeyNotFoundException when shown.
+            // An element whose selector is NotAnItem stays unregistered and is shown with no item info.
             if (props.ItemSelector != HowItWorksItemSelectors.NotAnItem)
             {
                 RegisterItemInfo(element, props);
@@ -304,7 +308,8 @@ namespace PRIVARA.Controls
             UIElement elemUI = dobToBeAdorned as UIElement;
             if (elemUI == null) return;
             HowItWorksProperties hiwProps = _hiwProperties[dobToBeAdorned];
-            HowItWorksItemInfo hiwItemInfo = _hiwItemInfo[dobToBeAdorned] as HowItWorksItemInfo;
+            HowItWorksItemInfo hiwItemInfo;
+            _hiwItemInfo.TryGetValue(dobToBeAdorned, out hiwItemInfo);
 
             // Groups are static and shared across grids, so an element is adorned only when its
             // nearest HowItWorksGrid has the requested name.
