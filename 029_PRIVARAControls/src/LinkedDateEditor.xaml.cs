@@ -183,7 +183,7 @@ namespace PRIVARA.Controls
             // The case filter is closed before the window moves.
             LinkedCaseBox.ShowCaseFilter(false);
             //We need to manually drag the window here since it does not work in the designer otherwise.
-            if (LogicalTreeHelper.GetParent(this) is Window window)
+            if (e.ChangedButton == MouseButton.Left && LogicalTreeHelper.GetParent(this) is Window window)
             {
                 window.DragMove();
             }
