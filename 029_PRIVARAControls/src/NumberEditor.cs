@@ -1238,11 +1238,18 @@ namespace PRIVARA.Controls
                     dLast = Math.Round(dLast);
                     if (dLast > 0)
                     {
-                        // Special case - once rounded up, remove the remaining decimal and add one to the integer output.
+                        // Special case - once rounded up, remove the remaining decimal and move the integer output one away from zero.
                         int iValue = 0;
                         if (!string.IsNullOrEmpty(text) && int.TryParse(text, out iValue))
                         {
-                            ++iValue;
+                            if (text[0] == NegativeSignCharacter)
+                            {
+                                --iValue;
+                            }
+                            else
+                            {
+                                ++iValue;
+                            }
                             text = iValue.ToString();
                         }
                     }
