@@ -40,9 +40,9 @@ namespace PRIVARA.Controls
 
 
             //Point to resources folder for logo
-            var uri = Directory.GetCurrentDirectory() + @"\Windows\ControlsFactory\PhdWinSmallLogo.png";
-            // The path is built from the process working directory, so the image only resolves
-            // when the app starts from its install folder.
+            var uri = "pack://application:,,,/PRIVARA.Controls;component/Resources/PhdWinSmallLogo.png";
+            // The logo is a resource of this assembly, so it resolves regardless of the process
+            // working directory.
             image.Source = new BitmapImage(new Uri(uri));
 
             // Fixed 100 x 100 frame; the Fill stretch distorts the logo to fit.
