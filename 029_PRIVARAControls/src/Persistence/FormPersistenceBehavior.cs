@@ -116,7 +116,9 @@ namespace PRIVARA.Controls.Persistence
 			//  If at some later point we add more forms that cache XamDataGrids, they would need to be added to this list.
 			//  Forms that are not cached, such as the Form Designer, will not enter into this code.
 
-			if (FormId == "Production_Tests" || FormId == "Monthly_Production" || FormId == "Daily_Production")
+			var formName = AssociatedObject?.FormName?.Replace(' ', '_');
+
+			if (formName == "Production_Tests" || formName == "Monthly_Production" || formName == "Daily_Production")
 			{
 				// Only grids in these three forms are deferred; every other element loads at once.
 				if (element is XamDataGrid)
