@@ -164,7 +164,7 @@ namespace PRIVARA.Controls.Persistence
                 // Entries for other tracks in the same grid are ignored, so this splitter only
                 // changes the two tracks it governs.
                 if (rowIndex != beforeIndex && rowIndex != afterIndex) continue;
-                var val = converter.ConvertFromString(v.Value);
+                var val = converter.ConvertFromInvariantString(v.Value);
                 if (!(val is GridLength gl)) continue;
                 var rd = wpfGrid.RowDefinitions[rowIndex];
                 // The saved length replaces the current one whatever its unit, so an Auto or Star
@@ -191,7 +191,7 @@ namespace PRIVARA.Controls.Persistence
                 if (!int.TryParse(pair[1], out var colIndex)) continue;
                 if (colIndex < 0 || colIndex >= wpfGrid.ColumnDefinitions.Count) continue;
                 if (colIndex != beforeIndex && colIndex != afterIndex) continue;
-                var val = converter.ConvertFromString(v.Value);
+                var val = converter.ConvertFromInvariantString(v.Value);
                 if (!(val is GridLength gl)) continue;
                 var cd = wpfGrid.ColumnDefinitions[colIndex];
                 // As for rows, the saved width replaces the current one whatever its unit.
