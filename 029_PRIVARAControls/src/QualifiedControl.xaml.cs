@@ -35,8 +35,8 @@ namespace PRIVARA.Controls
 
     private void RegisterStreamTypeChangeNotification()
     {
-      // AddValueChanged holds a strong reference to this control and nothing here removes it, so
-      // the subscription lasts as long as the control.
+      // AddValueChanged holds a strong reference to this control, so the subscription is removed
+      // when the control is unloaded and restored when it is loaded again.
       DependencyPropertyDescriptor.FromProperty(QualifiedControl.StreamTypeProperty, typeof (QualifiedControl)).AddValueChanged((object) this, new EventHandler(this.OnStreamTypeChanged));
     }
 
@@ -84,6 +84,22 @@ namespace PRIVARA.Controls
       this.InitializeComponent();
       this.RegisterStreamTypeChangeNotification();
       this.RegisterCaseIdChangeNotification();
+      this.RegisterQualifierIdChangeNotification();
+      this.Loaded += (s, e) =>
+      {
+        this.UnregisterChangeNotifications();
+        this.RegisterStreamTypeChangeNotification();
+        this.RegisterCaseIdChangeNotification();
+        this.RegisterQualifierIdChangeNotification();
+      };
+      this.Unloaded += (s, e) => this.UnregisterChangeNotifications();
+    }
+
+    private void UnregisterChangeNotifications()
+    {
+      DependencyPropertyDescriptor.FromProperty(QualifiedControl.StreamTypeProperty, typeof (QualifiedControl)).RemoveValueChanged((object) this, new EventHandler(this.OnStreamTypeChanged));
+      DependencyPropertyDescriptor.FromProperty(QualifiedControl.CaseIdProperty, typeof (QualifiedControl)).RemoveValueChanged((object) this, new EventHandler(this.OnCaseIdChanged));
+      DependencyPropertyDescriptor.FromProperty(QualifiedControl.QualifierIdProperty, typeof (QualifiedControl)).RemoveValueChanged((object) this, new EventHandler(this.OnQualifierIdChanged));
     }
 
     private void Button_Click(object sender, RoutedEventArgs e)
