@@ -524,6 +524,11 @@ namespace PRIVARA.Controls.SearchTreeControl
         /// </summary>
         private void ConfigureListBox()
         {
+            if (_listBoxPart == null)
+            {
+                return;
+            }
+
             GenerateFlatView();
             _listBoxPart.ItemsSource = _searchView;
         }
@@ -607,7 +612,7 @@ namespace PRIVARA.Controls.SearchTreeControl
         {
             var filter = SearchText == null ? string.Empty : SearchText.ToLower();
 
-            return SearchStrategy == null ? item.ToString().Contains(filter) : SearchStrategy.SearchExpression(filter, item);
+            return SearchStrategy == null ? item.ToString().ToLower().Contains(filter) : SearchStrategy.SearchExpression(filter, item);
         }
 
 
