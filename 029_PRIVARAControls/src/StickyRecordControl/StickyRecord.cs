@@ -229,8 +229,8 @@ namespace PRIVARA.Controls.StickyRecordControl
 
                 ShowStickyRow(firstRecord);
                 // The first row in view is covered by the sticky header, so the second one counts
-                // as the first visible data record; this assumes at least two records are in view.
-                FirstVisibleDataRecord = records[1] as DataRecord;
+                // as the first visible data record; with only one record in view there is none.
+                FirstVisibleDataRecord = records.Length > 1 ? records[1] as DataRecord : null;
             }
 
             _updatingHeader = false;
@@ -265,6 +265,10 @@ namespace PRIVARA.Controls.StickyRecordControl
             }
 
             RecordPresenter headerPresenter = GetRecordHeader(record);
+            if (headerPresenter == null)
+            {
+                return;
+            }
             // Each presenter is translated once and tracked so HideStickyRow can remove exactly
             // the transforms it applied.
             if (!_transformedPresenters.Contains(headerPresenter))
