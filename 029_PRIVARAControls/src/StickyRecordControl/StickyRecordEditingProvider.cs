@@ -44,6 +44,21 @@ namespace PRIVARA.Controls.StickyRecordControl
       if (match.Key != null) { RegisteredEditors.Remove(match); }
       var value = (int)e.NewValue;
       RegisteredEditors.Add(new KeyValuePair<StickyRecordEditor, int>(editor, value));
+      editor.Unloaded -= OnRegisteredEditorUnloaded;
+      editor.Unloaded += OnRegisteredEditorUnloaded;
+      editor.Loaded -= OnRegisteredEditorLoaded;
+      editor.Loaded += OnRegisteredEditorLoaded;
+    }
+    private static void OnRegisteredEditorUnloaded(object sender, RoutedEventArgs e)
+    {
+      var match = RegisteredEditors.FirstOrDefault(pair => Equals(pair.Key, sender));
+      if (match.Key != null) { RegisteredEditors.Remove(match); }
+    }
+    private static void OnRegisteredEditorLoaded(object sender, RoutedEventArgs e)
+    {
+      var editor = sender as StickyRecordEditor;
+      if (editor == null || RegisteredEditors.Any(pair => Equals(pair.Key, editor))) { return; }
+      RegisteredEditors.Add(new KeyValuePair<StickyRecordEditor, int>(editor, GetEditingOrder(editor)));
     }
 
     #endregion
