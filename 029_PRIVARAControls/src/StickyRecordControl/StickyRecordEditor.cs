@@ -137,6 +137,7 @@ namespace PRIVARA.Controls.StickyRecordControl
         _exitOnValueChanged = true;
         return;
       }
+      _textChanged = false;
       EndEditMode();
     }
     public void UpdateValue()
@@ -149,8 +150,7 @@ namespace PRIVARA.Controls.StickyRecordControl
         return;
       }
       _currentCell = _currentRecord.Cells[FieldName];
-      // Throws if the cell value is null.
-      Value = _currentCell.Value.ToString();
+      Value = _currentCell.Value?.ToString();
     }
     public void Validate(bool format = true)
     {
@@ -209,14 +209,14 @@ namespace PRIVARA.Controls.StickyRecordControl
       }
       _currentCell = _currentRecord.Cells[FieldName];
       _currentCell.PropertyChanged += OnCurrentCellPropertyChanged;
-      Value = _currentCell.Value.ToString();
+      Value = _currentCell.Value?.ToString();
     }
     private void OnCurrentCellPropertyChanged(object sender, PropertyChangedEventArgs e)
     {
       if (e.PropertyName != "Value") { return; }
       var cell = sender as Cell;
       if (cell == null) { return; }
-      Value = cell.Value.ToString();
+      Value = cell.Value?.ToString();
     }
     private void OnEditorTextChanged(object sender, TextChangedEventArgs e)
     {
@@ -243,6 +243,7 @@ namespace PRIVARA.Controls.StickyRecordControl
       _editor.TextChanged -= OnEditorTextChanged;
       Template = _displayTemplate;
       IsInEditMode = false;
+      if (_currentCell != null) { _currentCell.PropertyChanged += OnCurrentCellPropertyChanged; }
     }
 
     #endregion
