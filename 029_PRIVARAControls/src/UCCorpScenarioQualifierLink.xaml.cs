@@ -184,7 +184,8 @@ namespace PRIVARA.Controls
                 e.Effects = DragDropEffects.None;
                 return;
             }
-            CorpQualfierTypeList.SelectedItem = FindAnchestor<ListViewItem>(sender as DependencyObject);
+            var container = FindAnchestor<ListBoxItem>(sender as DependencyObject);
+            CorpQualfierTypeList.SelectedItem = container == null ? null : CorpQualfierTypeList.ItemContainerGenerator.ItemFromContainer(container);
         }
 
         private void RemoveScenarioQualifierLinkButton_Click(object sender, RoutedEventArgs e)
@@ -232,6 +233,7 @@ namespace PRIVARA.Controls
                 vm.Label = "<Update Scenario Label>";
                 CorpScenarioViewModel.Instance.WorkList.Add(vm);
                 CorpScenarioViewModel.Instance.Save();
+                _currentAction = Action.NoAction;
             }
             RefreshFromDisk();
         }
