@@ -115,10 +115,11 @@ public partial class UcCaseList : IFormBuilderComponent, IDisposableComponent, I
         get => _searchText;
         set
         {
-            // The comparison ignores case, so changing "abc" to "ABC" does nothing and keeps the
-            // found cases. Setting the text does not search; it only clears found cases.
+            // Unless the search is case-sensitive, the comparison ignores case, so changing "abc" to
+            // "ABC" does nothing and keeps the found cases. Setting the text does not search; it only
+            // clears found cases.
             if (!string.IsNullOrEmpty(_searchText) &&
-                _searchText.ToLower().CompareTo(value.ToLower()) == 0)
+                string.Compare(_searchText, value, !_caseSensitive) == 0)
             {
                 return;
             }
