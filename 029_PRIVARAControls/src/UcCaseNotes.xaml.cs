@@ -45,7 +45,7 @@ namespace PRIVARA.Controls
 
         ~UcCaseNotes()
         {
-           LclEvent.Dispose(); 
+           LclEvent?.Dispose(); 
         }
       
         #endregion //End of Constructors
@@ -86,6 +86,9 @@ namespace PRIVARA.Controls
         #region "Public Methods"
         public void Dispose()
         {
+            LclEvent?.Dispose();
+            LclEvent = null;
+            GC.SuppressFinalize(this);
         }
         public void OnFormDeactivated()
         {
