@@ -276,8 +276,8 @@ namespace PRIVARA.Controls
 			var goSingle = true;
 			if (CurrentCaseCl.Instance.Dirty != RecordStatus.Clean)
 			{
-				// The callback reads the dirty state again. Cancel returns from the callback only,
-				// so goSingle stays true. If the callback runs after the dialog returns, goSingle
+				// The callback reads the dirty state again. Cancel clears goSingle and returns from
+				// the callback. If the callback runs after the dialog returns, goSingle
 				// is read before it can change.
 				CaseUtilities.Instance.CheckForSave(result =>
 				{
@@ -287,6 +287,7 @@ namespace PRIVARA.Controls
 						{
 							case PrivaraDialogResults.Cancel:
 								{
+									goSingle = false;
 									return;
 								}
 							case PrivaraDialogResults.Yes:
