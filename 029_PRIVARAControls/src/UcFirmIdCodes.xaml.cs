@@ -127,7 +127,7 @@ namespace PRIVARA.Controls
 
                 // The start row is taken only from a cell selection. When whole records are
                 // selected, startingItem stays null and the paste stops.
-                if (!(dataGrid.SelectedItems.Records[0] is DataRecord) && dataGrid.SelectedItems.Cells.Count > 0)
+                if ((dataGrid.SelectedItems.Records.Count == 0 || !(dataGrid.SelectedItems.Records[0] is DataRecord)) && dataGrid.SelectedItems.Cells.Count > 0)
                 {
                     startingItem = dataGrid.SelectedItems.Cells[0].Record.DataItem as ViewModels.CaseIdCodeEntryCl;
                 }
