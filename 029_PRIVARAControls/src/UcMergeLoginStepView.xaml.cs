@@ -164,8 +164,8 @@ namespace PRIVARA.Controls
 
         /// <summary>
         /// Installed as ViewModel.LoginFunction. Besides connecting, it sets the wizard's
-        /// connection string. Whether or not the connection succeeds, it then disposes the
-        /// connection data and detaches the component and sets it to null.
+        /// connection string. Only when the connection succeeds does it then dispose the
+        /// connection data and detach the component and set it to null.
         /// </summary>
         bool LoginToDatabase()
         {
@@ -183,9 +183,12 @@ namespace PRIVARA.Controls
                 retVal = true;
 
             ConnectionData.Save();
-            ConnectionData.Dispose();
-            ConnectionComponent?.DeInitialize();
-            ConnectionComponent = null;
+            if (retVal)
+            {
+                ConnectionData.Dispose();
+                ConnectionComponent?.DeInitialize();
+                ConnectionComponent = null;
+            }
             PRIVARA.Common.MouseManager.SetCursor(false);
             return retVal;
         }
@@ -213,7 +216,7 @@ namespace PRIVARA.Controls
             bool result = true;
             IPhdAdo ado = phdSqlDalCl.CreatePhdSqlDal("TestConnDal", connectionInfo);
             if (ado == null) {
-                return true;
+                return false;
             }
             if (!TestConnectionSuccess(ado))
                 result = false;
@@ -343,7 +346,7 @@ namespace PRIVARA.Controls
 
         /// <summary>
         /// The connection data is rebuilt on any load that finds it null. The login callbacks are
-        /// registered with the view model only on the first load.
+        /// registered with the view model on every load.
         /// </summary>
         void WindowLoaded(object sender, RoutedEventArgs e)
         {
@@ -357,13 +360,16 @@ namespace PRIVARA.Controls
                 ConnectionComponent.Initialize(ConnectionData, ConnectionType.Merge);
             }
 
+            if (ViewModel != null)
+            {
+                ViewModel.LoginFunction = LoginToDatabase;
+                ViewModel.CanLoginFunction = CanLoginToDatabase;
+            }
+
             if (!_firstTime)
                 return;
 
             _firstTime = false;
-
-            ViewModel.LoginFunction = LoginToDatabase;
-            ViewModel.CanLoginFunction = CanLoginToDatabase;
 
             ConnectionComponent.Visibility = Visibility.Visible;
         }
@@ -401,7 +407,7 @@ namespace PRIVARA.Controls
             _connectionData = null;
 
             ConnectionComponent?.DeInitialize();
-            DataContext = null;
+            ClearValue(DataContextProperty);
         }
     }
 }

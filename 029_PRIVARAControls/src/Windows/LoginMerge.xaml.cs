@@ -251,12 +251,13 @@ namespace PRIVARA.Controls.Windows
         {
             bool success = true;
             IPhdAdo testDal = phdSqlDalCl.CreatePhdSqlDal("TestConnDal", connectionInfo);
+            // A DAL that could not be created fails here too; the test shows the error for it.
+            if (!TestConnectionSuccess(testDal))
+            {
+                success = false;
+            }
             if (testDal != null)
             {
-                if (!TestConnectionSuccess(testDal))
-                {
-                    success = false;
-                }
                 // Destroyed by the same name it was created under once the test is done.
                 phdSqlDalCl.DestroyPhdSqlDal("TestConnDal");
             }
