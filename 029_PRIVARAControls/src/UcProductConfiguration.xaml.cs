@@ -800,7 +800,7 @@ namespace PRIVARA.Controls
             {
                 // Matched by CorpProductId, so every configured product row with that product id
                 // gets the engine's formula in its first slot.
-                selectedItem.Products.Where(y => y.CorpProductId == setting.CorpProductId).ForEach(
+                selectedItem.Products.Where(y => y.CorpProductId == setting.CorpProductId && y.Formulas.Any()).ForEach(
                                                                                                     x => x.Formulas[0].Formula = setting.StringForm);
             }
         }
@@ -1374,7 +1374,13 @@ namespace PRIVARA.Controls
             {
                 return;
             }
-            DeleteConfiguredProductExecuted(PhaseProductsDataGrid.SelectedItem as ModelPhaseConfigProductsCl);
+            var product = PhaseProductsDataGrid.SelectedItem as ModelPhaseConfigProductsCl;
+            var cell = (e.OriginalSource as DependencyObject)?.TryFindParent<DataGridCell>();
+            if ((cell != null && cell.IsEditing) || !DeleteConfiguredProductCanExecute(product))
+            {
+                return;
+            }
+            DeleteConfiguredProductExecuted(product);
         }
 
         private void PhaseProductsDataGridMouseDown(object sender, MouseButtonEventArgs e)
