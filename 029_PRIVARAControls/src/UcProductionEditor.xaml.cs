@@ -330,8 +330,8 @@ namespace PRIVARA.Controls
 		/// Editor UI elements will be enabled if the case is valid.
 		private bool OnCaseChanged(object sender, PhdEventArgs<string> ea)
 		{
-			// With no view model (case 0), there is nothing to refresh.
-			if (ViewModel == null)
+			// With no view model while the case is still 0, there is nothing to refresh.
+			if (ViewModel == null && CurrentUserClass.Instance.CurrentCaseId == 0)
 				return false;
 
 			UpdateDataContext();
@@ -424,6 +424,8 @@ private void OnDataGridSelectedItemsChanged(object sender, SelectedItemsChangedE
 {
 	// The cast is needed to read Count from the selected records collection.
 	var selectedCount = ((SelectedItemCollectionBase)EditorDataGrid.SelectedItems.Records).Count;
+	if (ViewModel == null)
+		return;
 	ViewModel.NotifySelectionChanged(selectedCount);
 	// Delete or Clear is offered only while at least one record is selected.
 	ViewModel.DeleteRowCommandIsAvailable = selectedCount > 0;
