@@ -138,13 +138,13 @@ namespace PRIVARA.Controls.Windows.Adorners
             {
                 var adorners = layer.GetAdorners(element);
                 // Keyed by exact runtime type so each adorner kind is added once per element. Two
-                // adorners of the same type on one element make Add throw.
+                // adorners of the same type on one element share one entry.
                 var adornersCache = new Dictionary<System.Type, Adorner>();
                 if (adorners != null) 
                     foreach (var adorner in adorners)
                     {
                         if (adorner != null)
-                            adornersCache.Add(adorner.GetType(), adorner);
+                            adornersCache[adorner.GetType()] = adorner;
                     }
                 // Grids get grid lines and both outlines; StackPanel, PRIVARAExpander and
                 // Sections get only the faint outline.
@@ -197,7 +197,7 @@ namespace PRIVARA.Controls.Windows.Adorners
                 foreach (var adorner in adorners)
                 {
                     if (adorner != null)
-                        adornersCache.Add(adorner.GetType(), adorner);
+                        adornersCache[adorner.GetType()] = adorner;
                 }
             if (element is PRIVARAGrid)
             {
