@@ -47,8 +47,8 @@ namespace PRIVARA.Controls.Windows.Adorners
         if (index > 0)
         {
           var offsetFor = parentGrid.ColumnDefinitions.Take(index).Sum(r => r.ActualWidth);
-          // The column offset is added to the top, not the left, the same as the row offset.
-          element.SetTop(element.GetTop() + offsetFor);
+          // The column offset is added to the left, as the row offset is added to the top.
+          element.SetLeft(element.GetLeft() + offsetFor);
         }
         Grid.SetColumn(element, 0);
         Grid.SetColumnSpan(element, parentGrid.ColumnDefinitions.Count);
