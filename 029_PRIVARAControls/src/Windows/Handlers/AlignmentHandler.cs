@@ -439,16 +439,20 @@ namespace PRIVARA.Controls.Windows.Handlers
             result = isPlus ? value + indexShift : value - indexShift;
             SetMargin(ref result, ref lastEdge, isHorizontal, dependencyObject.As<FrameworkElement>());
             selectedObjects[i][2] = result;
+            lastValue = value;
           }
           else
           {
             // This relies on [2] of the previous row already being set. Row 0 is set by Gap, and
-            // other rows only when they were processed in an earlier step.
+            // other rows when they were visited in an earlier step.
             result = (double)selectedObjects[i - 1][2];
             SetActualMargin(result, dependencyObject.As<FrameworkElement>(), isHorizontal);
+            selectedObjects[i][2] = result;
             lastValue = value;
           }
         }
+        else
+          selectedObjects[i][2] = selectedObjects[i - 1][2];
       }
     }
 
@@ -458,6 +462,7 @@ namespace PRIVARA.Controls.Windows.Handlers
     public void Gap(bool isPlus = true, bool isHorizontal = true)
     {
       var selectedObjects = GetSelectedObjectsArray(isHorizontal);
+      if (selectedObjects.Length == 0) return;
 
       // The leftmost or topmost object is the anchor. Its position is kept, and its far edge is
       // where the first clamp starts.
