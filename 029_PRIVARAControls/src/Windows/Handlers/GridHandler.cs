@@ -382,8 +382,8 @@ namespace PRIVARA.Controls.Windows.Handlers
 
         /// <summary>
         /// Moves the border after columnIndex by resizeBy. The column grows by resizeBy and its
-        /// right neighbour shrinks by the same amount, so the total width is kept. No bounds or
-        /// minimum checks are made, so widths can go negative.
+        /// right neighbour shrinks by the same amount, so the total width is kept. The neighbour's
+        /// new width is clamped at 0; no other bounds or minimum checks are made.
         /// </summary>
         public void ResizeColumn(PRIVARAGrid gridAux, int columnIndex, double resizeBy)
         {
@@ -415,11 +415,11 @@ namespace PRIVARA.Controls.Windows.Handlers
                 {
                     if (item.Width.GridUnitType == GridUnitType.Pixel)
                     {
-                        currentLengths.Add(new GridLengthWrapper(new GridLength(item.ActualWidth - resizeBy, GridUnitType.Pixel), item.ActualWidth - resizeBy, item.ActualWidth - resizeBy));
+                        currentLengths.Add(new GridLengthWrapper(new GridLength(Math.Max(item.ActualWidth - resizeBy, 0), GridUnitType.Pixel), Math.Max(item.ActualWidth - resizeBy, 0), Math.Max(item.ActualWidth - resizeBy, 0)));
                     }
                     else
                     {
-                        currentLengths.Add(new GridLengthWrapper(item.Width, item.ActualWidth - resizeBy, item.ActualWidth - resizeBy));
+                        currentLengths.Add(new GridLengthWrapper(item.Width, Math.Max(item.ActualWidth - resizeBy, 0), Math.Max(item.ActualWidth - resizeBy, 0)));
                     }
                 }
                 else
@@ -478,11 +478,11 @@ namespace PRIVARA.Controls.Windows.Handlers
                 {
                     if (item.Height.GridUnitType == GridUnitType.Pixel)
                     {
-                        currentLengths.Add(new GridLengthWrapper(new GridLength(item.ActualHeight - resizeBy, GridUnitType.Pixel), item.ActualHeight - resizeBy, item.ActualHeight - resizeBy));
+                        currentLengths.Add(new GridLengthWrapper(new GridLength(Math.Max(item.ActualHeight - resizeBy, 0), GridUnitType.Pixel), Math.Max(item.ActualHeight - resizeBy, 0), Math.Max(item.ActualHeight - resizeBy, 0)));
                     }
                     else
                     {
-                        currentLengths.Add(new GridLengthWrapper(item.Height, item.ActualHeight - resizeBy, item.ActualHeight - resizeBy));
+                        currentLengths.Add(new GridLengthWrapper(item.Height, Math.Max(item.ActualHeight - resizeBy, 0), Math.Max(item.ActualHeight - resizeBy, 0)));
                     }
                 }
                 else
@@ -552,12 +552,12 @@ namespace PRIVARA.Controls.Windows.Handlers
             var parentWidth = grid.ActualWidth;
             var totalTakenWidth = currentLengths.Where(length => length.Length.GridUnitType == GridUnitType.Pixel).Sum(length => length.ActualValue);
             var totalAutoWidth  = currentLengths.Where(length => length.Length.GridUnitType == GridUnitType.Auto) .Sum(length => length.ActualValue);
-            // The space is clamped at 0. When pixel and auto columns fill the grid, the division
-            // below gives infinite or NaN star values.
+            // The space is clamped at 0. When pixel and auto columns fill the grid, star columns
+            // keep their current weights.
             var remainingWidth  = Math.Max(parentWidth - totalTakenWidth - totalAutoWidth, 0);
             foreach (var length in currentLengths)
             {
-                if (length.Length.GridUnitType == GridUnitType.Star)
+                if (length.Length.GridUnitType == GridUnitType.Star && remainingWidth > 0)
                 {
                     // OriginalActualValue is used, not ActualValue, so each weight comes from the
                     // size chosen when the wrapper was built.
@@ -606,7 +606,7 @@ namespace PRIVARA.Controls.Windows.Handlers
             var remainingHeight = Math.Max(parentHeight - totalTakenHeight - totalAutoHeight, 0);
             foreach (var length in currentLengths)
             {
-                if (length.Length.GridUnitType == GridUnitType.Star)
+                if (length.Length.GridUnitType == GridUnitType.Star && remainingHeight > 0)
                 {
                     var newStarValue = length.OriginalActualValue / remainingHeight;
                     length.Length = new GridLength(newStarValue, GridUnitType.Star);
