@@ -181,7 +181,7 @@ namespace PRIVARA.Controls.Windows.Handlers
                           currentMousePosition.Y <= _lastLeftMouseDownPosition.Y + ClickTolerance;
 
             // Mouse is in click mode
-            if (isClick)
+            if (isClick && !_moveModeEntered)
             {
                 // A lasso that was started but released near its origin still finishes as a lasso
                 // selection instead of being treated as a click.
