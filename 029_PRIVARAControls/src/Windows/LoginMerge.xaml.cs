@@ -400,6 +400,7 @@ namespace PRIVARA.Controls.Windows
 
         private void BackgroundWorkerEnumSqlServersCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            _loading = false;
             MouseManager.SetCursor(false);
             ServerComboBox.IsDropDownOpen = true;
             var dd = (sender as BackgroundWorker);
