@@ -104,7 +104,7 @@ namespace PRIVARA.Controls.Windows.Serializer
                 // default.
                 if (x.MinHeight > 0)
                 {
-                    _sb.AppendFormat("MinHeight=\"" + x.MinHeight + "\" ");
+                    _sb.AppendFormat("MinHeight=\"" + x.MinHeight.ToString(CultureInfo.InvariantCulture) + "\" ");
                 }
                 _sb.AppendFormat("/>");
             });
@@ -115,7 +115,7 @@ namespace PRIVARA.Controls.Windows.Serializer
                 _sb.AppendFormat("<ColumnDefinition Width=\"" + y.Width + "\" ");
                 if (y.MinWidth > 0)
                 {
-                    _sb.AppendFormat("MinWidth=\"" + y.MinWidth + "\" ");
+                    _sb.AppendFormat("MinWidth=\"" + y.MinWidth.ToString(CultureInfo.InvariantCulture) + "\" ");
                 }
                 _sb.AppendFormat("/>");
             });
@@ -286,7 +286,7 @@ namespace PRIVARA.Controls.Windows.Serializer
             if (!double.IsNaN(expanderElement.ExpandedHeight)
                 && !double.IsNaN(expanderElement.ExpandedContentHeight))
             {
-                _sb.AppendFormat("ExpandedHeight=\"{0}\" ExpandedContentHeight=\"{1}\" ",
+                _sb.AppendFormat(CultureInfo.InvariantCulture, "ExpandedHeight=\"{0}\" ExpandedContentHeight=\"{1}\" ",
                     expanderElement.ExpandedHeight,
                     expanderElement.ExpandedContentHeight);
             }
@@ -328,7 +328,7 @@ namespace PRIVARA.Controls.Windows.Serializer
             if (!double.IsNaN(annotation.ExpandedHeight)
                 && !double.IsNaN(annotation.ExpandedContentHeight))
             {
-                _sb.AppendFormat("ExpandedHeight=\"{0}\" ExpandedContentHeight=\"{1}\" ",
+                _sb.AppendFormat(CultureInfo.InvariantCulture, "ExpandedHeight=\"{0}\" ExpandedContentHeight=\"{1}\" ",
                     annotation.ExpandedHeight,
                     annotation.ExpandedContentHeight);
             }
@@ -367,7 +367,7 @@ namespace PRIVARA.Controls.Windows.Serializer
                 _sb.AppendFormat("<privara:PRIVARAAnnotation.Content>");
                 // The note text is written read-only with line breaks kept as character
                 // references, so multi-line notes survive the attribute round trip.
-                _sb.AppendFormat("<TextBox Text=\"{0}\" ", EscapeAttribute(content.Text).Replace("\r\n", "&#10;&#13;"));
+                _sb.AppendFormat("<TextBox Text=\"{0}\" ", EscapeAttribute(content.Text).Replace("\r\n", "&#13;&#10;"));
                 _sb.Append("TextWrapping=\"Wrap\" ");
                 _sb.AppendFormat("Foreground=\"{0}\" ", content.Foreground);
                 _sb.AppendFormat("FontFamily=\"{0}\" ", content.FontFamily);
@@ -603,6 +603,9 @@ namespace PRIVARA.Controls.Windows.Serializer
             sb.Append("<DesignerItems xmlns=\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\" ");
             sb.Append("xmlns:x=\"http://schemas.microsoft.com/winfx/2006/xaml\" ");
             sb.Append("xmlns:igEditors=\"http://infragistics.com/Editors\" ");
+            sb.Append("xmlns:trcdt=\"clr-namespace:PRIVARA.Controls.Assets.DesignTime;assembly=PRIVARA.Controls\" ");
+            sb.Append("xmlns:privaraCommon=\"clr-namespace:PRIVARA.Common;assembly=PRIVARA.Common\" ");
+            sb.Append("xmlns:privaraViewModels=\"clr-namespace:PRIVARA.ViewModels;assembly=PRIVARA.ViewModels\" ");
             sb.Append("xmlns:privara=\"clr-namespace:PRIVARA.Controls;assembly=PRIVARA.Controls\" >");
             // Elements in the selection that are not UIElements are ignored.
             selectedObjects.OfType<UIElement>().ToList().ForEach(uiItem =>
@@ -783,8 +786,8 @@ namespace PRIVARA.Controls.Windows.Serializer
                 // editor types, leave FieldContent empty.
                 if (fieldContent.GetType() == typeof(TextBox))
                 {
-                    _sb.AppendFormat($"<TextBox MinWidth=\"100\" Width=\"{fieldContent.As<UIElement>().GetWidth()}\" IsReadOnly=\"{isReadOnly}\" />");
-                    svsb.AppendFormat($"<TextBox MinWidth=\"100\" Width=\"{fieldContent.As<UIElement>().GetWidth()}\" IsReadOnly=\"{isReadOnly}\" />");
+                    _sb.AppendFormat($"<TextBox MinWidth=\"100\" Width=\"{fieldContent.As<UIElement>().GetWidth().ToString(CultureInfo.InvariantCulture)}\" IsReadOnly=\"{isReadOnly}\" />");
+                    svsb.AppendFormat($"<TextBox MinWidth=\"100\" Width=\"{fieldContent.As<UIElement>().GetWidth().ToString(CultureInfo.InvariantCulture)}\" IsReadOnly=\"{isReadOnly}\" />");
                 }
                 else if (fieldContent.GetType() == typeof(XamDateTimeEditor))
                 {
@@ -812,7 +815,7 @@ namespace PRIVARA.Controls.Windows.Serializer
                         $"privara:DesignTime.TableDisplayField=\"{element.GetValue(DesignTime.TableDisplayFieldProperty)}\" " +
                         $"privara:DesignTime.DataSourceType=\"{element.GetValue(DesignTime.DataSourceTypeProperty)}\" " +
                         $"MinWidth=\"100\" " +
-                        $"Width=\"{element.GetWidth()}\" " +
+                        $"Width=\"{element.GetWidth().ToString(CultureInfo.InvariantCulture)}\" " +
                         $"IsHitTestVisible=\"{!isReadOnly}\" >");
 
                     svsb.AppendFormat($"<ComboBox " +
@@ -821,7 +824,7 @@ namespace PRIVARA.Controls.Windows.Serializer
                         $"privara:DesignTime.TableDisplayField=\"{element.GetValue(DesignTime.TableDisplayFieldProperty)}\" " +
                         $"privara:DesignTime.DataSourceType=\"{element.GetValue(DesignTime.DataSourceTypeProperty)}\" " +
                         $"MinWidth=\"100\" " +
-                        $"Width=\"{element.GetWidth()}\" " +
+                        $"Width=\"{element.GetWidth().ToString(CultureInfo.InvariantCulture)}\" " +
                         $"IsHitTestVisible=\"{!isReadOnly}\" >");
 
                     _sb.AppendFormat($"<ComboBox.Items>");
@@ -1076,14 +1079,14 @@ namespace PRIVARA.Controls.Windows.Serializer
             sb.AppendFormat("Background=\"{0}\" ", surfaceBackground);
             sb.AppendFormat("VerticalAlignment=\"{0}\" ", container.As<FrameworkElement>().VerticalAlignment);
             sb.AppendFormat("HorizontalAlignment=\"{0}\" ", container.As<FrameworkElement>().HorizontalAlignment);
-            sb.AppendFormat("MinWidth=\"{0}\" ", container.As<FrameworkElement>().MinWidth);
-            sb.AppendFormat("MinHeight=\"{0}\" ", container.As<FrameworkElement>().MinHeight);
+            sb.AppendFormat(CultureInfo.InvariantCulture, "MinWidth=\"{0}\" ", container.As<FrameworkElement>().MinWidth);
+            sb.AppendFormat(CultureInfo.InvariantCulture, "MinHeight=\"{0}\" ", container.As<FrameworkElement>().MinHeight);
             sb.AppendFormat("ScrollViewer.VerticalScrollBarVisibility=\"{0}\" ", container.GetValue(ScrollViewer.VerticalScrollBarVisibilityProperty));
             sb.AppendFormat("ScrollViewer.HorizontalScrollBarVisibility=\"{0}\" ", container.GetValue(ScrollViewer.HorizontalScrollBarVisibilityProperty));
-            sb.AppendFormat(
+            sb.AppendFormat(CultureInfo.InvariantCulture,
                 "privara:DesignTime.DesignModeWidth=\"{0}\" ",
                 DesignTime.DesignModeWidth(container));
-            sb.AppendFormat(
+            sb.AppendFormat(CultureInfo.InvariantCulture,
                 "privara:DesignTime.DesignModeHeight=\"{0}\" ",
                 DesignTime.DesignModeHeight(container));
             sb.Append(">");
@@ -1157,7 +1160,7 @@ namespace PRIVARA.Controls.Windows.Serializer
                 }
                 else
                 {
-                    sb.Append($"Height=\"{fElement.Height}\" ");
+                    sb.Append($"Height=\"{fElement.Height.ToString(CultureInfo.InvariantCulture)}\" ");
                 }
                 if (double.IsNaN(fElement.Width))
                 {
@@ -1165,14 +1168,14 @@ namespace PRIVARA.Controls.Windows.Serializer
                 }
                 else
                 {
-                    sb.Append($"Width=\"{fElement.Width}\" ");
+                    sb.Append($"Width=\"{fElement.Width.ToString(CultureInfo.InvariantCulture)}\" ");
                 }
                 if (fElement.ToolTip != null && !string.IsNullOrWhiteSpace(fElement.ToolTip.ToString()))
                 {
                     // Tooltip line breaks are turned into character references so they survive
                     // inside an attribute value. A plain newline there would be normalized to a
                     // space when the markup is read.
-                    sb.Append($"ToolTip=\"{EscapeAttribute(fElement.ToolTip.ToString()).Replace("\r\n", "&#10;&#13;")}\" ");
+                    sb.Append($"ToolTip=\"{EscapeAttribute(fElement.ToolTip.ToString()).Replace("\r\n", "&#13;&#10;")}\" ");
                 }
                 sb.AppendFormat("VerticalAlignment=\"{0}\" ", fElement.VerticalAlignment);
                 sb.AppendFormat("HorizontalAlignment=\"{0}\" ", fElement.HorizontalAlignment);
