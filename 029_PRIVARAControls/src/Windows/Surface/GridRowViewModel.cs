@@ -164,10 +164,27 @@ namespace PRIVARA.Controls.Windows.Surface
                     case GridUnitType.Star:
                         if (unitChanged)
                         {
-                            // Only recomputes the displayed percentage, and the row keeps its
-                            // existing Height. Editing PercentValue afterwards does not change the
-                            // grid.
+                            // A fresh switch to Star gives the row a weight of 1 and recomputes
+                            // the displayed percentage.
+                            OriginalRow.Height = new GridLength(1, GridUnitType.Star);
                             CopyHeightFromRow();
+                        }
+                        else
+                        {
+                            double percent;
+                            if (!Double.TryParse(PercentValue, out percent) || (percent <= 0))
+                            {
+                                return;
+                            }
+                            double others = _collection.Where(c => c != OriginalRow && c.Height.IsStar)
+                                                       .Sum(c => c.Height.Value);
+                            // The weight is chosen so this row takes the given percentage of all
+                            // star rows. A lone star row always takes the whole height.
+                            if ((others > 0) && (percent < 100))
+                            {
+                                OriginalRow.Height = new GridLength(percent * others / (100 - percent),
+                                    GridUnitType.Star);
+                            }
                         }
                         break;
                 }
@@ -197,9 +214,9 @@ namespace PRIVARA.Controls.Windows.Surface
                         total += row.Height.Value;
                     }
                     // The percentage is this row's star weight out of the sum of all star rows.
-                    // For example, weights 1, 1 and 2 give 25.0 for a weight of 1. If no row is
-                    // star yet, total is 0 and the result is not a finite number.
-                    double percent = (OriginalRow.Height.Value * 100) / total;
+                    // For example, weights 1, 1 and 2 give 25.0 for a weight of 1. If the star
+                    // weights sum to 0, the percentage shown is 0.
+                    double percent = (total > 0) ? (OriginalRow.Height.Value * 100) / total : 0;
                     SetValue(() => PercentValue, percent.ToString("n1"));
                     break;
             }
