@@ -101,6 +101,7 @@ namespace PRIVARA.Controls
                     if (tabShiftOffset >= TabControl.Items.Count)
                     {
                         TabControl.Items.Add( tab );
+                        tabShiftOffset = TabControl.Items.Count;
                     }
                     else
                     {
@@ -326,9 +327,10 @@ namespace PRIVARA.Controls
                 }
                 else
                 {
-                    // A reused tab keeps its grid, so the new form is added next to whatever
-                    // children the grid still holds.
+                    // A reused tab keeps its grid; the new form is added and the older children
+                    // are disposed and removed.
                     grid.Children.Add(uc);
+                    ClearTabContent(newTab, true);
                     newTab.Header = viewInfo.Label;
                     newTab.Tag = ((ViewFormsCl) viewInfo).ModelId;
                 }
