@@ -566,7 +566,7 @@ namespace PRIVARA.Controls
 				var mgr = FormulaEditControl.ActiveDocumentView.SelectionManager;
 				var code = mgr.SelectionEnd.Position - mgr.SelectionStart.Position;
 				var offset = mgr.SelectionStart.Position;
-				snapshot.Document.Delete(offset, code);
+				if (!positionAtEnd) snapshot.Document.Delete(offset, code);
 				if (positionAtEnd)
 				{
 					mgr.MoveToEndOfLine();
