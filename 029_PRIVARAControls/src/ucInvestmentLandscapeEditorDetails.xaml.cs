@@ -49,9 +49,9 @@ namespace PRIVARA.Controls
             {
                 // Built on first focus only, since the null check prevents stacking a second
                 // binding on later focus events.
-                Binding bind = new Binding("InService");
+                Binding bind = new Binding("DataContext.InService");
                 bind.Mode = BindingMode.TwoWay;
-                bind.Source = this.InServiceTextBox.DataContext;
+                bind.Source = this.InServiceTextBox;
                 // Input failing InServiceValidationRule is not written back to InService.
                 bind.ValidationRules.Add(new InServiceValidationRule());
                 bind.Converter = new PRIVARA.Converters.NullToIntConverter();
