@@ -10,6 +10,7 @@ using PRIVARA.Common;
 using PRIVARA.Constants;
 using PRIVARA.EventManager;
 using PRIVARA.ViewModels;
+using Infragistics.Windows.DataPresenter;
 
 namespace PRIVARA.Controls
 {
@@ -118,13 +119,13 @@ namespace PRIVARA.Controls
 
             // Makes the first selected record the current item, so the lookup below reads the row
             // that was double-clicked.
-            vm.WorkList.MoveCurrentTo(CorpScenariosListBox.SelectedItems.Records[0]);
+            vm.WorkList.MoveCurrentTo((CorpScenariosListBox.SelectedItems.Records[0] as DataRecord)?.DataItem);
 
             // Stays -1 if the lookup fails, and the event is still fired with that value.
             int corpScenarioId =- 1;
             try
             {
-                var viewModel = (CorpScenarioCl)vm.WorkList.GetItemAt(vm.WorkList.CurrentItem);
+                var viewModel = (CorpScenarioCl)vm.WorkList.CurrentObject;
                 corpScenarioId = viewModel.CorpScenarioId;
             }
             catch (Exception exc)
