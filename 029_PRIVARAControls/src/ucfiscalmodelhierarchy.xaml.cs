@@ -402,6 +402,9 @@ namespace PRIVARA.Controls
             _onCaseChanging = null;
             _onCaseChanged = null;
             _lclEvent = null;
+            DependencyPropertyDescriptor
+            .FromProperty(SelectedTabProperty, typeof(UcFiscalModelHierarchy))
+            .RemoveValueChanged(this, OnSelectedTabChanged);
             Custom_Controls.DialogWindow.DetachBehaviors(FiscalModelsDataGrid);
             Custom_Controls.DialogWindow.RemoveCustomCellValuePresenterStyles(FiscalModelsDataGrid);
         }
