@@ -28,8 +28,8 @@ namespace PRIVARA.Converters
         // Last used convention and product, and the instance of the converter
         private int _convId;
         /// <summary>
-        /// These fields hold the last convention and product ids across calls on the one shared
-        /// instance. Any id a binding leaves out keeps whatever an earlier binding set.
+        /// These fields hold the convention and product ids of the current call on the one shared
+        /// instance. They are cleared at the start of each call, so no id carries over between bindings.
         /// </summary>
         private int _prodId;
         private static ConventionProductToUOMLabelConverter _converter = null;
@@ -47,8 +47,7 @@ namespace PRIVARA.Converters
         /// <returns>The instance of the converter</returns>
         public override Object ProvideValue(IServiceProvider serviceProvider)
         {
-            // ProvideValue always returns this same instance, so the cached ids are shared by
-            // every binding that uses it.
+            // ProvideValue always returns this same instance to every binding that uses it.
             return _converter ?? (_converter = new ConventionProductToUOMLabelConverter());
         }
 
@@ -80,6 +79,8 @@ namespace PRIVARA.Converters
                 if (values != null)
                 {
                     int tLen = values.GetLength(0);
+                    _convId = 0;
+                    _prodId = 0;
 
                     // A single value with no parameter is a product id, paired with the corporate
                     // convention of the current case.
@@ -131,7 +132,7 @@ namespace PRIVARA.Converters
             //
             // Return trimmed UOM Label
             //
-            return (uomLabel != "UnKnown" ? uomLabel.Trim():"");
+            return (uomLabel != "Unknown" ? uomLabel.Trim():"");
         }
 
 
