@@ -48,8 +48,12 @@ namespace PRIVARA.Converters
                 return DependencyProperty.UnsetValue;
             }
                 
-            // The incoming checked state is not read. Every write-back sets the property to the
-            // member named by the parameter.
+            // An unchecked button leaves the property alone. A checked button sets the property to
+            // the member named by the parameter.
+            if (false.Equals(value)) {
+                return Binding.DoNothing;
+            }
+
             return Enum.Parse(targetType, parameterString);
         }
     }
