@@ -52,10 +52,10 @@ namespace PRIVARA.Converters
         {
             var visibility = Visibility.Collapsed;
 
-            // Only the first value is checked for bool. The values at positions 1 and 2 must also
-            // be bools, or the casts below throw. An array with fewer than three values throws
+            // All three values are checked for bool; anything else keeps the control Collapsed.
+            // An array with fewer than three values throws
             // IndexOutOfRangeException.
-            if (values != null && values.GetLength(0) > 0 && values[0] is bool && values[0] != null && values[1] != null && values[2] != null && parameter != null)
+            if (values != null && values.GetLength(0) > 0 && values[0] is bool && values[0] != null && values[1] is bool && values[2] is bool && parameter != null)
             {
                 // The parameter must be a numeric string. A boxed int throws InvalidCastException,
                 // and non-digits throw FormatException.
