@@ -51,8 +51,8 @@ namespace PRIVARA.Converters
             if ((bool)DesignerProperties.IsInDesignModeProperty.GetMetadata(typeof(DependencyObject)).DefaultValue == false)
             {
                 // Compares the string forms, so an enum value matches a parameter naming it, and 3
-                // matches "3". A null value or parameter throws NullReferenceException here.
-                if (value.ToString() == parameter.ToString())
+                // matches "3". A null value stays Collapsed; a null parameter throws NullReferenceException here.
+                if (value != null && value.ToString() == parameter.ToString())
                 {
                     visibility = Visibility.Visible;
                 }
