@@ -31,7 +31,7 @@ namespace PRIVARA.Converters
                 {
                     // Compared as trimmed text, so a later value of "3" or 3L also matches an int
                     // 3.
-                    if (values[0].ToString().Trim() == values[i].ToString().Trim())
+                    if (values[i] != null && values[0].ToString().Trim() == values[i].ToString().Trim())
                     {
                         isMatched = true;
                         break;
