@@ -39,8 +39,12 @@ namespace PRIVARA.Converters
             {
                 return null;
             }
-            // Writes the parameter's number back whatever the incoming value, so a checked control
+            // Writes the parameter's number back unless the incoming value is false, so a checked control
             // sets the source to its own value.
+            if ( value is bool && !(bool)value )
+            {
+                return Binding.DoNothing;
+            }
             return System.Convert.ToInt32( (string)parameter );
         }
     }
