@@ -30,7 +30,7 @@ namespace PRIVARA.Converters
                 // Starts at 1 because values[0] is the value being searched for.
                 for (int i = 1; i < System.Linq.Enumerable.Count(values); i++)
                 {
-                    if (values[0].ToString().Trim() == values[i].ToString().Trim())
+                    if (values[i] != null && values[0].ToString().Trim() == values[i].ToString().Trim())
                     {
                         visibility_ = Visibility.Visible;
                         break;
