@@ -33,9 +33,9 @@ namespace PRIVARA.Converters
                 if (values[1] != null && values[1] is double)
                 {
 
-                    // e.g. 400 gives 190; an available width below 20 gives a negative result,
-                    // which GridLength rejects.
-                    retWidth = new GridLength(((double)values[1]) / 2 - 10);
+                    // e.g. 400 gives 190; an available width below 20 gives 0,
+                    // since GridLength rejects a negative value.
+                    retWidth = new GridLength(Math.Max(0, ((double)values[1]) / 2 - 10));
                 }
             }
             else if (values != null && values[0] is bool && (bool)values[0] == false)
