@@ -14,8 +14,7 @@ namespace PRIVARA.Converters
     public class StringToParagraphConverter : MarkupExtension, IValueConverter
     {
         /// <summary>
-        /// This single paragraph belongs to the shared instance, so every binding and every
-        /// conversion appends another run to the same paragraph and receives that same object back.
+        /// Not used by Convert, which builds a new paragraph for every conversion.
         /// </summary>
         private Paragraph myParagraph = new Paragraph();
         //static property
@@ -49,8 +48,9 @@ namespace PRIVARA.Converters
         {
             // The cast throws for a non-string value; a null value gives a run with no text.
             Run section = new Run((string) value);
-            myParagraph.Inlines.Add(section);
-            return myParagraph;
+            Paragraph paragraph = new Paragraph();
+            paragraph.Inlines.Add(section);
+            return paragraph;
         }
         #endregion
 
