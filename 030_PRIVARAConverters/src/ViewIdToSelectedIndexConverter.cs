@@ -61,8 +61,13 @@ namespace PRIVARA.Converters
                 return null;
             }
 
-            // Passes the value back as is; it is not mapped from an index to an id.
-            return (int)value;
+            // Maps the selected row back to that row's view id; no valid row leaves the source as is.
+            if (value is int && (int)value >= 0 && (int)value < UserViewsViewModel.Instance.WorkList.Count)
+            {
+                return UserViewsViewModel.Instance.WorkList[(int)value].ViewsXamlId;
+            }
+
+            return Binding.DoNothing;
         }
     }
 }
