@@ -68,6 +68,11 @@ namespace PRIVARA.Converters
 
                 // An element not yet laid out has zero size, and a zero-size bitmap is rejected by
                 // WPF.
+                if (actualWidth <= 0 || actualHeight <= 0)
+                {
+                    return null;
+                }
+
                 var bitmap = new RenderTargetBitmap((int)actualWidth, (int)actualHeight, 96, 96, PixelFormats.Pbgra32);
                 bitmap.Render(drawingVisual);
                 result = bitmap;
