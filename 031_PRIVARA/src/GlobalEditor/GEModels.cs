@@ -585,10 +585,10 @@ namespace PRIVARA.GlobalEditor
             }
             catch (Exception)
             {
-                // The exception is swallowed: no exception reaches the caller. Failure is reported
-                // only through TransactionError on the shared ado, which the owning EndTransaction
-                // then sees.
+                // The exception is passed on to the caller. Failure is also reported through
+                // TransactionError on the shared ado, which the owning EndTransaction then sees.
                 ado.TransactionError = true;
+                throw;
             }
             finally
             {
