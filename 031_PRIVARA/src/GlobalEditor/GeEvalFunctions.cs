@@ -257,7 +257,6 @@ var list = inffl.getInflationList();
     /// Editor exception.
     /// </summary>
     private static void AlterColumnCase(GeActionStep result, string sqlCode) {
-       sqlCode = "";
       ado.clearParameters();
       ado.CmdText = sqlCode;
       ado.CmdType = (CommandType)result.CallType;
@@ -284,9 +283,8 @@ var list = inffl.getInflationList();
       StringBuilder newS = new StringBuilder();
       for(int i = 0; i < sArray.Length; i++ ) {
         sArray[i] = sArray[i].ToLower();
-        // Takes the first character of each word, so every word must be at least one character
-        // long.
-        old = char.ToUpper(sArray[i][0]).ToString() + sArray[i].Substring(1) + " ";
+        // Takes the first character of each word; an empty word adds only the space.
+        old = sArray[i].Length == 0 ? " " : char.ToUpper(sArray[i][0]).ToString() + sArray[i].Substring(1) + " ";
         newS.Append(old);
       }
       return newS.ToString();
@@ -453,13 +451,13 @@ var list = inffl.getInflationList();
     public static List<GeStepItem> fillQualifiers(string typeId) {
       List<GeStepItem> items = new List<GeStepItem>();
       GeStepItem newItem = new GeStepItem();
-      string sql = "select q.CorpQualifierId, q.Label\r\n" +
+      string sql = ("select q.CorpQualifierId, q.Label\r\n" +
         "        from corp.ScenarioQualifierLink sql\r\n" +
         "        inner join corp.Qualifier q on \r\n" +
         "          q.CorpQualifierId = sql.CorpQualifierId\r\n" +
         "        where sql.CorpQualifierTypeId = @typeId and \r\n" +
         "              sql.CorpScenarioId = #scenId#\r\n" +
-        "        order by sql.qualifierSequence;".Replace("#scenId#", PRIVARA.Common.CurrentUserClass.Instance.ScenarioId.ToString());
+        "        order by sql.qualifierSequence;").Replace("#scenId#", PRIVARA.Common.CurrentUserClass.Instance.ScenarioId.ToString());
       ado.clearParameters();
       // typeId is passed as a string; SQL Server converts it when comparing against the type id
       // column.
