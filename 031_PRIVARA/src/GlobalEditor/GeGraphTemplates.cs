@@ -145,7 +145,8 @@ namespace PRIVARA.GlobalEditor
         public void setMinOrMaxY(StandardEditorOption option, GlobalEditors glbEditor, BackgroundWorker bg)
         {
             //  Option:  0 = Product - Minimum Y , 1 = Y - Axis Scale (Log, Liner), 2 - Value, 3 - graphLabel(YTitle), 
-            double minAllowed = Convert.ToDouble(option.GeActionSteps[2].StepResult.ItemValue);
+            double minAllowed;
+            if (!double.TryParse(Convert.ToString(option.GeActionSteps[2].StepResult.ItemValue), out minAllowed)) { return; }
             if (minAllowed < 0) { return; }
 
 
@@ -315,13 +316,12 @@ namespace PRIVARA.GlobalEditor
             int slot;
             if (option.GeActionSteps[1].StepResult.ItemLabel == anyGraphLabel)
             {
-                slot = 0;
+                slot = -1;
             }
             else
             {
-                // This method does its own mapping instead of calling getSlotNumber, and sends 0
-                // for "Any Graph" where the other slot methods send -1; ItemId 1 gives slot 0 here
-                // as well.
+                // This method does its own mapping instead of calling getSlotNumber; "Any Graph"
+                // sends -1 as in the other slot methods, and ItemId 1 gives slot 0.
                 slot = option.GeActionSteps[1].StepResult.ItemId - 1;
             }
 
