@@ -25,15 +25,6 @@ namespace PRIVARA.GlobalEditor
 		private const string DalLabel = "GEDeckCall";
 
 		/// <summary>
-		/// The finalizer releases the DAL registered under DalLabel, so its release waits on
-		/// garbage collection.
-		/// </summary>
-		~GlobalEditorDeckClass()
-		{
-			phdSqlDalCl.DestroyPhdSqlDal(DalLabel);
-		}
-
-		/// <summary>
 		/// Edits the model shared by the cases in the global edit table directly in the db.
 		/// When the disconnect action is selected, the model is disconnected for the
 		/// selected product, stream class and stream.
@@ -114,6 +105,7 @@ namespace PRIVARA.GlobalEditor
 			{
 				ado.EndTransaction();
 				ado.closeConnection();
+				phdSqlDalCl.DestroyPhdSqlDal(DalLabel);
 			}
 		}
 	}
