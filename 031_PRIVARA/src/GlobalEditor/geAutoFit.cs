@@ -165,6 +165,9 @@ namespace PRIVARA.GlobalEditor
             struc.overlapHistory = teststruc[0].OverlapHistory;
 
 
+            // load defaults for those values not entered by the user.
+            geAutoFitDefaults.loadAutoFitDefaultsImport(ado);
+
             makeAutoFitLists();
 
             //use the default values if the user failed to enter the values.
