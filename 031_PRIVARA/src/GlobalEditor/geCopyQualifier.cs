@@ -196,8 +196,9 @@ namespace PRIVARA.GlobalEditor {
                     destinationQualifier = CurrentUserClass.Instance.PRMSQualifierId;
                     qualifierTypeLabel = "PRMS";
                     break;
-                // FiscalModels sets only the label, so the destination id stays -1 for that kind.
+                // FiscalModels uses the user's fiscal models qualifier as its destination.
                 case copyEffEnum.FiscalModels:
+                    destinationQualifier = CurrentUserClass.Instance.FiscalModelsQualifierId;
                     qualifierTypeLabel = "Fiscal Models";
                     break;
             }
