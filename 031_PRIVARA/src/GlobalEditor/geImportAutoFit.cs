@@ -68,10 +68,9 @@ namespace PRIVARA.GlobalEditor
 
             
 
-            // Exactly three entries go into each list, so a product list longer than three makes
-            // fillOptionsList go past the end of these lists, and any products after the third get
-            // no options.
-            for (int i = 0; i < 3; i++)
+            // One entry per product goes into each list, so fillOptionsList finds the same
+            // default options for every product.
+            for (int i = 0; i < products.Count; i++)
             {
                 dmins.Add(geAutoFitDefaults.autoFitDefaultList[0]);
                 minBfs.Add(geAutoFitDefaults.autoFitDefaultList[1]);
