@@ -47,6 +47,7 @@ namespace PRIVARA.GridEditor
         private List<string> wellStatusLabels;
         private List<string> holeDirectionLabels;
         private List<string> ownerProducts;
+        private bool prcListIsShrinkage;
 
         public GeSelectionLists()
         {
@@ -187,7 +188,7 @@ namespace PRIVARA.GridEditor
         from corp.DeckSet ds 
         where ds.StreamCatId = @streamCatId or 
               ds.StreamCatId = @escSreamCatId;
-        end;
+        end
         else begin 
         select ds.Label
         from corp.DeckSet ds 
@@ -238,11 +239,12 @@ namespace PRIVARA.GridEditor
             // The returned list is the cached instance, so later calls for a different case change
             // it in place.
             if (productLabels == null) { productLabels = new List<string>(); }
-            // The product list is cached per case. It is reread only when the case id differs from
-            // the last one requested. Because recentPrcCaseId starts at 0, the first call with
-            // caseId 0 returns an empty list without querying.
-            if (recentPrcCaseId != caseId)
+            // The product list is cached per case. It is reread when the case id differs from
+            // the last one requested or the list holds shrinkage products. Because recentPrcCaseId
+            // starts at 0, the first call with caseId 0 returns an empty list without querying.
+            if (recentPrcCaseId != caseId || prcListIsShrinkage)
             {
+                prcListIsShrinkage = false;
                 productLabels.Clear();
                 ReadProducts(caseId, productLabels);
             }
@@ -282,10 +284,10 @@ namespace PRIVARA.GridEditor
             ado.AddInputParameter("inCaseId", caseId);
             ado.CmdType = System.Data.CommandType.StoredProcedure;
             ado.CmdText = "glbEdit.CaseProductSelectionsShrinkage";
-            // This reuses productLabels, the same list getProducts caches, but does not update
-            // recentPrcCaseId. A later getProducts call for the same case id will return these
-            // shrinkage results instead of rereading.
+            // This reuses productLabels, the same list getProducts caches, and marks it as holding
+            // shrinkage results so that a later getProducts call rereads it.
             if (productLabels == null) { productLabels = new List<string>(); } else { productLabels.Clear(); }
+            prcListIsShrinkage = true;
             FillList(productLabels);
 
             return productLabels;
