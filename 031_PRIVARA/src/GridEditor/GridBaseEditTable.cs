@@ -1147,8 +1147,9 @@ namespace PRIVARA.GridEditor
         {
           editData.Rows[index].SetField<DateTime>(dateCol, d2);
         }
-        // The last row visited (r - 1) is reset to status 1 after the shift.
-        editData.Rows[r - 1].SetField<int>(statusCol, 1);
+        // The month that is new to the case is marked as added (status 1): the last shifted row
+        // when rows were shifted, else the new row. The source row keeps its status.
+        (r - 1 > index ? editData.Rows[r - 1] : newRow).SetField<int>(statusCol, 1);
       }
     }
     /// <summary>
