@@ -40,7 +40,10 @@ namespace PRIVARA.GridEditor
             }
             catch (Exception e)
             {
-                userTable.DropTable(); 
+                if (userTable != null)
+                {
+                    userTable.DropTable();
+                }
                 UpdateException(e.ExceptionInfo(true)); 
             }
             // Completion is always raised, even after a failure, so listeners are not left

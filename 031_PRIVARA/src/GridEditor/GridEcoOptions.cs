@@ -73,8 +73,8 @@ namespace PRIVARA.GridEditor
             finally
             {
                 userTable.DropTable();
-                productMultiplierDt.DropTable();
-                cutoffTable.DropTable();
+                productMultiplierDt?.DropTable();
+                cutoffTable?.DropTable();
             }
         }
 

@@ -84,9 +84,9 @@ namespace PRIVARA.GridEditor
             }
             finally
             {
-                // userTable is only set inside CreateUserTable, so a failure in the earlier steps
-                // makes this line throw NullReferenceException.
-                userTable.DropTable();
+                // userTable is only set inside CreateUserTable, so it is null after a failure in
+                // the earlier steps.
+                userTable?.DropTable();
             }
         }
 

@@ -64,7 +64,7 @@ namespace PRIVARA.GridEditor
             }
             finally
             {
-                userTable.DropTable();
+                userTable?.DropTable();
             }
 
         }
