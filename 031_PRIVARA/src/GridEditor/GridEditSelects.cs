@@ -69,7 +69,7 @@ namespace PRIVARA.GridEditor
       // clear the ado for reuse.
       workingAdo.clearParameters();
 
-      sb.Append("select cc.CaseCaseId [Case ID], cc.Label [Case Name], ");
+      sb.Append("select cc.CaseCaseId [Case ID], cc.Label [Case Name]" + (productIds.Count > 0 ? ", " : ""));
       for (i = 0; i < productIds.Count; i++)
       {
         // Each product gets its own join alias, e.g. product 12 becomes alias cmp12 and parameter
