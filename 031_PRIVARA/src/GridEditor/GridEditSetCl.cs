@@ -537,8 +537,8 @@ namespace PRIVARA.GridEditor
             isProjectPos = DataForEdit.Columns.IndexOf("IsProjectCase");
             ldStr = dr.Field<string>(datePos);
             ld = LinkDateStrings.StringToLd(ldStr, false, isStartDate);
-            // Reads the stored id as an int, so a null in the id column throws here.
-            ld.LinkDateId = DataForEdit.Rows[j].Field<int>(ldId);
+            // Reads the stored id as an int; a null in the id column gives -1.
+            ld.LinkDateId = dr[ldId] == DBNull.Value ? -1 : DataForEdit.Rows[j].Field<int>(ldId);
 
             // Must do it this way://///////////////////////////////////////
             // Sequence number has to be set up front. The sequence number is determined
