@@ -244,7 +244,7 @@ namespace PRIVARA.GridEditor
                 {
                     dr = dt.NewRow();
                     dr[0] = g;
-                    dr[1] = uid;
+                    dr[1] = currentUser.ScenarioId;
                     dr[2] = dataForEdit.DataForEdit.Rows[indx].Field<int>(0);
                     dt.Rows.Add(dr);
                     lastCaseId = caseId;
