@@ -191,7 +191,7 @@ namespace PRIVARA.GridEditor
                 if (rows[rowPos].Field<int>(idxErrorCol) != (int)RecordStatus.Delete &&
                     rows[rowPos].Field<int>(idxErrorCol) != (int)RecordStatus.Clean)
                 {
-                    searchInvCatStruc.Label = rows[rowPos].Field<string>(idxColumn);
+                    searchInvCatStruc.Label = rows[rowPos].Field<string>(idxColumn) ?? string.Empty;
                     // BinarySearch needs invCatList to be sorted in the order
                     // CorpInvestmentCatStruc compares by. A negative result means the label was
                     // not found.
