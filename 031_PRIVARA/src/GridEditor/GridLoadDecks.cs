@@ -65,8 +65,8 @@ namespace PRIVARA.GridEditor
         ********************************************************************************************/
         private void AdjustHardDates(string deckType)
         {
-            // Computed dates are written in en-US short format, while parsed entered dates are
-            // rewritten in the current culture. A step count "ecl" in lowercase is still treated
+            // Computed dates and parsed entered dates are both written in en-US short format.
+            // A step count "ecl" in lowercase is still treated
             // as numeric here.
             DateTimeFormatInfo dateF = CultureInfo.CreateSpecificCulture("en-US").DateTimeFormat;
             
@@ -107,7 +107,7 @@ namespace PRIVARA.GridEditor
                     continue;   //Will refresh loop
                 }
                 else
-                    editData.Rows[count].SetField<string>(dateCol, tmpDate.ToString("d", CultureInfo.CurrentCulture));
+                    editData.Rows[count].SetField<string>(dateCol, tmpDate.ToString("d", dateF));
 
                 if (editData.Rows[count].Field<int>(recordStatusCol) != (int)RecordStatus.Clean)
                 {
