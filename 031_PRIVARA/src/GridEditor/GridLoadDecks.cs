@@ -34,6 +34,7 @@ namespace PRIVARA.GridEditor
         {
             SqlDataAdapter adapter = new SqlDataAdapter();
             adapter.SelectCommand = (SqlCommand)ado.Command;
+            adapter.SelectCommand.Parameters.Clear();
             // colsStr and joinsStr are passed as values to the procedure. Their content is not
             // checked here.
             adapter.SelectCommand.Parameters.AddWithValue("@inScenId", CurrentUserClass.Instance.ScenarioId);

@@ -40,6 +40,7 @@ namespace PRIVARA.GridEditor
             adapter.SelectCommand = (SqlCommand)ado.Command;
             adapter.SelectCommand.Connection = (SqlConnection)ado.getConnection();
 
+            ado.clearParameters();
             ado.AddInputParameter("inScenId", CurrentUserClass.Instance.ScenarioId);
             ado.AddInputParameter("inGridTable", this.gridTableName);
             // The current culture name lets the procedure localise its labels.

@@ -73,6 +73,7 @@ namespace PRIVARA.GridEditor
 
             adapter.SelectCommand = (SqlCommand)ado.Command;
             adapter.SelectCommand.Connection = (SqlConnection)ado.getConnection();
+            adapter.SelectCommand.Parameters.Clear();
             adapter.SelectCommand.Parameters.AddWithValue("@inScenId", CurrentUserClass.Instance.ScenarioId);
             adapter.SelectCommand.Parameters.AddWithValue("@inTableName", gridTableName);
             // This parameter goes to the ado parameter list, not to

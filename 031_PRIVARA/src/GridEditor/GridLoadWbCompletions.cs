@@ -36,6 +36,7 @@ namespace PRIVARA.GridEditor
             SqlDataAdapter adapter = new SqlDataAdapter();
             adapter.SelectCommand = (SqlCommand)ado.Command;
             adapter.SelectCommand.Connection = (SqlConnection)ado.getConnection();
+            adapter.SelectCommand.Parameters.Clear();
 
             ado.AddInputParameter("inScenId", CurrentUserClass.Instance.ScenarioId);
             ado.AddInputParameter("inGridTable", this.gridTableName);
