@@ -70,8 +70,10 @@ namespace PRIVARA.GridEditor {
 
     //..IPhdSql interface
     public override phdBaseListCl<GridOptionTypesStruc> getAll() {
-      PrepRead();
-      doTheRead();
+      lock (lockObj) {
+        PrepRead();
+        doTheRead();
+      }
 
       return workList;
     }
@@ -94,9 +96,9 @@ namespace PRIVARA.GridEditor {
     /// </summary>
     public virtual phdBaseListCl<GridOptionTypesStruc> getByLabel(string inLabel) {
       bool connOpened = false;
-      PrepRead(inLabel);
-      WorkList.Clear();
       lock (lockObj) {
+        PrepRead(inLabel);
+        WorkList.Clear();
         try {
           connOpened = OpenConn(false);
           ReadRows();
