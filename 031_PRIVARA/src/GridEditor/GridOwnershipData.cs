@@ -247,7 +247,7 @@ namespace PRIVARA.GridEditor {
     }
 
     private bool validateOwnersdhip() {
-      bool validReversions = true;
+      bool validReversions = false;
       bool allGood = true;
       int caseId;
       int lastCase = -1;
@@ -262,9 +262,8 @@ namespace PRIVARA.GridEditor {
         
         if (caseId != lastCase) {
           DataRow[] caseGrp = DataForEdit.Select("[Case ID] = " + caseId.ToString());
-          // Holds only the result for the last case checked, so an earlier failure can be
-          // overwritten by a later valid case.
-          validReversions = checkLinkDates(caseGrp);
+          // True once any case passes; a failing case is removed below and the others are still saved.
+          validReversions |= checkLinkDates(caseGrp);
           lastCase = caseId;
         }
         
