@@ -38,6 +38,7 @@ namespace PRIVARA.GridEditor
             adapter.SelectCommand = (SqlCommand)ado.Command;
             adapter.SelectCommand.Connection = (SqlConnection)ado.getConnection();
 
+            adapter.SelectCommand.Parameters.Clear();
             ado.AddInputParameter("inScenId", CurrentUserClass.Instance.ScenarioId);
             // Unlike the other loaders, static variables are also filtered by the user's fiscal
             // models qualifier.
