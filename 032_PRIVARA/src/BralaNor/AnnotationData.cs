@@ -211,7 +211,7 @@ namespace BralaNor
                 double dCumAtPos = x * Math.Pow(1000, graph.GraphXUnits);
                 if (dCumAtPos >= 0 && CaseEco.Instance.GetDateAtCum(GraphManager.CurrentCaseId, GraphManager.ActiveScenario,
                     0, graph.MajorPhaseProductId, dCumAtPos,
-                    CurrentCaseCl.Instance.ProjectionHasPrecedence ? Precedence.History : Precedence.Projection, out DateTime dateAtCum))
+                    CurrentCaseCl.Instance.ProjectionHasPrecedence ? Precedence.Projection : Precedence.History, out DateTime dateAtCum))
                 {
                     myDate = dateAtCum;
                 }
@@ -547,7 +547,7 @@ namespace BralaNor
                     double totalX = graph.RoundChartXAxisMax(graph.GraphData.RCXMax / Math.Pow(1000, graph.GraphXUnits)) * Math.Pow(1000, graph.GraphXUnits) - graph.GraphData.RCXMin;
                     if (totalX <= 0)
                         return false;
-                    X = X / totalX / Math.Pow(1000, graph.GraphXUnits) * 100;
+                    X = X / totalX * Math.Pow(1000, graph.GraphXUnits) * 100;
                 }
                 else
                 {
@@ -583,7 +583,7 @@ namespace BralaNor
             if (graph.IsYAxisLog())
                 Y = (1 - Math.Log(Y / product.MinY) / Math.Log((product.MaxY / product.MinY))) * 100;
             else
-                Y = (1 - Y / (product.MaxY - product.MinY)) * 100;
+                Y = (1 - (Y - product.MinY) / (product.MaxY - product.MinY)) * 100;
 
             return true;
         }
