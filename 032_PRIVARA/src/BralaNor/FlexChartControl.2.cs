@@ -755,12 +755,12 @@ namespace BralaNor
         /// <summary>
         /// Gets the number of products on the left axis.
         /// </summary>
-        public int LeftProductsCount => AxisProducts.Count(x => x.Position == C1.Chart.Position.None);
+        public int LeftProductsCount => AxisProducts.Count(x => x.Position == C1.Chart.Position.Left);
 
         /// <summary>
         /// Gets the number of products on the right axis.
         /// </summary>
-        public int RightProductsCount => AxisProducts.Count(x => x.Position == C1.Chart.Position.Left);
+        public int RightProductsCount => AxisProducts.Count(x => x.Position == C1.Chart.Position.Right);
 
         /// <summary>
         /// Gets the maximum number of products allowed on the left axis.
@@ -960,7 +960,6 @@ namespace BralaNor
                 yAxisProduct.Product.PropertyChanged -= OnProductDataPropertyChanged;
                 yAxisProduct.Product.GraphSegmentDataPoints.CollectionChanged -= OnProductSegmentsCollectionChanged;
                 yAxisProduct.Product.NonEditableSegments.CollectionChanged -= OnNonEditableSegmentsCollectionChanged;
-                yAxisProduct.Product.Dispose();
                 AxisProducts.Remove(yAxisProduct);
                 // After a removal, grid lines move to whatever product is now first.
                 var flag = true; ;
@@ -971,6 +970,7 @@ namespace BralaNor
                 }
 
                 RemoveProductSeriesAndAxis(productViewModel);
+                yAxisProduct.Dispose();
                 // Clears the selection only when it belonged to the removed product, and refreshes
                 // to drop the highlight.
                 if ((SelectedSegment != null && SelectedSegment.Product == productViewModel) || SelectedProduct == productViewModel)
