@@ -805,6 +805,8 @@ namespace BralaNor
                 {
                     foreach (var subSegmentData in segmentData.Children)
                     {
+                        if (seriesListIndex >= seriesList.Count)
+                            break;
                         // Clones are assigned, so ghost lines keep a snapshot that later edits to
                         // the live segment do not change.
                         seriesList[seriesListIndex].ItemsSource = subSegmentData.Clone();
