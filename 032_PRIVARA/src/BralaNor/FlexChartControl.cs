@@ -77,7 +77,7 @@ namespace BralaNor
             {
                 return true;
             }
-            if (HandleMouseDownOnSegment(mouseDownPoint))
+            if (_selectedReferenceLine == null && HandleMouseDownOnSegment(mouseDownPoint))
             {
                 return true;
             }
