@@ -478,6 +478,7 @@ namespace BralaNor
                     else
                     {
                         changeX = 0;
+                        mouseX = 0;
                     }
 
                     if (setHeight != null && setHeight >= noteControl.MinHeight)
@@ -489,6 +490,7 @@ namespace BralaNor
                     else
                     {
                         changeY = 0;
+                        mouseY = 0;
                     }
 
                     if (changed)
