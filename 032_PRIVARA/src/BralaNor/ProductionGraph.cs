@@ -202,7 +202,7 @@ namespace BralaNor
                             Children.Add(new GraphSegmentData(this));
                         }
                     }
-                    else
+                    else if (!hasMatchingPoints)
                     {
                         return hasMatchingPoints;
                     }
