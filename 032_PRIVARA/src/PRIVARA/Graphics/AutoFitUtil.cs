@@ -467,7 +467,7 @@ namespace PRIVARA.Graphics
 
                                 DateTime bdfDate = new DateTime(GraphManager.BdfStartDate.Year, GraphManager.BdfStartDate.Month, 15);
                                 // When GetBDFHistList returns false (fewer than two history
-                                // points), no fit is run and situation keeps its default values.
+                                // points), no fit is run and an error text is returned.
                                 if (GetBDFHistList(bdfDate, ref histData))
                                 {
                                     if (!CaseEco.Instance.AutofitCullData(histData, newTypeCurve, autofitOptions, out situation))
@@ -475,6 +475,14 @@ namespace PRIVARA.Graphics
                                         return "Eco Engine Autofit error";
                                     }
                                 }
+                                else
+                                {
+                                    return "Auto fit failed - not enough data.";
+                                }
+                            }
+                            else
+                            {
+                                return "Auto fit failed - no reference line.";
                             }
                         }
                         else if (useL)
@@ -509,6 +517,14 @@ namespace PRIVARA.Graphics
                                         }
                                     }
                                 }
+                                else
+                                {
+                                    return "Auto fit failed - not enough data.";
+                                }
+                            }
+                            else
+                            {
+                                return "Auto fit failed - no reference line.";
                             }
                         }
                         else if (useB)
@@ -539,6 +555,14 @@ namespace PRIVARA.Graphics
                                         }
                                     }
                                 }
+                                else
+                                {
+                                    return "Auto fit failed - not enough data.";
+                                }
+                            }
+                            else
+                            {
+                                return "Auto fit failed - no reference line.";
                             }
                         }
                         else if (!CaseEco.Instance.AutofitCurrentCase(product.ProductId, 0, true, forceExp, autofitOptions, out situation, out var eocAutofitHistory))
@@ -565,6 +589,11 @@ namespace PRIVARA.Graphics
                         {
                             return defaultSegError;
                         }
+                    }
+
+                    if (!String.IsNullOrEmpty(defaultSegError))
+                    {
+                        return defaultSegError;
                     }
 
                     // if it is not a default fit, which we need to know the time to use...
@@ -897,10 +926,11 @@ namespace PRIVARA.Graphics
                 }
                 else
                 {
-                    // Failure here returns null from ClearCullMultiPoints, not an error text, and
-                    // isDefaultSeg stays false.
+                    // Failure here resets the graph state through ClearCullMultiPoints and returns
+                    // the error text, and isDefaultSeg stays false.
                     _errorStr = "Auto fit failed - not enough data.";
-                    return ClearCullMultiPoints(currentGraph);
+                    ClearCullMultiPoints(currentGraph);
+                    return _errorStr;
                 }
             }
             else
@@ -1638,6 +1668,7 @@ namespace PRIVARA.Graphics
                                 {
                                     s.xCoorCum = xMax;
                                     s.xCoorDate = product.Eop;
+                                    s.xDate = product.Eop;
                                 }
                                 else if (xProduct != null)
                                 {
@@ -1760,6 +1791,8 @@ namespace PRIVARA.Graphics
                 return 0;
             }
 
+            _xValues.Clear();
+            _yValues.Clear();
             int end = projSchedList.Count;
 
             for (int i = startNdx; i < end; i++)
