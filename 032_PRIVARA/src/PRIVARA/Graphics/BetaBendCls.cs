@@ -346,7 +346,7 @@ namespace PRIVARA.Graphics
             selSegEditor.MouseDownDeclineCurveType = DeclineCurveType.Unknown;
 
             // Did the user modify the projection?  If not, do not force a reload of the graph
-            if (_graph.SelectedSegment.IsDirty)
+            if (_graph.SelectedSegment?.IsDirty == true)
             {
                 GraphManager.UpdateSegmentVolumes = false;
                 _graph.SelectedSegment.Save(SegmentViewModel.SaveOptions.NonActiveGraphs, true);
@@ -356,7 +356,10 @@ namespace PRIVARA.Graphics
             HotSpotData.Clear();
             // Copies the editor's b-factor back after the save, keeping the segment in step with
             // the editor.
-            _graph.SelectedSegment.BFactor = selSegEditor.BFactorValue;
+            if (_graph.SelectedSegment != null)
+            {
+                _graph.SelectedSegment.BFactor = selSegEditor.BFactorValue;
+            }
 
             GraphManager.ActiveGraph?.MoveProjections.DimProjectionsAndHistory(false);
             GraphManager.ProjectionChanged((ForecastProductViewModel)_graph.SelectedProduct);
@@ -468,8 +471,8 @@ namespace PRIVARA.Graphics
                                              bF, ref di) ||
                      di <= 0.0)
                 {
-                    // If the fit fails, it retries once at bF 1.0; both outcomes leave the loop,
-                    // so no fit is recorded.
+                    // If the fit fails, it retries once at bF 1.0; only a second failure leaves
+                    // the loop.
                     bF = 1.0;
 
                     if (!ParametricFunctions.GetSEDMTau(seg.Qi, qMouseGraph,
@@ -479,7 +482,6 @@ namespace PRIVARA.Graphics
                     {
                         break;
                     }
-                    break;
                 }
 
                 if (!ParametricFunctions.GetSEDMQt(seg.Qi, seg.StartDate,
