@@ -97,16 +97,19 @@ namespace PRIVARA.Graphics
     {
       var key = new Tuple<int, int>(segment.ProductId, segment.SegmentIndex);
 
-      if (CachedCumSegmentValues.ContainsKey(key))
+      lock (ViewModels.BatchPrintGraphViewModel.ThreadLock)
       {
-        var d = CachedCumSegmentValues[key];
-        cums = d.Cums;
-        rates = d.Rates;
-      }
-      else
-      {
-        cums = new List<double>();
-        rates = new List<double>();
+        if (CachedCumSegmentValues.ContainsKey(key))
+        {
+          var d = CachedCumSegmentValues[key];
+          cums = d.Cums;
+          rates = d.Rates;
+        }
+        else
+        {
+          cums = new List<double>();
+          rates = new List<double>();
+        }
       }
 
       return cums.Count > 0 && rates.Count > 0;
@@ -132,21 +135,24 @@ namespace PRIVARA.Graphics
     }
 
     /// <summary>
-    /// Clearing here is not locked, unlike the update above.
+    /// Clearing here is locked, like the update above.
     /// </summary>
     public static void ClearCachedCumSegmentValues(ViewModels.SegmentViewModel segment = null)
     {
-      if (segment == null)
+      lock (ViewModels.BatchPrintGraphViewModel.ThreadLock)
       {
-        CachedCumSegmentValues.Clear();
-        return;
-      }
+        if (segment == null)
+        {
+          CachedCumSegmentValues.Clear();
+          return;
+        }
 
-      var key = new Tuple<int, int>(segment.ProductId, segment.SegmentIndex);
+        var key = new Tuple<int, int>(segment.ProductId, segment.SegmentIndex);
 
-      if (CachedCumSegmentValues.ContainsKey(key))
-      {
-        CachedCumSegmentValues.Remove(key);
+        if (CachedCumSegmentValues.ContainsKey(key))
+        {
+          CachedCumSegmentValues.Remove(key);
+        }
       }
     }
   }
