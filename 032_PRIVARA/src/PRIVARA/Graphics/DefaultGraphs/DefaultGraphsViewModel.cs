@@ -102,7 +102,7 @@ namespace PRIVARA.Graphics.DefaultGraphs
             if (graph == null || graph.IsMatch(graphName))
                 return graphName;
 
-            return RenameIfDuplicate(graphName.Trim(), DefaultGraphs.Contains(graph));
+            return RenameIfDuplicate(graphName.Trim(), DatabaseGraphs.Contains(graph));
         }
 
         public DefaultGraphsViewModel()
@@ -697,6 +697,7 @@ namespace PRIVARA.Graphics.DefaultGraphs
             }
             catch (Exception ex)
             {
+                _initialDefaultGraphs = null;
                 LogCl.Instance.GraphLogError(ex, true);
             }
         }
@@ -789,13 +790,13 @@ namespace PRIVARA.Graphics.DefaultGraphs
         }
 
         /// <summary>
-        /// Reports a change if the snapshot is missing, the count differs, or any position differs
+        /// Reports no change if the snapshot is missing, because loading failed. Otherwise reports a change if the count differs, or any position differs
         /// in label, GraphOrder or GraphId. Other fields of the definition are not compared.
         /// </summary>
         private bool DefaultGraphsHaveChanged(List<GraphStruc> updatedDefaultGraphs)
         {
             if (_initialDefaultGraphs == null)
-                return true;
+                return false;
 
             int count = updatedDefaultGraphs.Count;
             if (_initialDefaultGraphs.Count != count)
