@@ -215,7 +215,7 @@ namespace PRIVARA.Graphics
 
                     if (qual.IsBaseCaseProjection)
                     {
-                        if (!CaseEco.Instance.CloseCase(_graph.CaseId, corpScenarioIdToDraw, corpQualifierIdToDraw))
+                        if (!CaseEco.Instance.CloseCase(_graph.BaseCaseId, corpScenarioIdToDraw, corpQualifierIdToDraw))
                         {
                             LogCl.Instance.GraphLogError(
                                 "DisplayProjections.DrawScenarioQualifier CloseCase failed. EcoEngine error: " +
@@ -637,7 +637,7 @@ namespace PRIVARA.Graphics
 
             var datesToPlot = GraphUtil.FillPlotDates(_graph, baseProdDates.minProjDate, baseProdDates.maxProjDate);
 
-            if (CaseEco.Instance.GetMonthlyValues(product.CaseId, GraphManager.ActiveScenario, 0,
+            if (CaseEco.Instance.GetMonthlyValues(thisCase, corpScenarioIdToDraw, corpQualifierIdToDraw,
                 product.ProductId, product.StreamId, (int)product.StreamInterest, Precedence.Projection, Precedence.Projection, 1,
                ref GraphUtil.EmptyRefList, ref datesToPlot, out outList))
             {
