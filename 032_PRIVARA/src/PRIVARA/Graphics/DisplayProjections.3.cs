@@ -153,9 +153,10 @@ namespace PRIVARA.Graphics
                 return true;
             }
 
-            // The basis and type check comes before the index bounds check, so segNdx has to be a
-            // valid index when this line runs.
-            if (SegmentBasisMatch(product.ProjectionBasis, product.Segments[segNdx].SegmentType) == false)
+            // The basis and type check comes before the index bounds check, so it only runs when
+            // segNdx is a valid index.
+            if (segNdx >= 0 && segNdx < product.Segments.Count
+                && SegmentBasisMatch(product.ProjectionBasis, product.Segments[segNdx].SegmentType) == false)
             {
                 return false;
             }
