@@ -704,14 +704,15 @@ namespace PRIVARA.Graphics
         /// </summary>
         public bool DrawRCProjections(GraphProductViewModel product, int CorpScenarioIdToDraw, int CorpQualifierIdToDraw, bool allScenarios, bool allProducts, DateTime operationTimeStamp)
         {
+            int requestedScenarioId = CorpScenarioIdToDraw;
+            int requestedQualifierId = CorpQualifierIdToDraw;
             if (_graph.Output == GraphOutputMode.Report)
             {
                 for (var i = 0; i < this.ScenarioList.Count; i++)
                 {
                     // A match on the qualifier id alone also selects an entry. Both ids are then
-                    // overwritten from the list, so the parameters act only as a filter from here
-                    // on.
-                    if (allScenarios || CorpScenarioIdToDraw == this.ScenarioList[i].corpScenarioId || CorpQualifierIdToDraw == this.ScenarioList[i].corpQualifierId)
+                    // overwritten from the list, so the filter uses the requested ids kept above.
+                    if (allScenarios || requestedScenarioId == this.ScenarioList[i].corpScenarioId || requestedQualifierId == this.ScenarioList[i].corpQualifierId)
                     {
                         var tempscenario = this.ScenarioList[i];
                         CorpScenarioIdToDraw = this.ScenarioList[i].corpScenarioId;
@@ -808,7 +809,7 @@ namespace PRIVARA.Graphics
             {
                 for (var i = 0; i < this.ScenarioList.Count; i++)
                 {
-                    if (allScenarios || (CorpScenarioIdToDraw == this.ScenarioList[i].corpScenarioId) || (CorpQualifierIdToDraw == this.ScenarioList[i].corpQualifierId))
+                    if (allScenarios || (requestedScenarioId == this.ScenarioList[i].corpScenarioId) || (requestedQualifierId == this.ScenarioList[i].corpQualifierId))
                     {
                         CorpScenarioIdToDraw = this.ScenarioList[i].corpScenarioId;
                         CorpQualifierIdToDraw = CorpScenarioIdToDraw == GraphManager.ActiveScenario ? this.ScenarioList[i].corpQualifierId : 0;

@@ -325,6 +325,8 @@ namespace PRIVARA.Graphics
             }
             
             _graph.RemoveNonActiveScenQualSegments();
+            int requestedScenarioId = corpScenarioIdToDraw;
+            int requestedQualifierId = corpQualifierIdToDraw;
             
             for (int i = 0; i < _graph.CaseData.ScenarioTreeList.ScenarioTreeList.Count; i++)
             {
@@ -335,7 +337,7 @@ namespace PRIVARA.Graphics
                 // drawn.
                 if (!allScenarios)
                 {
-                    if (corpScenarioIdToDraw != scen.CorpScenarioId && corpQualifierIdToDraw != 0)
+                    if (requestedScenarioId != scen.CorpScenarioId && requestedQualifierId != 0)
                         continue;
                 }
                 
