@@ -31,14 +31,14 @@ namespace PRIVARA.Graphics
         if (Math.Abs(doubleValue) < Double.Epsilon) return "0";
 
         //If the value is too small or too big, do not do the rounding
-        if (Math.Abs(Math.Log10(doubleValue)) > 7)
-          return doubleValue.ToString("G8");
+        if (Math.Abs(Math.Log10(Math.Abs(doubleValue))) > 7)
+          return doubleValue.ToString("G8", CultureInfo.InvariantCulture);
 
         int places = GetPlaces(parameter as string);
-        if(places > 0 && Math.Abs(Math.Log10(doubleValue)) > places)
-          return doubleValue.ToString("G8");
+        if(places > 0 && Math.Abs(Math.Log10(Math.Abs(doubleValue))) > places)
+          return doubleValue.ToString("G8", CultureInfo.InvariantCulture);
 
-        // Rounded output uses the invariant culture, while ConvertBack parses with the current
+        // Rounded output uses the invariant culture, and ConvertBack parses with the invariant
         // culture.
         return Math.Round(doubleValue, places).ToString(CultureInfo.InvariantCulture);
       }
@@ -56,7 +56,7 @@ namespace PRIVARA.Graphics
         var strValue = value as String;
         if (!String.IsNullOrWhiteSpace(strValue))
         {
-          if (Double.TryParse(strValue, out outValue))
+          if (Double.TryParse(strValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out outValue))
           {
             if (Math.Abs(outValue) > Double.Epsilon)
             {
