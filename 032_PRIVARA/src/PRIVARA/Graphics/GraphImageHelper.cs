@@ -751,8 +751,9 @@ namespace PRIVARA.Graphics
                     DrawingContext drawingContext = theVisual.RenderOpen();
                     drawingContext.DrawRectangle(backBrush, null, plotAreaRect);
                     drawingContext.PushOpacity(opacity);
-                    // The brush has its own Opacity set and is drawn inside PushOpacity, so the
-                    // two multiply, e.g. 0.5 opacity draws the image at 0.25.
+                    // The brush is drawn at full opacity inside PushOpacity, so the requested
+                    // opacity is applied only once.
+                    imageBrushMaster.Opacity = 1.0;
                     drawingContext.DrawRectangle(imageBrushMaster, null, plotAreaRect);
                     drawingContext.Pop();
 
@@ -803,6 +804,7 @@ namespace PRIVARA.Graphics
                     DrawingContext drawingContext = theVisual.RenderOpen();
                     drawingContext.DrawRectangle(backBrush, null, plotAreaRect);
                     drawingContext.PushOpacity(opacity);
+                    imageBrushMaster.Opacity = 1.0;
                     drawingContext.DrawRectangle(imageBrushMaster, null, plotAreaRect);
                     drawingContext.Pop();
 
