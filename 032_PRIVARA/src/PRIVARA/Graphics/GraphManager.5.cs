@@ -97,8 +97,8 @@ public static partial class GraphManager
                                     break;
                                 }
 
-                                // The middle-date rate from GetYValue is used as returned, without
-                                // YConversionFactor, unlike the end handles above.
+                                // The middle-date rate from GetYValue is scaled by
+                                // YConversionFactor, like the end handles above.
                                 if (!GetYValue(activeSegment.SegmentType,
                                                midDate,
                                                activeSegment.SegmentDate,
@@ -110,7 +110,7 @@ public static partial class GraphManager
                                                ref midQ))
                                     return false;
 
-                                y = midQ;
+                                y = midQ * ActiveProduct.YConversionFactor;
                             }
                             else if (activeSegment.SegmentType == Projection_TypesEnum.Proj_SEDM)
                             {
