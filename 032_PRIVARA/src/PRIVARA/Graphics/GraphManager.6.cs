@@ -786,8 +786,8 @@ namespace PRIVARA.Graphics
             if (matchingGraphProduct.GraphEndLabel)
             {
                 var activeScenario = graph.DisplayProjections.ScenarioList.FirstOrDefault(s => s.corpScenarioId == ActiveScenario);
-                // FirstOrDefault returns null when no scenario matches, so this line assumes the
-                // active scenario is present in the list.
+                // ScenarioInfoStruct is a struct, so FirstOrDefault returns a default value with
+                // corpScenarioId 0 when no scenario matches, and then there is nothing to update.
                 if (activeScenario.corpScenarioId < 1)
                     return;
                 var qualifierSelected = graph.CaseData.ScenarioTreeList.ScenarioTreeList.FirstOrDefault(s => s.CorpScenarioId == ActiveScenario);
