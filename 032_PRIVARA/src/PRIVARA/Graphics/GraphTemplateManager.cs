@@ -449,16 +449,16 @@ namespace PRIVARA.Graphics
                 graphStruc.graphTitles.ClearList();
 
 
-            // A single title object and a single line object are created outside the loops and
-            // reused. Every Add stores the same instance, so all entries in graphTitles, and all
-            // lines within it, end up holding the values from the last pass.
-            GraphTitleStruc title = new GraphTitleStruc();
-            GraphTitleLinesStruc titleLine = new GraphTitleLinesStruc();
+            // A new title object is created for each template title and a new line object for
+            // each title line, so every entry in graphTitles keeps its own values.
+            GraphTitleStruc title;
+            GraphTitleLinesStruc titleLine;
 
             int orderCounter = 0;
 
             for (int i = 0; i < templateToCopyToGraph.GraphTitleList.Count; i++)
             {
+                title = new GraphTitleStruc();
                 title.GraphId = graphStruc.GraphId;
 
                 // New titles get temporary negative ids -1, -2 and so on, which stay distinct from
@@ -487,6 +487,7 @@ namespace PRIVARA.Graphics
 
                 for (int j = 0; j < templateToCopyToGraph.GraphTitleList[i].TitleLines.Count; j++)
                 {
+                    titleLine = new GraphTitleLinesStruc();
                     titleLine.GraphTitleId = title.GraphTitleId;
                     titleLine.Status = RecordStatus.Insert;
                     titleLine.GraphTitleLinesId = 0;
