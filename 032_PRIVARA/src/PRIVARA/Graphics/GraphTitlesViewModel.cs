@@ -460,9 +460,8 @@ namespace PRIVARA.Graphics {
                 // ascending TitleOrder, so the rows come back in the order they were saved.
                 SortTitles(ref gts);
 
-                // The configuration is reset to Regular on every load, whatever TitlesConfig the
-                // record holds.
-                TitlesConfig = TitlesConfigEnum.Regular;
+                // The configuration is taken from the TitlesConfig the record holds.
+                TitlesConfig = (TitlesConfigEnum)gts.TitlesConfig;
 
                 //free text
                 TitlesTopFreeText = gts.TitlesTopFreeText == "''" || gts.TitlesTopFreeText == "'" || string.IsNullOrEmpty(gts.TitlesTopFreeText) ? string.Empty : gts.TitlesTopFreeText;
@@ -895,9 +894,12 @@ namespace PRIVARA.Graphics {
                 }
                     
                 tl.GraphId = CurrentGraph.GraphId;
+                var topText = TopFreeTextIsVisible && TitlesTopFreeText!=null ? TitlesTopFreeText.Trim() : String.Empty;
+                var bottomText = BottomFreeTextIsVisible && TitlesBottomFreeText!=null ? TitlesBottomFreeText.Trim() : string.Empty;
+                var headerChanged = tl.TitlesConfig != (int)TitlesConfig || tl.TitlesTopFreeText != topText || tl.TitlesBottomFreeText != bottomText;
                 tl.TitlesConfig = (int)TitlesConfig;
-                tl.TitlesTopFreeText = TopFreeTextIsVisible && TitlesTopFreeText!=null ? TitlesTopFreeText.Trim() : String.Empty;
-                tl.TitlesBottomFreeText = BottomFreeTextIsVisible && TitlesBottomFreeText!=null ? TitlesBottomFreeText.Trim() : string.Empty;
+                tl.TitlesTopFreeText = topText;
+                tl.TitlesBottomFreeText = bottomText;
 
                 //The titles record is still here because we need to know
                 //what lines already existed so that we can tell if 
@@ -914,15 +916,16 @@ namespace PRIVARA.Graphics {
                 RemoveBlankLines(BottomLeftTitles);
                 RemoveBlankLines(BottomRightTitles);
 
-                // The graph is marked dirty only when the merge reports a change.
+                // The graph is marked dirty only when the merge or the configuration and free text report a change.
                 var titlesChanged = CopyTitleList(tl.titleLines, tl.GraphTitleId);
-                if (titlesChanged) {
+                if (titlesChanged || headerChanged) {
                     CurrentGraph.GraphData.SaveGraphTitles(tl);
                     GraphManager.IsDirty = true;
                 }
             }
             catch (Exception ex) {
                 LogCl.Instance.GraphLogError(ex);
+                return false;
             }
 
             return true;
