@@ -689,7 +689,7 @@ namespace PRIVARA.Graphics
                                             segment.EndQ,
                                             xPosCum,
                                             segment.BegCum,
-                                            segment.EndCum,
+                                            cum2XPos,
                                             ref yPos);
                                         break;
                                     case Projection_TypesEnum.Proj_LogCum:
@@ -698,7 +698,7 @@ namespace PRIVARA.Graphics
                                             segment.EndQ,
                                             xPosCum,
                                             segment.BegCum,
-                                            segment.EndCum,
+                                            cum2XPos,
                                             ref yPos);
                                         break;
                                 }
