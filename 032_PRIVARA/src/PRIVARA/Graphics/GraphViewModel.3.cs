@@ -788,6 +788,12 @@ namespace PRIVARA.Graphics
                     // then 300000 again.
                     var RcxmaxNew = Math.Round(cumRatio * this.mouseDownRCXMax * unitsFactor, 0) / unitsFactor;
 
+                    // A maximum that does not stay above the minimum leaves the axis as it was.
+                    if (RcxmaxNew <= GraphData.RCXMin)
+                    {
+                        return false;
+                    }
+
                     GraphData.RCXMax = RcxmaxNew;
 
                     // The RC fixed-units rule is updated before saving, so the saved definition
