@@ -446,13 +446,13 @@ namespace PRIVARA.Graphics
                         List<MonthProductionStruc> mhData;
                         MonHxCls.GetMonHx(CaseData, prodid, GraphManager.ActiveScenario, 0, 0, 0,
                             Stream_InterestEnum.Int_Gross, false, Product_TypesEnum.Gas, out mhData);
-                        double cumValue = 0.0;
+                        double cumValue = XAxisPreCumValue;
                         double maxCumValue = 0.0;
                         for (int i = 0; i < mhData.Count; i++)
                         {
-                            // The pre-cum value is added once per month, not once overall, so the
-                            // maximum grows with the number of months.
-                            cumValue = cumValue + mhData[i].ProductionAmount + XAxisPreCumValue;
+                            // The pre-cum value is added once overall, as the starting
+                            // cumulative before the first month.
+                            cumValue = cumValue + mhData[i].ProductionAmount;
                             if (cumValue > maxCumValue)
                             {
                                 maxCumValue = cumValue;
