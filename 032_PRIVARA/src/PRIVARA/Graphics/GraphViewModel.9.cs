@@ -226,10 +226,10 @@ namespace PRIVARA.Graphics
             {
                 try
                 {
-                    // The previous segment requires a selected index above 1, so index 1 also
-                    // disables it.
+                    // The previous segment requires a selected index above 0, so the first
+                    // segment disables it.
                     if (GraphManager.Editor.SegmentCount > 0
-                    && (GraphManager.Editor.SelectedSegmentIndex > 1))
+                    && (GraphManager.Editor.SelectedSegmentIndex > 0))
                         return true;
                 }
                 catch
