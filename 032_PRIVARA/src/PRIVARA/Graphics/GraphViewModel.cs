@@ -53,7 +53,7 @@ namespace PRIVARA.Graphics
 
       public bool DrawNonBaseProducts(bool allQualifiers = true, long productUniqueKey = -1)
       {
-         return PlotRenderer.DrawNonBaseProducts(allQualifiers, -1);
+         return PlotRenderer.DrawNonBaseProducts(allQualifiers, productUniqueKey);
       }
 
       public void ClearHotPoints()
