@@ -200,7 +200,7 @@ namespace PRIVARA.Graphics
                                 GraphManager.ShowFatalError(string.Format("Eco Engine GetMonthlyStreamCatValues error: {0}", caseEco.LastError));
                         }
                         else
-                            if (!caseEco.GetMonthlyValues(model.CaseId, model.ActiveScenario.CorpScenarioId, corpQualifierId, corpProductId, corpStreamId, (int)streamInterest,
+                            if (!caseEco.GetMonthlyValues(model.CaseId, corpScenarioId, corpQualifierId, corpProductId, corpStreamId, (int)streamInterest,
                             minDate, maxDate, PHD.EcoEngine.Precedence.Case, out monHxValues))
                             GraphManager.ShowFatalError(string.Format("Eco Engine GetMonthlyValues error: {0}", caseEco.LastError));
 
