@@ -2531,8 +2531,8 @@ namespace PRIVARA.Graphics
             GraphProductViewModel product = _graph.SelectedSegment.GraphProduct;
             int indexCurrent = _graph.SelectedSegment.SegmentIndex;
             DateTime segDate = _graph.SelectedSegment.SegmentDate;
-            double deltaY = GraphViewModel.YPosToMonthlyRate(yCoord - HotSpotData.OrigYCoord, product, true);
-            bool endIsValid; _graph.NormalizeRateHelper.DenormalizeRate(product, deltaY, CurrentUser.DefaultDate, out endIsValid);
+            bool endIsValid; double deltaY = _graph.NormalizeRateHelper.DenormalizeRate(product, GraphViewModel.YPosToMonthlyRate(yCoord, product, true), CurrentUser.DefaultDate, out endIsValid)
+                - _graph.NormalizeRateHelper.DenormalizeRate(product, GraphViewModel.YPosToMonthlyRate(HotSpotData.OrigYCoord, product, true), CurrentUser.DefaultDate, out endIsValid);
 
             double deltaXCum = xCoordCum - HotSpotData.OrigXCoordCum;
             double newBeg = _segCumList[indexCurrent].cumStart + deltaXCum;
@@ -3135,11 +3135,11 @@ namespace PRIVARA.Graphics
                         moveCumDif = movedCum - segment.EndCum; // move right side only
                 }
 
-                // A shrink that would pass the begin cumulative is replaced by EndCum - BegCum +
-                // 1.
+                // A shrink that would pass the begin cumulative is limited so the end lands at
+                // BegCum + 1.
                 if (moveCumDif < 0 && segment.EndCum + moveCumDif <= segment.BegCum)
                 {
-                    moveCumDif = segment.EndCum - segment.BegCum + 1;
+                    moveCumDif = segment.BegCum - segment.EndCum + 1;
                 }
 
                 if (GraphManager.Editor.VertMoveOnly)
@@ -3453,7 +3453,7 @@ namespace PRIVARA.Graphics
                         else if (whichPnt == HotEventTypeEnum.MidProjectionPt)
                         {
                             retQ = currentSegment.EndQ + QValue;
-                            QValue = currentSegment.BegQ;
+                            QValue = QValue + currentSegment.BegQ;
                         }
 
                         // Locked points make the previous segment end at this segment's begin
@@ -3864,7 +3864,7 @@ namespace PRIVARA.Graphics
             if (product.Segments[thisSegNdx].SegmentEnd != product.Segments[nextSegNdx].SegmentDate)
             {
                 SegmentViewModel nextSeg = product.Segments[nextSegNdx];
-                nextSeg.SetEndDate(product.Segments[thisSegNdx].SegmentEnd);
+                nextSeg.SetStartDate(product.Segments[thisSegNdx].SegmentEnd);
                 double tmpResult = 0;
                 switch (nextSeg.SegmentType)
                 {
