@@ -445,8 +445,8 @@ namespace PRIVARA.Graphics
                         beta1_NDX++;
                         numNewParams++;
                         // Converged per parameter when the relative change is under 0.0001
-                        // percent; a zero parameter value divides by zero here.
-                        if (100.0 * Math.Abs(trialValue - _paramList[paramNdx].value) / _paramList[paramNdx].value > 0.0001)
+                        // percent; values below 1 in magnitude are measured by absolute change instead.
+                        if (100.0 * Math.Abs(trialValue - _paramList[paramNdx].value) / Math.Max(Math.Abs(_paramList[paramNdx].value), 1.0) > 0.0001)
                         {
                             isConverged = false;
                         }

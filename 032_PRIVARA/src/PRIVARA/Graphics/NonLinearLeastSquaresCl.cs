@@ -259,9 +259,9 @@ namespace PRIVARA.Graphics
 
                             // Relative change in percent, so a parameter counts as settled below
                             // one millionth relative change. Example: value 2.0, step 1e-6 gives
-                            // 100*1e-6/2 = 5e-5, under 0.0001. A value of exactly zero divides by
-                            // zero here.
-                            if (100.0 * (Math.Abs(newParamValue - _paramList[j].value)) / Math.Abs(_paramList[j].value) > 0.0001) converging = false;
+                            // 100*1e-6/2 = 5e-5, under 0.0001. Values below 1 in magnitude are
+                            // measured by absolute change instead.
+                            if (100.0 * (Math.Abs(newParamValue - _paramList[j].value)) / Math.Max(Math.Abs(_paramList[j].value), 1.0) > 0.0001) converging = false;
 
                             ParamInfo p = _paramList[j];
                             p.value = newParamValue;
