@@ -397,7 +397,7 @@ namespace PRIVARA.Graphics
                 // cum on the x-axis product, which takes two batches.
                 if (product.CumXProd != xAxisProduct.ProductId)
                 {
-                    batchGetDateAtCumForCumXAxis = new BatchDateAtCumCls(xAxisProduct, maxXAxis);
+                    batchGetDateAtCumForCumXAxis = new BatchDateAtCumCls(cumXProduct, maxXAxis);
                     batchGetCumVDateForXAxis = new BatchCumVDateCls(xAxisProduct, maxXAxis);
                 }
             }
