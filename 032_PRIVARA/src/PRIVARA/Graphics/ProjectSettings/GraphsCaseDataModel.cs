@@ -421,7 +421,7 @@ namespace PRIVARA.Graphics.ProjectSettings
                 // This is false in live mode because _batchPrintData is null there. As a result,
                 // CloseCase treats a live case as not current in scenario and calls CloseEcoCase,
                 // which returns early because nothing was opened.
-                return _batchPrintData != null && _batchCaseData.CaseScenario != null &&
+                return _batchPrintData != null && _batchCaseData?.CaseScenario != null &&
                 _batchCaseData.CaseScenario.CorpScenarioId == GraphManager.ActiveScenario;
             }
         }
