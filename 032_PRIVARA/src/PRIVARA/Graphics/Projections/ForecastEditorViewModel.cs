@@ -1189,7 +1189,9 @@ namespace PRIVARA.Graphics.Projections
             {
                 // With no current case, the combo falls back to index 1, the forecast-precedence
                 // entry, without touching any case.
-                PrecedenceComboSelectedIndex = 1;
+                _precedenceComboSelectedIndex = 1;
+                OnPropertyChanged(nameof(PrecedenceComboSelectedIndex));
+                OnPropertyChanged(nameof(VolumesCaption));
             }
             if (SelectedGraph != null && SelectedProductIsGraphProduct)
             {
