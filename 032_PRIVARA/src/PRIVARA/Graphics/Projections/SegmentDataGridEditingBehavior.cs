@@ -198,6 +198,7 @@ namespace PRIVARA.Graphics.Projections
 				GridEditorDataHelper.DeferredEnterCellEditMode(AssociatedObject, next.Record.Index, next.Field.Name);
 
 				e.Handled = true;
+				return;
 			}
 			else if (AssociatedObject.ActiveCell != null && !AssociatedObject.ActiveCell.IsInEditMode)
 			{
