@@ -136,10 +136,8 @@ namespace PRIVARA.Graphics.Projections
 
       // set background color to main window default color
       resource = TryFindResource("MainRibbonControlBackgroundBrush");
-      // SetResourceReference is passed the found brush object as its key, so this only resolves if
-      // that object is itself usable as a resource key.
       if (resource != null)
-        DeckSegmentDataGrid.SetResourceReference(BackgroundProperty, resource);
+        DeckSegmentDataGrid.SetResourceReference(BackgroundProperty, "MainRibbonControlBackgroundBrush");
 
       ApplyCaretBrushStyle("RibbonCaretElementStyle");
 

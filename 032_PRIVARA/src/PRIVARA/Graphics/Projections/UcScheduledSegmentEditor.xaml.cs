@@ -123,7 +123,7 @@ namespace PRIVARA.Graphics.Projections
             {
                 // Sets a resource reference instead of the brush instance so the background
                 // follows later changes to that resource.
-                ScheduledSegmentDataGrid.SetResourceReference(Control.BackgroundProperty, backgroundBrush);
+                ScheduledSegmentDataGrid.SetResourceReference(Control.BackgroundProperty, "MainRibbonControlBackgroundBrush");
             }
 
             // Apply the ribbon Caret brush.
