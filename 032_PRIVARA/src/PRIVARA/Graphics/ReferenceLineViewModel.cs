@@ -144,9 +144,14 @@ namespace PRIVARA.Graphics {
     public void CancelChanges() {
       if(Initialized) {
         IndicatorSource = _cachedIndicatorSource;
-        ActiveGraphQuarterSlopeIsChecked = _cachedQuarterSlopeIsChecked;
-        ActiveGraphHalfSlopeIsChecked = _cachedGraphHalfSlopeIsChecked;
-        ActiveGraphUnitSlopeIsChecked = _cachedGraphUnitSlopeIsChecked;
+        if(GraphManager.ActiveGraph != null) {
+          GraphManager.ActiveGraph.ReferenceLineCheckState.QuarterSlopeIsChecked = _cachedQuarterSlopeIsChecked;
+          GraphManager.ActiveGraph.ReferenceLineCheckState.HalfSlopeIsChecked = _cachedGraphHalfSlopeIsChecked;
+          GraphManager.ActiveGraph.ReferenceLineCheckState.UnitSlopeIsChecked = _cachedGraphUnitSlopeIsChecked;
+        }
+        OnPropertyChanged("ActiveGraphQuarterSlopeIsChecked");
+        OnPropertyChanged("ActiveGraphHalfSlopeIsChecked");
+        OnPropertyChanged("ActiveGraphUnitSlopeIsChecked");
       }
     }
 
@@ -157,6 +162,7 @@ namespace PRIVARA.Graphics {
       }
       if(LineBrush is SolidColorBrush && ((SolidColorBrush)LineBrush).Color != color) {
         LineBrush = new SolidColorBrush(color);
+        OnPropertyChanged("LineBrush");
       }
     }
 
