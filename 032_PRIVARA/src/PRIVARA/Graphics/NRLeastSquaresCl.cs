@@ -181,7 +181,7 @@ namespace PRIVARA.Graphics
         }
         /// <summary>
         /// Solves ln(Qi/Qf) = (Tf/tau)^n for n, e.g. Qi=100, Qf=10, Tf=4, tau=2 gives ln(ln 10)/ln
-        /// 2, about 1.20; a NaN result stays NaN because only negatives are reset.
+        /// 2, about 1.20; a negative or NaN result is reset to 1.
         /// </summary>
         public double EstimateN(double tauInit)
         {
@@ -197,7 +197,7 @@ namespace PRIVARA.Graphics
             {
                 n = 1.0;
             }
-            if (n < 0.0)
+            if (n < 0.0 || double.IsNaN(n))
             {
                 n = 1.0;
             }

@@ -134,7 +134,7 @@ namespace PRIVARA.Graphics
             {
                 n = 1.0;
             }
-            if (n < 0.0)
+            if (n < 0.0 || double.IsNaN(n))
             {
                 n = 1.0;
             }
