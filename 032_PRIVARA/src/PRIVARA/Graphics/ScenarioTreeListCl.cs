@@ -199,9 +199,8 @@ namespace PRIVARA.Graphics
                 if (matchingScenario.corpScenarioId > 0)
                 {
                     scenarioTreeList[iScenario].IsSelectedScenario = true;
-                    // IsDefault is read against this instance's ScenarioTreeList at the same
-                    // index, so both lists are assumed to be in the same order.
-                    scenarioTreeList[iScenario].IsDefault = ScenarioTreeList[iScenario].CorpScenarioId ==
+                    // IsDefault is read from the case data model's own entry at this index.
+                    scenarioTreeList[iScenario].IsDefault = scenarioTreeList[iScenario].CorpScenarioId ==
                         caseDataModel.ActiveScenario.CorpScenarioId;
 
                     // A qualifier id of zero resets the selection to the default qualifier only,
