@@ -1206,7 +1206,7 @@ namespace PRIVARA.Graphics
                         seg.EndCum = seg.BegCum + len;
                         GraphUtil.ProjSchedDateShift(seg);
                     }
-                    endCum = mCum;
+                    endCum = seg.BegCum + len;
                 }
             }
 
