@@ -334,8 +334,8 @@ namespace PRIVARA.Graphics
 
 					// Retry with QF/DI when solving end date and decline failed, or when it
 					// reported success but the ultimate barely changed. newProdRemain was turned
-					// into a total by the first attempt through the ref parameter, and that total
-					// is what the retry passes in.
+					// into a total by the first attempt through the ref parameter, so the retry
+					// passes the entered remaining volume again.
 					if (result != ForceVolResults.Success || Math.Abs(product.OrigUlt - firstULT) <= 0.1)
 					{
 						if (product.Segments.Count > 0)
@@ -346,6 +346,8 @@ namespace PRIVARA.Graphics
 							}
 							firstSeg = product.Segments.First();
 							segment = product.Segments[segIndex];
+
+							newProdRemain = currentProdRemain * graph.UnitFactorForProdReserves;
 
 							if (firstSeg.ForceVolume(AutoCalculateType.QF, AutoCalculateType.DI, VolumeTypeEnum.VolumeRemainingAfterDate,
 								ref newProdRemain, GraphManager.CurrentCaseData.ReportDate, segment.SegmentType,
@@ -473,6 +475,8 @@ namespace PRIVARA.Graphics
 							}
 							firstSeg = product.Segments.First();
 							segment = product.Segments[segIndex];
+
+							newProdRemain = currentProdRemain * graph.UnitFactorForProdReserves;
 
 							if (firstSeg.ForceVolume(AutoCalculateType.QF, AutoCalculateType.DI, VolumeTypeEnum.VolumeRemainingAfterDate,
 								ref newProdRemain, graph.WalkData.WalkDate, segment.SegmentType,
@@ -957,7 +961,7 @@ namespace PRIVARA.Graphics
 					{
 						case AutoCalculateType.DI:
 							solveOk = ParametricFunctions.GetArpsQfDiVol(segment.SegmentDate, segment.SegmentEnd,
-																	   segment.BegQ, segment.BFactor, segment.Volume,
+																	   segment.BegQ, segment.BFactor, segVol2SolveFor,
 																	   segment.MinDecline, ref fnDi, ref fnQf);
 
 							if (solveOk)
@@ -1011,7 +1015,7 @@ namespace PRIVARA.Graphics
 							break;
 						case AutoCalculateType.QF:
 							solveOk = ParametricFunctions.GetArpsQfDiVol(segment.SegmentDate, segment.SegmentEnd,
-				                                                       segment.BegQ, segment.BFactor, segment.Volume,
+				                                                       segment.BegQ, segment.BFactor, segVol2SolveFor,
 				                                                       segment.MinDecline, ref fnDi, ref fnQf);
 							if (solveOk)
 							{
@@ -2730,7 +2734,7 @@ namespace PRIVARA.Graphics
 
 						if (useProjNStead)
 						{
-							ParametricFunctions.GetArpsVol(ult_Group.segmentEndDate, new_edate, ult_Group.Q_beg, ult_Group.Q_end,
+							ParametricFunctions.GetArpsVol(ult_Group.segmentStartDate, new_edate, ult_Group.Q_beg, ult_Group.Q_end,
 								ult_Group.decl, ult_Group.bFactor, ult_Group.declMin, ref this_ee_vol);
 						}
 						else
@@ -2932,7 +2936,7 @@ namespace PRIVARA.Graphics
 				{
 					if (a > 0 && Math.Abs(vol - segVol2SolveFor) < Math.Abs(curVol - segVol2SolveFor))
 					{
-						segIndex = a - 1;
+						segIndex = a;
 					}
 					else
 					{
