@@ -1289,7 +1289,7 @@ namespace PRIVARA.Graphics
           return false;
         }
       }
-      return false;
+      return true;
     }
 
     /// <summary>
