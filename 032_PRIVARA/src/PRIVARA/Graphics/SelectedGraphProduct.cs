@@ -297,7 +297,7 @@ namespace PRIVARA.Graphics
         {
             // Reports false whenever there is at most one stream to pick, whatever the stored flag
             // says.
-            get { return StreamList.Count > 1 && _streamEnabled; }
+            get { return StreamList != null && StreamList.Count > 1 && _streamEnabled; }
             set
             {
                 _streamEnabled = value;
