@@ -190,7 +190,7 @@ namespace PRIVARA.Graphics {
 			// A slot whose id is 0 or whose label cannot be resolved is cleared. temp is then
 			// empty, so the slot shows a blank label.
 			for (int idx = 0; idx < 6; idx++) {
-				if (!GetLabelString(_titlesId[idx], _categoryId[idx], out temp)) {
+				if (!GetLabelString(_categoryId[idx] == TitlesCategoryEnum.IDCodes ? _idCodeId[idx] : _titlesId[idx], _categoryId[idx], out temp)) {
 					ClearButtonAction(idx);//does NOTify changed for the LabelIndexer array ...
 				}
 				_labelIndexerCls[idx] = temp;
