@@ -44,6 +44,9 @@ namespace PRIVARA.Graphics
 
         private void OnGraphTitlesDialogLoaded(object sender, RoutedEventArgs e)
         {
+            DataContext = GraphTitlesViewModel.Instance;
+            GraphTitlesViewModel.Instance.SelectAction = SelectTitle;
+            GraphTitlesViewModel.Instance.ExpandCollapseChoices = ExpandCollapseAll;
             // When a user model exists, the per-user setting overrides the view model's
             // ShowTitles.
             if (GraphManager.CurrentUserModel != null)
@@ -69,8 +72,14 @@ namespace PRIVARA.Graphics
 
         private void OnGraphTitlesDialogUnloaded(object sender, RoutedEventArgs e)
         {
-            GraphTitlesViewModel.Instance.SelectAction = null;
-            GraphTitlesViewModel.Instance.ExpandCollapseChoices = null;
+            if (GraphTitlesViewModel.Instance.SelectAction?.Target == this)
+            {
+                GraphTitlesViewModel.Instance.SelectAction = null;
+            }
+            if (GraphTitlesViewModel.Instance.ExpandCollapseChoices?.Target == this)
+            {
+                GraphTitlesViewModel.Instance.ExpandCollapseChoices = null;
+            }
             this.DataContext = null;
 
             // The five grids have behaviors detached on unload, matching the five grids declared
