@@ -58,9 +58,9 @@ namespace PRIVARA.Graphics
         m = 25,
         mm = 26,
         /// <summary>
-        /// km shares 25 with m, so the two compare equal; 27 is unused.
+        /// km has its own id, distinct from m.
         /// </summary>
-        km = 25,
+        km = 27,
 
         // Time
         day = 28,
