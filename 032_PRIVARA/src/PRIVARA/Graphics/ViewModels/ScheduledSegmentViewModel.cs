@@ -75,8 +75,7 @@ namespace PRIVARA.Graphics.ViewModels
 
                 return volume;
             }
-            // This is the inverse of the getter, except that the ratio factor multiplies here too
-            // rather than dividing, so getter and setter round-trip only when that factor is 1.
+            // This is the inverse of the getter, so getter and setter round-trip.
             // Assigning through ProductValue keeps its status and notification rules.
             set
             {
@@ -94,7 +93,7 @@ namespace PRIVARA.Graphics.ViewModels
                 // get value relative to the conc and ratio factors
                 if (ParentSegment != null && ParentSegment.ForecastProduct.ProductType == Product_TypesEnum.Ratio)
                 {
-                    scaledValue *= GraphManager.GetRatioYConvFactor(ParentSegment.ForecastProduct);
+                    scaledValue /= GraphManager.GetRatioYConvFactor(ParentSegment.ForecastProduct);
                 }
 
                 // get value relative to the plotted values.
