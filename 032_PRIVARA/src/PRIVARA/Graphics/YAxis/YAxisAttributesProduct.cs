@@ -142,8 +142,8 @@ namespace PRIVARA.Graphics.YAxis
                     }
 
                     // Switching to variable units enables auto-scale, and the fixed-unit code
-                    // below is skipped. Switching to a fixed unit only stores the scale count
-                    // here; the block below then applies it.
+                    // below is skipped. Switching to a fixed unit stores the scale count and
+                    // disables auto-scale here; the block below then applies a changed unit.
                     var skipFurtherUnitsSettings = true;
                     if (SettingHasChanged(UnitIsVariable))
                     {
@@ -156,6 +156,8 @@ namespace PRIVARA.Graphics.YAxis
                         else
                         {
                             SelectedProduct.AutoScaleUnits = selectedUnitCount;
+                            SelectedProduct.DisableAutoScale(selectedUnitCount);
+                            produtChanged = true;
                         }
                     }
 
@@ -854,9 +856,10 @@ namespace PRIVARA.Graphics.YAxis
             // -999 on either limit means no limits are defined. The lists then show only
             // "Auto-Scale", and the axis is treated as log.
             var productMinMaxIsDefined = MinMaxSupported = !Utils.NumberEquals(minYLinear, -999) && !Utils.NumberEquals(maxYLinear, -999);
-            // Because only the first value is recorded, on the first build the baseline for this
-            // index is -1.
-            SelectedMinMaxLogValueIndex = -1;
+            // The backing field is set directly so that -1 is not recorded as the baseline for
+            // this index.
+            _selectedMinMaxLogValueIndex = -1;
+            RaisePropertyChanged(nameof(SelectedMinMaxLogValueIndex));
             if (!productMinMaxIsDefined)
             {
                 MinLogValues = new List<string> { "Auto-Scale" };
