@@ -64,6 +64,14 @@ namespace PRIVARA.PhdSql.SmoAccess
                 if (server == null)
                     SetupServer();
 
+                // With no backup directory on the server, the Settings value is used next, then the
+                // default data file location, as in BkupRestoreBase.
+                if (server.BackupDirectory == null || server.BackupDirectory == String.Empty)
+                {
+                    if (server.Settings.BackupDirectory == null || server.Settings.BackupDirectory == String.Empty)
+                        return server.DefaultFile;
+                    return server.Settings.BackupDirectory;
+                }
                 return server.BackupDirectory;
             }
         }

@@ -180,7 +180,7 @@ namespace PRIVARA.PhdSql.ManageDatabase.BkupRestore
             {
                 if (BackupFileName == null || BackupFileName==string.Empty)
                 {
-                    fileName = this.server.BackupDirectory +
+                    fileName = this.DefaultBackupPath +
                                 "\\" + connStrBuild.InitialCatalog.Trim() + ext;
                 }
                 else
@@ -189,12 +189,12 @@ namespace PRIVARA.PhdSql.ManageDatabase.BkupRestore
                     // puts the "log_" prefix on the name.
                     if (ext.ToLower().Contains("log"))
                     {
-                        fileName = this.server.BackupDirectory +
+                        fileName = this.DefaultBackupPath +
                                    "\\log_" + BackupFileName;
                     }
                     else
                     {
-                        fileName = this.server.BackupDirectory +
+                        fileName = this.DefaultBackupPath +
                                    "\\" + BackupFileName;
                     }
                 }
