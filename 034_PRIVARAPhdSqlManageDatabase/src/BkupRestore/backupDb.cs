@@ -274,7 +274,7 @@ namespace PRIVARA.PhdSql.ManageDatabase.BkupRestore
 
             logBackup.Database = connStrBuild.InitialCatalog;
             logBackup.Initialize = true;
-            logBackup.LogTruncation = Microsoft.SqlServer.Management.Smo.BackupTruncateLogType.TruncateOnly;
+            logBackup.LogTruncation = Microsoft.SqlServer.Management.Smo.BackupTruncateLogType.Truncate;
             if (defaultExt == null || defaultExt == string.Empty)
                 defaultExt = ".bak";
             // With no destination the file is, for example, "<backup dir>\\<db>log.bak". If
