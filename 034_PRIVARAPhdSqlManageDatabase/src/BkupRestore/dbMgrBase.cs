@@ -183,14 +183,14 @@ namespace PRIVARA.PhdSql.ManageDatabase.BkupRestore
             // Check if read/write or list
             if ((rule.FileSystemRights & (FileSystemRights.Write | FileSystemRights.CreateFiles | FileSystemRights.CreateDirectories)) > 0)
             {
-                this.UserAccess = this.UserAccess & FileSystemRights.Write;
+                this.UserAccess = this.userAccess & FileSystemRights.Write;
                 status = true;
             }
 
             // Check if read/list
             if ((rule.FileSystemRights & FileSystemRights.Read) > 0)
             {
-                this.UserAccess = this.UserAccess & FileSystemRights.Read;
+                this.UserAccess = this.userAccess & FileSystemRights.Read;
                 status = true;
             }
 
@@ -198,13 +198,13 @@ namespace PRIVARA.PhdSql.ManageDatabase.BkupRestore
         }   // check rule
 
         /// <summary>
-        /// Any overlap with the FullControl bits, not all of them, sets full control.
+        /// Only an allow rule carrying all of the FullControl bits sets full control.
         /// </summary>
         private bool checkRuleFull(FileSystemAccessRule rule)
         {
-            bool status = true;
+            bool status = false;
 
-            if ((rule.FileSystemRights & FileSystemRights.FullControl) > 0)
+            if (rule.AccessControlType == AccessControlType.Allow && (rule.FileSystemRights & FileSystemRights.FullControl) == FileSystemRights.FullControl)
             {
                 this.UserAccess = FileSystemRights.FullControl;
                 status = true;
@@ -391,7 +391,7 @@ namespace PRIVARA.PhdSql.ManageDatabase.BkupRestore
 
             ado.openConnection();
             ado.ExecuteReader();
-            if (ado.Read() && ado.GetInt16(0) > 0)
+            if (ado.Read() && !(ado.GetValue(0) is DBNull) && ado.GetInt32(0) > 0)
                 exists = true;
 
             ado.closeConnection();
@@ -404,7 +404,7 @@ namespace PRIVARA.PhdSql.ManageDatabase.BkupRestore
         protected bool readRecoveryMode(string dbName = "")
         {
             byte retCode = 0;
-            bool status = true;
+            bool status = false;
             string cmdTxt = @"select d.recovery_model
           from sys.databases d
           where name = '#dbName#'; ";
@@ -432,8 +432,8 @@ namespace PRIVARA.PhdSql.ManageDatabase.BkupRestore
                 if (ado.State != ConnectionState.Closed) ado.closeConnection();
             }
 
-            // 3 is the simple recovery model (see recoveryModelEnum). status starts true, so every
-            // path returns true.
+            // 3 is the simple recovery model (see recoveryModelEnum). status starts false, so only
+            // the simple model returns true.
             if (retCode == 3)   // simple
                 status = true;
             return status;
