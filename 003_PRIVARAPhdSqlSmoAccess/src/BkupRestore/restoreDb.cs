@@ -90,7 +90,7 @@ namespace PRIVARA.PhdSql.SmoAccess.BkupRestore
 
             rf = new RelocateFile();
             rf.LogicalFileName = onlyName + "_log";
-            rf.PhysicalFileName = logPath + mdfName.Trim() + "_log.ldf";
+            rf.PhysicalFileName = Path.Combine(logPath, mdfName.Trim() + "_log.ldf");
             restore.RelocateFiles.Add(rf);
         }
 
@@ -142,7 +142,7 @@ namespace PRIVARA.PhdSql.SmoAccess.BkupRestore
                     curMedia.backupDescription = "None";
                 }
 
-                switch (backupHeaderTable.Rows[idx].Field<Byte>(2))
+                switch (backupHeaderTable.Rows[idx].Field<Int16>(2))
                 {
                     case 1:
                         curMedia.backupType = "Database";

@@ -109,9 +109,9 @@ namespace PRIVARA.PhdSql.ManageDatabase.BkupRestore
             // Second file is the log file
             reloFile = new RelocateFile();
             reloFile.LogicalFileName = dataFileTable.Rows[1].Field<string>(0);
-            // logPath must end in a separator. The default from SMO may not, while the fallback
-            // adds one.
-            reloFile.PhysicalFileName = logPath + DatabaseName.Trim() + "_log.ldf";
+            // logPath may or may not end in a separator. The default from SMO may not, while the
+            // fallback adds one.
+            reloFile.PhysicalFileName = Path.Combine(logPath, DatabaseName.Trim() + "_log.ldf");
             restore.RelocateFiles.Add(reloFile);
         }   // reallocate log and data file to default folder
 
@@ -150,7 +150,7 @@ namespace PRIVARA.PhdSql.ManageDatabase.BkupRestore
                 media.backupDescription = resultTable.Rows[i].Field<string>(1);
                 if (media.backupDescription == "") media.backupDescription = "None";
                 // Only types 1 and 2 are named; other types leave backupType unset.
-                switch (resultTable.Rows[i].Field<Byte>(2))
+                switch (resultTable.Rows[i].Field<Int16>(2))
                 {
                     case 1:
                         media.backupType = "Database";
