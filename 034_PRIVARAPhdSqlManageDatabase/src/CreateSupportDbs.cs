@@ -113,8 +113,12 @@ namespace PRIVARA.PhdSql.ManageDatabase
 
         createDb.WaitForExit();
 
-        // A non-zero exit code leaves the result true; only a zero exit is followed by the
+        // A non-zero exit code makes the result false; only a zero exit is followed by the
         // existence check.
+        if (createDb.ExitCode != 0)
+        {
+          retv = false;
+        }
         if (createDb.ExitCode == 0)
         {
           // check is the database was created
