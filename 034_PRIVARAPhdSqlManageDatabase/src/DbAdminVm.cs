@@ -204,7 +204,11 @@ namespace PRIVARA.PhdSql.ManageDatabase
       {
         restore = new restoreDb(connStr, RestorePath);
       }
-      // If the permission check fails, an earlier restore object is used, or a null one throws.
+      // If the permission check fails, an earlier restore object is used, or an empty list is returned.
+      if (restore == null)
+      {
+        return new List<RestoreMediaCl>();
+      }
       restore.CreateRestore();
       return restore.ReadHeader();
     }
@@ -215,6 +219,10 @@ namespace PRIVARA.PhdSql.ManageDatabase
       if (setup.CheckPermissions())
       {
         restore = new restoreDb(connStr, RestorePath);
+      }
+      else
+      {
+        return;
       }
       restore.CreateRestore();
       restore.DotheRestore();
