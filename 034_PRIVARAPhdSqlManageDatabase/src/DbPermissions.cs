@@ -185,7 +185,13 @@ namespace PRIVARA.PhdSql.ManageDatabase
                 {
                     // Attempts to turn the CLR on and checks again, because the attempt itself
                     // reports no failure when the server ignores it.
-                    SetClr();
+                    try
+                    {
+                        SetClr();
+                    }
+                    catch (Exception)
+                    {
+                    }
                     if (!IsClrEnabled())
                     {
                         retVal = false; 
@@ -691,13 +697,13 @@ namespace PRIVARA.PhdSql.ManageDatabase
         }
 
         /// <summary>
-        /// The query asks for the basic-rights list, yet the result is compared with CREATE TABLE.
+        /// The query asks for the CREATE TABLE permission, and the result is compared with it.
         /// </summary>
         public bool HasAllDbPermission()
         {
             bool retVal = false;
 
-            SetupDatabaseCheck();
+            SetupDatabaseCheck(CreateTable);
 
             if (ReadPermission() == CreateTable)
                 retVal = true;
@@ -884,7 +890,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
                 {
                     // In sys.databases, recovery_model 3 is SIMPLE (1 is FULL and 2 is
                     // BULK_LOGGED).
-                    if (ado.GetInt32(0) == 3)
+                    if (ado.GetByte(0) == 3)
                         retVal = true;
                 }
             }
