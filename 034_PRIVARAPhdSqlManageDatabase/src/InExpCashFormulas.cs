@@ -68,9 +68,11 @@ namespace PRIVARA.PhdSql.ManageDatabase
         {
             connStr = cs;
             tableNames = tables;
-            // This constructor does not set workingFileName or workingExt, so export and import
-            // rely on values that were never set here.
-            workingDir = filePath;
+            // The zip name, extension and folder are taken from filePath, as in the other
+            // constructors.
+            workingFileName = Path.GetFileNameWithoutExtension(filePath);
+            workingExt = Path.GetExtension(filePath);
+            workingDir = Path.GetDirectoryName(filePath);
  
         }
 
