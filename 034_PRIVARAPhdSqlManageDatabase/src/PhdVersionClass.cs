@@ -298,8 +298,8 @@ namespace PRIVARA.PhdSql.ManageDatabase
           {
             ado.CmdText = versionSelects[(int)i];
             ado.ExecuteReader();
-            // A database whose version table has no row adds nothing to the list. Every later
-            // entry then shifts down one index, and CompareNumbers sees the labels mismatch.
+            // A database whose version table has no row gets a blank entry in its place, so
+            // CompareNumbers sees the labels mismatch.
             if (ado.Read())
             {
               tmpStruc = new PhdVersionStruc();
@@ -310,6 +310,8 @@ namespace PRIVARA.PhdSql.ManageDatabase
               tmpStruc.PreRelaseNumber = ado.GetString(3).Trim();
               dbList.Add(tmpStruc);
             }
+            else
+              dbList.Add(new PhdVersionStruc());
             ado.CloseReader();
           }
         }
