@@ -751,6 +751,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
     private bool ExportData()
     {
       int ndx;
+      bool exported = true;
 
       System.Diagnostics.Trace.WriteLine("New version ");
 
@@ -766,14 +767,15 @@ namespace PRIVARA.PhdSql.ManageDatabase
       TransferDatabase.SingleUser(hDbc, DatabaseName);
 
       System.Diagnostics.Trace.WriteLine("Loop for Export Data");
-      // The loop stops at the first table that fails, but the result comes only from MultiUser, so
-      // a partial export can still return true.
+      // The loop stops at the first table that fails, and the result then reports the partial
+      // export as a failure.
       for (ndx = 0; ndx < tablesList.Count; ndx++)
       {
         System.Diagnostics.Trace.WriteLine("Init for " + tablesList[ndx]);
         if (InitBcpForTable(ndx) == false)
         {
           System.Diagnostics.Trace.WriteLine("Init for " + tablesList[ndx] + " Failed" );
+          exported = false;
           break;
         }
 
@@ -781,6 +783,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
         if (ExportTable() == false)
         {
           System.Diagnostics.Trace.WriteLine("Export for " + tablesList[ndx] + " Failed");
+          exported = false;
           break;
         }
       }
@@ -788,7 +791,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
       System.Diagnostics.Trace.WriteLine("Set Multi User");
       // Always runs after the loop so the database is returned to multi user even after a table
       // fails.
-      bool retCd = TransferDatabase.MultiUser(hDbc, DatabaseName);
+      bool retCd = TransferDatabase.MultiUser(hDbc, DatabaseName) && exported;
 
       System.Diagnostics.Trace.WriteLine("End Export Data");
       return retCd;
