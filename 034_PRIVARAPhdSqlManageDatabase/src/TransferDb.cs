@@ -112,9 +112,13 @@ namespace PRIVARA.PhdSql.ManageDatabase
       }
 
       //Setup a command line to run the transfer in a different process.
-      if (readCommandLine(srvLabel, database, userid, password, "Out", fileName, destination, workDir, pw) == true)
+      if (retCd == true && readCommandLine(srvLabel, database, userid, password, "Out", fileName, destination, workDir, pw) == true)
       {
         retCd = StartTransfer();
+      }
+      else
+      {
+        retCd = false;
       }
 
       if (retCd == true)
@@ -164,6 +168,10 @@ namespace PRIVARA.PhdSql.ManageDatabase
       if (readCommandLine(srvLabel, database, userId, password, "Schema", string.Empty, string.Empty, string.Empty, phzPw) == true)
       {
         retCd = StartTransfer();
+      }
+      else
+      {
+        retCd = false;
       }
 
       if (retCd == true)
@@ -224,6 +232,10 @@ namespace PRIVARA.PhdSql.ManageDatabase
       if (readCommandLine(srvLabel, dbLabel, userId, password, "In", "", sourceFile, workDir, phz3Pw) == true)
       {
         retCd = StartTransfer();
+      }
+      else
+      {
+        retCd = false;
       }
 
       if (retCd == true)
