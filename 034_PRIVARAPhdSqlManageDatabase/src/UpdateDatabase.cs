@@ -504,9 +504,11 @@ namespace PRIVARA.PhdSql.ManageDatabase
             sb.Append(" /server:" + serverName + " /database:" + databaseName);
             sb.Append(" /postsql:\"" + postUpdpath + "\"");
             sb.Append(" /presql:\"" + preUpdpath + "\"");
-            // The SchemaOnly value is read here but never appended, so integrated-security runs
-            // never receive the /SchemaOnly switch.
+            // The SchemaOnly switch is added only when the version record asks for it and the
+            // token is not "reports", compared case-insensitively.
             bool schemaOnly = verStruc.SchemaOnly;
+            if (schemaOnly && token.ToLower() != "reports")
+                sb.Append(" /SchemaOnly:True");
             return sb.ToString();
         }
 
@@ -531,7 +533,15 @@ namespace PRIVARA.PhdSql.ManageDatabase
         /*********************************************************************/
         private void upgradeDone(object sender, RunWorkerCompletedEventArgs args)
         {
-            DatabaseUpgradeResults results = args.Result as DatabaseUpgradeResults;
+            DatabaseUpgradeResults results;
+            if (args.Error != null)
+            {
+                results = new DatabaseUpgradeResults();
+                results.UpgradeErrors = new List<string>(errorList);
+                results.UpgradeErrors.Add("Database upgrade failed, " + args.Error.Message);
+            }
+            else
+                results = args.Result as DatabaseUpgradeResults;
             PhdEventArgs<DatabaseUpgradeResults> evtArgs = new PhdEventArgs<DatabaseUpgradeResults>("Results", results);
             PhdEventMgrCl.EventManager.Fire("DatbaseUpgradeDone", this, evtArgs);
         }
