@@ -272,15 +272,15 @@ namespace PRIVARA.PhdSql.ManageDatabase
          if (!readInstanceVersionNumber()) return false;
          if (!ReadInVesionNumber()) return false;
 
-         // The package is refused if its major or minor number is higher than the instance's. The
-         // two are compared separately, so a package at 2.5 on an instance at 3.1 fails on the
-         // minor number. Build and pre-release numbers are not compared.
+         // The package is refused if its major number is higher than the instance's, or if the
+         // major numbers match and its minor number is higher. Build and pre-release numbers are
+         // not compared.
          if (inMajId > majorId)
          {
             rc = false;
          }
 
-         if (inMinId > minorId)
+         if (inMajId == majorId && inMinId > minorId)
          {
             rc = false;
          }
@@ -553,10 +553,11 @@ namespace PRIVARA.PhdSql.ManageDatabase
          string b = "create database " + QuoteDbName(DatabasePrefix.AddPhdToName(DatabaseName));
    
          rc = SMO.CreateNewDatabase(b);
-         // This alter uses DatabaseName without the prefix, while the create statement above adds
-         // it.
-         b = "alter database " + QuoteDbName(DatabaseName) + " SET recovery BULK_LOGGED WITH NO_WAIT;";
-         rc = SMO.CreateNewDatabase(b);
+         // This alter uses the same prefixed name as the create statement above, and runs only
+         // when the create succeeded.
+         b = "alter database " + QuoteDbName(DatabasePrefix.AddPhdToName(DatabaseName)) + " SET recovery BULK_LOGGED WITH NO_WAIT;";
+         if (rc)
+            rc = SMO.CreateNewDatabase(b);
 
 
 
