@@ -125,14 +125,21 @@ namespace PRIVARA.PhdSql.ManageDatabase
 			
 			AesManaged aesb = makeAesObject();
 
-			cs = new CryptoStream(fsOut, aesb.CreateDecryptor(key, ivKey), CryptoStreamMode.Write);
+			FileStream fsInput = null;
+			try
+			{
+				cs = new CryptoStream(fsOut, aesb.CreateDecryptor(key, ivKey), CryptoStreamMode.Write);
 
-			FileStream fsInput = new FileStream(inFile, FileMode.Open);
+				fsInput = new FileStream(inFile, FileMode.Open);
 
-			writeTheData(fsInput);
-
-			// clean up
-			fsInput.Close();
+				writeTheData(fsInput);
+			}
+			finally
+			{
+				// clean up
+				if (fsInput != null) fsInput.Close();
+				fsOut.Close();
+			}
 
 			resetPhzFile(inFile, outFile);
 
