@@ -802,14 +802,16 @@ namespace PRIVARA.PhdSql.ManageDatabase
         while (ado.Read())
         {
           retValIndicator = ado.GetString(0).Trim();
-          // A row with an empty indicator stops the loop with no permission. hasPermission starts
-          // as false and is not set to true anywhere else.
+          // A row with an empty indicator stops the loop with no permission. A row with a
+          // non-empty indicator grants permission.
           if (retValIndicator == null ||
               retValIndicator == string.Empty)
           {
             hasPermission = false;
             break;
           }
+          else
+            hasPermission = true;
         }
       }
       catch (Exception exErr)
