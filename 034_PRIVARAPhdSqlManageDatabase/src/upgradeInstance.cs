@@ -472,7 +472,10 @@ namespace PRIVARA.PhdSql.ManageDatabase
         }
 
         // setup receives the lowest-version database, because the version query sorts ascending.
-        retVal = setup( VersionNumbers[0]);
+        if ( retVal == DatabaseUpgradeEnum.DatabaseUpgradeSuccess)
+        {
+          retVal = setup( VersionNumbers[0]);
+        }
       }
 
       // if everything else passed then check if the SQL Server compatabilty
@@ -691,8 +694,8 @@ namespace PRIVARA.PhdSql.ManageDatabase
       // then the main databases
       if ( retVal == DatabaseUpgradeEnum.DatabaseUpgradeSuccess)
       {
-        if ((int)Registry.GetValue(@"HKEY_CURRENT_USER\SOFTWARE\PRIVARA Consultants\PHD",
-          "limitRFThread", 0) == 1)
+        if (Convert.ToInt32(Registry.GetValue(@"HKEY_CURRENT_USER\SOFTWARE\PRIVARA Consultants\PHD",
+          "limitRFThread", 0) ?? 0) == 1)
         {
           retVal = backupAllOne(constr, 1, skipBackup);
         }
