@@ -247,6 +247,7 @@ namespace PRIVARA.PhdSql.ScenarioManager {
         /// <param name="struc">A struct containing the fk values to search for.</param>
         /// <returns>A list of CorpScenarioQualifierLink structs.</returns>
         public virtual phdBaseListCl<CorpScenarioQualifierLinkStruc> getByFk(CorpScenarioQualifierLinkStruc struc) {
+            phdBaseListCl<CorpScenarioQualifierLinkStruc> workList = new phdBaseListCl<CorpScenarioQualifierLinkStruc>();
              lock (lockObj) {
                 StringBuilder sb = new StringBuilder();
                 PhdAdoClass.clearParameters();
@@ -382,7 +383,7 @@ namespace PRIVARA.PhdSql.ScenarioManager {
         /// </summary>
         public override void setAll() {
             bool alreadyOpen = false;
-            string sprocName = "corp.IUD_CorpScenarioQualifierLink";
+            string sprocName = "corp.IUD_CorpScenarioQualifierLinkTable";
             lock (lockObj) {
                 try {
                     if (PhdAdoClass.State != ConnectionState.Open) {

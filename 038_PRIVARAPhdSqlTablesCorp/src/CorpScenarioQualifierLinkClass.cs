@@ -164,6 +164,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
       /// set by the overload are ignored by this fixed SQL text.
       /// </summary>
       public virtual phdBaseListCl<CorpScenarioQualifierLinkStruc> getByFk(CorpScenarioQualifierLinkStruc struc) {
+         phdBaseListCl<CorpScenarioQualifierLinkStruc> workList = new phdBaseListCl<CorpScenarioQualifierLinkStruc>();
          lock (lockObj) {
             StringBuilder sb = new StringBuilder();
             PhdAdoClass.clearParameters();
@@ -175,9 +176,8 @@ namespace PRIVARA.PhdSql.Tables.Corp
                "            where (CorpScenarioId = @InCorpScenarioId)\r\n" +
                "            order by CorpScenarioId; ";
             try {
-               // This replaces the shared workList rather than merging into it. Any unsaved
-               // changes in the work list are dropped, and the returned list is that same workList
-               // object.
+               // The rows are read into a new list; the class's held list and its unsaved
+               // changes are left alone.
                workList.Clear();
                // The false flags are passed through to the base class's OpenConn and CloseConn.
                // The connection is closed in finally even when the read fails.
@@ -280,7 +280,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
       /// </summary>
       public override void setAll() {
          bool connAlreadyOpen = false;
-         string spName = "corp.IUD_CorpScenarioQualifierLink";
+         string spName = "corp.IUD_CorpScenarioQualifierLinkTable";
          lock (lockObj) {
             try {
                if (PhdAdoClass.State != ConnectionState.Open) {
