@@ -268,7 +268,7 @@ namespace PRIVARA.PhdSql.ScenarioManager {
                 workChildStruc = fillChildWorkStructure();
                 // A row with an empty label creates the parent entry but adds no child. This lets
                 // a parent with no links still be loaded.
-                if (workChildStruc.ScenarioLabel != String.Empty) {
+                if (workChildStruc.LinkedScenarioLabel != String.Empty) {
                     workStruct.linkedScenarios.AddFromRead(workChildStruc);
                 }
                 
@@ -354,6 +354,7 @@ namespace PRIVARA.PhdSql.ScenarioManager {
                 var linkStruc = workList[idx];
                 if (string.Compare(tempStruc.OriginalLabel, linkStruc.Label, true) == 0) {
                     linkStruc.Label = tempStruc.Label;
+                }
                     for (int chIdx = 0; chIdx < linkStruc.linkedScenarios.Count; chIdx++) {
                         var linkChilStruc = linkStruc.linkedScenarios[chIdx];
                         // A child is renamed in one field only. If ScenarioLabel matches,
@@ -364,7 +365,6 @@ namespace PRIVARA.PhdSql.ScenarioManager {
                             linkChilStruc.LinkedScenarioLabel = tempStruc.label;
                         }
                     }
-                }
             }
         }
 

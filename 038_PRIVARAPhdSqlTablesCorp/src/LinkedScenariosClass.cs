@@ -329,7 +329,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                 readChildStruc = fillChildWorkStructure();
                 // Child rows with an empty label are skipped, so a parent can appear in the list
                 // with no children.
-                if (readChildStruc.ScenarioLabel != string.Empty)
+                if (readChildStruc.LinkedScenarioLabel != string.Empty)
                     workStruct.linkedScenarios.AddFromRead(readChildStruc);
 
                 hasRows = PhdAdoClass.Read();
