@@ -200,7 +200,7 @@ namespace PRIVARA.PhdSql.ScenarioManager
             {
                 try
                 {
-                    wasOpen = OpenConn();
+                    wasOpen = OpenConn(true);
                     // Delete records 
                     for (int ndx = 0; ndx < workList.DeletedList.Count; ndx++)
                     {
@@ -264,7 +264,7 @@ namespace PRIVARA.PhdSql.ScenarioManager
                 }
                 finally
                 {
-                    CloseConn(wasOpen);
+                    CloseConn(wasOpen, true);
                 }
 
 

@@ -165,7 +165,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             {
                 try
                 {
-                    weOpenedIt = OpenConn();
+                    weOpenedIt = OpenConn(true);
 
                     // Rows removed from the list are deleted first, then rows still in the list
                     // marked Deleted, then Modified, then New, so a label freed by a delete or
@@ -214,7 +214,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                 }
                 finally
                 {
-                    CloseConn(weOpenedIt);
+                    CloseConn(weOpenedIt, true);
                 }
             }
         }
