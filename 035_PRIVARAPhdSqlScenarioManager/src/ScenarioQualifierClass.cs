@@ -286,7 +286,7 @@ namespace PRIVARA.PhdSql.ScenarioManager {
       DataRow dr = dt.NewRow();
       dr[0] = scenId;
       dr[1] = qualStruc.QualTypeId;
-      dr[2] = qualStruc.Sequence;
+      dr[2] = seq + 1;
       dr[3] = qualStruc.CorpQualifierId;
       dr[4] = scenLabel;
       dr[5] = qualStruc.Label;
@@ -332,7 +332,7 @@ namespace PRIVARA.PhdSql.ScenarioManager {
       insertStruc.SysId = -1;
       // Marking the type changes its status from None, so setById includes it in the next save.
       qualTypes.Status = RecordStatus.Insert;
-      if (qualTypes.Qualifiers.Count == 1) {
+      if (qualTypes.Qualifiers.Count <= 1) {
         pos = 0;
       } else if (pos >= qualTypes.Qualifiers.Count) {
         pos = qualTypes.Qualifiers.Count - 1;
@@ -345,7 +345,7 @@ namespace PRIVARA.PhdSql.ScenarioManager {
     /// </summary>
     public void RemoveLinkAt(int pos, CorpQualifierTypeStruc qualTypes) {
       if (qualTypes.Qualifiers.Count == 1) { return; }
-      if (pos < 0 || pos >= qualTypes.Qualifiers.Count - 1) { return; }
+      if (pos < 0 || pos > qualTypes.Qualifiers.Count - 1) { return; }
       qualTypes.Status = RecordStatus.Clean;
       qualTypes.Qualifiers.RemoveAt(pos);
     }

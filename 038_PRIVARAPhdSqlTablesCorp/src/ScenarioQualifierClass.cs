@@ -270,7 +270,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
 
       dr[0] = scenId;
       dr[1] = qualStruc.QualTypeId;
-      dr[2] = qualStruc.Sequence;
+      dr[2] = seq + 1;
       dr[3] = qualStruc.CorpQualifierId;
       dr[4] = scenLabel;
       dr[5] = qualStruc.label;
@@ -328,7 +328,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
 
       qualTypes.Status = RecordStatus.Insert;
 
-      if(qualTypes.Qualifiers.Count == 1) {
+      if(qualTypes.Qualifiers.Count <= 1) {
         pos = 0;
       } else if(pos >= qualTypes.Qualifiers.Count) {
         pos = (qualTypes.Qualifiers.Count - 1);
