@@ -32,7 +32,8 @@ namespace PRIVARA.PhdSql.Tables
 
         public override bool Equals(Object struc)
         {
-            return this.Equals((ActionItemStruc)struc);
+            ActionItemStruc other = struc as ActionItemStruc;
+            return (object)other != null && this.Equals(other);
         }
         public static bool operator ==(ActionItemStruc leftSide, ActionItemStruc rightSide)
         {
@@ -52,7 +53,17 @@ namespace PRIVARA.PhdSql.Tables
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + this.ActionItemId;
+                hash = hash * 31 + (this.Label == null ? 0 : this.Label.GetHashCode());
+                hash = hash * 31 + this.CodeId;
+                hash = hash * 31 + (this.Description == null ? 0 : this.Description.GetHashCode());
+                hash = hash * 31 + this.ActType;
+                hash = hash * 31 + this.CannedOnly.GetHashCode();
+                return hash;
+            }
         }
 
         /// <summary>
