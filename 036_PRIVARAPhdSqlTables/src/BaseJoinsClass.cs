@@ -134,7 +134,7 @@ namespace PRIVARA.PhdSql.Tables
       joinOperators = new string[3];
       joinOperators[0] = " = ";
       joinOperators[1] = " <= ";
-      joinOperators[2] = " <= ";
+      joinOperators[2] = " >= ";
     }
 
     /// <summary>
