@@ -124,7 +124,7 @@ namespace PRIVARA.PhdSql.Tables
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return BaseQueryId.GetHashCode();
         }
 
         public bool Equals(BaseQueryStruc struc)
