@@ -46,8 +46,10 @@ namespace PRIVARA.PhdSql.Tables
 
 		public override bool Equals(object struc)
 		{
-			// The cast throws on any other type; null reaches the typed Equals and throws there.
-			return Equals((CaseAdjOwnershipStruc)struc);
+			// Null or any other type is never equal.
+			CaseAdjOwnershipStruc other = struc as CaseAdjOwnershipStruc;
+			if ((object)other == null) return false;
+			return Equals(other);
 		}
 
 		public static bool operator ==(CaseAdjOwnershipStruc leftSide, CaseAdjOwnershipStruc rightSide)
@@ -71,8 +73,18 @@ namespace PRIVARA.PhdSql.Tables
 
 		public override int GetHashCode()
 		{
-			// Reference-based hash, not matching the value equality below.
-			return base.GetHashCode();
+			// Value-based hash over the fields compared by the value equality below.
+			unchecked
+			{
+				int hash = 17;
+				hash = hash * 31 + CaseAdjOwnershipId;
+				hash = hash * 31 + CaseOwnershipId;
+				hash = hash * 31 + CorpProductId;
+				hash = hash * 31 + Ri.GetHashCode();
+				hash = hash * 31 + Orri.GetHashCode();
+				hash = hash * 31 + Nri.GetHashCode();
+				return hash;
+			}
 		}
 
 		public bool Equals(CaseAdjOwnershipStruc struc)
