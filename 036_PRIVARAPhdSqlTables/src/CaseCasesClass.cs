@@ -157,6 +157,8 @@ namespace PRIVARA.PhdSql.Tables
                 // swap.
                 var currAdo = PhdAdoClass;
                 PhdAdoClass = ado;
+                try
+                {
                 while (PhdAdoClass.Read())
                 {
                     fillWorkStruct();
@@ -165,7 +167,11 @@ namespace PRIVARA.PhdSql.Tables
                 // Merge the list from the database into the one in the worklist
                 MergeLists(list);
 
-                PhdAdoClass = currAdo;
+                }
+                finally
+                {
+                    PhdAdoClass = currAdo;
+                }
             } // lock
             return list;
         }
@@ -239,12 +245,20 @@ namespace PRIVARA.PhdSql.Tables
         public CaseCasesStruc setById(IPhdAdo ado, CaseCasesStruc struc, int actualCaseId = 0)
         {
             // The given ado temporarily replaces PhdAdoClass so the save joins that connection and
-            // its transaction. If setById throws, the swap is not restored.
-            var currAdo = PhdAdoClass;
-            PhdAdoClass = ado;
-            var returnVal = setById(struc, actualCaseId);
-            PhdAdoClass = currAdo;
-            return returnVal;
+            // its transaction. The swap is held under the lock and restored even if setById throws.
+            lock (lockObj)
+            {
+                var currAdo = PhdAdoClass;
+                PhdAdoClass = ado;
+                try
+                {
+                    return setById(struc, actualCaseId);
+                }
+                finally
+                {
+                    PhdAdoClass = currAdo;
+                }
+            }
         }
 
         public CaseCasesStruc setById(CaseCasesStruc struc, int actualCaseId)
@@ -573,7 +587,7 @@ namespace PRIVARA.PhdSql.Tables
                          " SpudDate, LateralLength, TrueVerticalDepth, OnShore, DeepWater, -1[IsIncremental], cast(0 as bit), majorPhaseId\r\n" + 
                          "  from Cases.Cases";
 
-            DefaultOrderBy = " order by CaseCases.CaseCaseId";
+            DefaultOrderBy = " order by CaseCaseId";
 
             PkDefaultOrderBy = " order by CaseCaseId";
 
@@ -701,7 +715,7 @@ Cases.Cases.CaseCaseId = inTbl.CaseCaseId";
             // user defined db type.
             if (PhdAdoClass.DeleteRows(TableTypeName, DeleteRowsSql) != numDeleted)
             {
-                throw new Exception("Number of rows do not match");
+                throw new PhdDbException("Number of rows do not match");
             }
 
             // DeletedList is cleared only after the row counts match.
@@ -713,15 +727,15 @@ Cases.Cases.CaseCaseId = inTbl.CaseCaseId";
         protected override void fillWorkStruct()
         {
             // Ordinals must follow the column order of baseSelect exactly, including the unnamed
-            // '' column at 6 and the constant columns at 33 and 34. Adding or moving a column in
+            // '' column at 6 and the constant columns at 34 and 35. Adding or moving a column in
             // the select shifts every later index here.
             workStruct.CaseCaseId = PhdAdoClass.GetInt32(0);
             workStruct.ClassSortNumber = PhdAdoClass.GetInt32(1);
             workStruct.RsvClassSortNumber = PhdAdoClass.GetInt32(2);
             workStruct.RsvCatSortNumber = PhdAdoClass.GetInt32(3);
             workStruct.CorpConventionId = PhdAdoClass.GetInt32(4);
-            workStruct.Label = PhdAdoClass.GetString(6).Trim();
-            workStruct.nameWithExtension = PhdAdoClass.GetString(5).Trim();
+            workStruct.Label = PhdAdoClass.GetString(5).Trim();
+            workStruct.nameWithExtension = PhdAdoClass.GetString(6).Trim();
             workStruct.CaseGUID = PhdAdoClass.GetString(7);
             workStruct.WellType = PhdAdoClass.GetInt32(8);
             workStruct.CaseType = PhdAdoClass.GetInt32(9);
@@ -744,15 +758,15 @@ Cases.Cases.CaseCaseId = inTbl.CaseCaseId";
             workStruct.GasGather = PhdAdoClass.GetString(26).Trim();
             workStruct.OilGather = PhdAdoClass.GetString(27).Trim();
             workStruct.Area = PhdAdoClass.GetDouble(28);
-            workStruct.LateralLength = PhdAdoClass.GetDouble(29);
-            workStruct.TrueVerticalDepth = PhdAdoClass.GetDouble(30);
-            workStruct.OnShore = PhdAdoClass.GetBoolean(31);
-            workStruct.DeepWater = PhdAdoClass.GetBoolean(32);
+            workStruct.LateralLength = PhdAdoClass.GetDouble(30);
+            workStruct.TrueVerticalDepth = PhdAdoClass.GetDouble(31);
+            workStruct.OnShore = PhdAdoClass.GetBoolean(32);
+            workStruct.DeepWater = PhdAdoClass.GetBoolean(33);
 
-            // Column 33 is the constant -1 aliased IsIncremental in baseSelect, so rows read
+            // Column 34 is the constant -1 aliased IsIncremental in baseSelect, so rows read
             // through this select always get isIncremental false. Any value above zero is treated
             // as true.
-            if (PhdAdoClass.GetInt32(33) > 0)
+            if (PhdAdoClass.GetInt32(34) > 0)
             {
                 workStruct.isIncremental = true;
             }
@@ -761,8 +775,8 @@ Cases.Cases.CaseCaseId = inTbl.CaseCaseId";
                 workStruct.isIncremental = false;
             }
 
-            workStruct.LinkedByGeneralInfo = PhdAdoClass.GetBoolean(34);
-            workStruct.MajorPhaseId = PhdAdoClass.GetInt32(35);
+            workStruct.LinkedByGeneralInfo = PhdAdoClass.GetBoolean(35);
+            workStruct.MajorPhaseId = PhdAdoClass.GetInt32(36);
         }
 
         public CaseCasesStruc insertRow(CaseCasesStruc struc)
@@ -799,8 +813,8 @@ Cases.Cases.CaseCaseId = inTbl.CaseCaseId";
             int newId = 0;
             CaseCasesStruc retStruc = new CaseCasesStruc();
 
-            // Index 34 is the position of newId in the argument array, where the output value
-            // comes back. The array has 35 items, so adding an argument before newId moves that
+            // Index 33 is the position of newId in the argument array, where the output value
+            // comes back. The array has 34 items, so adding an argument before newId moves that
             // index.
             newId = ado.callSpOut<int>("Ins_CaseCases",
                                 new object[] {
@@ -810,7 +824,7 @@ Cases.Cases.CaseCaseId = inTbl.CaseCaseId";
                                 struc.Field, struc.Reservoir, struc.County, struc.State, struc.Country,
                                 struc.OperatorName, struc.Well, struc.BaseApiCode, struc.Latitude, struc.Longitude, struc.Location,
                                 struc.Gradient, struc.TubingInnerDiameter, struc.TotalDepth, struc.Azimuth, struc.GasGather, struc.OilGather,
-                                struc.Area, struc.LateralLength, struc.TrueVerticalDepth, struc.OnShore, struc.DeepWater, t, 0, newId }, 34);
+                                struc.Area, struc.LateralLength, struc.TrueVerticalDepth, struc.OnShore, struc.DeepWater, t, 0, newId }, 33);
 
             // Get the identity for phdAdoClass and create a new object for the work list
             if (newId > 0)
