@@ -152,7 +152,21 @@ namespace PRIVARA.PhdSql.Tables {
         }
 
         public override int GetHashCode() {
-            return base.GetHashCode();
+            // Built from the integer, string and date fields that Equals compares, so equal
+            // instances give equal hash codes.
+            unchecked {
+                int hash = 17;
+                hash = hash * 31 + C_CompletionId;
+                hash = hash * 31 + C_CaseId;
+                hash = hash * 31 + C_WellboreId;
+                hash = hash * 31 + (C_CompletionAPI == null ? 0 : C_CompletionAPI.GetHashCode());
+                hash = hash * 31 + C_CompletionDate.Ticks.GetHashCode();
+                hash = hash * 31 + C_LowerPerf;
+                hash = hash * 31 + C_Uppererf;
+                hash = hash * 31 + W_WellboreId;
+                hash = hash * 31 + (W_Wellnumber == null ? 0 : W_Wellnumber.GetHashCode());
+                return hash;
+            }
         }
 
         #endregion
