@@ -197,10 +197,20 @@ namespace PRIVARA.PhdSql.Tables
         {
             // The ado passed in is used for this one read, and the previous one is put back
             // afterwards. This lets a caller run the read on its own connection or transaction.
-            IPhdAdo prevAdo = PhdAdoClass;
-            PhdAdoClass = ado;
-            phdBaseListCl<CaseDailyHistoryStruc> newList = getByCluster(struc);
-            PhdAdoClass = prevAdo;
+            phdBaseListCl<CaseDailyHistoryStruc> newList;
+            lock (lockObj)
+            {
+                IPhdAdo prevAdo = PhdAdoClass;
+                PhdAdoClass = ado;
+                try
+                {
+                    newList = getByCluster(struc);
+                }
+                finally
+                {
+                    PhdAdoClass = prevAdo;
+                }
+            }
             return newList;
         }
 
@@ -210,9 +220,11 @@ namespace PRIVARA.PhdSql.Tables
             lock (lockObj)
             {
                 // The reader on the given ado must already be positioned on a result set; this
-                // method only walks it. The shared ado is put back once every row has been merged.
+                // method only walks it. The shared ado is put back afterwards, even if the read throws.
                 IPhdAdo prevPhdAdoClass = PhdAdoClass;
                 PhdAdoClass = ado;
+                try
+                {
                 while (PhdAdoClass.Read())
                 {
                     // fillWorkStruct reads columns 0 to 4 by position, so the reader must return
@@ -222,7 +234,11 @@ namespace PRIVARA.PhdSql.Tables
                 }
 
                 MergeLists(tmpList);
-                PhdAdoClass = prevPhdAdoClass;
+                }
+                finally
+                {
+                    PhdAdoClass = prevPhdAdoClass;
+                }
             }
             return tmpList;
         }
