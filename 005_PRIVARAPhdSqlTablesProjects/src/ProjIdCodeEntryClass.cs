@@ -602,7 +602,7 @@ dbo.ProjIdCodeEntry.ProjIdCodeEntryId = inTbl.ProjIdCodeEntryId";
 			}
 
 			if (PhdAdoClass.DeleteRows(TableTypeName, DeleteRowsSql) != totalrows) {
-				throw new Exception("Number of rows do not match");
+				throw new PhdDbException("Number of rows do not match");
 			}
 			// The deleted list is cleared only after the count matches, so a failed batch keeps
 			// its deletions queued.

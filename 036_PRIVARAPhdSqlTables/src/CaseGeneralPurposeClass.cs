@@ -189,11 +189,20 @@ namespace PRIVARA.PhdSql.Tables
         {
             // This temporarily points the instance at the caller's connection and restores the
             // previous one afterwards.
-            IPhdAdo tmpAdo = PhdAdoClass;
-            PhdAdoClass = ado;
-
-            phdBaseListCl<CaseGeneralPurposeStruc> workList = this.getByCluster(struc);
-            PhdAdoClass = tmpAdo;
+            phdBaseListCl<CaseGeneralPurposeStruc> workList;
+            lock (lockObj)
+            {
+                IPhdAdo tmpAdo = PhdAdoClass;
+                PhdAdoClass = ado;
+                try
+                {
+                    workList = this.getByCluster(struc);
+                }
+                finally
+                {
+                    PhdAdoClass = tmpAdo;
+                }
+            }
 
             return (workList);
         }
@@ -209,12 +218,18 @@ namespace PRIVARA.PhdSql.Tables
             {
                 IPhdAdo tmpAdo = PhdAdoClass;
                 PhdAdoClass = ado;
+                try
+                {
                 while (ado.Read())
                 {
                     fillWorkStruct();
                     WorkList.AddFromRead(workStruct);
                 }
-                PhdAdoClass = tmpAdo;
+                }
+                finally
+                {
+                    PhdAdoClass = tmpAdo;
+                }
             }
 
         }
@@ -592,7 +607,7 @@ namespace PRIVARA.PhdSql.Tables
             verifyRowsAffected = PhdAdoClass.DeleteRows(TableTypeName, DeleteRowsSql); 
             if (verifyRowsAffected != listCount)
             {
-                throw new System.Exception("Number of rows do not match");
+                throw new PhdDbException("Number of rows do not match");
             }
 
             WorkList.DeletedList.Clear();

@@ -444,7 +444,7 @@ namespace PRIVARA.PhdSql.Tables
             // queued deletes with 2 rows removed throws, and DeletedList is kept so the rows can
             // be retried.
             if (PhdAdoClass.DeleteRows(TableTypeName, DeleteRowsSql) != listCount)
-                throw new Exception("Number of rows do not match");          
+                throw new PhdDbException("Number of rows do not match");          
             WorkList.DeletedList.Clear( );
         }
         #endregion

@@ -391,7 +391,7 @@ namespace PRIVARA.PhdSql.Tables
                 addDeleteToRowTable(WorkList.DeletedList[i]);
 			
 			if ( PhdAdoClass.DeleteRows(TableTypeName, DeleteRowsSql) != rCount)
-                throw new Exception("Number of rows do not match");
+                throw new PhdDbException("Number of rows do not match");
             // Cleared only after the counts match, so a failed save keeps the list and can be
             // tried again.
             WorkList.DeletedList.Clear();

@@ -666,7 +666,7 @@ namespace PRIVARA.PhdSql.Tables
             // has to return zero for the method to succeed.
             if (PhdAdoClass.DeleteRows(TableTypeName, DeleteRowsSql) != delCnt)
 			{
-				throw new Exception("Number of rows do not match");
+				throw new PhdDbException("Number of rows do not match");
 			}
 
             // The deleted list is cleared only after the database confirms the row count, so the

@@ -581,10 +581,10 @@ namespace PRIVARA.PhdSql.Tables
             {
                 addDeleteToRowTable(WorkList.DeletedList[i]);
             }
-            // A count mismatch throws a plain Exception, not a PhdDbException.
+            // A count mismatch throws a PhdDbException, so setAll marks the transaction failed.
             if ((PhdAdoClass.DeleteRows(TableTypeName, DeleteRowsSql)) != deleteCount)
             {
-                throw new Exception("Number of rows do not match");
+                throw new PhdDbException("Number of rows do not match");
             }
             // The deleted list is emptied only after a matching delete count.
             WorkList.DeletedList.Clear();

@@ -496,7 +496,7 @@ Model.ProjSegment.ModelProjSegmentId = inTbl.ModelProjSegmentId";
 
             if (this.PhdAdoClass.DeleteRows(this.TableTypeName, this.DeleteRowsSql) != numDeleted)
             {
-                throw new System.Exception("Number of rows do not match");
+                throw new PhdDbException("Number of rows do not match");
             }
             
             // Pending deletes are cleared only after the database confirms every row, so a failed

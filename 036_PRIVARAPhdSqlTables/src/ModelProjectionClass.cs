@@ -564,7 +564,7 @@ namespace PRIVARA.PhdSql.Tables
             // Any mismatch throws before DeletedList is cleared, so the pending deletes stay
             // queued.
             if (PhdAdoClass.DeleteRows(TableTypeName, DeleteRowsSql) != deleteRows)
-                throw new Exception("Number of rows do not match");
+                throw new PhdDbException("Number of rows do not match");
              // Clearing only after a matching count means a later setAll resends nothing already
              // deleted.
              WorkList.DeletedList.Clear();
