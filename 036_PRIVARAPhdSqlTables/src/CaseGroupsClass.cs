@@ -111,8 +111,12 @@ namespace PRIVARA.PhdSql.Tables
     {
       phdBaseListCl<CaseGroupPropertyStruc> retList;
 
+      lock (lockObj)
+      {
       IPhdAdo wrkAdo = this.PhdAdoClass;
       PhdAdoClass = ado;
+      try
+      {
 
       retList = this.getByCaseId(caseId);
       if (retList.Count <= 0)
@@ -123,8 +127,12 @@ namespace PRIVARA.PhdSql.Tables
         workStruct.CaseId = currentUser.CurrentCaseId;
         retList.Add(workStruct);
       }
-
-      PhdAdoClass = wrkAdo;
+      }
+      finally
+      {
+        PhdAdoClass = wrkAdo;
+      }
+      }
 
       return retList;
     }
@@ -685,8 +693,9 @@ namespace PRIVARA.PhdSql.Tables
     }
 
     /// <summary>
-    /// Reads every case row for the scenario. For aggregate-unit rows it moves to the next result
-    /// set for the allocation options, which are turned on when their sort number is above zero.
+    /// Reads every case row for the scenario. After the case rows it reads the following result
+    /// sets for the allocation options of aggregate-unit rows, matched by scenario and case id,
+    /// which are turned on when their sort number is above zero.
     /// </summary>
     private void ReadRows()
     {
@@ -699,25 +708,28 @@ namespace PRIVARA.PhdSql.Tables
       {
         fillWorkStruct();
         workList.Add(workStruct);
-        if (workStruct.SumPlot == GroupTypesEnum.AggregateUnitSumPlot)
+      }
+      while (PhdAdoClass.NextResultSet())
+      {
+        while (PhdAdoClass.Read())
         {
-          if (PhdAdoClass.NextResultSet())
+          allocStruc = new CaseGroupAllocationStruc();
           {
-            while (PhdAdoClass.Read())
-            {
-              allocStruc = new CaseGroupAllocationStruc();
-              {
-                allocStruc.scenarioId = PhdAdoClass.GetInt32(0);
-                allocStruc.caseId = PhdAdoClass.GetInt32(1);
-                allocStruc.rsvCatSortNumber = PhdAdoClass.GetInt32(2);
-                allocStruc.subcatLabel = PhdAdoClass.GetString(3).Trim();
-                if (allocStruc.rsvCatSortNumber > 0)
-                  allocStruc.isOn = true;
-                else
-                  allocStruc.isOn = false;
+            allocStruc.scenarioId = PhdAdoClass.GetInt32(0);
+            allocStruc.caseId = PhdAdoClass.GetInt32(1);
+            allocStruc.rsvCatSortNumber = PhdAdoClass.GetInt32(2);
+            allocStruc.subcatLabel = PhdAdoClass.GetString(3).Trim();
+            if (allocStruc.rsvCatSortNumber > 0)
+              allocStruc.isOn = true;
+            else
+              allocStruc.isOn = false;
 
-                workStruct.AGUnitOptions.Add(allocStruc);
-              }
+            for (int i = 0; i < workList.Count; i++)
+            {
+              if (workList[i].SumPlot == GroupTypesEnum.AggregateUnitSumPlot &&
+                  workList[i].CaseId == allocStruc.caseId &&
+                  workList[i].CorpScenarioId == allocStruc.scenarioId)
+                workList[i].AGUnitOptions.Add(allocStruc);
             }
           }
         }
