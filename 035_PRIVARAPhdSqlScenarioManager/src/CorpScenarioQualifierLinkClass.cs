@@ -548,8 +548,8 @@ namespace PRIVARA.PhdSql.ScenarioManager {
             baseSelect = "select CorpScenarioId, CorpQualifierId, CorpQualifierTypeId,\r\n" +
             " QualifierSequence\r\n" +
             "  from Corp.ScenarioQualifierLink";
-            DefaultOrderBy = " order by CorpScenarioQualifierLink.CorpScenarioId, CorpScenarioQualifierLink.CorpQualifierId, " +
-            "CorpScenarioQualifierLink.CorpQualifierTypeId";
+            DefaultOrderBy = " order by CorpScenarioId, CorpQualifierId, " +
+            "CorpQualifierTypeId";
             PkDefaultOrderBy = " order by CorpScenarioId, CorpQualifierId, CorpQualifierTypeId";
             // defaultWhere expects all three key parameters; a lookup on part of the key goes
             // through buildPkWhereClause instead.

@@ -107,11 +107,17 @@ namespace PRIVARA.PhdSql.Tables {
 		internal virtual phdBaseListCl <CaseIdCodeEntryStruc> getByCluster(IPhdAdo ado, CaseIdCodeEntryStruc struc) {
 			// The supplied ado is swapped in only for the duration of this read, then the
 			// instance's own one is put back.
+			lock(lockObj) {
 			IPhdAdo tempAdo = PhdAdoClass;
 			PhdAdoClass = ado;
-			phdBaseListCl <CaseIdCodeEntryStruc> retList = getByCluster(struc);
-			PhdAdoClass = tempAdo;			
+			phdBaseListCl <CaseIdCodeEntryStruc> retList;
+			try {
+				retList = getByCluster(struc);
+			} finally {
+				PhdAdoClass = tempAdo;
+			}
 			return retList;			
+			}
 		}
 		
 		internal void readRows(IPhdAdo ado) {
@@ -121,11 +127,14 @@ namespace PRIVARA.PhdSql.Tables {
 				IPhdAdo tempAdo = PhdAdoClass;
 				
 				PhdAdoClass = ado;
+				try {
 				while (ado.Read()) {
 					fillWorkStruct();
 					WorkList.AddFromRead(workStruct);
                 }		
-				PhdAdoClass = tempAdo;
+				} finally {
+					PhdAdoClass = tempAdo;
+				}
 			}
 		}
 		
@@ -422,7 +431,7 @@ namespace PRIVARA.PhdSql.Tables {
                   DateValue, DoubleValue, StringValue
            from Cases.IdCodeEntry";													 			
 			
-			DefaultOrderBy = " order by CaseIdCodeEntry.CaseCaseId, CaseIdCodeEntry.CorpIdCodeId";
+			DefaultOrderBy = " order by CaseCaseId, CorpIdCodeId";
 			PkDefaultOrderBy = " order by " + "CaseIdCodeEntryId";						
 															
 			// The named parameters here must match the parameters added when these clauses are
