@@ -98,7 +98,18 @@ namespace PRIVARA.PhdSql.Tables
 
           public override int GetHashCode()
           {
-               return base.GetHashCode();
+               unchecked
+               {
+                    var hash = 17;
+                    hash = hash * 31 + CaseInvestmentId;
+                    hash = hash * 31 + CaseCaseId;
+                    hash = hash * 31 + CorpQualifierId;
+                    hash = hash * 31 + LinkDateId;
+                    hash = hash * 31 + DepreciationCatId;
+                    hash = hash * 31 + (Label == null ? 0 : Label.GetHashCode());
+                    hash = hash * 31 + EcoIndicators;
+                    return hash;
+               }
           }
 
           /// <summary>
