@@ -41,10 +41,13 @@ public phdBaseListCl<CaseMonthlyProductionStruc> getByCaseProduct(int caseId, in
 {
     // Sets parameters and command text on the shared PhdAdoClass, so it must run immediately
     // before doTheRead with nothing else touching the command in between.
-    PrepRead(caseId, productId);
-    doTheRead();
+    lock (this.lockObj)
+    {
+        PrepRead(caseId, productId);
+        doTheRead();
 
-    return workList;
+        return workList;
+    }
 }
 
 private void PrepRead(int caseId, int productId)
@@ -105,10 +108,13 @@ private void PrepRead(int caseId, int productId)
         {
             // workList is replaced on every read, so a returned list reflects only the latest
             // query run on this instance.
-            this.PrepRead();
-            this.doTheRead();
+            lock (this.lockObj)
+            {
+                this.PrepRead();
+                this.doTheRead();
 
-            return this.workList;
+                return this.workList;
+            }
         }
 
 		/// <summary>
@@ -118,6 +124,8 @@ private void PrepRead(int caseId, int productId)
 		/// <returns>a phdBaseList of CaseMonthlyProductionClass</returns>
         public override phdBaseListCl<CaseMonthlyProductionStruc> getByPk(CaseMonthlyProductionStruc struc)
 		{
+			lock (this.lockObj)
+			{
 			this.PhdAdoClass.clearParameters();
 			// Unlike the other builders this name carries the "@" prefix, so AddInputParameter
 			// receives both forms of the name.
@@ -130,6 +138,7 @@ private void PrepRead(int caseId, int productId)
 			this.doTheRead();
 
 			return this.workList;
+			}
 		}
 
         /// <summary>
@@ -138,8 +147,8 @@ private void PrepRead(int caseId, int productId)
 		[EditorBrowsable(EditorBrowsableState.Never)]
         public override void setAll()
 		{
-			// Struct copy; SetRow works on this local, so status and id changes are not written
-			// back into workList or DeletedList.
+			// Struct copy; SetRow works on this local, so status and id changes reach workList
+			// only where they are written back below, and never reach DeletedList.
 			CaseMonthlyProductionStruc struc = new CaseMonthlyProductionStruc();
 			bool dbOpen = false;
 
@@ -170,6 +179,10 @@ private void PrepRead(int caseId, int productId)
 				        // Rows whose status is not INSERT, UPDATE or DELETE fall through SetRow
 				        // without touching the database.
 				        this.SetRow(ref struc);
+				        if (struc.Status == RecordStatus.Clean)
+				        {
+					        this.workList[i] = struc;
+				        }
 			        }
 		        }
 		        catch (Exception ex)
@@ -249,7 +262,7 @@ private void PrepRead(int caseId, int productId)
 			this.PhdAdoClass.AddInputParameter("inCaseMonthlyProductionId", struc.CaseMonthlyProductionId);
 			
 			this.PhdAdoClass.CmdType = CommandType.Text;
-			this.PhdAdoClass.CmdText = "delete from Cases.MonthlyProduction where (CaseMonthlyProductionId = @inCaseMonthlyProductionId);";
+			this.PhdAdoClass.CmdText = "delete from dbo.CaseMonthlyProduction where (CaseMonthlyProductionId = @inCaseMonthlyProductionId);";
 			this.PhdAdoClass.ExecuteNonQuery();
 		}
 
