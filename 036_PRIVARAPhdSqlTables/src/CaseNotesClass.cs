@@ -104,7 +104,8 @@ using PRIVARA.PhdSql.Tables.CurrentCase;
                 // fillWorkStruct reads from the reader passed in.
                 IPhdAdo original = this.PhdAdoClass;
                 this.PhdAdoClass = ado;
-
+                try
+                {
                 while (this.PhdAdoClass.Read())
                 {
                     fillWorkStruct();
@@ -113,10 +114,12 @@ using PRIVARA.PhdSql.Tables.CurrentCase;
 
                 // merge new with existing list
                 this.MergeLists(lst);
-
-                // Restoration happens only on the normal path; if Read or MergeLists throws,
-                // PhdAdoClass stays pointed at the caller's reader.
+                }
+                finally
+                {
+                // The original accessor is restored whether or not Read or MergeLists throws.
                 this.PhdAdoClass = original;
+                }
             }
 
             return lst;
@@ -216,7 +219,7 @@ using PRIVARA.PhdSql.Tables.CurrentCase;
  NoteType, Note
   from Cases.Notes";
 
-            this.DefaultOrderBy = " order by CaseNotes.CaseCaseId, CaseNotes.UserId, CaseNotes.NoteDate";
+            this.DefaultOrderBy = " order by CaseCaseId, UserId, NoteDate";
             this.PkDefaultOrderBy = " order by CaseNotesId";
             this.defaultWhere = @"  where (CaseNotesId = @InCaseNotesId)";
             this.defaultRange = @" where (CaseNotesId >= @StartCaseNotesId and CaseNotesId <= @EndCaseNotesId)";
@@ -240,8 +243,8 @@ using PRIVARA.PhdSql.Tables.CurrentCase;
             this.workStruct.CaseNotesId = this.PhdAdoClass.GetInt32(0);
             this.workStruct.CaseCaseId = this.PhdAdoClass.GetInt32(1);
             this.workStruct.NoteDate = this.PhdAdoClass.GetDateTime(3);
-            // Reads index 6 (NoteType in baseSelect order), not index 7 (Note).
-            this.workStruct.Note = this.PhdAdoClass.GetString(6).Trim();
+            // Reads index 7 (Note in baseSelect order).
+            this.workStruct.Note = this.PhdAdoClass.GetString(7).Trim();
         }
 
         // Below events refer to past when binary tables were all that were created.
@@ -282,8 +285,13 @@ using PRIVARA.PhdSql.Tables.CurrentCase;
             base.addRowToTable(new object[] {
 				struc.CaseNotesId,
 				struc.CaseCaseId,
+				DBNull.Value,
 				struc.NoteDate,
-				struc.Note
+				DBNull.Value,
+				DBNull.Value,
+				DBNull.Value,
+				struc.Note,
+				DBNull.Value
             });
         }
 
