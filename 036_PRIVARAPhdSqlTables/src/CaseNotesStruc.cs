@@ -36,14 +36,13 @@ namespace PRIVARA.PhdSql.Tables
 
           public static bool operator ==(CaseNotesStruc leftSide, CaseNotesStruc rightSide)
           {
-               // Calls Equals on the left side directly, so a null left operand throws, including
-               // in a comparison with null.
-               return leftSide.Equals(rightSide);
+               // Two null operands are equal; a single null operand is never equal to a note.
+               return ReferenceEquals(leftSide, null) ? ReferenceEquals(rightSide, null) : !ReferenceEquals(rightSide, null) && leftSide.Equals(rightSide);
           }
 
           public static bool operator !=(CaseNotesStruc leftSide, CaseNotesStruc rightSide)
           {
-               return !leftSide.Equals(rightSide);
+               return !(leftSide == rightSide);
           }
 
           public override string ToString()
