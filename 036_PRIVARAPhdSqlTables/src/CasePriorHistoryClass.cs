@@ -220,12 +220,22 @@ namespace PRIVARA.PhdSql.Tables
     {
       // The caller's ado is swapped in so the read runs on that connection and transaction, and
       // the object's own connection is put back afterwards.
-      IPhdAdo tempIPhdAdo = PhdAdoClass;
-      PhdAdoClass = ado;
+      phdBaseListCl<CasePriorHistoryStruc> returnList;
 
-      phdBaseListCl<CasePriorHistoryStruc> returnList = getByCluster(struc);
+      lock (lockObj)
+      {
+        IPhdAdo tempIPhdAdo = PhdAdoClass;
+        PhdAdoClass = ado;
 
-      PhdAdoClass = tempIPhdAdo;
+        try
+        {
+          returnList = getByCluster(struc);
+        }
+        finally
+        {
+          PhdAdoClass = tempIPhdAdo;
+        }
+      }
 
       return returnList;
     }
@@ -247,6 +257,8 @@ namespace PRIVARA.PhdSql.Tables
         // set the struc Ado object
         IPhdAdo tempAdo = PhdAdoClass;
         PhdAdoClass = ado;
+        try
+        {
 
         // The caller has already run the reader on ado; this only consumes its rows.
         while (PhdAdoClass.Read())
@@ -258,7 +270,11 @@ namespace PRIVARA.PhdSql.Tables
         MergeLists(returnList);
 
         // restor state
-        PhdAdoClass = tempAdo;
+        }
+        finally
+        {
+            PhdAdoClass = tempAdo;
+        }
       }
 
       return returnList;
