@@ -69,7 +69,10 @@ namespace PRIVARA.PhdSql.Tables {
         }
 
         public override int GetHashCode() {
-            return (base.GetHashCode());
+            // Hashes the id fields only, so records that compare equal always share a hash code.
+            unchecked {
+                return (CasePriorHistoryId * 397) ^ CaseProductId;
+            }
         }
 
         /// <summary>
