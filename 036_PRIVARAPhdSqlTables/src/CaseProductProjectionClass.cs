@@ -216,12 +216,22 @@ namespace PRIVARA.PhdSql.Tables
         /// <returns>list with all populated key fields for each matching table row</returns>
         internal virtual phdBaseListCl<CaseProductProjectionStruc> getByCluster(IPhdAdo ado, CaseProductProjectionStruc struc)
         {
-            // The instance's own ado is swapped out for the call and put back afterwards; if
-            // getByCluster throws, the swap is not undone and the passed ado stays in place.
-            IPhdAdo tempAdo = PhdAdoClass;
-            PhdAdoClass = ado;
-            phdBaseListCl<CaseProductProjectionStruc> list = getByCluster(struc);
-            PhdAdoClass = tempAdo;
+            // The instance's own ado is swapped out for the call, under the lock, and put back
+            // afterwards even if getByCluster throws.
+            phdBaseListCl<CaseProductProjectionStruc> list;
+            lock (lockObj)
+            {
+                IPhdAdo tempAdo = PhdAdoClass;
+                PhdAdoClass = ado;
+                try
+                {
+                    list = getByCluster(struc);
+                }
+                finally
+                {
+                    PhdAdoClass = tempAdo;
+                }
+            }
             return list;
         }
 
@@ -234,15 +244,20 @@ namespace PRIVARA.PhdSql.Tables
                 // query of its own.
                 IPhdAdo tempAdo = PhdAdoClass;
                 PhdAdoClass = ado;
+                try
+                {
                 while (PhdAdoClass.Read())
                 {
                     fillWorkStruct();
                     retList.AddFromRead(workStruct);
                 }
                 MergeLists(retList);
-                // The original ado is put back only after MergeLists, so an exception while
-                // reading leaves the passed ado assigned.
-                PhdAdoClass = tempAdo;
+                // The original ado is put back after MergeLists, or when reading throws.
+                }
+                finally
+                {
+                    PhdAdoClass = tempAdo;
+                }
             }
             return retList;
         }
@@ -455,7 +470,7 @@ namespace PRIVARA.PhdSql.Tables
         {
             bool TempConn = false;
 
-            const string iudTable = "IUD_CaseProductProjection";
+            const string iudTable = "IUD_CaseProductProjectionTable";
 
             lock (lockObj)
             {
@@ -634,7 +649,7 @@ namespace PRIVARA.PhdSql.Tables
             baseSelect = "select CaseProductProjectionId, CaseProjectionQualifierId, StartDateOffset,\r\n" +
                          " QiOffset, BeginCumOffset\r\n" +
                          "  from Cases.ProductProjection";
-            DefaultOrderBy = " order by CaseProductProjection";
+            DefaultOrderBy = " order by CaseProductProjectionId";
             PkDefaultOrderBy = " order by CaseProductProjectionId";
             defaultWhere = "  where (CaseProductProjectionId = @InCaseProductProjectionId)";
             defaultRange = " where (CaseProductProjectionId >= @StartCaseProductProjectionId and CaseProductProjectionId <= @EndCaseProductProjectionId)";
