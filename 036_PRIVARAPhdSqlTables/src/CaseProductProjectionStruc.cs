@@ -71,9 +71,9 @@ namespace PRIVARA.PhdSql.Tables {
             // NOTE! This method is not overriden as it is a structure
             CaseProductProjectionId = -1;
             CaseProjectionQualifierId = 0;
-            // 1000 rather than 0, so a cleared record keeps a start offset; by the StartDateOffset
-            // description, 0 would leave it out of major phase generation.
-            StartDateOffset = 1000;
+            // 0, so a cleared record carries no start offset; by the StartDateOffset
+            // description, 0 leaves it out of major phase generation.
+            StartDateOffset = 0;
             QiOffset = 0.0;
             BeginCumOffset = 0.0;
             NextInsertedId = 0;
