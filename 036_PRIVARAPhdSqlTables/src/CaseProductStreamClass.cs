@@ -109,11 +109,18 @@ namespace PRIVARA.PhdSql.Tables {
         internal virtual phdBaseListCl<CaseProductStreamStruc> getByCluster(IPhdAdo ado, CaseProductStreamStruc struc) {
             // The shared ado is swapped for the caller's one for the length of the query and then
             // put back.
-            IPhdAdo saveAdo = PhdAdoClass;
-            PhdAdoClass = ado;
-            phdBaseListCl<CaseProductStreamStruc> list = getByCluster( struc );
-            PhdAdoClass = saveAdo;
-            return list;
+            lock ( lockObj ) {
+                IPhdAdo saveAdo = PhdAdoClass;
+                PhdAdoClass = ado;
+                phdBaseListCl<CaseProductStreamStruc> list;
+                try {
+                    list = getByCluster( struc );
+                }
+                finally {
+                    PhdAdoClass = saveAdo;
+                }
+                return list;
+            }
         }
 
         internal phdBaseListCl<CaseProductStreamStruc> readRows( IPhdAdo ado ) {
@@ -124,6 +131,7 @@ namespace PRIVARA.PhdSql.Tables {
                 // original ado is put back once the rows are merged.
                 IPhdAdo saveAdo = PhdAdoClass;
                 PhdAdoClass = ado;
+                try {
 
                 while ( PhdAdoClass.Read() ) {
                     fillWorkStruct();
@@ -131,7 +139,9 @@ namespace PRIVARA.PhdSql.Tables {
                 }
 
                 MergeLists( list );
-                PhdAdoClass = saveAdo;
+                } finally {
+                    PhdAdoClass = saveAdo;
+                }
 
             }
 
