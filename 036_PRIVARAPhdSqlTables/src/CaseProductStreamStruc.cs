@@ -85,16 +85,29 @@ namespace PRIVARA.PhdSql.Tables {
 			return "";
 		}
 		/// <summary>
-		/// Uses reference identity, so two records that Equals treats as equal can hash differently
-		/// in a dictionary or set.
+		/// Combines the fields that Equals compares, so records that Equals treats as equal hash
+		/// alike in a dictionary or set.
 		/// </summary>
 		public override int GetHashCode() {
-			return base.GetHashCode();
+			unchecked {
+				int hash = 17;
+				hash = hash * 31 + CaseProductStreamId;
+				hash = hash * 31 + CaseProductId;
+				hash = hash * 31 + CorpStreamId;
+				hash = hash * 31 + NetInterest;
+				hash = hash * 31 + AffectEcl;
+				hash = hash * 31 + EclInterest;
+				hash = hash * 31 + CombinedMode;
+				hash = hash * 31 + InputStream;
+				hash = hash * 31 + InputIntType;
+				return hash;
+			}
 		}
 		#endregion
 		#region IEquatable<CaseProductStreamStruc> Members
 		public bool Equals(CaseProductStreamStruc struc) {
 			bool results = true;
+			if (ReferenceEquals(struc, null)) return false;
 			if (CaseProductStreamId != struc.CaseProductStreamId) return false;
 			if (CaseProductId != struc.CaseProductId) return false;
 			if (CorpStreamId != struc.CorpStreamId) return false;
