@@ -53,12 +53,13 @@ namespace PRIVARA.PhdSql.Tables {
 			return "";
 		}
 		public override int GetHashCode() {
-			return base.GetHashCode();
+			return unchecked((CaseCaseId * 397) ^ CorpProductId);
 		}
 		#endregion
 		#region IEquatable<CaseProductStruc> Members
 		public bool Equals(CaseProductStruc struc) {
 			bool results = true;
+			if (ReferenceEquals(struc, null)) return false;
 			if (CaseCaseId != struc.CaseCaseId) return false;
 			if (CorpProductId != struc.CorpProductId) return false;
 			return results;
