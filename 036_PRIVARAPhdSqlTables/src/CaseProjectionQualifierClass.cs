@@ -164,10 +164,20 @@ namespace PRIVARA.PhdSql.Tables
         {
             // The caller's connection is used for this one read, and the instance's own connection
             // is put back afterwards.
-            IPhdAdo holdAdo = PhdAdoClass;
-            PhdAdoClass = ado;
-            phdBaseListCl<CaseProjectionQualifierStruc> returnStrucList = getByCluster(struc);
-            PhdAdoClass = holdAdo;
+            phdBaseListCl<CaseProjectionQualifierStruc> returnStrucList;
+            lock (lockObj)
+            {
+                IPhdAdo holdAdo = PhdAdoClass;
+                PhdAdoClass = ado;
+                try
+                {
+                    returnStrucList = getByCluster(struc);
+                }
+                finally
+                {
+                    PhdAdoClass = holdAdo;
+                }
+            }
             return returnStrucList;
         }
 
@@ -181,6 +191,8 @@ namespace PRIVARA.PhdSql.Tables
                 // read rows from passed ado and put in the returned list
                 IPhdAdo holdAdo = PhdAdoClass;
                 PhdAdoClass = ado;
+                try
+                {
                 while (PhdAdoClass.Read())
                 {
                     this.fillWorkStruct();
@@ -189,7 +201,11 @@ namespace PRIVARA.PhdSql.Tables
                 // Rows read here are merged into the work list the same way as rows from the
                 // normal selects.
                 MergeLists(_Workl);
-                PhdAdoClass = holdAdo;
+                }
+                finally
+                {
+                    PhdAdoClass = holdAdo;
+                }
             }
             return _Workl;
         }
@@ -564,7 +580,7 @@ namespace PRIVARA.PhdSql.Tables
                 "ProjectionHasPrecedence, " +
                 "RecompletionOffset\r\n " +
                 " from " + "Cases.ProjectionQualifier";
-            DefaultOrderBy = " order by CaseProjectionQualifier.CaseCaseId, CaseProjectionQualifier.CorpQualifierId";
+            DefaultOrderBy = " order by CaseCaseId, CorpQualifierId";
             PkDefaultOrderBy = " order by " +
                 "CaseProjectionQualifierId";
             defaultWhere = "  where (" +
