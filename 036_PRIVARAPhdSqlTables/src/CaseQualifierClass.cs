@@ -205,12 +205,22 @@ namespace PRIVARA.PhdSql.Tables
 
     internal virtual phdBaseListCl<CaseQualifierStruc> getByCluster(IPhdAdo ado, CaseQualifierStruc struc)
     {
-      IPhdAdo saveAdo = base.PhdAdoClass;
-      // The connection is swapped in without a lock and without try/finally, so an exception in
-      // the read leaves the passed-in ado installed.
-      base.PhdAdoClass = ado;
-      phdBaseListCl<CaseQualifierStruc> list = getByCluster(struc);
-      base.PhdAdoClass = saveAdo;
+      phdBaseListCl<CaseQualifierStruc> list;
+      lock (lockObj)
+      {
+        IPhdAdo saveAdo = base.PhdAdoClass;
+        // The connection is swapped in under the lock and put back in a finally block, so an
+        // exception in the read still restores the saved ado.
+        base.PhdAdoClass = ado;
+        try
+        {
+          list = getByCluster(struc);
+        }
+        finally
+        {
+          base.PhdAdoClass = saveAdo;
+        }
+      }
       return list;
     }
 
@@ -222,17 +232,23 @@ namespace PRIVARA.PhdSql.Tables
         IPhdAdo saveAdo = base.PhdAdoClass;
         base.PhdAdoClass = ado;
 
-        // This reads from a reader the caller has already executed on the passed ado; no statement
-        // is built or run here.
-        while (base.PhdAdoClass.Read())
+        try
         {
-          fillWorkStruct();
-          newList.AddFromRead(workStruct);
-        }
+          // This reads from a reader the caller has already executed on the passed ado; no statement
+          // is built or run here.
+          while (base.PhdAdoClass.Read())
+          {
+            fillWorkStruct();
+            newList.AddFromRead(workStruct);
+          }
 
-        base.MergeLists(newList);
-        // The saved ado is put back only when every row is read without error.
-        base.PhdAdoClass = saveAdo;
+          base.MergeLists(newList);
+        }
+        finally
+        {
+          // The saved ado is put back whether or not the rows are read without error.
+          base.PhdAdoClass = saveAdo;
+        }
       }
       return newList;
     }
@@ -489,7 +505,7 @@ namespace PRIVARA.PhdSql.Tables
 
       // This order matches the cluster columns set in primeClusterFields: scenario, then case,
       // then qualifier type.
-      base.DefaultOrderBy = " order by CaseQualifier.CorpScenarioId, CaseQualifier.CaseCaseId, CaseQualifier.CorpQualifierTypeId";
+      base.DefaultOrderBy = " order by CorpScenarioId, CaseCaseId, CorpQualifierTypeId";
       base.PkDefaultOrderBy = " order by CaseQualifierId";
 
       base.defaultWhere = "  where (CaseQualifierId = @InCaseQualifierId)";
@@ -584,9 +600,12 @@ Cases.Qualifier.CaseQualifierId = inTbl.CaseQualifierId";
       }
 
       // Any mismatch, including rows already removed elsewhere, fails the whole save; since this
-      // is a plain Exception and not PhdDbException, setAll does not set TransactionError for it.
+      // is a plain Exception and not PhdDbException, TransactionError is set here before throwing.
       if (base.PhdAdoClass.DeleteRows(base.TableTypeName, base.DeleteRowsSql) != count)
+      {
+        base.PhdAdoClass.TransactionError = true;
         throw ( new Exception ( "Number of rows do not match" ) );
+      }
 
       // The deleted list is emptied only after the count matches, so a failed save keeps it for a
       // retry.
