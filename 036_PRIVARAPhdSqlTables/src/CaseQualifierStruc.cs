@@ -59,7 +59,7 @@ namespace PRIVARA.PhdSql.Tables {
         }
 
         public override int GetHashCode() {
-            return (base.GetHashCode());
+            return unchecked((((CaseQualifierId * 31 + CorpScenarioId) * 31 + CaseCaseId) * 31 + CorpQualifierTypeId) * 31 + QualifierHasData);
         }
 
         /// <summary>
