@@ -26,6 +26,7 @@ namespace PRIVARA.PhdSql.Tables {
     /// </summary>
     private static readonly CaseScenarioClass instance = new CaseScenarioClass();
     private object lockObj;
+    private static readonly object ordinalLock = new object();
     private CaseLinkDates linkDates;
 
     /// <summary>
@@ -96,9 +97,9 @@ namespace PRIVARA.PhdSql.Tables {
       PrepRead();
 
       bool conState = false;
-      // The lock is per instance. It only keeps callers of the same instance from interleaving
-      // reads and writes on its one connection and work list.
-      lock (lockObj) {
+      // lockObj is per instance and keeps callers of the same instance from interleaving reads and
+      // writes on its one connection and work list. ordinalLock is shared by all instances.
+      lock (lockObj) lock (ordinalLock) {
         // The work list is rebuilt from scratch on every read, so any unsaved edits in it are
         // discarded.
         WorkList.Clear();
@@ -585,7 +586,7 @@ namespace PRIVARA.PhdSql.Tables {
 
     private void doTheRead(bool multiRows = false) {
       bool conState = false;
-      lock (lockObj) {
+      lock (lockObj) lock (ordinalLock) {
         WorkList.Clear();
         try {
           conState = OpenConn();
