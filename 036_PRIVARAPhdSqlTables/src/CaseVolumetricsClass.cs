@@ -75,8 +75,7 @@ namespace PRIVARA.PhdSql.Tables
     {
       PhdVariantClass retVal = null;
 
-      getByPk(struc);
-      if (workList.Count > 0)
+      if (getByPk(struc).Count > 0)
       {
         retVal = workStruct.returnValue(fldLabel);
       }
@@ -167,13 +166,21 @@ namespace PRIVARA.PhdSql.Tables
     {
       // Swaps in the caller's connection for one read, then puts the class connection back so
       // later calls use their own.
-      IPhdAdo savAdo = PhdAdoClass;
+      phdBaseListCl<CaseVolumetricsStruc> retList;
+      lock (lockObj)
+      {
+        IPhdAdo savAdo = PhdAdoClass;
 
-      PhdAdoClass = ado;
-
-      phdBaseListCl<CaseVolumetricsStruc> retList = getByCluster(struc);
-
-      PhdAdoClass = savAdo;
+        PhdAdoClass = ado;
+        try
+        {
+          retList = getByCluster(struc);
+        }
+        finally
+        {
+          PhdAdoClass = savAdo;
+        }
+      }
       return retList;
     }
 
@@ -188,13 +195,19 @@ namespace PRIVARA.PhdSql.Tables
       {
         savAdo = PhdAdoClass;
         PhdAdoClass = ado;
-        while (PhdAdoClass.Read())
+        try
         {
-          fillWorkStruct();
-          retList.AddFromRead(workStruct);
+          while (PhdAdoClass.Read())
+          {
+            fillWorkStruct();
+            retList.AddFromRead(workStruct);
+          }
+          MergeLists(retList);
         }
-        MergeLists(retList);
-        PhdAdoClass = savAdo;
+        finally
+        {
+          PhdAdoClass = savAdo;
+        }
       }
       return retList;
     }
@@ -570,7 +583,7 @@ namespace PRIVARA.PhdSql.Tables
         + "\r\n GasInPlace, OilInPlace"
         + "\r\n  from Cases.Volumetrics";
 
-      DefaultOrderBy = " order by CaseVolumetrics.CaseCaseId";
+      DefaultOrderBy = " order by CaseCaseId";
       PkDefaultOrderBy = " order by CaseVolumetricsId";
       defaultWhere = "  where (CaseVolumetricsId = @InCaseVolumetricsId)";
       defaultRange = " where (CaseVolumetricsId >= @StartCaseVolumetricsId and CaseVolumetricsId <= @EndCaseVolumetricsId)";
@@ -836,13 +849,20 @@ namespace PRIVARA.PhdSql.Tables
 
       // The class connection is restored after the read so later calls do not keep using the
       // caller's connection.
-      IPhdAdo savAdo = PhdAdoClass;
+      lock (lockObj)
+      {
+        IPhdAdo savAdo = PhdAdoClass;
 
-      PhdAdoClass = ado;
-
-      retList = getByFk(struc);
-
-      PhdAdoClass = savAdo;
+        PhdAdoClass = ado;
+        try
+        {
+          retList = getByFk(struc);
+        }
+        finally
+        {
+          PhdAdoClass = savAdo;
+        }
+      }
       return retList;
     }
 

@@ -492,8 +492,8 @@ namespace PRIVARA.PhdSql.Tables
             baseSelect = "select ModelProjSchedSegmentId, ModelProjSegmentId, MonthOffset,\r\n" +
                " ProductValue\r\n" +
                "  from Model.ProjSchedSegment";
-            DefaultOrderBy = " order by ModelProjSchedSegment.ModelProjSegmentId, " +
-               "ModelProjSchedSegment.MonthOffset";
+            DefaultOrderBy = " order by ModelProjSegmentId, " +
+               "MonthOffset";
             PkDefaultOrderBy = " order by ModelProjSchedSegmentId";
             defaultWhere = "  where (ModelProjSchedSegmentId = @InModelProjSchedSegmentId)";
 

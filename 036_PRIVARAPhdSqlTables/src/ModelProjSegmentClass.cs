@@ -415,7 +415,7 @@ namespace PRIVARA.PhdSql.Tables
  Qf, Decline, BFactor,
  SegmentCum, DMin, SolveFor
   from Model.ProjSegment";
-            DefaultOrderBy = " order by ModelProjSegment.ModelProjectionId, ModelProjSegment.Segment, ModelProjSegment.ProjectionType";
+            DefaultOrderBy = " order by ModelProjectionId, Segment, ProjectionType";
             this.PkDefaultOrderBy = " order by ModelProjSegmentId";
             this.defaultWhere = "  where (ModelProjSegmentId = @InModelProjSegmentId)";
             this.defaultRange = " where (ModelProjSegmentId >= @StartModelProjSegmentId and ModelProjSegmentId <= @EndModelProjSegmentId)";

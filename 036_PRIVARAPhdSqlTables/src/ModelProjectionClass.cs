@@ -478,7 +478,7 @@ namespace PRIVARA.PhdSql.Tables
             // Column order here fixes the reader ordinals used in fillWorkStruct: 0 is the id and
             // 5 is BeginCum.
             baseSelect = "select ModelProjectionId, CumXProductId, Protection,\r\n Label, StartDate, BeginCum\r\n  from Model.Projection";
-            DefaultOrderBy = " order by ModelProjection.ModelProjectionId";
+            DefaultOrderBy = " order by ModelProjectionId";
             PkDefaultOrderBy = " order by ModelProjectionId";
             defaultWhere = "  where (ModelProjectionId = @InModelProjectionId)";
             defaultRange = " where (ModelProjectionId >= @StartModelProjectionId and ModelProjectionId <= @EndModelProjectionId)"; 

@@ -432,9 +432,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                              " QualifierSequence\r\n" +
                               "  from Corp.ScenarioQualifierLink";
 
-         // DefaultOrderBy names the columns by CorpScenarioQualifierLink, while baseSelect reads
-         // from Corp.ScenarioQualifierLink with no alias.
-         DefaultOrderBy = " order by CorpScenarioQualifierLink.CorpScenarioId, CorpScenarioQualifierLink.CorpQualifierId, CorpScenarioQualifierLink.CorpQualifierTypeId";
+         DefaultOrderBy = " order by CorpScenarioId, CorpQualifierId, CorpQualifierTypeId";
 
          PkDefaultOrderBy = " order by CorpScenarioId, CorpQualifierId, CorpQualifierTypeId";
 

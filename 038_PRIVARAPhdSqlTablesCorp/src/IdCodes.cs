@@ -427,7 +427,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                                  Label, TypeIdCode, DoNotDelete
                           from Corp.IdCodes";
 
-            DefaultOrderBy = @" order by CorpIdCodes.IdCodeLevel, CorpIdCodes.GroupLabel, CorpIdCodes.Label";
+            DefaultOrderBy = @" order by IdCodeLevel, GroupLabel, Label";
             PkDefaultOrderBy = @" order by CorpIdCodeId";
             defaultWhere = @"  where (CorpIdCodeId = @InCorpIdCodeId)";
             defaultRange = @" where (CorpIdCodeId >= @StartCorpIdCodeId and CorpIdCodeId <= @EndCorpIdCodeId)";
