@@ -157,14 +157,20 @@ namespace PRIVARA.PhdSql.Tables
         // Method: Used in recursive database selection with a bound ado.
         internal virtual phdBaseListCl<CaseZonesStruc> getByCluster(IPhdAdo ado, CaseZonesStruc struc)
         {
-            // The bound ado is swapped in only for the duration of the call; if getByCluster
-            // throws, the saved ado is not restored and later calls use the caller's ado.
+            // The bound ado is swapped in only for the duration of the call; the saved ado is
+            // restored even if getByCluster throws.
             IPhdAdo saveado = PhdAdoClass;
             PhdAdoClass = ado;
 
-            phdBaseListCl<CaseZonesStruc> localList = getByCluster(struc);
-
-            PhdAdoClass = saveado;
+            phdBaseListCl<CaseZonesStruc> localList;
+            try
+            {
+                localList = getByCluster(struc);
+            }
+            finally
+            {
+                PhdAdoClass = saveado;
+            }
 
             return localList;
         } // end of getByCluster
@@ -592,7 +598,7 @@ namespace PRIVARA.PhdSql.Tables
            from Cases.Zones";
 
             DefaultOrderBy
-                = " order by CaseZones.CorpZoneId, CaseZones.CaseCaseId, CaseZones.ApiCode";
+                = " order by CorpZoneId, CaseCaseId, ApiCode";
 
             PkDefaultOrderBy = " order by CompletionId"; // May not be needed if there is no date or linked structure fields
 
