@@ -237,14 +237,23 @@ namespace PRIVARA.PhdSql.Tables
         /// <returns>A work list containing the queried records.</returns> 
         internal virtual phdBaseListCl<CorpIdCodeEntryStruc> getByCluster(IPhdAdo ado, CorpIdCodeEntryStruc struc)
         {
-            IPhdAdo savedAdo = PhdAdoClass;
-            // The caller's ado is swapped in so the query runs on its connection, and then the
-            // instance's own ado is put back.
-            PhdAdoClass = ado;
+            phdBaseListCl<CorpIdCodeEntryStruc> primeList;
+            lock (lockObj)
+            {
+                IPhdAdo savedAdo = PhdAdoClass;
+                // The caller's ado is swapped in so the query runs on its connection, and then the
+                // instance's own ado is put back.
+                PhdAdoClass = ado;
 
-            phdBaseListCl<CorpIdCodeEntryStruc> primeList = getByCluster(struc);
-
-            PhdAdoClass = savedAdo;
+                try
+                {
+                    primeList = getByCluster(struc);
+                }
+                finally
+                {
+                    PhdAdoClass = savedAdo;
+                }
+            }
 
             return primeList;
         }
@@ -618,7 +627,7 @@ namespace PRIVARA.PhdSql.Tables
             TableName = "CorpIdCodeEntry";
             baseSelect = "select CorpIdCodeEntryId, CorpIdCodeId, IdCodeValue\r\n" +
                 "  from Corp.IdCodeEntry";
-            DefaultOrderBy = " order by CorpIdCodeEntry.CorpIdCodeId";
+            DefaultOrderBy = " order by CorpIdCodeId";
             PkDefaultOrderBy = " order by CorpIdCodeEntryId";
             
             defaultWhere = "  where (CorpIdCodeEntryId = @InCorpIdCodeEntryId)";
@@ -729,7 +738,7 @@ namespace PRIVARA.PhdSql.Tables
             // queued for the next attempt. An empty DeletedList gives a startCount of 0.
             if (PhdAdoClass.DeleteRows(TableTypeName, DeleteRowsSql) != startCount)
             {
-                throw new Exception("Number of rows do not match");
+                throw new PhdDbException("Number of rows do not match");
             }
 
             WorkList.DeletedList.Clear();
