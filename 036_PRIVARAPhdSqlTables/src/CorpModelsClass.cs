@@ -203,9 +203,9 @@ namespace PRIVARA.PhdSql.Tables
       workStruct.Sequence = PhdAdoClass.GetInt32(11);
       workStruct.SegmentValue = PhdAdoClass.GetDouble(12);
 
-      workStruct.CustomInterest = PhdAdoClass.GetDouble(13);
-      workStruct.Length = PhdAdoClass.GetInt32(14);
-      workStruct.StartDate = PhdAdoClass.GetDateTime(15);
+      workStruct.CustomInterest = 0;
+      workStruct.Length = PhdAdoClass.GetInt32(13);
+      workStruct.StartDate = PhdAdoClass.GetDateTime(14);
     }
     #endregion
     #region == private method ===============================================
