@@ -234,11 +234,10 @@ namespace PRIVARA.PhdSql.Tables.Base
             {
                 if (open)
                 {
-                    // Runs after the catch block, so the error flag is cleared before
-                    // EndTransaction and a failed write still reaches EndTransaction with the flag
-                    // false.
-                    phdAdo.TransactionError = false;
+                    // Runs after the catch block; the error flag is cleared only after
+                    // EndTransaction, so a failed write is rolled back.
                     phdAdo.EndTransaction();
+                    phdAdo.TransactionError = false;
                     if (phdAdo.State != ConnectionState.Closed)
                     {
                         phdAdo.closeConnection();

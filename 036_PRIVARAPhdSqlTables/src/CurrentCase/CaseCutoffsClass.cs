@@ -45,11 +45,9 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
         // When loading is off, the list is returned as it stands and may be null.
         if (LoadCutoffs) {
           // An empty or missing list is read from the database; a list that already has rows is
-          // replaced with a new empty one.
+          // returned as it stands.
           if (this.cutoffsList == null || this.cutoffsList.Count <= 0) {
             readCaseCutoffs();
-          } else {
-            this.cutoffsList = new phdBaseListCl<CaseCutOffsStruc>();
           }
         }
         return this.cutoffsList;
@@ -201,8 +199,8 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
       }
       finally {
         if (opened) {
-          phdAdo.TransactionError = false;
           phdAdo.EndTransaction();
+          phdAdo.TransactionError = false;
           if (phdAdo.State != ConnectionState.Closed)
             phdAdo.closeConnection();
         }
@@ -218,10 +216,10 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
         DataRow dr = dt.NewRow();
         // A scenario id of zero or less falls back to the current user's scenario.
         if (cutoffsList[i].ScenarioId <= 0)
-          dr[0] = this.currentUser.ScenarioId;
+          dr[1] = this.currentUser.ScenarioId;
         else
-          dr[0] = cutoffsList[i].ScenarioId;
-        dr[1] = cutoffsList[i].CaseId;
+          dr[1] = cutoffsList[i].ScenarioId;
+        dr[0] = cutoffsList[i].CaseId;
         dr[2] = cutoffsList[i].ProductId;
         dr[3] = cutoffsList[i].CutoffValue;
         dr[4] = cutoffsList[i].CutOffEnabled;
