@@ -572,6 +572,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 ado.AddInputParameter<DateTime>("endDay", endDate);
                 try
                 {
+                    ProductionList.Clear();
                     if (ado.State != ConnectionState.Open)
                     {
                         ado.openConnection();
