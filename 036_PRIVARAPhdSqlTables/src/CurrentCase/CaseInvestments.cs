@@ -106,7 +106,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
            get
            {
                //load all case investments for the case at one time, for the user, for Area Approach
-               if ((investmentList == null) || (investmentList.Count <= 0))
+               if ((investmentList == null) || ((investmentList.Count <= 0) && (investmentList.DeletedList.Count <= 0) && (investmentList.ListDirty == false)))
                {
                    this.getInvestments(true);
                }
@@ -138,21 +138,6 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
            //test for the existance of the invstement list 
            if (investmentList == null) { return; }
 
-           //do deletions first.
-           for (int k = (investmentList.DeletedList.Count - 1); k >= 0; k--)
-           {
-               DeleteByPk(investmentList.DeletedList[k]);
-           }
-
-           // Deletions have already run at this point. An empty list with clearPrimary set clears
-           // the primary qualifier on the server and returns without writing anything else; the
-           // flag is reset so this happens once.
-           if ((investmentList.Count <= 0) && this.clearPrimary==true)
-           {
-               this.clearPrimaryQualifier();
-               this.clearPrimary = false;
-               return;
-           }
            try
            {
                // The connection and transaction are opened here only when the caller has none.
@@ -163,6 +148,22 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                    phdAdo.openConnection();
                    phdAdo.BeginTransaction();
                    closeConn = true;
+               }
+
+               //do deletions first.
+               for (int k = (investmentList.DeletedList.Count - 1); k >= 0; k--)
+               {
+                   DeleteByPk(investmentList.DeletedList[k]);
+               }
+
+               // Deletions have already run at this point. An empty list with clearPrimary set clears
+               // the primary qualifier on the server and returns without writing anything else; the
+               // flag is reset so this happens once.
+               if ((investmentList.Count <= 0) && this.clearPrimary==true)
+               {
+                   this.clearPrimaryQualifier();
+                   this.clearPrimary = false;
+                   return;
                }
                
                // This returns true when the edits were made while the user worked on a qualifier
@@ -358,8 +359,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
        /// <summary>
        /// This clears the investment data of the user's qualifier on the server. It runs on the
-       /// connection that is already open, because it is called before writeCaseInvestment opens
-       /// one.
+       /// connection and transaction that writeCaseInvestment already has open.
        /// </summary>
        private void clearPrimaryQualifier()
        {
