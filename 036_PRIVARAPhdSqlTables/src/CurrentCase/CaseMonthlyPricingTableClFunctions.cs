@@ -153,12 +153,9 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 }
 
                 phdAdo.ExecuteReader();
-                // readRows already calls ReadReportNote. The second call here then moves to a
-                // further result set and usually falls back to a blank report note for the current
-                // case.
+                // readRows also calls ReadReportNote, so the report note is read with the notes.
                 notesList = readRows(phdAdo);
                 notesList.ListDirty = false;
-                ReadReportNote();
             }
             catch (Exception ex)
             {
@@ -384,6 +381,8 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         {
             if (notesList == null)
                 notesList = new phdBaseListCl<CaseNotesStruc>();
+            else
+                notesList.Clear();
         } // end private void newNoteList()
 
     } // end PRIVARA.PhdSql.TableCl.CaseNotes.Functions class
