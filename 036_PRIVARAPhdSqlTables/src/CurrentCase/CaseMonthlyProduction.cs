@@ -306,11 +306,10 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                     pc = FindDisplayListById(dependent.dependentProducts[i]);
                     if (pc != null)
                     {
-                        // The value is written to colLabel's index in label order, which is the
-                        // edited product and not the dependent pc.
+                        // The value is written to the dependent pc's own table column.
                         pbyIndex = productionByLabel.IndexOfKey(colLabel);
                         value = monEco.getPriorHistory(caseId, scenarioId, pc.ProductId);
-                        productionTable.Rows[0].SetField<double>(pbyIndex, value);
+                        productionTable.Rows[0].SetField<double>(pc.ColumnIndex, value);
                     }
                 }
             }
@@ -401,12 +400,11 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             DataTable dtable;
             lock (lockObj)
             {
-                // State is only rebuilt when the case or scenario changes or forceClear is set.
-                // Otherwise readMonthlyPhase adds the same products again to lists that already
-                // hold them, and the sorted lists reject the duplicate keys.
+                // Product state is always rebuilt, since readMonthlyPhase adds every product again
+                // and the sorted lists reject duplicate keys.
+                Clear();
                 if (forceClear || this.caseId != caseId || this.scenarioId != scenarioId)
                 {
-                    Clear();
                     // Dependents are cleared together with the products so that
                     // ReadDependentProducts below reloads them for the new case.
                     dependentProductsList.Clear();
@@ -700,18 +698,17 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             // This assumes the product id exists; an unknown id makes pIndex -1 and indexing
             // Values throws.
             int mIndex = productionByLabel.IndexOfKey(productionById.Values[pIndex].productLabel);
+            int cIndex = productionTable.Columns.IndexOf(productionById.Values[pIndex].productLabel);
 
             loadMonthlyValue(productionByLabel.Values[mIndex], productionById.Values[pIndex].productionDates.minFormDate);
-            // mIndex + 1 is passed as the table column; it is the product's position in label
-            // order offset by the Date column.
-            ResetProductValues(productionById.Values[pIndex], productionById.Values[pIndex].productionDates.minFormDate, mIndex + 1);
+            // The table column is found by the product's column name.
+            ResetProductValues(productionById.Values[pIndex], productionById.Values[pIndex].productionDates.minFormDate, cIndex);
 
-            // This relies on the cumulative entry coming right after its product in label sort
-            // order, which holds because its key is the product label plus a suffix.
-            if (productionByLabel.Values[mIndex + 1].IsCumable)
+            // The cumulative entry is found by its own key; products without one are skipped.
+            int cumIndex = loadMonthlyCum(productionByLabel.Values[mIndex].productLabel, productionById.Values[pIndex].productionDates.minFormDate);
+            if (cumIndex >= 0)
             {
-                loadMonthlyCum(productionByLabel.Values[mIndex].productLabel, productionById.Values[pIndex].productionDates.minFormDate);
-                ResetProductValues(productionByLabel.Values[mIndex + 1], productionById.Values[pIndex].productionDates.minFormDate, mIndex + 1);
+                ResetProductValues(productionByLabel.Values[cumIndex], productionById.Values[pIndex].productionDates.minFormDate, cIndex);
             }
         }
 
@@ -1017,7 +1014,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
             // If the start date has no row, nothing is written and the loaded values are still
             // held.
-            DataRow[] dr = productionTable.Select("Date = #" + d.ToString() + "#");
+            DataRow[] dr = productionTable.Select("Date = #" + d.ToString("s").Replace("T", " ") + "#");
             if (dr.Length == 0)
             {
                 return;
@@ -1035,6 +1032,10 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                     productionTable.Rows[ndx].SetField<double>(pc.ColumnIndex, mds.productionValues[i] *  inHistoryRange(mds.productionDates, testDate));
                 }
                 ndx++;
+                if (ndx >= productionTable.Rows.Count)
+                {
+                    break;
+                }
             }
             // Values are released after use; call reloadProductValues again before any new reset.
             mds.productionValues = null;
@@ -1045,7 +1046,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             DateTime testDate;
             int ndx;
 
-            DataRow[] dr = productionTable.Select("Date = #" + d.ToString() + "#");
+            DataRow[] dr = productionTable.Select("Date = #" + d.ToString("s").Replace("T", " ") + "#");
             if (dr.Length == 0)
             {
                 return;
@@ -1347,16 +1348,12 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                     // The sortable "s" format with the T replaced gives a "yyyy-MM-dd HH:mm:ss"
                     // literal that the DataTable expression parser reads regardless of culture.
                     String dateString = testDate.ToString("s").Replace("T", " ");
-                    // Lookups elsewhere in this class build the date literal from d.ToString() or
-                    // ToShortDateString(), which follow the current culture; they can find no row
-                    // where this format still would.
                     dr = dt.Select("Date = #" + dateString + "#"); ;
                     if (dr.Length == 0)
                     {
-                        // This returns from the whole method, not just this product, so every
-                        // later product in the list stays unfilled when one start date has no
-                        // matching row.
-                        return;
+                        // A product whose start date has no matching row is skipped; later
+                        // products in the list are still filled.
+                        continue;
                     }
 
                     ndx = dt.Rows.IndexOf(dr[0]);
@@ -1410,10 +1407,10 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             int primedateIndex;
             int maxRowIndex;
 
-            // This takes d.ToString() as a DataTable date literal under the current culture. If no
-            // row matches, the method returns without changing anything and leaves productionDates
-            // as it was.
-            DataRow[] dr = productionTable.Select("Date = #" + d.ToString() + "#");
+            // The date literal uses the sortable format, as in AddTableHistory, so it reads the
+            // same under any culture. If no row matches, the method returns without changing
+            // anything and leaves productionDates as it was.
+            DataRow[] dr = productionTable.Select("Date = #" + d.ToString("s").Replace("T", " ") + "#");
             if (dr.Length == 0)
             {
                 return;
@@ -1945,10 +1942,9 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 {
                     ecd = new EclChangedData();
                     ecd.ColumnIndex = pc.ColumnIndex;
-                    arrayNdx = productionByLabel.IndexOfKey(pc.ColumnLabel);
-                    // The cumulative flag is read from production[arrayNdx + 1], which mixes a
-                    // label sort index with list order; it matches only when the two orders agree.
-                    if (production[arrayNdx + 1].IsCumable)
+                    arrayNdx = productionByLabel.IndexOfKey(pc.ColumnLabel.Trim() + " " + cumColExt);
+                    // The product has a cumulative column when its cumulative key is present.
+                    if (arrayNdx >= 0)
                     {
                         // The cumulative column is taken to be the next table column after the
                         // product's own.

@@ -873,7 +873,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             str =
                 str.Replace("#compId#", compId.ToString()).
                         Replace("#prodId#", prodId.ToString()).
-                        Replace("#date#", "#" + d.ToString() + "#");
+                        Replace("#date#", "#" + d.ToString("s").Replace("T", " ") + "#");
             rows = updateTable.Select(str);
             if (rows.Length != 0)
                 dr = rows[0];
