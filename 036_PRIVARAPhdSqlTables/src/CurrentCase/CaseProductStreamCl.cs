@@ -129,7 +129,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
         /// <summary>
         /// This is a cache of deck lists per qualifier type, filled on demand by getDecks.
-        /// deleteProdStreamDeck sends the ids of every deck held here, both current and deleted.
+        /// deleteProdStreamDeck sends the ids of the removed decks held here and of those marked for deletion.
         /// </summary>
         SortedList<CorpQualifierTypeEnum, ProdStreamDeckListCl> prodStreamDeckLists
             = new SortedList<CorpQualifierTypeEnum, ProdStreamDeckListCl>();
@@ -1132,8 +1132,8 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         }
 
         /// <summary>
-        /// Deletes in one call every deck held in the per-qualifier cache. This covers both the
-        /// removed decks and the decks still in the lists. The ids go to the procedure as one
+        /// Deletes in one call the decks held in the per-qualifier cache that were removed or are
+        /// marked for deletion. The ids go to the procedure as one
         /// comma-separated string. When the cache is empty, as it is until getDecks runs, nothing
         /// is sent.
         /// </summary>
@@ -1160,6 +1160,10 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 psdList = prodStreamDeckLists.Values[i];
                 for (int j = psdList.Count - 1; j >= 0; --j)
                 {
+                    if (psdList[j].Status != RecordStatus.Delete)
+                    {
+                        continue;
+                    }
                     if (sb.Length > 0)
                     {
                         sb.Append(", ");
@@ -1658,6 +1662,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
             for (int i = 0; i < cpsCl.caseProductStreamList.Count; ++i)
             {
+                psdList = new ProdStreamDeckListCl();
                 psdListWork = cpsCl.caseProductStreamList[i].ProdStreamDeckList;
                 for (int j = 0; j < psdListWork.Count; ++j)
                 {
@@ -1695,12 +1700,12 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             {
                 psdListWork = cpsCl.caseProductStreamList[i].ProdStreamDeckList;
                 psdListHasData = false;
+                psdList = new ProdStreamDeckListCl();
                 for (int j = 0; j < psdListWork.Count; ++j)
                 {
                     if (psdListWork[j].CorpQualifierType == qualType)
                     {
                         psdListHasData = true;
-                        psdList = new ProdStreamDeckListCl();
                         psdList.AddFromRead(psdListWork[j]);
                     }
                 }
@@ -2200,7 +2205,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 // by a list of stream ids read from corp.Stream.
                 if (caseProductStreamList[i].CorpStreamId == 2)
                 {
-                    if (caseProductStreamList[0].CorpQualifierId == currentUser.PricesQualiferId)
+                    if (caseProductStreamList[i].CorpQualifierId == currentUser.PricesQualiferId)
                     {
                         caseProductStreamList[i].Status = RecordStatus.Delete;
                         caseProductStreamList.RemoveAt(i);
