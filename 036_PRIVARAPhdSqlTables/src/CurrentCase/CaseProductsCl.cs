@@ -56,9 +56,8 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
     internal phdBaseListCl<CaseProductStruc> readCaseProductsByQualifierAlternate(int ScenId, int qualId, int caseId)
     {
       phdBaseListCl<CaseProductStruc> retList = new phdBaseListCl<CaseProductStruc>();
-      // Starts as true, so the finally block closes any open connection, including one the caller
-      // opened.
-      bool opened = true;
+      // Starts as false, so the finally block closes only a connection this method opened.
+      bool opened = false;
       this.phdAdo.clearParameters();
       this.phdAdo.AddInputParameter<int>("inScenId", ScenId);
       this.phdAdo.AddInputParameter<int>("inQualId", qualId);
@@ -100,7 +99,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
     /// <param name="caseId">Int case id.</param>
     internal void readCaseProductsByQualifier(int ScenId, int qualId, int caseId)
     {
-      bool opened = true;
+      bool opened = false;
       this.NewProductList();
       this.phdAdo.clearParameters();
       this.phdAdo.AddInputParameter<int>("inScenId", ScenId);
@@ -140,7 +139,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
     internal void readCaseProducts(int ScenId, int caseId)
     {
 
-      bool opened = true;
+      bool opened = false;
       this.NewProductList();
       this.phdAdo.clearParameters();
       this.phdAdo.AddInputParameter<int>("inScenId", ScenId);
