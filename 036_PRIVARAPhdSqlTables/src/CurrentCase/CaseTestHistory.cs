@@ -37,8 +37,8 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         internal CaseTestHistory(int caseId)
             : base()
         {
-            CaseCaseId = caseId;
             ProductionList = new SortedList<CaseTestHistKeyStruc, phdBaseListCl<CaseTestHistValueStruc>>();
+            CaseCaseId = caseId;
         }
 
         /// <summary>
@@ -492,10 +492,12 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         {
             if (newSort == HistorySort)
                 return;
+            HistorySort = newSort;
 
             // The row count is kept so the reload under the new sort shows as many rows as before.
             Int32 rowCount = productionTable.Rows.Count;
             productionTable.Rows.Clear();
+            startRow = 0;
 
             // The completion list is stored first so getProduction sees no change and does not
             // clear the table again.
@@ -534,7 +536,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
             // The comparison depends on order, so the same ids in another order count as a change.
             // When they differ, the new ids are stored as a side effect.
-            if (loadedCompletions.Count != completionIds.Count)
+            if (completionIds == null || loadedCompletions.Count != completionIds.Count)
             {
                 areEqual = false;
             }
@@ -965,8 +967,8 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             // is reloaded.
             Int32 nRows = startRow;
             Clear();
+            getProduction(completionIds, caseCaseId, "Cases.loadTestHistoryTable", "Cases.LoadTestDates", nRows);
             startRow = nRows;
-            getProduction(completionIds, caseCaseId, "Cases.loadTestHistoryTable", "Cases.LoadTestDates", startRow);
         }
 
         public override DataRow SetProductValue(Int32 index, string colLabel, Double newValue, Boolean isForecastCell = false)
@@ -1086,9 +1088,10 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
             if (addDateTime(d, t))
             {
-                // NewRow runs addDateTime again for the same date and time, which by now has just
-                // been inserted, so that inner call returns null.
-                row = NewRow(rowIndex, wellNumber, completionId, d, t);
+                // The date and time have just been recorded by addDateTime, so the row is primed
+                // and inserted here directly.
+                row = PrimeRowDefaults(wellNumber, completionId, d, t);
+                productionTable.Rows.InsertAt(row, rowIndex);
 
                 FindColumnIndex(colLabel, out index, out statusIndex);
 
