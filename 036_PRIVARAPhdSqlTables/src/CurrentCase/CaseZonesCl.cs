@@ -91,7 +91,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
         return;
       if (!zonesList.ListDirty)
         return;
-      if (zonesList.Count <= 0)
+      if (zonesList.Count <= 0 && zonesList.DeletedList.Count <= 0)
         return;
 
       try {
@@ -110,6 +110,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
               // database-assigned id.
               oldZoneId = structure.CompletionId;
               structure.CompletionId = UpsertCaseZones(structure);
+              structure.Status = RecordStatus.Clean;
               // Structs are value copies, so the changed copy has to be written back into the
               // list.
               zonesList[i] = structure;
@@ -117,6 +118,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
               break;
             case RecordStatus.Change:
               UpsertCaseZones(structure);
+              structure.Status = RecordStatus.Clean;
               zonesList[i] = structure;
               break;
           }
@@ -152,7 +154,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
         // All ids go as one comma-separated string parameter, for example "3, 9, 15", which the
         // split function turns into rows.
         phdAdo.AddInputParameter<string>("idStr", sb.ToString());
-        phdAdo.CmdText = "delete from Cases.Zones\r\n          from Cases.Zones t \r\n          inner join dbo.DelimitedSplit(@idStr, ',') ds on \r\n            ds.Item = t.CaseZonesId; ";
+        phdAdo.CmdText = "delete from cases.completion\r\n          from cases.completion t \r\n          inner join dbo.DelimitedSplit(@idStr, ',') ds on \r\n            ds.Item = t.CompletionId; ";
         phdAdo.ExecuteNonQuery();
       }
       zonesList.DeletedList.Clear();
@@ -200,6 +202,8 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
           // completion id.
           caseTh.ProductionList.RemoveAt(k);
           caseTh.ProductionList.Add(keyStruc, valueStruc);
+          // Entries may have shifted, so the same position is checked again.
+          k--;
         }
       }
     }
