@@ -873,10 +873,10 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             histStruc = new CaseTestHistValueStruc();
             histStruc.TestDate = startDate;
             histStruc.TestTime = new TimeSpan();
-            // Only an exact match on the start date at time zero starts the range; a start date
-            // with no record at midnight gives an empty list.
+            // The range starts at the first record on or after the start date at time zero.
             histIndex = hValueCl.BinarySearch(histStruc);
-            if (histIndex >= 0 && hValueCl.Count > 0)
+            if (histIndex < 0) histIndex = ~histIndex;
+            if (histIndex < hValueCl.Count)
             {
                 // Records are taken in list order until one is past endDate or the list ends.
                 while (hValueCl[histIndex].TestDate <= endDate)
