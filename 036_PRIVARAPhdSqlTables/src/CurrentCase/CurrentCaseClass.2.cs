@@ -574,7 +574,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 // Comments are fetched only when the list is empty and not dirty, so unsaved local
                 // edits are not overwritten by a reload.
                 if (graphComments.WorkList == null || graphComments.WorkList.Count <= 0)
-                    if (!graphComments.WorkList.ListDirty)
+                    if (graphComments.WorkList == null || !graphComments.WorkList.ListDirty)
                         graphComments.getAll(CaseCaseId);
                 return graphComments.WorkList;
             }
