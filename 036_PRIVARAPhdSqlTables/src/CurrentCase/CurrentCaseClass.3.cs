@@ -517,7 +517,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         }
 
         /// <summary>
-        /// Walks the qualifier sequence of the scenario in the order the reader returns it. The new
+        /// Walks the qualifier sequence of the scenario in QualifierSequence order. The new
         /// qualifier is allowed only if it is found before the qualifier that currently holds the
         /// data, so a qualifier later in the sequence cannot take over.
         /// </summary>
@@ -531,7 +531,8 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             phdAdo.CmdText = "select csq.QualifierSequence, csq.CorpQualifierId \r\n" +
                              "          from Corp.ScenarioQualifierLink csq\r\n" +
                              "          where csq.CorpScenarioId = @inScenId and \r\n" +
-                             "                csq.CorpQualifierTypeId = @inqualTypeId;";
+                             "                csq.CorpQualifierTypeId = @inqualTypeId\r\n" +
+                             "          order by csq.QualifierSequence;";
             phdAdo.ExecuteReader();
             while (phdAdo.Read())
             {
@@ -879,9 +880,10 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                                 break;
                             case RecordStatus.Delete:
                                 deleteModelProjection(ref cppStruc);
-                                // RemoveAt shifts later items down while i still advances, so the
-                                // item that moves into slot i is not visited on this pass.
+                                // RemoveAt shifts later items down, so i is stepped back to visit
+                                // the item that moves into slot i.
                                 cppStruc.modelProjections.RemoveAt(i);
+                                i--;
                                 break;
                         }
                         // Segments are written separately only when the projection row itself was
