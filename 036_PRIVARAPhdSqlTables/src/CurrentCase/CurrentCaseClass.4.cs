@@ -198,10 +198,10 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
 			this.setupCaseProjectQualRead(qualId);
 
 			// If the same positive qualifier is already loaded, nothing is reread. Any other
-			// positive qualifier clears the list before reading. With qualId 0 the list is not
-			// cleared here.
-			if (this.caseProjections.Count > 0 && qualId > 0) {
-				if (qualId == this.caseProjections[0].CorpQualifierId) {
+			// positive qualifier clears the list before reading. With qualId 0 the list is
+			// cleared and read again.
+			if (this.caseProjections.Count > 0) {
+				if (qualId > 0 && qualId == this.caseProjections[0].CorpQualifierId) {
 					return;
 				} else {
 					if (qualId == 0) {
