@@ -80,7 +80,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
          // An incremental case can hold a scenario row whose case id belongs to the base case; in
          // that event the row is saved under the current case, so the base case row is left
          // untouched.
-         if (struc.CaseCaseId != currentUser.CurrentCaseId && CurrentCaseClassInstance.IsIncremental)
+         if (struc.CaseCaseId != currentUser.CurrentCaseId && IsIncremental)
          {
             caseId = currentUser.CurrentCaseId;
          }
@@ -344,9 +344,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
       {
          int conventionId = CaseGenInfo.WorkList[0].CorpConventionId;
          // Unit conversions are read once for each convention. They are read again only when the
-         // first cached row's convention differs from the one last loaded. The cache is keyed on
-         // holdConventionId, not on the current case convention, so a change of convention alone
-         // does not trigger a reread.
+         // first cached row's convention differs from the current case convention.
          if (conventionUnitsList.Count < 1)
          {
             readConventionUnitList(conventionId);
@@ -354,7 +352,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
          }
          else
          {
-            if (conventionUnitsList[0].CorpConventionId != holdConventionId)
+            if (conventionUnitsList[0].CorpConventionId != conventionId)
             {
                conventionUnitsList.Clear();
                readConventionUnitList(conventionId);
@@ -830,10 +828,10 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
          {
             if (multiplier != null)
             {
-               if (multiplier.multiplierList != null)
+               if (multiplier.multiplierList != null && multiplier.multiplierList.Count > 0)
                {
                   // The first multiplier holds the default; readRows makes sure an entry exists
-                  // after a read, but after Clear the list is empty and indexing it throws.
+                  // after a read, but after Clear the list is empty and the default is returned.
                   return multiplier.multiplierList[0].DefaultVolumeValue;
                }
             }
@@ -843,7 +841,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
          {
             if (multiplier != null)
             {
-               if (multiplier.multiplierList != null)
+               if (multiplier.multiplierList != null && multiplier.multiplierList.Count > 0)
                {
                   var tmp = multiplier.multiplierList[0];
                   tmp.DefaultVolumeValue = value;
