@@ -74,9 +74,10 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 					if (multiplier != null)
 						multiplier.writeMultipliers("cases.upsert_CaseMultipliers", "cases.VolumeMultiplierType", "Unable to save Case Multipliers.");
 
+					bool fiscalPrimaryClearPending = clearFiscalModelsPrimary;
 					// Fiscal model links are rewritten from the tree only when they are not
-					// incremental. This consumes the clearFiscalModelsPrimary request, which stops
-					// the static variables write below from running on this save.
+					// incremental. This consumes the clearFiscalModelsPrimary request; the copy kept
+					// above still stops the static variables write below on this save.
 					if (FiscalModelsIsIncremental == false)
 					{
 						FiscalModelsClass.FiscalModelsClassInstance.SetCaseLinksFromTree(phdAdo, clearFiscalModelsPrimary, caseOverRides, fiscalModelsQualId);
@@ -87,9 +88,9 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 					writeCaseReferenceLines();
 
 					// Static variables are written only when no fiscal model primary clear was
-					// pending at this point. The flag is then reset so it never carries into the
+					// pending before the fiscal model step. The flag is then reset so it never carries into the
 					// next save.
-					if (clearFiscalModelsPrimary == false)
+					if (fiscalPrimaryClearPending == false)
 						MCTStaticVariablesClass.MCTStaticVariablesClassInstance.setAll(phdAdo);
 					clearFiscalModelsPrimary = false;
 
