@@ -371,7 +371,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             // throws if the registry holds a non-integer value.
             Object CaseLock = Microsoft.Win32.Registry.GetValue("HKEY_CURRENT_USER\\Software\\PRIVARA Consultants\\PHD", "CaseLockOn", 1);
 
-            if  (((int)CaseLock == 0) || fromGlobalEditor)
+            if  (((CaseLock != null) && ((int)CaseLock == 0)) || fromGlobalEditor)
             {
                 readWrite = true;
                 return;
