@@ -80,7 +80,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             key.QualifierId = struc.QualifierId;
 
             //if it is in the list, leave.
-            if (QualifiersLoadedList.BinarySearch(struc.QualifierId) == 0) qualifierAlreadyLoaded = true;
+            if (QualifiersLoadedList.BinarySearch(struc.QualifierId) >= 0) qualifierAlreadyLoaded = true;
 
             //look to see if we've already edited this case's qualifier and product
             ndx = graphSegmentInfoLists.Keys.IndexOf(key);
@@ -847,7 +847,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             else
             {
                 //Any qualifier loaded will remain in memory: changing to a new scenario/case will clear the list
-                if (QualifiersLoadedList.BinarySearch(struc.QualifierId) == 0)
+                if (QualifiersLoadedList.BinarySearch(struc.QualifierId) >= 0)
                 {
                     qualifierAlreadyLoaded = true;
                 }
