@@ -224,6 +224,8 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         private bool addGraphRow(ref GraphStruc struc)
         {
             bool haveGraph = false;
+            if (graphList == null)
+                graphList = new phdBaseListCl<GraphStruc>();
             for (int ndx = 0; ndx < graphList.Count; ndx++)
             {
                 if (string.Compare(struc.Label.Trim(), graphList[ndx].Label.Trim(), true) == 0)
@@ -243,6 +245,16 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             graphList.AddFromRead(struc);
             graphList.Sort();
             return haveGraph;
+        }
+
+        private int findGraphIndex(int graphId)
+        {
+            for (int i = 0; i < graphList.Count; i++)
+            {
+                if (graphList[i].GraphId == graphId)
+                    return i;
+            }
+            return -1;
         }
 
         public void Clear()
@@ -566,12 +578,19 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                             // An index of zero comes from the single-record save. The graph is
                             // added to the list only when no graph of the same label (trimmed,
                             // case-insensitive) is there yet; addGraphRow returns true for a
-                            // duplicate, and then slot 0 is overwritten.
+                            // duplicate, and then the entry of that label is replaced.
                             if (ndx == 0)
                             {
                                 if (addGraphRow(ref struc))
                                 {
-                                    graphList[ndx] = struc;
+                                    for (int i = 0; i < graphList.Count; i++)
+                                    {
+                                        if (string.Compare(struc.Label.Trim(), graphList[i].Label.Trim(), true) == 0)
+                                        {
+                                            graphList[i] = struc;
+                                            break;
+                                        }
+                                    }
                                 }
                             }
                             else
@@ -585,9 +604,10 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                     case RecordStatus.Change:
                         {
                             UpsertGraph(ref struc, ado);
-                            if (ndx >= 0)
+                            int pos = findGraphIndex(struc.GraphId);
+                            if (pos >= 0)
                             {
-                                graphList[ndx] = struc;
+                                graphList[pos] = struc;
                             }
                             else
                             {
@@ -1010,7 +1030,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 IRLinkedData.Values[ndx].Clear();
                 // The key is kept and its value set to null, so that GetLinkedData reloads the
                 // list on the next request.
-                IRLinkedData.Values[ndx] = null;
+                IRLinkedData[graphId] = null;
             }
         }
 
@@ -1036,7 +1056,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             }
             else
             {
-                IRLinkedData.Values[index] = linkedListCl;
+                IRLinkedData[graphId] = linkedListCl;
             }
         }
 
@@ -1164,7 +1184,9 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             workStruct.BackEndColor = ColorConvert.RBGToColor(ado.GetInt32(23));
             workStruct.GraphStartColor = ColorConvert.RBGToColor(ado.GetInt32(24));
             workStruct.GraphEndColor = ColorConvert.RBGToColor(ado.GetInt32(25));
+            workStruct.TitleScenarioIdOne = ado.GetInt32(26);
             workStruct.TitleQualifierIdOne = ado.GetInt32(27);
+            workStruct.TitleScenarioIdTwo = ado.GetInt32(28);
             workStruct.TitleQualifierIdTwo = ado.GetInt32(29);
             workStruct.GridColor = ColorConvert.RBGToColor(ado.GetInt32(30));
             workStruct.BackBitMapId = ado.GetInt32(31);
@@ -1691,8 +1713,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 graphTitleStruct.FontFamily = graphTemplateStruc.GraphTitleList[ndx].FontFamily;
                 graphTitleStruct.FonstSize = graphTemplateStruc.GraphTitleList[ndx].FontSize;
                 graphTitleStruct.FontColor = graphTemplateStruc.GraphTitleList[ndx].FontColor;
-                if (graphTitleStruct.titleLines == null)
-                    graphTitleStruct.titleLines = new phdBaseListCl<GraphTitleLinesStruc>(50);
+                graphTitleStruct.titleLines = new phdBaseListCl<GraphTitleLinesStruc>(50);
                 graphTitleStruct.titleLines.Clear();
                 //Graph Titles Lines
                 for (int lineNdx = 0; lineNdx <
