@@ -253,6 +253,8 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 phdAdo = ado;
             }
 
+            try
+            {
             foreach (KeyValuePair<CaseGraphId, phdBaseListCl<GraphScenarioStruc>> dic in graphScenarioLists)
             {
                 list = dic.Value;
@@ -285,10 +287,14 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 }
             }
 
-            // If an upsert throws, this restore is skipped and the passed ado stays in place.
-            if ( ado != null )
+            }
+            finally
             {
-                phdAdo = tmpAdo;
+                // The original ado is restored even when a delete or upsert throws.
+                if ( ado != null )
+                {
+                    phdAdo = tmpAdo;
+                }
             }
         }
 
