@@ -92,7 +92,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         /// 
         public Base.phdBaseListCl<GraphTitleStruc> getAll(int graphId)
         {
-            bool closeWhenDone = true;
+            bool closeWhenDone = false;
 
             // Parameters are set before the connection is opened, so a failure while opening is
             // also reported as a read failure.
@@ -247,7 +247,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                             // An id of -1 makes the upsert procedure insert; the new id comes back
                             // through its output parameter.
                             struc.GraphTitleId = -1;
-                            struc.GraphTitleId = UpsertGraphTitle(ref struc);
+                            struc.GraphTitleId = UpsertGraphTitle(ref struc, ado);
                             //Title lines
                             if (struc.titleLines != null && struc.titleLines.Count > 0)
                             {
@@ -269,9 +269,9 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                     case RecordStatus.Change:
                         if (struc.GraphId > 0)
                         {                            
-                            UpsertGraphTitle(ref struc);
+                            UpsertGraphTitle(ref struc, ado);
                             //Title lines
-                            if (struc.titleLines != null && struc.titleLines.Count > 0)
+                            if (struc.titleLines != null)
                             {                               
                                 SaveGraphTileLinesList(ado, struc.titleLines, struc.GraphTitleId);
                             }
@@ -282,7 +282,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                     // greater than 0.
                     case RecordStatus.Delete:
                         if (struc.GraphId > 0)
-                            DeleteSingle(struc);
+                            DeleteSingle(struc, ado);
                         struc.Clear();
                         break;
                 }
@@ -349,9 +349,9 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                             {
                                 if (tempStruc.titleLines[j].Status != RecordStatus.Clean && tempStruc.GraphId > 0)
                                 {
-                                    // A title id of exactly 1 is treated as not yet stored and is
+                                    // A title id of -1 is treated as not yet stored and is
                                     // inserted with id -1.
-                                    if (tempStruc.GraphTitleId == 1)
+                                    if (tempStruc.GraphTitleId == -1)
                                     {
                                         tempStruc.Status = RecordStatus.Insert;
                                         tempStruc.GraphTitleId = -1;
@@ -407,7 +407,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                             {
                                 UpsertGraphTitle(ref tempStruc, ado);
                                 graphTitles[i] = tempStruc;
-                                if (graphTitles[i].titleLines != null && graphTitles[i].titleLines.Count > 0)
+                                if (graphTitles[i].titleLines != null)
                                 {
                                     SaveGraphTileLinesList(ado, graphTitles[i].titleLines, tempStruc.GraphTitleId);
                                 }
@@ -465,7 +465,11 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 ado.CmdText = @"delete from phdGrp.TitleLines
           from phdGrp.TitleLines t 
           inner join dbo.DelimitedSplit(@idStr, ',') ds on 
-            ds.Item = t.GraphTitleLinesId; ";
+            ds.Item = t.GraphTitleId;
+          delete from phdGrp.Title
+          from phdGrp.Title g
+          inner join dbo.DelimitedSplit(@idStr, ',') ds on 
+            ds.Item = g.GraphTitleId; ";
                 ado.ExecuteNonQuery();
             }
         }
@@ -499,6 +503,19 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
            where (GraphTitleId = @inGraphTitleId);";
             phdAdo.CmdType = System.Data.CommandType.Text;
             phdAdo.ExecuteNonQuery();
+        }
+        /// <summary>
+        /// Only delete the GraphTitle, on the given connection.
+        /// </summary>
+        private void DeleteSingle(GraphTitleStruc struc, Framework.Dal.IPhdAdo ado)
+        {
+            ado.clearParameters();
+            ado.AddInputParameter<int>("InGraphTitleId", struc.GraphTitleId);
+
+            ado.CmdText = @"delete from graphTitle 
+           where (GraphTitleId = @inGraphTitleId);";
+            ado.CmdType = System.Data.CommandType.Text;
+            ado.ExecuteNonQuery();
         }
         /// <summary>
         /// Inserts when GraphTitleId is -1, otherwise updates, and returns the id from outAutoId.
