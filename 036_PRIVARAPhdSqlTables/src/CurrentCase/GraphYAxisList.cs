@@ -31,8 +31,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             this.Clear();
             this.sqg = new SequenceGenerator(1, 1);
             base.ReadProductList(qualId);
-            // The list must be sorted here because ReadRows searches it with BinarySearch while
-            // adding.
+            // The list is sorted here so that it is returned in sort order.
             this.productList.Sort();
         }
 
@@ -46,15 +45,19 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 this.productList.AddFromRead(workStruc);
             }
             // Products from the second result set are added only when not already present.
-            // BinarySearch relies on the list being in sort order, so rows added out of order can
-            // make later searches miss.
+            // BinarySearch relies on the list being in sort order, so the list is kept sorted
+            // while these rows are added.
             if (this.ado.NextResultSet())
             {
+                this.productList.Sort();
                 while (this.ado.Read())
                 {
                     workStruc = fillWorkStruct();
                     if (this.productList.BinarySearch(workStruc) < 0) // if this readin corp prod with id that is not already read ie value not found, so it is new
+                    {
                         this.productList.AddFromRead(workStruc);
+                        this.productList.Sort();
+                    }
                 }
             }
             // Rows of the third result set are added without a duplicate check.
