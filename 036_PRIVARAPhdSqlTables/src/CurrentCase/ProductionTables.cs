@@ -641,9 +641,8 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 }
                 productionTable.Columns.Add(d);
             }
-            // Status columns start right after RecordStatus. AddRowUpdate scans from this index to
-            // the end, so every column added after it is treated as a status column, including
-            // OrigDate and OrigTime.
+            // Status columns start right after RecordStatus. AddRowUpdate scans from this index up
+            // to OrigDate, so OrigDate and OrigTime are not treated as status columns.
             startProductStatus = productionTable.Columns.IndexOf("RecordStatus") + 1;
             for (int i = startIndex; i < DisplayList.Count; i++)
             {
@@ -746,7 +745,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         {
             int statusIndex = row.Field<int>(recordStatusIndex);
             DataRow rNew;
-            for (int i = startProductStatus; i < productionTable.Columns.Count; i++)
+            for (int i = startProductStatus; i < productionTable.Columns.IndexOf("OrigDate"); i++)
             {
                 // Each status column holding 1, 2 or 3 adds one row to updateTable. Any other
                 // value is ignored.
@@ -754,15 +753,18 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 {
                     case 1: // Insert
                         rNew = updateTable.NewRow();
-                        updateTable.Rows.Add(rNew);
+                        if (primeUpdateRow(rNew, row, productionTable.Columns[i].ColumnName, CurrentUserClass.Instance.CurrentCaseId, (RecordStatus)1))
+                            updateTable.Rows.Add(rNew);
                         break;
                     case 2: // Update
                         rNew = updateTable.NewRow();
-                        updateTable.Rows.Add(rNew);
+                        if (primeUpdateRow(rNew, row, productionTable.Columns[i].ColumnName, CurrentUserClass.Instance.CurrentCaseId, (RecordStatus)2))
+                            updateTable.Rows.Add(rNew);
                         break;
                     case 3: // Delete
                         rNew = updateTable.NewRow();
-                        updateTable.Rows.Add(rNew);
+                        if (primeUpdateRow(rNew, row, productionTable.Columns[i].ColumnName, CurrentUserClass.Instance.CurrentCaseId, (RecordStatus)3))
+                            updateTable.Rows.Add(rNew);
                         break;
                 }
             }
