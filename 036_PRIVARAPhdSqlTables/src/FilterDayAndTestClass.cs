@@ -96,7 +96,9 @@ namespace PRIVARA.PhdSql.Tables
         {
 		 	bool dbOpen = false;
 
-            // getAll does not take lockObj, so it can run alongside setDays on the same instance.
+            // getAll takes lockObj, so it cannot run alongside setDays on the same instance.
+            lock (this.lockObj)
+            {
             this.Clear();
             this.PrepRead();
 
@@ -119,6 +121,7 @@ namespace PRIVARA.PhdSql.Tables
             }
 
 			return this.workList;
+            }
         }
 
         private void FillTimes()
