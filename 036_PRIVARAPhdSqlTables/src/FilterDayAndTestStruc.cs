@@ -52,7 +52,9 @@ namespace PRIVARA.PhdSql.Tables {
 
       // need to override this because equality is overloaded
       public override int GetHashCode() {
-         return base.GetHashCode();
+         unchecked {
+            return ( ( Label == null ? 0 : Label.GetHashCode() ) * 397 ) ^ NumberOfDays;
+         }
       }
 
       /// <summary>
