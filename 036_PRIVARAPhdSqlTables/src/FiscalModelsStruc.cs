@@ -121,7 +121,7 @@ namespace PRIVARA.PhdSql.Tables
 
         public override bool Equals(object struc)
         {
-            return Equals((FiscalModelsStruc)struc);
+            return struc is FiscalModelsStruc && Equals((FiscalModelsStruc)struc);
         }
 
         public static bool operator ==(FiscalModelsStruc leftSide, FiscalModelsStruc rightSide)
