@@ -76,7 +76,7 @@ namespace PRIVARA.PhdSql.Tables
           if (curKey != posKey)
           {
             fillProductStructure(gp, prList);
-            posKey = curKey;
+            curKey = posKey;
           }
 
           int comKey = PhdAdoClass.GetInt32(57);
