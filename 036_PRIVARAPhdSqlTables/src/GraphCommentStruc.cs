@@ -268,7 +268,7 @@ namespace PRIVARA.PhdSql.Tables
 
 
     /// <summary>
-    /// Covers the ids, the product link, placement, table style and width, the pointer flag, the
+    /// Covers the ids, the product link, placement, table style, width and height, the pointer flag, the
     /// text and QualifierId. ScenarioId, CorpStreamId, SomeInterest, Opacity, ProdColor, Status and
     /// NextInsertedId take no part, so records that differ only in those compare equal.
     /// </summary>
@@ -351,6 +351,11 @@ namespace PRIVARA.PhdSql.Tables
         }
 
         if (this.TableWidth != struc.TableWidth)
+        {
+            return false;
+        }
+
+        if (this.TableHeigth != struc.TableHeigth)
         {
             return false;
         }
