@@ -152,10 +152,16 @@ namespace PRIVARA.PhdSql.Tables {
         /// put back afterwards.
         /// </summary>
         internal virtual phdBaseListCl<GraphProductData> getByCluster(IPhdAdo ado, GraphProductData struc) {
-            IPhdAdo temp = this.PhdAdoClass;
-            this.PhdAdoClass = ado;
-            phdBaseListCl<GraphProductData> aList = this.getByCluster(struc);
-            this.PhdAdoClass = temp;
+            phdBaseListCl<GraphProductData> aList;
+            lock(lockObj) {
+                IPhdAdo temp = this.PhdAdoClass;
+                this.PhdAdoClass = ado;
+                try {
+                    aList = this.getByCluster(struc);
+                } finally {
+                    this.PhdAdoClass = temp;
+                }
+            }
             return aList;
         }
 
@@ -365,15 +371,26 @@ namespace PRIVARA.PhdSql.Tables {
 
         /// <summary>
         /// The record is matched on GraphProductId alone, so GraphId plays no part in the delete.
-        /// No connection is opened here, so the caller must pass one that is already open.
+        /// The connection is opened here only if it is not already open, and then closed again.
         /// </summary>
         internal void DeleteGraphProduct(ref GraphProductData struc, IPhdAdo phdAdo) {
+            bool localAdo = false;
             phdAdo.clearParameters();
             phdAdo.AddInputParameter("inGraphProductId", struc.GraphProductId);
             phdAdo.CmdText = @"delete from phdGrp.Products
              where (GraphProductId = @inGraphProductId);";
             phdAdo.CmdType = CommandType.Text;
-            phdAdo.ExecuteNonQuery();
+            if(phdAdo.State != ConnectionState.Open) {
+                phdAdo.openConnection();
+                localAdo = true;
+            }
+            try {
+                phdAdo.ExecuteNonQuery();
+            } finally {
+                if(localAdo) {
+                    phdAdo.closeConnection();
+                }
+            }
         }
 
 
@@ -585,7 +602,7 @@ namespace PRIVARA.PhdSql.Tables {
  MaxY, PlotDaily, ProdType,
  PlotCum
   from phdGrp.Products";
-            this.DefaultOrderBy = " order by GraphProduct.GraphId, GraphProduct.GraphProductId";
+            this.DefaultOrderBy = " order by GraphId, GraphProductId";
             this.PkDefaultOrderBy = " order by GraphId, GraphProductId";
             this.defaultWhere = "  where (GraphId = @InGraphId and GraphProductId = @InGraphProductId)";
             this.defaultRange = " where (GraphId >= @StartGraphId and GraphId <= @EndGraphId and GraphProductId = @StartGraphProductId and GraphProductId = @EndGraphProductId)";
@@ -602,8 +619,8 @@ namespace PRIVARA.PhdSql.Tables {
         /// 9.
         /// </summary>
         protected override void fillWorkStruct() {
-            this.workStruct.GraphId = this.PhdAdoClass.GetInt32(1);
-            this.workStruct.GraphProductId = this.PhdAdoClass.GetInt32(0);
+            this.workStruct.GraphId = this.PhdAdoClass.GetInt32(0);
+            this.workStruct.GraphProductId = this.PhdAdoClass.GetInt32(1);
             this.workStruct.ProductOrder = this.PhdAdoClass.GetInt32(4);
             this.workStruct.GraphHistory = this.PhdAdoClass.GetBoolean(6);
             this.workStruct.GraphForcast = this.PhdAdoClass.GetBoolean(7);
@@ -710,8 +727,8 @@ namespace PRIVARA.PhdSql.Tables {
 
         /// <summary>
         /// Reads one product from a wider joined row whose product columns start at offset 38. The
-        /// column indexes are the same as in the other fillWorkStruct, shifted by offset; for
-        /// example MinY is read at 38 + 14 = 52.
+        /// column indexes are the same as in the other fillWorkStruct, shifted by offset, except that
+        /// GraphProductId comes first and GraphId second; for example MinY is read at 38 + 14 = 52.
         /// </summary>
         internal GraphProductData fillWorkStruct(IPhdAdo PhdAdoClass) {
             this.workStruct.GraphProductId = PhdAdoClass.GetInt32(offset);
