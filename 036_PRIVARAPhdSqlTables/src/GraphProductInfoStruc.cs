@@ -194,7 +194,7 @@ namespace PRIVARA.PhdSql.Tables
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return CaseCaseId.GetHashCode();
 		}
 
 		// Implement IEquatable<GraphProductInfoStruc> Interface
