@@ -60,9 +60,8 @@ namespace PRIVARA.PhdSql.Tables.GraphProducts
                     data.UnitsN = ado.GetInt32(3);
                     data.UnitsD = ado.GetInt32(4);
                     data.UnitsNLabel = ado.GetString(5).Trim();
-                    // Column 6 is also written to UnitsNLabel, so the value from column 5 is
-                    // replaced and only column 6 ends up in that property.
-                    data.UnitsNLabel = ado.GetString(6).Trim();
+                    // Column 6 holds the denominator label and is written to UnitsDLabel.
+                    data.UnitsDLabel = ado.GetString(6).Trim();
 
                     this.workList.AddFromRead(data);
                 }
@@ -118,7 +117,7 @@ namespace PRIVARA.PhdSql.Tables.GraphProducts
                     data.UnitsN = ado.GetInt32(3);
                     data.UnitsD = ado.GetInt32(4);
                     data.UnitsNLabel = ado.GetString(5).Trim();
-                    data.UnitsNLabel = ado.GetString(6).Trim();
+                    data.UnitsDLabel = ado.GetString(6).Trim();
 
                     this.qualifierDisplayList.AddFromRead(data);
                 }
@@ -171,7 +170,7 @@ namespace PRIVARA.PhdSql.Tables.GraphProducts
                     data.UnitsN = ado.GetInt32(3);
                     data.UnitsD = ado.GetInt32(4);
                     data.UnitsNLabel = ado.GetString(5).Trim();
-                    data.UnitsNLabel = ado.GetString(6).Trim();
+                    data.UnitsDLabel = ado.GetString(6).Trim();
 
                     localDisplayList.AddFromRead(data);
                 }
@@ -250,7 +249,7 @@ namespace PRIVARA.PhdSql.Tables.GraphProducts
                     data.UnitsN = ado.GetInt32(3);
                     data.UnitsD = ado.GetInt32(4);
                     data.UnitsNLabel = ado.GetString(5).Trim();
-                    data.UnitsNLabel = ado.GetString(6).Trim();
+                    data.UnitsDLabel = ado.GetString(6).Trim();
                 }
                 else
                 {
