@@ -191,12 +191,22 @@ namespace PRIVARA.PhdSql.Tables
 		internal virtual phdBaseListCl<GraphQualifierStruc> getByCluster(IPhdAdo ado, 
 			GraphQualifierStruc struc)
 		{
-			// The instance's ado is swapped for the caller's and then put back. This swap is not
-			// locked and is not restored if getByCluster throws.
-			IPhdAdo savePhdAdo = PhdAdoClass;
-			PhdAdoClass = ado;
-			phdBaseListCl<GraphQualifierStruc> values = getByCluster(struc);
-			PhdAdoClass = savePhdAdo;
+			// The instance's ado is swapped for the caller's and then put back. The swap is made
+			// under the instance lock and the original ado is put back even if getByCluster throws.
+			phdBaseListCl<GraphQualifierStruc> values;
+			lock (lockObj)
+			{
+				IPhdAdo savePhdAdo = PhdAdoClass;
+				PhdAdoClass = ado;
+				try
+				{
+					values = getByCluster(struc);
+				}
+				finally
+				{
+					PhdAdoClass = savePhdAdo;
+				}
+			}
 			return (values);
 		}
 
@@ -703,6 +713,7 @@ namespace PRIVARA.PhdSql.Tables
 			// deletes stay pending for a retry.
 			if (PhdAdoClass.DeleteRows(TableTypeName, DeleteRowsSql) != numRecsToBeDeleted)
 			{
+				PhdAdoClass.TransactionError = true;
 				throw (new System.Exception("Number of rows do not match"));
 			}
 
