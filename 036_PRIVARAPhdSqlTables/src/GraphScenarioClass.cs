@@ -165,13 +165,23 @@ namespace PRIVARA.PhdSql.Tables
         internal virtual phdBaseListCl<GraphScenarioStruc> getByCluster(IPhdAdo ado, GraphScenarioStruc struc)
         {
             // The supplied ado is swapped in for one query, then the table's own ado is put back.
-            IPhdAdo savedAdo = this.PhdAdoClass;
+            phdBaseListCl<GraphScenarioStruc> myList;
 
-            this.PhdAdoClass = ado;
+            lock (lockObj)
+            {
+                IPhdAdo savedAdo = this.PhdAdoClass;
 
-            phdBaseListCl<GraphScenarioStruc> myList = this.getByCluster(struc);
+                this.PhdAdoClass = ado;
 
-            this.PhdAdoClass = savedAdo;
+                try
+                {
+                    myList = this.getByCluster(struc);
+                }
+                finally
+                {
+                    this.PhdAdoClass = savedAdo;
+                }
+            }
 
             return myList;
         }

@@ -126,10 +126,16 @@ namespace PRIVARA.PhdSql.Tables {
 
       // must use this from within a data transaction scope
       internal virtual phdBaseListCl<MML_CaseProdModelLinkStruc>  getByCluster(IPhdAdo ado, MML_CaseProdModelLinkStruc struc) {
-         IPhdAdo saveAdo = PhdAdoClass;
-         PhdAdoClass = ado;
-         phdBaseListCl<MML_CaseProdModelLinkStruc>  list = getByCluster(struc);
-         PhdAdoClass = saveAdo;
+         phdBaseListCl<MML_CaseProdModelLinkStruc>  list;
+         lock(lockObj) {
+            IPhdAdo saveAdo = PhdAdoClass;
+            PhdAdoClass = ado;
+            try {
+               list = getByCluster(struc);
+            } finally {
+               PhdAdoClass = saveAdo;
+            }
+         }
          return list;
       }
 

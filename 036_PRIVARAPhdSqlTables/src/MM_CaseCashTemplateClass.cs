@@ -129,12 +129,22 @@ namespace PRIVARA.PhdSql.Tables
         internal virtual phdBaseListCl<MM_CaseCashTemplateStruc> getByCluster(IPhdAdo ado, MM_CaseCashTemplateStruc struc)
         {
             // The class ado is swapped out temporarily so the read runs on the cluster's
-            // connection and transaction. No lock is taken and there is no finally here, so an
-            // exception leaves the passed ado in place.
-            IPhdAdo tmpAdo = PhdAdoClass; // save the class ado
-            PhdAdoClass = ado; // place the passed ado into effect.
-            phdBaseListCl<MM_CaseCashTemplateStruc> tmpList = getByCluster(struc);
-            PhdAdoClass = tmpAdo; // reset class ado. 
+            // connection and transaction. The swap is made under lockObj and undone in finally,
+            // so an exception does not leave the passed ado in place.
+            phdBaseListCl<MM_CaseCashTemplateStruc> tmpList;
+            lock (lockObj)
+            {
+                IPhdAdo tmpAdo = PhdAdoClass; // save the class ado
+                PhdAdoClass = ado; // place the passed ado into effect.
+                try
+                {
+                    tmpList = getByCluster(struc);
+                }
+                finally
+                {
+                    PhdAdoClass = tmpAdo; // reset class ado. 
+                }
+            }
             return tmpList;
         }
         /// <summary>

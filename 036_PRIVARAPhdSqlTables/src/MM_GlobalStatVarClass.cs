@@ -154,12 +154,22 @@ namespace PRIVARA.PhdSql.Tables
             MM_GlobalStatVarStruc struc)
         {
             // Runs the read on the caller's connection, for example one inside an open
-            // transaction, then puts back the instance's own connection. If getByCluster throws,
-            // the swap is not undone.
-            IPhdAdo altIpda = PhdAdoClass;
-            PhdAdoClass = ado;
-            phdBaseListCl<MM_GlobalStatVarStruc> retVals = getByCluster(struc);
-            PhdAdoClass = altIpda;
+            // transaction, then puts back the instance's own connection, even if getByCluster
+            // throws.
+            phdBaseListCl<MM_GlobalStatVarStruc> retVals;
+            lock (lockObj)
+            {
+                IPhdAdo altIpda = PhdAdoClass;
+                PhdAdoClass = ado;
+                try
+                {
+                    retVals = getByCluster(struc);
+                }
+                finally
+                {
+                    PhdAdoClass = altIpda;
+                }
+            }
             return retVals;
         }
 

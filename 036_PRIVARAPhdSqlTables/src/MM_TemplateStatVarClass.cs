@@ -215,12 +215,22 @@ namespace PRIVARA.PhdSql.Tables
 		internal virtual phdBaseListCl<MM_TemplateStatVarStruc> getByCluster(IPhdAdo ado, MM_TemplateStatVarStruc struc)
 		{
 		    // The caller's ado is swapped in for the nested read so it runs on that caller's
-		    // connection and transaction, and then the old one is put back. This swap is not
-		    // locked and has no finally, so an exception leaves the caller's ado installed.
-		    IPhdAdo storeAdo = PhdAdoClass;
-			PhdAdoClass = ado;
-			phdBaseListCl<MM_TemplateStatVarStruc> rList = getByCluster(struc);
-			PhdAdoClass = storeAdo;
+		    // connection and transaction, and then the old one is put back. The swap is made
+		    // under lockObj and undone even if the read throws.
+			phdBaseListCl<MM_TemplateStatVarStruc> rList;
+			lock (lockObj)
+			{
+				IPhdAdo storeAdo = PhdAdoClass;
+				PhdAdoClass = ado;
+				try
+				{
+					rList = getByCluster(struc);
+				}
+				finally
+				{
+					PhdAdoClass = storeAdo;
+				}
+			}
 			return rList;
 		}
 

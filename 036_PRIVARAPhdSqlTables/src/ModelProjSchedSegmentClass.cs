@@ -182,10 +182,20 @@ namespace PRIVARA.PhdSql.Tables
         /// </summary>
         internal virtual phdBaseListCl<ModelProjSchedSegmentStruc> getByCluster(IPhdAdo ado, ModelProjSchedSegmentStruc struc)
         {
-            IPhdAdo currentAdo = PhdAdoClass;
-            PhdAdoClass = ado;
-            phdBaseListCl<ModelProjSchedSegmentStruc> result = getByCluster(struc);
-            PhdAdoClass = currentAdo;
+            phdBaseListCl<ModelProjSchedSegmentStruc> result;
+            lock (lockObj)
+            {
+                IPhdAdo currentAdo = PhdAdoClass;
+                PhdAdoClass = ado;
+                try
+                {
+                    result = getByCluster(struc);
+                }
+                finally
+                {
+                    PhdAdoClass = currentAdo;
+                }
+            }
             return (result);
 
         }

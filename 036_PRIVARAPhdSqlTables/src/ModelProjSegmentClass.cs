@@ -133,12 +133,21 @@ namespace PRIVARA.PhdSql.Tables
 
         internal virtual phdBaseListCl<ModelProjSegmentStruc> getByCluster(IPhdAdo ado, ModelProjSegmentStruc struc)
         {
-            IPhdAdo holdAdo = this.PhdAdoClass;
-            // The swap is not restored if getByCluster throws, which would leave the other
-            // connection in place.
-            PhdAdoClass = ado;
-            phdBaseListCl<ModelProjSegmentStruc> list = this.getByCluster(struc);
-            PhdAdoClass = holdAdo;
+            phdBaseListCl<ModelProjSegmentStruc> list;
+            lock (lockObj)
+            {
+                IPhdAdo holdAdo = this.PhdAdoClass;
+                // The swap is restored even if getByCluster throws.
+                PhdAdoClass = ado;
+                try
+                {
+                    list = this.getByCluster(struc);
+                }
+                finally
+                {
+                    PhdAdoClass = holdAdo;
+                }
+            }
             return list;
         }
 

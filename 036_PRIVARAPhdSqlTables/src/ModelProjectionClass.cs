@@ -192,11 +192,21 @@ namespace PRIVARA.PhdSql.Tables
         internal virtual phdBaseListCl<ModelProjectionStruc> getByCluster(IPhdAdo ado, ModelProjectionStruc struc)
         {
             // Routes the lookup through the given ADO object and then puts the instance's own one
-            // back. The swap is not done under lockObj here.
-            IPhdAdo oldAdo = PhdAdoClass;
-            PhdAdoClass = ado;
-            phdBaseListCl<ModelProjectionStruc> resList = getByCluster(struc);
-            PhdAdoClass = oldAdo;
+            // back, under lockObj and even if the lookup throws.
+            phdBaseListCl<ModelProjectionStruc> resList;
+            lock (lockObj)
+            {
+                IPhdAdo oldAdo = PhdAdoClass;
+                PhdAdoClass = ado;
+                try
+                {
+                    resList = getByCluster(struc);
+                }
+                finally
+                {
+                    PhdAdoClass = oldAdo;
+                }
+            }
             return resList;
         }
 

@@ -141,12 +141,22 @@ namespace PRIVARA.PhdSql.Tables
 
 		internal virtual phdBaseListCl<ProdStreamDeckStruc> getByCluster(IPhdAdo ado, ProdStreamDeckStruc struc)
 		{
-			// Swaps in the caller's connection for one call and puts the original back; an
-			// exception from getByCluster skips the restore.
-			var holdAdo = PhdAdoClass;
-			PhdAdoClass = ado;
-			var list = getByCluster(struc);
-			PhdAdoClass = holdAdo;
+			// Swaps in the caller's connection for one call and puts the original back, also
+			// when getByCluster throws.
+			phdBaseListCl<ProdStreamDeckStruc> list;
+			lock (lockObj)
+			{
+				var holdAdo = PhdAdoClass;
+				PhdAdoClass = ado;
+				try
+				{
+					list = getByCluster(struc);
+				}
+				finally
+				{
+					PhdAdoClass = holdAdo;
+				}
+			}
 			return list;
 		}
 
