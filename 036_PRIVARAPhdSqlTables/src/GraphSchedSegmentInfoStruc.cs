@@ -66,12 +66,12 @@ namespace PRIVARA.PhdSql.Tables
         }
 
         /// <summary>
-        /// This uses the reference hash while Equals compares SchedSegId, so equal entries can hash
-        /// differently.
+        /// This hashes SchedSegId, the same field that Equals compares, so equal entries hash
+        /// alike.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return this.SchedSegId.GetHashCode();
         }
 
         /// <summary>
