@@ -45,13 +45,21 @@ namespace PRIVARA.PhdSql.Tables
 
         public static bool operator ==(GraphSegmentDeckStruc leftSide, GraphSegmentDeckStruc rightSide)
         {
-            // A null left side throws, and a null right side throws inside Equals.
+            // Two nulls are equal; a single null side is unequal.
+            if (ReferenceEquals(leftSide, rightSide))
+            {
+                return true;
+            }
+            if (ReferenceEquals(leftSide, null) || ReferenceEquals(rightSide, null))
+            {
+                return false;
+            }
             return leftSide.Equals(rightSide);
         }   // ==
 
         public static bool operator !=(GraphSegmentDeckStruc leftSide, GraphSegmentDeckStruc rightSide)
         {
-            return !leftSide.Equals(rightSide);
+            return !(leftSide == rightSide);
         }   // !=
 
 
@@ -63,9 +71,8 @@ namespace PRIVARA.PhdSql.Tables
 
         public override int GetHashCode()
         {
-            // This is the reference-based hash, so equal decks generally hash differently in
-            // dictionaries and sets.
-            return base.GetHashCode();
+            // Hashes on DeckSegId, the only field that Equals compares.
+            return DeckSegId.GetHashCode();
         }   // GetHashCode
 
 
