@@ -125,9 +125,9 @@ public class GraphSegmentInfoClass : phdSqlBaseTable<GraphSegmentInfoStruc> {
         newModelSeg.ModelProjectionId = LastSegmentNdx;
         newModelSeg.Segment = struc.SegNdx;
         newModelSeg.ProjectionType = (int)struc.TypeCurve;
-        // Only the seconds component of SegmentEnd is stored as the length; on read the length is
+        // The length is stored as the seconds from SegmentDate to SegmentEnd; on read the length is
         // added to SegmentDate as a count of seconds.
-        newModelSeg.SegmentLength = struc.SegmentEnd.Second;
+        newModelSeg.SegmentLength = (Int64)(struc.SegmentEnd - struc.SegmentDate).TotalSeconds;
         newModelSeg.Qi = struc.Q_Beg;
         newModelSeg.Qf = struc.Q_End;
         newModelSeg.Decline = struc.Decline;
@@ -205,6 +205,7 @@ public class GraphSegmentInfoClass : phdSqlBaseTable<GraphSegmentInfoStruc> {
         if (dataRead) {
             readSchedStruc = fillSchedSegment(ndx);
             ndx = CtrlBreakSchedSeg(readSchedStruc);
+            readSchedStruc = fillSchedSegment(ndx);
             lastProjSegId = readSchedStruc.ProjectionSegId;
             lastSegment = readSchedStruc.Segment;
         }
@@ -213,15 +214,15 @@ public class GraphSegmentInfoClass : phdSqlBaseTable<GraphSegmentInfoStruc> {
             // parent index found for the first of them.
             if (lastProjSegId != readSchedStruc.ProjectionSegId || lastSegment != readSchedStruc.Segment) {
                 ndx = CtrlBreakSchedSeg(readSchedStruc);
+                readSchedStruc = fillSchedSegment(ndx);
             }
             WorkList[ndx].SchedSegList.AddFromRead(readSchedStruc);
             lastProjSegId = readSchedStruc.ProjectionSegId;
             lastSegment = readSchedStruc.Segment;
             dataRead = PhdAdoClass.Read();
             if (dataRead) {
-                // The parent index passed here is the one for the previous row, so SegmentDate and
-                // Q_Beg used to derive ProdDate and ProductValue come from that parent, not from
-                // the parent of the row just read when it starts a new group.
+                // The parent index passed here is the one for the previous row; when the row just
+                // read starts a new group it is filled again once its own parent is found.
                 readSchedStruc = fillSchedSegment(ndx);
             }
         }
