@@ -211,12 +211,12 @@ namespace PRIVARA.PhdSql.Tables
         }
 
         /// <summary>
-        /// This uses the reference hash while Equals compares SegId. Two instances with the same
-        /// SegId can therefore hash differently in a dictionary or set.
+        /// This hashes SegId, which Equals compares. Two instances with the same SegId therefore
+        /// hash alike in a dictionary or set.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return this.SegId.GetHashCode();
         }
 
 
