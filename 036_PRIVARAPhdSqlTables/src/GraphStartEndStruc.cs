@@ -34,7 +34,8 @@ namespace PRIVARA.PhdSql.Tables
 
         public override bool Equals(Object struc)
         {
-            return this.Equals((GraphStartEndStruc)struc);
+            GraphStartEndStruc other = struc as GraphStartEndStruc;
+            return (object)other != null && this.Equals(other);
         }
         public static bool operator ==(GraphStartEndStruc leftSide, GraphStartEndStruc rightSide)
         {
@@ -54,7 +55,14 @@ namespace PRIVARA.PhdSql.Tables
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = this.GraphStartEndId;
+                hash = hash * 31 + this.ParentId;
+                hash = hash * 31 + this.GraphStartOrEnd.GetHashCode();
+                hash = hash * 31 + this.GraphStartEndRule.GetHashCode();
+                return hash;
+            }
         }
 
         public bool Equals(GraphStartEndStruc struc)
