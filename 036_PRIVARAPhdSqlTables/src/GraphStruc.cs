@@ -352,6 +352,8 @@ namespace PRIVARA.PhdSql.Tables
                 BiggieOn = false;
                 // The paired fields are reset directly, so both sets are zeroed whatever BiggieOn
                 // was; going through the properties would reach only one of each pair.
+                _rtStartYear = 0;
+                _biggieRTStartYear = 0;
                 _rtNumberYears = 0;
                 _biggieRTNumberYears = 0;
                 _rcXMax = 0;
