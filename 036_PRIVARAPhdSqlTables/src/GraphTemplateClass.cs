@@ -382,8 +382,8 @@ namespace PRIVARA.PhdSql.Tables
         }
 
         /// <summary>
-        /// Writes the title blocks and their lines. Nothing is done when the list is null or empty,
-        /// including the deleted list.
+        /// Writes the title blocks and their lines. Nothing is done when the list is null, or when
+        /// both it and its deleted list are empty.
         /// </summary>
         private void updateTemplateTitle(ref GraphTemplateStruc struc, IPhdAdo ado)
         {
@@ -391,8 +391,14 @@ namespace PRIVARA.PhdSql.Tables
 
             if (struc.GraphTitleList == null)
                 return;
-            if (struc.GraphTitleList.Count <= 0)
+            if (struc.GraphTitleList.Count <= 0 && struc.GraphTitleList.DeletedList.Count <= 0)
                 return;
+
+            for (int i = 0; i < struc.GraphTitleList.DeletedList.Count; i++)
+            {
+                titleStruc = struc.GraphTitleList.DeletedList[i];
+                deleteTemplateTitleByPk(ref titleStruc, ado);
+            }
 
             for (int i = struc.GraphTitleList.Count - 1; i >= 0; i--)
             {
@@ -556,8 +562,8 @@ namespace PRIVARA.PhdSql.Tables
         }
 
         /// <summary>
-        /// Writes the plotted products. It returns before the deleted list is processed when the
-        /// live list is null or empty.
+        /// Writes the plotted products. It returns when the live list is null, or when both the
+        /// live list and the deleted list are empty.
         /// </summary>
         private void updateTemplateProduct(ref GraphTemplateStruc struc)
         {
@@ -565,7 +571,7 @@ namespace PRIVARA.PhdSql.Tables
 
             if (struc.GraphProductList == null)
                 return;
-            if (struc.GraphProductList.Count <= 0)
+            if (struc.GraphProductList.Count <= 0 && struc.GraphProductList.DeletedList.Count <= 0)
                 return;
 
             for (int i = 0; i < struc.GraphProductList.DeletedList.Count; i++)
@@ -853,7 +859,7 @@ namespace PRIVARA.PhdSql.Tables
                 }
 
                 tmplLineID = reader.GetInt32(GraphConst.GraphTemplateTitleLinesPos);
-                if (tmplLineID != lastTmplLineID)
+                if (tmplLineID != lastTmplLineID && tmplLineID > 0)
                 {
                     GraphTemplateTitleLinesStruc workTitleLineStruct = FillTitleLineStruc(reader);
                     titleLinesList.AddFromRead(workTitleLineStruct);
