@@ -88,20 +88,24 @@ namespace PRIVARA.PhdSql.Tables
         public override bool Equals(object struc)
         {
             // The cast throws InvalidCastException when the argument is another type. A null
-            // argument reaches the typed Equals and faults there on the first field read.
+            // argument reaches the typed Equals, which returns false.
             return this.Equals((GraphTemplateProductStruc)struc);
         }
 
         public static bool operator ==(GraphTemplateProductStruc leftSide, GraphTemplateProductStruc rightSide)
         {
-            // Dereferences leftSide, so a null left operand throws. Writing "x == null" with a
-            // non-null x goes on to the typed Equals, which then faults on the null argument.
+            // A null left operand is equal only to a null right operand. Writing "x == null" with a
+            // non-null x goes on to the typed Equals, which returns false for the null argument.
+            if (ReferenceEquals(leftSide, null))
+            {
+                return ReferenceEquals(rightSide, null);
+            }
             return leftSide.Equals(rightSide);
         }
 
         public static bool operator !=(GraphTemplateProductStruc leftSide, GraphTemplateProductStruc rightSide)
         {
-            return !leftSide.Equals(rightSide);
+            return !(leftSide == rightSide);
         }
 
         public GraphTemplateProductStruc ShallowClone()
@@ -119,10 +123,19 @@ namespace PRIVARA.PhdSql.Tables
 
         public override int GetHashCode()
         {
-            // The hash is based on reference identity, while Equals compares fields. Two equal
-            // records can hash differently, so hash-based collections will not treat them as the
-            // same key.
-            return base.GetHashCode();
+            // The hash combines fields that Equals compares, so two equal records hash alike and
+            // hash-based collections treat them as the same key.
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + GraphTemplateProductId;
+                hash = hash * 31 + GraphTemplateId;
+                hash = hash * 31 + ProductOrder;
+                hash = hash * 31 + CorpProductId;
+                hash = hash * 31 + (ProductLabel == null ? 0 : ProductLabel.GetHashCode());
+                hash = hash * 31 + (StreamLabel == null ? 0 : StreamLabel.GetHashCode());
+                return hash;
+            }
         }
 
         /// <summary>
@@ -133,6 +146,11 @@ namespace PRIVARA.PhdSql.Tables
         public bool Equals(GraphTemplateProductStruc struc)
         {
             Boolean isEqual = true;
+            
+            if (ReferenceEquals(struc, null))
+            {
+                return false;
+            }
             
             if( this.GraphTemplateProductId != struc.GraphTemplateProductId )
             {
