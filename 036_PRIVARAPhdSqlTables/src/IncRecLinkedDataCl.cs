@@ -114,6 +114,8 @@ namespace PRIVARA.PhdSql.Tables
                 openedConnection = true;
             }   // connection was previously open
             
+            try
+            {
             ado.ExecuteReader();
             // Ordinals are taken from the first result set and reused for the second. Both sets
             // must therefore share the column layout.
@@ -161,12 +163,15 @@ namespace PRIVARA.PhdSql.Tables
             } // add recom
 
 
-            // On an exception before this point, a connection opened here is left open because
-            // there is no finally block.
-            if (openedConnection && ado.State != ConnectionState.Closed) // connection was opened here so close it
+            }
+            finally
             {
-                ado.closeConnection();
-            }   // connection was opened in this method
+                // A connection opened here is closed even when an exception is thrown.
+                if (openedConnection && ado.State != ConnectionState.Closed) // connection was opened here so close it
+                {
+                    ado.closeConnection();
+                }   // connection was opened in this method
+            }   // closing the connection
             
             return this.dataList;
         }   // readLinkedData
