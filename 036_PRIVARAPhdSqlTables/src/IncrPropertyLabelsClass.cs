@@ -58,8 +58,11 @@ namespace PRIVARA.PhdSql.Tables
         public override phdBaseListCl<IncrPropertyLabelsStruc> getAll()
         {
            
-            PrepRead();
-            doTheRead(false);
+            lock (this.lockObj)
+            {
+                PrepRead();
+                doTheRead(false);
+            }
 
             return workList;
         }
@@ -71,8 +74,11 @@ namespace PRIVARA.PhdSql.Tables
         public virtual phdBaseListCl<IncrPropertyLabelsStruc> getAll(int caseId)
         {
            
-            PrepRead();
-            doTheRead(true, caseId);
+            lock (this.lockObj)
+            {
+                PrepRead();
+                doTheRead(true, caseId);
+            }
 
             return workList;
         }
@@ -89,11 +95,11 @@ namespace PRIVARA.PhdSql.Tables
         {
             Boolean deleteIfNoException = false;
             
-            PrepRead(inLabel);
-
-            this.WorkList.Clear();
             lock (this.lockObj)
             {
+                PrepRead(inLabel);
+
+                this.WorkList.Clear();
                 try
                 {
                     // OpenConn reports whether this call opened the connection, and CloseConn
