@@ -54,7 +54,7 @@ namespace PRIVARA.PhdSql.Tables
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return this.IncrPropertyLabelId.GetHashCode() ^ (this.Label == null ? 0 : this.Label.GetHashCode());
         }
 
         /// <summary>
