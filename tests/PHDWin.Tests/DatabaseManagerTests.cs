@@ -1,4 +1,11 @@
+using System;
 using System.Collections.Generic;
+using System.ComponentModel;
+using System.Reflection;
+using System.Runtime.Serialization;
+using PRIVARA.Common;
+using PRIVARA.EventManager;
+using PRIVARA.PhdSql.ManageDatabase;
 using PRIVARA.PhdSql.ManageDatabase.BkupRestore;
 using Xunit;
 
@@ -27,6 +34,41 @@ namespace PHDWin.Tests
             var next = new LockProbe();
             Assert.False(next.MustNotProceed());
             next.Finish();
+        }
+
+        // Built without its constructor, which would set up a data access object; only the fields these private methods read are set.
+        private static UpdateDatabase Updater()
+        {
+            var upd = (UpdateDatabase)FormatterServices.GetUninitializedObject(typeof(UpdateDatabase));
+            foreach (var (name, value) in new (string, object)[] { ("serverName", "127.0.0.1,1"), ("databaseName", "Phd_Sample"), ("errorList", new List<string>()) })
+                typeof(UpdateDatabase).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(upd, value);
+            return upd;
+        }
+
+        [Fact]
+        public void UpgradeArguments_IntegratedSecurityPassesTheSchemaOnlySwitch()
+        {
+            var args = (string)typeof(UpdateDatabase).GetMethod("formatArguments", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(Updater(), new object[] { "post.sql", "pre.sql", new PhdVersionStruc { SchemaOnly = true }, "rules" });
+            Assert.Contains("/SchemaOnly:True", args);
+        }
+
+        [Fact]
+        public void UpgradeDone_AFailedBackgroundUpgradeFiresDoneWithTheError()
+        {
+            DatabaseUpgradeResults fired = null;
+            Action<object, PhdEventArgs<DatabaseUpgradeResults>> listener = (s, e) => fired = (DatabaseUpgradeResults)e.Data;
+            PhdEventMgrCl.EventManager.addEventListner("DatbaseUpgradeDone", listener);
+            try
+            {
+                typeof(UpdateDatabase).GetMethod("upgradeDone", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(Updater(), new object[] { null, new RunWorkerCompletedEventArgs(null, new InvalidOperationException("tool missing"), false) });
+            }
+            finally
+            {
+                PhdEventMgrCl.EventManager.removeEventListener("DatbaseUpgradeDone", listener);
+            }
+            Assert.Contains(fired.UpgradeErrors, m => m.Contains("tool missing"));
         }
     }
 }

@@ -1,9 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Globalization;
 using System.Reflection;
+using PRIVARA.Common;
 using PRIVARA.Common.Events;
 using PRIVARA.EventManager;
 using PRIVARA.GlobalEditor;
+using PRIVARA.GridEditor;
 using PRIVARA.PhdSql.Tables.Corp;
 using Xunit;
 
@@ -77,6 +81,28 @@ namespace PHDWin.Tests
                 editor.ClearSelectedOptions();
             }
             Assert.Contains("NoSuchRoutines", fired);
+        }
+
+        [Fact]
+        public void LoadDecks_UnderANonUsCulture_KeepsEveryDateOfACaseInUsFormat()
+        {
+            var table = new DataTable();
+            foreach (var (name, type) in new[] { ("Pri. Date", typeof(string)), ("FillerRow", typeof(int)), ("ld_LinkType", typeof(int)), ("# of Months", typeof(string)), ("Sequence", typeof(int)) })
+                table.Columns.Add(name, type);
+            table.Rows.Add("1/15/2020", (int)RecordStatus.Clean, (int)Link_DatesEnum.Link_Hard, "12", 1);
+            table.Rows.Add("", (int)RecordStatus.Clean, (int)Link_DatesEnum.Link_Hard, "6", 2);
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                // The decks are read from the server; here the loaded table is adjusted directly.
+                typeof(GridLoadDecks).GetMethod("AdjustHardDates", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new GridLoadDecks(table, "#grid"), new object[] { "Price" });
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+            Assert.Equal(new[] { "1/15/2020", "1/15/2021" }, new[] { table.Rows[0].Field<string>(0), table.Rows[1].Field<string>(0) });
         }
     }
 }

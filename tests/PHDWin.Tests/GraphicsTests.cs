@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using PRIVARA.Graphics;
 using Xunit;
 
@@ -17,6 +18,29 @@ namespace PHDWin.Tests
             Assert.Equal(3.06 * 1000 * velocity * (Math.PI / 4) / (600 * 0.9), rate, 8);
 
             Assert.True(CriticalFlowRateCls.TestZFactor());
+        }
+
+        [Fact]
+        public void GraphSegmentData_AssignData_RelinksChildrenWhenPointCountChangesButChildCountStays()
+        {
+            var segment = new BralaNor.GraphSegmentData(null, PRIVARA.Common.Projection_TypesEnum.Proj_DeckProjection, 0, 1, false);
+            segment.AssignData(new List<double> { 1, 2, 3, 4 }, new List<double> { 10, 20, 30, 40 });
+
+            // Four points to five: the points are recreated, and both counts give two children.
+            segment.AssignData(new List<double> { 1, 2, 3, 4, 5 }, new List<double> { 11, 21, 31, 41, 51 });
+
+            Assert.Equal(2, segment.Children.Count);
+            Assert.Same(segment[0], segment.Children[0][0]);
+            Assert.Same(segment[3], segment.Children[1][1]);
+            Assert.Equal(41, segment.Children[1][1].Y);
+        }
+
+        [Fact]
+        public void SelectedGraphProduct_StreamEnabledWithoutStreamListIsFalse()
+        {
+            var product = new SelectedGraphProduct();
+
+            Assert.False(product.StreamEnabled);
         }
     }
 }

@@ -3,6 +3,13 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.Runtime.Serialization;
+using PRIVARA.Constants;
+using PRIVARA.PhdSql.CreateDal;
+using PRIVARA.PhdSql.Framework.Dal;
+using PRIVARA.PhdSql.Tables;
 using PRIVARA.PhdSql.Tables.CurrentCase;
 using Xunit;
 
@@ -84,6 +91,146 @@ namespace PHDWin.Tests
             Assert.Equal(1, row.Field<int>("OilStatus"));
             grid.deleteProduct(0, "Oil");
             Assert.Equal(3, row.Field<int>("OilStatus"));
+        }
+
+        // CaseCutoffsClass is internal; it is built with no connection, which these members never use.
+        private static object Cutoffs(out Type type)
+        {
+            type = typeof(ProductionTables).Assembly.GetType("PRIVARA.PhdSql.Tables.CurrentCase.CaseCutoffsClass");
+            return Activator.CreateInstance(type, BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { null }, null);
+        }
+
+        [Fact]
+        public void CaseCutoffs_ReadingTheListAgainKeepsTheLoadedRowsAndSavesCaseAndScenarioInTheirColumns()
+        {
+            const BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Instance;
+            var cutoffs = Cutoffs(out Type type);
+            var list = new PRIVARA.PhdSql.Tables.Base.phdBaseListCl<PRIVARA.PhdSql.Tables.CaseCutOffsStruc>();
+            list.AddFromRead(new PRIVARA.PhdSql.Tables.CaseCutOffsStruc { CaseId = 7, ScenarioId = 3, ProductId = 2, CutoffValue = 1.5, Status = PRIVARA.Common.RecordStatus.Change });
+            type.GetField("cutoffsList", hidden).SetValue(cutoffs, list);
+            type.GetProperty("LoadCutoffs", hidden).SetValue(cutoffs, true);
+
+            var read = type.GetProperty("CutoffsList", hidden).GetValue(cutoffs);
+            Assert.Same(list, read);
+            Assert.Single(list);
+
+            var table = (DataTable)type.GetMethod("BuildTable", hidden).Invoke(cutoffs, null);
+            type.GetMethod("FillTable", hidden).Invoke(cutoffs, new object[] { table });
+            Assert.Equal(7, table.Rows[0].Field<int>("CaseId"));
+            Assert.Equal(3, table.Rows[0].Field<int>("ScenarioId"));
+        }
+
+        // Ends a read early where going on would reach the database (CaseCasesStruc.MajorPhaseId
+        // looks its product up).
+        [Serializable]
+        private class StopRead : Exception
+        {
+            public StopRead() { }
+            private StopRead(SerializationInfo info, StreamingContext context) : base(info, context) { }
+        }
+
+        // Stands in for the DAL with no server: serves the given result sets row by row and reports
+        // the connection open. GetX(i) returns column i of the current row, and a column of another
+        // type throws the InvalidCastException that a data reader throws.
+        private class RowsAdo : RealProxy
+        {
+            private readonly object[][][] _sets;
+            private int _set, _row = -1;
+
+            public RowsAdo(params object[][][] sets) : base(typeof(IPhdAdo)) { _sets = sets; }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                var returns = ((MethodInfo)call.MethodBase).ReturnType;
+                object result = returns.IsValueType && returns != typeof(void) ? Activator.CreateInstance(returns) : null;
+                if (call.MethodName == "get_State") result = ConnectionState.Open;
+                else if (call.MethodName == "Read") result = ++_row < _sets[_set].Length;
+                else if (call.MethodName == "NextResultSet") { _row = -1; result = ++_set < _sets.Length; }
+                else if (call.MethodName.StartsWith("Get") && call.ArgCount == 1 && call.InArgs[0] is int ndx)
+                {
+                    var value = _sets[_set][_row][ndx];
+                    if (value is StopRead stop)
+                        return new ReturnMessage(stop, call);
+                    if (value.GetType() != returns)
+                        return new ReturnMessage(new InvalidCastException(), call);
+                    result = value;
+                }
+                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        // Runs a table class's fillWorkStruct on the given row and returns the filled work struct.
+        private static TStruc Fill<TTable, TStruc>(TStruc start, params object[] row)
+        {
+            // The table class's singleton is built on first use and needs a default DAL; its
+            // connection is never opened.
+            phdSqlDalCl.CreatePhdSqlDal(new PhdSqlConnStrCl("127.0.0.1,1", "db", "u", "p"));
+            var table = FormatterServices.GetUninitializedObject(typeof(TTable));
+            GC.SuppressFinalize(table);
+            var baseType = typeof(TTable).BaseType;
+            var ado = (IPhdAdo)new RowsAdo(new[] { row }).GetTransparentProxy();
+            ado.Read();
+            baseType.GetProperty("PhdAdoClass").SetValue(table, ado);
+            var work = baseType.GetField("workStruct", BindingFlags.NonPublic | BindingFlags.Instance);
+            work.SetValue(table, start);
+            try
+            {
+                typeof(TTable).GetMethod("fillWorkStruct", BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null).Invoke(table, null);
+            }
+            catch (TargetInvocationException e) when (e.InnerException is StopRead) { }
+            return (TStruc)work.GetValue(table);
+        }
+
+        [Fact]
+        public void CaseCasesFillWorkStruct_ReadsTheLabelAndTheColumnsAfterSpudDateInSelectOrder()
+        {
+            // Column order of CaseCasesClass.baseSelect: '' at 6, SpudDate at 29, constants at 34 and 35.
+            var c = Fill<CaseCasesClass, CaseCasesStruc>(new CaseCasesStruc(),
+                7, 1, 2, 3, 4, "Well A", "", "guid", 0, 0, 1,
+                "Field", "Rsv", "County", "TX", "US", "Op", "Well", "42",
+                31.5, -97.5, "Loc", 0.4, 2.5, 9000.0, 0.0, "G", "O", 40.0,
+                new DateTime(2019, 5, 1), 5000.0, 8000.0, true, false, -1, true, new StopRead());
+
+            Assert.Equal("Well A", c.Label);
+            Assert.Equal(5000.0, c.LateralLength);
+            Assert.Equal(8000.0, c.TrueVerticalDepth);
+            Assert.True(c.OnShore);
+            Assert.True(c.LinkedByGeneralInfo);
+        }
+
+        [Fact]
+        public void CaseNotesFillWorkStruct_ReadsTheNoteTextNotTheNoteType()
+        {
+            // Column order of CaseNotesClass.baseSelect: CaseNotesId, CaseCaseId, UserId, NoteDate,
+            // PrivateToCreator, IsSticky, NoteType, Note.
+            var note = Fill<CaseNotesClass, CaseNotesStruc>(new CaseNotesStruc(),
+                3, 7, 1, new DateTime(2020, 1, 1), false, false, 2, "Rig moved ");
+
+            Assert.Equal("Rig moved", note.Note);
+            Assert.Equal(7, note.CaseCaseId);
+        }
+
+        [Fact]
+        public void LoadProducts_KeepsTheNumeratorAndDenominatorUnitLabelsApart()
+        {
+            var ado = new RowsAdo(new[] { new object[] { 3, "Oil", 1, 10, 20, "bbl", "day" } });
+            var products = new PRIVARA.PhdSql.Tables.GraphProducts.RibbonProducts()
+                .LoadProducts(5, (PRIVARA.PhdSql.Framework.Dal.IPhdAdo)ado.GetTransparentProxy());
+
+            Assert.Equal("bbl", products[0].UnitsNLabel);
+            Assert.Equal("day", products[0].UnitsDLabel);
+        }
+
+        [Fact]
+        public void TemplateProduct_ComparesWithNullAndHashesAlikeWhenEqual()
+        {
+            var product = new PRIVARA.PhdSql.Tables.GraphTemplateProductStruc { GraphTemplateProductId = 4, ProductLabel = "Oil" };
+            var same = new PRIVARA.PhdSql.Tables.GraphTemplateProductStruc { GraphTemplateProductId = 4, ProductLabel = "Oil" };
+
+            Assert.False(product == null);
+            Assert.True(product != null);
+            Assert.Single(new HashSet<PRIVARA.PhdSql.Tables.GraphTemplateProductStruc> { product, same });
         }
     }
 }
