@@ -104,5 +104,21 @@ namespace PHDWin.Tests
             }
             Assert.Equal(new[] { "1/15/2020", "1/15/2021" }, new[] { table.Rows[0].Field<string>(0), table.Rows[1].Field<string>(0) });
         }
+
+        [Fact]
+        public void StaticVars_TwoAdjacentCasesWithTheSameDeck_AreEachNumberedFromOne()
+        {
+            var table = new DataTable();
+            table.Columns.Add("Case ID", typeof(int));
+            table.Columns.Add("ModelDeckId", typeof(int));
+            table.Columns.Add("Sequence", typeof(int));
+            foreach (var caseId in new[] { 1, 1, 2, 2 })
+                table.Rows.Add(caseId, 7, 9);
+            var save = new GridStaticVars(Guid.NewGuid());
+            // The table is saved to the server afterwards; here only the renumbering step is run.
+            typeof(GridEditSetCl).GetField("DataForEdit", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(save, table);
+            typeof(GridStaticVars).GetMethod("setSequenceValues", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(save, null);
+            Assert.Equal(new[] { 1, 2, 1, 2 }, new[] { table.Rows[0].Field<int>(2), table.Rows[1].Field<int>(2), table.Rows[2].Field<int>(2), table.Rows[3].Field<int>(2) });
+        }
     }
 }

@@ -92,12 +92,13 @@ namespace PRIVARA.GridEditor
 
         /// <summary>
         /// Numbers each case and ModelDeckId group 1..n in the order Select returns it. A group is
-        /// renumbered whenever ModelDeckId changes between adjacent rows. Example: rows with deck
+        /// renumbered whenever the case or ModelDeckId changes between adjacent rows. Example: rows with deck
         /// ids 7,7,9 give sequences 1,2 and then 1.
         /// </summary>
         private void setSequenceValues()
         {
             int org = -1;
+            int orgCase = -1;
             int caseId;
             int modelDeckId;
             DataRow[] dRows;
@@ -115,7 +116,7 @@ namespace PRIVARA.GridEditor
             {
                 caseId = DataForEdit.Rows[row].Field<int>(0);
                 modelDeckId = DataForEdit.Rows[row].Field<int>(idCol);
-                if (modelDeckId != org)
+                if (modelDeckId != org || caseId != orgCase)
                 {  // new variable
 
                     //      find all rows of this variable in this well
@@ -127,6 +128,7 @@ namespace PRIVARA.GridEditor
                     }
 
                     org = modelDeckId;
+                    orgCase = caseId;
                 }
 
             }
