@@ -495,14 +495,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         /// <remarks>Must delete the graphTitle first because of foreign key relationship.</remarks>
         private void DeleteSingle(GraphTitleStruc struc)
         {
-            // the procedure does all the work
-            phdAdo.clearParameters();
-            phdAdo.AddInputParameter<int>("InGraphTitleId", struc.GraphTitleId);
-
-            phdAdo.CmdText = @"delete from graphTitle 
-           where (GraphTitleId = @inGraphTitleId);";
-            phdAdo.CmdType = System.Data.CommandType.Text;
-            phdAdo.ExecuteNonQuery();
+            DeleteSingle(struc, phdAdo);
         }
         /// <summary>
         /// Only delete the GraphTitle, on the given connection.
