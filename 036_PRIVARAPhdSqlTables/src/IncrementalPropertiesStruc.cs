@@ -182,7 +182,7 @@ namespace PRIVARA.PhdSql.Tables
         public override string ToString() { return ""; }
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return unchecked((CorpScenarioId * 397) ^ CaseId);
         }
 
         /// <summary>
