@@ -33,9 +33,9 @@ namespace PRIVARA.PhdSql.Tables
 
 		public override bool Equals(object struc)
 		{
-			// A non-null argument of another type throws on the cast; a null argument throws in
-			// the typed Equals.
-			return Equals((IncrementalStreamPropertiesStruc)struc);
+			// A null argument or one of another type is not equal.
+			IncrementalStreamPropertiesStruc other = struc as IncrementalStreamPropertiesStruc;
+			return (object)other != null && Equals(other);
 		}
 
 		public static bool operator ==(IncrementalStreamPropertiesStruc leftSide, IncrementalStreamPropertiesStruc rightSide)
@@ -59,9 +59,16 @@ namespace PRIVARA.PhdSql.Tables
 
 		public override int GetHashCode()
 		{
-			// The hash is reference based, so equal values may hash differently; these objects do
-			// not key hash collections reliably.
-			return base.GetHashCode();
+			// The hash uses the same fields as Equals, so equal values hash alike.
+			unchecked
+			{
+				int hash = 17;
+				hash = hash * 31 + CorpScenarioId;
+				hash = hash * 31 + CaseId;
+				hash = hash * 31 + StreamCategoryId;
+				hash = hash * 31 + UseParent.GetHashCode();
+				return hash;
+			}
 		}
 
 		public bool Equals(IncrementalStreamPropertiesStruc struc)
