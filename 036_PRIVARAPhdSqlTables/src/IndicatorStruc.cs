@@ -53,7 +53,14 @@ namespace PRIVARA.PhdSql.Tables
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + this.IndicatorId;
+                hash = hash * 31 + (this.Label == null ? 0 : this.Label.GetHashCode());
+                hash = hash * 31 + this.RuleSetId;
+                return hash;
+            }
         }
 
         /// <summary>
