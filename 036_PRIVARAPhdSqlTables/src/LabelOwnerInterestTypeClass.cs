@@ -318,8 +318,8 @@ namespace PRIVARA.PhdSql.Tables
               target.Label = source.Label,
               target.Description = source.Description
           when not matched then 
-            insert (InterestTypeId, Label, Description)
-            values (source.InterestTypeId, source.Label, source.Description);
+            insert (Label, Description)
+            values (source.Label, source.Description);
           set @outAutoId = scope_identity();
           if (@outAutoId is null) or (@outAutoId < 0) begin 
             set @outAutoId = -1;
