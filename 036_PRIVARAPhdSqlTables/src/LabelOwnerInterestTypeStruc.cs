@@ -57,8 +57,15 @@ namespace PRIVARA.PhdSql.Tables
 
 		public override int GetHashCode()
 		{
-			// Reference-based hash, not matching value equality.
-			return base.GetHashCode();
+			// Hash built from the same fields that take part in equality.
+			unchecked
+			{
+				int hash = 17;
+				hash = hash * 31 + InterestTypeId.GetHashCode();
+				hash = hash * 31 + (Label == null ? 0 : Label.GetHashCode());
+				hash = hash * 31 + (Description == null ? 0 : Description.GetHashCode());
+				return hash;
+			}
 		}
 
 		public bool Equals(LabelOwnerInterestTypeStruc struc)
