@@ -41,7 +41,8 @@ namespace PRIVARA.PhdSql.Tables
 
         public override bool Equals(Object struc)
         {
-            return this.Equals((LayoutStruc)struc);
+            LayoutStruc other = struc as LayoutStruc;
+            return (object)other != null && this.Equals(other);
         }
         public static bool operator ==(LayoutStruc leftSide, LayoutStruc rightSide)
         {
@@ -61,7 +62,7 @@ namespace PRIVARA.PhdSql.Tables
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return this.LayoutId.GetHashCode() ^ (this.Label == null ? 0 : this.Label.GetHashCode());
         }
 
         /// <summary>
