@@ -20,8 +20,8 @@ namespace PRIVARA.PhdSql.Tables
       new MCTStaticVariablesClass();
 
     /// <summary>
-    /// Shared by all instances, yet each constructor assigns a new object to it, so creating an
-    /// instance replaces the lock that other instances are using.
+    /// Shared by all instances; the first constructor to run assigns it and later instances keep
+    /// that same object.
     /// </summary>
     private static object lockObj;
 
@@ -46,7 +46,7 @@ namespace PRIVARA.PhdSql.Tables
     internal MCTStaticVariablesClass()
     {
       setupSqlStatements();
-      lockObj = new object();
+      Interlocked.CompareExchange(ref lockObj, new object(), null);
       WithFormulas = true;
     }
 
@@ -54,7 +54,7 @@ namespace PRIVARA.PhdSql.Tables
       : base(dalLabel)
     {
       setupSqlStatements();
-      lockObj = new object();
+      Interlocked.CompareExchange(ref lockObj, new object(), null);
       WithFormulas = true;
     }
 
@@ -417,9 +417,11 @@ namespace PRIVARA.PhdSql.Tables
     private void ProcessTemlpateLinks(StaticVarDeckStruc svdStruc, int mctId)
     {
       // lockObj is static, so this lock serializes link writes across every instance of this
-      // class, not just this one. There is no try/finally, so if ExecuteNonQuery throws,
-      // Monitor.Exit is never reached and the lock stays held by this thread.
+      // class, not just this one. Monitor.Exit runs in a finally block, so the lock is released
+      // even if ExecuteNonQuery throws.
       Monitor.Enter(lockObj);
+      try
+      {
       PhdAdoClass.clearParameters();
 
       // case Over
@@ -465,7 +467,11 @@ namespace PRIVARA.PhdSql.Tables
           svdStruc.Status = RecordStatus.Clean;
         }
       }
-      Monitor.Exit(lockObj);
+      }
+      finally
+      {
+        Monitor.Exit(lockObj);
+      }
     }
 
     private ModelDeckEditorStruc ProcessModelDeck(ModelDeckEditorStruc struc)
