@@ -115,27 +115,30 @@ namespace PRIVARA.PhdSql.Tables
     }
     /// <summary>
     /// This overload builds and returns a new list and leaves the shared workList untouched. It
-    /// takes no lock.
+    /// takes the lock, as it rewrites the shared command.
     /// </summary>
     public virtual phdBaseListCl<ModelCashFormulaStruc> getByTemplate(int templateId)
     {
       phdBaseListCl<ModelCashFormulaStruc> formulaList;
       bool weOpenedConn = false;
 
-      PrepRead(templateId);
+      lock (lockObj)
+      {
+        PrepRead(templateId);
 
-      try
-      {
-        weOpenedConn = OpenConn();
-        formulaList = ReadRowsOneList();
-      }
-      catch (System.Exception ex)
-      {
-        throw new System.Exception("Unable to read the Model.CashFormula table.", ex);
-      }
-      finally
-      {
-        CloseConn(weOpenedConn);
+        try
+        {
+          weOpenedConn = OpenConn();
+          formulaList = ReadRowsOneList();
+        }
+        catch (System.Exception ex)
+        {
+          throw new System.Exception("Unable to read the Model.CashFormula table.", ex);
+        }
+        finally
+        {
+          CloseConn(weOpenedConn);
+        }
       }
 
       return formulaList;
@@ -156,23 +159,26 @@ namespace PRIVARA.PhdSql.Tables
         abc.Append(templateIds[temp].ToString());
       }
 
-      PrepRead(abc.ToString());
+      lock (lockObj)
+      {
+        PrepRead(abc.ToString());
 
-      // Clears the shared list so the result holds only the requested templates.
-      Clear();
+        // Clears the shared list so the result holds only the requested templates.
+        Clear();
 
-      try
-      {
-        weOpenedConn = OpenConn();
-        ReadRows();
-      }
-      catch (PhdDbException ex)
-      {
-        throw new System.Exception("Unable to read the Model.CashFormula table.", ex);
-      }
-      finally
-      {
-        CloseConn(weOpenedConn);
+        try
+        {
+          weOpenedConn = OpenConn();
+          ReadRows();
+        }
+        catch (PhdDbException ex)
+        {
+          throw new System.Exception("Unable to read the Model.CashFormula table.", ex);
+        }
+        finally
+        {
+          CloseConn(weOpenedConn);
+        }
       }
       return workList;
     }
@@ -185,14 +191,23 @@ namespace PRIVARA.PhdSql.Tables
       }
       // The shared list and ADO object are swapped for the caller's, and then put back after the
       // save. This lets setAll() write the caller's list inside the caller's transaction.
-      phdBaseListCl<ModelCashFormulaStruc> holdList = workList;
-      IPhdAdo holdAdo = PhdAdoClass;
+      lock (lockObj)
+      {
+        phdBaseListCl<ModelCashFormulaStruc> holdList = workList;
+        IPhdAdo holdAdo = PhdAdoClass;
 
-      PhdAdoClass = ado;
-      workList = formulaList;
-      setAll();
-      PhdAdoClass = holdAdo;
-      workList = holdList;
+        PhdAdoClass = ado;
+        workList = formulaList;
+        try
+        {
+          setAll();
+        }
+        finally
+        {
+          PhdAdoClass = holdAdo;
+          workList = holdList;
+        }
+      }
     }
     internal void setAll(phdBaseListCl<ModelCashFormulaStruc> formulaList)
     {
@@ -203,11 +218,20 @@ namespace PRIVARA.PhdSql.Tables
       }
       // The shared list is swapped for the caller's list only while the save runs. The current ADO
       // object and its transaction are kept.
-      phdBaseListCl<ModelCashFormulaStruc> holdList = workList;
+      lock (lockObj)
+      {
+        phdBaseListCl<ModelCashFormulaStruc> holdList = workList;
 
-      workList = formulaList;
-      setAll();
-      workList = holdList;
+        workList = formulaList;
+        try
+        {
+          setAll();
+        }
+        finally
+        {
+          workList = holdList;
+        }
+      }
     }
     public override void setAll()
     {
