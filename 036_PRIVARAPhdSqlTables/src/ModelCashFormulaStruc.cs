@@ -163,9 +163,15 @@ namespace PRIVARA.PhdSql.Tables
         }
         public override Int32 GetHashCode()
         {
-            // The hash is per instance, so two records that Equals calls equal can still land in
-            // different hash buckets.
-            return base.GetHashCode();
+            // The hash is built from fields that Equals compares, so equal records share a hash.
+            unchecked
+            {
+                Int32 hash = 17;
+                hash = hash * 31 + ModelCashFormulaId;
+                hash = hash * 31 + ModelCashTemplateId;
+                hash = hash * 31 + CorpProductId;
+                return hash;
+            }
         }
 
         public Boolean Equals(ModelCashFormulaStruc struc)
