@@ -162,11 +162,12 @@ namespace PRIVARA.PhdSql.Tables
       PrepRead(id);
 
       Clear();
+      this.workStruct = new ModelCashTemplateStruc();
       try
       {
         conOpen = OpenConn();
-        // Returns workStruct, the last row read; if no row comes back, the result is whatever
-        // workStruct held before the read.
+        // Returns workStruct, the last row read; if no row comes back, the result is an empty
+        // struct.
         ReadRows(false, false);
       }
       catch (Exception ex)
@@ -234,8 +235,8 @@ namespace PRIVARA.PhdSql.Tables
     public ModelCashTemplateStruc getByLabel(ModelCashTemplateStruc struc)
     {
         ModelCashTemplateStruc lclStruc = new ModelCashTemplateStruc();
-        // Passes -1 as the folder id, so a database lookup only finds rows whose folder id is -1.
-        lclStruc = getByLabel(-1, struc.Label, struc.IsPublished);
+        // Passes 0 as the folder id, matching the folder id written by saves.
+        lclStruc = getByLabel(0, struc.Label, struc.IsPublished);
         return lclStruc;
     }
 
@@ -547,10 +548,10 @@ namespace PRIVARA.PhdSql.Tables
 
       base.PhdAdoClass.clearParameters();
       this.PhdAdoClass.CmdType = CommandType.Text;
-      // Reads every template ordered by label. Column 3 is an empty Abbr, and columns 4 and 5 are
+      // Reads every template ordered by label. Column 3 is the Abbr, and columns 4 and 5 are
       // constant 1.
       this.PhdAdoClass.CmdText = @"select mct.ModelCashTemplateId, mct.parentId, 
-                 mct.Label, '', 1, 1,
+                 mct.Label, mct.Abbr, 1, 1,
                  --mct.IsPublished, 
                  mct.DoNotDelete, mct.Notes
           from Model.CashTemplate mct
