@@ -133,7 +133,7 @@ namespace PRIVARA.PhdSql.Tables
 
         public override Boolean Equals(object struc)
         {
-            return Equals((ModelCashTemplateStruc)struc);
+            return struc is ModelCashTemplateStruc && Equals((ModelCashTemplateStruc)struc);
         }
         public static bool operator ==(ModelCashTemplateStruc leftSide, ModelCashTemplateStruc rightSide)
         {
@@ -165,7 +165,7 @@ namespace PRIVARA.PhdSql.Tables
         }
         public override Int32 GetHashCode()
         {
-            return base.GetHashCode();
+            return ModelCashTemplateId.GetHashCode();
         }
 
         public Boolean Equals(ModelCashTemplateStruc struc)
