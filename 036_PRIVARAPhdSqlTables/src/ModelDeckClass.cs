@@ -160,9 +160,11 @@ namespace PRIVARA.PhdSql.Tables {
     public override ModelDeckStruc setById(ModelDeckStruc struc, IPhdAdo ado) {
       IPhdAdo tmpado = PhdAdoClass;
       PhdAdoClass = ado;
-      ModelDeckStruc res = setById(struc);
-      PhdAdoClass = tmpado;
-      return res;
+      try {
+        return setById(struc);
+      } finally {
+        PhdAdoClass = tmpado;
+      }
     }
 
     /// <summary>

@@ -453,9 +453,9 @@ namespace PRIVARA.PhdSql.Tables
     }
     finally {
      CloseConn(flag, true);
+     PhdAdoClass = phdAdo;
     }
    }
-   PhdAdoClass = phdAdo;
    return struc;
   }
 
