@@ -142,10 +142,10 @@ namespace PRIVARA.PhdSql.Tables
 
         public override bool Equals(object struc)
         {
-            // The cast throws InvalidCastException when the argument is another type. A null
-            // argument reaches the typed Equals, which reads struc's fields and throws
-            // NullReferenceException.
-            return this.Equals((ModelDeckEditorStruc)struc);
+            // An argument that is null or of another type is not equal to this record.
+            ModelDeckEditorStruc other = struc as ModelDeckEditorStruc;
+            if ((object)other == null) return false;
+            return this.Equals(other);
         }
 
         public static bool operator ==(ModelDeckEditorStruc leftSide, ModelDeckEditorStruc rightSide)
