@@ -120,7 +120,16 @@ namespace PRIVARA.PhdSql.Tables
         }
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = ModelDeckId;
+                hash = hash * 31 + IsPublished.GetHashCode();
+                hash = hash * 31 + (Label == null ? 0 : Label.GetHashCode());
+                hash = hash * 31 + CorpProductId;
+                hash = hash * 31 + Action.GetHashCode();
+                hash = hash * 31 + IsEnergy.GetHashCode();
+                return hash;
+            }
         }
 
         /// <summary>
