@@ -88,7 +88,7 @@ namespace PRIVARA.PhdSql.Tables
 
         public override Boolean Equals(object struc)
         {
-            return Equals((ModelDeckSegmentStruc)struc);            
+            return struc is ModelDeckSegmentStruc && Equals((ModelDeckSegmentStruc)struc);
         }
         public static bool operator ==(ModelDeckSegmentStruc leftSide, ModelDeckSegmentStruc rightSide)
         {
