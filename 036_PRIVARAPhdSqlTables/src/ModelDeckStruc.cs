@@ -130,9 +130,11 @@ namespace PRIVARA.PhdSql.Tables
         /// <summary>Override of base <c>equality</c> test to 'unbox' variable and call typed method.</summary>
         public override Boolean Equals(object struc)
         {
-            // A non-ModelDeckStruc argument throws on the cast, and null reaches the typed Equals,
-            // which dereferences it.
-            return Equals((ModelDeckStruc)struc);
+            // A null or non-ModelDeckStruc argument is never equal.
+            ModelDeckStruc other = struc as ModelDeckStruc;
+            if ((object)other == null)
+                return false;
+            return Equals(other);
         }
 
         /// <summary>Overrides for <c>==</c> and <c>!=</c></summary>
