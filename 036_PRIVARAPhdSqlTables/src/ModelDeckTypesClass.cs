@@ -15,6 +15,8 @@ namespace PRIVARA.PhdSql.Tables
           phdSqlBaseTable<ModelDeckTypesStruc>
     {
         private List<int> inUseIdList;
+        private bool allLoaded;
+        private int segParentId;
         private phdBaseListCl<CorpCurrencyStruc> currencyList;
         public phdBaseListCl<CorpCurrencyStruc> CurrencyList
         {
@@ -68,6 +70,7 @@ namespace PRIVARA.PhdSql.Tables
             {
                 opened = OpenConn();
                 ReadRows();
+                allLoaded = true;
             }
             catch (Exception ex)
             {
@@ -98,6 +101,7 @@ namespace PRIVARA.PhdSql.Tables
             // Clear empties the shared workList. Every read replaces what an earlier read
             // returned, and callers holding the returned reference see it change.
             Clear();
+            allLoaded = false;
             try
             {
                 opened = OpenConn();
@@ -124,6 +128,7 @@ namespace PRIVARA.PhdSql.Tables
             PhdAdoClass.AddInputParameter("inDeckTypeId", deckTypeId);
             PhdAdoClass.CmdText = "modelDecks.LoadModelDeckByDeckType";
             Clear();
+            allLoaded = false;
             try
             {
                 opened = OpenConn();
@@ -149,9 +154,9 @@ namespace PRIVARA.PhdSql.Tables
 
             ModelDeckLblSort lblSorter = new ModelDeckLblSort();
 
-            // Loads from the database only when nothing is cached yet. Once loaded, later calls
+            // Loads from the database when the full list is not cached. Once loaded, later calls
             // search the cached list and do not see database changes until getAll runs again.
-            if (ReferenceEquals(workList, null) || workList.Count <= 0)
+            if (ReferenceEquals(workList, null) || workList.Count <= 0 || !allLoaded)
                 getAll();
 
             tmpStruc = new ModelDeckTypesStruc();
@@ -178,6 +183,7 @@ namespace PRIVARA.PhdSql.Tables
             PhdAdoClass.CmdType = CommandType.StoredProcedure;
             PhdAdoClass.CmdText = "modelDecks.readDeckTypes";
             Clear();
+            allLoaded = false;
             try
             {
                 opened = OpenConn();
@@ -472,6 +478,7 @@ namespace PRIVARA.PhdSql.Tables
 
                     opened = OpenConn();
                     // first delete the ones that should be deleted
+                    segParentId = mdId;
                     DeleteMdSegments(segments);
 
                     // now update or insert 
@@ -516,9 +523,8 @@ namespace PRIVARA.PhdSql.Tables
             DataTable dt = CreateDeleteTable();
             if (FillDeleteTable(dt, segList))
             {
-                // The parent id is taken from the first remaining segment. This assumes the list
-                // still holds at least one segment after the flagged ones are removed.
-                DoTheDelete(segList[0].ModelDeckId, dt);
+                // The parent id is the model id that setAllSegments received.
+                DoTheDelete(segParentId, dt);
                 segList.DeletedList.Clear();
             }
             dt.Rows.Clear();
