@@ -78,7 +78,7 @@ namespace PRIVARA.PhdSql.Tables
         }
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return (ModelDeckLabel == null ? 0 : ModelDeckLabel.GetHashCode()) ^ ModelDeckTypesId.GetHashCode();
         }
 
         /// <summary>
