@@ -155,8 +155,14 @@ namespace PRIVARA.PhdSql.Tables
 
       public override int GetHashCode()
       {
-         int hc = base.GetHashCode();
-         return hc;
+         unchecked
+         {
+            int hc = this.ModelProjectionId;
+            hc = hc * 31 + this.CumXProductId;
+            hc = hc * 31 + this.IsPublished.GetHashCode();
+            hc = hc * 31 + (this.Label == null ? 0 : this.Label.GetHashCode());
+            return hc;
+         }
       }
 
       /// <summary>
