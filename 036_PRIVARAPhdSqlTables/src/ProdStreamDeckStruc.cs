@@ -97,7 +97,14 @@ namespace PRIVARA.PhdSql.Tables
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + ProdStreamDeckId;
+                hash = hash * 31 + CaseProductStreamId;
+                hash = hash * 31 + CorpQualifierId;
+                return hash;
+            }
         }
         #endregion
 
