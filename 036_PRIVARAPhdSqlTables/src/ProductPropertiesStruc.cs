@@ -176,7 +176,15 @@ namespace PRIVARA.PhdSql.Tables
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + CaseProjectionQualifierId;
+                hash = hash * 31 + CaseCaseId;
+                hash = hash * 31 + CorpQualifierId;
+                hash = hash * 31 + (ProjectionHasPrecedence ? 1 : 0);
+                return hash;
+            }
         }
 
         /// <summary>
