@@ -170,10 +170,19 @@ namespace PRIVARA.PhdSql.Tables
 
     public int Add_CorpReportCategory()
     {
-      OpenConn(false);
-      PhdAdoClass.CmdText = "PhdMerge.Corp_UpsertReportCategory";
-      PhdAdoClass.CmdType = CommandType.StoredProcedure;
-      return(PhdAdoClass.ExecuteNonQuery());
+      bool CloseStatus = false;
+      try
+      {
+        CloseStatus = OpenConn(false);
+        PhdAdoClass.clearParameters();
+        PhdAdoClass.CmdText = "PhdMerge.Corp_UpsertReportCategory";
+        PhdAdoClass.CmdType = CommandType.StoredProcedure;
+        return(PhdAdoClass.ExecuteNonQuery());
+      }
+      finally
+      {
+        CloseConn(CloseStatus, false);
+      }
     }
 
     public override ReportCategoryStruc setById(ReportCategoryStruc struc)
@@ -277,7 +286,7 @@ namespace PRIVARA.PhdSql.Tables
 
       // The merge inserts when the id has no match; scope_identity is null after an update, so the
       // output is then set to -1.
-      sCmd = "merge Corp.ReportCategory as target using \r\n         (select @inReportCategoryId, @inLabel, @inDoNotDelete) as \r\n         source(ReportCategoryId, Label, DoNotDelete) on \r\n           target.ReportCategoryId = source.ReportCategoryId \r\n         when matched then \r\n           update set \r\n             target.Label = source.Label, \r\n             target.DoNotDelete = source.DoNotDelete \r\n         when not matched then \r\n           insert(Label, DoNotDelete) \r\n           values(source.Label, source.DoNotDelete); \r\n         select @outAutoId = scope_identity();\r\n         if (@outAutoId <= 0) begin  \r\n           if (@outAutoId is null) or (@outAutoId <= 0) begin \r\n             set @outAutoId = -1;\r\n           end;\r\n         end; ";
+      sCmd = "merge Corp.ReportCategory as target using \r\n         (select @inReportCategoryId, @inLabel, @inDoNotDelete) as \r\n         source(ReportCategoryId, Label, DoNotDelete) on \r\n           target.ReportCategoryId = source.ReportCategoryId \r\n         when matched then \r\n           update set \r\n             target.Label = source.Label \r\n         when not matched then \r\n           insert(Label, DoNotDelete) \r\n           values(source.Label, source.DoNotDelete); \r\n         select @outAutoId = scope_identity();\r\n         if (@outAutoId <= 0) begin  \r\n           if (@outAutoId is null) or (@outAutoId <= 0) begin \r\n             set @outAutoId = -1;\r\n           end;\r\n         end; ";
       SetupUpdate(struc, phdAdo);
       // The output parameter is the last one added, so its index is Count-1.
       rc = phdAdo.ExecuteNonQueryOut(sCmd, CommandType.Text, PhdAdoClass.Command.Parameters.Count-1);
@@ -307,6 +316,7 @@ namespace PRIVARA.PhdSql.Tables
     private void ReadRows(bool AllRows=true)
     {
       List<int> useIdList = new List<int>();
+      int firstNew = workList.Count;
 
       PhdAdoClass.ExecuteReader();
       PrimeOrdinals();
@@ -335,15 +345,15 @@ namespace PRIVARA.PhdSql.Tables
         }
         else
         {
-          // In the single-label read only the first row is flagged, from the count in the next
+          // In the single-label read only the first row read is flagged, from the count in the next
           // result set.
-          if (workList.Count > 0)
+          if (workList.Count > firstNew)
           {
             if (useIdList.Count > 0)
             {
               if (useIdList[0] > 0)
               {
-                workList[0].InUse = true;
+                workList[firstNew].InUse = true;
               }
             }
           }
