@@ -72,7 +72,7 @@ namespace PRIVARA.PhdSql.Tables
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return ReportCategoryId.GetHashCode() ^ (Label == null ? 0 : Label.GetHashCode());
         }
 
         public bool Equals(ReportCategoryStruc struc)
