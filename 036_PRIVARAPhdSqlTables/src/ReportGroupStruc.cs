@@ -75,7 +75,10 @@ namespace PRIVARA.PhdSql.Tables
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                return (ReportGroupId.GetHashCode() * 397) ^ (Label == null ? 0 : Label.GetHashCode());
+            }
         }
 
         public bool Equals(ReportGroupStruc struc)
