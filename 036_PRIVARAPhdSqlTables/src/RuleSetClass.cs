@@ -140,6 +140,7 @@ namespace PRIVARA.PhdSql.Tables {
       bool isOpen = false;
 
       workStruc.Label = inLabel;
+      workList.Sort();
       var foundPos = workList.BinarySearch(workStruc);
       if (foundPos >= 0) {
         workStruc = workList[foundPos];
