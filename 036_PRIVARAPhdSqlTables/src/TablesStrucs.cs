@@ -640,7 +640,14 @@ namespace PRIVARA.PhdSql.Tables
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + ScenarioId;
+                hash = hash * 31 + CaseId;
+                hash = hash * 31 + ModelCashtemplateId;
+                return hash;
+            }
         }
 
         /// <summary>
