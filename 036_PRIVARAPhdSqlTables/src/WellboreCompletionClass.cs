@@ -83,17 +83,23 @@ namespace PRIVARA.PhdSql.Tables
 
     /// <summary>
     /// Runs the save on a caller's data access object when one is given, then restores our own. An
-    /// empty work list does nothing.
+    /// empty work list with no pending deletions does nothing.
     /// </summary>
     public override void setAll(IPhdAdo ado)
     {
-      if (workList.Count <= 0)
+      if (workList.Count <= 0 && workList.DeletedList.Count <= 0)
         return;
       IPhdAdo saveAdo = base.PhdAdoClass; 
       if (ado != null)
         base.PhdAdoClass = ado;
-      setAll(); 
-      base.PhdAdoClass = saveAdo;
+      try
+      {
+        setAll(); 
+      }
+      finally
+      {
+        base.PhdAdoClass = saveAdo;
+      }
     }
 
     /// <summary>

@@ -409,7 +409,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
         private void writeWellBoreCompletions()
         {
-            if (wellboreCompletions.Count > 0)
+            if (wellboreCompletions.Count > 0 || wellboreCompletions.WorkList.DeletedList.Count > 0)
                 wellboreCompletions.setAll(phdAdo);
         }
         #region completion reads
