@@ -85,6 +85,10 @@ namespace PRIVARA.PhdSql.Tables
             BottomHoleLatitude = 0;
             BottomHoleLongitude = 0;
             LongLatDatum = string.Empty;
+            OriginalPermit = string.Empty;
+            ReservoirPressure = 0;
+            ReservoirTemperature = 0;
+            Status = RecordStatus.Clean;
         }
 
         #region public/override methods
@@ -92,7 +96,10 @@ namespace PRIVARA.PhdSql.Tables
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                return (CompletionId * 397) ^ WellboreId;
+            }
         }
         #endregion
 
