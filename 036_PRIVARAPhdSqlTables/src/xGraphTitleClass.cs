@@ -396,7 +396,8 @@ namespace PRIVARA.PhdSql.Tables {
             currList = rList.Values[groupIndex];
 
             tempGroup = group;
-            if (currRecord.TitleStr == "ID Codes") {
+            if (group == "ID Codes") {
+              moreData = PhdAdoClass.Read();
               continue;
             }
           }
