@@ -64,9 +64,9 @@ namespace PRIVARA.PhdSql.Tables
         /// </summary>
         internal xxCseQualifierProductClass()
         {
-            // Unlike the main qualifier class, neither constructor builds the schema;
-            // buildTableSchema must be called before any rows are added.
+            // Both constructors build the schema before any rows are added.
             lockObj = new object();
+            buildTableSchema();
 
         }
 
@@ -78,6 +78,7 @@ namespace PRIVARA.PhdSql.Tables
             : base(dalLabel)
         {
             lockObj = new object();
+            buildTableSchema();
         }
 
         protected void buildTableSchema()
