@@ -31,9 +31,8 @@ namespace PRIVARA.PhdSql.Tables.Base
         {
             CaseKeyProductionStruc key = new CaseKeyProductionStruc();
             phdBaseListCl<CaseDailyProductionStruc> dailyData = new phdBaseListCl<CaseDailyProductionStruc>();
-            // The key's case id is always 1, so the cache is keyed by product alone. A second call
-            // with a different caseId but the same productId returns the first case's data.
-            key.CaseCaseId = 1;
+            // The cache is keyed by case and product, so each case keeps its own series.
+            key.CaseCaseId = caseId;
             key.CorpProductId = productId;
             int index = dailyHistory.IndexOfKey(key);
 
