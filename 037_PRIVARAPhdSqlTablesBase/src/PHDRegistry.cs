@@ -16,6 +16,7 @@ namespace PRIVARA.PhdSql.Tables.Base
         /// </summary>
         protected RegistryKey regKey = null;
         private RegistryKey systemRegKey = null;
+        private bool regKeyReadOnly = false;
         protected string subkeyPath;
         protected string errorMsg = null;
         protected const string defMsg = "Reading or writing the registry failed." +
@@ -65,6 +66,7 @@ namespace PRIVARA.PhdSql.Tables.Base
                 // CreateSubKey opens the key if it already exists, so this also works for keys
                 // that are present.
                 regKey = systemRegKey.CreateSubKey(subkeyPath);
+                regKeyReadOnly = false;
             }
             catch (Exception)
             {
@@ -83,6 +85,7 @@ namespace PRIVARA.PhdSql.Tables.Base
                 // Opened writable so that SetValue can use it. A null result means the subkey is
                 // missing.
                 regKey = systemRegKey.OpenSubKey(subKey, true);
+                regKeyReadOnly = false;
             }
 
             if (regKey == null)
@@ -125,6 +128,7 @@ namespace PRIVARA.PhdSql.Tables.Base
                 if (regKey == null)
                 {
                     regKey = systemRegKey.OpenSubKey(regSubkey);
+                    regKeyReadOnly = true;
                 }
 
                 if (regKey != null)
@@ -188,10 +192,11 @@ namespace PRIVARA.PhdSql.Tables.Base
 
             try
             {
-                if (regKey == null)
+                if (regKey == null || regKeyReadOnly)
                 {
-                    // The subkey argument is used only when no key is held yet.
+                    // The subkey argument is used only when no writable key is held yet.
                     regKey = systemRegKey.CreateSubKey(subkey);
+                    regKeyReadOnly = false;
                 }
 
 
