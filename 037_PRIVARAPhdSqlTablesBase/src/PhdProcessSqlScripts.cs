@@ -130,6 +130,12 @@ namespace PRIVARA.PhdSql.Tables.Base
                     sb.Append(aline + crLf);
 
             }
+            if (sb.ToString().Trim().Length > 0)
+            {
+                ado.CmdText = sb.ToString();
+                ado.ExecuteNonQuery();
+                sb.Remove(0, sb.Length);
+            }
             srFile.Close();
 
         }

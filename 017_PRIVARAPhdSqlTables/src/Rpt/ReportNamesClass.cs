@@ -1718,6 +1718,11 @@ namespace PRIVARA.PhdSql.Tables.Rpt
                     }
                 }
             }
+            if (sqlCmd.ToString().Trim().Length > 0)
+            {
+                ado.CmdText = sqlCmd.ToString();
+                ado.ExecuteNonQuery();
+            }
             sr.Close();
         }
 
