@@ -114,10 +114,9 @@ namespace PRIVARA.PhdSql.Tables.Base
 
             try
             {
-                // The boolean result of WaitOne is ignored, so a timeout still returns true. Only
-                // an abandoned mutex returns false, and in that case the mutex has still been
-                // acquired.
-                mutext.WaitOne(waitTime);
+                // A timeout returns false. An abandoned mutex also returns false, and in that
+                // case the mutex has still been acquired.
+                worked = mutext.WaitOne(waitTime);
             }
             catch (AbandonedMutexException ex)
             {
