@@ -299,8 +299,9 @@ namespace PRIVARA.PhdSql.Tables.Base
             }
             finally
             {
-                // The reader is left open here and is closed only when this method opened the
-                // connection.
+                // The reader is always closed here; the connection is closed only when this
+                // method opened it.
+                PhdAdoClass.CloseReader();
                 if (weOpenedIt)
                    if (PhdAdoClass.State != ConnectionState.Closed)
                         PhdAdoClass.closeConnection();
