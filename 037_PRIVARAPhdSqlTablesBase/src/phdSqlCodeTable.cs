@@ -307,9 +307,9 @@ namespace PRIVARA.PhdSql.Tables.Base
                     {
                         sb.Append("target." + cols[i].colLabel + " = source." + cols[i].colLabel);
 
-                        // The comma test uses the position in the full list, so a skipped identity
-                        // column in last place leaves a trailing comma.
-                        if (i < cols.Count - 1)
+                        // A comma follows only when a later non-identity column remains, so a
+                        // skipped identity column in last place leaves no trailing comma.
+                        if (cols.Skip(i + 1).Any(c => !c.isIdentity))
                         {
                             sb.Append(", ");
                         }
@@ -332,7 +332,7 @@ namespace PRIVARA.PhdSql.Tables.Base
                     { 
                         sb.Append(cols[i].colLabel);
 
-                        if (i < cols.Count - 1)
+                        if (cols.Skip(i + 1).Any(c => !c.isIdentity))
                         {
                             sb.Append(", ");
                         }
@@ -347,7 +347,7 @@ namespace PRIVARA.PhdSql.Tables.Base
                     {
                         sb.Append("source." + cols[i].colLabel);
 
-                        if (i < cols.Count - 1)
+                        if (cols.Skip(i + 1).Any(c => !c.isIdentity))
                         {
                             sb.Append(", ");
                         }
