@@ -123,12 +123,15 @@ namespace PRIVARA.PhdSql.Tables.Base
                         {
                             viewChangeList.Add(chg);
                         }
-                        // The lists are filled in query order, while the lookups below use
-                        // BinarySearch, which needs them sorted by schemaChangedStruc's
-                        // comparison.
+                        // The lists are filled in query order and sorted after the loop, because
+                        // the lookups below use BinarySearch, which needs them sorted by
+                        // schemaChangedStruc's comparison.
                         break;
                 };
             }
+
+            tableChangeList.Sort();
+            viewChangeList.Sort();
 
             ado.closeConnection();
         }
