@@ -125,6 +125,8 @@ namespace PRIVARA.PhdSql.Tables.Corp
         public CorpBitmapsStruc getImage(CorpBitmapsStruc struc)
             {
             getByPk( struc );
+            if (base.WorkList.Count <= 0)
+                return new CorpBitmapsStruc();
             return base.WorkList[0];
             }
 
@@ -279,7 +281,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
         /// </summary>
         public override phdBaseListCl<CorpBitmapsStruc> getByPk(CorpBitmapsStruc startStruc, CorpBitmapsStruc endStruc)
             {
-            phdBaseListCl<CorpBitmapsStruc> retList = null;
+            phdBaseListCl<CorpBitmapsStruc> retList = new phdBaseListCl<CorpBitmapsStruc>();
             base.PhdAdoClass.clearParameters();
             base.buildClusterSelectStatement(buildPkWhereClause(startStruc, endStruc));
             try
@@ -468,7 +470,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                 {
                 switch (struc.Status)
                     {
-                    case RecordStatus.Clean:
+                    case RecordStatus.Insert:
                         // The returned struct holds only the new id, with status UNKNOWN; the
                         // input's other fields are not copied.
                         retStruc = insertRow(struc);
@@ -515,9 +517,9 @@ namespace PRIVARA.PhdSql.Tables.Corp
                 base.PhdAdoClass.BeginTransaction();
                 weOpened = true;
                 }
-            deleteAllFromList();
             try
                 {
+                deleteAllFromList();
                 for (int i = 0; i < workList.Count; i++)
                     {
                     if (workList[i].Status == RecordStatus.Change)
@@ -525,7 +527,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                     }
                 for (int i = 0; i < workList.Count; i++)
                     {
-                    if (workList[i].Status == RecordStatus.Clean)
+                    if (workList[i].Status == RecordStatus.Insert)
                         insertRow(workList[i]);
                     }
                 }
@@ -693,6 +695,8 @@ namespace PRIVARA.PhdSql.Tables.Corp
                 getByLabel( idToFind ); // this will sort the array and may occupy the full list.
                 if (workList.Count <= 0)
                     retStruc.Clear();
+                else
+                    retStruc = workList[0];
                 }
             else
                 {
