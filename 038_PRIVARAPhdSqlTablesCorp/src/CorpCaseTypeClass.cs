@@ -62,8 +62,10 @@ namespace PRIVARA.PhdSql.Tables.Corp {
     /// <returns>Should ignore return value. The base class will return "workList" to the caller.</returns>
     public override phdBaseListCl<CorpCaseTypeStruc> getAll() {
       // PrepRead sets the command text before doTheRead clears the list and opens the connection.
-      PrepRead();
-      doTheRead();
+      lock (lockObj) {
+        PrepRead();
+        doTheRead();
+      }
       return workList;
     }
     /// <summary>
@@ -74,8 +76,10 @@ namespace PRIVARA.PhdSql.Tables.Corp {
     /// <returns>Should ignore return value. The base class will return "workList" to the caller.</returns>
     public override phdBaseListCl<CorpCaseTypeStruc> getByPk(CorpCaseTypeStruc struc) {
       // The primary key filter returns at most one row, so workList holds zero or one record.
-      PrepRead(struc.CorpCaseTypeId);
-      doTheRead();
+      lock (lockObj) {
+        PrepRead(struc.CorpCaseTypeId);
+        doTheRead();
+      }
       return workList;
     }
     /// <summary>
@@ -109,11 +113,10 @@ namespace PRIVARA.PhdSql.Tables.Corp {
     public virtual phdBaseListCl<CorpCaseTypeStruc> getByLabel(string inLabel) {
       bool weOpened = false;
 
-      PrepRead(inLabel);
-
       // ---------------------------------------------------------------------------
-      WorkList.Clear();
       lock (lockObj) {
+        PrepRead(inLabel);
+        WorkList.Clear();
         try {
           weOpened = OpenConn(false);
           ReadRows();
