@@ -175,9 +175,10 @@ namespace PRIVARA.PhdSql.Tables.Corp
         public bool Equals(CorpCaseTypeStruc struc)
         {
             bool retVal = true;
-            // Compares only the id, Label and DoNotDelete. IsDefault, Status and NextInsertedId
-            // are ignored, so toggling the default flag leaves two records equal.
+            // Compares the id, Label, DoNotDelete and IsDefault. Status and NextInsertedId
+            // are ignored.
             if (corpCaseTypeId != struc.CorpCaseTypeId) { return false; }
+            if (isDefault != struc.IsDefault) { return false; }
             // Label uses ordinal, case-sensitive string equality.
             if (label != struc.Label) { return false; }
             if (doNotDelete != struc.DoNotDelete) { return false; }
