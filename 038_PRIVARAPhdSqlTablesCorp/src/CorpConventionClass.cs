@@ -154,11 +154,13 @@ namespace PRIVARA.PhdSql.Tables.Corp
     }
 
     /// <summary>
-    /// Runs on its own connection and always closes it in finally. It therefore does not share the
-    /// connection that getAll opens afterwards.
+    /// Opens the connection only if it is not already open, and closes it in finally only when it
+    /// opened it here. The reader is always closed so later commands can run.
     /// </summary>
     private void FillUnitsInUse()
     {
+      bool connOpenedHere = false;
+
       if (unitsInUse == null)
       { unitsInUse = new List<UnitsInUse>(); }
       else
@@ -175,7 +177,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
       try
       {
         if (PhdAdoClass.State != ConnectionState.Open)
-        { PhdAdoClass.openConnection(); }
+        { PhdAdoClass.openConnection(); connOpenedHere = true; }
 
         PhdAdoClass.ExecuteReader();
 
@@ -190,7 +192,11 @@ namespace PRIVARA.PhdSql.Tables.Corp
         }
       }
       catch (Exception exc) { throw new Exception("Unable to load the units in use list.", exc); }
-      finally { if (PhdAdoClass.State != ConnectionState.Closed) { PhdAdoClass.closeConnection(); } }
+      finally
+      {
+        PhdAdoClass.CloseReader();
+        if (connOpenedHere && PhdAdoClass.State != ConnectionState.Closed) { PhdAdoClass.closeConnection(); }
+      }
 
     }
 
