@@ -344,10 +344,15 @@ namespace PRIVARA.PhdSql.Tables.Corp {
       IPhdAdo tmpAdo = PhdAdoClass;
       phdBaseListCl<CorpConventionUnitStruc> rt = new phdBaseListCl<CorpConventionUnitStruc>();
       lock (lockObj) {
+        tmpAdo = PhdAdoClass;
         PhdAdoClass = ado;
-        rt = getAll(convId);
+        try {
+          rt = getAll(convId);
+        }
+        finally {
+          PhdAdoClass = tmpAdo;
+        }
       }
-      PhdAdoClass = tmpAdo;
       return rt;
     }
     //=============================================================================
