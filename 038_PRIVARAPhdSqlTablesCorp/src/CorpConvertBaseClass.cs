@@ -306,7 +306,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
         PhdAdoClass.CmdType = CommandType.Text;
         // The ids are ints formatted by ToString, so only digits, signs and commas make up the
         // text.
-        PhdAdoClass.CmdText = @"delete from Corp.ConvertBaseBase where CorpConvertBaseId in (" + buildIn.ToString() + @");";
+        PhdAdoClass.CmdText = @"delete from Corp.ConvertBase where CorpConvertBaseId in (" + buildIn.ToString() + @");";
         PhdAdoClass.ExecuteNonQuery();
         }
 
