@@ -207,6 +207,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             if (tempStruc.Status == RecordStatus.Insert)
               {
               SetRow(ref tempStruc);
+              workList[i] = tempStruc;
               }
             }
           }

@@ -62,16 +62,22 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
         public override phdBaseListCl<CorpConvertUnitProductStruc> getAll()
         {
-            PrepRead();
-            doTheRead();
-            return workList;
+            lock (lockObj)
+            {
+                PrepRead();
+                doTheRead();
+                return workList;
+            }
         }
 
         public override phdBaseListCl<CorpConvertUnitProductStruc> getByPk(CorpConvertUnitProductStruc struc)
         {
-            PrepRead(struc.CorpConvertUnitProductId);
-            doTheRead();
-            return workList;
+            lock (lockObj)
+            {
+                PrepRead(struc.CorpConvertUnitProductId);
+                doTheRead();
+                return workList;
+            }
         }
 
         public CorpConvertUnitProductStruc primePkFields(int inCorpConvertUnitProductId)
@@ -108,6 +114,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                     {
                         workStruc = workList[i];
                         SetRow(ref workStruc);
+                        workList[i] = workStruc;
 
                     }
                 }
@@ -213,7 +220,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                 PhdAdoClass.CmdType = CommandType.Text;
 
                 PhdAdoClass.CmdText = "delete " +
-                    "from Corp.ConvertBaseUnitProduct " +
+                    "from Corp.ConvertUnitProduct " +
                     "where CorpConvertUnitProductId in (" + delIds.ToString() + ");";
 
                 PhdAdoClass.ExecuteNonQuery();
