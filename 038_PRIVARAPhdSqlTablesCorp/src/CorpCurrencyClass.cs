@@ -508,13 +508,12 @@ namespace PRIVARA.PhdSql.Tables.Corp {
 
 
             CorpCurrencyExchangeClass exchClass = CorpCurrencyExchangeClass.CorpCurrencyExchangeClassInstance;
-            IPhdAdo dalHolder = PhdAdoClass;
-            PhdAdoClass = ado;
-
             CorpCurrencyStruc struc = new CorpCurrencyStruc();
             bool opened = false;
 
             lock (lockObj) {
+                IPhdAdo dalHolder = PhdAdoClass;
+                PhdAdoClass = ado;
                 try {
 
                     opened = OpenConn(true);
@@ -550,9 +549,9 @@ namespace PRIVARA.PhdSql.Tables.Corp {
                                 break;
                             case RecordStatus.Clean:
                                 if (struc.ExchList != null) {
-                                    // The ado is not passed here, unlike the Added and Changed
+                                    // The ado is passed here, as in the Added and Changed
                                     // cases.
-                                    exchClass.setAll(struc.ExchList, 0);
+                                    exchClass.setAll(struc.ExchList, 0, PhdAdoClass);
                                 }
                                 break;
                         }
