@@ -113,16 +113,24 @@ namespace PRIVARA.PhdSql.Tables.Corp
     internal void setAll(phdBaseListCl<CorpCurrencyExchangeStruc> exchList, int newId, IPhdAdo ado)
     {
       // Swaps in the caller's connection and list for this one save, so the save can join the
-      // caller's open transaction. Both are restored afterwards, but only if setAll(newId) returns
-      // normally; after an exception the swapped values stay in place.
-      IPhdAdo temp = base.PhdAdoClass;
-      base.PhdAdoClass = ado;
-      phdBaseListCl<CorpCurrencyExchangeStruc> saveList = workList;
-      workList = exchList;
-      setAll(newId);
-      workList = saveList;
+      // caller's open transaction. Both are restored afterwards, also when setAll(newId) throws.
+      lock (lockObj)
+      {
+        IPhdAdo temp = base.PhdAdoClass;
+        base.PhdAdoClass = ado;
+        phdBaseListCl<CorpCurrencyExchangeStruc> saveList = workList;
+        workList = exchList;
+        try
+        {
+          setAll(newId);
+        }
+        finally
+        {
+          workList = saveList;
 
-      base.PhdAdoClass = temp;
+          base.PhdAdoClass = temp;
+        }
+      }
     }
 
     /// <summary>
@@ -133,11 +141,17 @@ namespace PRIVARA.PhdSql.Tables.Corp
     internal void setAll(phdBaseListCl<CorpCurrencyExchangeStruc> exchList, int newId)
     {
       // Same swap as the overload above, but on this instance's own connection. The old work list
-      // is not restored if the save throws.
+      // is restored even if the save throws.
       phdBaseListCl<CorpCurrencyExchangeStruc> saveList = workList;
       workList = exchList;
-      setAll(newId);
-      workList = saveList;
+      try
+      {
+        setAll(newId);
+      }
+      finally
+      {
+        workList = saveList;
+      }
     }
 
     /// <summary>
@@ -530,14 +544,14 @@ namespace PRIVARA.PhdSql.Tables.Corp
       CorpCurrencyExchangeStruc exchStruct = new CorpCurrencyExchangeStruc();
       IPhdAdo temp = null;
 
-      if (ado != null)
-      {
-        temp = base.PhdAdoClass;
-        base.PhdAdoClass = ado;
-      }
-
       lock (lockObj)
       {
+        if (ado != null)
+        {
+          temp = base.PhdAdoClass;
+          base.PhdAdoClass = ado;
+        }
+
         try
         {
           opened = base.OpenConn(true);  //Open Connection and Begin Transaction 
@@ -606,14 +620,14 @@ namespace PRIVARA.PhdSql.Tables.Corp
       // The connection is swapped for the call and restored in finally; the singleton's own
       // connection is never replaced permanently.
       IPhdAdo temp = null;
-      if (ado != null)
-      {
-        temp = base.PhdAdoClass;
-        base.PhdAdoClass = ado;
-      }
-
       lock (lockObj)
       {
+        if (ado != null)
+        {
+          temp = base.PhdAdoClass;
+          base.PhdAdoClass = ado;
+        }
+
         try
         {
           opened = base.OpenConn(true);  //Open Connection and Begin Transaction 
