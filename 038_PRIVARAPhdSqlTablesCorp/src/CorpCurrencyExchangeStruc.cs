@@ -142,9 +142,17 @@ namespace PRIVARA.PhdSql.Tables.Corp
     /// <returns></returns>
     public override int GetHashCode()
     {
-      // Uses identity while Equals compares values, so two equal structs can hash differently in a
-      // dictionary or set.
-      return base.GetHashCode();
+      // Combines the same fields that Equals compares, so equal structs hash alike.
+      unchecked
+      {
+        int hash = 17;
+        hash = hash * 31 + CorpCurrencyExchangeId;
+        hash = hash * 31 + CorpCurrencyId;
+        hash = hash * 31 + Sequence;
+        hash = hash * 31 + NumberOfMonths;
+        hash = hash * 31 + ExchangeRate.GetHashCode();
+        return hash;
+      }
     }
 
 
