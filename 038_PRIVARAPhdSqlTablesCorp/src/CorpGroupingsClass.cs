@@ -132,6 +132,8 @@ namespace PRIVARA.PhdSql.Tables.Corp {
                             case RecordStatus.Insert:
                             case RecordStatus.Change:
                                 UpsertTable(ref _struc, PhdAdoClass);
+                                _struc.origGroupLabel = _struc.GroupLabel;
+                                _struc.origLabel = _struc.Label;
                                 workList[i] = _struc;
                                 break;
                         }
