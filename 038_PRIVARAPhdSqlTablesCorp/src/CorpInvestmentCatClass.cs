@@ -200,11 +200,11 @@ namespace PRIVARA.PhdSql.Tables.Corp
             if (people.InvestmentCatId <= 0)
             {
                 PhdAdoClass.clearParameters();
-                PhdAdoClass.AddInputParameter("inLabel", inLabel);
+                PhdAdoClass.AddInputParameter("inLabel", inLabel?.Replace(' ', '_'));
                 // The where clause uses the ic alias, so it depends on a base select that aliases
                 // the table as ic.
-                PhdAdoClass.CmdText = PhdSqlCode.BaseSelect +
-                                     " where ic.Label = @inLabel;";
+                PhdAdoClass.CmdText = baseSelect.Replace("order by ic.Label;",
+                                     "and ic.Label = @inLabel;");
 
                 PhdAdoClass.CmdType = CommandType.Text;
 
