@@ -57,7 +57,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
         /// <returns>true if they are equal</returns>
         public override bool Equals(object struc)
         {
-            return (Equals((CorpInvestmentCatStruc)struc));
+            return (struc is CorpInvestmentCatStruc && Equals((CorpInvestmentCatStruc)struc));
         }
         public static bool operator ==(CorpInvestmentCatStruc leftSide, CorpInvestmentCatStruc rightSide)
         {
@@ -90,7 +90,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
         /// <returns></returns>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return InvestmentCatId ^ (Label == null ? 0 : Label.GetHashCode()) ^ (InUse << 8) ^ (RunAfterEcl << 16);
         }
         /// <summary>
         /// does an equals on the individual member variables of the Struc.
