@@ -69,16 +69,18 @@ namespace PRIVARA.PhdSql.Tables.Corp {
         /// </summary>
         /// <param name="reader"></param>
         protected void fillWorkStruct(IDataReader reader) {
-            // This overload reads by fixed column index. Column 2 (LinkDate) is skipped, and
-            // columns 9 and 10 must exist in the caller's result set, which is wider than
-            // DefaultSelect.
+            // This overload reads by fixed column index. Columns 9 and 10 must exist in the
+            // caller's result set, which is wider than DefaultSelect.
+            workStruct = new CorpLinkDateStruc();
             workStruct.LinkDateId = reader.GetInt32(0);
             workStruct.CaseCaseId = reader.GetInt32(1);
+            workStruct.LinkDate = reader.GetDateTime(2);
             workStruct.LinkType = (Link_DatesEnum)reader.GetInt32(3);
             workStruct.Offset = reader.GetInt32(4);
             workStruct.ProductId = reader.GetInt32(5);
             workStruct.LinkSegment = reader.GetInt32(6);
             workStruct.CumVal = reader.GetDouble(7);
+            workStruct.TypeOf = reader.GetByte(8);
             workStruct.ProductLabel = reader.GetString(9).Trim();
             workStruct.TypeLabel = reader.GetString(10).Trim();
         }
