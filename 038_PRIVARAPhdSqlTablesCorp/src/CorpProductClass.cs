@@ -125,40 +125,43 @@ namespace PRIVARA.PhdSql.Tables.Corp
         {
             bool throwaway = false;
 
-            if (hasBeenLoaded() == true)
+            lock (lockObj)
             {
+                if (hasBeenLoaded() == true)
+                {
+                    return (workList);
+                }
+
+                // getAll is called from getByPk and getByLabel while the lock is held, and from
+                // other public methods without it. It takes the lock itself, so a reload from
+                // those paths is serialised against the locked readers.
+                workList.Clear();
+
+                PhdAdoClass.clearParameters();
+                PhdAdoClass.CmdType = CommandType.StoredProcedure;
+                PhdAdoClass.CmdText = "corp.read_products";
+                try
+                {
+                    throwaway = OpenConn();
+                    PhdAdoClass.ExecuteReader();
+
+                    while (PhdAdoClass.Read())
+                    {
+                        fillWorkStruct();
+                        workList.AddFromRead(workStruct);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    throw (new Exception("Unable to load the Products.", ex));
+                }
+                finally
+                {
+                    CloseConn(throwaway);
+                }
+
                 return (workList);
             }
-
-            // getAll is called from getByPk and getByLabel while the lock is held, but from other
-            // public methods without it. A reload from those paths is not serialised against the
-            // locked readers.
-            workList.Clear();
-
-            PhdAdoClass.clearParameters();
-            PhdAdoClass.CmdType = CommandType.StoredProcedure;
-            PhdAdoClass.CmdText = "corp.read_products";
-            try
-            {
-                throwaway = OpenConn();
-                PhdAdoClass.ExecuteReader();
-
-                while (PhdAdoClass.Read())
-                {
-                    fillWorkStruct();
-                    workList.AddFromRead(workStruct);
-                }
-            }
-            catch (Exception ex)
-            {
-                throw (new Exception("Unable to load the Products.", ex));
-            }
-            finally
-            {
-                CloseConn(throwaway);
-            }
-
-            return (workList);
         }
 
         public override phdBaseListCl<CorpProductStruc> getByPk(CorpProductStruc struc)
@@ -258,17 +261,23 @@ namespace PRIVARA.PhdSql.Tables.Corp
                 IPhdAdo saveAdo = PhdAdoClass;
 
                 // fillWorkStruct and MergeLists read through PhdAdoClass, so the caller's
-                // already-executed reader is swapped in. It is restored after the merge, but only
-                // if no exception is thrown before that point.
+                // already-executed reader is swapped in. It is restored after the merge, even if
+                // an exception is thrown before that point.
                 PhdAdoClass = ado;
 
-                while (PhdAdoClass.Read())
+                try
                 {
-                    fillWorkStruct();
-                    readList.AddFromRead(workStruct);
+                    while (PhdAdoClass.Read())
+                    {
+                        fillWorkStruct();
+                        readList.AddFromRead(workStruct);
+                    }
+                    this.MergeLists(readList);
                 }
-                this.MergeLists(readList);
-                PhdAdoClass = saveAdo;
+                finally
+                {
+                    PhdAdoClass = saveAdo;
+                }
             }
 
             return (readList);
@@ -280,7 +289,10 @@ namespace PRIVARA.PhdSql.Tables.Corp
         /// </summary>
         public override CorpProductStruc setById(CorpProductStruc struc)
         {
-            return (setById(struc, this.PhdAdoClass));
+            lock (lockObj)
+            {
+                return (setById(struc, this.PhdAdoClass));
+            }
         }
         public CorpProductStruc setById(CorpProductStruc struc, IPhdAdo ado)
         {
@@ -292,18 +304,18 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
             IPhdAdo saveAdo = null;
 
-            //If an ado has been passed in, use that to pass the rows to the proc.
-            if (ado != null)
-            {
-                saveAdo = PhdAdoClass;
-                // Every later call in this method goes through PhdAdoClass, so the caller's
-                // connection or transaction replaces it here. It is restored in the finally block,
-                // and the swap happens before the lock is taken.
-                PhdAdoClass = ado;  //Highjack the Ado being used.
-            }
-
             lock (lockObj)
             {
+                //If an ado has been passed in, use that to pass the rows to the proc.
+                if (ado != null)
+                {
+                    saveAdo = PhdAdoClass;
+                    // Every later call in this method goes through PhdAdoClass, so the caller's
+                    // connection or transaction replaces it here. It is restored in the finally block,
+                    // and the swap happens while the lock is held.
+                    PhdAdoClass = ado;  //Highjack the Ado being used.
+                }
+
                 try
                 {
                     throwaway = OpenConn();
@@ -350,9 +362,11 @@ namespace PRIVARA.PhdSql.Tables.Corp
                             newBaseNdx = workList.BinarySearch(returnStruc);
                             // BinarySearch returns the bitwise complement of the insertion point
                             // when the id is absent, so ~newBaseNdx keeps workList in its default
-                            // sort order. If the new id is already in the list, the complement is
-                            // negative and Insert throws.
-                            workList.Insert(~newBaseNdx, returnStruc);
+                            // sort order. A row that is already in the list is not inserted again.
+                            if (newBaseNdx < 0 && !workList.Contains(struc))
+                            {
+                                workList.Insert(~newBaseNdx, returnStruc);
+                            }
                         }
                         // This returns the same struc that was passed in, now marked Unmodified.
                         // When setAll passes an element of workList, that cached element is the
@@ -406,7 +420,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                         aStruc = workList[i];
                         if (aStruc.Status != RecordStatus.Clean)
                         {
-                            setById(aStruc);
+                            workList[i] = setById(aStruc);
                         }
                     }
                     return;
@@ -924,38 +938,41 @@ namespace PRIVARA.PhdSql.Tables.Corp
         /// <param name="ado"></param>
         public void readCorpProducts(IPhdAdo ado)
         {
-            // This returns early when the cache is current. The caller's connection is then left
-            // as it was, and no reader is opened.
-            if (hasBeenLoaded() == true)
+            lock (lockObj)
             {
-                return;
-            }
-            workList.Clear();
-
-            CorpProductStruc aStruc;
-            aStruc = new CorpProductStruc();
-
-            ado.clearParameters();
-            ado.CmdType = System.Data.CommandType.StoredProcedure;
-            ado.CmdText = "Corp.Read_Products";
-
-            try
-            {
-                workList.AddEventsOff = true;
-                // The connection is expected to be open already. Only the reader is closed
-                // afterwards; the connection is left for the caller.
-                ado.ExecuteReader();
-
-                while (ado.Read())
+                // This returns early when the cache is current. The caller's connection is then left
+                // as it was, and no reader is opened.
+                if (hasBeenLoaded() == true)
                 {
-                    fillWorkStruct(ado, ref aStruc);
-                    workList.AddFromRead(aStruc);
+                    return;
                 }
-            }
-            finally
-            {
-                workList.AddEventsOff = false;
-                ado.CloseReader();
+                workList.Clear();
+
+                CorpProductStruc aStruc;
+                aStruc = new CorpProductStruc();
+
+                ado.clearParameters();
+                ado.CmdType = System.Data.CommandType.StoredProcedure;
+                ado.CmdText = "Corp.Read_Products";
+
+                try
+                {
+                    workList.AddEventsOff = true;
+                    // The connection is expected to be open already. Only the reader is closed
+                    // afterwards; the connection is left for the caller.
+                    ado.ExecuteReader();
+
+                    while (ado.Read())
+                    {
+                        fillWorkStruct(ado, ref aStruc);
+                        workList.AddFromRead(aStruc);
+                    }
+                }
+                finally
+                {
+                    workList.AddEventsOff = false;
+                    ado.CloseReader();
+                }
             }
         }
 
