@@ -101,13 +101,15 @@ namespace PRIVARA.PhdSql.Tables.Corp {
     /// </summary>
     public virtual phdBaseListCl<CorpProductDisplayStruc> getByProduct(int productId) {
       phdBaseListCl<CorpProductDisplayStruc> rtn = new phdBaseListCl<CorpProductDisplayStruc>();
-      if (!hasBeenLoaded()) {
-        getAll();
-      }
+      lock (lockObj) {
+        if (!hasBeenLoaded()) {
+          getAll();
+        }
 
-      for (int ii = 0; ii < workList.Count; ii++) {
-        if (productId == workList[ii].CorpProductId) {
-          rtn.Add(workList[ii]);
+        for (int ii = 0; ii < workList.Count; ii++) {
+          if (productId == workList[ii].CorpProductId) {
+            rtn.Add(workList[ii]);
+          }
         }
       }
       return rtn;
