@@ -182,10 +182,10 @@ namespace PRIVARA.PhdSql.Tables.Corp {
 
     #region --- Object Overrides ---
     /// <summary>
-    /// The argument is unboxed directly: null or any other type throws instead of returning false.
+    /// Null or any other type returns false.
     /// </summary>
     public override bool Equals(object struc) {
-      return (Equals((CorpProductDisplayStruc)struc));
+      return (struc is CorpProductDisplayStruc && Equals((CorpProductDisplayStruc)struc));
     }
 
     public static bool operator ==(CorpProductDisplayStruc leftSide, CorpProductDisplayStruc rightSide) {
