@@ -179,6 +179,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
         {
             CorpProductTypesStruc struc = new CorpProductTypesStruc();
             struc.dbLabel = inLabel;
+            struc.Label = inLabel;
             return getByLabel(struc);
         }
         #endregion
