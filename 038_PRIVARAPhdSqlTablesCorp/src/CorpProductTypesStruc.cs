@@ -37,7 +37,12 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
         public override bool Equals(Object struc)
         {
-            return Equals((CorpProductTypesStruc)struc);
+            CorpProductTypesStruc other = struc as CorpProductTypesStruc;
+            if ((object)other == null)
+            {
+                return false;
+            }
+            return Equals(other);
         }
 
         public static bool operator ==(CorpProductTypesStruc leftSide, CorpProductTypesStruc rightSide)
@@ -76,7 +81,15 @@ namespace PRIVARA.PhdSql.Tables.Corp
         /// <returns>a int</returns>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + CorpProductTypesId;
+                hash = hash * 31 + (Label == null ? 0 : Label.GetHashCode());
+                hash = hash * 31 + (dbLabel == null ? 0 : dbLabel.GetHashCode());
+                hash = hash * 31 + (Description == null ? 0 : Description.GetHashCode());
+                return hash;
+            }
         }
 
         #endregion
