@@ -153,9 +153,18 @@ namespace PRIVARA.PhdSql.Tables.Corp
 		// Need to override this even if not using hashtable...
 		public override int GetHashCode()
 		{
-			// The hash code is by reference while Equals compares fields, so equal objects can
-			// hash differently.
-			return base.GetHashCode();
+			// The hash code is built from the fields that Equals compares, so equal objects hash
+			// alike.
+			unchecked
+			{
+				int hash = 17;
+				hash = hash * 31 + this.CorpQualifierId.GetHashCode();
+				hash = hash * 31 + (this.Label == null ? 0 : this.Label.GetHashCode());
+				hash = hash * 31 + (this.Abbr == null ? 0 : this.Abbr.GetHashCode());
+				hash = hash * 31 + this.DoNotDelete.GetHashCode();
+				hash = hash * 31 + (this.Notes == null ? 0 : this.Notes.GetHashCode());
+				return hash;
+			}
 		}
 
 		#endregion
