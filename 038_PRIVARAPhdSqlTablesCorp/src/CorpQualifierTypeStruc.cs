@@ -132,9 +132,16 @@ namespace PRIVARA.PhdSql.Tables.Corp
 		// Need to override this even if not using hashtable...
 		public override int GetHashCode()
 		{
-			// The hash code is by reference while Equals compares fields, so two equal objects can
-			// hash differently in a dictionary or hash set.
-			return base.GetHashCode();
+			// The hash code uses the same fields that Equals compares.
+			unchecked
+			{
+				int hash = 17;
+				hash = hash * 31 + CorpQualifierTypeId;
+				hash = hash * 31 + (DisplayLabel == null ? 0 : DisplayLabel.GetHashCode());
+				hash = hash * 31 + (Label == null ? 0 : Label.GetHashCode());
+				hash = hash * 31 + DoNotDelete;
+				return hash;
+			}
 		}
 
 		#endregion
