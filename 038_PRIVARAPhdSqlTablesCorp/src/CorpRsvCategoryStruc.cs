@@ -67,8 +67,13 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
       public override int GetHashCode() {
          int ivarCheck = -1;
-         // Identity hash, inconsistent with Equals.
-         ivarCheck = base.GetHashCode();
+         // Hash over the same fields that Equals compares.
+         unchecked {
+            ivarCheck = RsvCategoryId;
+            ivarCheck = ivarCheck * 31 + (Label == null ? 0 : Label.GetHashCode());
+            ivarCheck = ivarCheck * 31 + (Abbr == null ? 0 : Abbr.GetHashCode());
+            ivarCheck = ivarCheck * 31 + RsvCatSortNumber;
+         }
         
          return ivarCheck;
       }
