@@ -55,8 +55,8 @@ namespace PRIVARA.PhdSql.Tables.Corp
       }
 
       /// <summary>
-      /// When ado is given, it replaces PhdAdoClass for this read only and is restored afterwards.
-      /// If the read throws, the swap is not undone.
+      /// When ado is given, it replaces PhdAdoClass for this read only and is restored afterwards,
+      /// even if the read throws.
       /// </summary>
       public virtual phdBaseListCl<CorpRsvCategoryStruc> getAll(IPhdAdo ado)
       {
@@ -81,12 +81,12 @@ namespace PRIVARA.PhdSql.Tables.Corp
          finally
          {
             CloseConn(opened, false);
-         }
 
-         if (ado != null)
-         {
-            PhdAdoClass.CloseReader(); 
-            PhdAdoClass = tmp; 
+            if (ado != null)
+            {
+               PhdAdoClass.CloseReader(); 
+               PhdAdoClass = tmp; 
+            }
          }
          return workList;
       }

@@ -139,12 +139,12 @@ namespace PRIVARA.PhdSql.Tables.Corp
       finally
       {
         CloseConn( opened, false );
-      }
 
-      if ( ado != null )
-      {
-        this.PhdAdoClass.CloseReader();
-        this.PhdAdoClass = savePhd;
+        if ( ado != null )
+        {
+          this.PhdAdoClass.CloseReader();
+          this.PhdAdoClass = savePhd;
+        }
       }
 
       return workList;
@@ -911,7 +911,14 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
     public override PRIVARA.PhdSql.Tables.Base.phdBaseListCl<MM_CategoryToSubCatStruc> getByPk( MM_CategoryToSubCatStruc struc )
     {
-      // The struc is not used; the read runs the command that was last prepared on PhdAdoClass.
+      // Reads the row whose RsvClassId and RsvCategoryId match the struc.
+      this.PhdAdoClass.clearParameters();
+      PhdAdoClass.AddInputParameter<int>( "inRsvClassId", struc.RsvClassId );
+      PhdAdoClass.AddInputParameter<int>( "inRsvCategoryId", struc.RsvCategoryId );
+
+      PhdAdoClass.CmdType = CommandType.Text;
+      PhdAdoClass.CmdText = this.PhdSqlCode.BaseSelect + " where (mccat.RsvClassId = @inRsvClassId and mccat.RsvCategoryId = @inRsvCategoryId); ";
+
       doTheRead();
       return this.workList;
     }

@@ -226,16 +226,22 @@ namespace PRIVARA.PhdSql.Tables.Corp
             lock (lockObj)
             {
                 // fillWorkStruct reads through PhdAdoClass, so the given reader is swapped in for
-                // the loop and the previous one is put back afterward.
+                // the loop and the previous one is put back afterward, even if the read throws.
                 IPhdAdo holdAdo = PhdAdoClass;
                 PhdAdoClass = ado;
 
-                while (PhdAdoClass.Read())
+                try
                 {
-                    fillWorkStruct();
-                    workList.AddFromRead(workStruct);
+                    while (PhdAdoClass.Read())
+                    {
+                        fillWorkStruct();
+                        workList.AddFromRead(workStruct);
+                    }
                 }
-                PhdAdoClass = holdAdo;
+                finally
+                {
+                    PhdAdoClass = holdAdo;
+                }
             }
             return workList;
         }
