@@ -80,8 +80,15 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
       public override int GetHashCode() {
          int ivarCheck = -1;
-         // Identity hash, inconsistent with Equals.
-         ivarCheck = base.GetHashCode();
+         // Hash over the fields compared by Equals.
+         unchecked {
+            ivarCheck = 17;
+            ivarCheck = ivarCheck * 31 + RsvClassId;
+            ivarCheck = ivarCheck * 31 + (Abbr == null ? 0 : Abbr.GetHashCode());
+            ivarCheck = ivarCheck * 31 + (Label == null ? 0 : Label.GetHashCode());
+            ivarCheck = ivarCheck * 31 + RsvClassSortNumber;
+            ivarCheck = ivarCheck * 31 + ClassSortNumber;
+         }
         
          return ivarCheck;
       }
