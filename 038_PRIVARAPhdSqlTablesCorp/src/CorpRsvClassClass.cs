@@ -339,9 +339,14 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
       workList = catList;
 
-      setAll();
-
-      workList = saveList;
+      try
+      {
+        setAll();
+      }
+      finally
+      {
+        workList = saveList;
+      }
     }
 
     /// <summary>

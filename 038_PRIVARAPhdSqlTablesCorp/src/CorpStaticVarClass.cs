@@ -283,12 +283,19 @@ namespace PRIVARA.PhdSql.Tables.Corp
     // Used when calling from BusinessEngine or when inside a transaction opened externally.
     public CorpStaticVariableStruc setById(IPhdAdo ado, CorpStaticVariableStruc struc)
       {
-      // The caller's ado is swapped in for the duration of the call and then put back. If setById
-      // throws, the swap back is skipped.
+      // The caller's ado is swapped in for the duration of the call and then put back, even if
+      // setById throws.
       IPhdAdo tmpAdo = PhdAdoClass;
       PhdAdoClass = ado;
-      CorpStaticVariableStruc retStruc = setById(struc);
-      PhdAdoClass = tmpAdo;
+      CorpStaticVariableStruc retStruc;
+      try
+        {
+        retStruc = setById(struc);
+        }
+      finally
+        {
+        PhdAdoClass = tmpAdo;
+        }
 
       return retStruc;
       }
@@ -389,8 +396,14 @@ namespace PRIVARA.PhdSql.Tables.Corp
       {
       phdBaseListCl<CorpStaticVariableStruc> tmpList = workList;
       workList = staticVarList;
-      setAll();
-      workList = tmpList;
+      try
+        {
+        setAll();
+        }
+      finally
+        {
+        workList = tmpList;
+        }
       }
 
     private void DeleteByPk(ref CorpStaticVariableStruc struc)
@@ -539,6 +552,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
       workStruct.Label = theAdo.GetString(StaticVarConst.LabelPos).Trim();
       workStruct.TypeOf = (StaticVarTypeEnum)theAdo.GetByte(StaticVarConst.TypeOfPos);
       workStruct.IsCashFormula = theAdo.GetBoolean(StaticVarConst.IsCashFormulaPos);
+      workStruct.ModelDeckId = theAdo.GetInt32(theAdo.GetOrdinal("ModelDeckId"));
       workStruct.xmal = theAdo.GetString ( StaticVarConst.xmalPos);
       // CanOverride is read from the column after xmal, so the select lists must keep CanOverride
       // right after xmal.

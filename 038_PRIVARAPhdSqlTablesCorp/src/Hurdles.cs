@@ -50,12 +50,18 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
         public phdBaseListCl<HurdleScenarioStruc> loadHurdles(IPhdAdo ado)
         {
-            // Swaps in the caller's ado for one load, then puts the previous one back. If the load
-            // throws, the swapped-in ado stays in place.
+            // Swaps in the caller's ado for one load, then puts the previous one back, even if the
+            // load throws.
             IPhdAdo temp = PhdAdoClass;
             PhdAdoClass = ado;
-            loadHurdles();
-            PhdAdoClass = temp;
+            try
+            {
+                loadHurdles();
+            }
+            finally
+            {
+                PhdAdoClass = temp;
+            }
             return workList;
         }
 
@@ -148,8 +154,14 @@ namespace PRIVARA.PhdSql.Tables.Corp
         {
             IPhdAdo temp = PhdAdoClass;
             PhdAdoClass = ado;
-            setAll();
-            PhdAdoClass = temp;
+            try
+            {
+                setAll();
+            }
+            finally
+            {
+                PhdAdoClass = temp;
+            }
         }
 
         public override void setAll()

@@ -475,7 +475,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         }
         /// <summary>
         /// Saves the titles of the given chart through this instance by swapping them in, then
-        /// restores the previous list. If SetAll throws, the swap is not undone.
+        /// restores the previous list, even if SetAll throws.
         /// </summary>
         public void SetAll(Framework.Dal.IPhdAdo ado, GraphStruc gStruc)
         {
@@ -485,8 +485,14 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             Base.phdBaseListCl<GraphTitleStruc> tempStruc = graphTitles;
 
             this.graphTitles = gStruc.graphTitles;
-            this.SetAll(ado);
-            graphTitles = tempStruc;
+            try
+            {
+                this.SetAll(ado);
+            }
+            finally
+            {
+                graphTitles = tempStruc;
+            }
         }
         /// <summary>
         /// Only delete the GraphTitle and not the linesList.
