@@ -28,7 +28,14 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
     public override int GetHashCode()
       {
-      return base.GetHashCode();
+      unchecked
+        {
+        int hash = CorpStaticVariableId;
+        hash = hash * 31 + (Label == null ? 0 : Label.GetHashCode());
+        hash = hash * 31 + TypeOf.GetHashCode();
+        hash = hash * 31 + IsCashFormula.GetHashCode();
+        return hash;
+        }
       }
 
     public bool Equals(CorpStaticVariableStruc struc)
