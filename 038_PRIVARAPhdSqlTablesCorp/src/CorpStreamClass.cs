@@ -142,9 +142,8 @@ namespace PRIVARA.PhdSql.Tables.Corp
             {
                 getAll();
             }
-            // Returns only the first stream with the matching category id, not every stream in
-            // that category. When there is no match, the list holds one default record instead of
-            // being empty.
+            // Returns every stream with the matching category id. When there is no match, the list
+            // holds one default record instead of being empty.
             for ( int i = 0; i < workList.Count; i++)
             {
                 if (workList[i].StreamCategoryId == struc.StreamCategoryId)
@@ -152,7 +151,6 @@ namespace PRIVARA.PhdSql.Tables.Corp
                     Temp = workList[i];
                     ListWork.AddFromRead(Temp);
                     found = true;
-                    break;
                 }
             }
 
@@ -505,20 +503,22 @@ namespace PRIVARA.PhdSql.Tables.Corp
             if (workList.Count <= 0)
             {
                  getByLabel(idToFind);
+                 indx = workList.BinarySearch(idToFind);
             }
             else
             {
-                // If the search misses, indx stays negative while the list still has rows.
-                // getByLabel's result is not used.
+                // If the search misses, getByLabel reloads the list if it is out of date, and the
+                // search runs again. getByLabel's result is not used.
                 indx = workList.BinarySearch(idToFind);
                 if (indx < 0)
                 {
                     getByLabel(idToFind);
+                    indx = workList.BinarySearch(idToFind);
                 }
 
             }
 
-            if (workList.Count <= 0)
+            if (workList.Count <= 0 || indx < 0)
             {
                 retStruc = new CorpStreamStruc();
                    retStruc.Clear();
@@ -654,16 +654,22 @@ namespace PRIVARA.PhdSql.Tables.Corp
         internal void SetStreams(IPhdAdo ado, phdBaseListCl<CorpStreamStruc> streams)
         {
             // Temporarily swaps in the caller's ado and stream list so that setAll saves them
-            // inside the caller's transaction, then puts the originals back. If setAll throws, the
-            // swap is never undone.
+            // inside the caller's transaction, then puts the originals back, even if setAll
+            // throws.
             IPhdAdo phdAdo = PhdAdoClass;
             phdBaseListCl<CorpStreamStruc> lst = workList;
 
             PhdAdoClass = ado;
             workList = streams;
-            setAll();
-            workList = lst;
-            PhdAdoClass = phdAdo;
+            try
+            {
+                setAll();
+            }
+            finally
+            {
+                workList = lst;
+                PhdAdoClass = phdAdo;
+            }
         }
     }
 }   

@@ -457,11 +457,16 @@ namespace PRIVARA.PhdSql.Tables.Corp
             PhdAdoClass = ado;
             workList = list;
 
-            // If setAll throws, the swap is not undone and the passed ado and list stay in place.
-            setAll();
-
-            PhdAdoClass = savedado;
-            workList = temp;
+            // The swap is undone even if setAll throws.
+            try
+            {
+                setAll();
+            }
+            finally
+            {
+                PhdAdoClass = savedado;
+                workList = temp;
+            }
         }
 
     }
