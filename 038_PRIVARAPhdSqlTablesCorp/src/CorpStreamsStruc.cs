@@ -18,10 +18,10 @@ namespace PRIVARA.PhdSql.Tables.Corp {
         #region fields
 
         /// <summary>
-        /// Holds the abbreviation with underscores in place of spaces. Clear never assigns it, so
-        /// it stays null until Abbr is set.
+        /// Holds the abbreviation with underscores in place of spaces. Clear never assigns it; it
+        /// starts empty.
         /// </summary>
-        internal string abbr;
+        internal string abbr = String.Empty;
 
         internal phdBaseListCl<CorpStreamStruc> streams;
 
@@ -40,7 +40,6 @@ namespace PRIVARA.PhdSql.Tables.Corp {
         public string Label { get; set; }
 
         /// <summary>
-        /// Abbr must be set before it is read, because the getter calls Replace on the field.
         /// Spaces are stored as underscores and turned back on read: "Raw Water" is stored as
         /// "Raw_Water". An abbreviation that already holds an underscore reads back with a space.
         /// </summary>
@@ -177,7 +176,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
         #region fields
 
         internal string label;
-        internal string abbr;
+        internal string abbr = String.Empty;
 
         #endregion
 
