@@ -678,9 +678,9 @@ namespace PRIVARA.PhdSql.Tables.Corp
                     holdStruct = primeFromList(i);
                     baseScaleList.AddFromRead(holdStruct);
                 }
-                baseScaleList.Sort();
+                baseScaleList.Sort(retUnitSearch);
             }
-            int ndx = baseScaleList.BinarySearch(struc);
+            int ndx = baseScaleList.BinarySearch(struc, retUnitSearch);
             if (ndx >= 0)
             {
                 holdStruct = primeFrombaseList(ndx);
