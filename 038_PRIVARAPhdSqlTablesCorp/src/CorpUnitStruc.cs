@@ -43,7 +43,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
         public override bool Equals( object struc )
         {
-            return this.Equals( ( CorpUnitStruc )struc );
+            return struc is CorpUnitStruc && this.Equals( ( CorpUnitStruc )struc );
         }
 
 
