@@ -104,11 +104,13 @@ namespace PRIVARA.PhdSql.Tables.Corp {
   /// </summary>
     /// <returns>CorpWellTypeList ... Generic list of CorpWellTypeStruc</returns>
     public override phdBaseListCl<CorpWellTypeStruc> getAll() {
-      // The read happens outside the lock here; only doTheRead itself takes lockObj.
-      if (!hasBeenLoaded()) {
-        PrepRead();
-        // lockObj pattern
-        doTheRead();
+      // The check and the read both happen under lockObj, which doTheRead takes again.
+      lock (lockObj) {
+        if (!hasBeenLoaded()) {
+          PrepRead();
+          // lockObj pattern
+          doTheRead();
+        }
       }
       return workList;
     }
@@ -471,11 +473,10 @@ namespace PRIVARA.PhdSql.Tables.Corp {
 
       opened = false;
 
-      // The clear happens before the lock is taken, so a concurrent reader can see an empty list
-      // mid-load.
-      WorkList.Clear();
+      // The clear happens under the lock, together with the load.
       // set the lockObj pattern
       lock (lockObj) {
+        WorkList.Clear();
         try {
           opened = OpenConn(false);
           ReadRows();
