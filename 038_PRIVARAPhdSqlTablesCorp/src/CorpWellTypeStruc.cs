@@ -45,8 +45,8 @@ namespace PRIVARA.PhdSql.Tables.Corp
       /// <returns>true if they are equal</returns>
       public override bool Equals(object struc)
          {
-         // The argument must be a boxed CorpWellTypeStruc. Null or any other type makes the
-         // unboxing cast throw.
+         // The argument must be a boxed CorpWellTypeStruc. Null or any other type is not equal.
+         if (!(struc is CorpWellTypeStruc)) { return false; }
          return (Equals((CorpWellTypeStruc)struc));
          }
       public static bool operator ==(CorpWellTypeStruc leftSide, CorpWellTypeStruc rightSide)
