@@ -39,8 +39,9 @@ namespace PRIVARA.PhdSql.Tables.Corp
       /// <returns>true if they are equal</returns>
       public override bool Equals(object struc)
          {
-         // The argument must be a boxed CorpZoneLabelStruc. Null or any other type makes the
-         // unboxing cast throw.
+         // The argument must be a boxed CorpZoneLabelStruc. Null or any other type returns
+         // false.
+         if (!(struc is CorpZoneLabelStruc)) { return false; }
          return (Equals((CorpZoneLabelStruc)struc));
          }
       public static bool operator ==(CorpZoneLabelStruc leftSide, CorpZoneLabelStruc rightSide)
