@@ -142,7 +142,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
            target.Label = source.Label,
            target.Abbr = source.Abbr,
            target.Description = source.Description
-       when not matched then 
+       when not matched and (source.RowAction = 1) then 
          insert(ReservoirId, Label, Abbr, Description)
          values(source.ReservoirId, source.Label, source.Abbr, source.Description); ";
 
@@ -260,9 +260,16 @@ namespace PRIVARA.PhdSql.Tables.Corp {
                     newConn = this.OpenConn(false);
                     this.ReadRows(ref fld);
                     this.PhdAdoClass.CloseReader();
-                    // Takes the zones of the first reservoir of the field, in label order, and
+                    // Takes the zones of the reservoir with the same ReservoirId, and
                     // drops the rest of the temporary read.
-                    struc.Zones = fld.Reservoirs[0].Zones;
+                    for (int k = 0; k < fld.Reservoirs.Count; k++)
+                    {
+                        if (fld.Reservoirs[k].ReservoirId == struc.ReservoirId)
+                        {
+                            struc.Zones = fld.Reservoirs[k].Zones;
+                            break;
+                        }
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -843,8 +850,8 @@ namespace PRIVARA.PhdSql.Tables.Corp {
                     struc = this.fillFieldtruct();
                     reservoirs = struc.Reservoirs;
                     // The rebuilt field goes into struc for the caller; the work list gets
-                    // workStruct instead.
-                    workList.AddFromRead(workStruct);
+                    // the same field.
+                    workList.AddFromRead(struc);
                     fldIdPrev = fldId;
                     resId = -1;
                 }
