@@ -68,15 +68,21 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
     public override phdBaseListCl<FieldsStruc> getAll()
     {
-      PrepRead();
-      doTheRead();
+      lock(lockObj)
+      {
+        PrepRead();
+        doTheRead();
+      }
       return WorkList;
     }
 
     public override phdBaseListCl<FieldsStruc> getByPk(FieldsStruc struc)
     {
-      PrepRead(struc.FieldId);
-      doTheRead();
+      lock(lockObj)
+      {
+        PrepRead(struc.FieldId);
+        doTheRead();
+      }
       return WorkList;
     }
 
@@ -122,14 +128,14 @@ namespace PRIVARA.PhdSql.Tables.Corp
           return aList;
         }
       }
-      PrepRead(inLabel);
-      // The cache is emptied only after the search above misses, so a database read always
-      // replaces the whole list with the rows for this label.
-      WorkList.Clear();
       // All reads and saves on one instance share this lock, so they cannot interleave on its ADO
       // object.
       lock(lockObj)
       {
+        PrepRead(inLabel);
+        // The cache is emptied only after the search above misses, so a database read always
+        // replaces the whole list with the rows for this label.
+        WorkList.Clear();
         try
         {
           isOpened = base.OpenConn(false);
