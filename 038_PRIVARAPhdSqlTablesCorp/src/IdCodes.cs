@@ -342,6 +342,15 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
                     // Do insert, etc. with table.
                     PhdAdoClass.IUD_Table("IUD_CorpIdCodes", spName);
+
+                    // Sent rows are now current, so they are not sent again on the next call.
+                    for (int i = 0; i < workList.Count; i++)
+                    {
+                        CorpIdCodesStruc struc = workList[i];
+                        struc.Status = RecordStatus.Clean;
+                        workList[i] = struc;
+                    }
+                    workList.DeletedList.Clear();
                 }
                 catch (PhdDbException ex)
                 {
