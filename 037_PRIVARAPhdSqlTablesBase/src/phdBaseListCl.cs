@@ -166,7 +166,7 @@ namespace PRIVARA.PhdSql.Tables.Base
 
         /// <summary>
         /// The element is located with BinarySearch, so the list must already be sorted by IComp.
-        /// The setter overwrites the found element with the key itself.
+        /// The setter overwrites the found element with the assigned value.
         /// </summary>
         public t this[t index, IComparer<t> IComp]
         {
@@ -197,7 +197,7 @@ namespace PRIVARA.PhdSql.Tables.Base
 
                 // The assignment through the int indexer already fires a change event, so this
                 // call fires a second one for the same index.
-                this[ndx] = index;
+                this[ndx] = value;
                 OnChangeEvent(ndx);
                 return;
             }
@@ -228,7 +228,7 @@ namespace PRIVARA.PhdSql.Tables.Base
                 if (ndx < 0)      //ndx not found.
                     throw new ArgumentOutOfRangeException("Index, Value " + ndx, "Element was not found in the current list, method Setter.");
 
-                this[ndx] = index;
+                this[ndx] = value;
                 OnChangeEvent(ndx);
             }
 

@@ -47,14 +47,14 @@ namespace PRIVARA.PhdSql.Tables.Corp
         public CorpIdCodesStruc this[int index,CorpIdCodesStruc struc]
         {
             // Plain positional access. The getter ignores the struc argument, and the setter
-            // stores it without touching Status.
+            // stores the assigned value without touching Status.
             get
             {
                 return (base[index]);
             }
             set
             {
-                base[index] = struc;
+                base[index] = value;
             }
         }
         public CorpIdCodesStruc this[CorpIdCodesStruc index]
@@ -79,7 +79,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                 {
                     if (this[i].CorpIdCodeId == index.CorpIdCodeId)
                     {
-                        this[i] = index;
+                        this[i] = value;
                         found = true;
                         break;
                     }

@@ -238,7 +238,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                     throw new ArgumentOutOfRangeException("Index, Value " + ndx.ToString(), "Element was not found in the current list, method Setter.");
                 // This goes through the int indexer, so the Added and Changed status rules apply
                 // here too.
-                this[ndx] = index;
+                this[ndx] = value;
             } // end Setter
         } // end Indexer Entity type
 
@@ -271,7 +271,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 int ndx = this.BinarySearch(index, IComp);
                 if (ndx < 0)
                     throw new ArgumentOutOfRangeException("Index, Value " + ndx.ToString(), "Element was not found in the current list, method Setter.");
-                this[ndx] = index;
+                this[ndx] = value;
             } // end Setter
         } // end indexer
 
@@ -367,7 +367,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 int ndx = this.BinarySearch(index);
                 if (ndx < 0)
                     throw new ArgumentOutOfRangeException("Index, Value " + ndx.ToString(), "Element was not found in the current list, method Setter.");
-                this[ndx] = index;
+                this[ndx] = value;
                 // ListDirty is set again after the int indexer has already set it; the result is
                 // the same.
                 base.ListDirty = true;
@@ -399,7 +399,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 int ndx = this.BinarySearch(index, IComp);
                 if (ndx < 0)
                     throw new ArgumentOutOfRangeException("Index, Value " + ndx.ToString(), "Element was not found in the current list, method Setter.");
-                this[ndx] = index;
+                this[ndx] = value;
                 base.ListDirty = true;
             } // end Setter
         } // end indexer

@@ -139,9 +139,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
           throw new ArgumentOutOfRangeException("Index, Value " + cPIndex.ToString(),
                                     "Element was not found in the current list, method Setter.");
         }
-        // The search key itself replaces the found element, so the key must be a complete record,
-        // not just the unique fields.
-        this[cPIndex] = index;
+        this[cPIndex] = value;
       }
     }
 
@@ -195,7 +193,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
           throw new ArgumentOutOfRangeException("Index, Value " + cPIndex.ToString(),
                                     "Element was not found in the current list, method Setter.");
         }
-        this[cPIndex] = index;
+        this[cPIndex] = value;
       }
     }
 

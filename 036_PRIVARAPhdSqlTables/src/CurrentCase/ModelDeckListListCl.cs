@@ -148,8 +148,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
           throw new ArgumentOutOfRangeException("Index, Value " + cPIndex.ToString(),
                                     "Element was not found in the current list, method Setter.");
         }
-        // The key object replaces the stored deck, so it must be fully filled in.
-        this[cPIndex] = index;
+        this[cPIndex] = value;
       }
     }
 
@@ -203,7 +202,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
           throw new ArgumentOutOfRangeException("Index, Value " + cPIndex.ToString(),
                                     "Element was not found in the current list, method Setter.");
         }
-        this[cPIndex] = index;
+        this[cPIndex] = value;
       }
     }
 

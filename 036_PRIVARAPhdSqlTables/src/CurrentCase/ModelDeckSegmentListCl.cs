@@ -139,9 +139,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
           throw new ArgumentOutOfRangeException("Index, Value " + cPIndex.ToString(),
                                     "Element was not found in the current list, method Setter.");
         }
-        // The key replaces the stored segment, so it must carry every field, not just the unique
-        // ones.
-        this[cPIndex] = index;
+        this[cPIndex] = value;
       }
     }
 
@@ -194,7 +192,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
           throw new ArgumentOutOfRangeException("Index, Value " + cPIndex.ToString(),
                                     "Element was not found in the current list, method Setter.");
         }
-        this[cPIndex] = index;
+        this[cPIndex] = value;
       }
     }
 

@@ -139,8 +139,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
           throw new ArgumentOutOfRangeException("Index, Value " + cPIndex.ToString(),
                                     "Element was not found in the current list, method Setter.");
         }
-        // The whole key object is stored in place of the found entry.
-        this[cPIndex] = index;
+        this[cPIndex] = value;
       }
     }
 
@@ -193,7 +192,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
           throw new ArgumentOutOfRangeException("Index, Value " + cPIndex.ToString(),
                                     "Element was not found in the current list, method Setter.");
         }
-        this[cPIndex] = index;
+        this[cPIndex] = value;
       }
     }
 
