@@ -71,15 +71,19 @@ namespace PRIVARA.PhdSql.Tables.Corp {
     /// </summary>
     public override phdBaseListCl<LabelProjectionBasisStruc> getAll() {
 
-      PrepRead();
-      doTheRead();
-      return workList;
+      lock (lockObj) {
+        PrepRead();
+        doTheRead();
+        return workList;
+      }
     }
 
     public override phdBaseListCl<LabelProjectionBasisStruc> getByPk(LabelProjectionBasisStruc struc) {
-      PrepRead(struc.LabelProjectionBasisId);
-      doTheRead();
-      return workList;
+      lock (lockObj) {
+        PrepRead(struc.LabelProjectionBasisId);
+        doTheRead();
+        return workList;
+      }
     }
 
     public LabelProjectionBasisStruc primePkFields(int inLabelProjectionBasisId) {
@@ -95,16 +99,16 @@ namespace PRIVARA.PhdSql.Tables.Corp {
     }
 
     /// <summary>
-    /// Matches on DisplayLabel. PrepRead runs outside the lock.
+    /// Matches on DisplayLabel. PrepRead runs inside the lock.
     /// </summary>
     public virtual phdBaseListCl<LabelProjectionBasisStruc> getByLabel(string inLabel) {
       Boolean connIsOpen = false;
 
-      PrepRead(inLabel);
-
-      WorkList.Clear();
-
       lock (lockObj) {
+        PrepRead(inLabel);
+
+        WorkList.Clear();
+
         try {
           connIsOpen = OpenConn(false);
           ReadRows();
