@@ -78,7 +78,13 @@ namespace PRIVARA.PhdSql.Tables.Corp
       /// <returns></returns>
       public override int GetHashCode()
          {
-         return base.GetHashCode();
+         unchecked
+            {
+            int hash = LabelProjectionBasisId;
+            hash = (hash * 31) + (Label == null ? 0 : Label.GetHashCode());
+            hash = (hash * 31) + (dbLabel == null ? 0 : dbLabel.GetHashCode());
+            return hash;
+            }
          }
       /// <summary>
       /// does an equals on the individual member variables of the Struc.
