@@ -52,13 +52,17 @@ namespace PRIVARA.PhdSql.ScenarioManager {
             PhdAdoClass.AddInputParameter<int>("inScenId", scenId);
             PhdAdoClass.CmdType = CommandType.StoredProcedure;
             PhdAdoClass.CmdText = "corp.getLinkedScenarioParentId";
+            var didOpen = false;
             try {
-                PhdAdoClass.openConnection();
+                if (PhdAdoClass.State != ConnectionState.Open) {
+                    PhdAdoClass.openConnection();
+                    didOpen = true;
+                }
                 parentScendId = PhdAdoClass.callScalar<int>("corp.getLinkedScenarioParentId");
             } catch (Exception e) {
                 throw new Exception("Unable to Read the Parent Linked Scenario.", e);
             } finally {
-                if (PhdAdoClass.State != ConnectionState.Closed) {
+                if (didOpen && PhdAdoClass.State != ConnectionState.Closed) {
                     PhdAdoClass.closeConnection();
                 }
 
@@ -75,8 +79,12 @@ namespace PRIVARA.PhdSql.ScenarioManager {
             PhdAdoClass.AddInputParameter<int>("inScenId", scenId);
             PhdAdoClass.CmdType = CommandType.StoredProcedure;
             PhdAdoClass.CmdText = "corp.LinkedScenarioMembers";
+            var didOpen = false;
             try {
-                PhdAdoClass.openConnection();
+                if (PhdAdoClass.State != ConnectionState.Open) {
+                    PhdAdoClass.openConnection();
+                    didOpen = true;
+                }
                 PhdAdoClass.ExecuteReader();
 
                 // Ids of zero or less are left out, so the list holds only positive ids and is
@@ -90,7 +98,7 @@ namespace PRIVARA.PhdSql.ScenarioManager {
             } catch (Exception e) {
                 throw new Exception("Unable to load Linked Scenario Membership.", e);
             } finally {
-                if (PhdAdoClass.State != ConnectionState.Closed) {
+                if (didOpen && PhdAdoClass.State != ConnectionState.Closed) {
                     PhdAdoClass.closeConnection();
                 }
 
@@ -100,15 +108,19 @@ namespace PRIVARA.PhdSql.ScenarioManager {
         }
 
         public override phdBaseListCl<LinkedScenarioStruc> getAll() {
-            PrepRead();
-            doTheRead();
+            lock (lockObj) {
+                PrepRead();
+                doTheRead();
+            }
 
             return workList;
         }
 
         public override phdBaseListCl<LinkedScenarioStruc> getByPk(LinkedScenarioStruc struc) {
-            PrepRead(struc.Label);
-            doTheRead();
+            lock (lockObj) {
+                PrepRead(struc.Label);
+                doTheRead();
+            }
 
             return workList;
         }

@@ -68,9 +68,14 @@ namespace PRIVARA.PhdSql.Tables.Corp
             PhdAdoClass.CmdType = CommandType.StoredProcedure;
             PhdAdoClass.CmdText = "corp.getLinkedScenarioParentId";
 
+            bool didOpen = false;
             try
             {
-                PhdAdoClass.openConnection();
+                if (PhdAdoClass.State != ConnectionState.Open)
+                {
+                    PhdAdoClass.openConnection();
+                    didOpen = true;
+                }
                 ret = PhdAdoClass.callScalar<int>("corp.getLinkedScenarioParentId");
             }
             catch (Exception exc)
@@ -79,8 +84,8 @@ namespace PRIVARA.PhdSql.Tables.Corp
             }
             finally
             {
-                // The connection is closed even though it may have been open before the call.
-                if (PhdAdoClass.State != ConnectionState.Closed)
+                // The connection is closed only if it was opened here.
+                if (didOpen && PhdAdoClass.State != ConnectionState.Closed)
                     PhdAdoClass.closeConnection();
             }
 
@@ -135,15 +140,21 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
         public override phdBaseListCl<LinkedScenarioStruc> getAll()
         {
-            PrepRead();
-            doTheRead();
+            lock (lockObj)
+            {
+                PrepRead();
+                doTheRead();
+            }
             return workList;
         }
 
         public override phdBaseListCl<LinkedScenarioStruc> getByPk(LinkedScenarioStruc struc)
         {
-            PrepRead(struc.Label);
-            doTheRead();
+            lock (lockObj)
+            {
+                PrepRead(struc.Label);
+                doTheRead();
+            }
             return workList;
         }
 
@@ -442,23 +453,22 @@ namespace PRIVARA.PhdSql.Tables.Corp
             for (int i = 0; i < workList.Count; i++)
             {
                 LinkedScenarioStruc lsStruc = workList[i];
-                // Match is case-insensitive; only the parent label is renamed from OriginalLabel,
-                // while the child labels are compared against the new label and only their casing
-                // is updated.
+                // Match is case-insensitive; the parent label and any matching child labels are
+                // renamed from OriginalLabel.
                 if (String.Compare(modStruc.OriginalLabel, lsStruc.Label, true) == 0)
                 {
                     lsStruc.Label = modStruc.Label;
+                }
                     for (int j = 0; j < lsStruc.linkedScenarios.Count; j++)
                     {
                         ChildLinkedScenariosStruc child = lsStruc.linkedScenarios[j];
-                        // If the new label matches the child's own label, its linked label is not
-                        // checked in the same pass.
-                        if (String.Compare(child.ScenarioLabel, modStruc.label, true) == 0)
+                        // If the original label matches the child's own label, its linked label is
+                        // not checked in the same pass.
+                        if (String.Compare(child.ScenarioLabel, modStruc.OriginalLabel, true) == 0)
                             child.ScenarioLabel = modStruc.label;
-                        else if (String.Compare(child.LinkedScenarioLabel, modStruc.label, true) == 0)
+                        else if (String.Compare(child.LinkedScenarioLabel, modStruc.OriginalLabel, true) == 0)
                             child.LinkedScenarioLabel = modStruc.label;
                     }
-                }
             }
         }
 
