@@ -25,8 +25,12 @@ namespace PRIVARA.PhdSql.Tables.Corp
       }
 
       public override bool Equals(Object struc) {
-         // The cast throws InvalidCastException for another type.
-         return Equals((MM_CategoryToSubCatStruc)struc);
+         // Null or another type is never equal.
+         MM_CategoryToSubCatStruc other = struc as MM_CategoryToSubCatStruc;
+         if ((object)other == null) {
+            return false;
+         }
+         return Equals(other);
       }
 
       public static bool operator == (MM_CategoryToSubCatStruc leftSide, MM_CategoryToSubCatStruc rightSide) {
@@ -54,8 +58,10 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
       public override int GetHashCode() {
          int ivarCheck = -1;
-         // Identity hash, so equal links can be duplicates in a hash set.
-         ivarCheck = base.GetHashCode();
+         // Hash from the three ids, matching Equals.
+         unchecked {
+            ivarCheck = ((ClassificationId * 397) ^ RsvClassId) * 397 ^ RsvCategoryId;
+         }
         
          return ivarCheck;
       }

@@ -24,8 +24,12 @@ namespace PRIVARA.PhdSql.Tables.Corp
       }
 
       public override bool Equals(Object struc) {
-         // A null or foreign-typed argument throws rather than returning false.
-         return Equals((MM_ClassToCategoryStruc)struc);
+         // Null or another type is never equal.
+         MM_ClassToCategoryStruc other = struc as MM_ClassToCategoryStruc;
+         if ((object)other == null) {
+            return false;
+         }
+         return Equals(other);
       }
 
       public static bool operator == (MM_ClassToCategoryStruc leftSide, MM_ClassToCategoryStruc rightSide) {
