@@ -70,10 +70,15 @@ namespace PRIVARA.PhdSql.Tables.Corp
       }
 
       /// <summary>
-      /// No key parameters are set here, so this reruns the last prepared command and ignores
-      /// struc.
+      /// Selects the row matching struc's ClassificationId and RsvClassId.
       /// </summary>
       public override phdBaseListCl<MM_ClassToCategoryStruc> getByPk(MM_ClassToCategoryStruc struc) {
+
+         PhdAdoClass.clearParameters();
+         PhdAdoClass.AddInputParameter<int>("inClassificationId", struc.ClassificationId);
+         PhdAdoClass.AddInputParameter<int>("inRsvClassId", struc.RsvClassId);
+         PhdAdoClass.CmdType = CommandType.Text;
+         PhdAdoClass.CmdText = PhdSqlCode.BaseSelect + " where (mcc.ClassificationId = @inClassificationId and mcc.RsvClassId = @inRsvClassId); ";
 
          doTheRead();
 
