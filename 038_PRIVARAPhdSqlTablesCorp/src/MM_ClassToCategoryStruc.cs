@@ -57,8 +57,8 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
       public override int GetHashCode() {
          int ivarCheck = -1;
-         // Identity hash. Equal rows are not merged by hash-based collections.
-         ivarCheck = base.GetHashCode();
+         // Hash over the same ids that Equals compares.
+         ivarCheck = unchecked(ClassificationId * 397) ^ RsvClassId;
         
          return ivarCheck;
       }
