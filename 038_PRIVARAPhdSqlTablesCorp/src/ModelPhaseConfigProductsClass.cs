@@ -79,11 +79,12 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
 				PrimeOrdinals();
 
+				workList = new phdBaseListCl<ModelPhaseConfigProductsStruc>();
 				while (PhdAdoClass.Read())
 				{
 					fillWorkStructSelf();
-					// Rows are appended to the existing workList, which is not cleared here, so
-					// repeated calls add duplicates.
+					// Rows are appended to a fresh workList, so repeated calls do not add
+					// duplicates.
 					workList.Add(workStruct);
 				}
 			}
@@ -429,7 +430,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
 			lock (lockObj)
 			{
-				// The list is emptied before reading, unlike getAll, so a read replaces rather
+				// The list is emptied before reading, so a read replaces rather
 				// than appends.
 				WorkList.Clear();
 				try
@@ -526,8 +527,8 @@ namespace PRIVARA.PhdSql.Tables.Corp
 		#region Transaction based methods
 		/// <summary>
 		/// Runs setAll against a caller's list and connection, such as one inside an open
-		/// transaction, then restores the instance's own list and connection. If setAll throws, the
-		/// restore lines are skipped and the caller's list and ado stay in place.
+		/// transaction, then restores the instance's own list and connection. The restore also runs
+		/// if setAll throws.
 		/// </summary>
 		public virtual void setAll(phdBaseListCl<ModelPhaseConfigProductsStruc> list, IPhdAdo ado)
 		{								IPhdAdo tmp = PhdAdoClass;
@@ -536,10 +537,15 @@ namespace PRIVARA.PhdSql.Tables.Corp
 			workList = list;
 			PhdAdoClass = ado;
 			
-			setAll();
-			
-			PhdAdoClass = tmp;
-			workList = tmpList;
+			try
+			{
+				setAll();
+			}
+			finally
+			{
+				PhdAdoClass = tmp;
+				workList = tmpList;
+			}
 		}
 
 		private void deleteByPk(ModelPhaseConfigProductsStruc struc, IPhdAdo ado)
