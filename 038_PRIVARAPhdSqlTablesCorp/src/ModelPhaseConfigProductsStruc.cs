@@ -77,11 +77,11 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
 
         /// <summary>
-        /// The cast throws for another type, and Equals then fails on null.
+        /// Another type or null compares as not equal.
         /// </summary>
         public override bool Equals(Object struc)
         {
-            return Equals((ModelPhaseConfigProductsStruc)struc);
+            return Equals(struc as ModelPhaseConfigProductsStruc);
         }
 
         public static bool operator ==(ModelPhaseConfigProductsStruc leftSide, ModelPhaseConfigProductsStruc rightSide)
@@ -98,11 +98,11 @@ namespace PRIVARA.PhdSql.Tables.Corp
         }
 
         /// <summary>
-        /// Unlike ==, this calls Equals on leftSide directly, so a null left side throws.
+        /// The negation of ==, so null sides are handled the same way.
         /// </summary>
         public static bool operator !=(ModelPhaseConfigProductsStruc leftSide, ModelPhaseConfigProductsStruc rightSide)
         {
-            return !(leftSide.Equals(rightSide));
+            return !(leftSide == rightSide);
         }
 
         public override String ToString()
@@ -122,6 +122,10 @@ namespace PRIVARA.PhdSql.Tables.Corp
         public bool Equals(ModelPhaseConfigProductsStruc struc)
         {
             bool ok = true;
+            if ((object)struc == null)
+            {
+                return false;
+            }
             if (ModelPhaseConfigProductsId != struc.ModelPhaseConfigProductsId)
             {
                 return false;
