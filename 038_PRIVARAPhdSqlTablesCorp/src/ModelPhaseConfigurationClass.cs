@@ -72,8 +72,11 @@ namespace PRIVARA.PhdSql.Tables.Corp
     {
       // Reads every configuration with its products and formulas into workList and returns that
       // shared list, not a copy.
-      PrepRead();
-      doTheRead();
+      lock (lockObj)
+      {
+        PrepRead();
+        doTheRead();
+      }
       return workList;   
     }
 
@@ -125,8 +128,11 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
     public override phdBaseListCl<ModelPhaseConfigurationStruc> getByPk(ModelPhaseConfigurationStruc struc)
     {
-      PrepRead(struc.ModelPhaseConfigurationId);
-      doTheRead();
+      lock (lockObj)
+      {
+        PrepRead(struc.ModelPhaseConfigurationId);
+        doTheRead();
+      }
       return workList;
     }
 
@@ -155,11 +161,11 @@ namespace PRIVARA.PhdSql.Tables.Corp
     {
       bool wasOpen = false;
 
-      PrepRead(inLabel);
-      // The list is cleared before the lock is taken; doTheRead clears it inside the lock.
-      this.WorkList.Clear();
       lock (lockObj)
       {
+        PrepRead(inLabel);
+        // The list is cleared inside the lock, as doTheRead does.
+        this.WorkList.Clear();
         try
         {
           wasOpen = this.OpenConn(false);
@@ -798,9 +804,14 @@ namespace PRIVARA.PhdSql.Tables.Corp
       var originalCollection = this.PhdAdoClass;
       this.PhdAdoClass = ado;
 
-      Response = getForCase(scenId, qualId, caseId);
-
-      this.PhdAdoClass = originalCollection;
+      try
+      {
+        Response = getForCase(scenId, qualId, caseId);
+      }
+      finally
+      {
+        this.PhdAdoClass = originalCollection;
+      }
 
       return Response;
     }
