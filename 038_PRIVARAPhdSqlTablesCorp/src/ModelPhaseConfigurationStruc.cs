@@ -87,8 +87,8 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
         public static bool operator !=(ModelPhaseConfigurationStruc leftSide, ModelPhaseConfigurationStruc rightSide)
         {
-            // Unlike ==, this calls Equals on leftSide directly, so a null left side throws.
-            return !(leftSide.Equals(rightSide));
+            // Defined as the negation of ==, so null operands are handled the same way.
+            return !(leftSide == rightSide);
         }
 
         public override String ToString()
