@@ -113,7 +113,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
         public static bool operator !=(ModelProductFormulaStruc leftSide, ModelProductFormulaStruc rightSide)
         {
-            return !(leftSide.Equals(rightSide));
+            return !(leftSide == rightSide);
         }
 
         public override String ToString()
