@@ -56,7 +56,7 @@ namespace PRIVARA.PhdSql.Tables.Base
 
         public static bool operator != (FormulaTokensStruc leftSide, FormulaTokensStruc rightSide)
             {
-            return !(leftSide.Equals(rightSide));
+            return !(leftSide == rightSide);
             }
 
         public override string ToString()
