@@ -56,9 +56,13 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
         public override bool Equals(object struc)
         {
-            // The cast throws InvalidCastException when the argument is some other type, and a
-            // null argument then fails inside the typed Equals.
-            return Equals((ReservoirsStruc)struc);
+            // A null argument or one of some other type is never equal.
+            ReservoirsStruc other = struc as ReservoirsStruc;
+            if ((Object)other == null)
+            {
+                return false;
+            }
+            return Equals(other);
         }
 
         public static bool operator == (ReservoirsStruc leftSide, ReservoirsStruc rightSide)
@@ -92,9 +96,15 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
         public override int GetHashCode()
         {
-            // Hashing stays on object identity while Equals compares fields, so two equal records
-            // can land in different buckets of a hash-based collection.
-            return base.GetHashCode();
+            // Hashing uses the same fields as Equals, so two equal records share a hash code.
+            unchecked
+            {
+                int hash = ReservoirId;
+                hash = hash * 31 + FieldId;
+                hash = hash * 31 + (Label == null ? 0 : Label.GetHashCode());
+                hash = hash * 31 + (Description == null ? 0 : Description.GetHashCode());
+                return hash;
+            }
         }
 
         public bool Equals(ReservoirsStruc struc)
@@ -194,9 +204,13 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
         public override bool Equals(object struc)
         {
-            // The cast throws on an object of another type; a null argument then fails inside the
-            // typed Equals.
-            return Equals((ZonesStruc)struc);
+            // A null argument or one of another type is never equal.
+            ZonesStruc other = struc as ZonesStruc;
+            if ((Object)other == null)
+            {
+                return false;
+            }
+            return Equals(other);
         }
 
         public static bool operator == (ZonesStruc leftSide, ZonesStruc rightSide)
@@ -228,7 +242,15 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = ZonesId;
+                hash = hash * 31 + ReservoirId;
+                hash = hash * 31 + (Label == null ? 0 : Label.GetHashCode());
+                hash = hash * 31 + (Abbr == null ? 0 : Abbr.GetHashCode());
+                hash = hash * 31 + (Description == null ? 0 : Description.GetHashCode());
+                return hash;
+            }
         }
 
         public bool Equals(ZonesStruc struc)
