@@ -99,10 +99,13 @@ namespace PRIVARA.PhdSql.ScenarioManager
         /// <returns>phdBaseListCl<structure>get all</returns>
         public override phdBaseListCl<ScenarioStruc> getAll()
         {
-            // The query is set up first, then run under the lock. The list returned is the shared
+            // The query is set up and run under the lock. The list returned is the shared
             // work list, which is replaced on the next read.
-            PrepRead();
-            doTheRead();
+            lock (lockObj)
+            {
+                PrepRead();
+                doTheRead();
+            }
             return workList;
         }
 
@@ -114,8 +117,11 @@ namespace PRIVARA.PhdSql.ScenarioManager
         public override phdBaseListCl<ScenarioStruc> getByPk(ScenarioStruc struc)
         {
             // Only CorpScenarioId is passed, with an empty label.
-            PrepRead(struc.CorpScenarioId);
-            doTheRead();
+            lock (lockObj)
+            {
+                PrepRead(struc.CorpScenarioId);
+                doTheRead();
+            }
             return workList;
         }
         /// <summary>
@@ -153,13 +159,13 @@ namespace PRIVARA.PhdSql.ScenarioManager
 			// wasOpen records whether the connection was already open, so CloseConn leaves a
 			// connection opened by the caller open.
 			bool wasOpen = false;
-			// Id 0 together with a label selects the rows by label. getAll passes 0 and an empty
-			// label, which selects every row.
-			PrepRead(0, inLabel);
-            // The list is cleared outside the lock, unlike in doTheRead.
-            workList.Clear();
 			lock (lockObj)
 			{
+				// Id 0 together with a label selects the rows by label. getAll passes 0 and an empty
+				// label, which selects every row.
+				PrepRead(0, inLabel);
+                // The list is cleared inside the lock, as in doTheRead.
+                workList.Clear();
 				try
 				{
                     wasOpen = OpenConn();

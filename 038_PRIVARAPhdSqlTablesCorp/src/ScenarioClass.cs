@@ -87,8 +87,11 @@ namespace PRIVARA.PhdSql.Tables.Corp
         /// <returns>All the items in the table.</returns>
         public override phdBaseListCl<ScenarioStruc> getAll()
         {
-            PrepRead();
-            doTheRead();
+            lock (lockObj)
+            {
+                PrepRead();
+                doTheRead();
+            }
             return workList;
         }
 
@@ -101,8 +104,11 @@ namespace PRIVARA.PhdSql.Tables.Corp
         {
             // getByPk and getAll return the shared workList, which the next read on this instance
             // replaces.
-            PrepRead(struc.CorpScenarioId);
-            doTheRead();
+            lock (lockObj)
+            {
+                PrepRead(struc.CorpScenarioId);
+                doTheRead();
+            }
             return workList;
         }
 
@@ -126,14 +132,13 @@ namespace PRIVARA.PhdSql.Tables.Corp
         {
             bool weOpenedIt = false;
 
-            PrepRead(inLabel);
-            // WorkList is cleared outside the lock here, unlike in doTheRead.
-            WorkList.Clear();
-
             // The lock covers open, read and close so another thread cannot reset the shared
             // command or WorkList mid-read.
             lock (lockObj)
             {
+                PrepRead(inLabel);
+                // WorkList is cleared inside the lock here, as in doTheRead.
+                WorkList.Clear();
                 try
                 {
                     weOpenedIt = OpenConn();
@@ -398,6 +403,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             workStruct.settings.ScenarioNotes = PhdAdoClass.GetString(ScenarioConst.ScenarioNotesPos);
             workStruct.settings.ReportNotes = PhdAdoClass.GetString(ScenarioConst.ReportNotesPos);
             workStruct.settings.StartOfPeriod = PhdAdoClass.GetByte(ScenarioConst.StartOfPeriodPos);
+            workStruct.settings.InflationModelId = PhdAdoClass.GetInt32(ScenarioConst.InflationModelIdPos);
             // InUse is 1 when a LinkedScenarios row names this scenario as its parent; the select
             // uses distinct so several children still give one row per scenario.
             if (PhdAdoClass.GetInt32(ScenarioConst.InUsePos) > 0)
