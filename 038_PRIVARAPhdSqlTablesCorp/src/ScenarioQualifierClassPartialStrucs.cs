@@ -49,7 +49,14 @@ namespace PRIVARA.PhdSql.Tables.Corp {
     public override string ToString() { return ""; }
 
     public override int GetHashCode() {
-      return base.GetHashCode();
+      unchecked {
+        int hash = 17;
+        hash = hash * 31 + CorpScenarioId;
+        hash = hash * 31 + CorpQualifierId;
+        hash = hash * 31 + CorpQualifierTypeId;
+        hash = hash * 31 + QualifierSequence;
+        return hash;
+      }
     }
 
     public bool Equals(CorpScenarioQualifierLinkStruc struc) {
