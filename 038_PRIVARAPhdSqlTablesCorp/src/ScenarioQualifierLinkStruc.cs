@@ -64,12 +64,14 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
 		public static bool operator == (ScenarioQualifierLinkStruc leftSide, ScenarioQualifierLinkStruc rightSide)
 		{
+			if (ReferenceEquals(leftSide, rightSide)) { return true; }
+			if (ReferenceEquals(leftSide, null) || ReferenceEquals(rightSide, null)) { return false; }
 			return leftSide.Equals(rightSide);
 		}
 
 		public static bool operator != (ScenarioQualifierLinkStruc leftSide, ScenarioQualifierLinkStruc rightSide)
 		{
-			return !leftSide.Equals(rightSide);
+			return !(leftSide == rightSide);
 		}
 
 		public override string ToString()
@@ -79,7 +81,15 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			unchecked
+			{
+				var hash = 17;
+				hash = hash * 31 + CorpScenarioId;
+				hash = hash * 31 + CorpQualifierId;
+				hash = hash * 31 + CorpQualifierTypeId;
+				hash = hash * 31 + QualifierSequence;
+				return hash;
+			}
 		}
 
 		public int CompareTo(ScenarioQualifierLinkStruc ls)
