@@ -55,12 +55,13 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
 		public static bool operator == (ScenarioStruc leftSide, ScenarioStruc rightSide)
 		{
-			return leftSide.Equals(rightSide);
+			if (ReferenceEquals(leftSide, null)) { return ReferenceEquals(rightSide, null); }
+			return !ReferenceEquals(rightSide, null) && leftSide.Equals(rightSide);
 		}
 
 		public static bool operator != (ScenarioStruc leftSide, ScenarioStruc rightSide)
 		{
-			return !leftSide.Equals(rightSide);
+			return !(leftSide == rightSide);
 		}
 
 		public override string ToString()
