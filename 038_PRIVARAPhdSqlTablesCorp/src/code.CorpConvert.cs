@@ -55,8 +55,10 @@ namespace PRIVARA.PhdSql.Tables.Corp {
         /// lost.
         /// </summary>
         public override phdBaseListCl< CorpConvertStruc > getAll() {
-            PrepRead();
-            doTheRead();
+            lock (lockObj) {
+                PrepRead();
+                doTheRead();
+            }
             return workList;
         }
         #endregion
