@@ -89,8 +89,11 @@ namespace PRIVARA.PhdSql.Tables.Corp
         /// </summary>
         public override phdBaseListCl<CorpConvertUnitStruc> getAll()
         {
-            PrepRead();
-            doTheRead();
+            lock (lockObj)
+            {
+                PrepRead();
+                doTheRead();
+            }
             return workList;
         }
         #endregion
@@ -102,8 +105,11 @@ namespace PRIVARA.PhdSql.Tables.Corp
         /// </summary>
         public override phdBaseListCl<CorpConvertUnitStruc> getByPk(CorpConvertUnitStruc struc)
         {
-            PrepRead(struc.ConvertUnitId);
-            doTheRead();
+            lock (lockObj)
+            {
+                PrepRead(struc.ConvertUnitId);
+                doTheRead();
+            }
             return workList;
         }
         #endregion
@@ -146,6 +152,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                     {
                         wrkStruc = workList[pos];
                         SetRow(ref wrkStruc);
+                        workList[pos] = wrkStruc;
                     }
                 }
                 catch (Exception e)
