@@ -248,8 +248,8 @@ namespace PRIVARA.PhdSql.Tables.Corp
       }
 
     /// <summary>
-    /// Returns copies, so callers cannot change the cached model list through the result. Unlike
-    /// EnergyPriceDeckLabels, an empty list is never refilled here.
+    /// Returns copies, so callers cannot change the cached model list through the result. Like
+    /// EnergyPriceDeckLabels, an empty list is refilled here.
     /// </summary>
     public static List<enrgryFactorLabels> ModelEnergyFactorLabels()
       {
@@ -264,6 +264,11 @@ namespace PRIVARA.PhdSql.Tables.Corp
       if (modelFactorList.modelsFactorsList == null)
         {
         modelFactorList.modelsFactorsList = new List<enrgryFactorLabels>();
+        }
+
+      if (modelFactorList.modelsFactorsList.Count == 0)
+        {
+        modelFactorList.fillModelList();
         }
 
       for (int i = 0; i < modelFactorList.modelsFactorsList.Count; i++)
