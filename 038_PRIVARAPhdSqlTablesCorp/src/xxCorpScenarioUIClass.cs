@@ -156,12 +156,14 @@ namespace PRIVARA.PhdSql.Tables.Corp {
       } // end GetScenarioQualifierLinksList()
 
       public void SetScenarioQualifierLinksList() {
+         bool singleUser = false;
          try {
             phdAdo.openConnection();
             // The database goes into single-user mode before the transaction starts. Finally ends
-            // the transaction and returns to multi-user mode only while the connection is not
-            // closed.
+            // the transaction while the connection is not closed, and always returns to
+            // multi-user mode once single-user mode was set.
             SetSingleUser();
+            singleUser = true;
             phdAdo.BeginTransaction();
             scenarioQualifierLinks.SetAllLinks();
 
@@ -169,10 +171,17 @@ namespace PRIVARA.PhdSql.Tables.Corp {
             phdAdo.TransactionError = true;
             throw new Exception("Unable to update ScenarioQualifierLinksList changes.",e);
          } finally {
-            if (phdAdo.State != ConnectionState.Closed) {
-               phdAdo.EndTransaction();
-               SetMultiUser();
-               phdAdo.closeConnection();
+            try {
+               if (phdAdo.State != ConnectionState.Closed) {
+                  phdAdo.EndTransaction();
+               }
+            } finally {
+               if (singleUser) {
+                  SetMultiUser();
+               }
+               if (phdAdo.State != ConnectionState.Closed) {
+                  phdAdo.closeConnection();
+               }
             }
          }
       } // end SetScenarioQualifierLinksList()
