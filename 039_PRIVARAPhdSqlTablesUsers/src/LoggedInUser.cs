@@ -18,6 +18,7 @@ namespace PRIVARA.PhdSql.Tables.Users
         /// </summary>
         private static PhdSqlConnStrCl priorConnStr;
         private IPhdAdo ado;
+        private readonly object adoLock = new object();
         private CurrentUserClass cu;
 
         public LoggedInUser()
@@ -127,18 +128,20 @@ namespace PRIVARA.PhdSql.Tables.Users
             {
                 // unless other app closed improperly, the thread should block indefinately and cause no memory leak.
                 userMutex.WaitFor(-1);
-                DeleteUser();
+                deleteUserGuid(g);
                 userMutex.Reset();
             }
             catch (System.Threading.AbandonedMutexException)
             {
                 // the application that held this mutex died so it can be cleaned up
-                DeleteUser();
+                try { deleteUserGuid(g); }
+                catch (Exception) { }
             }
             catch (Exception)
             {
                 // Something else went wrong
-                DeleteUser();
+                try { deleteUserGuid(g); }
+                catch (Exception) { }
             }
         }
         #endregion Thead Function
@@ -152,37 +155,40 @@ namespace PRIVARA.PhdSql.Tables.Users
         {
             phdBaseListCl<LoggedInUserStruc> workList = new phdBaseListCl<LoggedInUserStruc>();
             
-            this.ado.clearParameters();
-
-            this.ado.CmdType = System.Data.CommandType.StoredProcedure;
-            this.ado.CmdText = "phdUser.ReadLoggedInuSers";
-
-            try
+            lock (this.adoLock)
             {
-                this.ado.openConnection();
-                this.ado.ExecuteReader();
-                while (this.ado.Read())
-                {
-                    LoggedInUserStruc user;
-                    // The read uses column positions 0, 1 and 2 for id, name and guid, so the
-                    // procedure's column order must stay the same.
-                    int tmpId = this.ado.GetInt32(0);
-                    if (tmpId != this.cu.CurrentUserId)
-                    {
-                        user = new LoggedInUserStruc(tmpId, this.ado.GetString(1).Trim(), this.ado.GetGuid(2));
-                        workList.Add(user);
+                this.ado.clearParameters();
 
-                        if (anyCheck) { break; }
+                this.ado.CmdType = System.Data.CommandType.StoredProcedure;
+                this.ado.CmdText = "phdUser.ReadLoggedInuSers";
+
+                try
+                {
+                    this.ado.openConnection();
+                    this.ado.ExecuteReader();
+                    while (this.ado.Read())
+                    {
+                        LoggedInUserStruc user;
+                        // The read uses column positions 0, 1 and 2 for id, name and guid, so the
+                        // procedure's column order must stay the same.
+                        int tmpId = this.ado.GetInt32(0);
+                        if (tmpId != this.cu.CurrentUserId)
+                        {
+                            user = new LoggedInUserStruc(tmpId, this.ado.GetString(1).Trim(), this.ado.GetGuid(2));
+                            workList.Add(user);
+
+                            if (anyCheck) { break; }
+                        }
                     }
                 }
-            }
-            catch (Exception xc)
-            {
-                throw new Exception("Unable to load the list of logged in users.", xc);
-            }
-            finally
-            {
-                if (this.ado.State != System.Data.ConnectionState.Closed) { this.ado.closeConnection(); }
+                catch (Exception xc)
+                {
+                    throw new Exception("Unable to load the list of logged in users.", xc);
+                }
+                finally
+                {
+                    if (this.ado.State != System.Data.ConnectionState.Closed) { this.ado.closeConnection(); }
+                }
             }
 
             return workList;
@@ -205,54 +211,64 @@ namespace PRIVARA.PhdSql.Tables.Users
         /// </summary>
         private void setUserGuid()
         {
-            this.ado.clearParameters();
-            this.ado.AddInputParameter("inUserId", this.cu.CurrentUserId);
-            this.ado.AddInputParameter<Guid>("inGuid", this.cu.LoginGuid);
-            this.ado.AddInputParameter("inCaseId", this.cu.CurrentCaseId);
+            lock (this.adoLock)
+            {
+                this.ado.clearParameters();
+                this.ado.AddInputParameter("inUserId", this.cu.CurrentUserId);
+                this.ado.AddInputParameter<Guid>("inGuid", this.cu.LoginGuid);
+                this.ado.AddInputParameter("inCaseId", this.cu.CurrentCaseId);
 
-            this.ado.CmdType = System.Data.CommandType.StoredProcedure;
-            this.ado.CmdText = "phdUser.setUserGuid";
+                this.ado.CmdType = System.Data.CommandType.StoredProcedure;
+                this.ado.CmdText = "phdUser.setUserGuid";
 
-            try
-            {
-                this.ado.openConnection();
-                this.ado.ExecuteNonQuery();
-            }
-            catch (Exception xc)
-            {
-                throw new Exception("Unable to update the Logged In Users Table.", xc);
-            }
-            finally
-            {
-                if (this.ado.State != System.Data.ConnectionState.Closed) { this.ado.closeConnection(); }
+                try
+                {
+                    this.ado.openConnection();
+                    this.ado.ExecuteNonQuery();
+                }
+                catch (Exception xc)
+                {
+                    throw new Exception("Unable to update the Logged In Users Table.", xc);
+                }
+                finally
+                {
+                    if (this.ado.State != System.Data.ConnectionState.Closed) { this.ado.closeConnection(); }
+                }
             }
 
             return;
         }
         /// <summary>
         /// Deletes by LoginGuid, so it must be called before the guid is replaced. The watcher
-        /// thread calls it too, sharing this ado with the calling thread.
+        /// thread deletes its own guid through the same ado, under a lock.
         /// </summary>
         public void DeleteUser()
         {
-            this.ado.clearParameters();
+            deleteUserGuid(this.cu.LoginGuid);
+        }
+        private void deleteUserGuid(Guid g)
+        {
+            lock (this.adoLock)
+            {
+                this.ado.clearParameters();
  
-            this.ado.AddInputParameter<Guid>("inGuid", this.cu.LoginGuid);
+                this.ado.AddInputParameter<Guid>("inGuid", g);
 
-            this.ado.CmdType = System.Data.CommandType.StoredProcedure;
-            this.ado.CmdText = "phdUser.DeleteLoggedInUser";
-            try
-            {
-                this.ado.openConnection();
-                this.ado.ExecuteNonQuery();
-            }
-            catch (Exception xc)
-            {
-                throw new Exception("Unable to Delete the Logged In User.", xc);
-            }
-            finally
-            {
-                if (this.ado.State != System.Data.ConnectionState.Closed) { this.ado.closeConnection(); }
+                this.ado.CmdType = System.Data.CommandType.StoredProcedure;
+                this.ado.CmdText = "phdUser.DeleteLoggedInUser";
+                try
+                {
+                    this.ado.openConnection();
+                    this.ado.ExecuteNonQuery();
+                }
+                catch (Exception xc)
+                {
+                    throw new Exception("Unable to Delete the Logged In User.", xc);
+                }
+                finally
+                {
+                    if (this.ado.State != System.Data.ConnectionState.Closed) { this.ado.closeConnection(); }
+                }
             }
 
             return;        
