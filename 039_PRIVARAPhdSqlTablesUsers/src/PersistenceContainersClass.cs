@@ -81,20 +81,20 @@ namespace PRIVARA.PhdSql.Tables.Users
         {
             bool TransRunning = false;
 
-            // Parameters are set up before the lock is taken, so two threads sharing this instance
-            // could overwrite each other's parameters.
-            base.PhdAdoClass.clearParameters();
+            lock (lockObj)
+            {
+                // Parameters are set up inside the lock, so two threads sharing this instance
+                // cannot overwrite each other's parameters.
+                base.PhdAdoClass.clearParameters();
 
-            base.PhdAdoClass.AddInputParameter("inViewId", viewId);
-            base.PhdAdoClass.AddInputParameter("inFormId", formId);
+                base.PhdAdoClass.AddInputParameter("inViewId", viewId);
+                base.PhdAdoClass.AddInputParameter("inFormId", formId);
 
-            base.PhdAdoClass.CmdType = CommandType.Text; ;
-            base.PhdAdoClass.CmdText = @"delete from phdUser.PersistenceContainers 
+                base.PhdAdoClass.CmdType = CommandType.Text; ;
+                base.PhdAdoClass.CmdText = @"delete from phdUser.PersistenceContainers 
           where ViewId = @inViewId and 
                 FormId = @inFormId; ";
 
-            lock (lockObj)
-            {
                 try
                 {
                     TransRunning = base.OpenConn(true);
@@ -247,12 +247,15 @@ namespace PRIVARA.PhdSql.Tables.Users
         public PersistenceContainersStruc getContainer(int viewId, string formId)
         {
             phdBaseListCl<PersistenceContainersStruc> settingsList = new phdBaseListCl<PersistenceContainersStruc>();
-            base.PhdAdoClass.clearParameters();
-            base.PhdAdoClass.AddInputParameter("inViewId", viewId);
-            base.PhdAdoClass.AddInputParameter("inFormId", formId);
-            base.PhdAdoClass.CmdType = System.Data.CommandType.StoredProcedure; ;
-            base.PhdAdoClass.CmdText = "phdUser.LoadPersistence";
-            this.doTheRead(settingsList);
+            lock (lockObj)
+            {
+                base.PhdAdoClass.clearParameters();
+                base.PhdAdoClass.AddInputParameter("inViewId", viewId);
+                base.PhdAdoClass.AddInputParameter("inFormId", formId);
+                base.PhdAdoClass.CmdType = System.Data.CommandType.StoredProcedure; ;
+                base.PhdAdoClass.CmdText = "phdUser.LoadPersistence";
+                this.doTheRead(settingsList);
+            }
 
             if (settingsList.Count > 0)
             {
@@ -272,18 +275,21 @@ namespace PRIVARA.PhdSql.Tables.Users
         {
             phdBaseListCl<PersistenceContainersStruc> settingsList = new phdBaseListCl<PersistenceContainersStruc>();
 
-            // workList is created lazily here because clearLists reads its Count.
-            if (workList == null)
-                workList = new phdBaseListCl<PersistenceContainersStruc>();
+            lock (lockObj)
+            {
+                // workList is created lazily here because clearLists reads its Count.
+                if (workList == null)
+                    workList = new phdBaseListCl<PersistenceContainersStruc>();
 
-            this.clearLists();
+                this.clearLists();
 
-            if (sortIds.Length > 1)
-                this.PrepRead(viewId, formId, sortIds[0], sortIds[1]);
-            else
-                this.PrepRead(viewId, formId, sortIds[0]);
+                if (sortIds.Length > 1)
+                    this.PrepRead(viewId, formId, sortIds[0], sortIds[1]);
+                else
+                    this.PrepRead(viewId, formId, sortIds[0]);
 
-            this.doTheRead(settingsList);
+                this.doTheRead(settingsList);
+            }
 
             if (settingsList.Count > 0)
             {
@@ -508,13 +514,13 @@ namespace PRIVARA.PhdSql.Tables.Users
         {
             bool TransRunning = false;
 
-            this.PhdAdoClass.clearParameters();
-            this.PhdAdoClass.AddInputParameter("inViewId", viewId);
-            this.PhdAdoClass.CmdType = CommandType.Text;
-            this.PhdAdoClass.CmdText = @"delete from phdUser.PersistenceContainers where viewId = @inViewId; ";
-
             lock (lockObj)
             {
+                this.PhdAdoClass.clearParameters();
+                this.PhdAdoClass.AddInputParameter("inViewId", viewId);
+                this.PhdAdoClass.CmdType = CommandType.Text;
+                this.PhdAdoClass.CmdText = @"delete from phdUser.PersistenceContainers where viewId = @inViewId; ";
+
                 try
                 {
                     TransRunning = this.OpenConn(true);
@@ -541,14 +547,14 @@ namespace PRIVARA.PhdSql.Tables.Users
         {
             bool TransRunning = false;
 
-            this.PhdAdoClass.clearParameters();
-            this.PhdAdoClass.AddInputParameter("inSortId", sortId);
-            this.PhdAdoClass.CmdType = CommandType.Text;
-            this.PhdAdoClass.CmdText 
-                = @"delete from phdUser.PersistenceControls where sortId = @inSortId; ";
-
             lock (lockObj)
             {
+                this.PhdAdoClass.clearParameters();
+                this.PhdAdoClass.AddInputParameter("inSortId", sortId);
+                this.PhdAdoClass.CmdType = CommandType.Text;
+                this.PhdAdoClass.CmdText 
+                    = @"delete from phdUser.PersistenceControls where sortId = @inSortId; ";
+
                 try
                 {
                     TransRunning = this.OpenConn(true);
@@ -570,14 +576,14 @@ namespace PRIVARA.PhdSql.Tables.Users
         {
             bool TransRunning = false;
 
-            this.PhdAdoClass.clearParameters();
-            this.PhdAdoClass.AddInputParameter("inFormId", formId);
-            this.PhdAdoClass.CmdType = CommandType.StoredProcedure;
-            // The trailing space in the procedure name is passed through as is.
-            this.PhdAdoClass.CmdText = "phdUser.DeleteByFormId " ;
-
             lock (lockObj)
             {
+                this.PhdAdoClass.clearParameters();
+                this.PhdAdoClass.AddInputParameter("inFormId", formId);
+                this.PhdAdoClass.CmdType = CommandType.StoredProcedure;
+                // The trailing space in the procedure name is passed through as is.
+                this.PhdAdoClass.CmdText = "phdUser.DeleteByFormId " ;
+
                 try
                 {
                     TransRunning = this.OpenConn(true);

@@ -111,19 +111,19 @@ namespace PRIVARA.PhdSql.Tables.Users
         /// </summary>
         public void SetShowTitles(object sneder, object data)
         {
-            PhdAdoClass.CmdText = @"update phdUsers.phdUser.Users 
+            // The command text and parameters are set inside the lock, so two callers cannot
+            // overwrite each other's setup.
+            lock (lockObj)
+            {
+                PhdAdoClass.CmdText = @"update phdUsers.phdUser.Users 
            set ShowGraphTitles = @inShowGraphTitles 
         where (UserId = @inUserId);";
 
-            PhdAdoClass.CmdType = System.Data.CommandType.Text;
-            PhdAdoClass.clearParameters();
-            PhdAdoClass.AddInputParameter("inShowGraphTitles", currentUser.ShowGraphTitles);
-            PhdAdoClass.AddInputParameter("inUserId", currentUser.CurrentUserId);
-            
-            // The command text and parameters are set before the lock, so two callers could
-            // overwrite each other's setup; only open, execute and close are serialised.
-            lock (lockObj)
-            {
+                PhdAdoClass.CmdType = System.Data.CommandType.Text;
+                PhdAdoClass.clearParameters();
+                PhdAdoClass.AddInputParameter("inShowGraphTitles", currentUser.ShowGraphTitles);
+                PhdAdoClass.AddInputParameter("inUserId", currentUser.CurrentUserId);
+
                 try
                 {
                     PhdAdoClass.openConnection();
