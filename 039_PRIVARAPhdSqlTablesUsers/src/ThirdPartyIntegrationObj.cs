@@ -64,21 +64,20 @@ namespace PRIVARA.PhdSql.Tables.Users {
       }
 
       /// <summary>
-      /// The hash is based on reference identity, while Equals compares values, so two equal
-      /// records can hash differently in a dictionary or set.
+      /// The hash uses IntegrationId and UserId, which Equals also compares, so two equal records
+      /// hash alike in a dictionary or set.
       /// </summary>
       public override int GetHashCode() {
-         return base.GetHashCode(); }
+         return IntegrationId ^ ( UserId << 16 ); }
       /// <summary>
-      /// A null argument, or one of another type, makes the cast or the typed Equals throw instead
-      /// of returning false.
+      /// A null argument, or one of another type, returns false.
       /// </summary>
       public override bool Equals( object struc ) {
-         return Equals( (UserThirdPartyIntegrationStruc)struc ); }
+         return ( struc is UserThirdPartyIntegrationStruc ) && Equals( (UserThirdPartyIntegrationStruc)struc ); }
 
       /// <summary>
-      /// The comparison covers IntegrationId, UserId, Label, CmdArgs, RunTimeFolder, Notes and
-      /// Icon. Executable and Status are not compared.
+      /// The comparison covers IntegrationId, UserId, Label, Executable, CmdArgs, RunTimeFolder,
+      /// Notes and Icon. Status is not compared.
       /// </summary>
       public bool Equals( UserThirdPartyIntegrationStruc struc ) {
          bool Temp = true;
@@ -87,6 +86,7 @@ namespace PRIVARA.PhdSql.Tables.Users {
          // same as returning false at once.
          if ( UserId != struc.UserId ) { Temp = false; }
          if ( Label != struc.Label ) { return false; }
+         if ( Executable != struc.Executable ) { return false; }
          if ( CmdArgs != struc.CmdArgs ) { return false; }
          if ( RunTimeFolder != struc.RunTimeFolder ) { return false; }
          if ( Notes != struc.Notes ) { return false; }
