@@ -145,9 +145,12 @@ namespace PRIVARA.PhdSql.Tables.Users
 
         public override UserThirdPartyIntegrationStruc setById(UserThirdPartyIntegrationStruc struc)
         {
-            // Runs outside try/finally, so an exception from the switch skips CloseConn.
+            // CloseConn runs in finally, so an exception from the switch still closes the
+            // connection, rolling back.
             bool TransRunning = base.OpenConn(true);
             UserThirdPartyIntegrationStruc returnStruc;
+            try
+            {
             switch (struc.Status)
             {
                 case RecordStatus.Insert:
@@ -168,7 +171,16 @@ namespace PRIVARA.PhdSql.Tables.Users
                     returnStruc = struc;
                     break;
             }
-            base.CloseConn(TransRunning, true);
+            }
+            catch (Exception)
+            {
+                base.PhdAdoClass.TransactionError = true;
+                throw;
+            }
+            finally
+            {
+                base.CloseConn(TransRunning, true);
+            }
             return returnStruc;
         }
 

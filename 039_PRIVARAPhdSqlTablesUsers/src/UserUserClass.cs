@@ -154,10 +154,12 @@ namespace PRIVARA.PhdSql.Tables.Users
         public override UserUserStruc setById(UserUserStruc struc)
         {
             System.Diagnostics.Trace.WriteLine("Save user data, thread Id " + System.Threading.Thread.CurrentThread.ManagedThreadId.ToString());
-            // The connection opened here is closed after the switch without a finally, so an
-            // exception from an upsert or delete skips CloseConn.
+            // The connection opened here is closed in finally, so an exception from an upsert
+            // or delete still reaches CloseConn, which then rolls back.
             bool openedHere = OpenConn(true);
             UserUserStruc retVal;
+            try
+            {
             switch ((RecordStatus)struc.Status)
             {
                 case RecordStatus.Insert:
@@ -181,7 +183,17 @@ namespace PRIVARA.PhdSql.Tables.Users
                     retVal = struc;
                     break;
             }
-            CloseConn(openedHere, true);
+            }
+            catch (System.Exception)
+            {
+                // Flags the failure so CloseConn rolls back rather than commits the failed write.
+                PhdAdoClass.TransactionError = true;
+                throw;
+            }
+            finally
+            {
+                CloseConn(openedHere, true);
+            }
             return retVal;
         }
 
