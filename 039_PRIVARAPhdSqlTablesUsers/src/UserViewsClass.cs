@@ -141,11 +141,10 @@ namespace PRIVARA.PhdSql.Tables.Users {
             contentList = workStruct.ViewContent;
             readGroupId = groupId;
           }
-          ViewContentStruc struc = fillContent();
           // A ViewContentId of 0 marks the left-join row of a view without content, and it is not
           // added.
-          if (struc.ViewContentId > 0) {
-            contentList.AddFromRead(struc);
+          if (PhdAdoClass.GetInt32(8) > 0) {
+            contentList.AddFromRead(fillContent());
           }
         }
       }
@@ -304,7 +303,7 @@ namespace PRIVARA.PhdSql.Tables.Users {
       PhdAdoClass.AddInputParameter<int>("inViewsXamlId", struc.ViewsXmalId);
       PhdAdoClass.AddInputParameter<int>("inFormsXamlId", struc.FormsXmalId);
       PhdAdoClass.AddInputParameter<int>("inFormType", (int)struc.FormType);
-      PhdAdoClass.AddInputParameter<int>("inControlId", 0);
+      PhdAdoClass.AddInputParameter<int>("inControlId", struc.ControlId);
       PhdAdoClass.AddInputParameter<int>("inStatus", (int)struc.Status);
       PhdAdoClass.AddOutputParameter<int>("OutAutoId");
       int outValue = PhdAdoClass.ExecuteNonQueryOut("phdUser.Upsert_ViewContent", CommandType.StoredProcedure, PhdAdoClass.Command.Parameters.Count - 1);
