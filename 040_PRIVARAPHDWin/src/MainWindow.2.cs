@@ -531,6 +531,13 @@ public partial class MainWindow : IMainWindow, IReloadCase, IGraphLoader, IDockP
                     saveAction = SaveActions.No;
                     break;
                 case PrivaraDialogResults.Cancel:
+                    // Closing all panes cannot be cancelled pane by pane, so there Cancel only
+                    // skips the save.
+                    if (!ViewManager.ClosingAllPanes)
+                    {
+                        e.Cancel = true;
+                        return;
+                    }
                     saveAction = SaveActions.Cancel;
                     break;
             }
