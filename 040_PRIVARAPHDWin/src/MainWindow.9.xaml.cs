@@ -144,6 +144,15 @@ namespace PRIVARA.PHDWin
 			CurrentUserClass.Instance.InSingleUser = false;
 		}
 
+		void RestoreRibbonAfterSingleUserFailure()
+		{
+			foreach (var t in RibbonControl.Tabs)
+				t.IsEnabled = true;
+			var placeholder = QuickAccess.Items.Cast<QatPlaceholderTool>().FirstOrDefault(item => string.CompareOrdinal(item.Name, "DATABASEMODE_BUTTON") == 0);
+			if (placeholder != null)
+				QuickAccess.Items.Remove(placeholder);
+		}
+
 		public void EnterSingleUserInputMode(bool pPseudo = false)
 		{
 			LogCl.Instance.GuiLogMsg("Start of EnterSingleUserInputMode");
@@ -191,6 +200,7 @@ namespace PRIVARA.PHDWin
 						PhdSql.Tables.Base.SqlDependCtrl.startSql_Depend(PhdSql.CreateDal.phdSqlDalCl.GetDefaultConnStr());
 						// Rolls the UI back out of single-user mode when the database could not be
 						// switched.
+						RestoreRibbonAfterSingleUserFailure();
 						SingleUserUIRefresh();
 						DialogService.Instance.ShowDetailedError("couldn't take " + CurrentUser.DatabaseName + " to single user mode.", "Error", "Close", "Error", false);
 					}
@@ -198,6 +208,7 @@ namespace PRIVARA.PHDWin
 				catch (Exception Err)
 				{
 					PhdSql.Tables.Base.SqlDependCtrl.startSql_Depend(PhdSql.CreateDal.phdSqlDalCl.GetDefaultConnStr());
+					RestoreRibbonAfterSingleUserFailure();
 					SingleUserUIRefresh();
 					DialogService.Instance.ShowDetailedError("couldn't take " + CurrentUser.DatabaseName + " to single user mode." + Environment.NewLine + Err.ExceptionInfo(),
 						"Error", "Close", "Error", false);
