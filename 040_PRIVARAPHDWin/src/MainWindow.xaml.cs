@@ -687,7 +687,7 @@ namespace PRIVARA.PHDWin
                     default:
                         if (!(content is EmptyFormContent))
                             contentPane.Style = TryFindResource("FormDocumentContentPaneStyle") as Style;
-                        valid = true;
+                        valid = content != null;
                         break;
                 }
 
