@@ -261,9 +261,9 @@ namespace PRIVARA.PHDWin
 
 		private Dictionary<PaneLocation, ICommand> GetPinCommands(bool isFormsPane)
 		{
-			// The commands are built once and reused for every pane, so the Document entry exists
-			// only if the first call came from a forms pane; later calls ignore isFormsPane.
-			if (_pinCommands == null)
+			// The commands are built once and reused while the pane kind stays the same; they are
+			// rebuilt when the Document entry does not match isFormsPane.
+			if (_pinCommands == null || _pinCommands.ContainsKey(PaneLocation.Document) != isFormsPane)
 			{
 				_pinCommands = new Dictionary<PaneLocation, ICommand>();
 				if (isFormsPane)
