@@ -183,7 +183,7 @@ namespace PRIVARA.ReportUtility
 
       compareNode.node = PhdBaseReportConst.guidNameNode;
       i = this.cmdElements.BinarySearch(compareNode);
-      guidStr = this.cmdElements[i].nodeValue;
+      guidStr = i >= 0 ? this.cmdElements[i].nodeValue : null;
     }
 
     public void BuildConnStr()
@@ -337,9 +337,9 @@ namespace PRIVARA.ReportUtility
     /// </summary>
     public void readRegistry(out string srv, out string db, out string rptId)
     {
-      srv = (string)Registry.GetValue(PhdBaseReportConst.registryKey, "ServerName", "");
-      db = (string)Registry.GetValue(PhdBaseReportConst.registryKey, "dbName", "");
-      rptId = (string)Registry.GetValue(PhdBaseReportConst.registryKey, "reportId", "");
+      srv = (string)Registry.GetValue(PhdBaseReportConst.registryKey, "ServerName", "") ?? "";
+      db = (string)Registry.GetValue(PhdBaseReportConst.registryKey, "dbName", "") ?? "";
+      rptId = (string)Registry.GetValue(PhdBaseReportConst.registryKey, "reportId", "") ?? "";
     }
     /// <summary>
     /// Builds the same element set the XML path would give, with fixed defaults for ReportNamesId,
