@@ -84,7 +84,14 @@ namespace PRIVARA.ReportUtility
       if (this.reportPath == null || this.reportPath == string.Empty)
         return 1;
 
-      readProgram = PhdReportViewer.AssocQueryString(AssocStr.FriendlyDocName, rptExt);
+      try
+      {
+        readProgram = PhdReportViewer.AssocQueryString(AssocStr.FriendlyDocName, rptExt);
+      }
+      catch (InvalidOperationException)
+      {
+        return 2;
+      }
       if(readProgram == string.Empty)
       {
         return 2;
