@@ -34,8 +34,11 @@ namespace PRIVARA.Utilities.EMail
             {
                 if (Client != null)
                     return;
-                // An empty host leaves Client null, so the following Send fails with a
+                // An empty host falls back to the one given to the constructor; if that is
+                // empty too, Client stays null and the following Send fails with a
                 // NullReferenceException that the SmtpException handler does not catch.
+                if (Host == "")
+                    Host = this.Host;
                 if (Host == "")
                     return;
 
@@ -71,13 +74,15 @@ namespace PRIVARA.Utilities.EMail
                 if (m_HTML)
                     MyMsg.IsBodyHtml = true;
 
-                // Attachments are never cleared, so every later message sent by this instance
-                // carries all attachments added so far.
+                // Attachments are cleared after a successful send, so each one goes out with
+                // one message only.
                 if (Atts != null)
                     foreach (Attachment At in Atts)
                         MyMsg.Attachments.Add(At);
 
                 Client.Send(MyMsg);
+                if (Atts != null)
+                    Atts.Clear();
 
             }
             catch (SmtpException SmtEx)
