@@ -50,10 +50,10 @@ namespace PRIVARA.ViewModels
             }
             set
             {
-                // The setter searches with a CorpCaseTypeCl comparer rather than
-                // AvaliableFieldsComparer; a miss falls through to the same linear scan by
+                // The setter searches with the same AvaliableFieldsComparer as the getter;
+                // a miss falls through to the same linear scan by
                 // treeSortFld.
-                int iIndex = _workList.BinarySearch<CorpCaseTypeCl>(index, new CorpCaseTypeCl());
+                int iIndex = _workList.BinarySearch(index, new AvaliableFieldsComparer());
                 if (iIndex < 0)
                 {
                     // Because there may have been multiple records with this sort field
