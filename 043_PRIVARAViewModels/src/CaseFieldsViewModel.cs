@@ -309,7 +309,12 @@ namespace PRIVARA.ViewModels
                 if (value == null)
                     throw new ArgumentNullException("value");
 
-                this[index] = value;
+                for (var i = 0; i < _workList.Count; i++)
+                {
+                    if (_workList[i].Label != index.Label) continue;
+                    _workList[i] = value;
+                    return;
+                }
             }
         }
     }
