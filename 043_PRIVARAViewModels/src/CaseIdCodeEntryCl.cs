@@ -88,7 +88,7 @@ namespace PRIVARA.ViewModels
                 {
                     // Assigning the same date returns before notifying, so an unchanged value
                     // never marks the row modified.
-                    if (_workStruc.DateValue != value.GetValueOrDefault())
+                    if (_workStruc.DateValue != value.GetValueOrDefault() || !_workStruc.HasValue)
                     {
                         _workStruc.DateValue = value.Value;
                         _workStruc.HasValue = true;
@@ -343,9 +343,9 @@ namespace PRIVARA.ViewModels
 
                     if (Dirty == RecordStatus.Delete)
                     {
-                        // For a delete, t is still default at this point, so the lookup uses a
-                        // default key.
-                        t = CaseIdCodeEntryClass.CaseIdCodeEntryClassInstance.WorkList[t];
+                        // For a delete, t is still default at this point, so the lookup uses
+                        // this row as the key.
+                        t = CaseIdCodeEntryClass.CaseIdCodeEntryClassInstance.WorkList[(CaseIdCodeEntryStruc)this];
                         t.Status = RecordStatus.Delete;
                         CaseIdCodeEntryClass.CaseIdCodeEntryClassInstance.WorkList.Remove(CaseIdCodeEntryClass.CaseIdCodeEntryClassInstance.setById(t));
                         CaseIdCodeEntryClass.CaseIdCodeEntryClassInstance.WorkList.DeletedList.Clear();
