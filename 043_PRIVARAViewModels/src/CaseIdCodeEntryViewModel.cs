@@ -68,13 +68,17 @@ namespace PRIVARA.ViewModels
         }
 
         /// <summary>
-        /// pIdCodes is not loaded here and WorkStruct is not set, so the list starts empty.
+        /// The list is loaded from pIdCodes.
         /// </summary>
         public CaseIdCodeEntryViewModel(phdBaseListCl<PRIVARA.PhdSql.Tables.CaseIdCodeEntryStruc> pIdCodes)
         {
+            WorkStruct = new CaseIdCodeEntryCl();
+
             ViewModelName = "CaseIdCodeEntry";
 
             _workList = new SortableObservableCollection<CaseIdCodeEntryCl>();
+
+            WorkStruct.LoadList(_workList, pIdCodes);
         }
 
         public CaseIdCodeEntryViewModel(PropertyChangedEventHandler pHandler, phdBaseListCl<PRIVARA.PhdSql.Tables.CaseIdCodeEntryStruc> pIdCodes)
