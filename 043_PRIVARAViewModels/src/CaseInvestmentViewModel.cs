@@ -54,7 +54,14 @@ namespace PRIVARA.ViewModels
             }
             set
             {
-                this[index] = value;
+                for (int w = 0; w < _workList.Count; w++)
+                {
+                    if (_workList[w].CaseInvestmentId == index.CaseInvestmentId)
+                    {
+                        _workList[w] = value;
+                        break;
+                    }
+                }
             }
         }
         #endregion
