@@ -326,9 +326,11 @@ namespace PRIVARA.ViewModels.CaseList {
 
                 // Now, we have to clean up the list of cases and remove empty blinds
                 foreach (DataRow row in cases) {
-                    // The top blind is looked up before the row is removed. Once removed, the row
-                    // is detached and GetCaseParentBlind returns null for it.
-                    DataRow parentBlind = Instance.GetCaseParentBlind(row);
+                    // The blind path is looked up before the row is removed. Once removed, the row
+                    // is detached and its path can no longer be found.
+                    List<DataRow> blindPath = row.RowState == DataRowState.Detached || row.RowState == DataRowState.Deleted ? new List<DataRow>() : Instance.GetBlindCaseMapByRow(row).Value;
+                    DataRow parentBlind = blindPath.LastOrDefault();
+                    int pathIndex = blindPath.Count - 1;
                     // DeleteRow may already have deleted or detached the row. Such rows are
                     // skipped so Remove is not called on them.
                     if ((row.RowState == DataRowState.Detached || row.RowState == DataRowState.Deleted)) continue;
@@ -336,9 +338,10 @@ namespace PRIVARA.ViewModels.CaseList {
                     if (parentBlind != null) {
                         // go up the heirarchy until we get to a blind that contains cases
                         while (parentBlind != null) {
-                            DataRow parentRow = Instance.GetParentBlind(parentBlind);
-                            // GetParentBlind only resolves subtotal rows, so parentRow is null for
-                            // a blind row and the loop stops after one pass.
+                            // The next blind out is taken from the path, and the loop stops after
+                            // the outermost blind.
+                            DataRow parentRow = pathIndex > 0 ? blindPath[pathIndex - 1] : null;
+                            pathIndex--;
                             if (!Instance.GetCasesByBlind(parentBlind).Any()) {
                                 Instance.DeleteBlind(parentBlind);
                             } else {
@@ -514,7 +517,7 @@ namespace PRIVARA.ViewModels.CaseList {
                                 if (!CaseListViewModel.Instance.IsScenarioLinked) {
                                     row[i] = updatedFlags;
                                 } else {
-                                    var childLink = ScenarioManagerData.Instance.Links.Select(l => l.ChildLinks.Where(c => c.ScenarioId == CurrentUser.ScenarioId).FirstOrDefault()).FirstOrDefault();
+                                    var childLink = ScenarioManagerData.Instance.Links.SelectMany(l => l.ChildLinks).FirstOrDefault(c => c.ScenarioId == CurrentUser.ScenarioId);
                                     if (childLink == null || !childLink.SyncGroupCases) row[i] = updatedFlags;
                                 }
                             } else if (!(currentColumn.ColumnName == BookMarkFieldName ||
@@ -1123,11 +1126,17 @@ namespace PRIVARA.ViewModels.CaseList {
         /// meanwhile are picked up before the loop ends.
         /// </summary>
         private void SelectionThreadProcessor() {
-            while (_selectionQueue.Count > 0) {
-                _selectionQueue.First().Key[IsSelectedFieldName] = _selectionQueue.First().Value;
+            KeyValuePair<DataRow, bool> entry;
+            lock (Lock) {
+                if (_selectionQueue.Count == 0) return;
+                entry = _selectionQueue.First();
+            }
+            while (true) {
+                entry.Key[IsSelectedFieldName] = entry.Value;
                 lock (Lock) {
-                    if (_selectionQueue.Any())
-                        _selectionQueue.Remove(_selectionQueue.First());
+                    _selectionQueue.Remove(entry);
+                    if (_selectionQueue.Count == 0) return;
+                    entry = _selectionQueue.First();
                 }
             }
         }
