@@ -497,7 +497,8 @@ namespace PRIVARA.ViewModels.CaseList
                 // by the first case.
                 if (!_caseListData.AllCases.Contains(value))
                 {
-                    caseId = _caseListData.GetCaseIdByRow(_caseListData.AllCases.First());
+                    value = _caseListData.AllCases.First();
+                    caseId = _caseListData.GetCaseIdByRow(value);
                 }
                 var result = CaseUtilities.Instance.ChangeCurrentCase(caseId);
                 // If the user cancels the save prompt, the switch is abandoned unless the case is
@@ -759,6 +760,10 @@ namespace PRIVARA.ViewModels.CaseList
                     {
                         foreach (var columnIndex in pColumns)
                         {
+                            lock (lockMe)
+                            {
+                                if (_foundCases.Count > 0 && _foundCases[_foundCases.Count - 1] == clientRow) break;
+                            }
                             if (pCaseSensitive)
                             {
                                 if (pWholeWord)
@@ -1000,18 +1005,22 @@ namespace PRIVARA.ViewModels.CaseList
 
                         CurrentCaseCl.Instance.IsFromCaseListDelete = deletedCases.Contains(caseId);
                         // If the current case was deleted, the first surviving case becomes
-                        // current; First() assumes at least one case remains.
+                        // current; when no case remains, none is chosen.
                         if (CurrentCaseCl.Instance.IsFromCaseListDelete)
                         {
                             // Get the first case that was not deleted
-                            var newCaseId = _caseListData.QueryableCases.Where(
-                                qc => !deletedCases.Any(dc => dc == qc.Key)).First().Key;
-                            // Populate the CaseListViewModel's CurrentCase with the new one
-                            UpdateCurrentCase(caseId: newCaseId);
-                            CurrentCaseCl.Instance.ForceRefresh = true;
-                            // Populate CurrentCaseCl's Case (this will populate
-                            // also the respective CaseListViewModel field of course)
-                            CurrentCaseCl.Instance.Load(newCaseId);
+                            var remainingCases = _caseListData.QueryableCases.Where(
+                                qc => !deletedCases.Any(dc => dc == qc.Key));
+                            if (remainingCases.Any())
+                            {
+                                var newCaseId = remainingCases.First().Key;
+                                // Populate the CaseListViewModel's CurrentCase with the new one
+                                UpdateCurrentCase(caseId: newCaseId);
+                                CurrentCaseCl.Instance.ForceRefresh = true;
+                                // Populate CurrentCaseCl's Case (this will populate
+                                // also the respective CaseListViewModel field of course)
+                                CurrentCaseCl.Instance.Load(newCaseId);
+                            }
                         }
 
                         CurrentCaseCl.Instance.EventMgr.Fire("CaseList_Delete", this, new PhdEventArgs<string>("DeletedCases", deletedCases));
@@ -2192,6 +2201,7 @@ namespace PRIVARA.ViewModels.CaseList
                     LoadingViewModel.Instance.StopLoading(Application.Current.MainWindow);
                 });
                 _selectionProvider.FireChangedEvents = true;
+                _isFromDelete = false;
                 var cases = _caseListData.GetCasesById(caseIds.Distinct().ToList());
                 // Falls back to selecting the current case when none of the previously selected
                 // cases survived the reload.
