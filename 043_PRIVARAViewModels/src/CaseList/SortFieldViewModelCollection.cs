@@ -58,7 +58,8 @@ namespace PRIVARA.ViewModels.CaseList
             // The case name field is not counted against the limit, so at most limitTo + 1 fields
             // are returned. Example: with six fields including the case name field and a limit of
             // 3, finalCount is 3 and four fields come back.
-            var finalCount = this.Count - 1 > limitTo ? limitTo : this.Count - 1;
+            var otherCount = fieldItem != null ? this.Count - 1 : this.Count;
+            var finalCount = otherCount > limitTo ? limitTo : otherCount;
             var count = 0;
             var i = 0;
             // Fields with a negative Sequence are skipped, and the original order of the remaining
