@@ -249,6 +249,7 @@ namespace PRIVARA.ViewModels
                         }
                         //hit the save call in the main class
                         CaseMonthlyProductionClass.CaseMonthlyProductionClassInstance.setAll();
+                        view.Dirty = RecordStatus.Clean;
                     }
                 }
             }
