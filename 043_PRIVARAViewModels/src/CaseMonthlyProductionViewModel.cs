@@ -47,7 +47,11 @@ namespace PRIVARA.ViewModels
 
             set
             {
-                this[index] = value;
+                int position = _workList.IndexOf(this[index]);
+                if (position >= 0)
+                {
+                    _workList[position] = value;
+                }
             }
         }
         #endregion
