@@ -46,7 +46,14 @@ namespace PRIVARA.ViewModels
 
             set
             {
-                this[index] = value;
+                for(int w = 0; w < _workList.Count; w++)
+                {
+                    if(_workList[w].CaseNotesId == index.CaseNotesId)
+                    {
+                        _workList[w] = value;
+                        break;
+                    }
+                }
             }
         }
     }
