@@ -525,7 +525,12 @@ namespace PRIVARA.ViewModels {
         }
 
         public CaseOverStaticVarCl(StaticVariableDeckCl pStatVar) {
-            _workStruc = (CaseOverStaticVarStruc)(CaseOverStaticVarCl)pStatVar;
+            var source = (CaseOverStaticVarCl)pStatVar;
+            _workStruc = (CaseOverStaticVarStruc)source;
+            _segments = source._segments;
+            foreach (var seg in _segments) {
+                seg.Parent = this;
+            }
             LinkDate.SetResolvedDateDelegate(AfterResolvedDateChanged);
             DeleteCaseOverCommand = new DelegateCommand<CaseOverStaticVarCl>(DeleteCaseOverExecute);
             DropProductCommand    = new DelegateCommand<DropCommandParameterNew>(DropStatVarExecute);
@@ -817,6 +822,7 @@ namespace PRIVARA.ViewModels {
                 };
                 CaseOverrideSegments.Add(newSeg);
             }
+            _firstSegment = null;
             _segments = null;
             _segments = new SortableObservableCollection<CaseOverSegmentsCl>();
             CaseOverrideSegments.ForEach(x => {
@@ -848,7 +854,7 @@ namespace PRIVARA.ViewModels {
             // moves to the new date object.
             _workStruc.LinkDate = FiscalModelsClassViewModel.Instance.GetStaticVariableLinkDate(ModelCashTemplateId, StaticVariableId);
             _linkDate = (CorpLinkDateCl)_workStruc.LinkDate;
-            CaseOverLinkDate = _linkDate;
+            CaseOverLinkDate = (CorpLinkDateCl)new CorpLinkDateStruc { LinkDate = CurrentUser.DefaultDate, LinkType = Link_DatesEnum.Link_Hard };
             _linkDate.SetResolvedDateDelegate(AfterResolvedDateChanged);
 
             // The loop runs backwards so that removing an item does not shift the ones not yet
@@ -1080,6 +1086,9 @@ namespace PRIVARA.ViewModels {
         /// the copy so the date change does not trigger segment fixes or engine updates.
         /// </summary>
         internal void SetLinkDate(CorpLinkDateCl parentStartDate) {
+            if (_linkDate == null) {
+                _linkDate = (CorpLinkDateCl)(_workStruc.LinkDate ?? new CorpLinkDateStruc {LinkDate = CurrentUser.DefaultDate});
+            }
             _linkDate.IgnoreHandlers = true;
             _linkDate.SetStruc((CorpLinkDateStruc)parentStartDate);
             _workStruc.LinkDate = (CorpLinkDateStruc)parentStartDate;
