@@ -61,7 +61,17 @@ namespace PRIVARA.ViewModels
 
                 return nWorkStruct;
             }
-            set => this[index] = value;
+            set
+            {
+                for (var i = 0; i < _workList.Count; i++)
+                {
+                    if (_workList[i].CaseOverModelId == index.CaseOverModelId)
+                    {
+                        _workList[i] = value;
+                        return;
+                    }
+                }
+            }
         }
 
         /// <summary>
