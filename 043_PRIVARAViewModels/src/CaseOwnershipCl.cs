@@ -631,9 +631,9 @@ namespace PRIVARA.ViewModels
                     case ReversionTypeEnum.Payout:
                         return $"{ReversionTypeLabel} Reversion {_workStruc.ReversionValue} {CurrencySymbol} {NetGrossOptionSelected} WI: {_workStruc.Wi:0.00000000}     RI: {Ri:0.00000000}     Roy: {Orri:0.00000000}";
                     case ReversionTypeEnum.Date:
-                        // A LinkDate reversion assumes _workStruc.LinkDate is set. Reading the
-                        // LinkDate property first creates one when it is missing.
-                        return $"{ReversionTypeLabel} Reversion {_workStruc.LinkDate.LinkDate.ToShortDateString()}  WI: {Wi:0.00000000}     RI: {Ri:0.00000000}     Roy: {Orri:0.00000000}";
+                        // A LinkDate reversion shows no date while _workStruc.LinkDate is missing.
+                        // Reading the LinkDate property first creates one when it is missing.
+                        return $"{ReversionTypeLabel} Reversion {_workStruc.LinkDate?.LinkDate.ToShortDateString()}  WI: {Wi:0.00000000}     RI: {Ri:0.00000000}     Roy: {Orri:0.00000000}";
                     case ReversionTypeEnum.Initial:
                         return "Initial Ownership";
                     default:
