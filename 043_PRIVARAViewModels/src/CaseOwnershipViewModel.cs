@@ -35,7 +35,11 @@ namespace PRIVARA.ViewModels
                 return rList;
             }
 
-            set { this[index] = value; }
+            set
+            {
+                var pos = _workList.IndexOf(this[index]);
+                if (pos >= 0) _workList[pos] = value;
+            }
         }
 
         /// <summary>
