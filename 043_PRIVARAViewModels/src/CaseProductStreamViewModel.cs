@@ -38,7 +38,12 @@ namespace PRIVARA.ViewModels
                 return rList;
             }
 
-            set { this[index] = value; }
+            set
+            {
+                var existing = _workList.FirstOrDefault(t => t.CaseProductStreamId == index.CaseProductStreamId);
+                if (existing != null)
+                    _workList[_workList.IndexOf(existing)] = value;
+            }
         }
 
     }
