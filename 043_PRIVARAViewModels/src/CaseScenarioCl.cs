@@ -22,6 +22,7 @@ namespace PRIVARA.ViewModels
         private readonly Func<Object, PhdEventArgs<string>, bool> _onCaseChanging;
         private SortableObservableCollection<CaseScenarioCl> _workList;
         private List<CaseScenarioCl> _newList;
+        private readonly object _loadLock = new object();
         private int _projId;
         private int _scenId;
         private CaseScenarioStruc _workStruc;
@@ -163,7 +164,12 @@ namespace PRIVARA.ViewModels
             {
                 // _Load already catches its own exceptions, so e.Error on completion is normally
                 // null.
-                _Load(_projId, _scenId);
+                lock (_loadLock)
+                {
+                    _Load(_projId, _scenId);
+                    e.Result = _newList;
+                    _newList = null;
+                }
             }
             catch (Exception exp)
             {
@@ -183,15 +189,14 @@ namespace PRIVARA.ViewModels
                 {
                     // Cleared again because the list may have been filled while the worker ran.
                     _workList.Clear();
-                    if (_newList != null)
+                    var newList = e.Result as List<CaseScenarioCl>;
+                    if (newList != null)
                     {
 
-                        foreach (CaseScenarioCl cv in _newList)
+                        foreach (CaseScenarioCl cv in newList)
                         {
                             _workList.Add(cv);
                         }
-                        // Emptied so a later completion with no new load adds nothing twice.
-                        _newList.Clear();
                     }
                 }
                 // Runs even on cancel or error, so the view always ends positioned at the first
