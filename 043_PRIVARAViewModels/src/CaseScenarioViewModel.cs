@@ -37,7 +37,14 @@ namespace PRIVARA.ViewModels
 
                 return returnData;
             }
-            set { this[index] = value; }
+            set
+            {
+                var existing = _workList.FirstOrDefault(t => t.CaseScenarioId == index.CaseScenarioId);
+                if (existing != null)
+                {
+                    _workList[_workList.IndexOf(existing)] = value;
+                }
+            }
         }
         #endregion
     }
