@@ -185,9 +185,23 @@ namespace PRIVARA.ViewModels.Classes {
             TypeCode? cellType = DataGridClipboardHelper.GetCellDataType(cell.Field);
             if(cellType.HasValue) {
                 switch(cellType.Value) {
+                    case TypeCode.Int64:
+                        long longValue;
+                        if(cellValue is int || cellValue is long) {
+                            longValue = Convert.ToInt64(cellValue);
+                            valueCopied = true;
+                        } else if(long.TryParse(cellValue.ToString(), out longValue)) {
+                            valueCopied = true;
+                        }
+                        if(valueCopied) {
+                            if(CanConstrainValue(cell)) {
+                                longValue = ConstrainValue(longValue, cell);
+                            }
+                            cell.Value = longValue;
+                        }
+                        break;
                     case TypeCode.Int16:
                     case TypeCode.Int32:
-                    case TypeCode.Int64:
                         int intValue;
                         if(cellValue is int) {
                             intValue = (int)cellValue;
