@@ -420,6 +420,7 @@ namespace PRIVARA.ViewModels.Classes
                 ModelData = _loadData(GetLoadCount, out _totalCount, LoadState == DataState.LoadFirstSet);
                 if (ModelData == null)
                 {
+                    LoadingData = false;
                     MouseManager.SetCursor(false);
                     return;
                 }
@@ -461,6 +462,7 @@ namespace PRIVARA.ViewModels.Classes
 
             if (loadedRows == null)
             {
+                LoadingData = false;
                 MouseManager.SetCursor(false);
                 return; // NB: we just failed to load more of the data (e.g. data unchanged, up to date); there's nothing to do
             }
@@ -593,9 +595,9 @@ namespace PRIVARA.ViewModels.Classes
 
             var scrollOffsets = ScrollOffsets;
             var reuseExisting = ReuseDataGridRecords;
-            // When records are reused, the rows are written downward from index _copiedSetCount,
-            // which counts from the top of the reused records.
-            var dataIndex = _copiedSetCount;     // index where existing rows are in the grid
+            // When records are reused, the rows are written upward from the record just above the
+            // copied rows, which sit at the end of the grid records.
+            var dataIndex = _dataGridRowCount - _copiedSetCount - 1;     // index where existing rows are in the grid
 
             // Rows are walked from last to first, so inserting each one at position 0 keeps the
             // model order in the table.
@@ -702,6 +704,7 @@ namespace PRIVARA.ViewModels.Classes
                     }
                     finally
                     {
+                        if (LoadState == DataState.FirstSetLoaded) ScrollEvents = true;
                         _dataScrolling = false;
                     }
                 }
