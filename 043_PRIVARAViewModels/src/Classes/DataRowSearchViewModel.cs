@@ -60,7 +60,7 @@ namespace PRIVARA.ViewModels.Classes
             if (MatchWholeWord)
             {
               // The lowered search string becomes part of the regex pattern.
-              var expression = string.Format(MatchWholeWordExpression, caseSearchString);
+              var expression = string.Format(MatchWholeWordExpression, Regex.Escape(caseSearchString));
               // match whole word
               if (!Regex.IsMatch(rowString, expression))
               {
