@@ -216,10 +216,11 @@ namespace PRIVARA.ViewModels.Classes
 
         private static void OnTaskCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // The event reports "Export Completed" even when DoWork ended with an exception;
-            // e.Error is not checked.
+            // The event reports "Export Completed" only when DoWork ended without an exception;
+            // otherwise it carries the error message.
             CaseEcoSRC = null;
-            CurrentCaseCl.Instance.EventMgr.Fire<PhdEventArgs<string>>(Events.EventList.ModelExport.Completed, CurrentCaseCl.Instance, new PhdEventArgs<string>("Export Completed"));
+            var message = e.Error == null ? "Export Completed" : "Export Failed: " + e.Error.Message;
+            CurrentCaseCl.Instance.EventMgr.Fire<PhdEventArgs<string>>(Events.EventList.ModelExport.Completed, CurrentCaseCl.Instance, new PhdEventArgs<string>(message));
         }
 
         private static void OnTaskDoWork(object sender, DoWorkEventArgs e)
