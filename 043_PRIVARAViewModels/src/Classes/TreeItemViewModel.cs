@@ -258,9 +258,9 @@ namespace PRIVARA.ViewModels.Classes
 			}
 			else if (e.PropertyName == "IsActive" && !child.IsActive)
 			{
-				// Deactivating any child clears ActiveChild, even when that child is not the
+				// Deactivating a child clears ActiveChild only when that child is the
 				// current ActiveChild.
-				ActiveChild = null;
+				if (ActiveChild == child) ActiveChild = null;
 			}
 		}
 
