@@ -113,6 +113,7 @@ namespace PRIVARA.ViewModels.Classes {
                 Time = timeSpan.Add(TimeSpan.FromHours(1));
                 if (Time.Value.Days > oldDateDays) {
                     Date = Date.Value.AddDays(1);
+                    Time = Time.Value.Subtract(TimeSpan.FromDays(1));
                 }
             } else if (EditorType == GridOptions.MonthlyHist) {
                 // AddMonths clamps to the last day of the target month, so the result is snapped
