@@ -37,15 +37,16 @@ namespace PRIVARA.ViewModels
                     lock (StopLock)
                         if (_csVm == null)
                         {
-                            _csVm = new CorpCaseTypeViewModel();
+                            var vm = new CorpCaseTypeViewModel();
 
                             // This needs to be loaded here because it needs to be loaded before
                             // the initial user control Loaded event fires for those controls that
                             // need it.
-                            _csVm.Load();
+                            vm.Load();
                             // The list is positioned on its first item before any caller can bind
                             // to it, so views open with a current selection.
-                            _csVm.WorkList.MoveCurrentToFirst();
+                            vm.WorkList.MoveCurrentToFirst();
+                            _csVm = vm;
                         }
                 return _csVm;
             }

@@ -64,10 +64,11 @@ namespace PRIVARA.ViewModels
                     {
                         if (_csVm == null)
                         {
-                            _csVm = new CorpCurrencyViewModel();
+                            var vm = new CorpCurrencyViewModel();
                             // Load runs inside the lock, so other callers never see an instance
                             // whose WorkList is not yet filled.
-                            _csVm.Load();
+                            vm.Load();
+                            _csVm = vm;
                         }
                     }
                 }

@@ -393,8 +393,9 @@ namespace PRIVARA.ViewModels
                     {
                         if (_csVm == null)
                         {
-                            _csVm = new CorpDeckTypesViewModel();
-                            _csVm.WorkStruct.LoadList(_csVm.WorkList);
+                            var vm = new CorpDeckTypesViewModel();
+                            vm.WorkStruct.LoadList(vm.WorkList);
+                            _csVm = vm;
                         }
                     }
                 }

@@ -24,8 +24,9 @@ namespace PRIVARA.ViewModels
                     lock (StopLock)
                         if (_vm == null)
                         {
-                            _vm = new CorpIdCodesViewModel();
-                            _vm.Load();
+                            var vm = new CorpIdCodesViewModel();
+                            vm.Load();
+                            _vm = vm;
                         }
                 return _vm;
             }

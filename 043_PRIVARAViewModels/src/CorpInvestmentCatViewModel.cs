@@ -56,10 +56,11 @@ namespace PRIVARA.ViewModels
                 lock (StopLock)
                 {
                     if (_csVm != null) { return _csVm; }
-                    _csVm = new CorpInvestmentCatViewModel();
-                    _csVm.Load();
+                    var vm = new CorpInvestmentCatViewModel();
+                    vm.Load();
                     // Once loaded, the current item starts at the first category.
-                    _csVm.WorkList.MoveCurrentToFirst();
+                    vm.WorkList.MoveCurrentToFirst();
+                    _csVm = vm;
                 }
 
                 return _csVm;

@@ -23,10 +23,11 @@ namespace PRIVARA.ViewModels
                     {
                         if (_csVm == null)
                         {
-                            _csVm = new CorpScenarioViewModel();
+                            var vm = new CorpScenarioViewModel();
                             // Load runs inside the lock, so the first caller waits until the list
                             // is filled from the database.
-                            _csVm.Load();
+                            vm.Load();
+                            _csVm = vm;
                         }
                     }
                 }
