@@ -217,9 +217,9 @@ namespace PRIVARA.ViewModels
                 // An empty lookup keeps the previous DBaseUnitLabel rather than clearing it.
                 if (!string.IsNullOrEmpty(dbaseLabel)) DBaseUnitLabel = dbaseLabel;
                 RaisePropertyChanged("DUnitId");
-                // BaseUnitLabel is not declared in this class; IsRatioProduct is raised because it
+                // DBaseUnitLabel follows the denominator; IsRatioProduct is raised because it
                 // depends on the denominator.
-                RaisePropertyChanged("BaseUnitLabel");
+                RaisePropertyChanged("DBaseUnitLabel");
                 RaisePropertyChanged("IsRatioProduct");
                 Dirty = RecordStatus.Change;
             }
