@@ -36,8 +36,13 @@ namespace PRIVARA.ViewModels
                 }
                 return pItem;
             }
-            // This setter recurses into itself without end, like the scenario indexer.
-            set => this[index] = value;
+            // This setter replaces the loaded row whose id matches; an unmatched id changes nothing.
+            set
+            {
+                var pos = _workList.IndexOf(_workList.FirstOrDefault(t =>
+                    t.CorpConventionUnitId == index.CorpConventionUnitId));
+                if (pos >= 0) _workList[pos] = value;
+            }
         }
     }
 }

@@ -824,7 +824,8 @@ namespace PRIVARA.ViewModels
                     throw new ArgumentNullException("value");
                 }
 
-                this[index] = value;
+                var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.CorpCurrencyId == index.CorpCurrencyId));
+                if (pos >= 0) _workList[pos] = value;
             }
         }
         #endregion Index

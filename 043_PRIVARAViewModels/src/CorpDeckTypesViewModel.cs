@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
+using System.Linq;
 using PRIVARA.Common;
 using PRIVARA.Constants;
 using PRIVARA.PhdSql.Tables.Base;
@@ -370,7 +371,8 @@ namespace PRIVARA.ViewModels
             }
             set
             {
-                this[index] = value;
+                var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.CorpDeckTypesId == index.CorpDeckTypesId));
+                if (pos >= 0) _workList[pos] = value;
             }
         }
 

@@ -7,6 +7,7 @@ using PRIVARA.Utilities.Extensions;
 using PRIVARA.Constants;
 using System.Windows;
 using System.Data.SqlClient;
+using System.Linq;
 using PRIVARA.ViewModels;
 using PRIVARA.PhdSql.CaseList;
 
@@ -44,7 +45,10 @@ namespace PRIVARA.ViewModels
                 }
                 return retVal;
             }
-            set { this[index] = value; }
+            set {
+                var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.CorpIdCodeEntryId == index.CorpIdCodeEntryId));
+                if (pos >= 0) _workList[pos] = value;
+            }
         }
     }
 }

@@ -45,7 +45,10 @@ namespace PRIVARA.ViewModels
                     retVal = w; break; }
                 return retVal;
             }
-            set { this[index] = value; }
+            set {
+                var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.InvestmentCatId == index.InvestmentCatId));
+                if (pos >= 0) _workList[pos] = value;
+            }
         }
         public static CorpInvestmentCatViewModel Instance {
             get

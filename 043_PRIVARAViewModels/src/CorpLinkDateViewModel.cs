@@ -42,7 +42,8 @@ namespace PRIVARA.ViewModels
 
             set
             {
-                this[index] = value;
+                var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.LinkDateId == index.LinkDateId));
+                if (pos >= 0) _workList[pos] = value;
             }
         }
 

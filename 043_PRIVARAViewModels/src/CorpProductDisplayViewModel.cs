@@ -1050,7 +1050,8 @@ namespace PRIVARA.ViewModels
             }
             set
             {
-                this[index] = value;
+                var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.CorpProductDisplayId == index.CorpProductDisplayId));
+                if (pos >= 0) _workList[pos] = value;
             }
         }
     }

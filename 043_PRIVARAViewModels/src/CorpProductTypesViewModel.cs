@@ -69,7 +69,11 @@ namespace PRIVARA.ViewModels
             }
             return p;
          }
-         set => this[index] = value;
+         set
+         {
+            var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.CorpProductTypesId == index.CorpProductTypesId));
+            if (pos >= 0) _workList[pos] = value;
+         }
       }
 
       public static CorpProductTypesCl GetById(int prodType)

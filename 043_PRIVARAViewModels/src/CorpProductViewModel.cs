@@ -348,7 +348,11 @@ namespace PRIVARA.ViewModels
         }
         return corpProductCl;
       }
-      set => this[index] = value;
+      set
+      {
+        var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.CorpProductId == index.CorpProductId));
+        if (pos >= 0) _workList[pos] = value;
+      }
     }
 
   }

@@ -345,7 +345,8 @@ namespace PRIVARA.ViewModels
 
             set
             {
-                this[index] = value;
+                var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.CorpQualifierTypeId == (int)index.CorpQualifierTypeId));
+                if (pos >= 0) _workList[pos] = value;
             }
 
         }

@@ -160,8 +160,11 @@ namespace PRIVARA.ViewModels
 
                 return outc;
             }
-            // The setter assigns through this same indexer, so it calls itself again.
-            set => this[index] = value;
+            set
+            {
+                var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.CorpQualifierId == index.CorpQualifierId));
+                if (pos >= 0) _workList[pos] = value;
+            }
         }
 
         #endregion

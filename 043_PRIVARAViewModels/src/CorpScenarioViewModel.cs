@@ -1,3 +1,4 @@
+using System.Linq;
 using PRIVARA.Common;
 using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.Constants;
@@ -86,8 +87,11 @@ namespace PRIVARA.ViewModels
                 }
                 return pItem;
             }
-            // Assigning through this setter calls itself again and never stops.
-            set { this[index] = value; }
+            set
+            {
+                var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.CorpScenarioId == index.CorpScenarioId));
+                if (pos >= 0) _workList[pos] = value;
+            }
         }
     }
 }

@@ -465,7 +465,11 @@ namespace PRIVARA.ViewModels
 				}
 				return corpStaticCl;
 			}
-			set { this[index] = value; }
+			set
+			{
+				var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.CorpStaticVariableId == index.CorpStaticVariableId));
+				if (pos >= 0) _workList[pos] = value;
+			}
 		}
 
 	    public void LoadFromCase()

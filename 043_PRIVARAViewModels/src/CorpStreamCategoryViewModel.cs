@@ -268,7 +268,11 @@ namespace PRIVARA.ViewModels
                 }
                 return found;
             }
-            set { this[index] = value; }
+            set
+            {
+                var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.StreamCategoryId == index.StreamCategoryId));
+                if (pos >= 0) _workList[pos] = value;
+            }
         }
 
    }

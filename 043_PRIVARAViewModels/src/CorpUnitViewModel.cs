@@ -5,6 +5,7 @@ using PRIVARA.Constants;
 using PRIVARA.Utilities.Extensions;
 using System;
 using System.Windows;
+using System.Linq;
 using Application = System.Windows.Application;
 
 
@@ -361,7 +362,8 @@ namespace PRIVARA.ViewModels
             }
             set
             {
-                this[index] = value;
+                var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.CorpUnitId == index.CorpUnitId));
+                if (pos >= 0) _workList[pos] = value;
             }
         }
 

@@ -26,7 +26,11 @@ namespace PRIVARA.ViewModels
 			// Returns null when no id matches, unlike the other view models, which return a new
 			// empty instance.
 			get { return _workList.FirstOrDefault(t => t.CustomMapId == index.CustomMapId); }
-			set { this[index] = value; }
+			set
+			{
+				var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.CustomMapId == index.CustomMapId));
+				if (pos >= 0) _workList[pos] = value;
+			}
 		}
 	}
 }

@@ -37,7 +37,11 @@ namespace PRIVARA.ViewModels
 				}
 				return customViewCl;
 			}
-			set { this[index] = value; }
+			set
+			{
+				var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.CustomViewId == index.CustomViewId));
+				if (pos >= 0) _workList[pos] = value;
+			}
 		}
 	}
 }

@@ -4132,7 +4132,11 @@ namespace PRIVARA.ViewModels
                 }
                 return builderList;
             }
-            set { this[index] = value; }
+            set
+            {
+                var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.ModelCashTemplateId == index.ModelCashTemplateId));
+                if (pos >= 0) _workList[pos] = value;
+            }
         }
 
         #region recalls

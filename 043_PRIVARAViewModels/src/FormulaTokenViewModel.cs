@@ -653,7 +653,11 @@ namespace PRIVARA.ViewModels
                 }
                 return rtnToken;
             }
-            set { this[index] = value; }
+            set
+            {
+                var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.DisplayLabel == index.DisplayLabel));
+                if (pos >= 0) _workList[pos] = value;
+            }
         }
 
     }

@@ -239,7 +239,8 @@ namespace PRIVARA.ViewModels
 				if (value == null)
 					throw new ArgumentNullException("value");
 
-				this[index] = value;
+				var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.Label == index.Label));
+				if (pos >= 0) _workList[pos] = value;
 			}
 		}
 		#endregion

@@ -177,8 +177,10 @@ namespace PRIVARA.ViewModels {
 				}
 				return cv;
 			}
-			// The setter assigns to itself and so recurses until the stack overflows.
-			set { this[index] = value; }
+			set {
+				var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.IndicatorId == index.IndicatorId));
+				if (pos >= 0) _workList[pos] = value;
+			}
 		}
 
 		public bool ListDirty {

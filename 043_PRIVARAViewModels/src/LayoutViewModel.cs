@@ -174,7 +174,10 @@ namespace PRIVARA.ViewModels {
 		public override LayoutCl this[LayoutCl index] {
 			// Returns null when no layout has the same LayoutId.
 			get {return _workList.FirstOrDefault(t => t.LayoutId == index.LayoutId );}
-			set { this[index] = value; }
+			set {
+				var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.LayoutId == index.LayoutId));
+				if (pos >= 0) _workList[pos] = value;
+			}
 		}
 
 	}

@@ -859,8 +859,7 @@ namespace PRIVARA.ViewModels
             }
         }
         /// <summary>
-        /// When no template matches, a new empty template is returned instead of null. The setter
-        /// assigns through this same indexer.
+        /// When no template matches, a new empty template is returned instead of null.
         /// </summary>
         public override MctStaticVariablesCl this[MctStaticVariablesCl index]
         {
@@ -876,7 +875,8 @@ namespace PRIVARA.ViewModels
             }
             set
             {
-                this[index] = value;
+                var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.ModelCashTemplateId == index.ModelCashTemplateId));
+                if (pos >= 0) _workList[pos] = value;
             }
         }
 

@@ -84,7 +84,11 @@ namespace PRIVARA.ViewModels
 
                 return nWorkStruct;
             }
-            set => this[index] = value;
+            set
+            {
+                var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.ModelCashtemplateId == index.ModelCashtemplateId));
+                if (pos >= 0) _workList[pos] = value;
+            }
         }
         #endregion
     }

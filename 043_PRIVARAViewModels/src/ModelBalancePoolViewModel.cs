@@ -521,7 +521,11 @@ namespace PRIVARA.ViewModels
                 }
                 return tempRow;
             }
-            set { this[index] = value; }
+            set
+            {
+                var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.ModelBalancePoolId == index.ModelBalancePoolId));
+                if (pos >= 0) _workList[pos] = value;
+            }
         }
 
         public void NewBalancePool()

@@ -1,3 +1,4 @@
+using System.Linq;
 using PRIVARA.PhdSql.Tables;
 
 namespace PRIVARA.ViewModels
@@ -39,7 +40,11 @@ namespace PRIVARA.ViewModels
                 return result;
             }
 
-            set { this[index] = value; }
+            set
+            {
+                var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.ModelCashFormulaId == index.ModelCashFormulaId));
+                if (pos >= 0) _workList[pos] = value;
+            }
         }
         #endregion
     }

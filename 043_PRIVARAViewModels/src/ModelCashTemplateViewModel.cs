@@ -50,7 +50,8 @@ namespace PRIVARA.ViewModels
 
             set
             {
-                this[index] = value;
+                var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.ModelCashTemplateId == index.ModelCashTemplateId));
+                if (pos >= 0) _workList[pos] = value;
             }
         }
         #endregion

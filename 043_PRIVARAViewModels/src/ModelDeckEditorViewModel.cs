@@ -500,7 +500,8 @@ namespace PRIVARA.ViewModels
             }
             set
             {
-                this[index] = value;
+                var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.ModelDeckId == index.ModelDeckId));
+                if (pos >= 0) _workList[pos] = value;
             }
         }
 

@@ -66,7 +66,8 @@ namespace PRIVARA.ViewModels
             }
             set
             {
-                this[index] = value;
+                var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.ModelDeckSegmentId == index.ModelDeckSegmentId));
+                if (pos >= 0) _workList[pos] = value;
             }
         }
     }

@@ -36,8 +36,11 @@ namespace PRIVARA.ViewModels
                 
                 return ii;
             }
-            // The setter calls itself, so assigning through this indexer never ends.
-            set { this[index] = value; }
+            set
+            {
+                var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.CorpDeckTypesId == index.CorpDeckTypesId));
+                if (pos >= 0) _workList[pos] = value;
+            }
         }
     }
 }

@@ -574,7 +574,11 @@ namespace PRIVARA.ViewModels
                 }
                 return cv;
             }
-            set => this[index] = value;
+            set
+            {
+                var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.ModelDepreciationPoolId == index.ModelDepreciationPoolId));
+                if (pos >= 0) _workList[pos] = value;
+            }
         }
 
         public void NewDepreciationPool()

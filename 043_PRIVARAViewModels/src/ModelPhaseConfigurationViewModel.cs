@@ -583,7 +583,8 @@ namespace PRIVARA.ViewModels
             }
             set
             {
-                this[index] = value;
+                var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.ModelPhaseConfigurationId == index.ModelPhaseConfigurationId));
+                if (pos >= 0) _workList[pos] = value;
             }
         }
         #endregion Headers

@@ -51,7 +51,11 @@ namespace PRIVARA.ViewModels
                 }
                 return returnThis;
             }
-            set { this[index] = value; }
+            set
+            {
+                var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.ModelProductFormulaId == index.ModelProductFormulaId));
+                if (pos >= 0) _workList[pos] = value;
+            }
         }        
     }
 }

@@ -201,7 +201,8 @@ namespace PRIVARA.ViewModels
 
             set
             {
-                this[index] = value;
+                var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.ModelTrancheId == index.ModelTrancheId));
+                if (pos >= 0) _workList[pos] = value;
             }
         }
 

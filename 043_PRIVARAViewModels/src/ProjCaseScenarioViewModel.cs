@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 using PRIVARA.Common;
 using PRIVARA.PhdSql.Tables.Projects;
@@ -416,7 +417,8 @@ namespace PRIVARA.ViewModels
 
             set
             {
-                this[index] = value;
+                var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.ProjCaseScenarioId == index.ProjCaseScenarioId));
+                if (pos >= 0) _workList[pos] = value;
             }
         }
         #endregion

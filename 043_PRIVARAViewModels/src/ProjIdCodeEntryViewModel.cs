@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 
 using PRIVARA.Common;
 using PRIVARA.PhdSql.Tables.Projects;
@@ -351,7 +352,8 @@ namespace PRIVARA.ViewModels
 
             set
             {
-                this[index] = value;
+                var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.ProjIdCodeEntryId == index.ProjIdCodeEntryId));
+                if (pos >= 0) _workList[pos] = value;
             }
         }
         #endregion

@@ -406,7 +406,8 @@ namespace PRIVARA.ViewModels
             {
                 if (value == null)
                     throw new ArgumentNullException(nameof(value));
-                this[index] = value;
+                var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.ProjectScenarioId == index.ProjectScenarioId));
+                if (pos >= 0) _workList[pos] = value;
             }
         }
 

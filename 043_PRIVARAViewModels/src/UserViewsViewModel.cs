@@ -75,9 +75,8 @@ namespace PRIVARA.ViewModels
          set
          {
             if (value == null) throw new ArgumentNullException("value");
-            // This assigns back through the same indexer, so the setter calls itself again and
-            // never ends.
-            this[index] = value;
+            var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.ViewsXamlId == index.ViewsXamlId));
+            if (pos >= 0) _workList[pos] = value;
          }
       }
       #endregion

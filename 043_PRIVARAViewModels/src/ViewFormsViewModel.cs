@@ -479,9 +479,8 @@ namespace PRIVARA.ViewModels
             set
             {
                 if (value == null) { throw new ArgumentNullException(nameof(value)); }
-                // The setter assigns back through this same indexer, so any assignment recurses
-                // into itself. Only a null value escapes, via the ArgumentNullException above.
-                this[index] = value;
+                var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.FormsXamlId == index.FormsXamlId));
+                if (pos >= 0) _workList[pos] = value;
             }
         }
 

@@ -670,8 +670,8 @@ namespace PRIVARA.ViewModels
                 if (value == null)
                     throw new ArgumentNullException("value");
 
-                // This assigns the indexer to itself, so any set recurses without end.
-                this[index] = value;
+                var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.Label == index.Label));
+                if (pos >= 0) _workList[pos] = value;
             }
         }
 

@@ -44,8 +44,8 @@ namespace PRIVARA.ViewModels.ViewModels
                     throw new ArgumentNullException("value");
                 }
 
-                // This assigns back through the same indexer and so recurses without end.
-                this[index] = value;
+                var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.ProjectScenarioId == index.ProjectScenarioId));
+                if (pos >= 0) _workList[pos] = value;
             }
         }
 
