@@ -291,7 +291,7 @@ namespace PRIVARA.ViewModels
                     if (_cachedActiveConventionId > 0)
                         CurrentCaseCl.Instance.CorpConventionId = _cachedActiveConventionId;
 
-                    Initialize();
+                    LoadData();
                 }
             }
 
@@ -1105,7 +1105,12 @@ namespace PRIVARA.ViewModels
                 }
                 return suvm;
             }
-            set { this[index] = value; }
+            set
+            {
+                var i = _workList.IndexOf(_workList.FirstOrDefault(t => t.CorpConventionId == index.CorpConventionId));
+                if (i >= 0)
+                    _workList[i] = value;
+            }
 
         }
 
