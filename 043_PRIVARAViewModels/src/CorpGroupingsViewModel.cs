@@ -296,7 +296,9 @@ namespace PRIVARA.ViewModels
             }
             set
             {
-                this[index] = value;
+                CorpGroupingsCl c = _workList.FirstOrDefault(t => t.CorpGroupingsId == index.CorpGroupingsId);
+                if (c != null)
+                    _workList[_workList.IndexOf(c)] = value;
             }
 
         }
