@@ -149,12 +149,15 @@ namespace PRIVARA.PhdSql.Tables {
          lock(lockObj) {
             IPhdAdo saveAdo = PhdAdoClass;
             PhdAdoClass = ado;
-            while (PhdAdoClass.Read()) {
-               fillWorkStruct();
-               tempList.AddFromRead(workStruct);
+            try {
+               while (PhdAdoClass.Read()) {
+                  fillWorkStruct();
+                  tempList.AddFromRead(workStruct);
+               }
+               MergeLists(tempList);
+            } finally {
+               PhdAdoClass = saveAdo;
             }
-            MergeLists(tempList);
-            PhdAdoClass = saveAdo;
          }
 
          return tempList;
