@@ -570,7 +570,7 @@ namespace PRIVARA.PhdSql.Tables
 
         public MM_GlobalStatVarStruc updateRow(MM_GlobalStatVarStruc struc, IPhdAdo ado)
         {
-            string sqlStr = "update Corp.MM_GlobalStatVar set update Corp.MM_GlobalStatVar set " +
+            string sqlStr = "update Corp.MM_GlobalStatVar set corpStaticVariableId = @InCorpStaticVariableId, modelDeckId = @InModelDeckId " +
         "\r\n where(corpStaticVariableId = @InCorpStaticVariableId and modelDeckId = @InModelDeckId)";
             MM_GlobalStatVarStruc returnStruc = new MM_GlobalStatVarStruc();
             try

@@ -777,7 +777,7 @@ namespace PRIVARA.PhdSql.Tables
 		public MM_TemplateStatVarStruc updateRow(MM_TemplateStatVarStruc struc, IPhdAdo ado)
         {
 		    string sqlCommand = "update Cases.MM_TemplateStatVar" +
-                " set update Cases.MM_TemplateStatVar set \r\n" +
+                " set corpStaticVariableId = @InCorpStaticVariableId, modelCashTemplateId = @InModelCashTemplateId, modelDeckId = @InModelDeckId\r\n" +
                 " where(corpStaticVariableId = @InCorpStaticVariableId and " +
                 "modelCashTemplateId = @InModelCashTemplateId and modelDeckId = @InModelDeckId)";
 
