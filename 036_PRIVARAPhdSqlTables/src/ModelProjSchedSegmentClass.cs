@@ -214,17 +214,23 @@ namespace PRIVARA.PhdSql.Tables
             {
                 IPhdAdo currentAdo = PhdAdoClass;
                 PhdAdoClass = ado;
-                // workStruct is reused on every row. AddFromRead takes each row's values as they
-                // are at that moment.
-                while (PhdAdoClass.Read())
+                try
                 {
-                    fillWorkStruct();
-                    workList.AddFromRead(workStruct);
+                    // workStruct is reused on every row. AddFromRead takes each row's values as they
+                    // are at that moment.
+                    while (PhdAdoClass.Read())
+                    {
+                        fillWorkStruct();
+                        workList.AddFromRead(workStruct);
+                    }
+                    MergeLists(workList);
                 }
-                MergeLists(workList);
-                // The original connection is restored before the lock is released, so other
-                // readers never see the borrowed one.
-                PhdAdoClass = currentAdo;
+                finally
+                {
+                    // The original connection is restored before the lock is released, so other
+                    // readers never see the borrowed one.
+                    PhdAdoClass = currentAdo;
+                }
            }
             finally
             {

@@ -160,15 +160,21 @@ namespace PRIVARA.PhdSql.Tables
                 // original is put back after reading.
                 IPhdAdo holdAdo = PhdAdoClass;
                 PhdAdoClass = ado;
-                // Assumes the reader's columns arrive in the order fillWorkStruct reads them: id
-                // first, SolveFor last.
-                while (PhdAdoClass.Read())
+                try
                 {
-                    this.fillWorkStruct();
-                    list.AddFromRead(workStruct);
+                    // Assumes the reader's columns arrive in the order fillWorkStruct reads them: id
+                    // first, SolveFor last.
+                    while (PhdAdoClass.Read())
+                    {
+                        this.fillWorkStruct();
+                        list.AddFromRead(workStruct);
+                    }
+                    this.MergeLists(list);
                 }
-                this.MergeLists(list);
-                PhdAdoClass = holdAdo;
+                finally
+                {
+                    PhdAdoClass = holdAdo;
+                }
             }
             return list;
         }

@@ -226,19 +226,24 @@ namespace PRIVARA.PhdSql.Tables
                 // method only walks it and neither opens nor closes anything.
                 IPhdAdo oldAdo = PhdAdoClass;
                 PhdAdoClass = ado;
-
-                while (PhdAdoClass.Read())
+                try
                 {
-                    // fillWorkStruct reads through PhdAdoClass, which is why the given ADO object
-                    // is swapped in before the loop.
-                    fillWorkStruct();
-                    resList.AddFromRead(workStruct);
-                }
+                    while (PhdAdoClass.Read())
+                    {
+                        // fillWorkStruct reads through PhdAdoClass, which is why the given ADO object
+                        // is swapped in before the loop.
+                        fillWorkStruct();
+                        resList.AddFromRead(workStruct);
+                    }
 
-                // Merge happens before the original ADO object is restored, while the lock is
-                // still held.
-                MergeLists(resList);
-                PhdAdoClass = oldAdo;
+                    // Merge happens before the original ADO object is restored, while the lock is
+                    // still held.
+                    MergeLists(resList);
+                }
+                finally
+                {
+                    PhdAdoClass = oldAdo;
+                }
             }
             return resList;
         }

@@ -318,21 +318,32 @@ namespace PRIVARA.PhdSql.Tables.Base
         // Must be using in a derived class with more information in struc
         public virtual t setById(t struc, IPhdAdo ado)
         {
-            // Runs setById on another connection and then restores the original one. If setById
-            // throws, the original connection is not restored.
+            // Runs setById on another connection and then restores the original one, even if
+            // setById throws.
             IPhdAdo save = PhdAdoClass;
             PhdAdoClass = ado;
-            t workStruc = setById(struc);
-            PhdAdoClass = save;
-            return workStruc;
+            try
+            {
+                return setById(struc);
+            }
+            finally
+            {
+                PhdAdoClass = save;
+            }
         }
 
         public virtual void setAll(IPhdAdo ado)
         {
             IPhdAdo save = PhdAdoClass;
             PhdAdoClass = ado;
-            setAll();
-            PhdAdoClass = save;
+            try
+            {
+                setAll();
+            }
+            finally
+            {
+                PhdAdoClass = save;
+            }
         }        
         
         
