@@ -738,7 +738,7 @@ namespace PRIVARA.PhdSql.Tables
         /// <returns>returns a database struct for the object updated.</returns>
         public ModelProjectionStruc updateRow(ModelProjectionStruc struc, IPhdAdo ado)
         {
-            var updateQuery = "update Model.Projection set cumXProductId = @InCumXProductId, \r\nisPublished = @InIsPublished, \r\nlabel = @InLabel, \r\nstartDate = @InStartDate, \r\nbeginCum = @InBeginCum\r\n where(modelProjectionId = @InModelProjectionId)";
+            var updateQuery = "update Model.Projection set cumXProductId = @InCumXProductId, \r\nProtection = @InIsPublished, \r\nlabel = @InLabel, \r\nstartDate = @InStartDate, \r\nbeginCum = @InBeginCum\r\n where(modelProjectionId = @InModelProjectionId)";
             var retStruc = new ModelProjectionStruc();
 
             try {
