@@ -167,14 +167,20 @@ namespace PRIVARA.PhdSql.Tables
 			{
 				var holdAdo = PhdAdoClass;
 				PhdAdoClass = ado;
-				// Reads from the caller's open reader rather than issuing SQL of its own.
-				while (PhdAdoClass.Read())
+				try
 				{
-					fillWorkStruct();
-					list.AddFromRead(workStruct);
+					// Reads from the caller's open reader rather than issuing SQL of its own.
+					while (PhdAdoClass.Read())
+					{
+						fillWorkStruct();
+						list.AddFromRead(workStruct);
+					}
+					MergeLists(list);
 				}
-				MergeLists(list);
-				PhdAdoClass = holdAdo;
+				finally
+				{
+					PhdAdoClass = holdAdo;
+				}
 			}
 			return list;
 		}
@@ -248,20 +254,20 @@ namespace PRIVARA.PhdSql.Tables
 			bool openedAdo = false;
 			var rtnStruc = new ProdStreamDeckStruc();
 
-			// Parameters are added before the lock is taken, so calls from other threads can
-			// interleave with them.
-			PhdAdoClass.clearParameters();
-			PhdAdoClass.AddInputParameter("inProdStreamDeckId", struc.ProdStreamDeckId);
-			PhdAdoClass.AddInputParameter("inCaseProductStreamId", struc.CaseProductStreamId);
-			PhdAdoClass.AddInputParameter("inCorpQualifierId", struc.CorpQualifierId);
-			PhdAdoClass.AddInputParameter("inSequence", struc.Sequence);
-			PhdAdoClass.AddInputParameter("inCorpDeckTypesId", struc.CorpDeckTypesId);
-			PhdAdoClass.AddInputParameter("inDeckLabel", struc.CorpDeckLabel);
-			// The output parameter must be added last: its index is passed below as Count - 1.
-			PhdAdoClass.AddOutputParameter<int>("outAutoId");
-
 			lock(lockObj)
 			{
+				// Parameters are added under the lock, so calls from other threads cannot
+				// interleave with them.
+				PhdAdoClass.clearParameters();
+				PhdAdoClass.AddInputParameter("inProdStreamDeckId", struc.ProdStreamDeckId);
+				PhdAdoClass.AddInputParameter("inCaseProductStreamId", struc.CaseProductStreamId);
+				PhdAdoClass.AddInputParameter("inCorpQualifierId", struc.CorpQualifierId);
+				PhdAdoClass.AddInputParameter("inSequence", struc.Sequence);
+				PhdAdoClass.AddInputParameter("inCorpDeckTypesId", struc.CorpDeckTypesId);
+				PhdAdoClass.AddInputParameter("inDeckLabel", struc.CorpDeckLabel);
+				// The output parameter must be added last: its index is passed below as Count - 1.
+				PhdAdoClass.AddOutputParameter<int>("outAutoId");
+
 				try
 				{
 					// Only a connection opened here is closed in finally; a connection that was
@@ -603,8 +609,9 @@ namespace PRIVARA.PhdSql.Tables
 
 		internal virtual void fillWorkStruct(IPhdAdo ado)
 		{
-			// Reuses the current workStruct and sets only three columns, so Sequence and deck type
-			// keep earlier values.
+			// Starts a fresh cleared workStruct per row and sets only three columns.
+			workStruct = new ProdStreamDeckStruc();
+			workStruct.Clear();
 			workStruct.ProdStreamDeckId = ado.GetInt32(0);
 			workStruct.CaseProductStreamId = ado.GetInt32(1);
 			workStruct.CorpQualifierId = ado.GetInt32(2);
