@@ -54,6 +54,7 @@ namespace PRIVARA.PhdSql.Tables.Base
                 {
                     if ((multiplierList == null) || (multiplierList.Count <= 0))
                     {
+                        NewVolumeMultiList();
                         ReadVolumeMultipliers();
                     }
                     else
