@@ -363,10 +363,10 @@ namespace PRIVARA.PhdSql.ScenarioManager {
                     PhdAdoClass.ClearRows();
                     addRowToIUDTable(struc);
                     if (struc.Status == RecordStatus.Insert) {
-                        LastAutoInc = ado.IUD_TableWithId("IUD_CorpScenarioQualifierLink", "InTable", PhdAdoClass.WorkTable);
+                        LastAutoInc = ado.IUD_TableWithId("corp.IUD_CorpScenarioQualifierLink", "InTable", PhdAdoClass.WorkTable);
                     }
                     else {
-                        ado.IUD_Table("IUD_CorpScenarioQualifierLink", "InTable", PhdAdoClass.WorkTable, true);
+                        ado.IUD_Table("corp.IUD_CorpScenarioQualifierLink", "InTable", PhdAdoClass.WorkTable, true);
                     }
                     workStruc = struc;
                     workStruc.Status = RecordStatus.Clean;

@@ -260,9 +260,9 @@ namespace PRIVARA.PhdSql.Tables.Corp
                PhdAdoClass.ClearRows();
                addRowToIUDTable(struc);
                if (struc.Status == RecordStatus.Insert) {
-                  LastAutoInc = ado.IUD_TableWithId("IUD_CorpScenarioQualifierLink", "InTable", PhdAdoClass.WorkTable);
+                  LastAutoInc = ado.IUD_TableWithId("corp.IUD_CorpScenarioQualifierLink", "InTable", PhdAdoClass.WorkTable);
                } else {
-                  ado.IUD_Table("IUD_CorpScenarioQualifierLink", "InTable", PhdAdoClass.WorkTable, true);
+                  ado.IUD_Table("corp.IUD_CorpScenarioQualifierLink", "InTable", PhdAdoClass.WorkTable, true);
                }
                retStruc = struc;
                retStruc.Status = RecordStatus.Clean;
