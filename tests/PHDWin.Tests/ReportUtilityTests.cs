@@ -18,5 +18,17 @@ namespace PHDWin.Tests
             Assert.All(nodes, n => Assert.Equal(nodeTypeEnum.param, n.nodeType));
             Assert.Equal(0, nodes.BinarySearch(new cmdLineElement { node = "DATABASE" }));
         }
+
+        [Fact]
+        public void SetupRptConn_AfterTheRegistrySettingsReadsTheIdsAndLeavesNoGuid()
+        {
+            var rpt = new PhdReportBase();
+            rpt.fillFromRegistry("srv", "PhdMain", "", "", "12");
+            rpt.setupRptConn();
+
+            Assert.Equal(12, rpt.ReportId);
+            Assert.Equal("Blue", rpt.ReportTheme);
+            Assert.Null(rpt.GuidStr);
+        }
     }
 }

@@ -48,5 +48,27 @@ namespace PHDWin.Tests
             Assert.Equal(new[] { 1, 2, 3 }, list.DeletedList.ConvertAll(r => r.Id));
             Assert.Equal(3, fired.Count);
         }
+
+        [Fact]
+        public void SchemaChangedList_FindsLoggedTablesAndViewsWhateverTheLogOrder()
+        {
+            // corp.schemaChangeLog rows: objectFullName, scratchTable, EventLabel, in no set order.
+            var ado = new TablesTests.RowsAdo(new[]
+            {
+                new object[] { "dbo.zScratch", true, "CREATE_TABLE" },
+                new object[] { "dbo.zView", false, "CREATE_VIEW" },
+                new object[] { "dbo.aUser", false, "CREATE_TABLE" },
+                new object[] { "dbo.aView", false, "CREATE_VIEW" },
+                new object[] { "dbo.bUser", false, "CREATE_TABLE" },
+                new object[] { "dbo.bView", false, "CREATE_VIEW" },
+            });
+            var changed = new schemaChangedCl((PRIVARA.PhdSql.Framework.Dal.IPhdAdo)ado.GetTransparentProxy());
+            changed.loadChangedList("");
+
+            Assert.False(changed.includetableTransOut("dbo.zScratch", true));
+            Assert.False(changed.includetableTransOut("dbo.aUser", false));
+            Assert.True(changed.includetableTransOut("dbo.Cases", false));
+            Assert.True(changed.findViewObject("dbo.zView"));
+        }
     }
 }

@@ -132,7 +132,7 @@ namespace PHDWin.Tests
         // Stands in for the DAL with no server: serves the given result sets row by row and reports
         // the connection open. GetX(i) returns column i of the current row, and a column of another
         // type throws the InvalidCastException that a data reader throws.
-        private class RowsAdo : RealProxy
+        internal class RowsAdo : RealProxy
         {
             private readonly object[][][] _sets;
             private int _set, _row = -1;
@@ -231,6 +231,122 @@ namespace PHDWin.Tests
             Assert.False(product == null);
             Assert.True(product != null);
             Assert.Single(new HashSet<PRIVARA.PhdSql.Tables.GraphTemplateProductStruc> { product, same });
+        }
+
+        // Stands in for a connection whose statements fail, as on a constraint violation or a
+        // timeout.
+        private class FailingAdo : RowsAdo
+        {
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                return call.MethodName.StartsWith("ExecuteNonQuery")
+                    ? new ReturnMessage(new PhdDbException("Timeout expired"), call)
+                    : base.Invoke(msg);
+            }
+        }
+
+        // Stands in for a connection whose statements each touch one row.
+        private class OneRowAdo : RowsAdo
+        {
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                return call.MethodName.StartsWith("ExecuteNonQuery")
+                    ? new ReturnMessage(1, null, 0, call.LogicalCallContext, call)
+                    : base.Invoke(msg);
+            }
+        }
+
+        [Fact]
+        public void IdCodeEntryUpdate_LeavesTheSavedEntryCleanInTheList()
+        {
+            phdSqlDalCl.CreatePhdSqlDal(new PhdSqlConnStrCl("127.0.0.1,1", "db", "u", "p"));
+            var entries = CorpIdCodeEntryClass.CorpIdCodeEntryClassInstance;
+            var entry = new CorpIdCodeEntryStruc { CorpIdCodeEntryId = 4, CorpIdCodeId = 2, IdCodeValue = "42-001", Status = PRIVARA.Common.RecordStatus.Change };
+            entries.WorkList.AddFromRead(entry);
+
+            entries.updateRow(entry, (IPhdAdo)new OneRowAdo().GetTransparentProxy());
+
+            Assert.Equal(PRIVARA.Common.RecordStatus.Clean, entries.WorkList.Find(x => x.CorpIdCodeEntryId == 4).Status);
+        }
+
+        [Fact]
+        public void TemplateLinkWrite_FreesTheSharedLockWhenTheStatementFails()
+        {
+            phdSqlDalCl.CreatePhdSqlDal(new PhdSqlConnStrCl("127.0.0.1,1", "db", "u", "p"));
+            var links = MCTStaticVariablesClass.MCTStaticVariablesClassInstance;
+            var own = links.PhdAdoClass;
+            var link = new StaticVarDeckStruc();
+            link.CorpStaticVariable.Status = PRIVARA.Common.RecordStatus.Change;
+            var write = typeof(MCTStaticVariablesClass).GetMethod("ProcessTemlpateLinks", BindingFlags.NonPublic | BindingFlags.Instance);
+            links.PhdAdoClass = (IPhdAdo)new FailingAdo().GetTransparentProxy();
+            try
+            {
+                Assert.Throws<TargetInvocationException>(() => write.Invoke(links, new object[] { link, 5 }));
+            }
+            finally
+            {
+                links.PhdAdoClass = own;
+            }
+
+            // Another thread's link write must be able to take the lock.
+            var lockObj = typeof(MCTStaticVariablesClass).GetField("lockObj", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            Assert.True(System.Threading.Tasks.Task.Run(() =>
+            {
+                bool free = System.Threading.Monitor.TryEnter(lockObj);
+                if (free) System.Threading.Monitor.Exit(lockObj);
+                return free;
+            }).Result);
+        }
+
+        [Fact]
+        public void FormulaSaveInTheCallersTransaction_PutsBackTheOwnConnectionAndListWhenTheSaveFails()
+        {
+            phdSqlDalCl.CreatePhdSqlDal(new PhdSqlConnStrCl("127.0.0.1,1", "db", "u", "p"));
+            var formulas = ModelCashFormulaClass.ModelCashFormulaClassInstance;
+            var own = formulas.PhdAdoClass;
+            var ownList = formulas.WorkList;
+            var toSave = new PRIVARA.PhdSql.Tables.Base.phdBaseListCl<ModelCashFormulaStruc>();
+            toSave.AddFromRead(new ModelCashFormulaStruc { EventsOff = true, ModelCashFormulaId = 9, Status = PRIVARA.Common.RecordStatus.Delete });
+            var save = typeof(ModelCashFormulaClass).GetMethod("setAll", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { toSave.GetType(), typeof(IPhdAdo) }, null);
+
+            Assert.Throws<TargetInvocationException>(() => save.Invoke(formulas, new object[] { toSave, new FailingAdo().GetTransparentProxy() }));
+            var left = formulas.PhdAdoClass;
+            formulas.PhdAdoClass = own;
+            Assert.Same(own, left);
+            Assert.Same(ownList, formulas.WorkList);
+        }
+
+        [Fact]
+        public void ModelDeckSave_DeletesTheSegmentsWhenAllOfAModelsSegmentsAreDeleted()
+        {
+            // The deck class's singleton loads the currency and unit lists when it is made; here they
+            // are read from empty result sets.
+            phdSqlDalCl.CreatePhdSqlDal(new PhdSqlConnStrCl("127.0.0.1,1", "db", "u", "p"));
+            PRIVARA.PhdSql.Tables.Corp.CorpCurrencyClass.CorpCurrencyClassInstance.PhdAdoClass = (IPhdAdo)new RowsAdo(new object[0][]).GetTransparentProxy();
+            PRIVARA.PhdSql.Tables.Corp.CorpUnitClass.CorpUnitClassInstance.PhdAdoClass = (IPhdAdo)new RowsAdo(new object[0][]).GetTransparentProxy();
+            var decks = ModelDeckTypesClass.ModelDeckTypesClassInstance;
+            decks.PhdAdoClass = (IPhdAdo)new RowsAdo(new object[0][]).GetTransparentProxy();
+            var segments = new PRIVARA.PhdSql.Tables.Base.phdBaseListCl<ModelDeckSegmentStruc>();
+            segments.AddFromRead(new ModelDeckSegmentStruc { ModelDeckSegmentId = 5, ModelDeckId = 2, Status = PRIVARA.Common.RecordStatus.Delete });
+
+            typeof(ModelDeckTypesClass).GetMethod("setAllSegments", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(decks, new object[] { segments, 2 });
+
+            Assert.Empty(segments);
+        }
+
+        [Fact]
+        public void WellboreSave_SendsTheDeletionsWhenEveryRecordOfTheCaseIsDeleted()
+        {
+            phdSqlDalCl.CreatePhdSqlDal(new PhdSqlConnStrCl("127.0.0.1,1", "db", "u", "p"));
+            var wellbores = WellboreCompletionClass.WellboreCompletionClassInstance;
+            wellbores.WorkList.DeletedList.Add(new WellboreCompletionStruc { CaseId = 7, WellboreId = 3, CompletionId = 4 });
+
+            wellbores.setAll((IPhdAdo)new RowsAdo(new object[0][]).GetTransparentProxy());
+
+            // The deleted list is emptied once its deletions have been sent.
+            Assert.Empty(wellbores.WorkList.DeletedList);
         }
     }
 }

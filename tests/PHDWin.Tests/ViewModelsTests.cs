@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Data;
 using System.Linq;
 using System.Reflection;
 using PRIVARA.Common;
@@ -8,6 +10,9 @@ using PRIVARA.EventManager;
 using PRIVARA.PHD.EcoEngine;
 using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.ViewModels;
+using PRIVARA.ViewModels.CaseList;
+using PRIVARA.ViewModels.Classes;
+using PRIVARA.ViewModels.Flyout;
 using Xunit;
 
 namespace PHDWin.Tests
@@ -87,6 +92,56 @@ namespace PHDWin.Tests
                 PhdEventMgrCl.EventManager.Fire("NewECL", this, new PhdEventArgs<EcoStatusStruct>("From EcoEngine", new EcoStatusStruct { IROR = 12 }));
             }
             Assert.Equal(new[] { "case", "graph 12" }, reached);
+        }
+
+        [Fact]
+        public void SortFieldReduce_KeepsEveryFieldUpToTheLimitWhenThereIsNoCaseNameField()
+        {
+            // As GroupEconomicsViewModel reduces the case list's sort order to three fields.
+            var fields = new SortFieldViewModelCollection
+            {
+                new SortFieldViewModel { ColumnLabel = "Field", Sequence = 1 },
+                new SortFieldViewModel { ColumnLabel = "Operator", Sequence = 2 },
+                new SortFieldViewModel { ColumnLabel = "Reservoir", Sequence = 3 },
+            };
+
+            Assert.Equal(new[] { "Field", "Operator", "Reservoir" }, fields.Reduce(3).Select(f => f.ColumnLabel));
+        }
+
+        [Fact]
+        public void ProductionDateValidator_HourStepPastMidnightMovesToTheNextDayAtMidnight()
+        {
+            // Daily editor stepping by the hour, as the grid editor validates a clashing 23:00 reading.
+            var validator = new ProductionDateValidator(PRIVARA.GlobalEditor.GridOptions.DailyData, null)
+            {
+                AlsoIncrementDecrementTime = true,
+                Date = new DateTime(2024, 1, 1),
+                Time = new TimeSpan(23, 0, 0)
+            };
+
+            validator.IncrementDate();
+
+            Assert.Equal(new DateTime(2024, 1, 2), validator.Date);
+            Assert.Equal(TimeSpan.Zero, validator.Time);
+        }
+
+        [Fact]
+        public void DataRowSearch_WholeWordSearchFindsACaseNameHoldingAPlusSign()
+        {
+            var table = new DataTable();
+            table.Columns.Add("Name", typeof(string));
+            var row = table.Rows.Add("Smith A+B 1");
+            var search = new DataRowSearchViewModel<CaseDataRowViewModel>(null, null)
+            {
+                Data = new ObservableCollection<CaseDataRowViewModel> { new CaseDataRowViewModel(row, "Name", "Class", "CaseId", "Filtered") },
+                Enabled = true
+            };
+            search.SelectedSearchColumn = new KeyValuePair<int, string>(1, "Name");
+            search.MatchWholeWord = true;
+
+            search.SearchString = "A+B";
+
+            Assert.Equal(1, search.ResultCount);
         }
     }
 }
