@@ -208,8 +208,8 @@ namespace PRIVARA.ViewModels
             // Nothing is written for an UNCHANGED record.
             if (Dirty == RecordStatus.Clean)
                return;
-            // This fresh struc is what the DELETED branch uses as its lookup key, since the switch
-            // has no DELETED case to fill it from this record.
+            // This fresh struc is filled by the DIRTY and ADD cases; the DELETED branch looks up
+            // this record itself.
             var tmpEntityClassStruc = new CorpProductTypesStruc();
             switch (Dirty)
             {
@@ -228,7 +228,7 @@ namespace PRIVARA.ViewModels
             }
             if (Dirty == RecordStatus.Delete)
             {
-               tmpEntityClassStruc = CorpProductTypesClass.CorpProductTypesClassInstance.WorkList[tmpEntityClassStruc];
+               tmpEntityClassStruc = CorpProductTypesClass.CorpProductTypesClassInstance.WorkList[(CorpProductTypesStruc)this];
                tmpEntityClassStruc.Status = RecordStatus.Delete;
                CorpProductTypesClass.CorpProductTypesClassInstance
                   .WorkList.Remove(CorpProductTypesClass.CorpProductTypesClassInstance.setById(tmpEntityClassStruc));
