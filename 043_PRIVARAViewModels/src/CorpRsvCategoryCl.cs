@@ -115,6 +115,7 @@ namespace PRIVARA.ViewModels
 		/// </summary>
 		public CorpRsvCategoryCl()
 		{
+			_workStruc = new CorpRsvCategoryStruc();
 		}			
 		#endregion
         #region Integral Conversions
