@@ -278,10 +278,10 @@ namespace PRIVARA.ViewModels
             {
                 pList.Clear();
                 CorpStaticVarClass.CorpStaticVarClassInstance.Clear();
-                // This overload never calls getAll, so after the Clear above the loop only sees
-                // what is still left in WorkList. pTemplateId is not read.
+                // The cache is reloaded with getAll once a case is open. pTemplateId is not read.
                 if (CurrentUser.CurrentCaseId <= 0 || CurrentCaseCl.Instance.CaseId <= 0)
                     return;
+                CorpStaticVarClass.CorpStaticVarClassInstance.getAll();
 
                 foreach (var forCorpStaticVarClass in CorpStaticVarClass.CorpStaticVarClassInstance.WorkList)
                 {
@@ -514,7 +514,7 @@ namespace PRIVARA.ViewModels
                     if (strINames.Any())
                     {
                         int parsedI;
-                        if (int.TryParse(strINames[strINames.Count() - 1], out parsedI))
+                        if (strINames.Count() > 1 && int.TryParse(strINames[strINames.Count() - 1], out parsedI))
                         {
                             suffixnumber = parsedI + 1;
                             var tToChomp = (strINames[strINames.Count() - 1].Length + 1);
