@@ -653,22 +653,22 @@ namespace PRIVARA.ViewModels
             _wellboreCompletions?.Dispose();
             _wellboreCompletions = null;
 
-            // Unlike the other fields, _fiscalTerms, _classifications, _categories, _subCategories
-            // and _qualProducts are dereferenced without a null check, so each must be non-null
-            // here; their getters recreate them lazily after this method sets them to null.
-            _fiscalTerms.ForEach(form => form.Dispose());
+            // Like the other fields, _fiscalTerms, _classifications, _categories, _subCategories
+            // and _qualProducts may already be null here after an earlier clear; their getters
+            // recreate them lazily after this method sets them to null.
+            _fiscalTerms?.ForEach(form => form.Dispose());
             _fiscalTerms = null;
 
-            _classifications.ForEach(cls => cls.Dispose());
+            _classifications?.ForEach(cls => cls.Dispose());
             _classifications = null;
 
-            _categories.ForEach(cat => cat.Dispose());
+            _categories?.ForEach(cat => cat.Dispose());
             _categories = null;
 
-            _subCategories.ForEach(subCat => subCat.Dispose());
+            _subCategories?.ForEach(subCat => subCat.Dispose());
             _subCategories = null;
 
-            _qualProducts.ForEach(product => product.Dispose());
+            _qualProducts?.ForEach(product => product.Dispose());
             _qualProducts = null;
 
             // While a load is in progress the reload and notifications below are skipped; the load
