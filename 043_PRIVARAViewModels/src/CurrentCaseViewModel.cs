@@ -286,7 +286,7 @@ namespace PRIVARA.ViewModels
                     return string.Empty;
                 // The messages from each checked column are joined. A column that passes adds an
                 // empty string.
-                return this["CaseName"] + this["RsvCatSortNumber"] + this["RsvClassSortNumber"] + this["CasePhaseLabelortNumber"];
+                return this["CaseName"] + this["RsvCatSortNumber"] + this["RsvClassSortNumber"] + this["CasePhaseLabel"];
             }
         }
 
