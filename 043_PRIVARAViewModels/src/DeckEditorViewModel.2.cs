@@ -578,7 +578,7 @@ namespace PRIVARA.ViewModels
                                 if (caseStream.ProdStreamDeckList.Any(x => x.CorpDeckTypesId == model.DeckTypesId && x.Sequence == model.Sequence))
                                 {
                                     //replace deck if exists
-                                    exDeck1 = caseStream.ProdStreamDeckList.FirstOrDefault(x => x.CorpDeckTypesId == model.DeckTypesId);
+                                    exDeck1 = caseStream.ProdStreamDeckList.FirstOrDefault(x => x.CorpDeckTypesId == model.DeckTypesId && x.Sequence == model.Sequence);
                                     if (exDeck1 != null)
                                     {
                                         exDeck1 = ReplaceDeck(model, exDeck1);
