@@ -67,12 +67,12 @@ namespace PRIVARA.ViewModels
                         return productStream.ProdStreamDeckList.IndexOf(itemDeck);
                 }
             }
-            // No later-ranked deck was found. A single-type order always appends, and an order
-            // position past the end of the list is clamped to the end. An unordered type keeps -1.
+            // No later-ranked deck was found. A single-type order always appends, and a ranked
+            // type is placed at the end of the list. An unordered type keeps -1.
             int count = productStream.ProdStreamDeckList.Count;
             if (DeckTypeOrder.Count == 1)
                 deckIndex = count;
-            else if (deckIndex >= count)
+            else if (deckIndex >= 0)
             {
                 deckIndex = count;
             }
