@@ -105,6 +105,10 @@ namespace PRIVARA.ViewModels.Depreciation.Data
             { 
                 reportCategory.Model.Status = Common.RecordStatus.Delete;
                 viewModel.ReportCategories.Remove(reportCategory);
+                if (_reportCategories != null)
+                {
+                    _reportCategories.Remove(reportCategory);
+                }
                 reportCategory.Dispose();
                 viewModel.IsDirty = true;
             }
