@@ -22,7 +22,7 @@ namespace PRIVARA.ViewModels
         private CaseIdCodeEntryViewModel _idCodesList;
 
         private string _idCodefilterString;
-        private int _filterDisplayMode;
+        private int _filterDisplayMode = 2;
 
         public FbidCodesCl()
         {
@@ -385,7 +385,7 @@ namespace PRIVARA.ViewModels
                         }
 
                         // Without Data
-                        if (_filterDisplayMode == 3)
+                        if (_filterDisplayMode == 3 && !cl.DateValue.HasValue)
                         {
                             return true;
                         }
