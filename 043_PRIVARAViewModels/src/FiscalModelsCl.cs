@@ -152,6 +152,7 @@ namespace PRIVARA.ViewModels
 
                 if (value == null)
                 {
+                    _workStruc.parentModel = null;
                     _workStruc.ParentId = 0;
                     TreePath = _workStruc.Label.Trim();
                     RaisePropertyChanged(nameof(ParentId));
@@ -231,7 +232,7 @@ namespace PRIVARA.ViewModels
 
                 // Reading MctStaticVariableList here can load static variables on the first label
                 // change, because the getter loads lazily.
-                if (MctStaticVariableList.Count > 0)
+                if (MctStaticVariableList?.Count > 0)
                 {
                     MctStaticVariableList[0].Label = value;
                 }
