@@ -317,6 +317,10 @@ namespace PRIVARA.ViewModels.Flyout
         protected override void OnSortChanged(SortFieldViewModelCollection fields)
         {
             base.OnSortChanged(fields);
+            if (SearchProvider == null)
+            {
+                return;
+            }
             UpdateOnSortChanged();
         }
 
@@ -501,16 +505,16 @@ namespace PRIVARA.ViewModels.Flyout
             {
                 base.Dispose(native);
                 Initialized = 0;
-            }
 
-            // Handlers are detached on every call, even while Initialized is still above zero.
-            if (SearchProvider != null)
-            {
-                SearchProvider.PropertyChanged -= SearchProviderPropertyChanged;
-            }
-            if (CaseData != null)
-            {
-                CaseData.CollectionChanged -= CaseDataCollectionChanged;
+                // Handlers are detached only once the last user releases the flyout.
+                if (SearchProvider != null)
+                {
+                    SearchProvider.PropertyChanged -= SearchProviderPropertyChanged;
+                }
+                if (CaseData != null)
+                {
+                    CaseData.CollectionChanged -= CaseDataCollectionChanged;
+                }
             }
         }
 
@@ -648,6 +652,7 @@ namespace PRIVARA.ViewModels.Flyout
         {
             SearchProvider.UpdateSearchColumns(SortFields);
             CacheUnsavedChanges();
+            var hadUnsavedChanges = _unsavedChanges != null;
             ReloadCases();
             ReloadUnsavedChanges();
             // Runs after the reload so the selected search column fits the new sort columns.
@@ -655,9 +660,9 @@ namespace PRIVARA.ViewModels.Flyout
 
             //on sort changed, need to reload case data and try to set the selection on the update row of the current flyout
             SelectCaseOnCaseChanged(CurrentCaseCl.Instance.CaseId);
-            // The rebuild itself changes CaseData and sets IsDirty, so it is cleared here after
-            // any unsaved edits have been restored.
-            IsDirty = false;
+            // The rebuild itself changes CaseData and sets IsDirty, so it is reset here to
+            // whether unsaved edits were restored.
+            IsDirty = hadUnsavedChanges;
         }
 
         #region "Filtering and selecting cases"
