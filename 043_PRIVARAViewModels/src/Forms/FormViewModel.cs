@@ -60,8 +60,8 @@ namespace PRIVARA.ViewModels.Forms
 
 	    protected bool NotifyClosingCallback()
 	    {
-			// Returns false when no closing callback is set, so callers get false by default.
-			return ClosingCallback != null && ClosingCallback.Invoke();
+			// Returns true when no closing callback is set, so callers get true by default.
+			return ClosingCallback == null || ClosingCallback.Invoke();
 	    }
 
 	    public void SendClosedNotification()
