@@ -72,12 +72,14 @@ namespace PRIVARA.ViewModels.GlobalEditor
                     return;
                 try
                 {
-                    // Date values are read as US format and stored in the current culture's short
-                    // date form; text that doesn't parse is kept as typed.
+                    // Date values are read in the current culture's format, else as US format, and stored
+                    // in the current culture's short date form; text that doesn't parse is kept as typed.
                     if ((_mask?.Contains("yyyy") ?? false))
                     {
-                        value = DateTime.Parse(value,
-                            new System.Globalization.CultureInfo("en-us"))
+                        value = (DateTime.TryParse(value, System.Globalization.CultureInfo.CurrentCulture,
+                                System.Globalization.DateTimeStyles.None, out var parsedDate)
+                                ? parsedDate
+                                : DateTime.Parse(value, new System.Globalization.CultureInfo("en-us")))
                             .ToString("d", System.Globalization.CultureInfo.CurrentCulture);
                     }
                 }
