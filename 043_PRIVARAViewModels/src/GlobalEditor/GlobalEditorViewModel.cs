@@ -157,8 +157,7 @@ namespace PRIVARA.ViewModels.GlobalEditor
                             {
                                 // The break only leaves the inner loop over this category's
                                 // actions; the outer loop still visits the remaining categories,
-                                // and allFilled stays false because nothing below sets it back
-                                // except the id 45 case.
+                                // and allFilled stays false because nothing below sets it back.
                                 if (action.SelectedAction == null)
                                 {
                                     allFilled = false;
@@ -167,6 +166,7 @@ namespace PRIVARA.ViewModels.GlobalEditor
 
                                 if (action.Editors.Count > 0)
                                 {
+                                    var filledBefore = allFilled;
                                     // Plain editors need a non-empty Value. Combo box editors are
                                     // judged by their Text and link date editors by LinkDateValue,
                                     // so those two kinds are excluded here and checked separately
@@ -194,10 +194,9 @@ namespace PRIVARA.ViewModels.GlobalEditor
                                     if (Attributes.Count > 0 && Attributes[0].CategoryId == 45 
                                                              && action.Editors[0].Value == "All")
                                     {
-                                        // This also resets a false set by an earlier action in the
-                                        // same category loop, so a later qualifying action can
-                                        // make the whole set pass.
-                                        allFilled = true;
+                                        // Only this action's own checks are overridden; a false
+                                        // set by an earlier action is kept.
+                                        allFilled = filledBefore;
                                     }
                                 }
                             }
@@ -783,17 +782,17 @@ namespace PRIVARA.ViewModels.GlobalEditor
         }
 
         /// <summary>
-        /// Reference-counted teardown: each Kill lowers Initialized and drops the completion
-        /// handler. Event subscriptions are disposed and the singleton released only when the count
+        /// Reference-counted teardown: each Kill lowers Initialized. The completion handler is
+        /// dropped, event subscriptions are disposed and the singleton released only when the count
         /// reaches zero.
         /// </summary>
         public void Kill()
         {
             Initialized--;
-	        RunGlobalEditorCompletedAction -= RunGlobalEditorCompleted;
 
             if (Initialized > 0)
                 return;
+	        RunGlobalEditorCompletedAction -= RunGlobalEditorCompleted;
 
 			LclEvent.Dispose();
 
