@@ -232,9 +232,9 @@ public class GridEditorDataHelper {
         set {
             _selectedIdCodeOption1 = value;
             // The view model's selection is mirrored into the grid editor by BaseColumnId.
-            // Assigning null throws here, and an ID that is not in the work list sets the editor's
+            // Assigning null, or an ID that is not in the work list, sets the editor's
             // selection to null.
-            _gridEditor.selectedIdCodeOption1 = _gridEditor.idCodeOptions.WorkList.FirstOrDefault(st => st.BaseColumnId == _selectedIdCodeOption1.BaseColumnId);
+            _gridEditor.selectedIdCodeOption1 = _gridEditor.idCodeOptions.WorkList.FirstOrDefault(st => st.BaseColumnId == _selectedIdCodeOption1?.BaseColumnId);
         }
     }
     
@@ -245,7 +245,7 @@ public class GridEditorDataHelper {
         get => _selectedIdCodeOption2;
         set {
             _selectedIdCodeOption2 = value;
-            _gridEditor.selectedIdCodeOption2 = _gridEditor.idCodeOptions.WorkList.FirstOrDefault(st => st.BaseColumnId == _selectedIdCodeOption2.BaseColumnId);
+            _gridEditor.selectedIdCodeOption2 = _gridEditor.idCodeOptions.WorkList.FirstOrDefault(st => st.BaseColumnId == _selectedIdCodeOption2?.BaseColumnId);
         }
     }
 
@@ -256,7 +256,7 @@ public class GridEditorDataHelper {
         get => _selectedIdCodeOption3;
         set {
             _selectedIdCodeOption3 = value; 
-            _gridEditor.selectedIdCodeOption3 = _gridEditor.idCodeOptions.WorkList.FirstOrDefault(st => st.BaseColumnId == _selectedIdCodeOption3.BaseColumnId);
+            _gridEditor.selectedIdCodeOption3 = _gridEditor.idCodeOptions.WorkList.FirstOrDefault(st => st.BaseColumnId == _selectedIdCodeOption3?.BaseColumnId);
         }
     }
 
