@@ -484,7 +484,7 @@ namespace PRIVARA.ViewModels.GridEditor {
             // except for the first such item when the insertion row is the same case specific
             // segment.
             if (PasteItemIsDuplicateDeckEditorRow(info.CaseId, newItem)) {
-              if (newItem.CaseId != info.CaseId || (IsMatchingCaseSpecificDeckSegmentRow(info.Row, newItem) && !first)) {
+              if (!IsMatchingCaseSpecificDeckSegmentRow(info.Row, newItem) || !first) {
                 continue;
               }
             }
@@ -1326,10 +1326,9 @@ namespace PRIVARA.ViewModels.GridEditor {
         _dataHelper.Save();
       }
       catch (Exception ex) {
-        // Only an inner exception's message is reported; an exception without one is swallowed,
-        // and the save is then treated as successful.
-        if (ex.InnerException != null)
-          e.Result = ex.InnerException.Message;
+        // An inner exception's message is reported when there is one; otherwise the exception's
+        // own message is reported.
+        e.Result = ex.InnerException != null ? ex.InnerException.Message : ex.Message;
       }
     }
 #pragma warning restore U2U1012 // EventHandler wrapper methods must be named after the event.
