@@ -835,6 +835,8 @@ namespace PRIVARA.ViewModels.GroupEconomics
             IsDirty = Loading <= 0;
             _currentCaseGroupProperties.SumPlot = (GroupTypesEnum)_newGroupEconomicsType.EnumValue;
             _currentCaseGroupProperties.Status = Loading > 0 ? RecordStatus.Clean : RecordStatus.Change;
+            CurrentCaseCl.Instance.CaseType = _newGroupEconomicsType.EnumValue;
+            CurrentCaseCl.Instance.CaseScenarioStruc.Status = RecordStatus.Change;
             // The type change is saved right after the reload. The reload discarded the old edits,
             // so this save carries only the new group type.
             CurrentCaseCl.Instance.Save(true, false, true);
@@ -876,8 +878,12 @@ namespace PRIVARA.ViewModels.GroupEconomics
                         MouseManager.EndTransaction(true);
                     }
                 }
-                catch 
+                catch (Exception ex)
                 {
+                    LclEvent.removeEventHandler(_onCaseLoaded);
+                    LoadingViewModel.Instance.StopLoading(this, null, 10);
+                    MouseManager.EndTransaction(true);
+                    DialogService.Instance.ShowDetailedError(ex.ExceptionInfo(true), "Error on case save", "Exit Application");
                 }
                 finally
                 {
