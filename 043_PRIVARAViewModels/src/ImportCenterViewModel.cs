@@ -595,8 +595,28 @@ namespace PRIVARA.ViewModels
         /// </summary>
         private void BigImportBackgroundWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                LogError(e.Error);
+                FilesToImport.Clear();
+                if (_isMultiImport)
+                    SelectedImportSettings.FileName = _importDirectory;
+                _isMultiImport = false;
+                _importInProgress = false;
+                p = null;
+                CloseAll();
+                MouseManager.SetCursor(false);
+                DialogService.Instance.ShowMessage("Import failed: " + e.Error.Message, "Error");
+                return;
+            }
+
             if (_isMultiImport)
             {
+                // CloseAll clears runBigImport when the loader or window is closed, so no
+                // further queued file is started.
+                if (runBigImport == null)
+                    FilesToImport.Clear();
+
                 // The queue is keyed by the exact path string set in ImportDataExecute. A file
                 // name that differs in any way would not be removed.
                 FilesToImport.Remove(SelectedImportSettings.FileName);
@@ -604,6 +624,7 @@ namespace PRIVARA.ViewModels
                 if (FilesToImport.Count > 0)
                 {
                     SelectedImportSettings.FileName = FilesToImport.FirstOrDefault();
+                    AllowDelete();
                     StartBig();
                 }
                 else
@@ -634,8 +655,9 @@ namespace PRIVARA.ViewModels
                 MouseManager.SetCursor(false);
             }
 
-            // Released after every file, and PauseDelete takes it again when the next file starts.
-            AllowDelete();
+            // Released before each next file starts; PauseDelete then takes it again for that file.
+            if (!_isMultiImport)
+                AllowDelete();
         }
 
         #region props
@@ -856,8 +878,11 @@ namespace PRIVARA.ViewModels
         /// </summary>
         private void VerifyData()
         {
+            bool closeCon = ado == null || ado.State == ConnectionState.Closed;
             try
             {
+                // One connection stays open for all checks, so the session settings hold.
+                CheckConnection();
                 CheckCaseOwnership();
                 CheckPhaseMatching();
                 CheckCashTemplates();
@@ -866,6 +891,9 @@ namespace PRIVARA.ViewModels
             {
                 LogError(e.Message);
             }
+
+            if (closeCon && ado != null)
+                ado.closeConnection();
         }
 
         /// <summary>
@@ -980,6 +1008,8 @@ namespace PRIVARA.ViewModels
             // Only templates with ParentId 8 created after the pre-import snapshot are candidates
             // for merging.
             int startIdx = PreCashTempMaxId;
+            if (startIdx <= 0)
+                return;
 
             qstr = "set context_info 0x01010101";
             NonQuery(qstr);
@@ -1070,7 +1100,7 @@ namespace PRIVARA.ViewModels
                             {
                                 qstr =
                                     "insert into Model.DeckSegment (ModelDeckId, Sequence, Length,SegmentValue) values(" +
-                                    NewmodelDeckId.ToString() + " , 1, -1, " + row[6] + ")";
+                                    NewmodelDeckId.ToString() + " , 1, -1, " + Convert.ToString(row[6], CultureInfo.InvariantCulture) + ")";
                                 NonQuery(qstr);
 
                                 qstr =
@@ -2312,6 +2342,7 @@ namespace PRIVARA.ViewModels
 
         private void LoadSelectLists()
         {
+            ProjectList = new ObservableCollection<Project>();
             ScenarioList = new ObservableCollection<Scenario>();
             UnitsList = new List<Units>();
             IdCodeList = new List<IdCode>();
