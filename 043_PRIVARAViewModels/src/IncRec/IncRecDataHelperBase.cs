@@ -295,9 +295,9 @@ namespace PRIVARA.ViewModels.IncRec
             if (childIndex == -1)
                 return false;
 
-            // Starts at the row above the child; the search stops before reaching index 0.
+            // Starts at the row above the child; the search includes index 0.
             childIndex--;
-            if (childIndex == 0)
+            if (childIndex < 0)
                 return false;
 
             var childLinkLevel = GetLinkLevelFromRow(childViewModel.Row);
@@ -416,10 +416,10 @@ namespace PRIVARA.ViewModels.IncRec
             if (cases == null || cases.Count == 0)
                 return;
 
-            // Inserted shallowest first, then in table order, so each insert lands at its row's
+            // Inserted in table order, so each insert lands at its row's
             // table index. For example, rows at table indexes 2 and 5 are placed at 2 and then at
             // 5 in the list.
-            foreach (var caseViewModel in cases.OrderBy(caseViewModel => caseViewModel.LinkLevel).ThenBy(caseViewModel => Data.IncrRecompCases.Rows.IndexOf(caseViewModel.Row)))
+            foreach (var caseViewModel in cases.OrderBy(caseViewModel => Data.IncrRecompCases.Rows.IndexOf(caseViewModel.Row)))
             {
                 var rowIndex = Data.IncrRecompCases.Rows.IndexOf(caseViewModel.Row);
                 if (rowIndex == -1)
