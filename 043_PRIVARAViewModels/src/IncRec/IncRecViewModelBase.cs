@@ -44,6 +44,9 @@ namespace PRIVARA.ViewModels.IncRec
         private ICommand _moveLeftCommand;
         protected bool _dataIsEditable;
         protected bool _isCurrent;
+        // Set by every delete or drop that involves the active case; SaveChanges reloads that case
+        // and clears it.
+        protected bool _reloadOnSave;
 
         #endregion Fields
 
@@ -229,9 +232,10 @@ namespace PRIVARA.ViewModels.IncRec
             if (delete)
             {
                 // Record whether the active case is in the deleted branch before the rows are
-                // removed, because the check walks ChildRows. Save uses this flag to reload the
-                // active case.
+                // removed, because the check walks ChildRows. Save reloads the active case when it
+                // was involved.
                 _isCurrent = ValidateIfCurrent(parameter);
+                _reloadOnSave |= _isCurrent;
                 _dataHelper.DeleteCase(parameter);
             }
         }
@@ -299,6 +303,7 @@ namespace PRIVARA.ViewModels.IncRec
                 // selection.
                 var cases = SelectedCases.OfType<T>().ToList();
                 _isCurrent = ValidateIfCurrent(cases);
+                _reloadOnSave |= _isCurrent;
                 _dataHelper.DeleteCases(cases);
             }
         }
@@ -347,6 +352,7 @@ namespace PRIVARA.ViewModels.IncRec
             if (deleteAll)
             {
                 _isCurrent = ValidateIfCurrent(FlatCases.ToList());
+                _reloadOnSave |= _isCurrent;
                 _dataHelper.DeleteAllCases();
             }
         }
@@ -430,9 +436,10 @@ namespace PRIVARA.ViewModels.IncRec
                     if (CaseListDataUtilities.Instance.RowIsBlind(data.Row))
                     {
                         var caseIds = CaseListDataUtilities.Instance.GetCasesByBlind(data.Row);
-                        // Sets _isCurrent when any dropped case id equals the active case.
-                        // SaveChanges reads this flag.
+                        // Sets _isCurrent when any dropped case id equals the active case;
+                        // SaveChanges reads _reloadOnSave.
                         _isCurrent = caseIds.Where(row => (int)row["CaseCaseId"] == CurrentUser.CurrentCaseId).Count() > 0;
+                        _reloadOnSave |= _isCurrent;
                         _dataHelper.AddCasesFromCaseList(caseIds,targetCase);
                     }
                 }
@@ -461,6 +468,7 @@ namespace PRIVARA.ViewModels.IncRec
                             .Cast<DataRowView>()
                             .Select(view => view.Row).ToList();
                         _isCurrent = rows.Where(row => (int)row["CaseCaseId"] == CurrentUser.CurrentCaseId).Count() > 0;
+                        _reloadOnSave |= _isCurrent;
                         _dataHelper.AddCasesFromCaseList(rows, targetCase);
                     }
                     else if (dataBeingDropped[0] is DataRow)
@@ -468,6 +476,7 @@ namespace PRIVARA.ViewModels.IncRec
                         // This is from the Parent Alias grid
                         var rows = dataBeingDropped.Cast<DataRow>().ToList();
                         _isCurrent = rows.Where(row => (int)row["CaseCaseId"] == CurrentUser.CurrentCaseId).Count() > 0;
+                        _reloadOnSave |= _isCurrent;
                         _dataHelper.AddCasesFromCaseList(rows, targetCase);
                     }
                     else if (dataBeingDropped[0] is T)
@@ -652,10 +661,10 @@ namespace PRIVARA.ViewModels.IncRec
                     {
                         // This has no parent
                         newItem.Parent = null;
-                        int idx = FlatCases.IndexOf(newItem);
-                        // The last flat row is appended. Otherwise its flat index is used as the
-                        // CaseData insert position.
-                        if (idx == FlatCases.Count - 1)
+                        int idx = GetChildIndexByLinkLevel(newItem);
+                        // A root past the end of CaseData is appended. Otherwise the number of
+                        // earlier roots is used as the CaseData insert position.
+                        if (idx >= CaseData.Count)
                         {
                             CaseData.Add(newItem);
                         }
@@ -828,6 +837,7 @@ namespace PRIVARA.ViewModels.IncRec
             ReloadCases();
             // Cleared after ReloadCases, so the reload cannot leave the view marked dirty.
             IsDirty = false;
+            _reloadOnSave = false;
 
             ExpandCaseIds(currentlyExpandedCaseIds);
         }
@@ -934,7 +944,7 @@ namespace PRIVARA.ViewModels.IncRec
 
                     EventMgr.Fire(EventType.RefreshCaselist, this, new PhdEventArgs<string>("Scenario Changed", CurrentUser.ScenarioId));
                     EventMgr.Fire(EventType.ScenarioListChanged, this, new PhdEventArgs<string>("ScenarioListChanged", 0));
-                    if (_isCurrent)
+                    if (_reloadOnSave)
                     {
                         CurrentCaseCl.Instance.Load(CurrentUser.CurrentCaseId, false);
                     }
@@ -950,7 +960,7 @@ namespace PRIVARA.ViewModels.IncRec
                     EventMgr.Fire(EventType.VM_LoadCase, this, new PhdEventArgs<string>("VM_LoadCase", CurrentUser.CurrentCaseId));
                 }
 
-
+                _reloadOnSave = false;
             }
         }
 

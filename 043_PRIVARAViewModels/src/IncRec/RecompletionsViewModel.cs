@@ -214,6 +214,7 @@ namespace PRIVARA.ViewModels.IncRec
                 var caseViewModels = SelectedCases.OfType<RecompletionViewModel>().ToList();
                 // _isCurrent is computed before the deletion, while the selected rows still exist.
                 _isCurrent = ValidateIfCurrent(caseViewModels);    
+                _reloadOnSave |= _isCurrent;
                 _data.DeleteCases(caseViewModels);
                 if (_isCurrent)
                     CurrentCaseCl.Instance.Load(CurrentUser.CurrentCaseId, false, false);
