@@ -133,6 +133,10 @@ namespace PRIVARA.ViewModels.IncRec
                 if (_iRRStruct.Classification == value || value == null) return;
 
                 _iRRStruct.Classification = value;
+                _categories = _incrementalsDAL.readCategories(value);
+                _subcategories = _incrementalsDAL.readSubCategories(value, _iRRStruct.Category);
+                OnPropertyChanged(nameof(Categories));
+                OnPropertyChanged(nameof(Subcategories));
                 // Child cases are only updated on a direct edit; select all pushes once for the
                 // whole batch and loading pushes nothing.
                 if (!IsFromSelectAll && !IsLoading)
@@ -310,7 +314,6 @@ namespace PRIVARA.ViewModels.IncRec
                 _iRRStruct.Monthlyhistory = value;
                 if (!IsFromSelectAll && !IsLoading)
                 {
-                    _incrementalsDAL.updateAllChildCases();
                     // Turning monthly history off while wfIncremental holds entries also turns
                     // forecasts off, because forecasts are only kept together with monthly history
                     // here.
@@ -321,6 +324,7 @@ namespace PRIVARA.ViewModels.IncRec
                         _iRRStruct.Forecasts = false;
                         OnPropertyChanged(nameof(Forecasts));
                     }
+                    _incrementalsDAL.updateAllChildCases();
                 }
                 if (IsCurrentCase && !IsLoading)
                 {
@@ -360,7 +364,6 @@ namespace PRIVARA.ViewModels.IncRec
                 _iRRStruct.Forecasts = value;
                 if (!IsFromSelectAll && !IsLoading)
                 {
-                    _incrementalsDAL.updateAllChildCases();
                     // Turning forecasts on while wfIncremental holds entries also turns monthly
                     // history on, which keeps the pairing rule from the Monthlyhistory setter.
                     if (value && _incrementalsDAL.wfIncremental != null && _incrementalsDAL.wfIncremental.Any())
@@ -370,6 +373,7 @@ namespace PRIVARA.ViewModels.IncRec
                         _iRRStruct.Monthlyhistory = true;
                         OnPropertyChanged(nameof(Monthlyhistory));
                     }
+                    _incrementalsDAL.updateAllChildCases();
                 }
                 if (IsCurrentCase && !IsLoading)
                 {
