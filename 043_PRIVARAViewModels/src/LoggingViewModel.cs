@@ -512,7 +512,7 @@ namespace PRIVARA.ViewModels
                 // The registry stores persistence ("until disabled"), so Session is its inverse.
                 Session = !Convert.ToBoolean(Registry.GetValue(ErrorLogRegistryKey, "LogPersistance", 0));
 
-                object levels = Registry.GetValue(ErrorLogRegistryKey, "Levels", 0);
+                object levels = Registry.GetValue(ErrorLogRegistryKey, "Levels", 0) ?? 0;
                 // "-1" in the registry means every level. "Levels" is the active mask, and it is
                 // only used to decide whether logging counts as enabled.
                 int ilevels = levels.ToString() == "-1" ? _allLevelvalues : Convert.ToInt32(levels.ToString());
@@ -521,7 +521,7 @@ namespace PRIVARA.ViewModels
                 if (!_session || ilevels > 0)
                     _enabled = true;
 
-                object persistLevels = Registry.GetValue(ErrorLogRegistryKey, "LevelPersistance", 0);
+                object persistLevels = Registry.GetValue(ErrorLogRegistryKey, "LevelPersistance", 0) ?? 0;
                 // The check boxes come from "LevelPersistance", which keeps the chosen levels even
                 // when "Levels" was saved as 0 because logging was off.
                 _levels = persistLevels.ToString() == "-1" ? _allLevelvalues : Convert.ToInt32(persistLevels.ToString());
@@ -530,7 +530,7 @@ namespace PRIVARA.ViewModels
                 if (_levels > _allLevelvalues) { _levels = _allLevelvalues; }
                 if (_levels == 0) _levelAllChecked = false;
 
-                object systems = Registry.GetValue(ErrorLogRegistryKey, "Systems", 0);
+                object systems = Registry.GetValue(ErrorLogRegistryKey, "Systems", 0) ?? 0;
                 _systems = systems.ToString() == "-1" ? _allSystemvalues : Convert.ToInt32(systems.ToString());
                 if (_systems > _allSystemvalues) { _systems = _allSystemvalues; }
                 if (_systems == 0) _systemAllChecked = false;
