@@ -518,10 +518,10 @@ namespace PRIVARA.ViewModels
                     }
                     if ((RecordStatus)x.Dirty == RecordStatus.Delete)
                     {
-                        // Removing at index i shifts the next entry into i, and the loop then
-                        // increments past it, so an entry directly after a deleted one is not
-                        // handled in this pass.
+                        // Removing at index i shifts the next entry into i, so the index is
+                        // stepped back to handle that entry on the next pass.
                         pList.Remove(x);
+                        i--;
                     }
                 }
 
@@ -666,14 +666,11 @@ namespace PRIVARA.ViewModels
             }
 
             //if base object was provided, copy deck information for add and stat-ready use
-            if (svStruc != null && svStruc.StaticVariableList.Any())
+            var oldItem = svStruc?.StaticVariableList.FirstOrDefault(x => x.CorpStaticVariable.CorpStaticVariableId == statVar.CorpStaticVariableId);
+            // With a source template given but no entry for this corporate variable, nothing is
+            // copied and the default segment below is used.
+            if (oldItem != null)
             {
-                var oldItem = svStruc.StaticVariableList.FirstOrDefault(x => x.CorpStaticVariable.CorpStaticVariableId == statVar.CorpStaticVariableId);
-                // With a source template given but no entry for this corporate variable, the
-                // method returns here, so no default segment is added, no StaticVariableList entry
-                // is made and no Added event or engine call happens, even though the new item is
-                // already in _workStruc.
-                if (oldItem == null) return;
                 var oldDeck = oldItem.ModelDeck;
                 if (oldDeck.Segments == null)
                 {
