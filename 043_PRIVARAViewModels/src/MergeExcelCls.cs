@@ -78,11 +78,12 @@ namespace PRIVARA.ViewModels
                         sb.Append(",");
                     string val = RowList[iRow][iCol];
                     // Commas are replaced with semicolons, which changes the data. Embedded double
-                    // quotes are not escaped, and a null value throws here.
+                    // quotes are doubled, and a null value throws here.
                     if (val.Contains(","))
                     {
                         val = val.Replace(",", ";");
                     }
+                    val = val.Replace("\"", "\"\"");
                     sb.Append("\"" + val + "\"");
                 }
                 lines.Add(sb.ToString());
