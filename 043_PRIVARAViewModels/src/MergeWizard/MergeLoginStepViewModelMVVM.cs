@@ -790,7 +790,7 @@ namespace PRIVARA.ViewModels.MergeWizard
                 PhdEventArgs<string> eventRtn = new PhdEventArgs<string>(@"Login attempt failed: " + e.Error.Message);
                 PhdEventMgrCl.EventManager.Fire(@"Login_Failed", this, eventRtn);
             }
-            else if (!UseEcoEngine)
+            else if (!UseEcoEngine && e.Result == null)
             {
                 PhdEventArgs<string> eventRtn = new PhdEventArgs<string>(@"Login attempt succeded", true);
                 PhdEventMgrCl.EventManager.Fire(@"Login_Success", this, eventRtn);
