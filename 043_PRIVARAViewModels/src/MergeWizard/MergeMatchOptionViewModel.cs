@@ -249,6 +249,7 @@ namespace PRIVARA.ViewModels.MergeWizard
         {
             parentalUpdate = true;
             IsEnabled = state;
+            parentalUpdate = false;
         }
 
         protected void UpdateFromParent(bool state)
@@ -257,6 +258,7 @@ namespace PRIVARA.ViewModels.MergeWizard
             // synchronously.
             parentalUpdate = true;
             IsAttributeOverWrittenDuringMerge = state;
+            parentalUpdate = false;
         }
 
         #endregion
