@@ -86,13 +86,17 @@ namespace PRIVARA.ViewModels.MergeWizard
                 droppedItemsToAdd = myList.Cast<MergeMatchCriteriaViewModel>().ToList();
             }
 
+            if (droppedItemsToAdd == null)
+            {
+                return;
+            }
+
             // Assume only the last item dropped is valid, always replace the whole selected collection with this one item...
 
             if (SelectedCriteriaList != null)
             {
                 SelectedCriteriaList.Clear();
-                // When droppedItemsToAdd is null this adds a null entry, which makes EmptyCriteria
-                // false.
+                // Adding the first dropped item makes EmptyCriteria false.
                 SelectedCriteriaList.Add(droppedItemsToAdd?.FirstOrDefault());
             }
             else
