@@ -255,9 +255,8 @@ namespace PRIVARA.ViewModels
                         MM_CaseCashTemplateClass.MM_CaseCashTemplateClassInstance.WorkList.Add(MM_CaseCashTemplateClass.MM_CaseCashTemplateClassInstance.setById(s));
                         break;
                     case RecordStatus.Delete:
-                        // The deleted record is looked up in the work list by the empty struct
-                        // created above, not by this record.
-                        s = MM_CaseCashTemplateClass.MM_CaseCashTemplateClassInstance.WorkList[s];
+                        // The deleted record is looked up in the work list by this record.
+                        s = MM_CaseCashTemplateClass.MM_CaseCashTemplateClassInstance.WorkList[(MM_CaseCashTemplateStruc)this];
                         s.Status = RecordStatus.Delete;
                         MM_CaseCashTemplateClass.MM_CaseCashTemplateClassInstance.WorkList.Remove(MM_CaseCashTemplateClass.MM_CaseCashTemplateClassInstance.setById(s));
                         MM_CaseCashTemplateClass.MM_CaseCashTemplateClassInstance.WorkList.DeletedList.Clear();
