@@ -270,14 +270,11 @@ namespace PRIVARA.ViewModels
                 : ModelDeckSegmentList.Count + 1;
 
             // New segments get negative ids so they cannot clash with stored positive ids. The id
-            // is -(max id + 1): with a max of 4 it is -5. When every id is already negative, the
-            // max is the one closest to zero, for example -3 gives -(-2) = 2.
+            // is one below the lowest id present, or -1 when no id is negative.
             int id = -1;
             if (ModelDeckSegmentList != null && ModelDeckSegmentList.Any())
             {
-                id = ModelDeckSegmentList.Max(x => x.ModelDeckSegmentId);
-                id++;
-                id *= -1;
+                id = Math.Min(ModelDeckSegmentList.Min(x => x.ModelDeckSegmentId), 0) - 1;
             }
 
             ModelDeckSegmentCl newSegment = new ModelDeckSegmentCl(this)
