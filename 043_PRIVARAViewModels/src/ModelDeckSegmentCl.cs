@@ -191,7 +191,7 @@ namespace PRIVARA.ViewModels
         {
             get
             {
-                if (this._startDate <= CurrentUser.DefaultDate)
+                if (this._startDate <= CurrentUser.DefaultDate || this.Length < 0)
                     return CurrentUser.DefaultDate;
                 if (this._endDate != this._startDate.AddMonths(this.Length))
                 {
@@ -540,7 +540,9 @@ namespace PRIVARA.ViewModels
             return new ModelDeckSegmentCl
                 {
                     Parent = GetParent(x.ModelDeckId),
-                    _workStruc = x
+                    _workStruc = x,
+                    _length = x.Length,
+                    _segmentValue = x.SegmentValue
                 };
         }
 
