@@ -445,7 +445,7 @@ namespace PRIVARA.ViewModels.ModelEditor {
             return;
          }
          var sourceInfo = GetInsertInfoFromSelection();
-         // The helper already returns the position after the selection, so this adds one more.
+         // The helper returns the position of the selection, so this adds one to insert after it.
          var insertIndex = sourceInfo.Item1 + 1;
          var model = sourceInfo.Item2;
          if (model == null) {
@@ -1269,8 +1269,8 @@ namespace PRIVARA.ViewModels.ModelEditor {
       }
 
       /// <summary>
-      /// Returns the index after the selection. A selected row puts the index after the last
-      /// segment of its model, or after the selected segment; the last selected row wins. With only
+      /// Returns the index of the selection. A selected row puts the index at the last
+      /// segment of its model, or at the selected segment; the last selected row wins. With only
       /// cells selected, the first one counts and the index is at its segment, or 0 for a model.
       /// Callers add one more.
       /// </summary>
@@ -1282,11 +1282,11 @@ namespace PRIVARA.ViewModels.ModelEditor {
                var selectedItem = SelectedItems.LastOrDefault(s => s is ModelDeckModelsCl || s is SegmentViewModel);
                if (selectedItem is ModelDeckModelsCl) {
                   model = (ModelDeckModelsCl)selectedItem;
-                  insertIndex = model.Segments.Count;
+                  insertIndex = model.Segments.Count - 1;
                } else if (selectedItem is SegmentViewModel) {
                   var segment = (SegmentViewModel)selectedItem;
                   model = segment.Model;
-                  insertIndex = model.Segments.IndexOf(segment) + 1;
+                  insertIndex = model.Segments.IndexOf(segment);
                }
                // The fallback to selected cells is skipped once a row has been found.
                return new Tuple<int, ModelDeckModelsCl>(insertIndex, model);
