@@ -239,7 +239,7 @@ namespace PRIVARA.ViewModels.ModelEditor
                 Months = -1;
               }
             }
-            else if (value.Trim().ToUpper() == "ECL")
+            else if (value.Trim().ToUpper() == "ECL" && IsLastSequence)
             {
               Months = -1;
             }
@@ -499,6 +499,12 @@ namespace PRIVARA.ViewModels.ModelEditor
     {
       base.Dispose(native);
 
+      if (Model != null)
+      {
+        // The constructor taking only the model subscribes twice, so the handler is detached twice.
+        Model.PropertyChanged -= Parent_PropertyChanged;
+        Model.PropertyChanged -= Parent_PropertyChanged;
+      }
       Model = null;
       ModelStruc = null;
     }
