@@ -387,6 +387,12 @@ namespace PRIVARA.ViewModels
               _workStruc.Formulas.Add(item);
             }
           }
+          _formulas.AddPropertyHandler(FormulaListChanged);
+          _formulas.CollectionChanged += OnFormulasOnCollectionChanged;
+          if (_formulas.Count > 0)
+          {
+            _formulas.FirstOrDefault().PropertyChanged += OnPropertyChanged;
+          }
         }
         NotifyOfPropertyChange("Formulas");
         RaisePropertyChanged("FormulaString");
@@ -727,10 +733,11 @@ namespace PRIVARA.ViewModels
 
     internal void AddFormula(ModelProductFormulaCl f)
     {
-      // The struct gets the formula directly, and adding to Formulas first triggers the lazy build
-      // when the view list is not yet loaded.
+      // The view list is built first, so the struct gets the formula directly and the lazy build
+      // does not copy it into the view list a second time.
+      var formulas = Formulas;
       _workStruc.Formulas.Add((ModelProductFormulaStruc)f);
-      Formulas.Add(f);
+      formulas.Add(f);
     }
 
     internal void UpdateSha256Hash()
