@@ -82,6 +82,10 @@ namespace PRIVARA.ViewModels
             {
                _workStruc.Label = val;
                RaisePropertyChanged(nameof(Label));
+               if (Dirty == RecordStatus.Clean)
+               {
+                  Dirty = RecordStatus.Change;
+               }
                Save();
                return;
             }
@@ -516,8 +520,8 @@ namespace PRIVARA.ViewModels
          _workStruc = ws;
 
          buildProductsList();
-         MajorLabel = string.Empty;
-         MinorLabel = string.Empty;
+         MajorLabel = ws.MajorLabel ?? string.Empty;
+         MinorLabel = ws.MinorLabel ?? string.Empty;
 
          DecrementLoading();
       }
