@@ -100,8 +100,8 @@ namespace PRIVARA.ViewModels {
                 ErrorPosition = pos;
             }
 			
-            // Zero counts as success together with -1.
-            if (ErrorPosition <= 0) {
+            // Only -1 counts as success.
+            if (ErrorPosition < 0) {
                 XmlForm = prodFormula.XMLForm;
                 BinForm = prodFormula.BinForm ?? new Byte[1];
 				// A valid formula still fails when its phase configuration does not validate.
