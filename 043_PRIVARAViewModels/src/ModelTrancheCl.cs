@@ -246,16 +246,18 @@ namespace PRIVARA.ViewModels
             for (var i = 0; i < e.NewItems.Count; i++)
             {
                 if (e.NewItems[i] is not ModelTrancheSegmentCl newSeg) continue;
-                // Only segments not already tied to a saved tranche are renumbered and appended to
-                // the struct, so segments arriving with valid links are left as they are.
-                if (newSeg.ModelTrancheId <= 0 || newSeg.Tranche is null)
+                // Only segments not already tied to a saved tranche, or not yet given an id, are
+                // renumbered and appended to the struct when missing from it, so segments arriving
+                // with valid links are left as they are.
+                if (newSeg.ModelTrancheId <= 0 || newSeg.Tranche is null || newSeg.ModelTrancheSegmentId == 0)
                 {
                     newSeg.Sequence = ++nextSeq;
                     newSeg.ModelTrancheSegmentId = newSeg.Sequence * -1;
                     newSeg.Dirty = RecordStatus.Insert;
                     newSeg.Tranche = seg.Tranche;
                     newSeg.ModelTrancheId = seg.ModelTrancheId;
-                    seg.Tranche._workStruc.TrancheSegments.Add((ModelTrancheSegmentStruc)newSeg);
+                    if (!seg.Tranche._workStruc.TrancheSegments.Contains((ModelTrancheSegmentStruc)newSeg))
+                        seg.Tranche._workStruc.TrancheSegments.Add((ModelTrancheSegmentStruc)newSeg);
                 }
             }
         }
@@ -479,6 +481,7 @@ namespace PRIVARA.ViewModels
             {
                 ParentTrancheVm.WorkList.Remove(this);
                 ModelTrancheClass.ModelTrancheClassInstance.WorkList.Remove(_workStruc);
+                Dirty = RecordStatus.Clean;
             }
             else
             {
