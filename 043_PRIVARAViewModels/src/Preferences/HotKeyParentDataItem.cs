@@ -120,9 +120,14 @@ namespace PRIVARA.ViewModels.Preferences
         /// <returns></returns>
         public bool RemoveHotKey(HotKeyDataItem item)
         {
-            // Children is not rebuilt or notified here. A sorted copy keeps showing the removed
-            // item until the next SortChildren call.
-            return _unsortedChildren.Remove(item);
+            // When a sort order is active, Children is a copy, so it is rebuilt without the
+            // removed item.
+            bool removed = _unsortedChildren.Remove(item);
+            if (removed && _sortOrder != null)
+            {
+                SortChildren(_sortOrder, _sortByLabel);
+            }
+            return removed;
         }
 
 
