@@ -88,8 +88,8 @@ namespace PRIVARA.ViewModels
 
         /// <summary>
         /// This handler reacts only to Label edits. The edited row is marked dirty before the
-        /// duplicate check, so it does not match itself. Only rows that are not dirty count as
-        /// clashes, and the comparison is trimmed and ignores case.
+        /// duplicate check and is skipped by it, so it does not match itself. Every other row
+        /// counts as a clash, and the comparison is trimmed and ignores case.
         /// </summary>
         private void ProspectsChanged(object sender, PropertyChangedEventArgs e)
         {
@@ -97,10 +97,10 @@ namespace PRIVARA.ViewModels
             {
                 ((ProspectsCl)sender).IsDirty = true;
 
-                if (Prospects.Any(x => x.Label.Trim().ToUpper() == ((ProspectsCl)sender).Label.Trim().ToUpper() && !x.IsDirty))
+                if (Prospects.Any(x => x.Label.Trim().ToUpper() == ((ProspectsCl)sender).Label.Trim().ToUpper() && !ReferenceEquals(x, sender)))
                 {
-                    // The clashing label gets a "_{0}"-style suffix, capped at 60. IsDirty is then
-                    // cleared, so assigning Label again does not repeat the check as a user edit.
+                    // The clashing label gets a "_{0}"-style suffix, capped at 60, and IsDirty is then
+                    // cleared.
                     string initLabel = ((ProspectsCl)sender).Label;
                     ((ProspectsCl)sender).Label = initLabel.GetUniqueLabel(Prospects.Select(p => p.Label), "_{0}", 60);
                     ((ProspectsCl)sender).IsDirty = false;
