@@ -34,9 +34,6 @@ namespace PRIVARA.ViewModels.Reports
             this.Children = new ObservableCollection<BatchReportDataItem>();
 
             this.CanChangeAccessType = true;
-            // This overrides the level argument, so every new group starts Public whatever level
-            // is passed.
-            this.ProtectionLevel = ProtectionLevels.Public;
 
             this.AddReportItemCommand = new DelegateCommand(this.AddBatchReportItem);
 
