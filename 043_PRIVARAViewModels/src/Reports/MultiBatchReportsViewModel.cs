@@ -727,7 +727,7 @@ namespace PRIVARA.ViewModels.Reports
             var ordinalPos = 0;
             foreach (var child in group.Children)
             {
-                child.SavedData = GetNewBatchReportStruc(child, group.Id, ordinalPos++);
+                child.SavedData = GetNewBatchReportStruc(child, id, ordinalPos++);
                 report.ReportStrucs.Add(child.SavedData);
             }
 
