@@ -66,13 +66,12 @@ namespace PRIVARA.ViewModels.Reports
 
         #region Public Methods
         /// <summary>
-        /// Clears shared state that other holders of the old instance may still be using.
+        /// Clears the loaded report data. The year and month option tables are left as they are,
+        /// since other holders of the old instance may still be reading them.
         /// </summary>
         public void Dispose()
         {
             _data.Clear();
-            _monthOptions.Clear();
-            _yearOptions.Clear();
             lock (StopLock)
             {
                 _rptDefData = null;
