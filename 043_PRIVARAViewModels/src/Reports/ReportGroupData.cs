@@ -104,9 +104,9 @@ namespace PRIVARA.ViewModels.Reports
             row[ReportGroupUiConst.HasCasesColLbl] = -2;
             _reportGroupData.AddReportGroup(row);
 
-            // Rows.IndexOf is used as a DefaultView index, which only lines up when the view has
-            // no sort or filter and no earlier row is deleted.
-            return groupTable.DefaultView[groupTable.Rows.IndexOf(row)];
+            // The view entry is found by its row, so sorting, filtering and deleted rows do not
+            // shift the result.
+            return groupTable.DefaultView.Cast<DataRowView>().FirstOrDefault(view => view.Row == row);
         }
 
         public void SaveGroup(DataRow group)
