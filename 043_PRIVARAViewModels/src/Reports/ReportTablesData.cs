@@ -785,7 +785,7 @@ namespace PRIVARA.ViewModels.Reports
 
             // Get the index of the protection value in the order
             int tableOrder = _tableProtectionOrder.IndexOf(tableProtection) + 1;
-            if (tableOrder == -1) return;
+            if (tableOrder == 0) return;
 
             // Change the order direction if it would exceed the values
             int tableProtectionOrderLength = _tableProtectionOrder.Count;
