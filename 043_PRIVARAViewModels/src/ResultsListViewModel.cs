@@ -133,7 +133,7 @@ namespace PRIVARA.ViewModels
                 if (!string.IsNullOrEmpty(resultItem.CaseName))
                 {
                     string idNumber = string.IsNullOrEmpty(resultItem.CaseId) ? string.Empty : " " + resultItem.CaseId;
-                    errorString += string.Format(Environment.NewLine + "Case" + idNumber + ": " + resultItem.CaseName);
+                    errorString += Environment.NewLine + "Case" + idNumber + ": " + resultItem.CaseName;
                 }
                 Dispatcher.BeginInvoke(new Action(() =>
                 {
