@@ -36,8 +36,8 @@ namespace PRIVARA.ViewModels.ScenarioManager
 
         public LinkViewModel(LinkedScenarioStruc model, int scenarioId)
         {
-            // Any exception during setup is swallowed, which can leave the monitor or the view
-            // unset. Members that read them assume construction succeeded.
+            // Any exception during setup is passed on to the caller, so the monitor and the view
+            // are always set. Members that read them assume construction succeeded.
             try
             {
                 Model = model;
@@ -60,7 +60,7 @@ namespace PRIVARA.ViewModels.ScenarioManager
                 _childLinksMonitor.PropertyChanged += OnLinkedScenarioPropertyChanged;
                 UpdateSyncStatesFromChild();
             }
-            catch (System.Exception) { }
+            catch (System.Exception) { throw; }
         }
 
         #endregion
