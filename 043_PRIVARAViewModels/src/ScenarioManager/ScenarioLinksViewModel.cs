@@ -383,6 +383,10 @@ namespace PRIVARA.ViewModels.ScenarioManager
         }
         bool DropOnParentCanExecute(Classes.DropCommandParameterNew parameter)
         {
+            if (!CurrentUserClass.Instance.IsPowerUser || !PhdSql.Framework.Dal.PSUMode.InSingleUserMode(CurrentUser.DatabaseName))
+            {
+                return false;
+            }
             if (LinkedScenarios == null)
                 return false;
             if (!(parameter.TargetObject is LinkViewModel linkVM))
