@@ -124,8 +124,8 @@ namespace PRIVARA.ViewModels.ScenarioManager
                 // first keeps a repeated construction from attaching the handler twice.
                 ScenariosData.CopyScenarioCasesEvent -= ScenariosData_CopyScenarioCasesEvent;
                 ScenariosData.CopyScenarioCasesEvent += ScenariosData_CopyScenarioCasesEvent;
-                // The delegates are kept in static properties so the finalizer can hand the same
-                // instances to removeEventListener.
+                // The delegates are kept in static properties so the same instances can be handed
+                // to removeEventListener.
                 SaveScenario = SaveWithoutClose;
                 // The event name must match the name used where the event is raised, spelling
                 // included.
@@ -200,6 +200,9 @@ namespace PRIVARA.ViewModels.ScenarioManager
             {
                 _scenariosData.CopyScenarioCasesEvent -= ScenariosData_CopyScenarioCasesEvent;
             }
+            EventManager.PhdEventMgrCl.EventManager.removeEventListener("ScenarioCaseMemebershipSave", SaveScenario);
+            EventManager.PhdEventMgrCl.EventManager.removeEventListener("ScenarioCaseMembershipChanged", ScenarioMembershipChanged);
+            EventManager.PhdEventMgrCl.EventManager.removeEventListener("ReEvaluateBusy", ReEvaluateCanExecute);
             base.Dispose(native);
             OnDialogClosed = null;
             // Clearing the static field makes the next getter call fetch
@@ -543,6 +546,10 @@ namespace PRIVARA.ViewModels.ScenarioManager
                                         }
                                     }
                                 }
+                                if (scenarioId != 0)
+                                {
+                                    scenarioCases.LoadCase(CurrentUser.ProjectId, scenarioId);
+                                }
                             }
                             catch (Exception e)
                             {
@@ -574,6 +581,7 @@ namespace PRIVARA.ViewModels.ScenarioManager
                                         }
                                         if (scenarioId != casedr.ScenarioId)
                                         {
+                                            scenarioCases.LoadCase(CurrentUser.ProjectId, scenarioId);
                                             testList = new List<DataRow>();
                                             scenarioId = casedr.ScenarioId;
                                             testList.Add(casedr.Row);
@@ -586,6 +594,10 @@ namespace PRIVARA.ViewModels.ScenarioManager
                                             dr.RemoveAt(i);
                                         }
                                     }
+                                }
+                                if (scenarioId != 0)
+                                {
+                                    scenarioCases.LoadCase(CurrentUser.ProjectId, scenarioId);
                                 }
                             }
                             catch (Exception e)
