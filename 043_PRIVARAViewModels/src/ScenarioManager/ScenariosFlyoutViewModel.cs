@@ -230,10 +230,8 @@ namespace PRIVARA.ViewModels.ScenarioManager
             {
                 return this.ScenariosListData?.AllCases == true;
             }
-            // The setter never stores value itself; it returns when it matches
-            // ScenariosListData.AllCases, so the flag is expected to be switched on
-            // ScenariosListData before this runs. The setter then raises notifications and
-            // reloads.
+            // The setter stores value on ScenariosListData.AllCases and returns when it already
+            // matches. The setter then raises notifications and reloads.
             set
             {
                 if (this.ScenariosListData == null || this.ScenariosListData.AllCases == value)
@@ -253,6 +251,7 @@ namespace PRIVARA.ViewModels.ScenarioManager
                     return;
                 }
 
+                this.ScenariosListData.AllCases = value;
                 var projId = CurrentUserClass.Instance.ProjectId;
 
                 this.OnPropertyChanged("AllCases");
@@ -386,8 +385,8 @@ namespace PRIVARA.ViewModels.ScenarioManager
             this.ActiveScenario = null;
             this.SelectedScenario = null;
 
-            // Items are appended without clearing ScenariosData first, so each call adds the
-            // current Scenarios again.
+            // ScenariosData is cleared first, so each call lists the current Scenarios once.
+            this.ScenariosData.Clear();
             foreach (var item in this.Scenarios)
             {
                 this.ScenariosData.Add(item);
