@@ -166,20 +166,22 @@ namespace PRIVARA.ViewModels
 					// only refreshed when present.
 					if (FlattenedNodes != null)
 						FlattenedNodes.Refresh();
-					ToplevelNodes.Refresh();
+					ToplevelNodes?.Refresh();
 				}
 				else
 				{
 					InSearchMode = _searchText.Length > 0;
-					if (InSearchMode)
+					// Read once: it is null before the first load and while a reload replaces it.
+					var groupNodes = _tempCatAndMetaNodes;
+					if (InSearchMode && groupNodes != null)
 					{
 						//Collect matched group nodes so their child nodes are shown as matches too
-						_matchedTags = _tempCatAndMetaNodes.Where(catMetaItem => catMetaItem.Text.ToUpper().Contains(_searchText.ToUpper())).ToList();
+						_matchedTags = groupNodes.Where(catMetaItem => catMetaItem.Text.ToUpper().Contains(_searchText.ToUpper())).ToList();
 					}
 					if (FlattenSearch)
-						FlattenedNodes.Refresh();
+						FlattenedNodes?.Refresh();
 					else
-						ToplevelNodes.Refresh();
+						ToplevelNodes?.Refresh();
 				}
 				OnPropertyChanged("SearchText");
 			}
@@ -289,15 +291,19 @@ namespace PRIVARA.ViewModels
 		private void LoadDataWorkerThread()
 		{
 			OnWorkerThreadBegin();
-			// The previous load's nodes are disposed before the new ones replace them.
+			// The previous load's nodes are disposed before the new ones replace them, unless the UI
+			// still shows them through ToplevelList; LoadDataUiThreadAfter disposes those.
+			var shown = ToplevelList != null && _tempCatAndMetaNodes != null && _tempCatAndMetaNodes.Any(x => ToplevelList.Contains(x));
 			if (TempFlattenedNodes != null)
 			{
-				TempFlattenedNodes.ForEach(x => x.Dispose());
+				if (!shown)
+					TempFlattenedNodes.ForEach(x => x.Dispose());
 				TempFlattenedNodes = null;
 			}
 			if (_tempCatAndMetaNodes != null)
 			{
-				_tempCatAndMetaNodes.ForEach(x => x.Dispose());
+				if (!shown)
+					_tempCatAndMetaNodes.ForEach(x => x.Dispose());
 				_tempCatAndMetaNodes = null;
 			}
 			//1) create all the category nodes
@@ -317,10 +323,10 @@ namespace PRIVARA.ViewModels
 
 		private void LoadDataWorkerThreadInit()
 		{
-			if (TempTopLevelNodes != null)
+			if (TempTopLevelNodes != null && TempTopLevelNodes != ToplevelList)
 			{
-				// Runs on the worker thread, so it disposes nodes that the UI may still show
-				// through ToplevelList until LoadDataUiThreadAfter swaps it.
+				// Runs on the worker thread, so the list the UI still shows through ToplevelList
+				// is left for LoadDataUiThreadAfter to dispose when it swaps it.
 				TempTopLevelNodes.ForEach(x => x.Dispose());
 			}
 			TempTopLevelNodes = new List<TreenodeGroupsViewModel>();
@@ -472,11 +478,14 @@ namespace PRIVARA.ViewModels
 		{
 			// RunWorkerCompleted returns to the thread that started the worker, normally the UI
 			// thread, where binding updates are allowed.
-			LoadDataUiThreadAfter();
+			if (e.Error == null)
+				LoadDataUiThreadAfter();
 			IsLoading = false;
 			// Several requests during one load end up as one extra reload.
 			if (ReloadPending)
 				LoadData();
+			if (e.Error != null)
+				LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Info, 0, 0, "SearchableTreeViewModel.LoadBackgroundCompleted", 0, "LoadFailed - " + e.Error.ExceptionInfo());
 		}
 
 		private void LoadBackground(object sender, DoWorkEventArgs e)
