@@ -263,9 +263,9 @@ namespace PRIVARA.ViewModels.SortFilter.Data
                 sort.sortFields.Remove(model);
             }
 
-            // The subtotal is linked to the new parent's column id, not its sort field id as in
+            // The subtotal is linked to the new parent's sort field id, as in
             // AddFieldToSubTotals.
-            var subTotal = CreateSubTotalFromAttribute(attribute, newParent.ColumnId);
+            var subTotal = CreateSubTotalFromAttribute(attribute, newParent.SortFieldId);
             // Bounds are checked against the view model's SubTotals count but the insert goes into
             // the model's SubTotalFields, so both are expected to stay the same length.
             if (index < 0 ||
@@ -307,13 +307,17 @@ namespace PRIVARA.ViewModels.SortFilter.Data
             var sort = newParent.Model;
             var model = subTotal.Model;
 
+            // add a subtotal at top level in sort editor
+            var topLevel = CreateAttributeFromSubTotal(subTotal);
+            if (topLevel == null)
+            {
+                return null;
+            }
+
             if (parent.SubTotalFields.Contains(model))
             {
                 parent.SubTotalFields.Remove(model);
             }
-
-            // add a subtotal at top level in sort editor
-            var topLevel = CreateAttributeFromSubTotal(subTotal);
             // Any index below zero or past the last item appends; e.g. with 3 fields, index 3 or
             // -1 appends.
             if (index < 0 ||
