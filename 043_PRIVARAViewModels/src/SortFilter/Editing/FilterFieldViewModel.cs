@@ -31,6 +31,7 @@ namespace PRIVARA.ViewModels.SortFilter.Editing
 		private bool _isTop;
 		private bool _isSingle;
 		private string _mask;
+		private readonly string _loadedFilterValue;
 
 		public FilterFieldViewModel(FilterFieldsStruc model, C_ListColumnsStruc sourceColumn, bool isIdCode)
 		{
@@ -38,6 +39,7 @@ namespace PRIVARA.ViewModels.SortFilter.Editing
 			if (sourceColumn == null) throw new ArgumentNullException("sourceColumn");
 
 			Model = model;
+			_loadedFilterValue = model.FilterValue;
 			SetSourceColumnProperties(sourceColumn, isIdCode);
 			IsEditable = true;
 
@@ -90,7 +92,8 @@ namespace PRIVARA.ViewModels.SortFilter.Editing
 		}
 
 		/// <summary>
-		/// Date values are stored in en-US form and shown in the current culture. A value that does
+		/// Date values set here are stored in en-US form; a value as it was loaded is in the current
+		/// culture's short form. Both are shown in the current culture. A value that does
 		/// not parse past the user's default date is retried with fixed day-first and month-first
 		/// formats; if it is still unparsed and empty, it is replaced with the current time in
 		/// en-US form, and the getter returns that value.
@@ -104,7 +107,7 @@ namespace PRIVARA.ViewModels.SortFilter.Editing
 					if (Model.FilterValue != null)
 					{
 						DateTime inputDateTime = Common.CurrentUser.DefaultDate;
-						DateTime.TryParse(Model.FilterValue, out inputDateTime);
+						DateTime.TryParse(Model.FilterValue, Model.FilterValue == _loadedFilterValue ? CultureInfo.CurrentCulture : new CultureInfo("en-US"), DateTimeStyles.None, out inputDateTime);
 						if (inputDateTime > Common.CurrentUser.DefaultDate)
 						{
 							return inputDateTime.ToString(CultureInfo.CurrentCulture);
