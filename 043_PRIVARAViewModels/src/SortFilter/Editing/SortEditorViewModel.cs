@@ -281,17 +281,19 @@ namespace PRIVARA.ViewModels.SortFilter.Editing
 			if (selectedAttributes.Count == 0) return;
 
 			StartOperation();
-			var indexArray = selectedAttributes.Select(selectedAttribute => Attributes.IndexOf(selectedAttribute));
+			var indexArray = selectedAttributes.OrderBy(selectedAttribute => Attributes.IndexOf(selectedAttribute)).ToList().Select(selectedAttribute => Attributes.IndexOf(selectedAttribute));
+			var insertIndex = 0;
 			foreach (var index in indexArray)
 			{
 				if (index <= 0) continue;
 				var attribute = Attributes[index];
 				var previousAttribute = Attributes[index - 1];
 				if (!previousAttribute.IsGrouped) continue;
-				var subTotal = _data.MoveAttributeToSubTotal(attribute, this, previousAttribute, 0);
+				var subTotal = _data.MoveAttributeToSubTotal(attribute, this, previousAttribute, insertIndex);
 				Attributes.Remove(attribute);
-				previousAttribute.SubTotals.Insert(0, subTotal);
-				ExpandedItems.Add(previousAttribute);
+				previousAttribute.SubTotals.Insert(insertIndex++, subTotal);
+				if (!ExpandedItems.Contains(previousAttribute))
+					ExpandedItems.Add(previousAttribute);
 			}
 			SetDirty();
 			EndOperation();
@@ -617,13 +619,14 @@ namespace PRIVARA.ViewModels.SortFilter.Editing
 		private void InitializeAttributesCollection(IList<SortFieldsStruc> attributes)
 		{
 			if (Attributes.Any()) ClearAttributesEvents();
-			if (attributes == null)
-				return;
-			foreach (SortFieldsStruc attribute in attributes)
+			if (attributes != null)
 			{
-				var newAttribute = new SortAttributeViewModel(attribute);
-				newAttribute.PropertyChanged += OnAttributePropertyChanged;
-				Attributes.Add(newAttribute);
+				foreach (SortFieldsStruc attribute in attributes)
+				{
+					var newAttribute = new SortAttributeViewModel(attribute);
+					newAttribute.PropertyChanged += OnAttributePropertyChanged;
+					Attributes.Add(newAttribute);
+				}
 			}
 
 			Attributes.CollectionChanged += OnAttributesCollectionChanged;
