@@ -243,7 +243,7 @@ namespace PRIVARA.ViewModels.SortFilter
 		private bool ManageItems(bool addNew = false)
 		{
 			// The container is built before the save prompt because the prompt text uses its
-			// FormIdQualifier. This dereferences SelectedItem, so a selection must exist.
+			// FormIdQualifier.
 			SortFilterContainerViewModel viewModel = InstantiateAndConfigureContainer(addNew);
 
 			// Check PhdApp-214 criteria #1. Only if container was successfully updated, check for case list updates and re-run this report.
@@ -323,6 +323,7 @@ namespace PRIVARA.ViewModels.SortFilter
 			// May be null when neither id still exists; in that case the setter stores it without
 			// prompting or notifying.
 			SelectedItem = selectedItem;
+			_refreshSelectedItem = false;
 			viewModel.Dispose();
 		}
 
@@ -334,8 +335,8 @@ namespace PRIVARA.ViewModels.SortFilter
 			_data.Load();
 			_data.LoadLabels();
 
-			// Throws if nothing is selected.
-			var viewModel = new SortFilterContainerViewModel(_dataProvider, SelectedItem.Value, addNew);
+			// With nothing selected the dialog opens with no active item.
+			var viewModel = new SortFilterContainerViewModel(_dataProvider, SelectedItem?.Value ?? 0, addNew);
 			ConfigureContainer(viewModel);
 			return viewModel;
 		}
