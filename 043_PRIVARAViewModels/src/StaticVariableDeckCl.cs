@@ -187,6 +187,7 @@ namespace PRIVARA.ViewModels
         public void UpdateModelDeck( ModelDeckEditorStruc pMod )
         {
             _workStruc.ModelDeck = pMod;
+            _firstSegment = null;
             BuildSegments( false );
         }
 
@@ -202,6 +203,7 @@ namespace PRIVARA.ViewModels
                 // is not published.
                 if ( !value.IsPublished ) return;
                 _workStruc.ModelDeck = (PRIVARA.PhdSql.Tables.ModelDeckEditorStruc) value;
+                _firstSegment = null;
             }
         }
 
@@ -472,7 +474,7 @@ namespace PRIVARA.ViewModels
         /// <summary>
         /// The first read creates and caches the first segment. When the deck has no segments, a
         /// new segment seeded from CapValue is added to the deck, so Numeric values always have
-        /// somewhere to live. The cache is not cleared when the deck changes.
+        /// somewhere to live. The cache is cleared when UpdateModelDeck or ModelDeck replaces the deck.
         /// </summary>
         private ModelDeckSegmentEditorStruc FirstSegment
         {
@@ -537,7 +539,7 @@ namespace PRIVARA.ViewModels
                         if ( StartDate.HardDate == Convert.ToDateTime( value ) ) return;
                         valChanged = true;
                         StartDate.HardDate = Convert.ToDateTime( value );
-                        var mds = _segments.FirstOrDefault(x => x != null && x.Sequence == FirstSegment.Sequence);
+                        var mds = Segments.FirstOrDefault(x => x != null && x.Sequence == FirstSegment.Sequence);
                         if ( mds != null )
                         {
                             mds.ParentStartDate.LinkDateType = LinkDateType.DateStaticVariable;
@@ -551,7 +553,7 @@ namespace PRIVARA.ViewModels
                         valChanged = true;
                         FirstSegment.SegmentValue = Convert.ToDouble( value );
                         FirstSegment.Status = RecordStatus.Change;
-                        var seg = _segments.FirstOrDefault(x => x != null && x.Sequence == FirstSegment.Sequence);
+                        var seg = Segments.FirstOrDefault(x => x != null && x.Sequence == FirstSegment.Sequence);
                         if ( seg != null ) seg.SegmentValue = Convert.ToDouble( value );
                         break;
                     case StaticVarTypeEnum.Model:
@@ -559,7 +561,7 @@ namespace PRIVARA.ViewModels
                         // unbox.
                         if ( _workStruc.ModelDeck.ModelDeckId == (int)value ) return;
                         valChanged = true;
-                        var z = PRIVARA.PhdSql.Tables.CurrentCase.CurrentCaseClass.CurrentCaseClassInstance.getOverRideModelDeck(_workStruc.ModelDeck.ModelDeckId);
+                        var z = PRIVARA.PhdSql.Tables.CurrentCase.CurrentCaseClass.CurrentCaseClassInstance.getOverRideModelDeck((int)value);
                         _workStruc.ModelDeck = z;
                         break;
                 }
