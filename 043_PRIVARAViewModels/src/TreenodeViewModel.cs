@@ -106,7 +106,7 @@ namespace PRIVARA.ViewModels
 
 		public ListCollectionView ChildrenView
 		{
-			// The view is cached on first read and is not rebuilt when Children is replaced.
+			// The view is cached on first read and is rebuilt after Children is replaced.
 			get { return _childrenView ?? (_childrenView = (ListCollectionView)CollectionViewSource.GetDefaultView(_chapters)); }
 		}
 
@@ -117,6 +117,7 @@ namespace PRIVARA.ViewModels
 			{
 				if (_chapters == value) return;
 				_chapters = value;
+				_childrenView = null;
 
 				OnPropertyChanged("Children");
 				OnPropertyChanged("ChildrenView");
