@@ -265,6 +265,7 @@ public class UserViewsCl : PhdBaseCl<UserViewsCl>, IComparer<UserViewsCl>, IEqua
               UserViewsClass.UserViewsClassInstance.WorkList.Add((UserViewsStruc)S);
             }
             pList.Remove(S);
+            I--;
             break;
           }
         }
