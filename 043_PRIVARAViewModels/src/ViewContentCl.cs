@@ -74,8 +74,7 @@ public class ViewContentCl : PhdBaseCl<ViewContentCl>, IComparer<ViewContentCl>,
     public bool IsVisible { get; set; }
 
     /// <summary>
-    /// Setting this pushes this form's id to the parent as its active form, whether the value is
-    /// true or false.
+    /// Setting this to true pushes this form's id to the parent as its active form.
     /// </summary>
     public bool IsActive
     {
@@ -86,7 +85,7 @@ public class ViewContentCl : PhdBaseCl<ViewContentCl>, IComparer<ViewContentCl>,
         set
         {
             _isActive = value;
-            if (Parent != null)
+            if (Parent != null && value)
             {
                 Parent.ActiveForm = FormsXamlId;
             }
@@ -94,7 +93,7 @@ public class ViewContentCl : PhdBaseCl<ViewContentCl>, IComparer<ViewContentCl>,
     }
 
     /// <summary>
-    /// Like IsActive, any set reports this form as the parent's selected form.
+    /// Like IsActive, setting this to true reports this form as the parent's selected form.
     /// </summary>
     public bool IsSelected
     {
@@ -105,7 +104,7 @@ public class ViewContentCl : PhdBaseCl<ViewContentCl>, IComparer<ViewContentCl>,
         set
         {
             _isSelected = value;
-            if (Parent != null)
+            if (Parent != null && value)
             {
                 Parent.SelectedForm = FormsXamlId;
             }
