@@ -71,12 +71,12 @@ namespace PRIVARA.ViewModels.ViewDialog
             var dict = new Dictionary<object, List<object>>();
             List<object> grouplist = new List<object>();
 
-            // Starting from an empty string, views whose group label is empty join this first
-            // list, which is never put into dict, so they do not show.
+            // The first view always starts a group, so views whose group label is empty are
+            // put into dict like any other group.
             string previousGroup = string.Empty;
             foreach (var item in items)
             {
-                if (item.Key != previousGroup)
+                if (grouplist.Count == 0 || item.Key != previousGroup)
                 {
                     grouplist = new List<object>();
                     previousGroup = item.Key;
