@@ -46,17 +46,14 @@ namespace PRIVARA.ViewModels.ViewModels.CaseList
         public Dictionary<int, DataRow> SelectedCases
         {
             get { return _selectedCases; }
-            // Old rows are cleared before the new set is marked; the first row's state stands for
-            // the whole old set, so rows already deleted are not written to.
+            // Old rows are cleared before the new set is marked; each row's state is checked, so
+            // rows already deleted are not written to.
             set
             {
                 if (_selectedCases != null && _selectedCases.Count > 0)
                 {
-                    var s = _selectedCases.Values.First().RowState;
-                    if (s != DataRowState.Deleted && s != DataRowState.Detached)
-                    {
-                        _selectedCases.Values.ForEach(c => c["IsSelected"] = false);
-                    }
+                    _selectedCases.Values.Where(c => c.RowState != DataRowState.Deleted && c.RowState != DataRowState.Detached)
+                        .ToList().ForEach(c => c["IsSelected"] = false);
 
                 }
                 
@@ -98,6 +95,15 @@ namespace PRIVARA.ViewModels.ViewModels.CaseList
 
         public void SelectCases(IEnumerable<DataRow> rows)
         {
+            SelectCases(rows, PHDWinWPFHelper.ControlKeyIsDown);
+        }
+
+        /// <summary>
+        /// mergeWithSelection is false where the caller already built the whole new selection, as
+        /// SelectGroup does for a Control-click, so a deselected group is not merged back.
+        /// </summary>
+        private void SelectCases(IEnumerable<DataRow> rows, bool mergeWithSelection)
+        {
             if (rows == null)
                 throw new ArgumentNullException();
 
@@ -115,11 +121,11 @@ namespace PRIVARA.ViewModels.ViewModels.CaseList
                 key = r.ItemArray[0], 
                 r 
             }).ToDictionary(x => (int) x.key, x => x.r));
-            if (PHDWinWPFHelper.ControlKeyIsDown)
+            if (mergeWithSelection)
             {
                 // Holding Control merges with the current selection; a case id already selected
-                // would be a duplicate key and throw.
-                SelectedCases = SelectedCases.Append(tempSelectionList).ToDictionary(x => x.Key, x => x.Value);
+                // is kept once.
+                SelectedCases = SelectedCases.Append(tempSelectionList).GroupBy(x => x.Key).ToDictionary(g => g.Key, g => g.First().Value);
             }
             else
             {
@@ -152,7 +158,7 @@ namespace PRIVARA.ViewModels.ViewModels.CaseList
                         // then deselect the group.
                         HashSet<int> groupCaseIds = _caseListData.GetCaseIdsByRow(groupCases);
                         var newCaseSelection = SelectedCases.ToList().Where(selectedCase => !groupCaseIds.Contains(selectedCase.Key)).Select(x => x.Value);
-                        SelectCases(newCaseSelection);
+                        SelectCases(newCaseSelection, false);
                     }
                     else
                     {
@@ -160,7 +166,7 @@ namespace PRIVARA.ViewModels.ViewModels.CaseList
                         List<DataRow> selectedCases = SelectedCases.Values.ToList();
                         selectedCases.AddRange(groupCases);
                         var newSelectedCases = selectedCases.Distinct(_caseComparer);
-                        SelectCases(newSelectedCases);
+                        SelectCases(newSelectedCases, false);
                     }
 
                     // Make the group the last selected group
