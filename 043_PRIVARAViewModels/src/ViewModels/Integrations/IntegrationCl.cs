@@ -117,10 +117,10 @@ namespace PRIVARA.ViewModels.ViewModels.Integrations
                 {
 
                     // Caller-supplied values are replaced first; a token with no supplied value
-                    // becomes empty, so the built-in substitutions below then find nothing for it.
-                    if (values != null && values.Any())
+                    // is left for the built-in substitutions below, and becomes empty after them.
+                    if (values != null && values.TryGetValue(token.Key, out var supplied) && supplied != null)
                     {
-                        output = output.Replace(token.Value, values.FirstOrDefault(v => v.Key == token.Key).Value ?? string.Empty);    
+                        output = output.Replace(token.Value, supplied);    
                     }
 
                     switch (token.Key)
@@ -142,6 +142,11 @@ namespace PRIVARA.ViewModels.ViewModels.Integrations
                             var email = Registry.GetValue(@"HKEY_LOCAL_MACHINE\Software\PRIVARA Consultants\PHDwin\Registration", "Email", string.Empty)?.ToString() ?? string.Empty;
                             output = output.Replace(token.Value, email);
                             break;
+                    }
+
+                    if (values != null && values.Any())
+                    {
+                        output = output.Replace(token.Value, string.Empty);
                     }
 
                 }
