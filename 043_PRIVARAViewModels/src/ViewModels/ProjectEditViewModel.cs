@@ -130,10 +130,9 @@ namespace PRIVARA.ViewModels.ViewModels
             get { return _primaryDiscountFactor * 100; }
             set
             {
-                // Inputs of 1 or more are taken as percentages while not loading, so 10 becomes
-                // 0.1; a value below 1, such as 0.5, is kept as a fraction. While loading, the
-                // stored fraction is taken as is.
-                if (value >= 1 && !_parent.Loading)
+                // Inputs are taken as percentages while not loading, so 10 becomes 0.1 and 0.5
+                // becomes 0.005. While loading, the stored fraction is taken as is.
+                if (!_parent.Loading)
                 {
                     value = value / 100;
                 }
@@ -208,9 +207,8 @@ namespace PRIVARA.ViewModels.ViewModels
             }
             set
             {
-                // Same rule as PrimaryDiscountFactor: 8 becomes 0.08 when not loading, and values
-                // below 1 are kept as given.
-                if (value >= 1 && !_parent.Loading)
+                // Same rule as PrimaryDiscountFactor: 8 becomes 0.08 when not loading.
+                if (!_parent.Loading)
                 {
                     value = value / 100;
                 }
