@@ -64,19 +64,20 @@ namespace PRIVARA.ViewModels
                     // Once loaded, the current item starts at the first category.
                     vm.WorkList.MoveCurrentToFirst();
                     _csVm = vm;
+                    return vm;
                 }
-
-                return _csVm;
             }
         }
         /// <summary>
-        /// Disposes the shared instance and nulls it; it takes no lock, so it can run at the same
-        /// moment as Instance.
+        /// Disposes the shared instance and nulls it; it takes the same lock as Instance.
         /// </summary>
         public static void Clear()
         {
-            _csVm?.Dispose(true);
-             _csVm = null;
+            lock (StopLock)
+            {
+                _csVm?.Dispose(true);
+                _csVm = null;
+            }
         }
         private static object StopLock = new object();
     }
