@@ -95,6 +95,7 @@ namespace PRIVARA.ViewModels
         }
         public CorpQualifierTypeCl() : base()
         {
+            _workStruc = new CorpQualifierTypeStruc();
         }
 
 
@@ -242,8 +243,8 @@ namespace PRIVARA.ViewModels
                         }
                         if (Dirty == RecordStatus.Delete)
                         {
-                            // Looks the struc up through the default wStruct, not this row's data.
-                            wStruct = CorpQualifierTypeClass.CorpQualifierTypeClassInstance.WorkList[wStruct];
+                            // Looks the struc up through this row's data.
+                            wStruct = CorpQualifierTypeClass.CorpQualifierTypeClassInstance.WorkList[(CorpQualifierTypeStruc)this];
                             wStruct.Status = RecordStatus.Delete;
                 CorpQualifierTypeClass.CorpQualifierTypeClassInstance.WorkList.Remove(CorpQualifierTypeClass.CorpQualifierTypeClassInstance.setById(wStruct));
                             // Clears DeletedList after the removal, so it carries no pending
