@@ -63,6 +63,7 @@ namespace PRIVARA.ViewModels
 	                        // never get an empty list.
 	                        _csVm = csVm;
 	                    }
+	                    return _csVm;
 	                }
 	            }
 	            return _csVm;
@@ -70,12 +71,16 @@ namespace PRIVARA.ViewModels
 	    }
 
 	    /// <summary>
-	    /// The next read of Instance builds and loads a fresh instance.
+	    /// The next read of Instance builds and loads a fresh instance. Takes the same lock as
+	    /// Instance.
 	    /// </summary>
 	    public static void Clear()
 	    {
-	        _csVm?.Dispose(true);
-	        _csVm = null;
+	        lock (StopLock)
+	        {
+	            _csVm?.Dispose(true);
+	            _csVm = null;
+	        }
 	    }
 
 	    private bool OnImportCompleted(object sender, PhdEventArgs<string> ea)
@@ -362,9 +367,8 @@ namespace PRIVARA.ViewModels
 		{
 			get
 			{
-				// Values outside 1..3 read back as 2, so mode 4 is stored by the setter but reads
-				// as 2.
-				if (_statVarDisplayMode < 1 || _statVarDisplayMode > 3)
+				// Values outside 1..4 read back as 2.
+				if (_statVarDisplayMode < 1 || _statVarDisplayMode > 4)
 				{
 					_statVarDisplayMode = 2;
 				}
