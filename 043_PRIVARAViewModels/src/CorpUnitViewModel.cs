@@ -242,7 +242,7 @@ namespace PRIVARA.ViewModels
                     }
                     if (Dirty == RecordStatus.Delete)
                     {
-                        workStruc = CorpUnitClass.CorpUnitClassInstance.WorkList[workStruc];
+                        workStruc = CorpUnitClass.CorpUnitClassInstance.WorkList[(CorpUnitStruc)this];
                         workStruc.Status = RecordStatus.Delete;
                         workStruc = CorpUnitClass.CorpUnitClassInstance.setById(workStruc);
                         CorpUnitClass.CorpUnitClassInstance.WorkList.Remove(workStruc);
