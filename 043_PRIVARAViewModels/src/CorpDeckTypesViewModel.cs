@@ -264,7 +264,7 @@ namespace PRIVARA.ViewModels
 
                     if (Dirty == RecordStatus.Delete)
                     {
-                        cs = CorpDeckTypesClass.CorpDeckTypesClassInstance.WorkList[cs];
+                        cs = CorpDeckTypesClass.CorpDeckTypesClassInstance.WorkList[(CorpDeckTypesStruc)this];
                         cs.Status = RecordStatus.Delete;
                         // The result of setById is removed from WorkList, and DeletedList is
                         // emptied afterwards.
