@@ -277,7 +277,7 @@ namespace PRIVARA.ViewModels
 
                     if (this.Dirty == RecordStatus.Delete)
                     {
-                        structLp = ProjIdCodeEntryClass.ProjIdCodeEntryClassInstance.WorkList[structLp];
+                        structLp = ProjIdCodeEntryClass.ProjIdCodeEntryClassInstance.WorkList[(ProjIdCodeEntryStruc)this];
                         structLp.Status = RecordStatus.Delete;
                         ProjIdCodeEntryClass.ProjIdCodeEntryClassInstance.WorkList.Remove(ProjIdCodeEntryClass.ProjIdCodeEntryClassInstance.setById(structLp));
                         ProjIdCodeEntryClass.ProjIdCodeEntryClassInstance.WorkList.DeletedList.Clear();
