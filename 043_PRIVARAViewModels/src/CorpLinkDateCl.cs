@@ -300,10 +300,9 @@ namespace PRIVARA.ViewModels {
                     default:
                         break;
                 };
-                // x starts as an empty struct, so for a deleted record the WorkList lookup uses a
-                // struct whose fields are all default, not this record's key.
+                // For a deleted record the WorkList lookup uses this record's key.
                 if (Dirty == RecordStatus.Delete) {
-                    x = PRIVARA.PhdSql.Tables.Corp.CorpLinkDateClass.CorpLinkDateClassInstance.WorkList[x];
+                    x = PRIVARA.PhdSql.Tables.Corp.CorpLinkDateClass.CorpLinkDateClassInstance.WorkList[(CorpLinkDateStruc)this];
                     x.Status = RecordStatus.Delete;
                     PRIVARA.PhdSql.Tables.Corp.CorpLinkDateClass.CorpLinkDateClassInstance.WorkList.Remove(PRIVARA.PhdSql.Tables.Corp.CorpLinkDateClass.CorpLinkDateClassInstance.setById(x));
                     PRIVARA.PhdSql.Tables.Corp.CorpLinkDateClass.CorpLinkDateClassInstance.WorkList.DeletedList.Clear();
