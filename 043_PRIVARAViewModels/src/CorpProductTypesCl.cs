@@ -91,7 +91,7 @@ namespace PRIVARA.ViewModels
 
       public CorpProductTypesCl()
       {
-
+         _workStruc = new CorpProductTypesStruc();
       }
 
       /// <summary> Explicit conversion from CorpProductTypesStruc to CorpProductTypesCl </summary>
