@@ -79,6 +79,7 @@ namespace PRIVARA.ViewModels
 
 		public CustomViewCl()
 		{
+			_workStruc = new CustomViewStruc();
 		}
 		public static explicit operator CustomViewCl(CustomViewStruc x)
 		{
