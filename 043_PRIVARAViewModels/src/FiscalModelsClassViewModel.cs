@@ -92,8 +92,8 @@ namespace PRIVARA.ViewModels
             FiscalModelsCl tempNode = SelectedFiscalModel;
             while (tempNode.ParentId > 0)
             {
-                SelectedModelTree.Insert(0, tempNode);
                 tempNode = (FiscalModelsCl)tempNode.Parent;
+                SelectedModelTree.Insert(0, tempNode);
 
             }
         }
@@ -646,6 +646,7 @@ namespace PRIVARA.ViewModels
             get => _modelsChanged;
             set
             {
+                _modelsChanged = value;
                 if (!value) return;
 
                 Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new DispatcherOperationCallback(delegate
@@ -1020,7 +1021,7 @@ namespace PRIVARA.ViewModels
                             LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Debug, 0, 0, "FiscalModelsClassViewModel.OnModelPropertyChanged", new StackFrame(0, true).GetFileLineNumber(), CaseEco.Instance.LastError);
                         // Turning on SumAcrossCases is copied to the formula's antecedents in the
                         // same model so that a summed result never depends on an unsummed input.
-                        if (e.PropertyName == "SumAcrossCases" && formChanged.SumAcrossCases && formChanged.Dependants.Any())
+                        if (e.PropertyName == "SumAcrossCases" && formChanged.SumAcrossCases && formChanged.Antecedents.Any())
                         {
                             var toList = formChanged.Parent.FormulaList.Where(f => formChanged.Antecedents.Contains(f.Label)).ToList();
                             foreach (var f in toList)
@@ -2806,12 +2807,15 @@ namespace PRIVARA.ViewModels
         }
 
         /// <summary>
-        /// A model cannot be dropped on itself or on its current parent, nor where a sibling
-        /// already has the same label.
+        /// A model cannot be dropped on itself, on its current parent or on one of its own
+        /// descendants, nor where a sibling already has the same label.
         /// </summary>
         private bool IsModelMoveAllowed(FiscalModelsCl targetModel, FiscalModelsCl sourceModel)
         {
             if (targetModel == sourceModel || targetModel == sourceModel.Parent)
+                    return false;
+            for (var anc = targetModel.Parent; anc != null; anc = anc.Parent)
+                if (ReferenceEquals(anc, sourceModel))
                     return false;
             
             var currentBranchModel = targetModel;
@@ -3259,6 +3263,7 @@ namespace PRIVARA.ViewModels
                         DetachSourceModelFromParent(sourceModel, sourceModel.Parent);
                         tempModel.ChildModels.Remove(sourceModel);
                         SafeRefresh(tempModel.ChildModelsView);
+                        sourceModel.Parent = null;
                     }
                     WorkList.Add(sourceModel);
                     sourceModel.UpdateStruc(FiscalModelsClass.FiscalModelsClassInstance.setById(sourceModel), true);
@@ -3928,8 +3933,9 @@ namespace PRIVARA.ViewModels
                 }
                 else
                 {
-                    if (model.ChildModels.Any())
-                        return GetStaticVariableLinkDate(model.ChildModels, pModelId, pStatVarId);
+                    var found = model.ChildModels.Any() ? GetStaticVariableLinkDate(model.ChildModels, pModelId, pStatVarId) : null;
+                    if (found != null)
+                        return found;
                 }
             }
             return null;
@@ -3948,8 +3954,9 @@ namespace PRIVARA.ViewModels
                 }
                 else
                 {
-                    if (model.ChildModels.Count > 0)
-                        return GetStaticVariableLinkDate(model.ChildModels, pModelId, pStatVarId);
+                    var found = model.ChildModels.Count > 0 ? GetStaticVariableLinkDate(model.ChildModels, pModelId, pStatVarId) : null;
+                    if (found != null)
+                        return found;
                 }
             }
             return null;
@@ -4224,16 +4231,17 @@ namespace PRIVARA.ViewModels
                 for (var rowCount = 0; rowCount < par.childModels.Count; rowCount++)
                 {
                     var item = par.childModels[rowCount];
-                    if (item.childModels.Find(x => x.ModelCashTemplateId == struc.ParentId) != null)
+                    var parItem = item.childModels.Find(x => x.ModelCashTemplateId == struc.ParentId);
+                    if (parItem != null)
                     {
-                        var modFind = item.childModels.Find(x => x.ModelCashTemplateId == struc.ModelCashTemplateId);
+                        var modFind = parItem.childModels.Find(x => x.ModelCashTemplateId == struc.ModelCashTemplateId);
                         if (modFind != null)
                         {
-                            var index = item.childModels.IndexOf(modFind);
-                            item.childModels[index] = struc;
+                            var index = parItem.childModels.IndexOf(modFind);
+                            parItem.childModels[index] = struc;
                         }
                         else
-                            item.childModels.Add(struc);
+                            parItem.childModels.Add(struc);
                         return true;
                     }
                 }
@@ -4281,7 +4289,7 @@ namespace PRIVARA.ViewModels
         {
             if (par.ModelCashTemplateId == struc.ParentId)
             {
-                var modFind = par.childModels.Find(x => x.ModelCashTemplateId == struc.ParentId);
+                var modFind = par.childModels.Find(x => x.ModelCashTemplateId == struc.ModelCashTemplateId);
                 if (modFind != null)
                     par.childModels.Remove(modFind);
                 return true;
@@ -4291,11 +4299,12 @@ namespace PRIVARA.ViewModels
                 for (var rowCount = 0; rowCount < par.childModels.Count; rowCount++)
                 {
                     var item = par.childModels[rowCount];
-                    if (item.childModels.Find(x => x.ModelCashTemplateId == struc.ParentId) != null)
+                    var parItem = item.childModels.Find(x => x.ModelCashTemplateId == struc.ParentId);
+                    if (parItem != null)
                     {
-                        var modFind = item.childModels.Find(x => x.ModelCashTemplateId == struc.ParentId);
+                        var modFind = parItem.childModels.Find(x => x.ModelCashTemplateId == struc.ModelCashTemplateId);
                         if (modFind != null)
-                            item.childModels.Remove(modFind);
+                            parItem.childModels.Remove(modFind);
                         return true;
                     }
                 }
@@ -4307,7 +4316,7 @@ namespace PRIVARA.ViewModels
                         for (var chCount = 0; chCount < item.childModels.Count; chCount++)
                         {
                             var chItem = item.childModels[chCount];
-                            if (UpdateDalListDrillDown(chItem, struc))
+                            if (RemoveFromDalListDrillDown(chItem, struc))
                                 return true;
                         }
                     }
