@@ -78,7 +78,7 @@ namespace PRIVARA.ViewModels.GridEditor
 				OnPropertyChanged( "SelectedIdCodeOption1" );
 				// A BaseColumnId of -1 means no column here, so the later choices are reset to the
 				// first option. Choosing none at level 1 clears levels 2 and 3.
-				if ( value.BaseColumnId == -1 )
+				if ( value?.BaseColumnId == -1 )
 				{
 					SelectedIdCodeOption2 = DataHelper.IdCodeOptions.FirstOrDefault();
 					SelectedIdCodeOption3 = DataHelper.IdCodeOptions.FirstOrDefault();
@@ -94,7 +94,7 @@ namespace PRIVARA.ViewModels.GridEditor
 				DataHelper.SelectedIdCodeOption2 = value;
 				OnPropertyChanged( "SelectedIdCodeOption2" );
 				// Same cascade as option 1, but only option 3 depends on option 2.
-				if ( value.BaseColumnId == -1 )
+				if ( value?.BaseColumnId == -1 )
 				{
 					SelectedIdCodeOption3 = DataHelper.IdCodeOptions.FirstOrDefault();
 				}
