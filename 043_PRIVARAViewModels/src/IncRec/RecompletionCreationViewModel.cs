@@ -143,6 +143,10 @@ namespace PRIVARA.ViewModels.IncRec
 				// saves.
 				if(_iRRStruct.Classification == value || value == null) return;
 				_iRRStruct.Classification = value;
+				_categories = _recompletionsDAL.readCategories(value);
+				_subcategories = _recompletionsDAL.readSubCategories(value, _iRRStruct.Category);
+				OnPropertyChanged("Categories");
+				OnPropertyChanged("Subcategories");
 				// IsFromSelectAll and IsLoading suppress the save so bulk or initial assignments
 				// do not call updateAllChildCases for each row.
 				if(!IsFromSelectAll && !IsLoading)
@@ -415,7 +419,7 @@ namespace PRIVARA.ViewModels.IncRec
 
 		/// <summary>
 		/// Categories and subcategories are read for the struct's classification and category at
-		/// construction time, and the shown code does not reread them afterwards.
+		/// construction time; the Classification setter rereads them.
 		/// </summary>
 		void GetComboboxLists()
 		{
