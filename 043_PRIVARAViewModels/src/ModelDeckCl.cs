@@ -828,13 +828,12 @@ namespace PRIVARA.ViewModels
                 : ModelDeckSegmentList.Count + 1;
 
             int id = -1;
-            // Unlike AddNewSegment, this has no empty-list check. Max on an empty collection
-            // throws. InsertNewSegment only reaches it when the list is not empty.
+            // As in AddNewSegment, the id is one below the lowest id present, or -1 when no id is
+            // negative. Unlike AddNewSegment, this has no empty-list check. Min on an empty
+            // collection throws. InsertNewSegment only reaches it when the list is not empty.
             if (ModelDeckSegmentList != null)
             {
-                id = ModelDeckSegmentList.Max(x => x.ModelDeckSegmentId);
-                id++;
-                id *= -1;
+                id = Math.Min(ModelDeckSegmentList.Min(x => x.ModelDeckSegmentId), 0) - 1;
             }
 
             ModelDeckSegmentCl newSegment = new ModelDeckSegmentCl(this)
