@@ -636,8 +636,8 @@ namespace PRIVARA.ViewModels
         {
             for (int i = 0; i < workList.Count; i++)
             {
-                // Each entry is disposed at the end of its loop pass while it stays in the list.
-                using (MctStaticVariablesCl work = workList[i])
+                // Each entry stays in the list and in use after its loop pass.
+                MctStaticVariablesCl work = workList[i];
                 {
 
                     if (work == null)
