@@ -134,14 +134,14 @@ namespace PRIVARA.ViewModels
         public static explicit operator ModelBalancePoolCl(ModelBalancePoolStruc x)
         {
             // The label and path come from the template named by the record's ModelCashTemplateId,
-            // so that template is expected to be found.
+            // and both stay null when no such template is found.
             if(x == null) throw new InvalidOperationException();
             var labels = FiscalModelsClassViewModel.GetById(x.ModelCashTemplateId);
             return new ModelBalancePoolCl
             {
                 _workStruc = x,
-                ModelLabel = labels.Label,
-                FullPath = labels.TreePath,
+                ModelLabel = labels?.Label,
+                FullPath = labels?.TreePath,
             };
         }
 
@@ -498,13 +498,12 @@ namespace PRIVARA.ViewModels
 
         private SortableObservableCollection<ModelBalancePoolCl> GetById(int pModelTemplateId, ModelBalancePoolViewModel parent)
         {
-            SortableObservableCollection<ModelBalancePoolCl> list = new SortableObservableCollection<ModelBalancePoolCl>();
             SortableObservableCollection<ModelBalancePoolCl> source = new SortableObservableCollection<ModelBalancePoolCl>(WorkList.Where(x => x.ModelCashTemplateId == pModelTemplateId && x.Dirty != RecordStatus.Delete));
             for(int i = 0; i < source.Count; i++)
             {
-                ((ModelBalancePoolCl)source[i].WorkStruc).ParentPoolVm = parent;
+                source[i].ParentPoolVm = parent;
             }
-            return list;
+            return source;
         }
 
         public override ModelBalancePoolCl this[ModelBalancePoolCl index]
