@@ -289,9 +289,9 @@ namespace PRIVARA.ViewModels
             {
                 // clear out old data
                 pList.Clear();
-                // Emptying the table list before the copy leaves the loop below with no records to
+                // Re-reading the table list before the copy gives the loop below current records to
                 // read.
-                ProjectScenarioClass.ProjectScenarioClassInstance.WorkList.Clear();
+                ProjectScenarioClass.ProjectScenarioClassInstance.getAll();
 
                 // copy to the list
                 foreach (ProjectScenarioStruc lrec in PhdSql.Tables.Projects.ProjectScenarioClass.ProjectScenarioClassInstance.WorkList
