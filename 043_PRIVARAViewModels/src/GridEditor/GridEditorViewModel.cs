@@ -428,9 +428,8 @@ namespace PRIVARA.ViewModels.GridEditor
 			 *  grid editor.
 			 */
 			var row = rows[0];
-			// Maps a table row index to a DefaultView index. This holds only while the default
-			// view is unsorted and unfiltered.
-			var rowView = CaseData.Table.DefaultView[CaseData.Table.Rows.IndexOf( row )];
+			// The view entry is found by its row, so a sorted or filtered view does not shift it.
+			var rowView = CaseData.Table.DefaultView.Cast<DataRowView>().FirstOrDefault( v => v.Row == row );
 
 			/*
 			 * Delete the existing case
