@@ -358,12 +358,19 @@ namespace PRIVARA.ViewModels.SortFilter.Editing
 				var selectedItem = selectedAttributes[index];
 				var containerAttribute = Attributes.FirstOrDefault(x => x.SubTotals.Contains(selectedItem));
 				if (containerAttribute == null) continue;
+				var subTotalIndex = containerAttribute.SubTotals.IndexOf(selectedItem);
 				containerAttribute.SubTotals.Remove(selectedItem);
 				if (containerAttribute.SubTotals.Count == 0)
 					CollapseAttribute(containerAttribute);
 				var fieldName = selectedItem.Label;
 				if (Fields.FieldGroups.SelectMany(x => x.Fields).FirstOrDefault(x => x.Label == fieldName) == null) continue;
 				var attribute = _data.MoveSubTotalToAttribute(selectedItem, containerAttribute, this, Attributes.IndexOf(containerAttribute) + 1);
+				if (attribute == null)
+				{
+					// Its column cannot be a sort field, so it stays under its parent.
+					containerAttribute.SubTotals.Insert(subTotalIndex, selectedItem);
+					continue;
+				}
 				var nextIndex = Attributes.IndexOf(containerAttribute) + 1;
 				Attributes.Insert(nextIndex, attribute);
 			}
