@@ -630,6 +630,7 @@ namespace PRIVARA.ViewModels.SortFilter.Misc
                 foreach (SortSubTotalViewModel subTotal in subTotals.OfType<SortSubTotalViewModel>().ToList())
                 {
                     SortAttributeViewModel parent = GetParentAttribute(subTotal);
+                    int subTotalIndex = parent.SubTotals.IndexOf(subTotal);
                     
                     // Removing the subtotal happens before the collapse check, so a parent left
                     // with no subtotals is collapsed.
@@ -644,7 +645,11 @@ namespace PRIVARA.ViewModels.SortFilter.Misc
                     if (_editor.Attributes.All(attribute => attribute.ColumnId != subTotal.ColumnId))
                     {
                         SortAttributeViewModel newAttribute = _dataHelper.MoveSubTotalToAttribute(subTotal, parent, _editor, -1);
-                        _editor.Attributes.Add(newAttribute);
+                        // Null when its column cannot be a sort field; it then stays under its parent.
+                        if (newAttribute != null)
+                            _editor.Attributes.Add(newAttribute);
+                        else
+                            parent.SubTotals.Insert(subTotalIndex, subTotal);
                     }
                     else
                     {
@@ -823,6 +828,7 @@ namespace PRIVARA.ViewModels.SortFilter.Misc
                                         }
                                     }
                                     SortAttributeViewModel parent = GetParentAttribute(subTotal);
+                                    int subTotalIndex = parent.SubTotals.IndexOf(subTotal);
                                     parent.SubTotals.Remove(subTotal);
                                     // A parent left with no subtotals is collapsed.
                                     if (parent.SubTotals.Count == 0)
@@ -837,7 +843,11 @@ namespace PRIVARA.ViewModels.SortFilter.Misc
                                         int newAttributeIndex = _editor.Attributes.IndexOf(targetAttribute);
                                         newAttributeIndex += insertAvoid;
                                         SortAttributeViewModel newAttribute = _dataHelper.MoveSubTotalToAttribute(subTotal, parent, _editor, newAttributeIndex);
-                                        _editor.Attributes.Insert(newAttributeIndex, newAttribute);
+                                        // Null when its column cannot be a sort field; it then stays under its parent.
+                                        if (newAttribute != null)
+                                            _editor.Attributes.Insert(newAttributeIndex, newAttribute);
+                                        else
+                                            parent.SubTotals.Insert(subTotalIndex, subTotal);
                                     }
                                     else
                                     {
