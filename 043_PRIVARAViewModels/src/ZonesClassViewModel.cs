@@ -559,8 +559,10 @@ namespace PRIVARA.ViewModels
                 _workList.CollectionView.Filter = FieldFilter;
             }
 
-            // Throws if the database holds no fields.
-            SelectedNotes = new object[] { _workList.First() };
+            // The selection is left as it is if the database holds no fields.
+            var firstField = _workList.FirstOrDefault();
+            if (firstField != null)
+                SelectedNotes = new object[] { firstField };
         }
 
         public override void Save()
