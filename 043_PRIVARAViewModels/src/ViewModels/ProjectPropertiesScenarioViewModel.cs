@@ -51,13 +51,19 @@ namespace PRIVARA.ViewModels.ViewModels
 
         public void Load(int pId, bool pLoad)
         {
-            // if pLoad true then Load() will turn on Loading.
+            // Does nothing while any load is in progress; with pLoad true, Loading is on while the
+            // list is reloaded.
+            if (Loading != 0)
+            {
+                return;
+            }
+
             if (pLoad)
             {
                 IncLoading();
             }
 
-            Load(pId);
+            ReloadList(pId);
 
             if (pLoad)
             {
@@ -67,13 +73,17 @@ namespace PRIVARA.ViewModels.ViewModels
 
         public void Load(int pId)
         {
-            // Does nothing while any load is in progress. So with pLoad true, the counter raised
-            // in Load(int, bool) makes this return before reloading.
+            // Does nothing while any load is in progress.
             if (Loading != 0)
             {
                 return;
             }
 
+            ReloadList(pId);
+        }
+
+        private void ReloadList(int pId)
+        {
             _workList.Clear();
             WorkStruct.LoadList(_workList, pId);
 
