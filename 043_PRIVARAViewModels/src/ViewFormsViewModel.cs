@@ -466,7 +466,11 @@ namespace PRIVARA.ViewModels
             get
             {
                 var x = new ViewFormsCl();
-                Load();
+                // Loads only when the list is empty, as GetById does, so unsaved edits are kept.
+                if (_workList.Count == 0)
+                {
+                    Load();
+                }
                 foreach (var myObject in _workList.Where(t => t.FormsXamlId == index.FormsXamlId))
                 {
                     x = myObject;
