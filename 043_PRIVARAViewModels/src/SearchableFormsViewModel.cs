@@ -94,9 +94,10 @@ namespace PRIVARA.ViewModels
                     CurrentCaseCl.Instance.FiscalTerms.Add(item.item);
                     continue;
                 }
-                // A new list is started only when the group name changes. Because of the sort
-                // above, grpList.Add never sees the same key twice.
-                if (item.GroupLabel != lastGroupName)
+                // A new list is started for the first form and when the group name changes, so
+                // forms with an empty group label are shown too. Because of the sort above,
+                // grpList.Add never sees the same key twice.
+                if (formList.Count == 0 || item.GroupLabel != lastGroupName)
                 {
                     formList = new List<object>();
                     lastGroupName = item.GroupLabel;
