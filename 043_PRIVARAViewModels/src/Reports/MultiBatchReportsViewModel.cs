@@ -392,12 +392,12 @@ namespace PRIVARA.ViewModels.Reports
                             otherGroup.IsSelected = false;
                         }
                         // New groups get Id -1, which SaveChanges treats as a new record, and
-                        // Admin protection. They go to the top, selected and expanded.
-                        BatchReportGroups.Insert(0, new BatchReportGroup(this, -1, viewModel.EditBatchReportLabel, RunBatchReportCommand, ProtectionLevels.PRIVARA, true) {IsExpanded = true, IsSelected = true});
+                        // Public protection. They go to the top, selected and expanded.
+                        BatchReportGroups.Insert(0, new BatchReportGroup(this, -1, viewModel.EditBatchReportLabel, RunBatchReportCommand, ProtectionLevels.Public, true) {IsExpanded = true, IsSelected = true});
                     }
                     else
                     {
-                        BatchReportGroups.Add(new BatchReportGroup(this, -1, viewModel.EditBatchReportLabel, RunBatchReportCommand, ProtectionLevels.PRIVARA, true) { IsExpanded = true, IsSelected = true });
+                        BatchReportGroups.Add(new BatchReportGroup(this, -1, viewModel.EditBatchReportLabel, RunBatchReportCommand, ProtectionLevels.Public, true) { IsExpanded = true, IsSelected = true });
                     }
                 }
                 else
