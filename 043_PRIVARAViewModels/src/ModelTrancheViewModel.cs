@@ -233,7 +233,11 @@ namespace PRIVARA.ViewModels
                 SelectedTranche = null;
             mt.ParentTrancheVm = null;
             if (mt.Dirty == RecordStatus.Insert)
+            {
                 WorkList.Remove(mt);
+                ModelTrancheClass.ModelTrancheClassInstance.WorkList.Remove((ModelTrancheStruc)mt);
+                mt.Dirty = RecordStatus.Clean;
+            }
             else
             {
                 mt.Dirty = RecordStatus.Delete;
