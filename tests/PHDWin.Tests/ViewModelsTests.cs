@@ -6,13 +6,17 @@ using System.Data;
 using System.Linq;
 using System.Reflection;
 using PRIVARA.Common;
+using PRIVARA.Constants;
 using PRIVARA.EventManager;
+using PRIVARA.PhdSql.CreateDal;
 using PRIVARA.PHD.EcoEngine;
 using PRIVARA.PhdSql.Tables.Corp;
 using PRIVARA.ViewModels;
 using PRIVARA.ViewModels.CaseList;
 using PRIVARA.ViewModels.Classes;
 using PRIVARA.ViewModels.Flyout;
+using PRIVARA.ViewModels.MergeWizard;
+using PRIVARA.ViewModels.Reports;
 using Xunit;
 
 namespace PHDWin.Tests
@@ -142,6 +146,109 @@ namespace PHDWin.Tests
             search.SearchString = "A+B";
 
             Assert.Equal(1, search.ResultCount);
+        }
+
+        [Fact]
+        public void FormViewModel_ClosingWithoutAClosingCallbackIsNotVetoed()
+        {
+            var form = new PRIVARA.ViewModels.Forms.FormViewModel();
+
+            Assert.True(form.SendClosingNotification());
+        }
+
+        [Fact]
+        public void GlobalEditorDateStep_DayFirstCultureStoresTheDateAsTyped()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-GB");
+            try
+            {
+                // Steps are read from the database by the option loader; here their internal setters are set by reflection.
+                var step = new PRIVARA.GlobalEditor.GeActionStep();
+                typeof(PRIVARA.GlobalEditor.GeActionStep).GetProperty("ActionStepType").SetValue(step, PRIVARA.GlobalEditor.ActionStepTypeEnum.Date);
+                typeof(PRIVARA.GlobalEditor.GeActionStep).GetProperty("StepValue").SetValue(step,
+                    new List<PRIVARA.GlobalEditor.GeStepItem> { new PRIVARA.GlobalEditor.GeStepItem { ItemLabel = "Date" } });
+                var editor = new PRIVARA.ViewModels.GlobalEditor.EditorViewModel(step, "SetDate");
+
+                editor.Value = "05/03/2024";
+
+                Assert.Equal("05/03/2024", step.StepResult.ItemValue);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void MergeMatchOption_ChildAlreadyOnWhenParentTurnsOnStillUpdatesTheParentOnItsNextChange()
+        {
+            // As SelectMergeOptionsStepViewModel builds a group with its options.
+            var group = new MergeMatchOptionViewModel { OptionLabel = "Group" };
+            var memos = new MergeMatchOptionViewModel { OptionLabel = "Memos", Parent = group };
+            var history = new MergeMatchOptionViewModel { OptionLabel = "History", Parent = group };
+            group.ChildOptions.Add(memos);
+            group.ChildOptions.Add(history);
+            history.IsAttributeOverWrittenDuringMerge = false;
+            group.IsAttributeOverWrittenDuringMerge = true;
+
+            memos.IsAttributeOverWrittenDuringMerge = false;
+
+            Assert.Null(group.IsAttributeOverWrittenDuringMerge);
+        }
+
+        [Fact]
+        public void ReportDefinitionDataDispose_LeavesTheYearAndMonthOptionsOfAnInstanceStillHeld()
+        {
+            phdSqlDalCl.CreatePhdSqlDal(new PhdSqlConnStrCl("127.0.0.1,1", "db", "u", "p"));
+            var held = ReportDefinitionData.Instance;
+
+            held.Dispose();
+
+            Assert.Equal("All Years", held.GetYearString(-1));
+            Assert.Equal(new[] { "No Monthly" }, held.GetValidMonths(0));
+        }
+
+        [Fact]
+        public void AnnualDiscountRate_HalfPercentEnteredOutsideLoadIsStoredAsAPercentage()
+        {
+            var rate = new PRIVARA.ViewModels.ViewModels.AnnualDiscountRates(PRIVARA.ViewModels.ViewModels.ProjectPropertiesViewModel.Instance);
+
+            rate.Value = 0.5;
+
+            Assert.Equal(0.5, rate.Value, 10);
+        }
+
+        [Fact]
+        public void IntegrationArgs_SuppliedReportIdKeepsTheBuiltInServerName()
+        {
+            PRIVARA.PhdSql.CreateDal.phdSqlDalCl.CreatePhdSqlDal(new PRIVARA.Constants.PhdSqlConnStrCl("127.0.0.1,1", "db", "u", "p"));
+            var server = PRIVARA.PhdSql.CreateDal.phdSqlDalCl.GetDefaultConnStr().SrvLabel;
+            var integration = new PRIVARA.ViewModels.ViewModels.Integrations.IntegrationCl(
+                new Dictionary<PRIVARA.Constants.Integration.TokenType, string> { { PRIVARA.Constants.Integration.TokenType.ReportId, "7" } })
+            {
+                CmdArgs = "-S #server name# -r #reportId#"
+            };
+
+            Assert.Equal("-S " + server + " -r 7", integration.CmdArgs);
+        }
+
+        [Fact]
+        public void CaseSelection_ReplacingASelectionWhoseFirstRowWasDeletedClearsTheLiveRows()
+        {
+            var table = new DataTable();
+            table.Columns.Add("CaseCaseId", typeof(int));
+            table.Columns.Add("IsSelected", typeof(bool));
+            var deleted = table.Rows.Add(1, false);
+            var live = table.Rows.Add(2, false);
+            table.AcceptChanges();
+            var provider = new PRIVARA.ViewModels.ViewModels.CaseList.CaseListSelectionProvider(CaseListDataUtilities.Instance) { FireChangedEvents = false };
+            provider.SelectedCases = new Dictionary<int, DataRow> { { 1, deleted }, { 2, live } };
+            deleted.Delete();
+
+            provider.SelectedCases = new Dictionary<int, DataRow>();
+
+            Assert.False((bool)live["IsSelected"]);
         }
     }
 }
