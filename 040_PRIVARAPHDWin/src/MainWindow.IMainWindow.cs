@@ -32,7 +32,7 @@ namespace PRIVARA.PHDWin
     public partial class MainWindow : XamRibbonWindow, IMainWindow, IReloadCase, IGraphLoader, IDockParent, IDialogMainWindow, IMainWindowCaseList
     {
 
-        // The window is built by the one constructor in MainWindow.7.xaml.cs, which also sets
+        // The window is built by the one constructor in MainWindow.Constructor.cs, which also sets
         // the DataContext to the window before InitializeComponent, so XAML bindings to window
         // properties resolve on first load. Projects is filled by UpdateProjectBox.
 
