@@ -12,7 +12,7 @@ namespace PRIVARA.Merge
     public partial class MergeCaseMatchingCls 
     {
         //==========================================================================================================
-        //TFS# 8063 (11.13.17): Incremental X-mart table selections - Add SQL Script (All look at case)
+        //Incremental X-mart table selections - Add SQL Script (All look at case)
         public bool Add_TRGIncrementalsCaseValues(IPhdAdo phdAdoSource, IPhdAdo phdAdo, string sSourceServerDBName, 
             string[,] s2DArr_CaseIDsAll, string sSourceCorpScenId, string sTargetCorpScenId, int iTargetProjProjectId, int iSourceProjProjectId)
         {

@@ -337,7 +337,7 @@ namespace PRIVARA.Merge
             }
         }
 
-        //Added on 17-09-2021, #984: To check the Existing details of SRC Merging object in 2DArr.
+        //Added on 17-09-2021: To check the Existing details of SRC Merging object in 2DArr.
         /// <summary>
         /// Loads the2 d arr_ existingin SRC list.
         /// </summary>

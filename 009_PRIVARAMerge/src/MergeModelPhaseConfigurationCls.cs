@@ -569,7 +569,6 @@ namespace PRIVARA.Merge
             }
         }
 
-        // Task 4986 
         public static bool ComparePhaseConfigProducts_WthDiffTypeOff
         (string sPhsConfigIDSRC, DataTable dtTempMergeCorp_CorpProd_WthDiffTypeOff,
          IPhdAdo phdAdoSource, IPhdAdo phdAdoTarget, string sSourceServerDBName)
@@ -826,7 +825,6 @@ namespace PRIVARA.Merge
 
 
 
-                        // Task 5048 
                         sSqlCmd = "Insert into Model.PhaseConfiguration" +
                             " (Label,MajorPhaseId,MinorPhaseId,IsDefault,DoNotDelete,PhaseAttribute) Values" +
                             "('" + EscapeSqlLiteral(sModified_ModelPhaseConfigLbl) + "', " +
@@ -836,7 +834,6 @@ namespace PRIVARA.Merge
                             iDoNotDelete.ToString() + "','" +
                             iPhaseAttribute.ToString() + "')";
                         phdAdoTarget.ExecuteNonQuery(sSqlCmd);
-                        // End Task 5048 
 
                         // this is for the Case SRCModelPhaseConfigIDs
                         new DataTable();

@@ -497,7 +497,7 @@ namespace loadDataReader
                             }
                             if (cnt > 0.000001d)
                             {
-                                //'first check if fiscal model already exists with this name Bug 473/1109
+                                //'first check if fiscal model already exists with this name
                                 baseStr = tpctStr;
                                 sqlStr = "select top 1 Label from model.CashTemplate t where t.ParentId = 78 and t.Label like '" + ((string)baseStr).Replace("'", "''") + "%' order by len(Label) desc, Label desc";
                                 tpctStr = RTLProcs.CLIP(par.QuerySingleString(sqlStr));

@@ -299,7 +299,6 @@ namespace PRIVARA.PhdSql.CaseList
     /// The price qualifiers list.
     /// </summary>
     /// <value>The price qualifiers list.</value>
-    /// <remarks>Issue 20347</remarks>
     internal List<C_ListOperStruc> PriceQualifiersList
     {
       get
@@ -315,7 +314,6 @@ namespace PRIVARA.PhdSql.CaseList
     /// The expense qualifiers list.
     /// </summary>
     /// <value>The expense qualifiers list.</value>
-    /// <remarks>Issue 20347</remarks>
     internal List<C_ListOperStruc> ExpenseQualifiersList
     {
       get
@@ -331,7 +329,6 @@ namespace PRIVARA.PhdSql.CaseList
     /// The projection qualifiers list.
     /// </summary>
     /// <value>The projection qualifiers list.</value>
-    /// <remarks>Issue 20347</remarks>
     internal List<C_ListOperStruc> ProjectionQualifiersList
     {
       get
@@ -347,7 +344,6 @@ namespace PRIVARA.PhdSql.CaseList
     /// The ownership qualifiers list.
     /// </summary>
     /// <value>The ownership qualifiers list.</value>
-    /// <remarks>Issue 20347</remarks>
     internal List<C_ListOperStruc> OwnershipQualifiersList
     {
       get
@@ -363,7 +359,6 @@ namespace PRIVARA.PhdSql.CaseList
     /// The investment qualifiers list.
     /// </summary>
     /// <value>The investment qualifiers list.</value>
-    /// <remarks>Issue 20347</remarks>
     internal List<C_ListOperStruc> InvestmentQualifiersList
     {
       get
@@ -379,7 +374,6 @@ namespace PRIVARA.PhdSql.CaseList
     /// The shrinkage qualifiers list.
     /// </summary>
     /// <value>The shrinkage qualifiers list.</value>
-    /// <remarks>Issue 20347</remarks>
     internal List<C_ListOperStruc> ShrinkageQualifiersList
     {
       get
@@ -395,7 +389,6 @@ namespace PRIVARA.PhdSql.CaseList
     /// The Fiscal model qualifiers list.
     /// </summary>
     /// <value>The Fiscal model qualifiers list.</value>
-    /// <remarks>Issue 20347</remarks>
     internal List<C_ListOperStruc> FiscalModelQualifiersList
     {
       get

@@ -284,7 +284,7 @@ namespace PRIVARA.PhdSql.CreateDal
             key.id = id;
 
             // remove the dal from our list
-            // PDC-381: v3.1 memory leak
+            // v3.1 memory leak
             //   lock our list to prevent this from happening:
             //   Tech support has a theory that the adoList could be destroyed as
             //   the call to BinarySearch is being executed.

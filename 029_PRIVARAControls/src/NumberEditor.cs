@@ -242,7 +242,7 @@ namespace PRIVARA.Controls
         /// </summary>
         private bool _correctingInvalidTextChange;
 
-        // This is a fix for IP-8398 and TR-1352. If an instance of NumberEditor is first applied to
+        // If an instance of NumberEditor is first applied to
         // RichTextBoxText being edited in-place, e.g. when dragging it over an existing text,
         // then funny things happen - unless we StartEditMode (allow the edit to happen) on DragEnter)
         private bool _enteringEditModeFromDragDropAction;
@@ -456,7 +456,7 @@ namespace PRIVARA.Controls
 
         protected override void OnPreviewKeyDown(KeyEventArgs e)
         {
-            // IP-4200: support arrow keys to increment/decrement number
+            // Support arrow keys to increment/decrement number
             if (this.IsInEditMode)
             {
                 // Up/Down in edit mode never reach the base handler, even when read-only.
@@ -505,7 +505,6 @@ namespace PRIVARA.Controls
         {
             try
             {
-                // TR-1352
                 _enteringEditModeFromDragDropAction = true;
                 this.StartEditMode();
             }
@@ -545,7 +544,6 @@ namespace PRIVARA.Controls
 
             if (!_enteringEditModeFromDragDropAction)
             {
-                // TR-1352
                 this.SelectAll();
             }
         }
@@ -596,7 +594,6 @@ namespace PRIVARA.Controls
             // back into editing with the text selected.
             if (e.ChangesAccepted == false && this.IsEmbedded == false && this.ValidateCallback == null)
             {
-                // IP-8902 / TFS IP-7723
                 this.Focus();
                 this.SelectAll();
                 this.StartEditMode();
@@ -1111,7 +1108,7 @@ namespace PRIVARA.Controls
                     {
                         // This is a little convoluted to ensure interoperability with other number display methods; whenever we round to trailing zeroes,
                         // display those native formatting round trip builds. Doing this here because FlatToValueString is basically just a full output ToString
-                        if (Utils.NumberEqualsZero(number)) // This is essentially TFS 3196
+                        if (Utils.NumberEqualsZero(number))
                         {
                             // Already extremely small, but treat it as zero
                             text = "0";
@@ -1151,7 +1148,7 @@ namespace PRIVARA.Controls
                 // double 0 because both print as "0".
                 if (this.ReplacementTextValue is double && number is double)
                 {
-                    // TFS 2820: doubles are compared with a tolerance so that equal values are recognized as such
+                    // Doubles are compared with a tolerance so that equal values are recognized as such
                     if (Utils.NumberEquals((double)this.ReplacementTextValue, (double)number, 1e-12))
                     {
                         replace = true;

@@ -130,7 +130,7 @@ namespace PRIVARA.Controls
 
 			// The control needs to clean up after itself in the reverse order that it setup so that
 			// nothing internal to the ViewModel attempts use after dispose.
-			// All editors contained in the data grid need to be ended before updating the dialog and calling on to the ViewModel. BSPC-6204
+			// All editors contained in the data grid need to be ended before updating the dialog and calling on to the ViewModel.
 			EditorDataGrid.ExecuteCommand(DataPresenterCommands.EndEditModeAndCommitRecord);
 			// Edit mode is committed first, so no open cell editor is still live when behaviors
 			// and styles are detached.
@@ -390,7 +390,6 @@ namespace PRIVARA.Controls
 		// the services in design and due to customized ControlledWindow in ControlHolder,
 		// it's not desired to use PreviewKeyDown event in the form's xaml
 		// unless the control is used any other where, which requires further testing.
-		// Fix for BSPC-4865
 		private bool ControlKeyDown => (Keyboard.Modifiers & ModifierKeys.Control) == ModifierKeys.Control;
 
 		private void OnFormPreviewKeyDown(object sender, KeyEventArgs e)
@@ -430,7 +429,7 @@ private void OnDataGridSelectedItemsChanged(object sender, SelectedItemsChangedE
 	// Delete or Clear is offered only while at least one record is selected.
 	ViewModel.DeleteRowCommandIsAvailable = selectedCount > 0;
 
-	// BSPC-1903.  Set the right-click menu item header based on the type of editor.
+	// Set the right-click menu item header based on the type of editor.
 	// This will be overridden when multiple records are selected.
 	if (ViewModel.EditorType == ProductionEditorTypeEnum.Monthly)
 		DeleteRowMenuItem.Header = selectedCount == 1 ? "Clear Selected Row" : "Clear Selected Rows";
@@ -490,7 +489,7 @@ private void UpdateDataContext(bool firstLoad = false)
 		// A Case_Changed event can light off while a user is in the middle of editing
 		// DP data.  Clear the DataContext here to stop any more UI events from getting
 		// through while the current case is NULL.  We do this to avoid an exception later on.
-		// Case in point, while typing in the Prod Editor, BSPC-633.
+		// Case in point, while typing in the Prod Editor.
 		IsEnabled = false;
 		// The control stays disabled with no view model until a case with a non-zero id arrives.
 		ViewModel = null;
@@ -528,7 +527,7 @@ private void UpdateDataContext(bool firstLoad = false)
 
 		// Note: we have a persistence provider for monthly production that only loads/saves
 		// user widths for the primary volumetric columns.  The user can show/hide all the other columns.
-		// If they hid the main group of columns, BSPC-522 commands us to disallow their width changes.
+		// If they hid the main group of columns, we disallow their width changes.
 		// So, at times, this provider effectively sits on its butt...
 		_persistenceProvider = new ProductionEditorPersistenceProvider(this, editorViewModel);
 	}

@@ -330,7 +330,6 @@ namespace PRIVARA.PHDWin
             var scrollViewer = grid.DataGrid.GetVisualChild<ScrollViewer>();
             if (scrollViewer != null)
             {
-                // PHD-2973
                 scrollViewer.VerticalScrollBarVisibility = ScrollBarVisibility.Visible;
             }
         }

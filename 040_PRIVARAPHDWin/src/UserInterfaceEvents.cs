@@ -914,7 +914,7 @@ namespace PRIVARA.PHDWin
                     return;
                 }
 
-                // CT-3813/#89602, do not engage dataGrid.Selection system
+                // Do not engage dataGrid.Selection system
                 if (dataRecordPresenter.DataPresenter != null && dataRecordPresenter.DataPresenter.Tag is string tagString && tagString == "GridDragFillBehaviorOverride")
                 {
                     return;
@@ -1014,7 +1014,7 @@ namespace PRIVARA.PHDWin
                     return;
                 }
 
-                // CT-3813/#89602, do not engage dataGrid.Selection system
+                // Do not engage dataGrid.Selection system
                 if (dataRecordPresenter.DataPresenter != null && dataRecordPresenter.DataPresenter.Tag is string tagString && tagString == "GridDragFillBehaviorOverride")
                 {
                     return;

@@ -77,7 +77,7 @@ namespace PRIVARA.ViewModels
                 // Handle Units.
                 double unitFactor = 1;
 
-                //Bug fix for PDT-836: Setting default units.
+                //Setting default units.
                 if (model.UnitId != 0 && targetModel.CorpProductId != 0)
                 {
                     // Deck type 8 converts against the fixed product id 10007 instead of the

@@ -430,7 +430,7 @@ namespace PRIVARA.Controls.Persistence
 				height = effectiveBounds.Height - minmargins;
 			}
 
-			//	V3.1.12 - #27942 - This keeps dialogs fully within the main screen bounds.
+			//	V3.1.12 - This keeps dialogs fully within the main screen bounds.
 			//									 This fixes problems if a user changes resolution on the machine where items
 			//									 were last persisted.
 			if (double.IsNaN(left) || left < effectiveBounds.Left || left > effectiveBounds.Right - width ||

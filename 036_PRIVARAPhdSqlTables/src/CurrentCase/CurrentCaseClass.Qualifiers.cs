@@ -545,7 +545,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                     prodInfo.CorpStreamId = phdAdo.GetInt32(6);
                     // StreamInterest is read from column 6, the same column as CorpStreamId.
                     prodInfo.StreamInterest = (Stream_InterestEnum)phdAdo.GetInt32(6);
-                    prodInfo.ZoneId = 0;//In prep for Zone Phase II, but not yet read in.  TT #792
+                    prodInfo.ZoneId = 0;//In prep for Zone Phase II, but not yet read in.
 
                     // BinarySearch assumes the list stays sorted. A row is skipped when an equal
                     // entry is already present, so duplicates are never added.

@@ -208,7 +208,7 @@ namespace PRIVARA.Graphics
 		/// <summary>
 		/// Used to determine graph zooming font changes.
 		/// <para />
-		/// Based on SC-4050, the 600px width represents the aspect ratio of a standard widescreen graph in PHDWin.
+		/// The 600px width represents the aspect ratio of a standard widescreen graph in PHDWin.
 		/// It is not the actual width that we always use, and there is no "fail" state if the graph width is different from this.
 		/// It is the number that we compare to in order to calculate zooming ratios.
 		/// <para />

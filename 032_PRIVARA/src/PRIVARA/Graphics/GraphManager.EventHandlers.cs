@@ -1121,7 +1121,7 @@ namespace PRIVARA.Graphics
             }
 
 
-            //Fixes Defect 40046. The user was able to snap a product to the tabular data when the graph was in walkmode.
+            //The user was able to snap a product to the tabular data when the graph was in walkmode.
             //This was not suppose to happen so added this code to prevent it from happening. Caused by actions getting shown during walkmode.
             if ((ActiveGraph != null) && (ActiveGraph.GraphMode == GraphModeEnum.Walk))
             {

@@ -941,7 +941,6 @@ namespace PRIVARA.Graphics
                     {
                         // for plot by date products, the rc plotting must match the product (because we are drawing N as a function of Q and the curve INV(N) = F(Q))
                         // plot Y(Qrc)=Xcum in place of plotting Y(Q)=Qrc
-                        // see issue 3042
                         if (drawYAxisPrecedence || segment.SegmentDate >= product.MaxHistoryDate || GraphManager.ProjectionDrawMode == RCProjDrawMode.xAxisPrecedenceWithShortCut)
                         {
                             return true;

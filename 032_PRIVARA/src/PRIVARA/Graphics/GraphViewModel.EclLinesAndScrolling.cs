@@ -654,7 +654,7 @@ namespace PRIVARA.Graphics
                             }
                         }
 
-                        // Fix bug 21065, check that log x values are properly updated before calling SaveGraphDefnitionData
+                        // Check that log x values are properly updated before calling SaveGraphDefnitionData
                         // if not properly updated then we may get negative values which would erase the graph start end rule
                         this.LogXMinValue = minXVal;
                         this.LogXMaxValue = maxXVal;

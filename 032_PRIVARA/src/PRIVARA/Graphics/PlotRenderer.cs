@@ -373,7 +373,7 @@ namespace PRIVARA.Graphics
                 return (false);
             }
 
-            // don't replot if we don't have at least one valid point somewhere! #9103
+            // don't replot if we don't have at least one valid point somewhere!
             if (YValues.Count > 0 && XValues.Count > 0)
             {
                 product.AssignHistoryData(XValues, YValues);

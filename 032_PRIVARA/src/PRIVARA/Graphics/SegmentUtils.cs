@@ -148,7 +148,7 @@ namespace PRIVARA.Graphics
                 var gProduct = product as GraphProductViewModel;
                 if (gProduct != null)
                 {
-                    // UG-419 changes to create the start segment a little bit differently.
+                    // Changes to create the start segment a little bit differently.
                     if (gProduct.IsYAxisLog)
                     {
                         // On a log axis a tenth of MaxY keeps the start inside the visible
@@ -1276,7 +1276,7 @@ namespace PRIVARA.Graphics
         /// <param name="newSegment"></param>
         public static void InitializeBegQ(SegmentViewModel newSegment)
         {
-            // UG-420, default value is 1000, but let us find historical or extrapolated Qt
+            // Default value is 1000, but let us find historical or extrapolated Qt
 
             newSegment.Segment.Q_Beg = 1000;
 
@@ -1319,11 +1319,10 @@ namespace PRIVARA.Graphics
             }
             else
             {
-                // UG-420
                 newSegment.Segment.Q_Beg = GetTempQi(product);
             }
 
-            // UG-420, to prevent 0
+            // To prevent 0
             if (product.DayFactor == DayFactorEnum.plotDaily)
             {
                 // On daily plots the start rate is multiplied by the days per month. This also
@@ -1428,7 +1427,7 @@ namespace PRIVARA.Graphics
             }
             else
             {
-                // Update all MonthOffsets (UG-161)
+                // Update all MonthOffsets
                 segment.ShiftPriorSegmentDates();
                 segment.ShiftSubsequentSegmentDates();
             }
