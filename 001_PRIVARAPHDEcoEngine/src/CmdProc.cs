@@ -213,7 +213,7 @@ namespace PRIVARA.PHD.EcoEngine
           // The engine publishes its TCP port under a per-user key named with the same version as
           // the event. A missing value yields "0" and fails below. A non-numeric value throws and
           // is reported by the catch.
-          string tmp1 = Registry.GetValue("HKEY_CURRENT_USER\\Software\\PRIVARA Consultants\\PHDwin\\EcoEngine." + m_ver.Major.ToString() + "." + m_ver.Minor.ToString() + "." + m_ver.Build.ToString(), "TCP Port", (object)"0")?.ToString() ?? string.Empty;
+          string tmp1 = Registry.GetValue("HKEY_CURRENT_USER\\Software\\PRIVARA Consultants\\PHDwin\\EcoEngine." + m_ver.Major.ToString() + "." + m_ver.Minor.ToString() + "." + m_ver.Build.ToString(), "TCP Port", "0")?.ToString() ?? string.Empty;
           int port = tmp1 == null ? 0 : Convert.ToInt32(tmp1);
           if (port <= 0)
           {
@@ -236,9 +236,9 @@ namespace PRIVARA.PHD.EcoEngine
           return false;
         }
       }
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.CheckVersion);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.CheckVersion);
       tx.Send();
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = "Unable to connect to EcoEngine";
         LogCl.Instance.LogMsg(LogSubsysEnum.EcoInterface, LogLevelEnum.Info, 0, 0, "CmdProc.Connect", 370, Error + " Bad response from EcoEngine");
@@ -279,13 +279,13 @@ namespace PRIVARA.PHD.EcoEngine
             // Background, so a blocked AcceptSocket does not keep the process alive at exit.
             m_evtThread.IsBackground = true;
             m_evtThread.Start();
-            tx = new EcoMessage(m_ecoSock, (int)CmdType.StartEventQueue);
+            tx = new EcoMessage(m_ecoSock, CmdType.StartEventQueue);
             tx.AddInt(EventPort);
             // Sends the port together with this application's id, so the engine can address events
             // back to this instance.
             tx.AddString(TableIdCl.AppId.ToString());
             tx.Send();
-            if (tx.Cmd != (int)CmdRsp.OK)
+            if (tx.Cmd != CmdRsp.OK)
             {
               Error = tx.GetString();
               LogCl.Instance.LogMsg(LogSubsysEnum.EcoInterface, LogLevelEnum.Info, 0, 0, "CmdProc.Connect", 406, Error);
@@ -370,7 +370,7 @@ namespace PRIVARA.PHD.EcoEngine
             rx.Receive();
           }
           catch (ObjectDisposedException e5) { break; }
-          if (rx.Cmd == (int)CmdType.Event)
+          if (rx.Cmd == CmdType.Event)
           {
             EcoEvents handleEvents = new EcoEvents();
             // The handler's result decides the socket's fate. -1 closes this socket. 0 means
@@ -437,7 +437,7 @@ namespace PRIVARA.PHD.EcoEngine
 
       if (m_pvSock != null)
       {
-        EcoMessage tx = new EcoMessage(m_pvSock, (int)CmdType.NewDatabase);
+        EcoMessage tx = new EcoMessage(m_pvSock, CmdType.NewDatabase);
         tx.AddString(connStr);
         try
         {
@@ -451,7 +451,7 @@ namespace PRIVARA.PHD.EcoEngine
     {
       if (m_pvSock != null)
       {
-        EcoMessage tx = new EcoMessage(m_pvSock, (int)CmdType.NewScenario);
+        EcoMessage tx = new EcoMessage(m_pvSock, CmdType.NewScenario);
         tx.AddInt(scenarioId);
         try
         {
@@ -480,7 +480,7 @@ namespace PRIVARA.PHD.EcoEngine
         }
         if (m_ecoSock != null)
         {
-          EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.EndTask);
+          EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.EndTask);
           // Send(false) is used for the farewell, so it does not wait for the reply of an engine
           // that may already be going away.
           tx.Send(false);
@@ -507,7 +507,7 @@ namespace PRIVARA.PHD.EcoEngine
       m_database = database;
       m_user = user;
       m_password = password;
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.OpenDatabase);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.OpenDatabase);
       // Builds an ODBC-style string. Example: server "S", database "D", user "u", password "p"
       // gives "server=S;database=D;UID=u;PWD=p;App=PHDEco". With no user it uses Windows
       // authentication instead.
@@ -542,7 +542,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd == (int)CmdRsp.OK)
+      if (tx.Cmd == CmdRsp.OK)
       {
         m_isDbOpen = true;
         // The same connection string goes to the command connection only after the engine has
@@ -562,13 +562,13 @@ namespace PRIVARA.PHD.EcoEngine
     /// </summary>
     public bool CloseDB()
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.CloseDatabase);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.CloseDatabase);
       if (!tx.Send())
       {
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd == (int)CmdRsp.OK)
+      if (tx.Cmd == CmdRsp.OK)
       {
         m_isDbOpen = false;
       }
@@ -594,7 +594,7 @@ namespace PRIVARA.PHD.EcoEngine
         if (InteractiveScen > 0)
           CloseCase(0, InteractiveScen, 0);
       }
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.OpenCase);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.OpenCase);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(qualifierId);
@@ -606,7 +606,7 @@ namespace PRIVARA.PHD.EcoEngine
       }
       else
       {
-        if (tx.Cmd != (int)CmdRsp.OK)
+        if (tx.Cmd != CmdRsp.OK)
         {
           Error = tx.GetString();
           return false;
@@ -632,7 +632,7 @@ namespace PRIVARA.PHD.EcoEngine
     /// </summary>
     public bool CloseCase(int caseId, int scenarioId, int qualifierId)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.CloseCase);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.CloseCase);
       if (caseId < 0 || scenarioId < 0 || qualifierId < 0)
       {
         throw new Exception("Invalid caseId, scenarioId, or qualifierId");
@@ -645,7 +645,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -686,7 +686,7 @@ namespace PRIVARA.PHD.EcoEngine
 
     public bool SendText(int userId, String text)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.SendText);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.SendText);
       tx.AddInt(userId);
       tx.AddString(m_phdUser);
       tx.AddString(text);
@@ -695,7 +695,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -705,7 +705,7 @@ namespace PRIVARA.PHD.EcoEngine
 
     public bool SendAll(string text)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.SendAll);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.SendAll);
       tx.AddString(m_phdUser);
       tx.AddString(text);
       if (!tx.Send())
@@ -713,7 +713,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -728,14 +728,14 @@ namespace PRIVARA.PHD.EcoEngine
     public bool GetNetworkUsers(out Dictionary<int, UserStruct> users)
     {
       users = new Dictionary<int, UserStruct>();
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetNetworkUsers);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetNetworkUsers);
       UserStruct us = new UserStruct();
       if (!tx.Send())
       {
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -755,7 +755,7 @@ namespace PRIVARA.PHD.EcoEngine
 
     public bool CompileGroup(List<int> caseIds, bool disableForQC)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.CompileGroup);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.CompileGroup);
       tx.AddInt(disableForQC ? 1 : 0);
       tx.AddInt(caseIds.Count);
       for (int idx = 0; idx < caseIds.Count; idx++)
@@ -767,7 +767,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -836,7 +836,7 @@ namespace PRIVARA.PHD.EcoEngine
       int caseId, int scenarioId, int qualifierId, int corpProductId,
       DateTime cumDate, int precedence, out double cumVal)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetCumVDate);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetCumVDate);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(qualifierId);
@@ -849,7 +849,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -867,7 +867,7 @@ namespace PRIVARA.PHD.EcoEngine
     {
       // The V2 command appends caller-supplied segments after the fixed fields, so the engine can
       // evaluate unsaved edits.
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetCumVDateSeg);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetCumVDateSeg);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(qualifierId);
@@ -882,7 +882,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -904,7 +904,7 @@ namespace PRIVARA.PHD.EcoEngine
       ref DateTime[] cumDates, out double[] cumVals)
     {
       cumVals = new double[cumDates.Length];
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetCumVDateList);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetCumVDateList);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(qualifierId);
@@ -920,7 +920,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -948,7 +948,7 @@ namespace PRIVARA.PHD.EcoEngine
       // In this V2 batch the segment list comes before the date count, unlike the single-date V2.
       // The engine reads these fields positionally.
       cumVals = new double[cumDates.Length];
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetCumVDateSegList);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetCumVDateSegList);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(qualifierId);
@@ -966,7 +966,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -996,7 +996,7 @@ namespace PRIVARA.PHD.EcoEngine
     {
       cumDate = new DateTime(1799, 12, 31);
 
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetDateAtCum);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetDateAtCum);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(qualifierId);
@@ -1008,7 +1008,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -1026,7 +1026,7 @@ namespace PRIVARA.PHD.EcoEngine
     {
       cumDate = new DateTime(1799, 12, 31);
 
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetDateAtCumSeg);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetDateAtCumSeg);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(qualifierId);
@@ -1040,7 +1040,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -1062,7 +1062,7 @@ namespace PRIVARA.PHD.EcoEngine
       ref double[] cumVals, out DateTime[] cumDates)
     {
       cumDates = new DateTime[cumVals.Length];
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetDateAtCumList);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetDateAtCumList);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(qualifierId);
@@ -1078,7 +1078,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -1104,7 +1104,7 @@ namespace PRIVARA.PHD.EcoEngine
       ref double[] cumVals, ref IList<IGraphInfo> segInfoList, out DateTime[] cumDates)
     {
       cumDates = new DateTime[cumVals.Length];
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetDateAtCumSegList);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetDateAtCumSegList);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(qualifierId);
@@ -1122,7 +1122,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -1151,7 +1151,7 @@ namespace PRIVARA.PHD.EcoEngine
     {
       dates = new DateTime[0];
 
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetSegmentDates);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetSegmentDates);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(qualifierId);
@@ -1161,7 +1161,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -1183,7 +1183,7 @@ namespace PRIVARA.PHD.EcoEngine
       int streamCat, int intType, DateTime month, out double val)
     {
       val = -1;
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetStreamCatValue);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetStreamCatValue);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(corpProductId);
@@ -1195,7 +1195,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -1215,7 +1215,7 @@ namespace PRIVARA.PHD.EcoEngine
       out double[] vals)
     {
       vals = new double[0];
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetMonthlyStreamCatValues);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetMonthlyStreamCatValues);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(corpProductId);
@@ -1228,7 +1228,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -1255,7 +1255,7 @@ namespace PRIVARA.PHD.EcoEngine
       out double val)
     {
       val = -1;
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetProductValueSeg);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetProductValueSeg);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(qualifierId);
@@ -1272,7 +1272,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -1298,7 +1298,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Invalid start and/or end date.";
         return false;
       }
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetProductValue);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetProductValue);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(qualifierId);
@@ -1313,7 +1313,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -1331,7 +1331,7 @@ namespace PRIVARA.PHD.EcoEngine
     {
       techEUR = 0;
       rptDateCum = 0;
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetProductEURs);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetProductEURs);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(qualifierId);
@@ -1342,7 +1342,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -1357,7 +1357,7 @@ namespace PRIVARA.PHD.EcoEngine
     public bool GetPriorHistory(int caseId, int scenarioId, int qualifierId, int corpProductId, out double val)
     {
       val = 0.0;
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetPriorHistory);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetPriorHistory);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(qualifierId);
@@ -1367,7 +1367,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -1400,7 +1400,7 @@ namespace PRIVARA.PHD.EcoEngine
       {
         return true;
       }
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetMonthlyCumValues);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetMonthlyCumValues);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(qualifierId);
@@ -1416,7 +1416,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -1454,7 +1454,7 @@ namespace PRIVARA.PHD.EcoEngine
       {
         return true;
       }
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetMonthlyValues);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetMonthlyValues);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(qualifierId);
@@ -1471,7 +1471,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -1503,7 +1503,7 @@ namespace PRIVARA.PHD.EcoEngine
       vals = new List<MonthValue>();
       if (dates.Count <= 0)
         return false;
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetMonthlyValuesSeg2);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetMonthlyValuesSeg2);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(qualifierId);
@@ -1533,7 +1533,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -1587,7 +1587,7 @@ namespace PRIVARA.PHD.EcoEngine
       {
         return true;
       }
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetMonthlyValuesSeg);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetMonthlyValuesSeg);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(qualifierId);
@@ -1604,7 +1604,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -1634,7 +1634,7 @@ namespace PRIVARA.PHD.EcoEngine
       out SortedDictionary<int, List<double>> values)
     {
       values = new SortedDictionary<int, List<double>>();
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetNormalizedValues);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetNormalizedValues);
       tx.AddInt(parentCaseId);
       tx.AddInt(corpProductId);
       tx.AddInt(childList.Count);
@@ -1647,7 +1647,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "GetNormalizedValues: Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = "GetNormalizedValues: " + tx.GetString();
         return false;
@@ -1690,7 +1690,7 @@ namespace PRIVARA.PHD.EcoEngine
     public bool GetResolvedDeckValue(int caseId, int scenarioId, int corpProductId, int corpStreamId, DateTime deckDate, out double deckValue)
     {
       deckValue = 0;
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetResolvedDeckValue);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetResolvedDeckValue);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(corpProductId);
@@ -1701,7 +1701,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "GetResolvedDeckValue: Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = "GetResolvedDeckValue: " + tx.GetString();
         return false;
@@ -1715,7 +1715,7 @@ namespace PRIVARA.PHD.EcoEngine
     public bool GetMonthlyDeckValues(int caseId, int scenarioId, int corpProductId,
       int corpStreamId, DateTime startDate, DateTime endDate, out double[] deckValues)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetMonthlyDeckValues);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetMonthlyDeckValues);
       deckValues = new double[0];
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
@@ -1728,7 +1728,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -1762,7 +1762,7 @@ namespace PRIVARA.PHD.EcoEngine
       dates.minFormDate = new DateTime(1799, 12, 31);
       dates.maxFormDate = new DateTime(1799, 12, 31);
 
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetProdDates);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetProdDates);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(qualifierId);
@@ -1773,7 +1773,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -1800,7 +1800,7 @@ namespace PRIVARA.PHD.EcoEngine
       dates.minFormDate = new DateTime(1799, 12, 31);
       dates.maxFormDate = new DateTime(1799, 12, 31);
 
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetProdDatesSeg);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetProdDatesSeg);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(qualifierId);
@@ -1813,7 +1813,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -1839,7 +1839,7 @@ namespace PRIVARA.PHD.EcoEngine
     {
       dates = new Dictionary<int, ProdDates>();
 
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetAllProdDates);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetAllProdDates);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(qualifierId);
@@ -1848,7 +1848,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -1882,7 +1882,7 @@ namespace PRIVARA.PHD.EcoEngine
     public bool GetMinHistDate(int caseId, int scenarioId, int qualifierId, int corpProductId, out DateTime minHistDate)
     {
       minHistDate = new DateTime(1799, 12, 31);
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetMinHistDate);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetMinHistDate);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(qualifierId);
@@ -1892,7 +1892,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -1907,7 +1907,7 @@ namespace PRIVARA.PHD.EcoEngine
     public bool GetMaxHistDate(int caseId, int scenarioId, int qualifierId, int corpProductId, out DateTime maxHistDate)
     {
       maxHistDate = new DateTime(1799, 12, 31);
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetMaxHistDate);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetMaxHistDate);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(qualifierId);
@@ -1917,7 +1917,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -1933,7 +1933,7 @@ namespace PRIVARA.PHD.EcoEngine
       int corpProductId, out DateTime minProjDate)
     {
       minProjDate = new DateTime(1799, 12, 31);
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetMinProjDate);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetMinProjDate);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(qualifierId);
@@ -1943,7 +1943,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -1959,7 +1959,7 @@ namespace PRIVARA.PHD.EcoEngine
       int corpProductId, out DateTime maxProjDate)
     {
       maxProjDate = new DateTime(1799, 12, 31);
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetMaxProjDate);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetMaxProjDate);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(qualifierId);
@@ -1969,7 +1969,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -1988,7 +1988,7 @@ namespace PRIVARA.PHD.EcoEngine
       int corpProductId, bool ignoreHist, out DateTime minFormDate)
     {
       minFormDate = new DateTime(1799, 12, 31);
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetMinFormDate);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetMinFormDate);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(qualifierId);
@@ -1999,7 +1999,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -2015,7 +2015,7 @@ namespace PRIVARA.PHD.EcoEngine
       int corpProductId, bool ignoreHist, out DateTime maxFormDate)
     {
       maxFormDate = new DateTime(1799, 12, 31);
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetMaxFormDate);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetMaxFormDate);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(qualifierId);
@@ -2026,7 +2026,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -2041,7 +2041,7 @@ namespace PRIVARA.PHD.EcoEngine
     public bool GetFormula(int caseId, int scenarioId, int corpProductId, out string formula)
     {
       formula = "";
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetFormula);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetFormula);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(corpProductId);
@@ -2050,7 +2050,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -2067,7 +2067,7 @@ namespace PRIVARA.PHD.EcoEngine
     /// </summary>
     public bool CompileFormula(int caseId, int scenarioId, int corpProductId, string formula)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.CompileFormula);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.CompileFormula);
       formula = formula.TrimEnd();
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
@@ -2079,7 +2079,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -2094,7 +2094,7 @@ namespace PRIVARA.PHD.EcoEngine
     public bool GetModelFormula(int modelPhaseConfigProductId, bool canonical, string xml, out string formula)
     {
       formula = "";
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetModelFormula);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetModelFormula);
       tx.AddInt(modelPhaseConfigProductId);
       tx.AddInt(canonical ? 1 : 0);
       tx.AddInt(!string.IsNullOrEmpty(xml) ? 1 : 0);
@@ -2104,7 +2104,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -2118,7 +2118,7 @@ namespace PRIVARA.PHD.EcoEngine
 
     public bool CompileModelFormula(int corpProductId, int modelPhaseConfigProductId, string formula)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.CompileModelFormula);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.CompileModelFormula);
       formula = formula.TrimEnd();
       tx.AddInt(corpProductId);
       tx.AddInt(modelPhaseConfigProductId);
@@ -2129,7 +2129,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -2141,7 +2141,7 @@ namespace PRIVARA.PHD.EcoEngine
       bool annualSum, bool convertCurrency, int interestType, bool isDisabled, int reportProduct,
       int reportStream, bool sumAcrossCases, string formula)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.CompileCashFormula);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.CompileCashFormula);
 
       tx.AddInt(cashTemplateId);
       tx.AddInt(corpProductId);
@@ -2160,7 +2160,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -2173,7 +2173,7 @@ namespace PRIVARA.PHD.EcoEngine
     /// </summary>
     public bool AutofitMulti(List<int> cases, List<AutofitOptionsStruct> opts, string tableName)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.AutofitMulti);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.AutofitMulti);
       tx.AddString(tableName);
       tx.AddInt(cases.Count);
       for (int i = 0; i < cases.Count; i++)
@@ -2197,7 +2197,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -2206,7 +2206,7 @@ namespace PRIVARA.PHD.EcoEngine
     }
     public bool SetYrsPastEOP(List<int> cases, List<YrsPastEOPStruct> prodYrs, string tableName)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.SetYrsPastEOP);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.SetYrsPastEOP);
       tx.AddInt(cases.Count);
       for (int i = 0; i < cases.Count; i++)
       {
@@ -2224,7 +2224,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -2233,7 +2233,7 @@ namespace PRIVARA.PHD.EcoEngine
     }
     public bool TruncateFirstSegment(List<int> cases, List<int> products, string tableName)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.TruncateFirstSegment);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.TruncateFirstSegment);
       tx.AddInt(cases.Count);
       for (int i = 0; i < cases.Count; i++)
       {
@@ -2250,7 +2250,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -2260,7 +2260,7 @@ namespace PRIVARA.PHD.EcoEngine
 
     public bool SetDMinMulti(List<int> cases, List<AutofitOptionsStruct> opts, string tableName)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.SetDMinMulti);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.SetDMinMulti);
       tx.AddString(tableName);
       tx.AddInt(cases.Count);
       for (int i = 0; i < cases.Count; i++)
@@ -2279,7 +2279,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -2307,7 +2307,7 @@ namespace PRIVARA.PHD.EcoEngine
     public bool AutofitLogCum(int CorpProductId, List<MonthValue> vals, out CumProjStruct cums)
     {
       cums = new CumProjStruct();
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.FitLogCum);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.FitLogCum);
       tx.AddInt(CorpProductId);
       tx.AddInt(vals.Count);
       for (int i = 0; i < vals.Count; ++i)
@@ -2320,7 +2320,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -2338,7 +2338,7 @@ namespace PRIVARA.PHD.EcoEngine
     public bool AutofitLinCum(int CorpProductId, List<MonthValue> vals, out CumProjStruct cums)
     {
       cums = new CumProjStruct();
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.FitLinCum);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.FitLinCum);
       tx.AddInt(CorpProductId);
       tx.AddInt(vals.Count);
       for (int i = 0; i < vals.Count; ++i)
@@ -2352,7 +2352,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -2374,7 +2374,7 @@ namespace PRIVARA.PHD.EcoEngine
     public bool AutofitLinTime(int CorpProductId, List<MonthValue> vals, out ProjectionStruct p)
     {
       p = new ProjectionStruct();
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.FitLinTime);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.FitLinTime);
       tx.AddInt(CorpProductId);
       tx.AddInt(vals.Count);
       for (int i = 0; i < vals.Count; ++i)
@@ -2387,7 +2387,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -2411,7 +2411,7 @@ namespace PRIVARA.PHD.EcoEngine
     {
       p = new ProjectionStruct();
       edges = new List<DateTime>();
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.AutofitCurrentCase);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.AutofitCurrentCase);
       tx.AddInt(corpProductId);
       tx.AddInt(segment);
       tx.AddInt(Convert.ToInt32(useHistory));
@@ -2424,7 +2424,7 @@ namespace PRIVARA.PHD.EcoEngine
       }
       else
       {
-        if (tx.Cmd != (int)CmdRsp.OK)
+        if (tx.Cmd != CmdRsp.OK)
         {
           Error = tx.GetString();
           return false;
@@ -2450,7 +2450,7 @@ namespace PRIVARA.PHD.EcoEngine
 
       p = new ProjectionStruct();
       edges = new List<DateTime>();
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.FitSEDM);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.FitSEDM);
       tx.AddInt(corpProductId);
       tx.AddInt(segment);
       tx.AddInt(Convert.ToInt32(useHistory));
@@ -2462,7 +2462,7 @@ namespace PRIVARA.PHD.EcoEngine
       }
       else
       {
-        if (tx.Cmd != (int)CmdRsp.OK)
+        if (tx.Cmd != CmdRsp.OK)
         {
           Error = tx.GetString();
           return false;
@@ -2493,7 +2493,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "No data to fit.";
         return false;
       }
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.AutofitCullData);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.AutofitCullData);
       AddAutofitOptions(ref tx, opts);
       tx.AddInt((int)projType);
       tx.AddInt(data.Count);
@@ -2509,7 +2509,7 @@ namespace PRIVARA.PHD.EcoEngine
       }
       else
       {
-        if (tx.Cmd != (int)CmdRsp.OK)
+        if (tx.Cmd != CmdRsp.OK)
         {
           Error = tx.GetString();
           return false;
@@ -2537,7 +2537,7 @@ namespace PRIVARA.PHD.EcoEngine
       prodFormStruct = new CaseProductFormula();
 
       errorLoc = 0;
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.ValidateProdFormula);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.ValidateProdFormula);
       tx.AddInt(corpProductId);
       tx.AddString(strForm);
       if (!tx.Send())
@@ -2545,7 +2545,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         errorLoc = tx.GetInt();
@@ -2566,14 +2566,14 @@ namespace PRIVARA.PHD.EcoEngine
     {
 
       strForms = new Dictionary<int, string>();
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetStringForm);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetStringForm);
       tx.AddInt(modelTemplateId);
       if (!tx.Send())
       {
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -2613,7 +2613,7 @@ namespace PRIVARA.PHD.EcoEngine
         return false;
       }
 
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.ValidateCashFormula);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.ValidateCashFormula);
       tx.AddInt(cashFormStruct.CorpProductId);
       tx.AddInt(cashFormStruct.ModelCashFormulaId);
       tx.AddInt(cashFormStruct.ModelCashTemplateId);
@@ -2631,7 +2631,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         errorLoc = tx.GetInt();
@@ -2653,7 +2653,7 @@ namespace PRIVARA.PHD.EcoEngine
       int depBasis, out int[] depProducts)
     {
       depProducts = null;
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetDependentProducts);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetDependentProducts);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(qualifierId);
@@ -2664,7 +2664,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -2690,7 +2690,7 @@ namespace PRIVARA.PHD.EcoEngine
     {
       antProducts = null;
 
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetAntecedentProducts);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetAntecedentProducts);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(qualifierId);
@@ -2701,7 +2701,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -2724,7 +2724,7 @@ namespace PRIVARA.PHD.EcoEngine
     public bool GetDependentCFs(int caseId, int scenarioId, int corpProductId, out int[] depProducts)
     {
       depProducts = null;
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetDependentCFs);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetDependentCFs);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(corpProductId);
@@ -2733,7 +2733,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -2755,7 +2755,7 @@ namespace PRIVARA.PHD.EcoEngine
     public bool GetAntecedentCFs(int caseId, int scenarioId, int corpProductId, out int[] antProducts)
     {
       antProducts = null;
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetAntecedentCFs);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetAntecedentCFs);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(corpProductId);
@@ -2764,7 +2764,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -2798,7 +2798,7 @@ namespace PRIVARA.PHD.EcoEngine
       eco.mask = 0x01;
       eco.products = new List<int>();
       eco.caseStartDate = new DateTime(1799, 12, 31);
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetECLDate);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetECLDate);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(qualifierId);
@@ -2807,7 +2807,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -2828,7 +2828,7 @@ namespace PRIVARA.PHD.EcoEngine
     public bool GetUnitConversionFactor(int corpProductId, int modelUnitId, out double convFactor)
     {
       convFactor = -1.0;
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetUnitConversionFactor);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetUnitConversionFactor);
       tx.AddInt(corpProductId);
       tx.AddInt(modelUnitId);
       if (!tx.Send())
@@ -2836,7 +2836,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -2851,14 +2851,14 @@ namespace PRIVARA.PHD.EcoEngine
     public bool GetCurrencyConversionFactor(int modelCurrencyId, out double convFactor)
     {
       convFactor = -1.0;
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetCurrencyConversionFactor);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetCurrencyConversionFactor);
       tx.AddInt(modelCurrencyId);
       if (!tx.Send())
       {
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -2874,7 +2874,7 @@ namespace PRIVARA.PHD.EcoEngine
       double cumVal, out DateTime hardDate)
     {
       hardDate = new DateTime(1799, 12, 31);
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.ResolveLinkedDate);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.ResolveLinkedDate);
       tx.AddInt(LinkType);
       tx.AddInt(Offset);
       tx.AddInt(corpProductId);
@@ -2886,7 +2886,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -2904,7 +2904,7 @@ namespace PRIVARA.PHD.EcoEngine
     public bool RunCurrentCaseRpt(int reportId, int numYears, int yrsMonthly, int reportNamesId, int rptConventionId, int rptCurrency,
       int rptRevFactor, bool applyHurdles, string theme)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.RunCurrentCaseRpt);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.RunCurrentCaseRpt);
       tx.AddInt(reportId);
       tx.AddInt(numYears);
       tx.AddInt(yrsMonthly);
@@ -2918,7 +2918,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -2929,7 +2929,7 @@ namespace PRIVARA.PHD.EcoEngine
     public bool RunMultiCaseRpt(int reportId, int numYears, int yrsMonthly, int reportNamesId, int rptConventionId, int rptCurrency,
       int rptRevFactor, bool applyHurdles, string theme, int scenarioId)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.RunMultiCaseRpt);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.RunMultiCaseRpt);
       tx.AddInt(reportId);
       tx.AddInt(numYears);
       tx.AddInt(yrsMonthly);
@@ -2945,7 +2945,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -2959,7 +2959,7 @@ namespace PRIVARA.PHD.EcoEngine
     public bool RunMultiScenarioRpt(List<ScenarioRpt> r, int finalReportId, int numYears, int yrsMonthly,
       int reportNamesId, int rptConventionId, int rptCurrency, int rptRevFactor, bool applyHurdles, string theme)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.RunMultiScenarioRpt);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.RunMultiScenarioRpt);
       tx.AddInt(finalReportId);
       tx.AddInt(numYears);
       tx.AddInt(yrsMonthly);
@@ -2991,7 +2991,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -3001,14 +3001,14 @@ namespace PRIVARA.PHD.EcoEngine
     }
     public bool CancelReport(int reportId)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.CancelReport);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.CancelReport);
       tx.AddInt(reportId);
       if (!tx.Send())
       {
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -3017,7 +3017,7 @@ namespace PRIVARA.PHD.EcoEngine
     }
     public bool UpdateLockMajEUR(int CorpProductId, bool lockMajEUR)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.UpdateLockMajEUR);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.UpdateLockMajEUR);
       tx.AddInt(CorpProductId);
       tx.AddInt(lockMajEUR ? 1 : 0);
       if (!tx.Send())
@@ -3025,7 +3025,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -3038,7 +3038,7 @@ namespace PRIVARA.PHD.EcoEngine
     /// </summary>
     public bool ProjectionChanged(int corpProductId, ref ProjLinkDate projStartDate, ref IList<IGraphInfo> Seginfo)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.ProjectionChanged);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.ProjectionChanged);
       tx.AddInt(Seginfo.Count);
       // A count of zero still sends the product id, which lets the product order change without
       // any segments.
@@ -3106,7 +3106,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -3115,13 +3115,13 @@ namespace PRIVARA.PHD.EcoEngine
     }
     public bool DeleteAllProductSegments()
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.DeleteAllProductSegments);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.DeleteAllProductSegments);
       if (!tx.Send())
       {
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -3131,7 +3131,7 @@ namespace PRIVARA.PHD.EcoEngine
     public bool SmoothDataPoint(int caseId, int scenarioId, int corpProductId, DateTime Date, int DateWidth, Boolean bUseLog, Boolean bTMA, out double SmoothPoint)
     {
       SmoothPoint = 0;
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetSmoothPoint);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetSmoothPoint);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(corpProductId);
@@ -3144,7 +3144,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -3159,7 +3159,7 @@ namespace PRIVARA.PHD.EcoEngine
     public bool SmoothDataList(int caseId, int scenarioId, int corpProductId, DateTime Date, int iMonthsToGet,
       int DateWidth, Boolean bUseLog, Boolean bTMA, ref List<double> SmoothPoints)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetSmoothList);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetSmoothList);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(corpProductId);
@@ -3174,7 +3174,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      if (tx.Cmd != (int)CmdRsp.OK)
+      if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -3190,13 +3190,13 @@ namespace PRIVARA.PHD.EcoEngine
     }
     public bool UpdateReportTables()
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.UpdateReportTables);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.UpdateReportTables);
       if (!tx.Send())
       {
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -3217,7 +3217,7 @@ namespace PRIVARA.PHD.EcoEngine
         return true;
       }
 
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.UpdateMonProduction);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.UpdateMonProduction);
       tx.AddInt(prodList.Count);
       foreach (IMonthProduction mp in prodList)
       {
@@ -3248,7 +3248,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -3275,7 +3275,7 @@ namespace PRIVARA.PHD.EcoEngine
         return true;
       }
 
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.UpdateMonProduction);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.UpdateMonProduction);
       tx.AddInt(prodList.Count);
       foreach (IMonthProduction mp in prodList)
       {
@@ -3303,7 +3303,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -3313,7 +3313,7 @@ namespace PRIVARA.PHD.EcoEngine
 
     public bool UpdateCaseCashTemplateLink(int ModelCashTemplateId, int action)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.UpdateCaseCashTemplateLink);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.UpdateCaseCashTemplateLink);
       tx.AddInt(ModelCashTemplateId);
       tx.AddInt(action);
       if (!tx.Send())
@@ -3321,7 +3321,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -3331,7 +3331,7 @@ namespace PRIVARA.PHD.EcoEngine
 
     public bool UpdatePriorCum(int corpProductId, double priorCum)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.UpdatePriorCum);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.UpdatePriorCum);
       tx.AddInt(corpProductId);
       tx.AddDouble(priorCum);
       if (!tx.Send())
@@ -3339,7 +3339,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -3357,14 +3357,14 @@ namespace PRIVARA.PHD.EcoEngine
         return false;
       }
 
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.UpdateCashTemplate);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.UpdateCashTemplate);
       tx.AddInt(cashTempStruct.ModelCashTemplateId);
       if (!tx.Send())
       {
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -3380,7 +3380,7 @@ namespace PRIVARA.PHD.EcoEngine
         return false;
       }
 
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.UpdateCashFormula);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.UpdateCashFormula);
       tx.AddInt(cashFormStruct.CorpProductId);
       tx.AddInt(cashFormStruct.ModelCashFormulaId);
       tx.AddInt(cashFormStruct.ModelCashTemplateId);
@@ -3398,7 +3398,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -3413,7 +3413,7 @@ namespace PRIVARA.PHD.EcoEngine
         return false;
       }
 
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.UpdateCashFormulaLabel);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.UpdateCashFormulaLabel);
       tx.AddInt(CorpProductId);
       tx.AddString(Label);
       if (!tx.Send())
@@ -3421,7 +3421,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -3430,13 +3430,13 @@ namespace PRIVARA.PHD.EcoEngine
     }
     public bool ReloadCorpProduct()
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.ReloadCorpProduct);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.ReloadCorpProduct);
       if (!tx.Send())
       {
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -3445,7 +3445,7 @@ namespace PRIVARA.PHD.EcoEngine
     }
     public bool UpdateCorpProduct(int corpProductId, Product_TypesEnum prodType, string label, ActionType action)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.UpdateCorpProduct);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.UpdateCorpProduct);
       tx.AddInt(corpProductId);
       tx.AddInt(Convert.ToInt32(prodType));
       tx.AddString(label);
@@ -3455,7 +3455,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -3467,7 +3467,7 @@ namespace PRIVARA.PHD.EcoEngine
     /// </summary>
     public bool ValidatePhaseConfig(string label, ref List<PhaseConfigProduct> lProds, int phaseAttr, out List<int> errorProds)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.ValidatePhaseConfig);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.ValidatePhaseConfig);
       errorProds = new List<int>();
       int errProd;
       tx.AddString(label);
@@ -3486,7 +3486,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         int n = tx.GetInt();
@@ -3505,7 +3505,7 @@ namespace PRIVARA.PHD.EcoEngine
     /// </summary>
     public bool UpdatePhaseConfig(ref List<PhaseConfigProduct> lProds)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.UpdatePhaseConfig);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.UpdatePhaseConfig);
 
       tx.AddInt(lProds.Count);
       for (int i = 0; i < lProds.Count; i++)
@@ -3521,7 +3521,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -3579,7 +3579,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (msg.Cmd != (int)CmdRsp.OK)
+      else if (msg.Cmd != CmdRsp.OK)
       {
         Error = msg.GetString();
         return false;
@@ -3590,7 +3590,7 @@ namespace PRIVARA.PHD.EcoEngine
                                          IStaticVarDeck statVar,
                                          int action)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.UpdateCaseStatVar);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.UpdateCaseStatVar);
       return ( UpdateStatVar(tx, templateId, statVar, action));
     }
 
@@ -3598,19 +3598,19 @@ namespace PRIVARA.PHD.EcoEngine
                                              IStaticVarDeck statVar,
                                              int action)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.UpdateTemplateStatVar);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.UpdateTemplateStatVar);
       return (UpdateStatVar(tx, templateId, statVar, action));
     }
 
     public bool UpdateCorpStaticVariable()
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.UpdateCorpStatVar);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.UpdateCorpStatVar);
       if (!tx.Send())
       {
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -3620,7 +3620,7 @@ namespace PRIVARA.PHD.EcoEngine
 
     public bool UpdateTemplateTranches(IModelTraunche tranche, int action)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.UpdateTemplateTranches);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.UpdateTemplateTranches);
       tx.AddInt(tranche.ModelCashTemplateId);
       tx.AddInt(tranche.ModelTrancheId);
       tx.AddString(tranche.Label);
@@ -3637,7 +3637,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -3647,7 +3647,7 @@ namespace PRIVARA.PHD.EcoEngine
 
     public bool UpdateTemplatePools(IModelBalancePool pool, int action)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.UpdateTemplatePools);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.UpdateTemplatePools);
       tx.AddInt(pool.ModelCashTemplateId);
       tx.AddInt(pool.ModelBalancePoolId);
       tx.AddString(pool.Label);
@@ -3659,7 +3659,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -3668,7 +3668,7 @@ namespace PRIVARA.PHD.EcoEngine
     }
     public bool UpdateCaseScenario(ICaseScenario cs)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.UpdateCaseScenario);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.UpdateCaseScenario);
       tx.AddInt(Convert.ToInt32(cs.StartDateInterface.LinkType));
       tx.AddDate(cs.StartDateInterface.LinkDate);
       tx.AddInt(cs.StartDateInterface.ProductId);
@@ -3696,7 +3696,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -3708,13 +3708,13 @@ namespace PRIVARA.PHD.EcoEngine
     // this should be called to tell eco to reload models.
     public bool ModelsChanged()
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.ModelsChanged);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.ModelsChanged);
       if (!tx.Send())
       {
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -3726,7 +3726,7 @@ namespace PRIVARA.PHD.EcoEngine
     {
       if (deckList.Count <= 0)
         return true;
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.UpdateModelDeck);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.UpdateModelDeck);
       tx.AddInt(deckList.Count);
       foreach (IModelDeck deck in deckList)
       {
@@ -3784,7 +3784,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -3794,7 +3794,7 @@ namespace PRIVARA.PHD.EcoEngine
 
     public bool UpdateOwnership(ref ICaseOwnership own, int action)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.UpdateOwnership);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.UpdateOwnership);
       tx.AddInt(action);
       tx.AddInt(own.CaseOwnershipId);
       tx.AddInt(own.ReversionType);
@@ -3831,7 +3831,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -3840,7 +3840,7 @@ namespace PRIVARA.PHD.EcoEngine
     }
     public bool UpdateCaseCutoffs(int caseId, int scenarioId, List<CutoffStruct> cutoffs)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.UpdateCutoffs);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.UpdateCutoffs);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddInt(cutoffs.Count);
@@ -3856,7 +3856,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -3866,7 +3866,7 @@ namespace PRIVARA.PHD.EcoEngine
 
     public bool UpdateCaseGravity(int corpProductId, double gravityValue, int action)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.UpdateCaseGravity);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.UpdateCaseGravity);
       tx.AddInt(corpProductId);
       tx.AddDouble(gravityValue);
       tx.AddInt(action);
@@ -3875,7 +3875,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -3885,7 +3885,7 @@ namespace PRIVARA.PHD.EcoEngine
 
     public bool UpdateVolMults(int caseId, int scenarioId, double caseMult, double defaultVolMult, List<VolumeMultStruct> volMults)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.UpdateMultipliers);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.UpdateMultipliers);
       tx.AddInt(caseId);
       tx.AddInt(scenarioId);
       tx.AddDouble(caseMult);
@@ -3901,7 +3901,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -3910,7 +3910,7 @@ namespace PRIVARA.PHD.EcoEngine
     }
     public bool UpdateInvestmentInflation(IModelDeck deckStruct)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.UpdateInvestmentInflation);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.UpdateInvestmentInflation);
       tx.AddInt(deckStruct.ModelDeckId);
       tx.AddInt(deckStruct.CorpDeckTypesId);
       tx.AddInt(Convert.ToInt32(deckStruct.FixedEscalation));
@@ -3938,7 +3938,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -3948,7 +3948,7 @@ namespace PRIVARA.PHD.EcoEngine
 
     public bool UpdateInvestments(ref ICaseInvestement inv, int action)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.UpdateInvestments);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.UpdateInvestments);
       tx.AddInt(action);
       tx.AddInt(inv.CaseInvestmentId);
       tx.AddInt(inv.DepreciationCatId);
@@ -3969,7 +3969,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -3978,7 +3978,7 @@ namespace PRIVARA.PHD.EcoEngine
     }
     public bool ExportCashFormulas(int cashTemplateId, string fileName)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.ExportCashFormulas);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.ExportCashFormulas);
       tx.AddInt(cashTemplateId);
       tx.AddString(fileName);
       if (!tx.Send())
@@ -3986,7 +3986,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -3995,7 +3995,7 @@ namespace PRIVARA.PHD.EcoEngine
     }
     public bool ImportCashFormulas(int cashTemplateId, string fileName)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.ImportCashFormulas);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.ImportCashFormulas);
       tx.AddInt(cashTemplateId);
       tx.AddString(fileName);
       if (!tx.Send())
@@ -4003,7 +4003,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -4012,13 +4012,13 @@ namespace PRIVARA.PHD.EcoEngine
     }
     public bool UpdateDepreciation()
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.UpdateDepreciation);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.UpdateDepreciation);
       if (!tx.Send())
       {
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -4031,7 +4031,7 @@ namespace PRIVARA.PHD.EcoEngine
     /// </summary>
     public bool SearchReplaceFormulaProducts(Dictionary<int, int> productsMap, ref string XMLForm, out byte[] binForm)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.ReplaceFormulaProds);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.ReplaceFormulaProds);
       binForm = new byte[0];
       tx.AddString(XMLForm);
       tx.AddInt(productsMap.Count);
@@ -4045,7 +4045,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -4161,13 +4161,13 @@ namespace PRIVARA.PHD.EcoEngine
 
     public bool LogInit()
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.LogInit);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.LogInit);
       if (!tx.Send())
       {
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -4177,13 +4177,13 @@ namespace PRIVARA.PHD.EcoEngine
 
     public bool CaseSaved()
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.CaseSaved);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.CaseSaved);
       if (!tx.Send())
       {
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -4197,7 +4197,7 @@ namespace PRIVARA.PHD.EcoEngine
     /// </summary>
     public bool GetGraphTitles(int scenarioId, int caseId, ref GraphTitleStruct g)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetGraphTitlesData);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetGraphTitlesData);
       tx.AddInt(scenarioId);
       tx.AddInt(caseId);
       if (!tx.Send())
@@ -4205,7 +4205,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -4273,13 +4273,13 @@ namespace PRIVARA.PHD.EcoEngine
     public bool GetBlendedOwnership(ref List<BlendedOwn> own)
     {
       own = new List<BlendedOwn>();
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetBlendedOwnership);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetBlendedOwnership);
       if (!tx.Send())
       {
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -4302,13 +4302,13 @@ namespace PRIVARA.PHD.EcoEngine
 
     public bool UpdateCorpConventions()
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.UpdateCorpConventions);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.UpdateCorpConventions);
       if (!tx.Send())
       {
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -4318,13 +4318,13 @@ namespace PRIVARA.PHD.EcoEngine
     public bool GetReversionOrder(out List<int> reversions)
     {
       reversions = new List<int>();
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetReversionOrder);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetReversionOrder);
       if (!tx.Send())
       {
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -4342,13 +4342,13 @@ namespace PRIVARA.PHD.EcoEngine
     public bool GetInvestmentOrder(out List<int> invs)
     {
       invs = new List<int>();
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetInvestmentOrder);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetInvestmentOrder);
       if (!tx.Send())
       {
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -4369,7 +4369,7 @@ namespace PRIVARA.PHD.EcoEngine
     /// </summary>
     public bool UpdatePrecedence(int prec)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.UpdatePrecedence);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.UpdatePrecedence);
       if (prec != (int)Precedence.Projection && prec != (int)Precedence.History)
       {
         Error = "Invalid precedence setting";
@@ -4381,7 +4381,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -4395,7 +4395,7 @@ namespace PRIVARA.PHD.EcoEngine
     {
       if (cases.Count == 0)
         return false;
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.CopyProjectionSegments);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.CopyProjectionSegments);
       tx.AddString(tableName);
       tx.AddInt(cases.Count);
       for (int i = 0; i < cases.Count; i++)
@@ -4410,7 +4410,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -4525,7 +4525,7 @@ namespace PRIVARA.PHD.EcoEngine
     }
     private bool EditProjectionSegments(List<int> cases, int productIdToEdit, EditOptions editOptions, string tableName)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.EditProjectionSegments);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.EditProjectionSegments);
       tx.AddString(tableName);
       tx.AddInt(cases.Count);
       for (int i = 0; i < cases.Count; i++)
@@ -4546,7 +4546,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -4558,7 +4558,7 @@ namespace PRIVARA.PHD.EcoEngine
     {
       productConstituents = new List<ProductConstituent>();
 
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.GetConstituentProductTypes);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.GetConstituentProductTypes);
       tx.AddInt(productId);
 
       if (!tx.Send())
@@ -4566,7 +4566,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;
@@ -4587,7 +4587,7 @@ namespace PRIVARA.PHD.EcoEngine
 
     public bool RecompletionOffsetChanged(int caseId, DateTime newProjectionStartDate)
     {
-      EcoMessage tx = new EcoMessage(m_ecoSock, (int)CmdType.RecompletionOffsetChanged);
+      EcoMessage tx = new EcoMessage(m_ecoSock, CmdType.RecompletionOffsetChanged);
       tx.AddInt(caseId);
       tx.AddDate(newProjectionStartDate);
       if (!tx.Send())
@@ -4595,7 +4595,7 @@ namespace PRIVARA.PHD.EcoEngine
         Error = "Send to EcoEngine failed";
         return false;
       }
-      else if (tx.Cmd != (int)CmdRsp.OK)
+      else if (tx.Cmd != CmdRsp.OK)
       {
         Error = tx.GetString();
         return false;

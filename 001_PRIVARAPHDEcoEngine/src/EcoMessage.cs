@@ -38,7 +38,7 @@ namespace PRIVARA.PHD.EcoEngine
             get
             {
                 m_index = 8;
-                return BitConverter.ToInt32(m_data, (int)0);
+                return BitConverter.ToInt32(m_data, 0);
             }
             set
             {
@@ -56,7 +56,7 @@ namespace PRIVARA.PHD.EcoEngine
 
         public int GetSize()
         {
-            return BitConverter.ToInt32(m_data, (int)4);
+            return BitConverter.ToInt32(m_data, 4);
         }
 
         public void UpdateSize(int size)
@@ -281,7 +281,7 @@ namespace PRIVARA.PHD.EcoEngine
 
         public Int16 GetShort()
         {
-            if (!GetDesc((UInt16)ValType.Short) || GetLength() != 1)
+            if (!GetDesc(ValType.Short) || GetLength() != 1)
                 return 0;
 
             Int16 val = BitConverter.ToInt16(m_data, m_index);
@@ -291,7 +291,7 @@ namespace PRIVARA.PHD.EcoEngine
 
         public int GetInt()
         {
-            if (!GetDesc((UInt16)ValType.Int) || GetLength() != 1)
+            if (!GetDesc(ValType.Int) || GetLength() != 1)
                 return 0;
 
             int val;
@@ -302,7 +302,7 @@ namespace PRIVARA.PHD.EcoEngine
 
         public long GetInt64()
         {
-            if (!GetDesc((UInt16)ValType.Int64) || GetLength() != 1)
+            if (!GetDesc(ValType.Int64) || GetLength() != 1)
                 return 0;
 
             long val;
@@ -313,7 +313,7 @@ namespace PRIVARA.PHD.EcoEngine
 
         public double GetDouble()
         {
-            if (!GetDesc((UInt16)ValType.Double) || GetLength() != 1)
+            if (!GetDesc(ValType.Double) || GetLength() != 1)
                 return 0;
 
             double val;
@@ -324,7 +324,7 @@ namespace PRIVARA.PHD.EcoEngine
 
         public DateTime GetDate()
         {
-            if (!GetDesc((UInt16)ValType.Date) || GetLength() != 1)
+            if (!GetDesc(ValType.Date) || GetLength() != 1)
                 return new DateTime(1799, 12, 31, 0, 0, 0);
 
             int year;
@@ -362,7 +362,7 @@ namespace PRIVARA.PHD.EcoEngine
 
         public string GetString()
         {
-            if (!GetDesc((UInt16)ValType.String))
+            if (!GetDesc(ValType.String))
                 return "";
 
             int iLength;
@@ -372,10 +372,10 @@ namespace PRIVARA.PHD.EcoEngine
                 return "";
 
             // convert from byte array to string
-            StringBuilder temp = new StringBuilder((int)iLength);
+            StringBuilder temp = new StringBuilder(iLength);
             for (int pos = 0; pos < iLength; pos++)
             {
-                Char c = (Char)(BitConverter.ToChar(m_data, (pos * 2) + m_index));
+                Char c = BitConverter.ToChar(m_data, (pos * 2) + m_index);
                 temp.Append(c);
             }
 
@@ -385,7 +385,7 @@ namespace PRIVARA.PHD.EcoEngine
 
         public byte[] GetByteArray()
         {
-            if (!GetDesc((UInt16)ValType.ByteArray))
+            if (!GetDesc(ValType.ByteArray))
                 return null;
 
             int iLength;
@@ -409,7 +409,7 @@ namespace PRIVARA.PHD.EcoEngine
             if (m_index + 4 + 4 >= m_bufSize)
                 IncreaseBufferSize();
 
-            SetDesc((UInt16)ValType.Int);
+            SetDesc(ValType.Int);
             SetLength(1);
 
             for (int count = 0; count < 4; count++)
@@ -428,7 +428,7 @@ namespace PRIVARA.PHD.EcoEngine
             if (m_index + val.Length * 2 + 4 >= m_bufSize)
                 IncreaseBufferSize();
 
-            SetDesc((UInt16)ValType.String);
+            SetDesc(ValType.String);
             SetLength((UInt16)val.Length);
 
             for (int current = 0; current < val.Length; current++)
@@ -447,7 +447,7 @@ namespace PRIVARA.PHD.EcoEngine
             if (m_index + 16 + 4 >= m_bufSize)
                 IncreaseBufferSize();
 
-            SetDesc((UInt16)ValType.Date);
+            SetDesc(ValType.Date);
             SetLength(1);
 
             int count;
@@ -497,7 +497,7 @@ namespace PRIVARA.PHD.EcoEngine
             if (m_index + bArray.Length + 4 >= m_bufSize)
                 IncreaseBufferSize();
 
-            SetDesc((UInt16)ValType.ByteArray);
+            SetDesc(ValType.ByteArray);
             SetLength((UInt16)bArray.Length);
             if (bArray.Length > 0)
             {
@@ -514,7 +514,7 @@ namespace PRIVARA.PHD.EcoEngine
             if (m_index + 8 + 4 >= m_bufSize)
                 IncreaseBufferSize();
 
-            SetDesc((UInt16)ValType.Int64);
+            SetDesc(ValType.Int64);
             SetLength(1);
 
             for (int count = 0; count < 8; count++)
@@ -529,7 +529,7 @@ namespace PRIVARA.PHD.EcoEngine
             if (m_index + 8 + 4 >= m_bufSize)
                 IncreaseBufferSize();
 
-            SetDesc((UInt16)ValType.Double);
+            SetDesc(ValType.Double);
             SetLength(1);
 
             for (int count = 0; count < 8; count++)

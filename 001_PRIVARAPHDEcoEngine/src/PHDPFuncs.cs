@@ -279,7 +279,7 @@ namespace PRIVARA.PHD.EcoEngine
         {
             // Throws ArgumentOutOfRangeException if the native side returns an out-of-range field,
             // such as month 0, which is what an all-default PHDDate holds.
-            return new DateTime((int)p.year, (int)p.month, (int)p.day, (int)p.hour, (int)p.minute, (int)p.second);
+            return new DateTime((int)p.year, p.month, p.day, p.hour, p.minute, (int)p.second);
         }
     }
 }
