@@ -74,7 +74,7 @@ namespace PRIVARA.PhdSql.SmoAccess
             {
                 sc = new Microsoft.SqlServer.Management.Common.ServerConnection(connStr.SrvLabel, connStr.UserName, connStr.PassW);
             }
-            server = new Microsoft.SqlServer.Management.Smo.Server(sc) as Microsoft.SqlServer.Management.Smo.Server;
+            server = new Microsoft.SqlServer.Management.Smo.Server(sc);
 
             if (server == null)
             {
