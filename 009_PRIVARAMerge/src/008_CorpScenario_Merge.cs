@@ -72,7 +72,7 @@ namespace PRIVARA.Merge
             SourceChildList = _sourceChildTable.getAll();
             TargetChildList = _targetChildTable.getAll();
 
-            IComparer<CorpScenarioQualifierLinkStruc> theComparer = new CorpScenarioQualifierLinkComparer() as IComparer<CorpScenarioQualifierLinkStruc>;
+            IComparer<CorpScenarioQualifierLinkStruc> theComparer = new CorpScenarioQualifierLinkComparer();
             // Both link lists must be sorted by scenario, qualifier type, sequence and qualifier
             // id; the comparer and AfterInsert rely on each scenario's links being contiguous and
             // in that order.

@@ -132,7 +132,7 @@ namespace PRIVARA.Merge
             skipInsert = SkipInsertOptions.insertRecord;
             // -1 marks the key as not yet assigned, so the target can supply its own identity on
             // insert.
-            sourceStruc.PurposeInvestmentId = (int)-1;
+            sourceStruc.PurposeInvestmentId = -1;
             sourceStruc.Status = RecordStatus.Insert;
         }
 

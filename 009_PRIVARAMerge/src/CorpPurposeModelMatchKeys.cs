@@ -106,7 +106,7 @@ namespace PRIVARA.Merge
         {
             skipInsert = SkipInsertOptions.insertRecord;
             // -1 marks the key as not yet assigned before the insert.
-            sourceStruc.PurposeModelId = (int)-1;
+            sourceStruc.PurposeModelId = -1;
             sourceStruc.Status = RecordStatus.Insert;
         }
 

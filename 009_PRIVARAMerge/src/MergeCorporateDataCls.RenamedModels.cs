@@ -349,7 +349,7 @@ namespace PRIVARA.Merge
                         phdAdoTrg.AddInputParameter("@inMctId", Convert.ToInt32(-1));
                         phdAdoTrg.AddInputParameter("@notes", sNotes);
                         phdAdoTrg.AddInputParameter("@outAutoId", Convert.ToInt32(0));
-                        object oParentId = sSrcParentID == "" ? DBNull.Value : (object)Convert.ToInt32(sSrcParentID); // a root keeps its own value
+                        object oParentId = sSrcParentID == "" ? DBNull.Value : Convert.ToInt32(sSrcParentID); // a root keeps its own value
                         for (int j = 0; j < dIndx && sSrcParentID != ""; j++)
                         {
                             if (s2DArr_ModelCashTemplateIDSrc_ModelCashTemplateIDTrg[j, 1] == sSrcParentID)

@@ -80,7 +80,7 @@ namespace PRIVARA.Merge
                         phdAdoTrg.AddInputParameter("@inMctId", Convert.ToInt32("-1"));
                         phdAdoTrg.AddInputParameter("@notes", strNotes);
                         phdAdoTrg.AddInputParameter("@outAutoId", Convert.ToInt32("0"));
-                        object oParentId = iParentId == "" ? DBNull.Value : (object)Convert.ToInt32(iParentId); // a root keeps its own value
+                        object oParentId = iParentId == "" ? DBNull.Value : Convert.ToInt32(iParentId); // a root keeps its own value
                         for (int j = 0; j < i && iParentId != ""; j++)
                         {
                             if (arrIdMapping[j, 1] == iParentId)

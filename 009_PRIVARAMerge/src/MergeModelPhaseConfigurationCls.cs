@@ -1534,7 +1534,7 @@ namespace PRIVARA.Merge
             {
                 ModelPhaseConfigurationClass targetInstance =
                     ModelPhaseConfigurationClass.ModelPhaseConfigurationClassNewInstance(targetDalLabel);
-                ((phdSqlBaseTable<ModelPhaseConfigurationStruc>)targetInstance).PhdAdoClass = parentMergeCls.MergeTargetIPhdAdo;
+                targetInstance.PhdAdoClass = parentMergeCls.MergeTargetIPhdAdo;
                 trgGetAll = targetInstance;
             }
             MergeCorporateTableCls<ModelPhaseConfigurationStruc> srcMergeCorporate = new MergeCorporateTableCls<ModelPhaseConfigurationStruc>(
