@@ -64,7 +64,7 @@ namespace PRIVARA.Behaviors
         {
             // The event data is unboxed to int, so the payload must be a boxed int at runtime or
             // the cast throws.
-            _selectedCaseId = (int)(object)ea.Data;
+            _selectedCaseId = (int)ea.Data;
             return true;
         }
 

@@ -91,7 +91,7 @@ namespace PRIVARA.Behaviors
             // changes and visual checks still run on the UI thread.
             Parallel.ForEach(panel.Children.OfType<ListBoxItem>().ToList(), (listBoxItemDataContext) =>
             {
-                Dispatcher.BeginInvoke((Action)(() =>
+                Dispatcher.BeginInvoke(() =>
                 {
                     if (!(listBoxItemDataContext.DataContext is ViewModels.WellboreCompletionCl vmItem))
                         return;
@@ -110,7 +110,7 @@ namespace PRIVARA.Behaviors
                     // An item shown with the compact template switches back to the full template
                     // only when it becomes visible in the ListBox.
                     vmItem.UseCollapsedTemplate = !IsUserVisible(listBoxItemDataContext, listbox);
-                }), DispatcherPriority.Render, null);
+                }, DispatcherPriority.Render, null);
             });
 
             // Leaving the event unhandled lets outer scroll handlers still see it.

@@ -37,7 +37,7 @@ namespace PRIVARA.Behaviors.Window
         private void OnAssociatedObjectPreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             // Determine which rectangle was clicked
-            ResizeDirection resizeDirection = ResizeDirectionHelper.GetResizeDirection((UIElement)AssociatedObject);
+            ResizeDirection resizeDirection = ResizeDirectionHelper.GetResizeDirection(AssociatedObject);
             if (resizeDirection != ResizeDirection.None)
             {
                 ResizeWindow(resizeDirection);
@@ -141,7 +141,7 @@ namespace PRIVARA.Behaviors.Window
         /// </remarks>
         private void SetAssociatedObjectCursor()
         {
-            switch (ResizeDirectionHelper.GetResizeDirection((UIElement)AssociatedObject))
+            switch (ResizeDirectionHelper.GetResizeDirection(AssociatedObject))
             {
                 case ResizeDirection.Left:
                 case ResizeDirection.Right:
