@@ -35,7 +35,7 @@ namespace PRIVARA.PhdSql.CaseList
                                  indexTable + ".CorpIdCodeId = " + sqlParam);
 
             // The id code is passed as a parameter rather than written into the SQL text.
-            paramsList.Add(new SortParams(sqlParam, (object)idCodeId, DbType.String));
+            paramsList.Add(new SortParams(sqlParam, idCodeId, DbType.String));
 
             idCodeJoins.Add(joinIdCode);
         }
