@@ -26,7 +26,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
     {
       get
       {
-        return (IList<IModelTrancheSegment>)
+        return
           TrancheSegments.Cast<IModelTrancheSegment>().ToList();
       }
     }
