@@ -290,7 +290,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt
         {
             // Brackets are removed so "[Unique ID]" shows in the header as "Unique ID".
             FormatHeaderColumn(column.ColumnName.Replace("[", "").Replace("]", ""), column.DataType,
-                (int)column.ColumnSize, sb);
+                column.ColumnSize, sb);
         }
 
         /// <summary>
