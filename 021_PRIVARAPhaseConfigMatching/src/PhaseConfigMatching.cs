@@ -91,7 +91,7 @@ namespace PRIVARA.PhaseConfig.Matching
         public IPhaseConfigModel TargetGetById(int phaseConfigId)
         {
             ModelPhaseConfigurationStruc _retVal = new ModelPhaseConfigurationStruc() { ModelPhaseConfigurationId = phaseConfigId };
-            _retVal = _targetDal.getByPk(_retVal).FirstOrDefault() as ModelPhaseConfigurationStruc;
+            _retVal = _targetDal.getByPk(_retVal).FirstOrDefault();
             return (PhaseConfigModel)_retVal;
         }
 
@@ -129,7 +129,7 @@ namespace PRIVARA.PhaseConfig.Matching
         public IPhaseConfigModel SourceGetById(int phaseConfigId)
         {
             ModelPhaseConfigurationStruc _retVal = new ModelPhaseConfigurationStruc() { ModelPhaseConfigurationId = phaseConfigId };
-            _retVal = _sourceDal.getByPk(_retVal).FirstOrDefault() as ModelPhaseConfigurationStruc;
+            _retVal = _sourceDal.getByPk(_retVal).FirstOrDefault();
             return (PhaseConfigModel)_retVal;
         }
 
