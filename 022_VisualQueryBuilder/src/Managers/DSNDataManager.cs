@@ -318,10 +318,10 @@ namespace VisualQueryBuilder.Managers
             {
                 // The error is shown through the dispatcher so the message is created on the UI
                 // thread even when schema loading runs on a worker thread.
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     MessagesManager.Create(MessageType.Error, "An error occured while retrieving service data.", ex);
-                }));
+                });
             }
 
             return columns;

@@ -19,7 +19,7 @@ namespace VisualQueryBuilder.Managers
         public Workspace()
         {
             Designer = UcVisualQueryBuilder._dc.First();
-            SQL = (GlobalAccess.MainUserInterface.queryText as TextBox).Text;
+            SQL = GlobalAccess.MainUserInterface.queryText.Text;
         }
 
         #region ISerializable Members
@@ -54,7 +54,7 @@ namespace VisualQueryBuilder.Managers
             stream.Close();
 
             UcVisualQueryBuilder._dc[0] = ws.Designer;
-            (GlobalAccess.MainUserInterface.queryText as TextBox).Text = ws.SQL;
+            GlobalAccess.MainUserInterface.queryText.Text = ws.SQL;
             
         }
     }

@@ -792,7 +792,7 @@ namespace VisualQueryBuilder.Windows
                     sw = new StreamWriter(saveFileDialog.FileName, false);
 
                     // Use the Dispatcher to export the rows.
-                    this.Dispatcher.Invoke(DispatcherPriority.Background, (Action<object>)((object obj) =>
+                    this.Dispatcher.Invoke(DispatcherPriority.Background, (object obj) =>
                     {
                         StreamWriter stream = obj as StreamWriter;
 
@@ -829,7 +829,7 @@ namespace VisualQueryBuilder.Windows
                             // The writer is closed inside the delegate after the last row.
                             stream.Close();
                         }
-                    }), sw);
+                    }, sw);
                     this.Cursor = Cursors.Arrow;
                     MessagesManager.Create(MessageType.Informal, "Export finished successfully.");
                 }
