@@ -120,7 +120,7 @@ namespace Package.UI
         {
             if (System.Windows.Application.Current != null)
             {
-                System.Windows.Application.Current.Dispatcher.BeginInvoke((Action)CommandManager.InvalidateRequerySuggested);
+                System.Windows.Application.Current.Dispatcher.BeginInvoke(CommandManager.InvalidateRequerySuggested);
             }
         }
 
