@@ -165,7 +165,7 @@ namespace gridEditUpdate
         return false;
       }
 
-      ProductUnitLabels pul = (ProductUnitLabels)productAndUnits[index];
+      ProductUnitLabels pul = productAndUnits[index];
 
       string uId;
       string dId;
@@ -422,7 +422,7 @@ namespace gridEditUpdate
       // Clear parms from prior runs
       cmd.Parameters.Clear();
       // Set up inputs
-      cmd.Parameters.AddWithValue("@inDeckTypeId", (int)1);
+      cmd.Parameters.AddWithValue("@inDeckTypeId", 1);
 
       // set up to pull records from database
       cmd.CommandType = CommandType.Text;
