@@ -20,7 +20,7 @@ namespace PRIVARA.Controls
         /// </summary>
         public static readonly DependencyProperty QualifierTypeIdProperty =
             DependencyProperty.RegisterAttached("QualifierTypeId", typeof(int),
-                typeof(FiscalFormEx), new UIPropertyMetadata((int)0));
+                typeof(FiscalFormEx), new UIPropertyMetadata(0));
 
         public static void SetModelTemplateId(this DependencyObject obj, string value)
         {

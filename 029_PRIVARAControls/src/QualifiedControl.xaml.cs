@@ -22,7 +22,7 @@ namespace PRIVARA.Controls
     public int StreamType
     {
       get => (int) this.GetValue(QualifiedControl.StreamTypeProperty);
-      set => this.SetValue(QualifiedControl.StreamTypeProperty, (object) value);
+      set => this.SetValue(QualifiedControl.StreamTypeProperty, value);
     }
 
     /// <summary>
@@ -37,7 +37,7 @@ namespace PRIVARA.Controls
     {
       // AddValueChanged holds a strong reference to this control, so the subscription is removed
       // when the control is unloaded and restored when it is loaded again.
-      DependencyPropertyDescriptor.FromProperty(QualifiedControl.StreamTypeProperty, typeof (QualifiedControl)).AddValueChanged((object) this, new EventHandler(this.OnStreamTypeChanged));
+      DependencyPropertyDescriptor.FromProperty(QualifiedControl.StreamTypeProperty, typeof (QualifiedControl)).AddValueChanged(this, new EventHandler(this.OnStreamTypeChanged));
     }
 
     [Category("Qualifier Data")]
@@ -46,7 +46,7 @@ namespace PRIVARA.Controls
     public int CaseId
     {
       get => (int) this.GetValue(QualifiedControl.CaseIdProperty);
-      set => this.SetValue(QualifiedControl.CaseIdProperty, (object) value);
+      set => this.SetValue(QualifiedControl.CaseIdProperty, value);
     }
 
     /// <summary>
@@ -58,7 +58,7 @@ namespace PRIVARA.Controls
 
     private void RegisterCaseIdChangeNotification()
     {
-      DependencyPropertyDescriptor.FromProperty(QualifiedControl.CaseIdProperty, typeof (QualifiedControl)).AddValueChanged((object) this, new EventHandler(this.OnCaseIdChanged));
+      DependencyPropertyDescriptor.FromProperty(QualifiedControl.CaseIdProperty, typeof (QualifiedControl)).AddValueChanged(this, new EventHandler(this.OnCaseIdChanged));
     }
 
     [Description("The QualifierId of the data edited in this control .")]
@@ -67,7 +67,7 @@ namespace PRIVARA.Controls
     public int QualifierId
     {
       get => (int) this.GetValue(QualifiedControl.QualifierIdProperty);
-      set => this.SetValue(QualifiedControl.QualifierIdProperty, (object) value);
+      set => this.SetValue(QualifiedControl.QualifierIdProperty, value);
     }
 
     protected virtual void OnQualifierIdChanged(object sender, EventArgs e)
@@ -76,7 +76,7 @@ namespace PRIVARA.Controls
 
     private void RegisterQualifierIdChangeNotification()
     {
-      DependencyPropertyDescriptor.FromProperty(QualifiedControl.QualifierIdProperty, typeof (QualifiedControl)).AddValueChanged((object) this, new EventHandler(this.OnQualifierIdChanged));
+      DependencyPropertyDescriptor.FromProperty(QualifiedControl.QualifierIdProperty, typeof (QualifiedControl)).AddValueChanged(this, new EventHandler(this.OnQualifierIdChanged));
     }
 
     public QualifiedControl()
@@ -97,9 +97,9 @@ namespace PRIVARA.Controls
 
     private void UnregisterChangeNotifications()
     {
-      DependencyPropertyDescriptor.FromProperty(QualifiedControl.StreamTypeProperty, typeof (QualifiedControl)).RemoveValueChanged((object) this, new EventHandler(this.OnStreamTypeChanged));
-      DependencyPropertyDescriptor.FromProperty(QualifiedControl.CaseIdProperty, typeof (QualifiedControl)).RemoveValueChanged((object) this, new EventHandler(this.OnCaseIdChanged));
-      DependencyPropertyDescriptor.FromProperty(QualifiedControl.QualifierIdProperty, typeof (QualifiedControl)).RemoveValueChanged((object) this, new EventHandler(this.OnQualifierIdChanged));
+      DependencyPropertyDescriptor.FromProperty(QualifiedControl.StreamTypeProperty, typeof (QualifiedControl)).RemoveValueChanged(this, new EventHandler(this.OnStreamTypeChanged));
+      DependencyPropertyDescriptor.FromProperty(QualifiedControl.CaseIdProperty, typeof (QualifiedControl)).RemoveValueChanged(this, new EventHandler(this.OnCaseIdChanged));
+      DependencyPropertyDescriptor.FromProperty(QualifiedControl.QualifierIdProperty, typeof (QualifiedControl)).RemoveValueChanged(this, new EventHandler(this.OnQualifierIdChanged));
     }
 
     private void Button_Click(object sender, RoutedEventArgs e)

@@ -303,7 +303,7 @@ namespace PRIVARA.Controls
                 // the placeholder control.
                 if (form?.ModelId > 0)
                 {
-                    var editForm = (UcEditForm)BuildForm(viewInfo);
+                    var editForm = BuildForm(viewInfo);
                         //This overwrites the default background set in the editform user control.
                     editForm.Background = System.Windows.Media.Brushes.Transparent;
                     uc = editForm;

@@ -75,7 +75,7 @@ namespace PRIVARA.Converters
                 return 0;
             }
 
-            return int.TryParse(text, NumberStyles.Integer, culture, out int number) ? (object)number : DependencyProperty.UnsetValue;
+            return int.TryParse(text, NumberStyles.Integer, culture, out int number) ? number : DependencyProperty.UnsetValue;
         }
     }
 }

@@ -18,7 +18,7 @@ namespace PRIVARA.Controls.SearchTreeControl
                 return null;
 			// TryFindResource returns null when the key is not found, and any non-element value
 			// also yields null, so the binding falls back to no template.
-			return((value as FrameworkElement).TryFindResource((object) ((value as FrameworkElement).Name == "ParentPresenter" ? "TreeSearchControlParentTemplate" : "TreeSearchControlChildTemplate")));
+			return((value as FrameworkElement).TryFindResource((value as FrameworkElement).Name == "ParentPresenter" ? "TreeSearchControlParentTemplate" : "TreeSearchControlChildTemplate"));
 		}
 		//-------------------------------------------------------
 		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
