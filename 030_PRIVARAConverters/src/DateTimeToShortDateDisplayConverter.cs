@@ -38,7 +38,7 @@ namespace PRIVARA.Converters
             if (dt != null)
             {
                 // DateTime.MinValue stands for an empty date and shows "Units" instead of a date.
-                if ((DateTime?)dt == DateTime.MinValue)
+                if (dt == DateTime.MinValue)
                 {
                     //The date value is set to 1/1/0001 for a null & nullable date. 
                     result = "Units";

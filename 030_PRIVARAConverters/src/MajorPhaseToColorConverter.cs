@@ -22,18 +22,18 @@ namespace PRIVARA.Converters
         /// </summary>
         static SolidColorBrush RedBrush = new SolidColorBrush(new Color
         {
-            A = (byte)255,
-            R = (byte)255,
-            G = (byte)0,
-            B = (byte)0,
+            A = 255,
+            R = 255,
+            G = 0,
+            B = 0,
         });
 
         static SolidColorBrush GreenBrush = new SolidColorBrush(new Color
         {
-            A = (byte)255,
-            R = (byte)0,
-            G = (byte)128,
-            B = (byte)0,
+            A = 255,
+            R = 0,
+            G = 128,
+            B = 0,
         });
         #endregion
 

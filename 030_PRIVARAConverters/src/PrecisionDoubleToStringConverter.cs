@@ -58,7 +58,7 @@ namespace PRIVARA.Converters
                     string stringValue = (string)value;
                     if (!string.IsNullOrWhiteSpace(stringValue))
                     {
-                        if (Double.TryParse((string)stringValue, out double parseResult))
+                        if (Double.TryParse(stringValue, out double parseResult))
                         {
                             retVal = parseResult;
                         }
