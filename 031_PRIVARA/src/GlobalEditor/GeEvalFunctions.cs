@@ -166,7 +166,7 @@ var list = inffl.getInflationList();
           "      order by lc.Label;";
       // The InGeActionId parameter is added but the query text never refers to it.
       ado.clearParameters();
-      ado.AddInputParameter("InGeActionId", (int)0);
+      ado.AddInputParameter("InGeActionId", 0);
       items = fillItemList(sql);
       return items;
     }//fillCaseStrings

@@ -545,7 +545,7 @@ namespace PRIVARA.GridEditor
         key.bc_DisplayLabel = user.gridDisplayElement[i].DisplayLabel;
         key.bc_EditControlType = (byte)user.gridDisplayElement[i].EditControl;
         key.bc_editStatus = (int)user.gridDisplayElement[i].EditStatus;
-        key.bc_IdCodeId = (int)user.gridDisplayElement[i].IdCodeId;
+        key.bc_IdCodeId = user.gridDisplayElement[i].IdCodeId;
         key.bc_Label = user.gridDisplayElement[i].IdCodeCol;
         key.Sequence = user.gridDisplayElement[i].Sequence;
         bQuery.WorkList.AddFromRead(key);
@@ -576,7 +576,7 @@ namespace PRIVARA.GridEditor
         key.bc_DisplayLabel = user.gridDisplayElement[i].DisplayLabel;
         key.bc_EditControlType = (byte)user.gridDisplayElement[i].EditControl;
         key.bc_editStatus = (int)user.gridDisplayElement[i].EditStatus;
-        key.bc_IdCodeId = (int)user.gridDisplayElement[i].IdCodeId;
+        key.bc_IdCodeId = user.gridDisplayElement[i].IdCodeId;
         key.bc_Label = user.gridDisplayElement[i].IdCodeCol;
         key.Sequence = user.gridDisplayElement[i].Sequence;
         bQuery.WorkList.AddFromRead(key);
@@ -605,7 +605,7 @@ namespace PRIVARA.GridEditor
         key.bc_DisplayLabel = user.gridDisplayElement[i].DisplayLabel;
         key.bc_EditControlType = (byte)user.gridDisplayElement[i].EditControl;
         key.bc_editStatus = (int)user.gridDisplayElement[i].EditStatus;
-        key.bc_IdCodeId = (int)user.gridDisplayElement[i].IdCodeId;
+        key.bc_IdCodeId = user.gridDisplayElement[i].IdCodeId;
         key.bc_Label = user.gridDisplayElement[i].IdCodeCol;
         key.Sequence = user.gridDisplayElement[i].Sequence;
         bQuery.WorkList.Insert(i, key);
@@ -631,7 +631,7 @@ namespace PRIVARA.GridEditor
         key.bc_DisplayLabel = user.gridDisplayElement[i].DisplayLabel;
         key.bc_EditControlType = (byte)user.gridDisplayElement[i].EditControl;
         key.bc_editStatus = (int)user.gridDisplayElement[i].EditStatus;
-        key.bc_IdCodeId = (int)user.gridDisplayElement[i].IdCodeId;
+        key.bc_IdCodeId = user.gridDisplayElement[i].IdCodeId;
         key.bc_Label = user.gridDisplayElement[i].IdCodeCol;
         key.Sequence = user.gridDisplayElement[i].Sequence;
         bQuery.WorkList.AddFromRead(key);

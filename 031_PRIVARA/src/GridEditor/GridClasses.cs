@@ -402,7 +402,7 @@ namespace PRIVARA.GridEditor {
         userColumn.EditStatus = (GridEditStatusEnum)4;
         userColumn.EditControl = GridEditControlEnum.NumericDouble;
         userColumn.DecimalPlaces = 3;
-        userColumn.ControlSource = (GridEditSourceEnum)0;
+        userColumn.ControlSource = 0;
         userColumn.AllowUserEdit = true;
         userColumn.IdCodeId = 0;
         // The product label is used both as the header and as the column key in IdCodeCol.
@@ -449,7 +449,7 @@ namespace PRIVARA.GridEditor {
         userColumn.EditStatus = (GridEditStatusEnum)4;
         userColumn.EditControl = GridEditControlEnum.NumericDouble;
         userColumn.DecimalPlaces = 3;
-        userColumn.ControlSource = (GridEditSourceEnum)0;
+        userColumn.ControlSource = 0;
         userColumn.AllowUserEdit = true;
         userColumn.IdCodeId = 0;
         userColumn.IdCodeCol = phdAdo.GetString(0).Trim();
@@ -505,7 +505,7 @@ namespace PRIVARA.GridEditor {
         userColumn.EditStatus = (GridEditStatusEnum)4;
         userColumn.EditControl = GridEditControlEnum.NumericDouble;
         userColumn.DecimalPlaces = 3;
-        userColumn.ControlSource = (GridEditSourceEnum)0;
+        userColumn.ControlSource = 0;
         userColumn.AllowUserEdit = true;
         userColumn.IdCodeId = 0;
         userColumn.IdCodeCol = userColumn.DisplayLabel;
@@ -597,7 +597,7 @@ namespace PRIVARA.GridEditor {
           userColumn.DecimalPlaces = 3;
           userColumn.DataType = "System.Double";
         }//END if enabled or double
-        userColumn.ControlSource = (GridEditSourceEnum)0;
+        userColumn.ControlSource = 0;
         userColumn.AllowUserEdit = true;
         userColumn.IdCodeId = 0;
         userColumn.IdCodeCol = userColumn.DisplayLabel;
@@ -676,7 +676,7 @@ namespace PRIVARA.GridEditor {
           userColumn.EditStatus = (GridEditStatusEnum)4;
           userColumn.EditControl = GridEditControlEnum.NumericDouble;
           userColumn.DecimalPlaces = 3;
-          userColumn.ControlSource = (GridEditSourceEnum)0;
+          userColumn.ControlSource = 0;
           userColumn.AllowUserEdit = true;
           userColumn.IdCodeId = 0;
           userColumn.IdCodeCol = userColumn.DisplayLabel;

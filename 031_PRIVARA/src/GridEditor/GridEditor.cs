@@ -627,7 +627,7 @@ namespace PRIVARA.GridEditor
             } 
             else
             {
-                if (dataForEdit.DataForEdit.Rows[index].Field<int>(indx) == (int)0)
+                if (dataForEdit.DataForEdit.Rows[index].Field<int>(indx) == 0)
                 {
                     linked = false;
                 }
