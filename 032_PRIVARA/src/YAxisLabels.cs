@@ -686,7 +686,7 @@ PRIVARA.Graphics
                     lastDate = graphLastDate;
                 }
 
-                var histDataCls = new HistDataCls((ForecastProductViewModel)product, GraphProdTypeEnum.None, -1, false);
+                var histDataCls = new HistDataCls(product, GraphProdTypeEnum.None, -1, false);
 
                 // Count(m => true) enumerates the sequence, so a lazy source is walked once here.
                 if (histDataCls == null || histDataCls.MonHxData == null || histDataCls.MonHxData.Count(m => true) == 0)
@@ -1384,7 +1384,7 @@ PRIVARA.Graphics
 
         private void ValidateMinMaxNumbers(GraphProductViewModel product, ref double checkMin, ref double checkMax, DayFactorEnum dayFactor)
         {
-            var histData = new HistDataCls((ForecastProductViewModel)product, GraphProdTypeEnum.None, -1, product.SmoothEnabled, product.PreCumValue);
+            var histData = new HistDataCls(product, GraphProdTypeEnum.None, -1, product.SmoothEnabled, product.PreCumValue);
             bool normalized;
             for (int i = 0;
                 i < histData.Count;

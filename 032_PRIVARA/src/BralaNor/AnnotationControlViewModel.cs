@@ -78,7 +78,7 @@ namespace BralaNor
             get => Data.Width ?? double.NaN;
             set
             {
-                Data.Width = double.IsNaN(value) ? (double?)null : value;
+                Data.Width = double.IsNaN(value) ? null : value;
                 OnPropertyChanged(nameof(Width));
             }
         }
@@ -91,7 +91,7 @@ namespace BralaNor
             get => Data.Height ?? double.NaN;
             set
             {
-                Data.Height = double.IsNaN(value) ? (double?)null : value;
+                Data.Height = double.IsNaN(value) ? null : value;
                 OnPropertyChanged(nameof(Height));
             }
         }

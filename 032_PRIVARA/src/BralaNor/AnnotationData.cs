@@ -288,7 +288,7 @@ namespace BralaNor
                 // a value between 0 and 1, from applying to records saved in this format.
                 data.Opacity = 0.0;
 
-                data.PointerSym = (int)Pointer != 0;
+                data.PointerSym = Pointer != 0;
                 // AlignCode packs four bytes in BitConverter order: pointer, shadow opacity, blur
                 // radius, shadow depth. Convert.ToByte throws OverflowException for any value
                 // outside 0..255, which the outer catch swallows and leaves the rest of the record
@@ -787,8 +787,8 @@ namespace BralaNor
             if (data.IsProductLinked || data.CorpProductId > 0)
             {
                 ProductId = data.CorpProductId;
-                StreamInterest = (Stream_InterestEnum)data.SomeInterest;
-                ProductType = (GraphProdTypeEnum)data.ProductType;
+                StreamInterest = data.SomeInterest;
+                ProductType = data.ProductType;
                 CorpStreamId = data.CorpStreamId;
                 CompletionId = data.ZoneId;
             }

@@ -3856,7 +3856,7 @@ namespace PRIVARA.Graphics
             // which leaves forward output unscaled and divides inverse output by n (n = 8 → 1/8).
             B = -1; //	conjugate input array
 
-            double Ha = (double)(forward ? B : -B);
+            double Ha = forward ? B : -B;
             for (int i = 1; n > i; i = i << 1)
             {
                 int j = i << 1;
@@ -3967,7 +3967,7 @@ namespace PRIVARA.Graphics
 
                 if (A != 1)
                 {
-                    double sc = Math.Pow(2.0, (double)(A - 1) / 2.0);
+                    double sc = Math.Pow(2.0, (A - 1) / 2.0);
                     for (int i = 0; i < data.Length; i++)
                     {
                         data[i] *= sc;
@@ -3975,7 +3975,7 @@ namespace PRIVARA.Graphics
                 }
             }
 
-            double theta = B * (flip) * 2.0 * Math.PI / (double)n;
+            double theta = B * (flip) * 2.0 * Math.PI / n;
             double wr = Math.Cos(theta);
             double wi = Math.Sin(theta);
             double e_r = wr;
@@ -4036,7 +4036,7 @@ namespace PRIVARA.Graphics
 
             if (forward && A != 1.0)
             {
-                double sc = Math.Pow((double)n, (double)(A - 1) / 2.0);
+                double sc = Math.Pow(n, (A - 1) / 2.0);
                 for (int i = 0; i < data.Length; i++)
                 {
                     data[i] *= sc;
@@ -4067,7 +4067,7 @@ namespace PRIVARA.Graphics
             for (mmax = 1; size > mmax; mmax = istep)
             {
                 istep = mmax << 1;
-                double theta = Math.PI / (double)mmax;
+                double theta = Math.PI / mmax;
                 double wr = 1.0;
                 double wi = 0.0;
                 double wpr = Math.Sin(theta);

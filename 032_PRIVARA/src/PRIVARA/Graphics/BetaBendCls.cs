@@ -362,7 +362,7 @@ namespace PRIVARA.Graphics
             }
 
             GraphManager.ActiveGraph?.MoveProjections.DimProjectionsAndHistory(false);
-            GraphManager.ProjectionChanged((ForecastProductViewModel)_graph.SelectedProduct);
+            GraphManager.ProjectionChanged(_graph.SelectedProduct);
         }
 
         // x graph coordinate : Can be either xDate or xCum, depending on our X Axis type

@@ -473,7 +473,7 @@ namespace PRIVARA.Graphics
             }
             else
             {
-                var hdata = new HistDataCls((ForecastProductViewModel)graphProduct, GraphProdTypeEnum.MonthlySched, -1, false, graphProduct.PreCumValue);
+                var hdata = new HistDataCls(graphProduct, GraphProdTypeEnum.MonthlySched, -1, false, graphProduct.PreCumValue);
                 if (hdata.Count > 0)
                 {
                     if (_graph.GraphStyle == GraphStyleEnum.rateCum)

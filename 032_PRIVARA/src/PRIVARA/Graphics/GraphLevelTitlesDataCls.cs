@@ -119,35 +119,35 @@ namespace PRIVARA.Graphics
                         // arrays.
                         if (graphTitleLines[i].TitleLocation == 1)
                         {
-                            TopGraphTitleLinesId[(int)graphTitleLines[i].TitleOrder] = graphTitleLines[i].GraphTitleLinesId;
-                            TitlesTop[(int)graphTitleLines[i].TitleOrder] = graphTitleLines[i].TitleId;
-                            TitlesTopLabelFlag[(int)graphTitleLines[i].TitleOrder] = graphTitleLines[i].TitleLabelFlag;
-                            TitlesTopCorpIdCodes[(int)graphTitleLines[i].TitleOrder] = graphTitleLines[i].CorpIdCodeId;
+                            TopGraphTitleLinesId[graphTitleLines[i].TitleOrder] = graphTitleLines[i].GraphTitleLinesId;
+                            TitlesTop[graphTitleLines[i].TitleOrder] = graphTitleLines[i].TitleId;
+                            TitlesTopLabelFlag[graphTitleLines[i].TitleOrder] = graphTitleLines[i].TitleLabelFlag;
+                            TitlesTopCorpIdCodes[graphTitleLines[i].TitleOrder] = graphTitleLines[i].CorpIdCodeId;
 
                             try
                             {
-                                TitlesTopCategory[(int)graphTitleLines[i].TitleOrder] = (TitlesCategoryEnum)graphTitleLines[i].TitleCategory;
+                                TitlesTopCategory[graphTitleLines[i].TitleOrder] = (TitlesCategoryEnum)graphTitleLines[i].TitleCategory;
                             }
                             catch
                             {
-                                TitlesTopCategory[(int)graphTitleLines[i].TitleOrder] = TitlesCategoryEnum.Regular;
+                                TitlesTopCategory[graphTitleLines[i].TitleOrder] = TitlesCategoryEnum.Regular;
                             }
 
                         }
                         else
                         {
-                            BottomGraphTitleLinesId[(int)graphTitleLines[i].TitleOrder] = graphTitleLines[i].GraphTitleLinesId;
-                            TitlesBottom[(int)graphTitleLines[i].TitleOrder] = graphTitleLines[i].TitleId;
-                            TitlesBottomLabelFlag[(int)graphTitleLines[i].TitleOrder] = graphTitleLines[i].TitleLabelFlag;
-                            TitlesBottomCorpIdCodes[(int)graphTitleLines[i].TitleOrder] = graphTitleLines[i].CorpIdCodeId;
+                            BottomGraphTitleLinesId[graphTitleLines[i].TitleOrder] = graphTitleLines[i].GraphTitleLinesId;
+                            TitlesBottom[graphTitleLines[i].TitleOrder] = graphTitleLines[i].TitleId;
+                            TitlesBottomLabelFlag[graphTitleLines[i].TitleOrder] = graphTitleLines[i].TitleLabelFlag;
+                            TitlesBottomCorpIdCodes[graphTitleLines[i].TitleOrder] = graphTitleLines[i].CorpIdCodeId;
 
                             try
                             {
-                                TitlesBottomCategory[(int)graphTitleLines[i].TitleOrder] = (TitlesCategoryEnum)graphTitleLines[i].TitleCategory;
+                                TitlesBottomCategory[graphTitleLines[i].TitleOrder] = (TitlesCategoryEnum)graphTitleLines[i].TitleCategory;
                             }
                             catch
                             {
-                                TitlesBottomCategory[(int)graphTitleLines[i].TitleOrder] = TitlesCategoryEnum.Regular;
+                                TitlesBottomCategory[graphTitleLines[i].TitleOrder] = TitlesCategoryEnum.Regular;
                             }                           
                         }
                     }

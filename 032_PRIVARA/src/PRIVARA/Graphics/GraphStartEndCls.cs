@@ -677,7 +677,7 @@ namespace PRIVARA.Graphics
             for (var i = 0; i < outList.Count; i++)
             {
                 if (outList[i].Success &&
-                    (int)outList[i].StartEndRuleResultType == (int)StartEndRuleResultTypeEnum.Cum)
+                    outList[i].StartEndRuleResultType == (int)StartEndRuleResultTypeEnum.Cum)
                 {
                     if (outList[i].RuleValueCum < lowestValue)
                     {
@@ -1112,7 +1112,7 @@ namespace PRIVARA.Graphics
             for (var i = 0; i < outList.Count; i++)
             {
                 if (outList[i].Success &&
-                    (int)outList[i].StartEndRuleResultType == (int)StartEndRuleResultTypeEnum.Cum)
+                    outList[i].StartEndRuleResultType == (int)StartEndRuleResultTypeEnum.Cum)
                 {
                     if (outList[i].RuleValueCum > highestValue)
                     {

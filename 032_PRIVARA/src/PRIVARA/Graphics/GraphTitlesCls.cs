@@ -351,7 +351,7 @@ namespace PRIVARA.Graphics
                                 break;
                             case 25: //Working Interest
                                 //*** round to 8 digits after the decimal point ***
-                                value = (double)_graph.CaseData.GlobalTitles.WorkingInterest;
+                                value = _graph.CaseData.GlobalTitles.WorkingInterest;
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelWorkingInterest,
                                     FormatNumber(value, 10, 8, CommaUsageEnum.ShowCommas));
                                 break;
@@ -2130,7 +2130,7 @@ namespace PRIVARA.Graphics
                 {
                     return;
                 }
-                gtInfo = (GraphTitlesInfoStruct) GraphTitlesList[gtNdx];
+                gtInfo = GraphTitlesList[gtNdx];
             }
 
             // check CUM, BFACTOR, DECLINE, COMP
@@ -2688,7 +2688,7 @@ namespace PRIVARA.Graphics
                     Int32 gtNdx = GraphTitlesList.BinarySearch(gtInfo, _graphTitlesComparer);
                     if (gtNdx >= 0)
                     {
-                        gtInfo = (GraphTitlesInfoStruct) GraphTitlesList[gtNdx];
+                        gtInfo = GraphTitlesList[gtNdx];
                         ScaleGraphTitlesInfo(ref gtInfo, product.CumXProd);
 
                         // Use the cum x product for volume precedence; the title volumes can
@@ -2710,7 +2710,7 @@ namespace PRIVARA.Graphics
                                 continue;
                             }
 
-                            xGtInfo = (GraphTitlesInfoStruct) GraphTitlesList[xGtNdx];
+                            xGtInfo = GraphTitlesList[xGtNdx];
                             ScaleGraphTitlesInfo(ref xGtInfo, product.CumXProd);
                         }
 

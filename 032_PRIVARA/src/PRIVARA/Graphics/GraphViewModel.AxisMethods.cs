@@ -286,7 +286,7 @@ namespace PRIVARA.Graphics
             {
                 // The cast to object forces a reference null check, bypassing any overloaded
                 // equality operator on the editor type.
-                if ((object)GraphManager.Editor != null)
+                if (GraphManager.Editor != null)
                 {
                     // The horizontal lock item reads VertMoveOnly, because locking horizontal
                     // movement leaves only vertical moves. The vertical item mirrors this with
@@ -310,7 +310,7 @@ namespace PRIVARA.Graphics
         {
             get
             {
-                if ((object)GraphManager.Editor != null)
+                if (GraphManager.Editor != null)
                 {
                     if (GraphManager.Editor.HorzMoveOnly)
                     {
@@ -580,7 +580,7 @@ namespace PRIVARA.Graphics
                         // a day fraction. For example, a start in 2020 and 15 Mar 2021 gives 12 +
                         // 2 + 15/DAYS_PER_MONTH. The start date's month and day are not
                         // subtracted.
-                        theValue = (theDate.Year - startDate.Year) * GlobalConst.MONTHS_PER_YEAR + (theDate.Month - 1) + (double)theDate.Day / GlobalConst.DAYS_PER_MONTH;
+                        theValue = (theDate.Year - startDate.Year) * GlobalConst.MONTHS_PER_YEAR + (theDate.Month - 1) + theDate.Day / GlobalConst.DAYS_PER_MONTH;
                     }
                     else
                     {

@@ -520,7 +520,7 @@ namespace PRIVARA.Graphics
                 sopDateValue = "(" + sopDate.ToString("d") + ")";
             }
 
-            switch ((RTXAxisStyleEnum)GraphData.RtAxisStyle)
+            switch (GraphData.RtAxisStyle)
             {
                 case RTXAxisStyleEnum.DaysOfs:
                     if (GraphUtil.DateIsValid(sopDate))

@@ -70,7 +70,7 @@ namespace PRIVARA.Graphics
             if (_graph.SelectedSegment == null || _graph.SelectedSegment.GraphProduct == null || !_graph.SelectedSegment.IsSegmentOnGraph)
                 return;
 
-            GraphProductViewModel graphProduct = (GraphProductViewModel)_graph.SelectedSegment.GraphProduct;
+            GraphProductViewModel graphProduct = _graph.SelectedSegment.GraphProduct;
 
             _unitString = _graph.YAxisLabelsData.UnitString(graphProduct, false, 0, ProdRoleEnum.projection, false);
 
@@ -155,7 +155,7 @@ namespace PRIVARA.Graphics
 			if (_graph.SelectedSegment == null || !_graph.SelectedSegment.IsSegmentOnGraph)
 				return false;
 
-			GraphProductViewModel graphProduct = (GraphProductViewModel)_graph.SelectedSegment.GraphProduct;
+			GraphProductViewModel graphProduct = _graph.SelectedSegment.GraphProduct;
 
 			HotSpotData.Moving = true;
 
@@ -282,7 +282,7 @@ namespace PRIVARA.Graphics
 			if (_graph.SelectedSegment == null || !_graph.SelectedSegment.IsSegmentOnGraph)
 				return false;
 
-			GraphProductViewModel graphProduct = (GraphProductViewModel)_graph.SelectedSegment.GraphProduct;
+			GraphProductViewModel graphProduct = _graph.SelectedSegment.GraphProduct;
 
 			switch (whichHotSpot)
 			{
@@ -427,7 +427,7 @@ namespace PRIVARA.Graphics
             // index maps to newCount.
             int oldCount = _originalSchedList.Count - 1;
 
-            double ratio = ((double)newCount) / ((double)oldCount);
+            double ratio = newCount / ((double)oldCount);
 
             for (int p = 0; p < graphPtList.Count; p++)
             {
@@ -710,7 +710,7 @@ namespace PRIVARA.Graphics
                                     // the pointer rate. Over 3 points with last = 100 and target
                                     // 50, the factors are 1, 0.707 and 0.5.
                                     mySeg.ProductValue = Math.Exp(Math.Log(mySeg.ProductValue) - ((Math.Log(ssegments.Last().ProductValue) - Math.Log(yCoord / GraphManager.GetRatioYConvFactor(product))) *
-                                                                                                  ((double)i / ((double)ssegments.Count() - 1.0))));
+                                                                                                  (i / (ssegments.Count() - 1.0))));
                                 }
                             }
                             else
@@ -722,7 +722,7 @@ namespace PRIVARA.Graphics
                                     // Mirror of the tilt above: the last point is fixed and the
                                     // first lands on the pointer rate.
                                     mySeg.ProductValue = Math.Exp(Math.Log(mySeg.ProductValue) - ((Math.Log(ssegments.First().ProductValue) - Math.Log(yCoord / GraphManager.GetRatioYConvFactor(product))) *
-                                                                                                  (((double)(ssegments.Count() - 1) - (double)i) / ((double)ssegments.Count() - 1.0))));
+                                                                                                  ((ssegments.Count() - 1 - (double)i) / (ssegments.Count() - 1.0))));
                                 }
                             }
                         }

@@ -163,7 +163,7 @@ namespace PRIVARA.Graphics
                         // On a linear axis the start is four fifths of MaxY, truncated to a whole
                         // number. Example: MaxY = 1234 gives qi = 987.
                         int scale = 5;
-                        qi = Convert.ToInt32((((double)scale - 1) / (double)scale) * gProduct.MaxY);
+                        qi = Convert.ToInt32((((double)scale - 1) / scale) * gProduct.MaxY);
                     }
                 }
             }

@@ -58,7 +58,7 @@ namespace PRIVARA.Graphics
                 };
                 // A DailyVolumeIndex outside 0..2, the three DailyVol values, falls back to
                 // CalendarDay.
-                DailyVolumesSelectedValue = (GraphManager.ActiveGraph != null && GraphManager.ActiveGraph.GraphData != null && GraphManager.ActiveGraph.GraphData.DailyVolumeIndex >= 0 && GraphManager.ActiveGraph.GraphData.DailyVolumeIndex <= 2) ? (int)GraphManager.ActiveGraph.GraphData.DailyVolumeIndex : (int)DailyVolumes.DailyVol.CalendarDay;
+                DailyVolumesSelectedValue = (GraphManager.ActiveGraph != null && GraphManager.ActiveGraph.GraphData != null && GraphManager.ActiveGraph.GraphData.DailyVolumeIndex >= 0 && GraphManager.ActiveGraph.GraphData.DailyVolumeIndex <= 2) ? GraphManager.ActiveGraph.GraphData.DailyVolumeIndex : (int)DailyVolumes.DailyVol.CalendarDay;
                 if (GraphManager.ActiveGraph != null)
                 {
                     GraphViewModel.GraphTypeToAxisTypeEnums(GraphManager.ActiveGraph.GraphType, out _, out var yAxisType);
@@ -123,7 +123,7 @@ namespace PRIVARA.Graphics
                 YAxisTypeListSelectedValue = yAxisType;
                 YLogCycleListSelectedValue = graph.GraphData.NumLogCycles;
                 VerticalUnitsListSelectedValue = graph.GraphData.BaseUnit;
-                DailyVolumesSelectedValue = (GraphManager.ActiveGraph != null && GraphManager.ActiveGraph.GraphData != null && GraphManager.ActiveGraph.GraphData.DailyVolumeIndex >= 0 && GraphManager.ActiveGraph.GraphData.DailyVolumeIndex <= 2) ? (int)GraphManager.ActiveGraph.GraphData.DailyVolumeIndex : (int)DailyVolumes.DailyVol.CalendarDay;
+                DailyVolumesSelectedValue = (GraphManager.ActiveGraph != null && GraphManager.ActiveGraph.GraphData != null && GraphManager.ActiveGraph.GraphData.DailyVolumeIndex >= 0 && GraphManager.ActiveGraph.GraphData.DailyVolumeIndex <= 2) ? GraphManager.ActiveGraph.GraphData.DailyVolumeIndex : (int)DailyVolumes.DailyVol.CalendarDay;
                 BuildProductList();
             }
             catch (Exception ex)
@@ -401,7 +401,7 @@ namespace PRIVARA.Graphics
                         {
                             // An unsaved log-cycle choice, TempYLogCycles > 0, takes precedence
                             // over the saved count when auto-scaled limits are recomputed.
-                            var logCycles = GraphManager.ActiveGraph.YAxisLabelsData.TempYLogCycles > 0 ? GraphManager.ActiveGraph.YAxisLabelsData.TempYLogCycles : (int)GraphManager.ActiveGraph.GraphData.NumLogCycles;
+                            var logCycles = GraphManager.ActiveGraph.YAxisLabelsData.TempYLogCycles > 0 ? GraphManager.ActiveGraph.YAxisLabelsData.TempYLogCycles : GraphManager.ActiveGraph.GraphData.NumLogCycles;
                             if (GraphManager.ActiveGraph.YAxisLabelsData.GetProductMinMax(selProduct.GraphProduct, GraphManager.ActiveGraph.IsYAxisLog(), logCycles, selProduct.GraphProduct.DayFactor, out var min, out var max))
                             {
                                 selProduct.GraphProduct.MinY = min;
@@ -716,7 +716,7 @@ namespace PRIVARA.Graphics
 
                     if (!_initializing)
                     {
-                        localDivisor = _verticalUnitsListSelectedValue == 1 ? (double)10 : (double).1;
+                        localDivisor = _verticalUnitsListSelectedValue == 1 ? 10 : (double).1;
                     }
                 }
                 if (!_initializing && GraphManager.ActiveGraph != null)
