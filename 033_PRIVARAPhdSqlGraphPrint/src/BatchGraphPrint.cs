@@ -80,7 +80,7 @@ namespace PRIVARA.PhdSql.GraphPrint
                     // BinarySearch only finds the case if batchCaseData is sorted by CaseId and
                     // GrpPrintCaseData compares by CaseId; readCaseData orders by CaseCaseId, so
                     // call it first.
-                    index = ((List<GrpPrintCaseData>)batchCaseData).BinarySearch(caseData);
+                    index = batchCaseData.BinarySearch(caseData);
                     testDates = index >= 0 ? batchCaseData[index].testDates : null;
                     prevId = currId;
 

@@ -71,7 +71,7 @@ namespace PRIVARA.PhdSql.GraphPrint
         public bool LoadCase(int caseId, int corpScenarioId)
         {
             var probe = new GrpPrintCaseData { CaseId = caseId };
-            int index = ((List<GrpPrintCaseData>)graphCasePrint).BinarySearch(probe);
+            int index = graphCasePrint.BinarySearch(probe);
             caseData = index >= 0 ? graphCasePrint[index] : null;
             forecastProducts = null;
             idCodes = null;
@@ -108,7 +108,7 @@ namespace PRIVARA.PhdSql.GraphPrint
         {
             var graphs = GraphList();
             int index = graphs?.FindIndex(g => g.GraphId == graphId) ?? -1;
-            return index >= 0 ? graphs[index] : (GraphStruc?)null;
+            return index >= 0 ? graphs[index] : null;
         }
 
         public phdBaseListCl<GraphProductData> GraphProductList(int graphId)
