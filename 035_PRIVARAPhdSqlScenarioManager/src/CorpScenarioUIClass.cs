@@ -540,7 +540,7 @@ namespace PRIVARA.PhdSql.ScenarioManager
 
         private void UpdateScenarioLabels(object sender,PhdDbEventArgs<ScenarioStruc> data)
         {
-            ScenarioStruc scenario = (ScenarioStruc)data.DbData;
+            ScenarioStruc scenario = data.DbData;
             // The first event for a scenario only records its current label as the baseline.
             // Nothing is renamed then.
             if(scenario.OriginalLabel == null || scenario.OriginalLabel == "")
@@ -605,7 +605,7 @@ namespace PRIVARA.PhdSql.ScenarioManager
 
         private void UpdateQualifierLabels(object sender, PhdDbEventArgs<CorpQualifierStruc> data)
         {
-            CorpQualifierStruc qualifier = (CorpQualifierStruc)data.DbData;
+            CorpQualifierStruc qualifier = data.DbData;
             // The first event for a qualifier only records its baseline label.
             if(qualifier.OriginalLabel == null || qualifier.OriginalLabel == "")
             {
