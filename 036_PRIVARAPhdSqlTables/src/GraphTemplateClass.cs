@@ -552,7 +552,7 @@ namespace PRIVARA.PhdSql.Tables
             ado.AddInputParameter<string>("inTitlesBottomFreeText", struc.TitlesBottomFreeText);
             ado.AddInputParameter<int>("inTitlesConfig", struc.TitlesConfig);
             ado.AddInputParameter<string>("inTitlesTopFreeText", struc.TitlesTopFreeText);
-            ado.AddInputParameter<int>("inTitleType", (int)struc.TitleType);
+            ado.AddInputParameter<int>("inTitleType", struc.TitleType);
             ado.AddOutputParameter<int>("outAutoId");
 
             autoId = ado.ExecuteNonQueryOut("phdGrp.updateTemplateTitle ", CommandType.StoredProcedure, ado.Command.Parameters.Count - 1);

@@ -151,7 +151,7 @@ namespace PRIVARA.PhdSql.Tables
             bool result;
             // Casting to object makes the null and reference checks below use reference comparison
             // instead of calling this operator again.
-            object leftAsReferenceType = leftSide as object;
+            object leftAsReferenceType = leftSide;
             object rightAsReferenceType = rightSide;
 
             //Determine if one of the types is null

@@ -137,7 +137,7 @@ namespace PRIVARA.PhdSql.Tables
                     DeleteByPk();
                     for (int i = 0; i <= workList.Count - 1; i++)
                     {
-                        struc = (IncrPropertyLabelsStruc)(workList[i]);
+                        struc = workList[i];
                         switch (struc.Status)
                         {
                             case RecordStatus.Insert:
@@ -179,7 +179,7 @@ namespace PRIVARA.PhdSql.Tables
             // empty deletedList
             for(int i = 0; i <= workList.DeletedList.Count - 1; i++)
             {
-                struc = (IncrPropertyLabelsStruc)(workList.DeletedList[i]);
+                struc = workList.DeletedList[i];
 
                 if(strBld.Length > 0)
                     strBld.Append(", ");
@@ -189,7 +189,7 @@ namespace PRIVARA.PhdSql.Tables
             // remove items that were added to list then deleted
             for(int i = workList.Count - 1; i >= 0; i--)
             {
-                struc = (IncrPropertyLabelsStruc)(workList[i]);
+                struc = workList[i];
 
                 if(struc.Status == RecordStatus.Delete)
                 {

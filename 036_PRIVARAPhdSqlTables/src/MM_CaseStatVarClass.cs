@@ -67,7 +67,7 @@ namespace PRIVARA.PhdSql.Tables {
           isOpen = OpenConn();
 
           // Rows marked Current are skipped, and rows in any other status are left alone.
-          for (int i = 0; i < ((List<MM_CaseStatVarStruc>)workList).Count; i++) {     // Current has no changes
+          for (int i = 0; i < workList.Count; i++) {     // Current has no changes
             workStruc = workList[i];
             switch (workStruc.Status) {
               case RecordStatus.Insert:

@@ -423,7 +423,7 @@ namespace PRIVARA.PhdSql.Tables
 
         private void setupSqlStatements()
         {
-            TableId = (Int32)TableIdCl.TableId("ModelProjSegment");
+            TableId = TableIdCl.TableId("ModelProjSegment");
             TableName = "ModelProjSegment";
             this.baseSelect = @"select ModelProjSegmentId, ModelProjectionId, Segment,
  ProjectionType, SegmentLength, Qi,

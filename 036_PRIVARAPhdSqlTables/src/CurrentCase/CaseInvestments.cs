@@ -298,7 +298,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
          // Each row of the displayed qualifier is added as a new insert with id -1 and stamped
          // with the user's qualifier. The list is then marked dirty so the next write saves it.
-         for (int k = 0; k < ((List<CaseInvestmentStruc>)qualifierDisplayList).Count; k++)
+         for (int k = 0; k < qualifierDisplayList.Count; k++)
           {
               qualRecord = qualifierDisplayList[k];
               qualRecord.Status = RecordStatus.Insert;
@@ -338,7 +338,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
             // read the qualifier list and add each qualifier where the model is NOT the assigned record (if it exists...it might not)
             // or where the assignedRecord is not assigned.
-            for (int k = 0; k < ((List<CaseInvestmentInflationStruc>)qualifierInflationList).Count; k++)
+            for (int k = 0; k < qualifierInflationList.Count; k++)
             {
                 inflationRecord = ((List<CaseInvestmentInflationStruc>)qualifierInflationList)[k];
                 // A qualifier row is skipped only when it has the same model id as the kept row

@@ -1480,7 +1480,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
             for (int i = 0; i < mdssList.Count; i++)
             {
-                if ((int)mdssList[i].Status != (int)RecordStatus.Clean)
+                if (mdssList[i].Status != (int)RecordStatus.Clean)
                 {
                     ModelDeckSegmentStruc workStruct = mdssList[i];
                     if (workStruct.Status == RecordStatus.Insert)

@@ -351,7 +351,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 			{
 				// The 3 is passed along with the output parameter added above, which returns the
 				// case id for the given property type.
-				incrId = (Int32)phdAdo.ExecuteNonQueryOut("dbo.CheckIncrCase", CommandType.StoredProcedure, 3);
+				incrId = phdAdo.ExecuteNonQueryOut("dbo.CheckIncrCase", CommandType.StoredProcedure, 3);
 			}
 			catch (Exception exc)
 			{

@@ -725,7 +725,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
         public void SetTestProductValue(int index, string colLabel, DateTime newValue)
         {
-            ((ProductionTables)CaseTest).SetProductValue(index, colLabel, newValue);        //calls main level function
+            CaseTest.SetProductValue(index, colLabel, newValue);        //calls main level function
         }
 
         public void SetTestProductValue(int index, string colLabel, TimeSpan newValue)

@@ -440,7 +440,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             // The case is switched to read-write and listeners are told.
             if (args.ProgressPercentage == 1) {
                 readWrite = true;
-                evMgr.Fire<PhdEventArgs<int>>("gainedReadWrite", this, (PRIVARA.EventManager.PhdEventArgs<int>)ev);
+                evMgr.Fire<PhdEventArgs<int>>("gainedReadWrite", this, ev);
             }
         }
 
@@ -460,7 +460,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
             PRIVARA.EventManager.PhdEventArgs<int> ev = new PRIVARA.EventManager.PhdEventArgs<int>("Current Case", CaseCaseId);
             readWrite = true;
-            evMgr.Fire<EventArgs>("gainedReadWrite", this, (EventArgs)ev);
+            evMgr.Fire<EventArgs>("gainedReadWrite", this, ev);
         }
 
         public PRIVARA.PhdSql.Tables.Base.phdBaseListCl<GraphProductInfoStruc> GraphProductInfoList {
@@ -492,7 +492,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             int index = FindSegmentInfoListIndex(pcStruc);
 
             if (index >= 0) {
-                returnVal = (phdBaseListCl<GraphSegmentInfoStruc>)graphSegmentInfoLists.Values[index];
+                returnVal = graphSegmentInfoLists.Values[index];
             } else {
                 returnVal = new phdBaseListCl<GraphSegmentInfoStruc>();
             }
@@ -972,7 +972,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             // Only the first list in the returned collection is used. A null or empty result gives
             // an empty list.
             if (parent != null && parent.Count > 0) {
-                returnList = (phdBaseListCl<CaseDailyProductionStruc>)(parent.Values[0]);
+                returnList = parent.Values[0];
             } else {
                 returnList = new phdBaseListCl<CaseDailyProductionStruc>();
             }

@@ -739,7 +739,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                         model = tmp[i];
                         // data.Data holds the model projection id as a boxed int; the double cast
                         // unboxes it.
-                        model.ModelProjectionId = (int)(object)data.Data;
+                        model.ModelProjectionId = (int)data.Data;
                         tmp[i] = model;
                         return;
                     }

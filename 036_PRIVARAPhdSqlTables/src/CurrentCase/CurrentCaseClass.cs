@@ -103,19 +103,19 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
                         return this.GetCaseMultipliers();
                 }
                 else {
-                    if ((object)this.multiplier.multiplierList == null)
+                    if (multiplier.multiplierList == null)
                         this.multiplier.multiplierList = new phdBaseListCl<caseVolumeMultiStruc>();
                     return this.multiplier.multiplierList;
                 }
             }
         }
         public void ClearCaseMultipliers() {
-            if ((object)this.multiplier != null)
+            if (multiplier != null)
                 this.multiplier.Clear();
         }
         public int CountCaseMultipliers() {
             int count = 0;
-            if ((object)this.multiplier != null)
+            if (multiplier != null)
                 count = this.multiplier.Count;
             return count;
         }
@@ -124,13 +124,13 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
         /// replacing the cached list.
         /// </summary>
         public phdBaseListCl<caseVolumeMultiStruc> GetCaseMultipliers() {
-            if ((object)this.multiplier == null)
+            if (multiplier == null)
                 this.multiplier = new caseMultiplier(this.phdAdo);
             this.multiplier.readVolumeMultipliers("Cases.readCaseMultipliers");
             return this.multiplier.multiplierList;
         }
         public void WriteCaseMultipliers() {
-            if ((object)this.multiplier != null)
+            if (multiplier != null)
                 this.multiplier.writeMultipliers("cases.upsert_CaseMultipliers", "cases.VolumeMultiplierType", "Unable to save Case Multipliers.");
 
         }
@@ -158,7 +158,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
                         return this.GetVolumeMultipliers();
                 }
                 else {
-                    if ((object)this.volMultiplier.multiplierList == null)
+                    if (volMultiplier.multiplierList == null)
                         this.volMultiplier.multiplierList = new phdBaseListCl<caseVolumeMultiStruc>();
                     return this.volMultiplier.multiplierList;
                 }
@@ -166,26 +166,26 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
         }
 
         public void ClearVolumeMultipliers() {
-            if ((object)this.volMultiplier != null)
+            if (volMultiplier != null)
                 this.volMultiplier.Clear();
         }
 
         public int CountVolumeMultipliers() {
             int count = 0;
-            if ((object)this.volMultiplier != null)
+            if (volMultiplier != null)
                 count = this.volMultiplier.Count;
             return count;
         }
 
         public phdBaseListCl<caseVolumeMultiStruc> GetVolumeMultipliers() {
-            if ((object)this.volMultiplier == null)
+            if (volMultiplier == null)
                 this.volMultiplier = new volumeMultiplier(this.phdAdo);
             this.volMultiplier.readVolumeMultipliers("Cases.readVolumeMultipliers");
             return this.volMultiplier.multiplierList;
         }
 
         public void WriteVolumeMultipliers() {
-            if ((object)this.volMultiplier != null)
+            if (volMultiplier != null)
                 this.volMultiplier.writeMultipliers("cases.upsert_volumeMultipliers", "cases.VolumeMultiplierType", "Unable to save vVolume Multipliers.");
         }
         #endregion
@@ -257,7 +257,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
                 corpStaticVariableStruc.Status = RecordStatus.Change;
             corpStaticVariableStruc.TypeOf = struc.TypeOf;
             corpStaticVariableStruc.IsCashFormula = true;
-            corpStaticVariableStruc = (CorpStaticVariableStruc)staticVarClass.setById(corpStaticVariableStruc);
+            corpStaticVariableStruc = staticVarClass.setById(corpStaticVariableStruc);
         }
         /// <summary>
         /// A deck with no id greater than zero is cleared, so callers always receive an empty
@@ -445,7 +445,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
         /// comes back, classificationId is -1 and the other fields keep their previous values.
         /// </summary>
         public PRMSQualifierStruc readCasePRMS(qualifierStatusBarStruc struc) {
-            if ((object)this.prmsStruc == null)
+            if (prmsStruc == null)
                 this.prmsStruc = new PRMSQualifierStruc();
             this.phdAdo.clearParameters();
             this.phdAdo.AddInputParameter<int>("inScenId", PRIVARA.Common.CurrentUserClass.Instance.ScenarioId);
@@ -505,7 +505,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
             // the product's, so the graph product follows what is stored.
             if (mtcppNdx >= 0) {
                 cppStruc = this.caseProjections[0].productProjectionList[mtcppNdx];
-                modStruc = (ModelProjectionStruc)cppStruc.modelProjections[0];
+                modStruc = cppStruc.modelProjections[0];
                 if (modStruc.ModelProjectionId != product.ModelProjectionId)
                     product.ModelProjectionId = modStruc.ModelProjectionId;
             }
@@ -581,7 +581,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
                         mpStruc.StartDate.Status = RecordStatus.Insert;
                     }
                     if (this.caseProjections[0].productProjectionList[cppNdx].modelProjections.Count <= 0) {
-                        this.caseProjections[0].productProjectionList[cppNdx].modelProjections.Add((ModelProjectionStruc)mpStruc);
+                        this.caseProjections[0].productProjectionList[cppNdx].modelProjections.Add(mpStruc);
                     }
                     else
                         this.caseProjections[0].productProjectionList[cppNdx].modelProjections[0] = mpStruc;
