@@ -39,7 +39,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
     public static bool operator ==(CorpConventionStruc leftSide, CorpConventionStruc rightSide) {
       // Identical references and nulls are settled here, so Equals is reached only with two
       // non-null objects.
-      if ((Object)leftSide == (Object)rightSide) {
+      if (leftSide == (Object)rightSide) {
         return true;
       }
       if ((Object)leftSide == null || (Object)rightSide == null) {

@@ -370,7 +370,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
             phdAdo.AddInputParameter<int>("inCorpProductId", struc.ProductId);
             phdAdo.AddInputParameter<int>("inLinkSegment", struc.LinkSegment);
             phdAdo.AddInputParameter<double>("inCumVal", struc.CumVal);
-            phdAdo.AddInputParameter<int>("inTypeOf", (int)struc.TypeOf);
+            phdAdo.AddInputParameter<int>("inTypeOf", struc.TypeOf);
 
             // The output parameter must be added last, because UpsertTable reads the parameter at
             // index Count - 1.

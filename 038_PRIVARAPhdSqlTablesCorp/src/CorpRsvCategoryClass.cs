@@ -51,7 +51,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
       public override phdBaseListCl<CorpRsvCategoryStruc> getAll()
       {
-         return getAll((IPhdAdo)null);
+         return getAll(null);
       }
 
       /// <summary>

@@ -364,7 +364,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
 
       PhdAdoClass.AddInputParameter(
         "inId",
-        (int)inId);
+        inId);
 
       PhdAdoClass.CmdType = CommandType.Text;
       PhdAdoClass.CmdText =
@@ -393,15 +393,15 @@ namespace PRIVARA.PhdSql.Tables.Corp {
       workStruct = new LabelHistoryBasisStruc();
 
       workStruct.LabelHistoryBasisId =
-        (int)PhdAdoClass.GetInt32(LabelHistoryConst.LabelHistoryBasisIdPos);
+        PhdAdoClass.GetInt32(LabelHistoryConst.LabelHistoryBasisIdPos);
 
       // The Label property holds the DisplayLabel column, and dbLabel holds the Label column.
       // SetupUpdate maps them back the same way. GetString on a NULL column throws.
       workStruct.Label =
-        (string)PhdAdoClass.GetString(LabelHistoryConst.DisplayLabelPos).Trim();
+        PhdAdoClass.GetString(LabelHistoryConst.DisplayLabelPos).Trim();
 
       workStruct.dbLabel =
-        (string)PhdAdoClass.GetString(LabelHistoryConst.LabelPos).Trim();
+        PhdAdoClass.GetString(LabelHistoryConst.LabelPos).Trim();
 
     }
 

@@ -351,7 +351,7 @@ namespace PRIVARA.PhdSql.Tables.Corp {
 
       PhdAdoClass.AddInputParameter(
         "inId",
-        (int)inId);
+        inId);
 
       PhdAdoClass.CmdType = CommandType.Text;
       PhdAdoClass.CmdText =
@@ -380,15 +380,15 @@ namespace PRIVARA.PhdSql.Tables.Corp {
       workStruct = new LabelProjectionBasisStruc();
 
       workStruct.LabelProjectionBasisId =
-        (int)PhdAdoClass.GetInt32(LabelProjectionBasisConst.LabelProjectionBasisIdPos);
+        PhdAdoClass.GetInt32(LabelProjectionBasisConst.LabelProjectionBasisIdPos);
 
       // Label holds DisplayLabel and dbLabel holds the Label column. A NULL value in either column
       // throws.
       workStruct.Label =
-        (string)PhdAdoClass.GetString(LabelProjectionBasisConst.DisplayLabelPos).Trim();
+        PhdAdoClass.GetString(LabelProjectionBasisConst.DisplayLabelPos).Trim();
 
       workStruct.dbLabel =
-        (string)PhdAdoClass.GetString(LabelProjectionBasisConst.LabelPos).Trim();
+        PhdAdoClass.GetString(LabelProjectionBasisConst.LabelPos).Trim();
 
     }
 

@@ -192,7 +192,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                     {
                         for (int j = 0; j < workList[i].linkedScenarios.Count; j++)
                         {
-                            chStruc = (ChildLinkedScenariosStruc)workList[i].linkedScenarios[j];
+                            chStruc = workList[i].linkedScenarios[j];
                             // Each child is merged on its own; a merge failure part way leaves
                             // earlier children written, and the catch marks the shared transaction
                             // as failed.
@@ -328,7 +328,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             // label changes; an unordered read would split one parent across several entries.
             while (hasRows)
             {
-                parentScenLabel = PhdAdoClass.GetString((int)LinkedScenariosConst.ParentLabelPos);
+                parentScenLabel = PhdAdoClass.GetString(LinkedScenariosConst.ParentLabelPos);
                 // The first row always starts a parent because oldParentLabel begins empty; a
                 // parent label that is itself empty would be attached to no struc.
                 if (parentScenLabel != oldParentLabel)
@@ -350,7 +350,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
         protected override void fillWorkStruct()
         {
             workStruct = new LinkedScenarioStruc();
-            workStruct.Label = PhdAdoClass.GetString((int)LinkedScenariosConst.ParentLabelPos).Trim();
+            workStruct.Label = PhdAdoClass.GetString(LinkedScenariosConst.ParentLabelPos).Trim();
             workStruct.linkedScenarios = new phdBaseListCl<ChildLinkedScenariosStruc>();
         }
 
@@ -526,7 +526,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             // iterate the child list
             for (int i = 0; i < struc.linkedScenarios.Count; i++)
             {
-                ChildLinkedScenariosStruc childStruc = (ChildLinkedScenariosStruc)struc.linkedScenarios[i];
+                ChildLinkedScenariosStruc childStruc = struc.linkedScenarios[i];
                 AddDataRow(childStruc);
             }
         }
@@ -545,7 +545,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                 // iterate the child list
                 for (int j = 0; j < workList[i].linkedScenarios.Count; j++)
                 {
-                    ChildLinkedScenariosStruc childStruc = (ChildLinkedScenariosStruc)workList[i].linkedScenarios[j];
+                    ChildLinkedScenariosStruc childStruc = workList[i].linkedScenarios[j];
                     AddDataRow(childStruc);
                 }
             }
@@ -562,7 +562,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                 // iterate the child list
                 for (int j = 0; j < workList.DeletedList[i].linkedScenarios.Count; j++)
                 {
-                    ChildLinkedScenariosStruc childStruc = (ChildLinkedScenariosStruc)workList.DeletedList[i].linkedScenarios[j];
+                    ChildLinkedScenariosStruc childStruc = workList.DeletedList[i].linkedScenarios[j];
                     childStruc.Status = RecordStatus.Delete;
                     AddDataRow(childStruc);
                 }

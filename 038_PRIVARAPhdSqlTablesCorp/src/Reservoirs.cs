@@ -69,7 +69,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
         {
             // Reference check first, so two nulls or the same instance are equal without any field
             // comparison.
-            if ((Object)leftSide == (Object)rightSide)
+            if (leftSide == (Object)rightSide)
             {
                 return true;
             }
@@ -215,7 +215,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
 
         public static bool operator == (ZonesStruc leftSide, ZonesStruc rightSide)
         {
-            if ((Object)leftSide == (Object)rightSide)
+            if (leftSide == (Object)rightSide)
             {
                 return true;
             }
