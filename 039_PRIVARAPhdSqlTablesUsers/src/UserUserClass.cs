@@ -160,7 +160,7 @@ namespace PRIVARA.PhdSql.Tables.Users
             UserUserStruc retVal;
             try
             {
-            switch ((RecordStatus)struc.Status)
+            switch (struc.Status)
             {
                 case RecordStatus.Insert:
                     System.Diagnostics.Trace.WriteLine("Save user data Insert, thread Id " + System.Threading.Thread.CurrentThread.ManagedThreadId.ToString());
@@ -433,7 +433,7 @@ namespace PRIVARA.PhdSql.Tables.Users
                 // matching row is returned.
                 if (idToFind.UserId == workList[i].UserId)
                 {
-                    foundByIdStruc = (UserUserStruc)workList[i];
+                    foundByIdStruc = workList[i];
                 }
             }
             // A missing id yields a new cleared struc rather than null.
