@@ -456,7 +456,7 @@ namespace PRIVARA.Utilities
                 }
 
                 // Descendents Case when dependencyObject = "child" we are tracing up to see if dependencyObject 2 is its parent.
-                var dep = child as DependencyObject;
+                var dep = child;
                 if (dep != null)
                 {
                     match = FindChild(dep, dependencyObject2); // 'the base cast #2'
