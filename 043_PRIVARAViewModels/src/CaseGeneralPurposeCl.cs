@@ -287,7 +287,7 @@ namespace PRIVARA.ViewModels
         public static explicit operator CaseGeneralPurposeStruc(CaseGeneralPurposeCl x)
         {
 
-            if ((object)x == null) throw new InvalidOperationException();
+            if (x == null) throw new InvalidOperationException();
 
             return new CaseGeneralPurposeStruc
             {

@@ -322,9 +322,9 @@ namespace PRIVARA.ViewModels
         public int Compare(CaseMonthlyProductionCl x, CaseMonthlyProductionCl y)
         {
             // Nulls sort first: two nulls are equal, and a null is less than any record.
-            if ((object)x != null)
+            if (x != null)
             {
-                if ((object)y != null)
+                if (y != null)
                 {
                     return x.CaseMonthlyProductionId.CompareTo(y.CaseMonthlyProductionId);
                 }
@@ -333,7 +333,7 @@ namespace PRIVARA.ViewModels
             }
             else
             {
-                if ((object)y != null)
+                if (y != null)
                 {
                     return -1;
                 }

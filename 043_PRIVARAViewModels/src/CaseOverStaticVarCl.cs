@@ -1043,7 +1043,7 @@ namespace PRIVARA.ViewModels {
         public override void LoadList(SortableObservableCollection<CaseOverStaticVarCl> pList) {
             IncrementLoading();
             pList.Clear();
-            ((List<CaseOverStaticVarStruc>)CurrentCaseClass.CurrentCaseClassInstance.ReadCaseOverrides(0)).ForEach(c => pList.Add((CaseOverStaticVarCl)c));
+            CurrentCaseClass.CurrentCaseClassInstance.ReadCaseOverrides(0).ForEach(c => pList.Add((CaseOverStaticVarCl)c));
         }
 
         /// <summary>

@@ -766,7 +766,7 @@ namespace PRIVARA.ViewModels
                 {
                     // Gathering-rate decks take the unit from the most recent uplift deck. If none
                     // came before, they get the last unit kept, which starts at 0.
-                    prod.ModelDeck.UnitId = (int)_unitTextId;
+                    prod.ModelDeck.UnitId = _unitTextId;
                 }
 
                 prod.UpdatePriceAndUnits(currencyLabel, unitLabel);

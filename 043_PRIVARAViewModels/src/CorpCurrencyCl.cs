@@ -281,7 +281,7 @@ namespace PRIVARA.ViewModels
             currencyViewModel.ExchList.Sort(x => x.Sequence);
 
             // after the viewmodel list is sorted, the database list needs to be sorted too for the same reason
-            (currencyViewModel._workStruc as CorpCurrencyStruc).ExchList.Sort((x, y) => x.Sequence.CompareTo(y.Sequence));
+            currencyViewModel._workStruc.ExchList.Sort((x, y) => x.Sequence.CompareTo(y.Sequence));
         }
 
         private int GetMonthDifference(DateTime startDate, DateTime endDate)

@@ -45,8 +45,8 @@ namespace PRIVARA.ViewModels
               // selected.
               viewModel.WorkList.MoveCurrentToFirst();
               viewModel.WorkList.MoveCurrentToNext();
-              viewModel.AddProductCommand = (ICommand) new DelegateCommand(new Action(viewModel.OnAddProduct));
-              viewModel.DeleteProductCommand = (ICommand) new DelegateCommand<CorpProductCl>(new Action<CorpProductCl>(viewModel.DeleteProduct), new Func<CorpProductCl, bool>(viewModel.CanDeleteProduct));
+              viewModel.AddProductCommand = new DelegateCommand(new Action(viewModel.OnAddProduct));
+              viewModel.DeleteProductCommand = new DelegateCommand<CorpProductCl>(new Action<CorpProductCl>(viewModel.DeleteProduct), new Func<CorpProductCl, bool>(viewModel.CanDeleteProduct));
               CorpProductViewModel._csVm = viewModel;
             }
           }
@@ -59,7 +59,7 @@ namespace PRIVARA.ViewModels
     {
       // The next call to Instance builds a fresh model.
       CorpProductViewModel._csVm?.Dispose(true);
-      CorpProductViewModel._csVm = (CorpProductViewModel) null;
+      CorpProductViewModel._csVm = null;
     }
 
     private void OnAddProduct()
@@ -100,7 +100,7 @@ namespace PRIVARA.ViewModels
           this._selectedDetailProduct.RefreshVisibility();
         }
         this.RaisePropertyChanged(nameof (SelectedDetailProduct));
-        this.ProductsView.MoveCurrentTo((object) value);
+        this.ProductsView.MoveCurrentTo(value);
         this.ProductsView.Refresh();
       }
     }
@@ -137,7 +137,7 @@ namespace PRIVARA.ViewModels
           this._selectedProduct.RefreshVisibility();
         }
         this.RaisePropertyChanged(nameof (SelectedProduct));
-        this.ProductsView.MoveCurrentTo((object) value);
+        this.ProductsView.MoveCurrentTo(value);
         this.ProductsView.Refresh();
       }
     }
@@ -180,7 +180,7 @@ namespace PRIVARA.ViewModels
     public CorpProductCl GetProductById(int productId)
     {
       SortableObservableCollection<CorpProductCl> workList = this._workList;
-      return workList == null ? (CorpProductCl) null : workList.FirstOrDefault<CorpProductCl>((Func<CorpProductCl, bool>) (x => x.CorpProductId == productId));
+      return workList == null ? null : workList.FirstOrDefault<CorpProductCl>(x => x.CorpProductId == productId);
     }
 
     public ListCollectionView ProductsView
@@ -255,21 +255,21 @@ namespace PRIVARA.ViewModels
     {
       // Usage is checked against every configuration held by the phase configuration singleton;
       // any match blocks the delete and only a warning is shown.
-      List<ModelPhaseConfigurationCl> list = ModelPhaseConfigurationViewModel.Instance.WorkList.Where<ModelPhaseConfigurationCl>((Func<ModelPhaseConfigurationCl, bool>) (item => item.ContainsProduct(product.CorpProductId))).ToList<ModelPhaseConfigurationCl>();
+      List<ModelPhaseConfigurationCl> list = ModelPhaseConfigurationViewModel.Instance.WorkList.Where<ModelPhaseConfigurationCl>(item => item.ContainsProduct(product.CorpProductId)).ToList<ModelPhaseConfigurationCl>();
       if (list.Any<ModelPhaseConfigurationCl>())
       {
-        string text = list.Count > 1 ? "multiple Product Configurations" : string.Format("Phase Configuration: '{0}'", (object) list.First<ModelPhaseConfigurationCl>().Label);
+        string text = list.Count > 1 ? "multiple Product Configurations" : string.Format("Phase Configuration: '{0}'", list.First().Label);
         string caption = "Delete Product";
         PrivaraMessageBoxModes icon = PrivaraMessageBoxModes.Warning;
-        string message = string.Format("The product '{0}' is being used in {1}. To delete the product, remove the product from {2}.", (object) product.Label, (object) text, list.Count > 1 ? (object) "all Phase Configurations" : (object) "the Configured Products list");
-        DialogService.Instance.ShowMessage(message, caption, false, (string) null, (string) null, icon, null);
+        string message = string.Format("The product '{0}' is being used in {1}. To delete the product, remove the product from {2}.", product.Label, text, list.Count > 1 ? "all Phase Configurations" : "the Configured Products list");
+        DialogService.Instance.ShowMessage(message, caption, false, null, null, icon, null);
       }
       else
       {
         if (CorpProductViewModel._showDeleteConfirmation)
         {
           bool doNotShowAgain = !CorpProductViewModel._showDeleteConfirmation;
-          string message = string.Format("Are you sure you want to delete '{0}'?", (object) product.Label);
+          string message = string.Format("Are you sure you want to delete '{0}'?", product.Label);
           string caption = "Delete Product?";
           PrivaraDialogResults result = DialogService.Instance.ShowApprovedConfirmationDialog(message, caption, PrivaraMessageBoxButtons.YesNo, ref doNotShowAgain, PrivaraMessageBoxModes.Question);
           // Any result other than No or Cancel goes ahead with the delete.
@@ -282,7 +282,7 @@ namespace PRIVARA.ViewModels
         this._workList.Remove(product);
         product.Dirty = RecordStatus.Delete;
         product.Save();
-        this.SelectedProduct = (CorpProductCl) null;
+        this.SelectedProduct = null;
         this.ProductsView.Refresh();
       }
     }

@@ -335,7 +335,7 @@ namespace PRIVARA.ViewModels
                 CorpQualifierTypeCl retval = new CorpQualifierTypeCl();
                 for (int i = 0; i < _workList.Count; i++)
                 {
-                    if (_workList[i].CorpQualifierTypeId == (int)index.CorpQualifierTypeId)
+                    if (_workList[i].CorpQualifierTypeId == index.CorpQualifierTypeId)
                     {
                         retval = _workList[i];
                         break;
@@ -346,7 +346,7 @@ namespace PRIVARA.ViewModels
 
             set
             {
-                var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.CorpQualifierTypeId == (int)index.CorpQualifierTypeId));
+                var pos = _workList.IndexOf(_workList.FirstOrDefault(t => t.CorpQualifierTypeId == index.CorpQualifierTypeId));
                 if (pos >= 0) _workList[pos] = value;
             }
 

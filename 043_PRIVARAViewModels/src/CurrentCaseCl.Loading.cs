@@ -55,7 +55,7 @@ namespace PRIVARA.ViewModels
                 // The handler is removed before it is added, so repeated deferrals leave exactly
                 // one CaseList_Loaded subscription instead of stacking duplicates.
                 _lclEvent.removeEventHandler(_onCasListLoaded);
-                _lclEvent.addEventItem("CaseList_Loaded", (Delegate)_onCasListLoaded);
+                _lclEvent.addEventItem("CaseList_Loaded", _onCasListLoaded);
                 return;
             }
 
@@ -390,7 +390,7 @@ namespace PRIVARA.ViewModels
             if (IsFromCaseListDelete == false)
             {
                 var args = new PhdEventArgs<string>("VM_CaseChanged", CurrentUser.CurrentCaseId);
-                EventMgr.Fire("VM_CaseChanged", (object)this, args);
+                EventMgr.Fire("VM_CaseChanged", this, args);
             }
             IsFromCaseListDelete = false;
             
@@ -416,12 +416,12 @@ namespace PRIVARA.ViewModels
                 CurrentUser.CurrentCaseId = 0;
             if (this.CaseId != CurrentUser.CurrentCaseId)
                 return;
-            PhdEventArgs<string> e = new PhdEventArgs<string>("Case_Changed", (object)CurrentUser.CurrentCaseId);
-            EventMgr.Fire("Case_Changed", (object)this, e);
+            PhdEventArgs<string> e = new PhdEventArgs<string>("Case_Changed", CurrentUser.CurrentCaseId);
+            EventMgr.Fire("Case_Changed", this, e);
             if (CaseEco.Instance.InteractiveCase != CurrentUser.CurrentCaseId)
                 return;
-            PhdEventArgs<string> phdEventArgs = new PhdEventArgs<string>("VM_CaseLoaded", (object)CurrentUser.CurrentCaseId);
-            EventMgr.Fire("VM_CaseLoaded", (object)this, phdEventArgs);
+            PhdEventArgs<string> phdEventArgs = new PhdEventArgs<string>("VM_CaseLoaded", CurrentUser.CurrentCaseId);
+            EventMgr.Fire("VM_CaseLoaded", this, phdEventArgs);
         }
 
         private void PartialCaseChanged()

@@ -705,7 +705,7 @@ namespace PRIVARA.ViewModels {
 				}
 
 				CaseProductStreamList.Remove(removeProduct);
-				((phdBaseListCl<CaseProductStreamStruc>)PRIVARA.PhdSql.Tables.CurrentCase.CurrentCaseClass.CurrentCaseClassInstance.CaseProductStreamList).Remove(removeProduct);
+                PhdSql.Tables.CurrentCase.CurrentCaseClass.CurrentCaseClassInstance.CaseProductStreamList.Remove(removeProduct);
 				ProductMenuItems.Remove(productLabel);
 				CollapseItem(new string[] { productLabel });
 

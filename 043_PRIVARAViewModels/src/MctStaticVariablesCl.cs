@@ -505,7 +505,7 @@ namespace PRIVARA.ViewModels
                 for (var i = 0; i < pList.Count; i++)
                 {
                     var x = pList[i];
-                    if ((RecordStatus)x.Dirty == RecordStatus.Clean)
+                    if (x.Dirty == RecordStatus.Clean)
                         continue;
 
                     if (MCTStaticVariablesClass.MCTStaticVariablesClassInstance.WorkList.Contains((MCTemplateStaticVarStruc) x))
@@ -516,7 +516,7 @@ namespace PRIVARA.ViewModels
                     {
                         MCTStaticVariablesClass.MCTStaticVariablesClassInstance.WorkList.Add((MCTemplateStaticVarStruc) x);
                     }
-                    if ((RecordStatus)x.Dirty == RecordStatus.Delete)
+                    if (x.Dirty == RecordStatus.Delete)
                     {
                         // Removing at index i shifts the next entry into i, so the index is
                         // stepped back to handle that entry on the next pass.
@@ -542,7 +542,7 @@ namespace PRIVARA.ViewModels
             {
                 // A Clean object causes no write; Modified and Deleted replace or append in the
                 // work list, New always appends.
-                if ((RecordStatus)Dirty == RecordStatus.Clean)
+                if (Dirty == RecordStatus.Clean)
                     return;
 
                 switch (Dirty)

@@ -480,7 +480,7 @@ namespace PRIVARA.ViewModels
             {
                if (!_workList.Where(x => x.ModelCashTemplateId == id).Any())
                 {
-                    MCTemplateStaticVarStruc newTemplate = (MCTemplateStaticVarStruc)MCTStaticVariablesClassInstance.getBySingleId(id);
+                    MCTemplateStaticVarStruc newTemplate = MCTStaticVariablesClassInstance.getBySingleId(id);
                     if (newTemplate == null || !newTemplate.ModelCashTemplate.IsPublished)
                         return false;
                     MctStaticVariablesCl nt = (MctStaticVariablesCl)newTemplate;

@@ -209,7 +209,7 @@ namespace PRIVARA.ViewModels
                 // loop. A forward walk would skip the element after each removed one.
                 for(int colIndex = pList.Count - 1; colIndex >= 0; colIndex--)
                 {
-                    ModelBalancePoolCl workRow = (ModelBalancePoolCl)pList[colIndex];
+                    ModelBalancePoolCl workRow = pList[colIndex];
                     // Untouched rows are neither added nor removed, but setAll below still runs
                     // for the whole list.
                     if(workRow.Dirty == RecordStatus.Clean) continue;

@@ -230,7 +230,7 @@ namespace PRIVARA.ViewModels
         {
             // Only positive payloads move the link date. Zero or negative values are ignored. The
             // unboxing cast throws if Data is not a boxed int.
-            if ((int)(object)ea.Data <= 0)
+            if ((int)ea.Data <= 0)
             {
                 return false;
             }
@@ -415,7 +415,7 @@ namespace PRIVARA.ViewModels
             bool shouldAdjustLength = segment.Length == -1 &&
                                       ModelDeckSegmentList.IndexOf(segment) == ModelDeckSegmentList.Count - 1;
 
-            ((phdBaseListCl<ModelDeckSegmentStruc>)_workStruc.ModelDeckSegmentList).Remove((ModelDeckSegmentStruc)segment);
+            _workStruc.ModelDeckSegmentList.Remove((ModelDeckSegmentStruc)segment);
             ModelDeckSegmentList.Remove(segment);
             if (ModelDeckSegmentList.Any())
             {
@@ -532,7 +532,7 @@ namespace PRIVARA.ViewModels
                         }
 
                         ModelDeckSegmentStruc segS = (ModelDeckSegmentStruc)(ModelDeckSegmentCl)newSegment;
-                        ((phdBaseListCl<ModelDeckSegmentStruc>)_workStruc.ModelDeckSegmentList).Remove(segS);
+                        _workStruc.ModelDeckSegmentList.Remove(segS);
                     }
 
                     break;

@@ -244,7 +244,7 @@ namespace PRIVARA.ViewModels
 
         public static explicit operator ModelDepreciationPoolStruc(ModelDepreciationPoolCl x)
         {
-            if ((object)x == null) throw new InvalidOperationException();
+            if (x == null) throw new InvalidOperationException();
             return x._workStruc;
         }
         #endregion [--- Casting ---]

@@ -268,7 +268,7 @@ namespace PRIVARA.ViewModels
             var p = (ModelPhaseConfigProductsStruc)prod;
             // The cast to List is needed for the Contains check. Skipping products the work struct
             // already holds keeps a rebuild from adding duplicates.
-            if (!((List<ModelPhaseConfigProductsStruc>)_workStruc.Products).Contains(p))
+            if (!_workStruc.Products.Contains(p))
             {
                _workStruc.Products.Add(p);
             }
@@ -305,7 +305,7 @@ namespace PRIVARA.ViewModels
             foreach (var prod in _products)
             {
                var p = (ModelPhaseConfigProductsStruc)prod;
-               if (!((List<ModelPhaseConfigProductsStruc>)_workStruc.Products).Contains(p))
+               if (!_workStruc.Products.Contains(p))
                {
                   _workStruc.Products.Add(p);
                }

@@ -616,7 +616,7 @@ namespace PRIVARA.ViewModels
             System.Windows.Application.Current.Dispatcher.Invoke(
                 DispatcherPriority.Input,
                 // ReSharper disable once EmptyLambda
-                (Action)(() => { }));
+                () => { });
         }
 
         #endregion

@@ -251,7 +251,7 @@ namespace PRIVARA.ViewModels
                             }
 
                             // Rows with an empty detail are skipped.
-                            ResultsList.Add(new ResultItem(detail, caseName, idIsNumeric ? id : (int?)null));
+                            ResultsList.Add(new ResultItem(detail, caseName, idIsNumeric ? id : null));
                         }
                     }
                 }

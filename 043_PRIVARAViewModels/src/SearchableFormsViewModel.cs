@@ -49,7 +49,7 @@ namespace PRIVARA.ViewModels
             {
                 Id = FormView.Label.GetHashCode(),
                 CanDelete = !FormView.DoNotDelete,
-                Text = FormView.Label as string,
+                Text = FormView.Label,
                 Model = FormView,
                 Parent = NewNode.Key,
                 Children = new ObservableCollection<TreenodeViewModel>(),

@@ -283,7 +283,7 @@ namespace PRIVARA.ViewModels.Classes
                     DoNotDelete = mcs.DoNotDelete,
                     Label = mcs.Label,
                     ModelCashTemplateId = mcs.ModelCashTemplateId,
-                    NodeLevel = (int)mcs.NodeLevel,
+                    NodeLevel = mcs.NodeLevel,
                     Notes = mcs.Notes,
                     Status = mcs.Status,
                     parentId = mcs.ParentId,
@@ -494,7 +494,7 @@ namespace PRIVARA.ViewModels.Classes
                     break;
                 DataRow row = workTable.workTable.Rows[i];
 
-                var tr = FormfromRow((DataRow)row);
+                var tr = FormfromRow(row);
                 // The form's Description holds the staged template id as text. A non-numeric value
                 // parses to 0 and matches no template.
                 int.TryParse(tr.Description, out var id);

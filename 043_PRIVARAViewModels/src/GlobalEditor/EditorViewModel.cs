@@ -234,7 +234,7 @@ namespace PRIVARA.ViewModels.GlobalEditor
                     if (Values.Count == 1)
                         Value = Values[0];
                     else
-                        Value = Value == null ? "" : (string)null;
+                        Value = Value == null ? "" : null;
                 }
             }
             

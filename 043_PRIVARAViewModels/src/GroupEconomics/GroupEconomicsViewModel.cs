@@ -150,7 +150,7 @@ namespace PRIVARA.ViewModels.GroupEconomics
             _onCaseSaved = OnCaseSaved;
             _onCaseRefreshed = CaseRefreshed;
             LclEvent.addEventItem("Case_Saved", _onCaseSaved);
-            LclEvent.addEventItem("CaseList_Delete", (Action<object, PhdEventArgs<string>>)OnCaseListDeleted);
+            LclEvent.addEventItem("CaseList_Delete", OnCaseListDeleted);
         }
 
         // get rid of lclevent

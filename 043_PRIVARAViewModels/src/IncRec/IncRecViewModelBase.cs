@@ -670,7 +670,7 @@ namespace PRIVARA.ViewModels.IncRec
                         }
                         else
                         {
-                            CaseData.Insert(idx, (T)newItem);
+                            CaseData.Insert(idx, newItem);
                         }
                     }
                     else

@@ -48,7 +48,7 @@ namespace PRIVARA.ViewModels.RiskTree
             _updatingPercentages = true;
 
             //Update various fields that are dependent on the changed incremental value.
-            ((Incremental_RecompleteCasesUi)_data).SetPercentages(e.Row, true);
+            _data.SetPercentages(e.Row, true);
 
             // If SetPercentages throws, this reset is skipped and later risk changes are ignored.
             _updatingPercentages = false;

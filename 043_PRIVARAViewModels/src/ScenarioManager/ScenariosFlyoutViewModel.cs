@@ -457,7 +457,7 @@ namespace PRIVARA.ViewModels.ScenarioManager
             {
                 return false;
             }
-            this.UpdateActiveScenario((int)(object)ea.Data);
+            this.UpdateActiveScenario((int)ea.Data);
             this.SetScenarioInfoString();
             return false;
         }

@@ -21,7 +21,7 @@ namespace PRIVARA.ViewModels.SortFilter.Data
             // Each call replaces the list, so reloading never duplicates entries. The cast throws
             // if getByGroupType returns anything but a List.
             _queryableGroups = new List<CorpGroupingsStruc>();
-            ((List<CorpGroupingsStruc>)CorpGroupingsClass.CorpGroupingsClassInstance.getByGroupType(GroupTablesEnum.SortsFilters)).ForEach(x => _queryableGroups.Add(x));
+            CorpGroupingsClass.CorpGroupingsClassInstance.getByGroupType(GroupTablesEnum.SortsFilters).ForEach(x => _queryableGroups.Add(x));
         }
 
         /// <summary>
