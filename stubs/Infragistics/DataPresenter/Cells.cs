@@ -263,7 +263,7 @@ namespace Infragistics.Windows.DataPresenter
         public void AddRange(Record[] records, bool ensureRecordsAreInOrder, bool clearExisting)
         {
             if (clearExisting) Clear();
-            AddRange(ensureRecordsAreInOrder ? records.OrderBy(r => r.Index) : (IEnumerable<Record>)records);
+            AddRange(ensureRecordsAreInOrder ? records.OrderBy(r => r.Index) : records);
         }
 
         internal override void SetSelected(object item, bool value) => ((Record)item).SetSelectedCore(value);

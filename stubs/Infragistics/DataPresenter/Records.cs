@@ -629,7 +629,7 @@ namespace Infragistics.Windows.DataPresenter
                 Func<DataRecord, object> key = r => r.GetCellValue(field);
                 bool descending = sort.Direction == ListSortDirection.Descending;
                 IComparer custom = sort.IsGroupBy ? (field.Settings.GroupByComparer ?? field.Settings.SortComparer) : field.Settings.SortComparer;
-                IComparer<object> comparer = custom != null ? (IComparer<object>)new RecordComparer(custom, field) : ValueComparer.Instance;
+                IComparer<object> comparer = custom != null ? new RecordComparer(custom, field) : ValueComparer.Instance;
                 if (custom != null) key = r => r;
                 ordered = ordered == null
                     ? (descending ? records.OrderByDescending(key, comparer) : records.OrderBy(key, comparer))

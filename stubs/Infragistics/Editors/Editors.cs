@@ -165,7 +165,7 @@ namespace Infragistics.Windows.Editors
             {
                 double number = current == null ? 0d : Convert.ToDouble(current, CultureInfo.CurrentCulture);
                 number += direction * step;
-                Value = type == typeof(string) || type == typeof(object) ? (object)number : Convert.ChangeType(number, type, CultureInfo.CurrentCulture);
+                Value = type == typeof(string) || type == typeof(object) ? number : Convert.ChangeType(number, type, CultureInfo.CurrentCulture);
                 return true;
             }
             return false;
@@ -257,7 +257,7 @@ namespace Infragistics.Windows.Editors
         public string ValuePath { get => (string)GetValue(ValuePathProperty); set => SetValue(ValuePathProperty, value); }
 
         /// <summary>The items: ItemsSource when set, otherwise those added directly.</summary>
-        public IList Items => ItemsSource != null ? ItemsSource.Cast<object>().ToList() : (IList)ownItems;
+        public IList Items => ItemsSource != null ? ItemsSource.Cast<object>().ToList() : ownItems;
 
         private readonly List<object> ownItems = new List<object>();
 
