@@ -317,8 +317,7 @@ namespace PRIVARA.PhdSql.Evaluation
             // Upper-cased to match how ExprLabel stores labels. Returns null when no label
             // matches.
             compareLabel = label.ToUpper();
-            DynamicExprs dynEx = IDynExprs.Find(FindLabel);
-            return dynEx;
+            return IDynExprs.Find(FindLabel);
         }
 
         #endregion
