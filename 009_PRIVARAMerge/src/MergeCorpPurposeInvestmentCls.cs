@@ -108,8 +108,7 @@ namespace PRIVARA.Merge {
                 sSqlString = "Select " + sSelFieldName + " from " + sTblName + " where " + sWhereFieldName + " = '" + (sWhereFieldVal ?? "").Replace("'", "''") + "'";
                 // Only the first row is read; with duplicate matches the value returned depends on
                 // the order the server gives back.
-                var result = phdAdo.LoadDataTable(sSqlString, sTblName).Rows[0][0].ToString().TrimEnd();
-                return result;
+                return phdAdo.LoadDataTable(sSqlString, sTblName).Rows[0][0].ToString().TrimEnd();
             }
             catch (Exception ex) {
                 throw new Exception("Error in Get_ValuefromTable() in Add_CorpInvestType.", ex);
