@@ -14,8 +14,7 @@ namespace PRIVARA.PhdSql.Tables.IRR{
         public List<string> subcategories;
         public int CompareTo(incrCategoryTypes struc)
         {
-            int ret = string.Compare(this.Label, struc.Label, true);
-            return ret;
+            return string.Compare(this.Label, struc.Label, true);
         }
 
         public incrCategoryTypes(string label)
@@ -37,8 +36,7 @@ namespace PRIVARA.PhdSql.Tables.IRR{
         }
         public int CompareTo(incrPrmsType struc)
         {
-            int ret = string.Compare(this.Label, struc.Label, true);
-            return ret;
+            return string.Compare(this.Label, struc.Label, true);
         }
     }
 
