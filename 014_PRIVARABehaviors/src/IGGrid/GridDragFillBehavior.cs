@@ -1482,8 +1482,7 @@ namespace PRIVARA.Behaviors.IGGrid
 				var cell = GetCell(r, columnIndex);
 				if (cell == null || cell.Value == null || cell.Value == DBNull.Value || cell.Field.DataType != typeof(T))
 				{
-					T t = default(T);
-					return t;
+					return default(T);
 				}
 				T val = (T)cell.Value;
 				if (!first)
@@ -1505,8 +1504,7 @@ namespace PRIVARA.Behaviors.IGGrid
 					// this is an exact comparison, so 0.1, 0.2, 0.3 can fail and yield no step.
 					if (!NumberEquals(NumberSubtract(val, secondNumber), currentNumber))
 					{
-						T t = default(T);
-						return t;
+						return default(T);
 					}
 					currentNumber = (T)cell.Value;
 				}
