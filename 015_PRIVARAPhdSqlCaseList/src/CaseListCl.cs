@@ -3613,8 +3613,7 @@ namespace PRIVARA.PhdSql.CaseList
 
         private int ReadBlindTotal(DataRow dr)
         {
-            int blindTotal = dr.Field<int>(2);
-            return blindTotal;
+            return dr.Field<int>(2);
         }
 
         private DataRow SelectBlindRow( int idValue)
