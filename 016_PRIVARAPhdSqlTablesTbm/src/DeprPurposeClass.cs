@@ -640,8 +640,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
       ado.clearParameters();
       ado.AddReturnValue<int>("retv", 0);
       ado.AddInputParameter<string>("inOrigLabel", label);
-      int actual = ado.callScalar<int>("corp.get_PurposeModelIdByLabel");
-      return actual;
+      return ado.callScalar<int>("corp.get_PurposeModelIdByLabel");
     }
 
     //========================================================================
