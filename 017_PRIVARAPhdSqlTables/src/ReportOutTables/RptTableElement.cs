@@ -106,8 +106,7 @@ namespace PRIVARA.PhdSql.Tables.ReportOutTables
         public int ApplyMultiplier { get; set; }
         public int CompareTo(sumMaxByType struc)
         {
-            int comp = string.Compare(this.Label, struc.Label, true);
-            return comp;
+            return string.Compare(this.Label, struc.Label, true);
         }
     }
     
