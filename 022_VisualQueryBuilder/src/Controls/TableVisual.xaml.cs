@@ -38,8 +38,7 @@ namespace VisualQueryBuilder.Controls
         {
 
             var connector = UcVisualQueryBuilder._dc.First().SelectionService.CurrentSelection[0];
-            var TableName = ((TableVisual)((DesignerItem)connector).Content).DataContext as TableEntity;
-            return TableName;
+            return ((TableVisual)((DesignerItem)connector).Content).DataContext as TableEntity;
         }
 
 
