@@ -99,8 +99,7 @@ namespace Package
             // Single quotes are doubled so that the name stays inside the literal.
             var sql = String.Format("SELECT name FROM master..sysdatabases WHERE name = '{0}'", (m_Options.DatabaseName ?? string.Empty).Replace("'", "''"));
 
-            var buildExists = connection.ExecuteScalar(sql) != null;
-            return buildExists;
+            return connection.ExecuteScalar(sql) != null;
         }
 
         /// <summary>
