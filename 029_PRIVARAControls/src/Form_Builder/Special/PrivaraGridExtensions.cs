@@ -72,8 +72,7 @@ namespace PRIVARA.Controls.Form_Builder.Special
 
         public static string GetColumnWidths(DependencyObject obj)
         {
-            var string_out = (string)obj.GetValue(ColumnWidthsProperty);
-            return string_out;
+            return (string)obj.GetValue(ColumnWidthsProperty);
         }
 
         public static void SetColumnWidths(DependencyObject obj, string value)
@@ -138,8 +137,7 @@ namespace PRIVARA.Controls.Form_Builder.Special
 
         public static string GetRowHeights(DependencyObject obj)
         {
-            var string_out = (string)obj.GetValue(RowHeightsProperty);
-            return string_out;
+            return (string)obj.GetValue(RowHeightsProperty);
         }
 
         public static void SetRowHeights(DependencyObject obj, string value)
