@@ -159,8 +159,7 @@ namespace PRIVARA.GridEditor
         {
             // The product name is the header with the break label removed, e.g. "Oil" +
             // volumeBreak gives "Oil".
-            string pl = DataForEdit.Columns[colIndex].ColumnName.Replace(colType, "").Trim().Trim();
-            return pl;
+            return DataForEdit.Columns[colIndex].ColumnName.Replace(colType, "").Trim().Trim();
         }
 
         private int findProductMultiStart()
