@@ -3524,8 +3524,7 @@ namespace PRIVARA.Graphics
             // for the extrema.
             double[] curve = CreateGaussScaleSpace(log, 1, scales);
 
-            double[] filteredCurve = FindLocalExtrema(curve, thresholds[3], scales[3]);
-            return filteredCurve;
+            return FindLocalExtrema(curve, thresholds[3], scales[3]);
         }
 
         private static double[] CreateGaussScaleSpace(double[] log, int dev, double[] scales)

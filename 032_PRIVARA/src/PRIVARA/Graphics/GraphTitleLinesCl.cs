@@ -882,8 +882,7 @@ namespace PRIVARA.Graphics
         /// </summary>
         public bool HasDataError()
         {
-            bool result = (!string.IsNullOrEmpty(_dataError)) || ((_dataErrors != null) && (_dataErrors.Count > 0));
-            return result;
+            return (!string.IsNullOrEmpty(_dataError)) || ((_dataErrors != null) && (_dataErrors.Count > 0));
         }
 
         /// <summary>

@@ -918,8 +918,7 @@ namespace PRIVARA.Graphics
             {
                 return string.Empty;
             }
-            var unit = UnitsCls.GetScaledUnits(power, UnitsCls.GetUnitID(UnitsCls.GetCurrentUnits(product.UnitsN, product.UnitsD)), 0);
-            return unit;
+            return UnitsCls.GetScaledUnits(power, UnitsCls.GetUnitID(UnitsCls.GetCurrentUnits(product.UnitsN, product.UnitsD)), 0);
         }
 
         public bool IsLinearRC(GraphProductViewModel product, SegmentViewModel segment, ForecastProductViewModel xAxisProduct)
