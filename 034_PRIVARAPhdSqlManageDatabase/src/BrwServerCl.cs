@@ -43,8 +43,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
     {
       // The browser is built with an empty database name because only the server is needed to list
       // its databases.
-      List<string> dbNames = new PhdSmoBrowser(srvName, "").GetDatabases(true);
-      return dbNames;
+      return new PhdSmoBrowser(srvName, "").GetDatabases(true);
     }
 
   }

@@ -169,8 +169,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
         public DatabaseUpgradeResults CheckForUpgrade(bool fromCreate = false)
         {
             // Returns a new empty result without checking any versions.
-            DatabaseUpgradeResults resp = new DatabaseUpgradeResults();
-            return resp;
+            return new DatabaseUpgradeResults();
         }
 
         /*********************************************************************/

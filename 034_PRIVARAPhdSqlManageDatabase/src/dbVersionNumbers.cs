@@ -59,8 +59,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
         public override string ToString()
         {
             // Output always uses underscores and omits the pre-release number.
-            string returnStr= this.majorVersion.ToString()+"_"+this.minorVersion.ToString()+"_"+this.buildNumber.ToString();
-            return returnStr;
+            return this.majorVersion.ToString()+"_"+this.minorVersion.ToString()+"_"+this.buildNumber.ToString();
         }
 
         #region IComparable<dbVersionNumbers> Members

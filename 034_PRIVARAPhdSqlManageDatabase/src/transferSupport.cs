@@ -237,8 +237,7 @@ namespace PRIVARA.PhdSql.ManageDatabase {
          // The cache folder is keyed by major, minor and build, so 5.2.9 gives
          // TransferCached_5_2_9 under the local application data Phd folder.
          string version = majorId.ToString() + "_" + minorId.ToString() + "_" + buildNumber.ToString();
-         string schemaOnlyOutputPath = Environment.GetFolderPath( Environment.SpecialFolder.LocalApplicationData ) + "\\Phd\\TransferCached_" + version;
-         return schemaOnlyOutputPath;
+         return Environment.GetFolderPath( Environment.SpecialFolder.LocalApplicationData ) + "\\Phd\\TransferCached_" + version;
       }
 
       /// <summary>

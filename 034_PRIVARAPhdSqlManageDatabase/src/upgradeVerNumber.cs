@@ -19,8 +19,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
                     int bldVal = bldNumber.CompareTo(struc.bldNumber);
                     if (bldVal == 0)
                     {
-                        int preRelease = preReleaseNumber.CompareTo(struc.preReleaseNumber);
-                        return preRelease;
+                        return preReleaseNumber.CompareTo(struc.preReleaseNumber);
                     }
                     return bldVal;
                 }

@@ -91,8 +91,7 @@ namespace PRIVARA.PhdSql.ManageDatabase.BkupRestore
         DatabaseUpgradeEnum checkCompatabilityMode()
         {
             compatabilityMode compMode = new compatabilityMode(connStr);
-            DatabaseUpgradeEnum modeRdIn = compMode.checkCompatability();
-            return modeRdIn;
+            return compMode.checkCompatability();
         }   // ensure the backup compatability name is set for the right restore mode
         private void deleteUserRow(string dbName)
         {
