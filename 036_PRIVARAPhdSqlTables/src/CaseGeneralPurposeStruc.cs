@@ -123,8 +123,7 @@ namespace PRIVARA.PhdSql.Tables {
         }
 
         public override string ToString() {
-            string result = "";
-            return result;
+            return "";
         }
 
         public override int GetHashCode() {

@@ -46,8 +46,7 @@ namespace PRIVARA.PhdSql.Tables
       }
 
       public override string ToString() {
-         string buildStr = "";
-         return buildStr;
+         return "";
       }
       public override int GetHashCode() {
          return base.GetHashCode();

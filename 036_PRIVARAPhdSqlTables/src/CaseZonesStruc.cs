@@ -59,8 +59,7 @@ namespace PRIVARA.PhdSql.Tables {
         }
 
         public override String ToString() {
-            String returnString = String.Empty;
-            return returnString;
+            return String.Empty;
         }
 
         public override Int32 GetHashCode() {

@@ -40,8 +40,7 @@ namespace PRIVARA.PhdSql.Tables
 
       public static ActionItemClass ActionItemClassNewInstance(string dalLabel)
       {
-         ActionItemClass ActionItemClassInstance = new ActionItemClass(dalLabel);
-         return ActionItemClassInstance;
+         return new ActionItemClass(dalLabel);
       }
 
       internal ActionItemClass()

@@ -40,8 +40,7 @@ namespace PRIVARA.PhdSql.Tables
         /// </summary>
         public static ModelDeckModelsClass ModelDeckModelsClassNewInstance(string dalLabel)
         {
-            ModelDeckModelsClass newInstance = new ModelDeckModelsClass(dalLabel);
-            return newInstance;
+            return new ModelDeckModelsClass(dalLabel);
         }
 
         /// <summary>

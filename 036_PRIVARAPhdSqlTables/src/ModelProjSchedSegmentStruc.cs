@@ -95,8 +95,7 @@ namespace PRIVARA.PhdSql.Tables
       {
          // A null or non-ModelProjSchedSegmentStruc argument is never equal.
          if (!(struc is ModelProjSchedSegmentStruc)) return false;
-         bool retVal = this.Equals((ModelProjSchedSegmentStruc)struc);
-         return retVal;
+         return this.Equals((ModelProjSchedSegmentStruc)struc);
       }
 
       public static bool operator == (ModelProjSchedSegmentStruc leftSide, ModelProjSchedSegmentStruc rightSide)
@@ -107,14 +106,12 @@ namespace PRIVARA.PhdSql.Tables
 
       public override string ToString()
       {
-         string s = "";
-         return s;
+         return "";
       }
 
       public override int GetHashCode()
       {
-         int hc = base.GetHashCode();
-         return hc;
+         return base.GetHashCode();
       }
 
       public bool Equals(ModelProjSchedSegmentStruc struc)

@@ -137,8 +137,7 @@ namespace PRIVARA.PhdSql.Tables
       {
          // A null or non-ModelProjectionStruc argument is never equal.
          if (!(struc is ModelProjectionStruc)) return false;
-         bool retVal = this.Equals((ModelProjectionStruc)struc);
-         return retVal;
+         return this.Equals((ModelProjectionStruc)struc);
       }
 
       public static bool operator == (ModelProjectionStruc leftSide, ModelProjectionStruc rightSide)
@@ -149,8 +148,7 @@ namespace PRIVARA.PhdSql.Tables
 
       public override string ToString()
       {
-         string s = "";
-         return s;
+         return "";
       }
 
       public override int GetHashCode()

@@ -453,8 +453,7 @@ namespace PRIVARA.PhdSql.Tables {
     }
 
     public string Evaluate(int id) {
-      string rStr = string.Empty;
-      return rStr;
+      return string.Empty;
     }
 
     public void loadTitleEvaluations() {

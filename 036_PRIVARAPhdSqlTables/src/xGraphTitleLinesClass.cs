@@ -32,8 +32,7 @@ namespace PRIVARA.PhdSql.Tables
 
       public static xGraphTitleLinesClass GraphTitleLinesClassNewInstance(string dalLabel)
       {
-         xGraphTitleLinesClass GraphTitleLinesClassInstance = new xGraphTitleLinesClass(dalLabel);
-         return GraphTitleLinesClassInstance;
+         return new xGraphTitleLinesClass(dalLabel);
       }
 
       internal xGraphTitleLinesClass()

@@ -707,8 +707,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             keyStruc.CaseCaseId = CaseCaseId;
             keyStruc.CorpProductId = x;
             ProductionList.Add(keyStruc, new phdBaseListCl<CaseDailyProductionStruc>());
-            int idx = ProductionList.IndexOfKey(keyStruc);
-            return idx;
+            return ProductionList.IndexOfKey(keyStruc);
         }
 
         /// <summary>
@@ -848,8 +847,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             keyStruc.CaseCaseId = CaseCaseId;
             keyStruc.CorpProductId = x;
             readList.Add(keyStruc, new phdBaseListCl<CaseDailyProductionStruc>());
-            int idx = readList.IndexOfKey(keyStruc);
-            return idx;
+            return readList.IndexOfKey(keyStruc);
         }
 
         private bool OpenConn(IPhdAdo ado)

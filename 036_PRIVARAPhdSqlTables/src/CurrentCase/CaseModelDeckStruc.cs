@@ -71,8 +71,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
       }
       public override string ToString()
       {
-         string str = "";
-         return str;
+         return "";
       }
 
       public override int GetHashCode()

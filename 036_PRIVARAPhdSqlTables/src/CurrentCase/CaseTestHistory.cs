@@ -1594,8 +1594,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         /// </summary>
         public int Compare(ProductionDates x1, ProductionDates x2)
         {
-            int result = DateTime.Compare(x1.testDate, x2.testDate);
-            return result;
+            return DateTime.Compare(x1.testDate, x2.testDate);
         }
     }
 }

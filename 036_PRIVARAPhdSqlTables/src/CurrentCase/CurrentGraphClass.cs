@@ -329,8 +329,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
         public phdBaseListCl<CaseZonesStruc> GetCaseZones(int corpProductId)
         {
-            phdBaseListCl<CaseZonesStruc> workList = new phdBaseListCl<CaseZonesStruc>();
-            return workList;
+            return new phdBaseListCl<CaseZonesStruc>();
         }
 
         public phdBaseListCl<CaseZonesStruc> GetCaseCompletions(int corpProductId)
