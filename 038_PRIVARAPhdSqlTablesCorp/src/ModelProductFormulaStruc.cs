@@ -164,8 +164,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
         /// </summary>
         public int Compare(ModelProductFormulaStruc ls, ModelProductFormulaStruc rs)
         {
-            int flag = ls.ModelProductFormulaId.CompareTo(rs.ModelProductFormulaId);
-            return flag;
+            return ls.ModelProductFormulaId.CompareTo(rs.ModelProductFormulaId);
         }
     }
 }
