@@ -236,8 +236,7 @@ namespace PRIVARA.PhdSql.Tables.Users
 
         public PersistenceContainersStruc getContainer(PersistenceContainersStruc struc)
         {
-            PersistenceContainersStruc returnStruc = this.getContainer(struc.ViewId, struc.FormId);
-            return returnStruc;
+            return this.getContainer(struc.ViewId, struc.FormId);
         }
 
         /// <summary>
