@@ -384,8 +384,7 @@ namespace PRIVARA.ViewModels
             get
             {
                 var s = CorpCurrencyViewModel.Instance.DefaultCurrency;
-                var symbol = s.Prefix + s.Symbol;
-                return symbol;
+                return s.Prefix + s.Symbol;
             }
         }
 

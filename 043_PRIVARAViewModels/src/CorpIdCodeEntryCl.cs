@@ -88,8 +88,7 @@ namespace PRIVARA.ViewModels
     public static explicit operator CorpIdCodeEntryStruc(CorpIdCodeEntryCl x)
     {
         if (x == null) { throw new InvalidOperationException(); }
-        var result = x._workStruc;
-        return result;
+        return x._workStruc;
     }
     #endregion
     #region Database Overrides

@@ -91,8 +91,7 @@ namespace PRIVARA.ViewModels
     public static explicit operator CorpInvestmentCatStruc(CorpInvestmentCatCl x)
     {
         if (x == null) { throw new InvalidOperationException(); }
-        var result = x._workStruc;
-        return result;
+        return x._workStruc;
     }
     #endregion
     #region Database Overrides

@@ -201,8 +201,7 @@ namespace PRIVARA.ViewModels
         public static explicit operator CorpUnitCl(CorpUnitStruc x)
         {
             if (x == null) throw new InvalidOperationException();
-            var retval = new CorpUnitCl { _workStruc = x };
-            return retval;
+            return new CorpUnitCl { _workStruc = x };
         }
 
         public static explicit operator CorpUnitStruc(CorpUnitCl x)

@@ -429,8 +429,7 @@ namespace PRIVARA.ViewModels
             var diffYear=Math.Abs(endDate.Year - startDate.Year);
             var diffFromYear = DefaultLength * diffYear;
             var diffMonth = endDate.Month - startDate.Month;
-            var diff = diffFromYear + diffMonth;
-            return diff;
+            return diffFromYear + diffMonth;
         }
 
         public static explicit operator ModelDeckStruc(ModelDeckSegmentCl x)

@@ -680,8 +680,7 @@ namespace PRIVARA.ViewModels
          {
             if (y != null)
             {
-               int retval = x.ModelPhaseConfigurationId.CompareTo(y.ModelPhaseConfigurationId);
-               return retval;
+               return x.ModelPhaseConfigurationId.CompareTo(y.ModelPhaseConfigurationId);
             }
             return 1;
          }

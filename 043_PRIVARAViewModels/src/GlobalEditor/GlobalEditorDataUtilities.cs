@@ -201,8 +201,7 @@ namespace PRIVARA.ViewModels.GlobalEditor
         /// <returns></returns>
         public StandardEditorOption GetField(GeGroupOption group, int fieldId)
         {
-            var field = group.FieldList.FirstOrDefault(option => option.OptionFieldId == fieldId);
-            return field;
+            return group.FieldList.FirstOrDefault(option => option.OptionFieldId == fieldId);
         }
 
         /// <summary>
@@ -214,8 +213,7 @@ namespace PRIVARA.ViewModels.GlobalEditor
         {
             // Uses the options from the last GetGroupOptions call; before that, or after Clear,
             // nothing is found.
-            var group = _options.FirstOrDefault(option => option.GroupOptionId == groupId);
-            return group;
+            return _options.FirstOrDefault(option => option.GroupOptionId == groupId);
         }
 
         /// <summary>

@@ -2815,8 +2815,7 @@ namespace PRIVARA.ViewModels.Preferences
             // defaults.
             if (_dalData.HotKeyDefaults != null)
             {
-                hotKeyConfiguration match = _dalData.HotKeyDefaults.FirstOrDefault(h => h.ParentId == parentId && h.ActionId == actionId);
-                return match;
+                return _dalData.HotKeyDefaults.FirstOrDefault(h => h.ParentId == parentId && h.ActionId == actionId);
             }
 
             return null;

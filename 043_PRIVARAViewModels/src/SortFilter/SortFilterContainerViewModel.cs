@@ -651,8 +651,7 @@ namespace PRIVARA.ViewModels.SortFilter
         {
             if (SavedItems == null || SavedItems.Count == 0) return null;
 
-            var item = SavedItems.SelectMany(group => group.SavedItems).FirstOrDefault(i => i.IsActive);
-            return item;
+            return SavedItems.SelectMany(group => group.SavedItems).FirstOrDefault(i => i.IsActive);
         }
 
         private void AttachSavedItemEvents()

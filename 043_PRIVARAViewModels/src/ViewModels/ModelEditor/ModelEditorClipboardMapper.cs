@@ -90,8 +90,7 @@ namespace PRIVARA.ViewModels.ViewModels.ModelEditor
         }
         protected override ModelSegmentData CreateNewObject()
         {
-            ModelSegmentData newObject = new ModelSegmentData();
-            return newObject;
+            return new ModelSegmentData();
         }
 
         #endregion
