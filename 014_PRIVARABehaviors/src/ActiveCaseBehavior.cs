@@ -154,7 +154,7 @@ namespace PRIVARA.Behaviors
             }
             else
             {
-                CellValuePresenter clickedFieldValuePresenter = ((DependencyObject)e.OriginalSource).GetAncestorByType<CellValuePresenter>() as CellValuePresenter;
+                CellValuePresenter clickedFieldValuePresenter = ((DependencyObject)e.OriginalSource).GetAncestorByType<CellValuePresenter>();
                 if (clickedFieldValuePresenter != null)
                 {
                     field = clickedFieldValuePresenter.Field;
@@ -175,7 +175,7 @@ namespace PRIVARA.Behaviors
             {
                 // Execution is deferred so that the double-click finishes routing before the case
                 // switch starts. Handled is set only when the command accepts the item.
-                Dispatcher.BeginInvoke((Action)(() => ActivateCaseCommand.Execute(parameter)));
+                Dispatcher.BeginInvoke(() => ActivateCaseCommand.Execute(parameter));
                 e.Handled = true;
             }
         }

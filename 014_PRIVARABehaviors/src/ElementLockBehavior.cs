@@ -629,7 +629,7 @@ namespace PRIVARA.Behaviors
                     if (!EditingAllowed && !fieldItemHandled && f.Settings.EditorStyle != null)
                     {
                         if (!(f.Settings.EditorStyle is LockOverrideStyle))
-                            f.Settings.EditorStyle = (Style)UpdateDataGridCellStyle(f.Settings.EditorStyle);
+                            f.Settings.EditorStyle = UpdateDataGridCellStyle(f.Settings.EditorStyle);
                     }
                 }
             }

@@ -34,7 +34,7 @@ namespace PRIVARA.Behaviors
         #region [Helpers]
         private void OnNoteToggleChecked ( object sender , RoutedEventArgs e )
         {
-            var xte = PHDWinWPFHelper.GetVisualParent<XamTextEditor>(base.AssociatedObject as Visual );
+            var xte = PHDWinWPFHelper.GetVisualParent<XamTextEditor>(AssociatedObject);
             
             var visPar = xte != null ? xte as Visual : base.AssociatedObject;
             // The owner comes from the enclosing editor when there is one, else from the button.
@@ -72,7 +72,7 @@ namespace PRIVARA.Behaviors
             Point screenCoords = parent.PointToScreen ( new Point ( 0 , 0 ) );
 
             // Adjust for DPI Scaling Factors
-            PresentationSource ps = PresentationSource.FromVisual ( parentWindow as Visual );
+            PresentationSource ps = PresentationSource.FromVisual ( parentWindow );
             if ( ps is null || ps.CompositionTarget is null )
                 return;
             // PointToScreen gives device pixels, and Top/Left need device-independent units.

@@ -377,11 +377,11 @@ namespace PRIVARA.Behaviors
                     columnIndex++;
                     bool isHistoryType = false;                
                     Style editorStyle = new Style();
-                    bool allowEdit = ((GridEditStatusEnum)columnInfo.EditStatus).HasFlag(GridEditStatusEnum.Edit);
-                    bool readOnly = ((GridEditStatusEnum)columnInfo.EditStatus).HasFlag(GridEditStatusEnum.ReadOnly);
+                    bool allowEdit = columnInfo.EditStatus.HasFlag(GridEditStatusEnum.Edit);
+                    bool readOnly = columnInfo.EditStatus.HasFlag(GridEditStatusEnum.ReadOnly);
                     // A column is hidden when flagged hidden, when it is RecordStatus, or when it
                     // has no display label.
-                    bool hideOnly = ((GridEditStatusEnum)columnInfo.EditStatus).HasFlag(GridEditStatusEnum.Hidden)
+                    bool hideOnly = columnInfo.EditStatus.HasFlag(GridEditStatusEnum.Hidden)
                         || columnInfo.ColumnLabel == "RecordStatus" || string.IsNullOrEmpty(columnInfo.DisplayLabel);
 
                     Field field = new Field() {

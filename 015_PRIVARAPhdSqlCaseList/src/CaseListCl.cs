@@ -2496,7 +2496,7 @@ namespace PRIVARA.PhdSql.CaseList
                     dr.SetField<int>(4, this.ado.GetInt32(4));
                     dr.SetField<string>(ndxCaseName, this.ado.GetString(5).Trim());
                     // Reloaded new cases go into blind 1.
-                    dr.SetField<long>(ndxBlind, (long)1);
+                    dr.SetField<long>(ndxBlind, 1);
                     this.CaseListTable.Rows.Add(dr);
                 }  // end if
             }//  end while
@@ -3714,13 +3714,13 @@ namespace PRIVARA.PhdSql.CaseList
                 AddBlindToSub();
                 AddBlindToCase();
                 AddSubtoSub();
-                TotalBlind.Rows[0].SetField<long>(0,(Int64)0);
+                TotalBlind.Rows[0].SetField<long>(0, 0);
             }
             else
             {
                 AddTotalToSubTotal();
                 this.TotalBlindToCase();
-                TotalBlind.Rows[0].SetField<long>(0,(Int64)1);
+                TotalBlind.Rows[0].SetField<long>(0, 1);
             }
         }
 

@@ -1194,7 +1194,7 @@ namespace PRIVARA.UiCore
             {
                 // Only Visible counts, so a pane that is Hidden or Collapsed is treated as having
                 // no content.
-                if (((UIElement)(ContentPane)dockItem).Visibility == Visibility.Visible)
+                if (((ContentPane)dockItem).Visibility == Visibility.Visible)
                     return true;
             }
             else if (dockItem is SplitPane)

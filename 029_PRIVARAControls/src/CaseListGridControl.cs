@@ -1240,7 +1240,7 @@ namespace PRIVARA.Controls
             if (cell == null)
                 return;
 
-            var blindCellMainLayout = PHDWinWPFHelper.GetDescendantByName(cell, "BlindCellMainLayout") as FrameworkElement;
+            var blindCellMainLayout = PHDWinWPFHelper.GetDescendantByName(cell, "BlindCellMainLayout");
             if (blindCellMainLayout == null)
                 return;
 
@@ -1263,7 +1263,7 @@ namespace PRIVARA.Controls
             if (cell == null)
                 return;
 
-            var blindCellMainLayout = PHDWinWPFHelper.GetDescendantByName(cell, "BlindCellMainLayout") as FrameworkElement;
+            var blindCellMainLayout = PHDWinWPFHelper.GetDescendantByName(cell, "BlindCellMainLayout");
             if (blindCellMainLayout == null)
                 return;
 
@@ -1915,7 +1915,7 @@ namespace PRIVARA.Controls
                     return null;
 
                 if (item == null)
-                    item = this.ActiveItem as DataRow;
+                    item = ActiveItem;
 
                 if (!this.SortedFields.HasGroups)
                 {

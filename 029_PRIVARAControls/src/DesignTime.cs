@@ -467,7 +467,7 @@ namespace PRIVARA.Controls
                         Margin = new Thickness(0),
                         Mask = dataType == "Numeric" ? "{double:-13.8}" : string.Empty
                     };
-                    ((FrameworkElement)newFieldControl).SetBinding(ValueEditor.ValueProperty, fieldBinding);
+                    newFieldControl.SetBinding(ValueEditor.ValueProperty, fieldBinding);
                 }
                 else if (oldFieldContentProperty is CheckBox)
                 {
@@ -746,7 +746,7 @@ namespace PRIVARA.Controls
                     Margin = new Thickness(0),
                     Mask = dataType == "Numeric" ? "{double:-13.8}" : string.Empty
                 };
-                ((FrameworkElement)newFieldControl).SetBinding(ValueEditor.ValueProperty, fieldBinding);
+                newFieldControl.SetBinding(ValueEditor.ValueProperty, fieldBinding);
             }
             else if (oldFieldContentProperty is CheckBox)
             {
@@ -1533,7 +1533,7 @@ namespace PRIVARA.Controls
                     Margin = new Thickness(0),
                     Mask = dataType == "Numeric" ? "{double:-13.8}" : string.Empty
                 };
-                ((FrameworkElement)newFieldControl).SetBinding(ValueEditor.ValueProperty, fieldBinding);
+                newFieldControl.SetBinding(ValueEditor.ValueProperty, fieldBinding);
             }
             else if (oldFieldContentProperty is CheckBox)
             {
@@ -1681,7 +1681,7 @@ namespace PRIVARA.Controls
                         Margin = new Thickness(0),
                         Mask = dataType == "Numeric" ? "{double:-13.8}" : string.Empty
                     };
-                    ((FrameworkElement)newFieldControl).SetBinding(ValueEditor.ValueProperty, fieldBinding);
+                    newFieldControl.SetBinding(ValueEditor.ValueProperty, fieldBinding);
                 }
                 else if (oldFieldContentProperty is CheckBox)
                 {

@@ -260,7 +260,7 @@ namespace PRIVARA.Controls
                 Binding binding = null;
                 // Each row picks its editor and bound property from its own value type, because
                 // the single EditValue column holds strings, numbers and dates.
-                switch ((ViewModels.DataType)idCode.Type)
+                switch (idCode.Type)
                 {
                     case ViewModels.DataType.String:
                         Style baseStyle = TryFindResource("IdCodeTextEditorStyle") as Style;

@@ -196,7 +196,7 @@ namespace PRIVARA.Controls
             // Background priority runs after the binding-level dispatcher work, so the IsReadOnly
             // binding is in place before the state is computed.
             Dispatcher
-                .BeginInvoke((Action)UpdateReadOnlyState, DispatcherPriority.Background);
+                .BeginInvoke(UpdateReadOnlyState, DispatcherPriority.Background);
         }
 
         

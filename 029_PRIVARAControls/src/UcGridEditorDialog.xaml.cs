@@ -896,7 +896,7 @@ namespace PRIVARA.Controls
             if (window == null)
                 return;
 
-            var resizeGrip = PHDWinWPFHelper.GetDescendantByName(window, "PART_ResizeGrip") as FrameworkElement;
+            var resizeGrip = PHDWinWPFHelper.GetDescendantByName(window, "PART_ResizeGrip");
             if (resizeGrip != null)
             {
                 resizeGrip.Visibility = Visibility.Hidden;

@@ -118,7 +118,7 @@ namespace PRIVARA.Controls
         /// </summary>
         public void OnCaseListDeleted(object? sender, PhdEventArgs<string> ea)
         {
-            foreach (int iDel in (List<int>)(object)ea.Data)
+            foreach (int iDel in (List<int>)ea.Data)
             {
                 if (ProjectsViewModel.Instance.ProjectCases.Count > 0)
                 {

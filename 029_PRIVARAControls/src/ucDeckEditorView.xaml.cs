@@ -273,7 +273,7 @@ namespace PRIVARA.Controls
             if (contentSite == null)
                 return;
 
-            var element = PHDWinWPFHelper.GetDescendantByName(contentSite, "PART_AddMenuLayout") as FrameworkElement;
+            var element = PHDWinWPFHelper.GetDescendantByName(contentSite, "PART_AddMenuLayout");
             if (element != null)
             {
                 // Opacity is set to 0 instead of collapsing the element, so the group row keeps
@@ -282,7 +282,7 @@ namespace PRIVARA.Controls
                 element.IsHitTestVisible = !disableFlag;
             }
 
-            element = PHDWinWPFHelper.GetDescendantByName(contentSite, "PART_DeleteProductLayout") as FrameworkElement;
+            element = PHDWinWPFHelper.GetDescendantByName(contentSite, "PART_DeleteProductLayout");
             if (element != null)
             {
                 element.Opacity = disableFlag ? 0 : 1;

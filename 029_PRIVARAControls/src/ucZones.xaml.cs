@@ -335,14 +335,14 @@ namespace PRIVARA.Controls
 			if (dataItem is FieldsCl)
 			{
 				var field = dataItem as FieldsCl;
-				RefreshCollectionView(field.Reservoirs as ListCollectionView);
+				RefreshCollectionView(field.Reservoirs);
 				RefreshCollectionView(FieldsViewModel.Instance.FieldsView);
 
 			}
 			else if (dataItem is ReservoirCl)
 			{
 				var res = (ReservoirCl) dataItem;
-				RefreshCollectionView(res.Zones as ListCollectionView);
+				RefreshCollectionView(res.Zones);
 
 				EndEditMode(res.Parent);
 			}

@@ -235,7 +235,7 @@ namespace PRIVARA.PHDWin
 
             // The case list is refreshed whether or not the run succeeded, so scenario changes
             // made while writing report ids show up either way.
-            PhdEventMgrCl.EventManager.Fire("RefreshCaselist", this, new PhdEventArgs<string>("Scenario Changed", (object)CurrentUser.ScenarioId));
+            PhdEventMgrCl.EventManager.Fire("RefreshCaselist", this, new PhdEventArgs<string>("Scenario Changed", CurrentUser.ScenarioId));
            
             // A failed run with no progress task shows no message and leaves
             // ReportProgressTask.ReportRunning as it was.

@@ -1470,7 +1470,7 @@ namespace PRIVARA.PHDWin
                 // state from the active graph does not carry over into a newly floated graph.
                 if (windowPane is not null && windowPane.IsActivePane == false && windowPane.Style == GraphManager.GraphDocumentPaneStyle)
                 {
-                    Application.Current.Dispatcher.BeginInvoke((Action)(() =>
+                    Application.Current.Dispatcher.BeginInvoke(() =>
                     {
                         if (ViewManager.GetFormIdAndType(windowPane, out var formTypeId, out _))
                         {
@@ -1486,7 +1486,7 @@ namespace PRIVARA.PHDWin
                                 }
                             }
                         }
-                    }));
+                    });
                 }
             }
             catch (Exception ex)

@@ -122,7 +122,7 @@ namespace PRIVARA.ViewModels
             set
             {
                 _workStruc.C_CompletionDate = value;
-                ((PropertyChangedBase)this).NotifyOfPropertyChange(nameof(CompletionDate));
+                this.NotifyOfPropertyChange(nameof(CompletionDate));
             }
         }
 
@@ -134,7 +134,7 @@ namespace PRIVARA.ViewModels
             set
             {
                 _displayMatrix = value;
-                ((PropertyChangedBase)this).NotifyOfPropertyChange(nameof(DisplayMatrix));
+                this.NotifyOfPropertyChange(nameof(DisplayMatrix));
             }
         }
 

@@ -250,7 +250,7 @@ namespace PRIVARA.ViewModels
                 // Walking backwards keeps the indexes of the records still to be visited valid.
                 for (int i = pList.Count - 1; i >= 0; i--)
                 {
-                    var x = (ViewFormsCl)pList[i];
+                    var x = pList[i];
                     if (x.Dirty == RecordStatus.Clean)
                     {
                         continue;

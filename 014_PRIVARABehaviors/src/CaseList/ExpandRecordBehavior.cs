@@ -35,7 +35,7 @@ namespace PRIVARA.Behaviors.CaseList
             if (ExpansionElement == null) return;
             // An indeterminate (null) state stays null. The click is not marked handled, so it
             // still reaches other handlers.
-            ExpansionElement.IsChecked = ExpansionElement.IsChecked == null ? null : (bool?) !ExpansionElement.IsChecked;
+            ExpansionElement.IsChecked = ExpansionElement.IsChecked == null ? null : !ExpansionElement.IsChecked;
         }
     }
 }

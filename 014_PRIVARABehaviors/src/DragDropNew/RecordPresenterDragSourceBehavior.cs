@@ -25,7 +25,7 @@ public class RecordPresenterDragSourceBehavior : DragSourceBehavior<RecordPresen
     /// </summary>
     protected override void OnAttached()
     {
-        ((FrameworkElement)AssociatedObject)
+        AssociatedObject
             .Initialized += OnAssociatedObjectInitialized;
     }
 

@@ -25,7 +25,7 @@ public class RecordPresenterDropTargetBehavior : DropTargetBehavior<RecordPresen
     /// </summary>
     protected override void OnAttached()
     {
-        ((FrameworkElement)AssociatedObject)
+        AssociatedObject
             .Initialized += OnAssociatedObjectInitialized;
     }
 

@@ -357,7 +357,7 @@ namespace PRIVARA.Behaviors.Form
                             _dragIsBelowLastItem = false;
                         }
 
-                        moveItemIndicator = _dragTargetItem.GetDescendantByName(indicatorName) as FrameworkElement;
+                        moveItemIndicator = _dragTargetItem.GetDescendantByName(indicatorName);
                         SetDragMoveIndicator(moveItemIndicator);
                         return;
                     }

@@ -1060,7 +1060,7 @@ namespace PRIVARA.Behaviors.GridEditor {
                 if (newValue is double){
                     newCellValue = (double)newValue;
                 } else if (newValue is int){
-                    newCellValue = (double)((int)newValue);
+                    newCellValue = (int)newValue;
                 }
                 // On an error the paste becomes the clamped value if one was computed, otherwise
                 // the cell keeps its current value. Values that are neither double nor int are
@@ -1124,7 +1124,7 @@ namespace PRIVARA.Behaviors.GridEditor {
                 } else if (editor.Value is double){
                     value = (double)editor.Value;
                 } else if (editor.Value is int){
-                    value = (double)(int)editor.Value;
+                    value = (int)editor.Value;
                 } else {
                     //   ownershipTypeColumn = RI; associativeOwnershipType.Item2 = NRI
                     value = rowData.Row.GetRowValue<double>(ownershipTypeColumn);
@@ -1409,11 +1409,11 @@ namespace PRIVARA.Behaviors.GridEditor {
             if (parent == null) return;
             // The tool window follows its host window's actual size unless a binding already
             // exists.
-            if ((window as FrameworkElement).GetBindingExpression(FrameworkElement.WidthProperty) == null) {
-                (window as FrameworkElement).SetBinding(FrameworkElement.WidthProperty, new Binding("ActualWidth") { Source = parent, Mode = BindingMode.OneWay });
+            if (window.GetBindingExpression(FrameworkElement.WidthProperty) == null) {
+                window.SetBinding(FrameworkElement.WidthProperty, new Binding("ActualWidth") { Source = parent, Mode = BindingMode.OneWay });
             }
-            if ((window as FrameworkElement).GetBindingExpression(FrameworkElement.HeightProperty) == null) {
-                (window as FrameworkElement).SetBinding(FrameworkElement.HeightProperty, new Binding("ActualHeight") { Source = parent, Mode = BindingMode.OneWay });
+            if (window.GetBindingExpression(FrameworkElement.HeightProperty) == null) {
+                window.SetBinding(FrameworkElement.HeightProperty, new Binding("ActualHeight") { Source = parent, Mode = BindingMode.OneWay });
             }
 
             if (_cachedFieldChooserSettings == null) { // no cached settings - default to the upper left of the datagrid
@@ -1449,7 +1449,7 @@ namespace PRIVARA.Behaviors.GridEditor {
             // Saved in a static field on close, so every grid editor in the process reopens at
             // this spot.
             _cachedFieldChooserSettings = new Tuple<double, double, double, double>(window.Left, window.Top,
-                (window as FrameworkElement).ActualWidth, (window as FrameworkElement).ActualHeight);
+                window.ActualWidth, window.ActualHeight);
         }
         /// <summary>
         /// Shared by all instances, whereas the initialized flag below is kept per instance.

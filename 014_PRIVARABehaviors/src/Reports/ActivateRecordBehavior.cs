@@ -113,7 +113,7 @@ namespace PRIVARA.Behaviors.Reports
 
         public object ActiveRecord
         {
-            get { return (object)GetValue(ActiveRecordProperty); }
+            get { return GetValue(ActiveRecordProperty); }
             set { SetValue(ActiveRecordProperty, value); }
         }
 

@@ -76,10 +76,10 @@ namespace PRIVARA.Behaviors.SortFilter
             Keyboard.Focus(AssociatedObject);
             // SelectAll is queued on the dispatcher so it runs after focus has been given, and the
             // text stays selected.
-            AssociatedObject.Dispatcher.BeginInvoke((System.Action) (() =>
+            AssociatedObject.Dispatcher.BeginInvoke(() =>
             {
                 AssociatedObject.SelectAll();
-            }));        
+            });        
         }
     }
 }

@@ -343,7 +343,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups
 
             // A comma is appended when more than one sort field exists, for the extra report
             // columns that follow.
-            if (((List<SortFieldsStruc>)caseList.SortOrder.sortFields).Count > 1)
+            if (caseList.SortOrder.sortFields.Count > 1)
             {
                 queryBuilder.selectStr.Append(",");
             }

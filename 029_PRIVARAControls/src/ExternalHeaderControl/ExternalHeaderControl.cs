@@ -311,7 +311,7 @@ namespace PRIVARA.Controls.ExternalHeaderControl
             if (LayoutIsExtendLastField(layout)) return new ExtendedLayoutManager();
             // Any star-width field selects proportional sizing; otherwise every column uses its
             // defined width.
-            return layout.Fields.Any(field => field.Width != null && field.Width.Value.IsStar) ? new StarLayoutManager() : new DefinedLayoutManager() as HeaderLayoutManager;
+            return layout.Fields.Any(field => field.Width != null && field.Width.Value.IsStar) ? new StarLayoutManager() : new DefinedLayoutManager();
         }
 
         private bool LayoutIsExtendLastField(FieldLayout layout)

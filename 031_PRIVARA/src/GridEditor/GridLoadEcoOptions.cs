@@ -28,7 +28,7 @@ namespace PRIVARA.GridEditor
             // The table name is sent to every stored procedure this class calls, so it must name
             // the grid temp table the procedures expect.
             this.gridTableName = tName;
-            ado = (IPhdAdo)PRIVARA.PhdSql.CreateDal.phdSqlDalCl.CreatePhdSqlDal(true);
+            ado = PRIVARA.PhdSql.CreateDal.phdSqlDalCl.CreatePhdSqlDal(true);
         }
 
         // Method for loading Economic Options

@@ -28,7 +28,7 @@ namespace PRIVARA.GridEditor
             gridTableName = tNAme;
             // Each loader builds its own DAL instance, so its parameters and connection are not
             // shared with other loaders.
-            ado = (IPhdAdo)PRIVARA.PhdSql.CreateDal.phdSqlDalCl.CreatePhdSqlDal(true);
+            ado = PRIVARA.PhdSql.CreateDal.phdSqlDalCl.CreatePhdSqlDal(true);
         }
 
         // Method for loading Investments specifically

@@ -27,7 +27,7 @@ namespace PRIVARA.GridEditor
         {
             gridTableName = tNAme;
             // The DAL object is created once per loader and reused on each load.
-            ado = (IPhdAdo)PRIVARA.PhdSql.CreateDal.phdSqlDalCl.CreatePhdSqlDal(true);
+            ado = PRIVARA.PhdSql.CreateDal.phdSqlDalCl.CreatePhdSqlDal(true);
         }
 
         // Method for loading Wellbore Completions specifically

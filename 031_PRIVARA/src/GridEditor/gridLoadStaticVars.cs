@@ -28,7 +28,7 @@ namespace PRIVARA.GridEditor
             gridTableName = tNAme;
             // A dedicated DAL object per loader keeps its parameter list separate from other
             // loaders.
-            ado = (IPhdAdo)PRIVARA.PhdSql.CreateDal.phdSqlDalCl.CreatePhdSqlDal(true);
+            ado = PRIVARA.PhdSql.CreateDal.phdSqlDalCl.CreatePhdSqlDal(true);
         }
 
         // Method for loading Static variables Options specifically

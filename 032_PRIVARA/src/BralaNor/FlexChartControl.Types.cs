@@ -626,7 +626,7 @@ namespace BralaNor
                     // When decrementing, alpha steps down by 10 per tick and never goes below the
                     // target. From 255 toward 55 it takes 20 ticks: 245, 235, ..., 55. Without
                     // decrementing it jumps straight to the target.
-                    color.A = decrement ? (byte)Math.Max((int)targetAlpha, color.A - 10) : targetAlpha;
+                    color.A = decrement ? (byte)Math.Max(targetAlpha, color.A - 10) : targetAlpha;
 
                     if (series != null && series.Style != null)
                         series.Style.Stroke = new SolidColorBrush(color);
@@ -676,7 +676,7 @@ namespace BralaNor
                 {
                     // The mirror of dimming: alpha rises by 10 per tick and is capped at the
                     // target. From 55 toward 255 it takes 20 ticks.
-                    color.A = increment ? (byte)Math.Min((int)targetAlpha, color.A + 10) : targetAlpha;
+                    color.A = increment ? (byte)Math.Min(targetAlpha, color.A + 10) : targetAlpha;
 
                     if (series != null && series.Style != null)
                         series.Style.Stroke = new SolidColorBrush(color);

@@ -1386,7 +1386,7 @@ namespace PRIVARA.ViewModels.CaseList
                                 else if (caseBlindIndex > 0)
                                 {
                                     var newIndex = caseBlindIndex;
-                                    if (newIndex >= caseCount) newIndex = (int)caseCount - 1;
+                                    if (newIndex >= caseCount) newIndex = caseCount - 1;
                                     CurrentCaseCl.Instance.MoveToCasebyIndex(newIndex);
                                 }
                                 else

@@ -145,7 +145,7 @@ namespace PRIVARA.ViewModels.GridEditor {
         // Update the deck segment sequence for all records that changed.
         // Use BeginInvoke at a low priority to ensure it happens after the process that caused the change.
 #pragma warning disable U2U1021 // Anonymous method, rewrite as named method.
-        Dispatcher.BeginInvoke(DispatcherPriority.Loaded, (Action)(() => UpdateDeckSegmentSequencesOnInsert()));
+        Dispatcher.BeginInvoke(DispatcherPriority.Loaded, () => UpdateDeckSegmentSequencesOnInsert());
 #pragma warning restore U2U1021 // Anonymous method, rewrite as named method.
       }
     }

@@ -635,7 +635,7 @@ namespace PRIVARA.ViewModels.ScenarioManager
 
                 Data.RemoveCase(_activeScenario, (ScenarioCase)r.DataItem);
 
-                deletes[i] = (ScenariosListData as PRIVARA.PhdSql.CaseList.ReportGroups.ScenarioMembership).CasesTable.NewRow();
+                deletes[i] = ScenariosListData.CasesTable.NewRow();
                 // Column 0 of a cases-table row carries the case id used as the delete key.
                 deletes[i][0] = ((ScenarioCase)r.DataItem).Id;
             }
@@ -729,7 +729,7 @@ namespace PRIVARA.ViewModels.ScenarioManager
                         ScenarioLabel = target.Label
                     });
                     // Fires once for each newly recorded case, not once per copy.
-                    PhdEventMgrCl.EventManager.Fire(nameof(NotificationType.ScenarioCaseMembershipChanged), (object)this,
+                    PhdEventMgrCl.EventManager.Fire(nameof(NotificationType.ScenarioCaseMembershipChanged), this,
                         new PhdEventArgs<string>("AddedRowsChanged"));
                 }
             }
@@ -905,8 +905,8 @@ namespace PRIVARA.ViewModels.ScenarioManager
                 var caseList = SelectedCases.OfType<ScenarioCase>().ToList();
                 // Default scenarios and any scenario in a link, parent or child, block deletion of
                 // the whole selection.
-                if (caseList.Any(c => ((ScenarioCase)c).Parent.Scenario.IsDefault ||
-                                      ((ScenarioCase)c).Parent.Scenario.IsInLinks)) return false;
+                if (caseList.Any(c => c.Parent.Scenario.IsDefault ||
+                                      c.Parent.Scenario.IsInLinks)) return false;
             }
 
             return true;
@@ -934,7 +934,7 @@ namespace PRIVARA.ViewModels.ScenarioManager
                         {
                             var c = list[i];
                             deletes[i] =
-                                (ScenariosListData as PRIVARA.PhdSql.CaseList.ReportGroups.ScenarioMembership).CasesTable.NewRow();
+                                ScenariosListData.CasesTable.NewRow();
                             deletes[i][0] = c.Id;
                         }
 
@@ -1048,7 +1048,7 @@ namespace PRIVARA.ViewModels.ScenarioManager
                         for (var i = 0; i < deleteCases.Count; i++)
                         {
                             var c = deleteCases[i];
-                            deletes[i] = (ScenariosListData as PRIVARA.PhdSql.CaseList.ReportGroups.ScenarioMembership).CasesTable
+                            deletes[i] = ScenariosListData.CasesTable
                                 .NewRow();
                             deletes[i][0] = c.Id;
                         }

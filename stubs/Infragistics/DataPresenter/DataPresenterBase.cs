@@ -583,7 +583,7 @@ namespace Infragistics.Windows.DataPresenter
         {
             if (!(record is DataRecord dataRecord))
             {
-                RecordPresenter other = record is GroupByRecord ? new GroupByRecordPresenter() : (RecordPresenter)new ExpandableFieldRecordPresenter();
+                RecordPresenter other = record is GroupByRecord ? new GroupByRecordPresenter() : new ExpandableFieldRecordPresenter();
                 other.Record = record;
                 var header = new StackPanel { Orientation = Orientation.Horizontal };
                 header.Children.Add(MakeExpansionIndicator(record));

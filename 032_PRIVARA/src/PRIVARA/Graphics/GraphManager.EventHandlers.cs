@@ -478,7 +478,7 @@ namespace PRIVARA.Graphics
                             prod.Segments.Count > 0)
                         {
                             prod.Segments[0].SetStartDate(CurrentCaseData.StartDate);
-                            ProjectionChanged((ForecastProductViewModel)prod);
+                            ProjectionChanged(prod);
                             donePhases.Add(prod.UniqueKey);
                         }
                     }

@@ -285,7 +285,7 @@ namespace PRIVARA.Graphics
             ActiveGraph.DraggingSegment = false;
             if (ActiveGraph.BetaBendMode)
             {
-                if (ProjectionChanged((ForecastProductViewModel)ActiveGraph.SelectedProduct))
+                if (ProjectionChanged(ActiveGraph.SelectedProduct))
                 {
                     EventManager.Fire("GraphProjectionChanged", ActiveGraph.SelectedProduct, new PhdEventArgs<string>("GraphProjectionChanged", ActiveGraph.SelectedProduct.ProductId));
                 }

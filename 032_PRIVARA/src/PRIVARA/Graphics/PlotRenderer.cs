@@ -2299,7 +2299,7 @@ namespace PRIVARA.Graphics
                     // of dataStep are skipped. Example: endPoint 10000 gives round(10000 / 2500) =
                     // 4, so every fourth point is dropped. At endPoint 7500 exactly, the divisor
                     // is zero and the division yields infinity.
-                    dataStep = (int)Math.Round(endPoint / ((double)endPoint - (double)7500), 0);
+                    dataStep = (int)Math.Round(endPoint / (endPoint - (double)7500), 0);
                     dataPoints = 7500;
                 }
 
@@ -2509,7 +2509,7 @@ namespace PRIVARA.Graphics
                 {
                     // The same thinning rule as the monthly pass. Here stepPoint 0 means no
                     // thinning.
-                    stepPoint = (int)Math.Round(endPoint / ((double)endPoint - (double)7500), 0);
+                    stepPoint = (int)Math.Round(endPoint / (endPoint - (double)7500), 0);
                     dataPoints = 7500;
                 }
                 else

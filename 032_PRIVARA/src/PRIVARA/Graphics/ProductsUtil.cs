@@ -140,7 +140,7 @@ namespace PRIVARA.Graphics
 
             // Null means the engine could not supply a pre-cum; zero means none was needed or the
             // engine returned zero.
-            return (isValid) ? preCumValue : (double?)null;
+            return (isValid) ? preCumValue : null;
         }
 
         /// <summary>

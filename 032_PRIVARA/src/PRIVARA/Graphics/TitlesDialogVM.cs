@@ -305,7 +305,7 @@ namespace PRIVARA.Graphics {
 			bool rt = false;
 			titleLabel = string.Empty;
 			string group_Label = string.Empty;
-			TitleGrpEnum titleGroup = (TitleGrpEnum)0;
+			TitleGrpEnum titleGroup = 0;
 			if (titleId <= 0) {
 				return false;
 			}

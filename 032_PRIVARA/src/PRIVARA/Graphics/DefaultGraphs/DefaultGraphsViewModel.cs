@@ -828,7 +828,7 @@ namespace PRIVARA.Graphics.DefaultGraphs
         {
             _databaseGraphsList = new List<GraphStruc>();
 
-            var templateList = ((List<GraphTemplateStruc>)GraphTemplateClass.GraphTemplateClassInstance.getAll()).ToList();
+            var templateList = GraphTemplateClass.GraphTemplateClassInstance.getAll().ToList();
             foreach (var template in templateList)
             {
                 // The constructed object is discarded. Only its constructor side effects are used.

@@ -8,7 +8,7 @@ namespace PRIVARA.Graphics.Projections
 {
     public class ProjectionCheckFieldDropBehavior : ControlDropBehavior
     {
-        protected override FrameworkElement GetOverIndicator() => TargetControl.GetDescendantByName(OverDropIndicatorName) as FrameworkElement;
+        protected override FrameworkElement GetOverIndicator() => TargetControl.GetDescendantByName(OverDropIndicatorName);
 
         protected override void DragEnter(DragDropCancelEventArgs e)
         {

@@ -125,7 +125,7 @@ namespace PRIVARA.Graphics.Projections
         /// </summary>
         protected static double? ParseDouble(string text)
         {
-            return double.TryParse(text?.Trim(), out var value) ? value : (double?)null;
+            return double.TryParse(text?.Trim(), out var value) ? value : null;
         }
     }
 }
