@@ -565,7 +565,7 @@ namespace gridEditUpdate
                     deckStruc = deckList[ix];
                     // RecordStatus 3 rows are dropped without any write here and are skipped by
                     // the validations.
-                    if (deckStruc.RecordStatus == 3)
+                    if (deckStruc.RecordStatus == (int)recordStatus.caseDeleted)
                     {
                         deckList.RemoveAt(ix);
                     }
@@ -588,7 +588,7 @@ namespace gridEditUpdate
             for (int deck = 0; deck < deckList.Count; deck++)
             {
                 deckStruc = deckList[deck];
-                if (deckStruc.RecordStatus != 3)
+                if (deckStruc.RecordStatus != (int)recordStatus.caseDeleted)
                 {
                     // Depends on each deck's Sequence 1 row coming before its segments, because
                     // productDeckId comes from the last InsertCaseDeck. A segment row that comes
@@ -1175,7 +1175,7 @@ namespace gridEditUpdate
 
             for (int ix = 0; ix < deckList.Count; ix++)
             {
-                if (deckList[ix].RecordStatus != 0)
+                if (deckList[ix].RecordStatus != (int)recordStatus.noCaseEdits)
                 {
                     hasEdits = true;
                     break;
@@ -1235,7 +1235,7 @@ namespace gridEditUpdate
 
             for (int ixrow = 0; ixrow < deckList.Count; ixrow++)
             {
-                if (deckList[ixrow].RecordStatus != 3 && deckList[ixrow].DeckType == "Energy Factor")
+                if (deckList[ixrow].RecordStatus != (int)recordStatus.caseDeleted && deckList[ixrow].DeckType == "Energy Factor")
                 {
                     EfCount++;
                     if(EfCount > 1)
@@ -1249,7 +1249,7 @@ namespace gridEditUpdate
             }
             for (int ixrow = 0; ixrow < deckList.Count; ixrow++)
             {
-                if(deckList[ixrow].RecordStatus != 3 && deckModelLabels.isModel(deckList[ixrow].Model))
+                if(deckList[ixrow].RecordStatus != (int)recordStatus.caseDeleted && deckModelLabels.isModel(deckList[ixrow].Model))
                 {
                     // Only the first row can set the reference product and model. A duplicate is
                     // caught only when it matches row 0.
@@ -1273,7 +1273,7 @@ namespace gridEditUpdate
 
             for (int ixrow = 0; ixrow < deckList.Count; ixrow++)
             {
-                if (deckList[ixrow].RecordStatus != 3 && deckList[ixrow].ld_Invalid == 1
+                if (deckList[ixrow].RecordStatus != (int)recordStatus.caseDeleted && deckList[ixrow].ld_Invalid == (int)trueFalseCheck.CheckValue
                     && deckList[ixrow].Sequence <= 1 && !deckModelLabels.isModel(deckList[ixrow].Model))
                 {
                     if (deckList[ixrow].LinkDateStr == null || deckList[ixrow].LinkDateStr == string.Empty)
@@ -1291,7 +1291,7 @@ namespace gridEditUpdate
             }
             for (int ixrow = 0; ixrow < deckList.Count; ixrow++)
             {
-                if (deckList[ixrow].RecordStatus != 3 && deckList[ixrow].ld_LinkType == 0 
+                if (deckList[ixrow].RecordStatus != (int)recordStatus.caseDeleted && deckList[ixrow].ld_LinkType == 0 
                     && !DateTime.TryParse(deckList[ixrow].LinkDate, out DateTime chkDate))
                 {
                     errorList.AddError(deckList[ixrow].CaseId, "The Date entered, " +
@@ -1311,7 +1311,7 @@ namespace gridEditUpdate
                 for (int ixrow = 0; ixrow < deckList.Count; ixrow++)
                 {
                     // modelLabels must be sorted for BinarySearch; ReadModelLabels supplies it.
-                    if ( deckList[ixrow].RecordStatus != 3 &&
+                    if ( deckList[ixrow].RecordStatus != (int)recordStatus.caseDeleted &&
                         string.Compare(deckList[ixrow].Model.Trim(), deckModelLabels.caseSpecificLbl, true) != 0 &&
                         deckModelLabels.modelLabels.BinarySearch(deckList[ixrow].Model) < 0)
                     {
@@ -1339,7 +1339,7 @@ namespace gridEditUpdate
             {
                 for (int ixrow = 0; ixrow < deckList.Count; ixrow++)
                 {
-                    if (deckList[ixrow].RecordStatus != 3 && deckModelLabels.isModel(deckList[ixrow].Model))
+                    if (deckList[ixrow].RecordStatus != (int)recordStatus.caseDeleted && deckModelLabels.isModel(deckList[ixrow].Model))
                     {
 
                         if (deckList[ixrow].Stream == null || deckList[ixrow].Stream.Trim() == string.Empty)
@@ -1356,7 +1356,7 @@ namespace gridEditUpdate
 
                         if (!deckModelLabels.ValidModelType(deckList[ixrow].DeckType.Trim(), deckList[ixrow].Product.Trim(), deckList[ixrow].Model.Trim()))
                         {
-                            if ( deckList[ixrow].RecordStatus == 0)
+                            if ( deckList[ixrow].RecordStatus == (int)recordStatus.noCaseEdits)
                             {
                                 continue;
                             }
@@ -1380,7 +1380,7 @@ namespace gridEditUpdate
             int chkValue;
             for (int ixrow = 0; ixrow < deckList.Count; ixrow++)
             {
-                if (deckList[ixrow].RecordStatus != 3 && !deckModelLabels.isModel(deckList[ixrow].Model))
+                if (deckList[ixrow].RecordStatus != (int)recordStatus.caseDeleted && !deckModelLabels.isModel(deckList[ixrow].Model))
                 {
                     if (deckList[ixrow].Length == null || deckList[ixrow].Length == string.Empty)
                     {

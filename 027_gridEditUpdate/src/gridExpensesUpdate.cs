@@ -96,7 +96,7 @@ namespace gridEditUpdate
             for (int i = 0; i < deckList.Count; i++)
             {
                 // Rows with status 3 are skipped, so they get no deck type check and no action.
-                if (deckList[i].RecordStatus != 3)
+                if (deckList[i].RecordStatus != (int)recordStatus.caseDeleted)
                 {
                     // make sure the the Deck Type is valid
                     if (deckModelLabels.deckTypeLabels.BinarySearch(deckList[i].DeckType.Trim()) < 0)

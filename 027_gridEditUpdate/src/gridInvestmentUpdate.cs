@@ -731,7 +731,7 @@ namespace gridEditUpdate
          {
             // RecordStatus 0 is treated as unedited; a case whose rows are all 0 is skipped and
             // just removed from the edit table.
-            if (investmentsList[i].RecordStatus != 0)
+            if (investmentsList[i].RecordStatus != (int)recordStatus.noCaseEdits)
             {
                edits = true;
                break;

@@ -610,7 +610,7 @@ namespace gridEditUpdate
                     // Rows with RecordStatus 3 are not reinserted. Because the old rows were
                     // deleted or left under the old qualifier, such rows drop out of the current
                     // ownership.
-                    if (ownerStruc.RecordStatus != 3)
+                    if (ownerStruc.RecordStatus != (int)recordStatus.caseDeleted)
                     {
                         if (InsertCaseOwnershipRows(currentOwnershipQualId, out ownerId) == false)
                         {
@@ -974,7 +974,7 @@ namespace gridEditUpdate
 
             for (int i = 0; i < ownershipList.Count; i++)
             {
-                if (ownershipList[i].RecordStatus != 0)
+                if (ownershipList[i].RecordStatus != (int)recordStatus.noCaseEdits)
                 {
                     retVal = true;
                     break;
@@ -1007,7 +1007,7 @@ namespace gridEditUpdate
             {
                 // A bad link date is reported only for rows with a positive Sequence. Rows with a
                 // Sequence of zero or less already got an error above.
-                if (ownershipList[i].ld_Invalid == 1 && ownershipList[i].Sequence > 0)
+                if (ownershipList[i].ld_Invalid == (int)trueFalseCheck.CheckValue && ownershipList[i].Sequence > 0)
                 {
                     errorList.AddError(ownershipList[i].CaseCaseId,
                     "The Link Date entered, " + ownershipList[i].LinkDateStr +
@@ -1033,7 +1033,7 @@ namespace gridEditUpdate
             // For example, two such rows log "There were 2" and reject the case.
             for (int i = 0; i < ownershipList.Count; i++)
             {
-                if (ownershipList[i].RecordStatus != 3)
+                if (ownershipList[i].RecordStatus != (int)recordStatus.caseDeleted)
                 {
                     if (revLabels.getReversionId(ownershipList[i].ReversionType, revCompare) == 0)
                     {
@@ -1103,7 +1103,7 @@ namespace gridEditUpdate
             }
 
             // Only the first row's IsLinked flag is checked for the whole case.
-            if(ownershipList[0].IsLinked ==1)
+            if(ownershipList[0].IsLinked ==(int)trueFalseCheck.CheckValue)
             {
                 errorList.AddError(ownershipList[0].CaseCaseId, 
                 "The Case is an incremental child and linked by Ownership. The edits for this case will be ignored");

@@ -62,7 +62,7 @@ namespace gridEditUpdate
             {
                 // A RecordStatus of 3 marks a row being deleted. Deleted rows are skipped by every
                 // check here.
-                if (deckList[x].RecordStatus == 3)
+                if (deckList[x].RecordStatus == (int)recordStatus.caseDeleted)
                     continue;                                                //if deleting
 
                 if (deckModelLabels.isModel(deckList[x].Model))          //if model
@@ -99,7 +99,7 @@ namespace gridEditUpdate
             for (int k = 0; k < deckList.Count; k++)
             {
 
-                if (deckList[k].RecordStatus != 3)
+                if (deckList[k].RecordStatus != (int)recordStatus.caseDeleted)
                 {
                     // BinarySearch requires deckTypeLabels to be sorted with the default string
                     // comparer. Otherwise valid types may not be found.
@@ -145,7 +145,7 @@ namespace gridEditUpdate
             for (int k = 0; k < deckList.Count; k++)
             {
                 // Deck type and energy flag matches here are exact and case-sensitive.
-                if (deckList[k].RecordStatus != 3 && deckList[k].DeckType == "Energy Factor")
+                if (deckList[k].RecordStatus != (int)recordStatus.caseDeleted && deckList[k].DeckType == "Energy Factor")
                     factors++;
             }
 
@@ -153,7 +153,7 @@ namespace gridEditUpdate
             {
                 for (int k = 0; k < deckList.Count; k++)
                 {
-                    if (deckList[k].RecordStatus != 3 && deckList[k].isEnergy == "True" && deckList[k].DeckType == "Price")
+                    if (deckList[k].RecordStatus != (int)recordStatus.caseDeleted && deckList[k].isEnergy == "True" && deckList[k].DeckType == "Price")
                         prices++;
                 }
 
@@ -167,7 +167,7 @@ namespace gridEditUpdate
 
             for (int k = 0; k < deckList.Count; k++)
             {
-                if (deckList[k].RecordStatus != 3 && deckList[k].DeckType == "Energy Factor" && !validGasProduct(deckList[k].Product))
+                if (deckList[k].RecordStatus != (int)recordStatus.caseDeleted && deckList[k].DeckType == "Energy Factor" && !validGasProduct(deckList[k].Product))
                 {
                     // This is reported once per offending row, always against the first row's
                     // case.
@@ -211,7 +211,7 @@ namespace gridEditUpdate
 
             for (int k = 0; k < deckList.Count; k++)
             {
-                if (deckList[k].Sequence <= 1 && deckList[k].RecordStatus != 3)      //row 1 and not deleted
+                if (deckList[k].Sequence <= 1 && deckList[k].RecordStatus != (int)recordStatus.caseDeleted)      //row 1 and not deleted
                 {
                     if (lastProduct != deckList[k].Product)
                     {
@@ -246,7 +246,7 @@ namespace gridEditUpdate
             if (struc.Sequence != 1)
                 return false;
 
-            if (struc.RecordStatus == 3)
+            if (struc.RecordStatus == (int)recordStatus.caseDeleted)
                 return false;
 
             if (string.Compare(struc.DeckType.Trim(), "Price", true) != 0)
@@ -267,7 +267,7 @@ namespace gridEditUpdate
 
             for (int k = 0; k < deckList.Count; k++)
             {
-                if (deckList[k].RecordStatus != 3 && !deckModelLabels.isModel(deckList[k].Model))      //not valid model
+                if (deckList[k].RecordStatus != (int)recordStatus.caseDeleted && !deckModelLabels.isModel(deckList[k].Model))      //not valid model
                 {
                     if (deckList[k].DeckType.ToLower().Contains(deckModelLabels.energyFactorLbl.ToLower()))
                         unitStruc.productLabel = deckList[k].DeckType.Trim();

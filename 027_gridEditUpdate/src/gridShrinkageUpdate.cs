@@ -86,7 +86,7 @@ namespace gridEditUpdate
         {
             bool v = true;
 
-            if (deckStruc.RecordStatus != 3)     //if not Deleting
+            if (deckStruc.RecordStatus != (int)recordStatus.caseDeleted)     //if not Deleting
             {
                 if (!deckModelLabels.ReadProductsUnits(scenId, deckStruc.CaseId, "Shrinkage"))
                 {
@@ -100,7 +100,7 @@ namespace gridEditUpdate
 
             for (int k = 0; k < deckList.Count; k++)
             {
-                if (deckList[k].RecordStatus != 3)
+                if (deckList[k].RecordStatus != (int)recordStatus.caseDeleted)
                 {
                     // Any deck type without the percent label must contain the add label, or
                     // validation stops at that row. Percent types become Action 2 and add types
@@ -193,7 +193,7 @@ namespace gridEditUpdate
             for (int x = 0; x < deckList.Count; x++)
             {
                 // Deleted rows are not counted.
-                if (deckList[x].RecordStatus != 3)
+                if (deckList[x].RecordStatus != (int)recordStatus.caseDeleted)
                 {
                     if (deckList[x].Sequence == 1)
                     {
@@ -234,7 +234,7 @@ namespace gridEditUpdate
 
             for (int y = 0; y < deckList.Count; y++)
             {
-                if (deckList[y].RecordStatus != 3)
+                if (deckList[y].RecordStatus != (int)recordStatus.caseDeleted)
                 {
                     if (deckList[y].Sequence == 1)
                     {
@@ -295,7 +295,7 @@ namespace gridEditUpdate
             deckListTable.getAll();
             for (int k = 0; k < deckList.Count; k++)
             {
-                if (deckList[k].RecordStatus != 3)
+                if (deckList[k].RecordStatus != (int)recordStatus.caseDeleted)
                     deckList[k].psd_sequence = deckListTable.findSequenceByLabel(deckList[k].DeckType);
             }
 
@@ -315,7 +315,7 @@ namespace gridEditUpdate
 
             for (int k = 0; k < deckList.Count; k++)
             {
-                if (deckList[k].ld_Invalid == 1)
+                if (deckList[k].ld_Invalid == (int)trueFalseCheck.CheckValue)
                 {
                     errorList.AddError(deckList[k].CaseId, "The Link Date entered, " + deckList[k].LinkDateStr + ", is not valid. The edits for this case will be ignored");
                     v = false;
@@ -331,7 +331,7 @@ namespace gridEditUpdate
 
                 // Only link type 0 carries a literal date to parse. TryParse uses the current
                 // culture, matching the format FillWorkStruc produces.
-                if (deckList[k].RecordStatus != 3 && deckList[k].ld_LinkType == 0)
+                if (deckList[k].RecordStatus != (int)recordStatus.caseDeleted && deckList[k].ld_LinkType == 0)
                 {
                     if (!DateTime.TryParse(deckList[k].LinkDate, out tDate))
                     {
@@ -346,7 +346,7 @@ namespace gridEditUpdate
             {
                 // Case Specific rows are exempt from the model list. The BinarySearch needs
                 // modelLabels sorted.
-                if (deckList[k].RecordStatus != 3 && string.Compare(deckList[k].Model.Trim(), deckModelLabels.caseSpecificLbl, true) != 0)
+                if (deckList[k].RecordStatus != (int)recordStatus.caseDeleted && string.Compare(deckList[k].Model.Trim(), deckModelLabels.caseSpecificLbl, true) != 0)
                 {
                     if (deckModelLabels.modelLabels.BinarySearch(deckList[k].Model) < 0)              // model not valid
                     {
@@ -367,7 +367,7 @@ namespace gridEditUpdate
             {
                 for (int k = 0; k < deckList.Count; k++)
                 {
-                    if (deckList[k].RecordStatus != 3  && deckModelLabels.isModel(deckList[k].Model))
+                    if (deckList[k].RecordStatus != (int)recordStatus.caseDeleted  && deckModelLabels.isModel(deckList[k].Model))
                     {
 
                         if (deckList[k].Product == null || deckList[k].Product.Trim() == string.Empty)
@@ -420,7 +420,7 @@ namespace gridEditUpdate
             for (int k = 0; k < deckList.Count; k++)
             {
                 // Rows with status 0 are skipped, as well as deleted rows.
-                if (deckList[k].RecordStatus != 3 && deckList[k].RecordStatus != 0)
+                if (deckList[k].RecordStatus != (int)recordStatus.caseDeleted && deckList[k].RecordStatus != (int)recordStatus.noCaseEdits)
                 {
                     if (deckList[k].Unit == null || deckList[k].Unit == string.Empty)
                     {
