@@ -413,8 +413,8 @@ public static class TableIdCl {
                 // A message that begins with "2601" becomes PhdDuplicateException. A message
                 // shorter than 4 characters makes Substring throw ArgumentOutOfRangeException.
                 // SqlException never reaches here, because it is caught above.
-                if (exp.Message.Substring(0, 4) == 2601.ToString())
-                    throw new PhdDuplicateException(2601, "Attempt to add one or more cases that already exist in a different economic group.  A case may only appear in a single economic group.", exp);
+                if (exp.Message.Substring(0, 4) == PhdDuplicateException.DuplicateIndexId.ToString())
+                    throw new PhdDuplicateException(PhdDuplicateException.DuplicateIndexId, "Attempt to add one or more cases that already exist in a different economic group.  A case may only appear in a single economic group.", exp);
 
                 throw new Exception("Unable to save Group Case Information.", exp);
             }
