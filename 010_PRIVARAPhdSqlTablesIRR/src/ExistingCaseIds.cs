@@ -68,7 +68,7 @@ namespace PRIVARA.PhdSql.Tables.IRR
         /// <returns>short - This is the LinkLevel from the LinkLevel field of the corp.IRRParentChildIds table.</returns>
         public short LookupCaseLevel(int caseId, Incr_RecomEnum typeId)
         {
-            short ret = -1;
+            short ret = (short)Linklvl.NotFound;
             lookUpCase info = new lookUpCase();
             // Case ids of zero or below are never sent to the database; -1 is returned as the
             // not-found level.

@@ -824,7 +824,7 @@ namespace PRIVARA.PhdSql.Tables.IRR
             struc.hId = NewBaseCaseHid();
             struc.caseId = caseId;
             struc.Descendants = new phdBaseListCl<IRRBaseStruct>();
-            struc.LinkLevel = 3;
+            struc.LinkLevel = IRRBaseConst.baseCaseLevel;
             struc.LinkNode = struc.hId.ToString();
 
 
@@ -838,7 +838,7 @@ namespace PRIVARA.PhdSql.Tables.IRR
                 struc.hId = NewBaseCaseHid();
                 struc.caseId = caseId;
                 struc.Descendants = new phdBaseListCl<IRRBaseStruct>();
-                struc.LinkLevel = 3;
+                struc.LinkLevel = IRRBaseConst.baseCaseLevel;
                 struc.LinkNode = struc.hId.ToString();
 
                 insertBaseCase(struc, linkedScenIds[i]);
@@ -1941,7 +1941,7 @@ namespace PRIVARA.PhdSql.Tables.IRR
             {
                 // -1 marks not found. Callers test for caseId > 0.
                 struc.caseId = -1;
-                struc.LinkLevel = -1;
+                struc.LinkLevel = (short)Linklvl.NotFound;
             }
 
             connection.closeConn(false, false);

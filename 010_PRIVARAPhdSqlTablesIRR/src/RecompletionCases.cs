@@ -87,13 +87,13 @@ namespace PRIVARA.PhdSql.Tables.IRR
         FillStructure(rs);
         switch (rs.LinkLevel)
         {
-          case 3:
+          case IRRBaseConst.baseCaseLevel:
             {
 
               workList.AddFromRead(rs);
             }
             break;
-          case 4:
+          case IRRBaseConst.firstChildLevel:
             {
               // Each level 4 row also moves the current top case to the last one added; deeper
               // rows rely on this.
@@ -257,7 +257,7 @@ namespace PRIVARA.PhdSql.Tables.IRR
     /// </summary>
     public void UpdateChildCase(RecompletionStruct struc)
     {
-      if (struc.LinkLevel == 3)
+      if (struc.LinkLevel == IRRBaseConst.baseCaseLevel)
         return;
 
       prepUpdateCall(struc);
@@ -635,7 +635,7 @@ namespace PRIVARA.PhdSql.Tables.IRR
       IRRBaseStruct childOrigStruc = getCaseNodeAndLevel(childCaseId);
       switch (childOrigStruc.LinkLevel)
       {
-        case -1:
+        case (short)Linklvl.NotFound:
           child = AddChildCaseDrop(struc, childCaseId);
           refreshWorkList();
           break;
@@ -729,13 +729,13 @@ namespace PRIVARA.PhdSql.Tables.IRR
         FillStructure(rs);
         switch (rs.LinkLevel)
         {
-          case 3:
+          case IRRBaseConst.baseCaseLevel:
             {
 
               retval.AddFromRead(rs);
             }
             break;
-          case 4:
+          case IRRBaseConst.firstChildLevel:
             {
               currIncr = retval.Count - 1;
               retval[currIncr].Descendants.AddFromRead(rs);
@@ -763,7 +763,7 @@ namespace PRIVARA.PhdSql.Tables.IRR
     /// </summary>
     public void MoveCaseInTree(RecompletionStruct child)
     {
-      if (child.LinkLevel == 3)
+      if (child.LinkLevel == IRRBaseConst.baseCaseLevel)
         return;
 
       DeleteCase(child);
