@@ -160,7 +160,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt {
 				FilterProtectionLevel = (t.ProtectionLevels)ado.GetInt16(BatchReportsConst.FilterProtectionPos),
 				ReportGroupId = ado.GetInt32(BatchReportsConst.ReportGroupIdPos),
 				ReportGroupLabel = ado.GetString(BatchReportsConst.ReportGroupLabelPos).Trim(),
-				ReportGroupProtectionLevel = 0,
+				ReportGroupProtectionLevel = t.ProtectionLevels.All,
 				ordinalPos = ado.GetInt32(BatchReportsConst.ordinalposPos),
 				ReportId = ado.GetInt32(BatchReportsConst.reportIdPos)
 			};
@@ -400,7 +400,7 @@ namespace PRIVARA.PhdSql.Tables.Rpt {
 			// An Id of -1 marks a batch that has not yet been stored.
 			BatchReportsId = -1;
 			BatchName = string.Empty;
-			ProtectionLevel = 0;
+			ProtectionLevel = t.ProtectionLevels.All;
 			if (ReportStrucs == null) {
 				ReportStrucs = new phdBaseListCl<BatchReportStruc>();
 			} else {
@@ -446,13 +446,13 @@ namespace PRIVARA.PhdSql.Tables.Rpt {
 			ScenarioLabel = string.Empty;
 			SortId = -1;
 			SortLabel = string.Empty;
-			SortProtectionLevel = 0;
+			SortProtectionLevel = t.ProtectionLevels.All;
 			FilterId = -1;
 			FilterLabel = string.Empty;
-			FilterProtectionLevel = 0;
+			FilterProtectionLevel = t.ProtectionLevels.All;
 			ReportGroupId = -1;
 			ReportGroupLabel = string.Empty;
-			ReportGroupProtectionLevel = 0;
+			ReportGroupProtectionLevel = t.ProtectionLevels.All;
 			Status = t.RecordStatus.Clean;
 		}
 	}
