@@ -525,7 +525,7 @@ namespace PRIVARA.PhdSql.ScenarioManager
         private void writeChildCases(string pLabel, string cLabel)
         {
             phdAdo.clearParameters();
-            phdAdo.AddInputParameter<int>("inGrptype", 7);
+            phdAdo.AddInputParameter<int>("inGrptype", (int)Incr_RecomEnum.Recompletion);
             phdAdo.AddInputParameter<string>("inParentLabel", pLabel);
             phdAdo.AddInputParameter<string>("inChildLabel", cLabel);
             phdAdo.CmdType = CommandType.StoredProcedure;
