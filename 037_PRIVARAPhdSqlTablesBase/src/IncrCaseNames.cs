@@ -54,7 +54,7 @@ namespace PRIVARA.PhdSql.Tables.Base
                 readIncrText();
             ado.clearParameters();
             // The group type id is fixed at 8 for this procedure.
-            ado.AddInputParameter<int>("inGrpTypeId", 8);
+            ado.AddInputParameter<int>("inGrpTypeId", (int)Incr_RecomEnum.Incremental);
             ado.AddInputParameter<int>("inScenId", currentUser.ScenarioId);
             ado.AddInputParameter<int>("inCaseId", caseId);
             ado.CmdType = CommandType.StoredProcedure;
@@ -72,7 +72,7 @@ namespace PRIVARA.PhdSql.Tables.Base
             if (incrText == null)
                 readIncrText();
             ado.clearParameters();
-            ado.AddInputParameter<int>("inGrpTypeId", 8);
+            ado.AddInputParameter<int>("inGrpTypeId", (int)Incr_RecomEnum.Incremental);
             ado.AddInputParameter<int>("inScenId", scenId);
             ado.CmdType = CommandType.StoredProcedure;
             ado.CmdText = "corp.readIncrNames";
