@@ -434,7 +434,7 @@ namespace PRIVARA.PhdSql.ManageDatabase.BkupRestore
 
             // 3 is the simple recovery model (see recoveryModelEnum). status starts false, so only
             // the simple model returns true.
-            if (retCode == 3)   // simple
+            if (retCode == (int)recoveryModelEnum.simple)   // simple
                 status = true;
             return status;
         }   // read recovery mode
