@@ -207,22 +207,22 @@ namespace PRIVARA.PhdSql.ManageDatabase
             {
                 case DbIndex.rulesDb:
                     backupBefore("PhdRules");
-                    ProcessUpgradeStatus(DatabaseUpgradeEnum.DatabaseIsOlder, "Rules", "PhdRules", DbIndex.rulesDb, versions.dbList[2]);
+                    ProcessUpgradeStatus(DatabaseUpgradeEnum.DatabaseIsOlder, "Rules", "PhdRules", DbIndex.rulesDb, versions.dbList[(int)DbIndex.rulesDb]);
                     break;
 
                 case DbIndex.defaultsDb:
                     backupBefore("PhdDefaults");
-                    ProcessUpgradeStatus(DatabaseUpgradeEnum.DatabaseIsOlder, "Defaults", "PhdDefaults", DbIndex.defaultsDb, versions.dbList[3]);
+                    ProcessUpgradeStatus(DatabaseUpgradeEnum.DatabaseIsOlder, "Defaults", "PhdDefaults", DbIndex.defaultsDb, versions.dbList[(int)DbIndex.defaultsDb]);
                     break;
 
                 case DbIndex.userDb:
                     backupBefore("PhdUsers");
-                    ProcessUpgradeStatus(DatabaseUpgradeEnum.DatabaseIsOlder, "Users", "PhdUsers", DbIndex.userDb, versions.dbList[4]);
+                    ProcessUpgradeStatus(DatabaseUpgradeEnum.DatabaseIsOlder, "Users", "PhdUsers", DbIndex.userDb, versions.dbList[(int)DbIndex.userDb]);
                     break;
 
                 case DbIndex.reportDb:
                     backupBefore("PhdReports");
-                    ProcessUpgradeStatus(DatabaseUpgradeEnum.DatabaseIsOlder, "Reports", "PhdReports", DbIndex.reportDb, versions.dbList[1]);
+                    ProcessUpgradeStatus(DatabaseUpgradeEnum.DatabaseIsOlder, "Reports", "PhdReports", DbIndex.reportDb, versions.dbList[(int)DbIndex.reportDb]);
                     break;
 
                 default: 
@@ -281,10 +281,10 @@ namespace PRIVARA.PhdSql.ManageDatabase
             UpdateDatabase tempCall = args.Argument as UpdateDatabase;
 
             // Added to base out the upgrade on whether or not it has the need to be upgraded
-            results.RulesDatabase =     ProcessUpgradeStatus(tempCall.versions.DbUpgradeStatus(DbIndex.rulesDb), "Rules","PhdRules", DbIndex.rulesDb, tempCall.versions.dbList[2]);                                    
-            results.DefaultsDatabase =  ProcessUpgradeStatus(tempCall.versions.DbUpgradeStatus(DbIndex.defaultsDb), "Defaults","PhdDefaults", DbIndex.defaultsDb, tempCall.versions.dbList[3]);                                    
-            results.UserDatabase =      ProcessUpgradeStatus(tempCall.versions.DbUpgradeStatus(DbIndex.userDb), "Users", "PhdUsers",DbIndex.userDb, tempCall.versions.dbList[4]);                                    
-            results.ReportDatabase =    ProcessUpgradeStatus(tempCall.versions.DbUpgradeStatus(DbIndex.reportDb), "Reports", "PhdReports",DbIndex.reportDb, tempCall.versions.dbList[1]);                                    
+            results.RulesDatabase =     ProcessUpgradeStatus(tempCall.versions.DbUpgradeStatus(DbIndex.rulesDb), "Rules","PhdRules", DbIndex.rulesDb, tempCall.versions.dbList[(int)DbIndex.rulesDb]);                                    
+            results.DefaultsDatabase =  ProcessUpgradeStatus(tempCall.versions.DbUpgradeStatus(DbIndex.defaultsDb), "Defaults","PhdDefaults", DbIndex.defaultsDb, tempCall.versions.dbList[(int)DbIndex.defaultsDb]);                                    
+            results.UserDatabase =      ProcessUpgradeStatus(tempCall.versions.DbUpgradeStatus(DbIndex.userDb), "Users", "PhdUsers",DbIndex.userDb, tempCall.versions.dbList[(int)DbIndex.userDb]);                                    
+            results.ReportDatabase =    ProcessUpgradeStatus(tempCall.versions.DbUpgradeStatus(DbIndex.reportDb), "Reports", "PhdReports",DbIndex.reportDb, tempCall.versions.dbList[(int)DbIndex.reportDb]);                                    
             
             // Only an UpToDate status skips the main upgrade; any other status runs the main tool.
             if (tempCall.versions.DbUpgradeStatus(DbIndex.mainDb) == DatabaseUpgradeEnum.NoUpgradeNeeded)
@@ -293,7 +293,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
             }
             else
             {
-                results.MainDatabase = ProcessMainUpgrade(tempCall.versions.dbList[0]);
+                results.MainDatabase = ProcessMainUpgrade(tempCall.versions.dbList[(int)DbIndex.mainDb]);
                 if (results.MainDatabase == DatabaseUpgradeEnum.DatabaseUpgradeSuccess)
                 {
                     // This uses the versions field of this instance, not tempCall; they are the

@@ -84,7 +84,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
 
                     // Only the first code version entry is checked here, so only the main data
                     // database is covered.
-                    PhdVersionStruc versStruc = versions.CodeList[0];
+                    PhdVersionStruc versStruc = versions.CodeList[(int)DbIndex.mainDb];
                     DatabaseUpgradeEnum err;
                     upGradeDatabase ugBase = new upGradeDatabase(base.connStr);
                     err = ugBase.canMainDatabaseUpgrade(versStruc, true);
