@@ -79,7 +79,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups
         {
             // Column 1 holds the tree level as a short and column 2 holds the case Id.
             // Field<short> throws if the column is not stored as a short.
-            if (dr.Field<short>(1) == 3)
+            if (dr.Field<short>(1) == IncrRecompConst.baseCaseLevel)
             {//Just clear the list to show no options for the header level 
                 // Header rows at level 3 get no options. Clearing the shared list empties it for
                 // every other holder of the list as well.
@@ -282,7 +282,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups
             IncrementalPropertiesStruc caseProps;
             int caseId = dr.Field<int>(IncrRecompConst.IRCaseIdPos);
             //Root nodes are special for navigation and have nothing to do with the incremental flag and only then are thet BaseCase=True.
-            if (dr.Field<short>(IncrRecompConst.IRLinkLevelPos) == 3)
+            if (dr.Field<short>(IncrRecompConst.IRLinkLevelPos) == IncrRecompConst.baseCaseLevel)
             {//For root node, the rootNode corpScenarioId is bunk and the cache properites is not available.
                 // Root rows at level 3 get a fresh object marked as a base case. It is never taken
                 // from the cache, so the settings in it are not kept.
@@ -412,7 +412,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups
                 DataRow drCase = CasesDt.Rows[idx];
 
                 //We can still save more than one incremental even t  hough we can run only one of them at a time.
-                if(OneCase && idx>0 && drCase.Field<short>(1) == 3) 
+                if(OneCase && idx>0 && drCase.Field<short>(1) == IncrRecompConst.baseCaseLevel) 
                 { //Save and clear what we got. It's really for APP and not incremental (unless its just comparing what is done to an APP? hmmm
                     // In OneCase mode, every header row after the first writes the rows collected
                     // so far and then starts a new batch. For example, rows H,a,b,H,c are written

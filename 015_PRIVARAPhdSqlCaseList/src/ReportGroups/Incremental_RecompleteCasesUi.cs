@@ -298,10 +298,10 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
 
 
       // Level 3 marks a base case. A parent id of -1 marks a case with no parent.
-      dr[1] = (short)3;
+      dr[1] = IncrRecompConst.baseCaseLevel;
       dr[2] = caseListRow.Field<int>( 0 );
 
-      dr[GrpType == Incr_RecomEnum.RiskTree ? 4 : 5] = -1;
+      dr[GrpType == Incr_RecomEnum.RiskTree ? 4 : 5] = IncrRecompConst.IRBaseCaseParentId;
       fillColumns( caseListRow, dr );
 
       CasesDt.Rows.Add( dr );
@@ -629,8 +629,8 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
         throw new Exception( "Request to locate parent case with an invalid index." );
       }
       short level = CasesDt.Rows[ndx].Field<Int16>( 1 );
-      if( level == 3 ) {
-        pid = -1;
+      if( level == IncrRecompConst.baseCaseLevel ) {
+        pid = IncrRecompConst.IRBaseCaseParentId;
       } else {
         for( int i = ndx - 1; i >= 0; i-- ) {
           if( CasesDt.Rows[i].Field<short>( 1 ) < level ) {
@@ -653,7 +653,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
         throw new Exception( "Request to locate parent case with an invalid index." );
       }
       short level = CasesDt.Rows[ndx].Field<Int16>( 1 );
-      if( level == 3 ) {
+      if( level == IncrRecompConst.baseCaseLevel ) {
         pndx = -1;
       } else {
         for( int i = ndx - 1; i >= 0; i-- ) {
@@ -698,7 +698,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
       bool moveable = false;
       int ndx = CasesDt.Rows.IndexOf( row );
       if( ndx >= 0 && ndx < CasesDt.Rows.Count - 1 ) {
-        if( row.Field<short>( 1 ) > 3 ) {
+        if( row.Field<short>( 1 ) > IncrRecompConst.baseCaseLevel ) {
           moveable = true;
         }
       }
@@ -718,7 +718,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
       // An incremental base case moved under another case needs a property record. It is checked
       // only after levels and parent ids are updated.
       if( GrpType == Incr_RecomEnum.Incremental ) {
-        if( row.Field<short>( 1 ) == 3 ) {
+        if( row.Field<short>( 1 ) == IncrRecompConst.baseCaseLevel ) {
           linkedCheck = true;
         }
       }
@@ -743,7 +743,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
 
     public virtual void MoveLeft( DataRow row, bool acceptChanges = true ) {
       // Base cases are already at the minimum level 3.
-      if( row.Field<short>( 1 ) == 3 ) {
+      if( row.Field<short>( 1 ) == IncrRecompConst.baseCaseLevel ) {
         return;   // Not allowed to move Base Cases Left
       }
       int ndx;
@@ -951,7 +951,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
         if( ndx < CasesDt.Rows.Count ) {
           // Rows deeper than base level 3 after the first duplicate belong to it. The scan stops
           // at the next base case.
-          while( CasesDt.Rows[ndx].Field<short>( 1 ) > 3 ) {
+          while( CasesDt.Rows[ndx].Field<short>( 1 ) > IncrRecompConst.baseCaseLevel ) {
             delRows.Add( CasesDt.Rows[ndx] );
             ndx++;
           }
@@ -1172,7 +1172,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
     /// </summary>
     protected void AdddeletedFlaggedCases() {
       for( int i = 0; i < CasesDt.Rows.Count; i++ ) {
-        if( CasesDt.Rows[i].Field<Int16>( 1 ) != 3 ) {// Not base case
+        if( CasesDt.Rows[i].Field<Int16>( 1 ) != IncrRecompConst.baseCaseLevel ) {// Not base case
           FlaggedCases fc = new FlaggedCases();
           fc.grptype = GrpType;
           fc.caseId = CasesDt.Rows[i].Field<int>( 2 );
@@ -1189,7 +1189,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
     /// </summary>
     protected void AddFlaggedCases() {
       for( int i = 0; i < CasesDt.Rows.Count; i++ ) {
-        if( CasesDt.Rows[i].Field<Int16>( 1 ) != 3 ) {// Not base case
+        if( CasesDt.Rows[i].Field<Int16>( 1 ) != IncrRecompConst.baseCaseLevel ) {// Not base case
           FlaggedCases fc = new FlaggedCases();
           fc.grptype = GrpType;
           fc.caseId = CasesDt.Rows[i].Field<int>( 2 );
@@ -1296,7 +1296,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
       DataRow[] rows;
       string query = "LinkLevel = ";
       string sel;
-      short baseLevel = 3;
+      short baseLevel = IncrRecompConst.baseCaseLevel;
       sel = query + baseLevel.ToString();
       // Base cases are rows at LinkLevel 3.
       rows = CasesDt.Select( sel );
@@ -1340,7 +1340,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
       int psId;
 
       if( pndx < 0 ) {
-        psId = -1;
+        psId = IncrRecompConst.IRBaseCaseParentId;
       } else {
         psId = CasesDt.Rows[pndx].Field<int>( 2 );
       }
@@ -1432,7 +1432,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
       if( droppedRow == null ) {
         return;
       }
-      if( droppedRow.Field<short>( 1 ) == 3 && newParent == null ) {
+      if( droppedRow.Field<short>( 1 ) == IncrRecompConst.baseCaseLevel && newParent == null ) {
         return;   // Already a base case, don't need to do anything.
       }
       if( droppedRow == newParent ) {
@@ -1528,13 +1528,13 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
       DataRow newRow = CasesDt.NewRow();
 
       newRow[0] = "";                          // newPath
-      newRow[1] = (short)3;
+      newRow[1] = IncrRecompConst.baseCaseLevel;
       newRow[2] = row.Field<int>( 2 );
 
       for( int i = 3; i < CasesDt.Columns.Count; i++ ) {
         newRow[i] = row[i];
       }
-      newRow[GrpType == Incr_RecomEnum.RiskTree ? 4 : 5] = -1;
+      newRow[GrpType == Incr_RecomEnum.RiskTree ? 4 : 5] = IncrRecompConst.IRBaseCaseParentId;
       CasesDt.Rows.Add( newRow );
 
     }
@@ -1543,7 +1543,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
       DataRow newRow = CasesDt.NewRow();
 
       newRow[0] = "";                          // newPath
-      newRow[1] = (short)3;
+      newRow[1] = IncrRecompConst.baseCaseLevel;
       newRow[2] = row.Field<int>( 0 );
 
       for( int i = 3; i < CasesDt.Columns.Count; i++ ) {

@@ -54,7 +54,7 @@ public class RiskTreeUI : Incremental_RecompleteCasesUi
             // A level 3 row closes the previous group, so that group's percentages are set only
             // once all its rows have been read; the first row is skipped because no group is
             // complete yet.
-            if (rowCount > 1 &&	CasesDt.Rows[previousCaseGroupRowIndex].Field<short>( 1) == 3)
+            if (rowCount > 1 &&	CasesDt.Rows[previousCaseGroupRowIndex].Field<short>( 1) == IncrRecompConst.baseCaseLevel)
 			{
 				SetPercentages(CasesDt.Rows[parentRowNdx],false);
 				parentRowNdx = previousCaseGroupRowIndex;
@@ -81,7 +81,7 @@ public class RiskTreeUI : Incremental_RecompleteCasesUi
 		double riskOfCase;
 		double combined;
 		int ndx;
-		short oldLinkLevel = 3;
+		short oldLinkLevel = IncrRecompConst.baseCaseLevel;
 		short currentLevel;
 		
 		ndx = FindParentIndex(dr);
@@ -110,7 +110,7 @@ public class RiskTreeUI : Incremental_RecompleteCasesUi
 			if (currentLevel != oldLinkLevel)
 				parentCombined = combined;
             oldLinkLevel = currentLevel;
-        } while (currentLevel != 3);
+        } while (currentLevel != IncrRecompConst.baseCaseLevel);
 	}
 	private void SetDisplayValues(int ndx, double riskOfCase, double inherited, double combined)
 	{
@@ -126,7 +126,7 @@ public class RiskTreeUI : Incremental_RecompleteCasesUi
 	{
 		int ndx = CasesDt.Rows.IndexOf(dr);
 		// If no level 3 row lies above, index 0 is returned.
-		while (CasesDt.Rows[ndx].Field<short>(1) != 3)
+		while (CasesDt.Rows[ndx].Field<short>(1) != IncrRecompConst.baseCaseLevel)
 		{
 			ndx--;
 			if (ndx < 0)
@@ -171,7 +171,7 @@ public class RiskTreeUI : Incremental_RecompleteCasesUi
             dr = dt.NewRow();
             cDr = CasesDt.Rows[ndx];
             // One case at a time.
-            if (OneCase && ndx > 0 && cDr.Field<short>(1) == 3 )
+            if (OneCase && ndx > 0 && cDr.Field<short>(1) == IncrRecompConst.baseCaseLevel )
             {
                 writePortion(scenId);
                 dt.Rows.Clear();
@@ -181,8 +181,8 @@ public class RiskTreeUI : Incremental_RecompleteCasesUi
             dr[2] = (int)Incr_RecomEnum.RiskTree; // GroupType 12
             dr[3] = scenId;  // CorpSenarioId
             dr[4] = cDr[2];  // CaseId
-            if (dr.Field<short>(1) == 3)
-                dr[5] = -1;
+            if (dr.Field<short>(1) == IncrRecompConst.baseCaseLevel)
+                dr[5] = IncrRecompConst.IRBaseCaseParentId;
             else
                 // Parent CaseId ParentId can be -1
                 dr[5] = cDr[4];
