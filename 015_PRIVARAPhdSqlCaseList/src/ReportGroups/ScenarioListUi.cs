@@ -727,7 +727,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups  {
       // 4 -  Notes
       phdAdo.AddInputParameter<string>("inNotes", "");
       // 5 - RowAction
-      phdAdo.AddInOutputParameter<int>("inRowAction", 1);
+      phdAdo.AddInOutputParameter<int>("inRowAction", (int) RecordStatus.Insert);
       // 6 - Autoid
       phdAdo.AddOutputParameter<int>("outAutoId");
 
@@ -791,7 +791,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups  {
       // 6 - Qualifier Sequence
       dr.SetField<int>(CorpQualifierQualifierSequencePos, 1);
       // 7 - Status
-      dr.SetField<int>(CorpQualifierStatusPos, 1);
+      dr.SetField<int>(CorpQualifierStatusPos, (int) RecordStatus.Insert);
       // 8 - SysId
       dr.SetField<int>(CorpQualifierSysIdPos, -1);
 
@@ -868,7 +868,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups  {
       // 6 - Qualifier Sequence
       dr.SetField<int>(CorpQualifierQualifierSequencePos, 1);
       // 7 - Status
-      dr.SetField<int>(CorpQualifierStatusPos, 1);
+      dr.SetField<int>(CorpQualifierStatusPos, (int) RecordStatus.Insert);
       // 8 - SysId
       dr.SetField<int>(CorpQualifierSysIdPos, -1);
 
@@ -1777,7 +1777,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups  {
       ScenarioLbTable.Columns.Add(id);
 
       id = new DataColumn("Status", Type.GetType("System.Int32"));
-      id.DefaultValue = 0;
+      id.DefaultValue = (int) RecordStatus.Clean;
       ScenarioLbTable.Columns.Add(id);
     }
     protected void BuildQualifierTypeLbTable() {
