@@ -89,7 +89,7 @@ namespace PRIVARA.PhdSql.CaseList.OutputTables {
       phdAdo.AddInputParameter("inProtection", protection);
       // Protection 0 stores user 0, so the table is not tied to one user; any other value records
       // the current user.
-      if (protection == 0) {
+      if (protection == (int)ProtectionLevels.All) {
         phdAdo.AddInputParameter("inUserId", 0);
       }
       else {
@@ -175,7 +175,7 @@ namespace PRIVARA.PhdSql.CaseList.OutputTables {
       this.UserIdPos = 3;
 
       dc = new DataColumn("Protection", System.Type.GetType("System.Int32"));
-      dc.DefaultValue = 2;
+      dc.DefaultValue = (int)ProtectionLevels.Private;
       this.BlindDt.Columns.Add(dc);
       this.ProtectionPos = 4;
 
@@ -270,7 +270,7 @@ namespace PRIVARA.PhdSql.CaseList.OutputTables {
         name = "New_Table_" + count.ToString(CultureInfo.InvariantCulture);
       }
       dr.SetField<string>(this.OutputTableLabelPos, name);
-      dr.SetField<int>(this.ProtectionPos, 2);
+      dr.SetField<int>(this.ProtectionPos, (int)ProtectionLevels.Private);
       dr.SetField<int>(this.UserIdPos, currentUser.CurrentUserId);
       dr.SetField<int>(BlindStatusPos, (int)RecordStatus.Insert);
 
@@ -360,7 +360,7 @@ namespace PRIVARA.PhdSql.CaseList.OutputTables {
       dr.Field<int>(this.ProtectionPos);
       this.phdAdo.AddInputParameter("inProtection", dr.Field<int>(ProtectionPos));
 
-      if (dr.Field<int>(this.ProtectionPos) == 0) {
+      if (dr.Field<int>(this.ProtectionPos) == (int)ProtectionLevels.All) {
         phdAdo.AddInputParameter("inUserId", 0);
       }
       else {
