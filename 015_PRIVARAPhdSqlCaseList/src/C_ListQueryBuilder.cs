@@ -1782,7 +1782,7 @@ namespace PRIVARA.PhdSql.CaseList
                     // @inParentScenarioId is always added, even when no query text uses it, so the
                     // CTE in cteQuery can be prepended without adding parameters.
                     sortParamsList.Insert(3, new SortParams("@inParentScenarioId", parentScenarioId, DbType.Int32));
-                    sortParamsList.Insert(4, new SortParams("@inCorpQualifierTypeId", 1, DbType.Int32));
+                    sortParamsList.Insert(4, new SortParams("@inCorpQualifierTypeId", (int)CorpQualifierTypeEnum.Primary, DbType.Int32));
                 }
 
                 if (OnParentScenario)
