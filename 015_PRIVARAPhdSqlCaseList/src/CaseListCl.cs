@@ -236,7 +236,7 @@ namespace PRIVARA.PhdSql.CaseList
                 ReportDetinations dest = rptCl.GetDestination(rptDest);
                 // Group 1 reports the whole list; other groups report only the cases stored for
                 // that group.
-                if (brs.ReportGroupId == 1)
+                if (brs.ReportGroupId == (int)batchRptGroup.AllCases)
                 {
                     ret = rptCl.WriteReport(reportNamesId, dest, conventionId, currencyId, currencyPrefix, false, rcs, theme, rptName);
                 }
