@@ -842,7 +842,7 @@ namespace PRIVARA.GridEditor
     {
       DataColumn myDataColumn = new DataColumn("RecordStatus",
             Type.GetType("System.Int32"));
-      myDataColumn.DefaultValue = 0;
+      myDataColumn.DefaultValue = (int)RecordStatus.Clean;
       this.editData.Columns.Add(myDataColumn);
       this.RecordStatusColumnPos = this.editData.Columns.Count - 1;
     }
@@ -954,7 +954,7 @@ namespace PRIVARA.GridEditor
       // The status values set in this class are 1 for added or copied rows, 2 for rows whose date
       // was shifted, and 3 for deleted rows.
       col = new DataColumn("RecordStatus", Type.GetType("System.Int32"));
-      col.DefaultValue = 0;
+      col.DefaultValue = (int)RecordStatus.Clean;
       this.editData.Columns.Add(col);
       this.RecordStatusColumnPos = this.editData.Columns.Count - 1;
       
@@ -968,7 +968,7 @@ namespace PRIVARA.GridEditor
     internal DataRow AddNewRow()
     {
       DataRow dr = this.editData.NewRow();
-      dr.SetField<int>(this.RecordStatusColumnPos, 1);
+      dr.SetField<int>(this.RecordStatusColumnPos, (int)RecordStatus.Insert);
 
       this.editData.Rows.Add(dr);
       return dr;
@@ -1005,7 +1005,7 @@ namespace PRIVARA.GridEditor
         {
           this.RecordStatusColumnPos = DataForEdit.Columns.IndexOf("RecordStatus");
         }
-        dr.SetField<int>(this.RecordStatusColumnPos, 3);
+        dr.SetField<int>(this.RecordStatusColumnPos, (int)RecordStatus.Delete);
       }
     }
     internal void DeleteRow(int index)
@@ -1053,11 +1053,11 @@ namespace PRIVARA.GridEditor
           dr[dr.Table.Columns.Count - 1] = this.editData.Rows[index][dr.Table.Columns.Count - 1];
           statusCol = DataForEdit.Columns.IndexOf("RecordStatus");
           dr[0] = this.sg.NextValue;
-          dr[statusCol] = 1;
+          dr[statusCol] = (int)RecordStatus.Insert;
           break;
         case GridOptions.Revenue:
           statusCol = DataForEdit.Columns.IndexOf("RecordStatus");
-          dr[statusCol] = 1;
+          dr[statusCol] = (int)RecordStatus.Insert;
           seq = DataForEdit.Columns.IndexOf("Sequence");
           lenCol = DataForEdit.Columns.IndexOf("# of Months");
           // When the source row has Sequence 1, the length is set to 12 months: on the source row
@@ -1072,7 +1072,7 @@ namespace PRIVARA.GridEditor
           break;
         default:
           statusCol = DataForEdit.Columns.IndexOf("RecordStatus");
-          dr[statusCol] = 1;
+          dr[statusCol] = (int)RecordStatus.Insert;
           break;
       }
     }
@@ -1110,7 +1110,7 @@ namespace PRIVARA.GridEditor
 
       dateCol = editData.Columns.IndexOf("Date");
       statusCol = editData.Columns.IndexOf("RecordStatus");
-      newRow.SetField<int>(statusCol, 2);
+      newRow.SetField<int>(statusCol, (int)RecordStatus.Change);
       // On the last grid row no other row of the case follows, so only the new row's date is set.
       if (index == editData.Rows.Count - 1)   // last row of grid
       {
@@ -1118,7 +1118,7 @@ namespace PRIVARA.GridEditor
         d2 = editData.Rows[index].Field<DateTime>(dateCol);
         d2 = d2.AddMonths(1);
         newRow.SetField<DateTime>(dateCol, d2);
-        newRow.SetField<int>(statusCol, 2);
+        newRow.SetField<int>(statusCol, (int)RecordStatus.Change);
       }
       else   // adjust this row and all below for the case
       {
@@ -1132,7 +1132,7 @@ namespace PRIVARA.GridEditor
           {
             d2 = editData.Rows[r].Field<DateTime>(dateCol);
             editData.Rows[r].SetField<DateTime>(dateCol, d2.AddMonths(1));
-            editData.Rows[r].SetField<int>(statusCol, 2);
+            editData.Rows[r].SetField<int>(statusCol, (int)RecordStatus.Change);
             r++;
             if (r >= totalRows)
               break;
@@ -1149,7 +1149,7 @@ namespace PRIVARA.GridEditor
         }
         // The month that is new to the case is marked as added (status 1): the last shifted row
         // when rows were shifted, else the new row. The source row keeps its status.
-        (r - 1 > index ? editData.Rows[r - 1] : newRow).SetField<int>(statusCol, 1);
+        (r - 1 > index ? editData.Rows[r - 1] : newRow).SetField<int>(statusCol, (int)RecordStatus.Insert);
       }
     }
     /// <summary>
@@ -1168,14 +1168,14 @@ namespace PRIVARA.GridEditor
 
       dateCol = editData.Columns.IndexOf("Date");
       statusCol = editData.Columns.IndexOf("RecordStatus");
-      newRow.SetField<int>(statusCol, 2);
+      newRow.SetField<int>(statusCol, (int)RecordStatus.Change);
       if (index == 0)
       {
         // adjust only the new row
         d2 = editData.Rows[index].Field<DateTime>(dateCol);
         d2 = d2.AddMonths(-1);
         newRow.SetField<DateTime>(dateCol, d2);
-        newRow.SetField<int>(statusCol, 2);
+        newRow.SetField<int>(statusCol, (int)RecordStatus.Change);
       }
       else
       {
@@ -1320,14 +1320,14 @@ namespace PRIVARA.GridEditor
               break;
             }
             // Edit control type 4 is sent as text in style 101 date format.
-            if (colList[n].bc_EditControlType == 4)
+            if (colList[n].bc_EditControlType == (int)GridEditControlEnum.LinkDate)
               sColList.Append("convert(varchar(12), " + colList[n].bt_Alias + "." + colList[n].bc_Label + ", 101)");
             else if (colList[n].bc_IdCodeId > 0)
               sColList.Append("rtrim(isnull(" + colList[n].bt_Alias + colList[n].bc_IdCodeId.ToString() + "." +
                 colList[n].bc_Label + ", ''))");
             else if (colList[n].bc_Label == "Case Type")
               sColList.Append("isnull(rtrim(grt.label), 'Standard Case') ");
-            else if (colList[n].bc_ControlSource == 1)
+            else if (colList[n].bc_ControlSource == (int)GridEditSourceEnum.ProductsList)
               sColList.Append("rtrim(replace(" + colList[n].bt_Alias + "." + colList[n].bc_Label + ", '_', ' '))");
             else
               sColList.Append("rtrim(" + colList[n].bt_Alias + "." + colList[n].bc_Label + ")");
