@@ -627,7 +627,7 @@ namespace PRIVARA.GridEditor
             } 
             else
             {
-                if (dataForEdit.DataForEdit.Rows[index].Field<int>(indx) == 0)
+                if (dataForEdit.DataForEdit.Rows[index].Field<int>(indx) == (int)YesNoCl.YesNoEnum.No)
                 {
                     linked = false;
                 }
@@ -642,7 +642,7 @@ namespace PRIVARA.GridEditor
         public void MarkRowAsEdited(DataRow dr)
         {
             int intStatus = dr.Field<int>(RecordStatusPos);            
-            if (intStatus == 1)
+            if (intStatus == (int)RecordStatus.Insert)
             {
                 return;
             }            
@@ -669,8 +669,8 @@ namespace PRIVARA.GridEditor
             switch (intStatus)
             {
                 case (int)RecordStatus.Change:
-                case 1:
-                case 3:
+                case (int)RecordStatus.Insert:
+                case (int)RecordStatus.Delete:
                     irrevocablyChanged = true;
                     break;
             }
