@@ -238,7 +238,7 @@ namespace PRIVARA.GridEditor {
         }//END while reading
 
         // For Welbore Querries, we have to find Id Codes ourselves
-        if (option.QueryId == 3) {
+        if (option.QueryId == (int)GridQueriesEnum.General) {
           AddIdCodes(userDisplayList, idCodeJoins, seq);
         }//END if get the welbore id codes
 
@@ -254,12 +254,12 @@ namespace PRIVARA.GridEditor {
         }//END if product generation
 
         // For set generation
-        if (option.QueryId == 4) {
+        if (option.QueryId == (int)GridQueriesEnum.Ownership) {
           AddAdjOwnProducts(userDisplayList, seq);
         }
 
         // For Cutoff Grid
-        if (option.QueryId == 15) {
+        if (option.QueryId == (int)GridQueriesEnum.EconEditor) {
           // Volume multipliers go in first. AddCutoffProducts then finds the link date column
           // again at its shifted position, so cutoff columns sit between the multipliers and the
           // link date.
@@ -872,7 +872,7 @@ namespace PRIVARA.GridEditor {
         for (int i=0; i < DataForEdit.Rows.Count; i++) {
           // Rows with RecordStatus 1 receive new WellboreId and CompletionId values from the
           // generator before they are uploaded. All other rows keep their ids.
-          if (DataForEdit.Rows[i].Field<int>(recordStat) == 1) {
+          if (DataForEdit.Rows[i].Field<int>(recordStat) == (int)RecordStatus.Insert) {
             DataForEdit.Rows[i].SetField<int>(wbId, sg.NextValue);
             DataForEdit.Rows[i].SetField<int>(completionId, sg.NextValue);
           }
