@@ -131,7 +131,7 @@ namespace PRIVARA.GridEditor
                 row = DataForEdit.Rows[r];
                 recordStatus = (int)row[statusCol];
                 // Rows with status 0 are skipped and never reach the work table.
-                if (recordStatus != 0)
+                if (recordStatus != (int)RecordStatus.Clean)
                 {
                     for (int i = dateCol; i < statusCol; i++)
                     {
@@ -142,7 +142,7 @@ namespace PRIVARA.GridEditor
                             // the row's own status is used.
                             if (val.HasValue && val <= 0) 
                             {
-                                recordStatus = 3;
+                                recordStatus = (int)RecordStatus.Delete;
                             }
                             else
                             {

@@ -189,7 +189,7 @@ namespace PRIVARA.GridEditor
                                 case (int)RecordStatus.Reset:
                                     if (dRows[i].Field<int>(isOverr) == 0) // don't override set attributes
                                     {
-                                        dRows[i].SetField<int>(recStatus, 1);
+                                        dRows[i].SetField<int>(recStatus, (int)RecordStatus.Insert);
                                         editOverride = true;
                                     }
                                     break;
@@ -204,9 +204,9 @@ namespace PRIVARA.GridEditor
                         {  // only edited rows have the highest priority
                             for (int i = 0; i < dRows.Length; i++)
                             {
-                                if (dRows[i].Field<int>(recStatus) == 0 && dRows[i].Field<int>(isOverr) == 0)
+                                if (dRows[i].Field<int>(recStatus) == (int)RecordStatus.Clean && dRows[i].Field<int>(isOverr) == 0)
                                 {
-                                    dRows[i].SetField<int>(recStatus, 1);
+                                    dRows[i].SetField<int>(recStatus, (int)RecordStatus.Insert);
                                 }
                             }
                         }

@@ -166,7 +166,7 @@ namespace PRIVARA.GridEditor
                     if (gRow[j] == DBNull.Value)
                     {
                         iRow[6] = 0;
-                        iRow[7] = 0;
+                        iRow[7] = (int)RecordStatus.Clean;
                     }
                     else
                     {
