@@ -234,7 +234,7 @@ namespace PRIVARA.GridEditor
         private void checkIncremental(DataRow row)
         {
             int inValidCol = DataForEdit.Columns.IndexOf(@"IsLinked");
-            if (row.Field<int>(inValidCol) == 1)
+            if (row.Field<int>(inValidCol) == (int)YesNoCl.YesNoEnum.Yes)
             {
                 AddErrorLog("The Case is an incremental linked by investments, edits for this case will be ignored.", row.Field<int>(0));
                 AddDeleteCase(row.Field<int>(0));
