@@ -380,11 +380,11 @@ namespace PRIVARA.GlobalEditor
                     // label, including a renamed one, falls through to the else branch.
                     if (option.GeActionSteps[2].StepResult.ItemLabel == "Shrinkage Add")
                     {
-                        ado.AddInputParameter<int>("DeckTypeId", 16);
+                        ado.AddInputParameter<int>("DeckTypeId", (int)DeckTypesEnum.Deck_Shrinkage_Add);
                     }
                     else
                     {
-                        ado.AddInputParameter<int>("DeckTypeId", 1);
+                        ado.AddInputParameter<int>("DeckTypeId", (int)DeckTypesEnum.Deck_Shrinkage_Percent);
                     }
 
                     ado.AddInputParameter<int>("productId", option.GeActionSteps[0].StepResult.ItemId);
@@ -518,7 +518,7 @@ namespace PRIVARA.GlobalEditor
                     ado.AddInputParameter<string>("inTableName", glbEditor.TempTableName);
                     ado.AddInputParameter<int>("currentQualifierId", CurrentUserClass.Instance.PricesQualiferId);
                     ado.AddInputParameter<int>("streamId", 2);
-                    ado.AddInputParameter<int>("DeckTypeId", 8);
+                    ado.AddInputParameter<int>("DeckTypeId", (int)DeckTypesEnum.Deck_Energy_Factor);
                     ado.AddInputParameter<int>("inProductId", option.GeActionSteps[0].StepResult.ItemId);
                     ado.AddInputParameter<int>("inModelId", option.GeActionSteps[1].StepResult.ItemId);
                     ado.AddInputParameter<int>("inUserId", CurrentUserClass.Instance.CurrentUserId);
