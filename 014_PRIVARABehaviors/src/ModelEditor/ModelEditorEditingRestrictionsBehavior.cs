@@ -1,6 +1,7 @@
 using Infragistics.Windows.DataPresenter;
 using Infragistics.Windows.DataPresenter.Events;
 using System.Windows.Interactivity;
+using PRIVARA.Common;
 using PRIVARA.ViewModels;
 using PRIVARA.ViewModels.ModelEditor;
 
@@ -36,7 +37,7 @@ public class ModelEditorEditingRestrictionsBehavior : Behavior<XamDataGrid>
 			if (e.Cell.Record.DataItem is not ModelDeckModelsCl model) return;
 			// Keep these two ids in step with the AdjustedCapValue rule in
 			// ModelEditorKeyboardNavigationBehavior.
-			e.Cancel = model.DeckTypesId != 2 && model.DeckTypesId != 9;
+			e.Cancel = model.DeckTypesId != (int)DeckTypesEnum.Deck_Price && model.DeckTypesId != (int)DeckTypesEnum.Deck_Expense;
 		}
 		else if (key == "Segments" && fieldName == "StartDate")
 		{

@@ -1,5 +1,6 @@
 using Infragistics.Windows.DataPresenter;
 using PRIVARA.Behaviors.IGGrid;
+using PRIVARA.Common;
 using PRIVARA.ViewModels;
 using PRIVARA.ViewModels.ModelEditor;
 
@@ -17,7 +18,7 @@ namespace PRIVARA.Behaviors.ModelEditor
 		{
 			if (cell.Record.DataItem is ModelDeckModelsCl vm && cell.Field.Name == "AdjustedCapValue")
 			{
-				if (vm.DeckTypesId != 2 && vm.DeckTypesId != 9) return false;
+				if (vm.DeckTypesId != (int)DeckTypesEnum.Deck_Price && vm.DeckTypesId != (int)DeckTypesEnum.Deck_Expense) return false;
 			}
 			return cell.Field.AllowEditResolved;
 		}
