@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Interactivity;
 using Infragistics.Windows.DataPresenter;
 using Infragistics.Windows.DataPresenter.Events;
+using PRIVARA.Common;
 using PRIVARA.ViewModels;
 
 namespace PRIVARA.Behaviors.Currencies
@@ -34,7 +35,7 @@ namespace PRIVARA.Behaviors.Currencies
 
             var currentField = e.Cell.Field.Name;
             // The exchange rate is locked for the currency with id 1.
-            if ((currentField == "ExchangeRate") && (currencyExchangeItem.CorpCurrencyId == 1))
+            if ((currentField == "ExchangeRate") && (currencyExchangeItem.CorpCurrencyId == (int)CorpCurrencyEnum.UsDollar))
             {
                 e.Cancel = true;
                 return;
