@@ -26,7 +26,7 @@ namespace PRIVARA.Controls
 
 			DataContext = CurrentCaseCl.Instance;
 			// Qualifier type 11 is set after DataContext, as in the sibling category panel.
-			SetValue(FiscalFormEx.QualifierTypeIdProperty, 11);
+			SetValue(FiscalFormEx.QualifierTypeIdProperty, (int)CorpQualifierTypeEnum.HasReserves);
 		}
 
 		/// <summary>

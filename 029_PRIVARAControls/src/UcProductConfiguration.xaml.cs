@@ -809,7 +809,7 @@ namespace PRIVARA.Controls
         {
             // TypeOf 4 and 5 cannot be added to a configuration; the same rule appears in
             // CanProductDragDrop.
-            if (@productRow == null || !@productRow.IsEnabled || @productRow.TypeOf == 5 || @productRow.TypeOf == 4)
+            if (@productRow == null || !@productRow.IsEnabled || @productRow.TypeOf == (int)Product_TypesEnum.Cash || @productRow.TypeOf == (int)Product_TypesEnum.TestProduct)
             {
                 return;
             }
@@ -855,8 +855,8 @@ namespace PRIVARA.Controls
             {
                 // A formula row exists only for these basis values; one is created on demand so
                 // the editor always has something to bind to.
-                if (ppc.ProjectionBasis == 3 ||
-                    ppc.HistoryBasis == 2)
+                if (ppc.ProjectionBasis == (int)ProjectionBasisEnum.Formula ||
+                    ppc.HistoryBasis == (int)History_BasisEnum.Hist_Form)
                 {
                     if (!ppc.Formulas.Any())
                     {
@@ -1070,7 +1070,7 @@ namespace PRIVARA.Controls
                     CorpProductViewModel.Instance.WorkList.Where(
                                                                  p =>
                                                                   p.Dirty != RecordStatus.Clean ||
-                                                                  p.DisplayAttributes.Any(d => d.Dirty != 0))
+                                                                  p.DisplayAttributes.Any(d => d.Dirty != RecordStatus.Clean))
                                         .ToList())
             {
                 product.Save();
@@ -1350,8 +1350,8 @@ namespace PRIVARA.Controls
 
             if (product == null ||
                 !product.IsEnabled ||
-                product.TypeOf == 5 ||
-                product.TypeOf == 4)
+                product.TypeOf == (int)Product_TypesEnum.Cash ||
+                product.TypeOf == (int)Product_TypesEnum.TestProduct)
             {
                 return false;
             }
@@ -1580,8 +1580,8 @@ namespace PRIVARA.Controls
             else
             {
                 var ppc = PhaseProductsDataGrid.SelectedItem as ModelPhaseConfigProductsCl;
-                if (ppc != null && (ppc.ProjectionBasis == 3 ||
-                    ppc.HistoryBasis == 2))
+                if (ppc != null && (ppc.ProjectionBasis == (int)ProjectionBasisEnum.Formula ||
+                    ppc.HistoryBasis == (int)History_BasisEnum.Hist_Form))
                 {
                     ppc.UpdateFormulaDisplays();
                 }

@@ -37,7 +37,7 @@ namespace PRIVARA.Controls
             #endregion
 
             DataContext = model;
-            SetValue(FiscalFormEx.QualifierTypeIdProperty, 7);
+            SetValue(FiscalFormEx.QualifierTypeIdProperty, (int)CorpQualifierTypeEnum.HasInvestment);
         }
 
         public void Dispose()

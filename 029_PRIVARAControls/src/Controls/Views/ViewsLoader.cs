@@ -1409,7 +1409,7 @@ namespace PRIVARA.Controls.Controls.Views
             _classicViewGraphsPane = null;
             // Classic placement applies only to the built-in classic entry: protection level -1
             // together with the Classic label. A user view with the same label does not qualify.
-            _isClassicView = (int)selectedView.ProtectionLevel == -1 && selectedView.Label == Classic;
+            _isClassicView = (int)selectedView.ProtectionLevel == (int)ProtectionLevels.PRIVARA && selectedView.Label == Classic;
         }
     }
 }
