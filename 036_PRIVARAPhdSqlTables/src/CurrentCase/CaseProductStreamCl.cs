@@ -475,7 +475,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         /// <summary>
         /// Adds one stream from the current row. If the row's CaseId differs from the case being
         /// loaded, the stream comes from another case, and the price or expense incremental flag is
-        /// set. StreamType values 2 and 3 are compared here as raw numbers.
+        /// set.
         /// </summary>
         private void ctrlBreakCaseProdStream(int actualCaseId, CaseProductStreamListCl list)
         {
@@ -485,10 +485,10 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             {
                 switch (struc.StreamType)
                 {
-                    case 2:
+                    case (int)StreamTypeEnum.Rev:
                         PriceIsIncrmental = true;
                         break;
-                    case 3:
+                    case (int)StreamTypeEnum.Exp:
                         ExpenseIsIncrmental = true;
                         break;
                     default:
@@ -2203,7 +2203,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             {
                 // Streams are matched by CorpStreamId 2 only. copyExpenses and copyShrinkage match
                 // by a list of stream ids read from corp.Stream.
-                if (caseProductStreamList[i].CorpStreamId == 2)
+                if (caseProductStreamList[i].CorpStreamId == (int)StreamTypeEnum.Rev)
                 {
                     if (caseProductStreamList[i].CorpQualifierId == currentUser.PricesQualiferId)
                     {
@@ -2606,15 +2606,15 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         }
 
         /// <summary>
-        /// Streams are matched by raw CorpStreamId: 2 for prices, 3 for expenses and 1 for
-        /// shrinkage. The same numbers are used in markPricesDeleted and the similar methods.
+        /// Streams are matched by CorpStreamId: 2 (Rev) for prices, 3 (Exp) for expenses and 1 (Shr) for
+        /// shrinkage. The same stream types are used in markPricesDeleted and the similar methods.
         /// </summary>
         private bool containsPrices()
         {
             bool retVal = false;
             for (int i = caseProductStreamList.Count - 1; i >= 0; --i)
             {
-                if (caseProductStreamList[i].CorpStreamId == 2)
+                if (caseProductStreamList[i].CorpStreamId == (int)StreamTypeEnum.Rev)
                 {
                     retVal = true;
                     break;
@@ -2628,7 +2628,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             bool retVal = false;
             for (int i = caseProductStreamList.Count - 1; i >= 0; --i)
             {
-                if (caseProductStreamList[i].CorpStreamId == 3)
+                if (caseProductStreamList[i].CorpStreamId == (int)StreamTypeEnum.Exp)
                 {
                     retVal = true;
                     break;
@@ -2642,7 +2642,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             bool retVal = false;
             for (int i = caseProductStreamList.Count - 1; i >= 0; --i)
             {
-                if (caseProductStreamList[i].CorpStreamId == 1)
+                if (caseProductStreamList[i].CorpStreamId == (int)StreamTypeEnum.Shr)
                 {
                     retVal = true;
                     break;
@@ -2660,7 +2660,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         {
             for ( int i = this.caseProductStreamList.Count - 1; i >= 0; --i )
             {
-                if (this.caseProductStreamList[i].CorpStreamId == 2)
+                if (this.caseProductStreamList[i].CorpStreamId == (int)StreamTypeEnum.Rev)
                 {
                     this.caseProductStreamList.RemoveAt(i);
                 }
@@ -2671,7 +2671,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         {
             for (int i = this.caseProductStreamList.Count - 1; i >= 0; --i)
             {
-                if (this.caseProductStreamList[i].CorpStreamId == 3)
+                if (this.caseProductStreamList[i].CorpStreamId == (int)StreamTypeEnum.Exp)
                 {
                     this.caseProductStreamList.RemoveAt(i);
                 }
@@ -2682,7 +2682,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         {
             for (int i = this.caseProductStreamList.Count - 1; i >= 0; --i)
             {
-                if (this.caseProductStreamList[i].CorpStreamId == 1)
+                if (this.caseProductStreamList[i].CorpStreamId == (int)StreamTypeEnum.Shr)
                 {
                     this.caseProductStreamList.RemoveAt(i);
                 }

@@ -635,13 +635,13 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 tIncr = incrmentalProperties.getProperty(StaticIncrementalPropertyEnum.Prices);
                 for (int x = 0; x < caseProductStreamCl.caseProductStreamList.Count; x += 1)
                 {
-                    if (caseProductStreamCl.caseProductStreamList[x].CorpStreamId == 2)  // prices
+                    if (caseProductStreamCl.caseProductStreamList[x].CorpStreamId == (int)StreamTypeEnum.Rev)  // prices
                         caseProductStreamCl.caseProductStreamList[x].CaseId = tIncr.baseCaseId;
                 }
                 tIncr = incrmentalProperties.getProperty(StaticIncrementalPropertyEnum.Expenses);
                 for (int x = 0; x < caseProductStreamCl.caseProductStreamList.Count; x += 1)
                 {
-                    if (caseProductStreamCl.caseProductStreamList[x].CorpStreamId == 3)  // expenses
+                    if (caseProductStreamCl.caseProductStreamList[x].CorpStreamId == (int)StreamTypeEnum.Exp)  // expenses
                         caseProductStreamCl.caseProductStreamList[x].CaseId = tIncr.baseCaseId;
                 }
             }
