@@ -1181,7 +1181,7 @@ namespace PRIVARA.PhdSql.Tables
             row[7] = struc.Notes;
             if (struc.ModelCashTemplateId <= 0)
             {
-                row[8] = 1;
+                row[8] = (int)RecordStatus.Insert;
             }
             else
             {

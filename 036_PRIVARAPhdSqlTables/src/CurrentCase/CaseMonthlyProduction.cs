@@ -499,7 +499,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                     // This repeats the outer condition; the status is always reset here.
                     if (!production[px].IsCumable)
                     {
-                        dr[pcol.StatusIndex] = 0;
+                        dr[pcol.StatusIndex] = (int)RecordStatus.Clean;
                     }
                 }
             }

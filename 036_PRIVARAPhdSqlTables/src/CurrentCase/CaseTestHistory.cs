@@ -1002,14 +1002,14 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             if (dr[valueIndex] == System.DBNull.Value)
             {
                 dr.SetField<TimeSpan>(valueIndex, newValue);
-                dr.SetField<Int32>(recordStatusIndex, 1);
+                dr.SetField<Int32>(recordStatusIndex, (int)RecordStatus.Insert);
             }
             else
             {
                 dr.SetField<TimeSpan>(valueIndex, newValue);
-                if (dr.Field<Int32>(recordStatusIndex) != 1)
+                if (dr.Field<Int32>(recordStatusIndex) != (int)RecordStatus.Insert)
                 {
-                    dr.SetField<Int32>(recordStatusIndex, 2);
+                    dr.SetField<Int32>(recordStatusIndex, (int)RecordStatus.Change);
                 }
             }
             AddRowUpdate(dr);
@@ -1027,7 +1027,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             if (dr[valueIndex] == System.DBNull.Value)
             {
                 dr.SetField<string>(valueIndex, newValue);
-                dr.SetField<Int32>(statusIndex, 1);
+                dr.SetField<Int32>(statusIndex, (int)RecordStatus.Insert);
             }
             else
             {
@@ -1035,14 +1035,14 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 if ((string)dr[valueIndex] == string.Empty)
                 {
                     dr.SetField<string>(valueIndex, newValue);
-                    dr.SetField<Int32>(statusIndex, 1);
+                    dr.SetField<Int32>(statusIndex, (int)RecordStatus.Insert);
                 }
                 else
                 {
                     dr.SetField<string>(valueIndex, newValue);
                 }
-                if (dr.Field<Int32>(statusIndex) != 1)
-                    dr.SetField<Int32>(statusIndex, 2);
+                if (dr.Field<Int32>(statusIndex) != (int)RecordStatus.Insert)
+                    dr.SetField<Int32>(statusIndex, (int)RecordStatus.Change);
             }
             AddRowUpdate(dr);
         }
@@ -1096,7 +1096,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 FindColumnIndex(colLabel, out index, out statusIndex);
 
                 row.SetField<Double>(index, newValue);
-                row.SetField<Int32>(statusIndex, 1);
+                row.SetField<Int32>(statusIndex, (int)RecordStatus.Insert);
             }
             return row;
         }
@@ -1148,7 +1148,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 FindColumnIndex(colLabel, out index, out statusIndex);
 
                 row.SetField<Double>(index, newValue);
-                row.SetField<Int32>(statusIndex, 1);
+                row.SetField<Int32>(statusIndex, (int)RecordStatus.Insert);
 
                 AddRowUpdate(row);
             }
@@ -1165,7 +1165,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
             FindColumnIndex(colLabel, out valueIndex, out statusIndex);
             dr.SetField<Double>(valueIndex, newValue);
-            dr.SetField<Int32>(statusIndex, 1);
+            dr.SetField<Int32>(statusIndex, (int)RecordStatus.Insert);
             AddRowUpdate(dr);
         }
 
@@ -1208,7 +1208,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             row.SetField<TimeSpan>(3, t);
             row.SetField<DateTime>(origDateIndex, d);
             row.SetField<TimeSpan>(origTimeIndex, t);
-            row.SetField<Int32>(recordStatusIndex, 1);
+            row.SetField<Int32>(recordStatusIndex, (int)RecordStatus.Insert);
 
             return row;
         }
@@ -1287,7 +1287,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
         {
             // The row is only flagged with status 3 (deleted). It stays in the table until the
             // update is written.
-            productionTable.Rows[ndx].SetField<Int32>(recordStatusIndex, 3);
+            productionTable.Rows[ndx].SetField<Int32>(recordStatusIndex, (int)RecordStatus.Delete);
         }
 
         /// <summary>
@@ -1320,22 +1320,22 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 // being the column right after OrigDate in productionTable.
                 if (srcRow.Field<TimeSpan>(3) == srcRow.Field<TimeSpan>(origDateIndex + 1))
                 {
-                    if (status == 0)    // No changes to this item.
+                    if (status == (int)RecordStatus.Clean)    // No changes to this item.
                         return false;
                 }
                 else
                 {   //time selection has changed, set status to edited.
-                    if (status == 0)
+                    if (status == (int)RecordStatus.Clean)
                     {
-                        status = 2;
+                        status = (int)RecordStatus.Change;
                     }
                 }
             }
             else
             {   //date selection has changed, set status to edited.
-                if (status == 0)
+                if (status == (int)RecordStatus.Clean)
                 {
-                    status = 2;
+                    status = (int)RecordStatus.Change;
                 }
             }
 
@@ -1351,7 +1351,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             destRow.SetField<TimeSpan>(3, srcRow.Field<TimeSpan>(3)); //time
             // Deletions and Note columns always send a value of 0. A null product value is also
             // sent as 0, because the Value column holds a Double.
-            if (status == 3)
+            if (status == (int)RecordStatus.Delete)
             {   // Delete record, value set to 0
                 destRow.SetField<Double>(4, 0);
             }
@@ -1376,7 +1376,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
             // Clear the status. Back in the calling routine this row will
             // be updated with the newly entered data.
-            srcRow.SetField<Int32>(statusIndex, 0);
+            srcRow.SetField<Int32>(statusIndex, (int)RecordStatus.Clean);
 
             return true;
         }

@@ -125,7 +125,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
             // This always marks the cell as an insert, whatever its previous status.
             r.SetField<double>(colIndex, newValue);
-            r.SetField<int>(statusIndex, 1);
+            r.SetField<int>(statusIndex, (int)RecordStatus.Insert);
         }
         public virtual void deleteProduct(int rowIndex, string colLabel)
         {
@@ -136,7 +136,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             // nothing.
             if ( statusIndex > 0)
             {
-                r.SetField<int>(statusIndex, 3);
+                r.SetField<int>(statusIndex, (int)RecordStatus.Delete);
             }
         }
         public virtual void deleteProduct(int rowIndex, string colLabel, int numberRows)
@@ -150,7 +150,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             {
                 for ( int i = rowIndex; i < sIndex; i++)
                 {
-                    productionTable.Rows[i].SetField<int>(statusIndex, 3);
+                    productionTable.Rows[i].SetField<int>(statusIndex, (int)RecordStatus.Delete);
                 }
             }
         }
@@ -174,19 +174,19 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             if (r[colIndex] == System.DBNull.Value)
             {                
                 r.SetField<double>(colIndex, newValue);
-                r.SetField<int>(statusIndex, 1);
+                r.SetField<int>(statusIndex, (int)RecordStatus.Insert);
             }
             else
             {
                 r.SetField<double>(colIndex, newValue);
                 if ( isForecastCell )
                 {
-                    r.SetField<int>(statusIndex, 1);
+                    r.SetField<int>(statusIndex, (int)RecordStatus.Insert);
                 }
                 else
                 {
-                    if (r.Field<int>(statusIndex)!=1)
-                        r.SetField<int>(statusIndex, 2);
+                    if (r.Field<int>(statusIndex)!=(int)RecordStatus.Insert)
+                        r.SetField<int>(statusIndex, (int)RecordStatus.Change);
                 }
             }
 
@@ -206,13 +206,13 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             if (r[colIndex] == System.DBNull.Value)
             {
                 r.SetField<DateTime>(colIndex, newValue);
-                r.SetField<int>(recordStatusIndex, 1);
+                r.SetField<int>(recordStatusIndex, (int)RecordStatus.Insert);
             }
             else
             {
                 r.SetField<DateTime>(colIndex, newValue);
-                if (r.Field<int>(recordStatusIndex)!=1)
-                    r.SetField<int>(recordStatusIndex, 2);
+                if (r.Field<int>(recordStatusIndex)!=(int)RecordStatus.Insert)
+                    r.SetField<int>(recordStatusIndex, (int)RecordStatus.Change);
             }
 
             return r;
@@ -751,19 +751,19 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 // value is ignored.
                 switch (row.Field<int>(i))
                 {
-                    case 1: // Insert
+                    case (int)RecordStatus.Insert: // Insert
                         rNew = updateTable.NewRow();
-                        if (primeUpdateRow(rNew, row, productionTable.Columns[i].ColumnName, CurrentUserClass.Instance.CurrentCaseId, (RecordStatus)1))
+                        if (primeUpdateRow(rNew, row, productionTable.Columns[i].ColumnName, CurrentUserClass.Instance.CurrentCaseId, RecordStatus.Insert))
                             updateTable.Rows.Add(rNew);
                         break;
-                    case 2: // Update
+                    case (int)RecordStatus.Change: // Update
                         rNew = updateTable.NewRow();
-                        if (primeUpdateRow(rNew, row, productionTable.Columns[i].ColumnName, CurrentUserClass.Instance.CurrentCaseId, (RecordStatus)2))
+                        if (primeUpdateRow(rNew, row, productionTable.Columns[i].ColumnName, CurrentUserClass.Instance.CurrentCaseId, RecordStatus.Change))
                             updateTable.Rows.Add(rNew);
                         break;
-                    case 3: // Delete
+                    case (int)RecordStatus.Delete: // Delete
                         rNew = updateTable.NewRow();
-                        if (primeUpdateRow(rNew, row, productionTable.Columns[i].ColumnName, CurrentUserClass.Instance.CurrentCaseId, (RecordStatus)3))
+                        if (primeUpdateRow(rNew, row, productionTable.Columns[i].ColumnName, CurrentUserClass.Instance.CurrentCaseId, RecordStatus.Delete))
                             updateTable.Rows.Add(rNew);
                         break;
                 }
@@ -875,7 +875,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             r.SetField<DateTime>(0, d);
             // A new row's OrigDate equals its Date, and the row is marked as an insert.
             r.SetField<DateTime> (origDateIndex, d); 
-            r.SetField<int>(recordStatusIndex, 1);
+            r.SetField<int>(recordStatusIndex, (int)RecordStatus.Insert);
             return r;
         }
         #endregion
