@@ -730,7 +730,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 // Projection type 10 rows carry deck values in columns 31 to 35; every other type
                 // carries schedule values in columns 20 to 23. A row whose child id is zero or
                 // less holds only projection and segment columns and adds no child entry.
-                if (mps.ProjectionType == 10){
+                if (mps.ProjectionType == (int)Projection_TypesEnum.Proj_DeckProjection){
                     // A fresh struct is created for every deck row, while the schedule struct
                     // mpsch is reused across rows and refilled each time.
                     d = new GraphSegmentDeckStruc();
