@@ -524,7 +524,7 @@ namespace PRIVARA.PhdSql.Tables
    phdAdo.AddInputParameter<int>("inCaseCaseId", struc.StartDate.CaseCaseId);
    phdAdo.AddInputParameter<DateTime>("inLinkDate", struc.StartDate.LinkDate);
    if (struc.StartDate.LinkType == Link_DatesEnum.None) {
-    phdAdo.AddInputParameter<int>("inLinkType", 0);
+    phdAdo.AddInputParameter<int>("inLinkType", (int)Link_DatesEnum.Link_Hard);
    }
    else {
     phdAdo.AddInputParameter<int>("inLinkType", (int)struc.StartDate.LinkType);

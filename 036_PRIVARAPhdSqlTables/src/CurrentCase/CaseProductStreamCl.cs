@@ -1237,7 +1237,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                             }
                             else if (mdStruc.DeckTypeLabel.ToLower().Contains("percent"))
                             {
-                                nUnitId = 39;
+                                nUnitId = (int)CorpUnitsEnum.Percent;
                                 dUnitId = 0;
                             }
                             else
@@ -1354,9 +1354,9 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             phdAdo.AddInputParameter<int>("inCaseCaseId", mdStruc.StartDate.CaseCaseId);
 
             // A link type of -1 is sent as 0.
-            if ( (int)mdStruc.StartDate.LinkType == -1 )
+            if ( (int)mdStruc.StartDate.LinkType == (int)Link_DatesEnum.None )
             {
-                mdStruc.StartDate.LinkType = 0;
+                mdStruc.StartDate.LinkType = Link_DatesEnum.Link_Hard;
             }
                 
             phdAdo.AddInputParameter<int>("inLinkType", (int)mdStruc.StartDate.LinkType);
