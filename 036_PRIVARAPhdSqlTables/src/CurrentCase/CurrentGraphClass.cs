@@ -726,7 +726,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 
             displayStruc = new CorpProductDisplayStruc();
             displayStruc.CorpProductId = 10011;
-            displayStruc.ProdType = 9;
+            displayStruc.ProdType = (int)GraphProdTypeEnum.ReferenceLines;
             // This key picks the reference line entry from the corporate display list. A missing
             // entry makes the indexer throw, and the defaults are used instead.
             displayStruc.CorpStreamId = 0;
@@ -1219,7 +1219,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             // hold. Any other byte value is cast to the enum directly.
             if (enumValue == 50)
             {
-                workStruct.ReflineCheckedState.IndicatorSource = unchecked((ReferenceLineIndicatorEnum)(-1));
+                workStruct.ReflineCheckedState.IndicatorSource = ReferenceLineIndicatorEnum.None;
             }
             else
             {

@@ -93,8 +93,8 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             else
                 workStruct.IsCumProduct = false;
 
-            // -1 is an enum value outside the named members, used here as no color type.
-            workStruct.GraphProductColorType = (GraphProdTypeEnum)(-1);
+            // None is used here as no color type.
+            workStruct.GraphProductColorType = GraphProdTypeEnum.None;
             workStruct.UniqueId = 0;
 
             return workStruct;
@@ -108,7 +108,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             workStruct.ProductType = Product_TypesEnum.Cash;
             workStruct.ReportStream = ado.GetInt32(4); ;
             workStruct.IsCumProduct = false;
-            workStruct.GraphProductColorType = (GraphProdTypeEnum)(-1);
+            workStruct.GraphProductColorType = GraphProdTypeEnum.None;
             workStruct.GroupLabel = ado.GetString(6).Trim();
             workStruct.UniqueId = 0;
 

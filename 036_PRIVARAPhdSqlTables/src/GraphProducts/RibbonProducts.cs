@@ -196,7 +196,7 @@ namespace PRIVARA.PhdSql.Tables.GraphProducts
 
             data = new RibbonProduct();
             data.ProductId = productId;
-            data.TypeOf = (Product_TypesEnum)(4);
+            data.TypeOf = Product_TypesEnum.TestProduct;
 
             // A negative result is the bitwise complement of the insertion point, for example -3
             // means insert at index 2.
