@@ -162,7 +162,7 @@ namespace PRIVARA.PhdSql.Tables
       workStruct.bc_DataType = PhdAdoClass.GetString(GridOptionTypesConst.bc_DataTypePos).Trim();
       if (optionId > 0)
       {
-        workStruct.bc_editStatus = 5;
+        workStruct.bc_editStatus = (int)GridEditStatusEnum.HiddenEdit;
       }
       else
       {
