@@ -432,7 +432,7 @@ namespace PRIVARA.PhdSql.Tables {
       phdBaseListCl<graphTitleDisplayStruc> workList = null;
 
       PhdAdoClass.clearParameters();
-      PhdAdoClass.AddInputParameter<int>("InIdCodeType", 2);
+      PhdAdoClass.AddInputParameter<int>("InIdCodeType", (int)IdCodeLevelEnum.CaseId);
       PhdAdoClass.CmdText =
           @"select cic.CorpIdCodeId, cic.Label 
           from Corp.IdCodes cic
