@@ -605,7 +605,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 // A page size of zero or less falls back to 100 rows.
                 if (value <= 0)
                 {
-                    CaseTest.PageSize = 100;
+                    CaseTest.PageSize = ProductionPageSize.TestHistory;
                 }
                 else
                 {

@@ -861,7 +861,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
             set {
                 // A page size of zero or less is replaced by 100.
                 if (value <= 0) {
-                    CaseDaily.PageSize = 100;
+                    CaseDaily.PageSize = ProductionPageSize.DailyHistory;
                 } else {
                     CaseDaily.PageSize = value;
                 }
