@@ -113,7 +113,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
             CorpProductId = -1;
             Label = string.Empty;
             // Clear uses -1 for both the id and the type as its empty markers.
-            TypeOf = (Product_TypesEnum)(-1);
+            TypeOf = Product_TypesEnum.None;
             DoNotDelete = 0;
             TypeOfLabel = string.Empty;
             Status = RecordStatus.Clean;
