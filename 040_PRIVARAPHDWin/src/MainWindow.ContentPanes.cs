@@ -125,16 +125,16 @@ public partial class MainWindow : IMainWindow, IReloadCase, IGraphLoader, IDockP
                 case ScreenKeys.SCREEN_EXTERNAL_VALUES:
                     topicId = HelpId.Static_Variables;
                     break;
-                case 1040:
+                case PrivaraFormId.WellboreCompletion:
                     topicId = HelpId.PRMS_Projects;
                     break;
-                case 1041:
+                case PrivaraFormId.ProspectCaseCreator:
                     topicId = HelpId.Prospect_Rig_Scheduler;
                     break;
-                case 1042:
+                case PrivaraFormId.ProjectManager:
                     topicId = HelpId.Prospect_Rig_Scheduler;
                     break;
-                case 1043:
+                case PrivaraFormId.Memo:
                     topicId = HelpId.Prospect_Rig_Scheduler;
                     break;
             }

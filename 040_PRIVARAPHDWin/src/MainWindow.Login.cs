@@ -195,7 +195,7 @@ namespace PRIVARA.PHDWin
 		/// </summary>
 		private void AnyUnitCaseCreated(object sender, EventArgs<List<int>> e)
 		{
-			OpenFormAsSidePane("CaseSettingsPane", 23);
+			OpenFormAsSidePane("CaseSettingsPane", PrivaraFormId.CaseSettings);
 			GroupEconomicsViewModel.Instance.CaseIdsToAddOnLoad = e.Value;
 		}
 

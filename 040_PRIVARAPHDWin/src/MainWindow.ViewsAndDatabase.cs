@@ -525,7 +525,7 @@ namespace PRIVARA.PHDWin
 
         private void ProspectsRibbonButtonClick(object sender, RoutedEventArgs e)
         {
-            OpenFormAsSidePane("ProspectsPane", 1041, FormTypeEnum.NonGraph);
+            OpenFormAsSidePane("ProspectsPane", PrivaraFormId.ProspectCaseCreator, FormTypeEnum.NonGraph);
         }
 
 
@@ -760,7 +760,7 @@ namespace PRIVARA.PHDWin
 
         public void OpenOptionsDialog()
         {
-            CustomizeKeysViewModel.ShowDialog(0);
+            CustomizeKeysViewModel.ShowDialog(CustomizeKeysViewModel.HotKeysView);
         }
 
         #endregion

@@ -454,7 +454,7 @@ namespace PRIVARA.PHDWin
             if (viewInfo == null) return false;
             // A document needs an open case (CaseId above zero); control id 28 is the one view
             // allowed to open without a case.
-            if (CurrentCaseCl.Instance.CaseId <= 0 && viewInfo.ControlId != 28)
+            if (CurrentCaseCl.Instance.CaseId <= 0 && viewInfo.ControlId != PrivaraFormId.Models)
                 return false;
 
             var isValidContainer = false;
@@ -628,7 +628,7 @@ namespace PRIVARA.PHDWin
             if (viewInfo == null || contentPane == null) return false;
             // Same guard as the drag overload: a document needs an open case (CaseId above zero),
             // except control id 28.
-            if (CurrentCaseCl.Instance.CaseId <= 0 && viewInfo.ControlId != 28)
+            if (CurrentCaseCl.Instance.CaseId <= 0 && viewInfo.ControlId != PrivaraFormId.Models)
                 return false;
 
             var valid = false;
@@ -661,13 +661,13 @@ namespace PRIVARA.PHDWin
                 switch (viewInfo.FormType)
                 {
                     case FormTypeEnum.Graph:
-                        content?.SetValue(FiscalFormEx.QualifierTypeIdProperty, 1);
+                        content?.SetValue(FiscalFormEx.QualifierTypeIdProperty, (int)CorpQualifierTypeEnum.Primary);
 
                         valid = true;
                         // Graph header images are looked up by control id plus one.
                         contentPane.Image = GetGraphHeaderImage(viewInfo.ControlId + 1);
 
-                        contentPane?.SetValue(FiscalFormEx.QualifierTypeIdProperty, 1);
+                        contentPane?.SetValue(FiscalFormEx.QualifierTypeIdProperty, (int)CorpQualifierTypeEnum.Primary);
 
                         CopyContentPaneImageToFloatingWindow(contentPane);
                         // A graph id of 0 means no graph is bound, so graph initialization and

@@ -422,7 +422,7 @@ namespace PRIVARA.PHDWin
 					}
 					// A protection level of -1 marks the default view, for which missing forms are
 					// closed silently without a warning.
-					bool isDefaultView = _lvm != null && _lvm.SelectedItem != null && (int)_lvm.SelectedItem.ProtectionLevel == -1;
+					bool isDefaultView = _lvm != null && _lvm.SelectedItem != null && (int)_lvm.SelectedItem.ProtectionLevel == (int)ProtectionLevels.PRIVARA;
 					if (count > 0 && !isDefaultView)
 					{
 						//lbl for msg
