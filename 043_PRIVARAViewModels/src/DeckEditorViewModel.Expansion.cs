@@ -53,9 +53,9 @@ namespace PRIVARA.ViewModels
 
             // Only these deck types carry values in currency per unit; every other deck type
             // copies the cap value unchanged and only has its unit label updated.
-            if ((targetModel.CorpDeckTypesId == 2) || (targetModel.CorpDeckTypesId == 9)
-                || (targetModel.CorpDeckTypesId == 16) || (targetModel.CorpDeckTypesId == 6)
-                || (targetModel.CorpDeckTypesId == 8) || (targetModel.CorpDeckTypesId == 15))
+            if ((targetModel.CorpDeckTypesId == (int)DeckTypesEnum.Deck_Price) || (targetModel.CorpDeckTypesId == (int)DeckTypesEnum.Deck_Expense)
+                || (targetModel.CorpDeckTypesId == (int)DeckTypesEnum.Deck_Shrinkage_Add) || (targetModel.CorpDeckTypesId == (int)DeckTypesEnum.Deck_Add_Differential)
+                || (targetModel.CorpDeckTypesId == (int)DeckTypesEnum.Deck_Energy_Factor) || (targetModel.CorpDeckTypesId == (int)DeckTypesEnum.Deck_Add_Escalation))
             {
                 // Handle Currency.
                 double currencyFactor;
@@ -82,7 +82,7 @@ namespace PRIVARA.ViewModels
                 {
                     // Deck type 8 converts against the fixed product id 10007 instead of the
                     // target's own product.
-                    if (targetModel.CorpDeckTypesId == 8)
+                    if (targetModel.CorpDeckTypesId == (int)DeckTypesEnum.Deck_Energy_Factor)
                     {
                         currResult = CaseEco.Instance.GetUnitConversionFactor(10007, model.UnitId, out unitFactor);
                     }
@@ -112,7 +112,7 @@ namespace PRIVARA.ViewModels
                     // Percent segments carry no currency or unit, so they are never scaled, and
                     // neither are any segments of deck type 15. Example: factor 1.25, unit factor
                     // 2 and value 40 give 1.25 * 40 / 2 = 25.
-                    if (!segment.IsPercent && targetModel.CorpDeckTypeId != 15)
+                    if (!segment.IsPercent && targetModel.CorpDeckTypeId != (int)DeckTypesEnum.Deck_Add_Escalation)
                     {
                         // The loading counter is raised around the write so the change to
                         // SegmentValue is treated as a load and not as a user edit.
@@ -810,7 +810,7 @@ namespace PRIVARA.ViewModels
                 {
                     productStream.ProdStreamDeckList.Insert(proposedIndex, deck);
                     parentStream.ProdStreamDeckList.Insert(proposedIndex, deck);
-                    if (deck.ModelDeck.CorpDeckTypesId == 2)
+                    if (deck.ModelDeck.CorpDeckTypesId == (int)DeckTypesEnum.Deck_Price)
                     {
                         DeckEditorHelper.ReportModelChange(deck.ModelDeck, deck.ModelDeck.Dirty);
                     }
@@ -827,7 +827,7 @@ namespace PRIVARA.ViewModels
             UpdateDeckSequences(productStream.ProdStreamDeckList);
             // Type 2 decks rebuild the change-unit menu; the product can be null if it is not in
             // ProductList.
-            if (deck.CorpDeckTypesId == 2)
+            if (deck.CorpDeckTypesId == (int)DeckTypesEnum.Deck_Price)
             {
                 ProductDefaults product = ProductList.FirstOrDefault(prod => prod.CorpProductId == productStream.CorpProductId);
                 InitializeChangeUnitTypeMenu(productStream, product);
@@ -837,7 +837,7 @@ namespace PRIVARA.ViewModels
                 // A type 8 deck is reported only when it is published or its first adjusted value
                 // is not at or below 0. A deck with no segments also counts, because the
                 // comparison with null is false.
-                if (deck.ModelDeck.CorpDeckTypesId == 8)
+                if (deck.ModelDeck.CorpDeckTypesId == (int)DeckTypesEnum.Deck_Energy_Factor)
                 {
                     if (deck.ModelDeck.IsPublished || !(deck.ModelDeck.ModelDeckSegmentList.FirstOrDefault()?.AdjustedValue <= 0))
                     {

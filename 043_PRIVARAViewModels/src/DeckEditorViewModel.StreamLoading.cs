@@ -57,7 +57,7 @@ namespace PRIVARA.ViewModels
                     // When the stream is still empty and a type 1 deck arrives (and is not being
                     // unpublished), the first default deck for the stream type is added first, so
                     // the dropped deck joins a stream that already has its default.
-                    if (model.DeckTypesId == 1 && stream.ProdStreamDeckList.Count <= 0 && model.Action != Deck_ActionsEnum.None)
+                    if (model.DeckTypesId == (int)DeckTypesEnum.Deck_Shrinkage_Percent && stream.ProdStreamDeckList.Count <= 0 && model.Action != Deck_ActionsEnum.None)
                     {
 
                         ProductDefaults productDefault = new ProductDefaults();
@@ -116,7 +116,7 @@ namespace PRIVARA.ViewModels
                     {
                         // A deck of type 8 is never added through a drop, even when the translator
                         // would allow it.
-                        if (!_modelTranslator.CanCreateDeckFromModel(model, stream, true) || model.DeckTypesId == 8)
+                        if (!_modelTranslator.CanCreateDeckFromModel(model, stream, true) || model.DeckTypesId == (int)DeckTypesEnum.Deck_Energy_Factor)
                         {
                             continue;
                         }
@@ -210,7 +210,7 @@ namespace PRIVARA.ViewModels
 
                         // Revenue streams accept type 2 plus the listed adjustment and factor
                         // types.
-                        if (model.DeckTypesId != 2 
+                        if (model.DeckTypesId != (int)DeckTypesEnum.Deck_Price 
                             && model.DeckTypesId != (int)Deck_TypesEnum.MarketCenter_NetBack 
                             && model.DeckTypesId != (int) Deck_TypesEnum.EnergyEquivalenceFactor
                             && model.DeckTypesId != (int)Deck_TypesEnum.CrossFromEquivalenceFactor

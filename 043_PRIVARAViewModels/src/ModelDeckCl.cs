@@ -288,7 +288,7 @@ namespace PRIVARA.ViewModels
 
             // Deck type 8 starts with a default value, either 37.432 or 1000 depending on whether
             // the unit label has MJ/M3 in it.
-            if (CorpDeckTypesId == 8)
+            if (CorpDeckTypesId == (int)DeckTypesEnum.Deck_Energy_Factor)
             {
                 //Default Value for TC options cost
                 if ((UnitText != null) && UnitText.ToUpper().Contains(@"MJ/M3"))
@@ -711,7 +711,7 @@ namespace PRIVARA.ViewModels
         {
             //Reject at the filter if we've badly formatted segments.
             if (!_initialized || _disableNotify || Sequence < 0 || ModelDeckSegmentList.Count <= 0 ||
-                (CorpDeckTypesId == 8 && ModelDeckSegmentList[0].SegmentValue <= 0))
+                (CorpDeckTypesId == (int)DeckTypesEnum.Deck_Energy_Factor && ModelDeckSegmentList[0].SegmentValue <= 0))
             {
                 return;
             }

@@ -37,8 +37,8 @@ namespace PRIVARA.ViewModels
             ParentViewModel.PropertyChanged += ParentViewModel_PropertyChanged;
             Parent = (ModelDeckStruc)modelDeckCl;
             IsPercent = ParentViewModel.Action == Common.Deck_ActionsEnum.Deck_Esc;
-            DisplayShrinkageUnit = !IsPercent && (ParentViewModel.CorpDeckTypesId == 1 || ParentViewModel.CorpDeckTypesId == 16) && ParentViewModel.Action == Common.Deck_ActionsEnum.Deck_Add;
-            DisplayAddEscalationUnit = ParentViewModel.CorpDeckTypesId == 15 || ParentViewModel.CorpDeckTypesId == 14;
+            DisplayShrinkageUnit = !IsPercent && (ParentViewModel.CorpDeckTypesId == (int)DeckTypesEnum.Deck_Shrinkage_Percent || ParentViewModel.CorpDeckTypesId == (int)DeckTypesEnum.Deck_Shrinkage_Add) && ParentViewModel.Action == Common.Deck_ActionsEnum.Deck_Add;
+            DisplayAddEscalationUnit = ParentViewModel.CorpDeckTypesId == (int)DeckTypesEnum.Deck_Add_Escalation || ParentViewModel.CorpDeckTypesId == (int)DeckTypesEnum.Deck_Percent_Escalation;
             DisplayCurrencyAndUnit = !DisplayShrinkageUnit && !DisplayAddEscalationUnit && !IsPercent;
             
             Sequence = 1;
@@ -65,8 +65,8 @@ namespace PRIVARA.ViewModels
             ParentViewModel = p;
             ParentViewModel.PropertyChanged += ParentViewModel_PropertyChanged;
             IsPercent = ParentViewModel.Action == Common.Deck_ActionsEnum.Deck_Esc;
-            DisplayShrinkageUnit = !IsPercent && (ParentViewModel.CorpDeckTypesId == 1 || ParentViewModel.CorpDeckTypesId == 16) && ParentViewModel.Action == Common.Deck_ActionsEnum.Deck_Add;
-            DisplayAddEscalationUnit = ParentViewModel.CorpDeckTypesId == 15 || ParentViewModel.CorpDeckTypesId == 14;
+            DisplayShrinkageUnit = !IsPercent && (ParentViewModel.CorpDeckTypesId == (int)DeckTypesEnum.Deck_Shrinkage_Percent || ParentViewModel.CorpDeckTypesId == (int)DeckTypesEnum.Deck_Shrinkage_Add) && ParentViewModel.Action == Common.Deck_ActionsEnum.Deck_Add;
+            DisplayAddEscalationUnit = ParentViewModel.CorpDeckTypesId == (int)DeckTypesEnum.Deck_Add_Escalation || ParentViewModel.CorpDeckTypesId == (int)DeckTypesEnum.Deck_Percent_Escalation;
             DisplayCurrencyAndUnit = !DisplayShrinkageUnit && !DisplayAddEscalationUnit && !IsPercent;
             MinLength = DefaultMinLength; //let this be in months for now because many decks are monthly
 

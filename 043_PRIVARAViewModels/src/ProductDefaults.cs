@@ -87,7 +87,7 @@ namespace PRIVARA.ViewModels
                     foreach (var d in allDecks)
                     {
                         // Plant and Facility also take decks of type 14 or 15 from any category.
-                        if (d.StreamCategoryId == (int) pStreamType || ((d.DeckTypeId == 15 || d.DeckTypeId == 14) && (pStreamType == StreamTypeEnum.Rev || pStreamType == StreamTypeEnum.Exp)))
+                        if (d.StreamCategoryId == (int) pStreamType || ((d.DeckTypeId == (int)DeckTypesEnum.Deck_Add_Escalation || d.DeckTypeId == (int)DeckTypesEnum.Deck_Percent_Escalation) && (pStreamType == StreamTypeEnum.Rev || pStreamType == StreamTypeEnum.Exp)))
                         {
                             _defaultDecks.Add(d);
                         }

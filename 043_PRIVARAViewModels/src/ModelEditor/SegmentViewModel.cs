@@ -391,7 +391,7 @@ namespace PRIVARA.ViewModels.ModelEditor
     /// <summary>
     /// Gets a status whether the parental deck type is Energy Factor
     /// </summary>
-    public bool IsEnergyFactorDeck { get { return Model.DeckTypesId == 8; } }
+    public bool IsEnergyFactorDeck { get { return Model.DeckTypesId == (int)DeckTypesEnum.Deck_Energy_Factor; } }
 
     /// <see cref="IsEnergyFactor"/>
     private bool _isEnergyFactor;
