@@ -298,7 +298,7 @@ namespace PRIVARA.ViewModels
         switch (tab)
         {
           case 0:
-            if (corpProductCl.CorpProductId == 10 || corpProductCl.TypeOf == 5 || corpProductCl.TypeOf == 4 || corpProductCl.TypeOf == 9)
+            if (corpProductCl.CorpProductId == 10 || corpProductCl.TypeOf == (int)Product_TypesEnum.Cash || corpProductCl.TypeOf == (int)Product_TypesEnum.TestProduct || corpProductCl.TypeOf == (int)Product_TypesEnum.ReferenceLine)
               corpProductCl.IsEnabled = false;
             else
               corpProductCl.IsEnabled = true;
@@ -307,7 +307,7 @@ namespace PRIVARA.ViewModels
             corpProductCl.IsEnabled = true;
             continue;
           case 2:
-            if (corpProductCl.CorpProductId == 10 || corpProductCl.TypeOf != 1 && corpProductCl.TypeOf != 0)
+            if (corpProductCl.CorpProductId == 10 || corpProductCl.TypeOf != (int)Product_TypesEnum.Non_Gas && corpProductCl.TypeOf != (int)Product_TypesEnum.Gas)
               corpProductCl.IsEnabled = false;
             else
               corpProductCl.IsEnabled = true;

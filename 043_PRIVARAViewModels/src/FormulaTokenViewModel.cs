@@ -175,10 +175,10 @@ namespace PRIVARA.ViewModels
                     CorpProductCl row in
                         corpProd.WorkList.Where(
                             wl =>
-                                wl.TypeOf != 5 && wl.TypeOf != 4 && wl.CorpProductId > 0 && (wl.CorpProductId < 20000 ||
+                                wl.TypeOf != (int)Product_TypesEnum.Cash && wl.TypeOf != (int)Product_TypesEnum.TestProduct && wl.CorpProductId > 0 && (wl.CorpProductId < 20000 ||
                                                                                              wl.CorpProductId > 39999)))
                 {
-                    if (row.TypeOf == 6) continue;
+                    if (row.TypeOf == (int)Product_TypesEnum.Pseudo) continue;
 
                     // A slash becomes # and spaces become underscores, so "Gas/Oil Mix" turns into
                     // Gas#Oil_Mix for both the display and the token.
