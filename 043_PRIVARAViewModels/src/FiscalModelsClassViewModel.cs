@@ -2898,7 +2898,7 @@ namespace PRIVARA.ViewModels
                 CorpProductId = sourceAvailableCashFormula.CorpProductId,
                 Label = sourceAvailableCashFormula.Label,
                 ReportStream = -1,
-                ReportProduct = -3,
+                ReportProduct = CorpProductCl.ReferenceId,
                 Dirty = RecordStatus.Insert
             };
         }

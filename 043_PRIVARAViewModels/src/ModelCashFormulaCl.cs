@@ -198,7 +198,7 @@ namespace PRIVARA.ViewModels
                 _workStruc.ReportProduct = value;
                 // Report product -3 has no stream, so the stream is reset to -1, which also turns
                 // the display-unit choice on.
-                if(_workStruc.ReportProduct == -3)
+                if(_workStruc.ReportProduct == CorpProductCl.ReferenceId)
                 {
                     _workStruc.ReportStream = -1;
                 }
@@ -219,12 +219,12 @@ namespace PRIVARA.ViewModels
         {
             // -2 shows the investment selector and -3 shows neither; all other products use a
             // stream.
-            get { return this.ReportProduct != -2 && this.ReportProduct != -3; }
+            get { return this.ReportProduct != CorpProductCl.InvestmentId && this.ReportProduct != CorpProductCl.ReferenceId; }
         }
 
         public bool ShowInvestmentComboBox
         {
-            get { return this.ReportProduct == -2; }
+            get { return this.ReportProduct == CorpProductCl.InvestmentId; }
         }
 
         #endregion

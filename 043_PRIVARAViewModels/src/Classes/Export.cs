@@ -624,11 +624,11 @@ namespace PRIVARA.ViewModels.Classes
                 // ReportProduct -3 and -2 are exported as the fixed labels "Reference" and
                 // "Investment". Any other value is resolved to a product label, so the file holds
                 // labels, not ids.
-                if (formula.ReportProduct == -3)
+                if (formula.ReportProduct == CorpProductCl.ReferenceId)
                 {
                     row.SetField(12, "Reference");
                 }
-                else if (formula.ReportProduct == -2)
+                else if (formula.ReportProduct == CorpProductCl.InvestmentId)
                 {
                     row.SetField(12, "Investment");
                 }

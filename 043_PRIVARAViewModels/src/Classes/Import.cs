@@ -900,11 +900,11 @@ namespace PRIVARA.ViewModels.Classes
                     // and -2. Any other label resolves to, or creates, a product.
                     if (retVal.ProdcutLabel.ToUpper() == "REFERENCE")
                     {
-                        retVal.ReportProduct = -3;
+                        retVal.ReportProduct = CorpProductCl.ReferenceId;
                     }
                     else if (retVal.ProdcutLabel.ToUpper() == "INVESTMENT")
                     {
-                        retVal.ReportProduct = -2;
+                        retVal.ReportProduct = CorpProductCl.InvestmentId;
                     }
                     else
                     {
@@ -939,7 +939,7 @@ namespace PRIVARA.ViewModels.Classes
                     {
                         retVal.ReportStream = 0;
                         retVal.ProdcutLabel = "Reference";
-                        retVal.ReportProduct = -3;
+                        retVal.ReportProduct = CorpProductCl.ReferenceId;
                     }
                 }
                 if (CompareOrdinal(c.ColumnName, "SumAcrossCases") == 0)
