@@ -786,16 +786,16 @@ namespace PRIVARA.ViewModels.GroupEconomics
                 // picked from their fields.
                 switch (_newGroupEconomicsType.EnumValue)
                 {
-                    case 20:
+                    case SimpleSumPlotTypeValue:
                         caseTypeOption = _sumPlotCaseTypeOption;
                         break;
-                    case 23:
+                    case NormalizedCurveTypeValue:
                         caseTypeOption = _normCurveCaseTypeOption;
                         break;
-                    case 0:
+                    case IndividualTypeValue:
                         caseTypeOption = _standardCaseTypeOption;
                         break;
-                    case 25:
+                    case WaterFlood:
                         caseTypeOption = _waterfloodCaseTypeOption;
                         break;
                     default:
@@ -1012,7 +1012,7 @@ namespace PRIVARA.ViewModels.GroupEconomics
 
             // Type 0 (standard) never accepts dropped cases. The same holds when no type is
             // selected.
-            return SelectedGroupEconomicsType != null && SelectedGroupEconomicsType.Data.EnumValue != 0;
+            return SelectedGroupEconomicsType != null && SelectedGroupEconomicsType.Data.EnumValue != IndividualTypeValue;
         }
 
         /// <summary>
@@ -1255,7 +1255,7 @@ namespace PRIVARA.ViewModels.GroupEconomics
             CaseTypes.Remove(_sumPlotCaseTypeOption);
             _normCurveCaseTypeOption = CaseTypes.First(ct => ct.Data.EnumValue == NormalizedCurveTypeValue);
             CaseTypes.Remove(_normCurveCaseTypeOption);
-            _standardCaseTypeOption = CaseTypes.First(ct => ct.Data.EnumValue == 0);
+            _standardCaseTypeOption = CaseTypes.First(ct => ct.Data.EnumValue == IndividualTypeValue);
             CaseTypes.Remove(_standardCaseTypeOption);
             _waterfloodCaseTypeOption = CaseTypes.First(ct => ct.Data.EnumValue == WaterFlood);
             CaseTypes.Remove(_waterfloodCaseTypeOption);
@@ -1297,11 +1297,11 @@ namespace PRIVARA.ViewModels.GroupEconomics
             var sortedCaseTypes = new List<GroupCaseOption>();
 
             // case types are *hard-coded* to be 0 (standard) 20 (sum plot) 23 (normalized curve) and 1 (unit case)
-            var standardCase = options.FirstOrDefault(option => option.EnumValue == 0);
+            var standardCase = options.FirstOrDefault(option => option.EnumValue == IndividualTypeValue);
             if (standardCase != null)
                 sortedCaseTypes.Add(standardCase);
 
-            var unitCase = options.FirstOrDefault(option => option.EnumValue == 1);
+            var unitCase = options.FirstOrDefault(option => option.EnumValue == UnitCaseTypeValue);
             if (unitCase != null)
                 sortedCaseTypes.Add(unitCase);
 
@@ -1309,7 +1309,7 @@ namespace PRIVARA.ViewModels.GroupEconomics
 
             var returnValue = new ObservableCollection<UiGroupCaseOption>();
 
-            var sortedTypeDisplay = sortedCaseTypes.FirstOrDefault(c => c.EnumValue == 0 || c.Label == "Standard Case");
+            var sortedTypeDisplay = sortedCaseTypes.FirstOrDefault(c => c.EnumValue == IndividualTypeValue || c.Label == "Standard Case");
             if (sortedTypeDisplay != null)
                 returnValue.Add(new UiGroupCaseOption(UIResources.StandardCase, sortedTypeDisplay));
 
@@ -1321,7 +1321,7 @@ namespace PRIVARA.ViewModels.GroupEconomics
             if (sortedTypeDisplay != null)
                 returnValue.Add(new UiGroupCaseOption(UIResources.NormalizedCurve, sortedTypeDisplay));
 
-            sortedTypeDisplay = sortedCaseTypes.FirstOrDefault(c => c.EnumValue == 1 || c.Label == "Unit Case");
+            sortedTypeDisplay = sortedCaseTypes.FirstOrDefault(c => c.EnumValue == UnitCaseTypeValue || c.Label == "Unit Case");
             if (sortedTypeDisplay != null)
                 returnValue.Add(new UiGroupCaseOption(UIResources.UnitCase, sortedTypeDisplay));
 
