@@ -29,6 +29,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Windows.Threading;
 using PRIVARA.PhdSql.CaseList.ReportGroups;
+using PRIVARA.PhdSql.Tables;
 
 namespace PRIVARA.ViewModels
 {
@@ -964,7 +965,7 @@ namespace PRIVARA.ViewModels
                         // Only a row with Flags equal to 23 changes which of lateral length and
                         // proppant can be edited. Other rows leave the current settings alone. A
                         // normalization value outside the three cases also leaves them alone.
-                        if (flagVal is int && (int)flagVal == 23)
+                        if (flagVal is int && (int)flagVal == (int)GroupTypesEnum.NormalizedCurve)
                         {
                             var normMethod = _prospectsClass.GetNormalizedOnEnum(Convert.ToInt32(row["CaseCaseId"]), 1);
                             switch (normMethod)
@@ -1000,7 +1001,7 @@ namespace PRIVARA.ViewModels
                         if (string.IsNullOrEmpty(prospSeries.SuccessCaseLabel))
                         {
                             var flagVal = row["Flags"];
-                            if (flagVal is int && (int)flagVal == 23)
+                            if (flagVal is int && (int)flagVal == (int)GroupTypesEnum.NormalizedCurve)
                             {
                                 var normMethod = _prospectsClass.GetNormalizedOnEnum(Convert.ToInt32(row["CaseCaseId"]), 1);
                                 switch (normMethod)
@@ -1042,7 +1043,7 @@ namespace PRIVARA.ViewModels
                         if (string.IsNullOrEmpty(prospSeries.SuccessCaseLabel))
                         {
                             var flagVal = firstRow["Flags"];
-                            if (flagVal is int && (int)flagVal == 23)
+                            if (flagVal is int && (int)flagVal == (int)GroupTypesEnum.NormalizedCurve)
                             {
                                 var normMethod = _prospectsClass.GetNormalizedOnEnum(Convert.ToInt32(firstRow["CaseCaseId"]), 1);
                                 switch (normMethod)

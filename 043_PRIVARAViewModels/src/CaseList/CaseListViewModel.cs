@@ -2599,7 +2599,7 @@ namespace PRIVARA.ViewModels.CaseList
                 }
                 // Clearing Flags to 0 marks the row as a general case again, which IsGroupCase and
                 // IsRecompletionOrIncrementalCase both read as not special.
-                row["Flags"] = 0;
+                row["Flags"] = (int)GroupTypesEnum.General;
             }
         }
 
@@ -2619,7 +2619,7 @@ namespace PRIVARA.ViewModels.CaseList
                         EventMgr.Fire("CaseList_CurrentCaseListDataUpdated", this
                         , new PhdEventArgs<DataRow>("Case List Data Updated", row));
                     }
-                    row["Flags"] = 0;
+                    row["Flags"] = (int)GroupTypesEnum.General;
                 }
             }
         }
