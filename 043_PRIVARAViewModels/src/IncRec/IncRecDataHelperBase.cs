@@ -243,7 +243,7 @@ namespace PRIVARA.ViewModels.IncRec
         {
             // Only base cases (LinkLevel 3) are passed; the table call is expected to take their
             // children with them.
-            var rows = _flatCases.Where(flatCase => flatCase.LinkLevel == 3).Select(flatCase => flatCase.Row).ToArray();
+            var rows = _flatCases.Where(flatCase => flatCase.LinkLevel == IncRecConstants.BaseLinkLevel).Select(flatCase => flatCase.Row).ToArray();
             StartOperation(DeleteModificationKey);
             Data.DeleteCases(rows);
             EndOperation(DeleteModificationKey);
@@ -280,7 +280,7 @@ namespace PRIVARA.ViewModels.IncRec
             var index = _flatCases.IndexOf(viewModel);
 
             // Level 3 is the outermost level, so a base case cannot be outdented.
-            return index != -1 && viewModel.LinkLevel != 3;
+            return index != -1 && viewModel.LinkLevel != IncRecConstants.BaseLinkLevel;
         }
 
         public bool CaseIsParentOf(T viewModelToCheck, T childViewModel)

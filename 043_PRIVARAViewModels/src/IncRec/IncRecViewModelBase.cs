@@ -190,7 +190,7 @@ namespace PRIVARA.ViewModels.IncRec
                 // with its own name. A child row gets the child text with its parent's name. A
                 // childless level 3 row gets the single case text.
                 bool hasChildRows = parameter.ChildRows != null && parameter.ChildRows.Count > 0;
-                bool isNotLinkLevel3 = parameter.LinkLevel != 3;
+                bool isNotLinkLevel3 = parameter.LinkLevel != IncRecConstants.BaseLinkLevel;
 
                 string caseName;
                 string message;
@@ -657,7 +657,7 @@ namespace PRIVARA.ViewModels.IncRec
                 // ObservableCollection raises the event after the change, which gives that.
                 foreach (T newItem in e.NewItems)
                 {
-                    if (newItem.LinkLevel == 3)
+                    if (newItem.LinkLevel == IncRecConstants.BaseLinkLevel)
                     {
                         // This has no parent
                         newItem.Parent = null;

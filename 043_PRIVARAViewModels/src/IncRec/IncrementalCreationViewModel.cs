@@ -561,7 +561,7 @@ namespace PRIVARA.ViewModels.IncRec
         /// <summary>
         /// LinkLevel 3 marks the base case.
         /// </summary>
-        public bool IsBaseCase => LinkLevel == 3;
+        public bool IsBaseCase => LinkLevel == IncRecConstants.BaseLinkLevel;
 
         /// <summary>
         /// A row counts as current when it is the open case or any descendant is, so a change on an

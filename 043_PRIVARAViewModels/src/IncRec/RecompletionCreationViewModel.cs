@@ -333,7 +333,7 @@ namespace PRIVARA.ViewModels.IncRec
 		public bool IsFromSelectAll { get; set; }
 		public bool IsBaseCase
 		{
-			get { return LinkLevel == 3; }
+			get { return LinkLevel == IncRecConstants.BaseLinkLevel; }
 		}
 		public bool IsCurrentCase
 		{

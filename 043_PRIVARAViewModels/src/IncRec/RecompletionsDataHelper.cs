@@ -147,7 +147,7 @@ namespace PRIVARA.ViewModels.IncRec
         public override void DeleteAllCases()
         {
             // Only rows at link level 3 are passed to the delete.
-            var rowsToDelete = _flatCases.Where(flatCase => flatCase.LinkLevel == 3).Select(flatCase => flatCase.Row)
+            var rowsToDelete = _flatCases.Where(flatCase => flatCase.LinkLevel == IncRecConstants.BaseLinkLevel).Select(flatCase => flatCase.Row)
                 .ToArray();
 
             StartOperation(DeleteModificationKey);

@@ -132,7 +132,7 @@ namespace PRIVARA.ViewModels.IncRec
 
             //when a case's link level gets changed from 3 to anything else, we need to go into
             // editmode for its offset column
-            if (viewModel.LastLinkLevel != 3 || viewModel.LinkLevel == 3)
+            if (viewModel.LastLinkLevel != IncRecConstants.BaseLinkLevel || viewModel.LinkLevel == IncRecConstants.BaseLinkLevel)
                 return;
 
             // Deferred through the dispatcher so the edit starts after the link-level change has

@@ -133,7 +133,7 @@ namespace PRIVARA.ViewModels.RiskTree
             }
 
             // Editing starts only when a case leaves link level 3, not when it enters it.
-            if (viewModel.LastLinkLevel == 3 && viewModel.LinkLevel != 3)
+            if (viewModel.LastLinkLevel == IncRecConstants.BaseLinkLevel && viewModel.LinkLevel != IncRecConstants.BaseLinkLevel)
             {
                 // The assignment is queued on the dispatcher so it runs after the current
                 // link-level change has finished.
