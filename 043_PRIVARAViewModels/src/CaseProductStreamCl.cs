@@ -475,7 +475,7 @@ namespace PRIVARA.ViewModels
             GridId = Guid.NewGuid();
 
             // The sentinel -1 means no stream type has been set yet.
-            StreamType = -1;
+            StreamType = (int)StreamTypeEnum.None;
         }
 
         /// <summary>

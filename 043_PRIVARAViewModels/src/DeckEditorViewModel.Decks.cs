@@ -271,16 +271,16 @@ namespace PRIVARA.ViewModels
             // stream type gets 0, meaning no qualifier.
             switch (parentStream.StreamType)
             {
-                case 2:
+                case (int)StreamTypeEnum.Rev:
                     newModelDeck.CorpQualfierTypesId = (int)CorpQualifierTypeEnum.Prices;
                     break;
 
-                case 3:
+                case (int)StreamTypeEnum.Exp:
                     newModelDeck.CorpQualfierTypesId = (int)CorpQualifierTypeEnum.Expenses;
                     break;
 
                 default:
-                    newModelDeck.CorpQualfierTypesId = 0; // no qualifier
+                    newModelDeck.CorpQualfierTypesId = (int)CorpQualifierTypeEnum.None; // no qualifier
                     break;
             }
             newModelDeck.Initialize();
