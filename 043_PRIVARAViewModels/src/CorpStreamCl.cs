@@ -102,7 +102,7 @@ namespace PRIVARA.ViewModels
                 _workStruc.NetInterest = (int)value;
 
                 //We need to auto-set the Escalation interest here
-                _workStruc.ECLInterest = (_workStruc.NetInterest == 3 ? 4 : 1);
+                _workStruc.ECLInterest = (_workStruc.NetInterest == (int)Ownership_InterestEnum.Own_Ri ? 4 : 1);
 
                 RaisePropertyChanged("NetInterest");
                 Dirty = RecordStatus.Change;

@@ -3616,9 +3616,9 @@ namespace PRIVARA.ViewModels
                 {
                     _interestList = new SortableObservableCollection<InterestCl>
                                         {
-                                            new InterestCl { Description = "8/8", InterestId = 1 },
-                                            new InterestCl { Description = "WI", InterestId = 2 },
-                                            new InterestCl { Description = "Net", InterestId = 3 }
+                                            new InterestCl { Description = "8/8", InterestId = (int)Ownership_InterestEnum.OWN_8_8 },
+                                            new InterestCl { Description = "WI", InterestId = (int)Ownership_InterestEnum.Own_WI },
+                                            new InterestCl { Description = "Net", InterestId = (int)Ownership_InterestEnum.Own_Ri }
                                         };
                 }
 
