@@ -313,7 +313,7 @@ namespace PRIVARA.ViewModels
         /// <summary>
         /// Id 1 is the Daily entry in the type lists, so forecast checks are hidden for Daily rows.
         /// </summary>
-        public bool ShowForecastChecks => _workStruc.ProdType != 1;
+        public bool ShowForecastChecks => _workStruc.ProdType != (int)GraphProdTypeEnum.DailySched;
         
         public bool HasStreams
         {
