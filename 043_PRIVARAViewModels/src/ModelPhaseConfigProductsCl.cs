@@ -323,7 +323,7 @@ namespace PRIVARA.ViewModels
       {
         // The formula editor is offered when ProjectionBasis is 3 or HistoryBasis is 2, so both
         // setters raise IsEditFormulaButtonVisible.
-        return (ProjectionBasis == 3 || HistoryBasis == 2);
+        return (ProjectionBasis == (int)ProjectionBasisEnum.Formula || HistoryBasis == (int)History_BasisEnum.Hist_Form);
       }
     }
 
