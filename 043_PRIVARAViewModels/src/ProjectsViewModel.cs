@@ -289,7 +289,7 @@ namespace PRIVARA.ViewModels
 
             // Status 0 is compared as a number, so only a project at that value becomes Dirty.
             // Other states, such as Insert, are kept.
-            if (SelectedProject?.Status == 0)
+            if (SelectedProject?.Status == RecordStatus.Clean)
             {
                 SelectedProject.Status = RecordStatus.Change;
             }
@@ -329,7 +329,7 @@ namespace PRIVARA.ViewModels
                 return;
             }
 
-            if (SelectedProject?.Status == 0)
+            if (SelectedProject?.Status == RecordStatus.Clean)
             {
                 SelectedProject.Status = RecordStatus.Change;
             }
