@@ -895,7 +895,7 @@ namespace PRIVARA.ViewModels.SortFilter.Data
             {
                 Label = newLabel == "" ? filter.Label.GetUniqueLabel(currentLabels, " Copy {0}", 60) : newLabel,
                 GroupLabel = filter.GroupLabel,
-                ProtectionLevel = (int)filter.ProtectionLevel == -1 ? ProtectionLevels.Public : ProtectionLevels.Private,
+                ProtectionLevel = (int)filter.ProtectionLevel == (int)ProtectionLevels.PRIVARA ? ProtectionLevels.Public : ProtectionLevels.Private,
                 UserId = CurrentUserClass.Instance.CurrentUserId,
                 FilterId = -1,
                 C_ListFilterId = -1,
