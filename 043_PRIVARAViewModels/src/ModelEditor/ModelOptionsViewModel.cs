@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
 
+using PRIVARA.Common;
 using PRIVARA.Core;
 
 namespace PRIVARA.ViewModels.ModelEditor
@@ -155,7 +156,7 @@ namespace PRIVARA.ViewModels.ModelEditor
         // An action with key 2 disables both the currency and unit drop downs; any other key
         // enables them. The enable flags are reset on every assignment, including the reselection
         // done by Clone.
-        EnableCurrency = EnableUnit = (value.Key != 2);
+        EnableCurrency = EnableUnit = (value.Key != (int)Deck_ActionsEnum.Deck_Pct);
         IsDirty = true;
       }
     }
