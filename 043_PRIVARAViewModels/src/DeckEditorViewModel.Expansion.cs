@@ -434,7 +434,7 @@ namespace PRIVARA.ViewModels
         {
             var expandedItems = new ObservableCollection<object>();
             int currentCaseId = CurrentCaseCl.Instance.CaseId;
-            if (_loadedCaseId == -1)
+            if (_loadedCaseId == DefaultNoCurrentCaseId)
             {
                 expandedItems = GetDefaultExpandedItems(CaseProductStreamList);
             }
