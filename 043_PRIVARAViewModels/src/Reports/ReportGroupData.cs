@@ -54,7 +54,7 @@ namespace PRIVARA.ViewModels.Reports
         public void LoadCases(DataRowView group)
         {
             // Column 0 of a group row holds its integer id.
-            int groupId = (int)group[0];
+            int groupId = (int)group[ReportGroupColumnId];
             _reportGroupData.LoadCase(groupId);
         }
 
@@ -97,7 +97,7 @@ namespace PRIVARA.ViewModels.Reports
             var groupTable = _reportGroupData.RptGroupBlindTable;
             var row = groupTable.NewRow();
             // Id -1 marks a group that has not been saved yet.
-            row[0] = -1;
+            row[ReportGroupColumnId] = -1;
             row[ReportGroupUiConst.ReportGroupLabelColLbl] = GetNewLabel();
             // -2 means the group may hold cases but has none yet: GroupCanHaveCases accepts values
             // >= -2, and GroupHasCases requires > -2.
@@ -334,7 +334,7 @@ namespace PRIVARA.ViewModels.Reports
                 return -1;
             // A detached row (a new row before it is added) has no readable values, so it gets -1
             // instead.
-            if (row.RowState != DataRowState.Detached && int.TryParse(row[0].ToString(), out int gId))
+            if (row.RowState != DataRowState.Detached && int.TryParse(row[ReportGroupColumnId].ToString(), out int gId))
             {
                 return gId;
             }
