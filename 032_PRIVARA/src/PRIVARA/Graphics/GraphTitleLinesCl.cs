@@ -317,31 +317,31 @@ namespace PRIVARA.Graphics
             // since C# rejects duplicate case labels.
             switch (titleCode)
             {
-                case 1:     // Case Name
+                case (int)GraphTitleCodeEnum.CaseName:     // Case Name
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelCaseName;
                     groupId = TitleGrpEnum.GenInfo;
                     break;
-                case 2:     // Operator
+                case (int)GraphTitleCodeEnum.OperatorName:     // Operator
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelOperator;
                     groupId = TitleGrpEnum.GenInfo;
                     break;
-                case 3:     // County,State
+                case (int)GraphTitleCodeEnum.CountyState:     // County,State
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelCountyState;
                     groupId = TitleGrpEnum.GenInfo;
                     break;
-                case 4:     // Case Major Phase
+                case (int)GraphTitleCodeEnum.CaseMajorPhaseProductName:     // Case Major Phase
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelCaseMajorPhase;
                     groupId = TitleGrpEnum.GenInfo;
                     break;
-                case 81:     // Projection Major Phase
+                case (int)GraphTitleCodeEnum.MajorPhaseProduct:     // Projection Major Phase
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelMajorPhase;
                     groupId = TitleGrpEnum.Projection;
                     break;
-                case 5:     // Field
+                case (int)GraphTitleCodeEnum.FieldName:     // Field
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelField;
                     groupId = TitleGrpEnum.GenInfo;
                     break;
-                case 6:     // Reservoir
+                case (int)GraphTitleCodeEnum.ReservoirName:     // Reservoir
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelReservoir;
                     groupId = TitleGrpEnum.GenInfo;
                     break;
@@ -361,24 +361,24 @@ namespace PRIVARA.Graphics
                     return false;
                 case 14:     // coretitle4  - feature removed
                     return false;
-                case 15:    // Case Class
+                case (int)GraphTitleCodeEnum.RsvClass:    // Case Class
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelClass;
                     groupId = TitleGrpEnum.GenInfo;
                     break;
-                case 16:    // Case Category
+                case (int)GraphTitleCodeEnum.PDPCat:    // Case Category
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelCategory;
                     groupId = TitleGrpEnum.GenInfo;
                     break;
-                case 17:    // WellCount
+                case (int)GraphTitleCodeEnum.WellName:    // WellCount
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelWell;
                     groupId = TitleGrpEnum.GenInfo;
                     break;
 
-                case 18:    // PrintDate
+                case (int)GraphTitleCodeEnum.PrintDate:    // PrintDate
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelPrintDate;
                     groupId = TitleGrpEnum.GenInfo;
                     break;
-                case 19:    // Project Description
+                case (int)GraphTitleCodeEnum.ProjectDescr:    // Project Description
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelProjectDescr;
                     groupId = TitleGrpEnum.GenInfo;
                     break;
@@ -394,27 +394,27 @@ namespace PRIVARA.Graphics
                     return false;
                 case 24:    // PriceProjSet
                     return false;
-                case 25:    // Working Interest
+                case (int)GraphTitleCodeEnum.WorkingInterest:    // Working Interest
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelWorkingInterest;
                     groupId = TitleGrpEnum.GenInfo;
                     break;
-                case 26:    // Revenue Interest
+                case (int)GraphTitleCodeEnum.RevenueInterest:    // Revenue Interest
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelRevenueInterest;
                     groupId = TitleGrpEnum.GenInfo;
                     break;
-                case 27:    // PerfProj Method
+                case (int)GraphTitleCodeEnum.QualifierName:    // PerfProj Method
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelQualifier;
                     groupId = TitleGrpEnum.Projection;
                     break;
-                case 28:    // Disc Value(money)
+                case (int)GraphTitleCodeEnum.DiscValue:    // Disc Value(money)
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelDiscValue;
                     groupId = TitleGrpEnum.Economics;
                     break;
-                case 29:    // NonDisc Val(money)
+                case (int)GraphTitleCodeEnum.NonDiscValue:    // NonDisc Val(money)
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelNonDiscValue;
                     groupId = TitleGrpEnum.Economics;
                     break;
-                case 30:    // Disc Rate
+                case (int)GraphTitleCodeEnum.DiscountRate:    // Disc Rate
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelDiscRate;
                     groupId = TitleGrpEnum.Economics;
                     break;
@@ -426,37 +426,37 @@ namespace PRIVARA.Graphics
                     return false;
                 case 34:    // Expense Base
                     return false;
-                case 35:    // projection class
+                case (int)GraphTitleCodeEnum.ProductionCategory:    // projection class
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelRsvClassCat;
                     groupId = TitleGrpEnum.Reserves;
                     break;
-                case 36:    // well type
+                case (int)GraphTitleCodeEnum.WellType:    // well type
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelWellType;
                     groupId = TitleGrpEnum.GenInfo;
                     break;
                 case 37:    // coretitle5
                     return false;
-                case 38:     // total depth
+                case (int)GraphTitleCodeEnum.TotalDepth:     // total depth
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelTotalDepth;
                     groupId = TitleGrpEnum.GenInfo;
                     break;
-                case 39:    // Case Type
+                case (int)GraphTitleCodeEnum.CaseType:    // Case Type
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelCaseType;
                     groupId = TitleGrpEnum.GenInfo;
                     break;
-                case 40:    // IRR
+                case (int)GraphTitleCodeEnum.InternalRateOfReturn:    // IRR
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelIROR;
                     groupId = TitleGrpEnum.Economics;
                     break;
-                case 41:    // ROI
+                case (int)GraphTitleCodeEnum.DiscountedROI:    // ROI
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelROI;
                     groupId = TitleGrpEnum.Economics;
                     break;
-                case 42:    // ROIND
+                case (int)GraphTitleCodeEnum.UndiscountedROI:    // ROIND
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelROIND;
                     groupId = TitleGrpEnum.Economics;
                     break;
-                case 43:    // Years to Payout
+                case (int)GraphTitleCodeEnum.YearsToPayout:    // Years to Payout
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelYearsToPayout;
                     groupId = TitleGrpEnum.Economics;
                     break;
@@ -468,305 +468,305 @@ namespace PRIVARA.Graphics
                     return false;
                 case 47:    // Orig Price Deck
                     return false;
-                case 48:    // Economic Life
+                case (int)GraphTitleCodeEnum.LifeRemYears:    // Economic Life
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelEcoLifeRem;
                     groupId = TitleGrpEnum.Economics;
                     break;
-                case 49:     // SOP
+                case (int)GraphTitleCodeEnum.MajPhaseSOP:     // SOP
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelSOP;
                     groupId = TitleGrpEnum.Reserves;
                     break;
-                case 50:     // EOP
+                case (int)GraphTitleCodeEnum.MajPhaseEOP:     // EOP
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelEOP;
                     groupId = TitleGrpEnum.Reserves;
                     break;
-                case 51:   // county
+                case (int)GraphTitleCodeEnum.County:   // county
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelCounty;
                     groupId = TitleGrpEnum.GenInfo;
                     break;
-                case 52:   // state
+                case (int)GraphTitleCodeEnum.State:   // state
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelState;
                     groupId = TitleGrpEnum.GenInfo;
                     break;
-                case 53:   // country
+                case (int)GraphTitleCodeEnum.Country:   // country
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelCountry;
                     groupId = TitleGrpEnum.GenInfo;
                     break;
-                case 54:   // location
+                case (int)GraphTitleCodeEnum.Location:   // location
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelLocation;
                     groupId = TitleGrpEnum.GenInfo;
                     break;
-                case 55:   // gas gather
+                case (int)GraphTitleCodeEnum.GasGatherer:   // gas gather
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelGasGather;
                     groupId = TitleGrpEnum.GenInfo;
                     break;
-                case 56:   // oil gather
+                case (int)GraphTitleCodeEnum.OilGatherer:   // oil gather
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelOilGather;
                     groupId = TitleGrpEnum.GenInfo;
                     break;
-                case 57:   // data source
+                case (int)GraphTitleCodeEnum.DataSource:   // data source
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelDataSource;
                     groupId = TitleGrpEnum.GenInfo;
                     break;
-                case 58:    // Economic Life
+                case (int)GraphTitleCodeEnum.LifeTotalYears:    // Economic Life
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelEcoLifeTot;
                     groupId = TitleGrpEnum.Economics;
                     break;
                 // RESERVES
-                case 59:    // GAS ECOEUR
+                case (int)GraphTitleCodeEnum.GasEcoEUR:    // GAS ECOEUR
                     titleStr = PRIVARA.Graphics.Properties.Resources.GasEcoEUR;
                     groupId = TitleGrpEnum.Reserves;
                     break;
-                case 60:    // GAS FIRST PROD
+                case (int)GraphTitleCodeEnum.GasFirstProdDate:    // GAS FIRST PROD
                     titleStr = PRIVARA.Graphics.Properties.Resources.GasFirstProdDate;
                     groupId = TitleGrpEnum.Reserves;
                     break;
-                case 61:    // GAS REMRES
+                case (int)GraphTitleCodeEnum.GasRemReserves:    // GAS REMRES
                     titleStr = PRIVARA.Graphics.Properties.Resources.GasRemReserves;
                     groupId = TitleGrpEnum.Reserves;
                     break;
-                case 62:    // GAS TECHEUR
+                case (int)GraphTitleCodeEnum.GasTechEUR:    // GAS TECHEUR
                     titleStr = PRIVARA.Graphics.Properties.Resources.GasTechEUR;
                     groupId = TitleGrpEnum.Reserves;
                     break;
-                case 63:    // NGL ECOEUR
+                case (int)GraphTitleCodeEnum.NGLEcoEUR:    // NGL ECOEUR
                     titleStr = PRIVARA.Graphics.Properties.Resources.NGLEcoEUR;
                     groupId = TitleGrpEnum.Reserves;
                     break;
-                case 64:    // NGL FIRST PROD
+                case (int)GraphTitleCodeEnum.NGLFirstProdDate:    // NGL FIRST PROD
                     titleStr = PRIVARA.Graphics.Properties.Resources.NGLFirstProdDate;
                     groupId = TitleGrpEnum.Reserves;
                     break;
-                case 65:    // NGL REM
+                case (int)GraphTitleCodeEnum.NGLRemReserves:    // NGL REM
                     titleStr = PRIVARA.Graphics.Properties.Resources.NGLRemReserves;
                     groupId = TitleGrpEnum.Reserves;
                     break;
-                case 66:    // NGL TECHEUR
+                case (int)GraphTitleCodeEnum.NGLTechEUR:    // NGL TECHEUR
                     titleStr = PRIVARA.Graphics.Properties.Resources.NGLTechEUR;
                     groupId = TitleGrpEnum.Reserves;
                     break;
-                case 67:    // OIL ECOEUR
+                case (int)GraphTitleCodeEnum.OilEcoEUR:    // OIL ECOEUR
                     titleStr = PRIVARA.Graphics.Properties.Resources.OilEcoEUR;
                     groupId = TitleGrpEnum.Reserves;
                     break;
-                case 68:    // OIL FIRST PROD
+                case (int)GraphTitleCodeEnum.OilFirstProdDate:    // OIL FIRST PROD
                     titleStr = PRIVARA.Graphics.Properties.Resources.OilFirstProdDate;
                     groupId = TitleGrpEnum.Reserves;
                     break;
-                case 69:    // OIL REM
+                case (int)GraphTitleCodeEnum.OilRemReserves:    // OIL REM
                     titleStr = PRIVARA.Graphics.Properties.Resources.OilRemReserves;
                     groupId = TitleGrpEnum.Reserves;
                     break;
-                case 70:    // OIL TECHEUR
+                case (int)GraphTitleCodeEnum.OilTechEUR:    // OIL TECHEUR
                     titleStr = PRIVARA.Graphics.Properties.Resources.OilTechEUR;
                     groupId = TitleGrpEnum.Reserves;
                     break;
                 // projection
-                case 71:    // GAS DECLINE
+                case (int)GraphTitleCodeEnum.GasRptDateDecline:    // GAS DECLINE
                     titleStr = PRIVARA.Graphics.Properties.Resources.GasRptDateDecline;
                     groupId = TitleGrpEnum.Projection;
                     break;
-                case 72:    // GAS QI
+                case (int)GraphTitleCodeEnum.GasRptDateQi:    // GAS QI
                     titleStr = PRIVARA.Graphics.Properties.Resources.GasRptDateQi;
                     groupId = TitleGrpEnum.Projection;
                     break;
-                case 73:    // GAS B
+                case (int)GraphTitleCodeEnum.GasRptDateBFactor:    // GAS B
                     titleStr = PRIVARA.Graphics.Properties.Resources.GasRptDateBFactor;
                     groupId = TitleGrpEnum.Projection;
                     break;
-                case 74:    // OIL DECLINE
+                case (int)GraphTitleCodeEnum.OilRptDateDecline:    // OIL DECLINE
                     titleStr = PRIVARA.Graphics.Properties.Resources.OilRptDateDecline;
                     groupId = TitleGrpEnum.Projection;
                     break;
-                case 75:    // OIL QI
+                case (int)GraphTitleCodeEnum.OilRptDateQi:    // OIL QI
                     titleStr = PRIVARA.Graphics.Properties.Resources.OilRptDateQi;
                     groupId = TitleGrpEnum.Projection;
                     break;
-                case 76:    // OIL B
+                case (int)GraphTitleCodeEnum.OilRptDateBFactor:    // OIL B
                     titleStr = PRIVARA.Graphics.Properties.Resources.OilRptDateBFactor;
                     groupId = TitleGrpEnum.Projection;
                     break;
-                case 77:    // NGL DECLINE
+                case (int)GraphTitleCodeEnum.NGLRptDateDecline:    // NGL DECLINE
                     titleStr = PRIVARA.Graphics.Properties.Resources.NGLRptDateDecline;
                     groupId = TitleGrpEnum.Projection;
                     break;
-                case 78:    // NGL QI
+                case (int)GraphTitleCodeEnum.NGLRptDateQi:    // NGL QI
                     titleStr = PRIVARA.Graphics.Properties.Resources.NGLRptDateQi;
                     groupId = TitleGrpEnum.Projection;
                     break;
-                case 79:    // NGL B
+                case (int)GraphTitleCodeEnum.NGLRptDateBFactor:    // NGL B
                     titleStr = PRIVARA.Graphics.Properties.Resources.NGLRptDateBFactor;
                     groupId = TitleGrpEnum.Projection;
                     break;
-                case 80:    // eco date
+                case (int)GraphTitleCodeEnum.ECLDate:    // eco date
                     titleStr = PRIVARA.Graphics.Properties.Resources.TitleLabelEclDate;
                     groupId = TitleGrpEnum.Economics;
                     break;
-                case 82:    // GAS HISTCUM
+                case (int)GraphTitleCodeEnum.GasHistCum:    // GAS HISTCUM
                     titleStr = PRIVARA.Graphics.Properties.Resources.GasHistCum;
                     groupId = TitleGrpEnum.Reserves;
                     break;
-                case 83:    // OIL HISTCUM
+                case (int)GraphTitleCodeEnum.OilHistCum:    // OIL HISTCUM
                     titleStr = PRIVARA.Graphics.Properties.Resources.OilHistCum;
                     groupId = TitleGrpEnum.Reserves;
                     break;
-                case 84:    // NGL HISTCUM
+                case (int)GraphTitleCodeEnum.NGLHistCum:    // NGL HISTCUM
                     titleStr = PRIVARA.Graphics.Properties.Resources.NGLHistCum;
                     groupId = TitleGrpEnum.Reserves;
                     break;
-                case 85:    // WATER HISTCUM
+                case (int)GraphTitleCodeEnum.WaterHistCum:    // WATER HISTCUM
                     titleStr = PRIVARA.Graphics.Properties.Resources.WaterHistCum;
                     groupId = TitleGrpEnum.Reserves;
                     break;
-                case 86:    // WATER B
+                case (int)GraphTitleCodeEnum.WaterRptDateBFactor:    // WATER B
                     titleStr = PRIVARA.Graphics.Properties.Resources.WaterRptDateBFactor;
                     groupId = TitleGrpEnum.Projection;
                     break;
-                case 87:    // WATER DECLINE
+                case (int)GraphTitleCodeEnum.WaterRptDateDecline:    // WATER DECLINE
                     titleStr = PRIVARA.Graphics.Properties.Resources.WaterRptDateDecline;
                     groupId = TitleGrpEnum.Projection;
                     break;
-                case 88:    // WATER QI
+                case (int)GraphTitleCodeEnum.WaterRptDateQi:    // WATER QI
                     titleStr = PRIVARA.Graphics.Properties.Resources.WaterRptDateQi;
                     groupId = TitleGrpEnum.Projection;
                     break;
-                case 89:    // WATER ECO TOTAL
+                case (int)GraphTitleCodeEnum.WaterEcoEUR:    // WATER ECO TOTAL
                     titleStr = PRIVARA.Graphics.Properties.Resources.WaterEcoEUR;
                     groupId = TitleGrpEnum.Reserves;
                     break;
-                case 90:    // WATER INITIAL
+                case (int)GraphTitleCodeEnum.WaterFirstProdDate:    // WATER INITIAL
                     titleStr = PRIVARA.Graphics.Properties.Resources.WaterFirstProdDate;
                     groupId = TitleGrpEnum.Reserves;
                     break;
-                case 91:    // WATER REMAIN
+                case (int)GraphTitleCodeEnum.WaterRemReserves:    // WATER REMAIN
                     titleStr = PRIVARA.Graphics.Properties.Resources.WaterRemReserves;
                     groupId = TitleGrpEnum.Reserves;
                     break;
-                case 92:    // WATER TECH EUR
+                case (int)GraphTitleCodeEnum.WaterTechEUR:    // WATER TECH EUR
                     titleStr = PRIVARA.Graphics.Properties.Resources.WaterTechEUR;
                     groupId = TitleGrpEnum.Reserves;
                     break;
-                case 93:    // LEASE NET RI
+                case (int)GraphTitleCodeEnum.LeaseNRI:    // LEASE NET RI
                     titleStr = PRIVARA.Graphics.Properties.Resources.LeaseNRI;
                     groupId = TitleGrpEnum.GenInfo;
                     break;
-                case 94:    // Major Production Start
+                case (int)GraphTitleCodeEnum.MajFirstProdDate:    // Major Production Start
                     titleStr = PRIVARA.Graphics.Properties.Resources.MajFirstProdDate;
                     groupId = TitleGrpEnum.Reserves;
                     break;
-                case 95:    // Oil Last Production Date
+                case (int)GraphTitleCodeEnum.OilHistEndDate:    // Oil Last Production Date
                     titleStr = PRIVARA.Graphics.Properties.Resources.OilHistEndDate;
                     groupId = TitleGrpEnum.Reserves;
                     break;
-                case 96:    // Gas Last Production Date
+                case (int)GraphTitleCodeEnum.GasHistEndDate:    // Gas Last Production Date
                     titleStr = PRIVARA.Graphics.Properties.Resources.GasHistEndDate;
                     groupId = TitleGrpEnum.Reserves;
                     break;
-                case 97:    // NGL Last Production Date
+                case (int)GraphTitleCodeEnum.NGLHistEndDate:    // NGL Last Production Date
                     titleStr = PRIVARA.Graphics.Properties.Resources.NGLHistEndDate;
                     groupId = TitleGrpEnum.Reserves;
                     break;
-                case 98:    // Water Last Production Date
+                case (int)GraphTitleCodeEnum.WaterHistEndDate:    // Water Last Production Date
                     titleStr = PRIVARA.Graphics.Properties.Resources.WaterHistEndDate;
                     groupId = TitleGrpEnum.Reserves;
                     break;
-                case 99:    // oil initial b-factor
+                case (int)GraphTitleCodeEnum.OilInitialBFactor:    // oil initial b-factor
                     titleStr = PRIVARA.Graphics.Properties.Resources.OilInitialBFactor;
                     groupId = TitleGrpEnum.Projection;
                     break;
-                case 100:    // gas initial b-factor
+                case (int)GraphTitleCodeEnum.GasInitialBFactor:    // gas initial b-factor
                     titleStr = PRIVARA.Graphics.Properties.Resources.GasInitialBFactor;
                     groupId = TitleGrpEnum.Projection;
                     break;
-                case 101:    // ngl initial b-factor
+                case (int)GraphTitleCodeEnum.NGLInitialBFactor:    // ngl initial b-factor
                     titleStr = PRIVARA.Graphics.Properties.Resources.NGLInitialBFactor;
                     groupId = TitleGrpEnum.Projection;
                     break;
-                case 102:    // water initial b-factor
+                case (int)GraphTitleCodeEnum.WaterInitialBFactor:    // water initial b-factor
                     titleStr = PRIVARA.Graphics.Properties.Resources.WaterInitialBFactor;
                     groupId = TitleGrpEnum.Projection;
                     break;
-                case 103:    // oil initial decline
+                case (int)GraphTitleCodeEnum.OilInitialDecline:    // oil initial decline
                     titleStr = PRIVARA.Graphics.Properties.Resources.OilInitialDecline;
                     groupId = TitleGrpEnum.Projection;
                     break;
-                case 104:    // gas initial decline
+                case (int)GraphTitleCodeEnum.GasInitialDecline:    // gas initial decline
                     titleStr = PRIVARA.Graphics.Properties.Resources.GasInitialDecline;
                     groupId = TitleGrpEnum.Projection;
                     break;
-                case 105:    // ngl initial decline
+                case (int)GraphTitleCodeEnum.NGLInitialDecline:    // ngl initial decline
                     titleStr = PRIVARA.Graphics.Properties.Resources.NGLInitialDecline;
                     groupId = TitleGrpEnum.Projection;
                     break;
-                case 106:    // water initial decline
+                case (int)GraphTitleCodeEnum.WaterInitialDecline:    // water initial decline
                     titleStr = PRIVARA.Graphics.Properties.Resources.WaterInitialDecline;
                     groupId = TitleGrpEnum.Projection;
                     break;
-                case 107:    // oil initial qi
+                case (int)GraphTitleCodeEnum.OilInitialQi:    // oil initial qi
                     titleStr = PRIVARA.Graphics.Properties.Resources.OilInitialQi;
                     groupId = TitleGrpEnum.Projection;
                     break;
-                case 108:    // gas initial qi
+                case (int)GraphTitleCodeEnum.GasInitialQi:    // gas initial qi
                     titleStr = PRIVARA.Graphics.Properties.Resources.GasInitialQi;
                     groupId = TitleGrpEnum.Projection;
                     break;
-                case 109:    // ngl initial qi
+                case (int)GraphTitleCodeEnum.NGLInitialQi:    // ngl initial qi
                     titleStr = PRIVARA.Graphics.Properties.Resources.NGLInitialQi;
                     groupId = TitleGrpEnum.Projection;
                     break;
-                case 110:    // water initial qi
+                case (int)GraphTitleCodeEnum.WaterInitialQi:    // water initial qi
                     titleStr = PRIVARA.Graphics.Properties.Resources.WaterInitialQi;
                     groupId = TitleGrpEnum.Projection;
                     break;
-                case 111:    // oil init method
+                case (int)GraphTitleCodeEnum.OilInitialForecastMethod:    // oil init method
                     titleStr = PRIVARA.Graphics.Properties.Resources.OilInitForecastMethod;
                     groupId = TitleGrpEnum.Projection;
                     break;
-                case 112:    // gas init method
+                case (int)GraphTitleCodeEnum.GasInitialForecastMethod:    // gas init method
                     titleStr = PRIVARA.Graphics.Properties.Resources.GasInitForecastMethod;
                     groupId = TitleGrpEnum.Projection;
                     break;
-                case 113:    // ngl init method
+                case (int)GraphTitleCodeEnum.NGLInitialForecastMethod:    // ngl init method
                     titleStr = PRIVARA.Graphics.Properties.Resources.NGLInitForecastMethod;
                     groupId = TitleGrpEnum.Projection;
                     break;
-                case 114:    // water init method
+                case (int)GraphTitleCodeEnum.WaterInitialForecastMethod:    // water init method
                     titleStr = PRIVARA.Graphics.Properties.Resources.WaterInitForecastMethod;
                     groupId = TitleGrpEnum.Projection;
                     break;
-                case 115:    // oil method
+                case (int)GraphTitleCodeEnum.OilRptDateForecastMethod:    // oil method
                     titleStr = PRIVARA.Graphics.Properties.Resources.OilRptDateForecastMethod;
                     groupId = TitleGrpEnum.Projection;
                     break;
-                case 116:    // gas method
+                case (int)GraphTitleCodeEnum.GasRptDateForecastMethod:    // gas method
                     titleStr = PRIVARA.Graphics.Properties.Resources.GasRptDateForecastMethod;
                     groupId = TitleGrpEnum.Projection;
                     break;
-                case 117:    // ngl method
+                case (int)GraphTitleCodeEnum.NGLRptDateForecastMethod:    // ngl method
                     titleStr = PRIVARA.Graphics.Properties.Resources.NGLRptDateForecastMethod;
                     groupId = TitleGrpEnum.Projection;
                     break;
-                case 118:    // water method
+                case (int)GraphTitleCodeEnum.WaterRptDateForecastMethod:    // water method
                     titleStr = PRIVARA.Graphics.Properties.Resources.WaterRptDateForecastMethod;
                     groupId = TitleGrpEnum.Projection;
                     break;
-                case 119:    // oil cum
+                case (int)GraphTitleCodeEnum.OilRptDateCum:    // oil cum
                     titleStr = PRIVARA.Graphics.Properties.Resources.OilRptDateCum;
                     groupId = TitleGrpEnum.Reserves;
                     break;
-                case 120:    // gas cum
+                case (int)GraphTitleCodeEnum.GasRptDateCum:    // gas cum
                     titleStr = PRIVARA.Graphics.Properties.Resources.GasRptDateCum;
                     groupId = TitleGrpEnum.Reserves;
                     break;
-                case 121:    // ngl cum
+                case (int)GraphTitleCodeEnum.NGLRptDateCum:    // ngl cum
                     titleStr = PRIVARA.Graphics.Properties.Resources.NGLRptDateCum;
                     groupId = TitleGrpEnum.Reserves;
                     break;
-                case 122:    // water cum
+                case (int)GraphTitleCodeEnum.WaterRptDateCum:    // water cum
                     titleStr = PRIVARA.Graphics.Properties.Resources.WaterRptDateCum;
                     groupId = TitleGrpEnum.Reserves;
                     break;
-                case 123:    // Major Phase Variance
+                case (int)GraphTitleCodeEnum.MajorPhaseVariance:    // Major Phase Variance
                     titleStr = PRIVARA.Graphics.Properties.Resources.MajorPhaseVariance;
                     groupId = TitleGrpEnum.Reserves;
                     break;
