@@ -218,7 +218,7 @@ namespace PRIVARA.Graphics
                             case 0:
                                 strTitle = GenLabel(false, "", "");
                                 break;
-                            case 1:
+                            case (int)GraphTitleCodeEnum.CaseName:
                                 locationString = PRIVARA.ViewModels.CaseList.CaseListDataUtilities.Instance.GetCaseName(_graph.CaseData.CaseId);
                                 if (String.IsNullOrEmpty(locationString))
                                 {
@@ -232,11 +232,11 @@ namespace PRIVARA.Graphics
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelCaseName,
                                     PRIVARA.ViewModels.Classes.Utils.SafeTrim(locationString));
                                 break;
-                            case 2:
+                            case (int)GraphTitleCodeEnum.OperatorName:
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelOperator,
                                     PRIVARA.ViewModels.Classes.Utils.SafeTrim(_graph.CaseData.OperatorName));
                                 break;
-                            case 3:
+                            case (int)GraphTitleCodeEnum.CountyState:
                                 stateCountyStr = PRIVARA.ViewModels.Classes.Utils.SafeTrim(_graph.CaseData.County);
                                 locationString = PRIVARA.ViewModels.Classes.Utils.SafeTrim(_graph.CaseData.State);
                                 if (!String.IsNullOrEmpty(stateCountyStr) && !String.IsNullOrEmpty(locationString))
@@ -249,7 +249,7 @@ namespace PRIVARA.Graphics
                                 }
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelCountyState, stateCountyStr);
                                 break;
-                            case 4:
+                            case (int)GraphTitleCodeEnum.CaseMajorPhaseProductName:
                                 caseMajorPhase = _graph.CaseData.CaseMajorPhaseLabel;
                                 if (String.IsNullOrEmpty(caseMajorPhase))
                                 {
@@ -270,7 +270,7 @@ namespace PRIVARA.Graphics
                                 break;
 
                             //81 major phase
-                            case 81:
+                            case (int)GraphTitleCodeEnum.MajorPhaseProduct:
                                 majorPhaseLabel = _graph.CaseData.MajorPhaseLabel ??  string.Empty;
                                 if (String.IsNullOrEmpty(majorPhaseLabel))
                                 {
@@ -286,11 +286,11 @@ namespace PRIVARA.Graphics
                                 }
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelMajorPhase, majorPhaseLabel);
                                 break;
-                            case 5:
+                            case (int)GraphTitleCodeEnum.FieldName:
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelField,
                                     PRIVARA.ViewModels.Classes.Utils.SafeTrim(_graph.CaseData.Field));
                                 break;
-                            case 6:
+                            case (int)GraphTitleCodeEnum.ReservoirName:
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelReservoir,
                                     PRIVARA.ViewModels.Classes.Utils.SafeTrim(_graph.CaseData.Reservoir));
                                 break;
@@ -320,25 +320,25 @@ namespace PRIVARA.Graphics
                                 break;
                             case 24: //attachment checklist
                                 break;
-                            case 15:
+                            case (int)GraphTitleCodeEnum.RsvClass:
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelClass,
                                     PRIVARA.ViewModels.Classes.Utils.SafeTrim(_graph.CaseData.ReserveClassName));
                                 break;
-                            case 16:
+                            case (int)GraphTitleCodeEnum.PDPCat:
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelCategory,
                                     PRIVARA.ViewModels.Classes.Utils.SafeTrim(_graph.CaseData.PDPCategoryName));
                                 break;
-                            case 17:
+                            case (int)GraphTitleCodeEnum.WellName:
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelWell,
                                     PRIVARA.ViewModels.Classes.Utils.SafeTrim(_graph.CaseData.WellName));
                                 break;
-                            case 18:
+                            case (int)GraphTitleCodeEnum.PrintDate:
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelPrintDate, DateTime.Now.ToShortDateString());
                                 break;
-                            case 19:
+                            case (int)GraphTitleCodeEnum.ProjectDescr:
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelProjectDescr, PRIVARA.ViewModels.Classes.Utils.SafeTrim(_graph.CaseData.ProjectName));
                                 break;
-                            case 20:
+                            case (int)GraphTitleCodeEnum.FreeText:
                                 switch (titleLocation)
                                 {
                                     case TitlesLocationEnum.TopTitles:
@@ -349,21 +349,21 @@ namespace PRIVARA.Graphics
                                         break;
                                 }
                                 break;
-                            case 25: //Working Interest
+                            case (int)GraphTitleCodeEnum.WorkingInterest: //Working Interest
                                 //*** round to 8 digits after the decimal point ***
                                 value = _graph.CaseData.GlobalTitles.WorkingInterest;
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelWorkingInterest,
                                     FormatNumber(value, 10, 8, CommaUsageEnum.ShowCommas));
                                 break;
-                            case 26: //Revenue Interest
+                            case (int)GraphTitleCodeEnum.RevenueInterest: //Revenue Interest
                                 value = _graph.CaseData.GlobalTitles.RevenueInterest;
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelRevenueInterest,
                                     FormatNumber(value, 10, 8, CommaUsageEnum.ShowCommas));
                                 break;
-                            case 27: //Qualifier
+                            case (int)GraphTitleCodeEnum.QualifierName: //Qualifier
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelQualifier, GetProjectionQualifierName(GraphManager.ActiveScenario, 0));
                                 break;
-                            case 28: //Disc Value
+                            case (int)GraphTitleCodeEnum.DiscValue: //Disc Value
                                 value = _graph.CaseData.GlobalTitles.DiscValue;
                                 // Disc and non-disc values are prefixed with the report currency
                                 // option text, such as a scale prefix and a symbol.
@@ -371,13 +371,13 @@ namespace PRIVARA.Graphics
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelDiscValue,
                                     locationString);
                                 break;
-                            case 29: //Nondisc Value
+                            case (int)GraphTitleCodeEnum.NonDiscValue: //Nondisc Value
                                 value = _graph.CaseData.GlobalTitles.NonDiscValue;
                                 locationString = GetReportCurrencyPrefixAndSymbol() + " " + FormatNumber(value, 14, 2, CommaUsageEnum.ShowCommas);
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelNonDiscValue,
                                     locationString);
                                 break;
-                            case 30: //Disc Rate
+                            case (int)GraphTitleCodeEnum.DiscountRate: //Disc Rate
                                 value = _graph.CaseData.GlobalTitles.DiscRate;
                                 if (!PRIVARA.ViewModels.Classes.Utils.NumberEquals(value, NAValue))
                                 {
@@ -398,30 +398,30 @@ namespace PRIVARA.Graphics
                                 goto case 9200;
                             case 34: //Lease
                                 goto case 9200;
-                            case 35: //Class/Cat(comb)
+                            case (int)GraphTitleCodeEnum.ProductionCategory: //Class/Cat(comb)
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelClassCat,
                                     PRIVARA.ViewModels.Classes.Utils.SafeTrim(_graph.CaseData.ReserveClassName) + " " +
                                     PRIVARA.ViewModels.Classes.Utils.SafeTrim(_graph.CaseData.PDPCategoryName));
                                 break;
-                            case 36: //Well Type
+                            case (int)GraphTitleCodeEnum.WellType: //Well Type
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelWellType,
                                     PRIVARA.ViewModels.Classes.Utils.SafeTrim(_graph.CaseData.WellTypeName));
                                 break;
-                            case 37: //Perfs
+                            case (int)GraphTitleCodeEnum.Perfs: //Perfs
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelPerfs,
                                     FormatNumber(_graph.CaseData.UPerf, 5, 0, CommaUsageEnum.SuppressCommas) + "-" +
                                     FormatNumber(_graph.CaseData.LPerf, 5, 0, CommaUsageEnum.SuppressCommas));
                                 break;
-                            case 38: //Total Depth
+                            case (int)GraphTitleCodeEnum.TotalDepth: //Total Depth
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelTotalDepth,
                                     FormatNumber(_graph.CaseData.TotalDepth, 5, 0, CommaUsageEnum.SuppressCommas));
                                 break;
-                            case 39: //Case Type
+                            case (int)GraphTitleCodeEnum.CaseType: //Case Type
                                 locationLabel = _graph.CaseData.CaseTypeLabel;
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelCaseType,
                                     PRIVARA.ViewModels.Classes.Utils.SafeTrim(locationLabel));
                                 break;
-                            case 40: //IROR
+                            case (int)GraphTitleCodeEnum.InternalRateOfReturn: //IROR
                                 value = _graph.CaseData.GlobalTitles.IROR;
                                 // IROR is scaled with no NA check, so a stored -1 shows as
                                 // -100.00%.
@@ -429,17 +429,17 @@ namespace PRIVARA.Graphics
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelIROR,
                                     FormatNumber(value, 9, 2, CommaUsageEnum.SuppressCommas) + "%");
                                 break;
-                            case 41: //ROI
+                            case (int)GraphTitleCodeEnum.DiscountedROI: //ROI
                                 value = _graph.CaseData.GlobalTitles.DiscROI;
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelROI,
                                     FormatNumber(value, 8, 2, CommaUsageEnum.SuppressCommas));
                                 break;
-                            case 42: //ROI w/o disc rate
+                            case (int)GraphTitleCodeEnum.UndiscountedROI: //ROI w/o disc rate
                                 value = _graph.CaseData.GlobalTitles.NonDiscROI;
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelROIND,
                                     FormatNumber(value, 8, 2, CommaUsageEnum.SuppressCommas));
                                 break;
-                            case 43: //Years to Payout
+                            case (int)GraphTitleCodeEnum.YearsToPayout: //Years to Payout
                                 value = _graph.CaseData.GlobalTitles.Payout;
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelYearsToPayout,
                                     FormatNumber(value, 5, 2, CommaUsageEnum.SuppressCommas) + " " + PRIVARA.Graphics.Properties.Resources.Years);
@@ -449,131 +449,131 @@ namespace PRIVARA.Graphics
                             case 46:
                             case 47: //Eco Date - not required by titles
                                 break;
-                            case 48: //Eco Ult
+                            case (int)GraphTitleCodeEnum.LifeRemYears: //Eco Ult
                                 value = _graph.CaseData.GlobalTitles.EcoLifeRem;
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelEcoLifeRem,
                                     FormatNumber(value, 6, 2, CommaUsageEnum.SuppressCommas)) + " " + PRIVARA.Graphics.Properties.Resources.Years;
                                 break;
-                            case 58: //Eco Life Tot
+                            case (int)GraphTitleCodeEnum.LifeTotalYears: //Eco Life Tot
                                 value = _graph.CaseData.GlobalTitles.EcoLifeTotal;
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelEcoLifeTot,
                                     FormatNumber(value, 6, 2, CommaUsageEnum.SuppressCommas)) + " " + PRIVARA.Graphics.Properties.Resources.Years;
                                 break;
-                            case 49: //Major SOL
+                            case (int)GraphTitleCodeEnum.MajPhaseSOP: //Major SOL
                                 locationString = GraphUtil.DateIsValid(_graph.CaseData.GlobalTitles.MajorSOP) ? _graph.CaseData.GlobalTitles.MajorSOP.ToShortDateString() : PRIVARA.Graphics.Properties.Resources.NotApplicable;
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelSOP,
                                     locationString);
                                 break;
-                            case 50: //EOL
+                            case (int)GraphTitleCodeEnum.MajPhaseEOP: //EOL
                                 locationString = GraphUtil.DateIsValid(_graph.CaseData.GlobalTitles.MajorEOP) ? _graph.CaseData.GlobalTitles.MajorEOP.ToShortDateString() : PRIVARA.Graphics.Properties.Resources.NotApplicable;
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelEOP,
                                     locationString);
                                 break;
-                            case 51: //County
+                            case (int)GraphTitleCodeEnum.County: //County
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelCounty,
                                     PRIVARA.ViewModels.Classes.Utils.SafeTrim(_graph.CaseData.County));
                                 break;
-                            case 52: //State
+                            case (int)GraphTitleCodeEnum.State: //State
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelState,
                                     PRIVARA.ViewModels.Classes.Utils.SafeTrim(_graph.CaseData.State));
                                 break;
-                            case 53: //Country
+                            case (int)GraphTitleCodeEnum.Country: //Country
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelCountry,
                                     PRIVARA.ViewModels.Classes.Utils.SafeTrim(_graph.CaseData.Country));
                                 break;
-                            case 54: //Location
+                            case (int)GraphTitleCodeEnum.Location: //Location
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelLocation,
                                     PRIVARA.ViewModels.Classes.Utils.SafeTrim(_graph.CaseData.Location));
                                 break;
-                            case 55: //Gather Systems - Gas
+                            case (int)GraphTitleCodeEnum.GasGatherer: //Gather Systems - Gas
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelGasGather,
                                     PRIVARA.ViewModels.Classes.Utils.SafeTrim(_graph.CaseData.GasGather));
                                 break;
-                            case 56: //Gather Systems - Oil
+                            case (int)GraphTitleCodeEnum.OilGatherer: //Gather Systems - Oil
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelOilGather,
                                     PRIVARA.ViewModels.Classes.Utils.SafeTrim(_graph.CaseData.OilGather));
                                 break;
-                            case 57: //Server name / db name
+                            case (int)GraphTitleCodeEnum.DataSource: //Server name / db name
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelDataSource,
                                     PRIVARA.ViewModels.Classes.Utils.SafeTrim(GraphManager.CurrentUserModel.ServerName) +
                                     "/" + PRIVARA.ViewModels.Classes.Utils.SafeTrim(GraphManager.CurrentUserModel.DatabaseName));
                                 break;
-                            case 59: //Gas EUR
+                            case (int)GraphTitleCodeEnum.GasEcoEUR: //Gas EUR
                                 strTitle = EcoEurTitle(PRIVARA.Common.CorpProductsEnum.Gas, titleLabelFlag, false);
                                 break;
                             //Gas first production date
-                            case 60:
+                            case (int)GraphTitleCodeEnum.GasFirstProdDate:
                                 locationString = GetFirstProdDate((Int32)PRIVARA.Common.CorpProductsEnum.Gas);
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.Gas.ToString() + " " + PRIVARA.Graphics.Properties.Resources.TitleLabelSOP,
                                     locationString);
                                 break;
                             //Gas rem reserves
-                            case 61:
+                            case (int)GraphTitleCodeEnum.GasRemReserves:
                                 strTitle = GetRemReserves(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.Gas);
                                 break;
-                            case 62:
+                            case (int)GraphTitleCodeEnum.GasTechEUR:
                                 strTitle = EcoEurTitle(PRIVARA.Common.CorpProductsEnum.Gas, titleLabelFlag, true);
                                 break;
-                            case 63: //NGL EUR
+                            case (int)GraphTitleCodeEnum.NGLEcoEUR: //NGL EUR
                                 strTitle = EcoEurTitle(PRIVARA.Common.CorpProductsEnum.NGL, titleLabelFlag, false);
                                 break;
                             //NGL first production date
-                            case 64:
+                            case (int)GraphTitleCodeEnum.NGLFirstProdDate:
                                 locationString = GetFirstProdDate((Int32)PRIVARA.Common.CorpProductsEnum.NGL);
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.NGL.ToString() + " " + PRIVARA.Graphics.Properties.Resources.TitleLabelSOP,
                                     locationString);
                                 break;
                             //NGL rem reserves
-                            case 65:
+                            case (int)GraphTitleCodeEnum.NGLRemReserves:
                                 strTitle = GetRemReserves(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.NGL);
                                 break;
-                            case 66:
+                            case (int)GraphTitleCodeEnum.NGLTechEUR:
                                 strTitle = EcoEurTitle(PRIVARA.Common.CorpProductsEnum.NGL, titleLabelFlag, true);
                                 break;
-                            case 67: //Oil EUR
+                            case (int)GraphTitleCodeEnum.OilEcoEUR: //Oil EUR
                                 strTitle = EcoEurTitle(PRIVARA.Common.CorpProductsEnum.Oil, titleLabelFlag, false);
                                 break;
                             //Oil first production date
-                            case 68:
+                            case (int)GraphTitleCodeEnum.OilFirstProdDate:
                                 locationString = GetFirstProdDate((Int32)PRIVARA.Common.CorpProductsEnum.Oil);
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.Oil.ToString() + " " + PRIVARA.Graphics.Properties.Resources.TitleLabelSOP,
                                     locationString);
                                 break;
                             //Oil rem reserves
-                            case 69:
+                            case (int)GraphTitleCodeEnum.OilRemReserves:
                                 strTitle = GetRemReserves(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.Oil);
                                 break;
-                            case 70:
+                            case (int)GraphTitleCodeEnum.OilTechEUR:
                                 strTitle = EcoEurTitle(PRIVARA.Common.CorpProductsEnum.Oil, titleLabelFlag, true);
                                 break;
-                            case 71: //as-of gas decline
+                            case (int)GraphTitleCodeEnum.GasRptDateDecline: //as-of gas decline
                                 strTitle = GetDecline(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.Gas, true);
                                 break;
-                            case 72: //as-of gas qi
+                            case (int)GraphTitleCodeEnum.GasRptDateQi: //as-of gas qi
                                 strTitle = GetQi(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.Gas, true);
                                 break;
-                            case 73: //as-of gas bfactor
+                            case (int)GraphTitleCodeEnum.GasRptDateBFactor: //as-of gas bfactor
                                 strTitle = GetBFactor(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.Gas, true);
                                 break;
-                            case 74: //as-of oil decline
+                            case (int)GraphTitleCodeEnum.OilRptDateDecline: //as-of oil decline
                                 strTitle = GetDecline(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.Oil, true);
                                 break;
-                            case 75: //as-of oil qi
+                            case (int)GraphTitleCodeEnum.OilRptDateQi: //as-of oil qi
                                 strTitle = GetQi(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.Oil, true);
                                 break;
-                            case 76: //as-of oil bfactor
+                            case (int)GraphTitleCodeEnum.OilRptDateBFactor: //as-of oil bfactor
                                 strTitle = GetBFactor(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.Oil, true);
                                 break;
-                            case 77: //as-of ngl decline
+                            case (int)GraphTitleCodeEnum.NGLRptDateDecline: //as-of ngl decline
                                 strTitle = GetDecline(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.NGL, true);
                                 break;
-                            case 78: //as-of ngl qi
+                            case (int)GraphTitleCodeEnum.NGLRptDateQi: //as-of ngl qi
                                 strTitle = GetQi(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.NGL, true);
                                 break;
-                            case 79: //as-of ngl bfactor
+                            case (int)GraphTitleCodeEnum.NGLRptDateBFactor: //as-of ngl bfactor
                                 strTitle = GetBFactor(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.NGL, true);
                                 break;
-                            case 80: //ECL Date
+                            case (int)GraphTitleCodeEnum.ECLDate: //ECL Date
                                 locationString = "Non-Economic";
                                 dateValue = _graph.CaseData.EclDate;
                                 // ECL date falls back to the case start date, and then to the text
@@ -585,155 +585,155 @@ namespace PRIVARA.Graphics
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.TitleLabelEclDate,
                                     locationString);
                                 break;
-                            case 82: //as-of Hist Cum Gas
+                            case (int)GraphTitleCodeEnum.GasHistCum: //as-of Hist Cum Gas
                                 strTitle = GetHistCum(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.Gas);
                                 break;
-                            case 83: //as-of Hist Cum Oil
+                            case (int)GraphTitleCodeEnum.OilHistCum: //as-of Hist Cum Oil
                                 strTitle = GetHistCum(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.Oil);
                                 break;
-                            case 84: //as-of Hist Cum NGL
+                            case (int)GraphTitleCodeEnum.NGLHistCum: //as-of Hist Cum NGL
                                 strTitle = GetHistCum(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.NGL);
                                 break;
-                            case 85: //as-of Hist Cum Water
+                            case (int)GraphTitleCodeEnum.WaterHistCum: //as-of Hist Cum Water
                                 strTitle = GetHistCum(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.Water);
                                 break;
-                            case 86: // As-of B Factor for Water
+                            case (int)GraphTitleCodeEnum.WaterRptDateBFactor: // As-of B Factor for Water
                                 strTitle = GetBFactor(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.Water, true);
                                 break;
-                            case 87: // As-of Decline for Water
+                            case (int)GraphTitleCodeEnum.WaterRptDateDecline: // As-of Decline for Water
                                 strTitle = GetDecline(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.Water, true);
                                 break;
-                            case 88: // As-of Qi for Water
+                            case (int)GraphTitleCodeEnum.WaterRptDateQi: // As-of Qi for Water
                                 strTitle = GetQi(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.Water, true);
                                 break;
                             //Water EUR
-                            case 89:
+                            case (int)GraphTitleCodeEnum.WaterEcoEUR:
                                 strTitle = EcoEurTitle(PRIVARA.Common.CorpProductsEnum.Water, titleLabelFlag, false);
                                 break;
                             //Water first production date
-                            case 90:
+                            case (int)GraphTitleCodeEnum.WaterFirstProdDate:
                                 locationString = GetFirstProdDate((Int32)PRIVARA.Common.CorpProductsEnum.Water);
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.Water.ToString() + " " + PRIVARA.Graphics.Properties.Resources.TitleLabelSOP,
                                     locationString);
                                 break;
                             //Water rem reserves
-                            case 91:
+                            case (int)GraphTitleCodeEnum.WaterRemReserves:
                                 strTitle = GetRemReserves(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.Water);
                                 break;
-                            case 92:
+                            case (int)GraphTitleCodeEnum.WaterTechEUR:
                                 strTitle = EcoEurTitle(PRIVARA.Common.CorpProductsEnum.Water, titleLabelFlag, true);
                                 break;
-                            case 93: //Lease NRI
+                            case (int)GraphTitleCodeEnum.LeaseNRI: //Lease NRI
                                 value = _graph.CaseData.GlobalTitles.LeaseNRI;
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.LeaseNRI, FormatNumber(value, 10, 8, CommaUsageEnum.ShowCommas));
                                 break;
-                            case 94: //Major Phase First Production Date
+                            case (int)GraphTitleCodeEnum.MajFirstProdDate: //Major Phase First Production Date
                                 locationString = GraphUtil.DateIsValid(_graph.CaseData.GlobalTitles.MajorFirstProd) ? _graph.CaseData.GlobalTitles.MajorFirstProd.ToShortDateString() : PRIVARA.Graphics.Properties.Resources.NotApplicable;
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.MajFirstProdDate, locationString);
                                 break;
-                            case 95: //Oil History End Date
+                            case (int)GraphTitleCodeEnum.OilHistEndDate: //Oil History End Date
                                 dateValue = _graph.CaseData.GlobalTitles.OilHistEndDate;
                                 // History end dates are printed as stored, with no validity check.
                                 locationString = dateValue.ToShortDateString();
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.OilHistEndDate, locationString);
                                 break;
-                            case 96: //Gas History End Date
+                            case (int)GraphTitleCodeEnum.GasHistEndDate: //Gas History End Date
                                 dateValue = _graph.CaseData.GlobalTitles.GasHistEndDate;
                                 locationString = dateValue.ToShortDateString();
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.GasHistEndDate, locationString);
                                 break;
-                            case 97: //NGL History End Date
+                            case (int)GraphTitleCodeEnum.NGLHistEndDate: //NGL History End Date
                                 dateValue = _graph.CaseData.GlobalTitles.NGLHistEndDate;
                                 locationString = dateValue.ToShortDateString();
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.NGLHistEndDate, locationString);
                                 break;
-                            case 98: //Water History End Date
+                            case (int)GraphTitleCodeEnum.WaterHistEndDate: //Water History End Date
                                 dateValue = _graph.CaseData.GlobalTitles.WaterHistEndDate;
                                 locationString = dateValue.ToShortDateString();
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.WaterHistEndDate, locationString);
                                 break;
-                            case 99: //Oil Initial B Factor
+                            case (int)GraphTitleCodeEnum.OilInitialBFactor: //Oil Initial B Factor
                                 strTitle = GetBFactor(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.Oil, false);
                                 break;
-                            case 100: //Gas Initial B Factor
+                            case (int)GraphTitleCodeEnum.GasInitialBFactor: //Gas Initial B Factor
                                 strTitle = GetBFactor(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.Gas, false);
                                 break;
-                            case 101: //NGL Initial B Factor
+                            case (int)GraphTitleCodeEnum.NGLInitialBFactor: //NGL Initial B Factor
                                 strTitle = GetBFactor(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.NGL, false);
                                 break;
-                            case 102: //Water Initial B Factor
+                            case (int)GraphTitleCodeEnum.WaterInitialBFactor: //Water Initial B Factor
                                 strTitle = GetBFactor(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.Water, false);
                                 break;
-                            case 103: //Oil Initial Decline
+                            case (int)GraphTitleCodeEnum.OilInitialDecline: //Oil Initial Decline
                                 strTitle = GetDecline(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.Oil, false);
                                 break;
-                            case 104: //Gas Initial Decline
+                            case (int)GraphTitleCodeEnum.GasInitialDecline: //Gas Initial Decline
                                 strTitle = GetDecline(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.Gas, false);
                                 break;
-                            case 105: //NGL Initial Decline
+                            case (int)GraphTitleCodeEnum.NGLInitialDecline: //NGL Initial Decline
                                 strTitle = GetDecline(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.NGL, false);
                                 break;
-                            case 106: //Water Initial Decline
+                            case (int)GraphTitleCodeEnum.WaterInitialDecline: //Water Initial Decline
                                 strTitle = GetDecline(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.Water, false);
                                 break;
-                            case 107: //Oil Initial Qi
+                            case (int)GraphTitleCodeEnum.OilInitialQi: //Oil Initial Qi
                                 strTitle = GetQi(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.Oil, false);
                                 break;
-                            case 108: //Gas Initial Qi
+                            case (int)GraphTitleCodeEnum.GasInitialQi: //Gas Initial Qi
                                 strTitle = GetQi(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.Gas, false);
                                 break;
-                            case 109: //NGL Initial Qi
+                            case (int)GraphTitleCodeEnum.NGLInitialQi: //NGL Initial Qi
                                 strTitle = GetQi(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.NGL, false);
                                 break;
-                            case 110: //Water Initial Qi
+                            case (int)GraphTitleCodeEnum.WaterInitialQi: //Water Initial Qi
                                 strTitle = GetQi(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.Water, false);
                                 break;
-                            case 111: //Oil Initial Forecast Method
+                            case (int)GraphTitleCodeEnum.OilInitialForecastMethod: //Oil Initial Forecast Method
                                 locationString = GetForecastMethod(_graph.CaseData.GlobalTitles.OilInitForecastMethod);
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.OilInitForecastMethod, locationString);
                                 break;
-                            case 112: //Gas Initial Forecast Method
+                            case (int)GraphTitleCodeEnum.GasInitialForecastMethod: //Gas Initial Forecast Method
                                 locationString = GetForecastMethod(_graph.CaseData.GlobalTitles.GasInitForecastMethod);
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.GasInitForecastMethod, locationString);
                                 break;
-                            case 113: //NGL Initial Forecast Method
+                            case (int)GraphTitleCodeEnum.NGLInitialForecastMethod: //NGL Initial Forecast Method
                                 locationString = GetForecastMethod(_graph.CaseData.GlobalTitles.NGLInitForecastMethod);
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.NGLInitForecastMethod, locationString);
                                 break;
-                            case 114: //Water Initial Forecast Method
+                            case (int)GraphTitleCodeEnum.WaterInitialForecastMethod: //Water Initial Forecast Method
                                 locationString = GetForecastMethod(_graph.CaseData.GlobalTitles.WaterInitForecastMethod);
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.WaterInitForecastMethod, locationString);
                                 break;
-                            case 115: //Oil Report date Forecast Method
+                            case (int)GraphTitleCodeEnum.OilRptDateForecastMethod: //Oil Report date Forecast Method
                                 locationString = GetForecastMethod(_graph.CaseData.GlobalTitles.OilRptDateForecastMethod);
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.OilRptDateForecastMethod, locationString);
                                 break;
-                            case 116: //Gas Report date Forecast Method
+                            case (int)GraphTitleCodeEnum.GasRptDateForecastMethod: //Gas Report date Forecast Method
                                 locationString = GetForecastMethod(_graph.CaseData.GlobalTitles.GasRptDateForecastMethod);
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.GasRptDateForecastMethod, locationString);
                                 break;
-                            case 117: //NGL Report date Forecast Method
+                            case (int)GraphTitleCodeEnum.NGLRptDateForecastMethod: //NGL Report date Forecast Method
                                 locationString = GetForecastMethod(_graph.CaseData.GlobalTitles.NGLRptDateForecastMethod);
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.NGLRptDateForecastMethod, locationString);
                                 break;
-                            case 118: //Water Report date Forecast Method
+                            case (int)GraphTitleCodeEnum.WaterRptDateForecastMethod: //Water Report date Forecast Method
                                 locationString = GetForecastMethod(_graph.CaseData.GlobalTitles.WaterRptDateForecastMethod);
                                 strTitle = GenLabel(titleLabelFlag, PRIVARA.Graphics.Properties.Resources.WaterRptDateForecastMethod, locationString);
                                 break;
-                            case 120: //Gas as-of cum
+                            case (int)GraphTitleCodeEnum.GasRptDateCum: //Gas as-of cum
                                 strTitle = GetRptDateCum(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.Gas);
                                 break;
-                            case 119: //Oil as-of cum
+                            case (int)GraphTitleCodeEnum.OilRptDateCum: //Oil as-of cum
                                 strTitle = GetRptDateCum(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.Oil);
                                 break;
 
-                            case 121: //NGL as-of cum
+                            case (int)GraphTitleCodeEnum.NGLRptDateCum: //NGL as-of cum
                                 strTitle = GetRptDateCum(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.NGL);
                                 break;
-                            case 122: //Water as-of cum
+                            case (int)GraphTitleCodeEnum.WaterRptDateCum: //Water as-of cum
                                 strTitle = GetRptDateCum(titleLabelFlag, PRIVARA.Common.CorpProductsEnum.Water);
                                 break;
-                            case 123: //Major Phase Variance
+                            case (int)GraphTitleCodeEnum.MajorPhaseVariance: //Major Phase Variance
                                 strTitle = GetProductVariance(PRIVARA.Common.CorpProductsEnum.MajorPhase);
                                 break;
                             default:
