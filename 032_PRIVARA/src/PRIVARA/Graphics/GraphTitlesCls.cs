@@ -800,16 +800,16 @@ namespace PRIVARA.Graphics
 
             switch (productId)
             {
-                case 1:
+                case (Int32)PRIVARA.Common.CorpProductsEnum.Gas:
                     cumToDate = _graph.CaseData.GlobalTitles.GasHistCum;
                     break;
-                case 2:
+                case (Int32)PRIVARA.Common.CorpProductsEnum.Oil:
                     cumToDate = _graph.CaseData.GlobalTitles.OilHistCum;
                     break;
-                case 3:
+                case (Int32)PRIVARA.Common.CorpProductsEnum.Water:
                     cumToDate = _graph.CaseData.GlobalTitles.WaterHistCum;
                     break;
-                case 11:
+                case (Int32)PRIVARA.Common.CorpProductsEnum.NGL:
                     cumToDate = _graph.CaseData.GlobalTitles.NGLHistCum;
                     break;
                 default:
@@ -855,16 +855,16 @@ namespace PRIVARA.Graphics
 
             switch (productId)
             {
-                case 1:
+                case (Int32)PRIVARA.Common.CorpProductsEnum.Gas:
                     reportDateCum = _graph.CaseData.GlobalTitles.GasRptDateCum;
                     break;
-                case 2:
+                case (Int32)PRIVARA.Common.CorpProductsEnum.Oil:
                     reportDateCum = _graph.CaseData.GlobalTitles.OilRptDateCum;
                     break;
-                case 3:
+                case (Int32)PRIVARA.Common.CorpProductsEnum.Water:
                     reportDateCum = _graph.CaseData.GlobalTitles.WaterRptDateCum;
                     break;
-                case 11:
+                case (Int32)PRIVARA.Common.CorpProductsEnum.NGL:
                     reportDateCum = _graph.CaseData.GlobalTitles.NGLRptDateCum;
                     break;
                 default:
@@ -906,16 +906,16 @@ namespace PRIVARA.Graphics
             {
                 switch (productId)
                 {
-                    case 1:
+                    case (Int32)PRIVARA.Common.CorpProductsEnum.Gas:
                         initialQi = _graph.CaseData.GlobalTitles.GasRptDateQi;
                         break;
-                    case 2:
+                    case (Int32)PRIVARA.Common.CorpProductsEnum.Oil:
                         initialQi = _graph.CaseData.GlobalTitles.OilRptDateQi;
                         break;
-                    case 11:
+                    case (Int32)PRIVARA.Common.CorpProductsEnum.NGL:
                         initialQi = _graph.CaseData.GlobalTitles.NGLRptDateQi;
                         break;
-                    case 3:
+                    case (Int32)PRIVARA.Common.CorpProductsEnum.Water:
                         initialQi = _graph.CaseData.GlobalTitles.WaterRptDateQi;
                         break;
                     default:
@@ -926,16 +926,16 @@ namespace PRIVARA.Graphics
             {
                 switch (productId)
                 {
-                    case 1:
+                    case (Int32)PRIVARA.Common.CorpProductsEnum.Gas:
                         initialQi = _graph.CaseData.GlobalTitles.GasInitQi;
                         break;
-                    case 2:
+                    case (Int32)PRIVARA.Common.CorpProductsEnum.Oil:
                         initialQi = _graph.CaseData.GlobalTitles.OilInitQi;
                         break;
-                    case 11:
+                    case (Int32)PRIVARA.Common.CorpProductsEnum.NGL:
                         initialQi = _graph.CaseData.GlobalTitles.NGLInitQi;
                         break;
-                    case 3:
+                    case (Int32)PRIVARA.Common.CorpProductsEnum.Water:
                         initialQi = _graph.CaseData.GlobalTitles.WaterInitQi;
                         break;
                     default:
@@ -985,16 +985,16 @@ namespace PRIVARA.Graphics
                 {
                     switch (productId)
                     {
-                        case 1:
+                        case (Int32)PRIVARA.Common.CorpProductsEnum.Gas:
                             initialBFactor = _graph.CaseData.GlobalTitles.GasRptDateBFact;
                             break;
-                        case 2:
+                        case (Int32)PRIVARA.Common.CorpProductsEnum.Oil:
                             initialBFactor = _graph.CaseData.GlobalTitles.OilRptDateBFact;
                             break;
-                        case 11:
+                        case (Int32)PRIVARA.Common.CorpProductsEnum.NGL:
                             initialBFactor = _graph.CaseData.GlobalTitles.NGLRptDateBFact;
                             break;
-                        case 3:
+                        case (Int32)PRIVARA.Common.CorpProductsEnum.Water:
                             initialBFactor = _graph.CaseData.GlobalTitles.WaterRptDateBFact;
                             break;
                         default:
@@ -1005,16 +1005,16 @@ namespace PRIVARA.Graphics
                 {
                     switch (productId)
                     {
-                        case 1:
+                        case (Int32)PRIVARA.Common.CorpProductsEnum.Gas:
                             initialBFactor = _graph.CaseData.GlobalTitles.GasInitBFact;
                             break;
-                        case 2:
+                        case (Int32)PRIVARA.Common.CorpProductsEnum.Oil:
                             initialBFactor = _graph.CaseData.GlobalTitles.OilInitBFact;
                             break;
-                        case 11:
+                        case (Int32)PRIVARA.Common.CorpProductsEnum.NGL:
                             initialBFactor = _graph.CaseData.GlobalTitles.NGLInitBFact;
                             break;
-                        case 3:
+                        case (Int32)PRIVARA.Common.CorpProductsEnum.Water:
                             initialBFactor = _graph.CaseData.GlobalTitles.WaterInitBFact;
                             break;
                         default:
@@ -1101,16 +1101,16 @@ namespace PRIVARA.Graphics
             {
                 switch (productId)
                 {
-                    case 1:
+                    case (Int32)PRIVARA.Common.CorpProductsEnum.Gas:
                         initialDecline = _graph.CaseData.GlobalTitles.GasRptDateDecl;
                         break;
-                    case 2:
+                    case (Int32)PRIVARA.Common.CorpProductsEnum.Oil:
                         initialDecline = _graph.CaseData.GlobalTitles.OilRptDateDecl;
                         break;
-                    case 11:
+                    case (Int32)PRIVARA.Common.CorpProductsEnum.NGL:
                         initialDecline = _graph.CaseData.GlobalTitles.NGLRptDateDecl;
                         break;
-                    case 3:
+                    case (Int32)PRIVARA.Common.CorpProductsEnum.Water:
                         initialDecline = _graph.CaseData.GlobalTitles.WaterRptDateDecl;
                         break;
                     default:
@@ -1121,16 +1121,16 @@ namespace PRIVARA.Graphics
             {
                 switch (productId)
                 {
-                    case 1:
+                    case (Int32)PRIVARA.Common.CorpProductsEnum.Gas:
                         initialDecline = _graph.CaseData.GlobalTitles.GasInitDecl;
                         break;
-                    case 2:
+                    case (Int32)PRIVARA.Common.CorpProductsEnum.Oil:
                         initialDecline = _graph.CaseData.GlobalTitles.OilInitDecl;
                         break;
-                    case 11:
+                    case (Int32)PRIVARA.Common.CorpProductsEnum.NGL:
                         initialDecline = _graph.CaseData.GlobalTitles.NGLInitDecl;
                         break;
-                    case 3:
+                    case (Int32)PRIVARA.Common.CorpProductsEnum.Water:
                         initialDecline = _graph.CaseData.GlobalTitles.WaterInitDecl;
                         break;
                     default:
@@ -1258,16 +1258,16 @@ namespace PRIVARA.Graphics
 
             switch (productId)
             {
-                case 1:
+                case (Int32)PRIVARA.Common.CorpProductsEnum.Gas:
                     remRsv = _graph.CaseData.GlobalTitles.GasRemRsv;
                     break;
-                case 2:
+                case (Int32)PRIVARA.Common.CorpProductsEnum.Oil:
                     remRsv = _graph.CaseData.GlobalTitles.OilRemRsv;
                     break;
-                case 11:
+                case (Int32)PRIVARA.Common.CorpProductsEnum.NGL:
                     remRsv = _graph.CaseData.GlobalTitles.NGLRemRsv;
                     break;
-                case 3:
+                case (Int32)PRIVARA.Common.CorpProductsEnum.Water:
                     remRsv = _graph.CaseData.GlobalTitles.WaterRemRsv;
                     break;
                 default:
@@ -1945,16 +1945,16 @@ namespace PRIVARA.Graphics
 
             switch (productId)
             {
-                case 1:
+                case (Int32)PRIVARA.Common.CorpProductsEnum.Gas:
                     value = isTechEUR ? _graph.CaseData.GlobalTitles.GasTechEUR : _graph.CaseData.GlobalTitles.GasEcoEUR;
                     break;
-                case 2:
+                case (Int32)PRIVARA.Common.CorpProductsEnum.Oil:
                     value = isTechEUR ? _graph.CaseData.GlobalTitles.OilTechEUR : _graph.CaseData.GlobalTitles.OilEcoEUR;
                     break;
-                case 11:
+                case (Int32)PRIVARA.Common.CorpProductsEnum.NGL:
                     value = isTechEUR ? _graph.CaseData.GlobalTitles.NGLTechEUR : _graph.CaseData.GlobalTitles.NGLEcoEUR;
                     break;
-                case 3:
+                case (Int32)PRIVARA.Common.CorpProductsEnum.Water:
                     value = isTechEUR ? _graph.CaseData.GlobalTitles.WaterTechEUR : _graph.CaseData.GlobalTitles.WaterEcoEUR;
                     break;
                 default:

@@ -893,13 +893,13 @@ namespace PRIVARA.Graphics
             // unchanged, which is why it is passed by ref.
             switch (corpProductId)
             {
-                case 1:
+                case (int)CorpProductsEnum.Gas:
                     declMin = SysPref.DeclMinGas;
                     break;
-                case 2:
+                case (int)CorpProductsEnum.Oil:
                     declMin = SysPref.DeclMinOil;
                     break;
-                case 3:
+                case (int)CorpProductsEnum.Water:
                     declMin = SysPref.DeclMinWater;
                     break;
             }

@@ -4198,7 +4198,7 @@ namespace PRIVARA.Graphics
 			if (GraphUtil.IsVolumeStream(graphProduct.ProductType, graphProduct.StreamId, graphProduct.StreamCategoryId))
             {
                 // Waterflood products 1, 2 and 18 do not get a cumulative here.
-                if (!(_graph.CaseData.IsWaterFlood && (graphProduct.ProductId == 2 || graphProduct.ProductId == 1 || graphProduct.ProductId == 18)))
+                if (!(_graph.CaseData.IsWaterFlood && (graphProduct.ProductId == (int)CorpProductsEnum.Oil || graphProduct.ProductId == (int)CorpProductsEnum.Gas || graphProduct.ProductId == 18)))
                 {
                     if (graphProduct.MinHistoryDate == CurrentUser.DefaultDate)
                     {
