@@ -117,7 +117,7 @@ namespace PRIVARA.Graphics
                     {
                         // Location 1 means top; every other location value goes to the bottom
                         // arrays.
-                        if (graphTitleLines[i].TitleLocation == 1)
+                        if (graphTitleLines[i].TitleLocation == (byte)TitlesLocationEnum.TopTitles)
                         {
                             TopGraphTitleLinesId[graphTitleLines[i].TitleOrder] = graphTitleLines[i].GraphTitleLinesId;
                             TitlesTop[graphTitleLines[i].TitleOrder] = graphTitleLines[i].TitleId;
@@ -183,12 +183,12 @@ namespace PRIVARA.Graphics
 
             // Default top line IDs in slot order; a label flag below pairs with each slot by
             // index.
-            TitlesTop[0] = 1;
-            TitlesTop[1] = 5;
-            TitlesTop[2] = 2;
-            TitlesTop[3] = 3;
-            TitlesTop[4] = 4;
-            TitlesTop[5] = 28;
+            TitlesTop[0] = (int)GraphTitleCodeEnum.CaseName;
+            TitlesTop[1] = (int)GraphTitleCodeEnum.FieldName;
+            TitlesTop[2] = (int)GraphTitleCodeEnum.OperatorName;
+            TitlesTop[3] = (int)GraphTitleCodeEnum.CountyState;
+            TitlesTop[4] = (int)GraphTitleCodeEnum.CaseMajorPhaseProductName;
+            TitlesTop[5] = (int)GraphTitleCodeEnum.DiscValue;
 
             TitlesTopLabelFlag[0] = false;
             TitlesTopLabelFlag[1] = true;
