@@ -82,7 +82,7 @@ namespace PRIVARA.Graphics
                 newGraph.GraphId = -1;
                 newGraph.GraphOrder = 0;
             }
-            newGraph.BaseUnit = 2; // default to time
+            newGraph.BaseUnit = (byte)GraphBaseUnitEnum.VolPerMonth; // default to time
             newGraph.CaseCaseId = CurrentCaseId;
             newGraph.ComPsize = 97;
             newGraph.ComVsize = 97;
@@ -365,7 +365,7 @@ namespace PRIVARA.Graphics
 
         private static void NewOneOverQGraph(ref GraphStruc newGraph)
         {
-            newGraph.BaseUnit = 1; // default to Rate;
+            newGraph.BaseUnit = (byte)GraphBaseUnitEnum.VolPerDay; // default to Rate;
             newGraph.Label = UIResources.NewOneOverQGraphName;
             newGraph.GraphType = (int)GraphTypeEnum.cartesian;
             newGraph.NumLogCycles = 3;
@@ -374,7 +374,7 @@ namespace PRIVARA.Graphics
 
         private static void NewOneOverQLogGraph(ref GraphStruc newGraph)
         {
-            newGraph.BaseUnit = 1; // default to Rate;
+            newGraph.BaseUnit = (byte)GraphBaseUnitEnum.VolPerDay; // default to Rate;
             newGraph.Label = UIResources.NewOneOverQLogGraphName;
             newGraph.GraphType = (int)GraphTypeEnum.cartLog;
             newGraph.NumLogCycles = 3;

@@ -730,7 +730,7 @@ public static partial class GraphManager
                 // With no graph the result stays empty.
                 if (graph != null)
                 {
-                    string unit = graph.GraphData.BaseUnit == 1 ? mcfUnit : mmbtUnit;
+                    string unit = graph.GraphData.BaseUnit == (int)GraphBaseUnitEnum.VolPerDay ? mcfUnit : mmbtUnit;
                     Result = $"{prefix}{UnitsCls.currencySymbol}/{unit}";
                 }
                 break;

@@ -862,7 +862,7 @@ namespace PRIVARA.Graphics
             var ypos = theRate * product.YConversionFactor;
             // In this overload, history rates divide by the date's day count and projection rates
             // divide by the fixed normalized month. Any other role is left monthly.
-            if (GraphData.BaseUnit == 1)
+            if (GraphData.BaseUnit == (int)GraphBaseUnitEnum.VolPerDay)
             {
                 // baseunit 1 is daily
                 // convert to daily

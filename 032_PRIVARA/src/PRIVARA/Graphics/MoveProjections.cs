@@ -1205,7 +1205,7 @@ namespace PRIVARA.Graphics
                 else
                 {
                     if (_graph.SelectedProduct.ProductType != Product_TypesEnum.Ratio
-                        && _graph.GraphData.BaseUnit == 1)
+                        && _graph.GraphData.BaseUnit == (int)GraphBaseUnitEnum.VolPerDay)
                     {
                         segment.BegQ = yCoord;
                     }
@@ -2000,7 +2000,7 @@ namespace PRIVARA.Graphics
                 else
                 {
                     moveQ = CalcMoveQ(yCoord / ratioYConvFactor, segment.EndQ);
-                    if (_graph.GraphData.BaseUnit == 1
+                    if (_graph.GraphData.BaseUnit == (int)GraphBaseUnitEnum.VolPerDay
                         && _graph.SelectedProduct.ProductType != Product_TypesEnum.Ratio)
                         segment.EndQ = yCoord;
                     else
@@ -4411,7 +4411,7 @@ namespace PRIVARA.Graphics
             {
                 double testMax = product.MaxY * 0.99;
                 double testMin = product.MinY * 1.01;
-                if (_graph.GraphData.BaseUnit == 1)
+                if (_graph.GraphData.BaseUnit == (int)GraphBaseUnitEnum.VolPerDay)
                 {
                     // Daily base units scale the rate limits to monthly using days per month.
                     testMin *= GlobalConst.DAYS_PER_MONTH;
@@ -4448,7 +4448,7 @@ namespace PRIVARA.Graphics
 
             if (product.ProductType == Product_TypesEnum.Cumable_Scalar || product.ProductType == Product_TypesEnum.Cumable_Scalar || product.ProductType == Product_TypesEnum.Cumable_Scalar)
             {
-                if (_graph.GraphData.BaseUnit == 1)
+                if (_graph.GraphData.BaseUnit == (int)GraphBaseUnitEnum.VolPerDay)
                 {
                     // Reserve, EUR and pre-cum values are brought back from daily display to
                     // monthly.
@@ -4554,7 +4554,7 @@ namespace PRIVARA.Graphics
 
             // Daily base units (non-stream products) compare raw values. Other products are
             // compared as monthly rates.
-            if (_graph.GraphData.BaseUnit == 1 && _graph.SelectedProduct.ProductType != Product_TypesEnum.Ratio)
+            if (_graph.GraphData.BaseUnit == (int)GraphBaseUnitEnum.VolPerDay && _graph.SelectedProduct.ProductType != Product_TypesEnum.Ratio)
             {
                 if (_graph.IsYAxisLinear())
                 {

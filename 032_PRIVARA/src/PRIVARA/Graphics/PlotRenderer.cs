@@ -532,7 +532,7 @@ namespace PRIVARA.Graphics
                         {
                             // Base unit 1 shows daily rates. The monthly value is divided by the
                             // days in that month and then scaled for units.
-                            if (_graph.GraphData.BaseUnit == 1 &&
+                            if (_graph.GraphData.BaseUnit == (int)GraphBaseUnitEnum.VolPerDay &&
                                 product.ProductType != Product_TypesEnum.Ratio &&
                                 product.ProductType != Product_TypesEnum.TestProduct &&
                                 product.PlotDaily)
@@ -791,7 +791,7 @@ namespace PRIVARA.Graphics
 
                                 // Base unit 2 turns daily rates into monthly volumes by
                                 // multiplying by the days in the month.
-                                if (_graph.GraphData.BaseUnit == 2)
+                                if (_graph.GraphData.BaseUnit == (int)GraphBaseUnitEnum.VolPerMonth)
                                 {
                                     int daysInMonth = DateTime.DaysInMonth(date_time.Year, date_time.Month);
                                     prodValue *= daysInMonth;
@@ -2583,7 +2583,7 @@ namespace PRIVARA.Graphics
                                 // BaseUnit 2 turns the daily rate into a monthly volume by
                                 // multiplying by the days in that calendar month. Example: 100 per
                                 // day in February of a non-leap year gives 2800.
-                                if (_graph.GraphData.BaseUnit == 2)
+                                if (_graph.GraphData.BaseUnit == (int)GraphBaseUnitEnum.VolPerMonth)
                                 {
                                     DateTime date = histDataCls.ProdDate(i);
                                     int daysInMonth = DateTime.DaysInMonth(date.Year, date.Month);

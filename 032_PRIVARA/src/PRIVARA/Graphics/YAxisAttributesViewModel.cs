@@ -81,12 +81,12 @@ namespace PRIVARA.Graphics
                 }
                 VerticalUnitsList = new ObservableCollection<VerticalUnitsItem>
                 {
-                    new VerticalUnitsItem(1, Properties.Resources.BaseUnitEnum_Daily),
-                    new VerticalUnitsItem(2, Properties.Resources.BaseUnitEnum_Monthly)
+                    new VerticalUnitsItem((int)GraphBaseUnitEnum.VolPerDay, Properties.Resources.BaseUnitEnum_Daily),
+                    new VerticalUnitsItem((int)GraphBaseUnitEnum.VolPerMonth, Properties.Resources.BaseUnitEnum_Monthly)
                 };
                 // Defaults to monthly (2). Because _initializing is set, no limit reload happens
                 // here, but DailyVolumesComboIsVisible still becomes true.
-                VerticalUnitsListSelectedValue = 2;
+                VerticalUnitsListSelectedValue = (byte)GraphBaseUnitEnum.VolPerMonth;
 
                 ProductsList = new ObservableCollection<YAxisAttributesProduct>();
 
@@ -716,7 +716,7 @@ namespace PRIVARA.Graphics
 
                     if (!_initializing)
                     {
-                        localDivisor = _verticalUnitsListSelectedValue == 1 ? 10 : (double).1;
+                        localDivisor = _verticalUnitsListSelectedValue == (int)GraphBaseUnitEnum.VolPerDay ? 10 : (double).1;
                     }
                 }
                 if (!_initializing && GraphManager.ActiveGraph != null)
