@@ -114,7 +114,7 @@ namespace PRIVARA.Graphics
                 case GraphStyleEnum.rateTime:
                     newGraph.Label = label;
                     newGraph.GraphStyle = (int)GraphStyleEnum.rateTime;
-                    newGraph.GraphType = 7;
+                    newGraph.GraphType = (int)GraphTypeEnum.semilog;
                     newGraph.NumLogCycles = 4;
                     newGraph.RCXMax = 0.0d;
                     newGraph.RCXMin = 0.0d;
@@ -166,7 +166,7 @@ namespace PRIVARA.Graphics
                 case GraphStyleEnum.spaghettiPlot:
                     newGraph.Label = label;
                     newGraph.GraphStyle = (int)GraphStyleEnum.spaghettiPlot;
-                    newGraph.GraphType = 7;
+                    newGraph.GraphType = (int)GraphTypeEnum.semilog;
                     newGraph.NumLogCycles = 5;
                     newGraph.RCXMax = 0.0d;
                     newGraph.RCXMin = 0.0d;
@@ -238,7 +238,7 @@ namespace PRIVARA.Graphics
                 case GraphStyleEnum.rateCum:
                     newGraph.Label = label;
                     newGraph.GraphStyle = (int)GraphStyleEnum.rateCum;
-                    newGraph.GraphType = 7;
+                    newGraph.GraphType = (int)GraphTypeEnum.semilog;
                     newGraph.NumLogCycles = 4;
                     newGraph.RCXMax = 0d;
                     newGraph.RCXMin = 0d;
