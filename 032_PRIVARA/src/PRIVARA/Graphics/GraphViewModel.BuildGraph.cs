@@ -285,9 +285,9 @@ public partial class GraphViewModel : NotifiableDataViewModel
             if (GraphData.GraphStyle == GraphStyleEnum.rateCum)
             {
                 // A Normal-style graph always uses RCXProd 10006 before the template is applied.
-                if (GraphData.RCXProd != 10006)
+                if (GraphData.RCXProd != (int)KnownReferences.RefCumScenarioReference)
                 {
-                    GraphData.RCXProd = 10006;
+                    GraphData.RCXProd = (int)KnownReferences.RefCumScenarioReference;
                 }
             }
 
