@@ -762,10 +762,10 @@ public partial class GraphViewModel : NotifiableDataViewModel
         var rt = ReferenceLineCheckState.IndicatorSource;
         switch (rt)
         {
-            case 0:     //time
+            case (int)ReferenceLineViewModel.IndicatorSourceEnum.DeltaDays:     //time
                 return RTXAxisStyleEnum.DaysOfs;
 
-            case 1:     //cumulative
+            case (int)ReferenceLineViewModel.IndicatorSourceEnum.MBT:     //cumulative
                 return RTXAxisStyleEnum.MatBalTime;
 
 
