@@ -296,12 +296,12 @@ namespace PRIVARA.Graphics
          else if (product == null)
             return DateTime.DaysInMonth(date.Year, date.Month);
 
-         switch (GraphData.DailyVolumeIndex) // The index arguments seem to be hard coded.
+         switch (GraphData.DailyVolumeIndex)
          {
             // Index 1 uses a fixed number of days for every month.
-            case 1:
+            case (int)YAxisAttributesViewModel.DailyVolumes.DailyVol.NormalizedMonth:
                return GlobalConst.DAYS_PER_MONTH;
-            case 2:
+            case (int)YAxisAttributesViewModel.DailyVolumes.DailyVol.DaysOn:
                // Index 2 uses the product's recorded days on; when that is missing or not positive
                // it falls back to calendar days, so a rate is never divided by zero.
                if (GetDaysOn(product, date, out double daysOn) && daysOn > 0)
