@@ -1587,7 +1587,7 @@ PRIVARA.Graphics
                                     retval = title + " (" + ret + ")";
                                 break;
                             default:
-                                if (product.ProductId == 5)
+                                if (product.ProductId == (int)PRIVARA.ViewModels.e_Prod.Days)
                                 {
                                     if (noProductName)
                                     {

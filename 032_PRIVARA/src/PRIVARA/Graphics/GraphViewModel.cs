@@ -316,7 +316,7 @@ namespace PRIVARA.Graphics
 
       private bool GetDaysOn(GraphProductViewModel product, DateTime date, out double daysOn)
       {
-         return CaseEco.Instance.GetProductValue(product.CaseId, product.ScenarioId, 0, 5, product.StreamId, (int)product.StreamInterest, date, CurrentUser.DefaultDate, PHD.EcoEngine.Precedence.History, out daysOn);
+         return CaseEco.Instance.GetProductValue(product.CaseId, product.ScenarioId, 0, (int)e_Prod.Days, product.StreamId, (int)product.StreamInterest, date, CurrentUser.DefaultDate, PHD.EcoEngine.Precedence.History, out daysOn);
       }
       public void UpdateWatermark()
       {
