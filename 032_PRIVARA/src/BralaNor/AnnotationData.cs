@@ -288,7 +288,7 @@ namespace BralaNor
                 // a value between 0 and 1, from applying to records saved in this format.
                 data.Opacity = 0.0;
 
-                data.PointerSym = Pointer != 0;
+                data.PointerSym = Pointer != AnnotationDataPointer.None;
                 // AlignCode packs four bytes in BitConverter order: pointer, shadow opacity, blur
                 // radius, shadow depth. Convert.ToByte throws OverflowException for any value
                 // outside 0..255, which the outer catch swallows and leaves the rest of the record

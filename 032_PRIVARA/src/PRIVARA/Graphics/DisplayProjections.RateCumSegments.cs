@@ -25,7 +25,7 @@ public partial class DisplayProjections
         // Only in normal mode or non-screen output. It also requires that no
         // projection-over-history setting or precedence is already in effect and that the product
         // is not an inflection type.
-        if (GraphManager.GraphMode == GraphModeEnum.Normal || _graph.Output != 0)
+        if (GraphManager.GraphMode == GraphModeEnum.Normal || _graph.Output != GraphOutputMode.Default)
         {
             if (!product.GetProjOverHist() && !product.ProjHasPrecedence && product.ProductDataType != GraphProdTypeEnum.Cum && !AdjustedForProjOverHist)
             {

@@ -502,7 +502,7 @@ namespace PRIVARA.Graphics
 			{
 				ImageAlignId = GraphImageHelper.ImageAlignEnum.None;
 			}
-			else if (ImageAlignId == 0)
+			else if (ImageAlignId == GraphImageHelper.ImageAlignEnum.None)
 			{
 				ImageAlignId = GraphImageHelper.ImageAlignEnum.Center;
 			}

@@ -1804,7 +1804,7 @@ namespace PRIVARA.Graphics
                         bool plotCum = product.PlotCum &&
                                        product.StreamCategoryId <= 0 &&
                                        product.StreamId == 0 &&
-                                       product.StreamInterest == 0;
+                                       product.StreamInterest == Stream_InterestEnum.Int_Gross;
                         DateTime minProjDate = GraphUtil.FirstDayOfMonth(_graph.CaseData.StartDate);
                         DateTime maxProjDate = GraphUtil.ForceToStartOfNextMonth(_graph.CaseData.EclDate);
 

@@ -20,7 +20,7 @@ public struct StartEndRuleOutputStruc
 
    public void Clear()
    {
-      GraphStartEndRule = 0;
+      GraphStartEndRule = GraphStartEndRuleEnum.None;
       Success = false;
       StartEndRuleResultType = StartEndRuleResultTypeEnum.Year;
       RuleValueCum = 0;
