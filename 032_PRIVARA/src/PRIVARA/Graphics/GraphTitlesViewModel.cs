@@ -439,7 +439,7 @@ namespace PRIVARA.Graphics {
                 GraphTitleId = -1,
                 Status = Insert,
                 TitleType = 0,
-                TitlesConfig = 0,
+                TitlesConfig = (int)TitlesConfigEnum.Regular,
                 TitlesTopFreeText = string.Empty,
                 TitlesBottomFreeText = string.Empty
             };
@@ -554,7 +554,7 @@ namespace PRIVARA.Graphics {
                 GraphTitleId = graphTitleId,
                 GraphTitleLinesId = nextLineId,
                 Status = Insert,
-                TitleCategory = 0,
+                TitleCategory = (int)TitlesCategoryEnum.Regular,
                 TitleId = 0,
                 TitleLabelFlag = false,
                 TitleLocation = (byte)location,
