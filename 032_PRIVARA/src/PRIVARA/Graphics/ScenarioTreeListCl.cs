@@ -316,7 +316,7 @@ namespace PRIVARA.Graphics
                 // Type 1 asks for projections only; any failure leaves this scenario with an empty
                 // qualifier list.
                 actual = CorpQualifierClass.CorpQualifierClassInstance.
-                    getByQualifierType(scenClass.CorpScenarioId, 1); // 1- projections only
+                    getByQualifierType(scenClass.CorpScenarioId, (int)QualifierTypeId.Projection); // 1- projections only
             }
             catch
             {
@@ -329,7 +329,7 @@ namespace PRIVARA.Graphics
                 // Rows are filtered again by scenario and type, so only matching projection rows
                 // become qualifiers.
                 if (actual[iQual].ScenarioId == scenClass.CorpScenarioId && 
-                    actual[iQual].QualTypeId == 1)
+                    actual[iQual].QualTypeId == (int)QualifierTypeId.Projection)
                 {
                     QualifierTreeCl qualifier = new QualifierTreeCl();
                     qualifier.CorpQualifierId = actual[iQual].CorpQualifierId;
