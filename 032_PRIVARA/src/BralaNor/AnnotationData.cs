@@ -842,18 +842,18 @@ namespace BralaNor
 
                     // Each byte is clamped to the shadow ranges declared at the top of the class.
                     // Opacity cannot be 0, so a stored 0 comes back as 1.
-                    if (DropShadowOpacity < 1)
-                        DropShadowOpacity = 1;
-                    else if (DropShadowOpacity > 100)
-                        DropShadowOpacity = 100;
+                    if (DropShadowOpacity < DropShadowOpacityMin)
+                        DropShadowOpacity = DropShadowOpacityMin;
+                    else if (DropShadowOpacity > DropShadowOpacityMax)
+                        DropShadowOpacity = DropShadowOpacityMax;
 
-                    if (DropShadowBlurRadius < 0)
-                        DropShadowBlurRadius = 0;
-                    else if (DropShadowBlurRadius > 100)
-                        DropShadowBlurRadius = 100;
+                    if (DropShadowBlurRadius < DropShadowBlurRadiusMin)
+                        DropShadowBlurRadius = DropShadowBlurRadiusMin;
+                    else if (DropShadowBlurRadius > DropShadowBlurRadiusMax)
+                        DropShadowBlurRadius = DropShadowBlurRadiusMax;
 
-                    if (DropShadowDepth < 0)
-                        DropShadowDepth = 0;
+                    if (DropShadowDepth < DropShadowDepthMin)
+                        DropShadowDepth = DropShadowDepthMin;
                     else if (DropShadowDepth > DropShadowDepthMax)
                         DropShadowDepth = DropShadowDepthMax;
                 }
