@@ -2132,7 +2132,7 @@ namespace PRIVARA.Graphics
             int plottedPoints = dailyDataPoints;
             // The step grows until at most 7500 points are drawn. Example: 20000 points gives step
             // 3 and 6666 points.
-            while (plottedPoints > 7500)
+            while (plottedPoints > GraphConst.MaxHistoryPointsToPlotForASingleProduct)
             {
                 dailyStepPoints++;
                 plottedPoints = dailyDataPoints / dailyStepPoints;
@@ -2189,7 +2189,7 @@ namespace PRIVARA.Graphics
 
             int plottedPoints = numPoints;
             // The point cap works the same way as in CountDailyPoints: 7500 at most, by a stride.
-            while (plottedPoints > 7500)
+            while (plottedPoints > GraphConst.MaxHistoryPointsToPlotForASingleProduct)
             {
                 stepPoint++;
                 plottedPoints = numPoints / stepPoint;
@@ -2293,14 +2293,14 @@ namespace PRIVARA.Graphics
 
                 int dataStep = 0;
 
-                if (endPoint >= 7500)
+                if (endPoint >= GraphConst.MaxHistoryPointsToPlotForASingleProduct)
                 {
                     // Thins the series when it has 7500 or more points: indices that are multiples
                     // of dataStep are skipped. Example: endPoint 10000 gives round(10000 / 2500) =
                     // 4, so every fourth point is dropped. At endPoint 7500 exactly, the divisor
                     // is zero and the division yields infinity.
-                    dataStep = (int)Math.Round(endPoint / (endPoint - (double)7500), 0);
-                    dataPoints = 7500;
+                    dataStep = (int)Math.Round(endPoint / (endPoint - (double)GraphConst.MaxHistoryPointsToPlotForASingleProduct), 0);
+                    dataPoints = GraphConst.MaxHistoryPointsToPlotForASingleProduct;
                 }
 
                 List<double> YValues = new List<double>(dataPoints);
@@ -2338,7 +2338,7 @@ namespace PRIVARA.Graphics
                     // A point is kept when no step applies, or when its index is not a multiple of
                     // dataStep. The dates added here must match the point filter in the second
                     // loop so that batch cum lookups exist for the plotted dates.
-                    if ((dataStep == 0) || ((i % dataStep != 0) && (count <= 7500)))
+                    if ((dataStep == 0) || ((i % dataStep != 0) && (count <= GraphConst.MaxHistoryPointsToPlotForASingleProduct)))
                     {
                         priorCum.AddDate(histDataCls.ProdDate(i));
                     }
@@ -2349,7 +2349,7 @@ namespace PRIVARA.Graphics
                 // above, so GetCum is asked only for dates already added to priorCum.
                 for (int i = startPoint; i <= endPoint; i++)
                 {
-                    if ((dataStep == 0) || ((i % dataStep != 0) && (count <= 7500)))
+                    if ((dataStep == 0) || ((i % dataStep != 0) && (count <= GraphConst.MaxHistoryPointsToPlotForASingleProduct)))
                     {
                         dateToPlot = histDataCls.ProdDate(i);
                         daliyRate = histDataCls.ProdValue(i);
@@ -2505,12 +2505,12 @@ namespace PRIVARA.Graphics
                 endPoint = dataPoints - 1;
                 stepPoint = 0;
 
-                if (endPoint >= 7500)
+                if (endPoint >= GraphConst.MaxHistoryPointsToPlotForASingleProduct)
                 {
                     // The same thinning rule as the monthly pass. Here stepPoint 0 means no
                     // thinning.
-                    stepPoint = (int)Math.Round(endPoint / (endPoint - (double)7500), 0);
-                    dataPoints = 7500;
+                    stepPoint = (int)Math.Round(endPoint / (endPoint - (double)GraphConst.MaxHistoryPointsToPlotForASingleProduct), 0);
+                    dataPoints = GraphConst.MaxHistoryPointsToPlotForASingleProduct;
                 }
                 else
                 {
@@ -2538,7 +2538,7 @@ namespace PRIVARA.Graphics
                 {
                     // Only dates before the first forecast date are batched when projection
                     // precedence applies. This mirrors the rejection rule in the plotting loop.
-                    if ((stepPoint == 0) || ((i % stepPoint != 0) && (count < 7500)))
+                    if ((stepPoint == 0) || ((i % stepPoint != 0) && (count < GraphConst.MaxHistoryPointsToPlotForASingleProduct)))
                     {
                         if (!bUsePriorCumForPastRcxMax || (histDataCls.ProdDate(i) < priorCumDate))
                         {
@@ -2555,7 +2555,7 @@ namespace PRIVARA.Graphics
 
                 for (int i = startPoint; i <= endPoint; i++)
                 {
-                    if ((stepPoint == 0) || ((i % stepPoint != 0) && (count < 7500)))
+                    if ((stepPoint == 0) || ((i % stepPoint != 0) && (count < GraphConst.MaxHistoryPointsToPlotForASingleProduct)))
                     {
                         bRejectPoint = false;
 
