@@ -262,7 +262,7 @@ namespace PRIVARA.Graphics
                 {
                     return false;
                 }
-                else if (GraphManager.Editor.SegmentCount >= 25)
+                else if (GraphManager.Editor.SegmentCount >= GraphConst.maxSegmentsPerProjection)
                 {
                     return false;
                 }

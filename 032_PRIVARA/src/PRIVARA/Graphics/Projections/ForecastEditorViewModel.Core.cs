@@ -330,7 +330,7 @@ namespace PRIVARA.Graphics.Projections
 
         public bool CanEditSegments => !ForecastIsReadOnly && PrimaryQualifierSelected && IsForecastProduct;
 
-        public bool CanAddSegment => CanEditSegments && !InWalkMode && SegmentCount < 25;
+        public bool CanAddSegment => CanEditSegments && !InWalkMode && SegmentCount < GraphConst.maxSegmentsPerProjection;
 
         public bool CanDeleteSegment => CanEditSegments && !InWalkMode && SelectedSegment != null;
 
@@ -576,7 +576,7 @@ namespace PRIVARA.Graphics.Projections
         public void AddSegment(Projection_TypesEnum segmentType, int index, DateTime? startDate = null, double begQ = -1)
         {
             var product = SelectedProduct;
-            if (product == null || product.ForecastData == null || !CanEditSegments || SegmentCount >= 25)
+            if (product == null || product.ForecastData == null || !CanEditSegments || SegmentCount >= GraphConst.maxSegmentsPerProjection)
                 return;
             index = Math.Max(0, Math.Min(index, product.Segments.Count));
             var previous = index > 0 ? product.Segments[index - 1] : null;
