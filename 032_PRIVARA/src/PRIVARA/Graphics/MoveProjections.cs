@@ -2386,7 +2386,7 @@ namespace PRIVARA.Graphics
 
 			        // b is kept within -1 to 6; outside that range the last b is returned without
 			        // convergence.
-			        if (b < -1.0 || b > 6.0) // max supported value
+			        if (b < GraphConst.minBFactor || b > GraphConst.maxBFactor) // max supported value
 			        {
 				        return b; // No convergence in valid range
 			        }
@@ -2419,7 +2419,7 @@ namespace PRIVARA.Graphics
 					else
 						b = b + deltaB;
 
-			        if (b < -1.0 || b > 6.0) // max supported value
+			        if (b < GraphConst.minBFactor || b > GraphConst.maxBFactor) // max supported value
 				        return previousB; // No convergence in valid range
 
 			        // The search also stops once the step or the change in b falls below 1e-6.

@@ -838,7 +838,7 @@ namespace PRIVARA.Graphics
 			// formula divides by (1 - b) and has no finite value at b = 1.
 			if (Utils.NumberEquals(ult_Group.bFactor, 1, 1e-12))
 			{
-				ult_Group.bFactor = 1.001;
+				ult_Group.bFactor = GraphConst.hyperBFactor;
 			}
 
 			// An end cumulative of -1 marks a segment whose volume could not be worked out, so the
