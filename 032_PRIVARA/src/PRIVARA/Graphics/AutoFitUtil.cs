@@ -1499,7 +1499,7 @@ namespace PRIVARA.Graphics
 
             if (_useCulled)
             {
-                if (currentGraph == null || currentGraph.CullMultiPointData.CullDataList.Count < 3)
+                if (currentGraph == null || currentGraph.CullMultiPointData.CullDataList.Count < GraphConst.MinCullDataPnts)
                 {
                     _errorStr = "Auto fit failed - no culled data.";
                     return "There is an error with the Culled data.";
@@ -2099,7 +2099,7 @@ namespace PRIVARA.Graphics
             {
                 return hits;
             }
-            else if (currentGraph.CullMultiPointData.CullDataList.Count < 3)
+            else if (currentGraph.CullMultiPointData.CullDataList.Count < GraphConst.MinCullDataPnts)
             {
                 return hits;
             }
@@ -3107,7 +3107,7 @@ namespace PRIVARA.Graphics
             bool inside = false;
             int crossings = 0;
 
-            if (currentGraph == null || currentGraph.CullMultiPointData.CullDataList.Count < 3)
+            if (currentGraph == null || currentGraph.CullMultiPointData.CullDataList.Count < GraphConst.MinCullDataPnts)
             {
                 return inside;
             }
