@@ -348,5 +348,40 @@ namespace PHDWin.Tests
             // The deleted list is emptied once its deletions have been sent.
             Assert.Empty(wellbores.WorkList.DeletedList);
         }
+
+        // Stands in for a connection whose commands run; the upserts read the command's parameters.
+        private class CommandAdo : RowsAdo
+        {
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                return call.MethodName == "get_Command"
+                    ? new ReturnMessage(new System.Data.SqlClient.SqlCommand(), null, 0, call.LogicalCallContext, call)
+                    : base.Invoke(msg);
+            }
+        }
+
+        [Fact]
+        public void OutputTableSave_LeavesTheColumnsOfAnotherUsersProtectedTableUnsaved()
+        {
+            phdSqlDalCl.CreatePhdSqlDal(new PhdSqlConnStrCl("127.0.0.1,1", "db", "u", "p"));
+            var tables = PRIVARA.PhdSql.Tables.Rpt.OutputTablesClass.OutputTablesClassInstance;
+            var own = tables.PhdAdoClass;
+            var column = new PRIVARA.PhdSql.Tables.Rpt.OutputColsStruc { OutputColsId = 3, OutputTablesId = 2, Status = PRIVARA.Common.RecordStatus.Change };
+            var table = new PRIVARA.PhdSql.Tables.Rpt.OutputTablesStruc { OutputTablesId = 2, Protection = PRIVARA.Common.ProtectionLevels.Private, Columns = new PRIVARA.PhdSql.Tables.Base.phdBaseListCl<PRIVARA.PhdSql.Tables.Rpt.OutputColsStruc>() };
+            typeof(PRIVARA.PhdSql.Tables.Rpt.OutputTablesStruc).GetProperty("UserId").SetValue(table, PRIVARA.Common.CurrentUserClass.Instance.CurrentUserId + 1);
+            table.Columns.AddFromRead(column);
+            tables.PhdAdoClass = (IPhdAdo)new CommandAdo().GetTransparentProxy();
+            try
+            {
+                tables.setById(table);
+            }
+            finally
+            {
+                tables.PhdAdoClass = own;
+            }
+
+            Assert.Equal(PRIVARA.Common.RecordStatus.Change, column.Status);
+        }
     }
 }

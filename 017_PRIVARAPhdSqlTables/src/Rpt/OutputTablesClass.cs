@@ -248,10 +248,13 @@ namespace PRIVARA.PhdSql.Tables.Rpt
             {
               case RecordStatus.Clean:
                 {
-                  // Unchanged tables still go through SetColumns, because their columns can have
-                  // pending adds, changes or deletes even when the table row itself has not
-                  // changed.
-                  SetColumns(currentStruct, currentStruct.OutputTablesId);
+                  // Unchanged tables the user may update still go through SetColumns, because
+                  // their columns can have pending adds, changes or deletes even when the table
+                  // row itself has not changed.
+                  if (ValidUpdate(ref currentStruct))
+                  {
+                    SetColumns(currentStruct, currentStruct.OutputTablesId);
+                  }
                   break;
                 }
               case RecordStatus.Insert:
@@ -319,7 +322,10 @@ namespace PRIVARA.PhdSql.Tables.Rpt
           {
             case RecordStatus.Clean:
               {
-                SetColumns(struc, struc.OutputTablesId);
+                if (ValidUpdate(ref struc))
+                {
+                  SetColumns(struc, struc.OutputTablesId);
+                }
                 break;
               }
             case RecordStatus.Insert:
