@@ -12,7 +12,7 @@ namespace PRIVARA.EventManager
         public const String RsvClass = "RsvClass DB Access";
         public const String RsvCategory = "RsvCategory DB Access";
         public const String Products = "Products DB Access";
-        public const String Units = "Unts DB Access";
+        public const String Units = "Units DB Access";
         public const String Qualifier = "Qualifier DB Access";
         public const String Scenario = "Scenario DB Access";
         public const String BaseFluid = "BaseFluid DB Access";
