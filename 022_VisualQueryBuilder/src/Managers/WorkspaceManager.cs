@@ -39,6 +39,19 @@ namespace VisualQueryBuilder.Managers
         #endregion ISerializable Members
     }
 
+    /// <summary>
+    /// Lets a workspace file name only the types a workspace holds.
+    /// </summary>
+    internal sealed class WorkspaceBinder : SerializationBinder
+    {
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            if (typeName == typeof(Workspace).FullName) return typeof(Workspace);
+            if (typeName == typeof(DesignerCanvas).FullName) return typeof(DesignerCanvas);
+            throw new SerializationException("A workspace file cannot hold " + typeName);
+        }
+    }
+
     public class WorkspaceManager
     {
         public void SerializeObject(string filename)
@@ -49,7 +62,7 @@ namespace VisualQueryBuilder.Managers
         {
             Workspace ws;
             Stream stream = File.Open(filename, FileMode.Open);
-            BinaryFormatter formatter = new BinaryFormatter();
+            BinaryFormatter formatter = new BinaryFormatter { Binder = new WorkspaceBinder() };
             ws = (Workspace)formatter.Deserialize(stream);
             stream.Close();
 
