@@ -56,6 +56,19 @@ namespace PHDWin.Tests
         }
 
         [Fact]
+        public void Save_WritesThePasswordOnlyForAConnectionSavedWithIt()
+        {
+            string file = System.IO.Path.GetTempFileName();
+            var manager = new ConnectionsManager();
+            manager.Connections.Add(new VisualQueryBuilder.Model.ConnectionModel { ConnectionType = ConnectionType.SqlServer, DataSource = "srv", Login = "a", Password = "pa", PersistSecurityInfo = true });
+            manager.Connections.Add(new VisualQueryBuilder.Model.ConnectionModel { ConnectionType = ConnectionType.SqlServer, DataSource = "srv", Login = "b", Password = "pb" });
+            manager.Save(file);
+            var saved = ConnectionsManager.FromFile(file).Connections;
+            System.IO.File.Delete(file);
+            Assert.Equal(new[] { "pa", "" }, saved.Select(c => c.Password));
+        }
+
+        [Fact]
         public void ParseSql_RefusesWhatTheDesignerCannotShow()
         {
             Assert.Throws<QueryBuilderException>(() => QueryParser.ParseSql("UPDATE Wells SET Name = 'x'", ConnectionType.SqlServer, new DataSourcesManager(), Database()));

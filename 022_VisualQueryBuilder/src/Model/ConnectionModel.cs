@@ -86,6 +86,14 @@ namespace VisualQueryBuilder.Model
         public string Password { get; set; }
 
         /// <summary>
+        ///     Writes the password to the XML only when the user chose to save it.
+        /// </summary>
+        public bool ShouldSerializePassword()
+        {
+            return PersistSecurityInfo;
+        }
+
+        /// <summary>
         ///     Gets or sets the initial catalog(database) to be used.
         /// </summary>
         public string InitialCatalog { get; set; }
