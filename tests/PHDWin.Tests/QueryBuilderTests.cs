@@ -69,6 +69,13 @@ namespace PHDWin.Tests
         }
 
         [Fact]
+        public void Clone_KeepsTheSchema()
+        {
+            var model = new VisualQueryBuilder.Model.ConnectionModel { Schema = "dbo" };
+            Assert.Equal("dbo", ((VisualQueryBuilder.Model.ConnectionModel)model.Clone()).Schema);
+        }
+
+        [Fact]
         public void ParseSql_RefusesWhatTheDesignerCannotShow()
         {
             Assert.Throws<QueryBuilderException>(() => QueryParser.ParseSql("UPDATE Wells SET Name = 'x'", ConnectionType.SqlServer, new DataSourcesManager(), Database()));

@@ -423,6 +423,7 @@ namespace VisualQueryBuilder.Model
                 Login = Login,
                 DSN = DSN,
                 Password = Password,
+                Schema = Schema,
                 Sys = Sys,
                 PersistSecurityInfo = PersistSecurityInfo
             };
