@@ -4,6 +4,7 @@ using System.Data;
 using System.Diagnostics;
 using System;
 using System.IO;
+using System.Text;
 
 namespace sql_depend
 {  
@@ -13,7 +14,8 @@ namespace sql_depend
      *  an event driven control is
      *  a table data dependency (TDD) control for the purposes of event notification
      *  
-     *  CaseDelete is started from the command line, it takes 4 or 6 arguments depending if you need a user id an password to access the database 
+     *  CaseDelete is started from the command line, it takes 4 or 6 arguments depending if you need a user id an password to access the database,
+     *  or 5 with the user id alone, when the password comes as the first line of standard input
      */
 
     public class Program
@@ -446,9 +448,10 @@ namespace sql_depend
             string user = string.Empty;
             string pw = string.Empty;
 
-            // Four arguments mean integrated security, and six add /userId and /password. No check
-            // confirms which names were given.
-            if ((args.Length != 4) && (args.Length != 6))
+            // Four arguments mean integrated security, and six add /userId and /password. Five add
+            // /userId alone; the password is then read from standard input. No check confirms which
+            // names were given.
+            if ((args.Length != 4) && (args.Length != 5) && (args.Length != 6))
             {
                 Trace.WriteLineIf(this.traceSw.Enabled, "parseCommandLine, length count is wrong.");
                 return false;
@@ -518,6 +521,11 @@ namespace sql_depend
                 }
                 else
                 {
+                    // The starting program writes the password as the first line of standard input.
+                    if (args.Length == 5 && user != string.Empty)
+                    {
+                        pw = new StreamReader(Console.OpenStandardInput(), Encoding.UTF8).ReadLine() ?? string.Empty;
+                    }
                     this.BuildConnStr(server, database, user, pw);
                 }
 

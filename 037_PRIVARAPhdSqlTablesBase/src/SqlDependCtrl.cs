@@ -3,6 +3,8 @@ using System.Linq;
 using PRIVARA.Constants;
 using System.IO;
 using System.Diagnostics;
+using System.Text;
+using System.Text.RegularExpressions;
 using PRIVARA.PhdSql.Tables.Base;
 
 namespace PRIVARA.PhdSql.Tables.Base
@@ -49,18 +51,29 @@ namespace PRIVARA.PhdSql.Tables.Base
             // necessarily the application folder.
             startArgs.FileName = Directory.GetCurrentDirectory().Trim() + "\\sql_depend.exe";
 
-            // With SQL authentication the user id and password are passed on the command line.
+            // With SQL authentication the user id is passed on the command line and the password
+            // is written to the process's standard input, so it is not on the command line that
+            // other processes can read. Values are quoted so spaces or quotes in them stay in one
+            // argument.
             if (!cstr.IntegratedSecurity)
-            startArgs.Arguments = "/server:" + cstr.SrvLabel.Trim() + " /database:" + cstr.DataBaseLabel.Trim() +" /userId:" + cstr.UserName + " /password:" + cstr.PassW +" /sqlcode:\"select s.deleted from Cases.Scenario s; \" /handleName:CaseScenario" + GuidLabel.Replace("-", ""); 
+            startArgs.Arguments = "/server:" + QuoteArg(cstr.SrvLabel.Trim()) + " /database:" + QuoteArg(cstr.DataBaseLabel.Trim()) +" /userId:" + QuoteArg(cstr.UserName) +" /sqlcode:\"select s.deleted from Cases.Scenario s; \" /handleName:CaseScenario" + GuidLabel.Replace("-", ""); 
             else
-            startArgs.Arguments = "/server:" + cstr.SrvLabel.Trim() + " /database:" + cstr.DataBaseLabel.Trim() + " /sqlcode:\"select s.deleted from Cases.Scenario s; \" /handleName:CaseScenario" + GuidLabel.Replace("-", "");
+            startArgs.Arguments = "/server:" + QuoteArg(cstr.SrvLabel.Trim()) + " /database:" + QuoteArg(cstr.DataBaseLabel.Trim()) + " /sqlcode:\"select s.deleted from Cases.Scenario s; \" /handleName:CaseScenario" + GuidLabel.Replace("-", "");
 
             Process sqlDependProcled = new Process();
             startArgs.CreateNoWindow = true;
             startArgs.UseShellExecute = false;
+            startArgs.RedirectStandardInput = !cstr.IntegratedSecurity;
             
             sqlDependProcled.StartInfo = startArgs;
             sqlDependProcled.Start();
+
+            if (!cstr.IntegratedSecurity)
+            {
+                byte[] pw = new UTF8Encoding(false).GetBytes(cstr.PassW + "\n");
+                sqlDependProcled.StandardInput.BaseStream.Write(pw, 0, pw.Length);
+                sqlDependProcled.StandardInput.Close();
+            }
 
             processId = sqlDependProcled.Id;
         }
@@ -100,6 +113,16 @@ namespace PRIVARA.PhdSql.Tables.Base
                 }
             }
             return;
+        }
+
+        /// <summary>
+        /// Quotes one value by the Windows command-line rules: backslashes are doubled only before a
+        /// quote or the closing quote, and inner quotes are escaped.
+        /// </summary>
+        private static string QuoteArg(string value)
+        {
+            string s = Regex.Replace(value ?? string.Empty, @"(\\*)""", @"$1$1\""");
+            return "\"" + Regex.Replace(s, @"(\\+)$", @"$1$1") + "\"";
         }
     }
 }

@@ -21,5 +21,21 @@ namespace PHDWin.Tests
                 Assert.Equal(string.Empty, p.StandardError.ReadToEnd());
             }
         }
+
+        [Fact]
+        public void Started_WithUserIdAndThePasswordOnStandardInput_GoesOnToTheDatabase()
+        {
+            var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sql_depend.exe");
+            var mono = System.Type.GetType("Mono.Runtime") != null;
+            var start = new ProcessStartInfo(mono ? "mono" : exe, (mono ? "\"" + exe + "\" " : "") + "/server:nowhere /database:none /userId:u /sqlcode:select /handleName:CaseScenarioabc")
+            { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+            using (var p = Process.Start(start))
+            {
+                p.StandardInput.WriteLine("pw");
+                p.StandardInput.Close();
+                Assert.True(p.WaitForExit(60000));
+                Assert.Contains("Unable to load deletion list", p.StandardError.ReadToEnd());
+            }
+        }
     }
 }
