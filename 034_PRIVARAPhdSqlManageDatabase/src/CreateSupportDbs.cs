@@ -365,7 +365,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
       return peCommands;
     }
 
-    string QuoteArg(string value)
+    internal static string QuoteArg(string value)
     {
       // Wraps a value in quotes and escapes inner quotes with a backslash; null becomes "".
       return "\"" + (value ?? string.Empty).Replace("\"", "\\\"") + "\"";

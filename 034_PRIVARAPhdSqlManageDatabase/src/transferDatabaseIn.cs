@@ -586,14 +586,15 @@ namespace PRIVARA.PhdSql.ManageDatabase
          StringBuilder cStr = new StringBuilder();
 
          // Integrated security passes only the server and database. Otherwise the user name and
-         // password go on the command line too.
+         // password go on the command line too. Each value is quoted, so spaces or quotes in it
+         // stay in one argument.
          if (connStr.IntegratedSecurity)
          {
-            cStr.Append("/server:" + connStr.SrvLabel + " /database:" + DatabaseName);
+            cStr.Append("/server:" + CreateSupportDbs.QuoteArg(connStr.SrvLabel) + " /database:" + CreateSupportDbs.QuoteArg(DatabaseName));
          }
          else
          {
-            cStr.Append("/server:" + connStr.SrvLabel + " /database:" + DatabaseName + " /username:" + connStr.UserName + " /password:" + connStr.PassW);
+            cStr.Append("/server:" + CreateSupportDbs.QuoteArg(connStr.SrvLabel) + " /database:" + CreateSupportDbs.QuoteArg(DatabaseName) + " /username:" + CreateSupportDbs.QuoteArg(connStr.UserName) + " /password:" + CreateSupportDbs.QuoteArg(connStr.PassW));
          }
          return cStr.ToString();
       }

@@ -70,5 +70,13 @@ namespace PHDWin.Tests
             }
             Assert.Contains(fired.UpgradeErrors, m => m.Contains("tool missing"));
         }
+
+        [Fact]
+        public void TransferInSchemaToolArguments_KeepAValueWithASpaceInOneArgument()
+        {
+            var args = (string)typeof(transferDatabaseIn).GetMethod("BuildCommandLine", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(new transferDatabaseIn("srv", "My Data", "user", "pass word", "f.phz3", "/w", ""), null);
+            Assert.Equal("/server:\"srv\" /database:\"My Data\" /username:\"user\" /password:\"pass word\"", args);
+        }
     }
 }
