@@ -3,6 +3,7 @@ using System.Data;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 using PRIVARA.Common;
 using PRIVARA.Constants;
 using PRIVARA.PhdSql.CreateDal;
@@ -367,8 +368,10 @@ namespace PRIVARA.PhdSql.ManageDatabase
 
     internal static string QuoteArg(string value)
     {
-      // Wraps a value in quotes and escapes inner quotes with a backslash; null becomes "".
-      return "\"" + (value ?? string.Empty).Replace("\"", "\\\"") + "\"";
+      // Wraps a value in quotes by the Windows command-line rules: inner quotes are escaped and
+      // backslashes are doubled only before a quote or the closing quote; null becomes "".
+      string s = Regex.Replace(value ?? string.Empty, @"(\\*)""", @"$1$1\""");
+      return "\"" + Regex.Replace(s, @"(\\+)$", @"$1$1") + "\"";
     }
 
     string getCreationDir()
