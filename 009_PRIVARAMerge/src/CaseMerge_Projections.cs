@@ -133,8 +133,6 @@ namespace PRIVARA.Merge
                         FROM  {sSourceServerDBName}Model.ProjSegment smps
                         WHERE smps.ModelProjectionId = @srcModelProjId
 
-                        SET @trgModelProjSegId = SCOPE_IDENTITY();
-
 	                    DECLARE segCursor CURSOR FOR
 		                    SELECT smps.ModelProjSegmentId, smps.ProjectionType FROM {sSourceServerDBName}Model.ProjSegment smps
 		                    WHERE smps.ModelProjectionId = @srcModelProjId AND smps.ProjectionType IN (6, 10);
@@ -144,6 +142,11 @@ namespace PRIVARA.Merge
 	
 	                    WHILE @@FETCH_STATUS = 0  
 	                    BEGIN
+		                    SELECT @trgModelProjSegId = tmps.ModelProjSegmentId
+		                    FROM Model.ProjSegment tmps
+		                    INNER JOIN {sSourceServerDBName}Model.ProjSegment smps ON smps.ModelProjSegmentId = @srcModelProjSegId
+			                    AND tmps.ModelProjectionId = @trgModelProjId AND tmps.Segment = smps.Segment AND tmps.ProjectionType = smps.ProjectionType;
+
 		                    IF @srcProjType = 6
 		                    BEGIN
 			                    INSERT INTO Model.ProjSchedSegment (ModelProjSegmentId, MonthOffset, ProductValue)
