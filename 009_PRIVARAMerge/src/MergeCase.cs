@@ -185,9 +185,9 @@ namespace PRIVARA.Merge
                 // error and returns false instead of rethrowing as the other two methods do.
                 int iSourceCorpScenId = int.Parse(sSourceCorpScenId);
                 // Existing target rows are overwritten only when eco options were selected.
-                // Unmatched rows are always inserted, for every case in the mapping table,
-                // whatever the value of @addNewCases. The second MERGE also copies scenario 1 rows
-                // for the mapped cases, insert-only, whenever the source scenario is not 1 itself.
+                // Unmatched rows are inserted for new cases only when @addNewCases is set, and for
+                // existing cases only when General Info was selected. The second MERGE also copies
+                // scenario 1 rows for those cases, insert-only, whenever the source scenario is not 1 itself.
                 sQueryText = @"
                 DECLARE @inScenId int = " + iSourceCorpScenId.ToString() + @"
                 DECLARE @mergeCaseCases int = "+ iMergeCaseCases.ToString() + @"
@@ -195,15 +195,15 @@ namespace PRIVARA.Merge
                 DECLARE @addNewCases int = "+ (bAddorSkipNewCases ? "1" : "0" )+@"
 
                 MERGE cases.ScenarioReport AS target USING
-                (SELECT cs.CorpScenIdTrg, tc.CaseCaseIdTrg, scsr.ExcludeSum, scsr.ExcludeVol, scsr.ExcludeCash
+                (SELECT cs.CorpScenIdTrg, tc.CaseCaseIdTrg, scsr.ExcludeSum, scsr.ExcludeVol, scsr.ExcludeCash, tc.IsNewCaseAdded
                 FROM "+sSourceServerDBName+@"Cases.ScenarioReport scsr
                 INNER JOIN PhdMerge.TempMerge_CorpScenario cs ON cs.CorpScenIdSrc = scsr.ScenarioId
                 INNER JOIN PhdMerge.TempMerge_CaseSrcTrgId tc ON tc.CaseCaseIdSrc = scsr.CaseId) AS
-                source(ScenarioId, CaseId, ExcludeSum, ExcludeVol, ExcludeCash)
+                source(ScenarioId, CaseId, ExcludeSum, ExcludeVol, ExcludeCash, IsNewCaseAdded)
                 ON source.ScenarioId = target.ScenarioId AND source.CaseId = target.CaseId
                 WHEN MATCHED AND @mergeEcoOptions = 1 THEN
                 UPDATE SET ExcludeSum = source.ExcludeSum, ExcludeVol = source.ExcludeVol, ExcludeCash = source.ExcludeCash 
-                WHEN NOT MATCHED THEN
+                WHEN NOT MATCHED AND ((source.IsNewCaseAdded = 1 AND @addNewCases = 1) OR (source.IsNewCaseAdded = 0 AND @mergeCaseCases = 1)) THEN
                 INSERT(ScenarioId, CaseId, ExcludeSum, ExcludeVol, ExcludeCash)
                 VALUES(source.ScenarioId, source.CaseId, source.ExcludeSum, source.ExcludeVol, source.ExcludeCash);
 
@@ -212,7 +212,8 @@ namespace PRIVARA.Merge
                 MERGE cases.ScenarioReport AS target USING
                 (SELECT 1, tc.CaseCaseIdTrg, scsr.ExcludeSum, scsr.ExcludeVol, scsr.ExcludeCash
                     FROM " + sSourceServerDBName + @"Cases.ScenarioReport scsr
-	                INNER JOIN PhdMerge.TempMerge_CaseSrcTrgId tc ON tc.CaseCaseIdSrc = scsr.CaseId AND scsr.ScenarioId = 1) AS
+	                INNER JOIN PhdMerge.TempMerge_CaseSrcTrgId tc ON tc.CaseCaseIdSrc = scsr.CaseId AND scsr.ScenarioId = 1
+	                    AND ((tc.IsNewCaseAdded = 1 AND @addNewCases = 1) OR (tc.IsNewCaseAdded = 0 AND @mergeCaseCases = 1))) AS
                     source(ScenarioId, CaseId, ExcludeSum, ExcludeVol, ExcludeCash)
                     ON source.ScenarioId = target.ScenarioId AND source.CaseId = target.CaseId
                     WHEN NOT MATCHED THEN
