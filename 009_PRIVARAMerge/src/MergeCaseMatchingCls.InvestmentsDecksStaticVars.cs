@@ -194,7 +194,7 @@ namespace PRIVARA.Merge
                     INNER JOIN PhdMerge.TempMerge_CorpQualifier tqt ON cps.CorpQualifierId = tqt.TrgQualifierId
                     INNER JOIN " + sSourceServerDBName + @"Corp.ScenarioQualifierLink scsql ON tqt.SrcQualifierId = scsql.CorpQualifierId AND scsql.CorpScenarioId = @inScenId
                     INNER JOIN " + sSourceServerDBName + @"Corp.QualifierType scqt ON scsql.CorpQualifierTypeId = scqt.CorpQualifierTypeId
-                        AND ((@overwriteExisting = 1 AND scqt.Label in ('Prices', 'Expenses', 'Shrinkage')) OR scqt.Label in (" + incomingAttrStr + @"))
+                        AND ((@newCases = 1 AND t.IsNewCaseAdded = 1 AND scqt.Label in ('Prices', 'Expenses', 'Shrinkage')) OR scqt.Label in (" + incomingAttrStr + @"))
                     INNER JOIN " + sSourceServerDBName + @"Corp.Stream scs ON scs.StreamId = tcs.CorpStreamIdSrc
                     INNER JOIN " + sSourceServerDBName + @"Corp.StreamCategory scsc ON scsc.CorpQualifierTypeId = scqt.CorpQualifierTypeId and scsc.StreamCategoryId = scs.StreamType
 
@@ -208,7 +208,7 @@ namespace PRIVARA.Merge
                     INNER JOIN PhdMerge.TempMerge_CorpQualifier tqt ON scps.CorpQualifierId = tqt.SrcQualifierId
                     INNER JOIN " + sSourceServerDBName + @"Corp.ScenarioQualifierLink scsql ON scps.CorpQualifierId = scsql.CorpQualifierId AND scsql.CorpScenarioId = @inScenId
                     INNER JOIN " + sSourceServerDBName + @"Corp.QualifierType scqt ON scsql.CorpQualifierTypeId = scqt.CorpQualifierTypeId
-                        AND((@overwriteExisting = 1 AND scqt.Label in ('Prices', 'Expenses', 'Shrinkage')) OR scqt.Label in (" + incomingAttrStr + @"))
+                        AND((@newCases = 1 AND t.IsNewCaseAdded = 1 AND scqt.Label in ('Prices', 'Expenses', 'Shrinkage')) OR scqt.Label in (" + incomingAttrStr + @"))
                     INNER JOIN " + sSourceServerDBName + @"Corp.Stream scs ON scs.StreamId = tcs.CorpStreamIdSrc
                     INNER JOIN " + sSourceServerDBName + @"Corp.StreamCategory scsc ON scsc.CorpQualifierTypeId = scqt.CorpQualifierTypeId and scsc.StreamCategoryId = scs.StreamType)
                     AS SOURCE (CaseId, ProductId, StreamId, QualifierId, AffectECL, CombinedMode, SrcProdStreamId)
