@@ -96,7 +96,7 @@ namespace PRIVARA.Merge
                         INNER JOIN PhdMerge.TempMerge_CaseSrcTrgId t ON sld.CaseCaseId = t.CaseCaseIdSrc AND sld.LinkDateId = @srcLinkDateId
                         INNER JOIN PhdMerge.TempMerge_CorpProd tp ON sld.ProductId = tp.CorpProdIdSrc;
 	
-                        SET @trgLinkDateId = SCOPE_IDENTITY();
+                        SET @trgLinkDateId = CASE WHEN @@ROWCOUNT > 0 THEN SCOPE_IDENTITY() END;
 
                         INSERT INTO Model.Projection(CumXProductId, IsPublished, Label, BeginCum, LinkDateId)
                         SELECT -1, IsPublished, Label, BeginCum, @trgLinkDateId
