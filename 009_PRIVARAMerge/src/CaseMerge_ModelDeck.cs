@@ -163,7 +163,7 @@ namespace PRIVARA.Merge
 	                    INNER JOIN PhdMerge.TempMerge_CaseSrcTrgId t ON slk.CaseCaseId = t.CaseCaseIdSrc
 	                    INNER JOIN PhdMerge.TempMergeCorp_CorpProd tp ON slk.ProductId = tp.CorpProdIdSrc
 
-	                    SET @trgLinkDateId = SCOPE_IDENTITY();
+	                    SET @trgLinkDateId = CASE WHEN @@ROWCOUNT > 0 THEN SCOPE_IDENTITY() END;
 
 	                    INSERT INTO Model.Deck (IsPublished, Action, CapValue, DoNotApplyCap, CorpQualifierTypeId, LinkDateId, FixedEscalation, UntilMajorCap, UnitId, DUnitId)
 	                    SELECT smd.IsPublished, smd.Action, smd.CapValue, smd.DoNotApplyCap, smd.CorpQualifierTypeId, @trgLinkDateId, smd.FixedEscalation, smd.UntilMajorCap, smd.UnitId, smd.DUnitId
