@@ -279,7 +279,8 @@ namespace PRIVARA.Merge
                         "SELECT cst.CompletionIdTrg, CorpProductId, 0, TestDate, TestTime, TestValue, TestNote " +
                         "FROM " + sSourceServerDBName + "Cases.TestHistory scth " +
                         "INNER JOIN PhdMerge.TempMerge_CompletionSrcTrg cst ON cst.CompletionIdSrc = scth.CompletionId " +
-                        "INNER JOIN PhdMerge.TempMerge_CaseSrcTrgId t on cst.CompletionIdSrc = t.CaseCaseIdSrc AND t.IsNewCaseAdded = 1 " +
+                        "INNER JOIN " + sSourceServerDBName + "Cases.Completion scc ON scc.CompletionId = scth.CompletionId " +
+                        "INNER JOIN PhdMerge.TempMerge_CaseSrcTrgId t on scc.CaseId = t.CaseCaseIdSrc AND t.IsNewCaseAdded = 1 " +
                         "INNER JOIN PhdMerge.TempMergeCorp_CorpProd tp on scth.CorpProductId = tp.CorpProdIdSrc";
                     phdAdoTRG.ExecuteNonQuery(s_Query);
                 }
@@ -294,7 +295,8 @@ namespace PRIVARA.Merge
                         "SELECT cst.CompletionIdTrg, CorpProductId, 0, TestDate, TestTime, TestValue, TestNote " +
                         "FROM " + sSourceServerDBName + "Cases.TestHistory scth " +
                         "INNER JOIN PhdMerge.TempMerge_CompletionSrcTrg cst ON cst.CompletionIdSrc = scth.CompletionId " +
-                        "INNER JOIN PhdMerge.TempMerge_CaseSrcTrgId t on cst.CompletionIdSrc = t.CaseCaseIdSrc AND t.IsNewCaseAdded = 0 " +
+                        "INNER JOIN " + sSourceServerDBName + "Cases.Completion scc ON scc.CompletionId = scth.CompletionId " +
+                        "INNER JOIN PhdMerge.TempMerge_CaseSrcTrgId t on scc.CaseId = t.CaseCaseIdSrc AND t.IsNewCaseAdded = 0 " +
                         "INNER JOIN PhdMerge.TempMergeCorp_CorpProd tp on scth.CorpProductId = tp.CorpProdIdSrc";
                     phdAdoTRG.ExecuteNonQuery(s_Query);
                 }
