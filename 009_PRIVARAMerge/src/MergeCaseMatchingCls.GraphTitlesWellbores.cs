@@ -528,9 +528,8 @@ namespace PRIVARA.Merge
         /// bAddorSkipNewCases is set, then for existing cases when TestData is selected; both
         /// blocks can run in one call. Rows reach the target only through
         /// PhdMerge.TempMerge_CompletionSrcTrg, so ExecWellboreCompletion must have filled it for
-        /// the same cases. TempMerge_CorpProd acts only as a filter here: a source row whose
-        /// product has no entry there is dropped, and the CorpProductId written is the source
-        /// value.
+        /// the same cases. TempMerge_CorpProd maps each source product to its target product; a
+        /// source row whose product has no entry there is dropped.
         /// </summary>
         public static bool AddUpdateTRG_Cases_WBCompletion_TestHistory(IPhdAdo phdAdoSRC, IPhdAdo phdAdoTRG, string sSourceServerDBName, bool bAddorSkipNewCases,
         Dictionary<string, bool> dictSelectedUserCaseAttbs, string sCorpSrcScenId, string sTRGScenarioId)
@@ -546,7 +545,7 @@ namespace PRIVARA.Merge
                     sSql_SelCommand = "DELETE cth from Cases.TestHistory cth " +
                         "INNER JOIN Cases.Completion cc1 ON cc1.CompletionId = cth.CompletionId " +
                         "INNER JOIN PhdMerge.TempMerge_CaseSrcTrgId t on cc1.CaseId = t.CaseCaseIdTrg AND t.IsNewCaseAdded = 1 " +
-                        "INSERT INTO Cases.TestHistory SELECT cst.CompletionIdTrg, CorpProductId, 0, TestDate, TestTime, TestValue, TestNote " +
+                        "INSERT INTO Cases.TestHistory SELECT cst.CompletionIdTrg, tp.CorpProdIdTrg, 0, TestDate, TestTime, TestValue, TestNote " +
                         "FROM " + sSourceServerDBName + "Cases.TestHistory scth INNER JOIN PhdMerge.TempMerge_CompletionSrcTrg cst ON cst.CompletionIdSrc = scth.CompletionId " +
                         "INNER JOIN " + sSourceServerDBName + "Cases.Completion cc ON cc.CompletionId = scth.CompletionId " +
                         "INNER JOIN PhdMerge.TempMerge_CaseSrcTrgId t on t.CaseCaseIdSrc = cc.CaseId AND t.IsNewCaseAdded = 1 " +
@@ -559,7 +558,7 @@ namespace PRIVARA.Merge
                     sSql_SelCommand = "DELETE cth from Cases.TestHistory cth " +
                         "INNER JOIN Cases.Completion cc1 ON cc1.CompletionId = cth.CompletionId " +
                         "INNER JOIN PhdMerge.TempMerge_CaseSrcTrgId t on cc1.CaseId = t.CaseCaseIdTrg AND t.IsNewCaseAdded = 0 " +
-                        "INSERT INTO Cases.TestHistory SELECT cst.CompletionIdTrg, CorpProductId, 0, TestDate, TestTime, TestValue, TestNote " +
+                        "INSERT INTO Cases.TestHistory SELECT cst.CompletionIdTrg, tp.CorpProdIdTrg, 0, TestDate, TestTime, TestValue, TestNote " +
                         "FROM " + sSourceServerDBName + "Cases.TestHistory scth INNER JOIN PhdMerge.TempMerge_CompletionSrcTrg cst ON cst.CompletionIdSrc = scth.CompletionId " +
                         "INNER JOIN " + sSourceServerDBName + "Cases.Completion cc ON cc.CompletionId = scth.CompletionId " +
                         "INNER JOIN PhdMerge.TempMerge_CaseSrcTrgId t on t.CaseCaseIdSrc = cc.CaseId AND t.IsNewCaseAdded = 0 " +

@@ -276,7 +276,7 @@ namespace PRIVARA.Merge
                         "INNER JOIN PhdMerge.TempMerge_CaseSrcTrgId t on cc.CaseId = t.CaseCaseIdTrg AND t.IsNewCaseAdded = 1 " +
 
                         "INSERT INTO Cases.TestHistory " +
-                        "SELECT cst.CompletionIdTrg, CorpProductId, 0, TestDate, TestTime, TestValue, TestNote " +
+                        "SELECT cst.CompletionIdTrg, tp.CorpProdIdTrg, 0, TestDate, TestTime, TestValue, TestNote " +
                         "FROM " + sSourceServerDBName + "Cases.TestHistory scth " +
                         "INNER JOIN PhdMerge.TempMerge_CompletionSrcTrg cst ON cst.CompletionIdSrc = scth.CompletionId " +
                         "INNER JOIN " + sSourceServerDBName + "Cases.Completion scc ON scc.CompletionId = scth.CompletionId " +
@@ -292,7 +292,7 @@ namespace PRIVARA.Merge
                       "INNER JOIN PhdMerge.TempMerge_CaseSrcTrgId t on cc.CaseId = t.CaseCaseIdTrg AND t.IsNewCaseAdded = 0 " +
 
                       "INSERT INTO Cases.TestHistory " +
-                        "SELECT cst.CompletionIdTrg, CorpProductId, 0, TestDate, TestTime, TestValue, TestNote " +
+                        "SELECT cst.CompletionIdTrg, tp.CorpProdIdTrg, 0, TestDate, TestTime, TestValue, TestNote " +
                         "FROM " + sSourceServerDBName + "Cases.TestHistory scth " +
                         "INNER JOIN PhdMerge.TempMerge_CompletionSrcTrg cst ON cst.CompletionIdSrc = scth.CompletionId " +
                         "INNER JOIN " + sSourceServerDBName + "Cases.Completion scc ON scc.CompletionId = scth.CompletionId " +
