@@ -177,6 +177,9 @@ namespace loadDataReader
             }
 
             // Saves sopyear for the last case. This also runs when the loop never read a record.
+            // The loop takes a year into mindate only on the record after it, so the last
+            // record's year is taken in here.
+            if (mindate == 0 || yrx < mindate) { mindate = yrx; }
             GlobalFileDefine.__CLA_CVar_lsedata.__CLA_RECORD.sopyear = mindate;
             RTLProcs.PUT(GlobalFileDefine.__CLA_CVar_lsedata);
             RTLProcs.CLOSE(GlobalDat_FileCl.__CLA_CVar_Dat_File);
