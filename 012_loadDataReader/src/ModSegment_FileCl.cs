@@ -449,7 +449,8 @@ namespace loadDataReader
                         }
                         else
                         {
-                            cnt = 0;
+                            // An empty template list counts as a mismatch, so a new template is made below.
+                            cnt = 1;
                             tempid = 0;
                             sqlStr = "select mct.ModelCashTemplateId from Model.CashTemplate mct where mct.ParentId = 78 and mct.Label like '" + ((string)tpctStr).Replace("'", "''") + "%'";
                             par.GetIntList(sqlStr);

@@ -1,13 +1,58 @@
+using System.Data;
 using System.Reflection;
 using System.Runtime.Serialization;
 using Clarion;
 using loadDataReader;
+using PRIVARA.PhdSql.Framework.Dal;
 using Xunit;
 
 namespace PHDWin.Tests
 {
     public class LoadDataReaderTests
     {
+        // The DAL stand-in with the connection open, queries finding no rows and every upsert returning id 42.
+        private class RecordingAdo : MergeCorporateDataTests.RecordingAdo
+        {
+            protected override object Answer(string method, object result) =>
+                method == "get_State" ? ConnectionState.Open : method == "ExecuteNonQueryOut" ? 42 : result;
+        }
+
+        private static CQueue GlobalQueue(string name)
+        {
+            var q = (CQueue)typeof(GlobalFileDefine).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            RTLProcs.FREE(q);
+            return q;
+        }
+
+        private static void AddRow(CQueue q, params object[] fieldsAndValues)
+        {
+            object row = q.__GetRecord();
+            RTLProcs.CLEAR(row);
+            for (int i = 0; i < fieldsAndValues.Length; i += 2)
+                row.GetType().GetField((string)fieldsAndValues[i]).SetValue(row, fieldsAndValues[i + 1]);
+            RTLProcs.ADD(q);
+        }
+
+        [Fact]
+        public void TaxCheck_ForAStateWithNoTaxTemplates_MakesANewFiscalModelForTheCase()
+        {
+            var recorder = new RecordingAdo();
+            var ado = (IPhdAdo)recorder.GetTransparentProxy();
+            var par = (ImportPhdTpsBaseCl)FormatterServices.GetUninitializedObject(typeof(ImportPhdTpsBaseCl));
+            par.iAdo = ado;
+            var names = new[] { "__CLA_CVar_lsedata", "__CLA_CVar_TaxCaseQ", "__CLA_CVar_TaxQ", "__CLA_CVar_TaxStatVarQ", "__CLA_CVar_CorpStaticVariableQ" };
+            AddRow(GlobalQueue(names[0]), "CaseCaseId", 7, "state", new ClaString("TX"));
+            AddRow(GlobalQueue(names[1]), "caseid", 7, "mpvid", 3, "ttype", 15);
+            AddRow(GlobalQueue(names[2]), "mpvid", 3, "ttype", 15, "val", 0.05);
+            GlobalQueue(names[3]);
+            GlobalQueue(names[4]);
+
+            new ModSegment_FileCl(ado, new ClaString(""), par).TaxCheck();
+
+            foreach (var name in names) GlobalQueue(name);
+            Assert.Contains("insert into cases.FiscalModels (CaseId,QualifierId, ModelCashTemplateId) select 7,1, 42", recorder.Executed);
+        }
+
         [Fact]
         public void IsFormModel_AskedAgainForALeaseWithNoCasePhase_DoesNotUseThePhaseOfTheLeaseBefore()
         {

@@ -13,7 +13,7 @@ namespace PHDWin.Tests
     public class MergeCorporateDataTests
     {
         // Stands in for the DAL with no server: every lookup finds id 7, and the statements run are kept.
-        private class RecordingAdo : RealProxy
+        internal class RecordingAdo : RealProxy
         {
             public readonly List<string> Executed = new List<string>();
 
@@ -25,14 +25,16 @@ namespace PHDWin.Tests
                 var returns = ((MethodInfo)call.MethodBase).ReturnType;
                 object result = returns.IsValueType && returns != typeof(void) ? Activator.CreateInstance(returns) : null;
                 if (call.MethodName == "ExecuteNonQuery" && call.InArgs.Length == 1) Executed.Add((string)call.InArgs[0]);
-                if (call.MethodName == "LoadDataTable")
-                {
-                    var table = new DataTable();
-                    table.Columns.Add("Id", typeof(string));
-                    table.Rows.Add("7");
-                    result = table;
-                }
-                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+                return new ReturnMessage(Answer(call.MethodName, result), null, 0, call.LogicalCallContext, call);
+            }
+
+            protected virtual object Answer(string method, object result)
+            {
+                if (method != "LoadDataTable") return result;
+                var table = new DataTable();
+                table.Columns.Add("Id", typeof(string));
+                table.Rows.Add("7");
+                return table;
             }
         }
 
