@@ -120,9 +120,8 @@ namespace PRIVARA.Common
                         lend = llen;
                     }
                     ix = ix + 7;
-                    // A server value of a single character, or an empty one, fails this test and
-                    // leaves SrvLabel unchanged.
-                    if ((ix < lend - 1) && (lend - 1 < llen))
+                    // An empty server value fails this test and leaves SrvLabel unchanged.
+                    if ((ix < lend) && (lend - 1 < llen))
                     {
                         connStrCl.SrvLabel = ConnectionString.Substring(ix, (lend - ix));
                     }

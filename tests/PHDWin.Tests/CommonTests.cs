@@ -40,5 +40,16 @@ namespace PHDWin.Tests
                 Registry.CurrentUser.DeleteSubKeyTree(RegFunc.SubKey, false);
             }
         }
+
+        [Fact]
+        public void ParseCmdConnStr_SetConnStr_KeepsAOneCharacterServer()
+        {
+            var parser = new PRIVARA.Common.ParseCmdConnStr();
+            parser.FillArgList(new[] { "/ConnStr:server=.;DataBase=Phd_Db" });
+
+            parser.setConnStr();
+
+            Assert.Equal(".", parser.connStrCl.SrvLabel);
+        }
     }
 }
