@@ -40,12 +40,11 @@ namespace PRIVARA.Behaviors.DragDropNew
         #region Properties
 
         /// <summary>
-        /// Typed as string although the dependency property holds a Predicate&lt;object&gt;, so the
-        /// getter cast only succeeds when the value is null.
+        /// Typed as the Predicate&lt;object&gt; that the dependency property holds.
         /// </summary>
-        public string IsDraggableCallback
+        public Predicate<object> IsDraggableCallback
         {
-            get { return (string)GetValue(IsDraggableCallbackProperty); }
+            get { return (Predicate<object>)GetValue(IsDraggableCallbackProperty); }
             set { SetValue(IsDraggableCallbackProperty, value); }
         }
         #endregion
