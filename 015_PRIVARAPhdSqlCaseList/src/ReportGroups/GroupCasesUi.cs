@@ -228,8 +228,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
 			  .Replace("#tableName#", tempTableName + tableGuid.ToString().Replace('-', '_'));
 			phdAdo.clearParameters();
 			phdAdo.AddInputParameter<int>("inScenId", workingScenarioId);
-			// This binds currentUser.CurrentCaseId, not the caseId argument.
-			phdAdo.AddInputParameter<int>("inCaseId", currentUser.CurrentCaseId);
+			phdAdo.AddInputParameter<int>("inCaseId", caseId);
 			phdAdo.AddInputParameter<int>("inLinkLevel", linkLevel);
 			phdAdo.CmdType = CommandType.Text;
 			phdAdo.CmdText = cmdText;
