@@ -139,15 +139,15 @@ namespace PRIVARA.PhdSql.CaseList
         private void Setup()
         {
             currentUser = CurrentUserClass.Instance;
-            //Initialize the sort and filter Indexes to 1
-            if (currentUser.SortId > 0)
+            //Initialize the sort and filter Indexes the caller did not pass to the user's, or to 1
+            if (this.CurrentSortOrderId <= 0 && currentUser.SortId > 0)
                 this.CurrentSortOrderId = CurrentUser.SortId;
-            else
+            else if (this.CurrentSortOrderId <= 0)
                 this.CurrentSortOrderId = 1;
 
-            if (currentUser.FilterId > 0)
+            if (this.CurrentFilterId <= 0 && currentUser.FilterId > 0)
                 this.CurrentFilterId = CurrentUser.FilterId;
-            else
+            else if (this.CurrentFilterId <= 0)
                 this.CurrentFilterId = 1;
 
             selections = C_ListSelections.Instance;
