@@ -903,7 +903,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
 
       if( GrpType == Incr_RecomEnum.RiskTree ) {
         FillTree();
-      } else if( GrpType == Incr_RecomEnum.Recompletion ) {
+      } else {
         adapter.Fill( CasesDt );
         removeDuplicates( caseId );
       }
@@ -924,7 +924,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
     }
 
     private void removeDuplicates( int caseId ) {
-      // For a single-case load of a recompletion tree, the fill can return the base case twice.
+      // For a single-case load of a tree, the fill can return the base case twice.
       // The first copy and the deeper rows that follow it are removed. A parent id of -1 or lower
       // means the case is itself a base case and nothing is removed.
       if( CasesDt.Rows.Count <= 0 ) {
