@@ -3,7 +3,6 @@ using System.Data;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
-using System.Text.RegularExpressions;
 using PRIVARA.Common;
 using PRIVARA.Constants;
 using PRIVARA.PhdSql.CreateDal;
@@ -368,10 +367,8 @@ namespace PRIVARA.PhdSql.ManageDatabase
 
     internal static string QuoteArg(string value)
     {
-      // Wraps a value in quotes by the Windows command-line rules: inner quotes are escaped and
-      // backslashes are doubled only before a quote or the closing quote; null becomes "".
-      string s = Regex.Replace(value ?? string.Empty, @"(\\*)""", @"$1$1\""");
-      return "\"" + Regex.Replace(s, @"(\\+)$", @"$1$1") + "\"";
+      // Wraps a value in quotes by the Windows command-line rules; null becomes "".
+      return PRIVARA.PhdSql.Tables.Base.SqlDependCtrl.QuoteArg(value);
     }
 
     string getCreationDir()

@@ -117,9 +117,9 @@ namespace PRIVARA.PhdSql.Tables.Base
 
         /// <summary>
         /// Quotes one value by the Windows command-line rules: backslashes are doubled only before a
-        /// quote or the closing quote, and inner quotes are escaped.
+        /// quote or the closing quote, and inner quotes are escaped; null becomes "".
         /// </summary>
-        private static string QuoteArg(string value)
+        public static string QuoteArg(string value)
         {
             string s = Regex.Replace(value ?? string.Empty, @"(\\*)""", @"$1$1\""");
             return "\"" + Regex.Replace(s, @"(\\+)$", @"$1$1") + "\"";
