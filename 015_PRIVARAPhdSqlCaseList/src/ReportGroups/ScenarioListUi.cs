@@ -848,7 +848,9 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups  {
           qualSeq = QualifiersLbTable.Rows[i].Field<int>(CorpQualifierQualifierSequencePos);
           qualSeq += 1;
           QualifiersLbTable.Rows[i].SetField<int>(CorpQualifierQualifierSequencePos, qualSeq);
-          QualifiersLbTable.Rows[i].SetField<int>(CorpQualifierStatusPos, (int) RecordStatus.Change);
+          // A pending insert or delete keeps its status; only a saved row becomes a change.
+          if (QualifiersLbTable.Rows[i].Field<int>(CorpQualifierStatusPos) == (int) RecordStatus.Clean)
+            QualifiersLbTable.Rows[i].SetField<int>(CorpQualifierStatusPos, (int) RecordStatus.Change);
         }
       }
 
