@@ -198,7 +198,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
             // add any linked scenariox to the update table
             List<int> members = lsClass.GetLinkedMemebers(scenId);
             if (members.Count > 0) {
-                AddMembers(members, rows, scenLabel);
+                AddMembers(members, rows, RecordStatus.Clean);
             }
         }
         // add cases from on scenario to another
@@ -413,7 +413,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
             // also delete any linked scenarioy to the update table
             List<int> members = lsClass.GetLinkedMemebers(scenId);
             if (members.Count > 0) {
-                AddMembers(members, rows, scenLabel);
+                AddMembers(members, rows, RecordStatus.Delete);
             }
 
             CasesTable.AcceptChanges();
@@ -554,24 +554,17 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups {
             }
         }
         // add the linked scenario members to the update table
-        private void AddMembers(List<int> members, DataRow[] rows, string scenLabel) {
-            DataRow newRow;
-            DataRow row;
+        private void AddMembers(List<int> members, DataRow[] rows, RecordStatus action) {
+            CorpScenarioClass corpScen = CorpScenarioClass.CorpScenarioClassInstance;
+            string memberLabel;
             int numRows = rows.Length;
             for (int i = 0; i < members.Count; i++) {
+                memberLabel = corpScen.getSingleLabel(members[i]);
                 for (int j = 0; j < numRows; j++) {
-                    // This filter indexes rows by the member loop counter i and reads
-                    // CasesUpdateTable by the row counter j.
-                    if (CasesUpdateTable.Select("Label = '" + filterText(scenLabel.Trim()) + "' and CaseId = " + rows[i].Field<int>(0).ToString()).Length == 0) {
-                        newRow = CasesUpdateTable.NewRow();
-                        row = CasesUpdateTable.Rows[j];
-                        newRow[0] = row[0];
-                        // The member scenario id is written into the CaseId column, and the label
-                        // and action are taken from an existing update row.
-                        newRow[1] = members[i];
-                        newRow[2] = row[2];
-                        CasesUpdateTable.Rows.Add(newRow);
-                    }
+                    // Each case is queued under the member scenario's own label with the parent's
+                    // action, so a pending row of the member is kept, cancelled or replaced as for
+                    // the parent.
+                    AddToUpdateTable(rows[j], members[i], memberLabel, action);
                 }
             }
         }
