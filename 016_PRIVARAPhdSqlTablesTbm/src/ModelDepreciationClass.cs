@@ -127,7 +127,8 @@ namespace PRIVARA.PhdSql.Tables.Tbm {
     public ModelDepreciationStruc AddModel () {
       bool closeConn = false;
       List<string> existingNewList = new List<string> ();
-      ModelDepreciationStruc retVal = new ModelDepreciationStruc();
+      // The new model starts with an empty segment list, which setById walks when it saves.
+      ModelDepreciationStruc retVal = new ModelDepreciationStruc { segmentList = new phdBaseListCl<ModelDepreciationSegmentStruc> () };
       int newCnt = 0;
       PhdAdoClass.clearParameters ();
       PhdAdoClass.CmdType = CommandType.Text;
