@@ -240,6 +240,14 @@ namespace PRIVARA.PhdSql.Tables.Tbm {
             } else {
               PhdAdoClass.ExecuteNonQueryOut ("Model.upsert_depreciation", CommandType.StoredProcedure, 2);
             }
+            // The segments sent were saved too: deleted ones leave the list and the rest are Clean,
+            // so a later save does not send them again.
+            if (struc.Status != RecordStatus.Delete) {
+              for (int i = struc.segmentList.Count - 1; i >= 0; i--) {
+                if (struc.segmentList[i].Status == RecordStatus.Delete) { struc.segmentList.deleteElement(struc.segmentList[i]); }
+                else { struc.segmentList[i].Status = RecordStatus.Clean; }
+              }
+            }
             // After a successful save the record is Clean, so the next setAll skips it unless it
             // is edited again.
             struc.Status = RecordStatus.Clean;

@@ -383,5 +383,22 @@ namespace PHDWin.Tests
 
             Assert.Equal(PRIVARA.Common.RecordStatus.Change, column.Status);
         }
+
+        [Fact]
+        public void DepreciationModelSave_AddsAModelAndLeavesItsSavedSegmentsClean()
+        {
+            phdSqlDalCl.CreatePhdSqlDal(new PhdSqlConnStrCl("127.0.0.1,1", "db", "u", "p"));
+            phdSqlDalCl.CreatePhdSqlDal("tables-tests", new PhdSqlConnStrCl("127.0.0.1,1", "db", "u", "p"));
+            var models = PRIVARA.PhdSql.Tables.Tbm.ModelDepreciationClass.ModelDepreciationClassNewInstance("tables-tests");
+            models.PhdAdoClass = (IPhdAdo)new RowsAdo(new object[0][]).GetTransparentProxy();
+            var model = models.AddModel();
+            var segment = new PRIVARA.PhdSql.Tables.Tbm.ModelDepreciationSegmentStruc { Year = 1, Value = 0.5, Status = PRIVARA.Common.RecordStatus.Insert };
+            model.segmentList.AddFromRead(segment);
+
+            models.setAll();
+
+            // A later save must not insert the segment again.
+            Assert.Equal(PRIVARA.Common.RecordStatus.Clean, segment.Status);
+        }
     }
 }
