@@ -289,12 +289,10 @@ namespace PRIVARA.PhdSql.Tables.Tbm
       {
       PhdAdoClass.clearParameters();
       PhdAdoClass.CmdType = CommandType.Text;
-      // This select uses @inModelDepreciationId, but PrepRead adds no parameter after clearing, so
-      // a value has to be supplied before the reader runs.
+      // getAll reads every segment, so the select takes no parameter.
       PhdAdoClass.CmdText = @"select mdepseg.ModelDepreciationSegmentId, mdepseg.ModelDepreciationId,
                  mdepseg.Year, mdepseg.Value
           from Model.DepreciationSegment mdepseg
-          where (mdepseg.ModelDepreciationId = @inModelDepreciationId)
           order by mdepseg.Year;";
       }
     //-(Private)-(Read)------------------------

@@ -289,7 +289,6 @@ namespace PRIVARA.PhdSql.Tables.Tbm
         @"select mts.ModelTrancheSegmentId, mts.ModelTrancheId,
                  mts.Sequence, mts.Threshold, mts.Value
           from Model.TrancheSegment mts 
-          where (mts.ModelTrancheId = @inModelTrnacheId)
           order by mts.ModelTrancheId, mts.Sequence;";
     }
     private void ReadRows()
