@@ -109,12 +109,14 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
           switch (workStruct.Status)
           {
             case RecordStatus.Insert:
-              // workStruct is a copy taken from the list; the new key and OK status are set on
-              // that copy and are not stored back into idCodeList.
+              // workStruct is a copy taken from the list, so the new key and Clean status are
+              // stored back into idCodeList.
               workStruct.CaseIdCodeEntryId = UpsertCaseIdCodeEntry(ref workStruct); // new inserted row.
+              idCodeList[i] = workStruct;
               break;
             case RecordStatus.Change:
               UpsertCaseIdCodeEntry(ref workStruct);  // changed row
+              idCodeList[i] = workStruct;
               break;
             case RecordStatus.Delete:
               DeleteByPk(ref workStruct);
