@@ -504,6 +504,23 @@ namespace PRIVARA.PhdSql.Tables
           }
 
           PhdAdoClass.IUD_Table("IUD_CasePriorHistory", tempSql);
+
+          // The list now matches the database: deleted rows leave it, the rest are Clean and the
+          // deleted list is emptied, so a later setAll does not send them again.
+          for (int i = workList.Count - 1; i >= 0; i--)
+          {
+            CasePriorHistoryStruc struc = workList[i];
+            if (struc.Status == RecordStatus.Delete)
+            {
+              workList.deleteElement(struc);
+            }
+            else if (struc.Status != RecordStatus.Clean)
+            {
+              struc.Status = RecordStatus.Clean;
+              workList[i] = struc;
+            }
+          }
+          WorkList.DeletedList.Clear();
         }
         catch (PhdDbException mdb)
         {

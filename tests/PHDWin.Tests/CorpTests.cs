@@ -110,7 +110,7 @@ namespace PHDWin.Tests
 
         // An ado stand-in that keeps the work table it is given and notes how many rows each IUD
         // call sends; its connection counts as open, so nothing is opened.
-        private class IudAdo : RealProxy
+        internal class IudAdo : RealProxy
         {
             public readonly List<int> SentRows = new List<int>();
             private DataTable _table;

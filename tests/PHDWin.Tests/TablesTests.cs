@@ -400,5 +400,36 @@ namespace PHDWin.Tests
             // A later save must not insert the segment again.
             Assert.Equal(PRIVARA.Common.RecordStatus.Clean, segment.Status);
         }
+
+        [Fact]
+        public void PriorHistoryAndIdCodeSaves_KeepTheSavedRowsCleanForTheNextSave()
+        {
+            const BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Instance;
+            phdSqlDalCl.CreatePhdSqlDal(new PhdSqlConnStrCl("127.0.0.1,1", "db", "u", "p"));
+            phdSqlDalCl.CreatePhdSqlDal("tables-tests", new PhdSqlConnStrCl("127.0.0.1,1", "db", "u", "p"));
+            var history = CasePriorHistoryClass.CasePriorHistoryClassNewInstance("tables-tests");
+            var ado = (IPhdAdo)new CorpTests.IudAdo().GetTransparentProxy();
+            ado.WorkTable = history.PhdAdoClass.WorkTable;
+            history.PhdAdoClass = ado;
+            history.WorkList.AddFromRead(new CasePriorHistoryStruc { CasePriorHistoryId = -1, CaseProductId = 2, PriorValue = 1.5, Status = PRIVARA.Common.RecordStatus.Insert });
+            history.WorkList.DeletedList.Add(new CasePriorHistoryStruc { CasePriorHistoryId = 4, CaseProductId = 2, Status = PRIVARA.Common.RecordStatus.Delete });
+
+            history.setAll();
+
+            Assert.Equal(PRIVARA.Common.RecordStatus.Clean, history.WorkList[0].Status);
+            Assert.Empty(history.WorkList.DeletedList);
+
+            // The current case's id code writer: an added code takes its new key and is clean.
+            var codesType = typeof(CasePriorHistoryClass).Assembly.GetType("PRIVARA.PhdSql.Tables.CurrentCase.CaseIdCodesCl");
+            var codes = Activator.CreateInstance(codesType, hidden, null, new object[] { ado }, null);
+            var list = (PRIVARA.PhdSql.Tables.Base.phdBaseListCl<CaseIdCodeEntryStruc>)codesType.GetField("idCodeList", hidden).GetValue(codes);
+            list.AddFromRead(new CaseIdCodeEntryStruc { CaseIdCodeEntryId = -1, CorpIdCodeId = 3, Status = PRIVARA.Common.RecordStatus.Insert });
+            list.ListDirty = true;
+
+            codesType.GetMethod("writeCaseIdCodes", hidden).Invoke(codes, null);
+
+            Assert.Equal(PRIVARA.Common.RecordStatus.Clean, list[0].Status);
+            Assert.Equal(7, list[0].CaseIdCodeEntryId);
+        }
     }
 }
