@@ -431,5 +431,20 @@ namespace PHDWin.Tests
             Assert.Equal(PRIVARA.Common.RecordStatus.Clean, list[0].Status);
             Assert.Equal(7, list[0].CaseIdCodeEntryId);
         }
+
+        [Fact]
+        public void MultiScenarioSummary_SelectsOneValuePerInsertColumnAndDeclaresTheReportType()
+        {
+            phdSqlDalCl.CreatePhdSqlDal("PhdReports", new PhdSqlConnStrCl("127.0.0.1,1", "db", "u", "p"));
+            var query = new PRIVARA.PhdSql.Tables.ReportOutTables.BuildSummaryQuery(42, 7, false);
+            var oil = new PRIVARA.PhdSql.Tables.ReportOutTables.EconOutputCols(1, 1, "Oil", true, default(PRIVARA.Common.Stream_InterestEnum), "Oil");
+            query.BuildUpdateQueryMultiScen(42, "phdRpt.Prod_9", new PRIVARA.PhdSql.Tables.ReportOutTables.EconOutTables { tableName = "Prod", columns = new List<PRIVARA.PhdSql.Tables.ReportOutTables.EconOutputCols> { oil } }, false);
+
+            string sql = query.multiScenarioQueryList[0].ToString();
+            int insert = sql.IndexOf("insert into"), select = sql.IndexOf(" select ", insert);
+            string columns = sql.Substring(insert, select - insert), values = sql.Substring(select, sql.IndexOf(" from ", select) - select);
+            Assert.Equal(columns.Split(',').Length, values.Split(',').Length);
+            Assert.Contains("declare @rptType", sql.Substring(0, insert));
+        }
     }
 }

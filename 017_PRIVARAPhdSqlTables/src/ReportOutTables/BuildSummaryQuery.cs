@@ -594,8 +594,8 @@ namespace PRIVARA.PhdSql.Tables.ReportOutTables
         }
 
         /// <summary>
-        /// Multi-scenario counterpart of BuildUpdateQuery. There is no Scenario column in the
-        /// insert list, and the statement goes to multiScenarioQueryList.
+        /// Multi-scenario counterpart of BuildUpdateQuery. The statement goes to
+        /// multiScenarioQueryList.
         /// </summary>
         public void BuildUpdateQueryMultiScen(int reportControlId, string tName, EconOutTables outTable, bool isTotalTable, PRIVARA.Constants.ScenarioGroupOption scenGrpOption = ScenarioGroupOption.Separate)
         {
@@ -604,13 +604,14 @@ namespace PRIVARA.PhdSql.Tables.ReportOutTables
             #prefix#.ReportRunCaseId = rs.CaseId
           inner join phdrpt.ReportCaseList_## rcl on 
             rcl.ReportRunCaseId = rs.CaseId ");
-            string groupBy = @"group by rs.SumCaseId";
-            string groupBy1 = @"group by rs.SumCaseId, #prefix#.EcoDate ";
+            string groupBy = @"group by rs.SumCaseId, #prefix#.Scenario";
+            string groupBy1 = @"group by rs.SumCaseId, #prefix#.EcoDate, #prefix#.Scenario, #prefix#.FiscalYears ";
             string prefixValue = string.Empty;
             StringBuilder sb = new StringBuilder();
             prefixValue = "t_" + tableCount.ToString();
             tableCount++;
-            sb.Append("insert into " + tName + "(ReportRunCaseId, ReportId, EcoDate, BaseIncr, ");
+            sb.Append("declare @rptType char(60);  select @rptType = rn.ReportType  from RptMeta.ReportNames rn where rn.ReportNamesId = " + reportNameId.ToString() + "; ");
+            sb.Append("insert into " + tName + "(ReportRunCaseId, ReportId, EcoDate, BaseIncr, Scenario, FiscalYears, ");
             sb.Append(BuildInsertColumns(outTable));
             sb.Append(BuildSelectColumns(outTable, tName, prefixValue, reportControlId, isTotalTable));
             if (isTotalTable)
