@@ -446,5 +446,30 @@ namespace PHDWin.Tests
             Assert.Equal(columns.Split(',').Length, values.Split(',').Length);
             Assert.Contains("declare @rptType", sql.Substring(0, insert));
         }
+
+        [Fact]
+        public void PackageImportWithoutSpecialTables_DropsTheSpecialTableRowsOfTheImportBefore()
+        {
+            phdSqlDalCl.CreatePhdSqlDal(new PhdSqlConnStrCl("127.0.0.1,1", "db", "u", "p"));
+            var reports = new PRIVARA.PhdSql.Tables.Rpt.ReportNamesClass();
+            const BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Instance;
+            var update = typeof(PRIVARA.PhdSql.Tables.Rpt.ReportNamesClass).GetMethod("UpdateSpecialTable", hidden);
+            string first = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(first);
+            System.IO.File.WriteAllText(first + "\\specialTables.rptDef", "Wells,Name,varchar,True,1,60\n");
+            try
+            {
+                update.Invoke(reports, new object[] { first });
+                update.Invoke(reports, new object[] { first + "_second" });
+            }
+            finally
+            {
+                System.IO.File.Delete(first + "\\specialTables.rptDef");
+                System.IO.Directory.Delete(first);
+            }
+
+            var left = (DataTable)typeof(PRIVARA.PhdSql.Tables.Rpt.ReportNamesClass).GetField("SpecialTable", hidden).GetValue(reports);
+            Assert.True(left == null || left.Rows.Count == 0);
+        }
     }
 }

@@ -1786,11 +1786,11 @@ namespace PRIVARA.PhdSql.Tables.Rpt
 
         void UpdateSpecialTable(string fPath)
         {
+            SpecialTable = MakeSpecialTable();
             StreamReader sr;
             if (File.Exists(fPath + "\\specialTables.rptDef"))
             { sr = new StreamReader(fPath + "\\specialTables.rptDef"); }
             else { return; }
-            SpecialTable = MakeSpecialTable();
             string rLine = sr.ReadLine();
             while (rLine != null)
             {
