@@ -277,6 +277,8 @@ namespace PRIVARA.PhdSql.Tables.Base
       ado.clearParameters();
       ado.AddInputParameter<int>("inScenId", CurrentUserClass.Instance.ScenarioId);
       ado.AddTableParameterByType<DataTable>("inTable", "RptData.CaseIdType", caseIds);
+      // As in readInvestmentLinkdates, true selects the failure cases; a case with no casesAdded
+      // row counts as a success case.
       ado.AddInputParameter<bool>("inSuccessCase", successOrFailure);
 
       ado.CmdType = CommandType.Text;
@@ -304,7 +306,10 @@ namespace PRIVARA.PhdSql.Tables.Base
         "\r\n        inner join corp.LinkDate ld on " +
         "\r\n          ld.LinkDateId = i.CorpLinkDateId" +
         "\r\n       inner join corp.LinkDate ld2 on " +
-        "\r\n\t\t    ld2.LinkDateId = ss.StartDateLinkId;";
+        "\r\n\t\t    ld2.LinkDateId = ss.StartDateLinkId" +
+        "\r\n        left join Prospects.casesAdded ca on " +
+        "\r\n          ca.CaseId = c.CaseCaseId" +
+        "\r\n        where isnull(ca.failureCase, 0) = @inSuccessCase;";
 
 
       ado.ExecuteReader();
