@@ -68,10 +68,8 @@ namespace PRIVARA.Controls
 
                     break;
                 }
-                // DropList steps get the date template, and SpinList steps get the drop-list
-                // template; the mapping is by this switch, not by the names.
                 case ActionStepTypeEnum.DropList:
-                resourceKey = DateTemplateKey;
+                resourceKey = DropListTemplateKey;
                 break;
                 case ActionStepTypeEnum.Date:
                 resourceKey = DateEntryTemplateKey;
