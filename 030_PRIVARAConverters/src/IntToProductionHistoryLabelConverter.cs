@@ -129,10 +129,9 @@ namespace PRIVARA.Converters
 
                 }
             }
-
-            // For daily data the first bound value's text replaces any year label built above,
-            // e.g. 2019 gives "2019 - Daily Data".
-            if (parameter != null && parameter.ToString() == "Daily")
+            // For daily data with no usable year, the first bound value's text is used instead,
+            // e.g. "2019" gives "2019 - Daily Data".
+            else if (parameter != null && parameter.ToString() == "Daily")
             {
                 if (values.Any() && values[0] != null)
                 {
