@@ -15,8 +15,8 @@ namespace PRIVARA.Converters {
         }
 
         /// <summary>
-        /// Null gives a transparent brush. Any other value ends on a themed brush: true gives
-        /// MainInvalidBrush, and everything else, ints included, gives MainFontForegroundBrush.
+        /// Null gives a transparent brush. An int other than one gives red; otherwise true gives
+        /// MainInvalidBrush, and everything else gives MainFontForegroundBrush.
         /// </summary>
         object IValueConverter.Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
@@ -28,8 +28,7 @@ namespace PRIVARA.Converters {
                         Color = Colors.Red
                     };
                 }
-
-                if (value.GetType() == typeof(Boolean) && (bool)value == true) {
+                else if (value.GetType() == typeof(Boolean) && (bool)value == true) {
                     // TryFindResource gives null for a missing key, and the cast passes that on. A
                     // resource that is not a SolidColorBrush makes the cast throw.
                     resultBrush = (SolidColorBrush)Application.Current.TryFindResource("MainInvalidBrush");
