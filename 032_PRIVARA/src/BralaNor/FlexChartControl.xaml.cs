@@ -150,13 +150,6 @@ namespace BralaNor
                 else if (leftHotpointIndex == middleHotpointIndex && leftHotpointIndex != 0)
                     leftHotpointIndex--;
 
-                // The cache is written before the distinctness check and before any surrogate
-                // widening. A cache hit can therefore hand back indices that this method returned
-                // false for. It can also hand back the pre-widening left and right indices.
-                CachedHotPointIndices = new HotPointIndices(GraphManager.CurrentCaseId, segmentData.Product.ProductId, segmentData.SegmentIndex,
-                    SelectedDeckIndex.HasValue ? SelectedDeckIndex.Value : -1,
-                    leftHotpointIndex, middleHotpointIndex, rightHotpointIndex, segmentData.Count);
-
                 // Three distinct indices are required for a segment to get handles. With fewer
                 // distinct points the method falls through and resets all three outputs to -1.
                 if (leftHotpointIndex != middleHotpointIndex && leftHotpointIndex != rightHotpointIndex && middleHotpointIndex != rightHotpointIndex)
@@ -179,6 +172,11 @@ namespace BralaNor
                         rightHotpointIndex = segmentData.Count - 1;
                         middleHotpointIndex = middleIndex;
                     }
+
+                    // Only the indices returned with true are cached, after any widening.
+                    CachedHotPointIndices = new HotPointIndices(GraphManager.CurrentCaseId, segmentData.Product.ProductId, segmentData.SegmentIndex,
+                        SelectedDeckIndex.HasValue ? SelectedDeckIndex.Value : -1,
+                        leftHotpointIndex, middleHotpointIndex, rightHotpointIndex, segmentData.Count);
 
                     return true;
                 }
