@@ -88,7 +88,7 @@ namespace PRIVARA.Graphics
                 // A result is accepted only when the engine succeeds and returns one cum per date;
                 // any mismatch is treated as failure.
                 if (!GraphManager.CaseEcoInstance.GetCumVDate (_product.CaseId, _product.ScenarioId, 0, 
-                                  GraphManager.GetCaseData (_product).MajorPhaseId, 
+                                  _product.ProductId, 
                                   xPrec, ref _dateArray, out _cumArray) ||
                     _cumArray == null ||
                     _cumArray.Length != _dateArray.Length)
