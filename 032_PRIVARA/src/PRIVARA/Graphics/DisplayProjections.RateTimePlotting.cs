@@ -45,7 +45,7 @@ namespace PRIVARA.Graphics
             // between the two dates in ticks.
             double delTicks = ((Math.Log10(logFindY) - logYLast) / (logYNext - logYLast)) * delTime;
             DateTime newDate = lastDate.AddTicks((long)delTicks);
-            double newRate = findY;
+            double newRate = ConvertDailyToMonthly(product, segment.SegmentType, findDate, findY);
 
             rates.Add(newRate);
             dates.Add(newDate);
@@ -88,7 +88,7 @@ namespace PRIVARA.Graphics
                 }
                 else if ((maxDate - minDate).TotalSeconds < 1)
                 {
-                    iteratorY = findY;
+                    iteratorY = ConvertDailyToMonthly(product, segment.SegmentType, findDate, findY);
                     rates.Add(iteratorY);
                     dates.Add(midDate);
                     AddXandYValues(product, midDate, iteratorY, ref xValues, ref yValues, segment.SegmentType);
