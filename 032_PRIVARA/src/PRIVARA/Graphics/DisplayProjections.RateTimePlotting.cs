@@ -29,6 +29,8 @@ namespace PRIVARA.Graphics
             {
                 return false;
             }
+            // The segment gives a monthly rate; the last point and findY are in the plotted unit.
+            nextMoRate = ConvertMonthlyToDaily(product, segment.SegmentType, nextDate, nextMoRate);
             // The logarithm of zero is undefined, so when either endpoint is zero the search falls
             // back to bisection instead of interpolating in log space.
             if (Utils.NumberEqualsZero(lastRate) || Utils.NumberEqualsZero(nextMoRate))
