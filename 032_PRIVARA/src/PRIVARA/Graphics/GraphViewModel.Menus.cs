@@ -142,7 +142,7 @@ namespace PRIVARA.Graphics
         private void ClearQRefLine()
         {
             if (ReferenceLineCheckState == null
-                || !ValidateActiveReferences(Common.ReferenceLineType.Quarter))
+                || (ReferenceLineCheckState.QuarterSlopeIsChecked && !ValidateActiveReferences(Common.ReferenceLineType.Quarter)))
                 return;
 
             // Clear and save the stored points before unchecking, so the rebuild triggered below
@@ -155,7 +155,7 @@ namespace PRIVARA.Graphics
         private void ClearHRefLine()
         {
             if (ReferenceLineCheckState == null
-                || !ValidateActiveReferences(Common.ReferenceLineType.Half))
+                || (ReferenceLineCheckState.HalfSlopeIsChecked && !ValidateActiveReferences(Common.ReferenceLineType.Half)))
                 return;
 
             ClearRefLine(Common.ReferenceLineType.Half);
@@ -166,7 +166,7 @@ namespace PRIVARA.Graphics
         private void ClearURefLine()
         {
             if (ReferenceLineCheckState == null
-                || !ValidateActiveReferences(Common.ReferenceLineType.Unit))
+                || (ReferenceLineCheckState.UnitSlopeIsChecked && !ValidateActiveReferences(Common.ReferenceLineType.Unit)))
                 return;
 
             ClearRefLine(Common.ReferenceLineType.Unit);
