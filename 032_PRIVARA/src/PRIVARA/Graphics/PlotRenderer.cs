@@ -2679,7 +2679,7 @@ namespace PRIVARA.Graphics
                 return;
             }
 
-            if (!_graph.GraphData.GetGraphEndDate(out DateTime graphEndDate))
+            if (!_graph.GraphData.GetGraphEndDate(out DateTime lastGraphDate))
             {
                 return;
             }
@@ -2716,6 +2716,7 @@ namespace PRIVARA.Graphics
                 startDate15 = graphStartDate;
 
                 endDate15 = startDate15;
+                DateTime graphEndDate = lastGraphDate;
 
                 if (GraphManager.GraphMode != GraphModeEnum.Forecast && GraphManager.GraphMode != GraphModeEnum.Walk)
                 {
