@@ -123,7 +123,6 @@ namespace PRIVARA.Graphics {
       GraphPropertyViewModelSaveFlag checkStatesResult = SaveRefLineCheckStatesToActiveGraph();
       GraphPropertyViewModelSaveFlag shadeResult = SaveShadeCheckStatesToActiveGraph();
       GraphPropertyViewModelSaveFlag indicatorResult = SaveIndicatorSourceToActiveGraph();
-      // Expects ActiveGraph to be non-null here; this step has no null check of its own.
       GraphPropertyViewModelSaveFlag dalResult = SaveRefLineChangesToDAL();
       // Runs last, after the check states are saved, so lines just turned off in
       // ClearReferenceLine are saved unchecked before their data is removed.
@@ -471,6 +470,9 @@ namespace PRIVARA.Graphics {
     /// </summary>
     private GraphPropertyViewModelSaveFlag SaveRefLineChangesToDAL() {
       GraphPropertyViewModelSaveFlag result = GraphPropertyViewModelSaveFlag.SaveSuccessful;
+      if(GraphManager.ActiveGraph == null) {
+        return result;
+      }
       GraphPropertyViewModelSaveFlag saveResult = GraphManager.ActiveGraph.SaveReferenceLineCheckStatesToDAL(ActiveGraphQuarterSlopeIsChecked, ActiveGraphHalfSlopeIsChecked,
         ActiveGraphUnitSlopeIsChecked, ActiveGraphQuarterShadeIsChecked, ActiveGraphHalfShadeIsChecked, ActiveGraphUnitShadeIsChecked, (int)IndicatorSource);
       if(saveResult == GraphPropertyViewModelSaveFlag.SaveFailed) {
