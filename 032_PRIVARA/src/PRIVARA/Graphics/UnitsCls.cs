@@ -121,13 +121,13 @@ namespace PRIVARA.Graphics
             return GetScaledUnits(ScaleToPower(scale), unitID, 0);
         }
 
-        public static string GetScaledUnits(ViewModels.GraphProductViewModel product, int numUnit, int demUnit, int forceValue = -2)
+        public static string GetScaledUnits(ViewModels.GraphProductViewModel product, int numUnit, int demUnit, int forceValue = -5)
         {
             if (product == null)
                 return GetScaledUnits(0, numUnit, demUnit);
             int power = product.UnitScaleCount;
             // With denominator scaling any forceValue above -5 wins; otherwise it must be above
-            // -2. The default of -2 therefore forces a value only when the denominator is scaled.
+            // -2. The default of -5 forces nothing either way, so the product's count is used.
             if (product.ScaleDenominator)
             {
                 if (forceValue > -5)
