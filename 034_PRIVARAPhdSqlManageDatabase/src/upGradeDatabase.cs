@@ -389,6 +389,7 @@ namespace PRIVARA.PhdSql.ManageDatabase
                     if (!backupDone)
                     {
                         returnValue = runBackup(upgradeFileList[i].filePath, startVerNumber, endVerNumber);
+                        backupDone = true;
                     }
                 }
                 if (returnValue == DatabaseUpgradeEnum.DatabaseUpgradeSuccess)
