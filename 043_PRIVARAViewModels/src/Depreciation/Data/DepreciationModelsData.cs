@@ -75,7 +75,6 @@ namespace PRIVARA.ViewModels.Depreciation.Data
         {
             if (viewModel == null) { throw new ArgumentNullException(nameof(viewModel)); }
             var model = Table.AddModel();
-            if (model.segmentList == null) { model.segmentList = new PhdSql.Tables.Base.phdBaseListCl<ModelDepreciationSegmentStruc>(); }
             var newModel = new DepreciationModelViewModel(model);
             viewModel.Models.Add(newModel);
             _models?.Add(newModel);
@@ -99,13 +98,6 @@ namespace PRIVARA.ViewModels.Depreciation.Data
             try
             {
                 Table.setById(viewModel.Model);
-                // Saved segments are clean now; deleted ones leave the model's list.
-                var segments = viewModel.Model.segmentList;
-                for (var i = segments.Count - 1; i >= 0; i--)
-                {
-                    if (segments[i].Status == RecordStatus.Delete) { segments.deleteElement(segments[i]); }
-                    else { segments[i].Status = RecordStatus.Clean; }
-                }
                 viewModel.IsDirty = false;
             }
             catch (Exception ex)
