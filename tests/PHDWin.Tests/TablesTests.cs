@@ -433,6 +433,23 @@ namespace PHDWin.Tests
         }
 
         [Fact]
+        public void CaseOverrideFromModel_GetsItsOwnInsertedLinkDateAndLeavesTheModelLinkDateAlone()
+        {
+            var overrides = new CaseOverStaticVarClass(null);
+            var modelDate = new PRIVARA.PhdSql.Tables.Corp.CorpLinkDateStruc { LinkDate = Jan1, Offset = 2 };
+            var variable = new CaseOverStaticVarStruc { LinkDate = modelDate };
+            variable.ModelSegments.Add(new CaseOverSegments { modelDeckSequence = 1, modelDecklength = 12, SegmentValue = 3.5 });
+            overrides.staticVariables.AddFromRead(variable);
+
+            typeof(CaseOverStaticVarClass).GetMethod("CopyModelToCase", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(overrides, new object[] { 0 });
+            variable.CaseOverLinkDate.LinkDate = Mar1;
+
+            Assert.Equal(PRIVARA.Common.RecordStatus.Insert, variable.CaseOverLinkDate.Status);
+            Assert.Equal(2, variable.CaseOverLinkDate.Offset);
+            Assert.Equal(Jan1, modelDate.LinkDate);
+        }
+
+        [Fact]
         public void MultiScenarioSummary_SelectsOneValuePerInsertColumnAndDeclaresTheReportType()
         {
             phdSqlDalCl.CreatePhdSqlDal("PhdReports", new PhdSqlConnStrCl("127.0.0.1,1", "db", "u", "p"));

@@ -1217,11 +1217,6 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
 			staticVariables[ndx].CaseOverLinkDate.ProductId = staticVariables[ndx].LinkDate.ProductId;
 			staticVariables[ndx].CaseOverLinkDate.Status = RecordStatus.Insert;
 
-			// After this assignment CaseOverLinkDate and LinkDate refer to the same
-			// CorpLinkDateStruc object, so a later change to either link date is seen through
-			// both.
-			staticVariables[ndx].CaseOverLinkDate = staticVariables[ndx].LinkDate;
-
 			staticVariables[ndx].CaseOverLinkDateId = -1;
 
 			staticVariables[ndx].Status = RecordStatus.Insert;
