@@ -543,8 +543,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                     prodInfo.ProdType = (GraphProdTypeEnum)phdAdo.GetInt32(4);
                     prodInfo.CorpStreamCategoryId = phdAdo.GetInt32(5);
                     prodInfo.CorpStreamId = phdAdo.GetInt32(6);
-                    // StreamInterest is read from column 6, the same column as CorpStreamId.
-                    prodInfo.StreamInterest = (Stream_InterestEnum)phdAdo.GetInt32(6);
+                    prodInfo.StreamInterest = (Stream_InterestEnum)phdAdo.GetInt32(7);
                     prodInfo.ZoneId = 0;//In prep for Zone Phase II, but not yet read in.
 
                     // BinarySearch assumes the list stays sorted. A row is skipped when an equal
