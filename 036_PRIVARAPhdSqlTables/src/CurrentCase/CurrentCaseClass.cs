@@ -570,7 +570,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase {
                         mpStruc = this.caseProjections[0].productProjectionList[cppNdx].modelProjections[0];
                     // A start date already marked Inserted keeps that status, so a link date that
                     // has not been saved is not turned into an update.
-                    if (mpStruc.StartDate.Status != RecordStatus.Insert) {
+                    if (mpStruc.StartDate?.Status != RecordStatus.Insert) {
                         if (mpStruc.StartDate == null)
                             mpStruc.StartDate = new CorpLinkDateStruc();
                         this.setLinkDate(mpStruc.StartDate, forecastProduct.Segments[segmentIndex].linkDate);
