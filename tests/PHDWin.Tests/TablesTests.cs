@@ -488,5 +488,14 @@ namespace PHDWin.Tests
             var left = (DataTable)typeof(PRIVARA.PhdSql.Tables.Rpt.ReportNamesClass).GetField("SpecialTable", hidden).GetValue(reports);
             Assert.True(left == null || left.Rows.Count == 0);
         }
+
+        [Fact]
+        public void DeckRangeReadFromTheDatabase_KeepsItsIdsAndStatusSoItIsNotInsertedAgain()
+        {
+            var decks = new ModelDeckListListCl();
+            decks.InsertRange(0, new[] { new ModelDeckStruc { ModelDeckId = 12, Status = PRIVARA.Common.RecordStatus.Clean } });
+            Assert.Equal(12, decks[0].ModelDeckId);
+            Assert.Equal(PRIVARA.Common.RecordStatus.Clean, decks[0].Status);
+        }
     }
 }

@@ -83,10 +83,12 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
     {
       foreach ( ModelDeckStruc item in items)
       {
-        // Unlike Add and Insert, every item is renumbered and marked Added here, including those
-        // already holding a positive id.
-        item.ModelDeckId = sg.NextValue ;
-        item.Status = RecordStatus.Insert;
+        // Same rule as Add and Insert: a positive id is kept and the status is left unchanged.
+        if (item.ModelDeckId <= 0)
+        {
+          item.ModelDeckId = sg.NextValue ;
+          item.Status = RecordStatus.Insert;
+        }
       }
       // The enumerable is enumerated twice, so it must return the same objects on both passes.
       base.InsertRange(csIndex, items);
