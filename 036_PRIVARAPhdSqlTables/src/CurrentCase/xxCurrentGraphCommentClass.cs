@@ -63,8 +63,8 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                 workStruct = struc.commentsList[ndx];
                 switch (workStruct.Status)
                 {
-                    // A new note with no chart id takes the chart id of the struct. The id the
-                    // procedure returns is dropped here, so GraphCommentId stays as it was.
+                    // A new note with no chart id takes the chart id of the struct, and keeps the
+                    // id the procedure returns as its GraphCommentId.
                     case RecordStatus.Insert:
 
                         /* if the graph id is null, set it to current graph id */
@@ -73,7 +73,7 @@ namespace PRIVARA.PhdSql.Tables.CurrentCase
                             workStruct.GraphId = struc.GraphId;
                         }
 
-                        this.UpsertGraphComment(ref workStruct, ado);
+                        workStruct.GraphCommentId = this.UpsertGraphComment(ref workStruct, ado);
                         struc.commentsList[ndx] = workStruct;
                         break;
                     case RecordStatus.Change:
