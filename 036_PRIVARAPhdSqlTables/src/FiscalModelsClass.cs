@@ -1034,7 +1034,7 @@ namespace PRIVARA.PhdSql.Tables
 
         /// <summary>
         /// steps through the deleted table and adds any elements into the links table - but
-        /// only those that were actually checked.
+        /// only those that are no longer linked, fetched ones included.
         /// </summary>
         /// <param name="list"></param>
         /// <param name="projId"></param>
@@ -1051,7 +1051,7 @@ namespace PRIVARA.PhdSql.Tables
             {
                 FiscalModelsStruc struc = list[index];
 
-                if ((struc.LinkedStatus == FiscalModelsLinkEnum.NotUsed) && (struc.Status != RecordStatus.Clean))
+                if (struc.LinkedStatus == FiscalModelsLinkEnum.NotUsed)
                 {
                     AddLinkRow(list[index].ModelCashTemplateId, projId, currentUser.FiscalModelsQualifierId, caseId, deleteLinkTable);
                 }

@@ -497,5 +497,24 @@ namespace PHDWin.Tests
             Assert.Equal(12, decks[0].ModelDeckId);
             Assert.Equal(PRIVARA.Common.RecordStatus.Clean, decks[0].Status);
         }
+
+        [Fact]
+        public void FiscalModelUnchecked_IsSentForRemovalFromTheCaseWhenTheLinksAreSaved()
+        {
+            phdSqlDalCl.CreatePhdSqlDal(new PhdSqlConnStrCl("127.0.0.1,1", "db", "u", "p"));
+            phdSqlDalCl.CreatePhdSqlDal("tables-tests", new PhdSqlConnStrCl("127.0.0.1,1", "db", "u", "p"));
+            var models = FiscalModelsClass.FiscalModelsNewInstance("tables-tests");
+            var linked = new FiscalModelsStruc { ModelCashTemplateId = 8 };
+            models.returnList = new PRIVARA.PhdSql.Tables.Base.phdBaseListCl<FiscalModelsStruc>();
+            models.returnList.AddFromRead(linked);
+            models.CheckChain(linked);
+            var ado = (IPhdAdo)new RowsAdo(new object[0][]).GetTransparentProxy();
+
+            models.UnCheckChain(linked);
+            models.SetCaseLinksFromTree(ado, false, new CaseOverStaticVarClass(ado), 0);
+
+            var deletes = (DataTable)typeof(FiscalModelsClass).GetField("deleteLinkTable", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(models);
+            Assert.Equal(new object[] { 8 }, deletes.Rows.Cast<DataRow>().Select(r => r["ModelCashTemplateId"]).ToArray());
+        }
     }
 }
