@@ -334,6 +334,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                         if( struc.Status == RecordStatus.Change )
                             {
                             SetRow( ref struc ); ;
+                            this.workList[iCursor] = struc;
                             }
                         }
                     for( int iCursor = 0; iCursor < workList.Count; iCursor++ )
@@ -342,6 +343,7 @@ namespace PRIVARA.PhdSql.Tables.Corp
                         if( struc.Status == RecordStatus.Insert )
                             {
                             SetRow( ref struc );
+                            this.workList[iCursor] = struc;
                             }
                         }    
                     // Cleared only after every write succeeds, so after an exception the queued
