@@ -32,9 +32,9 @@ namespace PRIVARA.ViewModels
             set { if (_workStruc.CorpIdCodeEntryId != value)
                     { _workStruc.CorpIdCodeEntryId = value;
                       RaisePropertyChanged(nameof(CorpIdCodeEntryId));
-                      // Any real change marks the row UPDATED, even if it was INSERTED, so a new
-                      // row edited before saving is then saved as an update.
-                      Dirty = RecordStatus.Change; } }
+                      // Any real change marks the row UPDATED, unless it is INSERTED, so a new
+                      // row edited before saving is still saved as an insert.
+                      if (Dirty != RecordStatus.Insert) Dirty = RecordStatus.Change; } }
         }
 
         [UsedImplicitlyAttribute]
@@ -44,7 +44,7 @@ namespace PRIVARA.ViewModels
             set { if (_workStruc.CorpIdCodeId != value)
                     { _workStruc.CorpIdCodeId = value;
                       RaisePropertyChanged(nameof(CorpIdCodeId));
-                      Dirty = RecordStatus.Change; } }
+                      if (Dirty != RecordStatus.Insert) Dirty = RecordStatus.Change; } }
         }
 
         [UsedImplicitlyAttribute]
@@ -54,7 +54,7 @@ namespace PRIVARA.ViewModels
             set { if (_workStruc.IdCodeValue != value)
                     { _workStruc.IdCodeValue = value;
                       RaisePropertyChanged(nameof(IdCodeValue));
-                      Dirty = RecordStatus.Change; } }
+                      if (Dirty != RecordStatus.Insert) Dirty = RecordStatus.Change; } }
         }
 
         #endregion

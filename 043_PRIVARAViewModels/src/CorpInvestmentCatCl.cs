@@ -35,7 +35,7 @@ namespace PRIVARA.ViewModels
             set { if (_workStruc.InvestmentCatId != value)
                     { _workStruc.InvestmentCatId = value;
                       RaisePropertyChanged(nameof(InvestmentCatId));
-                      Dirty = RecordStatus.Change; } }
+                      if (Dirty != RecordStatus.Insert) Dirty = RecordStatus.Change; } }
         }
 
         [UsedImplicitlyAttribute]
@@ -46,8 +46,8 @@ namespace PRIVARA.ViewModels
             set { if (_workStruc.Label != value)
                     { _workStruc.Label = value;
                       RaisePropertyChanged(nameof(Label));
-                      // Any real change marks the row UPDATED, overriding an earlier INSERTED.
-                      Dirty = RecordStatus.Change; } }
+                      // Any real change marks the row UPDATED, unless it is still INSERTED.
+                      if (Dirty != RecordStatus.Insert) Dirty = RecordStatus.Change; } }
         }
 
         [UsedImplicitlyAttribute]
@@ -57,7 +57,7 @@ namespace PRIVARA.ViewModels
             set { if (_workStruc.RunAfterEcl != value)
                     { _workStruc.RunAfterEcl = value;
                       RaisePropertyChanged(nameof(RunAfterEcl));
-                      Dirty = RecordStatus.Change; } }
+                      if (Dirty != RecordStatus.Insert) Dirty = RecordStatus.Change; } }
         }
 
         #endregion

@@ -250,5 +250,35 @@ namespace PHDWin.Tests
 
             Assert.False((bool)live["IsSelected"]);
         }
+
+        [Fact]
+        public void NewIdCodeEntryAndInvestmentCategory_EditedBeforeSaving_AreInsertedWithTheirNewIds()
+        {
+            phdSqlDalCl.CreatePhdSqlDal(new PhdSqlConnStrCl("127.0.0.1,1", "db", "u", "p"));
+            var entries = PRIVARA.PhdSql.Tables.CorpIdCodeEntryClass.CorpIdCodeEntryClassInstance;
+            var cats = CorpInvestmentCatClass.CorpInvestmentCatClassInstance;
+            var entryDal = entries.PhdAdoClass;
+            var catDal = cats.PhdAdoClass;
+            entries.PhdAdoClass = (PRIVARA.PhdSql.Framework.Dal.IPhdAdo)new CorpTests.IudAdo().GetTransparentProxy();
+            cats.PhdAdoClass = (PRIVARA.PhdSql.Framework.Dal.IPhdAdo)new CorpTests.IudAdo().GetTransparentProxy();
+            var entry = (CorpIdCodeEntryCl)new PRIVARA.PhdSql.Tables.CorpIdCodeEntryStruc { CorpIdCodeId = 2, IdCodeValue = "", Status = RecordStatus.Insert };
+            var cat = (CorpInvestmentCatCl)new CorpInvestmentCatStruc { InvestmentCatId = -1, Label = "New Investment Category", Status = RecordStatus.Insert };
+            try
+            {
+                entry.IdCodeValue = "42-002";
+                cat.Label = "Drilling";
+                entry.Save();
+                cat.Save();
+            }
+            finally
+            {
+                entries.PhdAdoClass = entryDal;
+                cats.PhdAdoClass = catDal;
+            }
+
+            Assert.Contains(entries.WorkList, e => e.IdCodeValue == "42-002" && e.CorpIdCodeEntryId == 7);
+            Assert.Equal(7, cat.InvestmentCatId);
+            entries.WorkList.Clear();
+        }
     }
 }
