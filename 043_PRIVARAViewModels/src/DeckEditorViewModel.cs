@@ -289,11 +289,11 @@ namespace PRIVARA.ViewModels {
 			if (_streamMonitor != null) {
 				_streamMonitor.PropertyChanged -= OnStreamPropertyChanged;
 				_streamMonitor.CollectionChanged -= OnStreamCollectionChanged;
-				_streamMonitor = null;
 			}
 
 			CaseProductStreamList?.ForEach(c => c.Dispose());
 			CaseProductStreamList?.Clear();
+			_streamMonitor = null;
 
 			_handler = null;
 			_modelTranslator = null;
