@@ -280,5 +280,23 @@ namespace PHDWin.Tests
             Assert.Equal(7, cat.InvestmentCatId);
             entries.WorkList.Clear();
         }
+
+        [Fact]
+        public void GlobalEditorField_WithOneActionAndAMultiLineStep_ShowsTheEditorsLines()
+        {
+            // The option loader reads the field, its actions and steps from the database; here their internal setters are set by reflection.
+            var step = new PRIVARA.GlobalEditor.GeActionStep();
+            typeof(PRIVARA.GlobalEditor.GeActionStep).GetProperty("ActionStepType").SetValue(step, PRIVARA.GlobalEditor.ActionStepTypeEnum.MultiLineEntry);
+            typeof(PRIVARA.GlobalEditor.GeActionStep).GetProperty("StepValue").SetValue(step, new List<PRIVARA.GlobalEditor.GeStepItem>());
+            var action = new PRIVARA.GlobalEditor.FieldAction { Label = "Set", Action = PRIVARA.GlobalEditor.GeneralAction.Apply };
+            typeof(PRIVARA.GlobalEditor.FieldAction).GetProperty("DisplaySteps").SetValue(action, "0");
+            var actions = (PRIVARA.GlobalEditor.UserFieldAction)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(PRIVARA.GlobalEditor.UserFieldAction));
+            actions.Actions = new List<PRIVARA.GlobalEditor.FieldAction> { action };
+            var field = new PRIVARA.GlobalEditor.StandardEditorOption { UserFieldActions = actions, GeActionSteps = new List<PRIVARA.GlobalEditor.GeActionStep> { step } };
+
+            var view = new PRIVARA.ViewModels.GlobalEditor.ActionViewModel(field);
+
+            Assert.Equal(3, view.Lines);
+        }
     }
 }

@@ -171,14 +171,14 @@ namespace PRIVARA.ViewModels.GlobalEditor
                 _actions.Add(action.Label);
             }
 
+            // Set before any editors are built, so an editor that asks for more lines still
+            // raises it.
+            Lines = 1;
+
             // A lone action is selected up front, which also builds its editors; with several
             // actions the user must choose first.
             if (_actions.Count == 1)
                 SelectedAction = _actions[0];
-
-            // Set after any editors were built, so this always leaves Lines at 1 even if an editor
-            // asked for more.
-            Lines = 1;
         }
 
         private void UpdateModelSelectedAction()
