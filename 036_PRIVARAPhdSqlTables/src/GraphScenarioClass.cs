@@ -561,10 +561,7 @@ namespace PRIVARA.PhdSql.Tables
             this.workStruct.CorpScenarioId = this.PhdAdoClass.GetInt32(3);
 
 
-            this.workStruct.IsBaseCaseProjection = this.PhdAdoClass.GetInt32(5);
-
-            this.workStruct.Label = this.PhdAdoClass.GetString(7).Trim();
-            this.workStruct.Abbr  = this.PhdAdoClass.GetString(8).Trim();
+            this.workStruct.IsBaseCaseProjection = this.PhdAdoClass.GetInt32(4);
         }
 
 

@@ -212,6 +212,18 @@ namespace PHDWin.Tests
         }
 
         [Fact]
+        public void GraphScenarioFillWorkStruct_ReadsARowOfTheFiveSelectedColumns()
+        {
+            // Column order of GraphScenarioClass.baseSelect: GraphScenarioId, CaseCaseId, GraphId,
+            // CorpScenarioId, IsBaseCaseProjection.
+            var scenario = Fill<GraphScenarioClass, GraphScenarioStruc>(new GraphScenarioStruc(), 9, 4, 2, 3, 1);
+
+            Assert.Equal(9, scenario.GraphScenarioId);
+            Assert.Equal(3, scenario.CorpScenarioId);
+            Assert.Equal(1, scenario.IsBaseCaseProjection);
+        }
+
+        [Fact]
         public void LoadProducts_KeepsTheNumeratorAndDenominatorUnitLabelsApart()
         {
             var ado = new RowsAdo(new[] { new object[] { 3, "Oil", 1, 10, 20, "bbl", "day" } });
