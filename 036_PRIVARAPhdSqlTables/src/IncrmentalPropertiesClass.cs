@@ -53,14 +53,15 @@ namespace PRIVARA.PhdSql.Tables
         }
 
         /// <summary>
-        /// Unlike the default constructor, this one does not assign incrPropertyLabels. Any read
-        /// method on an instance made this way dereferences a null label list.
+        /// Unlike the default constructor, this one reads its property labels through the same
+        /// dal label.
         /// </summary>
         internal IncrmentalPropertiesClass(string dalLabel) : base(dalLabel)
         {
             setupSqlStatements();
             lockObj = new object();
             currentUser = CurrentUserClass.Instance;
+            incrPropertyLabels = IncrPropertyLabelsClass.IncrPropertyLabelsClassNewInstance(dalLabel);
             SetupEvents();
         }
 
