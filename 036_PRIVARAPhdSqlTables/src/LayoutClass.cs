@@ -366,7 +366,7 @@ namespace PRIVARA.PhdSql.Tables {
     private void PrepRead(string inLabel = "") {
       PhdAdoClass.clearParameters();
 
-      PhdAdoClass.CmdType = CommandType.Text;
+      PhdAdoClass.CmdType = CommandType.StoredProcedure;
 
       PhdAdoClass.AddInputParameter<string>("inLabel", inLabel);
 

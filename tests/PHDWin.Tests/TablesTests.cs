@@ -373,6 +373,43 @@ namespace PHDWin.Tests
             }
         }
 
+        // Stands in for an empty connection and keeps the command type that a read runs with.
+        private class ReadKindAdo : RowsAdo
+        {
+            private CommandType _kind;
+            public CommandType ReadKind;
+
+            public ReadKindAdo() : base(new object[0][]) { }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                if (call.MethodName == "set_CmdType") _kind = (CommandType)call.InArgs[0];
+                else if (call.MethodName == "ExecuteReader") ReadKind = _kind;
+                return base.Invoke(msg);
+            }
+        }
+
+        [Fact]
+        public void LayoutLookupByLabel_CallsTheReadProcedureSoItTakesTheLabel()
+        {
+            phdSqlDalCl.CreatePhdSqlDal(new PhdSqlConnStrCl("127.0.0.1,1", "db", "u", "p"));
+            var layouts = LayoutClass.LayoutClassInstance;
+            var own = layouts.PhdAdoClass;
+            var ado = new ReadKindAdo();
+            layouts.PhdAdoClass = (IPhdAdo)ado.GetTransparentProxy();
+            try
+            {
+                layouts.getByLabel("Wells");
+            }
+            finally
+            {
+                layouts.PhdAdoClass = own;
+            }
+
+            Assert.Equal(CommandType.StoredProcedure, ado.ReadKind);
+        }
+
         [Fact]
         public void OutputTableSave_LeavesTheColumnsOfAnotherUsersProtectedTableUnsaved()
         {
