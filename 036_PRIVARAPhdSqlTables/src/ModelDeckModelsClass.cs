@@ -46,7 +46,7 @@ namespace PRIVARA.PhdSql.Tables
         /// <summary>
         /// select statement to load all relevant fields in the master tables
         /// </summary>
-        private string selectCode = @"select ma.ModelDeckId, ma.CurrencyId, ma.NUnitId,
+        private string selectCode = @"select ma.ModelDeckId, ma.CurrencyId, ma.NUnitId [UnitId],
                ma.Label, ma.DeckTypeId, ma.ProductId,
                md.Action, md.CapValue, md.DoNotApplyCap,
                ld.LinkDateId, ld.CaseCaseId, ld.LinkDate, ld.LinkType,
