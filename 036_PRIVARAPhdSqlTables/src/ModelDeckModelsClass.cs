@@ -248,7 +248,7 @@ namespace PRIVARA.PhdSql.Tables
             PhdAdoClass.clearParameters();
             PhdAdoClass.AddInputParameter<int>("inProductId", struc.CorpProductId);
             PhdAdoClass.CmdType = CommandType.Text;
-            PhdAdoClass.CmdText = selectCode.Replace("#whereClause#", " where ma.CorpProductId = @inProductId ");
+            PhdAdoClass.CmdText = selectCode.Replace("#whereClause#", " where ma.ProductId = @inProductId ");
 
             this.Clear();
 
