@@ -555,9 +555,8 @@ namespace PRIVARA.ViewModels
                     // Update runs first and already stages the row in WorkList before the branches
                     // below send it through setById.
                     Update();
-                    // This struct is not primed with CaseCaseId, so the WorkList lookups below use
-                    // a default key.
                     CaseGeneralPurposeStruc pku = new CaseGeneralPurposeStruc();
+                    PrimeUnique(ref pku, this);
                     if (Dirty == RecordStatus.Change)
                     {
                         pku = workCl.WorkList[pku];
@@ -578,7 +577,8 @@ namespace PRIVARA.ViewModels
                     if (Dirty == RecordStatus.Delete)
                     {
 
-                        pku = workCl.WorkList[pku];
+                        // Update has already taken the row out of WorkList, so it is sent as it stands.
+                        pku = (CaseGeneralPurposeStruc)this;
                         pku.Status = RecordStatus.Delete;
                         pku = workCl.setById(pku);
                         workCl.WorkList.Remove(pku);

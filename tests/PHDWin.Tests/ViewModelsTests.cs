@@ -5,6 +5,7 @@ using System.Collections.ObjectModel;
 using System.Data;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Remoting.Messaging;
 using PRIVARA.Common;
 using PRIVARA.Constants;
 using PRIVARA.EventManager;
@@ -297,6 +298,51 @@ namespace PHDWin.Tests
             var view = new PRIVARA.ViewModels.GlobalEditor.ActionViewModel(field);
 
             Assert.Equal(3, view.Lines);
+        }
+
+        // The DAL stand-in of CorpTests, which also notes each parameter value and reports one row
+        // changed by each statement.
+        private class OneRowIudAdo : CorpTests.IudAdo
+        {
+            public readonly List<object> Parameters = new List<object>();
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                if (call.MethodName == "AddInputParameter") Parameters.Add(call.InArgs[1]);
+                return call.MethodName == "ExecuteNonQuery"
+                    ? new ReturnMessage(1, null, 0, call.LogicalCallContext, call)
+                    : base.Invoke(msg);
+            }
+        }
+
+        [Fact]
+        public void CaseGeneralPurposeSave_DeletedRowIsDeletedFromTheStoreForItsCase()
+        {
+            phdSqlDalCl.CreatePhdSqlDal(new PhdSqlConnStrCl("127.0.0.1,1", "db", "u", "p"));
+            var table = PRIVARA.PhdSql.Tables.CaseGeneralPurposeClass.CaseGeneralPurposeClassInstance;
+            var dal = table.PhdAdoClass;
+            var ado = new OneRowIudAdo();
+            table.PhdAdoClass = (PRIVARA.PhdSql.Framework.Dal.IPhdAdo)ado.GetTransparentProxy();
+            table.WorkList.AddFromRead(new PRIVARA.PhdSql.Tables.CaseGeneralPurposeStruc { CaseCaseId = 12 });
+            // The row's constructor asks WPF for design mode, so the row is made without it and given the table as it would.
+            var row = (CaseGeneralPurposeCl)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(CaseGeneralPurposeCl));
+            GC.SuppressFinalize(row);
+            typeof(CaseGeneralPurposeCl).GetField("workCl", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(row, table);
+            row.CaseCaseId = 12;
+            row.Dirty = RecordStatus.Delete;
+
+            try
+            {
+                row.Save();
+            }
+            finally
+            {
+                table.PhdAdoClass = dal;
+            }
+
+            Assert.Equal(new object[] { 12 }, ado.Parameters);
+            Assert.Empty(table.WorkList);
         }
     }
 }
