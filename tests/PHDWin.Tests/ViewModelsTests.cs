@@ -344,5 +344,21 @@ namespace PHDWin.Tests
             Assert.Equal(new object[] { 12 }, ado.Parameters);
             Assert.Empty(table.WorkList);
         }
+
+        [Fact]
+        public void ImportedForm_EveryElementHoldingTheStagedTemplateIdTakesTheNewId()
+        {
+            // As ImportForm rewrites a staged form (Description 5, staged template id -5) for the imported template 42.
+            var form = new PRIVARA.PhdSql.Tables.Users.ViewFormsStruc
+            {
+                FormXaml = "<Grid xmlns:privara=\"urn:p\"><privara:FiscalFormEx.ModelTemplateId>5</privara:FiscalFormEx.ModelTemplateId>" +
+                           "<Grid><privara:FiscalFormEx.ModelTemplateId>5</privara:FiscalFormEx.ModelTemplateId></Grid></Grid>"
+            };
+
+            typeof(Import).GetMethod("UpdateTemplateId", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { -5, 42, form });
+
+            Assert.Equal(new[] { "42", "42" },
+                System.Xml.Linq.XDocument.Parse(form.FormXaml).Descendants().Where(e => e.Name.LocalName == "FiscalFormEx.ModelTemplateId").Select(e => e.Value));
+        }
     }
 }

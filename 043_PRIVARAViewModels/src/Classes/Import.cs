@@ -544,12 +544,12 @@ namespace PRIVARA.ViewModels.Classes
             do
             {
                 xel = GetTemplateIdElement(xdoc.ChildNodes, oldId);
-                if (xel == null)
+                if (xel == null || xel == curNode)
                     break;
                 xel.InnerText = newId.ToString(CultureInfo.InvariantCulture);
                 if (curNode == null)
                     curNode = xel;
-            } while (curNode != xel);
+            } while (true);
             tr.FormXaml = xdoc.OuterXml;
         }
 
