@@ -253,20 +253,20 @@ namespace PRIVARA.PhdSql.Tables
         /// <summary>        
         /// Scenario Id found in Case database
         /// </summary>
-        public int ModelCashTemplateId { get; internal set; }
+        public int ModelCashTemplateId { get; set; }
         /// <summary>
         /// Static Variable Id in the Corp Database
         /// </summary>
-        public int StaticVariableId { get; internal set; }
+        public int StaticVariableId { get; set; }
         public bool CanOverRide { get; set; }
         /// <summary>
         /// Static Variable Label from the Corp Database
         /// </summary>
-        public string StaticVariableLabel { get; internal set; }
+        public string StaticVariableLabel { get; set; }
         /// <summary>
         /// Constant, Llnks or Segements.  Static Variable type from the Corp Database
         /// </summary>
-        public StaticVarTypeEnum TypeOf { get; internal set; }
+        public StaticVarTypeEnum TypeOf { get; set; }
         /// <summary>
         /// String from Corp database
         /// </summary>

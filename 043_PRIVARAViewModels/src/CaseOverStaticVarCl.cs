@@ -603,6 +603,11 @@ namespace PRIVARA.ViewModels {
                 throw new InvalidOperationException();
             }
             var ws = new CaseOverStaticVarStruc {
+                StaticVariableId    = x.CorpStaticVariableId,
+                ModelCashTemplateId = x.ModelCashTemplateId,
+                StaticVariableLabel = x.Label,
+                TypeOf              = x.TypeOf,
+                LinkDate            = x.ModelDeck.LinkStartDate,
                 CaseOverLinkDate = new CorpLinkDateStruc {LinkDate = CurrentUser.DefaultDate }
             };
             var retCl = new CaseOverStaticVarCl {
