@@ -1083,6 +1083,12 @@ namespace PRIVARA.ViewModels
                     SetSelectedRow();
                 }
 
+                // The project chosen for deletion need not be the selected one; its own row is the one written and removed.
+                if (pProj != SelectedProject)
+                {
+                    _selectedProjectDataRow = _projectManager.Projects.AsEnumerable().FirstOrDefault(r => (int)r[ProjectIdFieldName] == pProj.ProjectId);
+                }
+
                 if (_selectedProjectDataRow != null)
                 {
                     _selectedProjectDataRow[StatusFieldName] = (int)RecordStatus.Delete;
