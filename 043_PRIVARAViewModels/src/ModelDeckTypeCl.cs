@@ -150,6 +150,7 @@ namespace PRIVARA.ViewModels
                                 break;
                             case RecordStatus.Delete:
                                 pList.Remove(item);
+                                ModelDeckTypesClass.ModelDeckTypesClassInstance.WorkList.Remove(x);
                                 break;
                         }
                        // Runs once for every dirty item, so several pending changes mean several

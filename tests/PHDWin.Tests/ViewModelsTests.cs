@@ -346,6 +346,42 @@ namespace PHDWin.Tests
         }
 
         [Fact]
+        public void ModelDeckTypeListSave_DeletedDeckTypeLeavesTheTablesWorkList()
+        {
+            phdSqlDalCl.CreatePhdSqlDal(new PhdSqlConnStrCl("127.0.0.1,1", "db", "u", "p"));
+            // The deck class's singleton reads the currency and unit lists when it is made; here from empty result sets.
+            CorpCurrencyClass.CorpCurrencyClassInstance.PhdAdoClass = (PRIVARA.PhdSql.Framework.Dal.IPhdAdo)new TablesTests.RowsAdo(new object[0][]).GetTransparentProxy();
+            CorpUnitClass.CorpUnitClassInstance.PhdAdoClass = (PRIVARA.PhdSql.Framework.Dal.IPhdAdo)new TablesTests.RowsAdo(new object[0][]).GetTransparentProxy();
+            var table = PRIVARA.PhdSql.Tables.ModelDeckTypesClass.ModelDeckTypesClassInstance;
+            var dal = table.PhdAdoClass;
+            table.PhdAdoClass = (PRIVARA.PhdSql.Framework.Dal.IPhdAdo)new CorpTests.IudAdo().GetTransparentProxy();
+            var struc = new PRIVARA.PhdSql.Tables.ModelDeckTypesStruc();
+            struc.Clear();
+            struc.ModelDeckLabel = "Deleted deck";
+            table.WorkList.AddFromRead(struc);
+            // As LoadList wraps a work list entry; the constructor asks WPF for design mode, so the row is made without it.
+            var row = (ModelDeckTypeCl)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(ModelDeckTypeCl));
+            GC.SuppressFinalize(row);
+            typeof(ModelDeckTypeCl).GetField("_workStruc", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(row, struc);
+            row.Dirty = RecordStatus.Delete;
+            var list = new SortableObservableCollection<ModelDeckTypeCl> { row };
+
+            try
+            {
+                row.Save(list);
+            }
+            finally
+            {
+                table.PhdAdoClass = dal;
+            }
+            var kept = table.WorkList.Contains(struc);
+            table.WorkList.deleteElement(struc);
+
+            Assert.Empty(list);
+            Assert.False(kept);
+        }
+
+        [Fact]
         public void ImportedForm_EveryElementHoldingTheStagedTemplateIdTakesTheNewId()
         {
             // As ImportForm rewrites a staged form (Description 5, staged template id -5) for the imported template 42.
