@@ -848,12 +848,6 @@ namespace PRIVARA.ViewModels.IncRec
                 _waitingOnCaseList = true;
                 return;
             }
-            // Raised before any checkbox is reset, so the column setters below skip
-            // SetChildPropertyRecursive and do not push a database update. It is cleared in the
-            // finally block, but the early return when _incrementalsDAL is null leaves it set to
-            // true.
-            _isLoading = true; // set this true so when checkboxes are reset it doesn't try to update SQL
-
             if (_incrementalsDAL == null)
                 return;
             _incrementalsDAL.Clear();
@@ -861,6 +855,11 @@ namespace PRIVARA.ViewModels.IncRec
             // In single user mode the list is left cleared and nothing is reloaded. The checkboxes
             // and the tree keep their previous contents.
             if (CurrentUserClass.Instance.InSingleUser) return;
+
+            // Raised before any checkbox is reset, so the column setters below skip
+            // SetChildPropertyRecursive and do not push a database update. It is cleared in the
+            // finally block; the early returns above leave it as it was.
+            _isLoading = true; // set this true so when checkboxes are reset it doesn't try to update SQL
 
             try
             {
