@@ -261,12 +261,13 @@ namespace PRIVARA.ViewModels.Reports
                     case DropLocation.Below:
                     case DropLocation.Right:
                         {
-                            // Compensates for the removal of the source. For example, source 1
-                            // dropped after target 3 gives 3-1=2, and the item lands right after
-                            // the old target.
-                            if (targetIndex > sourceIndex)
+                            // Moving up the list with "After": source 4 dropped after target 1
+                            // gives 1+1=2, right after the target. Moving down, source 1 dropped
+                            // after target 3 keeps 3, which is right after the target once the
+                            // source is removed.
+                            if (targetIndex < sourceIndex)
                             {
-                                targetIndex--;
+                                targetIndex++;
                             }
                             if (targetIndex != sourceIndex) // not already at the target
                             {
@@ -276,12 +277,12 @@ namespace PRIVARA.ViewModels.Reports
                         }
                     case DropLocation.Above:
                         {
-                            // Moving down the list with "Before": source 4 dropped before target 1
-                            // gives 1+1=2. That index is after the target, not before it, as the
-                            // code is written.
-                            if (targetIndex < sourceIndex)
+                            // Compensates for the removal of the source. For example, source 1
+                            // dropped before target 3 gives 3-1=2, and the item lands right before
+                            // the old target; source 4 dropped before target 1 keeps 1.
+                            if (targetIndex > sourceIndex)
                             {
-                                targetIndex++;
+                                targetIndex--;
                             }
                             if (targetIndex != sourceIndex) // not already at the target
                             {
