@@ -243,12 +243,11 @@ namespace PRIVARA.ViewModels
 
         public new void Remove(T item)
         {
-            // The cast assumes every non-null item implements INotifyPropertyChanged whenever
-            // handlers are registered. After the constructor, _handlers always holds at least
-            // OnPropertyChanged.
-            if (item != null && _handlers.Count > 0)
+            // Only items that raise PropertyChanged carry handlers. After the constructor,
+            // _handlers always holds at least OnPropertyChanged.
+            if (item is INotifyPropertyChanged pcItem && _handlers.Count > 0)
                 foreach (var handler in _handlers.Where(handler => handler != null))
-                    ((INotifyPropertyChanged)item).PropertyChanged -= handler;
+                    pcItem.PropertyChanged -= handler;
 
             base.Remove(item);
             OnDeleteEvent();
@@ -269,7 +268,7 @@ namespace PRIVARA.ViewModels
 
             if (_handlers.Count > 0)
                 foreach (var handler in _handlers.Where(handler => handler != null))
-                    itemArray.ForEach(x => ((INotifyPropertyChanged)x).PropertyChanged -= handler);
+                    itemArray.OfType<INotifyPropertyChanged>().ForEach(x => x.PropertyChanged -= handler);
 
             foreach (var item in itemArray) base.Remove(item);
 
@@ -285,9 +284,9 @@ namespace PRIVARA.ViewModels
             {
                 var item = Items[i];
 
-                if (item != null && _handlers.Count > 0)
+                if (item is INotifyPropertyChanged pcItem && _handlers.Count > 0)
                     foreach (var handler in _handlers.Where(handler => handler != null))
-                        ((INotifyPropertyChanged)item).PropertyChanged -= handler;
+                        pcItem.PropertyChanged -= handler;
 
                 base.Remove(item);
             }
@@ -301,9 +300,9 @@ namespace PRIVARA.ViewModels
         /// <param name="ndx">The zero-based index of the element to remove.</param>
         public new void RemoveAt(int ndx)
         {
-            if (_handlers.Count > 0)
+            if (Items[ndx] is INotifyPropertyChanged pcItem && _handlers.Count > 0)
                 foreach (var handler in _handlers.Where(handler => handler != null))
-                    ((INotifyPropertyChanged)Items[ndx]).PropertyChanged -= handler;
+                    pcItem.PropertyChanged -= handler;
 
             base.RemoveAt(ndx);
             OnDeleteEvent();

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Runtime.Serialization;
 using PRIVARA.Core;
 using PRIVARA.PhdSql.Tables.Rpt.BatchPrint;
+using PRIVARA.ViewModels;
 using PRIVARA.ViewModels.Classes;
 using PRIVARA.ViewModels.Reports;
 using PRIVARA.ViewModels.ViewModels;
@@ -32,6 +33,17 @@ namespace PHDWin.Tests
 
             items[3].DragDropReorderCommand.Execute(new DropCommandParameterNew { Data = items[3], TargetObject = items[1], Location = DropLocation.Above });
             Assert.Equal(new[] { -3, -1, -2, 0 }, batch.Children.Select(c => c.Id));
+        }
+
+        [Fact]
+        public void SortableObservableCollection_RemovesItemsThatRaiseNoPropertyChanged()
+        {
+            var labels = new SortableObservableCollection<string> { "Proved", "Probable", "Possible" };
+
+            labels.Remove("Proved");
+            labels.RemoveAt(0);
+
+            Assert.Equal(new[] { "Possible" }, labels);
         }
     }
 }
