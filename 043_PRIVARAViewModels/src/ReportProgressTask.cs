@@ -352,6 +352,7 @@ namespace PRIVARA.ViewModels
 
         public void CancelTask()
         {
+            DisposeEvents();
             EndTask(ProgressName + " Cancelled");
         }
 
