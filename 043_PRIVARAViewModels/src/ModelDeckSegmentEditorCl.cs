@@ -335,10 +335,11 @@ namespace PRIVARA.ViewModels
                     _linkDate.AddHandler(LinkChanged);
                 }
 
-                // The handler is attached again when the deck's start date is replaced or is still
-                // unsaved (id -1).
-                if ((_linkDate == null) || (_linkDate.LinkDateId != _parent.StartDate.LinkDateId) || _parent.StartDate.LinkDateId == -1)
+                // The handler is moved to a new wrapper only when the deck's start date is replaced,
+                // so reading the same date again, saved or not, keeps one wrapper and one handler.
+                if ((_linkDate == null) || !ReferenceEquals((CorpLinkDateStruc)_linkDate, _parent.StartDate))
                 {
+                    _linkDate?.RemoveHandler(LinkChanged);
                     _linkDate = (CorpLinkDateCl)_parent.StartDate;
                     _linkDate.AddHandler(LinkChanged);
                 }
