@@ -357,7 +357,7 @@ namespace PRIVARA.Merge
                     INNER JOIN PhdMerge.TempMerge_CaseSrcTrgId t ON slk.CaseCaseId = t.CaseCaseIdSrc AND (@overwriteExisting = 1 OR t.IsNewCaseAdded = 1)
                     INNER JOIN PhdMerge.TempMerge_CorpProd tp ON slk.ProductId = tp.CorpProdIdSrc
 	                INNER JOIN " + sSourceServerDBName + @"Cases.OverrideStaticVar scosv on scosv.ModelDeckId = smd.ModelDeckId
-                    SET @trgLinkDateId = SCOPE_IDENTITY();
+                    SET @trgLinkDateId = CASE WHEN @@ROWCOUNT > 0 THEN SCOPE_IDENTITY() END;
                     if @trgLinkDateId > 0
                     BEGIN
                     INSERT INTO Model.Deck(IsPublished, Action, CapValue, DoNotApplyCap, CorpQualifierTypeId, LinkDateId, FixedEscalation, UntilMajorCap, IsEnergy)
