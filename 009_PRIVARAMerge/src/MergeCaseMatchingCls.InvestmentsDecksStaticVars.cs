@@ -247,7 +247,7 @@ namespace PRIVARA.Merge
                         INNER JOIN  " + sSourceServerDBName + @"Model.Deck smd ON smd.LinkDateId = slk.LinkDateId AND smd.ModelDeckId = @srcModelDeckId
                         INNER JOIN PhdMerge.TempMerge_CaseSrcTrgId t ON slk.CaseCaseId = t.CaseCaseIdSrc
                         INNER JOIN PhdMerge.TempMerge_CorpProd tp ON slk.ProductId = tp.CorpProdIdSrc
-                        SET @trgLinkDateId = SCOPE_IDENTITY();
+                        SET @trgLinkDateId = CASE WHEN @@ROWCOUNT > 0 THEN SCOPE_IDENTITY() END;
                         if @trgLinkDateId > 0
                         BEGIN
                         INSERT INTO Model.Deck(IsPublished, Action, CapValue, DoNotApplyCap, CorpQualifierTypeId, LinkDateId, FixedEscalation, UntilMajorCap, IsEnergy)
