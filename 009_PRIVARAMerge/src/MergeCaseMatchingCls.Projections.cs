@@ -79,7 +79,7 @@ namespace PRIVARA.Merge
                     INNER JOIN PhdMerge.TempMerge_CorpProd tp ON cpp.ProductId = tp.CorpProdIdTrg AND scpp.ProductId = tp.CorpProdIdSrc
 
                     DECLARE projCursor CURSOR FOR 
-	                    SELECT smp.ModelProjectionId, smp.LinkDateId
+	                    SELECT DISTINCT smp.ModelProjectionId, smp.LinkDateId
 	                    FROM " + sSourceServerDBName + @"Model.Projection smp
 	                    INNER JOIN " + sSourceServerDBName + @"Model.MML_CaseProdModelLink smm ON smp.ModelProjectionId = smm.ModelProjectionId
 	                    INNER JOIN " + sSourceServerDBName + @"Cases.ProductProjection scpp ON smm.CaseProductProjectionId = scpp.CaseProductProjectionId
