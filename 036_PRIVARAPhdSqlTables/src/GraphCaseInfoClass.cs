@@ -167,7 +167,7 @@ namespace PRIVARA.PhdSql.Tables
             try
            
             {
-                caseCasesClass.setById(caseCasesStruc);
+                caseCasesClass.setById(PhdAdoClass, caseCasesStruc);
             }  //  end try
             catch (PhdDbException e)
             {
