@@ -202,15 +202,15 @@ namespace PRIVARA.PhdSql.Tables
             {
                 caseCasesStruc.CaseCaseId = struc.CaseCaseId;
 
-                caseCasesClass.getByPk(caseCasesStruc);
+                phdBaseListCl<CaseCasesStruc> found = caseCasesClass.getByPk(caseCasesStruc);
 
 
-                if (caseCasesClass.WorkList.Count <= 0)
+                if (found.Count <= 0)
                 {
                     throw new Exception("Attempt to update a case record with an invalid Case ID.");
                 }
 
-                caseCasesStruc = caseCasesClass.WorkList[0];
+                caseCasesStruc = found[0];
 
             }
 
@@ -236,15 +236,15 @@ namespace PRIVARA.PhdSql.Tables
             {
                 caseGeneralPurposeStruc.CaseCaseId = struc.CaseCaseId;
 
-                caseGeneralPurposeClass.getByPk(caseGeneralPurposeStruc);
+                phdBaseListCl<CaseGeneralPurposeStruc> found = caseGeneralPurposeClass.getByPk(caseGeneralPurposeStruc);
 
 
-                if (caseGeneralPurposeClass.WorkList.Count <= 0)
+                if (found.Count <= 0)
                 {
                     throw new Exception("Attempt to update a case general purpose record with an invalid Case ID.");
                 }
 
-                caseGeneralPurposeStruc = caseGeneralPurposeClass.WorkList[0];
+                caseGeneralPurposeStruc = found[0];
 
             }
 
