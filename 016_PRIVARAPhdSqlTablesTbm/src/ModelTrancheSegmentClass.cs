@@ -106,8 +106,8 @@ namespace PRIVARA.PhdSql.Tables.Tbm
             thisRow = workList[i];
             switch (thisRow.Status)
             {
-              // An Assigned row is new, so the id returned by the upsert is stored back on it.
-              case RecordStatus.Clean:
+              // An Insert row is new, so the id returned by the upsert is stored back on it.
+              case RecordStatus.Insert:
                 {
                   thisRow.ModelTrancheSegmentId =
                     UpsertTable(ref thisRow, base.PhdAdoClass);
@@ -193,7 +193,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
           opened = OpenConn();
           switch (struc.Status)
           {
-            case RecordStatus.Clean:
+            case RecordStatus.Insert:
               {
                 struc.ModelTrancheSegmentId =
                   UpsertTable(ref struc, base.PhdAdoClass);
