@@ -257,6 +257,8 @@ namespace PRIVARA.PhdSql.Tables.Tbm
         struc.ModelTrancheSegmentId);
       phdAdo.AddInputParameter<int>("inModelTrancheId",
         struc.ModelTrancheId);
+      phdAdo.AddInputParameter<int>("inSequence",
+        struc.Sequence);
       phdAdo.AddInputParameter<double>("inThreshold",
         struc.Threshold);
       phdAdo.AddInputParameter<double>("inValue",
@@ -273,7 +275,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
 
       SetupUpdate(struc, phdAdo);
       retVal = phdAdo.ExecuteNonQueryOut(base.PhdSqlCode.UpsertStatement,
-        CommandType.StoredProcedure, phdAdo.Command.Parameters.Count - 1);
+        CommandType.Text, phdAdo.Command.Parameters.Count - 1);
 
       struc.Status = RecordStatus.Clean;
       return retVal;
@@ -351,7 +353,7 @@ namespace PRIVARA.PhdSql.Tables.Tbm
       try
       {
         base.PhdSqlCode.BuildUpsertStatment(
-          base.TableName, "dbo", "mts");
+          "TrancheSegment", "model", "mts");
       }
       catch (PhdDbException ex)
       {
