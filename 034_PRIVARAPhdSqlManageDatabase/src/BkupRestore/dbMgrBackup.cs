@@ -89,7 +89,19 @@ namespace PRIVARA.PhdSql.ManageDatabase.BkupRestore
 
             // The sequence is found before the backup, so the new file is "<db> N.bak" where N is
             // one more than the highest existing number. It is 1 when there is none.
-            int iFind = dbM.findSequence();
+            int iFind;
+            try
+            {
+                iFind = dbM.findSequence();
+            }
+            catch (Exception ex)
+            {
+                // Without the sequence nothing is backed up; the handle is still let go.
+                dbM.errors.Add(@"The backup of the " + dbM.connStr.DataBaseLabel.Trim() + " failed. System Error -> " + ex.Message);
+                dbM.hWait.Set();
+                dbM.hWait.closeWaitHandle();
+                return;
+            }
             bDb = new backupDb(dbM.connStr);
             bDb.BackupFileName = dbM.connStr.DataBaseLabel.Trim() + " " + iFind.ToString() + backupExt;
             try
