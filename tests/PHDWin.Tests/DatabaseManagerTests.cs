@@ -36,6 +36,21 @@ namespace PHDWin.Tests
             next.Finish();
         }
 
+        [Fact]
+        public void Restore_WithTheServerUnreachable_ReportsItsErrorAndLetsGoOfTheLock()
+        {
+            // Nothing listens on port 1, so the existence check cannot connect. The worker is run on this thread.
+            var restore = new dbMgrRestore("127.0.0.1,1");
+            Assert.False((bool)typeof(dbMgrBase).GetMethod("setupWaitHandle", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(restore, null));
+
+            typeof(dbMgrRestore).GetMethod("threadFunc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(restore, new object[] { restore });
+
+            Assert.NotNull(restore.RestoreDatabaseError);
+            var next = new LockProbe();
+            Assert.False(next.MustNotProceed());
+            next.Finish();
+        }
+
         // Built without its constructor, which would set up a data access object; only the fields these private methods read are set.
         private static UpdateDatabase Updater()
         {

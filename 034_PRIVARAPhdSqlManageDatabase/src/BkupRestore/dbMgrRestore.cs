@@ -61,11 +61,11 @@ namespace PRIVARA.PhdSql.ManageDatabase.BkupRestore
             // The restored name gets the application prefix, so "Sales" is stored under the
             // prefixed name.
             restore.DatabaseName = DatabasePrefix.AddPhdToName(mgr.nameToRestore);    
-            if (doesDbExist(restore.DatabaseName))
-                restore.ReplaceDatabase = true;
-            else restore.ReplaceDatabase = false;
             try
             {
+                if (doesDbExist(restore.DatabaseName))
+                    restore.ReplaceDatabase = true;
+                else restore.ReplaceDatabase = false;
                 restore.CreateRestore();
                 restore.DotheRestore();
                 checkCompatabilityMode();
