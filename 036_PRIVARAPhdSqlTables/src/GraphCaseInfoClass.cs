@@ -149,24 +149,23 @@ namespace PRIVARA.PhdSql.Tables
                 txOpenHere = true;
             }
 
-            // A delete needs only the key and status; the other fields are not copied.
-            if (struc.Status == RecordStatus.Delete)
-            {  //  delete the case record
-                caseCasesStruc.CaseCaseId = struc.CaseCaseId;
-                caseCasesStruc.Status = RecordStatus.Delete;
-            }
-            else
-            {
-                // The returned struct is not kept; only the CaseCases record is written below, so
-                // Location, TotalDepth and gathering edits are read and copied here but never
-                // saved.
-                caseCasesStruc = copyFieldsCaseCases(struc);
-                copyFieldsCaseGeneralPurpose(struc);
-            }
-
             try
-           
             {
+                // A delete needs only the key and status; the other fields are not copied.
+                if (struc.Status == RecordStatus.Delete)
+                {  //  delete the case record
+                    caseCasesStruc.CaseCaseId = struc.CaseCaseId;
+                    caseCasesStruc.Status = RecordStatus.Delete;
+                }
+                else
+                {
+                    // The returned struct is not kept; only the CaseCases record is written below, so
+                    // Location, TotalDepth and gathering edits are read and copied here but never
+                    // saved.
+                    caseCasesStruc = copyFieldsCaseCases(struc);
+                    copyFieldsCaseGeneralPurpose(struc);
+                }
+
                 caseCasesClass.setById(PhdAdoClass, caseCasesStruc);
             }  //  end try
             catch (PhdDbException e)

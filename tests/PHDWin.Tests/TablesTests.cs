@@ -565,5 +565,45 @@ namespace PHDWin.Tests
             var deletes = (DataTable)typeof(FiscalModelsClass).GetField("deleteLinkTable", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(models);
             Assert.Equal(new object[] { 8 }, deletes.Rows.Cast<DataRow>().Select(r => r["ModelCashTemplateId"]).ToArray());
         }
+
+        // Stands in for an empty connection that starts closed and keeps whether it is open.
+        private class ClosedAdo : RowsAdo
+        {
+            public bool Open;
+
+            public ClosedAdo() : base(new object[0][]) { }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                if (call.MethodName == "openConnection") Open = true;
+                else if (call.MethodName == "closeConnection") Open = false;
+                else if (call.MethodName == "get_State") return new ReturnMessage(Open ? ConnectionState.Open : ConnectionState.Closed, null, 0, call.LogicalCallContext, call);
+                return base.Invoke(msg);
+            }
+        }
+
+        [Fact]
+        public void GraphCaseInfoSave_ClosesTheConnectionItOpenedWhenTheCaseToUpdateIsMissing()
+        {
+            phdSqlDalCl.CreatePhdSqlDal(new PhdSqlConnStrCl("127.0.0.1,1", "db", "u", "p"));
+            phdSqlDalCl.CreatePhdSqlDal("tables-tests", new PhdSqlConnStrCl("127.0.0.1,1", "db", "u", "p"));
+            var cases = CaseCasesClass.CaseCasesClassInstance;
+            var own = cases.PhdAdoClass;
+            var info = GraphCaseInfoClass.GraphCaseInfoClassNewInstance("tables-tests");
+            var ado = new ClosedAdo();
+            info.PhdAdoClass = (IPhdAdo)ado.GetTransparentProxy();
+            cases.PhdAdoClass = (IPhdAdo)new RowsAdo(new object[0][]).GetTransparentProxy();
+            try
+            {
+                Assert.ThrowsAny<Exception>(() => info.setById(new GraphCaseInfoStruc { CaseCaseId = 5, Status = PRIVARA.Common.RecordStatus.Change }));
+            }
+            finally
+            {
+                cases.PhdAdoClass = own;
+            }
+
+            Assert.False(ado.Open);
+        }
     }
 }
