@@ -1803,6 +1803,7 @@ namespace loadDataReader
 				rowvals = LeaseDeck.Rows[tmp];
 				if (RTLSupport.ClaOperators.ClaValueEquality(rowvals[5], Deck_ActionsEnum.Deck_Pct))
 				{
+					corpstrm = 0;
 					if (RTLSupport.ClaOperators.ClaValueEquality(rowvals[4], 4)) 
 					{
 						corpstrm = 2;

@@ -96,5 +96,30 @@ namespace PHDWin.Tests
 
             Assert.Equal(0, par.GetWelboreByName(7, new ClaString("W1"), new ClaString("4200100001")));
         }
+
+        [Fact]
+        public void CheckPubModUnits_ForARowOfAnotherDeckTypeAfterADeckType4Row_KeepsItsOwnUnit()
+        {
+            var lpv = new LseProdVal_FileCl(null, new ClaString(""), null);
+            lpv.LeaseDeck = new DataTable();
+            for (int i = 0; i < 6; i++) lpv.LeaseDeck.Columns.Add("c" + i, typeof(int));
+            lpv.LeaseDeck.Rows.Add(1, 50, 0, 5, 6, 2);
+            lpv.LeaseDeck.Rows.Add(1, 60, 0, 5, 4, 2);
+            lpv.MM_StreamDeckModelDeck = new DataTable();
+            var pubLinks = lpv.__CLA_CVar_PubLinkQ;
+            pubLinks.__CLA_RECORD.lseid = 1;
+            pubLinks.__CLA_RECORD.ProdId = 5;
+            pubLinks.__CLA_RECORD.DeckType = 2;
+            pubLinks.__CLA_RECORD.ModPointer = 10;
+            pubLinks.__CLA_RECORD.pcode = 3;
+            RTLProcs.ADD(pubLinks);
+            AddRow(GlobalQueue("__CLA_CVar_ModUsedQ"), "ModPointer", 10, "pcode", 3, "unitid", 77);
+
+            typeof(LseProdVal_FileCl).GetMethod("CheckPubModUnits", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(lpv, null);
+
+            GlobalQueue("__CLA_CVar_ModUsedQ");
+            Assert.Equal(77, lpv.LeaseDeck.Rows[1][1]);
+            Assert.Equal(50, lpv.LeaseDeck.Rows[0][1]);
+        }
     }
 }
