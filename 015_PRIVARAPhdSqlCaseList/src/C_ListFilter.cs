@@ -403,6 +403,7 @@ namespace PRIVARA.PhdSql.CaseList
             autoId = ado.ExecuteNonQueryOut("caseList.Ins_C_ListFilter", CommandType.StoredProcedure, ado.Command.Parameters.Count - 1);
 
             struc.C_ListFilterId = autoId;
+            struc.FilterId = autoId;
             struc.status = RecordStatus.Clean;
 
             // Every filter gets a root group row. The groups from index 1 on are saved as its

@@ -163,5 +163,42 @@ namespace PHDWin.Tests
 
             Assert.Equal(0.5, child.Field<double>(7));
         }
+
+        // Keeps the filter id each delete is sent, and gives every insert the key 42.
+        private class FilterSaveAdo : NoRowsAdo
+        {
+            public readonly System.Collections.Generic.List<object> DeletedIds = new System.Collections.Generic.List<object>();
+            private object _filterId;
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                if (call.MethodName == "AddInputParameter" && (string)call.InArgs[0] == "inFilterId") _filterId = call.InArgs[1];
+                if (call.MethodName == "ExecuteNonQuery") DeletedIds.Add(_filterId);
+                object result = call.MethodName == "ExecuteNonQueryOut" ? 42 : call.MethodName == "get_Command" ? new SqlCommand() : null;
+                return result == null ? base.Invoke(msg) : new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        [Fact]
+        public void SetFilter_SavedTwice_DeletesTheRowItSavedFirst()
+        {
+            var recorder = new FilterSaveAdo();
+            // The constructor builds its tables through a live DAL.
+            var filters = (C_ListFilter)FormatterServices.GetUninitializedObject(typeof(C_ListFilter));
+            GC.SuppressFinalize(filters);
+            typeof(C_ListFilter).GetField("ado", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(filters, (IPhdAdo)recorder.GetTransparentProxy());
+            typeof(C_ListFilter).GetField("currentUser", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(filters, PRIVARA.Common.CurrentUserClass.Instance);
+            var filter = NoFilter();
+            filter.GroupLabel = "Mine";
+            filter.Label = "Texas";
+            filter.UserId = PRIVARA.Common.CurrentUserClass.Instance.CurrentUserId;
+            filter.filterGroups.Add(Group(FilterTypeEnum.All));
+
+            filters.setFilter(filter);
+            filters.setFilter(filter);
+
+            Assert.Equal(new object[] { 42 }, recorder.DeletedIds);
+        }
     }
 }
