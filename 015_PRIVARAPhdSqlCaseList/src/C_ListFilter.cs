@@ -1570,7 +1570,7 @@ namespace PRIVARA.PhdSql.CaseList
             }
 
         /// <summary>
-        /// Add rejects a label pair already loaded in workList. ModifyAndRename sets the id to -1
+        /// Add rejects a label pair already loaded in workList. ModifyAndRename sets both ids to -1
         /// so setFilter skips the delete and inserts a new row. Delete does nothing for unsaved
         /// filters.
         /// </summary>
@@ -1602,6 +1602,7 @@ namespace PRIVARA.PhdSql.CaseList
 
                 case SortFilterOperation.ModifyAndRename:
                     filter.C_ListFilterId = -1;
+                    filter.FilterId = -1;
                     if (MissingName(filter))
                         throw new Exception("Attempt to add a Sort order with a Missing Group Label or Label.");
 
