@@ -1432,6 +1432,7 @@ namespace PRIVARA.PhdSql.CaseList.ReportGroups  {
             from Corp.ScenarioQualifierLink csql 
               inner join Corp.Scenario cs on 
             cs.CorpScenarioId = csql.CorpScenarioId and 
+            cs.CorpScenarioId = @inScenId and 
             csql.CorpQualifierTypeId = @inQualTypeId and 
             csql.CorpQualifierId = cq.CorpQualifierId)
           order by cq.Label;";
