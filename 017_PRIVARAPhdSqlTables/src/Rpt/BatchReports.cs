@@ -225,9 +225,12 @@ namespace PRIVARA.PhdSql.Tables.Rpt {
 				}else {
 					ado.ExecuteNonQueryOut("BatchPrint.upsertBatchReports", CommandType.StoredProcedure, ado.Command.Parameters.Count - 1);
 				}
-				// The batch is marked Unchanged as soon as the call succeeds; its detail rows keep
-				// their own Status values, which are not reset here.
+				// The batch and its detail rows are marked Unchanged as soon as the call succeeds,
+				// so a later save does not send the same details again.
 				brStruc.Status = t.RecordStatus.Clean;
+				for (int i = 0; i < brStruc.ReportStrucs.Count; i++) {
+					brStruc.ReportStrucs[i].Status = t.RecordStatus.Clean;
+				}
 			} catch (System.Exception e) {
 				// Setting TransactionError before EndTransaction in the finally block is what
 				// decides whether the work is committed or rolled back.
