@@ -41,8 +41,8 @@ namespace PRIVARA.Controls.Windows.Handlers
 
     public void Drop(IDropInfo dropInfo)
     {
-      // Loading is set to true for the whole drop. A control factory failure or a null control
-      // takes an early return without resetting it.
+      // Loading is set to true for the whole drop. A null control takes an early return that
+      // resets it first.
       _surface.Loading = true;
       UIElement valuesControl = null;
       var componentItemField = dropInfo.DragInfo.Data as ComponentsCl;
@@ -51,7 +51,7 @@ namespace PRIVARA.Controls.Windows.Handlers
         try
         {
           valuesControl = ControlFactory.CreateControl(componentItemField.TypeField, null);
-          if (valuesControl == null) return;
+          if (valuesControl == null) { _surface.Loading = false; return; }
         }
         catch (Exception ex)
         {
