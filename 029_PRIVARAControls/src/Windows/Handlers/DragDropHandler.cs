@@ -41,8 +41,8 @@ namespace PRIVARA.Controls.Windows.Handlers
 
     public void Drop(IDropInfo dropInfo)
     {
-      // Loading is set to true for the whole drop. A null control takes an early return that
-      // resets it first.
+      // Loading is set to true for the whole drop. A control factory failure or a null control
+      // takes an early return that resets it first.
       _surface.Loading = true;
       UIElement valuesControl = null;
       var componentItemField = dropInfo.DragInfo.Data as ComponentsCl;
@@ -56,6 +56,8 @@ namespace PRIVARA.Controls.Windows.Handlers
         catch (Exception ex)
         {
           LogCl.Instance.LogMsg(LogSubsysEnum.GUI, LogLevelEnum.Error, 0, 0, "DragDropHandler.Drop", 0, ex.ExceptionInfo());
+          _surface.Loading = false;
+          return;
         }
       }
       else
