@@ -45,8 +45,13 @@ namespace PRIVARA.Converters
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
         {
-            // Always gives two entries, since the binding expects one per source; the incoming
-            // value is not read.
+            // Always gives two entries, since the binding expects one per source. A button being
+            // unchecked writes nothing, so it cannot overwrite the date its checked partner wrote.
+            if (Equals(value, false))
+            {
+                return new object[] { Binding.DoNothing, Binding.DoNothing };
+            }
+
             object[] convertedValue = new object[2];
             convertedValue[0] = Link_DatesEnum.Link_Hard;
             convertedValue[1] = Link_DatesEnum.Link_Hard;
