@@ -57,13 +57,13 @@ namespace VisualQueryBuilder
             //Binding the view's data to dt table's data.
             dg.ItemsSource = DT.DefaultView;
 
-            // Each star entry is pre-added as a row. As it stands, that row makes GenerateSQL emit
-            // an unconditional DELETE for its table.
+            // Each star entry pre-adds an empty row for its table. The star field itself, which makes
+            // GenerateSQL emit an unconditional DELETE for its table, is only used when picked.
             foreach (var _tabstars in words.Where(c => c.ToString().Contains("*")))
             {
-                // The values are the field, the table part before the first dot, and "-" for
+                // The values are an empty field, the table part before the first dot, and "-" for
                 // Criteria, Or1 and Or2.
-                DT.Rows.Add(_tabstars.ToString(), _tabstars.ToString().Split('.')[0], "-", "-", "-");
+                DT.Rows.Add(string.Empty, _tabstars.ToString().Split('.')[0], "-", "-", "-");
             } 
 
             QueryTypeTexBox.CurrentHighlighter = HighlighterManager.Instance.Highlighters["VHDL"];
